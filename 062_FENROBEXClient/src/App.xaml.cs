@@ -225,10 +225,10 @@ namespace FENROBEX.Client
                 // and the catch below skips the rest of the settings.
                 switch (timeFormatMode)
                 {
-                    case DateTimeFormatMode.AutoCultureFormat:
+                    case DateTimeFormatMode.AutoCulture:
                         LocalizationData.LocalizationSettings.Instance.TimeFormatProvider = new LocalizationData.AutoCultureDateTimeFormat();
                         break;
-                    case DateTimeFormatMode.CustomCultureFormat:
+                    case DateTimeFormatMode.CustomCulture:
                         string culture = (FENROBEXClientWorkspace.Instance.LocalizationSettings.DateTimeFormat as WorkspaceSettings.CustomCultureDateTimeFormat).CurrentCulture;
                         LocalizationData.LocalizationSettings.Instance.TimeFormatProvider = new LocalizationData.CustomCultureDateTimeFormat(culture);
                         break;
@@ -249,14 +249,14 @@ namespace FENROBEX.Client
                 UTCOffsetType utcOffsetMode = FENROBEXClientWorkspace.Instance.LocalizationSettings.UTCOffset.UTCOffsetType;
                 switch (utcOffsetMode)
                 {
-                    case UTCOffsetType.ComputerUTCOffset:
+                    case UTCOffsetType.AutoTimeZone:
                         LocalizationData.LocalizationSettings.Instance.UtcOffset = new LocalizationData.TimeZoneUtcOffsetSettings(TimeZoneInfo.Local.Id);
                         break;
                     case UTCOffsetType.CustomTimeZone:
                         var customTimeZone = (FENROBEXClientWorkspace.Instance.LocalizationSettings.UTCOffset as WorkspaceSettings.CustomTimeZoneUtcOffsetSettings).CurrentTimeZoneID;
                         LocalizationData.LocalizationSettings.Instance.UtcOffset = new LocalizationData.TimeZoneUtcOffsetSettings(customTimeZone);
                         break;
-                    case UTCOffsetType.ManualUtcOffsetTime:
+                    case UTCOffsetType.Manual:
                         WorkspaceSettings.ManualUtcOffsetSettings manualUtcOffsetSettings = FENROBEXClientWorkspace.Instance.LocalizationSettings.UTCOffset as WorkspaceSettings.ManualUtcOffsetSettings;
                         // The manual offset is stored in hours and converted to ticks through the
                         // PQZ time span, for example 2 hours becoming a two-hour tick count.

@@ -53,7 +53,7 @@ namespace FENROBEX.Client
                         }
                         break;
                     case Microsoft.Practices.Prism.Logging.Category.Exception:
-                        if (this.IncludeLogLevel(LogLevel.Critical))
+                        if (this.IncludeLogLevel(LogLevel.Fatal))
                         {
                             EventLog.WriteEntry(SOURCE_NAME, message, EventLogEntryType.Error, 1000, 1);
                         }
@@ -65,7 +65,7 @@ namespace FENROBEX.Client
                         }
                         break;
                     case Microsoft.Practices.Prism.Logging.Category.Warn:
-                        if (this.IncludeLogLevel(LogLevel.Verbose))
+                        if (this.IncludeLogLevel(LogLevel.TraceVerbose))
                         {
                             EventLog.WriteEntry(SOURCE_NAME, message, EventLogEntryType.Warning, 1000, 2);
                         }

@@ -91,7 +91,7 @@ namespace FENROBEX.Client
             SwitchModulesEventsArgs switchArgs;
             switch (FENROBEXClientGlobals.ApplicationType)
             {
-                case FENROBEXApplicationType.Setup:
+                case FENROBEXApplicationType.SETUP:
                     switchArgs = new SwitchModulesEventsArgs("SystemModule", eventInvestigationModule);
                     break;
                 default:
@@ -115,7 +115,7 @@ namespace FENROBEX.Client
 
             // Setup builds load a fixed list of four module assemblies, paths relative to the
             // working directory; other builds load every assembly in the Modules folder.
-            if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.Setup)
+            if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.SETUP)
             {
 
                 var comModuleName = Path.Combine("Modules", "FENROBEX.Client.Communication.dll");
@@ -223,7 +223,7 @@ namespace FENROBEX.Client
                 SwitchModulesEventsArgs switchArgs = null;
                 switch (FENROBEXClientGlobals.ApplicationType)
                 {
-                    case FENROBEXApplicationType.Setup:
+                    case FENROBEXApplicationType.SETUP:
                         switchArgs = new SwitchModulesEventsArgs("SystemModule", null);
                         break;
                     case FENROBEXApplicationType.Client:
@@ -288,7 +288,7 @@ namespace FENROBEX.Client
 
                         try
                         {
-                            UILoggerUtils.Log("Start update addons", LogLevel.Verbose);
+                            UILoggerUtils.Log("Start update addons", LogLevel.TraceVerbose);
                             // Upgrade progress messages are forwarded to the splash screen as they
                             // arrive.
                             UpgardeUserFilesAndAddOns.UpgradeUserData((string m) =>

@@ -1,5 +1,7 @@
 using System.ComponentModel.Composition;
 using FENROBEX.Client.OverviewModule.Views;
+using Microsoft.Practices.Prism.MefExtensions.Modularity;
+using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using FENROBEX.Client.Infrastructure;
 using FENROBEX.Client.Infrastructure.Behaviors;
@@ -11,9 +13,14 @@ namespace FENROBEX.Client.OverviewModule
     /// <summary>
     /// The empty constructor adds no setup of its own.
     /// </summary>
-    public class ModuleInit
+    [ModuleExport(Globals.ModuleName, typeof(ModuleInit))]
+    public class ModuleInit : IModule
     {
         public ModuleInit()
+        {
+        }
+
+        public void Initialize()
         {
         }
     }

@@ -85,7 +85,7 @@ namespace FENROBEX.Client.EnergyModule
             }
             _selectedComponents = selectedComponents;
             _alreadyCalculatedParameters.Clear();
-            if (billingsStatus.ResponseStatus != PQZStatus.Success)
+            if (billingsStatus.ResponseStatus != PQZStatus.OK)
             {
                 return billingsStatus.ResponseStatus;
             }
@@ -103,12 +103,12 @@ namespace FENROBEX.Client.EnergyModule
             if (EnergyTimeUtils.IsMinutesCalculation((requestSettings.End - requestSettings.Start).TotalDays))
             {
                 _energyInterval = EnergyIntervalEnum.Interval1Min;
-                _stampsInrerval = IntervalSynchronized.I1Min;
+                _stampsInrerval = IntervalSynchronized.IS1MIN;
             }
             else
             {
                 _energyInterval = EnergyIntervalEnum.Interval1Hour;
-                _stampsInrerval = IntervalSynchronized.I1Hour;
+                _stampsInrerval = IntervalSynchronized.IS1HOUR;
             }
 
             foreach (var feeder in selectedComponents.Values.SelectMany(x => x))
@@ -154,7 +154,7 @@ namespace FENROBEX.Client.EnergyModule
                 
                 var measurementsDataStatus = await _energyService.GetEnergyMeasurements(selectedComponents, paramsNoPF, _requestPerFeeder, token);
 
-                if (measurementsDataStatus.ResponseStatus != PQZStatus.Success)
+                if (measurementsDataStatus.ResponseStatus != PQZStatus.OK)
                 {
                     return measurementsDataStatus.ResponseStatus;
                 }
@@ -174,7 +174,7 @@ namespace FENROBEX.Client.EnergyModule
                     Tuple<string, Guid, uint> key = new Tuple<string, Guid, uint>(feederData.Key.ServerURL, feederData.Key.ComponentID, feederData.Key.FeederID);
                     // A feeder with no tariff setup still gets an object, with null billings.
                     _billingMap.TryGetValue(key, out billings);
-                    EnergyTimeObject timeObj = new EnergyTimeObject(minBillingDate, maxBillingDate, requestSettings.Start, requestSettings.End, _stampsInrerval, intervalSync);
+                    EnergyTimeObject timeObj = new EnergyTimeObject(minBillingDate, maxBillingDate, requestSettings.Start, requestSettings.End, (int)FENROBEX.Data.Measurements.Utils.IntervalSynchronizedUtils.GetTimeIntervalSecondsFromResolution(_stampsInrerval), intervalSync);
                     FeederEnergyObject feederEnergyObj = new FeederEnergyObject(feederData.Key, billings, feederData.Value, timeObj);
                     energyFeeeders.Add(feederEnergyObj);
                     if (token.IsCancellationRequested)
@@ -199,7 +199,7 @@ namespace FENROBEX.Client.EnergyModule
                             EnergyDateTimeUtils.CalculateBillingStartDate(requestSettings.Start, _billingMap[bill]);
                             EnergyDateTimeUtils.CalculateBillingDate(requestSettings.Start, requestSettings.End, _billingMap[bill]);
 
-                            EnergyTimeObject timeObj = new EnergyTimeObject(minBillingDate, maxBillingDate, requestSettings.Start, requestSettings.End, _stampsInrerval, intervalSync);
+                            EnergyTimeObject timeObj = new EnergyTimeObject(minBillingDate, maxBillingDate, requestSettings.Start, requestSettings.End, (int)FENROBEX.Data.Measurements.Utils.IntervalSynchronizedUtils.GetTimeIntervalSecondsFromResolution(_stampsInrerval), intervalSync);
                             FeederEnergyObject feederEnergyObj = new FeederEnergyObject(EnergyServiceUtils.CreateFeederObj(_dataService, bill), billings, new List<EnergyMeasurementParameterAndValues>(), timeObj);
                             energyFeeeders.Add(feederEnergyObj);
                         }
@@ -215,7 +215,7 @@ namespace FENROBEX.Client.EnergyModule
             // leaves the previous object in place.
             _energyPresent = new MultiFeederEnergy(energyFeeeders);
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace FENROBEX.Client.EnergyModule
 
            ret = _energyPresent.GetBilling(chargeIDs);
   
-            return new FENROBEXResultStatusPair<List<EnergyBillingObject>>(ret, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<List<EnergyBillingObject>>(ret, PQZStatus.OK);
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace FENROBEX.Client.EnergyModule
             
             ret = _energyPresent.GetEnergyCostSeries(groupBy, pivotBy, chargesToCalc, forceHourlyCalculation);
             
-            return new FENROBEXResultStatusPair<List<SeriesBase>>(ret, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<List<SeriesBase>>(ret, PQZStatus.OK);
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace FENROBEX.Client.EnergyModule
             await GetMeasurements(newParams);
             ret = _energyPresent.GetEnergyMeasurementSeries(groupBy, pivotBy, paramToCalc, forceHourlyCalculation);
 
-            return new FENROBEXResultStatusPair<List<SeriesBase>>(ret, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<List<SeriesBase>>(ret, PQZStatus.OK);
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace FENROBEX.Client.EnergyModule
                 {
                     var measurementsData = await _energyService.GetEnergyMeasurements(_selectedComponents, paramsNoPF, _requestPerFeeder, CancellationToken.None);
 
-                    if (measurementsData.ResponseStatus != PQZStatus.Success)
+                    if (measurementsData.ResponseStatus != PQZStatus.OK)
                     {
                         FENROBEXResultStatusPair<List<SeriesBase>> ret = new FENROBEXResultStatusPair<List<SeriesBase>>(null, measurementsData.ResponseStatus);
                     }

@@ -361,7 +361,7 @@ namespace FENROBEX.Client.Winform
                     }
 
                     UIElements.Main.frmMultiProgressJobs frmMultiProgressJobs =
-                        new UIElements.Main.frmMultiProgressJobs(UIElements.Main.ucMutliProgressBase.Operation.DeleteJobs, jobs);
+                        new UIElements.Main.frmMultiProgressJobs(ucMutliProgressBase.Operation.DeleteJobs, jobs);
 
                     frmMultiProgressJobs.LoadLanguage();
                     frmMultiProgressJobs.ShowDialog(this);
@@ -373,7 +373,7 @@ namespace FENROBEX.Client.Winform
             }
             catch (Exception ex)
             {
-                Globals.Log.Report(LogType.ERROR, "There was a problem deleting a task.", ex, "system");
+                Globals.Log.Report(LogType.Error, "There was a problem deleting a task.", ex, "system");
             }
             
         }
@@ -582,7 +582,7 @@ namespace FENROBEX.Client.Winform
                 }
                 // Unlike DeleteJob, no refresh is queued after the multi-template delete.
                 UIElements.Main.frmMultiProgressTemplates frmMultiProgressTemplates =
-                    new UIElements.Main.frmMultiProgressTemplates(UIElements.Main.ucMutliProgressBase.Operation.DeleteTemplates, cTemplates);
+                    new UIElements.Main.frmMultiProgressTemplates(ucMutliProgressBase.Operation.DeleteTemplates, cTemplates);
 
                 
                 frmMultiProgressTemplates.LoadLanguage();

@@ -15,12 +15,10 @@ using System.IO;
 using System.Xml;
 using System.ServiceProcess;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Interfaces;
 using FENROBEX.Server.Common.Proxy;
 using FENROBEX.Server.Common.Security;
 using System.ServiceModel;
 using System.ServiceModel.Security;
-using DevExpress.XtraSplashScreen;
 using System.ServiceModel.Configuration;
 using System.ServiceModel.Channels;
 using System.Security.Cryptography.X509Certificates;
@@ -886,17 +884,17 @@ namespace FENROBEX.Client.Winform
             else if (url.ToString().ToLower().StartsWith("https"))
             {
                 bindingString = "https";
-                return FENROBEXProxyFactory.Bindings.HTTPS_Endpoint_Binding;
+                return FENROBEXProxyFactory.Bindings.Https;
             }
             else if (url.ToString().ToLower().StartsWith("http"))
             {
                 bindingString = "http";
-                return FENROBEXProxyFactory.Bindings.HTTP_TCP_Endpoint_Binding;
+                return FENROBEXProxyFactory.Bindings.BasicHttp;
             }
             else
             {
                 bindingString = "net.pipe";
-                return FENROBEXProxyFactory.Bindings.NamedPipeBinding;
+                return FENROBEXProxyFactory.Bindings.NamedPipes;
             }
         }
 

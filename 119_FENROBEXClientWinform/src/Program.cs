@@ -11,7 +11,6 @@ using DevExpress.Skins;
 using FENROBEX.Logger;
 using DevExpress.Utils.Paint;
 
-using FENROBEX.Client.Winform.Main;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Client.Winform.Properties;
 

@@ -15,24 +15,17 @@ using DevExpress.XtraBars;
 using DevExpress.Xpo;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraEditors;
-using DevExpress.XtraGrid.Views.Card;
 using DevExpress.XtraGrid.Views.Grid;
 using FENROBEX.DBFramework;
 using FENROBEX.Client.Winform.Properties;
 using FENROBEX.Client.Winform.UIElements.Main.Containers;
 using FENROBEX.Client.Winform.UIElements.Main.TreeList;
 using FENROBEX.Client.Winform.UIElements.Preferences;
-using FENROBEX.Client.Winform.UIElements.ZIPViewer;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Hardware.Client;
-using FENROBEX.Server.Common.PQCommunication;
-using FENROBEX.Server.Common.Location;
-using FENROBEX.Server.Common.Component;
 using FENROBEX.Server.Common.Security;
 using FENROBEX.Server.Common.Server;
-using FENROBEX.Server.Common.Hardware.FileFetcher;
 using DevExpress.XtraTreeList.Nodes;
 using FENROBEX.Client.Winform.UIElements.Main.Wizard.ComponentsCreationWizard;
 using DevExpress.XtraTreeList;
@@ -43,21 +36,6 @@ namespace FENROBEX.Client.Winform
     {
 
         #region Members
-        private BarAndDockingController barAndDockingController1;
-        private BarStaticItem statusTimeText;
-        private System.Windows.Forms.NotifyIcon notifyIcon;
-        private BarButtonItem barButtonItemLockUnlockComponents;
-        private BarEditItem barEditItemBrightnessEditor;
-        private BarEditItem debugStatus;
-        private ucTreeContainer treeContainer;
-        private System.Windows.Forms.OpenFileDialog openFileDialogLanguage;
-        private RibbonPageGroup ribbonPageGroupTools;
-        private BarButtonItem barButtonItemPQZIPViewer;
-        private RibbonPage ribbonSecurityPage;
-        private BarEditItem labMode;
-        private RibbonPageGroup ribbonPageGroupMaintenance;
-        private bool _IsServerMissingDatabaseRunningEventFired = false;
-        private bool _IsComponentsCreationWizardLoaded = false;
         #endregion
 
         #region Event Handling
@@ -148,20 +126,20 @@ namespace FENROBEX.Client.Winform
                 SolsaVelRecord parentCompRecord = null;
                 // Every job or template row sits under a root server row. The root row's
                 // PhysicalName cell holds the server's physical name as a string.
-                string strServerPhysicalName = (string)node.RootNode.GetValue((int)ucMainTreeList.ColumnHeaders.PhysicalName);
+                string strServerPhysicalName = (string)node.RootNode.GetValue((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName);
                 SolsaVelServerRecord server = FENROBEXRepository.Instance.GetServer(strServerPhysicalName);
                 // The node Tag must hold a TreeObject.TreeNodeType. Any other tag value makes this
                 // cast throw.
                 if ((TreeObject.TreeNodeType)node.Tag == TreeObject.TreeNodeType.Job)
                 {
                     //Get Job
-                    string jobName = (string)node.GetValue((int)ucMainTreeList.ColumnHeaders.PhysicalName);
+                    string jobName = (string)node.GetValue((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName);
                     //Get siteName        
                     TreeListNode parentNode = node.ParentNode;
                     // The parent row's name is "siteName:..." and only the part before the first
                     // ':' is used as the site key. For example, "Site1:Main" looks up "Site1". A
                     // name with no ':' is used whole.
-                    string siteStr = (string)parentNode.GetValue((int)ucMainTreeList.ColumnHeaders.PhysicalName);
+                    string siteStr = (string)parentNode.GetValue((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName);
                     string[] arrSiteStr = siteStr.Split(':');
 
                     if (!FENROBEXRepository.Instance.TryGetComponent(strServerPhysicalName, arrSiteStr[0], out parentCompRecord))
@@ -203,10 +181,10 @@ namespace FENROBEX.Client.Winform
                     #region Get Template
                     // For template rows the PhysicalName cell holds an int template id, not a
                     // string. A string here would make this cast throw.
-                    int templateId = (int)node.GetValue((int)ucMainTreeList.ColumnHeaders.PhysicalName);
+                    int templateId = (int)node.GetValue((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName);
                     //Get siteName        
                     TreeListNode parentNode = node.ParentNode;
-                    string siteStr = (string)parentNode.GetValue((int)ucMainTreeList.ColumnHeaders.PhysicalName);
+                    string siteStr = (string)parentNode.GetValue((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName);
                     string[] arrSiteStr = siteStr.Split(':');
 
                     if (!FENROBEXRepository.Instance.TryGetComponent(strServerPhysicalName, arrSiteStr[0], out parentCompRecord))
@@ -607,7 +585,7 @@ namespace FENROBEX.Client.Winform
                         return;
 
                     string strServerPhysicalName =
-                        (string)((TreeListNode)selectedComponents[0]).GetValue((int)ucMainTreeList.ColumnHeaders.PhysicalName);
+                        (string)((TreeListNode)selectedComponents[0]).GetValue((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName);
                     SolsaVelServerRecord server = FENROBEXRepository.Instance.GetServer(strServerPhysicalName);
                     #endregion
 

@@ -14,27 +14,18 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraLayout;
 using DevExpress.Utils;
 using DevExpress.XtraBars.Alerter;
-using DevExpress.LookAndFeel.Design;
 
 using FENROBEX.Logger;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Client.Winform.UIElements;
 using FENROBEX.Client.Winform.UIElements.Main;
-using FENROBEX.Client.Winform.UIElements.Main.Wizards;
-using FENROBEX.Client.Winform.UIElements.Main.Dialogs;
 using FENROBEX.Client.Winform.UIElements.Main.Containers;
-using FENROBEX.Client.Winform.UIElements.Shared.Dialogs;
-using FENROBEX.Client.Winform.UIElements.SMS;
-using FENROBEX.Client.Winform.UIElements.SMS.Containers;
 
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.UIMessages;
 using FENROBEX.Server.Common.NotificationMessages;
-using FENROBEX.Server.Common.ReportMessages;
 using System.Windows.Forms.VisualStyles;
 
 using System.Diagnostics;
-using FENROBEX.Client.Winform.UIElements.Shared;
 
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;

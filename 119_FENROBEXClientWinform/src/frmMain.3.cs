@@ -16,6 +16,7 @@ using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.NotificationMessages;
 using FENROBEX.Server.Common.Server;
 using FENROBEX.Client.Winform.UIElements.Main.Containers;
+using NotificationService = FENROBEX.Server.Common.NotificationService;
 
 namespace FENROBEX.Client.Winform {
     public partial class frmMain : DevExpress.XtraBars.Ribbon.RibbonForm {

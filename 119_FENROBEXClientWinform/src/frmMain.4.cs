@@ -10,19 +10,11 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraTreeList.Nodes;
-using DevExpress.XtraWaitForm;
 using Microsoft.Win32;
-using FENROBEX.Client.Winform.Controls.UserControls.aUC;
-using FENROBEX.Client.Winform.GUI_Utils;
-using FENROBEX.Client.Winform.SupportForms.DatabaseScriptsControl;
-using FENROBEX.Client.Winform.UIElements.Main.Alerts;
-using FENROBEX.Client.Winform.UIElements.Main.ReceivedFileErrors;
 using FENROBEX.Client.Winform.UIElements.Main.TreeList;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.DBFramework.DatabaseProvider;
 using FENROBEX.Server.Common;
-using FENROBEX.SMTApplication;
-using FENROBEXSkin;
+using FENROBEX.Server.Common.SolsaVel;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
@@ -146,7 +138,7 @@ namespace FENROBEX.Client.Winform
                                     // A site gets add/delete commands only while it is online. An
                                     // offline site keeps the baseline, so nothing can be added
                                     // under it.
-                                    if (component.Status == SolsaVel.SolsaVelStatus.Online)
+                                    if (component.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                                     {
                                         barButtonItemDeleteNode.Enabled = false;
                                         barButtonItemAddNode.Enabled = true;
@@ -175,7 +167,7 @@ namespace FENROBEX.Client.Winform
                                 }
                                 else if (component is SolsaVelServerRecord)
                                 {
-                                    if (component.Status == SolsaVel.SolsaVelStatus.Online)
+                                    if (component.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                                     {
                                         // Adding a site is blocked while the tree is still
                                         // loading.
@@ -399,7 +391,7 @@ namespace FENROBEX.Client.Winform
                                     return;
                                 }
 
-                                if (((SolsaVelSiteRecord)SelectedComponents[0]).Status == SolsaVel.SolsaVelStatus.Online)
+                                if (((SolsaVelSiteRecord)SelectedComponents[0]).Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                                 {
                                     barButtonAddJob.Enabled = true;
                                     barButtonItemAddTemplate.Enabled = true;
@@ -457,7 +449,7 @@ namespace FENROBEX.Client.Winform
                                         return;
                                     }
                                     SolsaVelSiteRecord siteRecord = site as SolsaVelSiteRecord;
-                                    if (siteRecord.Status == SolsaVel.SolsaVelStatus.Online)
+                                    if (siteRecord.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                                     {
                                         barButtonItemDeleteTemplate.Enabled = true;
                                     }
@@ -488,7 +480,7 @@ namespace FENROBEX.Client.Winform
                                         return;
                                     }
                                     SolsaVelSiteRecord siteRecord = site as SolsaVelSiteRecord;
-                                    if (siteRecord.Status == SolsaVel.SolsaVelStatus.Online)
+                                    if (siteRecord.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                                     {
                                         barButtonDeleteJob.Enabled = true;
                                     }
@@ -513,7 +505,7 @@ namespace FENROBEX.Client.Winform
                                         return;
                                     }
                                     SolsaVelSiteRecord siteRecord = site as SolsaVelSiteRecord;
-                                    if (siteRecord.Status == SolsaVel.SolsaVelStatus.Online)
+                                    if (siteRecord.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                                     {
                                         barButtonItemAddTemplate.Enabled = true;
                                     }
@@ -540,7 +532,7 @@ namespace FENROBEX.Client.Winform
                                         return;
                                     }
                                     SolsaVelSiteRecord siteRecord = site as SolsaVelSiteRecord;
-                                    if (siteRecord.Status == SolsaVel.SolsaVelStatus.Online)
+                                    if (siteRecord.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                                     {
                                         barButtonAddJob.Enabled = true;
                                     }
@@ -564,7 +556,7 @@ namespace FENROBEX.Client.Winform
                                     SolsaVelSiteRecord siteRecord = record as SolsaVelSiteRecord;
                                     // An offline site keeps every button at the baseline in this
                                     // view.
-                                    if (siteRecord.Status == SolsaVel.SolsaVelStatus.Online)
+                                    if (siteRecord.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                                     {
                                         barButtonAddJob.Enabled = true;
                                         barButtonItemAddTemplate.Enabled = true;

@@ -19,10 +19,9 @@ using FENROBEX.Client.Winform.UIElements.Main.Containers;
 using FENROBEX.Client.Winform.UIElements.Main.TreeList;
 using FENROBEX.Client.Winform.UIElements.Preferences;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Utils.TreeObject;
+using static FENROBEX.Client.Winform.Utils.TreeObject;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common;
-using FENROBEXSkin;
 
 namespace FENROBEX.Client.Winform
 {

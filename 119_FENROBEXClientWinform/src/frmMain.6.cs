@@ -20,11 +20,8 @@ using DevExpress.XtraGrid.Columns;
 
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Client.Winform.UIElements;
-using FENROBEX.Client.Winform.UIElements.Main.ucPOG;
-using FENROBEX.Client.Winform.UIElements.Main.ucSymbols;
 using FENROBEX.Client.Winform.UIElements.Security;
 using FENROBEX.Server.Common.Security;
-using FENROBEX.Server.Common.Utils;
 
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Server;
@@ -35,13 +32,9 @@ using FENROBEX.Logger;
 using FENROBEX.SMS;
 using System.ServiceProcess;
 using FENROBEX.Client.Winform.UIElements.Main;
-using store = FENROBEX.Client.Winform.UIElements.Main.ucQualityIndices;
-using FENROBEX.Client.Winform.Utils.WordExport;
 
-using FENROBEX.Client.Winform.UIElements.Main.POG_Menu;
 
 using DevExpress.Xpo;
-using FENROBEX.SQLDataLayer;
 
 namespace FENROBEX.Client.Winform
 {
@@ -313,7 +306,7 @@ namespace FENROBEX.Client.Winform
                 }
 
                 {
-                    UIElements.Main.frmMultiProgressComponent dialog = new UIElements.Main.frmMultiProgressComponent(UIElements.Main.ucMutliProgressBase.Operation.DeleteSolsaVels, nodesToDelete);
+                    UIElements.Main.frmMultiProgressComponent dialog = new UIElements.Main.frmMultiProgressComponent(ucMutliProgressBase.Operation.DeleteSolsaVels, nodesToDelete);
                     dialog.LoadLanguage();
                     dialog.ShowDialog(this);
                 }
@@ -381,7 +374,7 @@ namespace FENROBEX.Client.Winform
                     }
                 }
 
-                UIElements.Main.frmMultiProgressComponent dialog = new UIElements.Main.frmMultiProgressComponent(UIElements.Main.ucMutliProgressBase.Operation.DeleteSolsaVels, sitesToDelete);
+                UIElements.Main.frmMultiProgressComponent dialog = new UIElements.Main.frmMultiProgressComponent(ucMutliProgressBase.Operation.DeleteSolsaVels, sitesToDelete);
                 dialog.LoadLanguage();
                 dialog.ShowDialog(this);
             }
@@ -466,7 +459,7 @@ namespace FENROBEX.Client.Winform
             }
         }
 
-        private void ConfigNode(List<SolsaVelRecord> Components, string section)
+        private void ConfigNode(List<SolsaVelRecord> Components, string section = null)
         {
             if (Components[0] is SolsaVelServerRecord)
             {
@@ -484,15 +477,15 @@ namespace FENROBEX.Client.Winform
             }
 
 
-            UIElements.Main.frmConfigBase<UIElements.Node.ucNodeConfig> config = null;
+            frmConfigBase<UIElements.Node.ucNodeConfig> config = null;
 
             if (string.IsNullOrEmpty(section))
             {
-                config = new UIElements.Main.frmConfigBase<UIElements.Node.ucNodeConfig>();
+                config = new frmConfigBase<UIElements.Node.ucNodeConfig>();
             }
             else
             {
-                config = new UIElements.Main.frmConfigBase<UIElements.Node.ucNodeConfig>(section);
+                config = new frmConfigBase<UIElements.Node.ucNodeConfig>(section);
             }
 
             config.LoadLanguage();
@@ -500,7 +493,7 @@ namespace FENROBEX.Client.Winform
             config.ShowDialog(this);
         }
 
-        private void ConfigSite(List<SolsaVelRecord> Components, string section)
+        private void ConfigSite(List<SolsaVelRecord> Components, string section = null)
         {
             if (Components[0] is SolsaVelServerRecord)
             {
@@ -517,15 +510,15 @@ namespace FENROBEX.Client.Winform
                 }
             }
 
-            UIElements.Main.frmConfigBase<UIElements.Site.ucSiteConfig> config = null;
+            frmConfigBase<UIElements.Site.ucSiteConfig> config = null;
 
             if (string.IsNullOrEmpty(section))
             {
-                config = new UIElements.Main.frmConfigBase<UIElements.Site.ucSiteConfig>();
+                config = new frmConfigBase<UIElements.Site.ucSiteConfig>();
             }
             else
             {
-                config = new UIElements.Main.frmConfigBase<UIElements.Site.ucSiteConfig>(section);
+                config = new frmConfigBase<UIElements.Site.ucSiteConfig>(section);
             }
 
             config.LoadLanguage();
@@ -533,7 +526,7 @@ namespace FENROBEX.Client.Winform
             config.ShowDialog(this);
         }
 
-        private void ConfigServer(List<SolsaVelRecord> Components, string section)
+        private void ConfigServer(List<SolsaVelRecord> Components, string section = null)
         {
             if (Components[0] is SolsaVelServerRecord)
             {
@@ -552,20 +545,20 @@ namespace FENROBEX.Client.Winform
 
             try
             {
-                UIElements.Main.frmConfigBase<UIElements.Server.ucServerConfig> config = null;
+                frmConfigBase<UIElements.Server.ucServerConfig> config = null;
 
                 if (string.IsNullOrEmpty(section))
                 {
-                    config = new UIElements.Main.frmConfigBase<UIElements.Server.ucServerConfig>();
+                    config = new frmConfigBase<UIElements.Server.ucServerConfig>();
                 }
                 else
                 {
-                    config = new UIElements.Main.frmConfigBase<UIElements.Server.ucServerConfig>(section);
+                    config = new frmConfigBase<UIElements.Server.ucServerConfig>(section);
                 }
 
-                config.eMaxAmountPopupChanged += new UIElements.Main.frmConfigBase<UIElements.Server.ucServerConfig>.NotifyMaxPopupChanged__delegate(frm_eMaxPopupChanged);
-                config.eSecurityOptionModified += new UIElements.Main.frmConfigBase<UIElements.Server.ucServerConfig>.NotifySecurityOptionModified__delegate(frm_eSecurityOptionModified);
-                config.eAdminPasswordChanged += new UIElements.Main.frmConfigBase<UIElements.Server.ucServerConfig>.NotifyAdminPasswordChanged__delegate(frm_eAdminPasswordChanged);
+                config.eMaxAmountPopupChanged += new frmConfigBase<UIElements.Server.ucServerConfig>.NotifyMaxPopupChanged__delegate(frm_eMaxPopupChanged);
+                config.eSecurityOptionModified += new frmConfigBase<UIElements.Server.ucServerConfig>.NotifySecurityOptionModified__delegate(frm_eSecurityOptionModified);
+                config.eAdminPasswordChanged += new frmConfigBase<UIElements.Server.ucServerConfig>.NotifyAdminPasswordChanged__delegate(frm_eAdminPasswordChanged);
 
                 config.LoadLanguage();
                 config.LoadData(Components);

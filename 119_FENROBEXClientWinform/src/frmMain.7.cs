@@ -156,8 +156,8 @@ namespace FENROBEX.Client.Winform
 			{
 				return;
 			}
-			OperationWithProgress operationWithProgress = new OperationWithProgress("ImportComponentThread", LanguagePack.Instance.Translate("ImportComponents_InitialMsg"), new OperationWithProgress.DoOperationDelegate__delegate(this.importComponents__thread));
-			operationWithProgress.eOperationFinished += new OperationWithProgress.NotifyOperationFinished__delegate(this.operation_eOperationFinished);
+			OperationWithProgress operationWithProgress = new OperationWithProgress("ImportComponentThread", LanguagePack.Instance.Translate("ImportComponents_InitialMsg"), new OperationWithProgress.DoOperationDelegate(this.importComponents__thread));
+			operationWithProgress.eOperationFinished += new OperationWithProgress.NotifyOperationFinishedHandler(this.operation_eOperationFinished);
 			operationWithProgress.DoOperation(server);
 		}
 

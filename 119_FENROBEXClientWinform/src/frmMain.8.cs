@@ -19,21 +19,17 @@ namespace FENROBEX.Client.Winform {
   using FENROBEX.Client.Winform.UIElements.Node;
   using FENROBEX.Client.Winform.UIElements.Site;
   using FENROBEX.Client.Winform.UIElements.Server;
-  using FENROBEX.Client.Winform.UIElements.Manager;
   using FENROBEX.Client.Winform.Utils;
-  using FENROBEX.Client.Winform.Wizard;
   using FENROBEX.Server.Common;
   using FENROBEX.Server.Common.Network;
   using FENROBEX.Server.Common.Manager;
   using FENROBEX.Server.Common.Network.SolsaVel;
   using FENROBEX.Server.Common.Node;
   using FENROBEX.Server.Common.Site;
-  using FENROBEX.Server.Common.WCF;
   using FENROBEX.Logger;
   using TreeObject = global::FENROBEX.Client.Winform.Utils.TreeObject;
   using ColumnOperations = global::FENROBEX.Client.Winform.UIElements.Main.TreeList.ucMainTreeList.ColumnOperations;
   using OperationRequestType = global::FENROBEX.Server.Common.Node.OperationRequestType;
-  using FENROBEX.Client.Winform.UIElements.Template;
   using FENROBEX.Client.Winform.UIElements.Main.Reports;
   using FENROBEX.Client.Winform.UIElements.Security;
   using System.Data;
@@ -675,7 +671,7 @@ namespace FENROBEX.Client.Winform {
             if (reindex_rec is SolsaVelNodeRecord) {
               OperationArguments arguments = new OperationArguments() {
                 Component = reindex_rec,
-                NodeOperation = OperationRequestType.DALRebuildIndexes,
+                NodeOperation = OperationRequestType.DAL_RebuildIndexes,
                 SiteOperation = null,
                 TimeInterval = 120,
               };
@@ -832,7 +828,7 @@ namespace FENROBEX.Client.Winform {
 
               OperationArguments arguments = new OperationArguments() {
                 Component = dataCoordSvcRec,
-                NodeOperation = OperationRequestType.DataCoordinatorStopService,
+                NodeOperation = OperationRequestType.DataCoordinator_StopService,
                 SiteOperation = null,
                 TimeInterval = 120,
               };
@@ -884,7 +880,7 @@ namespace FENROBEX.Client.Winform {
 
               OperationArguments arguments = new OperationArguments() {
                 Component = dataCoordSvcRec,
-                NodeOperation = OperationRequestType.DataCoordinatorStartService,
+                NodeOperation = OperationRequestType.DataCoordinator_StartService,
                 SiteOperation = null,
                 TimeInterval = 120,
               };
@@ -1045,7 +1041,7 @@ namespace FENROBEX.Client.Winform {
 
               OperationArguments arguments = new OperationArguments() {
                 Component = fileFetcherRec,
-                NodeOperation = OperationRequestType.FileFetcherStopService,
+                NodeOperation = OperationRequestType.FileFetcher_StopService,
                 SiteOperation = null,
                 TimeInterval = 120,
               };
@@ -1090,7 +1086,7 @@ namespace FENROBEX.Client.Winform {
 
               OperationArguments arguments = new OperationArguments() {
                 Component = fileFetcherRec,
-                NodeOperation = OperationRequestType.FileFetcherStartService,
+                NodeOperation = OperationRequestType.FileFetcher_StartService,
                 SiteOperation = null,
                 TimeInterval = 120,
               };

@@ -13,6 +13,7 @@ using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Proxy;
 using FENROBEX.Server.Common.Server;
 using FENROBEX.Server.Common.Security;
+using SecurityMode = FENROBEX.Server.Common.Security.SecurityMode;
 using FENROBEX.Logger;
 using FENROBEX.Client.Winform.UIElements.Main.Wizard.NewUserWizard;
 
@@ -44,7 +45,7 @@ namespace FENROBEX.Client.Winform
             catch (Exception ex)
             {
                 MessageBox.Show(this, LanguagePack.Instance.Translate("Preferences_SecuritySettings_FailedRestartMsg"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Globals.Log.Report(LogType.ERROR, "Failed to restart PQSCADA Management Studio.", ex, "system");
+                Globals.Log.Report(LogType.Error, "Failed to restart PQSCADA Management Studio.", ex, "system");
             }
         }
 
@@ -62,10 +63,10 @@ namespace FENROBEX.Client.Winform
                 return;
             }
 
-            OperationWithProgress.DoOperationDelegate__delegate theDelegate = new OperationWithProgress.DoOperationDelegate__delegate(LoadExcelFile__thread);
+            OperationWithProgress.DoOperationDelegate theDelegate = new OperationWithProgress.DoOperationDelegate(LoadExcelFile__thread);
             OperationWithProgress operationLang = new OperationWithProgress("LoadCustomLanguageThread", LanguagePack.Instance.Translate("MAINForm_CustomLanguage_LoadCustomLanguageMsg"), theDelegate);
 
-            operationLang.eOperationFinished += new OperationWithProgress.NotifyOperationFinished__delegate(operationLang_eOperationFinished);
+            operationLang.eOperationFinished += new OperationWithProgress.NotifyOperationFinishedHandler(operationLang_eOperationFinished);
 
             operationLang.DoOperation(pathObj);
         }
@@ -76,7 +77,7 @@ namespace FENROBEX.Client.Winform
             Microsoft.Office.Interop.Excel.ApplicationClass app = null;
             OperationWithProgress.ProgressData pd = (pathObj as OperationWithProgress.ProgressData);
 
-            Globals.Log.Report(LogType.DEBUG, "Loading of custom language is in progress...", "system");
+            Globals.Log.Report(LogType.Debug, "Loading of custom language is in progress...", "system");
             try
             {
 
@@ -90,7 +91,7 @@ namespace FENROBEX.Client.Winform
                     pd.Message = LanguagePack.Instance.Translate("MAINForm_CustomLanguage_FileNotExists");
                     pd.Result = false;
                     pd.IsCancelled = true;
-                    Globals.Log.Report(LogType.WARNING, "Loading of custom language failed. File does not exist.", "system");
+                    Globals.Log.Report(LogType.Warning, "Loading of custom language failed. File does not exist.", "system");
                     return;
 
                 }
@@ -107,7 +108,7 @@ namespace FENROBEX.Client.Winform
                     pd.Result = true;
                     pd.Progress = 100;
                     pd.Message = LanguagePack.Instance.Translate("MAINForm_CustomLanguage_LoadCustomLanguageFinished");
-                    Globals.Log.Report(LogType.DEBUG, "Loading of custom language finished successfully.", "system");
+                    Globals.Log.Report(LogType.Debug, "Loading of custom language finished successfully.", "system");
 
                 }
                 catch (Exception ex)
@@ -116,7 +117,7 @@ namespace FENROBEX.Client.Winform
                     pd.Result = false;
                     pd.Message = LanguagePack.Instance.Translate("MAINForm_CustomLanguage_ExcelError");
                     pd.IsCancelled = true;
-                    Globals.Log.Report(LogType.ERROR, "There was a problem with opening the Excel file.", "system");
+                    Globals.Log.Report(LogType.Error, "There was a problem with opening the Excel file.", "system");
                 }
                 finally
                 {
@@ -131,7 +132,7 @@ namespace FENROBEX.Client.Winform
             {
                 pd.Result = false;
                 pd.IsCancelled = true;
-                Globals.Log.Report(LogType.ERROR, "Loading of custom language was canceled.", "system");
+                Globals.Log.Report(LogType.Error, "Loading of custom language was canceled.", "system");
             }
         }
 
@@ -693,7 +694,7 @@ operationArgs.TimeInterval);
                 return;
             }
 
-            Tuple<FENROBEXRepository.ComponentType, string> statusBarValue = treeContainer.GetStatusBarValue(node, Column);
+            string statusBarValue = treeContainer.GetStatusBarValue(node, Column);
 
 
             int endBar = ToolTip.IndexOf("$");

@@ -9,11 +9,7 @@ using DevExpress.XtraBars.Docking;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraGrid.Views.Grid.Handler;
-using DevExpress.XtraGrid.Windows;
 using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Views.BandedGrid;
-using DevExpress.XtraGrid.Views.Layout;
 
 using System;
 using System.Data;
@@ -31,7 +27,6 @@ using System.Xml.Serialization;
 using System.Text;
 
 using DevExpress.Xpo;
-using DevExpress.Data.Filtering;
 
 using System.ServiceModel;
 
@@ -40,27 +35,11 @@ using System.Threading;
 
 using FENROBEX.SMS;
 
-using FENROBEX.Client.Winform.Popups;
 
 // Events
-using FENROBEX.Core.Events;
-using FENROBEX.Client.Winform.Events;
-using FENROBEX.Winform.Core.ToolStrip;
-using FENROBEX.Client.Winform.UIElements.Groups;
 using FENROBEX.Client.Winform.UIElements.Main.Containers;
-using FENROBEX.Client.Winform.UIElements.Main.Grids;
-using FENROBEX.Client.Winform.UIElements.Main.MapControl;
-using FENROBEX.Client.Winform.UIElements.Main.ToolbarsMenus;
-using FENROBEX.WinformCommon.Utils;
-using FENROBEX.Client.Winform.UIElements.Actions;
 using FENROBEX.Client.Winform.UIElements.Security;
-using FENROBEX.Client.Winform.UIElements.Security.Containers;
-using FENROBEX.Client.Winform.UIElements.Security.Grids;
-using PQSDBServer;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Helpers;
-using FENROBEXBusiness.Copy;
-using FENROBEX.Utilities.ASCIIToUTFConverters.TemplateComponent;
 namespace FENROBEX.Client.Winform
 {
     public partial class frmMain : DevExpress.XtraBars.Ribbon.RibbonForm

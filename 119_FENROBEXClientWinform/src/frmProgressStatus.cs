@@ -5,7 +5,7 @@ using DevExpress.XtraEditors;
 using FENROBEX.Server.Common;
 using FENROBEX.Client.Winform.UIElements.Main;
 using System.ServiceProcess;
-using FENROBEX.Client.Winform.Utils.OperationWithProgress;
+using static FENROBEX.Client.Winform.Utils.OperationWithProgress;
 using FENROBEX.Client.Winform.UIElements.Preferences.Utils;
 using FENROBEX.Client.Winform.Utils;
 
@@ -227,10 +227,10 @@ namespace FENROBEX.Client.Winform
             InitializeComponent();
 
             _ProgressData = progressData;
-            _ProgressData.eOperationProgressDataFinished += new ProgressData.NotifyOperationProgressDataFinished__delegate(ProgressData_eOperationFinished);
-            _ProgressData.eOperationProgress += new ProgressData.NotifyOperationProgressDataProgress__delegate(ProgressData_eOperationProgress);
-            _ProgressData.eMessageChanged += new ProgressData.NotifyMessageChanged__delegate(ProgressData_eMessageChanged);
-            _ProgressData.eCancelled += new ProgressData.NotifyCancelled__delegate(_ProgressData_eCancelled);
+            _ProgressData.eOperationProgressDataFinished += new ProgressData.NotifyOperationProgressDataFinished(ProgressData_eOperationFinished);
+            _ProgressData.eOperationProgress += new ProgressData.NotifyOperationProgressDataProgressHandler(ProgressData_eOperationProgress);
+            _ProgressData.eMessageChanged += new ProgressData.NotifyMessageChangedHandler(ProgressData_eMessageChanged);
+            _ProgressData.eCancelled += new ProgressData.NotifyCancelledHandler(_ProgressData_eCancelled);
 
             lblStatus.Text = Title;
             // This form always starts with no button, and the longer overload shows Cancel only

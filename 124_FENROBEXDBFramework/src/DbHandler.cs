@@ -32,7 +32,10 @@ namespace FENROBEX.DBFramework
 		[EnumMember]
 		OleDb = 4,
 		[EnumMember]
-		Odbc = 5
+		Odbc = 5,
+		SQL = 6,
+		UFSocket = 7,
+		MsSQL_Local = 8
 	}
 
 	[DataContract]

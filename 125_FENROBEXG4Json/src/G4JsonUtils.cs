@@ -24,7 +24,7 @@ namespace FENROBEX.G4.Json
     /// the same key; the phasor, digital input, relay and digital output pages give each value under the
     /// parameter's own code; the harmonics pages give under each key the list of the harmonic orders' values.
     /// </summary>
-    public static class G4JsonUtils
+    public static partial class G4JsonUtils
     {
         private const string ROOT = "jsonData";
         private const string WEBS_ERROR = "websError";

@@ -34,6 +34,20 @@ namespace FENROBEX.Logger
         Verbose,
         DATA,
         FULL,
+        FileOnly,
+        Critical,
+        Informative,
+        FILE,
+        REPOSITORY,
+        Standard,
+        File,
+        FileAndEvent,
+        Normal,
+        FatalError,
+        Trace,
+        DebugOnly,
+        Exception,
+        CRITICAL,
     };
 
 

@@ -1150,8 +1150,8 @@ namespace FENROBEX.Mobile
    
             var parameterToValue = new ConfigurationParameterAndValueContainer();
             parameterToValue.AddParamWithValue<Boolean>(StandardConfigurationEnum.ClientIsServiceConnection,false);
-            parameterToValue.AddParamWithValue<string>(StandardConfigurationEnum.Device_User, user);
-            parameterToValue.AddParamWithValue<string>(StandardConfigurationEnum.Device_Password, pswrd);
+            parameterToValue.AddParamWithValue<string>(StandardConfigurationEnum.DeviceUser, user);
+            parameterToValue.AddParamWithValue<string>(StandardConfigurationEnum.STD_DEVICE_PASSWORD, pswrd);
             parameterToValue.AddParamWithValue<byte>(StandardConfigurationEnum.IsAdminCredentials, (byte)(isAdminCradentials ? 1 : 0));
             OperationRequestRecord operationRequestRecord = new OperationRequestRecord(null, OperationType.Sessions_Open, parameterToValue);
             FENROBEXRequest request = new FENROBEXRequest();

@@ -324,5 +324,7 @@ namespace FENROBEX.PQZxml
         /// member.
         /// </summary>
         DataType,
+        // Names the server and other parts use.
+        WaveCycleStatisticInfo,
     }
 }

@@ -9,7 +9,10 @@ namespace FENROBEX.Server.Common
     {
         public enum ByteGroup
         {
-            Bytes, KiloBytes, MegaBytes, GigaBytes, TeraBytes
+            Bytes, KiloBytes, MegaBytes, GigaBytes, TeraBytes,
+            // Names the server and other parts use.
+            Giga,
+            MB
         }
 
         /// <summary>

@@ -32,7 +32,16 @@ namespace FENROBEX.Server.Common
             ChineseTraditional,
             Portuguese,
             OriginalDebug,
-            Custom=9000
+            Custom=9000,
+            // Names the server and other parts use.
+            DesignLanguage = 9001,
+            EnglishUS = 9002,
+            SimplifiedChinese = 9003,
+            TraditionalChinese = 9004,
+            Polska = 9005,
+            Germany = 9006,
+            Chinese_Trad = 9007,
+            Chinese = 9008
         }
 
         private const Language DEFAULT_LANGUAGE = Language.English;

@@ -12,7 +12,11 @@ namespace FENROBEX.Server.Common
     {
         public enum ValueGroup
         {
-            NaN, Infinity, Pico, Nano, Micro, Milli, Default, Kilo, Mega, Giga, Tera
+            NaN, Infinity, Pico, Nano, Micro, Milli, Default, Kilo, Mega, Giga, Tera,
+            // Names the server and other parts use.
+            B,
+            kB,
+            MB
         }
 
         const int DEFAULT_NUMBER_OF_FRACTION_DIGITS = 3;

@@ -100,7 +100,7 @@ namespace DevExpress.Xpf.Charts
             this.AutoLayout = true;
         }
 
-        public event EventHandler BoundDataChanged;
+        public event System.Windows.RoutedEventHandler BoundDataChanged;
 
         public event CustomDrawCrosshairEventHandler CustomDrawCrosshair;
 

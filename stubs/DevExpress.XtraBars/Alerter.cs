@@ -39,11 +39,13 @@ namespace DevExpress.XtraBars.Alerter
         public AlertInfo Info { get { return AlertForm.Info; } }
     }
 
+    /// <summary>Why an alert closes: the user closed it, or its time was up.</summary>
+    public enum AlertFormCloseReason { UserClosing, TimeUp }
     public delegate void AlertFormClosingEventHandler(object sender, AlertFormClosingEventArgs e);
     public class AlertFormClosingEventArgs : AlertFormEventArgs
     {
-        public AlertFormClosingEventArgs(AlertForm alertForm, CloseReason closeReason) : base(alertForm) { CloseReason = closeReason; }
-        public CloseReason CloseReason { get; private set; }
+        public AlertFormClosingEventArgs(AlertForm alertForm, AlertFormCloseReason closeReason) : base(alertForm) { CloseReason = closeReason; }
+        public AlertFormCloseReason CloseReason { get; private set; }
         public bool Cancel { get; set; }
     }
 
@@ -149,7 +151,7 @@ namespace DevExpress.XtraBars.Alerter
             form.Location = new Point(area.Right - form.Width - 4, area.Bottom - (form.Height + 4) * (open + 1));
             form.FormClosing += (s, e) =>
             {
-                AlertFormClosingEventArgs args = new AlertFormClosingEventArgs(form, e.CloseReason);
+                AlertFormClosingEventArgs args = new AlertFormClosingEventArgs(form, e.CloseReason == CloseReason.UserClosing ? AlertFormCloseReason.UserClosing : AlertFormCloseReason.TimeUp);
                 FormClosing?.Invoke(this, args);
                 if (args.Cancel) e.Cancel = true;
             };

@@ -264,4 +264,11 @@ namespace DevExpress.XtraEditors.Controls
         public object EditValue { get; set; }
         public bool Handled { get; set; }
     }
+
+    public class ChangingEventArgs : CancelEventArgs
+    {
+        public ChangingEventArgs(object oldValue, object newValue) { OldValue = oldValue; NewValue = newValue; }
+        public object OldValue { get; private set; }
+        public object NewValue { get; set; }
+    }
 }

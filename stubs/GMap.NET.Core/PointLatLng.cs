@@ -12,5 +12,25 @@ namespace GMap.NET
         public double Lat { get; set; }
 
         public double Lng { get; set; }
+
+        public static bool operator ==(PointLatLng a, PointLatLng b)
+        {
+            return a.Lat == b.Lat && a.Lng == b.Lng;
+        }
+
+        public static bool operator !=(PointLatLng a, PointLatLng b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is PointLatLng other && this == other;
+        }
+
+        public override int GetHashCode()
+        {
+            return Lat.GetHashCode() ^ Lng.GetHashCode();
+        }
     }
 }

@@ -17,7 +17,8 @@ namespace Android.Runtime
     {
         static readonly object _lock = new object();
         static Dictionary<int, Tuple<string, string>> _idToName;      // id -> (type, name), Xamarin type names
-        static Dictionary<string, int> _nameToId;                      // "type/name" (lower case) -> id
+        static Dictionary<string, int> _nameToId;                      // "type/name" -> id (names are case-sensitive, as in R)
+        static Dictionary<string, int> _nameToIdAnyCase;               // the same, any case (file names, aapt lower-cases them)
         static Assembly _appAssembly;
         static Dictionary<string, XElement> _values;                   // "type/name" (lower case) -> element
 
@@ -36,7 +37,8 @@ namespace Android.Runtime
                 if (_idToName != null)
                     return;
                 var idToName = new Dictionary<int, Tuple<string, string>>();
-                var nameToId = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+                var nameToId = new Dictionary<string, int>(StringComparer.Ordinal);
+                var nameToIdAnyCase = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
                 foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
                 {
                     ResourceDesignerAttribute attr;
@@ -57,10 +59,12 @@ namespace Android.Runtime
                             if (!idToName.ContainsKey(id))
                                 idToName[id] = Tuple.Create(aaptType, field.Name);
                             nameToId[aaptType + "/" + field.Name] = id;
+                            nameToIdAnyCase[aaptType + "/" + field.Name] = id;
                         }
                     }
                 }
                 _nameToId = nameToId;
+                _nameToIdAnyCase = nameToIdAnyCase;
                 _idToName = idToName;
             }
         }
@@ -93,7 +97,7 @@ namespace Android.Runtime
                         return kv.Key;
                 return 0;
             }
-            return _nameToId.TryGetValue(r, out var id) ? id : 0;
+            return _nameToId.TryGetValue(r, out var id) || _nameToIdAnyCase.TryGetValue(r, out id) ? id : 0;
         }
 
         /// <summary>The XML of a file resource (layout, menu, xml, anim ...), read from the app assembly.</summary>

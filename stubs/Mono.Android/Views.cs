@@ -422,6 +422,8 @@ namespace Android.Views
     {
         readonly List<MenuItem> _items = new List<MenuItem>();
         readonly Context _context;
+        /// <summary>No group: Menu.None as an item's group id.</summary>
+        public const int None = 0;
         public Menu(Context context) { _context = context; }
         public int Size() => _items.Count;
         public IMenuItem GetItem(int index) => _items[index];

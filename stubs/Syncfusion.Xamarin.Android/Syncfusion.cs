@@ -155,6 +155,7 @@ namespace Com.Syncfusion.Charts
         public bool VisibilityOnLegend { get; set; } = true;
         public float Alpha { get; set; } = 1f;
         public float StrokeWidth { get; set; }
+        public bool EnableAnimation { get; set; }
     }
 
     public abstract class XyDataSeries : ChartSeries

@@ -153,6 +153,7 @@ namespace Google.Android.Material.Snackbar
         public static Snackbar Make(View view, int resId, int duration) => new Snackbar(view, view.Context.GetString(resId), duration);
         public static Snackbar Make(View view, Java.Lang.ICharSequence text, int duration) => new Snackbar(view, text?.ToString(), duration);
         public Snackbar SetText(string message) { _text.Text = message; return this; }
+        public Snackbar SetText(int resId) => SetText(View.Context.GetString(resId));
         public Snackbar SetDuration(int duration) { Duration = duration; return this; }
         public Snackbar SetAction(string text, Action<View> clickHandler) { _action.Text = text; _onAction = clickHandler; return this; }
         public Snackbar SetAction(int resId, Action<View> clickHandler) => SetAction(View.Context.GetString(resId), clickHandler);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -17,7 +18,7 @@ namespace FENROBEX.Gateways.Tests
     {
         // The device's RMS voltage (float at 100) and its nominal voltage setting (float at 200), both function 3.
         private static readonly MeasurementParameterBase Voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1");
-        private static readonly StandardConfiguration Nominal = new StandardConfiguration(StandardConfigurationEnum.NominalVoltage, FENROBEXType.REAL4);
+        private static readonly StandardConfiguration Nominal = new StandardConfiguration(StandardConfigurationEnum.VoltageNominal, FENROBEXType.REAL8);
 
         private static KeyValuePair<string, string> Map(string name)
         {
@@ -39,7 +40,7 @@ namespace FENROBEX.Gateways.Tests
             Assert.Equal(AddOn.HostView.StatusCode.Success, host.OpenConnection().StatusCode);
 
             InstantConfigurationRecord settings = Assert.IsType<InstantConfigurationRecord>(host.Request(new GetInstantConfigurationRecord(host.ComponentID, new[] { Nominal })));
-            Assert.Equal(230.0, settings.Configuration.GetConfigurationValue<float>(Nominal));
+            Assert.Equal(230.0, settings.Configuration.GetConfigurationValue<double>(Nominal));
 
             InstantDataRecord data = Assert.IsType<InstantDataRecord>(host.Request(new GetInstantDataRecord(host.ComponentID, new[] { Voltage })));
             Assert.Equal(231.5f, ((FENROBEXValue<float>)data.MeasurementContainer.GetAllMeasurementsParameterAndValues().Single().MeasurementValue).Value);
@@ -49,19 +50,42 @@ namespace FENROBEX.Gateways.Tests
         public void ModbusGatewayReadsTheDevicesRegisters()
         {
             using (ModbusDevice device = Meter())
-            using (GatewayHost host = new GatewayHost("Modbus", Map("TestMeter")))
+            using (GatewayHost host = Modbus(device.Port))
             {
-                host.Set(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING, "127.0.0.1");
-                host.Set(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, FENROBEXType.UINT4, (uint)device.Port);
-                host.Set(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4, 1);
-                host.Set(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.STRING, "TestMeter");
-                host.Set(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4, 16);
-                host.Set(StandardConfigurationEnum.TimeZoneId, FENROBEXType.STRING, "");
-                host.Set(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST, FENROBEXType.INT4, 100);
-                host.Set(StandardConfigurationEnum.STD_MODBUS_GATEWAY_TIME_PARSE, FENROBEXType.STRING, "None");
-
                 ReadsTheSettingAndTheReading(host);
             }
+        }
+
+        [Fact]
+        public void ModbusGatewayReportsADeviceThatDoesNotAnswerAsAnErrorRecord()
+        {
+            int port;
+            using (ModbusDevice device = new ModbusDevice())
+            {
+                port = device.Port;
+            }
+            using (GatewayHost host = Modbus(port))
+            {
+                // The connection is only the device's address: opening it succeeds, the reading fails.
+                Assert.Equal(AddOn.HostView.StatusCode.Success, host.OpenConnection().StatusCode);
+                ErrorRecord error = Assert.IsType<ErrorRecord>(host.Request(new GetInstantConfigurationRecord(host.ComponentID, new[] { Nominal })));
+                Assert.Equal(PQZStatus.GENERAL_ERROR, error.Status);
+            }
+        }
+
+        private static GatewayHost Modbus(int port)
+        {
+            GatewayHost host = new GatewayHost("Modbus", Map("TestMeter"));
+            host.Set(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING, "127.0.0.1");
+            host.Set(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, FENROBEXType.UINT4, (uint)port);
+            host.Set(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4, 1);
+            host.Set(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.STRING, "TestMeter");
+            host.Set(CustomConfigurationEnum.MODBUS_NUM_BIT_FC3, FENROBEXType.INT4, 16);
+            // A zone id the machine knows: an empty one reaches the gateway as no value (PQZ XML writes "" as no values).
+            host.Set(StandardConfigurationEnum.TimeZoneId, FENROBEXType.STRING, "UTC");
+            host.Set(StandardConfigurationEnum.STD_MAX_NUM_REGISTERS_UNION_IN_REQUEST, FENROBEXType.INT4, 100);
+            host.Set(StandardConfigurationEnum.STD_MODBUS_GATEWAY_TIME_PARSE, FENROBEXType.STRING, "None");
+            return host;
         }
     }
 }

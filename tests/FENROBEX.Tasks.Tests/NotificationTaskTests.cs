@@ -10,6 +10,7 @@ using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Tasks;
+using FENROBEX.Data.Tasks.ExportDataTask;
 using TelroLor;
 using Xunit;
 
@@ -44,6 +45,60 @@ namespace FENROBEX.Tasks.Tests
                 Assert.Contains("operator@example.com", mail);
                 Assert.Contains("Event Notification : Feeder unbalance", mail);
                 Assert.Contains("Substation 7", mail);
+            }
+        }
+
+        [Fact]
+        public void DataAvailabilityUnderTheThresholdIsMailedToTheRecipients()
+        {
+            using (var smtp = new SmtpListener())
+            {
+                var host = new TaskHost { Answer = r => AvailabilityAnswer(r, smtp.Port) };
+                var configuration = new ConfigurationParameterAndValueContainer();
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, "en-US");
+                configuration.AddParamWithValue(StandardConfigurationEnum.AVAILABLE_TIME_IN_Second, 3600L);
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_DA_THRESHOLD, 80f);
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_DA_DELAY_BETWEEN_CHECKS_IN_SEC, 1);
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS,
+                    TaskXMLUtility.WriteTaskComponentsAndTags(new TaskSelectedComponentsAndTags(new[] { new ComponentMeasurementPoint(Component, 0) }), false));
+
+                // The task watches the component until it is stopped.
+                ITask task = host.Create("DataAvailabilityNotification");
+                var run = System.Threading.Tasks.Task.Run(() => host.Run(task, configuration));
+                Assert.True(smtp.Message.Wait(TimeSpan.FromSeconds(20)));
+                task.Stop();
+                Assert.True(run.Wait(TimeSpan.FromSeconds(20)));
+
+                Assert.Contains("Data availability alarm on Substation 7 " + Component, smtp.Message.Result);
+                Assert.Contains("from: 03/01/2024 10:00:00 to: 03/01/2024 11:00:00 is 50.00%", smtp.Message.Result);
+                Assert.Equal(TaskStateCode.Cancelled, run.Result.StateCode);
+            }
+        }
+
+        /// <summary>The server's answers: half of the last hour's data is stored.</summary>
+        private static FENROBEXRecordBase AvailabilityAnswer(FENROBEXRecordBase request, int smtpPort)
+        {
+            var result = new ConfigurationParameterAndValueContainer();
+            switch (request)
+            {
+                case OperationRequestRecord operation when operation.OperationType == OperationType.GET_DATA_AVAILABILITY_ACCORDING_TO_TIME_IN_DB:
+                    result.AddParamWithValue(StandardConfigurationEnum.DATA_AVALABILITY, 50.0);
+                    result.AddParamWithValue(StandardConfigurationEnum.START_TIME, new PQZDateTime(2024, 3, 1, 10, 0, 0));
+                    result.AddParamWithValue(StandardConfigurationEnum.END_TIME, new PQZDateTime(2024, 3, 1, 11, 0, 0));
+                    return new OperationResponseRecord(operation.ObjectID, operation.OperationType, PQZStatus.OK, result);
+                case OperationRequestRecord operation when operation.OperationType == OperationType.GetReportRequiredNotifications:
+                    var notifications = new TaskRequiredNotifications(false);
+                    notifications.AddEmail("operator@example.com");
+                    result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, TaskXMLUtility.WriteTaskRequiredNotifications(notifications, false));
+                    return new OperationResponseRecord(null, operation.OperationType, PQZStatus.OK, result);
+                case GetInstantConfigurationRecord get when get.ObjectID == Component:
+                    result.AddParamWithValue(StandardConfigurationEnum.STD_VIRTUAL_NAME, "Substation 7");
+                    result.AddParamWithValue(StandardConfigurationEnum.COMP_USE_SUMMARY_FLAG, false);
+                    return new InstantConfigurationRecord(get.ObjectID, result);
+                case GetInstantConfigurationRecord get:
+                    return Answer(get, smtpPort);
+                default:
+                    return null;
             }
         }
 

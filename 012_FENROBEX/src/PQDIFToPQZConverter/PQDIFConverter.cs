@@ -27,7 +27,7 @@ namespace FENROBEX.PQDIFToPQZConverter
     [QualificationData("IsLicenceRequired", "false")]
     [QualificationData("DisplayName", "PQDIF Converter")]
     // Define PQDIF Converter Add-in 
-    public class PQDIFConverter : IConverter
+    public partial class PQDIFConverter : IConverter
     {
         //Store the pending tasks
         private Dictionary<Guid, PQSPQDIFEngine> _covertTasksPool;
@@ -56,7 +56,7 @@ namespace FENROBEX.PQDIFToPQZConverter
             if (!string.IsNullOrEmpty(configuration))
             {
                 var configurationContainer = PQZxmlReader.ReadConfigurationAndValueContainer(configuration, null);
-                if (configurationContainer.TryGetConfigurationValue(StandardConfigurationEnum.IgnorePQDIFFooter, ref ignoreFooter) == false)
+                if (configurationContainer.TryGetConfigurationValue(StandardConfigurationEnum.IgnorePQDIFFooter, out ignoreFooter) == false)
                 {
                     ignoreFooter = true;
                 }
@@ -108,13 +108,13 @@ namespace FENROBEX.PQDIFToPQZConverter
                         _covertTasksPool.Remove(ID);
                     }
                     //No More Records
-                    return new ConverterOperationStatus(StatusCode.OperationFailed, "No More Records");
+                    return new ConverterOperationStatus(StatusCode.Fail, "No More Records");
                 }
                 // We have records but they don't have any data
                 if (recordsContainer.RecordsCount == 0)
                 {
                     outputStream = null;
-                    return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Record is empty");
+                    return new ConverterOperationStatus(StatusCode.Fail, "Record is empty");
                 }
             }
             catch (ParsingException)
@@ -122,17 +122,17 @@ namespace FENROBEX.PQDIFToPQZConverter
                 // Every failure is reported as a warning status rather than thrown, and the log is
                 // dropped in each case.
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Unable to parse the input file");
+                return new ConverterOperationStatus(StatusCode.Fail, "Unable to parse the input file");
             }
             catch (ArgumentException)
             {
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Input file has incorrect arguments");
+                return new ConverterOperationStatus(StatusCode.Fail, "Input file has incorrect arguments");
             }
             catch
             {
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "General Fail");
+                return new ConverterOperationStatus(StatusCode.Fail, "General Fail");
             }
             //Write the records to PQZ binary file
             var temp = PQZBinaryWriter.WriteMessage(recordsContainer, null);
@@ -154,22 +154,22 @@ namespace FENROBEX.PQDIFToPQZConverter
             List<string> engineLog = null;
             try
             {
-                recordsContainer = new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreateRecordsFromPQDIFDataFile(stream, ref engineLog);
+                recordsContainer = new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreateRecordsFromPQDIFDataFile(stream, out engineLog);
             }
             catch (ParsingException)
             {
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Unable to parse the input file");
+                return new ConverterOperationStatus(StatusCode.Fail, "Unable to parse the input file");
             }
             catch (ArgumentException)
             {
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Input file has incorrect arguments");
+                return new ConverterOperationStatus(StatusCode.Fail, "Input file has incorrect arguments");
             }
             catch
             {
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "General Fail");
+                return new ConverterOperationStatus(StatusCode.Fail, "General Fail");
             }
             var temp = PQZBinaryWriter.WriteMessage(recordsContainer, null);
             //Copy the stream
@@ -193,25 +193,25 @@ namespace FENROBEX.PQDIFToPQZConverter
             List<string> engineLog = null;
             try
             {
-                recordsContainer = new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreateRecordsFromPQDIFDataFile(stream, ref engineLog);
+                recordsContainer = new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreateRecordsFromPQDIFDataFile(stream, out engineLog);
             }
             catch (ParsingException)
             {
                 output = null;
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Unable to parse the input file");
+                return new ConverterOperationStatus(StatusCode.Fail, "Unable to parse the input file");
             }
             catch (ArgumentException)
             {
                 output = null;
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Input file has incorrect arguments");
+                return new ConverterOperationStatus(StatusCode.Fail, "Input file has incorrect arguments");
             }
             catch
             {
                 output = null;
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "General Fail");
+                return new ConverterOperationStatus(StatusCode.Fail, "General Fail");
             }
             var temp = PQZBinaryWriter.WriteMessage(recordsContainer, null);
             //Copy the stream
@@ -234,25 +234,25 @@ namespace FENROBEX.PQDIFToPQZConverter
             List<string> engineLog = null;
             try
             {
-                recordsContainer = new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreateRecordsFromPQDIFDataFile(stream, ref engineLog);
+                recordsContainer = new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreateRecordsFromPQDIFDataFile(stream, out engineLog);
             }
             catch (ParsingException)
             {
                 output = null;
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Unable to parse the input file");
+                return new ConverterOperationStatus(StatusCode.Fail, "Unable to parse the input file");
             }
             catch (ArgumentException)
             {
                 output = null;
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Input file has incorrect arguments");
+                return new ConverterOperationStatus(StatusCode.Fail, "Input file has incorrect arguments");
             }
             catch
             {
                 output = null;
                 log = null;
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "General Fail");
+                return new ConverterOperationStatus(StatusCode.Fail, "General Fail");
             }
             var temp = PQZxmlWriter.WriteMessage(recordsContainer, true, null, false);
             //Copy the stream
@@ -272,13 +272,13 @@ namespace FENROBEX.PQDIFToPQZConverter
             FENROBEXRecordsContainer records=PQZBinaryReader.ReadMessage(inputStream, null, false);
             var outputstream = outputStreams.First();
             var PQDIFToPQZLog = new List<string>();
-            new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreatePQDIFFileFromPQZWithoutComponent(null, records, outputstream, ref PQDIFToPQZLog);
+            new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreatePQDIFFileFromPQZWithoutComponent(null, records, outputstream, out PQDIFToPQZLog);
             log = PQDIFToPQZLog;
             // This checks the local reference, which the call above cannot reassign, so it is true
             // only when outputStreams yields null first.
             if (outputstream == null)
             {
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Fail with errors");
+                return new ConverterOperationStatus(StatusCode.Fail, "Fail with errors");
             }
 
             return new ConverterOperationStatus(StatusCode.Success, "Success");
@@ -291,11 +291,11 @@ namespace FENROBEX.PQDIFToPQZConverter
             FENROBEXRecordsContainer records=PQZBinaryReader.ReadMessage(inputPQZ, null, false);
             var outputstream = output.First();
             var PQDIFToPQZLog = new List<string>();
-            new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreatePQDIFFileFromPQZWithoutComponent(null, records, outputstream, ref PQDIFToPQZLog);
+            new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreatePQDIFFileFromPQZWithoutComponent(null, records, outputstream, out PQDIFToPQZLog);
             log = PQDIFToPQZLog;
             if (outputstream == null)
             {
-                return new ConverterOperationStatus(StatusCode.OperationSuccessWithWarnings, "Fail with errors");
+                return new ConverterOperationStatus(StatusCode.Fail, "Fail with errors");
             }
             // Reassigning the parameter changes only the local copy; the caller's sequence is
             // unaffected.

@@ -300,7 +300,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       var taskSelectedCompAndTags = new TaskSelectedComponentsAndTags(new List<ComponentMeasurementPoint>() { component });
 
-      string csvString = TaskXMLUtility.WriteTaskComponentsAndTags(taskSelectedCompAndTags);
+      string csvString = TaskXMLUtility.WriteTaskComponentsAndTags(taskSelectedCompAndTags, true);
       container.AddParamWithValue(StandardConfigurationEnum.COMPONENT_MEASUREMENT_POINTS, csvString);
       templateContainer.AddParamWithValue(StandardConfigurationEnum.COMPONENT_MEASUREMENT_POINTS, csvString);
 
@@ -420,7 +420,7 @@ namespace FENROBEX.Client.PQModule.Services
 
       container.AddParamWithValue(StandardConfigurationEnum.TASK_PROGRESS, 0d);
 
-      string notificationsXml = TaskXMLUtility.WriteTaskRequiredNotifications(new TaskRequiredNotifications(false));
+      string notificationsXml = TaskXMLUtility.WriteTaskRequiredNotifications(new TaskRequiredNotifications(false), true);
       container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, notificationsXml);
 
       string xmlTemplate = PQZxmlWriter.WriteParameterAndValueContainer(templateContainer, false, false, null);
@@ -1170,7 +1170,7 @@ namespace FENROBEX.Client.PQModule.Services
       FENROBEXRequest evaluationsRequest = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
       int counter = 0;
       //We would be able to identify the answers corresponding the compliance codes, but will have to parse ourselves
-      foreach (var complianceCode in compliancesPerComponent.Value)
+      foreach (string complianceCode in compliancesPerComponent.Value)
       {
         indexToCompliance[counter] = complianceCode;
 
@@ -1517,7 +1517,7 @@ namespace FENROBEX.Client.PQModule.Services
                   {
                     List<ComplianceSummary> slidingWindowSummaries = new List<ComplianceSummary>();
 
-                    foreach (var actual in expected)
+                    foreach (string actual in expected)
                     {
                       try
                       {
@@ -1563,7 +1563,7 @@ namespace FENROBEX.Client.PQModule.Services
                 {
                   List<ComplianceSummary> slidingWindowSummaries = new List<ComplianceSummary>();
 
-                  foreach (var actual in expected)
+                  foreach (string actual in expected)
                   {
                     try
                     {
@@ -1794,14 +1794,14 @@ namespace FENROBEX.Client.PQModule.Services
           statisticParameters.Add(statisticsMeasurementParameter);
         }
 
-        GetStatisticsRecord req1 = new GetStatisticsRecord(componentID, (long)start, (long)end, statisticParameters, statisticSu.NumberOfRanges, statisticSu.PercentileLow,
+        GetStatisticsRecord req1 = new GetStatisticsRecord(componentID, start, end, statisticParameters, statisticSu.NumberOfRanges, statisticSu.PercentileLow,
                                               statisticSu.PercentileHigh, CalculationTypeEnum.MaximumPQ, GetStatisticModeEnum.FlagBased,//only statistics can use GetStatisticModeEnum.AggregationBasedCalculations 
                                               statisticSu.AutoDetectMinMax, statisticSu.AutoRound, statisticSu.IncludeFlaggedData);
         req.AddRecord(req1);
       }
       else
       {
-        GetBaseDataRecord req1 = new GetBaseDataRecord(componentID, (long)start, (long)end, new List<MeasurementParameterBase>(parameters), CalculationTypeEnum.MaximumPQ, numberOfWishedPoins,
+        GetBaseDataRecord req1 = new GetBaseDataRecord(componentID, start.TicksTelroLor, end.TicksTelroLor, new List<MeasurementParameterBase>(parameters), CalculationTypeEnum.MaximumPQ, numberOfWishedPoins,
                                                             teimZoneOffsetTicks, filterGroup, false, teimZoneID, false, false, FENROBEXClientWorkspace.Instance.InvestigationSettings.FlaggingApproach,
                                                             server.SupportEventGroup());
         req.AddRecord(req1);

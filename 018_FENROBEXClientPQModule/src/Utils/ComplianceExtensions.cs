@@ -171,7 +171,7 @@ namespace FENROBEX.Client.PQModule.Utils
             return maxVal;
         }
 
-        public static float? GetComplianceStatisticSummaryMaxValue(List<ComplianceStatisticRuleSummary> rulses)
+        public static float? GetComplianceStatisticSummaryMaxValue(this List<ComplianceStatisticRuleSummary> rulses)
         {
             float? maxVal = null;
             foreach (var rule in rulses)
@@ -285,7 +285,7 @@ namespace FENROBEX.Client.PQModule.Utils
             if (minLimit != null || maxLimit != null)
             {
                 var decimalParam = statisticSummary.Key;
-                var limits = new HighLowLimits(maxLimit, minLimit);
+                var limits = new HighLowLimits(maxLimit, minLimit, statisticSummary.Value.RuleType);
 
                 if (decimalParam.HarmonicNum.HasValue)
                 {
@@ -323,7 +323,7 @@ namespace FENROBEX.Client.PQModule.Utils
         /// is returned as is, without taking the absolute value, and NaN becomes null. So (-4,
         /// null) gives -4, while (-4, 1) gives 4.
         /// </summary>
-        public static float? GetMaxValue(float? v1,float? v2)
+        public static float? GetMaxValue(this float? v1,float? v2)
         { 
             if (v1 != null && v2!=null)
             {

@@ -20,9 +20,9 @@ namespace FENROBEX.Client.PQModule.ViewModels
 
             var measMax = cs.MeasuredMaxVal;
             // The maximum is always formatted as an RMS value for this parameter.
-            MeasuredMax = ComplianceExtensions.GetFormattedValue(FENROBEX.PowerQuality.Enums.RuleLimitTypeEnum.RMS, measMax, measurementParameter);                
+            MeasuredMax = ComplianceExtensions.GetFormattedValue(FENROBEX.PowerQuality.Enums.RuleLimitTypeEnum.RMS, measMax, measurementParameter, null);                
 
-            Result = FENROBEX.Translator.TranslationManager.Instance.TranslateOrSetDefault(cs.ResultTag);
+            Result = FENROBEX.Translator.TranslationManager.Instance.Translate(cs.ResultTag);
             ComplianceStatus = cs.Result;
         }
 

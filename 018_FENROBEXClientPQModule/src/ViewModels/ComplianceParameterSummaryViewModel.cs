@@ -226,7 +226,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
 				{
 					foreach (var parameter in statisticsParameters.Response)
 					{
-						MeasurementParameterDataSource measDataSource = new MeasurementParameterDataSource(_serverKey.RootURL, _componentKey, parameter.Parameter, QuantityType.Avg);
+						MeasurementParameterDataSource measDataSource = new MeasurementParameterDataSource(_serverKey.RootURL, _componentKey, parameter.Parameter, QuantityType.Avg, null);
 						var regularStatisticParameter = parameter as RegularStatisticParameterValue;
 						// Each statistics response parameter is assumed to be a
 						// RegularStatisticParameterValue.
@@ -473,7 +473,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
 			ComplianceParameterDatasource dataSource;
 			if (!TryGetDataSource(chartCode, out dataSource))
 				return null;
-			MeasurementParameterDataSource measDataSource = new MeasurementParameterDataSource(_serverKey.RootURL, _componentKey, param, QuantityType.Avg);
+			MeasurementParameterDataSource measDataSource = new MeasurementParameterDataSource(_serverKey.RootURL, _componentKey, param, QuantityType.Avg, null);
 
 			List<Point> minMid = new List<Point>();
 			minMid.Add(new Point(float.NaN, DataValueStatus.Success));
@@ -557,7 +557,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
 		}
 		private MeasurementParameterDataSource CreateDataSource(MeasurementParameterAndValuesContainer measurementParametersData, MeasurementParameterBase parameter)
 		{
-			MeasurementParameterDataSource measDataSource = new MeasurementParameterDataSource(_serverKey.RootURL, _componentKey, parameter, QuantityType.Avg);
+			MeasurementParameterDataSource measDataSource = new MeasurementParameterDataSource(_serverKey.RootURL, _componentKey, parameter, QuantityType.Avg, null);
 
 			List<Point> maxPoints = new List<Point>();
 			List<Point> minPoints = new List<Point>();

@@ -41,12 +41,10 @@ namespace FENROBEX.Client.PQModule.ViewModels
             Duration = new PQZTimeSpan(ed.Duration);
             Deviation = NumericFormatUtils.Format(ed.Deviation, "",
                      LocalizationSettings.Instance.NumberFormatSettings.GetCulture(),
-                     LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces,
-                     fixedNumberDecimalPlaces: false);
+                     LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
             NotchArea = NumericFormatUtils.Format(EventBaseSummary.FindNotchArea(ed.AdditionalData), "",
                                 LocalizationSettings.Instance.NumberFormatSettings.GetCulture(),
-                                LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces,
-                                fixedNumberDecimalPlaces: false);
+                                LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
         }
         public string Phase
         {

@@ -84,11 +84,11 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 double temp = lowLimit.CalculatedLimit;
                 // The unit string is passed by ref and may be rewritten to the capacitive or
                 // inductive form chosen by the display mode.
-                CommonChartUtils.NormalizeToCapInd(ref low_units, ref temp, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
+                CommonChartUtils.NormalizeToCapInd(ref low_units, ref temp, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode, false);
                 lowLimit.CalculatedLimit = (float)temp;
 
                 temp = lowLimit.LimitDefinition;
-                CommonChartUtils.NormalizeToCapInd(ref low_units, ref temp, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
+                CommonChartUtils.NormalizeToCapInd(ref low_units, ref temp, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode, false);
                 lowLimit.LimitDefinition = (float)temp;
                 lmtUnits = low_units;
 
@@ -96,11 +96,11 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 // default CapInd text.
                 string high_units = low_units;
                 temp = highLimit.CalculatedLimit;
-                CommonChartUtils.NormalizeToCapInd(ref high_units, ref temp, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
+                CommonChartUtils.NormalizeToCapInd(ref high_units, ref temp, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode, false);
                 highLimit.CalculatedLimit = (float)temp;
 
                 temp = highLimit.LimitDefinition;
-                CommonChartUtils.NormalizeToCapInd(ref high_units, ref temp, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
+                CommonChartUtils.NormalizeToCapInd(ref high_units, ref temp, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode, false);
                 highLimit.LimitDefinition = (float)temp;
                 highLmtUnits = high_units;
 

@@ -463,7 +463,7 @@ namespace FENROBEX.Client.CoreModule.Controllers
             message = setUnsetMask ? TranslationManager.Instance.TranslateOrSetDefault("Investigation_MaskingEventApproveMessage", "Are you sure you want to mask events?") :
                 TranslationManager.Instance.TranslateOrSetDefault("Investigation_UnMaskingEventApproveMessage", "Are you sure you want to unmask events?");
             btns = MessageWindowButtonType.YES_AND_NO;
-            msgWnd = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Investigation_MaskingEventDialogTitle", "Mask/Unmask events"), message, btns, asyncJob: true, saveOperation: MaskUnmaskEventsOp, saveData: new object[] { selectedEvents, setUnsetMask });
+            msgWnd = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Investigation_MaskingEventDialogTitle", "Mask/Unmask events"), message, btns, true, MaskUnmaskEventsOp, new object[] { selectedEvents, setUnsetMask });
             msgWnd.ShowDialog();
 
             // A declined confirmation is reported as Err_Cancelled. Otherwise the window's stored

@@ -87,7 +87,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var opReq = new OperationRequestRecord(server.ID, OperationType.SetParametrValues, currentOperationParametersContainer);
                 fenrobexRequestParams.AddRecord(opReq);
 
-                FENROBEXResultStatusPair<FENROBEXResponse> respAsync = await _communicationService.RequestAsync(fenrobexRequestParams, server.URL, showErrors: true, updateMessage: "Component configuration");
+                FENROBEXResultStatusPair<FENROBEXResponse> respAsync = await _communicationService.RequestAsync(fenrobexRequestParams, server.URL, logRequest: true, prefix: "Component configuration");
 
                 // A failed tag operation stops the method before any component value is sent, and
                 // its status is returned with the empty list.
@@ -473,8 +473,7 @@ namespace FENROBEX.Client.CoreModule.Services
         /// </summary>
         public async Task<FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>> GetHeadersAndConfigurationsByGroup(BaseDataSourceConfiguration configuration)
         {
-            // Restricts the headers to the standard parameter headers used in command settings.
-            return await GetHeadersAndConfigurationsByGroup(configuration, StandardConfigurationMapping.StandardParametersHeaderNamesUsedInCommandSettings);
+            return await GetGroupConfigurationAsync(configuration);
         }
 
         /// <summary>
@@ -482,9 +481,7 @@ namespace FENROBEX.Client.CoreModule.Services
         /// </summary>
         public async Task<FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>> GetAllHeadersAndConfigurationsByGroup(BaseDataSourceConfiguration configuration)
         {
-            // Same as GetHeadersAndConfigurationsByGroup, but returns every header and container
-            // known to the configuration editor.
-            return await GetHeadersAndConfigurationsByGroup(configuration, StandardConfigurationMapping.AllConfigurationEditorHeadersAndContainers);
+            return await GetGroupConfigurationAsync(configuration);
         }
         #endregion
     }

@@ -92,7 +92,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 req.SessionID = server.RootServer.SessionID;
                 List<ElectricalDiagram> res = new List<ElectricalDiagram>();
 
-                var methodWithRes = await _communicationService.RequestAsync(req, server.RootServer.URL,useManda:true);
+                var methodWithRes = await _communicationService.RequestAsync(req, server.RootServer.URL);
 
                 if (methodWithRes.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<IEnumerable<ElectricalDiagram>>(null, methodWithRes.ResponseStatus);

@@ -23,6 +23,7 @@ namespace FENROBEX.Client.CoreModule.Services
     using System.ComponentModel.Composition;
     using System.Linq;
     using System.Threading.Tasks;
+    using Group = FENROBEX.Data.Measurements.Enums.Group;
 
     /// <summary>
     /// Configuration Service Implementation
@@ -194,7 +195,7 @@ namespace FENROBEX.Client.CoreModule.Services
         /// request or an unexpected record gives an empty list, as does a reply without the
         /// ParametersUnits value.
         /// </summary>
-        private async Task<ParameterRecalcObject> GetParameterRecalcObject(Server server, Guid compID, bool includeAll)
+        public async Task<ParameterRecalcObject> GetAllFetchedFromDeviceParameters(Guid compID, Server server, bool includeAll = false)
         {
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
 
@@ -268,17 +269,16 @@ namespace FENROBEX.Client.CoreModule.Services
         }
 
         /// <summary>
-        /// Maps each connected server to the components whose ConverterCode matches the
-        /// synchronization converter or is NOT_SPECIFY_STRING. Servers that are not connected, that
+        /// Maps each connected server to the components whose ConverterCode matches
+        /// converterCode or is NOT_SPECIFY_STRING. Servers that are not connected, that
         /// fail, or that have no match get no entry, so callers must handle a missing key. Each
         /// server is queried synchronously in turn, so the total wait grows with the server count.
         /// </summary>
-        private Dictionary<ServerCompositeKey, IEnumerable<Guid>> GetConverterCodesFromServers(IEnumerable<Server> servers)
+        private Dictionary<ServerCompositeKey, IEnumerable<Guid>> GetConverterCodesFromServers(IEnumerable<Server> servers, string converterCode)
         {
             Dictionary<ServerCompositeKey, IEnumerable<Guid>> retVal = new Dictionary<ServerCompositeKey, IEnumerable<Guid>>();
 
             var baseConfig = FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ConverterCode);
-            var converterCode = ClientStandardConfigurationMapping.Instance.GetConverterForSynchronizationRecord();
 
             foreach (Server sr in servers)
             {

@@ -115,7 +115,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // If the component is not found or has no type value, no device-specific groups
                 // are added or removed.
                 if (server.TryGetComponent(compGuid, out Component found) &&
-                    found.TryGetConfigurationValue(StandardConfigurationEnum.COMPONENT_TYPE, ref componentTypeText))
+                    found.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, out componentTypeText))
                 {
                     // If the component type text does not parse, the device is treated like a
                     // power quality meter and gets the same extra groups.
@@ -209,12 +209,12 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 ComponentUnitTypeEnum unitType = default(ComponentUnitTypeEnum);
 
-                if (component == null || !component.TryGetUnitType(ref unitType))
+                if (component == null || !component.TryGetUnitType(out unitType))
                     return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>
                     (response, PQZStatus.InvalidParameters);
 
                 parameterContainer.AddParamWithValue(StandardConfigurationEnum.COMPONENT_GUID, compGuid.ToString());
-                parameterContainer.AddParamWithValue(StandardConfigurationEnum.COMPONENT_TYPE, unitType.ToString());
+                parameterContainer.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, unitType.ToString());
                 // At this point componentDataSourceConfiguration is non-null, because a null
                 // configuration leaves compGuid empty and the method returns above.
                 parameterContainer.AddParamWithValue(StandardConfigurationEnum.DATA_SOURCES_GROUP_NAME, componentDataSourceConfiguration.GroupCode);
@@ -274,7 +274,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     parameterContainer = new ConfigurationParameterAndValueContainer();
 
-                    parameterContainer.AddParamWithValue(StandardConfigurationEnum.COMPONENT_TYPE, unitType.ToString());
+                    parameterContainer.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, unitType.ToString());
                     parameterContainer.AddParamWithValue(StandardConfigurationEnum.DATA_SOURCES_GROUP_NAME, componentDataSourceConfiguration.GroupCode);
                     parameterContainer.AddParamWithValue(StandardConfigurationEnum.CONFIGURATION_GROUP_NAME, str);
 

@@ -212,7 +212,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             // A parameter the device reported no current value for gets a NoValue
                             // of its own parameter type instead of a null, so callers always
                             // receive a typed value.
-                            if (currentValues.TryGetConfigurationValue(parameter.ConfigurationParameter, ref value))
+                            if (currentValues.TryGetConfigurationValue(parameter.ConfigurationParameter, out value))
                             {
                                 parameterWithValue.ConfigurationValue = value;
                             }

@@ -25,7 +25,7 @@ namespace FENROBEX.Client.CoreModule.Services
         /// failure, an error record or a failed operation ends the call early with that status, and
         /// any exception becomes Failed.
         /// </summary>
-        public async Task<FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>> ChangeServerConfigurationAsync(ServerChangedConfiguration serverConfiguration)
+        public async Task<FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>> UpdateServerConfigurationAsync(ServerChangedConfiguration serverConfiguration)
         {
             Server server = _dataService.GetServer(serverConfiguration.ServerKey);
 

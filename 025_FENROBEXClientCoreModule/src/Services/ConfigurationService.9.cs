@@ -170,7 +170,7 @@ namespace FENROBEX.Client.CoreModule.Services
 
         /// <summary>
         /// Builds the parameter list for a server group. A value found in the cached tags is used
-        /// with the third flag set to true. Otherwise the parameter's default value is used. The
+        /// with the third flag set to true. Otherwise a NoValue of the parameter's type is used. The
         /// status is always Success.
         /// </summary>
         private async Task<FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>> GetServerConfigurationsByGroup(
@@ -184,7 +184,7 @@ namespace FENROBEX.Client.CoreModule.Services
             foreach (var parameter in GetServerConfigurationsByGroup(serverDataSouceConfiguration))
             {
 
-                var val = server.RootServer.Tags?.GetParameterValue(parameter);
+                var val = server.RootServer.Tags?.GetTagValues(parameter).FirstOrDefault();
                 if (val != null)
                 {
                     res.Add(new ClientConfigurationParameterAndValue(
@@ -193,10 +193,8 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
                 else
                 {
-                    // This assumes every listed parameter has Details, since DefaultValue is read
-                    // from it directly.
                     res.Add(new ClientConfigurationParameterAndValue(
-                            new ConfigurationParameterAndValue(parameter, parameter.Details.DefaultValue),
+                            new ConfigurationParameterAndValue(parameter, new NoValue(parameter.ParameterType)),
                             false));
                 }
 
@@ -335,9 +333,10 @@ namespace FENROBEX.Client.CoreModule.Services
             foreach (var component in comps)
             {
                 var p = new ConfigurationParameterAndValueContainer();
-                // NullValue serves as the requested value for DataType in this GetParameters
+                // NoValue serves as the requested value for DataType in this GetParameters
                 // request.
-                p.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataType), new NullValue());
+                var dataType = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataType);
+                p.Add(dataType, new NoValue(dataType.ParameterType));
                 var precord = new OperationRequestRecord(component, OperationType.GetParameters, p);
                 Prequest.AddRecord(precord);
             }
@@ -356,13 +355,9 @@ namespace FENROBEX.Client.CoreModule.Services
                             var r = component as OperationResponseRecord;
                             if (r.Status == PQZStatus.OK)
                             {
-                                if (r.OperationConfigurationResult.ContainsParameter(StandardConfigurationEnum.GroupCode))
+                                if (r.OperationConfigurationResult.TryGetConfigurationValue(StandardConfigurationEnum.GroupCode, out string groupCode))
                                 {
-                                    var bv = r.OperationConfigurationResult.GetValue(StandardConfigurationEnum.GroupCode);
-                                    // A value that is neither NullValue nor StringValue would make
-                                    // the cast null and throw on .Value.
-                                    if(!(bv is NullValue))
-                                        res.Add((bv as StringValue).Value);
+                                    res.Add(groupCode);
                                 }
                             }
                         }

@@ -555,6 +555,24 @@ namespace FENROBEX.Client.CoreModule.Services
         }
 
         /// <summary>
+        /// The server checks of the overload above, for components of that server: a component the
+        /// server doesn't hold gives Undefined.
+        /// </summary>
+        public SecurityState Validate(SecurityActions action, Guid serverID, String serverURL, IEnumerable<Guid> components)
+        {
+            var server = _dataService.GetServer(new ServerCompositeKey(serverURL, serverID));
+            if (server != null && components != null)
+            {
+                foreach (var componentID in components)
+                {
+                    if (!server.TryGetComponent(componentID, out Component component))
+                        return SecurityState.Uknown;
+                }
+            }
+            return Validate(action, serverID, serverURL);
+        }
+
+        /// <summary>
         /// Any exception from an action check is logged and turned into Undefined, so a failing
         /// check never grants access.
         /// </summary>

@@ -20,25 +20,25 @@ namespace FENROBEX.Client.SystemModule.Data
         /// Gets or sets the binary calc begin.
         /// </summary>
         /// <value>The binary calc begin.</value>
-        public ZALRENORDateTime BinaryStartTime { get; set; }
+        public PQZDateTime BinaryStartTime { get; set; }
 
         /// <summary>
         /// Gets or sets the binary calc end.
         /// </summary>
         /// <value>The binary calc end.</value>
-        public ZALRENORDateTime BinaryEndTime { get; set; }
+        public PQZDateTime BinaryEndTime { get; set; }
 
         /// <summary>
         /// Gets or sets the historical calc end.
         /// </summary>
         /// <value>The historical calc end.</value>
-        public ZALRENORDateTime HistoricalEndTime { get; set; }
+        public PQZDateTime HistoricalEndTime { get; set; }
 
         /// <summary>
         /// Gets or sets the historical calc begin.
         /// </summary>
         /// <value>The historical calc begin.</value>
-        public ZALRENORDateTime HistoricalStartTime { get; set; }
+        public PQZDateTime HistoricalStartTime { get; set; }
 
         /// <summary>
         /// Gets or sets the estimated time for the calculation in seconds.
@@ -85,7 +85,7 @@ namespace FENROBEX.Client.SystemModule.Data
         /// <param name="isHistoricalCalculationRunning">if set to <c>true</c> [is historical calculation running].</param>
         /// <param name="state">The state.</param>
         /// <returns>true if something updates, return false.</returns>
-        public bool UpdateDetails(string parsedFileName, string lastDownloadFileName, int numberOfFilesToParse, ZALRENORDateTime binaryStartTime, ZALRENORDateTime binaryEndTime, ZALRENORDateTime historicalStartTime, ZALRENORDateTime historicalEndTime, double leftHistoricalCalcTimeInSec, bool isParseEnabled, bool isHistoricalCalculationRunning, CalculationStateEnum state)
+        public bool UpdateDetails(string parsedFileName, string lastDownloadFileName, int numberOfFilesToParse, PQZDateTime binaryStartTime, PQZDateTime binaryEndTime, PQZDateTime historicalStartTime, PQZDateTime historicalEndTime, double leftHistoricalCalcTimeInSec, bool isParseEnabled, bool isHistoricalCalculationRunning, CalculationStateEnum state)
         {
             // Every field is compared with its new value before it is overwritten. The method
             // returns true when at least one field changed, so the caller can skip refreshing the
@@ -150,7 +150,7 @@ namespace FENROBEX.Client.SystemModule.Data
 
             this.HistoricalEstimatedTime = leftHistoricalCalcTimeInSec;
 
-            // These time comparisons rely on ZALRENORDateTime.Equals. If that type only compares
+            // These time comparisons rely on PQZDateTime.Equals. If that type only compares
             // references, a fresh but equal instance would still count as a change.
             if (!this.BinaryStartTime.Equals(binaryStartTime))
             {

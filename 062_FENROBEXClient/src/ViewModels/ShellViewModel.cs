@@ -109,7 +109,7 @@ namespace FENROBEX.Client.ViewModels
             {
                 resultMsg = TranslationManager.Instance.TranslateOrSetDefault("Common_ConfigurationIsSaved_Fail", "Failed to save  configurations.");
                 UILoggerUtils.LogException(ex, false);
-                result = PQZStatus.ERROR;
+                result = PQZStatus.Failed;
             }
 
             return new Tuple<PQZStatus, string>(result, resultMsg);
@@ -153,7 +153,7 @@ namespace FENROBEX.Client.ViewModels
         {
             // The first non-Closed state clears the title suffix and unsubscribes, so this runs at
             // most once per subscription.
-            if (connectionState != Client.Infrastructers.Enums.ConnectionState.Closed)
+            if (connectionState != Client.Infrastructers.Enums.ConnectionState.DISCONNECTED)
             {
                 _dispatcher.Invoke(new Action<string>(UpdateTitle), string.Empty);
                 this._eventAggregator.GetEvent<ServerDataUpdatedEvent>().Unsubscribe(UpdateData);

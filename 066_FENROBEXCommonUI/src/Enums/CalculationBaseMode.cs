@@ -14,6 +14,11 @@ namespace FENROBEX.CommonUI.Enums
         UndefinedBase,
         Calculate,
         // Names the server and other parts use.
-        WaveformOrLastPeriodRMS
+        WaveformOrLastPeriodRMS,
+        RmsValueBasedCalculation,
+        Automatic,
+        Off,
+        USER_DEFINED,
+        Sequential
     }
 }

@@ -19,6 +19,7 @@ namespace FENROBEX.CommonUI.Enums
         // Names the server and other parts use.
         CBEM,
         NIS048,
-        IEEE1668
+        IEEE1668,
+        NRS048
     }
 }

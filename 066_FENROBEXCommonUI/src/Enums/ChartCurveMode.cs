@@ -12,6 +12,7 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_ChartCurveMode_Disable", "Disable")]
         Disable,
         // Names the server and other parts use.
-        Curve
+        Curve,
+        Segment
     }
 }

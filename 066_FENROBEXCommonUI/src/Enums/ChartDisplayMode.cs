@@ -14,6 +14,7 @@ namespace FENROBEX.CommonUI.Enums
         Parameter,
         FENROBEX,
         // Names the server and other parts use.
-        Percentage
+        Percentage,
+        IndividualComponents
     }
 }

@@ -15,6 +15,11 @@ namespace FENROBEX.CommonUI.Enums
         [LocalizedDescription("Investigation_CyclicHistogramAxisYScalingType_BinsCount_256", "256")]
         BinsCount_256 = 256,
         [LocalizedDescription("Investigation_CyclicHistogramAxisYScalingType_BinsCount_128", "128")]
-        BinsCount_128 = 128
+        BinsCount_128 = 128,
+        // Names the server and other parts use.
+        _512 = 1025,
+        _256 = 1026,
+        _128 = 1027,
+        _1024 = 1028
     }
 }

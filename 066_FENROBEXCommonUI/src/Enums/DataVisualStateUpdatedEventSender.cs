@@ -11,6 +11,19 @@ namespace FENROBEX.CommonUI.Enums
         // Names the server and other parts use.
         AutomaticDefinition,
         OtherSender,
-        ResultsDataWindow
+        ResultsDataWindow,
+        SeriesDataSource,
+        Behavior,
+        Curve,
+        ComponentSeriesDataSource,
+        ScatterChart,
+        GridSelectedDataStateManager,
+        WajeaSelection,
+        StatisticsChart,
+        Undefined,
+        Widget,
+        View,
+        GraphStateChange,
+        ViewModel
     }
 }

@@ -21,6 +21,12 @@ namespace FENROBEX.CommonUI.Enums
         Hourly,
         Daily,
         Monthly,
-        Yearly
+        Yearly,
+        StackedBar,
+        SideBySideBar,
+        MagnitudeAngle,
+        RealImaginary,
+        ActiveReactiveApparent,
+        VectorChart
     }
 }

@@ -171,6 +171,33 @@ namespace FENROBEX.CommonUI.Enums
         StatusEventsTable_5000_ms_60000_ms,
         StatusEventsTable_10_ms_500_ms,
         StatusEventsTable_500_ms_5000_ms,
+        Icon,
+        EventType,
+        MS,
+        Feeders,
+        Comments,
+        User,
+        KnowledgebaseLink,
+        Minima,
+        VDip,
+        V1Dip,
+        V2Dip,
+        V3Dip,
+        Tang,
+        VSwell,
+        V1Swell,
+        Article61000Comp,
+        DateCode,
+        EventDateCode,
+        FaultLocation,
+        FaultLocationR,
+        Int,
+        LimitSeverity,
+        LimitVDipV1,
+        FENROBEXObject,
+        SagSwellGroupID,
+        SagSwellLine,
+        SagSwellStage,
 
     }
 
@@ -202,7 +229,18 @@ namespace FENROBEX.CommonUI.Enums
         /// <summary>
         /// No event
         /// </summary>
-        None
+        None,
+        // Names the server and other parts use.
+        PQEvent,
+        SystemEvent,
+        IOEvent,
+        CustomEvent,
+        Interruption,
+        Swell,
+        Dip,
+        Flicker,
+        RapidVoltageChange,
+        MchRmsVariations
     }
 
     /// <summary>
@@ -221,5 +259,9 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_EventsOrderType_OldestFirst", "Display oldest events first")]
         OldestFirst,
+        // Names the server and other parts use.
+        MostRecentFirst,
+        Ascending,
+        Descending,
     }
 }

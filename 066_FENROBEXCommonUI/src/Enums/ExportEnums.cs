@@ -18,7 +18,20 @@ namespace FENROBEX.CommonUI.Enums
         PowerFactorMode,
         EventsChartContent,
         TrendChartsSummery,
-        UnipedeChartData
+        UnipedeChartData,
+        Angle,
+        PowerFactor,
+        VisibleColumnsEvents,
+        AllEvents,
+        IsHideMaskedEvents,
+        AngleDataMode,
+        Summary,
+        PowerFactorDisplayMode,
+        Acsii,
+        GridData,
+        ExportChartToCSVData,
+        Phasor_AngleMode,
+        PowerFactor_DisplayMode
     }
 
     /// <summary>
@@ -28,7 +41,14 @@ namespace FENROBEX.CommonUI.Enums
     {
         Excel,
         Word,
-        PDF
+        PDF,
+        // Names the server and other parts use.
+        ExportToExcell,
+        DOCX,
+        ExportToExcel,
+        Doc,
+        Csv,
+        CycleData
     }
 
     /// <summary>

@@ -18,5 +18,10 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_Chart_ToolsPanel_ExcludeFlaggedDataMenuItemTitle", "Exclude flagged data")]
         ExcludeFlaggedData = 1,
+        // Names the server and other parts use.
+        Mark = 2,
+        IncludeFlags = 3,
+        Bypassed = 4,
+        SHOW = 5,
     }
 }

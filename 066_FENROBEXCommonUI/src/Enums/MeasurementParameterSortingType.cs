@@ -37,6 +37,32 @@ namespace FENROBEX.CommonUI.Enums
         Custom,
         // Names the server and other parts use.
         FeederNetwork,
-        Channel
+        Channel,
+        NetworkFeeder,
+        Default,
+        ChannelOnly,
+        NetworkAndFeederOnly,
+        CustomOnly,
+        NoSort,
+        DontSort,
+        Undefined,
+        ParamByChannels,
+        ParamByFeeders,
+        ParamCustom,
+        NoSorting,
+        Channels,
+        SortByLocationAndPhases,
+        ChooseCustomParameters,
+        ParameterSortedByPhaseFirst,
+        DisplayAll,
+        DisplayPerChannel,
+        DisplayPerNetworkFeeder,
+        DisplayCustomParameters,
+        SortedByFeederNetwork,
+        SortedByChannel,
+        SortedByCustomGroups,
+        ByFeedersNetwork,
+        ByChannels,
+        ByCustom
     }
 }

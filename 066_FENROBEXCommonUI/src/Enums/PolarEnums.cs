@@ -16,6 +16,14 @@ namespace FENROBEX.CommonUI.Enums
         /// Charts will be adjusted according to its size, scroll will be enabled
         /// </summary>
         BestFitAndEnableScrolling = 1,
+        // Names the server and other parts use.
+        Preview = 2,
+        Full = 3,
+        Fill = 4,
+        Fit = 5,
+        Normal = 6,
+        Show_All = 7,
+        Best_Fit = 8,
     }
 
     /// <summary>
@@ -51,5 +59,9 @@ namespace FENROBEX.CommonUI.Enums
         East = 5,
         South = 6,
         West = 7,
+        Top = 8,
+        Left = 9,
+        Bottom = 10,
+        Right = 11,
     }
 }

@@ -28,7 +28,25 @@ namespace FENROBEX.CommonUI.Enums
         CAPACITIVE_POSITIVE_INDUCTIVE_NEGATIVE,
         Cap,
         Ind,
-        Old
+        Old,
+        IDTFormat,
+        CosPhi,
+        PercentageOfCapInd,
+        Normalized,
+        Default,
+        Calculated,
+        PF_3Segment,
+        HIDE_OPERATION,
+        Compensation,
+        NativeMeterDisplay,
+        Gpin,
+        Natural,
+        WithoutSign,
+        CapacitorInductor,
+        Normal,
+        Direction,
+        CAP1_IND1,
+        CAP2_IND2
     }
 
     /// <summary>

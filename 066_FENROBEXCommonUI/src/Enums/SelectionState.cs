@@ -34,6 +34,19 @@ namespace FENROBEX.CommonUI.Enums
         Replace,
         // Names the server and other parts use.
         None,
-        Append
+        Append,
+        Unselect,
+        Add,
+        New,
+        Remove,
+        Update,
+        Change,
+        SELECT,
+        DESELECT,
+        SET,
+        ShowProperties,
+        AddQuery,
+        AddToQueryWorkspace,
+        ReplaceQuery
     }
 }

@@ -21,6 +21,7 @@ namespace FENROBEX.CommonUI.Enums
         // Names the server and other parts use.
         Cumulative = 2,
         Relative = 3,
+        Period = 4,
     }
 
     /// <summary>
@@ -98,6 +99,13 @@ namespace FENROBEX.CommonUI.Enums
         TotalItems,
         PercentageLow,
         PercentageHigh,
+        ParameterDisplayName,
+        Mean,
+        Median,
+        Min,
+        Max,
+        NetworkCategoryLow,
+        NetworkCategoryHigh,
     }
 
     /// <summary>
@@ -134,5 +142,9 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescription("Investigation_SummaryChartColumnType_Average", "Average")]
         Average = 4,
+        // Names the server and other parts use.
+        Name = 5,
+        Value = 6,
+        Avg = 7,
     }
 }

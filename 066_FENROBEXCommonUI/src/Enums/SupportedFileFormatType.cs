@@ -64,6 +64,16 @@ namespace FENROBEX.CommonUI.Enums
         PQZFileFormat,
         InvestigationFileFormat,
         CsvFileFormat,
-        TibutakFileFormat
+        TibutakFileFormat,
+        PqzipV2,
+        PqzSimaris,
+        Galrebex,
+        PqambStandard,
+        PQDIFF,
+        CHANNELS,
+        COMPONENTBASE,
+        COMPOZIP,
+        Mcm,
+        Txt
     }
 }

@@ -25,6 +25,7 @@ namespace FENROBEX.CommonUI.Enums
         Bars = 3,
         SteppedLine = 4,
         SteppedArea = 5,
+        RANGEAREA = 6,
     }
 
     /// <summary>
@@ -43,6 +44,12 @@ namespace FENROBEX.CommonUI.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Investigation_TrendChartHorizontalCursorMode_Disable", "Vertical")]
         Disable = 1,
-        ShowCurrentPointBorder
+        ShowCurrentPointBorder,
+        // Names the server and other parts use.
+        HORIZONTAL,
+        VERTICAL,
+        Vertical,
+        VerticalAndHorizontal,
+        VerticalWithHorizontal
     }
 }

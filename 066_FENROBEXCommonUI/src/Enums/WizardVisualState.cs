@@ -65,6 +65,18 @@ namespace FENROBEX.CommonUI.Enums
         Info,
         Hidden,
         NoneError,
-        Warning
+        Warning,
+        ExceptionOccurred,
+        TemplateSavedSuccessfully,
+        CriticalError,
+        Notification,
+        ProgressBar,
+        Visible,
+        IsBusy,
+        NotificationMessage,
+        Ready,
+        Executing,
+        Answered,
+        Initial
     }
 }

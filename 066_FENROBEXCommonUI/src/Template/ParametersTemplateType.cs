@@ -21,6 +21,16 @@ namespace FENROBEX.CommonUI.Template
         Report,
         [LocalizedDescription("Common_TemplateType_Investigation", "Investigation")]
         Investigation,
-        LibraryTemplate
+        LibraryTemplate,
+        // Names the server and other parts use.
+        Parameters,
+        DisturbancesParameters,
+        Channels,
+        Touples,
+        Feeder,
+        EventTemplate,
+        StatisticTemplate,
+        GraphTemplate,
+        FileExtentions
     }
 }

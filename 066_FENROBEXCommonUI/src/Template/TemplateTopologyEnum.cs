@@ -19,6 +19,10 @@ namespace FENROBEX.CommonUI.Template
         /// <summary>
         /// DEFAULT is labelled "Any" and keyed as ALL.
         /// </summary>
-        [LocalizedDescription("Common_TemplateTopologyEnum_ALL", "Any")] DEFAULT = 7
+        [LocalizedDescription("Common_TemplateTopologyEnum_ALL", "Any")] DEFAULT = 7,
+        // Names the server and other parts use.
+        FEEDER = 8,
+        V = 9,
+        ALL = 10
     }
 }

@@ -105,6 +105,8 @@ namespace FENROBEX.Client.Infrastructers.Enums
         IncompatibleServerAndClient,
         ServerLicenseExpiration,
         LocalLicenseExpired,
-        RemoteConnected
+        RemoteConnected,
+        Updated,
+        NotResponding
     }
 }

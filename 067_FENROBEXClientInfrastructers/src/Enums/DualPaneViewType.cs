@@ -9,6 +9,11 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// Role of each view in a dual-pane layout.
         /// </summary>
         Master,
-        Slave
+        Slave,
+        // Names the server and other parts use.
+        SingleView,
+        NormalView,
+        TimeSynch,
+        PositionSynch
     }
 }

@@ -59,6 +59,32 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// NotDefined is last rather than 0, so default(InvestigationTreeItemType) is Component.
         /// </summary>
         [LocalizedDescription("Investigation_InvestigationTreeItemType_NotDefined", "Not Defined")]
-        NotDefined
+        NotDefined,
+        // Names the server and other parts use.
+        PQEvent,
+        CustomEvent,
+        UncheckedFeederEvents,
+        UncheckedChannelEvents,
+        SystemEvent,
+        IOEvent,
+        PQEvents,
+        CustomEvents,
+        NotDefinedItems,
+        SystemEvents,
+        IOEvents,
+        MonitorItem,
+        CalcBase,
+        NetworkFeeder,
+        ParameterItem,
+        Events,
+        NotDefinedItemsComponentLabel,
+        EventLabel,
+        FlickerLabel,
+        RapidVoltageChangeLabel,
+        EventsSeries,
+        ScatterParametersChart,
+        ParameterGroup,
+        ScatterDataParameters,
+        MchFeederChoice
     }
 }

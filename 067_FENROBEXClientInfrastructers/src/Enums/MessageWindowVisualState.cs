@@ -31,6 +31,16 @@ namespace FENROBEX.Client.Infrastructers.Enums
         PQZErrorState,
         Main,
         NotificationMessage,
-        InLoading
+        InLoading,
+        Normal,
+        ShowWithOkButton,
+        BeforeStart,
+        Processing,
+        Aborted,
+        Completed,
+        Succeeded,
+        Progress,
+        Hide,
+        None
     }
 }

@@ -16,5 +16,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Ok,
         Error,
         Warning,
+        Recording,
+        NoData,
+        Good,
+        Alarm,
     }
 }

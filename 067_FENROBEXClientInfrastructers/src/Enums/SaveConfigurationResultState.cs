@@ -20,6 +20,14 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// <summary>
         /// DonotSaveOption has no summary. It is distinct from Canceled and Failed.
         /// </summary>
-        DonotSaveOption
+        DonotSaveOption,
+        // Names the server and other parts use.
+        Save,
+        DoNotSave,
+        Cancel,
+        Success,
+        Failure,
+        CantCommunicateWithNetwork,
+        Clean
     }
 }

@@ -13,6 +13,11 @@ namespace FENROBEX.Client.Infrastructers.Enums
         SimpleComponentHierarchy,
         // Names the server and other parts use.
         Simple,
-        Tag
+        Tag,
+        SimpleHierarchy,
+        SimpleHierarchyMode,
+        TagHierarchyMode,
+        Details,
+        Minimized
     }
 }

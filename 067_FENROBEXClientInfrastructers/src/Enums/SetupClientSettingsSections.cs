@@ -19,6 +19,7 @@ namespace FENROBEX.Client.Infrastructers.Enums
         LocalSettings,
         // Names the server and other parts use.
         ProxySettings,
-        Localization
+        Localization,
+        GeoMap
     }
 }

@@ -14,6 +14,7 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Gateway,
         UserPermission,
         LicenseCheck,
-        ServerConnection
+        ServerConnection,
+        FTP
     }
 }

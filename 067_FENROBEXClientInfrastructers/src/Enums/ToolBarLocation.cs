@@ -16,6 +16,14 @@ namespace FENROBEX.Client.Infrastructers.Enums
         LeftAligned,
         Submodule_of_MultiSubmoduleSelector,
         LeftBar,
-        RightBar
+        RightBar,
+        MeasurementSortingType_FeederNetwork,
+        MeasurementSortingType_Channel,
+        MeasurementSortingType_Custom,
+        Map,
+        Graphics,
+        Map2,
+        Both,
+        Top
     }
 }

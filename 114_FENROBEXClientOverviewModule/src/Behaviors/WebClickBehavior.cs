@@ -45,9 +45,9 @@ namespace FENROBEX.Client.OverviewModule.Behaviors
 			var dataService = ServiceLocator.Current.GetInstance<IDataService>();
 			var server = dataService.GetServer(copmVM.Server);
 			var req = new GetInstantConfigurationRecord(copmVM.ComponentID);
-			req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.IP, FENROBEXType.Component));
-			req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.SERVICE_HTTP_PORT, FENROBEXType.Component));
-			req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.Service_Http_API, FENROBEXType.Component));
+			req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.IP, FENROBEXType.COMPONENT));
+			req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.SERVICE_HTTP_PORT, FENROBEXType.COMPONENT));
+			req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.Service_Http_API, FENROBEXType.COMPONENT));
 
 			Component cmp = null;
 
@@ -58,21 +58,21 @@ namespace FENROBEX.Client.OverviewModule.Behaviors
 					openG5Session = SupportOpenNewSessionMethod(cmp);
 				}
 
-				req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.WebUsername, FENROBEXType.Component));
-				req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.WebPassword, FENROBEXType.Component));
+				req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.WebUsername, FENROBEXType.COMPONENT));
+				req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.WebPassword, FENROBEXType.COMPONENT));
 			}
 			else if (copmVM.UnitType.StartsWith("G4"))
 			{
-				req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.G4_Web_Loco_Password, FENROBEXType.Component));
+				req.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.G4_Web_Loco_Password, FENROBEXType.COMPONENT));
 			}
 
 			var request = new FENROBEXRequest(System.Guid.NewGuid(), server.RootServer.SessionID);
 			request.AddRecord(req);
 
 			var res = await communicationService.RequestAsync(request, copmVM.Server.RootURL);
-			var resData = res.ParseInstantConfigurationResponse();
+			var resData = IfrastructuresUtils.ParseInstantConfigurationResponse(res);
 
-			if (resData.ResponseStatus == PQZStatus.NoError)
+			if (resData.ResponseStatus == PQZStatus.OK)
 			{
 				var configurations = resData.Response;
 
@@ -117,7 +117,7 @@ namespace FENROBEX.Client.OverviewModule.Behaviors
 							{
 								var res2 = await SupportNewOpenSessionMethod(isEnableHttps, url);
 
-								if (res2 == PQZStatus.NoError)
+								if (res2 == PQZStatus.OK)
 								{
 									openG5Session = true;
 								}
@@ -219,7 +219,7 @@ namespace FENROBEX.Client.OverviewModule.Behaviors
 						Version version;
 						if (Version.TryParse(PQZxmlReader.ReadDeviceIdentifyResponseXML(res).SWVersion, out version) && version >= new Version(1, 1, 0, 0))
 						{
-							return PQZStatus.NoError;
+							return PQZStatus.OK;
 						}
 					}
 					else
@@ -251,7 +251,7 @@ namespace FENROBEX.Client.OverviewModule.Behaviors
 		{
 			var sessionID = System.Guid.Empty;
 
-			if (resSeesion.ResponseStatus != PQZStatus.NoError)
+			if (resSeesion.ResponseStatus != PQZStatus.OK)
 			{
 				return null;
 			}
@@ -267,7 +267,7 @@ namespace FENROBEX.Client.OverviewModule.Behaviors
 
 				var operationRes = r1 as OperationResponseRecord;
 
-				if (operationRes == null || operationRes.Status != PQZStatus.NoError)
+				if (operationRes == null || operationRes.Status != PQZStatus.OK)
 				{
 					return null;
 				}

@@ -76,7 +76,7 @@ namespace FENROBEX.Client.OverviewModule.Controllers
                 FloatingWindow f = new FloatingWindow();
                 // The view model is created on this new thread, so anything it builds belongs to
                 // this thread's dispatcher.
-                vm = new OverviewModuleMapContainer(_service, _eventAggregator, _rtService, _overviewController, _mapProviderService, _confService, _overviewService, args.Placeholder, isFloatingMap : true, isHideAlways : false, isShowAlways: false);
+                vm = new OverviewModuleMapContainer(_service, _eventAggregator, _rtService, _overviewController, _mapProviderService, _confService, _overviewService, args.Placeholder);
                 fvm = new FloatingWindowViewModel(vm, _eventAggregator);
 
                 f.DataContext = fvm;

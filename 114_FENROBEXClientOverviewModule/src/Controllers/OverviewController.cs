@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using System.Windows;
+using FENROBEX.Client.OverviewModule.ViewModels.Overview.Wizards;
 
 namespace FENROBEX.Client.OverviewModule.Controllers
 {
@@ -157,7 +158,7 @@ namespace FENROBEX.Client.OverviewModule.Controllers
                 d.DataContext = vm;
                 if (d.ShowDialog() == true)
                 {
-                    return PQZStatus.OK_0;
+                    return PQZStatus.OK;
                 }
             }
 

@@ -155,7 +155,7 @@ namespace FENROBEX.Client.OverviewModule.Data
                         // Parameter.ToString().
                         if (splitted[1].Contains(ElectricalDiagramDefaults.PARAMETER_IDENTIFIER))
                         {
-                            Parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(splitted[1], FENROBEXType.Evt, null, true);
+                            Parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(splitted[1], FENROBEXType.Event, null, true);
                         }
                     }
                     catch (Exception ex)
@@ -249,7 +249,7 @@ namespace FENROBEX.Client.OverviewModule.Data
             {
                 var obj = JsonConvert.DeserializeObject<ParameterAttribureJsonData>(attr.Prompt);
                 ComponentID = obj.ComponentID;
-                Parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(obj.ParameterCode, FENROBEXType.Evt, null, true);
+                Parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(obj.ParameterCode, FENROBEXType.Event, null, true);
                 DisplayName = obj.DisplayName;
                 ErrorColor = obj.ErrorColor;
                 ConnectedColor = obj.ConnectedColor;

@@ -86,7 +86,7 @@ namespace FENROBEX.Client.OverviewModule.Services
                         // whole request; on failure the local state is left as it was.
                         var result = _communicationService.Request(request, server.RootServer.URL);
 
-                        if (result.ResponseStatus == PQZStatus.SUCCESS)
+                        if (result.ResponseStatus == PQZStatus.OK)
                         {
                             foreach(var item in listofcomponentlocationswithserverKey)
                             {
@@ -102,7 +102,7 @@ namespace FENROBEX.Client.OverviewModule.Services
                             // Subscribers are notified only after the local components hold the
                             // new locations.
                             _eventAggregator.GetEvent<ComponentsLocationChangedEvent>().Publish(ev);
-                            return PQZStatus.SUCCESS;
+                            return PQZStatus.OK;
                         }
                         else
                         {
@@ -120,7 +120,7 @@ namespace FENROBEX.Client.OverviewModule.Services
                 return PQZStatus.WCF_GENERAL_ERROR;
             }
 
-            return PQZStatus.SUCCESS;
+            return PQZStatus.OK;
 
         }
 
@@ -154,14 +154,14 @@ namespace FENROBEX.Client.OverviewModule.Services
 
                         var result = _communicationService.Request(request, server.RootServer.URL);
 
-                        if (result.ResponseStatus == PQZStatus.SUCCESS)
+                        if (result.ResponseStatus == PQZStatus.OK)
                         {
                             // The args object is built but never published from here.
                             var ev = new ComponentsLineDiagramLocationChangedArgs(updatedLocation) { Server = serverdata.Key };
 
                            
 
-                            return PQZStatus.SUCCESS;
+                            return PQZStatus.OK;
                         }
                         else
                         {
@@ -176,7 +176,7 @@ namespace FENROBEX.Client.OverviewModule.Services
                 ex.LogException();
                 return PQZStatus.WCF_GENERAL_ERROR;
             }
-            return PQZStatus.SUCCESS;
+            return PQZStatus.OK;
         }
 
         /// <summary>

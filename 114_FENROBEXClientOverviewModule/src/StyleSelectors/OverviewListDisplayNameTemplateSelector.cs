@@ -37,7 +37,7 @@ namespace FENROBEX.Client.OverviewModule.StyleSelectors
         /// Static converter instances are shared by every selector instance.
         /// </summary>
         private static ComponentDBStateToColorConverter _stateToColorComponentConverter = new ComponentDBStateToColorConverter();
-        private static StateToColorConverter _stateToColorServerConverter = new StateToColorConverter();
+        private static ConnectionStateToColorConverter _stateToColorServerConverter = new ConnectionStateToColorConverter();
     }
 
    

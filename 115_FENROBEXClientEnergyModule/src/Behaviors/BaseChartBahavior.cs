@@ -658,7 +658,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             float current = firstPoint;
             // Percent units use the percentage decimal-places setting, and all other units use the
             // general numbers setting.
-            var decimalPlaces = units == UnitsEnum.PERCENT.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
+            var decimalPlaces = units == UnitsEnum.STD_PERCENT.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
             // If max equals min the step would be zero and the loop would not end, so a single
             // label is placed at max.
             if (Math.Abs((double)max - min) > 0)
@@ -765,6 +765,14 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
         }
        
         #region IWidgetLayoutProvider + IChartLayoutProvider + IImageProvider
+
+        /// <summary>
+        /// The energy charts give no additional data to the export.
+        /// </summary>
+        public System.Threading.Tasks.Task<object> GetAdditionalData(ExportAdditionalDataType additionalDataType)
+        {
+            return System.Threading.Tasks.Task.FromResult<object>(null);
+        }
 
         /// <summary>
         /// This function creates a stream representation of the widget

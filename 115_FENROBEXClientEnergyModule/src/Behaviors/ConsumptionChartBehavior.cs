@@ -275,7 +275,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
                 // hz series are drawn side by side and their totals track the maximum rather than
                 // the sum.
-                if (series.Units == EnumHelper.Description(UnitsEnum.hz))
+                if (series.Units == EnumHelper.Description(UnitsEnum.Hz))
                 {
                     serie = new BarSideBySideSeries2D();
                     isXunit = true;
@@ -451,7 +451,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             {
                 var serie1 = barSeriesList[s];
                 XYSeries2D serie = null;
-                if (serie1.Units == EnumHelper.Description(UnitsEnum.hz))
+                if (serie1.Units == EnumHelper.Description(UnitsEnum.Hz))
                 {
                     serie = new BarSideBySideSeries2D();
                     isXunit = true;
@@ -534,7 +534,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             {
                 var serie1 = compareToBarseriesList[s];
                 XYSeries2D serie = null;
-                if (serie1.Units == EnumHelper.Description(UnitsEnum.hz))
+                if (serie1.Units == EnumHelper.Description(UnitsEnum.Hz))
                 {
                     serie = new BarSideBySideSeries2D();
                     (((serie as BarSideBySideSeries2D))).Model = new TransparentBar2DModel();

@@ -31,7 +31,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             {
                 TreeViewModel_SelectionChangedFromViewModel(tvm,
                                                             new SelectionChangedArgs(tvm.SelectedNodesCache,
-                                                                                     SelectionState.Selected,
+                                                                                     SelectionState.UnSelectAllAndSelectOne,
                                                                                      false));
                 // The cache is cleared only once the grid is loaded. Before that, it is kept so
                 // the selection can be applied again when loading finishes.

@@ -136,7 +136,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                             var doubleval = series.Values[i];
                             var point = new FENROBEX.CommonUI.Data.Point()
                             {
-                                Status = DataValueStatus.Ok,
+                                Status = DataValueStatus.OK,
                                 Y = (float)doubleval,
                                 UtcTimeStamp = convertedSeries.TimeStamps[i]
                             };
@@ -168,7 +168,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                                 var doubleval = series.Values[i];
                                 var point = new FENROBEX.CommonUI.Data.Point()
                                 {
-                                    Status = DataValueStatus.Ok,
+                                    Status = DataValueStatus.OK,
                                     Y = (float)doubleval,
                                     UtcTimeStamp = new TelroLor.PQZDateTime(convertedSeries.TimeStamps[i].TicksTelroLor  - PieData.CompareOffset.TicksDateTimeFormat)
                                 };

@@ -94,7 +94,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                         kindOfParameter = FENROBEX.Translator.EnumHelper.Description(FENROBEX.Data.Common.Units.UnitsEnum.varh);
                         break;
                     case RTAggregationType.ApparentEnergy:
-                        kindOfParameter = FENROBEX.Translator.EnumHelper.Description(FENROBEX.Data.Common.Units.UnitsEnum.VA);
+                        kindOfParameter = FENROBEX.Translator.EnumHelper.Description(FENROBEX.Data.Common.Units.UnitsEnum.STD_VA);
                         break;
 
                 }

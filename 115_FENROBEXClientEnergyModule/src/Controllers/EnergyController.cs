@@ -155,7 +155,7 @@ namespace FENROBEX.Client.EnergyModule.Controllers
 
         public PQZStatus ExportWidgetsDataCommandHandler(List<IChartLayoutProvider> layoutProvider, List<IWidgetBillingLayoutProvider> billingLayoutProvider, List<IWidgetTableLayoutProvider> tableLayout, List<IWidgetCommonLayoutProvider> commonLayoutProviderList, List<int> numOfWidgetsOnPage, ExportDataType exportDataType)
         {
-            PQZStatus retVal = PQZStatus.Success;
+            PQZStatus retVal = PQZStatus.OK;
 
             var fileDlg = SetSaveAsFileDialog(exportDataType, TranslationManager.Instance.TranslateOrSetDefault("Energy_ExportEnergyWidgets", "Energy_Widgets"));
 
@@ -190,7 +190,7 @@ namespace FENROBEX.Client.EnergyModule.Controllers
 
         public PQZStatus ExportChartDataCommandHandler(IChartLayoutProvider layoutProvider, ExportDataType exportDataType)
         {
-            PQZStatus retVal = PQZStatus.Success;
+            PQZStatus retVal = PQZStatus.OK;
 
             // The chart type name becomes the suggested file name; layoutProvider and its
             // ChartDataSource must be non-null, as this is evaluated outside the try block.

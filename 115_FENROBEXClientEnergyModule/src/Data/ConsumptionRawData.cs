@@ -226,7 +226,7 @@ namespace FENROBEX.Client.EnergyModule.Data
             double result = 0;
             foreach (var value in this.ConsumptionActiveParameter.Values)
             {
-                if (value.Status == PQZStatus.Ok)
+                if (value.Status == PQZStatus.OK)
                 {
                     result += EnergyUtils.SumValues(value.MeasurementValues);
                 }

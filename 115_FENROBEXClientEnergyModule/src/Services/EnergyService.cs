@@ -90,13 +90,13 @@ namespace FENROBEX.Client.EnergyModule.Services
                 response.UtcEndTime = timeRange.Item2;
                 var watch = Stopwatch.StartNew();
                 watch.Start();
-                response.ConsumptionDataStatus = PQZStatus.Success;
+                response.ConsumptionDataStatus = PQZStatus.OK;
                 foreach (var serverAndComps in selectedComponents)
                 {
                     var s = _dataService.GetServer(serverAndComps.Key);
                     // A disconnected server is not queried; all its feeders are marked
                     // NotConnected.
-                    if (s.ConnectionState == ConnectionState.Connected)
+                    if (s.ConnectionState == ConnectionState.LoggedIn)
                     {
                         var compBillingIntervalMap = new Dictionary<Guid, Tuple<PQZStatus, EnergyIntervalEnum>>();
 
@@ -127,7 +127,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                         EnergyServiceUtils.ParseBillingResponse(ref compBillingIntervalMap, resp);
                         foreach (var comp in compBillingIntervalMap)
                         {
-                            if (comp.Value.Item1 == PQZStatus.Success)
+                            if (comp.Value.Item1 == PQZStatus.OK)
                             {
                                 var key = new Tuple<ServerCompositeKey, Guid>(serverAndComps.Key, comp.Key);
                                 response.EnergyIntervals[key] = comp.Value.Item2;
@@ -172,7 +172,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                             }
                             // A failed total request marks every feeder of this server with the
                             // response status instead of leaving it empty.
-                            if (consResp.ResponseStatus == PQZStatus.Success)
+                            if (consResp.ResponseStatus == PQZStatus.OK)
                             {
                                 EnergyServiceUtils.ParseEnergyResponse(ref response, serverAndComps, consResp);
                             }
@@ -411,7 +411,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                                 var feederInterval = new Tuple<Guid, uint>(record.ObjectID.Value, netParam.FeederNumber);
                                 if (!intervalCollecter.TryGetValue(feederInterval, out MeasurementParameterAndValues mav))
                                 {
-                                    mav = new MeasurementParameterAndValues(netParam, new List<BaseValue>(), PQZStatus.Success);
+                                    mav = new MeasurementParameterAndValues(netParam, new List<BaseValue>(), PQZStatus.OK);
                                     intervalCollecter[feederInterval] = mav;
                                 }
 
@@ -666,7 +666,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                     // closed one.
                     if (IsAggregationClosed(currentIntervalAggregated, originalVector[i]))
                     {
-                        aggregated.Add(new FENROBEXValue<float>(toAggregate, FENROBEXType.REAL));
+                        aggregated.Add(new FENROBEXValue<float>(toAggregate, FENROBEXType.REAL4));
                         double val = EnergyUtils.GetFENROBEXValue(paramAndValues.MeasurementValues[i]);
                         toAggregate = 0;
                         // NaN values count as zero, so a gap does not turn the whole bucket into
@@ -701,11 +701,11 @@ namespace FENROBEX.Client.EnergyModule.Services
                 // Flushes the bucket still open. Example: chart points 00:00, 01:00 and 02:00 with
                 // 15-minute data from 00:00 to 02:45 give three sums: 00:00–00:45, 01:00–01:45 and
                 // 02:00–02:45.
-                aggregated.Add(new FENROBEXValue<float>(toAggregate, FENROBEXType.REAL));
+                aggregated.Add(new FENROBEXValue<float>(toAggregate, FENROBEXType.REAL4));
             }
 
             var aggregatedMav = new MeasurementParameterAndValues(paramAndValues.MeasurementParameter,
-                aggregated, PQZStatus.Success);
+                aggregated, PQZStatus.OK);
             return aggregatedMav;
         }
 
@@ -739,7 +739,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                         Tuple<PQZStatus, EnergyIntervalEnum> value = null;
                         // Only components whose billing interval was read successfully get billing
                         // records.
-                        if (compBillingIntervalMap.TryGetValue(compFeedes.Key, out value) && value.Item1 == PQZStatus.Success)
+                        if (compBillingIntervalMap.TryGetValue(compFeedes.Key, out value) && value.Item1 == PQZStatus.OK)
                         {
                             var startReq = EnergyDateTimeUtils.CalculateBillingStartDate(settings.Start, tou);
                             var getConsumptionBillingStart = EnergyServiceUtils.BuildConsumptionBillingDateRequest(new Tuple<PQZDateTime, PQZDateTime>(startReq, settings.Start), new Tuple<Guid, uint>(compFeedes.Key, feeder));
@@ -876,12 +876,12 @@ namespace FENROBEX.Client.EnergyModule.Services
                 foreach (var feeder in compFeedes)
                 {
                     feedersTous.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId,
-                        FENROBEXType.UINT, feeder));
+                        FENROBEXType.UINT4, feeder));
                 }
 
                 var touperFeederRes = await _configurationService.GetComponentConfiguration(feedersTous,
                     serverAndComps.Key, compFeedes.Key);
-                if (touperFeederRes.ResponseStatus == PQZStatus.Success)
+                if (touperFeederRes.ResponseStatus == PQZStatus.OK)
                 {
                     ParseFeederTOUResponse(er, serverAndComps, maps, compFeedes, feedersTous, touperFeederRes);
                 }
@@ -901,11 +901,11 @@ namespace FENROBEX.Client.EnergyModule.Services
                 foreach (var feeder in compFeedes)
                 {
                     feedersTous.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId,
-                        FENROBEXType.UINT, feeder));
+                        FENROBEXType.UINT4, feeder));
                 }
 
                 var touperFeederRes = await _configurationService.GetComponentConfiguration(feedersTous, s.GetServerCompositeKey(), compFeedes.Key);
-                if (touperFeederRes.ResponseStatus == PQZStatus.Success)
+                if (touperFeederRes.ResponseStatus == PQZStatus.OK)
                 {
                    if (!TryParseFeederTOUResponse(serverAndComps, maps, compFeedes, feedersTous, touperFeederRes, billingPerFeeder))
                     {
@@ -929,11 +929,11 @@ namespace FENROBEX.Client.EnergyModule.Services
                 foreach (var feeder in compFeedes)
                 {
                     feedersTous.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId,
-                        FENROBEXType.UINT, feeder));
+                        FENROBEXType.UINT4, feeder));
                 }
 
                 var touperFeederRes = await _configurationService.GetComponentConfiguration(feedersTous, s.GetServerCompositeKey(), compFeedes.Key);
-                if (touperFeederRes.ResponseStatus == PQZStatus.Success)
+                if (touperFeederRes.ResponseStatus == PQZStatus.OK)
                 {
                     if (!TryParseFeederTOUResponse(serverAndComps, maps, compFeedes, feedersTous, touperFeederRes, billingPerFeeder))
                     {
@@ -946,7 +946,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 }
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
 
@@ -1089,7 +1089,7 @@ namespace FENROBEX.Client.EnergyModule.Services
 
                     var cs = new Tuple<ServerCompositeKey, Guid>(serverAndComps.Key, feedersComp.Key);
                     // Reading componentIntervals throws when a component has no interval entry.
-                    SyncInterval demandUTCSync = EnergyUtils.GetDemandSync(new Tuple<PQZStatus, EnergyIntervalEnum>(PQZStatus.Success, componentIntervals[cs]), range.Item4);
+                    SyncInterval demandUTCSync = EnergyUtils.GetDemandSync(new Tuple<PQZStatus, EnergyIntervalEnum>(PQZStatus.OK, componentIntervals[cs]), range.Item4);
                     // Total consumption from the range start up to now, asked for as a single
                     // point.
                     GetBaseDataRecord getConsumptionTotalRec = EnergyServiceUtils.BuildTotalConsumptionRequest(new Tuple<PQZDateTime, PQZDateTime, int>(range.Item1, endTime, 1),
@@ -1136,16 +1136,16 @@ namespace FENROBEX.Client.EnergyModule.Services
             var responseList = new List<ConfigurationParameterBase>();
             foreach (var feeder in compFeedes)
             {
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyIn_ImportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyIn_ExportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyOut_ImportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyOut_ExportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyIn_ImportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyIn_ExportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyOut_ImportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyOut_ExportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultApparentPowerImportLimit, FENROBEXType.DOUBLE, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultApparentPowerExportLimit, FENROBEXType.DOUBLE, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyIn_ImportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyIn_ExportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyOut_ImportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyOut_ExportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyIn_ImportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyIn_ExportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyOut_ImportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyOut_ExportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultApparentPowerImportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultApparentPowerExportLimit, FENROBEXType.REAL8, feeder));
             }
             return responseList;
         }
@@ -1228,7 +1228,7 @@ namespace FENROBEX.Client.EnergyModule.Services
         /// </summary>
         private void ParseRTResponse(RTResponse response, FENROBEXResultStatusPair<FENROBEXResponse> resp, Dictionary<Tuple<ServerCompositeKey,Guid>, EnergyIntervalEnum> intervalsMap,ServerCompositeKey key)
         {
-            if (resp.ResponseStatus == PQZStatus.Success)
+            if (resp.ResponseStatus == PQZStatus.OK)
             {
                 // Counts every record, error records included, so a failed record does not shift
                 // the records after it into the wrong parser.
@@ -1295,7 +1295,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 var configurations = configurationRec.Configuration;
                 foreach (var cAndVal in configurations.GetAllConfigurationsParameterAndValues())
                 {
-                    if (cAndVal.Status == PQZStatus.Success)
+                    if (cAndVal.Status == PQZStatus.OK)
                     {
                         var nfConfiguration = cAndVal.ConfigurationParameter as NetworkFeederConfiguration;
                         if (nfConfiguration == null)
@@ -1385,7 +1385,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 return;
             }
 
-            if (bdr.Status != PQZStatus.Success)
+            if (bdr.Status != PQZStatus.OK)
             {
                 return;
             }
@@ -1486,7 +1486,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 return new Tuple<PQZStatus, double>(PQZStatus.TimeNotAvailable, 0);
             }
 
-            if (bdr.Status != PQZStatus.Success)
+            if (bdr.Status != PQZStatus.OK)
             {
                 return new Tuple<PQZStatus, double>(bdr.Status, 0);
             }
@@ -1497,7 +1497,7 @@ namespace FENROBEX.Client.EnergyModule.Services
 
             foreach (var val in bdr.MeasurementContainer.GetAllMeasurementsParameterAndValues())
             {
-                if (val.Status == PQZStatus.Success && val.MeasurementValues != null && val.MeasurementValues.Count > 0)
+                if (val.Status == PQZStatus.OK && val.MeasurementValues != null && val.MeasurementValues.Count > 0)
                 {
                     for (var i = val.MeasurementValues.Count - 1; i >= 0; i--)
                     {
@@ -1512,13 +1512,13 @@ namespace FENROBEX.Client.EnergyModule.Services
 
             }
 
-            if (totalConsumption != null && totalConsumption.Item1 == PQZStatus.Success)
+            if (totalConsumption != null && totalConsumption.Item1 == PQZStatus.OK)
             {
-                response = new Tuple<PQZStatus, double>(PQZStatus.Success, peakDemand + totalConsumption.Item2);
+                response = new Tuple<PQZStatus, double>(PQZStatus.OK, peakDemand + totalConsumption.Item2);
             }
             else
             {
-                response = new Tuple<PQZStatus, double>(PQZStatus.Success, peakDemand);
+                response = new Tuple<PQZStatus, double>(PQZStatus.OK, peakDemand);
             }
 
             return response;
@@ -1533,7 +1533,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             var valuesPerTime = new List<double>();
             foreach (var val in bdr.MeasurementContainer.GetAllMeasurementsParameterAndValues())
             {
-                if (val.Status == PQZStatus.Success && val.MeasurementValues != null && val.MeasurementValues.Count > 0)
+                if (val.Status == PQZStatus.OK && val.MeasurementValues != null && val.MeasurementValues.Count > 0)
                 {
                     for (int i = 0; i < val.MeasurementValues.Count; i++)
                     {
@@ -1562,7 +1562,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 peakDemand = valuesPerTime.Max();
             }
 
-            return new Tuple<PQZStatus, double>(PQZStatus.Success, peakDemand);
+            return new Tuple<PQZStatus, double>(PQZStatus.OK, peakDemand);
         }
 
         /// <summary>
@@ -1576,7 +1576,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 return new Tuple<PQZStatus, double>(PQZStatus.TimeNotAvailable, 0);
             }
 
-            if (bdr.Status != PQZStatus.Success)
+            if (bdr.Status != PQZStatus.OK)
             {
                 return new Tuple<PQZStatus, double>(bdr.Status, 0);
             }
@@ -1600,13 +1600,13 @@ namespace FENROBEX.Client.EnergyModule.Services
                 }
             }
 
-            if (totalConsumption != null && totalConsumption.Item1 == PQZStatus.Success)
+            if (totalConsumption != null && totalConsumption.Item1 == PQZStatus.OK)
             {
-                response = new Tuple<PQZStatus, double>(PQZStatus.Success, peakDemand + totalConsumption.Item2);
+                response = new Tuple<PQZStatus, double>(PQZStatus.OK, peakDemand + totalConsumption.Item2);
             }
             else
             {
-                response = new Tuple<PQZStatus, double>(PQZStatus.Success, peakDemand);
+                response = new Tuple<PQZStatus, double>(PQZStatus.OK, peakDemand);
             }
 
             return response;
@@ -1622,7 +1622,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             foreach (var serverComponents in selectedComponents.ToList())
             {
                 var s = _dataService.GetServer(serverComponents.Key);
-                if (s.ConnectionState != ConnectionState.Connected)
+                if (s.ConnectionState != ConnectionState.LoggedIn)
                 {
                     return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(null,
                         PQZStatus.NotConnected);
@@ -1636,7 +1636,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 // TOU configurations are indexed by their ID so that feeder configuration values
                 // can be resolved against them.
                 var tousRes = await _configurationService.GetServerTous(s.GetServerCompositeKey());
-                if (tousRes.ResponseStatus != PQZStatus.Success)
+                if (tousRes.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(null,
                         tousRes.ResponseStatus);
@@ -1650,11 +1650,11 @@ namespace FENROBEX.Client.EnergyModule.Services
                         feedersByComp, maps, billingPerFeeder, s))
                 {
                     return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(null,
-                        PQZStatus.GeneralError);
+                        PQZStatus.GENERAL_ERROR);
                 }
             }
 
-            return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(billingPerFeeder, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(billingPerFeeder, PQZStatus.OK);
         }
 
         /// <summary>
@@ -1666,7 +1666,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             foreach (var serverComponents in selectedComponents.ToList())
             {
                 Server s = _dataService.GetRootServerByURL(serverComponents.Key);
-                if (s.ConnectionState != ConnectionState.Connected)
+                if (s.ConnectionState != ConnectionState.LoggedIn)
                 {
                     return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(null,
                         PQZStatus.ServerDisconnected);
@@ -1677,7 +1677,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                                     select feeders;
 
                 var tousRes = await _configurationService.GetServerTous(s.GetServerCompositeKey());
-                if (tousRes.ResponseStatus != PQZStatus.Success)
+                if (tousRes.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(null,
                         tousRes.ResponseStatus);
@@ -1689,7 +1689,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 }
 
                 var retVal = await FindBillingForEachFeeder(serverComponents,feedersByComp, maps, billingPerFeeder, s);
-                if (retVal != PQZStatus.Success)
+                if (retVal != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(null, retVal);
                 }             
@@ -1703,7 +1703,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 retVv2[t] = item.Value;
             }
 
-            return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(retVv2, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid, uint>, TOUConfigurationData>>(retVv2, PQZStatus.OK);
         }
         /// <summary>
         /// gets the supported parameters by each feeder.
@@ -1727,16 +1727,16 @@ namespace FENROBEX.Client.EnergyModule.Services
                     }
                 }
                 List<NetworkFeederMeasurementParameter> feederParameters = new List<NetworkFeederMeasurementParameter>();
-                var status = PQZStatus.Success;
+                var status = PQZStatus.OK;
                 foreach (var serverAndComps in componentsPerServer)
                 {
                     var s = _dataService.GetRootServerByURL(serverAndComps.Key);
                     if (s == null)
                     {
                         return new FENROBEXResultStatusPair<List<NetworkFeederMeasurementParameter>>(null,
-                            PQZStatus.GeneralError);
+                            PQZStatus.GENERAL_ERROR);
                     }
-                    if (s.ConnectionState != ConnectionState.Connected)
+                    if (s.ConnectionState != ConnectionState.LoggedIn)
                     {
                         return new FENROBEXResultStatusPair<List<NetworkFeederMeasurementParameter>>(null,
                             PQZStatus.NotConnected);
@@ -1757,7 +1757,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                         fenrobexReq.AddRecord(req);
                     }
                     var resp = await _communicationService.RequestAsync(fenrobexReq, s.RootServer.URL, null, null, true, "Energy");
-                    if (resp.ResponseStatus != PQZStatus.Success)
+                    if (resp.ResponseStatus != PQZStatus.OK)
                     {
                         return new FENROBEXResultStatusPair<List<NetworkFeederMeasurementParameter>>(null,
                             resp.ResponseStatus);
@@ -1767,7 +1767,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                     var opResp = resp.Response.GetRecords().First() as OperationResponseRecord;
                     if (opResp != null)
                     {
-                        if (opResp.Status != PQZStatus.Success)
+                        if (opResp.Status != PQZStatus.OK)
                         {
                             return new FENROBEXResultStatusPair<List<NetworkFeederMeasurementParameter>>(null,
                                 opResp.Status);
@@ -1827,7 +1827,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             }
 
             return new FENROBEXResultStatusPair<List<NetworkFeederMeasurementParameter>>(null,
-                PQZStatus.GeneralError);
+                PQZStatus.GENERAL_ERROR);
         }
 
         private List<NetworkFeederMeasurementParameter> CreateFeederParameters(List<MeasurementParameterBase> parameters, uint feederId)
@@ -1887,9 +1887,9 @@ namespace FENROBEX.Client.EnergyModule.Services
                 if (s == null)
                 {
                     return new FENROBEXResultStatusPair<Tuple<List<MeasurementParameterAndValues>, List<PQZDateTime>>>(null,
-                        PQZStatus.GeneralError);
+                        PQZStatus.GENERAL_ERROR);
                 }
-                if (s.ConnectionState != ConnectionState.Connected)
+                if (s.ConnectionState != ConnectionState.LoggedIn)
                 {
                     return new FENROBEXResultStatusPair<Tuple<List<MeasurementParameterAndValues>, List<PQZDateTime>>>(null,
                         PQZStatus.NotConnected);
@@ -1928,7 +1928,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 }
 
                 var resp = await _communicationService.RequestAsync(fenrobexReq, s.RootServer.URL, null, null, true, "Energy");
-                if (resp.ResponseStatus != PQZStatus.Success)
+                if (resp.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<Tuple<List<MeasurementParameterAndValues>, List<PQZDateTime>>>(null,
                         resp.ResponseStatus);
@@ -1969,7 +1969,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                     new Tuple<List<MeasurementParameterAndValues>, List<PQZDateTime>>(paramAndVals,
                         chartTimeVector);
                 return new FENROBEXResultStatusPair<Tuple<List<MeasurementParameterAndValues>, List<PQZDateTime>>>(responseObj,
-                    PQZStatus.Success);
+                    PQZStatus.OK);
             }
             catch (Exception)
             {
@@ -1977,7 +1977,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             }
 
             return new FENROBEXResultStatusPair<Tuple<List<MeasurementParameterAndValues>, List<PQZDateTime>>>(null,
-                PQZStatus.GeneralError);
+                PQZStatus.GENERAL_ERROR);
         }
 
         /// <summary>
@@ -1989,7 +1989,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             foreach (var serverAndComps in selectedComponents.ToList())
             {
                 var s = _dataService.GetServer(serverAndComps.Key);
-                if (s.ConnectionState == ConnectionState.Connected)
+                if (s.ConnectionState == ConnectionState.LoggedIn)
                 {
                     var compBillingIntervalMap = new Dictionary<Guid, Tuple<PQZStatus, EnergyIntervalEnum>>();
 
@@ -2004,7 +2004,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                     EnergyServiceUtils.ParseBillingResponse(ref compBillingIntervalMap, resp);
                     foreach (var comp in compBillingIntervalMap)
                     {
-                        if (comp.Value.Item1 == PQZStatus.Success)
+                        if (comp.Value.Item1 == PQZStatus.OK)
                         {
                             var key = new Tuple<string, Guid>(serverAndComps.Key.RootURL, comp.Key);
                             response[key] = comp.Value.Item2;
@@ -2014,7 +2014,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             }
 
             return new FENROBEXResultStatusPair<Dictionary<Tuple<string, Guid>, EnergyIntervalEnum>>(response,
-                PQZStatus.Success);
+                PQZStatus.OK);
         }
 
         /// <summary>
@@ -2041,9 +2041,9 @@ namespace FENROBEX.Client.EnergyModule.Services
                     if (s == null)
                     {
                         return new FENROBEXResultStatusPair<Dictionary<FeederIdObject, List<EnergyMeasurementParameterAndValues>>>(null,
-                            PQZStatus.GeneralError);
+                            PQZStatus.GENERAL_ERROR);
                     }
-                    if (s.ConnectionState != ConnectionState.Connected)
+                    if (s.ConnectionState != ConnectionState.LoggedIn)
                     {
                         return new FENROBEXResultStatusPair<Dictionary<FeederIdObject, List<EnergyMeasurementParameterAndValues>>>(null,
                             PQZStatus.NotConnected);
@@ -2111,7 +2111,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                         return new FENROBEXResultStatusPair<Dictionary<FeederIdObject, List<EnergyMeasurementParameterAndValues>>>(null,
                        PQZStatus.CancelationRequested);
                     }
-                    if (resp.ResponseStatus != PQZStatus.Success)
+                    if (resp.ResponseStatus != PQZStatus.OK)
                     {
                         return new FENROBEXResultStatusPair<Dictionary<FeederIdObject, List<EnergyMeasurementParameterAndValues>>>(null,
                             resp.ResponseStatus);
@@ -2137,7 +2137,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                             var feederInfo = new Tuple<string, Guid>(serverAndComps.Key, dbData.ObjectID.Value);
                             foreach (var measureParamAndVal in feederNumReplys)
                             {
-                                if (measureParamAndVal.Status != PQZStatus.Success)
+                                if (measureParamAndVal.Status != PQZStatus.OK)
                                 {
                                     continue;
                                 }
@@ -2172,7 +2172,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 }
                 watch.Stop();
                 return new FENROBEXResultStatusPair<Dictionary<FeederIdObject, List<EnergyMeasurementParameterAndValues>>>(resultMap,
-                    PQZStatus.Success);
+                    PQZStatus.OK);
             }
             catch (Exception ex)
             {
@@ -2180,7 +2180,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             }
 
             return new FENROBEXResultStatusPair<Dictionary<FeederIdObject, List<EnergyMeasurementParameterAndValues>>>(null,
-                PQZStatus.GeneralError);
+                PQZStatus.GENERAL_ERROR);
         }
 
         /// <summary>

@@ -740,7 +740,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
                 {
                     // Parameters whose read did not succeed are skipped, so they add nothing to
                     // the merged sums.
-                    if (paramValuesItem.Status != PQZStatus.Success)
+                    if (paramValuesItem.Status != PQZStatus.OK)
                     {
                         continue;
                     }

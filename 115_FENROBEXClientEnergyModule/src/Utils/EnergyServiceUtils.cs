@@ -22,6 +22,7 @@ using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.EnergyModule.Data.Enums;
 using FENROBEX.CommonUI.Data;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.EnergyModule.Utils
 {

@@ -23,6 +23,7 @@ using FENROBEX.Data.TOU.Item;
 using FENROBEX.Data.TOU.Utils;
 using FENROBEX.Translator;
 using TelroLor;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.EnergyModule.Utils
 {
@@ -78,7 +79,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					break;
 				case ChargeUnitsEnum.PowerFactor:
 					// Power factor is always read hourly, whatever interval is passed.
-					networkFeederMeasurementParameter = EnergyUtils.CreatePFParameter(new SyncInterval(IntervalSynchronized.Hour), feederId);
+					networkFeederMeasurementParameter = EnergyUtils.CreatePFParameter(new SyncInterval(IntervalSynchronized.HOUR), feederId);
 					break;
 			}
 			return networkFeederMeasurementParameter;
@@ -165,15 +166,15 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				case EnergyIntervalEnum.FiveMinute:
 					return new SyncInterval(300.0);
 				case EnergyIntervalEnum.TenMinute:
-					return new SyncInterval(IntervalSynchronized.Minutes10);
+					return new SyncInterval(IntervalSynchronized.Minutes_10);
 				case EnergyIntervalEnum.FifteenMinute:
 					return new SyncInterval(IntervalSynchronized.Minute15);
 				case EnergyIntervalEnum.ThirtyMinute:
-					return new SyncInterval(IntervalSynchronized.Minutes30);
+					return new SyncInterval(IntervalSynchronized.Minutes_30);
 				case EnergyIntervalEnum.OneHour:
 					return new SyncInterval(IntervalSynchronized.Minute60);
 				case EnergyIntervalEnum.TwoHours:
-					return new SyncInterval(IntervalSynchronized.Minutes120);
+					return new SyncInterval(IntervalSynchronized.Minutes_120);
 				case EnergyIntervalEnum.ThreeHours:
 					return new SyncInterval(IntervalSynchronized.Minutes180);
 				case EnergyIntervalEnum.SixHours:
@@ -194,7 +195,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				case EnergyIntervalEnum.OneHour:
 					return new SyncInterval(IntervalSynchronized.Minute60);
 				case EnergyIntervalEnum.TwoHours:
-					return new SyncInterval(IntervalSynchronized.Minutes120);
+					return new SyncInterval(IntervalSynchronized.Minutes_120);
 				case EnergyIntervalEnum.ThreeHours:
 					return new SyncInterval(IntervalSynchronized.Minutes180);
 				case EnergyIntervalEnum.SixHours:
@@ -519,7 +520,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				}
 				foreach (MeasurementParameterAndValues measurementParameterAndValues2 in measurementParams)
 				{
-					if (measurementParameterAndValues2.Status == PQZStatus.Ok && EnergyUtils.IsValueValid(measurementParameterAndValues2.MeasurementValues[j]))
+					if (measurementParameterAndValues2.Status == PQZStatus.OK && EnergyUtils.IsValueValid(measurementParameterAndValues2.MeasurementValues[j]))
 					{
 						FENROBEXValue<float> pqsvalue = measurementParameterAndValues2.MeasurementValues[j] as FENROBEXValue<float>;
 						num2 += (double)pqsvalue.Value;

@@ -129,7 +129,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                             // .Result blocks this thread until the server answers. On an error
                             // status the cache stays null, and the aggregation below then throws,
                             // which is reported through the catch as a calculation error.
-                            if (pTask.Result.ResponseStatus == PQZStatus.NoError)
+                            if (pTask.Result.ResponseStatus == PQZStatus.OK)
                             {
                                 this._measurementCacheSeries = pTask.Result.Response;
                             }
@@ -164,7 +164,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                                     // last successful response, which covers every parameter added
                                     // up to that point.
                                     var cTask = energyProxy.GetEnergyCostSeries(GroupingType.Site, GroupingType.Feeders, sparams, true);
-                                    if (cTask.Result.ResponseStatus == PQZStatus.NoError)
+                                    if (cTask.Result.ResponseStatus == PQZStatus.OK)
                                     {
                                         this._costCacheSeries = cTask.Result.Response;
                                     }

@@ -784,7 +784,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         break;
                 }
 
-                if (result.ResponseStatus == PQZStatus.Success)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
                     // Series with every value at zero are dropped, so feeders without consumption
                     // or demand show no bar.
@@ -825,7 +825,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         break;
                 }
 
-                if (result.ResponseStatus == PQZStatus.Success)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
                     sdata.AddRange(result.Response);
                 }
@@ -850,7 +850,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
             SeriesDateTime trend = new SeriesDateTime();
             trend.Name = paramName;
-            if (task.Result.ResponseStatus == PQZStatus.Success)
+            if (task.Result.ResponseStatus == PQZStatus.OK)
             {
                 SeriesDateTime ss;
                 if (task.Result.Response.Count > 0)

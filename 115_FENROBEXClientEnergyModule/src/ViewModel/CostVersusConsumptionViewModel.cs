@@ -95,7 +95,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 List<PlanChargeData> charges = billing.ChargeCollection.Items;
                 // Lazy query over demand charges measured in kVA; it is enumerated again in each
                 // branch, so both branches see the same filtered charges.
-                var demands = charges.Where(x => x.ChargeType == ChargeTypeEnum.Demand && x.GetUnits() == ChargeUnitsEnum.kVA);
+                var demands = charges.Where(x => x.ChargeType == ChargeTypeEnum.Demand && x.GetUnits() == ChargeUnitsEnum.KVA);
                 // Cache hit returns before any series is built, but the proxy and billing map were
                 // already fetched above; a cached list is shared, so callers must not modify it.
                 if (_seriesCache.TryGetValue(aggregateType, out result)) return result;
@@ -182,7 +182,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
                             // Consumption is requested with kVA units and the proxy sync interval,
                             // matching the kVA filter on the demand charges.
-                            NetworkFeederMeasurementParameter parameter = EnergyUtils.CreateParameterByUnits(ChargeUnitsEnum.kVA, 0, _energyCommunication.GetProxy().GetSyncInterval());
+                            NetworkFeederMeasurementParameter parameter = EnergyUtils.CreateParameterByUnits(ChargeUnitsEnum.KVA, 0, _energyCommunication.GetProxy().GetSyncInterval());
                             List<MeasurementParameterBase> ps = new List<MeasurementParameterBase> { parameter };
                             var energyResult = await (_energyCommunication.GetProxy()?.GetEnergyMeasurementSeries(GroupingType.Parameters, GroupingType.Day, ps, false));
                             List<SeriesBase> consumptions = energyResult.Response;

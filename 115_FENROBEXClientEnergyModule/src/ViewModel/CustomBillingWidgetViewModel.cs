@@ -117,7 +117,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 _dispatcher.Invoke(() =>
                 {
                     Billings.Clear();
-                    if (req.ResponseStatus == PQZStatus.Ok)
+                    if (req.ResponseStatus == PQZStatus.OK)
                     {
                         for (int i = 0; i < req.Response.Count; i++)
                         {
@@ -126,7 +126,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                             // differ from the positions in the response.
                             if (energyBillingObject.Items.Count == 0) continue;
                             BaseBillingWidgetViewModel model = new BaseBillingWidgetViewModel(energyBillingObject, this);
-                            if(reqComp != null && reqComp.Value.ResponseStatus == PQZStatus.Ok)
+                            if(reqComp != null && reqComp.Value.ResponseStatus == PQZStatus.OK)
                             {
                                 // The comparison response is read by the same index i as the main
                                 // response, so both lists are assumed to be in the same order.
@@ -158,7 +158,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     SelectedBilling = Billings[BillingData.SelectedBillingIndex];
                     RaisePropertyChanged("SelectedBillingIndex");
 
-                    VisualState = WizardVisualState.Done;
+                    VisualState = WizardVisualState.DONE;
 
                     NotificationMessage = "";
 

@@ -241,7 +241,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 var result = await proxy.GetEnergyMeasurementSeries(GetGroupedBy(), GetPivotBy(), _paramToCalc);
                 // A failed measurement request returns at once, so no cost series are requested in
                 // that case.
-                if (result.ResponseStatus != PQZStatus.Succeed)
+                if (result.ResponseStatus != PQZStatus.OK)
                     return series;
 
                 series.AddRange(result.Response);
@@ -251,7 +251,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             {
                 var result = await proxy.GetEnergyCostSeries(GetGroupedBy(), GetPivotBy(EnergyParameterType.Charge), chargeParamsData);
                 // A failed cost request keeps the measurement series already collected.
-                if (result.ResponseStatus != PQZStatus.Succeed)
+                if (result.ResponseStatus != PQZStatus.OK)
                     return series;
 
                 series.AddRange(result.Response);

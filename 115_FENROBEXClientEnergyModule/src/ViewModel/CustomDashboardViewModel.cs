@@ -172,7 +172,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             {
                 PQZStatus statusBilling = await SetBillingMapAsync();
 
-                if (statusBilling != PQZStatus.Success)
+                if (statusBilling != PQZStatus.OK)
                 {
                     return statusBilling;
                 }
@@ -215,7 +215,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 return PQZStatus.TaskCanceled;
             }
 
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 return status;
             }
@@ -235,7 +235,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     return PQZStatus.TaskCanceled;
                 }
 
-                if (compareStatus != PQZStatus.Success)
+                if (compareStatus != PQZStatus.OK)
                 {
                     return compareStatus;
                 }
@@ -248,7 +248,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 wds.CompareOffset = queryTimeOffset;
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         return PQZStatus.TaskCanceled;
                     }
 
-                    if (paramAndValues.ResponseStatus == PQZStatus.Success)
+                    if (paramAndValues.ResponseStatus == PQZStatus.OK)
                     {
                         //set values
                         if (isCompareTo)
@@ -361,7 +361,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                             return PQZStatus.TaskCanceled;
                         }
 
-                        if (serverAndBillingConfiguration.ResponseStatus == PQZStatus.Success)
+                        if (serverAndBillingConfiguration.ResponseStatus == PQZStatus.OK)
                         {
                             _ds.TOUConfigurationsMap = serverAndBillingConfiguration.Response;
                         }
@@ -394,7 +394,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                                 return PQZStatus.TaskCanceled;
                             }
 
-                            if (paramAndValues.ResponseStatus == PQZStatus.Success)
+                            if (paramAndValues.ResponseStatus == PQZStatus.OK)
                             {
                                 if (isCompareTo)
                                 {
@@ -414,7 +414,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 }
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -896,7 +896,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     return PQZStatus.TaskCanceled;
                 }
 
-                if (initStatus != PQZStatus.Success)
+                if (initStatus != PQZStatus.OK)
                 {
                     this.VisualState = WizardVisualState.Error;
                     this.NotificationMessage = EnumHelper.Description(initStatus);
@@ -924,7 +924,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         return PQZStatus.TaskCanceled;
                     }
 
-                    if (initStatus != PQZStatus.Success)
+                    if (initStatus != PQZStatus.OK)
                     {
                         this.VisualState = WizardVisualState.Error;
                         this.NotificationMessage = EnumHelper.Description(initStatus);
@@ -950,7 +950,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 UILoggerUtils.LogException(ex, false);
             }
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         /// <summary>
@@ -961,7 +961,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         {
             var serverAndBillingConfiguration = await _energyService.GetServerAndFeederBillingMap(_selectedComponents);
 
-            if (serverAndBillingConfiguration.ResponseStatus != PQZStatus.Success)
+            if (serverAndBillingConfiguration.ResponseStatus != PQZStatus.OK)
             {
                 this.VisualState = WizardVisualState.Error;
 
@@ -979,7 +979,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
             _ds.TOUConfigurationsMap = serverAndBillingConfiguration.Response;
 
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         private void LoadCurrentWidgetsData(CancellationToken token)
@@ -1018,7 +1018,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 return;
             }
 
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 widget.VisualState = WizardVisualState.Error;
                 widget.NotificationMessage = EnumHelper.Description(status);

@@ -217,7 +217,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         public string GetCompareToDate(PQZDateTime time)
         {
             var date = new DateTime(time.TicksDateTimeFormat - WidgetTableData.CompareOffset.TicksDateTimeFormat);
-            var format = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.SHORT_DATE, true);
+            var format = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.ShortDate, true);
             return " (" + date.ToString(format) + ")";
         }
 

@@ -24,7 +24,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         public EnergyComponentTreeItemViewModel(Guid componentKey, ServerCompositeKey serverKey, ServerCompositeKey rootServerKey, IEnumerable<ConfigurationParameterAndValue> configurations, IDataService dataservice, IEventAggregator eventAgregator, TreeViewModel treeView)
           : base(componentKey, serverKey, rootServerKey, configurations, dataservice)
         {
-            var nameParm = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SystemElectricalMap);
+            var nameParm = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SYSTEM_ELECTRICAL_MAP);
             foreach (var val in configurations)
                 if (val.ConfigurationParameter.Equals(nameParm))
                     BuildFeederNetworkMap(componentKey, serverKey, rootServerKey, val);
@@ -111,7 +111,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             {
                 base.UpdateConfiguration(values);
 
-                var nameParm = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SystemElectricalMap);
+                var nameParm = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SYSTEM_ELECTRICAL_MAP);
                 // Rebuilds feeders only when this update includes the electrical map parameter.
                 var val = values.Find(p => p.Item1.ConfigurationParameter.Equals(nameParm));
 

@@ -64,7 +64,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         protected override async Task<PQZStatus> LoadEnergyData(LoadDataState state, CancellationToken token)
         {
           
-            PQZStatus res = PQZStatus.Ok;
+            PQZStatus res = PQZStatus.OK;
             try
             {
                 VisualState = WizardVisualState.Executing;
@@ -85,7 +85,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     if (state == LoadDataState.FullLoading || state == LoadDataState.ReLoading || state == LoadDataState.Compare)
                     {
                         {
-                            res = PQZStatus.Ok;
+                            res = PQZStatus.OK;
                             // GetUTCTimeRange(false) gives the main period and
                             // GetUTCTimeRange(true) gives the comparison period, as start, end,
                             // wished point count and interval.
@@ -131,7 +131,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                             // in the catch below and sets the error state instead of returning a
                             // status.
                             await Task.WhenAll(taskList.ToArray());
-                            res = loadRespTask.Result != PQZStatus.Ok ? loadRespTask.Result : res;
+                            res = loadRespTask.Result != PQZStatus.OK ? loadRespTask.Result : res;
                             _consumptionRawData = pfTask.Result;
                             _compareToConsumptionRawData = pfCompareTask.Result;
                         }
@@ -164,7 +164,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     taskList.Add(pfCompareTask);
                     await Task.WhenAll(taskList.ToArray());
                     _consumptionRawData = pfCompareTask.Result;
-                    res = _consumptionRawData.ConsumptionDataStatus != PQZStatus.Ok ? _consumptionRawData.ConsumptionDataStatus : res;
+                    res = _consumptionRawData.ConsumptionDataStatus != PQZStatus.OK ? _consumptionRawData.ConsumptionDataStatus : res;
                 }
 
                 // Any status other than NoDataFound, including other errors, still rebuilds every

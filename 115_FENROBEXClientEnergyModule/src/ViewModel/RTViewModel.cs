@@ -60,7 +60,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         try
                         {
                             var result = await _energyService.GetRTData(components, componentIntervals, _dataSource.SelectionResolution, AggregateBy);
-                            if (result.Status == FENROBEX.Data.Common.PQZStatus.Success)
+                            if (result.Status == FENROBEX.Data.Common.PQZStatus.OK)
                             {
                                 SetValidTRResponse(result);
                             }
@@ -98,25 +98,25 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         void SetValidTRResponse(RTResponse resp)
         {
             if(resp.TotalConsumption != null && 
-               resp.TotalConsumption.Item1 == FENROBEX.Data.Common.PQZStatus.Success)
+               resp.TotalConsumption.Item1 == FENROBEX.Data.Common.PQZStatus.OK)
             {
                 TotalConsumption = resp.TotalConsumption.Item2;
             }
 
             if(resp.CurrentConsumption != null && 
-               resp.CurrentConsumption.Item1 == FENROBEX.Data.Common.PQZStatus.Success)
+               resp.CurrentConsumption.Item1 == FENROBEX.Data.Common.PQZStatus.OK)
             {
                 CurrentConsumption = resp.CurrentConsumption.Item2;
             }
 
             if(resp.Demand != null && 
-               resp.Demand.Item1 == FENROBEX.Data.Common.PQZStatus.Success)
+               resp.Demand.Item1 == FENROBEX.Data.Common.PQZStatus.OK)
             {
                 Demand = resp.Demand.Item2;
             }
 
             if (resp.PeakDemand != null &&
-                           resp.PeakDemand.Item1 == FENROBEX.Data.Common.PQZStatus.Success)
+                           resp.PeakDemand.Item1 == FENROBEX.Data.Common.PQZStatus.OK)
             {
                 PeakDemand = resp.PeakDemand.Item2;
             }

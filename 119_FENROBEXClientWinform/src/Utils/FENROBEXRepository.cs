@@ -343,11 +343,11 @@ namespace FENROBEX.Client.Winform.Utils
                             {
                                 string defaultNetworkBinding = reader.ReadElementString();
                                 if (defaultNetworkBinding == "HTTP")
-                                    serverConfigDetails.Binding = FENROBEXProxyFactory.Bindings.Http;
+                                    serverConfigDetails.Binding = FENROBEXProxyFactory.Bindings.BasicHttp;
                                 else if (defaultNetworkBinding == "HTTPS")
                                     serverConfigDetails.Binding = FENROBEXProxyFactory.Bindings.Https;
                                 else if (defaultNetworkBinding == "NETPIPE")
-                                    serverConfigDetails.Binding = FENROBEXProxyFactory.Bindings.NetPipe;
+                                    serverConfigDetails.Binding = FENROBEXProxyFactory.Bindings.NamedPipes;
                                 break;
                             }
                         case "LoginPassword":
@@ -392,11 +392,11 @@ namespace FENROBEX.Client.Winform.Utils
                 foreach (ServerConfigDetails configDetails in _ServersConfigurations.Values)
                 {
                     writer.WriteStartElement("ServerConfig");
-                    if (configDetails.Binding == FENROBEXProxyFactory.Bindings.Http)
+                    if (configDetails.Binding == FENROBEXProxyFactory.Bindings.BasicHttp)
                         writer.WriteElementString("DefaultNetworkBinding", "HTTP");
                     else if (configDetails.Binding == FENROBEXProxyFactory.Bindings.Https)
                         writer.WriteElementString("DefaultNetworkBinding", "HTTPS");
-                    else if (configDetails.Binding == FENROBEXProxyFactory.Bindings.NetPipe)
+                    else if (configDetails.Binding == FENROBEXProxyFactory.Bindings.NamedPipes)
                         writer.WriteElementString("DefaultNetworkBinding", "NETPIPE");
 
                     writer.WriteElementString("ServerURL", configDetails.ServerURL.ToString());
@@ -578,11 +578,11 @@ namespace FENROBEX.Client.Winform.Utils
             string newScheme = string.Empty;
             switch (binding)
             {
-                case FENROBEXProxyFactory.Bindings.Http:
+                case FENROBEXProxyFactory.Bindings.BasicHttp:
                     newScheme = "http";
                     break;
 
-                case FENROBEXProxyFactory.Bindings.NetPipe:
+                case FENROBEXProxyFactory.Bindings.NamedPipes:
                     newScheme = "net.pipe";
                     break;
 
@@ -593,11 +593,11 @@ namespace FENROBEX.Client.Winform.Utils
 
             switch (details.Binding)
             {
-                case FENROBEXProxyFactory.Bindings.Http:
+                case FENROBEXProxyFactory.Bindings.BasicHttp:
                     newUriString = newUriString.Replace("http", newScheme);
                     break;
 
-                case FENROBEXProxyFactory.Bindings.NetPipe:
+                case FENROBEXProxyFactory.Bindings.NamedPipes:
                     newUriString = newUriString.Replace("net.pipe", newScheme);
                     break;
 
@@ -1238,7 +1238,7 @@ namespace FENROBEX.Client.Winform.Utils
 
         public SolsaVelServerRecord GetServer(Uri url, out FENROBEXProxyFactory.Bindings binding)
         {
-            binding = FENROBEXProxyFactory.Bindings.Http;
+            binding = FENROBEXProxyFactory.Bindings.BasicHttp;
             if (url == null)
                 return null;
 
@@ -1251,7 +1251,7 @@ namespace FENROBEX.Client.Winform.Utils
                 }
                 else if (u.ToLowerInvariant().StartsWith("net.pipe"))
                 {
-                    binding = FENROBEXProxyFactory.Bindings.NetPipe;
+                    binding = FENROBEXProxyFactory.Bindings.NamedPipes;
                 }
 
                 //manager url
@@ -1310,7 +1310,7 @@ namespace FENROBEX.Client.Winform.Utils
             if (url == null)
                 return false;
 
-            FENROBEXProxyFactory.Bindings binding = FENROBEXProxyFactory.Bindings.Http;
+            FENROBEXProxyFactory.Bindings binding = FENROBEXProxyFactory.Bindings.BasicHttp;
             try
             {
                 string u = url.ToString();
@@ -1320,7 +1320,7 @@ namespace FENROBEX.Client.Winform.Utils
                 }
                 else if (u.ToLowerInvariant().StartsWith("net.pipe"))
                 {
-                    binding = FENROBEXProxyFactory.Bindings.NetPipe;
+                    binding = FENROBEXProxyFactory.Bindings.NamedPipes;
                 }
 
                 //manager url
@@ -1516,8 +1516,8 @@ namespace FENROBEX.Client.Winform.Utils
                     }
                     else
                     {
-                        repo.ServerBinding = FENROBEXProxyFactory.Bindings.Http;
-                        repo.ManagerBinding = FENROBEXProxyFactory.Bindings.Http;
+                        repo.ServerBinding = FENROBEXProxyFactory.Bindings.BasicHttp;
+                        repo.ManagerBinding = FENROBEXProxyFactory.Bindings.BasicHttp;
                     }
 
                     repo.eRepositoryChanged += new SolsaVelRepository.NotifyRepositoryChanged__delegate(rep_eRepositoryChanged);
@@ -1550,8 +1550,8 @@ namespace FENROBEX.Client.Winform.Utils
                     }
                     else
                     {
-                        repo.ServerBinding = FENROBEXProxyFactory.Bindings.Http;
-                        repo.ManagerBinding = FENROBEXProxyFactory.Bindings.Http;
+                        repo.ServerBinding = FENROBEXProxyFactory.Bindings.BasicHttp;
+                        repo.ManagerBinding = FENROBEXProxyFactory.Bindings.BasicHttp;
                     }
 
                     repo.eRemoveRepository += new SolsaVelRepository.NotifyRemoveRepository__delegate(rep_eRemoveRepository);
@@ -1591,7 +1591,7 @@ namespace FENROBEX.Client.Winform.Utils
                 }
                 else
                 {
-                    details.Binding = FENROBEXProxyFactory.Bindings.Http;
+                    details.Binding = FENROBEXProxyFactory.Bindings.BasicHttp;
                 }
 
                 _ServersConfigurations.Add(Name, details);
@@ -1765,12 +1765,12 @@ namespace FENROBEX.Client.Winform.Utils
             {
                 if (_ServersRepositories.TryGetValue(key, out repository))
                 {
-                    if (repository.ServerBinding == FENROBEXProxyFactory.Bindings.Http)
-                        repository.ManagerBinding = FENROBEXProxyFactory.Bindings.Http;
+                    if (repository.ServerBinding == FENROBEXProxyFactory.Bindings.BasicHttp)
+                        repository.ManagerBinding = FENROBEXProxyFactory.Bindings.BasicHttp;
                     else if (repository.ServerBinding == FENROBEXProxyFactory.Bindings.Https)
                         repository.ManagerBinding = FENROBEXProxyFactory.Bindings.Https;
                     else
-                        repository.ManagerBinding = FENROBEXProxyFactory.Bindings.NetPipe;
+                        repository.ManagerBinding = FENROBEXProxyFactory.Bindings.NamedPipes;
                 }
                 return true;
             }

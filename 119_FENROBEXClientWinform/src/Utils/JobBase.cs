@@ -16,7 +16,10 @@ namespace FENROBEX.Client.Winform.Utils
         {
             Manual,
             Scheduled,
-            EventTriggered
+            EventTriggered,
+            // Names the server and other parts use.
+            None,
+            Unknown
         }
 
         #endregion

@@ -3,7 +3,7 @@ namespace FENROBEX.Client.Winform.Utils
     /// <summary>
     /// Display text for a job's status and last and next operations.
     /// </summary>
-    public class JobColumnsData
+    public partial class JobColumnsData
     {
         public string JobStatus;
         public string LastOperation;

@@ -1,7 +1,6 @@
 using System;
 
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Utils;
 
 namespace FENROBEX.Client.Winform.Utils
 {
@@ -9,7 +8,7 @@ namespace FENROBEX.Client.Winform.Utils
     /// Holds the last values pushed for a job row's own variables and turns them into cell text;
     /// the job status column is delegated to the JobRecord.
     /// </summary>
-    public class JobColumnsData
+    public partial class JobColumnsData
     {
         public JobColumnsData()
         {

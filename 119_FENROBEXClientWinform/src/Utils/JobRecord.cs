@@ -5,9 +5,7 @@ using System.Text;
 
 using FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard;
 using FENROBEX.Client.Winform.UIElements.Main.TreeList;
-using FENROBEX.Client.Winform.UIElements.Main.Menus;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.EventModule;
 using FENROBEX.Server.Common.Site;
 using FENROBEX.Server.Common.Jobs;
 using System.Globalization;
@@ -38,7 +36,7 @@ namespace FENROBEX.Client.Winform.Utils
             _TriggerType = triggerType;
         }
 
-        public JobRecord(SolsaVelRecord comp, JobBase.TriggerType triggerType, JobWizard.JobType jobType)
+        public JobRecord(SolsaVelRecord comp, JobBase.TriggerType triggerType, JobType jobType)
         {
             ColumnsData = new JobColumnsData();
             _ParentComponent = comp;

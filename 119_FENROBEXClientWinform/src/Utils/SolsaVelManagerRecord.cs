@@ -106,13 +106,13 @@ namespace FENROBEX.Client.Winform.Utils
                 // can produce an https manager URL when the server's binding says so.
                 switch (Binding)
                 {
-                    case FENROBEXProxyFactory.Bindings.HTTPS:
+                    case FENROBEXProxyFactory.Bindings.Https:
                         LocalHostUrl = "https://" + LocalHostUrl + "Manager";
                         break;
-                    case FENROBEXProxyFactory.Bindings.HTTP:
+                    case FENROBEXProxyFactory.Bindings.BasicHttp:
                         LocalHostUrl = "http://" + LocalHostUrl + "Manager";
                         break;
-                    case FENROBEXProxyFactory.Bindings.Pipe:
+                    case FENROBEXProxyFactory.Bindings.NamedPipes:
                         LocalHostUrl = "net.pipe://" + LocalHostUrl + "Manager";
                         break;
                 }
@@ -133,7 +133,7 @@ namespace FENROBEX.Client.Winform.Utils
                 {
                     if (_ServerURL == null)
                     {
-                        _Binding = FENROBEXProxyFactory.Bindings.HTTP;
+                        _Binding = FENROBEXProxyFactory.Bindings.BasicHttp;
                     }
                     else
                     {

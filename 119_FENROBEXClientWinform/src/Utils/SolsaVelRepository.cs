@@ -206,13 +206,13 @@ namespace FENROBEX.Client.Winform.Utils
                 // which new Uri callers will reject.
                 switch (this._ManagerBinding)
                 {
-                    case FENROBEXProxyFactory.Bindings.WSHTTP:
+                    case FENROBEXProxyFactory.Bindings.BasicHttp:
                         url = "http://" + url + "Manager";
                         break;
-                    case FENROBEXProxyFactory.Bindings.NAMED_PIPE:
+                    case FENROBEXProxyFactory.Bindings.NamedPipes:
                         url = "net.pipe://" + url + "Manager";
                         break;
-                    case FENROBEXProxyFactory.Bindings.WSHTTPS:
+                    case FENROBEXProxyFactory.Bindings.Https:
                         url = "https://" + url + "Manager";
                         break;
                 }
@@ -748,32 +748,32 @@ namespace FENROBEX.Client.Winform.Utils
             // Toggles the server between WSHTTP and WSHTTPS, and moves named pipe to WSHTTP. The
             // record and the repository fields are updated together so the next proxies use the
             // same pair.
-            if (serverRecord.Binding == FENROBEXProxyFactory.Bindings.WSHTTP)
+            if (serverRecord.Binding == FENROBEXProxyFactory.Bindings.BasicHttp)
             {
-                serverRecord.Binding = FENROBEXProxyFactory.Bindings.WSHTTPS;
+                serverRecord.Binding = FENROBEXProxyFactory.Bindings.Https;
                 newURL = _ServerURL.ToString().Replace("http", "https");
                 serverRecord.ServerURL = new Uri(newURL);
 
-                this._ServerBinding = FENROBEXProxyFactory.Bindings.WSHTTPS;
+                this._ServerBinding = FENROBEXProxyFactory.Bindings.Https;
                 this._ServerURL = newURL;
             }
-            else if (serverRecord.Binding == FENROBEXProxyFactory.Bindings.WSHTTPS)
+            else if (serverRecord.Binding == FENROBEXProxyFactory.Bindings.Https)
             {
-                serverRecord.Binding = FENROBEXProxyFactory.Bindings.WSHTTP;
+                serverRecord.Binding = FENROBEXProxyFactory.Bindings.BasicHttp;
                 // Replacing "https" with "http" on an already-http URL leaves it unchanged.
                 newURL = _ServerURL.ToString().Replace("https", "http");
                 serverRecord.ServerURL = new Uri(newURL);
 
-                this._ServerBinding = FENROBEXProxyFactory.Bindings.WSHTTP;
+                this._ServerBinding = FENROBEXProxyFactory.Bindings.BasicHttp;
                 this._ServerURL = newURL;
             }
-            else if (serverRecord.Binding == FENROBEXProxyFactory.Bindings.NAMED_PIPE)
+            else if (serverRecord.Binding == FENROBEXProxyFactory.Bindings.NamedPipes)
             {
-                serverRecord.Binding = FENROBEXProxyFactory.Bindings.WSHTTP;
+                serverRecord.Binding = FENROBEXProxyFactory.Bindings.BasicHttp;
                 newURL = _ServerURL.ToString().Replace("net.pipe", "http");
                 serverRecord.ServerURL = new Uri(newURL);
 
-                this._ServerBinding = FENROBEXProxyFactory.Bindings.WSHTTP;
+                this._ServerBinding = FENROBEXProxyFactory.Bindings.BasicHttp;
                 this._ServerURL = newURL;
             }
         }
@@ -1117,11 +1117,11 @@ namespace FENROBEX.Client.Winform.Utils
                 config.Add(NodeParameter.DeviceIP, CreationData.DeviceIP);
 
             // GMTOffset is always sent, while name and IP are sent only when non-empty.
-            config.Add(NodeParameter.GMTOffset, CreationData.GMTOffset);
+            config.Add(NodeParameter.GMT_Offset, CreationData.GMTOffset);
 
             node.SetNodeConfig(config, TimeSpan.FromSeconds(30.0));
 
-            Globals.Log.Report(LogType.INFO, "Created node " + NodeDescriptor.PhysicalName + " successfully.", "system");
+            Globals.Log.Report(LogType.Info, "Created node " + NodeDescriptor.PhysicalName + " successfully.", "system");
 
             if (parentSiteRecord != null)
                 NotifyItemRepositoryChanged(this, new RepositoryItemEventArgs(parentSiteRecord.PhysicalName, true, false));
@@ -1166,7 +1166,7 @@ namespace FENROBEX.Client.Winform.Utils
             if (node.Status != SolsaVelStatus.UpgradeRequired)
             {
                 Dictionary<NodeParameter, object> config = new Dictionary<NodeParameter, object>();
-                config.Add(NodeParameter.GMTOffset, CreationData.GMTOffset);
+                config.Add(NodeParameter.GMT_Offset, CreationData.GMTOffset);
 
                 node.SetNodeConfig(config, TimeSpan.FromSeconds(30.0));
             }
@@ -1175,7 +1175,7 @@ namespace FENROBEX.Client.Winform.Utils
                 throw new OlderComponentException("The component needs upgrade");
             }
 
-            Globals.Log.Report(LogType.INFO, "Created node " + NodeDescriptor.PhysicalName + " successfully.", "system");
+            Globals.Log.Report(LogType.Info, "Created node " + NodeDescriptor.PhysicalName + " successfully.", "system");
         }
 
         /// <summary>
@@ -1232,7 +1232,7 @@ namespace FENROBEX.Client.Winform.Utils
                 node.SetSiteConfig(config, TimeSpan.FromSeconds(30.0));
             }
 
-            Globals.Log.Report(LogType.INFO, "Created site " + descriptor.PhysicalName + " successfully.", "system");
+            Globals.Log.Report(LogType.Info, "Created site " + descriptor.PhysicalName + " successfully.", "system");
 
             //Notify the site managers of the creation of a site to restart.
             NotifyItemRepositoryChanged(this, new RepositoryItemEventArgs(ServerPhysicalName, true, false));
@@ -1296,7 +1296,7 @@ namespace FENROBEX.Client.Winform.Utils
             }
           
 
-            Globals.Log.Report(LogType.INFO, "Created site " + descriptor.PhysicalName + " successfully.", "system");
+            Globals.Log.Report(LogType.Info, "Created site " + descriptor.PhysicalName + " successfully.", "system");
 
             NotifyItemRepositoryChanged(this, new RepositoryItemEventArgs(ServerPhysicalName, true, false));
         }
@@ -1341,7 +1341,7 @@ namespace FENROBEX.Client.Winform.Utils
                 node.SetServerConfig(config, TimeSpan.FromSeconds(30.0));
             }
 
-            Globals.Log.Report(LogType.INFO, "Created server " + ServerPhysicalName + " successfully.", "system");
+            Globals.Log.Report(LogType.Info, "Created server " + ServerPhysicalName + " successfully.", "system");
 
             NotifyItemRepositoryChanged(this, new RepositoryItemEventArgs(node.PhysicalName, true, false));
 
@@ -1391,7 +1391,7 @@ namespace FENROBEX.Client.Winform.Utils
                 this._Components[this._ServerPhysicalName] = node;
             }
 
-            Globals.Log.Report(LogType.INFO, "Created server " + ServerPhysicalName + " successfully.", "system");
+            Globals.Log.Report(LogType.Info, "Created server " + ServerPhysicalName + " successfully.", "system");
 
             NotifyItemRepositoryChanged(this, new RepositoryItemEventArgs(this._ServerPhysicalName, true, false));
         }
@@ -1436,7 +1436,7 @@ namespace FENROBEX.Client.Winform.Utils
                 this.LoadSiteComponents(SourceParentPhysicalName);
             }
             else
-                Globals.Log.Report(LogType.WARNING, "The component " + TargetPhysicalName +
+                Globals.Log.Report(LogType.Warning, "The component " + TargetPhysicalName +
                                                   " cannot be attached because its type is not supported.", "system");
 
             return Result;
@@ -1474,7 +1474,7 @@ namespace FENROBEX.Client.Winform.Utils
                 return ((SolsaVelSiteRecord)componentRecord).ChangeComponentLogicalParent(ComponentToAttach);
             }
             else
-                Globals.Log.Report(LogType.WARNING, "The logical parent of component " + ComponentToAttach.PhysicalName +
+                Globals.Log.Report(LogType.Warning, "The logical parent of component " + ComponentToAttach.PhysicalName +
                                                   " cannot be changed because its type is not supported.", "system");
 
             return false;
@@ -1526,17 +1526,17 @@ namespace FENROBEX.Client.Winform.Utils
                     {
                         proxy.UpgradeServer(TargetPhysicalName);
 
-                        Globals.Log.Report(LogType.INFO, "Server " + TargetPhysicalName + " has been upgraded successfully.", "system");
+                        Globals.Log.Report(LogType.Info, "Server " + TargetPhysicalName + " has been upgraded successfully.", "system");
                     }
                 }
                 catch (CommunicationException)
                 {
-                    Globals.Log.Report(LogType.ERROR, "Failed to upgrade server " + TargetPhysicalName + " due to communication error.", "system");
+                    Globals.Log.Report(LogType.Error, "Failed to upgrade server " + TargetPhysicalName + " due to communication error.", "system");
                     return false;
                 }
                 catch (ServerException x)
                 {
-                    Globals.Log.Report(LogType.ERROR, "Failed to upgrade server " + TargetPhysicalName + " due to an unexpected error.", x, "system");
+                    Globals.Log.Report(LogType.Error, "Failed to upgrade server " + TargetPhysicalName + " due to an unexpected error.", x, "system");
                     return false;
                 }
 
@@ -1549,7 +1549,7 @@ namespace FENROBEX.Client.Winform.Utils
             else if (!string.IsNullOrEmpty(this.ServerPhysicalName))
             {
                 ((SolsaVelServerRecord)this._Components[ServerPhysicalName]).UpgradeDatabase(TargetPhysicalName);
-                Globals.Log.Report(LogType.INFO, "Component " + TargetPhysicalName + " has been upgraded successfully.", "system");
+                Globals.Log.Report(LogType.Info, "Component " + TargetPhysicalName + " has been upgraded successfully.", "system");
                 NotifyItemRepositoryChanged(this, new RepositoryItemEventArgs(TargetPhysicalName, false, false));
 
                 return true;
@@ -1563,17 +1563,17 @@ namespace FENROBEX.Client.Winform.Utils
                     {
                         proxy.UpgradeServer(TargetPhysicalName);
 
-                        Globals.Log.Report(LogType.INFO, "Server " + TargetPhysicalName + " has been upgraded successfully.", "system");
+                        Globals.Log.Report(LogType.Info, "Server " + TargetPhysicalName + " has been upgraded successfully.", "system");
                         NotifyItemRepositoryChanged(this, new RepositoryItemEventArgs(TargetPhysicalName, false, false));
                     }
                 }
                 catch (CommunicationException)
                 {
-                    Globals.Log.Report(LogType.ERROR, "Failed to upgrade server " + TargetPhysicalName + " due to communication error.", "system");
+                    Globals.Log.Report(LogType.Error, "Failed to upgrade server " + TargetPhysicalName + " due to communication error.", "system");
                 }
                 catch (ServerException)
                 {
-                    Globals.Log.Report(LogType.ERROR, "Failed to upgrade server " + TargetPhysicalName + " due to communication error.", "system");
+                    Globals.Log.Report(LogType.Error, "Failed to upgrade server " + TargetPhysicalName + " due to communication error.", "system");
                 }
             }
 
@@ -1600,17 +1600,17 @@ namespace FENROBEX.Client.Winform.Utils
                     {
                         proxy.UpgradeServer(serverPhysicalName);
 
-                        Globals.Log.Report(LogType.INFO, "Server " + serverPhysicalName + " has been upgraded successfully.", "system");
+                        Globals.Log.Report(LogType.Info, "Server " + serverPhysicalName + " has been upgraded successfully.", "system");
                     }
                 }
                 catch (CommunicationException)
                 {
-                    Globals.Log.Report(LogType.ERROR, "Failed to upgrade server " + serverPhysicalName + " due to communication error.", "system");
+                    Globals.Log.Report(LogType.Error, "Failed to upgrade server " + serverPhysicalName + " due to communication error.", "system");
                     return false;
                 }
                 catch (ServerException x)
                 {
-                    Globals.Log.Report(LogType.ERROR, "Failed to upgrade server " + serverPhysicalName + " due to an unexpected error.", x, "system");
+                    Globals.Log.Report(LogType.Error, "Failed to upgrade server " + serverPhysicalName + " due to an unexpected error.", x, "system");
                     return false;
                 }
 
@@ -1672,7 +1672,7 @@ namespace FENROBEX.Client.Winform.Utils
                 if (TryGetComponent(this._ServerPhysicalName, out prevServer))
                 {
                     this._Components.Remove(this._ServerPhysicalName);
-                    Globals.Log.Report(LogType.INFO, "Reseting local server " + this._ServerPhysicalName, "system");
+                    Globals.Log.Report(LogType.Info, "Reseting local server " + this._ServerPhysicalName, "system");
                 }
             }
 
@@ -1710,7 +1710,7 @@ namespace FENROBEX.Client.Winform.Utils
             {
                 if (isSecured)
                 {
-                    if (binding != FENROBEXProxyFactory.Bindings.WSHTTPS)
+                    if (binding != FENROBEXProxyFactory.Bindings.Https)
                     {
                         this.NotifySecurityEnabledWithoutSSL(this.Server.PhysicalName, binding);
                         return true;
@@ -1902,11 +1902,11 @@ namespace FENROBEX.Client.Winform.Utils
             }
             catch (InvalidOperationException x)
             {
-                Globals.Log.Report(LogType.ERROR, "Error occurred while trying to refresh components' general statuses.", x, "system");
+                Globals.Log.Report(LogType.Error, "Error occurred while trying to refresh components' general statuses.", x, "system");
             }
             catch(ArgumentNullException a)
             {
-                Globals.Log.Report(LogType.ERROR, "Error occurred while trying to refresh components' general statuses.", a, "system");
+                Globals.Log.Report(LogType.Error, "Error occurred while trying to refresh components' general statuses.", a, "system");
             }
         }
 
@@ -1978,11 +1978,11 @@ namespace FENROBEX.Client.Winform.Utils
             }
             catch (InvalidOperationException x)
             {
-                Globals.Log.Report(LogType.ERROR, "Error occurred while trying to refresh components' general statuses.", x, "system");
+                Globals.Log.Report(LogType.Error, "Error occurred while trying to refresh components' general statuses.", x, "system");
             }
             catch (ArgumentNullException a)
             {
-                Globals.Log.Report(LogType.ERROR, "Error occurred while trying to refresh components' general statuses.", a, "system");
+                Globals.Log.Report(LogType.Error, "Error occurred while trying to refresh components' general statuses.", a, "system");
             }
         }
 
@@ -2244,7 +2244,7 @@ namespace FENROBEX.Client.Winform.Utils
 
         protected override void OnException(int Op, Exception ex)
         {
-            Globals.Log.Report(LogType.ERROR, "Error in Components Repository", ex, "system");
+            Globals.Log.Report(LogType.Error, "Error in Components Repository", ex, "system");
         }
 
         /// <summary>
@@ -2276,7 +2276,7 @@ namespace FENROBEX.Client.Winform.Utils
             {
                 using (FENROBEXServerProxy proxy = new FENROBEXServerProxy(Server.ServerURL, Server.Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
-                    proxy.eSslPolicyErrors += new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                    proxy.eSslPolicyErrors += new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
 
                     SolsaVelDescriptor descriptor = proxy.CreateNodeWithNewDB(ParentPhysicalName, Username, Password, 
                                                                                   DatabaseType, DatabaseServerName, 
@@ -2287,13 +2287,13 @@ namespace FENROBEX.Client.Winform.Utils
             }
             catch (CommunicationException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A server communication error occurred while trying to create node with new database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A server communication error occurred while trying to create node with new database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
             catch (ServerException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A server error occurred while trying to create node with new database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A server error occurred while trying to create node with new database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
@@ -2309,7 +2309,7 @@ namespace FENROBEX.Client.Winform.Utils
             {
                 using (FENROBEXServerProxy proxy = new FENROBEXServerProxy(Server.ServerURL, Server.Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
-                    proxy.eSslPolicyErrors += new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                    proxy.eSslPolicyErrors += new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
 
                     SolsaVelDescriptor descriptor = proxy.CreateNodeWithExistingDB(ParentPhysicalName, SystemUsername, SystemPassword, PhysicalName,
                                                                                         DatabaseType, DatabaseServerName, DatabaseName,
@@ -2320,18 +2320,18 @@ namespace FENROBEX.Client.Winform.Utils
             }
             catch (ComponentExistsException x)
             {
-                Globals.Log.Report(LogType.ERROR, "Couldn't add node with existing database because it already exists.", x, "system");
+                Globals.Log.Report(LogType.Error, "Couldn't add node with existing database because it already exists.", x, "system");
                 throw;
             }
             catch (CommunicationException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A server communication error occurred while trying to create node with existing database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A server communication error occurred while trying to create node with existing database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
             catch (ServerException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A server error occurred while trying to create node with existing database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A server error occurred while trying to create node with existing database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
@@ -2346,7 +2346,7 @@ namespace FENROBEX.Client.Winform.Utils
             {
                 using (FENROBEXServerProxy proxy = new FENROBEXServerProxy(Server.ServerURL, Server.Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
-                    proxy.eSslPolicyErrors += new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                    proxy.eSslPolicyErrors += new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
 
                     SolsaVelDescriptor descriptor = proxy.CreateSiteWithNewDB(ParentPhysicalName, SystemUsername, SystemPassword,
                                                                                   DatabaseType, DatabaseServerName, DatabaseUserID, DatabasePassword);
@@ -2356,13 +2356,13 @@ namespace FENROBEX.Client.Winform.Utils
             }
             catch (CommunicationException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A server communication error occurred while trying to create site with new database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A server communication error occurred while trying to create site with new database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
             catch (ServerException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A server error occurred while trying to create site with new database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A server error occurred while trying to create site with new database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
@@ -2378,7 +2378,7 @@ namespace FENROBEX.Client.Winform.Utils
             {
                 using (FENROBEXServerProxy proxy = new FENROBEXServerProxy(Server.ServerURL, Server.Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
-                    proxy.eSslPolicyErrors += new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                    proxy.eSslPolicyErrors += new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
 
                     SolsaVelDescriptor descriptor = proxy.CreateSiteWithExistingDB(ParentPhysicalName, SystemUsername, SystemPassword, PhysicalName, 
                                                                                        DatabaseType, DatabaseServerName, DatabaseName, 
@@ -2389,13 +2389,13 @@ namespace FENROBEX.Client.Winform.Utils
             }
             catch (CommunicationException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A server communication error occurred while trying to create site with existing database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A server communication error occurred while trying to create site with existing database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
             catch (ServerException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A server error occurred while trying to create site with existing database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A server error occurred while trying to create site with existing database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
@@ -2421,13 +2421,13 @@ namespace FENROBEX.Client.Winform.Utils
             }
             catch (CommunicationException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A communication error occurred while trying to create server with new database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A communication error occurred while trying to create server with new database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
             catch (ServerException x)
             {
-                Globals.Log.Report(LogType.ERROR, "An error occurred while trying to create server with new database.", x, "system");
+                Globals.Log.Report(LogType.Error, "An error occurred while trying to create server with new database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
@@ -2450,13 +2450,13 @@ namespace FENROBEX.Client.Winform.Utils
             }
             catch (CommunicationException x)
             {
-                Globals.Log.Report(LogType.ERROR, "A communication error occurred while trying to create server with existing database.", x, "system");
+                Globals.Log.Report(LogType.Error, "A communication error occurred while trying to create server with existing database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }
             catch (ServerException x)
             {
-                Globals.Log.Report(LogType.ERROR, "An error occurred while trying to create server with existing database.", x, "system");
+                Globals.Log.Report(LogType.Error, "An error occurred while trying to create server with existing database.", x, "system");
 
                 throw new ComponentCreationFailedException(x);
             }

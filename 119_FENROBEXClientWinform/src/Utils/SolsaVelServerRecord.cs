@@ -7,11 +7,9 @@ using FENROBEX.Server.Common;
 using FENROBEX.DBFramework;
 using FENROBEX.Server.Common.Network.Device;
 using FENROBEX.Server.Common.Server;
-using FENROBEX.Server.Common.EventService;
 using FENROBEX.Server.Common.Security;
 using FENROBEX.Server.Common.NotificationService;
 using FENROBEX.Server.Common.NotificationMessages;
-using FENROBEX.Server.Common.Management;
 using FENROBEX.Server.Common.Server.Log;
 using FENROBEX.Server.Common.Node;
 using FENROBEX.Server.Common.IO;
@@ -19,12 +17,7 @@ using FENROBEX.Server.Common.SolsaVel;
 using LogType = FENROBEX.Logger.LogType;
 using OperationRequestType = FENROBEX.Server.Common.Server.OperationRequestType;
 using System.Diagnostics;
-using FENROBEX.Server.Common.RequestResponse.EventService;
 using FENROBEX.Server.Common.RequestResponse.Node;
-using FENROBEX.Server.Common.RequestResponse.Configuration;
-using FENROBEX.Server.Common.RequestResponse.ClientManagement;
-using FENROBEX.Server.Common.RequestResponse.Management;
-using FENROBEX.Server.Common.RequestResponse.ServiceManagement;
 using FENROBEX.Server.Common.RequestResponse.Server;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
@@ -796,7 +789,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     return _Proxy.CheckIfServerAndClientOnSameMachine(clientAddresses);
                 }
             }
@@ -819,7 +812,7 @@ namespace FENROBEX.Client.Winform.Utils
                 // once.
                 this._ComponentsProxyCache = (FENROBEXServerProxy)GetComponentsProxy();
                 _ComponentsProxyCache.eSslPolicyErrors +=
-                    new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                    new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
 
                 // With no logged-in user, id 0 is sent to the server.
                 if (_UserID.HasValue)
@@ -840,7 +833,7 @@ namespace FENROBEX.Client.Winform.Utils
                 // Over named pipes the call is retried with a new proxy, since the cache was just
                 // cleared. There is no limit on how many times this repeats while the pipe keeps
                 // failing.
-                if (_Binding == FENROBEXProxyFactory.Bindings.NETPIPE)
+                if (_Binding == FENROBEXProxyFactory.Bindings.NamedPipes)
                 {
                     return GetLocalComponents(out parentComponents);
                 }
@@ -875,7 +868,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     string componentName = _Proxy.GetComponentName(physicalName);
                     return componentName;
                 }
@@ -949,7 +942,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     List<FENROBEX.Server.Common.Data.Event.EventBase> events = _Proxy.GetEvents(eventRequest);
                     _IsLastConnectionSuccessful = true;
                     return events;
@@ -986,7 +979,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     List<FENROBEX.Server.Common.Data.Event.EventBase> events = _Proxy.GetComponentEvents(PhysicalName, eventRequest);
                     _IsLastConnectionSuccessful = true;
                     return events;
@@ -1019,7 +1012,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     _Proxy.Ping();
                     this._IsLastConnectionSuccessful = true;
                     this._LastGoodConnection = DateTime.UtcNow;
@@ -1062,7 +1055,7 @@ namespace FENROBEX.Client.Winform.Utils
                     using (var _Proxy = new FENROBEXServerProxy(URL, bind.Value, Globals.SecurityMode, false))
                     {
                         _Proxy.eSslPolicyErrors +=
-                            new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                            new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                         _Proxy.Ping();
                         result = true;
                     }
@@ -1092,7 +1085,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     _Proxy.RemoveComponent(PhysicalName, DeleteDatabase, DeleteBaseDirectory);
                     this._IsLastConnectionSuccessful = true;
                     Globals.Log.Report(LogType.FILE,
@@ -1133,7 +1126,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     // When the target is this server, the update goes through its manager record,
                     // and the proxy opened above is not used.
                     if (PhysicalName == this._PhysicalName)
@@ -1214,7 +1207,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = (FENROBEXServerProxy)GetProxy())
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     var descriptor = _Proxy.AddComponentData(data);
                     // This opens a second proxy to initialise the descriptor the server just
                     // returned. Failures inside InitComponent are logged there and do not change
@@ -1244,7 +1237,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = (FENROBEXServerProxy)GetProxy())
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     _Proxy.InitComponent(component);
                 }
             }
@@ -1265,7 +1258,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     Dictionary<string, string> result = _Proxy.GetComponentData(physicalName);
                     return result;
                 }
@@ -1296,7 +1289,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 { 
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     _Proxy.Upgrade(PhysicalName);
                 }
             }
@@ -1318,7 +1311,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     _Proxy.UpgradeAllComponents();
                 }
             }
@@ -1407,7 +1400,7 @@ namespace FENROBEX.Client.Winform.Utils
             using (var _Proxy = (FENROBEXServerProxy)GetProxy())
             {
                 _Proxy.eSslPolicyErrors +=
-                    new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                    new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                 string filehash = _Proxy.CheckRemoteFileHashByNotification(NotificationID, FileName);
                 return filehash;
             }
@@ -1418,7 +1411,7 @@ namespace FENROBEX.Client.Winform.Utils
             using (var _Proxy = (FENROBEXServerProxy)GetProxy())
             {
                 _Proxy.eSslPolicyErrors +=
-                    new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                    new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                 string filehash = _Proxy.CheckRemoteFileHashByEventID(EventID, FileName);
                 return filehash;
             }
@@ -1521,7 +1514,7 @@ namespace FENROBEX.Client.Winform.Utils
                         {
                             // Subscribing to the event of SSL/TLS policy error
                             _Proxy.eSslPolicyErrors +=
-                                new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                                new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
 
                             status = _Proxy.GetStatus().ToString();
                             _GeneralStatusCache = status;
@@ -1599,7 +1592,7 @@ namespace FENROBEX.Client.Winform.Utils
                 {
                     // Subscribing to the event of SSL/TLS policy error
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     if (_Proxy != null)
                         res = _Proxy.FENROBEXRequest(par);
                 }
@@ -1675,7 +1668,7 @@ namespace FENROBEX.Client.Winform.Utils
                 {
                     // Subscribing to the event of SSL/TLS policy error
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     res = _Proxy.FENROBEXRequest(par);
                 }
             }
@@ -1756,7 +1749,7 @@ namespace FENROBEX.Client.Winform.Utils
                 {
                     // Subscribing to the event of SSL/TLS policy error
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     if (_Proxy != null)
                         res = _Proxy.FENROBEXRequest(par);
                 }
@@ -1880,7 +1873,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     _Proxy.OpenUtilityPort();
                     return true;
                 }
@@ -1906,7 +1899,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     _Proxy.CloseUtilityPort();
                     return true;
                 }
@@ -1932,7 +1925,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (var _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, Globals.IgnoreSSLErrors))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     return _Proxy.IsUtilityPortOpen();
                 }
             }
@@ -2004,7 +1997,7 @@ namespace FENROBEX.Client.Winform.Utils
                 using (FENROBEXServerProxy _Proxy = new FENROBEXServerProxy(this._ServerURL, this._Binding, Globals.SecurityMode, false))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     res = _Proxy.FENROBEXRequest(request);
                 }
             }
@@ -2129,7 +2122,7 @@ namespace FENROBEX.Client.Winform.Utils
                     Globals.SecurityMode, false))
                 {
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     res = _Proxy.FENROBEXRequest(request);
                 }
             }
@@ -2284,7 +2277,7 @@ namespace FENROBEX.Client.Winform.Utils
                 parameters.Add("Notification", notification);
 
                 // Requesting the operation fom the server
-                object opResult = this.RequestOperation(OperationRequestType.DISABLE_NOTIFICATION,
+                object opResult = this.RequestOperation(OperationRequestType.DisableNotification,
                     parameters, 120);
                 return opResult;
             }
@@ -2448,7 +2441,7 @@ namespace FENROBEX.Client.Winform.Utils
                 var parameters = new Dictionary<string, object>();
                 parameters.Add("EnableSecurity", enableSecurity);
 
-                object opResult = this.RequestOperation(OperationRequestType.SET_SECURITY, parameters, 120);
+                object opResult = this.RequestOperation(OperationRequestType.SetSecurity, parameters, 120);
                 // The operation result is cast directly. An "Error" string result makes this throw
                 // InvalidCastException, which is not among the caught exceptions.
                 return (bool)opResult;
@@ -2921,7 +2914,7 @@ namespace FENROBEX.Client.Winform.Utils
                     return false;
                 // The engine is always checked over HTTP through the manager's URL. The
                 // DataSourceType passed is the enum type member, not the local dataSource value.
-                result = FENROBEXRepository.Instance.CheckSQLEngineRunning(manager.ManagerURL, FENROBEXProxyFactory.Bindings.HTTP, engineName,
+                result = FENROBEXRepository.Instance.CheckSQLEngineRunning(manager.ManagerURL, FENROBEXProxyFactory.Bindings.BasicHttp, engineName,
                     DataSourceType, engineUsername, enginePassword);
 
                 if (result)
@@ -3021,7 +3014,7 @@ namespace FENROBEX.Client.Winform.Utils
                 bool found = false;
                 // HTTP is tried first and HTTPS only if HTTP did not report certificates. An
                 // exception on either attempt counts as not found.
-                using (var _proxy = (FENROBEXServerProxy)this.GetProxy(FENROBEXProxyFactory.Bindings.HTTP))
+                using (var _proxy = (FENROBEXServerProxy)this.GetProxy(FENROBEXProxyFactory.Bindings.BasicHttp))
                 {
                     try
                     {
@@ -3033,7 +3026,7 @@ namespace FENROBEX.Client.Winform.Utils
                 }
                 if (!found)
                 {
-                    using (var _proxy = (FENROBEXServerProxy)this.GetProxy(FENROBEXProxyFactory.Bindings.HTTPS))
+                    using (var _proxy = (FENROBEXServerProxy)this.GetProxy(FENROBEXProxyFactory.Bindings.Https))
                     {
                         try
                         {
@@ -3138,7 +3131,7 @@ namespace FENROBEX.Client.Winform.Utils
                 {
                     // Subscribing to the event of SSL/TLS policy error
                     _Proxy.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                     if (_Proxy != null)
                         res = _Proxy.FENROBEXRequest(par);
                 }
@@ -3174,23 +3167,23 @@ namespace FENROBEX.Client.Winform.Utils
         private void ChangeServerURLAndBinding()
         {
             string url = this._ServerURL.ToString();
-            if (this.Binding == FENROBEXProxyFactory.Bindings.HTTP)
+            if (this.Binding == FENROBEXProxyFactory.Bindings.BasicHttp)
             {
-                this.Binding = FENROBEXProxyFactory.Bindings.HTTPS;
+                this.Binding = FENROBEXProxyFactory.Bindings.Https;
                 // This replacement has to happen after the binding is switched and before the URL
                 // is set, so both describe the same transport.
                 url = this._ServerURL.ToString().Replace("http", "https");
                 this.ServerURL = new Uri(url);
             }
-            else if (this.Binding == FENROBEXProxyFactory.Bindings.HTTPS)
+            else if (this.Binding == FENROBEXProxyFactory.Bindings.Https)
             {
-                this.Binding = FENROBEXProxyFactory.Bindings.NETPIPE;
+                this.Binding = FENROBEXProxyFactory.Bindings.NamedPipes;
                 url = this._ServerURL.ToString().Replace("https", "net.pipe");
                 this.ServerURL = new Uri(url);
             }
-            else if (this.Binding == FENROBEXProxyFactory.Bindings.NETPIPE)
+            else if (this.Binding == FENROBEXProxyFactory.Bindings.NamedPipes)
             {
-                this.Binding = FENROBEXProxyFactory.Bindings.HTTP;
+                this.Binding = FENROBEXProxyFactory.Bindings.BasicHttp;
                 url = this._ServerURL.ToString().Replace("net.pipe", "http");
                 this.ServerURL = new Uri(url);
             }
@@ -3525,7 +3518,7 @@ namespace FENROBEX.Client.Winform.Utils
                 Globals.SecurityMode, Globals.IgnoreSSLErrors);
             // Subscribing to the event of SSL/TLS policy error
             _Proxy.eSslPolicyErrors +=
-                new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
             return _Proxy;
         }
 
@@ -3538,11 +3531,11 @@ namespace FENROBEX.Client.Winform.Utils
         protected ISolsaVelBase GetProxy(FENROBEXProxyFactory.Bindings binding)
         {
             Uri uri = null;
-            if (binding == FENROBEXProxyFactory.Bindings.HTTPS)
+            if (binding == FENROBEXProxyFactory.Bindings.Https)
             {
                 uri = new Uri("HTTPS://" + this._ServerURL.Host + this._ServerURL.AbsolutePath) ;
             }
-            else if (binding == FENROBEXProxyFactory.Bindings.HTTP)
+            else if (binding == FENROBEXProxyFactory.Bindings.BasicHttp)
             {
                 uri = new Uri("HTTP://" + this._ServerURL.Host + this._ServerURL.AbsolutePath);
             }
@@ -3551,7 +3544,7 @@ namespace FENROBEX.Client.Winform.Utils
             // Subscribing to the event of SSL/TLS policy error
 
             _Proxy.eSslPolicyErrors +=
-                new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
             return _Proxy;
         }
 
@@ -3568,7 +3561,7 @@ namespace FENROBEX.Client.Winform.Utils
                     // Subscribing to the event of SSL/TLS policy error
 
                     _GeneralStatusProxyCache.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                 }
             }
             return this._GeneralStatusProxyCache;
@@ -3587,7 +3580,7 @@ namespace FENROBEX.Client.Winform.Utils
                     // Subscribing to the event of SSL/TLS policy error
 
                     _ComponentStatusProxyCache.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                 }
             }
             return this._ComponentStatusProxyCache;
@@ -3606,7 +3599,7 @@ namespace FENROBEX.Client.Winform.Utils
                     // Subscribing to the event of SSL/TLS policy error
 
                     _ComponentsProxyCache.eSslPolicyErrors +=
-                        new FENROBEXServerProxy.NotifySslPolicyErrors__delegate(Proxy_eSslPolicyErrors);
+                        new FENROBEXServerProxy.NotifySslPolicyErrorsHandler(Proxy_eSslPolicyErrors);
                 }
             }
             return this._ComponentsProxyCache;

@@ -5,22 +5,18 @@ namespace FENROBEX.Client.Winform.Utils
     using FENROBEX.Logger;
     using FENROBEX.Server.Common;
     using FENROBEX.Server.Common.Data.Event;
-    using FENROBEX.Server.Common.Data.Site;
-    using FENROBEX.Server.Common.Events;
     using FENROBEX.Server.Common.Jobs.EventTriggeredJobs;
     using FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs;
-    using FENROBEX.Server.Common.License;
-    using FENROBEX.Server.Common.Metering;
     using FENROBEX.Server.Common.Node;
     using FENROBEX.Server.Common.SolsaVel;
     using FENROBEX.Server.Common.Proxy;
     using FENROBEX.Server.Common.RequestResponse.Common;
-    using FENROBEX.Server.Common.RequestResponse.Events;
     using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;
     using FENROBEX.Server.Common.RequestResponse.FENROBEXResponseGroup;
     using FENROBEX.Server.Common.RequestResponse.Site;
     using FENROBEX.Server.Common.RequestResponse.Utils;
     using FENROBEX.Server.Common.Site;
+    using OperationRequestType = FENROBEX.Server.Common.Site.OperationRequestType;
     using System.Linq;
     using FENROBEX.Server.Common.Jobs;
     using FENROBEX.Server.Common.Data.Enums;
@@ -1136,31 +1132,31 @@ namespace FENROBEX.Client.Winform.Utils
                 jr.Job.JobName = js.Description;
                 if(js.JobType == "SiteCOMTRADEGeneratorJob")
                 {
-                    jr.Job.JobEnumType = JobWizard.JobType.COMTRADE;
+                    jr.Job.JobEnumType = JobType.COMTRADE;
                 }
                 else if (js.JobType == "SitePQDIFGeneratorJob")
                 {
-                    jr.Job.JobEnumType = JobWizard.JobType.PQDIF;
+                    jr.Job.JobEnumType = JobType.PQDIF;
                 }
                 else if (js.JobType == "SitePQZIPGeneratorJob")
                 {
-                    jr.Job.JobEnumType = JobWizard.JobType.PQZIP;
+                    jr.Job.JobEnumType = JobType.PQZIP;
                 }
                 else if (js.JobType == "SiteNotificationGeneratorJob")
                 {
-                    jr.Job.JobEnumType = JobWizard.JobType.Notification;
+                    jr.Job.JobEnumType = JobType.Notification;
                 }
                 else if (js.JobType == "SiteReportGeneratorJob")
                 {
-                    jr.Job.JobEnumType = JobWizard.JobType.Report;
+                    jr.Job.JobEnumType = JobType.Report;
                 }
                 else if (js.JobType == "SiteDeviceFirmwareAndConfigurationUpdateGeneratorJob")
                 {
-                    jr.Job.JobEnumType = JobWizard.JobType.DeviceFirmwareAndConfigurationUpdate;
+                    jr.Job.JobEnumType = JobType.DeviceFirmwareAndConfigurationUpdate;
                 }
                 else if (js.JobType == "SiteEnergyMeterJob")
                 {
-                    jr.Job.JobEnumType = JobWizard.JobType.Energy;
+                    jr.Job.JobEnumType = JobType.Energy;
                 }
                 // Duplicate job names from the server would make Add throw ArgumentException;
                 // RefreshStatus catches that and marks the status invalid.
@@ -1399,25 +1395,25 @@ namespace FENROBEX.Client.Winform.Utils
             // sent with no JobType entry.
             switch (job.JobEnumType)
             {
-                case JobWizard.JobType.COMTRADE:
+                case JobType.COMTRADE:
                     jobParameters.Add("JobType", Enum.Parse(typeof(JobTypeEnum), "SiteCOMTRADEGeneratorJob"));
                     break;
-                case JobWizard.JobType.PQDIF:
+                case JobType.PQDIF:
                     jobParameters.Add("JobType", Enum.Parse(typeof(JobTypeEnum), "SitePQDIFGeneratorJob"));
                     break;
-                case JobWizard.JobType.PQZIP:
+                case JobType.PQZIP:
                     jobParameters.Add("JobType", Enum.Parse(typeof(JobTypeEnum), "SitePQZIPGeneratorJob"));
                     break;
-                case JobWizard.JobType.Notification:
+                case JobType.Notification:
                     jobParameters.Add("JobType", Enum.Parse(typeof(JobTypeEnum), "SiteNotificationGeneratorJob"));
                     break;
-                case JobWizard.JobType.Report:
+                case JobType.Report:
                     jobParameters.Add("JobType", Enum.Parse(typeof(JobTypeEnum), "SiteReportGeneratorJob"));
                     break;
-                case JobWizard.JobType.DeviceFirmwareAndConfigurationUpdate:
+                case JobType.DeviceFirmwareAndConfigurationUpdate:
                     jobParameters.Add("JobType", Enum.Parse(typeof(JobTypeEnum), "SiteDeviceFirmwareAndConfigurationUpdateGeneratorJob"));
                     break;
-                case JobWizard.JobType.Energy:
+                case JobType.Energy:
                     jobParameters.Add("JobType", Enum.Parse(typeof(JobTypeEnum), "SiteEnergyMeterJob"));
                     break;
             }

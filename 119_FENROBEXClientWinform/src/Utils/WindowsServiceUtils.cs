@@ -70,11 +70,11 @@ namespace FENROBEX.Client.Winform.Utils
         string msg = LanguagePack.Instance.Translate("General_FENROBEXService_ServiceErrorMsg2");
         MessageBox.Show(null, msg, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-        FENROBEX.Client.Winform.Globals.Log.Report(LogType.ERROR, "The FENROBEX service cannot be started, either because it is disabled or because it has no enabled devices associated with it.", ex, "system");    
+        FENROBEX.Client.Winform.Globals.Log.Report(LogType.Error, "The FENROBEX service cannot be started, either because it is disabled or because it has no enabled devices associated with it.", ex, "system");    
       }
       catch
       {
-        FENROBEX.Client.Winform.Globals.Log.Report(LogType.ERROR, "An error occurred while trying to start the PQSCADA service.", "system");    
+        FENROBEX.Client.Winform.Globals.Log.Report(LogType.Error, "An error occurred while trying to start the PQSCADA service.", "system");    
       }
     }
 
@@ -144,11 +144,11 @@ namespace FENROBEX.Client.Winform.Utils
       {
         MessageBox.Show(null, LanguagePack.Instance.Translate("General_FENROBEXService_ServiceErrorMsg"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         result = false;
-        FENROBEX.Client.Winform.Globals.Log.Report(LogType.ERROR, "Cannot stop the FENROBEX service probably due to insufficient user access rights on the machine.", ex, "system");    
+        FENROBEX.Client.Winform.Globals.Log.Report(LogType.Error, "Cannot stop the FENROBEX service probably due to insufficient user access rights on the machine.", ex, "system");    
       }
       catch
       {
-        FENROBEX.Client.Winform.Globals.Log.Report(LogType.ERROR, "An error occurred while trying to stop the PQSCADA service.", "system");    
+        FENROBEX.Client.Winform.Globals.Log.Report(LogType.Error, "An error occurred while trying to stop the PQSCADA service.", "system");    
         result = false;
       }
 
@@ -235,7 +235,7 @@ namespace FENROBEX.Client.Winform.Utils
       }
       catch
       {
-        FENROBEX.Client.Winform.Globals.Log.Report(LogType.ERROR, "An error occurred while trying to start the Windows service " + ServiceName, "system");    
+        FENROBEX.Client.Winform.Globals.Log.Report(LogType.Error, "An error occurred while trying to start the Windows service " + ServiceName, "system");    
       }
     }
 
@@ -284,14 +284,14 @@ namespace FENROBEX.Client.Winform.Utils
 
         MessageBox.Show(null, LanguagePack.Instance.Translate("General_FENROBEXService_ServiceErrorMsg3"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         service.IsFinished = false;
-        FENROBEX.Client.Winform.Globals.Log.Report(LogType.WARNING, "The operation on the FENROBEX service has failed and has reached timeout. Please try again.", "system");
+        FENROBEX.Client.Winform.Globals.Log.Report(LogType.Warning, "The operation on the FENROBEX service has failed and has reached timeout. Please try again.", "system");
         return;
       }
       catch (InvalidOperationException ex)
       {
         MessageBox.Show(null, LanguagePack.Instance.Translate("General_FENROBEXService_ServiceErrorMsg"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         service.IsFinished = false;
-        FENROBEX.Client.Winform.Globals.Log.Report(LogType.ERROR, "Cannot stop the FENROBEX service probably due to insufficient user access rights on the machine.", ex, "system");
+        FENROBEX.Client.Winform.Globals.Log.Report(LogType.Error, "Cannot stop the FENROBEX service probably due to insufficient user access rights on the machine.", ex, "system");
         return;
       }
       catch
@@ -321,7 +321,7 @@ namespace FENROBEX.Client.Winform.Utils
         }
         catch (System.ServiceProcess.TimeoutException)
         {
-          FENROBEX.Client.Winform.Globals.Log.Report(LogType.ERROR, "A timeout was reached while trying to retrieve the Windows service status.", "system");
+          FENROBEX.Client.Winform.Globals.Log.Report(LogType.Error, "A timeout was reached while trying to retrieve the Windows service status.", "system");
         }
         finally
         {

@@ -36,5 +36,10 @@ namespace FENROBEX.Data.Device
       Trying = 9,
       Connecting = 10,
       Ready = 11,
+      Disconnected = 12,
+      ConnectionError = 13,
+      DeviceError = 14,
+      AccessDenied = 15,
+      LicenseError = 16,
     }
 }

@@ -31,6 +31,19 @@ namespace FENROBEX.Data.EnergyModule
       PeakDemand,
 
       [LocalizedDescriptionAttribute("Energy_ParameterType_PowerFactor", "Power Factor")]
-      PowerFactor
+      PowerFactor,
+      // Names the server and other parts use.
+      Charges,
+      Active,
+      Reactive,
+      Apparent,
+      DemandActive,
+      DemandApparent,
+      Charge,
+      ActivePower,
+      EnergyByTOU,
+      Total,
+      Natural,
+      Energy
    }
 }

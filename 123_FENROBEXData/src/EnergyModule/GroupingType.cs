@@ -25,6 +25,23 @@ namespace FENROBEX.Data.EnergyModule
 
 		FeederWithPrameter = 0x5,
 
-		Billing = 0x6
+		Billing = 0x6,
+		// Names the server and other parts use.
+		ByFeeders = 7,
+		ByTime = 8,
+		ByTariffs = 9,
+		ByShifts = 10,
+		Site = 11,
+		Feeders = 12,
+		Loads = 13,
+		ElectricityTariffs = 14,
+		BillingRelatedTariff = 15,
+		Parameters = 16,
+		Day = 17,
+		ChargeParameters = 18,
+		TimeStamp = 19,
+		Total = 20,
+		Component = 21,
+		None = 22
 	}
 }

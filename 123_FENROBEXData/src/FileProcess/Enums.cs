@@ -193,7 +193,8 @@ namespace FENROBEX.Data.FileProcess
 		PartlyFail = 4,
 		// Names the server and other parts use.
 		EndOfStream = 5,
-		SuccessWithWarnings = 6
+		SuccessWithWarnings = 6,
+		FileSignature = 7
 	}
 
 	#endregion // RecordCode

@@ -36,6 +36,8 @@ namespace FENROBEX.Data.License
         Trial,
         Phasor,
         UpPlayer,
-        ServerInstallation
+        ServerInstallation,
+        Undefined,
+        Simulator
     }
 }

@@ -30,6 +30,14 @@ namespace FENROBEX.Data.RecordsContainer
         Range,
         RequestByFilteredEventsCount,
         OnlyEvents,
-        ClassesOnly
+        ClassesOnly,
+        _NormalRequest,
+        LastEventsXAmount,
+        Sync_Only,
+        ComponentsPush,
+        PUSH,
+        ScatterChartAllEvents,
+        MeterEvents,
+        BasicEvent
     }
 }

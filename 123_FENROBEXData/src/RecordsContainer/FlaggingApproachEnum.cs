@@ -24,6 +24,7 @@ namespace FENROBEX.Data.RecordsContainer
         NEW,
         ByUser,
         Current,
-        Deprecated
+        Deprecated,
+        DataFlags
     }
 }

@@ -19,6 +19,8 @@ namespace FENROBEX.Data.RecordsContainer
         TypeIDs,
         Components,
         All,
-        FilterByOwnerType
+        FilterByOwnerType,
+        FilterSelected,
+        UseFilter
     }
 }

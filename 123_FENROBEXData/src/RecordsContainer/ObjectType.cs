@@ -49,6 +49,9 @@ namespace FENROBEX.Data.RecordsContainer
         ComponentAndChildren,
         Object,
         System,
-        ComponentStatus
+        ComponentStatus,
+        LogicalComponent,
+        ConfigurationParameters,
+        SpecificComponent
     }
 }

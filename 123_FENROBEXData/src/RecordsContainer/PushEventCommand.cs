@@ -60,6 +60,18 @@ namespace FENROBEX.Data.RecordsContainer
         RefusedDueToMaxReachedErrorReply = 141,
         RefusedDueLicenseErrorReply = 142,
         RefusedDueClientBelongsToDifferentGroupErrorReply = 143,
+        CloseTrigger = 144,
+        RestartPush = 145,
+        CloseFENROBEX = 146,
+        Sleep = 147,
+        SoundAlarm = 148,
+        WakeUp = 149,
+        Start = 150,
+        CloseOperation = 151,
+        SyncToken = 152,
+        StartPushPostLogin = 153,
+        START_SESSION = 154,
+        READY = 155,
         //---------------------------------------------------------
     }
 }

@@ -67,5 +67,6 @@ namespace FENROBEX.Data.Synchronize
         MakeAngleListFromSinAndCos,
         MakeAngleFromSinAndCos,
         MakeAngleFromSinAndCosDoubleAngle,
+        OverallAvg,
     }
 }

@@ -107,9 +107,9 @@ namespace FENROBEX.Mobile.Core
 
                 { PhaseMeasurementEnum.AG, System.Drawing.Color.Red },
                 { PhaseMeasurementEnum.BG, System.Drawing.Color.Green },
-                { PhaseMeasurementEnum.CG, System.Drawing.Color.Blue },
+                { PhaseMeasurementEnum.Cg, System.Drawing.Color.Blue },
 
-                { PhaseMeasurementEnum.ABC, System.Drawing.Color.DeepPink },
+                { PhaseMeasurementEnum.A_B_C, System.Drawing.Color.DeepPink },
 
                 // G,N and BUS
                 { PhaseMeasurementEnum.G, System.Drawing.Color.Gray },

@@ -25,7 +25,7 @@ namespace FENROBEX.Mobile.Core
             configurations.Add(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.
                 GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.GRP_ComponentConfigurations));
             configurations.Add(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.
-                GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.Name));
+                GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_NAME));
             configurations.Add(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.
                 GetParameterBase(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.ComponentState));
             configurations.Add(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.
@@ -168,7 +168,7 @@ namespace FENROBEX.Mobile.Core
             bool canStart = isUserRefresh ? !_isCurrentlyUserLoadDevices : !_isCurrentlyLoadDevices;
             if (!canStart)
             {
-                return PQZStatus._success;
+                return PQZStatus.OK;
             }
 
             if (isUserRefresh)
@@ -190,7 +190,7 @@ namespace FENROBEX.Mobile.Core
                 if (hasRequest)
                 {
                     var gatewayResult = await GeneralConnectionGateway.SendResponseAsync(eventsRequest, REGULAR_REQUEST_TIMEOUT);
-                    if (gatewayResult.Item2 != PQZStatus._success)
+                    if (gatewayResult.Item2 != PQZStatus.OK)
                     {
                         return gatewayResult.Item2;
                     }
@@ -211,13 +211,13 @@ namespace FENROBEX.Mobile.Core
                         {
                             var timeStamps = new HashSet<long>();
                             var eventsRecord = record as EventsRecord;
-                            if (eventsRecord == null || eventsRecord.Status != PQZStatus._success)
+                            if (eventsRecord == null || eventsRecord.Status != PQZStatus.OK)
                             {
                                 continue;
                             }
 
                             var updateResult = UpdateServerPQEventCollection(compIDsWithEvents, eventsRecord);
-                            if (updateResult.Item2 == PQZStatus._success)
+                            if (updateResult.Item2 == PQZStatus.OK)
                             {
                                 receivedEvents.AddRange(updateResult.Item1);
                             }
@@ -282,7 +282,7 @@ namespace FENROBEX.Mobile.Core
 
                 // An empty result is reported as _notSuccess265 rather than success;
                 // LoadCompsAndEvents treats that status the same as success.
-                return eventsCount == 0 ? PQZStatus._notSuccess265 : PQZStatus._success;
+                return eventsCount == 0 ? PQZStatus._notSuccess265 : PQZStatus.OK;
             }
             catch (Exception e)
             {
@@ -431,7 +431,7 @@ namespace FENROBEX.Mobile.Core
                 }
 
             }
-            return PQZStatus._success;
+            return PQZStatus.OK;
 
         }
         #endregion
@@ -459,7 +459,7 @@ namespace FENROBEX.Mobile.Core
                 compRequest.AddRecord(componentRequest);
                 var compRes = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, compRequest, REGULAR_REQUEST_TIMEOUT);
 
-                if (compRes.Item2 == PQZStatus._success)
+                if (compRes.Item2 == PQZStatus.OK)
                 {
                     // An empty response is an internal error, but a null first record falls
                     // through and is reported as _success.
@@ -471,7 +471,7 @@ namespace FENROBEX.Mobile.Core
                             if (resRecord is ObjectsResponseRecord)
                             {
                                 var orr = resRecord as ObjectsResponseRecord;
-                                if (orr.Status == PQZStatus._success)
+                                if (orr.Status == PQZStatus.OK)
                                 {
                                     // The collection update runs on a worker thread; a non-success
                                     // status from the server ends the load before any events are
@@ -489,13 +489,13 @@ namespace FENROBEX.Mobile.Core
                                 // while any other failure status is returned at once.
                                 switch (status)
                                 {
-                                    case PQZStatus._success:
+                                    case PQZStatus.OK:
                                     case PQZStatus._notSuccess265:
                                         //Load System events
                                         status = await Task.Run(() => LoadSystemEventsFromServer(false));
                                         switch (status)
                                         {
-                                            case PQZStatus._success:
+                                            case PQZStatus.OK:
                                             case PQZStatus._notSuccess265:
                                                 //nothing to do succesfeul
                                                 break;
@@ -531,7 +531,7 @@ namespace FENROBEX.Mobile.Core
             {
                 return PQZStatus._internalError254;
             }
-            return PQZStatus._success;
+            return PQZStatus.OK;
         }
 
         //Regular refresh of the components
@@ -556,7 +556,7 @@ namespace FENROBEX.Mobile.Core
                     ObjectsRequestRecord componentRequest = new ObjectsRequestRecord(null, ObjectType.LogicalComponent, ObjectFilterType.FilterSelected, null, standaloneDataLoggerComponentConfRefresh);
                     compRequest.AddRecord(componentRequest);
                     var compRes = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, compRequest, REGULAR_REQUEST_TIMEOUT);
-                    if (compRes.Item2 == PQZStatus._success)
+                    if (compRes.Item2 == PQZStatus.OK)
                     {
                         ObjectsResponseRecord orr;
                         // Unlike LoadCompsAndEvents, the record count is not checked before
@@ -568,7 +568,7 @@ namespace FENROBEX.Mobile.Core
                             if (resRecord is ObjectsResponseRecord)
                             {
                                 orr = resRecord as ObjectsResponseRecord;
-                                if (orr.Status == PQZStatus._success)
+                                if (orr.Status == PQZStatus.OK)
                                 {
                                     totalCompsNum = await Task.Run(() => UpdateComponentsCollection(orr.ObjectsAndConfigurations));
                                 }
@@ -612,7 +612,7 @@ namespace FENROBEX.Mobile.Core
                     _isCurrentlyUserLoadComps = false;
                 }
             }
-            return PQZStatus._success;
+            return PQZStatus.OK;
         }
 
         //Refresh the PQ events from the server
@@ -639,7 +639,7 @@ namespace FENROBEX.Mobile.Core
                     if (request != null && 0 < request.RecordsCount)
                     {
                         var getPriorityEventsResult = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, request, REGULAR_REQUEST_TIMEOUT);
-                        if (getPriorityEventsResult.Item2 == PQZStatus._success)
+                        if (getPriorityEventsResult.Item2 == PQZStatus.OK)
                         {
                             // Same gating as in LoadDevices: the wait handle must have been set by
                             // the last notification before the PQ event sets are rewritten under
@@ -660,10 +660,10 @@ namespace FENROBEX.Mobile.Core
 
                                     if (record is EventsRecord eventsRecord)
                                     {
-                                        if (eventsRecord.Status == PQZStatus._success)
+                                        if (eventsRecord.Status == PQZStatus.OK)
                                         {
                                             (var newUpdatedRecordsList, var statusToGetRecord) = UpdateServerPQEventCollection(newCompIDSetForEvents, eventsRecord);
-                                            if (statusToGetRecord == PQZStatus._success)
+                                            if (statusToGetRecord == PQZStatus.OK)
                                             {
                                                 newServerMobilePQEventsToShow.AddRange(newUpdatedRecordsList);
                                             }
@@ -765,7 +765,7 @@ namespace FENROBEX.Mobile.Core
                     }
                 }
             }
-            return PQZStatus._success;
+            return PQZStatus.OK;
         }
 
     }

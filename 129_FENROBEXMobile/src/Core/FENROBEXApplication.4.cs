@@ -58,7 +58,7 @@ namespace FENROBEX.Mobile.Core
                     {
                         Tuple<FENROBEXResponse, PQZStatus> response = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, request, REGULAR_REQUEST_TIMEOUT, false);
 
-                        if (response.Item2 == PQZStatus._Success)
+                        if (response.Item2 == PQZStatus.OK)
                         {
                             // WaitOne comes before the write lock, so the lists of added and
                             // removed events stay unchanged until the handle is signalled again;
@@ -88,10 +88,10 @@ namespace FENROBEX.Mobile.Core
                                     // status are skipped, so their components are not put in
                                     // newCompIDSetForEvents and their old events are removed
                                     // below.
-                                    if ((null != eventRecord) && (PQZStatus._Success == eventRecord.Status))
+                                    if ((null != eventRecord) && (PQZStatus.OK == eventRecord.Status))
                                     {
                                         Tuple<List<MobileSystemEvent>, PQZStatus> result = UpdateServerSystemEventCollection(newCompIDSetForEvents, eventRecord);
-                                        if (PQZStatus._Success == result.Item2)
+                                        if (PQZStatus.OK == result.Item2)
                                         {
                                             systemEventList.AddRange(result.Item1);
                                         }
@@ -183,7 +183,7 @@ namespace FENROBEX.Mobile.Core
                 }
                 catch (Exception)
                 {
-                    return PQZStatus._Fail;
+                    return PQZStatus.FAIL;
                 }
                 finally
                 {
@@ -202,7 +202,7 @@ namespace FENROBEX.Mobile.Core
 
             // This is also returned when a load of the same kind was already running and this call
             // did nothing.
-            return PQZStatus._Success;
+            return PQZStatus.OK;
 
 
         }
@@ -299,7 +299,7 @@ namespace FENROBEX.Mobile.Core
                     FENROBEXResponse response = resTuple.Item1;
                     PQZStatus status = resTuple.Item2;
 
-                    if ((null != response) && (PQZStatus._Success == status))
+                    if ((null != response) && (PQZStatus.OK == status))
                     {
                         //Handle response:
                         for (Int32 i = 0; i < response.RecordsCount; i++)
@@ -336,7 +336,7 @@ namespace FENROBEX.Mobile.Core
                                     return errorRecord.Status;
                                 }
 
-                                return PQZStatus._Fail;
+                                return PQZStatus.FAIL;
                             }
                         }
                     }
@@ -370,12 +370,12 @@ namespace FENROBEX.Mobile.Core
             }
             catch (Exception)
             {
-                return PQZStatus._Fail;
+                return PQZStatus.FAIL;
             }
 
 
 
-            return PQZStatus._Success;
+            return PQZStatus.OK;
         }
 
 
@@ -437,7 +437,7 @@ namespace FENROBEX.Mobile.Core
                         FENROBEXResponse response = resTuple.Item1;
                         PQZStatus status = resTuple.Item2;
 
-                        if ((null != response) && (PQZStatus._Success == status))
+                        if ((null != response) && (PQZStatus.OK == status))
                         {
                             // Only record 0 is read because the request holds exactly one
                             // GetEventsRecord.
@@ -475,7 +475,7 @@ namespace FENROBEX.Mobile.Core
                                     return errorRecord.Status;
                                 }
 
-                                return PQZStatus._Fail;
+                                return PQZStatus.FAIL;
                             }
                         }
                         else
@@ -515,7 +515,7 @@ namespace FENROBEX.Mobile.Core
                 }
                 catch (Exception)
                 {
-                    return PQZStatus._Fail;
+                    return PQZStatus.FAIL;
                 }
                 finally
                 {
@@ -523,7 +523,7 @@ namespace FENROBEX.Mobile.Core
                 }
             }
 
-            return PQZStatus._Success;
+            return PQZStatus.OK;
 
 
         }
@@ -590,7 +590,7 @@ namespace FENROBEX.Mobile.Core
                         FENROBEXResponse response = resTuple.Item1;
                         PQZStatus status = resTuple.Item2;
 
-                        if ((null != response) && (PQZStatus._Success == status))
+                        if ((null != response) && (PQZStatus.OK == status))
                         {
                             //Handle response:
 
@@ -626,7 +626,7 @@ namespace FENROBEX.Mobile.Core
                                     return errorRecord.Status;
                                 }
 
-                                return PQZStatus._Fail;
+                                return PQZStatus.FAIL;
                             }
                         }
                         else
@@ -668,7 +668,7 @@ namespace FENROBEX.Mobile.Core
                 }
                 catch (Exception)
                 {
-                    return PQZStatus._Fail;
+                    return PQZStatus.FAIL;
                 }
                 finally
                 {
@@ -676,7 +676,7 @@ namespace FENROBEX.Mobile.Core
                 }
             }
 
-            return PQZStatus._Success;
+            return PQZStatus.OK;
         }
 
         #endregion
@@ -873,7 +873,7 @@ namespace FENROBEX.Mobile.Core
 
             _compPQEvents = newFenroBex;
 
-            return PQZStatus._Success;
+            return PQZStatus.OK;
         }
 
 
@@ -958,7 +958,7 @@ namespace FENROBEX.Mobile.Core
 
             _compSystemEvents = newSE;
 
-            return PQZStatus._Success;
+            return PQZStatus.OK;
         }
 
         #endregion

@@ -218,7 +218,7 @@ namespace FENROBEX.Mobile.Core
 					GetPushEventsRecord gerAdd = new GetPushEventsRecord(null, 0, 0, EventRequestTypeEnum.LastEventsXAmount, 1000, LimitTypeEnum.XAmount, SegmentationTypeEnum.PQEvents, AddOrDelCompFiltersContainer,
 						addOrDeleteCompSesID, PushEventCommand.Start);
 					req.AddRecord(gerAdd);
-					Tuple<PushEventsRecord, PQZStatus> responceRes = FENROBEXCommunicationUtils.SendPushEvents(ServiceURL, req, LONG_PUSH_TIMEOUT);
+					Tuple<PushEventsRecord, PQZStatus> responceRes = FENROBEXCommunicationUtils.SendPushEvents(ServiceURL, req, LONG_PUSH_TIMEOUT, TokenSource.Token);
 
 					// Both success statuses lead to a reload of the device configurations, so
 					// additions and deletions show up in the device collection.
@@ -235,7 +235,7 @@ namespace FENROBEX.Mobile.Core
 
 						List<ConfigurationParameterBase> confsToGet = Instance.GetComponentRefreshConfigurations();
 
-						ObjectsRequestRecord objRecComponents = new ObjectsRequestRecord(null, ObjectType.ConfigurationParameters, ObjectFilterType.No_Filter, null, confsToGet);
+						ObjectsRequestRecord objRecComponents = new ObjectsRequestRecord(null, ObjectType.ConfigurationParameters, ObjectFilterType.NoFilter, null, confsToGet);
 						componentRequest.AddRecord(objRecComponents);
 
 						Tuple<FENROBEXResponse, PQZStatus> responce = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, componentRequest, REGULAR_REQUEST_TIMEOUT, true);
@@ -272,7 +272,7 @@ namespace FENROBEX.Mobile.Core
 					{
 						return responceRes.Item2; // for some reason it`s doesn`t find the status 150: Request, number of type 1, exceed 10 limit per client
 					}
-					else if (responceRes.Item2 == PQZStatus.NoDataAvailable)
+					else if (responceRes.Item2 == PQZStatus.No_Data_Available)
 					{
 						// NoDataAvailable closes this push session. The status is still returned
 						// so the caller can see why.
@@ -322,7 +322,7 @@ namespace FENROBEX.Mobile.Core
 							SegmentationTypeEnum.PQEvents, eventFiltersContainer,
 							PushMobilePQEventsSessionID.Value, PushEventCommand.Start);
 						req.AddRecord(ger);
-						Tuple<PushEventsRecord, PQZStatus> responceRes = FENROBEXCommunicationUtils.SendPushEvents(ServiceURL, req, LONG_PUSH_TIMEOUT);
+						Tuple<PushEventsRecord, PQZStatus> responceRes = FENROBEXCommunicationUtils.SendPushEvents(ServiceURL, req, LONG_PUSH_TIMEOUT, TokenSource.Token);
 
 						if (responceRes.Item2 == PQZStatus.OK)
 						{
@@ -412,7 +412,7 @@ namespace FENROBEX.Mobile.Core
 							}
 							// NoDataAvailable ends the PQ push session before the status is
 							// returned.
-							if (responceRes.Item2 == PQZStatus.NoDataAvailable)
+							if (responceRes.Item2 == PQZStatus.No_Data_Available)
 							{
 								await ClosePushSession(ServiceSessionID, PushSessionTypeEnum.PQEventPush);
 							}
@@ -462,7 +462,7 @@ namespace FENROBEX.Mobile.Core
 							PushSystemEventsSessionID.Value, PushEventCommand.Start);
 						req.AddRecord(ger);
 
-						Tuple<PushEventsRecord, PQZStatus> responceRes = FENROBEXCommunicationUtils.SendPushEvents(ServiceURL, req, LONG_PUSH_TIMEOUT);
+						Tuple<PushEventsRecord, PQZStatus> responceRes = FENROBEXCommunicationUtils.SendPushEvents(ServiceURL, req, LONG_PUSH_TIMEOUT, TokenSource.Token);
 
 						if (responceRes.Item2 == PQZStatus.OK)
 						{
@@ -536,7 +536,7 @@ namespace FENROBEX.Mobile.Core
 								}
 							}
 							// NoDataAvailable ends the system event push session.
-							if (responceRes.Item2 == PQZStatus.NoDataAvailable)
+							if (responceRes.Item2 == PQZStatus.No_Data_Available)
 							{
 								await ClosePushSession(ServiceSessionID, PushSessionTypeEnum.SystemEventPush);
 							}

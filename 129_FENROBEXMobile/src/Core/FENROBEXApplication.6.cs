@@ -164,7 +164,7 @@ namespace FENROBEX.Mobile.Core
                                     // previous value.
                                     if (instantConfRec.Configuration.TryGetConfigurationValue<string>(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Mā_channel_mapping), out channel_mapping_xml))
                                     {
-                                        SystemElectricalMapping.SystemElectricalMappingByTime compElecMapping = XMLSystemElectricalMappingUtils.ReadElectricalMappingMessage(channel_mapping_xml);
+                                        FENROBEX.Data.Configurations.SystemElectricalMapping.SystemElectricalMappingByTime compElecMapping = XMLSystemElectricalMappingUtils.ReadElectricalMappingMessage(channel_mapping_xml);
                                         CompChannelTypeMapping = compElecMapping.ChannelTypeMapping;
 
                                     }
@@ -232,7 +232,7 @@ namespace FENROBEX.Mobile.Core
                                     BaseValue basevalue = prmAndValToSet.MeasurementValue;
                                     if (basevalue != null)
                                     {
-                                        if (basevalue.Type == FENROBEXType.Single)
+                                        if (basevalue.Type == FENROBEXType.REAL4)
                                         {
                                             FENROBEXValue<float> PQSvalueFloat = basevalue as FENROBEXValue<float>;
                                             if (PQSvalueFloat != null && !float.IsNaN(PQSvalueFloat.Value))
@@ -350,7 +350,7 @@ namespace FENROBEX.Mobile.Core
         public async Task<Tuple<BaseDataRecord, PQZStatus>>
             GetBaseData(Guid componentPhysicalName, long startTimeInTicks, long endTimeInTicks, List<MeasurementParameterBase> msrPrmList, GatewayConnectionTypeEnum gatewayConnectionTypeEnum = GatewayConnectionTypeEnum.Binary)
         {
-            GetBaseDataRecord getDataRecord = new GetBaseDataRecord(componentPhysicalName, startTimeInTicks, endTimeInTicks, msrPrmList);
+            GetBaseDataRecord getDataRecord = new GetBaseDataRecord(componentPhysicalName, startTimeInTicks, endTimeInTicks, msrPrmList, CalculationTypeEnum.AUTOMATIC);
             Guid sessionId = Guid.NewGuid();
             if (GeneralConnectionGateway.SessionID.HasValue)
             {

@@ -496,13 +496,13 @@ namespace FENROBEX.Mobile.Core
                             // Neutral voltage maps to the N-to-abc measurement.
                             phase = PhaseMeasurementEnum.Nabc;
                             break;
-                        case EventsPhasesEnum.AB:
+                        case EventsPhasesEnum.PH12:
                             phase = PhaseMeasurementEnum.AB;
                             break;
-                        case EventsPhasesEnum.BC:
+                        case EventsPhasesEnum.PH23:
                             phase = PhaseMeasurementEnum.BC;
                             break;
-                        case EventsPhasesEnum.CA:
+                        case EventsPhasesEnum.PH31:
                             phase = PhaseMeasurementEnum.CA;
                             break;
                         default:
@@ -538,13 +538,13 @@ namespace FENROBEX.Mobile.Core
                             case EventsPhasesEnum.N:
                                 phase = PhaseMeasurementEnum.InIn;
                                 break;
-                            case EventsPhasesEnum.AB:
+                            case EventsPhasesEnum.PH12:
                                 phase = PhaseMeasurementEnum.InIab;
                                 break;
-                            case EventsPhasesEnum.BC:
+                            case EventsPhasesEnum.PH23:
                                 phase = PhaseMeasurementEnum.InIbc;
                                 break;
-                            case EventsPhasesEnum.CA:
+                            case EventsPhasesEnum.PH31:
                                 phase = PhaseMeasurementEnum.InIca;
                                 break;
                             default:

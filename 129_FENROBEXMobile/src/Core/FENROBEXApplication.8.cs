@@ -33,8 +33,8 @@ namespace FENROBEX.Mobile.Core
                 case EventClass.RmsSurge:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.Rms,
-                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.Rms));
+                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.RMS,
+                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.RMS));
                         parametersList.Add(standardParameter);
                     }
                     return parametersList;
@@ -43,18 +43,18 @@ namespace FENROBEX.Mobile.Core
                 case EventClass.RmsInterruption:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.Rms,
-                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.Rms));
+                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.RMS,
+                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.RMS));
                         parametersList.Add(standardParameter);
                     }
                     return parametersList;
 
-                case EventClass.RapidVoltageChange:
+                case EventClass.Rapid_Voltage_Change:
                 case EventClass.VoltageFluctuation:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.Rms,
-                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.Rms));
+                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.RMS,
+                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.RMS));
                         parametersList.Add(standardParameter);
                     }
                     return parametersList;
@@ -107,8 +107,8 @@ namespace FENROBEX.Mobile.Core
                 case EventClass.SignalingEventFrequencyChange:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.Rms,
-                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.Rms));
+                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.RMS,
+                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.RMS));
 
                         parametersList.Add(standardParameter);
                     }
@@ -158,8 +158,8 @@ namespace FENROBEX.Mobile.Core
                 case EventClass.QVVU_Duration_In_Percentage_Of_Voltage:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.Rms,
-                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.Rms));
+                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.RMS,
+                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.RMS));
                         parametersList.Add(standardParameter);
                     }
                     return parametersList;
@@ -168,7 +168,7 @@ namespace FENROBEX.Mobile.Core
                 default:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.Rms, syncInterval, CalculationBase.MinMaxRms, quantityList[i], AvgCalculationType.NotAvailable);
+                        standardParameter = new ChannelMeasurementParameter((uint)chNum, Group.RMS, syncInterval, CalculationBase.MinMaxRms, quantityList[i], AvgCalculationType.NotAvailable);
                         parametersList.Add(standardParameter);
                     }
                     return parametersList;
@@ -189,7 +189,7 @@ namespace FENROBEX.Mobile.Core
                 case EventClass.RmsSurge:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.Rms,
+                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.RMS,
                             syncInterval, CalculationBase.MinMaxRms, quantityList[i], AvgCalculationType.NotAvailable));
                     }
                     return parametersList;
@@ -198,16 +198,16 @@ namespace FENROBEX.Mobile.Core
                 case EventClass.RmsInterruption:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.Rms,
+                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.RMS,
                             syncInterval, CalculationBase.MinMaxRms, quantityList[i], AvgCalculationType.NotAvailable));
                     }
                     return parametersList;
 
-                case EventClass.RapidVoltageChange:
+                case EventClass.Rapid_Voltage_Change:
                 case EventClass.VoltageFluctuation:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.Rms,
+                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.RMS,
                             syncInterval, CalculationBase.MinMaxRms, quantityList[i], AvgCalculationType.NotAvailable));
                     }
                     return parametersList;
@@ -261,8 +261,8 @@ namespace FENROBEX.Mobile.Core
                 case EventClass.SignalingEventFrequencyChange:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.Rms,
-                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.Rms)));
+                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.RMS,
+                            syncInterval, CalculationBase.MinMaxRms, quantityList[i], MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(Group.RMS)));
                     }
                     return parametersList;
 
@@ -309,7 +309,7 @@ namespace FENROBEX.Mobile.Core
                     {
                         // Uses no averaging even though the class is listed separately, which
                         // makes it identical to the default case.
-                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.Rms,
+                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.RMS,
                              syncInterval, CalculationBase.MinMaxRms, quantityList[i], AvgCalculationType.NotAvailable));
                     }
                     return parametersList;
@@ -317,7 +317,7 @@ namespace FENROBEX.Mobile.Core
                 default:
                     for (int i = 0; i < quantityList.Count; i++)
                     {
-                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.Rms,
+                        parametersList.Add(new NetworkFeederMeasurementParameter(0, 0, feederNum, phaseMeasurementEnum, Group.RMS,
                              syncInterval, CalculationBase.MinMaxRms, quantityList[i], AvgCalculationType.NotAvailable));
                     }
                     return parametersList;

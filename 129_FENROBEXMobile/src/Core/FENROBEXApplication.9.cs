@@ -72,19 +72,19 @@ namespace FENROBEX.Mobile.Core
         private static Color GetDefaultSeriesColor(ChannelMeasurementParameter msrPrm)
         {
             //channel - phase A
-            if (new byte[] { 01, 05, 12, 15 }.Contains(msrPrm.ChannelNumber))
+            if (new uint[] { 01, 05, 12, 15 }.Contains(msrPrm.ChannelNumber))
                 return PHASE_TO_SERIES_COLOR_MAP[PhaseMeasurementEnum.A];
 
             //channel - phase B
-            if (new byte[] { 02, 06, 13, 16 }.Contains(msrPrm.ChannelNumber))
+            if (new uint[] { 02, 06, 13, 16 }.Contains(msrPrm.ChannelNumber))
                 return PHASE_TO_SERIES_COLOR_MAP[PhaseMeasurementEnum.B];
 
             //channel - phase C
-            if (new byte[] { 3, 7, 14, 17 }.Contains(msrPrm.ChannelNumber))
+            if (new uint[] { 3, 7, 14, 17 }.Contains(msrPrm.ChannelNumber))
                 return PHASE_TO_SERIES_COLOR_MAP[PhaseMeasurementEnum.C];
 
             //channel - phase N, for channel 4, 8
-            if (new byte[] { 04, 08 }.Contains(msrPrm.ChannelNumber))
+            if (new uint[] { 04, 08 }.Contains(msrPrm.ChannelNumber))
                 return PHASE_TO_SERIES_COLOR_MAP[PhaseMeasurementEnum.N];
             else
                 return GetSeriesColorNotInMap();

@@ -119,8 +119,8 @@ namespace FENROBEX.Mobile.Core
             {PhaseMeasurementEnum.B, Color.FromArgb(255, 88, 182, 85)},
             {PhaseMeasurementEnum.C, Color.FromArgb(255, 211, 67, 67)},
 
-            {PhaseMeasurementEnum.ALL, Color.Red},
-            {PhaseMeasurementEnum.NONE, Color.Red},
+            {PhaseMeasurementEnum.all, Color.Red},
+            {PhaseMeasurementEnum.None, Color.Red},
 
             {PhaseMeasurementEnum.N, Color.FromArgb(255, 52, 68, 68)},
             {PhaseMeasurementEnum.G, Color.FromArgb(255, 116, 164, 128)},
@@ -305,7 +305,7 @@ namespace FENROBEX.Mobile.Core
                 }
                 else // default Y M D
                 {
-                    retDateFormat = DateOrderEnum.YearMonthDay;
+                    retDateFormat = DateOrderEnum.YearFirst;
                 }
             }
             else

@@ -377,7 +377,7 @@ namespace FENROBEX.Mobile.Core
                 {
                     var request = new ConfigurationParameterAndValueContainer();
                     request.AddParamWithValue<string>(SessionSettings.SessionID, oldSession.Value.ToString());
-                    var opRecord = new OperationRequestRecord(null, OperationType.CloseSession, request);
+                    var opRecord = new OperationRequestRecord(null, OperationType.CLOSE_SESSION, request);
 
                     var recordsContainer = new FENROBEXRequest(Guid.NewGuid(), oldSession.Value);
                     recordsContainer.AddRecord(opRecord);
@@ -385,19 +385,19 @@ namespace FENROBEX.Mobile.Core
                     //push close
                     if (PushMobilePQEventsSessionID != null)
                     {
-                        var record = new GetPushEventsRecord(null, 0, 0, (uint)PushMobilePQEventsSessionID, (uint)PushEventCommand.CloseOperation);
+                        var record = new GetPushEventsRecord(null, 0, 0, (uint)PushMobilePQEventsSessionID, PushEventCommand.CloseOperation);
                         recordsContainer.AddRecord(record);
                     }
 
                     if (PushSystemEventsSessionID != null)
                     {
-                        var record = new GetPushEventsRecord(null, 0, 0, (uint)PushSystemEventsSessionID, (uint)PushEventCommand.CloseOperation);
+                        var record = new GetPushEventsRecord(null, 0, 0, (uint)PushSystemEventsSessionID, PushEventCommand.CloseOperation);
                         recordsContainer.AddRecord(record);
                     }
 
                     if (PushDeleteOrNewCompsSessionID != null)
                     {
-                        var record = new GetPushEventsRecord(null, 0, 0, (uint)PushDeleteOrNewCompsSessionID, (uint)PushEventCommand.CloseOperation);
+                        var record = new GetPushEventsRecord(null, 0, 0, (uint)PushDeleteOrNewCompsSessionID, PushEventCommand.CloseOperation);
                         recordsContainer.AddRecord(record);
                     }
 
@@ -465,7 +465,7 @@ namespace FENROBEX.Mobile.Core
                         }
                     }
 
-                    var record = new GetPushEventsRecord(null, 0, 0, sessiondId, (uint)PushEventCommand.CloseOperation);
+                    var record = new GetPushEventsRecord(null, 0, 0, sessiondId, PushEventCommand.CloseOperation);
                     recordsContainer.AddRecord(record);
 
                     var resultResponse = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, recordsContainer, CLOSE_SESSION_TIMEOUT, false);
@@ -493,7 +493,7 @@ namespace FENROBEX.Mobile.Core
         {
             if (sessionID != null)
             {
-                var record = new GetPushEventsRecord(null, 0, 0, (uint)sessionID, (uint)PushEventCommand.CloseOperation);
+                var record = new GetPushEventsRecord(null, 0, 0, (uint)sessionID, PushEventCommand.CloseOperation);
 
                 var recordsContainer = new FENROBEXRequest();
                 recordsContainer.AddRecord(record);

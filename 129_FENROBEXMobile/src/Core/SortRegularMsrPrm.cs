@@ -31,11 +31,11 @@ namespace FENROBEX.Mobile.Core
                 else
                 {
 
-                    if (x.Quantity == QuantityEnum.cumulative_rms && y.Quantity == QuantityEnum.rms)
+                    if (x.Quantity == QuantityEnum.cumulative_rms && y.Quantity == QuantityEnum.RMS)
                     {
                         return 1;
                     }
-                    else if (x.Quantity == QuantityEnum.rms && y.Quantity == QuantityEnum.cumulative_rms)
+                    else if (x.Quantity == QuantityEnum.RMS && y.Quantity == QuantityEnum.cumulative_rms)
                     {
                         return -1;
                     }
@@ -67,11 +67,11 @@ namespace FENROBEX.Mobile.Core
             else
             {
 
-                if (x.Quantity == QuantityEnum.cumulative_rms && y.Quantity == QuantityEnum.rms)
+                if (x.Quantity == QuantityEnum.cumulative_rms && y.Quantity == QuantityEnum.RMS)
                 {
                     return 1;
                 }
-                else if (x.Quantity == QuantityEnum.rms && y.Quantity == QuantityEnum.cumulative_rms)
+                else if (x.Quantity == QuantityEnum.RMS && y.Quantity == QuantityEnum.cumulative_rms)
                 {
                     return -1;
                 }

@@ -31,7 +31,7 @@ namespace FENROBEX.Mobile.Data
             {
                 switch (topologyType)
                 {
-                    case TopologyEnum.MonoPhase:
+                    case TopologyEnum.MONOPHASE:
                         row = new TableMsrPrmGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", "");
                         gridSelectionRows.Add(row);
                         row = new TableMsrPrmGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", "");
@@ -115,7 +115,7 @@ namespace FENROBEX.Mobile.Data
             {
                 switch (topologyType)
                 {
-                    case TopologyEnum.MonoPhase:
+                    case TopologyEnum.MONOPHASE:
                         // The `1 + ""` concatenation turns the number into the label "1". Power
                         // rows are labelled by phase number, with a "Total" row last in the
                         // three-phase layouts.
@@ -161,7 +161,7 @@ namespace FENROBEX.Mobile.Data
                 {
                     // The power factor rows are built with one fewer blank cell than the power
                     // rows, so these two views have different column counts.
-                    case TopologyEnum.MonoPhase:
+                    case TopologyEnum.MONOPHASE:
                         row = new TablePowerFactorGridRow(1 + "", "", "");
                         gridSelectionRows.Add(row);
                         break;
@@ -198,7 +198,7 @@ namespace FENROBEX.Mobile.Data
             {
                 switch (topologyType)
                 {
-                    case TopologyEnum.MonoPhase:
+                    case TopologyEnum.MONOPHASE:
                         // There are 25 harmonic rows, labelled H1 to H25, with H1 first.
                         // Single-phase layouts use the one-value row type.
                         for (int i = 1; i <= 25; i++)
@@ -242,7 +242,7 @@ namespace FENROBEX.Mobile.Data
             {
                 switch (topologyType)
                 {
-                    case TopologyEnum.MonoPhase:
+                    case TopologyEnum.MONOPHASE:
                         // Each phasor row carries its series colour from PHASOR_SERIES_COLOR, so
                         // the table row matches its trace in the phasor plot. In the voltage-only
                         // view, indexes 0 to 2 go to phases A, B and C in order.
@@ -278,7 +278,7 @@ namespace FENROBEX.Mobile.Data
             {
                 switch (topologyType)
                 {
-                    case TopologyEnum.MonoPhase:
+                    case TopologyEnum.MONOPHASE:
                         // In the current-only view, currents reuse colour indexes 0 to 2. The same
                         // phase therefore has the same colour as its voltage has in the
                         // voltage-only view.
@@ -341,7 +341,7 @@ namespace FENROBEX.Mobile.Data
                     // 5, so no voltage and current share a colour. Even the single-phase case
                     // reads index 3, so PHASOR_SERIES_COLOR must hold at least six entries for any
                     // combined view.
-                    case TopologyEnum.MonoPhase:
+                    case TopologyEnum.MONOPHASE:
                         row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphLineVoltage), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[0]));
                         gridSelectionRows.Add(row);
                         row = new TablePhasorGridRow(EnumHelper.Description(PhaseMeasurementEnum.AphEffectiveCurrent), "", "", FENROBEXApplication.ToNativeColor(FENROBEXApplication.PHASOR_SERIES_COLOR[3]));

@@ -380,7 +380,7 @@ namespace FENROBEX.Mobile.Data
                                         if (!float.IsNaN(fenrobexValue.Value))
                                         {
                                             ElectricalParamTypeEnum electricalParamType;
-                                            string unitsDescription = MsrPrmTranslator.GetNetFeederMsrPrmUnits(msrPrmList[i], out electricalParamType);
+                                            string unitsDescription = GetNetFeederMsrPrmUnits(msrPrmList[i], out electricalParamType);
 
                                             float multFactor = FENROBEXApplication.Instance.GeneralConnectionGateway.GetMultFactor(electricalParamType);
 

@@ -40,7 +40,7 @@ namespace FENROBEX.Mobile.Data
             if(isTemporarilyAddVoltFirstPhaseMsrPrm)
             {
                 Group groupId = Group.INSTANTANEOUSAVGRMS;
-                SyncInterval intervalId = new SyncInterval(IntervalSynchronized.NONE);
+                SyncInterval intervalId = new SyncInterval(IntervalSynchronized.none);
                 CalculationBase calcBaseId = CalculationBase.HUNDRED;
                 PhaseMeasurementEnum phase = PhaseMeasurementEnum.A;
                 // Topologies not listed here keep phase A.
@@ -58,7 +58,7 @@ namespace FENROBEX.Mobile.Data
                         break;
                 }
 
-                refMsrPrm = new NetworkFeederMeasurementParameter(0, 0, feederID, phase, groupId, intervalId, calcBaseId, QuantityEnum.VOLTAGE, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(groupId), 1);
+                refMsrPrm = new NetworkFeederMeasurementParameter(0, 0, feederID, phase, groupId, intervalId, calcBaseId, QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(groupId), 1);
                 msrPrmList.Add(refMsrPrm);
             }
 
@@ -297,7 +297,7 @@ namespace FENROBEX.Mobile.Data
                                 valuePowerPrefixForChart = valuePowerPrefixForChart + unit;
 
 
-                                multiplyDataBy = FENROBEXApplication.GetMultiplyFactor("", valuePower);
+                                multiplyDataBy = FENROBEXApplication.GetMultiplyFactor("", valuePower, "%");
                                 maxDataValue = maxDataValue * (float)multiplyDataBy;
                                 minDataValue = minDataValue * (float)multiplyDataBy;
                             }

@@ -51,7 +51,7 @@ namespace FENROBEX.Mobile.Data
                         // InitAvgCalculationTypeAccordingToGroup throughout this method. Changing
                         // one without the other would pair a parameter with another group's
                         // averaging type.
-                        prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                        prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                          group, new SyncInterval(IntervalSynchronized.fskEdge5min_15min), CalculationBase.SPACIAL_CAlCULATE,
                          QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                         msrPrms.Add(prm);
@@ -67,15 +67,15 @@ namespace FENROBEX.Mobile.Data
                     case TopologyEnum.Commercial3P3WToF:
                         // Voltages A, B, C and N come first, then currents IA, IB, IC and IN. The
                         // list keeps that order, so the first current is at index 4.
-                        prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                        prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                          group, new SyncInterval(IntervalSynchronized.fskEdge5min_15min), CalculationBase.SPACIAL_CAlCULATE,
                          QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                         msrPrms.Add(prm);
-                        prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                        prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                          group, new SyncInterval(IntervalSynchronized.fskEdge5min_15min), CalculationBase.SPACIAL_CAlCULATE,
                          QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                         msrPrms.Add(prm);
-                        prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                        prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                          group, new SyncInterval(IntervalSynchronized.fskEdge5min_15min), CalculationBase.SPACIAL_CAlCULATE,
                          QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                         msrPrms.Add(prm);
@@ -368,7 +368,7 @@ namespace FENROBEX.Mobile.Data
                         // PSR gives 25 entries, all for Phase_A, in index order.
                         for (int i = 1; i <= 25; i++)
                         {
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), i);
                             msrPrms.Add(prm);
@@ -382,15 +382,15 @@ namespace FENROBEX.Mobile.Data
                         // harmonic 5 of B is at 13.
                         for (int i = 1; i <= 25; i++)
                         {
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), i);
                             msrPrms.Add(prm);
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), i);
                             msrPrms.Add(prm);
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), i);
                             msrPrms.Add(prm);
@@ -563,7 +563,7 @@ namespace FENROBEX.Mobile.Data
                     {
                         case TopologyEnum.PSR:
                             // PSR gives a single entry, Phase_A.
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                             msrPrms.Add(prm);
@@ -572,15 +572,15 @@ namespace FENROBEX.Mobile.Data
                         case TopologyEnum.Commercial3P3WToD:
                         case TopologyEnum.Commercial3P3WToF:
                             // Commercial gives A, B and C, 3 entries.
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                             msrPrms.Add(prm);
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                             msrPrms.Add(prm);
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                             msrPrms.Add(prm);
@@ -637,14 +637,14 @@ namespace FENROBEX.Mobile.Data
                         switch (topologyType)
                         {
                             case TopologyEnum.PSR:
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
                                 // The phasePower entry is built without a harmonic index argument.
                                 // Only its Harmonics partner passes 1.
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2));
                                 msrPrms.Add(prm);
@@ -653,32 +653,32 @@ namespace FENROBEX.Mobile.Data
                             case TopologyEnum.Commercial3P3WToF:
                                 // Pairs run A, B, C, so the Harmonics entries are at even indices
                                 // 0, 2 and 4 and the phasePower entries at 1, 3 and 5.
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2));
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2));
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2));
                                 msrPrms.Add(prm);
@@ -752,46 +752,46 @@ namespace FENROBEX.Mobile.Data
                         switch (topologyType)
                         {
                             case TopologyEnum.PSR:
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
                                 // Both entries of each pair pass index 1. Only the group, and so
                                 // the averaging type, tells them apart.
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2), 1);
                                 msrPrms.Add(prm);
                                 break;
                             case TopologyEnum.Commercial3P3WToD:
                             case TopologyEnum.Commercial3P3WToF:
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2), 1);
                                 msrPrms.Add(prm);
@@ -1188,7 +1188,7 @@ namespace FENROBEX.Mobile.Data
                     {
                         case TopologyEnum.PSR:
                             // PSR gives A then IA, 2 entries, with the current at index 1.
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                             msrPrms.Add(prm);
@@ -1202,15 +1202,15 @@ namespace FENROBEX.Mobile.Data
                         case TopologyEnum.Commercial3P3WToF:
                             // Commercial gives A, B and C, then IA, IB and IC: 6 entries, with the
                             // currents starting at index 3.
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                             msrPrms.Add(prm);
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                             msrPrms.Add(prm);
-                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                            prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                              group, syncInterval, calculateBase,
                              QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group));
                             msrPrms.Add(prm);
@@ -1322,12 +1322,12 @@ namespace FENROBEX.Mobile.Data
                             case TopologyEnum.PSR:
                                 // PSR gives an A pair then an IA pair: 4 entries, with the current
                                 // pair at indices 2 and 3.
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2));
                                 msrPrms.Add(prm);
@@ -1346,32 +1346,32 @@ namespace FENROBEX.Mobile.Data
                             case TopologyEnum.Commercial3P3WToF:
                                 // Commercial gives six pairs, A, B and C then IA, IB and IC: 12
                                 // entries, with the current pairs starting at index 6.
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2));
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2));
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2));
                                 msrPrms.Add(prm);
@@ -1516,12 +1516,12 @@ namespace FENROBEX.Mobile.Data
                         {
                             case TopologyEnum.PSR:
                                 // PSR gives an A pair then an IA pair: 4 entries.
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2), 1);
                                 msrPrms.Add(prm);
@@ -1541,32 +1541,32 @@ namespace FENROBEX.Mobile.Data
                             case TopologyEnum.Commercial3P3WToF:
                                 // Commercial gives 12 entries: voltage pairs A, B and C, then
                                 // current pairs IA, IB and IC.
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_A,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseA,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_B,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseB,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                                  group, syncInterval, calculateBase,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), 1);
                                 msrPrms.Add(prm);
 
-                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.Phase_C,
+                                prm = new NetworkFeederMeasurementParameter(0, 0, feederNum, PhaseMeasurementEnum.PhaseC,
                                  group2, syncInterval2, calculateBase2,
                                  QuantityEnum.Prm, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group2), 1);
                                 msrPrms.Add(prm);

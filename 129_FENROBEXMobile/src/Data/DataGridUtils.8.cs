@@ -19,7 +19,7 @@ namespace FENROBEX.Mobile.Data
             // and the default calculation base. Only the phase changes from one entry to the next.
             Group waveformGroup = Group.MSR_RAW;
             SyncInterval syncInterval = new SyncInterval(IntervalSynchronized.MIN_REAL_TIME);
-            CalculationBase calculationBase = CalculationBase.DEFAULT;
+            CalculationBase calculationBase = CalculationBase.Default;
 
             NetworkFeederMeasurementParameter prm;
             // The averaging type is derived from the raw-waveform group, so every parameter built
@@ -34,35 +34,35 @@ namespace FENROBEX.Mobile.Data
             {
                 case TopologyEnum.Topology1P2W:
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.AN, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.AN, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     voltMsrPrms.Add(prm);
                     break;
                 case TopologyEnum.Topology3P3W:
                 case TopologyEnum.Topology3P4W:
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.AN, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.AN, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     voltMsrPrms.Add(prm);
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.BN, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.BN, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     voltMsrPrms.Add(prm);
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.CN, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.CN, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     voltMsrPrms.Add(prm);
                     break;
                 case TopologyEnum.Single1P2W:
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.AG0, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.AG0, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     voltMsrPrms.Add(prm);
                     break;
                 case TopologyEnum.Single1P3WUD:
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.AG0, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.AG0, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     voltMsrPrms.Add(prm);
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.BG1, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.BG1, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     voltMsrPrms.Add(prm);
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.CG2, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.CG2, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     voltMsrPrms.Add(prm);
                     break;
             }
@@ -97,35 +97,35 @@ namespace FENROBEX.Mobile.Data
             {
                 case TopologyEnum.Topology1P2W:
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.NEUTRAL, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.Neutral, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     currentMsrPrms.Add(prm);
                     break;
                 case TopologyEnum.Topology3P3W:
                 case TopologyEnum.Topology3P4W:
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.NEUTRAL, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.Neutral, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     currentMsrPrms.Add(prm);
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.NEUTRAL1, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.NEUTRAL1, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     currentMsrPrms.Add(prm);
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.NEUTRAL2, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.NEUTRAL2, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     currentMsrPrms.Add(prm);
                     break;
                 case TopologyEnum.Single1P2W:
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.N0G0, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.N0G0, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     currentMsrPrms.Add(prm);
                     break;
                 case TopologyEnum.Single1P3WUD:
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.N0G0, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.N0G0, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     currentMsrPrms.Add(prm);
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.N1G1, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.N1G1, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     currentMsrPrms.Add(prm);
                     prm = new NetworkFeederMeasurementParameter(0, 0, feederNum,
-                        PhaseMeasurementEnum.N2G2, waveformGroup, syncInterval, calculationBase, QuantityEnum.VOLT, calculationType);
+                        PhaseMeasurementEnum.N2G2, waveformGroup, syncInterval, calculationBase, QuantityEnum.Volt, calculationType);
                     currentMsrPrms.Add(prm);
                     break;
             }
@@ -169,7 +169,7 @@ namespace FENROBEX.Mobile.Data
                     case PhaseMeasurementEnum.CG2:
                         collectionWav = seriesList[2];
                         break;
-                    case PhaseMeasurementEnum.NEUTRAL:
+                    case PhaseMeasurementEnum.Neutral:
                     case PhaseMeasurementEnum.N0G0:
                         collectionWav = seriesList[0];
                         break;

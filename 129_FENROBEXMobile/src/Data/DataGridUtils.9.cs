@@ -26,14 +26,14 @@ namespace FENROBEX.Mobile.Data
             if (!isDifferentialCurrentExist)
             {
                 if (topologyType == TopologyEnum.Aron)
-                    topologyType = TopologyEnum.MonoPhase;
+                    topologyType = TopologyEnum.MONOPHASE;
                 else if (topologyType == TopologyEnum.OpenDelta)
                     topologyType = TopologyEnum.ThreePhaseOpenDelta;
             }
 
-            if (topologyType == TopologyEnum.ThreePhaseOpenDelta || topologyType == TopologyEnum.ThreePhaseWye || topologyType == TopologyEnum.MonoPhase)
+            if (topologyType == TopologyEnum.ThreePhaseOpenDelta || topologyType == TopologyEnum.WYE || topologyType == TopologyEnum.MONOPHASE)
             {
-                if (topologyType == TopologyEnum.MonoPhase)
+                if (topologyType == TopologyEnum.MONOPHASE)
                 {
                     // A single-phase layout has only one current, so boxes 2 and 3 are ignored and
                     // only box 1 decides between L1 and nothing.
@@ -214,7 +214,7 @@ namespace FENROBEX.Mobile.Data
         {
             switch (topologyType)
             {
-                case TopologyEnum.MonoPhase:
+                case TopologyEnum.MONOPHASE:
                     {
                         // Single phase: one L1N parameter per harmonic, so the example above adds
                         // five parameters.
@@ -224,14 +224,14 @@ namespace FENROBEX.Mobile.Data
                             // type is derived from the group. Only the phase and harmonic number
                             // differ between the parameters built in this method.
                             MeasurementParameterBase msrPrm = new NetworkFeederMeasurementParameter(
-                                ProductID: 0, DeviceNum: 0, feederNum, PhaseMeasurementEnum.L1N, group, syncInterval, calcBase,
+                                srcNumber: 0, networkNumber: 0, feederNum, PhaseMeasurementEnum.L1N, group, syncInterval, calcBase,
                                 QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), harmonicNum);
                             msrPrmList.Add(msrPrm);
                             harmonicNum += incrementBy;
                         }
                     }
                     break;
-                case TopologyEnum.ThreePhaseWye:
+                case TopologyEnum.WYE:
                 case TopologyEnum.ThreePhaseOpenDelta:
                     {
                         // Wye and three-phase open delta: L1N, L2N and L3N for each harmonic,
@@ -240,15 +240,15 @@ namespace FENROBEX.Mobile.Data
                         while (harmonicNum <= maxHarmonicNum)
                         {
                             MeasurementParameterBase msrPrm = new NetworkFeederMeasurementParameter(
-                                ProductID: 0, DeviceNum: 0, feederNum, PhaseMeasurementEnum.L1N, group, syncInterval, calcBase,
+                                srcNumber: 0, networkNumber: 0, feederNum, PhaseMeasurementEnum.L1N, group, syncInterval, calcBase,
                                 QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), harmonicNum);
                             msrPrmList.Add(msrPrm);
                             msrPrm = new NetworkFeederMeasurementParameter(
-                                ProductID: 0, DeviceNum: 0, feederNum, PhaseMeasurementEnum.L2N, group, syncInterval, calcBase,
+                                srcNumber: 0, networkNumber: 0, feederNum, PhaseMeasurementEnum.L2N, group, syncInterval, calcBase,
                                 QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), harmonicNum);
                             msrPrmList.Add(msrPrm);
                             msrPrm = new NetworkFeederMeasurementParameter(
-                                ProductID: 0, DeviceNum: 0, feederNum, PhaseMeasurementEnum.L3N, group, syncInterval, calcBase,
+                                srcNumber: 0, networkNumber: 0, feederNum, PhaseMeasurementEnum.L3N, group, syncInterval, calcBase,
                                 QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), harmonicNum);
                             msrPrmList.Add(msrPrm);
                             harmonicNum += incrementBy;
@@ -261,7 +261,7 @@ namespace FENROBEX.Mobile.Data
                         while (harmonicNum <= maxHarmonicNum)
                         {
                             MeasurementParameterBase msrPrm = new NetworkFeederMeasurementParameter(
-                                ProductID: 0, DeviceNum: 0, feederNum, PhaseMeasurementEnum.L1L2, group, syncInterval, calcBase,
+                                srcNumber: 0, networkNumber: 0, feederNum, PhaseMeasurementEnum.L1_L2, group, syncInterval, calcBase,
                                 QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), harmonicNum);
                             msrPrmList.Add(msrPrm);
                             harmonicNum += incrementBy;
@@ -275,15 +275,15 @@ namespace FENROBEX.Mobile.Data
                         while (harmonicNum <= maxHarmonicNum)
                         {
                             MeasurementParameterBase msrPrm = new NetworkFeederMeasurementParameter(
-                                ProductID: 0, DeviceNum: 0, feederNum, PhaseMeasurementEnum.L1L2, group, syncInterval, calcBase,
+                                srcNumber: 0, networkNumber: 0, feederNum, PhaseMeasurementEnum.L1_L2, group, syncInterval, calcBase,
                                 QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), harmonicNum);
                             msrPrmList.Add(msrPrm);
                             msrPrm = new NetworkFeederMeasurementParameter(
-                                ProductID: 0, DeviceNum: 0, feederNum, PhaseMeasurementEnum.L1L3, group, syncInterval, calcBase,
+                                srcNumber: 0, networkNumber: 0, feederNum, PhaseMeasurementEnum.L1L3, group, syncInterval, calcBase,
                                 QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), harmonicNum);
                             msrPrmList.Add(msrPrm);
                             msrPrm = new NetworkFeederMeasurementParameter(
-                                ProductID: 0, DeviceNum: 0, feederNum, PhaseMeasurementEnum.L2L3, group, syncInterval, calcBase,
+                                srcNumber: 0, networkNumber: 0, feederNum, PhaseMeasurementEnum.L2_L3, group, syncInterval, calcBase,
                                 QuantityEnum.Voltage, MeasurementParameterFactory.InitAvgCalculationTypeAccordingToGroup(group), harmonicNum);
                             msrPrmList.Add(msrPrm);
 

@@ -40,11 +40,11 @@ namespace FENROBEX.Mobile.Data {
             // This value is overwritten by the try-get, so VirtualName stays null when the name is
             // missing.
             string st = key.ToString();
-            if (values.TryGetConfigurationValue<string>(StandardConfigurationEnum.VirtualName, out st)) {
+            if (values.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME, out st)) {
                 VirtualName = st;
             }
             string elctMaping;
-            if (values.TryGetConfigurationValue<string>(StandardConfigurationEnum.ElectricalMapping, out elctMaping)) {
+            if (values.TryGetConfigurationValue<string>(StandardConfigurationEnum.ELECTRICAL_MAPPING, out elctMaping)) {
                 SysElectricalMap = new SystemElectricalMap(elctMaping);
             }
             var strType = string.Empty;

@@ -427,7 +427,14 @@ namespace FENROBEX.Server.Service
 
 			var op = _ServiceHost.Description.Endpoints[0].Contract.Operations.Find("RequestXML");
 
-			op.Behaviors.Find<DataContractSerializerOperationBehavior>().MaxItemsInObjectGraph = Int32.MaxValue;
+			var serializerBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>();
+			// .NET puts this behavior in every operation's description; Mono's WCF adds none: add it as .NET does.
+			if (serializerBehavior == null)
+			{
+				serializerBehavior = new DataContractSerializerOperationBehavior(op);
+				op.Behaviors.Add(serializerBehavior);
+			}
+			serializerBehavior.MaxItemsInObjectGraph = Int32.MaxValue;
 
 			var dispatcherBehavior = new AddDispatcherBahivior();
 			_ServiceHost.Description.Behaviors.Add(dispatcherBehavior);
@@ -604,7 +611,6 @@ namespace FENROBEX.Server.Service
 			}
 
 		    _mgr.WriteLog("Service URL: " + adress, EventLogEntryType.Information);
-            _ServiceHost.AddServiceEndpoint(typeof(IPQSServer), binding, adress);
 
 
 			var binding2 = new WebHttpBinding();
@@ -619,6 +625,10 @@ namespace FENROBEX.Server.Service
 			_ServiceHost
 				.AddServiceEndpoint(typeof(IPQSServer), binding2, restEndPoint)
                 .EndpointBehaviors.Add(new Rest.TextResponseBehavior());
+
+            // Added after the REST endpoint at adress/rpqz: Mono's WCF answers 404 at adress when the
+            // endpoint below it is added last (the order changes nothing on .NET).
+            _ServiceHost.AddServiceEndpoint(typeof(IPQSServer), binding, adress);
 
 		}
 

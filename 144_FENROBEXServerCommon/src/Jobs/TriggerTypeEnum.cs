@@ -12,6 +12,11 @@ namespace FENROBEX.Server.Common.Jobs
         Schedule,          
         
         [EnumMember]
-        Event
+        Event,
+        // Names the server and other parts use.
+        TimedTrigger,
+        EventTrigger,
+        Scheduled,
+        EventTriggered
     }
 }

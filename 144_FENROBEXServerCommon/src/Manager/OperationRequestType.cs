@@ -15,7 +15,10 @@ namespace FENROBEX.Server.Common.Manager
         [EnumMember]
         RestartServer,
         [EnumMember]
-        FixIncorrectSecurityServerURL
+        FixIncorrectSecurityServerURL,
+        // Names the server and other parts use.
+        KeepAliveCheck,
+        Asynchronous
         #endregion Commands
     }
 }

@@ -103,7 +103,18 @@ namespace FENROBEX.Server.Common.Node
         UpdateParentMissingDataRecords,
         DeleteDataFromTable,
         UpdateDatabaseStatus,
-        ResetNodeRecovery
+        ResetNodeRecovery,
+        COMMAND_DATA_CLEANING,
+        SwapPhases,
+        AddFactorToBinaries,
+        GetDatabaseStatistics,
+        DALSignalDatabaseRefresh,
+        RefreshFileFetcher,
+        RefreshDataCoordinator,
+        DataCoordinatorForceParse,
+        FileFetcherClearPQZIP,
+        FileFetcherForceConnection,
+        DeleteCachedPqzipfile
         #endregion Commands
 
     }

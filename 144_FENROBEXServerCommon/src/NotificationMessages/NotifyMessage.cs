@@ -76,7 +76,12 @@ namespace FENROBEX.Server.Common.NotificationMessages
             // Names the server and other parts use.
             SMTPMail = 3,
             SNMP = 4,
-            HTML = 5
+            HTML = 5,
+            REAL_TIME = 6,
+            ALARM = 7,
+            INFO = 8,
+            WARNING = 9,
+            Active = 10
         }
 
         /// <summary>
@@ -111,7 +116,9 @@ namespace FENROBEX.Server.Common.NotificationMessages
             [EnumMember]
             Error = 3,
             [EnumMember]
-            Disabled = 4
+            Disabled = 4,
+            // Names the server and other parts use.
+            UnProcessed = 5
         }
         #endregion
 

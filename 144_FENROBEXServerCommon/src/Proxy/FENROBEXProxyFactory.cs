@@ -12,7 +12,11 @@ namespace FENROBEX.Server.Common.Proxy
         {
             BasicHttp,
             NamedPipes,
-            Https
+            Https,
+            // Names the server and other parts use.
+            TCPIP_NET,
+            TCP_SECURE,
+            NetTCPWindowsBinding
         }
 
         protected System.Version _ProxyVersion = null;

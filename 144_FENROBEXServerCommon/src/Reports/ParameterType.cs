@@ -69,6 +69,19 @@ namespace FENROBEX.Server.Common.Reports
         [EnumMember()]
         Unknown,
         // Names the server and other parts use.
-        Long
+        Long,
+        BooleanParam,
+        CharParam,
+        DateTimeParam,
+        DecimalParam,
+        DoubleParam,
+        FloatParam,
+        IntegerParam,
+        StringParam,
+        TimeSpanParam,
+        DiscreteParamWithValsId,
+        DiscreteParamWithVals,
+        ArrayString,
+        Time
     }
 }

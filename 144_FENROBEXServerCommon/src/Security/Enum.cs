@@ -15,11 +15,21 @@ namespace FENROBEX.Server.Common.Security
     PasswordIncorrect, 
     UserDeleted, 
     // Names the server and other parts use.
-    Success
+    Success,
+    NoError,
+    OtherLoginAttemptWrong,
+    CommunicationError,
+    UserNotExist,
+    PasswordWrong,
+    InsufficientAccessRights,
+    Successful,
+    ServerError
   }
   public enum SecurityMode { Low, Medium, High, 
   // Names the server and other parts use.
-  NoSecurity};
+  NoSecurity,
+  RemoteSecurityServer,
+  LocalSecurityServer};
 
 	/// <summary>
 	/// Values cross the service boundary through the data contract serializer, so renaming a member
@@ -33,6 +43,9 @@ namespace FENROBEX.Server.Common.Security
     [System.Runtime.Serialization.EnumMember]
     Administrator, 
     [System.Runtime.Serialization.EnumMember]
-    Viewer
+    Viewer,
+    // Names the server and other parts use.
+    SOURCE,
+    RootAdmin
   }
 }

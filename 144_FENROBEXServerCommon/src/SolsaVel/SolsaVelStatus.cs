@@ -88,6 +88,23 @@ namespace FENROBEX.Server.Common.SolsaVel
         PassiveActivated = 16,
         IsMoving = 17,
         ComponentNotStarted = 18,
-        Blocked = 19
+        Blocked = 19,
+        Uninitialized = 20,
+        UpgradeRequired = 21,
+        Loading = 22,
+        Broken = 23,
+        ConfigInProgress = 24,
+        Deconfigured = 25,
+        InterMessaging = 26,
+        MaintenanceInProgress = 27,
+        NotResponding = 28,
+        StopInProgress = 29,
+        UpgradeInProgress = 30,
+        OfflineConnecting = 31,
+        OfflineConnectionRequired = 32,
+        Online = 33,
+        Offline = 34,
+        Obsolete = 35,
+        Newer = 36
     }
 }

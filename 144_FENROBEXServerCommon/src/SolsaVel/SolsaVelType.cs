@@ -29,6 +29,13 @@ namespace FENROBEX.Server.Common.SolsaVel
         [EnumMember()]
         Manager = 4,
         // Names the server and other parts use.
-        Node = 5
+        Node = 5,
+        DatabaseServer = 6,
+        Computer = 7,
+        FENROBEXServer = 8,
+        FENROBEXEnvironment = 9,
+        FENROBEXSun = 10,
+        FENROBEXGeneva = 11,
+        FENROBEXUniverse = 12
     }
 }

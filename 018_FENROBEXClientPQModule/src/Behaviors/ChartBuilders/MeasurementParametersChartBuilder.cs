@@ -217,7 +217,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
         protected XYSeries2D CreateXYSeries2D(MeasurementParameterDataSource seriesDataSource)
         {
             XYSeries2D newSeries = null;
-            switch (seriesDataSource.Data.Gallery)
+            switch (((SeriesData)seriesDataSource.Data).Gallery)
             {
                 case GalleryType.Bar:
                     newSeries = CreateBarSeries(seriesDataSource);

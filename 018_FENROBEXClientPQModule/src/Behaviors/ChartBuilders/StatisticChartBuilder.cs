@@ -410,7 +410,7 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             {
                 spline2DSeries.Brush = new System.Windows.Media.SolidColorBrush(parameterDataSource.Color.Value);
             }
-            string legendName = parameterDataSource.GetLegendName(completedName: false, underlyingUnits: true);
+            string legendName = parameterDataSource.GetLegendName();
             spline2DSeries.DisplayName = legendName + " " + CUMULATIVE_STATISTICS_CAPTION;
             spline2DSeries.CrosshairLabelPattern = "";
             spline2DSeries.ArgumentScaleType = ScaleType.Qualitative;

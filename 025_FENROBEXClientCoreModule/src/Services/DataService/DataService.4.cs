@@ -316,7 +316,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         await Task.Delay(30000);
                         if (ct.IsCancellationRequested)
                             return;
-                        await RefreshServerComponentElectricalMapData(server, ct);
+                        await ParseNetworkDataFlowTopologyForEachSystem(server, ct);
                     }
                     else
                     {

@@ -413,16 +413,16 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                                 {
                                     XMLSystemElectricalMappingUtils.ReadNetworksWithFeedersMap(
                                         feederListStr,
-                                        ref containedArchGroupIDsToArchGroupIDs,
-                                        ref archGroupIDsToContainedArchGroupIDs,
-                                        ref treeStructureGroups,
-                                        ref semanticTypesToTheirMembers,
-                                        ref configIDsToConfigTags,
-                                        ref containedArchGroupIDsToDisplayNames,
-                                        ref containedArchGroupIDsToSeriesNames,
-                                        ref containedArchGroupIDsToOtherNames,
-                                        ref containedArchGroupIDsToUnitBases,
-                                        ref rootIDs);
+                                        out containedArchGroupIDsToArchGroupIDs,
+                                        out archGroupIDsToContainedArchGroupIDs,
+                                        out treeStructureGroups,
+                                        out semanticTypesToTheirMembers,
+                                        out configIDsToConfigTags,
+                                        out containedArchGroupIDsToDisplayNames,
+                                        out containedArchGroupIDsToSeriesNames,
+                                        out containedArchGroupIDsToOtherNames,
+                                        out containedArchGroupIDsToUnitBases,
+                                        out rootIDs);
 
                                     Dictionary<uint, ChannelTypeEnum> newChannels = new Dictionary<uint, ChannelTypeEnum>();
 

@@ -41,7 +41,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
         /// for their unit type. It returns without publishing when the server is unknown or has no
         /// supported meters.
         /// </summary>
-        private async Task GetAndPublishFirmwareUpgradeVersionsForUninstallFirmewareAsync(ServerCompositeKey serverKey)
+        public async Task RefreshDeviceVersion(ServerCompositeKey serverKey)
         {
             var server = GetServer(serverKey);
             if (server == null)

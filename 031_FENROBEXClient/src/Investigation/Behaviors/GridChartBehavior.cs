@@ -1,3 +1,4 @@
+using FENROBEX.Data.Common.Units;
 namespace FENROBEX.Client.Investigation.Behaviors
 {
     using DevExpress.Xpf.Charts;
@@ -1085,7 +1086,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
             {
                 units = EnumHelper.Description(UnitsEnum.Percentage);
             }
-            else if(paramDataSource.GetUnitsCode() == FENROBEX.Data.Common.Units.UnitsEnum.Radians.ToString())
+            else if(paramDataSource.GetUnitsCode() == FENROBEX.Data.Common.Units.UnitsEnum.STD_RADIANS.ToString())
             {
                 units = CommonChartUtils.GetAngleDescription(Infrastructers.Data.FENROBEXClientWorkspace.Instance.InvestigationSettings.AngleMode);
             }
@@ -1148,7 +1149,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
                 pointPower = 0;
                 maxPointPower = 0;
             }
-            else if (parameterDataSource.GetUnitsCode() == FENROBEX.Data.Common.Units.UnitsEnum.Radians.ToString())
+            else if (parameterDataSource.GetUnitsCode() == FENROBEX.Data.Common.Units.UnitsEnum.STD_RADIANS.ToString())
             {
                 decimalPlaces = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
                 pointPower = 0;
@@ -1174,7 +1175,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
                         // Example: 231 with a nominal of 230 shows as about 100.43.
                         val = val / seriesData.Nominal * ONE_HUNDRED_PERCENTAGE;
                     }
-                    else if (parameterDataSource.GetUnitsCode()== FENROBEX.Data.Common.Units.UnitsEnum.Radians.ToString())
+                    else if (parameterDataSource.GetUnitsCode()== FENROBEX.Data.Common.Units.UnitsEnum.STD_RADIANS.ToString())
                     {
                         val = (float)CommonChartUtils.ConvertAngleInRadiansToValueAccordingAngeMode(val, Infrastructers.Data.FENROBEXClientWorkspace.Instance.InvestigationSettings.AngleMode);
                     }
@@ -1251,7 +1252,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
                         {
                             val = val / seriesData.Nominal * ONE_HUNDRED_PERCENTAGE;
                         }
-                        else if (parameterDataSource.GetUnitsCode() == FENROBEX.Data.Common.Units.UnitsEnum.Radians.ToString())
+                        else if (parameterDataSource.GetUnitsCode() == FENROBEX.Data.Common.Units.UnitsEnum.STD_RADIANS.ToString())
                         {
                             val = (float)CommonChartUtils.ConvertAngleInRadiansToValueAccordingAngeMode(val, Infrastructers.Data.FENROBEXClientWorkspace.Instance.InvestigationSettings.AngleMode);
                         }

@@ -218,14 +218,14 @@ namespace FENROBEX.Client.Investigation.Controllers
                 MessageWindow msgWindow = new MessageWindow(
                     TranslationManager.Instance.TranslateOrSetDefault("Investigation_Wizard_SelectTemplates_DeleteTemplateMessage", "Delete template"),
                     message,
-                    MessageWindowButtonType.OkCancel,
+                    MessageWindowButtonType.OKCancel,
                     DeleteTemplate,
                     new object[] { template });
 
                 msgWindow.ShowDialog();
                 // True only when the user confirmed and the delete worker returned Success; a
                 // cancel or a failed delete both give false.
-                if ((msgWindow.Result != PQZStatus.Success) || (msgWindow.IsCancelled))
+                if ((msgWindow.Result != PQZStatus.OK) || (msgWindow.IsCancelled))
                     result = false;
 
             }
@@ -246,20 +246,20 @@ namespace FENROBEX.Client.Investigation.Controllers
         {
             TemplateBase template = (data as object[])[0] as TemplateBase;
 
-            PQZStatus result = PQZStatus.Success;
+            PQZStatus result = PQZStatus.OK;
             string resultMessage = string.Empty;
 
             try
             {
                 ParametersTemplatesManager.Instance.DeleteInvestigationTemplate(template);
-                resultMessage = EnumHelper.Description(PQZStatus.Success);
+                resultMessage = EnumHelper.Description(PQZStatus.OK);
             }
             catch (Exception ex)
             {
                 resultMessage = ex.Message;
                 // A failure is reported through the returned pair so MessageWindow can show
                 // ex.Message; nothing is thrown back to the caller.
-                result = PQZStatus.Fail;
+                result = PQZStatus.FAIL;
             }
 
             return new Tuple<PQZStatus, string>(result, resultMessage);
@@ -523,7 +523,7 @@ namespace FENROBEX.Client.Investigation.Controllers
             // investigations, and every other status gives null.
             if (viewModel.Result.HasValue)
             {
-                if (viewModel.Result.Value.ResponseStatus == PQZStatus.Success)
+                if (viewModel.Result.Value.ResponseStatus == PQZStatus.OK)
                 {
                     investigationsDataSource = viewModel.Result.Value.Response;
                 }
@@ -546,7 +546,7 @@ namespace FENROBEX.Client.Investigation.Controllers
             IEnumerable<InvestigationDataSource> investigationsDataSource = null;
             if (viewModel.Result.HasValue)
             {
-                if (viewModel.Result.Value.ResponseStatus == PQZStatus.Success)
+                if (viewModel.Result.Value.ResponseStatus == PQZStatus.OK)
                 {
                     investigationsDataSource = viewModel.Result.Value.Response;
                 }
@@ -756,7 +756,7 @@ namespace FENROBEX.Client.Investigation.Controllers
 
         private PQZStatus ExportChartDataCommandHandler(IChartLayoutProvider layoutProvider, ExportDataType exportDataType)
         {
-            PQZStatus exportStatus = PQZStatus.Success;
+            PQZStatus exportStatus = PQZStatus.OK;
 
             // The chart type name becomes the suggested file name.
             var dlg = SetSaveAsFileDialog(exportDataType, layoutProvider.ChartDataSource.ChartType.ToString());
@@ -765,7 +765,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                 try
                 {
                     Infrastructers.View.ExportDataDialogView dialogView = new Infrastructers.View.ExportDataDialogView();
-                    Infrastructers.ViewModels.Export.ExportDataDialogViewModelBase viewModel = new ExportDataDialogViewModelChart(dlg.FileName, exportDataType, _logger, layoutProvider, FENROBEXClientWorkspace.Instance.InvestigationSettings.ScaleUnits);
+                    Infrastructers.ViewModels.Export.ExportDataDialogViewModelBase viewModel = new Infrastructers.ViewModels.Export.ExportDataDialogViewModelChart(dlg.FileName, exportDataType, _logger, layoutProvider, FENROBEXClientWorkspace.Instance.InvestigationSettings.ScaleUnits);
 
                     dialogView.DataContext = viewModel;
 
@@ -778,7 +778,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                 catch (Exception ex)
                 {
                     _logger.Log("Failed to export file: " + ex.Message, Category.Exception, Priority.Low);
-                    exportStatus = PQZStatus.Fail;
+                    exportStatus = PQZStatus.FAIL;
                 }
                 
             }
@@ -811,7 +811,7 @@ namespace FENROBEX.Client.Investigation.Controllers
             // Create file name by export type:
             switch (exportDataType)
             {
-                case ExportDataType.EXCEL:
+                case ExportDataType.Excel:
                     ext = ".xlsx";
                     filter = "Microsoft Excel (.xlsx)|*.xlsx";
                     break;
@@ -832,13 +832,13 @@ namespace FENROBEX.Client.Investigation.Controllers
 
         private PQZStatus ExportViewDataCommandHandler(IViewLayoutProvider viewLayoutProvider, ExportDataType exportDataType)
         {
-            PQZStatus exportStatus = PQZStatus.Success;
+            PQZStatus exportStatus = PQZStatus.OK;
 
             switch (exportDataType)
             {
                 // Excel has its own dialog, which picks the file itself; this path always reports
                 // Success.
-                case ExportDataType.EXCEL:
+                case ExportDataType.Excel:
                     {
                         ExportViewToExcelView exportViewExcel = new ExportViewToExcelView();
                         ExportViewToExcelViewModel viewExcelModel = new ExportViewToExcelViewModel(viewLayoutProvider);
@@ -857,7 +857,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                     {
                         try
                         {
-                            Views.ExportDataDialogView dialogView = new Views.ExportDataDialogView();
+                            Infrastructers.View.ExportDataDialogView dialogView = new Infrastructers.View.ExportDataDialogView();
                             ViewModels.ExportDataDialogViewModelBase viewModel = new ExportDataDialogViewModelView(dlg.FileName, exportDataType, _logger, viewLayoutProvider, templatePath);
                             dialogView.DataContext = viewModel;
 
@@ -868,7 +868,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                         catch (Exception ex)
                         {
                             _logger.Log("Failed to export file: " + ex.Message, Category.Exception, Priority.Low);
-                            exportStatus = PQZStatus.Fail;
+                            exportStatus = PQZStatus.FAIL;
                         }    
                     }
                 break;
@@ -886,7 +886,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                     templatePath = ExportTemplatesManager.Instance.GetDefaultViewWordTemplatePath();
                     break;
 
-                case ExportDataType.EXCEL:
+                case ExportDataType.Excel:
                     break;
 
                 case ExportDataType.PDF:
@@ -901,7 +901,7 @@ namespace FENROBEX.Client.Investigation.Controllers
 
         private PQZStatus ExportInvestigationDataCommandHandler(IInvestigationLayoutProvider investigationLayoutProvider, ExportDataType exportDataType)
         {
-            PQZStatus exportStatus = PQZStatus.Success;
+            PQZStatus exportStatus = PQZStatus.OK;
 
             var dlg = SetSaveAsFileDialog(exportDataType, investigationLayoutProvider.InvestigationDataSource.DisplayName);
             // Same pattern as the view export: only DOCX uses a default template, and a cancelled
@@ -911,7 +911,7 @@ namespace FENROBEX.Client.Investigation.Controllers
             {
                 try
                 {
-                    Views.ExportDataDialogView dialogView = new Views.ExportDataDialogView();
+                    Infrastructers.View.ExportDataDialogView dialogView = new Infrastructers.View.ExportDataDialogView();
                     ViewModels.ExportDataDialogViewModelBase viewModel = new ExportDataDialogViewModelInvestigation(dlg.FileName, exportDataType, _logger, investigationLayoutProvider, templatePath);
                     dialogView.DataContext = viewModel;
 
@@ -922,7 +922,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                 catch (Exception ex)
                 {
                     _logger.Log("Failed to export file: " + ex.Message, Category.Exception, Priority.Low);
-                    exportStatus = PQZStatus.Fail;
+                    exportStatus = PQZStatus.FAIL;
                 }
             }
 
@@ -938,7 +938,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                     templatePath = ExportTemplatesManager.Instance.GetDefaultInvestigationWordTemplatePath();
                     break;
 
-                case ExportDataType.EXCEL:
+                case ExportDataType.Excel:
                     break;
 
                 case ExportDataType.PDF:
@@ -1028,7 +1028,7 @@ namespace FENROBEX.Client.Investigation.Controllers
             }
             catch (Exception ex)
             {
-                result = new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.Fail);
+                result = new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.FAIL);
                 UILoggerUtils.LogException(ex);
             }
 
@@ -1037,7 +1037,7 @@ namespace FENROBEX.Client.Investigation.Controllers
 
         private PQZStatus ExportChartToImageCommandHandler(IExportChartToImage iExportImage)
         {
-            PQZStatus result = PQZStatus.Success;
+            PQZStatus result = PQZStatus.OK;
             try
             {
                 SaveFileDialog dlg = new SaveFileDialog();
@@ -1062,7 +1062,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                 string errorMessage = TranslationManager.Instance.TranslateOrSetDefault("Investigation_ExportChartToImage_FailMsg", "Failed to export file, to additional information please refer application log.");
                 ShowOKMessage(title, errorMessage);
 
-                result = PQZStatus.Fail;
+                result = PQZStatus.FAIL;
             }
 
             return result;

@@ -36,7 +36,7 @@ namespace FENROBEX.Client.Investigation.Converters
 			if (FENROBEXClientWorkspace.Instance.InvestigationSettings.AngleMode == AngleModeEnum.Radians
 				|| FENROBEXClientWorkspace.Instance.InvestigationSettings.AngleMode == AngleModeEnum.PiRadians)
 			{
-				angle += EnumHelper.Description(UnitsEnum.Radians);
+				angle += EnumHelper.Description(UnitsEnum.STD_RADIANS);
 			}
 			
 			return angle;

@@ -8,5 +8,7 @@ namespace FENROBEX.Client.Investigation.Enums {
         Import,
         DragAndDrop,
         Clone,
+        // Names the server and other parts use.
+        InsertNew,
     }
 }

@@ -4,6 +4,8 @@ namespace FENROBEX.Client.Investigation.Enums {
     /// </summary>
     public enum DataTypeEnum {
         Binary,
-        Historical
+        Historical,
+        // Names the server and other parts use.
+        Disturbances
     }
 }

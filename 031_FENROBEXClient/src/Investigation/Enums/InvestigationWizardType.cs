@@ -11,6 +11,8 @@ namespace FENROBEX.Client.Investigation.Enums {
         AddRemoveEventTypes,
         AddComponentsToExistingInvestigation,
         ChangeScatterEventType,
-        SelectParameter
+        SelectParameter,
+        // Names the server and other parts use.
+        Default
     }
 }

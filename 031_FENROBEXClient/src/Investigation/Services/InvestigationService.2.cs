@@ -85,7 +85,7 @@ namespace FENROBEX.Client.Investigation.Services
             var status = responseWithStatus.ResponseStatus;
             var response = responseWithStatus.Response;
             List<ObjectConfigurationContainer<Guid, IComponentData>> responsesFromServer = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 foreach (var responseRecord in response.GetRecords())
                 {
@@ -174,7 +174,7 @@ namespace FENROBEX.Client.Investigation.Services
             var status = responseWithStatus.ResponseStatus;
             var response = responseWithStatus.Response;
             List<ObjectConfigurationContainer<Guid, IComponentData>> responsesFromServer = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 foreach (var responseRecord in response.GetRecords())
                 {
@@ -261,7 +261,7 @@ namespace FENROBEX.Client.Investigation.Services
                     // serverComponents is passed by ref and reused across iterations, so each
                     // server's lookup refills the same variable. A server with no components adds
                     // no request at all.
-                    if (chartDataSource.TryGetServerComponents(serverURL, ref serverComponents))
+                    if (chartDataSource.TryGetServerComponents(serverURL, out serverComponents))
                     {
                         foreach (var serverComponent in serverComponents)
                         {
@@ -354,7 +354,7 @@ namespace FENROBEX.Client.Investigation.Services
             var status = responseWithStatus.ResponseStatus;
             var response = responseWithStatus.Response;
             List<ObjectConfigurationContainer<Guid, IComponentData>> responsesFromServer = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 foreach (var responseRecord in response.GetRecords())
                 {
@@ -410,7 +410,7 @@ namespace FENROBEX.Client.Investigation.Services
                 if (server != null)
                 {
                     FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
-                    if (chartDataSource.TryGetServerComponents(serverURL, ref serverComponents))
+                    if (chartDataSource.TryGetServerComponents(serverURL, out serverComponents))
                     {
                         foreach (var serverComponent in serverComponents)
                         {
@@ -436,7 +436,7 @@ namespace FENROBEX.Client.Investigation.Services
                                     FENROBEXValue<ListValuesContainer<string>> pqsv = new FENROBEXValue<ListValuesContainer<string>>(
                                         new ListValuesContainer<string>(
                                             measurementParameterBases.Select(p => p.ToString())),
-                                        FENROBEXType.ListOfString);
+                                        FENROBEXType.VSTRING);
                                     cpm.Add(
                                         new ConfigurationParameterAndValue(
                                             StandardConfigurationEnum.MeasurementsParameterBasesList,
@@ -459,7 +459,7 @@ namespace FENROBEX.Client.Investigation.Services
                                     {
                                         // to get last cycle spectrum not from sessionid source but from data type source
                                         cpm.Add(
-                                            new ConfigurationParameterAndValue(StandardConfigurationEnum.SessionId,
+                                            new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_SESSION_ID,
                                                 new FENROBEXValue<string>(chartDataSource.ChartDisplaySettings.SessionID.ToString(), FENROBEXType.StringType), null));
                                     }
                                     // The operation type must match the session id rule above: a

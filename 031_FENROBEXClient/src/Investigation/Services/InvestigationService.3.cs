@@ -128,7 +128,7 @@ namespace FENROBEX.Client.Investigation.Services
                     var paramConValCont = new ConfigurationParameterAndValueContainer();
                     paramConValCont.AddParamWithValue(StandardConfigurationEnum.RealTimeSessionID, sessionID.ToString());
 
-                    var operation = OperationType.StopRealtimeSession;
+                    var operation = OperationType.StopRealTimeSession;
 
                     // special condition for calc 2
                     if (chartDataSource.ChartType == ChartDisplayType.IEEE1159Chart)
@@ -160,7 +160,7 @@ namespace FENROBEX.Client.Investigation.Services
 
             // On success every response record becomes an entry keyed by its ObjectID, carrying
             // that record's own status even when its data is missing.
-            if (statusCode == PQZStatus.No_Status)
+            if (statusCode == PQZStatus.NoStatus)
             {
                 foreach (var record in fenrobexResponse.GetRecords())
                 {
@@ -184,7 +184,7 @@ namespace FENROBEX.Client.Investigation.Services
 
                 paramSeriesContainer.AddItems(serverKey, statusCode, curDataContainerList);
             }
-            else if (statusCode == PQZStatus.Operation_Canceled)
+            else if (statusCode == PQZStatus.OperationCanceled)
             {
                 paramSeriesContainer.SetOperationCancelStatus();
 
@@ -373,7 +373,7 @@ namespace FENROBEX.Client.Investigation.Services
 
             var curDataContainerList = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
 
-            if (statusCode == PQZStatus.No_Status)
+            if (statusCode == PQZStatus.NoStatus)
             {
                 List<FENROBEXRecordBase> records = fenrobexResponse.GetRecords();
 
@@ -441,7 +441,7 @@ namespace FENROBEX.Client.Investigation.Services
                             // Only successful responses tied to a component can update
                             // availability; records with no ObjectID or an error status leave the
                             // default in place.
-                            if (operationResponseRecord.ObjectID.HasValue && operationResponseRecord.Status == PQZStatus.No_Status)
+                            if (operationResponseRecord.ObjectID.HasValue && operationResponseRecord.Status == PQZStatus.NoStatus)
                             {
                                 //Component data availability read
                                 double dataAvailability = Double.NaN;
@@ -465,7 +465,7 @@ namespace FENROBEX.Client.Investigation.Services
 
                 componentDataContainer.AddItems(serverKey, statusCode, curDataContainerList);
             }
-            else if (statusCode == PQZStatus.Operation_Canceled)
+            else if (statusCode == PQZStatus.OperationCanceled)
             {
                 componentDataContainer.SetOperationCancelStatus();
 
@@ -675,7 +675,7 @@ namespace FENROBEX.Client.Investigation.Services
                 var fenrobexResultStatusPair = await _communicationService.RequestAsync(request, serverName, null, null, true);
 
                 // Any non-success status yields NaN for this feeder instead of throwing.
-                if (fenrobexResultStatusPair.ResponseStatus != PQZStatus.No_Status)
+                if (fenrobexResultStatusPair.ResponseStatus != PQZStatus.NoStatus)
                 {
                     return new Tuple<string, Guid, uint, double>(serverName, feederId, calctype, double.NaN);
                 }

@@ -102,7 +102,7 @@ namespace FENROBEX.Client.Investigation.Services
                     HashSet<Guid> serverComponents = null;
                     // A server whose components cannot be found gets no request at all, even
                     // though configuration records were already built for it.
-                    if (chartDataSource.TryGetServerComponents(serverURL, ref serverComponents))
+                    if (chartDataSource.TryGetServerComponents(serverURL, out serverComponents))
                     {
                         foreach (var componentID in serverComponents)
                         {
@@ -315,14 +315,14 @@ namespace FENROBEX.Client.Investigation.Services
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle3:
                     return new SyncInterval(IntervalSynchronized.None_50_cycles);
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Seconds:
-                    return new SyncInterval(IntervalSynchronized.Second_10);
+                    return new SyncInterval(IntervalSynchronized.Second10);
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Seconds3:
                     return new SyncInterval(IntervalSynchronized.Second_2);
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute:
                     return new SyncInterval(IntervalSynchronized.Seconds_30);
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Minutes10:
                     return new SyncInterval(IntervalSynchronized.Seconds_5);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Hour:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.HOUR:
                     return new SyncInterval(IntervalSynchronized.Minute_1);
                 default:
                     return new SyncInterval(IntervalSynchronized.None_10_cycles);
@@ -351,7 +351,7 @@ namespace FENROBEX.Client.Investigation.Services
                     return 10;
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Minutes10:
                     return 600;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Hour:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.HOUR:
                     return 72000;
                 default:
                     return 0.01;
@@ -390,12 +390,12 @@ namespace FENROBEX.Client.Investigation.Services
                     break;
                 case IntervalSynchronized.Minute_5:
                 case IntervalSynchronized.Seconds_30:
-                case IntervalSynchronized.Second_1:
+                case IntervalSynchronized.Second1:
                 case IntervalSynchronized.Seconds_15:
                 case IntervalSynchronized.Second_2:
                     res = SetStatisticPrmIntervalForSeconds(prmBase);
                     break;
-                case IntervalSynchronized.Second_10:
+                case IntervalSynchronized.Second10:
                 case IntervalSynchronized.None_50_cycles:
                     res = SetStatisticPrmIntervalForCycle(prmBase);
                     break;
@@ -429,11 +429,11 @@ namespace FENROBEX.Client.Investigation.Services
             {
                 CalculationBase.Cycle => new SyncInterval(IntervalSynchronized.None_10_cycles),
                 CalculationBase.Cycle3 => new SyncInterval(IntervalSynchronized.None_50_cycles),
-                CalculationBase.Seconds => new SyncInterval(IntervalSynchronized.Second_10),
+                CalculationBase.Seconds => new SyncInterval(IntervalSynchronized.Second10),
                 CalculationBase.Seconds3 => new SyncInterval(IntervalSynchronized.Seconds_15),
                 CalculationBase.Minute => new SyncInterval(IntervalSynchronized.Seconds_15),
                 CalculationBase.Minutes10 => new SyncInterval(IntervalSynchronized.Seconds_15),
-                CalculationBase.Hour => new SyncInterval(IntervalSynchronized.Seconds_15),
+                CalculationBase.HOUR => new SyncInterval(IntervalSynchronized.Seconds_15),
                 _ => new SyncInterval(IntervalSynchronized.Seconds_15),
             };
         }

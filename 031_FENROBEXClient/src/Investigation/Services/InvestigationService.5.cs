@@ -211,12 +211,12 @@ namespace FENROBEX.Client.Investigation.Services
             var response = responseWithStatus.Response;
             var errorsList = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
             var recordParametersMapping = CreateParamsMapping(request);
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 foreach (FENROBEXRecordBase record in response.GetRecords())
                 {
                     var recordParsingResult = InvestigationUtils.ParseStatisticsRecordResponse(record);
-                    if (recordParsingResult.ResponseStatus == PQZStatus.Success)
+                    if (recordParsingResult.ResponseStatus == PQZStatus.OK)
                     {
                         ObjectConfigurationContainer<Guid, IComponentData> componentData;
 
@@ -251,7 +251,7 @@ namespace FENROBEX.Client.Investigation.Services
                                         !statisticsData.StatisticsMeasurementContainer.TryGetValue(chartParam, out parameterValueContainer))
                                     {
                                         parameterValueContainer = new MeasurementParameterAndValues(chartParam,
-                                            new List<BaseValue>(), PQZStatus.Success);
+                                            new List<BaseValue>(), PQZStatus.OK);
                                         statisticsData.StatisticsMeasurementContainer.Add(parameterValueContainer);
                                     }
 
@@ -260,17 +260,17 @@ namespace FENROBEX.Client.Investigation.Services
                                     // point rather than skipping it, which keeps the points in
                                     // line with the time ranges. It also sets the series status to
                                     // that failure.
-                                    if (regularParamValue == null || statisticsParameterValue.Status != PQZStatus.Success)
+                                    if (regularParamValue == null || statisticsParameterValue.Status != PQZStatus.OK)
                                     {
                                         parameterValueContainer.Status = statisticsParameterValue.Status;
-                                        parameterValueContainer.MeasurementValues.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.Float, DataValueStatus.InvalidValueError));
+                                        parameterValueContainer.MeasurementValues.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.InvalidValueError));
                                     }
                                     else
                                     {
                                         // Only the high-percentage value of the global statistics
                                         // is charted.
                                         parameterValueContainer.MeasurementValues.Add(new BaseDataValue<float>(regularParamValue
-                                            .GlobalStatistics.PercentageHighValue, FENROBEXType.Float, DataValueStatus.Valid));
+                                            .GlobalStatistics.PercentageHighValue, FENROBEXType.REAL4, DataValueStatus.Valid));
                                     }
                                 }
                             }
@@ -288,11 +288,11 @@ namespace FENROBEX.Client.Investigation.Services
                                         MeasurementParameterAndValues parameterValueContainer;
                                         if (!statisticsData.StatisticsMeasurementContainer.TryGetValue(chartParam, out parameterValueContainer))
                                         {
-                                            parameterValueContainer = new MeasurementParameterAndValues(chartParam, new List<BaseValue>(), PQZStatus.Success);
+                                            parameterValueContainer = new MeasurementParameterAndValues(chartParam, new List<BaseValue>(), PQZStatus.OK);
                                             statisticsData.StatisticsMeasurementContainer.Add(parameterValueContainer);
                                         }
 
-                                        parameterValueContainer.MeasurementValues.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.Float, DataValueStatus.InvalidValueError));
+                                        parameterValueContainer.MeasurementValues.Add(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4, DataValueStatus.InvalidValueError));
                                     }
                                 }
                             }
@@ -403,7 +403,7 @@ namespace FENROBEX.Client.Investigation.Services
 
                     // measurmentObjectIDs is shared across the servers and passed by ref, so each
                     // server's lookup can replace or fill the set left by the previous server.
-                    if (chartDataSource.TryGetServerComponents(serverURL, ref measurmentObjectIDs))
+                    if (chartDataSource.TryGetServerComponents(serverURL, out measurmentObjectIDs))
                     {
                         foreach (Guid measurmentObjectID in measurmentObjectIDs)
                         {
@@ -523,7 +523,7 @@ namespace FENROBEX.Client.Investigation.Services
             }
             catch
             {
-                return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, PQZStatus.GeneralError);
+                return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, PQZStatus.GENERAL_ERROR);
             }
 
 

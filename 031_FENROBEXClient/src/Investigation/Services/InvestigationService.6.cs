@@ -110,7 +110,7 @@ namespace FENROBEX.Client.Investigation.Services
             var response = responseWithStatus.Response;
 
             var componentStatisticsDataContainerList = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
-            if (responseStatus == PQZStatus.Success)
+            if (responseStatus == PQZStatus.OK)
             {
                 // On success, each record's own status is kept, so one component can fail inside
                 // an otherwise successful response.
@@ -262,7 +262,7 @@ namespace FENROBEX.Client.Investigation.Services
 
                     // With no PF request for a server, a Success pair with a null response is
                     // passed on, so the parser must tolerate a null PF response.
-                    FENROBEXResultStatusPair<FENROBEXResponse> responseWithStatusPF = new FENROBEXResultStatusPair<FENROBEXResponse>(null, PQZStatus.Success);
+                    FENROBEXResultStatusPair<FENROBEXResponse> responseWithStatusPF = new FENROBEXResultStatusPair<FENROBEXResponse>(null, PQZStatus.OK);
                     // Matches PF requests to servers by URL string, so both lists must use
                     // identical URL text. If a server were listed twice, only the first match
                     // would be used.
@@ -433,7 +433,7 @@ namespace FENROBEX.Client.Investigation.Services
             var response = responseWithStatus.Response;
 
             var componentsSeriesList = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
-            if (responseStatus == PQZStatus.Success)
+            if (responseStatus == PQZStatus.OK)
             {
                 foreach (var baseDataRecord in response.GetRecords())
                 {

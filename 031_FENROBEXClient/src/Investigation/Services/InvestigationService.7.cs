@@ -50,7 +50,7 @@ namespace FENROBEX.Client.Investigation.Services
 
             List<ObjectConfigurationContainer<Guid, IComponentData>> responseList = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
 
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 // The response is cast to FENROBEXRecordsContainer without a check, so a successful
                 // response must be of that type.
@@ -72,14 +72,14 @@ namespace FENROBEX.Client.Investigation.Services
                 // The power-factor correction is applied only when both the main and the PF
                 // responses succeeded. If the PF request fails, the server's own min/max stay in
                 // the result.
-                if (responseStatusPF == PQZStatus.Success)
+                if (responseStatusPF == PQZStatus.OK)
                 {
                     List<FENROBEXRecordBase> recsPF = ((FENROBEXRecordsContainer)responsePF).GetRecords();
                     List<Tuple<Guid, MeasurementParameterBase, BaseValue>> settingsValues = new List<Tuple<Guid, MeasurementParameterBase, BaseValue>>();
                     foreach (FENROBEXRecordBase rec in recsPF)
                     {
                         FENROBEXResultStatusPair<Tuple<MeasurementParameterAndValuesContainer, List<PQZDateTime>>> parRes = IfrastructuresUtils.ParseBaseDataRecordResponse(rec);
-                        if (parRes.ResponseStatus == PQZStatus.Success)
+                        if (parRes.ResponseStatus == PQZStatus.OK)
                         {
                             foreach (IGrouping<uint, MeasurementParameterBase> group in parRes.Response.Item1.GetAllMeasurementsParameter().Where(p => p is NetworkFeederMeasurementParameter).GroupBy(p => ((NetworkFeederMeasurementParameter)p).FeederNumber, newGroup => newGroup))
                             {
@@ -150,10 +150,10 @@ namespace FENROBEX.Client.Investigation.Services
                                     switch (p.Quantity)
                                     {
                                         case QuantityEnum.Min:
-                                            settingsValues.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(rec.ObjectID.Value, p, new BaseDataValue<float>(minFeedetImpBalanceReal, FENROBEXType.Float, DataValueStatus.Ok)));
+                                            settingsValues.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(rec.ObjectID.Value, p, new BaseDataValue<float>(minFeedetImpBalanceReal, FENROBEXType.REAL4, DataValueStatus.OK)));
                                             break;
                                         case QuantityEnum.Max:
-                                            settingsValues.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(rec.ObjectID.Value, p, new BaseDataValue<float>(maxFeedetImpBalanceReal, FENROBEXType.Float, DataValueStatus.Ok)));
+                                            settingsValues.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(rec.ObjectID.Value, p, new BaseDataValue<float>(maxFeedetImpBalanceReal, FENROBEXType.REAL4, DataValueStatus.OK)));
                                             break;
                                         case QuantityEnum.Average:
                                             break;
@@ -237,7 +237,7 @@ namespace FENROBEX.Client.Investigation.Services
                     // Filled by TryGetServerComponents with the IDs of the components charted on
                     // this server.
                     HashSet<Guid> dummyDes = new HashSet<Guid>(); ;
-                    if (chartDataSource.TryGetServerComponents(serverKey, ref dummyDes))
+                    if (chartDataSource.TryGetServerComponents(serverKey, out dummyDes))
                     {
                         foreach (Guid componentID in dummyDes)
                         {
@@ -298,7 +298,7 @@ namespace FENROBEX.Client.Investigation.Services
                 {
                     FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                     HashSet<Guid> dummyDes = new HashSet<Guid>(); ;
-                    if (chartDataSource.TryGetServerComponents(serverKey, ref dummyDes))
+                    if (chartDataSource.TryGetServerComponents(serverKey, out dummyDes))
                     {
                         foreach (Guid componentID in dummyDes)
                         {
@@ -409,7 +409,7 @@ namespace FENROBEX.Client.Investigation.Services
 
             List<ObjectConfigurationContainer<Guid, IComponentData>> responseList = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
 
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 foreach (FENROBEXRecordBase rec in ((FENROBEXRecordsContainer)response).GetRecords())
                 {
@@ -458,7 +458,7 @@ namespace FENROBEX.Client.Investigation.Services
 
                     // Unlike the multi-component call, this request takes no cancellation token.
                     var serverResponse = await _communicationService.RequestAsync(request, server.URL);
-                    if (serverResponse.ResponseStatus == PQZStatus.Success)
+                    if (serverResponse.ResponseStatus == PQZStatus.OK)
                     {
                         // Only the first record is examined, because the request holds exactly one
                         // record.
@@ -507,7 +507,7 @@ namespace FENROBEX.Client.Investigation.Services
                 return null;
 
             string serVal;
-            if (comp.TryGetConfigurationValue<string>(StandardConfigurationEnum.ElectricalMapping, out serVal))
+            if (comp.TryGetConfigurationValue<string>(StandardConfigurationEnum.ELECTRICAL_MAPPING, out serVal))
             {
                 try
                 {

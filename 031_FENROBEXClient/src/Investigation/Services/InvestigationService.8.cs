@@ -62,7 +62,7 @@ namespace FENROBEX.Client.Investigation.Services
                 }));
             // Success is returned even when every server failed, so an empty result can mean
             // either no matching events or no reachable server.
-            return new FENROBEXResultStatusPair<IEnumerable<Tuple<Guid, Dictionary<uint, List<PQEvent>>>>>(res, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<Tuple<Guid, Dictionary<uint, List<PQEvent>>>>>(res, PQZStatus.OK);
         }
 
         private void ParseEventsPerFeederMappingResponse(FENROBEXResultStatusPair<FENROBEXResponse> responseWithStatus, Dictionary<Guid, SystemElectricalMap> electricalMaps, List<Tuple<Guid, Dictionary<uint, List<PQEvent>>>> res, HashSet<EventClass> filter)
@@ -77,7 +77,7 @@ namespace FENROBEX.Client.Investigation.Services
                 if (rec is EventsRecord)
                 {
                     EventsRecord eventRec = rec as EventsRecord;
-                    if (eventRec != null && eventRec.Status == PQZStatus.Success)
+                    if (eventRec != null && eventRec.Status == PQZStatus.OK)
                     {
                         if (eventRec.ObjectID.HasValue)
                         {
@@ -107,7 +107,7 @@ namespace FENROBEX.Client.Investigation.Services
                                                 {
                                                     List<uint> feedersByNetwork = null;
                                                     // A network with no feeder in the map adds nothing.
-                                                    if (map.TryGetFeeders(n, ref feedersByNetwork))
+                                                    if (map.TryGetFeeders(n, out feedersByNetwork))
                                                         SearchForEvents(eventsPerFeeder, e, feedersByNetwork);
                                                 }
                                             }
@@ -378,11 +378,11 @@ namespace FENROBEX.Client.Investigation.Services
                     new List<ObjectConfigurationContainer<Tuple<string, Guid>, ConfigurationParameterAndValueContainer>>();
                 // When the request fails, the server entry carries that status with an empty
                 // component list.
-                if (responseWithStatus.ResponseStatus == PQZStatus.Success)
+                if (responseWithStatus.ResponseStatus == PQZStatus.OK)
                 {
                     foreach (FENROBEXRecordBase rec in responseWithStatus.Response.GetRecords())
                     {
-                        PQZStatus stRecord = PQZStatus.Success;
+                        PQZStatus stRecord = PQZStatus.OK;
                         ConfigurationParameterAndValueContainer paramContainer = new ConfigurationParameterAndValueContainer();
 
                         // stRecord starts as Success and is left to the parser to change, so each
@@ -431,7 +431,7 @@ namespace FENROBEX.Client.Investigation.Services
                     await _communicationService.RequestAsync(req, serverReRoute.RootServer.URL);
                 // Only the first record is read below, since the request holds exactly one
                 // operation record.
-                if (responseWithStatus.ResponseStatus != PQZStatus.Success)
+                if (responseWithStatus.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null,
                         responseWithStatus.ResponseStatus);
 

@@ -130,7 +130,7 @@ namespace FENROBEX.Client.Investigation.Services
                     double nominalvalue = 0;
                     for (int i = 0; i < pair.Value.Count; i++)
                     {
-                        responseResult.Response.TryGetConfigurationValue(configValueList[i], ref nominalvalue);
+                        responseResult.Response.TryGetConfigurationValue(configValueList[i], out nominalvalue);
                         // Each result keeps the URL, component and mapping ID it was asked for.
                         // Callers can match a nominal voltage back to its feeder without relying
                         // on list order.
@@ -166,7 +166,7 @@ namespace FENROBEX.Client.Investigation.Services
                 HashSet<Guid> tmpComponents = null;
                 // tmpComponents stays null when the lookup fails. The short-circuit || keeps Count
                 // from being read on null.
-                if (!chartDataSource.TryGetServerComponents(serverURL, ref tmpComponents) || tmpComponents.Count == 0)
+                if (!chartDataSource.TryGetServerComponents(serverURL, out tmpComponents) || tmpComponents.Count == 0)
                     return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, PQZStatus.ErrorNoAvailableFeeder);
 
                 // 取第一台饋線
@@ -221,9 +221,9 @@ namespace FENROBEX.Client.Investigation.Services
                 var statisticsData = new ComponentStatisticsData();
                 statisticsData.StatisticsValues = statisticsRecored.StatisticsValues;
                 var resultUrlComRecord = new HashSet<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>();
-                resultUrlComRecord.Add(new ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(serverURL, PQZStatus.Success,
-                    new List<ObjectConfigurationContainer<Guid, IComponentData>>() { new ObjectConfigurationContainer<Guid, IComponentData>(firstComponentID, PQZStatus.Success, statisticsData) }));
-                return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(resultUrlComRecord, PQZStatus.Success);
+                resultUrlComRecord.Add(new ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>(serverURL, PQZStatus.OK,
+                    new List<ObjectConfigurationContainer<Guid, IComponentData>>() { new ObjectConfigurationContainer<Guid, IComponentData>(firstComponentID, PQZStatus.OK, statisticsData) }));
+                return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(resultUrlComRecord, PQZStatus.OK);
             }
             catch
             {

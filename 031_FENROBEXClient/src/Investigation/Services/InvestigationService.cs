@@ -175,7 +175,7 @@ namespace FENROBEX.Client.Investigation.Services
                         }
 
                         List<ObjectConfigurationContainer<Tuple<string, Guid>, ConfigurationParameterAndValueContainer>> parametersPerComponent = null;
-                        PQZStatus status = PQZStatus.Success;
+                        PQZStatus status = PQZStatus.OK;
 
                         FENROBEXResultStatusPair<FENROBEXResponse> responseWithStatus = null;
 
@@ -183,7 +183,7 @@ namespace FENROBEX.Client.Investigation.Services
                         // failed status is stored for the server with a null component list.
                         responseWithStatus = await _communicationService.RequestAsync(request, server.URL, null, TimeSpan.FromMinutes(2));
 
-                        if (responseWithStatus.ResponseStatus != PQZStatus.Success)
+                        if (responseWithStatus.ResponseStatus != PQZStatus.OK)
                         {
                             status = responseWithStatus.ResponseStatus;
                         }
@@ -250,7 +250,7 @@ namespace FENROBEX.Client.Investigation.Services
             SyncronizedMultiServerComponentConfigurationContainer paramSeriesContainer = stateArr[2] as SyncronizedMultiServerComponentConfigurationContainer;
             GetServerComponentsDataCallback callback = stateArr[3] as GetServerComponentsDataCallback;
             List<ObjectConfigurationContainer<Tuple<string, Guid>, ConfigurationParameterAndValueContainer>> parametersPerComponent = new List<ObjectConfigurationContainer<Tuple<string, Guid>, ConfigurationParameterAndValueContainer>>();
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 List<FENROBEXRecordBase> records = response.GetRecords();
                 for (int i = 0; i < records.Count; i++)
@@ -302,20 +302,20 @@ namespace FENROBEX.Client.Investigation.Services
             // The session ID also comes from the looked-up server.
             FENROBEXResultStatusPair<FENROBEXResponse> responseStatusPair = await _communicationService.RequestAsync(request, server.RootServer.URL);
 
-            if (responseStatusPair.ResponseStatus != PQZStatus.Success)
+            if (responseStatusPair.ResponseStatus != PQZStatus.OK)
             {
                 return new FENROBEXResultStatusPair<List<MeasurementParameterBase>>(null, responseStatusPair.ResponseStatus);
             }
 
             List<MeasurementParameterBase> resultArray = new List<MeasurementParameterBase>();
-            PQZStatus returningStatus = PQZStatus.Success;
+            PQZStatus returningStatus = PQZStatus.OK;
             // Only one operation was sent, so only the first record is read. It is either an
             // operation response or an error record. If it is neither, the status stays Success
             // with an empty list.
             OperationResponseRecord orRecord = responseStatusPair.Response.GetRecords().First() as OperationResponseRecord;
             if (orRecord != null)
             {
-                if (orRecord.Status != PQZStatus.Success)
+                if (orRecord.Status != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<List<MeasurementParameterBase>>(null, orRecord.Status);
                 }
@@ -371,7 +371,7 @@ namespace FENROBEX.Client.Investigation.Services
             {
                 return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, PQZStatus.UnknownError);
             }
-            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(paramContainer.GetItems(), PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(paramContainer.GetItems(), PQZStatus.OK);
         }
 
         private static void ParseRealTimeResponse(SyncronizedMultiServerComponentDataContainer paramSeriesContainer, string serverKey, FENROBEXRequest request, FENROBEXResultStatusPair<FENROBEXResponse> responseWithStatus)
@@ -379,7 +379,7 @@ namespace FENROBEX.Client.Investigation.Services
             PQZStatus status = responseWithStatus.ResponseStatus;
             FENROBEXResponse response = responseWithStatus.Response;
             List<ObjectConfigurationContainer<Guid, IComponentData>> parametersPerComponent = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
 
                 foreach (FENROBEXRecordBase record in response.GetRecords())
@@ -460,14 +460,14 @@ namespace FENROBEX.Client.Investigation.Services
         public async Task<FENROBEXResultStatusPair<Tuple<PQZDateTime, PQZDateTime>>> GetComponentsDataStartEndTimeAsync(IEnumerable<Tuple<string, Guid>> components, CancellationToken ct)
         {
             FENROBEXResultStatusPair<Tuple<PQZDateTime, PQZDateTime>> response = await GetComponentsDataStartEndTimeAsyncByType(components, ct, DataTypeEnum.Historical);
-            if (response.ResponseStatus != PQZStatus.Success || response.Response == null)
+            if (response.ResponseStatus != PQZStatus.OK || response.Response == null)
             {
                 //check in transient files 
                 response = await GetComponentsDataStartEndTimeAsyncByType(components, ct, DataTypeEnum.Binary);
             }
             // A Success status here always carries a non-null tuple. GetStartEndTimesResponse
             // turns an empty range into NoData.
-            if (response.ResponseStatus == PQZStatus.Success)
+            if (response.ResponseStatus == PQZStatus.OK)
             {
                 // need to change date times by 1 day in order its will represent correct
                 var startWithOffset = response.Response.Item1 == PQZDateTime.MinValue ? PQZDateTime.MinValue.AddDays(1) : response.Response.Item1;
@@ -537,17 +537,17 @@ namespace FENROBEX.Client.Investigation.Services
 
             // If the container's overall status is not Success, that status is returned with a
             // null range.
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 foreach (ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>> container in paramSeriesContainer.GetItems())
                 {
-                    if (container.Status != PQZStatus.Success)
+                    if (container.Status != PQZStatus.OK)
                     {
                         continue;
                     }
                     foreach (var componentStartEndConfigurations in container.Configuration)
                     {
-                        if (componentStartEndConfigurations.Status != PQZStatus.Success)
+                        if (componentStartEndConfigurations.Status != PQZStatus.OK)
                         {
                             continue;
                         }
@@ -572,7 +572,7 @@ namespace FENROBEX.Client.Investigation.Services
                 }
                 else
                 {
-                    status = PQZStatus.NoData;
+                    status = PQZStatus.NO_DATA;
                 }
             }
 

@@ -18,7 +18,7 @@ namespace FENROBEX.Client.Investigation.Services
         private readonly object _lock = new object();
         private readonly List<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<TKey, TData>>>> _items =
             new List<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<TKey, TData>>>>();
-        private PQZStatus _status = PQZStatus.Success;
+        private PQZStatus _status = PQZStatus.OK;
 
         public void AddItems(string serverKey, PQZStatus status, IEnumerable<ObjectConfigurationContainer<TKey, TData>> items)
         {

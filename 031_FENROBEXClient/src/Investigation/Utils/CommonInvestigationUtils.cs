@@ -222,7 +222,7 @@ namespace FENROBEX.Client.Investigation.Utils
         public static SystemElectricalMap ParseElectricalMap(ObjectConfigurationContainer<Guid, IComponentData> compConFiguration)
         {
             SystemElectricalMap systemElectricalMap = null;
-            string systemElectricalMapSTR = (compConFiguration.Configuration as ComponentBaseConfigurationData).TimeToConfigurationContainerDictionary.Last().Value.GetConfigurationValue<string>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.ElectricalMapping);
+            string systemElectricalMapSTR = (compConFiguration.Configuration as ComponentBaseConfigurationData).TimeToConfigurationContainerDictionary.Last().Value.GetConfigurationValue<string>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.ELECTRICAL_MAPPING);
             if (!string.IsNullOrEmpty(systemElectricalMapSTR))
             {
                 systemElectricalMap = new SystemElectricalMap(systemElectricalMapSTR);
@@ -257,7 +257,7 @@ namespace FENROBEX.Client.Investigation.Utils
                 List<uint> feedersUnderNetwork = null;
                 foreach (var network in pqEvent.Networks)
                 {
-                    if (lastSystemElectricalMap.TryGetFeeders(network, ref feedersUnderNetwork))
+                    if (lastSystemElectricalMap.TryGetFeeders(network, out feedersUnderNetwork))
                     {
                         foreach (var feeder in feedersUnderNetwork)
                         {
@@ -273,7 +273,7 @@ namespace FENROBEX.Client.Investigation.Utils
                 // Feeders with no topology in the map are skipped silently. The same template
                 // charts are created once per feeder, so two feeders give two copies of each
                 // chart.
-                if (lastSystemElectricalMap.TryGetTopologyByFeeder(feeder, ref topology))
+                if (lastSystemElectricalMap.TryGetTopologyByFeeder(feeder, out topology))
                 {
                     TemplateTopologyEnum templatesTopology = TemplateTopologyUtility.ConvertToTemplateTopologyEnum(topology);
                     var eventTemplateTopContainer = eventTemplate.GetCharts(templatesTopology);

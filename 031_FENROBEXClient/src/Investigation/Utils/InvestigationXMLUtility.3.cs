@@ -77,7 +77,7 @@ namespace FENROBEX.Client.Investigation.Utils
             Guid serverID = Guid.Empty;
             string serverURL = string.Empty;
             Guid compID = Guid.Empty;
-            PQZStatus status = PQZStatus.None;
+            PQZStatus status = PQZStatus.NONE;
             MeasurementParameterBase measurementParameter = null;
             QuantityType? quntityType = null;
             uint? channel = null;
@@ -734,7 +734,7 @@ namespace FENROBEX.Client.Investigation.Utils
             Guid serverID = Guid.Empty;
             string serverURL = string.Empty;
             Guid compID = Guid.Empty;
-            PQZStatus status = PQZStatus.None;
+            PQZStatus status = PQZStatus.NONE;
             EventBase evt = null;
             Color? color = null;
             bool isVisible = true;

@@ -556,7 +556,7 @@ namespace FENROBEX.Client.Investigation.Utils
 
 			// The event is written with EventRequestTypeEnum.All inside an Event wrapper element.
 			writer.WriteStartElement(InvestigationXMLAttributes.Event.ToString());
-			PQZxmlWriter.WriteEventToXML(eventDataSource.Event, EventRequestTypeEnum.All, writer);
+			PQZxmlWriter.WriteEventToXML(eventDataSource.Event, EventRequestTypeEnum.ALL, writer);
 			writer.WriteEndElement();
 		}
 

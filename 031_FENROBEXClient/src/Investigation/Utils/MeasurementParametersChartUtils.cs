@@ -27,6 +27,7 @@ using System.Linq;
 using System.Windows.Media;
 using TelroLor;
 using Microsoft.Practices.ServiceLocation;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.Investigation.Utils
 {
@@ -465,7 +466,7 @@ namespace FENROBEX.Client.Investigation.Utils
                 // parameter is not changed. Parameters that differ only in quantity then become
                 // equal and the HashSet removes the duplicates.
                 var clone = item.Parameter.Clone() as MeasurementParameterBase;
-                clone.Quantity = QuantityEnum.DEFAULT;
+                clone.Quantity = QuantityEnum.Default;
                 sampleparams.Add(clone);
             }
 
@@ -727,15 +728,15 @@ namespace FENROBEX.Client.Investigation.Utils
                 var parameters = MeasurementParameterFactory.GenerateListOfMeasurementParameters(str);
                 foreach (var param in parameters)
                 {
-                    if (param.Quantity == QuantityEnum.DEFAULT)
+                    if (param.Quantity == QuantityEnum.Default)
                     {
                         AddParameterToResult(param, QuantityType.Default, feederID, ref resultParametersWithQuantity);
                     }
-                    else if (param.Quantity == QuantityEnum.MAXIMUM)
+                    else if (param.Quantity == QuantityEnum.Maximum)
                     {
                         AddParameterToResult(param, QuantityType.Maximum, feederID, ref resultParametersWithQuantity);
                     }
-                    else if (param.Quantity == QuantityEnum.MINIMUM)
+                    else if (param.Quantity == QuantityEnum.Minimum)
                     {
                         AddParameterToResult(param, QuantityType.Minimum, feederID, ref resultParametersWithQuantity);
                     }
@@ -806,19 +807,19 @@ namespace FENROBEX.Client.Investigation.Utils
             switch (parameter.Quantity)
             {
                 case QuantityType.Default:
-                    parameterString += dependencyCode + QuantityEnum.DEFAULT + "#" + QuantityEnum.SUM;
+                    parameterString += dependencyCode + QuantityEnum.Default + "#" + QuantityEnum.SUM;
                     break;
                 case QuantityType.Sum:
                     parameterString += dependencyCode + QuantityEnum.SUM;
                     break;
                 case QuantityType.Minimum:
-                    parameterString += dependencyCode + QuantityEnum.MINIMUM;
+                    parameterString += dependencyCode + QuantityEnum.Minimum;
                     break;
                 case QuantityType.Maximum:
-                    parameterString += dependencyCode + QuantityEnum.MAXIMUM;
+                    parameterString += dependencyCode + QuantityEnum.Maximum;
                     break;
                 case QuantityType.Aggregated:
-                    parameterString += dependencyCode + QuantityEnum.DEFAULT + "#" + QuantityEnum.SUM + "#" + QuantityEnum.MAXIMUM;
+                    parameterString += dependencyCode + QuantityEnum.Default + "#" + QuantityEnum.SUM + "#" + QuantityEnum.Maximum;
                     break;
                 case QuantityType.HarmonicSum:
                     parameterString += dependencyCode + QuantityEnum.HARMONIC;
@@ -965,7 +966,7 @@ namespace FENROBEX.Client.Investigation.Utils
                     var resp = locator.GetInstance<IInvestigationService>().GetEvents(ids, electricalMaps,
                         startTime, endTime, neededEvents).Result;
 
-                    if (resp.ResponseStatus == PQZStatus.Success && resp.Response.Count() > 0)
+                    if (resp.ResponseStatus == PQZStatus.OK && resp.Response.Count() > 0)
                     {
                         eventsPerFeeder = resp.Response.First().Item2;
                     }
@@ -1095,7 +1096,7 @@ namespace FENROBEX.Client.Investigation.Utils
                         // DEFAULT and SUM are counted as a pair: the DEFAULT version is kept only
                         // when a code yields exactly both. Other quantities are kept directly.
                         // Codes that throw are skipped.
-                        if (item.Quantity == QuantityEnum.DEFAULT || item.Quantity == QuantityEnum.SUM)
+                        if (item.Quantity == QuantityEnum.Default || item.Quantity == QuantityEnum.SUM)
                         {
                             calculationsParameters.Add(item);
                         }
@@ -1186,7 +1187,7 @@ namespace FENROBEX.Client.Investigation.Utils
                 var parameters = MeasurementParameterFactory.GenerateListOfMeasurementParameters(paramCode);
                 foreach (var param in parameters)
                 {
-                    if (param.Quantity == QuantityEnum.DEFAULT || param.Quantity == QuantityEnum.MAXIMUM)
+                    if (param.Quantity == QuantityEnum.Default || param.Quantity == QuantityEnum.Maximum)
                     {
                         requestedParams.Add(param);
                     }
@@ -1445,7 +1446,7 @@ namespace FENROBEX.Client.Investigation.Utils
                 // The preference order is DEFAULT, then SUM (shown as Default), then MAXIMUM, then
                 // MINIMUM. MINIMUM is shown as Maximum, and the shared parameter's quantity is
                 // changed to MAXIMUM.
-                var rmsParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.DEFAULT);
+                var rmsParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Default);
                 if (rmsParam != null)
                 {
                     result.Add(new MeasurementParamBaseWithQuantity(rmsParam, QuantityType.Default));
@@ -1459,17 +1460,17 @@ namespace FENROBEX.Client.Investigation.Utils
                     }
                     else
                     {
-                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.MAXIMUM);
+                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Maximum);
                         if (maxParam != null)
                         {
                             result.Add(new MeasurementParamBaseWithQuantity(maxParam, QuantityType.Maximum));
                         }
                         else
                         {
-                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.MINIMUM);
+                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Minimum);
                             if (minParam != null)
                             {
-                                minParam.Quantity = QuantityEnum.MAXIMUM;
+                                minParam.Quantity = QuantityEnum.Maximum;
                                 result.Add(new MeasurementParamBaseWithQuantity(minParam, QuantityType.Maximum));
                             }
                         }
@@ -1483,7 +1484,7 @@ namespace FENROBEX.Client.Investigation.Utils
         {
             foreach (var colection in netFeederParams.Values)
             {
-                var rmsParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.DEFAULT);
+                var rmsParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Default);
                 if (rmsParam != null)
                 {
                     result.Add(new MeasurementParamBaseWithQuantity(rmsParam, QuantityType.Default));
@@ -1497,17 +1498,17 @@ namespace FENROBEX.Client.Investigation.Utils
                     }
                     else
                     {
-                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.MAXIMUM);
+                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Maximum);
                         if (maxParam != null)
                         {
                             result.Add(new MeasurementParamBaseWithQuantity(maxParam, QuantityType.Maximum));
                         }
                         else
                         {
-                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.MINIMUM);
+                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Minimum);
                             if (minParam != null)
                             {
-                                minParam.Quantity = QuantityEnum.MAXIMUM;
+                                minParam.Quantity = QuantityEnum.Maximum;
                                 result.Add(new MeasurementParamBaseWithQuantity(minParam, QuantityType.Maximum));
                             }
                         }
@@ -1520,7 +1521,7 @@ namespace FENROBEX.Client.Investigation.Utils
         {
             foreach (var colection in customParams.Values)
             {
-                var rmsParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.DEFAULT);
+                var rmsParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Default);
                 if (rmsParam != null)
                 {
                     result.Add(new MeasurementParamBaseWithQuantity(rmsParam, QuantityType.Default));
@@ -1534,17 +1535,17 @@ namespace FENROBEX.Client.Investigation.Utils
                     }
                     else
                     {
-                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.MAXIMUM);
+                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Maximum);
                         if (maxParam != null)
                         {
                             result.Add(new MeasurementParamBaseWithQuantity(maxParam, QuantityType.Maximum));
                         }
                         else
                         {
-                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.MINIMUM);
+                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Minimum);
                             if (minParam != null)
                             {
-                                minParam.Quantity = QuantityEnum.MAXIMUM;
+                                minParam.Quantity = QuantityEnum.Maximum;
                                 result.Add(new MeasurementParamBaseWithQuantity(minParam, QuantityType.Maximum));
                             }
                         }

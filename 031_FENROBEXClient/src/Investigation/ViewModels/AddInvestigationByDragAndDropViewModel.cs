@@ -145,7 +145,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 RaisePropertyChanged("NotificationMessage");
                 UploadFilesObject uploadFilesObject = await _uploadService.ValidateFilesAndFoldersAsync(_filesAndFoldersToUpload, true, UploadMethodType.DirectUploadToPQData, true);
 
-                if (uploadFilesObject.Status != PQZStatus.Success) {
+                if (uploadFilesObject.Status != PQZStatus.OK) {
                     VisualState = MessageWindowVisualState.Completed; IsCancelButtonVisible = false;
                     NotificationMessage = EnumHelper.Description(uploadFilesObject.Status);
                     RaisePropertyChanged("VisualState");
@@ -160,7 +160,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // part way.
                 var currentFileBuilderResult = await Task.Run(() => _currentFileBuilder.Build());
 
-                if (currentFileBuilderResult.ResponseStatus != PQZStatus.Success) {
+                if (currentFileBuilderResult.ResponseStatus != PQZStatus.OK) {
                     VisualState = MessageWindowVisualState.Completed; IsCancelButtonVisible = false;
                     NotificationMessage = EnumHelper.Description(currentFileBuilderResult.ResponseStatus);
                     RaisePropertyChanged("VisualState");
@@ -208,7 +208,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 try {
                     deviceURL = _ftpConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.FTPDevicePrivateIP);
                     publicIP = _ftpConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.FTPDevicePublicIP);
-                    ftpUserName = _ftpConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.FTPUsername);
+                    ftpUserName = _ftpConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.FTP_USERNAME);
                     ftpPassword = _ftpConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.FTPPassowrd);
                     ftpProtocol = _ftpConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.FTPProtocol);
 
@@ -240,12 +240,12 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // Cancellation is checked before the status, so a cancelled listing closes the
                 // dialog with Operation_canceled rather than an error.
                 if (_cts.Token.IsCancellationRequested) {
-                    this.Result = new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.Operation_canceled);
+                    this.Result = new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.OperationCanceled);
                     this.Close();
                     return;
                 }
 
-                if (statusAndfiles == null || statusAndfiles.Item1 != PQZStatus.Success) {
+                if (statusAndfiles == null || statusAndfiles.Item1 != PQZStatus.OK) {
                     VisualState = MessageWindowVisualState.Completed; IsCancelButtonVisible = false;
                     NotificationMessage = EnumHelper.Description(statusAndfiles.Item1);
                     RaisePropertyChanged("VisualState");
@@ -259,7 +259,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 var uploadFilesObject = await _uploadService.ValidateFilesAndFoldersAsync(filePaths, true,_uploadMethod, true);
 
-                if (uploadFilesObject.Status != PQZStatus.Success)
+                if (uploadFilesObject.Status != PQZStatus.OK)
                 {
                     VisualState = MessageWindowVisualState.Completed; IsCancelButtonVisible = false;
                     NotificationMessage = EnumHelper.Description(uploadFilesObject.Status);
@@ -274,7 +274,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 _currentFileBuilder = InvestigationBuilderFactory.Create(uploadFilesObject, _cts.Token);
                 var investigationResult = await Task.Run(() => _currentFileBuilder.Build());
 
-                if (investigationResult.ResponseStatus != PQZStatus.Success) {
+                if (investigationResult.ResponseStatus != PQZStatus.OK) {
                     VisualState = MessageWindowVisualState.Completed; IsCancelButtonVisible = false;
                     NotificationMessage = EnumHelper.Description(investigationResult.ResponseStatus);
                     RaisePropertyChanged("VisualState");
@@ -400,7 +400,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             var uploadFilesObject = _uploadService.ValidateFilesAndFolders(filePaths, true, _uploadMethod, true);
 
             // A batch that fails validation is skipped quietly; later batches are still processed.
-            if (uploadFilesObject.Status != PQZStatus.Success)
+            if (uploadFilesObject.Status != PQZStatus.OK)
             {
                 return;
             }

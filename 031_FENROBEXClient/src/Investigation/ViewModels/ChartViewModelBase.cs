@@ -990,7 +990,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     if (DateTimeUtils.IsDayLightSavingPeriodChanged(LocalStartTime, LocalEndTime))
                     {
                         bool isLessThanDLS = false;
-                        bool isAfterFallStart = DateTimeUtils.IsDateTimeWithinDLS(LocalStartTime, ref isLessThanDLS);
+                        bool isAfterFallStart = DateTimeUtils.IsDateTimeWithinDLS(LocalStartTime, out isLessThanDLS);
                         fromTime = DateTimeUtils.AdjustTimeAccordingDLS(isAfterFallStart, fromTime);
                         toTime = DateTimeUtils.AdjustTimeAccordingDLS(isAfterFallStart, toTime);
                     }

@@ -117,7 +117,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 case ChartDisplayType.RealTimeTrend:
                     chartViewModelBase = new RealTimeTrendChartViewModel(_eventAggregator, _logger, _investigationService, _investigationDialogController, chartDataSource, _investigationViewVM);
                     break;
-                case ChartDisplayType.RealTimeWaveForm:
+                case ChartDisplayType.RealTimeWaveform:
                     chartViewModelBase = new RealTimeWaveFormChartViewModel(_eventAggregator, _logger, _investigationService, _investigationDialogController, chartDataSource, _investigationViewVM);
                     break;
                 case ChartDisplayType.RealTimePhasor:

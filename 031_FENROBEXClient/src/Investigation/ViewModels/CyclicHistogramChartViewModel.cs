@@ -150,7 +150,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
       }
       catch
       {
-        parametersDataSource.Status = PQZStatus.NoData;
+        parametersDataSource.Status = PQZStatus.NO_DATA;
         parametersDataSource.Data.Clear();
       }
     }
@@ -343,19 +343,19 @@ namespace FENROBEX.Client.Investigation.ViewModels
     {
       if (data == null)
       {
-        paramDataSource.Status = PQZStatus.NoDataAvailable;
+        paramDataSource.Status = PQZStatus.No_Data_Available;
         paramDataSource.Data.Clear();
       }
 
       var dataContainer = data.First();
-      if (dataContainer.Status != PQZStatus.Ok)
+      if (dataContainer.Status != PQZStatus.OK)
       {
         paramDataSource.Status = dataContainer.Status;
         paramDataSource.Data.Clear();
       }
 
       var dataSegment = dataContainer.Configuration.First();
-      if (dataContainer.Status != PQZStatus.Ok)
+      if (dataContainer.Status != PQZStatus.OK)
       {
         paramDataSource.Status = dataContainer.Status;
         paramDataSource.Data.Clear();
@@ -367,14 +367,14 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
       if (statisticsValue == null)
       {
-        paramDataSource.Status = statisticsValueObject != null ? statisticsValueObject.Status : PQZStatus.NoDataAvailable;
+        paramDataSource.Status = statisticsValueObject != null ? statisticsValueObject.Status : PQZStatus.No_Data_Available;
         paramDataSource.Data.Clear();
 
         return statisticsValue;
       }
       else
       {
-        paramDataSource.Status = PQZStatus.Ok;
+        paramDataSource.Status = PQZStatus.OK;
       }
 
       return statisticsValue;
@@ -573,7 +573,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         float nominalDivider = (float)Math.Sqrt(2) * paramData.Info.Nominal;
         min = paramData.Info.MinRange / nominalDivider * ONE_HUNDRED_PERCENTAGE * DEFAULT_NORMALIZED_RANGE_MULTIPLIER;
         max = paramData.Info.MaxRange / nominalDivider * ONE_HUNDRED_PERCENTAGE * DEFAULT_NORMALIZED_RANGE_MULTIPLIER;
-        units = UnitsEnum.PERCENT.Description();
+        units = UnitsEnum.STD_PERCENT.Description();
       }
       else
       {

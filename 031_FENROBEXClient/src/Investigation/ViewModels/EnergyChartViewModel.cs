@@ -31,6 +31,7 @@ using System.Windows.Interactivity;
 using DXColLib = DevExpress.Xpf.Charts;
 using System.Xml.Serialization;
 using FENROBEX.CommonTask;
+using FENROBEX.Translator;
 
 namespace FENROBEX.Client.Investigation.ViewModels
 {

@@ -26,6 +26,8 @@ using FENROBEX.PQZxml;
 using TelroLor;
 using FENROBEX.Translator;
 using FENROBEX.Client.Infrastructers.ViewModels;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.LocalizationSettings.Enums;
 
 namespace FENROBEX.Client.Investigation.ViewModels
 {

@@ -130,10 +130,10 @@ namespace FENROBEX.Client.Investigation.ViewModels
 			// event count.
 			eventsContainer.ClearContainer();
 			eventsContainer.SetData(list, eventsData.TotalEventsNumber);
-			eventsContainer.Status = PQZStatus.Ok;
+			eventsContainer.Status = PQZStatus.OK;
 			if (_componentIDToTreeBranchMap.TryGetValue(eventsContainer.ComponentID, out var value) && value is InvestigationComponentTreeItemViewModel investigationComponentTreeItemViewModel)
 			{
-				investigationComponentTreeItemViewModel.UpdateComponentStatus(PQZStatus.Ok);
+				investigationComponentTreeItemViewModel.UpdateComponentStatus(PQZStatus.OK);
 			}
 		}
 
@@ -146,15 +146,15 @@ namespace FENROBEX.Client.Investigation.ViewModels
 			if (!_componentIDToTreeBranchMap.TryGetValue(eventsContainer.ComponentID, out var value) || !(value is InvestigationComponentTreeItemViewModel))
 			{
 				eventsContainer.ClearContainer();
-				eventsContainer.Status = PQZStatus.InvalidComponent;
+				eventsContainer.Status = PQZStatus.INVALID_COMPONENT;
 				return false;
 			}
 			InvestigationComponentTreeItemViewModel investigationComponentTreeItemViewModel = value as InvestigationComponentTreeItemViewModel;
 			if (compData == null)
 			{
 				eventsContainer.ClearContainer();
-				eventsContainer.Status = PQZStatus.InvalidComponent;
-				investigationComponentTreeItemViewModel.UpdateComponentStatus(PQZStatus.InvalidComponent);
+				eventsContainer.Status = PQZStatus.INVALID_COMPONENT;
+				investigationComponentTreeItemViewModel.UpdateComponentStatus(PQZStatus.INVALID_COMPONENT);
 				return false;
 			}
 			// The checks below do not return early, so a later check can overwrite the status;
@@ -169,8 +169,8 @@ namespace FENROBEX.Client.Investigation.ViewModels
 			if (compData.Configuration == null)
 			{
 				eventsContainer.ClearContainer();
-				eventsContainer.Status = PQZStatus.InvalidComponent;
-				investigationComponentTreeItemViewModel.UpdateComponentStatus(PQZStatus.InvalidComponent);
+				eventsContainer.Status = PQZStatus.INVALID_COMPONENT;
+				investigationComponentTreeItemViewModel.UpdateComponentStatus(PQZStatus.INVALID_COMPONENT);
 				result = false;
 			}
 			eventsData = compData.Configuration as ComponentEventsData;

@@ -445,11 +445,11 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 // A server that fails as a whole clears every container it owns. The tree nodes
                 // keep whatever status they showed before.
-                if (connectionSettings.Status != Data.Common.PQZStatus.OK)
+                if (connectionSettings.Status != FENROBEX.Data.Common.PQZStatus.OK)
                 {
                     // componentIDs is passed by ref and may be reused or replaced on each server
                     // pass.
-                    if (_chartDataSource.TryGetServerComponents(connectionSettings.Key, ref componentIDs))
+                    if (_chartDataSource.TryGetServerComponents(connectionSettings.Key, out componentIDs))
                     {
                         foreach (var componentID in componentIDs)
                         {
@@ -495,12 +495,12 @@ namespace FENROBEX.Client.Investigation.ViewModels
             // than being added to it.
             eventsContainer.ClearContainer();
             eventsContainer.SetData(eventsList, eventsData.TotalEventsNumber);
-            eventsContainer.Status = Data.Common.PQZStatus.OK;
+            eventsContainer.Status = FENROBEX.Data.Common.PQZStatus.OK;
 
             // we have only one component in container
             if (_componentIDToTreeBranchMap.TryGetValue(eventsContainer.ComponentID, out var treeComponentItemVM))
             {
-                (treeComponentItemVM as InvestigationComponentTreeItemViewModel)?.UpdateComponentStatus(Data.Common.PQZStatus.OK);
+                (treeComponentItemVM as InvestigationComponentTreeItemViewModel)?.UpdateComponentStatus(FENROBEX.Data.Common.PQZStatus.OK);
             }
         }
 
@@ -523,7 +523,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             if (!_componentIDToTreeBranchMap.TryGetValue(eventsContainer.ComponentID, out var treeComponentItemVM) || !(treeComponentItemVM is InvestigationComponentTreeItemViewModel))
             {
                 eventsContainer.ClearContainer();
-                eventsContainer.Status = Data.Common.PQZStatus.NoComponentData;
+                eventsContainer.Status = FENROBEX.Data.Common.PQZStatus.NoComponentData;
                 return false;
             }
 
@@ -532,14 +532,14 @@ namespace FENROBEX.Client.Investigation.ViewModels
             if (compData == null)
             {
                 eventsContainer.ClearContainer();
-                eventsContainer.Status = Data.Common.PQZStatus.NoComponentData;
-                compTreeVm.UpdateComponentStatus(Data.Common.PQZStatus.NoComponentData);
+                eventsContainer.Status = FENROBEX.Data.Common.PQZStatus.NoComponentData;
+                compTreeVm.UpdateComponentStatus(FENROBEX.Data.Common.PQZStatus.NoComponentData);
                 return false;
             }
 
             // From here on, the checks do not return. Each later failing check overwrites the
             // status, so the last failing check decides what is shown.
-            if (compData.Status != Data.Common.PQZStatus.OK)
+            if (compData.Status != FENROBEX.Data.Common.PQZStatus.OK)
             {
                 eventsContainer.ClearContainer();
                 eventsContainer.Status = compData.Status;
@@ -550,8 +550,8 @@ namespace FENROBEX.Client.Investigation.ViewModels
             if (compData.Configuration == null)
             {
                 eventsContainer.ClearContainer();
-                eventsContainer.Status = Data.Common.PQZStatus.NoComponentData;
-                compTreeVm.UpdateComponentStatus(Data.Common.PQZStatus.NoComponentData);
+                eventsContainer.Status = FENROBEX.Data.Common.PQZStatus.NoComponentData;
+                compTreeVm.UpdateComponentStatus(FENROBEX.Data.Common.PQZStatus.NoComponentData);
                 result = false;
             }
 
@@ -562,8 +562,8 @@ namespace FENROBEX.Client.Investigation.ViewModels
             if (eventsData == null)
             {
                 eventsContainer.ClearContainer();
-                eventsContainer.Status = Data.Common.PQZStatus.DataNotLoaded;
-                compTreeVm.UpdateComponentStatus(Data.Common.PQZStatus.DataNotLoaded);
+                eventsContainer.Status = FENROBEX.Data.Common.PQZStatus.DataNotLoaded;
+                compTreeVm.UpdateComponentStatus(FENROBEX.Data.Common.PQZStatus.DataNotLoaded);
                 result = false;
             }
 
@@ -574,8 +574,8 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 if (eventsData != null && eventsData.DataAvailability < _chartDataSource.ChartDisplaySettings.SelectedDataAvailabilityPercentageToShowEvents)
                 {
                     eventsContainer.ClearContainer();
-                    eventsContainer.Status = Data.Common.PQZStatus.LowDataAvailableForShowingEvents;
-                    compTreeVm.UpdateComponentStatus(Data.Common.PQZStatus.LowDataAvailableForShowingEvents);
+                    eventsContainer.Status = FENROBEX.Data.Common.PQZStatus.LowDataAvailableForShowingEvents;
+                    compTreeVm.UpdateComponentStatus(FENROBEX.Data.Common.PQZStatus.LowDataAvailableForShowingEvents);
                     result = false;
                 }
             }
@@ -706,7 +706,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
             foreach (var rootUrl in rootServersUrls)
             {
-                if (EventsChartDataSource.TryGetServerComponents(rootUrl, ref components))
+                if (EventsChartDataSource.TryGetServerComponents(rootUrl, out components))
                 {
                     // Every selected component is paired with every server that has components,
                     // not only that server's own. A name is added only when the lookup for that
@@ -761,7 +761,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                     // Low data availability does not count as a failure. Those components are
                     // emptied on purpose and are not listed as failed.
-                    if (compEventContainer.Status != Data.Common.PQZStatus.OK && compEventContainer.Status != Data.Common.PQZStatus.LowDataAvailableForShowingEvents)
+                    if (compEventContainer.Status != FENROBEX.Data.Common.PQZStatus.OK && compEventContainer.Status != FENROBEX.Data.Common.PQZStatus.LowDataAvailableForShowingEvents)
                     {
                         hasPartialFail = true;
                         var compName = GetComponentName(compEventContainer.ServerURL, compEventContainer.ComponentID);
@@ -842,7 +842,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                     // Unlike UpdateStatusAndStatusMessage, any non-OK status counts here,
                     // including low data availability, and it suppresses the count message.
-                    if (compEventContainer.Status != Data.Common.PQZStatus.OK)
+                    if (compEventContainer.Status != FENROBEX.Data.Common.PQZStatus.OK)
                     {
                         hasPartialFail = true;
                     }
@@ -1117,7 +1117,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             // already exist, without reloading events.
             if (!(args is ComponentsDataUpdatedEventArgs)) { return; }
             HashSet<Guid> componentIDs = null;
-            if (!_chartDataSource.TryGetServerComponents(args.ServerKey.RootURL, ref componentIDs)) { return; }
+            if (!_chartDataSource.TryGetServerComponents(args.ServerKey.RootURL, out componentIDs)) { return; }
 
             // Despite the name, these are the IDs of updated components that belong to this chart
             // on the updating server.

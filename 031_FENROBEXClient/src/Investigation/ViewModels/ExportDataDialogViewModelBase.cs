@@ -103,7 +103,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
             OnWorkFinished(await Task.Factory.StartNew<PQZStatus>(() =>
             {
-                PQZStatus status = PQZStatus.Success;
+                PQZStatus status = PQZStatus.OK;
                 try
                 {
                     status = DoExportData();
@@ -133,7 +133,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             Message = string.Empty;
             RaisePropertyChanged("Message");
 
-            if (status == PQZStatus.Success)
+            if (status == PQZStatus.OK)
             {
                 VisualState = MessageWindowVisualState.Success;
                 NotificationMessage = OPERATION_SUCCEEDED_MSG;

@@ -425,7 +425,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 var result = await DoExport(_viewLayoutProvider, trendCharts);
 
-                ExportState = result == PQZStatus.Succeeded ? ExportDataState.Successful : ExportDataState.CanceledByUser;
+                ExportState = result == PQZStatus.OK ? ExportDataState.Successful : ExportDataState.CanceledByUser;
             }
             catch
             {
@@ -514,7 +514,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // failed response leaves that chart as cloned.
                 var res = await _investigationService.GetInvestigationViewChartMeasurementDataAsync(chartDS, _cancellationTokenSource.Token, wishedNumberOfPoints);
 
-                if (res.ResponseStatus == PQZStatus.Succeeded)
+                if (res.ResponseStatus == PQZStatus.OK)
                 {
                     UpdateData(chartDS, res.Response);
                 }
@@ -571,7 +571,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             foreach (var item in data)
             {
                 HashSet<Guid> componentIds;
-                if (item.Status != PQZStatus.Succeeded)
+                if (item.Status != PQZStatus.OK)
                 {
                     if (chartDS.TryGetServerComponents(item.Key, out componentIds))
                     {
@@ -630,24 +630,24 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                         List<Point> points = P90_Points.Item2;
                         List<Point> points2nd = Avrg_Points.Item2;
-                        parameterDataSource.Status = PQZStatus.Succeeded;
+                        parameterDataSource.Status = PQZStatus.OK;
 
-                        if (P90_Points.Item1 == PQZStatus.Succeeded && Avrg_Points.Item1 != PQZStatus.Succeeded)
+                        if (P90_Points.Item1 == PQZStatus.OK && Avrg_Points.Item1 != PQZStatus.OK)
                         {
                             points2nd = P90_Points.Item2;
                         }
 
-                        if (P90_Points.Item1 != PQZStatus.Succeeded && Avrg_Points.Item1 == PQZStatus.Succeeded)
+                        if (P90_Points.Item1 != PQZStatus.OK && Avrg_Points.Item1 == PQZStatus.OK)
                         {
                             points = Avrg_Points.Item2;
                         }
-                        else if (P90_Points.Item1 != PQZStatus.Succeeded && Avrg_Points.Item1 != PQZStatus.Succeeded)
+                        else if (P90_Points.Item1 != PQZStatus.OK && Avrg_Points.Item1 != PQZStatus.OK)
                         {
                             parameterDataSource.Status = Avrg_Points.Item1;
                         }
                         else
                         {
-                            parameterDataSource.Status = PQZStatus.Succeeded;
+                            parameterDataSource.Status = PQZStatus.OK;
                         }
 
                         wrapper.AssignData(points: points, points2nd: points2nd, useDownsampling: false);
@@ -662,11 +662,11 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.PeekOrDip);
                         break;
                     case QuantityType.Total:
-                        var total_Points = GetPoints(measurementData: measurementData, parameter: parameterDataSource.Parameter, quantity: QuantityEnum.Total);
+                        var total_Points = GetPoints(measurementData: measurementData, parameter: parameterDataSource.Parameter, quantity: QuantityEnum.TOTAL);
                         parameterDataSource.Status = total_Points.Item1;
                         List<Point> totalPoints = total_Points.Item2;
                         wrapper.AssignData(points: totalPoints, points2nd: null, useDownsampling: false);
-                        wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.Total);
+                        wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.TOTAL);
                         break;
                     default:
                         break;
@@ -687,7 +687,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 foreach (MeasurementParameterDataSource parameterDataSource in parameterDataSourceList)
                 {
-                    parameterDataSource.Status = PQZStatus.InvalidResponse;
+                    parameterDataSource.Status = PQZStatus.INVALID_RESPONSE;
                     parameterDataSource.Data.Clear();
                 }
 
@@ -695,7 +695,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 return false;
             }
 
-            if (compData.Status != PQZStatus.Succeeded)
+            if (compData.Status != PQZStatus.OK)
             {
                 foreach (MeasurementParameterDataSource parameterDataSource in parameterDataSourceList)
                 {
@@ -710,7 +710,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 foreach (MeasurementParameterDataSource parameterDataSource in parameterDataSourceList)
                 {
-                    parameterDataSource.Status = PQZStatus.InvalidResponse;
+                    parameterDataSource.Status = PQZStatus.INVALID_RESPONSE;
                     parameterDataSource.Data.Clear();
                 }
 
@@ -754,16 +754,16 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 if (measurementData.MeasurementContainer == null)
                 {
-                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.InvalidResponse, null);
+                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.INVALID_RESPONSE, null);
                 }
 
                 MeasurementParameterAndValues parameterAndValues;
                 if (!measurementData.MeasurementContainer.TryGetValue(parameter2nd, out parameterAndValues))
                 {
-                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.InvalidResponse, null);
+                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.INVALID_RESPONSE, null);
                 }
 
-                if (parameterAndValues.Status != PQZStatus.Succeeded)
+                if (parameterAndValues.Status != PQZStatus.OK)
                 {
                     return new Tuple<PQZStatus, List<Point>>(parameterAndValues.Status, null);
                 }
@@ -773,7 +773,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 if (dataValues == null || dataValues.Count == 0)
                 {
-                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.NoData, null);
+                    return new Tuple<PQZStatus, List<Point>>(PQZStatus.NO_DATA, null);
                 }
 
                 // Indexes dataValues by timestamp position, so the two lists must be the same
@@ -790,7 +790,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     }
                 }
             }
-            return new Tuple<PQZStatus, List<Point>>(PQZStatus.Succeeded, points);
+            return new Tuple<PQZStatus, List<Point>>(PQZStatus.OK, points);
         }
 
         /// <summary>
@@ -829,7 +829,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         {
             return await Task.Factory.StartNew(() =>
             {
-                var result = PQZStatus.Succeeded;
+                var result = PQZStatus.OK;
                 try
                 {
                     result = ExportDataFactory.Create(ExportDataType.Excel).ExportFromView(_stream, viewLayoutProvider, FENROBEXClientWorkspace.Instance.InvestigationSettings.ScaleUnits, null, trendCharts);

@@ -340,7 +340,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         private string GetComponentName(Guid compID)
         {
             string compName = string.Empty;
-            _chartDataSource.TryGetComponentName(compID, ref compName);
+            _chartDataSource.TryGetComponentName(compID, out compName);
             if (string.IsNullOrEmpty(compName) && _chartDataSource.ParentViewDataSource.ParentInvestigationDataSource.ComponentsNamesMap != null)
             {
                 if (!_chartDataSource.ParentViewDataSource.ParentInvestigationDataSource.ComponentsNamesMap.TryGetValue(compID, out compName)
@@ -360,7 +360,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             foreach (var serverURL in EventsChartDataSource.GetServersURLs())
             {
                 HashSet<Guid> compIDs = null;
-                if (EventsChartDataSource.TryGetServerComponents(serverURL, ref compIDs))
+                if (EventsChartDataSource.TryGetServerComponents(serverURL, out compIDs))
                 {
                     foreach (var compID in compIDs)
                     {

@@ -106,7 +106,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     _dispatcher.Invoke(new Action<PQZStatus>(UpdateComponentStatus), PQZStatus.Connected);
 
                     var infoValueList = addedComponent.Item2;
-                    var nameParm = new StandardConfiguration(StandardConfigurationEnum.Name, FENROBEXType.StringValueList);
+                    var nameParm = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.StringValueList);
                     ConfigurationParameterAndValue nameParmValue = infoValueList.Find(p => p.ConfigurationParameter.Equals(nameParm));
                     if (nameParmValue == null)
                     {
@@ -127,7 +127,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 if (updatedComponent != null)
                 {
                     var infoValueList = updatedComponent.Item2;
-                    var nameParm = new StandardConfiguration(StandardConfigurationEnum.Name, FENROBEXType.StringValueList);
+                    var nameParm = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.StringValueList);
                     var nameParmValue = infoValueList.Find(p => p.Item1.ConfigurationParameter.Equals(nameParm));
                     if (nameParmValue == null)
                     {

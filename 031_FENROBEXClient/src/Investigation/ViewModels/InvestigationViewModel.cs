@@ -953,7 +953,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     var addedConfiguration = addedItem.Item2;
 
-                    StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.NAME, FENROBEXType.String);
+                    StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
                     var nameFenrobexParameterAndValue = addedConfiguration.Find(p => p.ConfigurationParameter.Equals(nameParm));
                     if (nameFenrobexParameterAndValue == null)
                     {
@@ -976,7 +976,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     var updatedConfiguration = updatedItem.Item2;
 
-                    StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.NAME, FENROBEXType.String);
+                    StandardConfiguration nameParm = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
                     // Updated entries wrap the parameter and value in Item1, unlike added entries,
                     // which expose them directly.
                     var nameFenrobexParameterAndValue = updatedConfiguration.Find(p => p.Item1.ConfigurationParameter.Equals(nameParm));
@@ -1171,17 +1171,17 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 var systemElectricalMapResult = await _investigationService.GetComponentsSystemElectricalMapAsync(eventData.StartTime, eventData.EndTime, componentParameters, _cancellationTokenSource.Token);
 
-                if (systemElectricalMapResult.ResponseStatus == PQZStatus.Success)
+                if (systemElectricalMapResult.ResponseStatus == PQZStatus.OK)
                 {
                     // When several server results succeed, the last one parsed wins. Only the
                     // first configuration of each server result is read.
                     foreach (var serverResponseResults in systemElectricalMapResult.Response)
                     {
-                        if (serverResponseResults.Status == PQZStatus.Success)
+                        if (serverResponseResults.Status == PQZStatus.OK)
                         {
                             var componentResponseResult = serverResponseResults.Configuration.First();
 
-                            if (componentResponseResult.Status == PQZStatus.Success)
+                            if (componentResponseResult.Status == PQZStatus.OK)
                             {
                                 lastSystemElectricalMap = CommonInvestigationUtils.ParseElectricalMap(componentResponseResult);
                             }

@@ -1565,7 +1565,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     var serverNode = _viewDataSource.SelectedComponents.First();
 
                     var server = _investigationService.GetDataService().GetRootServerByURL(serverNode.Item1);
-                    if (server != null && server.ConnectionState == ConnectionState.Connected)
+                    if (server != null && server.ConnectionState == ConnectionState.LoggedIn)
                     {
                         var selectedComponentsAndTags = new List<ComponentMeasurementPoint>();
                         foreach (var item in _viewDataSource.SelectedComponents)
@@ -2598,7 +2598,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 if (DateTimeUtils.IsDayLightSavingPeriodChanged(nonLocalStartTime, nonLocalEndTime))
                 {
                     bool fallingBack = false; ;
-                    var isWithinDLS = DateTimeUtils.IsDateTimeWithinDLS(nonLocalStartTime, ref fallingBack);
+                    var isWithinDLS = DateTimeUtils.IsDateTimeWithinDLS(nonLocalStartTime, out fallingBack);
                     oldStartTime = DateTimeUtils.AdjustTimeAccordingDLS(isWithinDLS, oldStartTime);
                     oldEndTime = DateTimeUtils.AdjustTimeAccordingDLS(isWithinDLS, oldEndTime);
                 }
@@ -2682,7 +2682,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 if (DateTimeUtils.IsDayLightSavingPeriodChanged(nonLocalStartTime, nonLocalEndTime))
                 {
                     bool fallingBack = false; ;
-                    var isWithinDLS = DateTimeUtils.IsDateTimeWithinDLS(nonLocalStartTime, ref fallingBack);
+                    var isWithinDLS = DateTimeUtils.IsDateTimeWithinDLS(nonLocalStartTime, out fallingBack);
                     oldStartTime = DateTimeUtils.AdjustTimeAccordingDLS(isWithinDLS, oldStartTime);
                     oldEndTime = DateTimeUtils.AdjustTimeAccordingDLS(isWithinDLS, oldEndTime);
                 }

@@ -164,7 +164,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             _investigationDialogController = investigationDialogController;
 
             var toolbarTitle = TranslationManager.Instance.TranslateOrSetDefault("Investigation_ModuleDisplayName", Globals.ToolbarDisplayName);
-            var toolbarSettings = new ToolbarSettings(toolbarTitle, Globals.ToolBarItemImageName, ToolBarLocation.right, 3, "");
+            var toolbarSettings = new ToolbarSettings(toolbarTitle, Globals.ToolBarItemImageName, ToolBarLocation.Right, 3, "");
             var viewToken = new ViewToken("InvestigationModule", "MainRegion", toolbarSettings, SecurityActions.View);
             viewsControllerService.AddViewToken(viewToken); ;
 

@@ -30,6 +30,7 @@ using FENROBEX.Data.Measurements.Utils;
 using FENROBEX.Translator;
 using TimeSpan = TelroLor.PQZTimeSpan;
 using DateTime = TelroLor.PQZDateTime;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.Investigation.ViewModels
 {
@@ -251,7 +252,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 // A failed server marks every parameter of every component known for that server,
                 // not just the components present in the reply.
-                if (serverAndData.Status != PQZStatus.Success)
+                if (serverAndData.Status != PQZStatus.OK)
                 {
                     //chart status/statusMessage will be updated on parent
                     if (_chartDataSource.TryGetServerComponents(serverAndData.Key, out allComponentIDsInDataSource))
@@ -274,7 +275,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     ComponentParametersContainer seriesContainer;
                     if (ParametersChartDataSource.TryGetParameterContainer(compData.Key, out seriesContainer))
                     {
-                        if (compData.Status == PQZStatus.Success)
+                        if (compData.Status == PQZStatus.OK)
                         {
                             UpdateComponent(seriesContainer, compData);
                         }
@@ -346,26 +347,26 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         var pointsImp = ImpPoints.Item2;
                         var pointsExp = ExpPoints.Item2;
 
-                        paramsDataSource.Status = PQZStatus.Success;
+                        paramsDataSource.Status = PQZStatus.OK;
                         // If one of import and export fails, the other one's points are reused for
                         // both, so the series still has two point lists.
-                        if (ImpPoints.Item1 == PQZStatus.Success && ExpPoints.Item1 != PQZStatus.Success)
+                        if (ImpPoints.Item1 == PQZStatus.OK && ExpPoints.Item1 != PQZStatus.OK)
                         {
                             pointsExp = ImpPoints.Item2;
                         }
                         // The status becomes a failure only when both import and export fail. It
                         // then takes the export status.
-                        if (ImpPoints.Item1 != PQZStatus.Success && ExpPoints.Item1 == PQZStatus.Success)
+                        if (ImpPoints.Item1 != PQZStatus.OK && ExpPoints.Item1 == PQZStatus.OK)
                         {
                             pointsImp = ExpPoints.Item2;
                         }
-                        else if (ImpPoints.Item1 != PQZStatus.Success && ExpPoints.Item1 != PQZStatus.Success)
+                        else if (ImpPoints.Item1 != PQZStatus.OK && ExpPoints.Item1 != PQZStatus.OK)
                         {
                             paramsDataSource.Status = ExpPoints.Item1;
                         }
                         else
                         {
-                            paramsDataSource.Status = PQZStatus.Success;
+                            paramsDataSource.Status = PQZStatus.OK;
                         }
                         ((SeriesData)paramsDataSource.Data).AssignData(pointsImp, pointsExp, false);
                         // The nominal is read from the import quantity and is shared by both
@@ -410,22 +411,22 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         var pointsExpValues = PointsExp.Item2;
                         var pointsPQValues = PointsPQ.Item2;
 
-                        paramsDataSource.Status = PQZStatus.Success;
-                        if (PointsImp.Item1 == PQZStatus.Success && PointsExp.Item1 != PQZStatus.Success)
+                        paramsDataSource.Status = PQZStatus.OK;
+                        if (PointsImp.Item1 == PQZStatus.OK && PointsExp.Item1 != PQZStatus.OK)
                         {
                             pointsExpValues = PointsImp.Item2;
                         }
-                        if (PointsImp.Item1 != PQZStatus.Success && PointsExp.Item1 == PQZStatus.Success)
+                        if (PointsImp.Item1 != PQZStatus.OK && PointsExp.Item1 == PQZStatus.OK)
                         {
                             pointsImpValues = PointsExp.Item2;
                         }
-                        else if (PointsImp.Item1 != PQZStatus.Success && PointsExp.Item1 != PQZStatus.Success && PointsPQ.Item1 != PQZStatus.Success)
+                        else if (PointsImp.Item1 != PQZStatus.OK && PointsExp.Item1 != PQZStatus.OK && PointsPQ.Item1 != PQZStatus.OK)
                         {
                             paramsDataSource.Status = PointsExp.Item1;
                         }
                         else
                         {
-                            paramsDataSource.Status = PQZStatus.Success;
+                            paramsDataSource.Status = PQZStatus.OK;
                         }
                         ((SeriesData)paramsDataSource.Data).AssignData(pointsImpValues, pointsExpValues, false, 2000, pointsPQValues);
                         seriesData.Nominal = GetNominal(measurementData, paramsDataSource.Parameter, QuantityEnum.IE_Imp);
@@ -457,7 +458,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     isDataValid = false;
                 }
 
-                if (compData.Status != PQZStatus.Success)
+                if (compData.Status != PQZStatus.OK)
                 {
                     foreach (var paramsDataSource in allParamsDataSources)
                     {
@@ -552,7 +553,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         return new Tuple<PQZStatus, List<Point>>(PQZStatus.NoDataFound, null);
                     }
 
-                    if (parameterAndValues.Status != PQZStatus.Success)
+                    if (parameterAndValues.Status != PQZStatus.OK)
                         return new Tuple<PQZStatus, List<Point>>(parameterAndValues.Status, null);
 
                     Group Group;
@@ -569,7 +570,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                     // Byte-typed groups are widened to float and tagged UInt8Extended, so
                     // FillPoints can handle every group as float.
-                    if (MeasurementParameterFactory.GetTypeFromGroup(Group) == FENROBEXType.UInt8)
+                    if (MeasurementParameterFactory.GetTypeFromGroup(Group) == FENROBEXType.UINT1)
                     {
                         var uInt8ValueRMS = measurementData.MeasurementContainer.GetMeasurementValues<byte>(queryMeasurementParameter);
                         baseValuesRMS = new List<BaseDataValue<float>>();
@@ -596,7 +597,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 UILoggerUtils.LogException(ex);
             }
-            return new Tuple<PQZStatus, List<Point>>(PQZStatus.Success, pointsRMS);
+            return new Tuple<PQZStatus, List<Point>>(PQZStatus.OK, pointsRMS);
         }
 
         /// <summary>
@@ -1039,7 +1040,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         protected override void UpdateStatusAndStatusMessage()
         {
             IEnumerable<MeasurementParameterDataSource> parameterSeriesDataSourceList = ParametersChartDataSource.GetAllParameterSeriesDataSourceList();
-            IEnumerable<MeasurementParameterDataSource> paramsWithoutFailedOrError = parameterSeriesDataSourceList.Where(x => x.Status == PQZStatus.Success);
+            IEnumerable<MeasurementParameterDataSource> paramsWithoutFailedOrError = parameterSeriesDataSourceList.Where(x => x.Status == PQZStatus.OK);
             IEnumerable<MeasurementParameterDataSource> paramsWithFailedOrError = parameterSeriesDataSourceList.Except(paramsWithoutFailedOrError);
 
             if (paramsWithFailedOrError.Count() == 0)

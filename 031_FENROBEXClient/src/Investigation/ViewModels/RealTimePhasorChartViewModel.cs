@@ -141,7 +141,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // as NaN.
                 if (listVals[i] == null || listVals[i].Value.Count != 2 ||
                     float.IsInfinity(listVals[i].Value.ElementAt(0)) || float.IsInfinity(listVals[i].Value.ElementAt(1)) || //we are not ignoring NaN !!! in case there are 3 periods in query, and the user checks 5 periods, we want to see NaNs !
-                    listVals[i].Status == DataValueStatus.NotAvailable) //part of the data is not available, so we will display gaps, no data
+                    listVals[i].Status == DataValueStatus.Not_Available) //part of the data is not available, so we will display gaps, no data
                 {
                     points.Add(new Point(float.NaN));
                     angelsPoints.Add(new Point(float.NaN));

@@ -130,7 +130,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     continue;
                 }
 
-                if (actParamAndValues.Status != PQZStatus.Success)
+                if (actParamAndValues.Status != PQZStatus.OK)
                 {
                     points.Add(new Point(Single.NaN));
                     continue;
@@ -156,7 +156,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 }
             }
 
-            return new Tuple<PQZStatus, List<Point>>(PQZStatus.Success, points);
+            return new Tuple<PQZStatus, List<Point>>(PQZStatus.OK, points);
         }
 
         /// <summary>

@@ -81,7 +81,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         actPointsResultant = GetPoints(measurementData, actParameterSource.Parameter, QuantityEnum.Resultant);
                         actPointsHarmonics = GetPoints(measurementData, actParameterSource.Parameter, QuantityEnum.Fundamental);
 
-                        if (actPointsResultant.Item1 == PQZStatus.Success)
+                        if (actPointsResultant.Item1 == PQZStatus.OK)
                         {
                             for (int i = 0; i < actPointsResultant.Item2.Count; i++)
                             {
@@ -91,21 +91,21 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         }
                         var actPointsResultantSamples = actPointsResultant.Item2;
                         var actPointsHarmonicsSamples = actPointsHarmonics.Item2;
-                        actParameterSource.Status = PQZStatus.Success;
+                        actParameterSource.Status = PQZStatus.OK;
                         // If only one of resultant and fundamental succeeded, its samples fill
                         // both series, so the max and min lines still get drawn.
-                        if (actPointsResultant.Item1 == PQZStatus.Success && actPointsHarmonics.Item1 != PQZStatus.Success)
+                        if (actPointsResultant.Item1 == PQZStatus.OK && actPointsHarmonics.Item1 != PQZStatus.OK)
                             actPointsHarmonicsSamples = actPointsResultant.Item2;
 
-                        if (actPointsResultant.Item1 != PQZStatus.Success && actPointsHarmonics.Item1 == PQZStatus.Success)
+                        if (actPointsResultant.Item1 != PQZStatus.OK && actPointsHarmonics.Item1 == PQZStatus.OK)
                         {
                             actPointsResultantSamples = actPointsHarmonics.Item2;
                             
                         }
-                        else if (actPointsResultant.Item1 != PQZStatus.Success && actPointsHarmonics.Item1 != PQZStatus.Success)
+                        else if (actPointsResultant.Item1 != PQZStatus.OK && actPointsHarmonics.Item1 != PQZStatus.OK)
                             actParameterSource.Status = actPointsHarmonics.Item1;
                         else
-                            actParameterSource.Status = PQZStatus.Success;
+                            actParameterSource.Status = PQZStatus.OK;
 
                         //the below code is executed before the new data is arriving we want to clear the previous data
                         if (seriesDataPF.Points != null && seriesDataPF.Points.Count > 0 && seriesDataPF.MaxPoints != null && seriesDataPF.MaxPoints.Count > 0)

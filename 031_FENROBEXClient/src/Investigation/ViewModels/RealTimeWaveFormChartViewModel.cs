@@ -71,7 +71,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 // On failure the previous waveform stays on screen while the status reports the
                 // error.
-                if (actPointsResultant.Item1 == PQZStatus.Success)
+                if (actPointsResultant.Item1 == PQZStatus.OK)
                 {
                     // The point limit equals the sample count, so the whole waveform is kept and
                     // none of it is trimmed.

@@ -698,7 +698,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 case ScatterEventChartTypeEnum.Inrush:
                     res = EnumHelper.Description(ScatterEventsChartDataSource.ScatterEventsChartSettings.ScatterEventChartType);
                     break;
-                case ScatterEventChartTypeEnum.IEEE_1668:
+                case ScatterEventChartTypeEnum.IEEE1668:
                     res = EnumHelper.Description(ScatterEventsChartDataSource.ScatterEventsChartSettings.ScatterEventChartType);
                     // IEEE1668Type is read through .Value, so a chart of this type must have that
                     // setting filled in or an InvalidOperationException is thrown.

@@ -38,7 +38,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             get
             {
                 // Any status other than Success shows the status text, including NoData.
-                return Value.Status != PQZStatus.Success;
+                return Value.Status != PQZStatus.OK;
             }
         }
     }

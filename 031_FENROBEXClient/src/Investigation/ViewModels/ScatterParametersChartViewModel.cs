@@ -170,7 +170,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         {
             foreach (var serverCompsData in data)
             {
-                if (serverCompsData.Status == PQZStatus.Ok)
+                if (serverCompsData.Status == PQZStatus.OK)
                 {
                     UpdateDataSource(serverCompsData.Configuration);
                 }
@@ -207,7 +207,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     // A non-Ok component status is copied to every pair's overall Status,
                     // whichever component the pair reads, and to a side's Status only when that
                     // side's ComponentID matches the key.
-                    if (compData.Status != PQZStatus.Ok)
+                    if (compData.Status != PQZStatus.OK)
                     {
                         xyDS.Status = compData.Status;
                         if (compData.Key == xyDS.XDataSource.ComponentID)
@@ -267,7 +267,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     // A non-Ok filter parameter returns early without touching the existing filter
                     // series or its status, so the previous filter data stays in place.
-                    if (measurementParamAndValues.Status != PQZStatus.Ok)
+                    if (measurementParamAndValues.Status != PQZStatus.OK)
                     {
                         return;
                     }
@@ -318,7 +318,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         }
                     }
                     // The filter status is set to Ok only after the data has been assigned.
-                    ScatterParametersChartDataSource.FilterDataSourceList.Status = PQZStatus.Ok;
+                    ScatterParametersChartDataSource.FilterDataSourceList.Status = PQZStatus.OK;
                 }
             }
         }
@@ -341,7 +341,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     // On a non-Ok parameter both the pair and the side take that status, and stale
                     // points are cleared so the chart does not keep showing old data.
-                    if (measurementParamAndValues.Status != PQZStatus.Ok)
+                    if (measurementParamAndValues.Status != PQZStatus.OK)
                     {
                         xyDS.Status = measurementParamAndValues.Status;
                         dataSource.Status = measurementParamAndValues.Status;
@@ -394,7 +394,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         }
                     }
                     // Status becomes Ok only after points and Nominal have been written.
-                    dataSource.Status = PQZStatus.Ok;
+                    dataSource.Status = PQZStatus.OK;
                 }
             }
         }
@@ -758,7 +758,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
             foreach (var xyDS in ScatterParametersChartDataSource.XYDataSourceList)
             {
-                if (xyDS.XDataSource.Status != PQZStatus.Ok)
+                if (xyDS.XDataSource.Status != PQZStatus.OK)
                 {
                     failedSeriesCount++;
                     var compName = GetComponentName(xyDS.XDataSource.ServerURL, xyDS.XDataSource.ComponentID);
@@ -774,7 +774,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     failedCompNames.Add(compName);
                 }
 
-                if (xyDS.YDataSource.Status != PQZStatus.Ok)
+                if (xyDS.YDataSource.Status != PQZStatus.OK)
                 {
                     failedSeriesCount++;
                     var compName = GetComponentName(xyDS.YDataSource.ServerURL, xyDS.YDataSource.ComponentID);

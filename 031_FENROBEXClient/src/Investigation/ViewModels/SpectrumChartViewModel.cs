@@ -92,7 +92,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 // Measurements whose overall status is not NORMAL are left out entirely, so
                 // GetPoints later reports them as missing (NaN).
-                if (measurementAndValues.Status != PQZStatus.NORMAL)
+                if (measurementAndValues.Status != PQZStatus.Normal)
                 {
                     continue;
                 }
@@ -113,7 +113,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         {
                             // Only float values with Good or Inferred status take part. The cast
                             // below relies on the FLOAT type check.
-                            if (x.Type != FENROBEXType.FLOAT)
+                            if (x.Type != FENROBEXType.REAL4)
                             {
                                 return false;
                             }
@@ -147,7 +147,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     // When min is null, a Good 0 is stored instead, so the point is drawn at zero
                     // rather than left empty.
                     var hourlyData = new MeasurementParameterAndValues(param,
-                        new List<BaseValue>() { (min != null ? (BaseValue)min : new BaseDataValue<float>(0, FENROBEXType.FLOAT, DataValueStatus.Good)) }, PQZStatus.NORMAL);
+                        new List<BaseValue>() { (min != null ? (BaseValue)min : new BaseDataValue<float>(0, FENROBEXType.REAL4, DataValueStatus.Good)) }, PQZStatus.Normal);
 
                     allMeasurementTimes.MeasurementContainer.Add(hourlyData);
                 }
@@ -182,32 +182,32 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         var pointsMin = statusAndPointsMin.Item2;
                         var pointsMax = statusAndPointsMax.Item2;
 
-                        seriesParameterDataSource.Status = PQZStatus.NORMAL;
+                        seriesParameterDataSource.Status = PQZStatus.Normal;
 
                         // If only one of min and max is NORMAL, its points fill both sides, so the
                         // band is drawn as a single line instead of staying half empty.
-                        if (statusAndPointsMin.Item1 == PQZStatus.NORMAL &&
-                            statusAndPointsMax.Item1 != PQZStatus.NORMAL)
+                        if (statusAndPointsMin.Item1 == PQZStatus.Normal &&
+                            statusAndPointsMax.Item1 != PQZStatus.Normal)
                         {
                             pointsMax = statusAndPointsMin.Item2;
                         }
 
                         // This else-chain overwrites the Status chosen by the first if. In the
                         // case min NORMAL and max not NORMAL, the final else sets NORMAL.
-                        if (statusAndPointsMin.Item1 != PQZStatus.NORMAL &&
-                            statusAndPointsMax.Item1 == PQZStatus.NORMAL)
+                        if (statusAndPointsMin.Item1 != PQZStatus.Normal &&
+                            statusAndPointsMax.Item1 == PQZStatus.Normal)
                         {
                             pointsMin = statusAndPointsMax.Item2;
                         }
-                        else if (statusAndPointsMin.Item1 != PQZStatus.NORMAL &&
-                                 statusAndPointsMax.Item1 != PQZStatus.NORMAL)
+                        else if (statusAndPointsMin.Item1 != PQZStatus.Normal &&
+                                 statusAndPointsMax.Item1 != PQZStatus.Normal)
                         {
                             // Both sides failed, so the max status is shown as the series status.
                             seriesParameterDataSource.Status = statusAndPointsMax.Item1;
                         }
                         else
                         {
-                            seriesParameterDataSource.Status = PQZStatus.NORMAL;
+                            seriesParameterDataSource.Status = PQZStatus.Normal;
                         }
 
                         seriesData.AssignData(pointsMin, pointsMax);
@@ -247,22 +247,22 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         var pointsMax = statusAndPointsMax.Item2;
                         var pointsAvg = statusAndPointsAvg.Item2;
 
-                        seriesParameterDataSource.Status = PQZStatus.NORMAL;
+                        seriesParameterDataSource.Status = PQZStatus.Normal;
 
-                        if (statusAndPointsMin.Item1 == PQZStatus.NORMAL &&
-                            statusAndPointsMax.Item1 != PQZStatus.NORMAL)
+                        if (statusAndPointsMin.Item1 == PQZStatus.Normal &&
+                            statusAndPointsMax.Item1 != PQZStatus.Normal)
                         {
                             pointsMax = statusAndPointsMin.Item2;
                         }
 
-                        if (statusAndPointsMin.Item1 != PQZStatus.NORMAL &&
-                            statusAndPointsMax.Item1 == PQZStatus.NORMAL)
+                        if (statusAndPointsMin.Item1 != PQZStatus.Normal &&
+                            statusAndPointsMax.Item1 == PQZStatus.Normal)
                         {
                             pointsMin = statusAndPointsMax.Item2;
                         }
-                        else if (statusAndPointsMin.Item1 != PQZStatus.NORMAL &&
-                                 statusAndPointsMax.Item1 != PQZStatus.NORMAL &&
-                                 statusAndPointsAvg.Item1 != PQZStatus.NORMAL)
+                        else if (statusAndPointsMin.Item1 != PQZStatus.Normal &&
+                                 statusAndPointsMax.Item1 != PQZStatus.Normal &&
+                                 statusAndPointsAvg.Item1 != PQZStatus.Normal)
                         {
                             // This status is reported only when min, max and avg all failed. If
                             // avg alone succeeds, the series stays NORMAL.
@@ -270,7 +270,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         }
                         else
                         {
-                            seriesParameterDataSource.Status = PQZStatus.NORMAL;
+                            seriesParameterDataSource.Status = PQZStatus.Normal;
                         }
 
                         // The band plus an average line. false and 2000 are passed to AssignData
@@ -341,7 +341,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     continue;
                 }
 
-                if (values.Status != PQZStatus.NORMAL)
+                if (values.Status != PQZStatus.Normal)
                 {
                     points.Add(new Point(float.NaN, DataValueStatus.Good));
                     continue;
@@ -367,7 +367,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 points.Add(new Point(measurementValues[0].Value, DataValueStatus.Good));
             }
 
-            return new Tuple<PQZStatus, List<Point>>(PQZStatus.NORMAL, points);
+            return new Tuple<PQZStatus, List<Point>>(PQZStatus.Normal, points);
         }
     }
 }

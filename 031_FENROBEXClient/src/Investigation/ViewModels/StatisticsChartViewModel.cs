@@ -108,7 +108,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 // A failed server result clears every series of every component mapped to that
                 // server key and shows the server status.
-                if (comps.Status != PQZStatus.NORMAL)
+                if (comps.Status != PQZStatus.Normal)
                 {
                     if (_chartDataSource.TryGetServerComponents(comps.Key, out var compIDs))
                     {
@@ -134,7 +134,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         continue;
                     }
 
-                    if (comp.Status == PQZStatus.NORMAL)
+                    if (comp.Status == PQZStatus.Normal)
                     {
                         UpdateComponent(scontainer, comp);
                     }
@@ -227,7 +227,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 return false;
             }
 
-            if (compData.Status != PQZStatus.NORMAL)
+            if (compData.Status != PQZStatus.Normal)
             {
                 foreach (var items in allSeries)
                 {

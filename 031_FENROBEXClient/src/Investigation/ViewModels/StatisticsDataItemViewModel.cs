@@ -158,11 +158,11 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 string percentageFormat = LocalizationSettings.Instance.NumberFormatSettings.PercentagePercigionFormat;
 
-                AvgValue = string.Format(percentageFormat, avg) + EnumHelper.Description(UnitsEnum.Percent);
-                MinValue = string.Format(percentageFormat, min) + EnumHelper.Description(UnitsEnum.Percent);
-                MaxValue = string.Format(percentageFormat, max) + EnumHelper.Description(UnitsEnum.Percent);
-                PercentageLowValue = string.Format(percentageFormat, percentageLowValue) + EnumHelper.Description(UnitsEnum.Percent);
-                PercentageHighValue = string.Format(percentageFormat, percentageHighValue) + EnumHelper.Description(UnitsEnum.Percent);
+                AvgValue = string.Format(percentageFormat, avg) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
+                MinValue = string.Format(percentageFormat, min) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
+                MaxValue = string.Format(percentageFormat, max) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
+                PercentageLowValue = string.Format(percentageFormat, percentageLowValue) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
+                PercentageHighValue = string.Format(percentageFormat, percentageHighValue) + EnumHelper.Description(UnitsEnum.STD_PERCENT);
                 // Standard deviation is left blank in normalized mode because no percent of
                 // nominal is computed for it.
                 StdDeviation = string.Empty;

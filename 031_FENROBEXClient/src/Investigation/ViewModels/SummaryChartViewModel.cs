@@ -162,7 +162,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             value = float.NaN;
             status = PQZStatus.Normal;
 
-            FENROBEXType type = FENROBEXType.Float;
+            FENROBEXType type = FENROBEXType.REAL4;
 
             MeasurementParameterAndValues parameterValues;
             if (measurementData.MeasurementContainer.TryGetValue(param, out parameterValues))
@@ -177,7 +177,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         type = MeasurementParameterFactory.GetTypeFromGroup(standardParam.Group);
                     }
 
-                    if (type == FENROBEXType.Float)
+                    if (type == FENROBEXType.REAL4)
                     {
                         List<BaseDataValue<float>> valuesList = measurementData.MeasurementContainer.GetMeasurementValues<float>(param);
                         if (valuesList != null && valuesList.Count > 0)
@@ -196,7 +196,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                             }
                         }
                     }
-                    else if (type == FENROBEXType.Byte)
+                    else if (type == FENROBEXType.UINT1)
                     {
                         List<BaseDataValue<byte>> valuesList = measurementData.MeasurementContainer.GetMeasurementValues<byte>(param);
                         if (valuesList != null && valuesList.Count > 0)

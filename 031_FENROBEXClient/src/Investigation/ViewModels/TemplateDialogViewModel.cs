@@ -184,7 +184,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 EventClass.VoltageSwell,
                 EventClass.VoltageInterruption,
                 EventClass.VoltageTransient,
-                EventClass.RapidVoltageChange,
+                EventClass.Rapid_Voltage_Change,
                 EventClass.FrequencyDeviation,
                 EventClass.VoltageUnbalance,
                 EventClass.Flicker,
@@ -410,7 +410,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 HashSet<TemplateTopologyEnum> valuesWithoutAllAndAnyMaps = new HashSet<TemplateTopologyEnum>(values)
                 {
                 };
-                valuesWithoutAllAndAnyMaps.Remove(TemplateTopologyEnum.Default);
+                valuesWithoutAllAndAnyMaps.Remove(TemplateTopologyEnum.DEFAULT);
                 valuesWithoutAllAndAnyMaps.Remove(TemplateTopologyEnum.ALL);
 
                 List<ValueAndDescription> result = EnumHelper.GetValuesAndDescriptions(valuesWithoutAllAndAnyMaps).OrderBy(t => t.Description).ToList();
@@ -433,7 +433,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         {
             get
             {
-                return EnumHelper.GetValuesAndDescriptions(new HashSet<SupportedFileFormatType>() { SupportedFileFormatType.Mcm, SupportedFileFormatType.Csv, SupportedFileFormatType.Txt });
+                return EnumHelper.GetValuesAndDescriptions(new HashSet<SupportedFileFormatType>() { SupportedFileFormatType.Mcm, SupportedFileFormatType.CSV, SupportedFileFormatType.Txt });
             }
         }
         #endregion

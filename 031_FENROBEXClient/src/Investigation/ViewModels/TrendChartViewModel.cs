@@ -59,18 +59,18 @@ namespace FENROBEX.Client.Investigation.ViewModels
             // The result list is built from the chart's parameters before the query result is
             // checked, so a failed query still returns a full list of entries with no data.
             List<MeasurementParameterDataSource> result = CreateTrenSummaryResultList();
-            if (response.ResponseStatus != PQZStatus.Success)
+            if (response.ResponseStatus != PQZStatus.OK)
             {
                 return result;
             }
 
             foreach (ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>> serverContainer in response.Response)
             {
-                if (serverContainer.Status == PQZStatus.Success)
+                if (serverContainer.Status == PQZStatus.OK)
                 {
                     foreach (ObjectConfigurationContainer<Guid, IComponentData> compData in serverContainer.Configuration)
                     {
-                        if (compData.Status == PQZStatus.Success)
+                        if (compData.Status == PQZStatus.OK)
                         {
                             ComponentMeasurementParametersData compMeasurementData = compData.Configuration as ComponentMeasurementParametersData;
                             // Summary data is matched to parameters by component ID only; a
@@ -116,7 +116,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                                 descr.FeederName = param.FeederName;
                                 // Summary entries copy the channel and feeder details but use the
                                 // SUM quantity in place of the parameter's own quantity.
-                                MeasurementParameterDataSource summaryParam = new MeasurementParameterDataSource(serverURL, compID, param.Parameter, QuantityType.SUM, descr, null, true);
+                                MeasurementParameterDataSource summaryParam = new MeasurementParameterDataSource(serverURL, compID, param.Parameter, QuantityType.Sum, descr, null, true);
 
                                 retVal.Add(summaryParam);
                             }
@@ -137,7 +137,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     parameter.Data = summaryData;
                     if (measurementData.MeasurementContainer == null)
                     {
-                        parameter.Status = PQZStatus.NoData;
+                        parameter.Status = PQZStatus.NO_DATA;
                         continue;
                     }
                     float point;
@@ -181,12 +181,12 @@ namespace FENROBEX.Client.Investigation.ViewModels
             // The value stays NaN when the data is missing, failed, infinite or corrupted, and
             // only the first value is read.
             value = float.NaN;
-            status = PQZStatus.Success;
+            status = PQZStatus.OK;
 
             MeasurementParameterAndValues paramValues;
             if (measurementData.MeasurementContainer.TryGetValue(param, out paramValues))
             {
-                if (paramValues.Status == PQZStatus.Success)
+                if (paramValues.Status == PQZStatus.OK)
                 {
                     List<BaseDataValue<float>> values = measurementData.MeasurementContainer.GetMeasurementValues<float>(param);
 
@@ -210,7 +210,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             }
             else
             {
-                status = PQZStatus.NoData;
+                status = PQZStatus.NO_DATA;
             }
         }
 

@@ -318,7 +318,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                                         }
 
                                         TopologyEnum topology = default(TopologyEnum);
-                                        if (systemMap.TryGetTopologyByFeeder(feeder, ref topology))
+                                        if (systemMap.TryGetTopologyByFeeder(feeder, out topology))
                                         {
                                             if (_filteredFeeders != null && _filteredFeeders.ContainsKey(compID) && !_filteredFeeders[compID].Contains(feeder))
                                             {

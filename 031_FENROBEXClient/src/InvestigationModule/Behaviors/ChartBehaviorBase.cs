@@ -964,7 +964,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 					rootMenuItem.Children.Add(menuItem);
 
 					// CAP/IND axis settings are listed but disabled.
-					if (unitsEnum == UnitsEnum.CAPIND)  // CAP/IND axis cannot be changed in ChartControl
+					if (unitsEnum == UnitsEnum.STD_CAP_IND)  // CAP/IND axis cannot be changed in ChartControl
 					{
 						menuItem.IsEnabled = false;
 					}
@@ -1632,7 +1632,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 			// case a single label is placed at min.
 			float maxPoint = CommonChartUtils.FindFirstRoundedPoint(max, step);
 			double point = maxPoint;
-			if (resolvedUnitsEnum == UnitsEnum.CAPIND)
+			if (resolvedUnitsEnum == UnitsEnum.STD_CAP_IND)
 			{
 				CreateCapIndLabels(min, step, maxPoint, labels);
 			}

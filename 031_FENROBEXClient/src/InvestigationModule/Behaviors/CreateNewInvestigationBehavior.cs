@@ -75,7 +75,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 {
                     return false;
                 }
-                return server.ConnectionState == ConnectionState.Connected;
+                return server.ConnectionState == ConnectionState.LoggedIn;
             }
             return false;
         }

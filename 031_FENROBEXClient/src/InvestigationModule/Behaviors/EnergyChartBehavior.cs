@@ -1109,7 +1109,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                         List<BaseValue> baseValues = new List<BaseValue>();
                         foreach (var point in originalData.Points)
                         {
-                            baseValues.Add(new BaseDataValue<double>(point.Y, FENROBEXType.Double));
+                            baseValues.Add(new BaseDataValue<double>(point.Y, FENROBEXType.REAL8));
                         }
                         List<SyncValue> syncValues = new List<SyncValue>();
                         // One accumulator per target slot. Each slot averages (OverallAvg) the
@@ -1119,7 +1119,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                             syncValues.Add(new SyncValue(new List<SyncAction>() { SyncAction.OverallAvg }, syncDataGapBetweenTwoSamples.TotalSeconds));
                         }
 
-                        SynchronizeUtils.SyncDataOverlapCase(baseValues, originalTimes, sourceTimes2, syncDataGapBetweenTwoSamples, syncTimes, finalSyncTimes2, ref syncValues, ref isSyncAllTimeRange);
+                        SynchronizeUtils.SyncDataOverlapCase(baseValues, originalTimes, sourceTimes2, syncDataGapBetweenTwoSamples, syncTimes, finalSyncTimes2, ref syncValues, out isSyncAllTimeRange);
 
                         foreach (var syncValue in syncValues)
                         {
@@ -2641,7 +2641,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                                         var componentsContainer = prtDataSource.GetComponentsWithSelectedParametersContainer();
                                         foreach (var componentId in componentsContainer.GetAllComponents())
                                         {
-                                            componentsContainer.TryGetComponentSelectedParameters(componentId, ref im);
+                                            componentsContainer.TryGetComponentSelectedParameters(componentId, out im);
                                             foreach (var dataSource in im)
                                             {
                                                 var parameterName = CommonChartUtils.CreateParameterLegendName(_chartViewModel.ChartDataSource, dataSource);

@@ -1146,7 +1146,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
     {
       var selectedEvents = GetSelectedEvents();
       var res = _chartViewModel.InvestigationDialogController.MaskUnmaskEvents(selectedEvents, maskUnmask);
-      if (res == PQZStatus.Success || res == PQZStatus.NoConnection) // 131 = No Connection, 0 = Success
+      if (res == PQZStatus.OK || res == PQZStatus.NoConnection) // 131 = No Connection, 0 = Success
       {
         // Refresh current chart
         try

@@ -752,7 +752,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                                     case PhaseMeasurementEnum.Positive:
                                     case PhaseMeasurementEnum.Zero:
                                         {
-                                            unit = EnumHelper.Description(UnitsEnum.Volt);
+                                            unit = EnumHelper.Description(UnitsEnum.STD_VOLT);
                                             break;
                                         }
                                     case PhaseMeasurementEnum.ResidualAngle:
@@ -769,7 +769,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                                     case PhaseMeasurementEnum.Phase23Component:
                                     case PhaseMeasurementEnum.Phase31Component:
                                         {
-                                            unit = EnumHelper.Description(UnitsEnum.Degrees);
+                                            unit = EnumHelper.Description(UnitsEnum.STD_DEGREES);
                                             break;
                                         }
                                 }

@@ -1,3 +1,4 @@
+using Point = System.Windows.Point;
 namespace FENROBEX.Client.InvestigationModule.Behaviors
 {
     using DevExpress.Xpf.Charts;
@@ -795,12 +796,12 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                             {
                                 switch (parameter.Phase)
                                 {
-                                    case PhaseMeasurementEnum.VA:
-                                    case PhaseMeasurementEnum.VAn:
-                                    case PhaseMeasurementEnum.VB:
-                                    case PhaseMeasurementEnum.VBn:
-                                    case PhaseMeasurementEnum.VC:
-                                    case PhaseMeasurementEnum.VCn:
+                                    case PhaseMeasurementEnum.UV1N:
+                                    case PhaseMeasurementEnum.VAN:
+                                    case PhaseMeasurementEnum.UV2N:
+                                    case PhaseMeasurementEnum.VBN:
+                                    case PhaseMeasurementEnum.UV3N:
+                                    case PhaseMeasurementEnum.VCN:
                                     case PhaseMeasurementEnum.VA_VB:
                                     case PhaseMeasurementEnum.VC_VA:
                                     case PhaseMeasurementEnum.VB_VC:

@@ -25,6 +25,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using FENROBEX.CommonUI.Utils;
 using Point = FENROBEX.CommonUI.Data.Point;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.InvestigationModule.Behaviors
 {
@@ -119,7 +120,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
                         CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref value, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
 
-                        ushort decimals = units == EnumHelper.Description(UnitsEnum.Percent) ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
+                        ushort decimals = units == EnumHelper.Description(UnitsEnum.STD_PERCENT) ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
                         var formattedValue = NumericFormatUtils.Format(value, units, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimals);
 
                         ce.LabelElement.Text = ce.Series.DisplayName + " : " + formattedValue;
@@ -153,7 +154,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
                     CommonChartUtils.NormalizeToCapIndIfNeeded(ref units, ref value, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
 
-                    ushort decimals = units == EnumHelper.Description(UnitsEnum.Percent) ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
+                    ushort decimals = units == EnumHelper.Description(UnitsEnum.STD_PERCENT) ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
                     var formattedValue = NumericFormatUtils.Format(value, units, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimals);
 
                     crosshairElement.LabelElement.Text = crosshairElement.Series.DisplayName + " " +
@@ -474,9 +475,9 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                         // The shared SeriesData is changed in place as well, so later refreshes
                         // and axis range calculations see NaN at index 1 and not the stored
                         // fundamental value.
-                        data.Points[1] = new Point(float.NaN, DataValueStatus.UnInitialized);
-                        data.MaxPoints[1] = new Point(float.NaN, DataValueStatus.UnInitialized);
-                        data.RealTimeSpectrumAVG[1] = new Point(float.NaN, DataValueStatus.UnInitialized);
+                        data.Points[1] = new Point(float.NaN, DataValueStatus.UNINITIALIZED);
+                        data.MaxPoints[1] = new Point(float.NaN, DataValueStatus.UNINITIALIZED);
+                        data.RealTimeSpectrumAVG[1] = new Point(float.NaN, DataValueStatus.UNINITIALIZED);
                     }
                     else //check if we need to turn back on the fundemental data
                     {
@@ -499,9 +500,9 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                                     // components dictionary for the same component and parameter
                                     // name. If that lookup returns the same instance as item, the
                                     // NaN values are simply copied back onto themselves.
-                                    pmDS_data.Points[1] = new Point(fundamentalData.Points[1].Y, DataValueStatus.UnInitialized);
-                                    pmDS_data.MaxPoints[1] = new Point(fundamentalData.MaxPoints[1].Y, DataValueStatus.UnInitialized);
-                                    pmDS_data.RealTimeSpectrumAVG[1] = new Point(fundamentalData.RealTimeSpectrumAVG[1].Y, DataValueStatus.UnInitialized);
+                                    pmDS_data.Points[1] = new Point(fundamentalData.Points[1].Y, DataValueStatus.UNINITIALIZED);
+                                    pmDS_data.MaxPoints[1] = new Point(fundamentalData.MaxPoints[1].Y, DataValueStatus.UNINITIALIZED);
+                                    pmDS_data.RealTimeSpectrumAVG[1] = new Point(fundamentalData.RealTimeSpectrumAVG[1].Y, DataValueStatus.UNINITIALIZED);
 
                                     // The series is rebuilt after the restore so the fundamental
                                     // bar reappears in this same refresh, not only on the next
@@ -799,13 +800,13 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             {
                 for (int i = 0; i < (numPoints - points.Count); i++)
                 {
-                    seriesPoints.Add(new Point(Single.NaN, DataValueStatus.UnInitialized));
+                    seriesPoints.Add(new Point(Single.NaN, DataValueStatus.UNINITIALIZED));
                 }
             }
 
             for (int i = startIndex; i < points.Count; i++)
             {
-                seriesPoints.Add(new Point(points[i].Y, DataValueStatus.UnInitialized));
+                seriesPoints.Add(new Point(points[i].Y, DataValueStatus.UNINITIALIZED));
             }
 
             return seriesPoints;

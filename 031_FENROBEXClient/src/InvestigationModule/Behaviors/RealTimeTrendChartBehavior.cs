@@ -400,7 +400,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
                 switch(seriesData.Gallery)
                 {
-                    case GalleryType.AREA:
+                    case GalleryType.Area:
                         // A plotted area uses only the main points. Otherwise the range runs from
                         // the lowest main value to the highest max value.
                         if (parameterDataSource.Quantity == QuantityType.Plot)
@@ -414,7 +414,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                             minMax = new Tuple<float, float>(minMaxTmp.Item1, minMaxTmpMax.Item2);
                         }
                         break;
-                    case GalleryType.LINE:
+                    case GalleryType.Line:
                         minMax = CalculateMinMaxAxisValues(points);
                         break;
                     case GalleryType.RANGEAREA:
@@ -620,7 +620,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             switch (((SeriesData) parameterDataSource.Data).Gallery)
             {
-                case GalleryType.LINE:
+                case GalleryType.Line:
                     UpdateLineSeries(parameterDataSource, seriesXY2D, isNeedNormalize);
                     break;
                 case GalleryType.RANGEAREA:
@@ -751,7 +751,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
                         // A normalized area series is tagged with percent units. The plain branch
                         // instead tags it with the source units.
-                        seriesXY2D.Tag = EnumHelper.Description(UnitsEnum.percent);
+                        seriesXY2D.Tag = EnumHelper.Description(UnitsEnum.STD_PERCENT);
                     }
                     seriesXY2D.DisplayName += " [" + NOMINAL_CAPTION + ": " + seriesData.Nominal + "]";
                 }

@@ -26,6 +26,7 @@ using System.Text;
 using FENROBEX.Data.Measurements.StandardParameter;
 using System.Windows.Media.Effects;
 using FENROBEX.CommonUI.Data.Investigation;
+using Point = System.Windows.Point;
 
 
 namespace FENROBEX.Client.InvestigationModule.Behaviors

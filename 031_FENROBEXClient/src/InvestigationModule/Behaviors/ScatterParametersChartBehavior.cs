@@ -683,7 +683,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             Color color = default(Color);
             if (xSeries != null && ySeries != null && xSeries.Points.Count == ySeries.Points.Count)
             {
-                if (ParameterColorManager.Instance.TryGetColorOfRegressionLine(ref color))
+                if (ParameterColorManager.Instance.TryGetColorOfRegressionLine(out color))
                 {
                     series.Brush = new SolidColorBrush(color);
                 }
@@ -1683,7 +1683,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     unitsCode = UnitsEnum.PRCT.ToString();
                 }
                 string unitsDescription = unitsCode;
-                UnitsEnum unitEnum = UnitsEnum.NONE;
+                UnitsEnum unitEnum = UnitsEnum.STD_NONE;
                 if (Enum.TryParse(unitsCode, out unitEnum))
                 {
                     unitsDescription = EnumHelper.Description(unitEnum);
@@ -1725,7 +1725,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     unitsCode = UnitsEnum.PRCT.ToString();
                 }
                 string unitsDescription = unitsCode;
-                UnitsEnum unitEnum = UnitsEnum.NONE;
+                UnitsEnum unitEnum = UnitsEnum.STD_NONE;
                 if (Enum.TryParse(unitsCode, out unitEnum))
                 {
                     unitsDescription = EnumHelper.Description(unitEnum);

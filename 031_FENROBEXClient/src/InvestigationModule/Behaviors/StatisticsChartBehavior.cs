@@ -147,7 +147,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 ComponentsWithSelectedParametersContainer componetParamContainer = statisticsChartDataSource.GetComponentsWithSelectedParametersContainer();
                 foreach (var componentID in componetParamContainer.GetAllComponents())
                 {
-                    componetParamContainer.TryGetComponentSelectedParameters(componentID, ref paramsSource);
+                    componetParamContainer.TryGetComponentSelectedParameters(componentID, out paramsSource);
                     foreach (var paramDataSource in paramsSource)
                     {
                         // For a known parameter, the item counts as relative when it is that

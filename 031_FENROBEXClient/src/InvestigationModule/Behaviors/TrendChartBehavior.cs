@@ -348,7 +348,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                         string unitsString = (parameterCrosshairElement.Series.Tag != null ? parameterCrosshairElement.Series.Tag.ToString() : String.Empty);
                         double numberToDisplay = parameterCrosshairElement.SeriesPoint.Value;
                         CommonChartUtils.NormalizeToCapIndIfNeeded(ref unitsString, ref numberToDisplay, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
-                        ushort decimalPlaces = (unitsString == UnitsEnum.Percent.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
+                        ushort decimalPlaces = (unitsString == UnitsEnum.STD_PERCENT.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
                         string parameterValue = NumericFormatUtils.Format(numberToDisplay, unitsString, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces, null, false);
                         parameterCrosshairElement.LabelElement.Text = parameterCrosshairElement.Series.DisplayName+" : " +parameterValue;
 
@@ -357,7 +357,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                             string unitsString1 = (parameterCrosshairElement.Series.Tag != null ? parameterCrosshairElement.Series.Tag.ToString() : String.Empty);
                             double numberToDisplay1 = RangeAreaSeries2D.GetValue2(parameterCrosshairElement.SeriesPoint);
                             CommonChartUtils.NormalizeToCapIndIfNeeded(ref unitsString1, ref numberToDisplay1, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
-                            ushort decimalPlaces1 = (unitsString1 == UnitsEnum.Percent.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
+                            ushort decimalPlaces1 = (unitsString1 == UnitsEnum.STD_PERCENT.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
                             // The unit string passed here is the first series value's unit string,
                             // not unitsString1, so the upper value is formatted with the unit as
                             // it was after the first normalisation.
@@ -384,7 +384,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     string unitsString = (element.Series.Tag != null ? element.Series.Tag.ToString() : String.Empty);
                     Double numberToDisplay = element.SeriesPoint.Value;
                     CommonChartUtils.NormalizeToCapIndIfNeeded(ref unitsString, ref numberToDisplay, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
-                    ushort decimalPlaces = (unitsString == UnitsEnum.Percent.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
+                    ushort decimalPlaces = (unitsString == UnitsEnum.STD_PERCENT.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
                     string parameterValue = NumericFormatUtils.Format(numberToDisplay, unitsString, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces, null, false);
                     element.LabelElement.Text = element.Series.DisplayName + " " + time + " : " + parameterValue;
 
@@ -393,7 +393,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                         string unitsString1 = (element.Series.Tag != null ? element.Series.Tag.ToString() : String.Empty);
                         Double numberToDisplay1 = RangeAreaSeries2D.GetValue2(element.SeriesPoint);
                         CommonChartUtils.NormalizeToCapIndIfNeeded(ref unitsString1, ref numberToDisplay1, FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode);
-                        ushort decimalPlaces1 = (unitsString == UnitsEnum.Percent.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
+                        ushort decimalPlaces1 = (unitsString == UnitsEnum.STD_PERCENT.Description() ? LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
                         parameterValue = NumericFormatUtils.Format(numberToDisplay1, unitsString, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces1, null, false);
                         element.LabelElement.Text += " " + parameterValue;
                     }

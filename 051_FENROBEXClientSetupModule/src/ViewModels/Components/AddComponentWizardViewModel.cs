@@ -1019,7 +1019,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 		/// </summary>
 		private bool TryGetComponentID(ConfigurationParameterAndValueContainer configurations, out string remoteCompID)
 		{
-			return configurations.TryGetConfigurationValue(StandardConfigurationEnum.InnerID, out remoteCompID);
+			return configurations.TryGetConfigurationValue(StandardConfigurationEnum.Information, out remoteCompID);
 		}
 
 		public void SaveDefaultSettingsToWorkspace()
@@ -1073,7 +1073,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 							Guid id;
 							// ComponentID keeps its previous value when InnerID is missing or is
 							// not a GUID. The selection event is then published with that value.
-							if (Guid.TryParse(result.Response.GetConfigurationValue<string>(StandardConfigurationEnum.InnerID), out id))
+							if (Guid.TryParse(result.Response.GetConfigurationValue<string>(StandardConfigurationEnum.Information), out id))
 							{
 								_dataSource.ComponentID = id;
 							}

@@ -53,6 +53,14 @@ namespace FENROBEX.CommonUI.Enums.Investigation
         ///  Customer Average Interruption Duration Index
         /// </summary>
         [LocalizedDescription("Investigation_IEEE1366ColumnType_CAIDI", "CAIDI")]
-        CAIDI
+        CAIDI,
+        // Names the server and other parts use.
+        Indice,
+        IndiceName,
+        Standard,
+        DateTime,
+        Value,
+        Unit,
+        Units
     }
 }

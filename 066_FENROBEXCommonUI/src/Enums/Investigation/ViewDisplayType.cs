@@ -18,5 +18,16 @@ namespace FENROBEX.CommonUI.Enums.Investigation
         RealTime,
         // Names the server and other parts use.
         ContinuesData,
+        MasterSlave,
+        Comtrade,
+        None,
+        Investigation,
+        Table,
+        Detailed,
+        Regular,
+        Profile,
+        RTChart,
+        Historical,
+        Normal,
     }
 }

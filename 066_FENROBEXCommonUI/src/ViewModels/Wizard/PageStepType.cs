@@ -42,6 +42,9 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard
         Start,
         Prerequisaite,
         Step,
-        Message
+        Message,
+        ExtendWideface,
+        Initializer,
+        Intro
     }
 }

@@ -29,6 +29,9 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard
         BottomEnd,
         Last,
         Next,
-        Center
+        Center,
+        Future,
+        CurrentPage,
+        NextPage
     }
 }

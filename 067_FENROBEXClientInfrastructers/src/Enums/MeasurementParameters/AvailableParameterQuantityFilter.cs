@@ -9,6 +9,14 @@ namespace FENROBEX.Client.Infrastructers.Enums.MeasurementParameters
         SampleOnly,
         SampleAvg,
         Sum,
-        MinMaxAvgSum //all of those like SAG and SOG
+        MinMaxAvgSum, //all of those like SAG and SOG
+        // Names the server and other parts use.
+        RealTime,
+        TopLevelOnly,
+        All,
+        OneParameterPerRow,
+        OnlyValues,
+        OnlySpectrum,
+        OnlyHarmonicsAndInterharmonics
     }
 }

@@ -18,6 +18,14 @@ namespace FENROBEX.Client.Infrastructers.Enums.MeasurementParameters
         /// Orders divisible by three.
         /// </summary>
         [LocalizedDescription("Inf_HarmonicSelectionType_MultipleThree", "Multiple of 3")]
-        MultipleThree
+        MultipleThree,
+        // Names the server and other parts use.
+        MultipleOfThree,
+        AllHarmonics,
+        OddHarmonics,
+        EvenHarmonics,
+        TripleNHarmonics,
+        EvenAndOdd,
+        Triplet
     }
 }

@@ -6,6 +6,10 @@ namespace FENROBEX.Client.Infrastructers.Enums.Overview
     public enum FileExtensionType
     {
         Image,
-        AutoCad
+        AutoCad,
+        // Names the server and other parts use.
+        StreamFile,
+        Txt,
+        ELD_LINE_DIAGRAM
     }
 }

@@ -21,6 +21,10 @@ namespace FENROBEX.Client.Infrastructers.Enums.Overview
         [LocalizedDescription("Inf_MenuCommandType_HideConnectingLine", "Hide connecting line")]
         HideConnectingLine,
         [LocalizedDescription("Inf_MenuCommandType_Cancel", "Cancel")]
-        Cancel
+        Cancel,
+        // Names the server and other parts use.
+        OverviewElectricalDiagramAddRemoveParameter,
+        OverviewElectricalDiagramSetConnectingLine,
+        OverviewElectricalDiagramHideConnectingLine
     }
 }

@@ -5,6 +5,15 @@ namespace FENROBEX.Client.Infrastructers.Enums.Overview
     /// </summary>
     public enum OverviewComponentsChangedState
     {
-        ServerChanged, SelectionChanged, SelectionAdded,ServerSelected
+        ServerChanged, SelectionChanged, SelectionAdded,ServerSelected,
+        // Names the server and other parts use.
+        Grouped,
+        Alone,
+        NewSelectionOnSameServer,
+        SelectionCanceled,
+        ServerOrderChanged,
+        RemoveComponents,
+        AddComponents,
+        ReplaceComponents
     }
 }

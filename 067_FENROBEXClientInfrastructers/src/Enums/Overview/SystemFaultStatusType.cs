@@ -66,6 +66,9 @@ namespace FENROBEX.Client.Infrastructers.Enums.Overview
         SPECFileError,
         NoTimeSynchronization,
         D30InvalidObservationStart,
-        FileSystemError
+        FileSystemError,
+        NORMAL,
+        Invalid,
+        Ok
     }
 }

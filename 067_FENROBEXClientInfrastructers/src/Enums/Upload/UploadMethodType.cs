@@ -9,6 +9,12 @@ namespace FENROBEX.Client.Infrastructers.Enums.Upload
         Local,
         // Names the server and other parts use.
         FolderMonitoring,
-        FTPGet
+        FTPGet,
+        LocalFile,
+        FTPUpload,
+        Offline,
+        Online,
+        DirectUploadToPQData,
+        Automatic
     }
 }

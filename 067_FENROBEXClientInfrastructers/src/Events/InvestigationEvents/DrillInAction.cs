@@ -24,6 +24,23 @@ namespace FENROBEX.Client.Infrastructers.Events.InvestigationEvents
         /// <summary>
         /// It indicates that left button is pressed and up at the same point.
         /// </summary>
-        SamePoint
+        SamePoint,
+        // Names the server and other parts use.
+        Start,
+        ResetDiagrame,
+        Move,
+        Nothing,
+        Drill,
+        MouseWheel,
+        Stop,
+        NormalDrillIn,
+        Navigate,
+        DrillInProgress,
+        DrillInOut_BackStep,
+        DrillInOut_BackSelected,
+        DrillInOut_DrillIn,
+        AcrossTime,
+        ZoomInFinished,
+        ZoomOutFinished
     }
 }

@@ -22,6 +22,15 @@ namespace FENROBEX.Client.Infrastructers.Events.InvestigationEvents
         /// <summary>
         /// It resets drill in to the time range that user has chosen before or the default one.
         /// </summary>
-        Reset
+        Reset,
+        // Names the server and other parts use.
+        StartDraw,
+        Moving,
+        Finished,
+        CloneView,
+        Start,
+        Stop,
+        DrillAndCloneInProgress,
+        AcrossTime
     }
 }

@@ -31,7 +31,9 @@ namespace FENROBEX.Data.Tasks.Enums
         Time,
         Background,
         OnInstrumentDataReceived,
-        Calendar
+        Calendar,
+        SingleInstance,
+        ProfilerTriggered
     }
 
 }

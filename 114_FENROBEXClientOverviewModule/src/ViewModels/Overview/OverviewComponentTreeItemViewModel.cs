@@ -412,7 +412,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
                                         // Local state changes only after the configuration service
                                         // reports Ok. Any other status leaves the entry placed and
                                         // the menu unchanged.
-                                        if (result == PQZStatus.Ok)
+                                        if (result == PQZStatus.OK)
                                         {
                                             RemoveComponentFromMapArgs args = new RemoveComponentFromMapArgs(ParentServerKey, ComponentKey, this, _elementType);
                                             // Guid.Empty marks a removal that is not tied to a
@@ -564,7 +564,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
             {
                 foreach (var value in values)
                 {
-                    if (value.ConfigurationParameter.Equals(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GPSCOORDINATES)))
+                    if (value.ConfigurationParameter.Equals(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GPSCoordinates)))
                     {
                         var container = value.ConfigurationValue as FENROBEXValue<ListValuesContainer<double>>;
                         if (container != null)

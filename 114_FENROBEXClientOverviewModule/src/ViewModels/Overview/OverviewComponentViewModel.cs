@@ -24,6 +24,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Linq;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
 {
@@ -154,7 +155,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
               );
 
             this.IsExpanded = false;
-            this.LastConnectionStatus = DeviceConnectionStatusEnum.Connected;
+            this.LastConnectionStatus = DeviceConnectionStatusEnum.Connect;
         }
 
         /// <summary>

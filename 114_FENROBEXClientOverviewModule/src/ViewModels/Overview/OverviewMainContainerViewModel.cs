@@ -33,6 +33,7 @@ using FENROBEX.Client.Infrastructers.ViewModels.Overview;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.Data.Device;
+using RemoveComponentFromMapArgs = FENROBEX.Client.OverviewModule.Events.RemoveComponentFromMapArgs;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
 {
@@ -275,7 +276,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
                         case DeviceConnectionStatusEnum.Disconnected:
                             target.SetSystemStatus(OverviewStatus.NoData);
                             break;
-                        case DeviceConnectionStatusEnum.Connected:
+                        case DeviceConnectionStatusEnum.Connect:
                             target.SetSystemStatus(OverviewStatus.Good);
                             break;
                         case DeviceConnectionStatusEnum.ConnectionError:
@@ -551,7 +552,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
                 ocvm.Dispatcher = _dispatcher;
                 ocvm.SelectionChanged += SelectionChanged;
                 ocvm.RemoveFromMapCommnad = _removeComponentFromMapCommand;
-                FENROBEXValue<string> value = component.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_UNIT_TYPE)).ConfigurationValue as FENROBEXValue<string>;
+                FENROBEXValue<string> value = component.GetConfigurationValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE)).ConfigurationValue as FENROBEXValue<string>;
                 if (value != null)
                 {
                     string iconName = value.Value;
@@ -672,7 +673,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
             newPlaceholder.ColumnSpan = 0;
             source.ColumnSpan = 0;
 
-            if (source.VericalLocation == VericalLocation.Top)
+            if (source.VericalLocation == PlaceholderDirection.Top)
             {
                 switch (source.ViewType)
                 {
@@ -758,7 +759,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
             source.ColumnSpan = 0;
             source.UpdateLocation();
 
-            if (source.VericalLocation == VericalLocation.Top)
+            if (source.VericalLocation == PlaceholderDirection.Top)
             {
                 newPlaceholder.GridRow = 0;
                 TopLeft = newPlaceholder;
@@ -1722,7 +1723,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
         /// </summary>
         private void RemoveComponentFromMap(OverviewComponentViewModel ocvm)
         {
-            if (_configurationService.RemoveComponetGeographicCoordinates(ocvm.Server, ocvm.ComponentID) == PQZStatus.Success)
+            if (_configurationService.RemoveComponetGeographicCoordinates(ocvm.Server, ocvm.ComponentID) == PQZStatus.OK)
             {
                 _eventAggregator.GetEvent<RemoveComponentFromMapEvent>().
                 Publish(new RemoveComponentFromMapArgs(ocvm.Server, ocvm.ComponentID, null, OverviewElementType.Geographic));

@@ -21,6 +21,7 @@ using FENROBEX.Client.OverviewModule.Services;
 using FENROBEX.Client.OverviewModule.ViewModels.Overview;
 using FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps;
 using FENROBEX.CommonUI.Utils;
+using RemoveComponentFromMapArgs = FENROBEX.Client.OverviewModule.Events.RemoveComponentFromMapArgs;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
 {
@@ -512,8 +513,8 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
                         // from every pane; other states keep them.
                         switch (dataArgs.ServerConnectionState)
                         {
-                            case Infrastructers.Enums.ConnectionState.Disconnected:
-                            case Infrastructers.Enums.ConnectionState.Unauthorized:
+                            case Infrastructers.Enums.ConnectionState.DISCONNECTED:
+                            case Infrastructers.Enums.ConnectionState.UnAuthorized:
                             case Infrastructers.Enums.ConnectionState.Error:
                             case Infrastructers.Enums.ConnectionState.NotResponding:
                                 List<Guid> comps = new List<Guid>();

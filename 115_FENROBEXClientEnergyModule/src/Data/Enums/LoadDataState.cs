@@ -8,5 +8,9 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
         ComponentChanged,
         Request,
         ResolutionChanged,
+        // Names the server and other parts use.
+        FullLoading,
+        ReLoading,
+        Compare,
     }
 }

@@ -78,6 +78,9 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
         /// CustomPeriod is shown as "Time range", while Custom keeps its own label.
         /// </summary>
         [LocalizedDescription("Energy_Resolution_CustomPeriod", "Time range")]
-        CustomPeriod
+        CustomPeriod,
+        // Names the server and other parts use.
+        Minute,
+        Hour
     }
 }

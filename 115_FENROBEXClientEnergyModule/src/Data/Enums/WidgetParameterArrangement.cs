@@ -23,6 +23,11 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
         [LocalizedDescription("EnergyModule_Wizard_WidgetParameterArrangement_Stacked", "Stacked")]
         Stacked,
         [LocalizedDescription("EnergyModule_Wizard_WidgetParameterArrangement_SideBySide", "Side by side")]
-        SideBySide
+        SideBySide,
+        // Names the server and other parts use.
+        Month,
+        Week,
+        Day,
+        Hour
     }
 }

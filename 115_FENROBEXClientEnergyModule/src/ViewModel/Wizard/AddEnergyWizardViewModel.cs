@@ -346,7 +346,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
             if (_customDashboardDatasource.EnergyIntervals == null)
             {
                 var getEnergyIntervalsTask = await _energyService.GetBillingInterval(selectedComponents);
-                if (getEnergyIntervalsTask.ResponseStatus != PQZStatus.Success)
+                if (getEnergyIntervalsTask.ResponseStatus != PQZStatus.OK)
                 {
                     this.VisualState = WizardVisualState.Error;
                     this.NotificationMessage = getEnergyIntervalsTask.ResponseStatus.Description();
@@ -357,7 +357,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
             }
 
             var serverFeederBillingTask = await _energyService.GetServerAndFeederBillingMap(selectedComponents);
-            if (serverFeederBillingTask.ResponseStatus != PQZStatus.Success)
+            if (serverFeederBillingTask.ResponseStatus != PQZStatus.OK)
             {
                 this.VisualState = WizardVisualState.Error;
                 // NoBilling gets its own message so the user knows the feeder has no billing, not
@@ -388,7 +388,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
             //Feeders Parameters
             var fromTOUTimeRangeTuple = this._customDashboardDatasource.Resolution.GetUTCTimeRange(false);
             FENROBEXResultStatusPair<List<NetworkFeederMeasurementParameter>> getParameteresTask = await _energyService.GetFeederSupportedParameters(_customDashboardDatasource.SelectedFeeders, fromTOUTimeRangeTuple.Item1, fromTOUTimeRangeTuple.Item2);
-            if (getParameteresTask.ResponseStatus != PQZStatus.Success)
+            if (getParameteresTask.ResponseStatus != PQZStatus.OK)
             {
                 string error = TranslationManager.Instance.TranslateOrSetDefault("EnergyModule_Wizard_SelectFeeder_LoadParametersErrorMessage", "Could not get feeders parameters");
                 return new Tuple<bool, string>(false, error);

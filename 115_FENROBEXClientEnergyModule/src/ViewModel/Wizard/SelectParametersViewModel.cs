@@ -209,7 +209,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
                         _parent.Parent.NotificationMessage = result.Item2;
                         return;
                     }
-                    _parent.Parent.VisualState = WizardVisualState.Default;
+                    _parent.Parent.VisualState = WizardVisualState.DEFAULT;
                 }
 
 

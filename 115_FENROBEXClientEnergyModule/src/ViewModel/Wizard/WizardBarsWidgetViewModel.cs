@@ -71,7 +71,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
 
             foreach (var phaseCharge in SelectedPhasesCharges)
             {
-                PhaseMeasurementEnum phase = PhaseMeasurementEnum.All;
+                PhaseMeasurementEnum phase = PhaseMeasurementEnum.all;
 
                 var widgetData = new BarsSelectedParametersData();
 
@@ -119,7 +119,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
                     // stay at 15 minutes.
                     var syncInterval = EnergyServiceUtils.GetSyncIntervalByResolution(_customDashboardDatasource.Resolution.SubResolution, _customDashboardDatasource.Resolution.CustomStart, _customDashboardDatasource.Resolution.CustomEnd);
 
-                    var chargeUnit = ChargeUnitsEnum.kWh;
+                    var chargeUnit = ChargeUnitsEnum.KWh;
                     // Only consumption and demand charges carry their own unit. Every other type
                     // keeps the kWh default.
                     switch (viewmodel.Charge.ChargeType)

@@ -73,7 +73,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
 
             foreach (var phaseCharge in SelectedPhasesCharges)
             {
-                PhaseMeasurementEnum phase = PhaseMeasurementEnum.All;
+                PhaseMeasurementEnum phase = PhaseMeasurementEnum.all;
                 // Phase entries only match feeder metering parameters. The chosen parameter group
                 // is not used to filter them.
                 Group group = Group.FeederMetering;
@@ -119,7 +119,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
                     // Charge entries follow the dashboard resolution.
                     var syncInterval = EnergyServiceUtils.GetSyncIntervalByResolution(_customDashboardDatasource.Resolution.SubResolution, _customDashboardDatasource.Resolution.CustomStart, _customDashboardDatasource.Resolution.CustomEnd);
 
-                    var chargeUnit = ChargeUnitsEnum.kWh;
+                    var chargeUnit = ChargeUnitsEnum.KWh;
                     // Only consumption and demand charges carry their own unit. Every other type
                     // keeps the kWh default.
                     switch (viewmodel.Charge.ChargeType)

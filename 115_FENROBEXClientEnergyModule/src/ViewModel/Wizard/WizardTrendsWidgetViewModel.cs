@@ -91,7 +91,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
                         // feeder offers it, the pick is silently dropped.
                         var selectedfeederParam = _customDashboardDatasource.SelectedFeedersParameters.Find( x => x.Group == _selectedParameterGroup.ConvertEnergyParameterTypeToMeasurementGroup() &&
                                                                                                                    x.Phase == selectedPhase.Phase &&
-                                                                                                                   x.Quantity == QuantityEnum.Rms );
+                                                                                                                   x.Quantity == QuantityEnum.RMS );
                         if( selectedfeederParam != null )
                         {
                             var syncInterval = _customDashboardDatasource.Resolution.SubResolution.GetSyncIntervalByResolution( _customDashboardDatasource.Resolution.CustomStart, _customDashboardDatasource.Resolution.CustomEnd );

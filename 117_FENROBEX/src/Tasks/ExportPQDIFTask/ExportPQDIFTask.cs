@@ -152,7 +152,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
         /// </summary>
         protected override void HandleException(string exceptionMessage)
         {
-            _taskState.StateCode = TaskStateCode.Fail;
+            _taskState.StateCode = TaskStateCode.FinishedWithErrors;
             _taskState.Description = FENROBEX.Translator.TranslationManager.Instance.TranslateOrSetDefault("Common_Task_FailToParseConfiguration", "Fail to parse configuration : ") + exceptionMessage;
             double missingProgress = 0;
             _taskState.Progress += missingProgress;
@@ -178,7 +178,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
         /// </summary>
         protected void HandleCancelled()
         {
-            _taskState.StateCode = TaskStateCode.Canceled;
+            _taskState.StateCode = TaskStateCode.Stopped;
             _taskState.Description = FENROBEX.Translator.TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskWasCancelled", "Task was cancelled");
             _taskState.Progress = 100;
             TaskStateChanged(this, _taskStateChangeEventArgs);
@@ -489,7 +489,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 }
                 TaskTriggerType taskTriggerType = TaskTriggerType.SingleInstance;
                 byte taskTriggerTypeByte;
-                if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType, out taskTriggerTypeByte))
+                if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out taskTriggerTypeByte))
                 {
                     taskTriggerType = (TaskTriggerType)taskTriggerTypeByte;
                 }
@@ -503,18 +503,18 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
 
                     if (debuggerPkfEventsBase != null)
                     {
-                        StartEventTriggerType startEventTriggerType = StartEventTriggerType.DefaultStartEventTrigger;
+                        StartEventTriggerType startEventTriggerType = StartEventTriggerType.Both;
                         byte startEventTriggerTypeByte;
-                        if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.StartEventTriggerType, out startEventTriggerTypeByte))
+                        if (taskConfiguration.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out startEventTriggerTypeByte))
                         {
                             startEventTriggerType = (StartEventTriggerType)startEventTriggerTypeByte;
                         }
-                        if ((startEventTriggerType == StartEventTriggerType.StartEvent && !EventsDataUtility.IsStartEvent(debuggerPkfEventsBase))
-                            || (startEventTriggerType == StartEventTriggerType.EndEvent && EventsDataUtility.IsStartEvent(debuggerPkfEventsBase)))
+                        if ((startEventTriggerType == StartEventTriggerType.Start && !EventsDataUtility.IsStartEvent(debuggerPkfEventsBase))
+                            || (startEventTriggerType == StartEventTriggerType.End && EventsDataUtility.IsStartEvent(debuggerPkfEventsBase)))
                         {
                             string taskFinishedSuccessfully = FENROBEX.Translator.TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                             _taskState.Progress = 100;
-                            HandleEngineStateChange(TaskStateCode.FinishedWithoutOutputs, taskFinishedSuccessfully);
+                            HandleEngineStateChange(TaskStateCode.FinishedWithoutOutput, taskFinishedSuccessfully);
                             return;
                         }
                     }
@@ -551,7 +551,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 catch (Exception)
                 {
                     _taskState.Description = FENROBEX.Translator.TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedSuccessfulyFailToSaveOutputs", "Task finished successfuly fail to save the outputs");
-                    _taskState.StateCode = TaskStateCode.FinishedSuccessfullyFailToMoveOutputs;
+                    _taskState.StateCode = TaskStateCode.FinishedSuccessfullyFailToWriteOutput;
                     finishedSucceessfuly = false;
                 }
                 // Set after the moves, so later calls work on the directory chosen from this
@@ -611,7 +611,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 {
                     componentsNames.Add(taskComponents[comp]);
                 }
-                TaskTriggerType triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType);
+                TaskTriggerType triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
 
                 EventBase eventBase = null;
                 string requestedEEC = string.Empty;
@@ -642,7 +642,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 _taskState.SMSNotificationMessage = smsNotificationMessage;
                 if (finishedSucceessfuly)
                 {
-                    _taskState.StateCode = TaskStateCode.Finished;
+                    _taskState.StateCode = TaskStateCode.FinishedSuccessfully;
                     // endTaskResult is not empty at this point, because an empty result threw
                     // above. So the first branch does not run.
                     if (isEventsOnlyRunning && endTaskResult.Count == 0)
@@ -685,7 +685,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
             {
                 _pqdifEngine.StopTask();
             }
-            return new OperationStatus("", OperationCode.OK);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Suspend()
@@ -705,9 +705,9 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
             string missingValidation = ValidateCommonConfigurations(taskConfiguration);
             if (!string.IsNullOrEmpty(missingValidation))
             {
-                return new OperationStatus(FENROBEX.Translator.TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + missingValidation, OperationCode.Fail);
+                return new OperationStatus(FENROBEX.Translator.TranslationManager.Instance.TranslateOrSetDefault("Common_Task_Missing", "Missing : ") + missingValidation, OperationCode.Failed);
             }
-            return new OperationStatus("", OperationCode.OK);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Notify(string request)
@@ -755,7 +755,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
         /// </summary>
         private bool IsEventsOnlyRunning(ConfigurationParameterAndValueContainer taskConfiguration)
         {
-            if (taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TaskTriggerType) ==
+            if (taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE) ==
                 (byte)TaskTriggerType.ProfilerTriggered)
             {
                 return false;
@@ -1218,7 +1218,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 return;
             }
 
-            _taskState.StateCode = TaskStateCode.Busy;
+            _taskState.StateCode = TaskStateCode.RequestingData;
             TaskStateChanged(this, _taskStateChangeEventArgs);
 
             #region Exporting Base Data
@@ -1342,7 +1342,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 return;
             }
 
-            _taskState.StateCode = TaskStateCode.Busy;
+            _taskState.StateCode = TaskStateCode.RequestingData;
             TaskStateChanged(this, _taskStateChangeEventArgs);
 
             #region Exporting Base Data
@@ -1473,7 +1473,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 // The engine writes into the stream registered for compPoint by
                 // SetWritterForComponent. That writer must exist until DisposeComponentWriter is
                 // called.
-                _pqdifEngine.CreatePQDIFFileFromPQZ(compPoint, recordNameConfiguration, pqRecordsContainerData, ref outputs, eventBase);
+                _pqdifEngine.CreatePQDIFFileFromPQZ(compPoint, recordNameConfiguration, pqRecordsContainerData, out outputs, eventBase);
             }
             catch (Exception ex)
             {
@@ -1528,7 +1528,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 string recordNameConfiguration = CreateRecordNameConfiguration(recordTitle);
 
                 List<string> outputs = null;
-                _pqdifEngine.CreatePQDIFFileFromPQZForEventSummary(compPoint, recordNameConfiguration, pqRecordsContainerData, ref outputs, eventBase, eventsToWrite, eventsToExport);
+                _pqdifEngine.CreatePQDIFFileFromPQZForEventSummary(compPoint, recordNameConfiguration, pqRecordsContainerData, out outputs, eventBase, eventsToWrite, eventsToExport);
             }
             catch (Exception ex)
             {
@@ -1545,7 +1545,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
         {
             ConfigurationParameterAndValueContainer recordConfigurationData = new ConfigurationParameterAndValueContainer();
             recordConfigurationData.AddParamWithValue(StandardConfigurationEnum.RecordTitle, recordTitle);
-            recordConfigurationData.AddParamWithValue(StandardConfigurationEnum.TaskName, _taskName);
+            recordConfigurationData.AddParamWithValue(StandardConfigurationEnum.STD_TASK_NAME, _taskName);
             string recordNameConfiguration = PQZxmlWriter.WriteParameterAndValueContainer(recordConfigurationData);
             return recordNameConfiguration;
         }

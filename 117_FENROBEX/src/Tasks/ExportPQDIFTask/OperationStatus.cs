@@ -48,7 +48,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
         /// </summary>
         public static OperationStatus SuccessfullStatus
         {
-            get { return new OperationStatus("", OperationCode.Ok); }
+            get { return new OperationStatus("", OperationCode.Successfull); }
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using FENROBEXSkin;
 using DevExpress.XtraEditors;
 
 namespace FENROBEX.Client.Winform.UIElements.Main

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using FENROBEX.Client.Winform.UIElements.Main.Utils;
 using DevExpress.XtraEditors;
 
 namespace FENROBEX.Client.Winform.UIElements.Main

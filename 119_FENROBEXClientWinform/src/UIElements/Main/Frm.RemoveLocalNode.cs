@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;
-using FENROBEX.Client.Winform.UIElements.Main.Utils;
 
 namespace FENROBEX.Client.Winform.UIElements.Main
 {

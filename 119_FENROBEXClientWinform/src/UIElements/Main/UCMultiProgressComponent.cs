@@ -7,15 +7,12 @@ using System.Windows.Forms;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
-using FENROBEX.Client.Winform.NetworkClientServices;
 using FENROBEX.Client.Winform.Properties;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.AppSrvCommInterfaces;
 using FENROBEX.Server.Common.Network;
 using FENROBEX.Server.Common.Node;
-using Site = FENROBEX.Server.Common.Site.Site;
 using FENROBEX.Server.Common.Site;
 namespace FENROBEX.Client.Winform.UIElements.Main
 {

@@ -107,9 +107,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main
     /// <summary>
     /// Unsubscribes first so a later progress run cannot call this handler twice.
     /// </summary>
-    private void progress_eFinished(FENROBEX.Client.Winform.Utils.Progress Sender)
+    private void progress_eFinished(FENROBEX.Client.Winform.Progress Sender)
     {
-      Sender.eFinished -= new FENROBEX.Client.Winform.Utils.Progress.FinishedHandler(progress_eFinished);
+      Sender.eFinished -= new FENROBEX.Client.Winform.Progress.FinishedHandler(progress_eFinished);
 
       bool? tmp = Sender.ResultValue is bool ? (bool)Sender.ResultValue : (bool?)null;
       _IsSolsaVelsCreated = tmp;

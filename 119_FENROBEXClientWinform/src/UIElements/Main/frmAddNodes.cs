@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using DevExpress.Xpo;
 using DevExpress.XtraEditors;
 
-using FENROBEX.Utils;
 
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;

@@ -61,7 +61,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                     if (!isValidHTTPSAddress)
                     {
                         string addServerConfirmMessage;
-                        if (ucAddServerWithURL1.Binding == FENROBEX.Server.Common.ServerBindingType.HTTP)
+                        if (ucAddServerWithURL1.Binding == FENROBEX.Server.Common.Proxy.FENROBEXProxyFactory.Bindings.BasicHttp)
                         {
                             if (ucAddServerWithURL1.ServerURL.ToLowerInvariant().Contains("localhost") || ucAddServerWithURL1.ServerURL.ToLowerInvariant().Contains("127.0.0.1"))
                             {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using FENROBEX.Server.Common;
 using Dac = FENROBEX.DBFramework;
 using DevExpress.XtraEditors;
-using FENROBEX.DBFramework.DataManipulation;
 using FENROBEX.Client.Winform.Utils;
 
 namespace FENROBEX.Client.Winform.UIElements.Main

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.UIElements.Main.SubForms;
 using FENROBEX.Server.Common;
 
 
@@ -107,7 +106,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         {
             this.cmdCancel = new DevExpress.XtraEditors.SimpleButton();
             this.cmdRemoveServer = new DevExpress.XtraEditors.SimpleButton();
-            this.ucRemoveLocalServer1 = new FENROBEX.Client.Winform.UIElements.Main.SubForms.ucRemoveLocalServer();
+            this.ucRemoveLocalServer1 = new FENROBEX.Client.Winform.UIElements.Main.ucRemoveLocalServer();
             this.hpRemoveServer = new System.Windows.Forms.HelpProvider();
             this.grpButtons.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.grpButtonsDivider)).BeginInit();

@@ -1,6 +1,6 @@
 namespace FENROBEX.Client.Winform.UIElements.Main
 {
-	public partial class frmRemoveLocalSite : FENROBEX.Client.Winform.Utils.frmModalFormBase
+	public partial class frmRemoveLocalSite : FENROBEX.Client.Winform.frmModalFormBase
 	{
 		//Form overrides dispose to clean up the component list.
 		[System.Diagnostics.DebuggerNonUserCodeAttribute()] protected override void Dispose(bool disposing)

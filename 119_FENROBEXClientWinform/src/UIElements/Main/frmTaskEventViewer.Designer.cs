@@ -8,13 +8,10 @@ using DevExpress.Data;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
 
-using FENROBEX.Client.Winform.UIElements.Main.Events;
-using FENROBEX.Client.Winform.UIElements.Types;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data;
 using FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.Graphical;
 
 
 namespace FENROBEX.Client.Winform.UIElements.Main
@@ -204,7 +201,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             this.ucEventViewer1.Name = "ucEventViewer1";
             this.ucEventViewer1.Size = new System.Drawing.Size(836, 598);
             this.ucEventViewer1.TabIndex = 0;
-            this.ucEventViewer1.View = FENROBEX.Client.Winform.UIElements.Main.Events.ucEventViewerData.EventView.All;
+            this.ucEventViewer1.View = FENROBEX.Client.Winform.UIElements.Main.ucEventViewerData.EventView.All;
             // 
             // cmdClose
             // 

@@ -11,7 +11,6 @@ using DevExpress.Utils;
 using FENROBEX.Logger;
 using FENROBEX.DBFramework;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.IP;
 using FENROBEX.Server.Common.Exceptions;
 using FENROBEX.Server.Common.Network.Database;
 using FENROBEX.Client.Winform.Utils;

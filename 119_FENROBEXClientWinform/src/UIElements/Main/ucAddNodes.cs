@@ -302,9 +302,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                             // A failure on one node is logged and recorded, and the loop moves on,
                             // so the remaining devices and copies are still attempted.
                             try {
-                                FENROBEXRepository.Instance.CreateNode(managerUserName, managerPassword, DataSourceType.SQLServer, managerPhysicalName, nodeData);
+                                FENROBEXRepository.Instance.CreateNode(managerUserName, managerPassword, DataSourceType.SqlServer, managerPhysicalName, nodeData);
                             } catch {
-                                Globals.Log.Report(FENROBEX.Logger.LogType.ERROR, "Failed to create node with new database.", "system" );
+                                Globals.Log.Report(FENROBEX.Logger.LogType.Error, "Failed to create node with new database.", "system" );
                                 e.Result                                = false;
                                 _OneOrMoreNodesFailedCreation           = true;
                             }
@@ -341,9 +341,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                         nodeData.PhysicalName                       = currentDB;
 
                         try {
-                            FENROBEXRepository.Instance.CreateNodeWithExistingDB(managerUserName, managerPassword, DataSourceType.SQLServer, managerPhysicalName, nodeData);
+                            FENROBEXRepository.Instance.CreateNodeWithExistingDB(managerUserName, managerPassword, DataSourceType.SqlServer, managerPhysicalName, nodeData);
                         } catch {
-                            Globals.Log.Report(FENROBEX.Logger.LogType.ERROR, "Failed to create node with existing database.", "system");
+                            Globals.Log.Report(FENROBEX.Logger.LogType.Error, "Failed to create node with existing database.", "system");
                             e.Result                                = false;
                             _OneOrMoreNodesFailedCreation           = true;
                         }
@@ -362,7 +362,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 }
 
             } catch( Exception exc ) {
-                Globals.Log.Report(FENROBEX.Logger.LogType.ERROR, "The following exception occurred while trying to create a node:", exc, "system");
+                Globals.Log.Report(FENROBEX.Logger.LogType.Error, "The following exception occurred while trying to create a node:", exc, "system");
                 // A null result marks an unexpected exception, as distinct from false, which means
                 // one or more creations failed. OnBackgroundWorkComplete casts the result to bool,
                 // so a null that reaches that cast throws.
@@ -507,7 +507,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 e.Result                        = result;
                 return;
             } catch ( FENROBEX.Server.Common.CommunicationException ) {
-                Globals.Log.Report(FENROBEX.Logger.LogType.ERROR, "Error while trying to check if SQL instance is running.", "system" );
+                Globals.Log.Report(FENROBEX.Logger.LogType.Error, "Error while trying to check if SQL instance is running.", "system" );
                 e.Result                        = false;
                 return;
             }
@@ -590,7 +590,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 result = FENROBEXRepository.Instance.CheckSQLDatabaseConnection(manager.ManagerURL, manager.Binding, DatabaseServerName, null, DatabaseUserName, DatabasePassword);
             } catch ( FENROBEX.Server.Common.CommunicationException ) {
                 e.Result                        = false;
-                Globals.Log.Report(FENROBEX.Logger.LogType.ERROR, "Error checking SQL instance running.", "system" );
+                Globals.Log.Report(FENROBEX.Logger.LogType.Error, "Error checking SQL instance running.", "system" );
                 return;
             }
             
@@ -618,7 +618,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 e.Result                        = result;
             } catch ( FENROBEX.Server.Common.CommunicationException ) {
                 e.Result                        = false;
-                Globals.Log.Report(FENROBEX.Logger.LogType.ERROR, "Error checking SQL database connection.", "system");
+                Globals.Log.Report(FENROBEX.Logger.LogType.Error, "Error checking SQL database connection.", "system");
             }
         }
 

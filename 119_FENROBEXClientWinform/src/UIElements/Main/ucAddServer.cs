@@ -287,9 +287,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                                  // existing-database branch below has no such fallback and builds
                                  // its Uri from URL directly.
                                  if (string.IsNullOrEmpty(URL))
-                                     FENROBEXRepository.Instance.CreateServer(new Uri(Globals.ServerHttpURL), DataSourceType.SQLServer, connectionURI, nodeData);
+                                     FENROBEXRepository.Instance.CreateServer(new Uri(Globals.ServerHttpURL), DataSourceType.SqlServer, connectionURI, nodeData);
                                  else
-                                     FENROBEXRepository.Instance.CreateServer(new Uri(URL), DataSourceType.SQLServer, connectionURI, nodeData);
+                                     FENROBEXRepository.Instance.CreateServer(new Uri(URL), DataSourceType.SqlServer, connectionURI, nodeData);
                                 // The step is cast to Int32 before adding, so the fraction is
                                 // dropped on every pass rather than once; progress only advances
                                 // when creation did not throw.
@@ -309,7 +309,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                         {
                             try
                             {
-                                 FENROBEXRepository.Instance.CreateServerWithExistingDB(new Uri(URL), DataSourceType.SQLServer, databaseName, nodeData);
+                                 FENROBEXRepository.Instance.CreateServerWithExistingDB(new Uri(URL), DataSourceType.SqlServer, databaseName, nodeData);
                                  currentProgress += (Int32)percentpiece;
                             }
                             catch
@@ -593,7 +593,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 bool Result = FENROBEXRepository.Instance.CheckSQLEngineRunning(aManager.ManagerURL,
                                                                            aManager.Binding,
                                                                            DatabaseServerName,
-                                                                           DataSourceType.SQLServer,
+                                                                           DataSourceType.SqlServer,
                                                                            DatabaseUserName,
                                                                            DatabasePassword);
                 e.Result = Result;

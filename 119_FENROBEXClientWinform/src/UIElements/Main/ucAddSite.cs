@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using FENROBEX.Server.Common;
+using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common.Server;
 using FENROBEX.DBFramework;

@@ -574,20 +574,20 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                         // the link stays empty and an empty line is appended.
                         if (Environment.Is64BitOperatingSystem)
                         {
-                            if (WinVersion == FENROBEX.Server.Common.Globals.WindowsVersion.XP
-                                || WinVersion == FENROBEX.Server.Common.Globals.WindowsVersion.WIN2003)
+                            if (WinVersion == FENROBEX.Client.Winform.Globals.WindowsVersion.XP
+                                || WinVersion == FENROBEX.Client.Winform.Globals.WindowsVersion.WIN2003)
                                 remediationLink = "http://www.microsoft.com/downloads/details.aspx?familyid=E9A90E13-C67C-42D7-B391-0E67DD67B83F&displaylang=en";
-                            else if (WinVersion == FENROBEX.Server.Common.Globals.WindowsVersion.VISTA
-                                || WinVersion == FENROBEX.Server.Common.Globals.WindowsVersion.VISTA_SP2)
+                            else if (WinVersion == FENROBEX.Client.Winform.Globals.WindowsVersion.VISTA
+                                || WinVersion == FENROBEX.Client.Winform.Globals.WindowsVersion.VISTA_SP2)
                                 remediationLink = "http://www.microsoft.com/downloads/en/details.aspx?FamilyID=AF37D87D-5DE6-4AF1-80F4-740F625CD084";
                         }
                         else
                         {
-                            if (WinVersion == FENROBEX.Server.Common.Globals.WindowsVersion.XP)
+                            if (WinVersion == FENROBEX.Client.Winform.Globals.WindowsVersion.XP)
                                 remediationLink = "http://www.microsoft.com/downloads/en/details.aspx?FamilyId=6CCB7E0D-8F1D-4B97-A397-47BCC8BA3806&displaylang=en";
-                            else if (WinVersion == FENROBEX.Server.Common.Globals.WindowsVersion.VISTA
-                                || WinVersion == FENROBEX.Server.Common.Globals.WindowsVersion.VISTA_SP2
-                                || WinVersion == FENROBEX.Server.Common.Globals.WindowsVersion.WIN2003)
+                            else if (WinVersion == FENROBEX.Client.Winform.Globals.WindowsVersion.VISTA
+                                || WinVersion == FENROBEX.Client.Winform.Globals.WindowsVersion.VISTA_SP2
+                                || WinVersion == FENROBEX.Client.Winform.Globals.WindowsVersion.WIN2003)
                                 remediationLink = "http://www.microsoft.com/downloads/en/details.aspx?FamilyID=C6EF4735-C7DE-46A2-997A-EA58FDFCBA63";
                         }
 

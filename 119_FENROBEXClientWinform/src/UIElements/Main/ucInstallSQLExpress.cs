@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows.Forms;
 
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Helpers.UI;
 using FENROBEX.DBFramework;
 using FENROBEX.Server.Common.Security;
 using FENROBEX.Logger;

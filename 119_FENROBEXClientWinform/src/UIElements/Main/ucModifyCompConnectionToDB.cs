@@ -216,7 +216,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             // The database name is taken from the component, so it requires Component to be set
             // before this call.
             args.DatabaseName = _Component.PhysicalName;
-            args.DataSourceType = DataSourceType.SQLServer;
+            args.DataSourceType = DataSourceType.SqlServer;
             args.DatabaseUserName = txtDatabaseUserName.Text;
             args.DatabasePassword = txtDatabasePassword.Text;
 

@@ -168,7 +168,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                     else if (deviceRecord.PhysicalName.Contains("ELSSITE")) // Component is site, requires name
                     {
                         object name1 = null;
-                        ((SolsaVelSiteRecord)deviceRecord).TryGetStatus(Server.Common.Site.SiteParameter.Name, out name1);
+                        ((SolsaVelSiteRecord)deviceRecord).TryGetStatus(FENROBEX.Server.Common.Site.SiteParameter.Name, out name1);
                         table.Rows.Add(deviceRecord.PhysicalName, name1, FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_MultiProgress_GridColumn_Progress_InitialMsg") + "...", string.Empty, null, Resources.Site_16x16);
                     }
                 }

@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Drawing;
 using FENROBEX.Server.Common.Network.SolsaVel;
 using FENROBEX.Server.Common;
+using FENROBEX.Server.Common.SolsaVel;
 
 namespace FENROBEX.Client.Winform.UIElements.Main
 {
@@ -185,7 +186,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                                         UpdateDataRowErrorText(row, "Success");
                                         // Queues the job's site on its server for a refresh, so
                                         // the repository view drops the deleted job.
-                                        FENROBEXRepository.Instance.AddComponentToRepositoryRefreshQueue(ps.RelatedServer.PhysicalName, ps.PhysicalName, SolsaVel.SolsaVelInfo.ComponentType.Job);
+                                        FENROBEXRepository.Instance.AddComponentToRepositoryRefreshQueue(ps.RelatedServer.PhysicalName, ps.PhysicalName, FENROBEX.Server.Common.Network.SolsaVel.SolsaVelInfo.ComponentType.Job);
                                     }
                                 }
                             }

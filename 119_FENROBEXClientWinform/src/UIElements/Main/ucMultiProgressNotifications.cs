@@ -8,15 +8,10 @@ using System.Windows.Forms.Design;
 
 using FENROBEX.Client.Winform.Utils;
 using System.Drawing;
-using FENROBEX.Server.Common.Scheduler;
 
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.ExternalFiles;
 using System.Drawing.Design;
 using FENROBEX.Server.Common.NotificationMessages;
-using FENROBEX.Client.Winform.UIElements.RuntimeAlarms;
-using FENROBEX.Client.Winform.UIElements.Dialogs;
-using FENROBEX.Client.Winform.Utils.Misc;
 
 namespace FENROBEX.Client.Winform.UIElements.Main {
     public partial class ucMultiProgressNotifications : ucMutliProgressBase {
@@ -222,7 +217,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                     if (compo is SolsaVelServerRecord) {
                         // Server rows show the server alias and site rows show the site name.
                         // Either falls back to the physical name when empty.
-                        component = (string)(compo as SolsaVelServerRecord)[Server.Common.Server.ServerParameter.ServerAlias];
+                        component = (string)(compo as SolsaVelServerRecord)[FENROBEX.Server.Common.Server.ServerParameter.ServerAlias];
                         if (String.IsNullOrEmpty(component)) component = compo.PhysicalName;
                     } else {
                         component = (string)((compo as SolsaVelSiteRecord)[Site.SiteParameter.Name]);

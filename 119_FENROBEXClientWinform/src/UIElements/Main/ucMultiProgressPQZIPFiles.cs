@@ -18,7 +18,6 @@ using FENROBEX.Server.Common.Node.PQZIP;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Client.Winform.Properties;
 using FENROBEX.Server.Common;
-using ucPQZIPViewer;
 
 namespace FENROBEX.Client.Winform.UIElements.Main
 {

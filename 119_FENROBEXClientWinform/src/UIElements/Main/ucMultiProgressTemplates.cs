@@ -17,6 +17,7 @@ using DevExpress.XtraEditors.Controls;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Client.Winform.Properties;
 using FENROBEX.Server.Common;
+using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Server.Common.Network;
 using System.Linq;
 
@@ -168,7 +169,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
                                         // The site is queued for refresh only after its template
                                         // was deleted without an exception.
-                                        FENROBEXRepository.Instance.AddComponentToRepositoryRefreshQueue(solsaVelSiteRecord.RelatedServer.PhysicalName, solsaVelSiteRecord.PhysicalName, SolsaVel.SolsaVelInfo.ComponentType.Site);
+                                        FENROBEXRepository.Instance.AddComponentToRepositoryRefreshQueue(solsaVelSiteRecord.RelatedServer.PhysicalName, solsaVelSiteRecord.PhysicalName, FENROBEX.Server.Common.Network.SolsaVel.SolsaVelInfo.ComponentType.Site);
                                     }
                                 }
                             }

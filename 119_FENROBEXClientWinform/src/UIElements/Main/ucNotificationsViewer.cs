@@ -4,7 +4,6 @@ using DevExpress.XtraGrid.Views.Grid;
 using FENROBEX.Client.Winform.UIElements.Main.TreeList;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common._Log;
 using FENROBEX.Server.Common.NotificationMessages;
 using FENROBEX.Server.Common.NotificationService;
 using System;
@@ -129,7 +128,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             notificationTypeDataSource.Columns.Add(dc);
             notificationTypeDataSource.Rows.Add(ALL_NOTIFICATION_TYPES, LanguageManager.Translate("NotificationsViewer_NotificationType_All"));
             notificationTypeDataSource.Rows.Add(NotifyMessage.MessageType.Popup, LanguageManager.Translate("NotificationsViewer_NotificationType_Popup")); 
-            notificationTypeDataSource.Rows.Add(NotifyMessage.MessageType.Sms, LanguageManager.Translate("NotificationsViewer_NotificationType_SMS")); 
+            notificationTypeDataSource.Rows.Add(NotifyMessage.MessageType.SMS, LanguageManager.Translate("NotificationsViewer_NotificationType_SMS")); 
             notificationTypeDataSource.Rows.Add(NotifyMessage.MessageType.Email, LanguageManager.Translate("NotificationsViewer_NotificationType_Email"));
             cboNotificationType.Properties.DataSource = notificationTypeDataSource;
 

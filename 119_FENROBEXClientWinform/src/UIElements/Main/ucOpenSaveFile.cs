@@ -12,6 +12,7 @@ using System.Threading;
 using System.Globalization;
 using FENROBEX.Server.Common.Server;
 using FENROBEX.Server.Common;
+using ByteConverter = FENROBEX.Server.Common.ByteConverter;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Logger;
 

@@ -5,14 +5,10 @@ using FENROBEX.Server.Common;
 using FENROBEX.Client.Winform.Utils;
 using System.ComponentModel;
 using FENROBEX.Server.Common.Node;
-using FENROBEX.Global.Data;
 using System.Drawing;
 using System.Windows.Forms.VisualStyles;
-using FENROBEX.Client.Winform.UIElements.Main.Deployment;
 using Microsoft.Win32;
 using FENROBEX.Logger;
-using FENROBEX.Server.Common.Utils;
-using FENROBEX.Server.Common.Update;
 using System.Data.SqlClient;
 
 namespace FENROBEX.Client.Winform.UIElements.Main

@@ -23,16 +23,16 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         #region UI Initialization
         protected override void OnUILoadLanguage()
         {
-            lblDescription.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_Description");
-            txtSiteToRemoveTitle.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_SiteToRemoveTitle");
-            lblPhysicalName.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_PhysicalName") + ":";
-            lblVirtualName.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_VirtualName") + ":";
-            lblDatabaseServerName.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_DatabaseServerName") + ":";
-            lblDatabaseName.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_DatabaseName") + ":";
-            chkRemoveDatabase.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_RemoveDatabase") + ":";
-            lblRemoveDatabaseDesc.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_RemoveDatabaseDescription");
-            chkDeleteBaseDirectory.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_DeleteBaseDirectory") + ":";
-            lblDeleteBaseDirectoryDesc.Text = Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_DeleteBaseDirectoryDescription");
+            lblDescription.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_Description");
+            txtSiteToRemoveTitle.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_SiteToRemoveTitle");
+            lblPhysicalName.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_PhysicalName") + ":";
+            lblVirtualName.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_VirtualName") + ":";
+            lblDatabaseServerName.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_DatabaseServerName") + ":";
+            lblDatabaseName.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_DatabaseName") + ":";
+            chkRemoveDatabase.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_RemoveDatabase") + ":";
+            lblRemoveDatabaseDesc.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_RemoveDatabaseDescription");
+            chkDeleteBaseDirectory.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_DeleteBaseDirectory") + ":";
+            lblDeleteBaseDirectoryDesc.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_DeleteBaseDirectoryDescription");
         }
 
         protected override void OnUIBeforeGetData(Progress Progress, SolsaVelRecord Component)
@@ -60,7 +60,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                     new HashSet<ServerParameter>()
                             {
                                 ServerParameter.DataBaseServer,
-                                ServerParameter.DataBaseName
+                                ServerParameter.DatabaseName
                             }
                 );
         }
@@ -70,14 +70,14 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             var dic = Data as Dictionary<ServerParameter, object>;
             // Both keys must be present to offer database removal; a partial or null status
             // disables the checkbox and shows the red warning instead.
-            if ((dic != null) && (dic.ContainsKey(ServerParameter.DataBaseServer)) && (dic.ContainsKey(ServerParameter.DataBaseName)))
+            if ((dic != null) && (dic.ContainsKey(ServerParameter.DataBaseServer)) && (dic.ContainsKey(ServerParameter.DatabaseName)))
             {
                 SetLableValue(txtDatabaseServerName, (string)dic[ServerParameter.DataBaseServer]);
-                SetLableValue(txtDatabaseName, (string)dic[ServerParameter.DataBaseName]);
+                SetLableValue(txtDatabaseName, (string)dic[ServerParameter.DatabaseName]);
 
                 // The description is reset to gray because a previous load may have left the red
                 // warning in place.
-                SetLableValue(lblRemoveDatabaseDesc, Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_RemoveDatabaseDescription"), Color.Gray);
+                SetLableValue(lblRemoveDatabaseDesc, FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_RemoveDatabaseDescription"), Color.Gray);
                 chkRemoveDatabase.Enabled = true;
 
             }
@@ -85,7 +85,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             {
                 SetLableNoData(txtDatabaseServerName);
                 SetLableNoData(txtDatabaseName);
-                SetLableValue(lblRemoveDatabaseDesc, Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_RemoveDatabaseNotAvailableWarning"), Color.Red);
+                SetLableValue(lblRemoveDatabaseDesc, FENROBEX.Server.Common.LanguagePack.Instance.Translate("Server_RemoveServer_RemoveDatabaseNotAvailableWarning"), Color.Red);
                 chkRemoveDatabase.Enabled = false;
             }
         }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using DevExpress.XtraEditors;
-using FENROBEX.Client.Winform.Resources;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.Data.Site;
 using System.Windows.Forms;
 
 

@@ -248,7 +248,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                 OperationPropertyBag.Add("EndTime", this.ucNodeDeleteData1.EndDateTime);
 
                 // Begin the operation
-                object result = _Component.RequestOperation(OperationRequestType.DELETE_DATA, OperationPropertyBag, 30);
+                object result = _Component.RequestOperation(OperationRequestType.DeleteData, OperationPropertyBag, 30);
 
                 if (result != null)
                 {

@@ -7,11 +7,7 @@ using System.Windows.Forms;
 using System.Linq;
 
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.UIElements.Node.AutoFileFetcher;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Grid;
-using FENROBEX.Server.Common.Grid.Extended;
-using FENROBEX.Server.Common.Logger;
 using FENROBEX.Server.Common.Node;
 
 using DevExpress.XtraBars;
@@ -22,7 +18,7 @@ using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.Utils;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraGrid.Views.BandedGrid;
+using FTPAutoFileFetcher = FENROBEX.Server.Common.Node.FTPAutoFileFetcher;
 
 namespace FENROBEX.Client.Winform.UIElements.Node
 {
@@ -81,7 +77,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                             SetLabelStatus(this.lblDescription, LabelStatus.Default);
                             break;
 
-                        case NodeParameter.GMTOffset:
+                        case NodeParameter.GMT_Offset:
                             // The offset is stored as a tick count. Only its hours and minutes
                             // reach the two combos, so seconds are dropped. Example: 2 h 30 min
                             // gives "02" and "30". A negative offset gives "-02" and "-30",
@@ -1460,7 +1456,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                         case NodeParameter.Description:
                         case NodeParameter.IncomingDirectorySizeLimit:
                         case NodeParameter.PeriodicTimeGetFile:
-                        case NodeParameter.GMTOffset:
+                        case NodeParameter.GMT_Offset:
                         case NodeParameter.DeviceIP:
                         case NodeParameter.FileDownloadMode:
                         case NodeParameter.FTPProtocol:

@@ -1,6 +1,5 @@
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using FENROBEX.Client.Winform.Libraries;
 using FENROBEX.Client.Winform.UIElements.Main;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;
@@ -10,6 +9,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
+using FTPAutoFileFetcher = FENROBEX.Server.Common.Node.FTPAutoFileFetcher;
 
 namespace FENROBEX.Client.Winform.UIElements.Node
 {
@@ -140,7 +140,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                             // positive minutes, such as -2 and 30, gives -1:30, not -2:30.
                             var increment = new TimeSpan(Convert.ToInt32(hours), Convert.ToInt32(mins), 0);
 
-                            changedParams.Add(NodeParameter.GMTOffset, increment.Ticks);
+                            changedParams.Add(NodeParameter.GMT_Offset, increment.Ticks);
                             break;
                         }
                     case "EnableDebugParameters":

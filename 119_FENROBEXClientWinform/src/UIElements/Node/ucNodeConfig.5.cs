@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Node;
-using FENROBEX.Client.Winform.CommonForms;
 
 namespace FENROBEX.Client.Winform.UIElements.Node
 {
@@ -41,7 +40,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                     case NodeParameter.Description:
                         SetFielApplied("Description", lblDescription);
                         break;
-                    case NodeParameter.GMTOffset:
+                    case NodeParameter.GMT_Offset:
                         SetFielApplied("GMTOffset", lblGMTOffset);
                         break;
                     case NodeParameter.EnableDebugParameters:
@@ -274,7 +273,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                         SetLabelStatus(lblDescription, LabelStatus.Error);
                         break;
 
-                    case NodeParameter.GMTOffset:
+                    case NodeParameter.GMT_Offset:
                         SetLabelStatus(lblGMTOffset, LabelStatus.Error);
                         break;
 

@@ -38,7 +38,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                         case NodeParameter.Description:
                             SetFielApplied("Description",                              lblDescription);
                             break;
-                        case NodeParameter.GMTOffset:
+                        case NodeParameter.GMT_Offset:
                             SetFielApplied("GMTOffset",                                lblGMTOffset);
                             break;
                         case NodeParameter.EnableDebugParameters:
@@ -249,7 +249,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                         case NodeParameter.Description: 
                             SetLabelStatus( lblDescription,                             ucConfigBase.LabelStatus.Error);
                             break;
-                        case NodeParameter.GMTOffset: 
+                        case NodeParameter.GMT_Offset: 
                             SetLabelStatus( lblGMTOffset,                               ucConfigBase.LabelStatus.Error);
                             break;
                         case NodeParameter.EnableDebugParameters: 

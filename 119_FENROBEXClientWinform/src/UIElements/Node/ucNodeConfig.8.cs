@@ -1,18 +1,10 @@
 using System;
 using System.Windows.Forms;
-using FENROBEX.ViewModel;
-using FENROBEX.Client.DevEx;
-using FENROBEX.DbAccess.Model;
 using DevExpress.XtraEditors.Controls;
 
-using FENROBEX.Client.Model;
-using FENROBEX.WCF.ServiceProxy;
-using FENROBEX.ServerInterface;
 using DevExpress.Skins;
 using DevExpress.LookAndFeel;
-using FENROBEX.LanguageLoader.ENU;
 using FENROBEX.Common;
-using FENROBEX.Skin;
 
 namespace FENROBEX.Client.Winform.UIElements.Node
 {

@@ -5,31 +5,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraTab;
-using FENROBEX.Client.Winform.UIElements.Main.WeekSelector;
-using FENROBEX.Server.DBManager;
-using FENROBEX.Server.DBManager.DTO;
-using FENROBEX.Server.DBManager.XPO;
-using FENROBEX.Server.Common.Response;
-using FENROBEX.Server.Common.Request;
 using FENROBEX.Client.Winform.UIElements.Main;
 using DevExpress.XtraEditors;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.BE;
-using FENROBEX.Server.Common.Enums;
-using FENROBEX.Client.Winform.UIElements.Node.PulseIndicator;
 using FENROBEX.Client.Winform.UIElements.Node;
-using FENROBEX.Common.Exceptions;
 using FENROBEX.DBFramework;
-using FENROBEX.Client.Winform.UIElements.Popup;
-using FENROBEX.Server.Common.Utils;
-using FENROBEX.Server.Common.Response.Common.Barcode;
-using FENROBEX.Server.Common.Messages.Command;
-using FENROBEX.Server.Common.Utils.PropertiesManagement;
 using System.IO;
-using FENROBEX.Server.DBManager.Selectors;
-using FENROBEX.Server.Common.Response.NodesConfigurationManager;
-using FENROBEX.Server.DBManager.DataBank;
-using FENROBEX.Server.Common.Response.DBManager.DataBank;
 
 namespace FENROBEX.Client.Winform.UIElements.Node
 {

@@ -1,4 +1,3 @@
-using FENROBEX.Client.Winform.UIElements.Main.DataNode;
 using FENROBEX.Server.Common;
 using System.Data;
 

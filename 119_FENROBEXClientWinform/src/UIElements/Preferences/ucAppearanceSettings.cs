@@ -8,12 +8,10 @@ using System.Windows.Forms;
 using FENROBEX.Server.Common;
 
 
-using FENROBEX.Client.Winform.Objects;
 using System.Security.Policy;
 using System.Security.Permissions;
 using System.Security.Cryptography.X509Certificates;
 using DevExpress.Skins;
-using FENROBEX.Server.Common.DataClient;
 
 namespace FENROBEX.Client.Winform.UIElements.Preferences
 {

@@ -41,7 +41,7 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences
         /// Se encarga de cargar los datos en la interfaz.
         /// </summary>
         /// <param name="Data">La info que nos ha sido pasada por GetData.</param>
-        protected override void OnUILoadData(FENROBEX.Server.Common.Progress Progress, object Data, params object[] Parameters) {
+        protected override void OnUILoadData(Progress Progress, object Data, params object[] Parameters) {
             
             chkMinimizeToTray.Checked = global::FENROBEX.Client.Winform.Properties.Settings.Default.MinimizeToSystemTray;
             chkHideSplashScreen.Checked = global::FENROBEX.Client.Winform.Properties.Settings.Default.HideSplashScreen;

@@ -13,13 +13,10 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Views.Base;
 
-using FENROBEXSkin.Utils;
 
-using FENROBEX.Server.Common.Utils;
 
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Client.Winform.UIElements.Security;
-using FENROBEX.Client.Winform.Utils.Subscription;
 using FENROBEX.Server.Common;
 using System.Net;
 

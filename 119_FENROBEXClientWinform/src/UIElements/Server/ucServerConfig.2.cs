@@ -5,11 +5,8 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
-using FENROBEX.Client.Winform.Config;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.LAN;
-using FENROBEX.Server.Common.Messages.Client;
 using FENROBEX.Server.Common.Proxy;
 using FENROBEX.Server.Common.Server;
 using FENROBEX.Server.Common.Server.SMS;
@@ -391,7 +388,7 @@ namespace FENROBEX.Client.Winform.UIElements.Server
 
                     case "StopBits":
                         double stopbits = (double)this.cboStopBits.EditValue;
-                        d.Add(ServerParameter.SMSStopBits, stopbits);
+                        d.Add(ServerParameter.SMS_StopBits, stopbits);
                         break;
 
                     case "FlowControl":
@@ -413,7 +410,7 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                         // int.Parse uses the current culture and throws on empty or non-numeric
                         // text.
                         int sMSSendReattempts = int.Parse(this.txtSMSReattempts.Text);
-                        d.Add(ServerParameter.SMSSendReattempts, sMSSendReattempts);
+                        d.Add(ServerParameter.SMS_SendReattempts, sMSSendReattempts);
                         break;
 
                     case "RecipientsPhones":

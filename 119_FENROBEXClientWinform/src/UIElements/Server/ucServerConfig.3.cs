@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.Filtering;
-using DevExpress.XtraGrid.Localization;
 using FENROBEX.Server.Common;
 using System.Windows.Forms;
 using FENROBEX.Server.Common.Server;
 using FENROBEX.Client.Winform.Utils;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraTreeList;
-using FENROBEX.Server.Common.Email;
-using FENROBEX.Server.Common.SMSModem;
-using FENROBEX.Client.Winform.Skin;
 
 namespace FENROBEX.Client.Winform.UIElements.Server
 {
@@ -139,7 +134,7 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                     case ServerParameter.FlowControl:
                         this.SetFielApplied("FlowControl", lblFlowControl);
                         break;
-                    case ServerParameter.SMSSendReattempts:
+                    case ServerParameter.SMS_SendReattempts:
                         this.SetFielApplied("SMSSendReattempts", lblSMSSendReattempts);
                         break;
 
@@ -287,7 +282,7 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                     case ServerParameter.FlowControl:
                         this.SetLabelStatus(lblFlowControl, LabelStatus.Error);
                         break;
-                    case ServerParameter.SMSSendReattempts:
+                    case ServerParameter.SMS_SendReattempts:
                         this.SetLabelStatus(lblSMSSendReattempts, LabelStatus.Error);
                         break;
 
@@ -439,7 +434,7 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                         case ServerParameter.FlowControl:
                             this.SetFielApplied("FlowControl", lblFlowControl);
                             break;
-                        case ServerParameter.SMSSendReattempts:
+                        case ServerParameter.SMS_SendReattempts:
                             this.SetFielApplied("SMSSendReattempts", lblSMSSendReattempts);
                             break;
 
@@ -581,7 +576,7 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                         case ServerParameter.FlowControl:
                             this.SetLabelStatus(lblFlowControl, LabelStatus.Error);
                             break;
-                        case ServerParameter.SMSSendReattempts:
+                        case ServerParameter.SMS_SendReattempts:
                             this.SetLabelStatus(lblSMSSendReattempts, LabelStatus.Error);
                             break;
 

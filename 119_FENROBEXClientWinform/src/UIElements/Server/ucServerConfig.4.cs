@@ -6,9 +6,7 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraTreeList.Nodes;
-using FENROBEX.Client.Winform.UIElements.User;
 using FENROBEX.Server.Common.Server;
-using FENROBEX.Server.Common.User;
 
 namespace FENROBEX.Client.Winform.UIElements.Server
 {

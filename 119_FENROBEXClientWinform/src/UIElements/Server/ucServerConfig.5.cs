@@ -11,10 +11,10 @@ using System.Security.Cryptography.X509Certificates;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Client.Winform.UIElements.Main;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Logging;
 using FENROBEX.Server.Common.Server;
 using FENROBEX.Server.Common.Proxy;
 using FENROBEX.Server.Common.Security;
+using FENROBEX.Client.Winform.UIElements.Security;
 using FENROBEX.Logger;
 
 using DevExpress.XtraEditors.Controls;
@@ -708,10 +708,10 @@ namespace FENROBEX.Client.Winform.UIElements.Server
       parameters.Add(ServerParameter.EmailDefaultPassword);
       parameters.Add(ServerParameter.EmailDefaultSender);
       //proxy config
-      parameters.Add(ServerParameter.EmailEnableProxySettings);
-      parameters.Add(ServerParameter.EmailProxyAddress);
-      parameters.Add(ServerParameter.EmailProxyUsername);
-      parameters.Add(ServerParameter.EmailProxyPassword);
+      parameters.Add(ServerParameter.Email_EnableProxySettings);
+      parameters.Add(ServerParameter.Email_Proxy_Address);
+      parameters.Add(ServerParameter.Email_Proxy_Username);
+      parameters.Add(ServerParameter.Email_Proxy_Password);
 
 
       Dictionary<ServerParameter, object> resultDict = record.GetServerDefaultConfig(parameters, TimeSpan.FromSeconds(5));

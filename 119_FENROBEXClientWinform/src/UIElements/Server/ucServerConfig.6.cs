@@ -14,6 +14,11 @@ namespace FENROBEX.Client.Winform.UIElements.Server
     public partial class ucServerConfig : ucComponentConfigBase
     {
         #region Member Variables
+        // The handlers of the events below (their custom accessors keep them here).
+        private NotifySecurityOptionModified__delegate v;
+        private NotifyAdminPasswordChanged__delegate w;
+        private NotifyCloseConfiguration__delegate z;
+
         /// <summary>
         /// Custom accessors keep the handlers in private fields, so the Notify methods can invoke
         /// them directly.
@@ -350,6 +355,8 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                 SetFieldApplied__thread(name, control);
             }
         }
+
+        private delegate void SetFieldApplied__delegate(string name, Control control);
 
         private void SetFieldApplied__thread(string name, Control control)
         {

@@ -14,9 +14,6 @@ using System.Net.Security;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using System.ServiceModel.Security;
-using FENROBEX.Server.Common.Server.Session;
-using FENROBEX.Client.Winform.Common;
-using FENROBEX.Client.Winform.UIElements.Components.Scheduling;
 
 namespace FENROBEX.Client.Winform.UIElements.Server
 {
@@ -394,29 +391,29 @@ namespace FENROBEX.Client.Winform.UIElements.Server
             // All fields that will show on the configuration screen
             List<ServerParameter> parameters = new List<ServerParameter>();
             parameters.Add(ServerParameter.VirtualName);
-            parameters.Add(ServerParameter.SecurityAdminPassword);
+            parameters.Add(ServerParameter.Security_AdminPassword);
             parameters.Add(ServerParameter.AlwaysSecurityOn);
             parameters.Add(ServerParameter.SecurityOn);
             parameters.Add(ServerParameter.RootSolsaVelsFolder);
             parameters.Add(ServerParameter.DumpFolder);
-            parameters.Add(ServerParameter.EmailSMTPGateway);
+            parameters.Add(ServerParameter.Email_SMTPGateway);
             parameters.Add(ServerParameter.EmailServerEmail);
-            parameters.Add(ServerParameter.EmailUsername);
-            parameters.Add(ServerParameter.EmailPassword);
+            parameters.Add(ServerParameter.Email_Username);
+            parameters.Add(ServerParameter.Email_Password);
             parameters.Add(ServerParameter.EmailProxy);
-            parameters.Add(ServerParameter.EmailProxyUsername);
-            parameters.Add(ServerParameter.EmailProxyPassword);
+            parameters.Add(ServerParameter.Email_Proxy_Username);
+            parameters.Add(ServerParameter.Email_Proxy_Password);
             parameters.Add(ServerParameter.SecurityEmailAttachmentsOn);
             parameters.Add(ServerParameter.SMSCommunicationPort);
-            parameters.Add(ServerParameter.SMSBaudRate);
+            parameters.Add(ServerParameter.SMS_BaudRate);
             parameters.Add(ServerParameter.SMSModemBaud_Rate);
-            parameters.Add(ServerParameter.SMSDatabits);
-            parameters.Add(ServerParameter.EmailProxyPassword);
-            parameters.Add(ServerParameter.SMSStopbits);
-            parameters.Add(ServerParameter.SMSParity);
-            parameters.Add(ServerParameter.SMSFlowControl);
+            parameters.Add(ServerParameter.SMS_DataBits);
+            parameters.Add(ServerParameter.Email_Proxy_Password);
+            parameters.Add(ServerParameter.SMS_StopBits);
+            parameters.Add(ServerParameter.SMS_Parity);
+            parameters.Add(ServerParameter.SMS_FlowControl);
             parameters.Add(ServerParameter.SMSCommunicationPort);
-            parameters.Add(ServerParameter.SMSSendReattempts);
+            parameters.Add(ServerParameter.SMS_SendReattempts);
             parameters.Add(ServerParameter.EmailProxyOn);
 
             //Database Maintenance
@@ -542,7 +539,7 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                 // server's own machine where the username is not exactly "admin". The comparison
                 // is ordinal and case-sensitive, so "Admin" on the same machine is still locked. A
                 // NamedPipe binding from another machine is not locked.
-                if ((_Server.Binding != FENROBEXProxyFactory.Bindings.NamedPipeBinding && !isSameMachine) || (isSameMachine && username != "admin"))
+                if ((_Server.Binding != FENROBEXProxyFactory.Bindings.NamedPipes && !isSameMachine) || (isSameMachine && username != "admin"))
                 {
                     lblSecurityMsg.Visible = true;
                     chkEnableSecurity.Enabled = false;
@@ -551,37 +548,6 @@ namespace FENROBEX.Client.Winform.UIElements.Server
             }
         }
         
-        #region NotifySecurityOption
-
-        /// <summary>
-        /// Raised with the security option that was changed, so listeners can react to that option
-        /// alone.
-        /// </summary>
-        public delegate void NotifySecurityOptionModified__delegate(ServerParameter securityOption);
-        public event NotifySecurityOptionModified__delegate NotifySecurityOptionModified;
-
-        #endregion
-
-        #region NotifyAdminPasswordChanged
-
-        /// <summary>
-        /// Carries the new admin password as plain text to subscribers.
-        /// </summary>
-        public delegate void NotifyAdminPasswordChanged__delegate(string adminPassword);
-        public event NotifyAdminPasswordChanged__delegate NotifyAdminPasswordChanged;
-
-        #endregion
-
-        #region NotifyCloseConfiguration
-
-        /// <summary>
-        /// Lets a host close the configuration view. The sender identifies the panel that requested
-        /// it.
-        /// </summary>
-        public delegate void NotifyCloseConfiguration__delegate(object sender);
-        public event NotifyCloseConfiguration__delegate NotifyCloseConfiguration;
-
-        #endregion
     }
 
 }

@@ -39,8 +39,8 @@ namespace FENROBEX.Client.Winform.UIElements.Site
         {
             base.OnUILoadLanguage();
 
-            ucStartEndDateTime1.StartDateTimeLabel = Server.Common.LanguagePack.Instance.Translate("Site_DeleteData_StartDateTime") + ":";
-            ucStartEndDateTime1.EndDateTimeLabel = Server.Common.LanguagePack.Instance.Translate("Site_DeleteData_EndDateTime") + ":";
+            ucStartEndDateTime1.StartDateTimeLabel = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Site_DeleteData_StartDateTime") + ":";
+            ucStartEndDateTime1.EndDateTimeLabel = FENROBEX.Server.Common.LanguagePack.Instance.Translate("Site_DeleteData_EndDateTime") + ":";
         }
 
 

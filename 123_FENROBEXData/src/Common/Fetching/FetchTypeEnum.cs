@@ -57,6 +57,11 @@ namespace FENROBEX.Data.Common.Fetching
         NoDefined,
         FtpFetch,
         BrowseFetch,
-        SftpFetch
+        SftpFetch,
+        WindowsFetching,
+        ActiveFetch,
+        FTPSecure,
+        async_sorted_by_time,
+        async_reverse_sorted_by_time
     }
 }

@@ -49,7 +49,9 @@ namespace FENROBEX.Data.Common.Statuses
         ZeroFeeders,
         SeriousWarning,
         Incompatible,
-        Empty
+        Empty,
+        Ready_TimestampRead,
+        Approved
     }
 
     /// <summary>

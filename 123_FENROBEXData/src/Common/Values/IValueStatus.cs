@@ -82,7 +82,20 @@ namespace FENROBEX.Data.Common.Values
         Normal,
         NOT_VALID_DATA,
         otherError,
-        UNINITIALIZED
+        UNINITIALIZED,
+        MeasureError,
+        Visible,
+        CalculationWarning,
+        Okay,
+        Measured,
+        InvalidValueError,
+        ConnectionFailure,
+        ForNowUnused,
+        NA,
+        Inferred,
+        Empty,
+        Corrupted,
+        Value
     }
 
     /// <summary>

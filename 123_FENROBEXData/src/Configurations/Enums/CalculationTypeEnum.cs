@@ -33,6 +33,18 @@ namespace FENROBEX.Data.Configurations.Enums
         WaveForm,
         PQPCC,
         FFT,
-        MaximumPQ
+        MaximumPQ,
+        RealTime,
+        Changed,
+        ExcludingBadData,
+        OnlyBinaryData,
+        Trend,
+        SnapShot,
+        ALL_DATA,
+        Delta,
+        Binary,
+        CalculativeOnly,
+        DbOnly,
+        NetworkFeeders
     }
 }

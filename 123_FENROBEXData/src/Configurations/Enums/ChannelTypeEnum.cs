@@ -139,6 +139,21 @@ namespace FENROBEX.Data.Configurations.Enums
         Electric,
         Temperatur,
         Vibration,
-        OpticalPower
+        OpticalPower,
+        DigitalIO,
+        CH_STATUS_MONITORING,
+        CH_ANALOG_INPUTS,
+        Analog,
+        Phasor,
+        Digital,
+        Binary,
+        Reserved,
+        Logic,
+        MeasuredOrCalculated,
+        Model,
+        ModelPlus,
+        Line,
+        ModelLine,
+        Transient
     }
 }

@@ -41,6 +41,7 @@ namespace FENROBEX.Data.Configurations.Enums
         EMBEDDED,
         SQLEXPRESS,
         TimeScaleDB,
-        SQLServerExpress
+        SQLServerExpress,
+        Investigation
     }
 }

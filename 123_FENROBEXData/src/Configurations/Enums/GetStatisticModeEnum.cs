@@ -10,6 +10,7 @@ namespace FENROBEX.Data.Configurations.Enums
        // Names the server and other parts use.
        Statistics,
        FixAbsoluteNominal,
-       FlagBased
+       FlagBased,
+       NoMoreThanRange_Max
     }
 }

@@ -39,6 +39,18 @@ namespace FENROBEX.Data.Events.Enums
 		[LocalizedDescriptionAttribute("Setup_CreateEvent_Operator_IsNotBetweenOrEqual", "Is not between or equal")]
 		IsNotBetweenOrEqual = 9,
 		IsBetweenWithRound,
-		IsNotBetweenWithRound
+		IsNotBetweenWithRound,
+		// Names the server and other parts use.
+		LessThan,
+		GreaterThen,
+		LessThanOrEqual,
+		GreaterThenOrEqual,
+		Between,
+		BetweenIncludes,
+		NotBetween,
+		NotIncludingBetween,
+		IsBetweenInclusive,
+		IsNotBetweenInclusive,
+		Equal
 	}
 }

@@ -283,7 +283,12 @@ namespace FENROBEX.Data.Events.Enums
 		NotInPhase = 153,
 		L1 = 154,
 		L2 = 155,
-		L3 = 156
+		L3 = 156,
+		PhaseN = 157,
+		PhaseAVsB = 158,
+		PhaseBVsC = 159,
+		PhaseCVsA = 160,
+		PhaseG = 161
 	}
 
 	#endregion // EventsPhasesEnum
@@ -437,7 +442,20 @@ namespace FENROBEX.Data.Events.Enums
 		[LocalizedDescription("System_EventLogSeverity_Error", "Error")]
 		Error = 2,
 		[LocalizedDescription("System_EventLogSeverity_None", "Not defined")]
-		None = 3
+		None = 3,
+		// Names the server and other parts use.
+		AppInfo = 4,
+		Debug = 5,
+		Alert = 6,
+		Critical = 7,
+		Informational = 8,
+		Emergency = 9,
+		Notice = 10,
+		PQZ_EVTLOG_SEVERITY_INFO = 11,
+		PQZ_EVTLOG_SEVERITY_WARNING = 12,
+		PQZ_EVTLOG_SEVERITY_ERROR = 13,
+		PQZ_EVTLOG_SEVERITY_DEBUG = 14,
+		NORMAL = 15
 	}
 
 	#endregion // EventLogSeverity
@@ -591,7 +609,11 @@ namespace FENROBEX.Data.Events.Enums
 		EventsStartCanExceedEndTime,
 		FixLimitInconclusive,
 		PerClass,
-		NumberOfRecords
+		NumberOfRecords,
+		_MinLimit,
+		XAmount,
+		XAmountPerComp,
+		FromBeginning
 	}
 
 	#endregion // LimitEnum
@@ -916,7 +938,12 @@ namespace FENROBEX.Data.Events.Enums
 		AllEvents,
 		COUNT,
 		Event,
-		Latest
+		Latest,
+		_NoSignificantDifferences,
+		PQEvents,
+		Segmented,
+		TimeSegmentation,
+		Both
 	}
 
 	#endregion // SegmentationTypeEnum

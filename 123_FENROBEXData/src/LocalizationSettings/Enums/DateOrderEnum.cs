@@ -23,6 +23,9 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         #endregion,
         YMD,
         MDY,
-        DMY
+        DMY,
+        // Names the server and other parts use.
+        DayMonthYear,
+        MonthDayYear
     }
 }

@@ -66,6 +66,24 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         DateTimeFormat_SlashNetherX1,
         DateTimeFormat_NetherX1,
         DayMonthYearHoursMinSecMiliSec,
-        MMM_dd_yyyy_hh_mm_ss
+        MMM_dd_yyyy_hh_mm_ss,
+        LongTime,
+        ShortDate,
+        ShortDateAndTime,
+        DateAndTime,
+        DateAndTimeWithMilliSec,
+        TimeWithMiliseconds,
+        DayMonthYearHourMinuteSeconds,
+        DateTimeExtended,
+        VisionPlayer,
+        ShortDateTimeFormatMilliseconds,
+        Custom_DD_MM_YYYY_HH_mm_ss,
+        DateAndTime24,
+        Date,
+        CrosshairTimeFormat,
+        Format5,
+        ShortDateTime,
+        MonthYearDate,
+        D_MM_YYYY_HH_MM_SS_OLD
     }
 }

@@ -11,6 +11,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         // Names the server and other parts use.
         InvariantCulture,
         Locale,
-        CustomCulture
+        CustomCulture,
+        Dorratra
     }
 }

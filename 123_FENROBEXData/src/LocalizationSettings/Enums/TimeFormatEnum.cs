@@ -15,6 +15,9 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         [LocalizedDescription("Common_DateOrderEnum_TwentyFourHours", "24 hours")]
         TwentyFourHours = 0,
         [LocalizedDescription("Common_DateOrderEnum_AM_PM", "12 hours")]
-        AM_PM = 1
+        AM_PM = 1,
+        // Names the server and other parts use.
+        HH24 = 2,
+        Hour12 = 3
     }
 }

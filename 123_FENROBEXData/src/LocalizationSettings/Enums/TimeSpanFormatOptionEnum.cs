@@ -15,6 +15,7 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         Standard = 3,
         Default = 4,
         Short = 5,
-        OnlyTime = 6
+        OnlyTime = 6,
+        NoHours = 7
     }
 }

@@ -26,6 +26,8 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         Shabbat,
         // Names the server and other parts use.
         LanguageDefault,
-        Culture
+        Culture,
+        DeviceLocal,
+        Today
     }
 }

@@ -81,6 +81,12 @@ namespace FENROBEX.Data.Measurements.Enums
         Magnitude = 47,
         Real = 48,
         Inst = 49,
-        NoCalc = 50
+        NoCalc = 50,
+        NotAvailable = 51,
+        Min = 52,
+        Avg95Value14AndNumOfWeeks4 = 53,
+        Weighted = 54,
+        Aggregated = 55,
+        NotCalculated = 56
     }
 }

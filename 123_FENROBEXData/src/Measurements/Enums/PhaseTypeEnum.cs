@@ -15,6 +15,12 @@ namespace FENROBEX.Data.Measurements.Enums
         Freq,
         Unknown,
         // Names the server and other parts use.
-        Single
+        Single,
+        Unclassified,
+        AnalogNetwork,
+        BinaryNetwork,
+        Feeder,
+        Phase,
+        NetworkCalculation
     }
 }

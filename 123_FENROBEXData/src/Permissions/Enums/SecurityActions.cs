@@ -47,6 +47,15 @@ namespace FENROBEX.Data.Permissions.Enums
         UnknownError,
         AuthenticateLocalUserAsAdminUser,
         NoSecurityRequired,
-        FmModule
+        FmModule,
+        G3_CONTROLLER_VIEW_MODE,
+        ViewComponent,
+        CreateOVLineDiagrams,
+        CreateOVGeoMaps,
+        CreateOVListOfComponents,
+        CreateOVCompensationSystems,
+        ReadOnly,
+        Scheduling,
+        ViewModule
     };
 }

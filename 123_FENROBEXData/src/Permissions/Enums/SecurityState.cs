@@ -26,6 +26,7 @@ namespace FENROBEX.Data.Permissions.Enums
         // Names the server and other parts use.
         Password,
         Allowed,
-        Denied
+        Denied,
+        ALLOW
     }
 }

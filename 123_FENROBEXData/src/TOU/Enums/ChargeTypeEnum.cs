@@ -21,6 +21,19 @@ namespace FENROBEX.Data.TOU.Enums
         /// This label comes from a key outside the TOU set.
         /// </summary>
         [LocalizedDescription("Inf_DBPath_Custom", "Custom")]
-        Custom
+        Custom,
+        // Names the server and other parts use.
+        Direct,
+        Energy,
+        Penatly,
+        FixedCharge,
+        Penalty,
+        MeasurementItem,
+        OtherItem,
+        Limit,
+        MaximumDemand,
+        MaximumDemandReset,
+        Constant,
+        TimeOfUse
     }
 }

@@ -25,6 +25,20 @@ namespace FENROBEX.Data.TOU.Enums
         /// PF is the only member whose key is under ChargeTab rather than GeneralTab.
         /// </summary>
         [LocalizedDescription("System_TOU_ChargeTab_ChargedUnits_PF", "Power Factor")]
-        PF
+        PF,
+        // Names the server and other parts use.
+        ActiveDemand,
+        ApparentDemand,
+        ReactiveDemand,
+        ActiveEnergy,
+        ReactiveEnergy,
+        ApparentEnergy,
+        AppEnergy,
+        ActivePeakDemand,
+        ActivePeakDemandKvar,
+        AppPeakDemand,
+        PowerFactor,
+        WhPerHour,
+        Reactive
     }
 }

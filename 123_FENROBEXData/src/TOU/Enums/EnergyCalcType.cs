@@ -12,6 +12,13 @@ namespace FENROBEX.Data.TOU.Enums
         DemandAct = 4,
         DemandReact = 5,
         DemandApp = 6,
-        PF = 7
+        PF = 7,
+        // Names the server and other parts use.
+        Active = 8,
+        Reactive = 9,
+        Apparent = 10,
+        ActiveDemand = 11,
+        ReactiveDemand = 12,
+        ApparentDemand = 13
     }
 }

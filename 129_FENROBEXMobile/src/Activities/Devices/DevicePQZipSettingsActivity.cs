@@ -262,7 +262,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             {
                 status = await _deviceConnectionGateway.LoadPQZipModeConfsSettings();
                 LoadConfigurationIntoUI(true);
-                FENROBEXApplication.Instance.ShowSnackbar(this, _rootLayout, status, descriptionMsg: ConnectionEnum.DeviceConnected);
+                FENROBEXApplication.Instance.ShowSnackbar(this, _rootLayout, status, connectionEnum: ConnectionEnum.DeviceConnected);
             }
             else
             {
@@ -276,7 +276,7 @@ namespace FENROBEX.Mobile.Activities.Devices
                     dialog.Show(transaction, "loadLoginAsAdminDialogFragment");
                 }
                 else
-                    FENROBEXApplication.Instance.ShowSnackbar(this, _rootLayout, status, descriptionMsg: ConnectionEnum.DeviceConnected);
+                    FENROBEXApplication.Instance.ShowSnackbar(this, _rootLayout, status, connectionEnum: ConnectionEnum.DeviceConnected);
             }
 
             progressDialog.Dismiss();
@@ -298,13 +298,13 @@ namespace FENROBEX.Mobile.Activities.Devices
                 if (status == PQZStatus.OK)
                     LoadConfigurationIntoUI(true);
 
-                FENROBEXApplication.Instance.ShowSnackbar(this, _rootLayout, status, descriptionMsg: ConnectionEnum.DeviceConnected);
+                FENROBEXApplication.Instance.ShowSnackbar(this, _rootLayout, status, connectionEnum: ConnectionEnum.DeviceConnected);
             }
             else
             {
                 FragmentTransaction transaction = SupportFragmentManager.BeginTransaction();
 
-                SetOrRefreshDialogFragment dialog = SetOrRefreshDialogFragment.NewInstance(exitOnAccept: false);
+                SetOrRefreshDialogFragment dialog = SetOrRefreshDialogFragment.NewInstance(isFromFragment: false);
                 dialog.SaveOrRefresh += OnSetOrRefresh;
                 dialog.Show(transaction, "loadSetOrRefreshDialogFragment");
             }

@@ -85,7 +85,7 @@ namespace FENROBEX.Mobile.Activities.Devices
                 MoveToFragment();
                 FragmentTransaction transaction = SupportFragmentManager.BeginTransaction();
 
-                SetOrExitDialogFragment dialog = SetOrExitDialogFragment.NewInstance(exitOnAccept: false);
+                SetOrExitDialogFragment dialog = SetOrExitDialogFragment.NewInstance(isFromFragment: false);
                 dialog.SaveOrProcced += OnSetOrExit;
                 dialog.Show(transaction, "loadSetOrExitDialogFragment");
             }

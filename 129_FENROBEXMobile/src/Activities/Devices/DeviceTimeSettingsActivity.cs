@@ -91,7 +91,7 @@ namespace FENROBEX.Mobile.Activities.Devices
         private async void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             (PQZStatus status, PQZDateTime deviceTime ) = await _deviceConnectionGateway.LoadDeviceTime();
-            if (status == PQZStatus.Ok)
+            if (status == PQZStatus.OK)
             {
 
                         string deviceTimeString = deviceTime.ToString(_deviceConnectionGateway.TimeAndDateFormatString);
@@ -113,7 +113,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             // Pending edits are written to the device first; the sync screen opens only if both
             // the write and the sync-settings load return Ok.
             PQZStatus status = await UpdateDeviceConfs();
-            if (status == PQZStatus.Ok)
+            if (status == PQZStatus.OK)
             {
                 status = await _deviceConnectionGateway.LoadTimeSyncConfsSettings();
             }
@@ -124,7 +124,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             _timer.Elapsed += Timer_Elapsed;
             _timer.Enabled = true;
 
-            if (status == PQZStatus.Ok)
+            if (status == PQZStatus.OK)
             {
                 var intent = new Intent(this, typeof(DeviceTimeSyncSettingsActivity));
                 StartActivity(intent);
@@ -248,7 +248,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             if (!_deviceConnectionGateway.IsConfChanged(_confEditedMap))
             {
                 PQZStatus status = await _deviceConnectionGateway.LoadTimeConfsSettings();
-                if (status == PQZStatus.Ok)
+                if (status == PQZStatus.OK)
                 {
                     LoadConfigurationIntoUI(true);
                 }
@@ -273,7 +273,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             ProgressDialog progressDialog = ProgressDialog.Show(this, "Please wait...", "Updating Configurations", true, false);
             PQZStatus status = await _deviceConnectionGateway.SetTimeSettingsWindowConfs();
             _timer.Enabled = true;
-            if (status == PQZStatus.Ok)
+            if (status == PQZStatus.OK)
             {
                 // After a successful write the settings are read back, and the screen is refreshed
                 // without re-attaching listeners.

@@ -157,7 +157,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             ManualDateTimeFormat manualDateTimeFormat =
                 (ManualDateTimeFormat)LocalizationSettings.Instance.TimeFormatProvider;
             TimeFormatEnum timeFormatEnum = manualDateTimeFormat.GetTimeFormat();
-            _isAMPMFormat = timeFormatEnum == TimeFormatEnum.AMPM;
+            _isAMPMFormat = timeFormatEnum == TimeFormatEnum.AM_PM;
 
             LoadConfigurationIntoUI(false);
         }
@@ -249,7 +249,7 @@ namespace FENROBEX.Mobile.Activities.Devices
                     {
                         ConfigurationParameterBase configurationParameterBase =
                         StandardConfigurationMapping.Instance.GetParameterBase(
-                            StandardConfigurationEnum.timezone);
+                            StandardConfigurationEnum.TimeZone);
 
                         if (_confEditedMap.TryGetValue(configurationParameterBase, out var confValueAndState))
                         {
@@ -301,7 +301,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
             ConfigurationParameterBase cpb =
                 StandardConfigurationMapping.Instance.GetParameterBase(
-                    StandardConfigurationEnum.time);
+                    StandardConfigurationEnum.TIME);
 
             if (_confEditedMap.TryGetValue(cpb, out var confValueAndState))
             {
@@ -331,7 +331,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
             ConfigurationParameterBase cpb =
                 StandardConfigurationMapping.Instance.GetParameterBase(
-                    StandardConfigurationEnum.time);
+                    StandardConfigurationEnum.TIME);
 
             if (_confEditedMap.TryGetValue(cpb, out var confValueAndState))
             {
@@ -353,7 +353,7 @@ namespace FENROBEX.Mobile.Activities.Devices
                     ConfigurationParameterBase possibleCpb =
                     new CustomConfiguration(
                     CustomConfigurationEnum.syncTimeMode,
-                    FENROBEXType.Byte);
+                    FENROBEXType.UINT1);
 
                     if (!_deviceConnectionGateway.TimeSyncSettingsConfigurationParametersVal.TryGetConfigurationValue(possibleCpb, out byte possibleTimeModeMode))
                         possibleTimeModeMode = 0;
@@ -374,7 +374,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
                     ConfigurationParameterBase cpb =
                         StandardConfigurationMapping.Instance.GetParameterBase(
-                            StandardConfigurationEnum.time);
+                            StandardConfigurationEnum.TIME);
 
                     if (_deviceConnectionGateway.TimeSyncSettingsConfigurationParametersVal.TryGetConfigurationValue(cpb, out TelroLor.PQZDateTime deviceTime))
                     {
@@ -398,7 +398,7 @@ namespace FENROBEX.Mobile.Activities.Devices
                     {
                         cpb =
                         StandardConfigurationMapping.Instance.GetParameterBase(
-                            StandardConfigurationEnum.timezone);
+                            StandardConfigurationEnum.TimeZone);
 
                         if (!_deviceConnectionGateway.TimeSyncSettingsConfigurationParametersVal.TryGetConfigurationValue(cpb, out string timeZonePos))
                             timeZonePos = "0";
@@ -471,7 +471,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             {
                 ConfigurationParameterBase cpb =
                                     StandardConfigurationMapping.Instance.GetParameterBase(
-                                         StandardConfigurationEnum.time);
+                                         StandardConfigurationEnum.TIME);
                 // The mode is told apart by comparing the button's label with
                 // SYNC_MANUALLY_STRING. If the layout text for the manual button changes, every
                 // choice will be treated as automatic. The same holds in OnSaveInstanceState and
@@ -500,7 +500,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
                             ConfigurationParameterBase cpb1 =
                             StandardConfigurationMapping.Instance.GetParameterBase(
-                            StandardConfigurationEnum.timezone);
+                            StandardConfigurationEnum.TimeZone);
 
 
                             if (_confEditedMap.TryGetValue(cpb1, out var confValueStateTimeZone))
@@ -743,11 +743,11 @@ namespace FENROBEX.Mobile.Activities.Devices
             ConfigurationParameterBase cpb1 =
                     new CustomConfiguration(
                     CustomConfigurationEnum.syncTimeMode,
-                        FENROBEXType.Byte);
+                        FENROBEXType.UINT1);
 
             ConfigurationParameterBase cpb2 =
                         StandardConfigurationMapping.Instance.GetParameterBase(
-                            StandardConfigurationEnum.time);
+                            StandardConfigurationEnum.TIME);
 
             var checkedRadBtn = group.FindViewById<RadioButton>(checkedId);
             if (checkedRadBtn != null && checkedRadBtn.Text == SYNC_MANUALLY_STRING)

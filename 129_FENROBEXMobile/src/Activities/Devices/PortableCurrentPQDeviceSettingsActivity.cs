@@ -203,8 +203,8 @@ namespace FENROBEX.Mobile.Activities.Devices
             StandardConfiguration secondaryConf = (StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CH_NOMINAL_SECONDARY);
             StandardConfiguration VIRatioConf = (StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CH_NOMINAL);
             StandardConfiguration polarityConf = (StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.POLARITY);
-            StandardConfiguration VConf = (StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.V_RATIO);
-            StandardConfiguration IConf = (StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.I_RATIO);
+            StandardConfiguration VConf = (StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.VRatio);
+            StandardConfiguration IConf = (StandardConfiguration)StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.IRatio);
             ChannelConfiguration primaryChannelConf = new ChannelConfiguration(primaryConf, _currentChNum);
             ChannelConfiguration secondaryChannelConf = new ChannelConfiguration(secondaryConf, _currentChNum);
             ChannelConfiguration VIRatioChannelConf = new ChannelConfiguration(VIRatioConf, _currentChNum);
@@ -263,43 +263,43 @@ namespace FENROBEX.Mobile.Activities.Devices
             switch (_currentChNum)
             {
                 case 5:
-                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I1, FENROBEXType._INT32);
-                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I1, FENROBEXType._INT32);
+                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I1, FENROBEXType.int32);
+                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I1, FENROBEXType.int32);
                     HardwareRangeCustomConf = new CustomConfiguration(CustomConfigurationEnum.HAD_RANGE_I1, FENROBEXType._DOUBLE);
                     HardwareRangeAllowedValsCustomConf = new CustomConfiguration(CustomConfigurationEnum.HARDWARE_RANGE_ALLOWED_VAL_I1, FENROBEXType._LIST_DOUBLE);
                     SimulationBehaviorAllowedInputsCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_ALLOWED_INPUT_I1, FENROBEXType._LIST_INT32);
                     break;
                 case 6:
-                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I2, FENROBEXType._INT32);
-                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I2, FENROBEXType._INT32);
+                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I2, FENROBEXType.int32);
+                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I2, FENROBEXType.int32);
                     HardwareRangeCustomConf = new CustomConfiguration(CustomConfigurationEnum.HAD_RANGE_I2, FENROBEXType._DOUBLE);
                     HardwareRangeAllowedValsCustomConf = new CustomConfiguration(CustomConfigurationEnum.HARDWARE_RANGE_ALLOWED_VAL_I2, FENROBEXType._LIST_DOUBLE);
                     SimulationBehaviorAllowedInputsCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_ALLOWED_INPUT_I2, FENROBEXType._LIST_INT32);
                     break;
                 case 7:
-                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I3, FENROBEXType._INT32);
-                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I3, FENROBEXType._INT32);
+                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I3, FENROBEXType.int32);
+                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I3, FENROBEXType.int32);
                     HardwareRangeCustomConf = new CustomConfiguration(CustomConfigurationEnum.HAD_RANGE_I3, FENROBEXType._DOUBLE);
                     HardwareRangeAllowedValsCustomConf = new CustomConfiguration(CustomConfigurationEnum.HARDWARE_RANGE_ALLOWED_VAL_I3, FENROBEXType._LIST_DOUBLE);
                     SimulationBehaviorAllowedInputsCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_ALLOWED_INPUT_I3, FENROBEXType._LIST_INT32);
                     break;
                 case 8:
-                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_IN, FENROBEXType._INT32);
-                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_IN, FENROBEXType._INT32);
+                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_IN, FENROBEXType.int32);
+                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_IN, FENROBEXType.int32);
                     HardwareRangeCustomConf = new CustomConfiguration(CustomConfigurationEnum.HAD_RANGE_IN, FENROBEXType._DOUBLE);
                     HardwareRangeAllowedValsCustomConf = new CustomConfiguration(CustomConfigurationEnum.HARDWARE_RANGE_ALLOWED_VAL_IN, FENROBEXType._LIST_DOUBLE);
                     SimulationBehaviorAllowedInputsCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_ALLOWED_INPUT_IN, FENROBEXType._LIST_INT32);
                     break;
                 case 9:
-                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I5, FENROBEXType._INT32);
-                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I5, FENROBEXType._INT32);
+                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I5, FENROBEXType.int32);
+                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I5, FENROBEXType.int32);
                     HardwareRangeCustomConf = new CustomConfiguration(CustomConfigurationEnum.HAD_RANGE_I5, FENROBEXType._DOUBLE);
                     HardwareRangeAllowedValsCustomConf = new CustomConfiguration(CustomConfigurationEnum.HARDWARE_RANGE_ALLOWED_VAL_I5, FENROBEXType._LIST_DOUBLE);
                     SimulationBehaviorAllowedInputsCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_ALLOWED_INPUT_I5, FENROBEXType._LIST_INT32);
                     break;
                 default:
-                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I1, FENROBEXType._INT32);
-                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I1, FENROBEXType._INT32);
+                    ClampTypeCustomConf = new CustomConfiguration(CustomConfigurationEnum.CLAMP_TYPE_I1, FENROBEXType.int32);
+                    SimuBehaviorCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_I1, FENROBEXType.int32);
                     HardwareRangeCustomConf = new CustomConfiguration(CustomConfigurationEnum.HAD_RANGE_I1, FENROBEXType._DOUBLE);
                     HardwareRangeAllowedValsCustomConf = new CustomConfiguration(CustomConfigurationEnum.HARDWARE_RANGE_ALLOWED_VAL_I1, FENROBEXType._LIST_DOUBLE);
                     SimulationBehaviorAllowedInputsCustomConf = new CustomConfiguration(CustomConfigurationEnum.SIMU_BEHAVIOR_ALLOWED_INPUT_I1, FENROBEXType._LIST_INT32);
@@ -519,7 +519,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             {
                 PQZStatus retLoad = await _deviceConnectionGateway.LoadCurrentPowerQualityConfs(_currentChNum, false);
 
-                if (retLoad == PQZStatus.pqzSUCCESS)
+                if (retLoad == PQZStatus.PQZ_SUCCESS)
                 {
                     // The UI is refilled only after a successful load. The snackbar shows the
                     // status either way.
@@ -550,7 +550,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
             PQZStatus retSet = await _deviceConnectionGateway.SetCurrentPowerQualityConfs();
 
-            if (retSet == PQZStatus.pqzSUCCESS)
+            if (retSet == PQZStatus.PQZ_SUCCESS)
             {
                 // The status returned is the status of this reload, not of the send. The UI is
                 // refilled whether or not the reload worked.

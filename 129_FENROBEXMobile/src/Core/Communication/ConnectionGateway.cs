@@ -144,7 +144,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
             List<ConfigurationParameterBase> confList = new List<ConfigurationParameterBase>();
 
-            ConfigurationParameterBase deviceDescConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DEVICE_DESCRIPTION);
+            ConfigurationParameterBase deviceDescConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DeviceDescription);
             confList.Add(deviceDescConf);
 
             // The synchronous GetInstantConfiguration call runs on the thread pool so the caller's
@@ -184,7 +184,7 @@ namespace FENROBEX.Mobile.Core.Communication
             List<ConfigurationParameterBase> confList = new List<ConfigurationParameterBase>();
 
             ConfigurationParameterBase productSerialConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PRDUCT_SERIAL);
-            ConfigurationParameterBase deviceDescConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DEVICE_DESCRIPTION);
+            ConfigurationParameterBase deviceDescConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DeviceDescription);
 
             confList.Add(deviceDescConf);
             confList.Add(productSerialConf);
@@ -410,7 +410,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
             switch (conf.ParameterType)
             {
-                case FENROBEXType.Byte:
+                case FENROBEXType.UINT1:
                     // The numeric Parse calls use the current culture and throw FormatException or
                     // OverflowException on bad or out-of-range text. Only NaN is turned into null.
                     // For example, "300" for a Byte throws instead of returning null.
@@ -420,22 +420,22 @@ namespace FENROBEX.Mobile.Core.Communication
                     // Enumeration values are carried as a byte, so only 0 to 255 are accepted.
                     retVal = new FENROBEXValue<byte>(byte.Parse(updatedValString), conf.ParameterType);
                     break;
-                case FENROBEXType.Short:
+                case FENROBEXType.INT2:
                     retVal = new FENROBEXValue<short>(short.Parse(updatedValString), conf.ParameterType);
                     break;
-                case FENROBEXType.UShort:
+                case FENROBEXType.UINT2:
                     retVal = new FENROBEXValue<ushort>(ushort.Parse(updatedValString), conf.ParameterType);
                     break;
-                case FENROBEXType.Int:
+                case FENROBEXType.INT4:
                     retVal = new FENROBEXValue<int>(int.Parse(updatedValString), conf.ParameterType);
                     break;
-                case FENROBEXType.UInt:
+                case FENROBEXType.UINT4:
                     retVal = new FENROBEXValue<uint>(uint.Parse(updatedValString), conf.ParameterType);
                     break;
-                case FENROBEXType.Long:
+                case FENROBEXType.INT8:
                     retVal = new FENROBEXValue<long>(long.Parse(updatedValString), conf.ParameterType);
                     break;
-                case FENROBEXType.ULong:
+                case FENROBEXType.UINT8:
                     retVal = new FENROBEXValue<ulong>(ulong.Parse(updatedValString), conf.ParameterType);
                     break;
                 case FENROBEXType.REAL4:
@@ -475,7 +475,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     PQZDateTime dt = new PQZDateTime(initDateTime);
                     retVal = new FENROBEXValue<PQZDateTime>(dt, conf.ParameterType);
                     break;
-                case FENROBEXType.StringArray:
+                case FENROBEXType.VSTRING:
                     // Only StringArray honours a custom separator. All numeric array types below
                     // always split on '#'.
                     char currSeperator = customSeperator == '0' ? '#' : customSeperator;
@@ -491,7 +491,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                     retVal = new FENROBEXValue<ListValuesContainer<string>>(strLstVal, conf.ParameterType);
                     break;
-                case FENROBEXType.ByteArray:
+                case FENROBEXType.VINT1:
                     // For numeric arrays, null or empty text gives a null value instead of an
                     // empty list. "1#2#3" gives three items. A trailing '#' leaves an empty item,
                     // and parsing it throws FormatException.
@@ -536,7 +536,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         retVal = new FENROBEXValue<ListValuesContainer<ushort>>(ushortLstVal, conf.ParameterType);
                     }
                     break;
-                case FENROBEXType.UIntArray:
+                case FENROBEXType.VUINT4:
                     if (!string.IsNullOrEmpty(updatedValString))
                     {
                         string[] uintArr = updatedValString.Split('#');
@@ -550,7 +550,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         retVal = new FENROBEXValue<ListValuesContainer<uint>>(uintLstVal, conf.ParameterType);
                     }
                     break;
-                case FENROBEXType.FloatArray:
+                case FENROBEXType.VREAL4:
                     if (!string.IsNullOrEmpty(updatedValString))
                     {
                         string[] floatArr = updatedValString.Split('#');

@@ -197,13 +197,13 @@ namespace FENROBEX.Mobile.Core.Communication
 
                  // A G4 answer counts only when it is successful and carries a result container.
                  // Anything else falls through to the G6 probes.
-                 if (result.Item1 == null || result.Item2 != PQZStatus.SUCCESS)
+                 if (result.Item1 == null || result.Item2 != PQZStatus.OK)
                  {
                             var PQZGateway = new G6DeviceConnectionGateway();
 
                             result = 
                                     await Task.Run(() => PQZGateway.IdentifyDevice(url, FENROBEXApplication.IDENTIFY_DEVICE_TIMEOUT, true));
-                            if (result.Item2 != PQZStatus.SUCCESS)
+                            if (result.Item2 != PQZStatus.OK)
                             {
                                 // Wrong credentials over HTTPS means a device answered, so the
                                 // plain-HTTP retry is skipped and the credentials error is
@@ -212,7 +212,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                 {
 
                                     result = await Task.Run(() => PQZGateway.IdentifyDevice(url, FENROBEXApplication.IDENTIFY_DEVICE_TIMEOUT, false));
-                                    if (result.Item2 != PQZStatus.SUCCESS)
+                                    if (result.Item2 != PQZStatus.OK)
                                     {
                                         return new Tuple<PQZStatus, string, ComponentUnitTypeEnum, bool>(result.Item2, null, ComponentUnitTypeEnum.G4, isUseHttps);
                                     }
@@ -244,7 +244,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         identificationResult = result.Item1;
 
                         if (!identificationResult.TryGetConfigurationValue<string>(
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PRODUCT_TYPE), out deviceName))
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PRODUCT_TYPE), out deviceName))
 
                         {
                                        return new Tuple<PQZStatus, string, ComponentUnitTypeEnum, bool>(PQZStatus.MISSING_CONFIG, null, ComponentUnitTypeEnum.G4, isUseHttps);
@@ -264,11 +264,11 @@ namespace FENROBEX.Mobile.Core.Communication
                   // default(ComponentUnitTypeEnum) while the status is still SUCCESS.
                   Enum.TryParse(deviceUnitTypeStr, out ComponentUnitTypeEnum deviceUnitType);
                   
-                  return new Tuple<PQZStatus, string, ComponentUnitTypeEnum, bool>(PQZStatus.SUCCESS, deviceName, deviceUnitType, isUseHttps);
+                  return new Tuple<PQZStatus, string, ComponentUnitTypeEnum, bool>(PQZStatus.OK, deviceName, deviceUnitType, isUseHttps);
              }
              catch (Exception)
              {
-                    return new Tuple<PQZStatus, string, ComponentUnitTypeEnum, bool>(PQZStatus.UNKNOWN, null, ComponentUnitTypeEnum.G4, false);
+                    return new Tuple<PQZStatus, string, ComponentUnitTypeEnum, bool>(PQZStatus.Unknown, null, ComponentUnitTypeEnum.G4, false);
              }
 
          }
@@ -283,13 +283,13 @@ namespace FENROBEX.Mobile.Core.Communication
         public async static Task<PQZStatus> TryConnectAndConfRefresh(DeviceInfo deviceInfo, bool isDeviceAlreadyLogined, bool isAdminCradentials,
                                                                      bool isNeedToTryConnectAgainIfFailed = true)
         {
-            PQZStatus status = PQZStatus.SUCCESS;
+            PQZStatus status = PQZStatus.OK;
             try
             {
                Tuple<PQZStatus, DeviceConnectionGateway> result = await TryConnectToDevice(deviceInfo, isDeviceAlreadyLogined,isAdminCradentials, 
                                                                                                         isNeedToTryConnectAgainIfFailed);
                status = result.Item1;
-               if (status == PQZStatus.SUCCESS)
+               if (status == PQZStatus.OK)
                {
                       deviceInfo.IsConnectedAlready = true;
 
@@ -297,7 +297,7 @@ namespace FENROBEX.Mobile.Core.Communication
                       FENROBEXApplication.Instance.GeneralConnectionGateway = connectionGateway;
 
                       status = await connectionGateway.LoadConfMap();
-                      if (status == PQZStatus.SUCCESS)
+                      if (status == PQZStatus.OK)
                       {
                              return status;
                       }
@@ -306,7 +306,7 @@ namespace FENROBEX.Mobile.Core.Communication
           }
           catch(Exception)
           {
-               return PQZStatus.UNKNOWN;
+               return PQZStatus.Unknown;
           }
             return status;
         }
@@ -370,7 +370,7 @@ namespace FENROBEX.Mobile.Core.Communication
             // The protocol-switch retry is made only for G5 and G6 models. It is skipped when the
             // failure is a credentials or login-permission error, or when the session already
             // exists, because changing protocol cannot help in those cases.
-            if (((status != PQZStatus.SUCCESS) && (status != PQZStatus.ALREADY_CONNECTED)
+            if (((status != PQZStatus.OK) && (status != PQZStatus.ALREADY_CONNECTED)
                 && (status != PQZStatus.PQZ_WRONG_CREDENTIALS)) && (unitType != ComponentUnitTypeEnum.G4)
                  && (unitType != ComponentUnitTypeEnum.PORTABLE) && status != PQZStatus.WRONG_CREDENTIALS
                  && status != PQZStatus.LOGIN_CONFIGURATION_NOT_ALLOWED)
@@ -381,7 +381,7 @@ namespace FENROBEX.Mobile.Core.Communication
                       {
                              connectionGateway.IsHttps = !(deviceInfo.IsUseSSL);
                              status = await connectionGateway.ConnectToDevice(deviceInfo, isAdminCradentials); ;
-                             if (status == PQZStatus.SUCCESS)
+                             if (status == PQZStatus.OK)
                              {
                                  // The successful protocol is written back to deviceInfo, so later
                                  // connections start with HTTPS directly.
@@ -427,7 +427,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
 
             Tuple<FENROBEXResponse, PQZStatus> resAndStatus = await SendRequestResponseAsync(request, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT, GatewayConnectionTypeEnum.Binary, false);
-            if (resAndStatus.Item2 == PQZStatus.SUCCESS)
+            if (resAndStatus.Item2 == PQZStatus.OK)
             {
                    FENROBEXResponse response = resAndStatus.Item1; //first one is open session response
                    FENROBEXRecordBase record = response.GetRecord(0);
@@ -435,7 +435,7 @@ namespace FENROBEX.Mobile.Core.Communication
                    if (record is OperationResponseRecord)
                    {
                           OperationResponseRecord operationResponseRecord = record as OperationResponseRecord;
-                          if (operationResponseRecord.Status == PQZStatus.SUCCESS)
+                          if (operationResponseRecord.Status == PQZStatus.OK)
                           {
                                  ExtractSessionID(operationResponseRecord);
                                  // The single-argument overload always stores the regular user
@@ -456,7 +456,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                           // A first record that is neither an operation response nor an error is
                           // reported as UNKNOWN.
-                          return PQZStatus.UNKNOWN;
+                          return PQZStatus.Unknown;
            }
 
            return resAndStatus.Item2;
@@ -480,7 +480,7 @@ namespace FENROBEX.Mobile.Core.Communication
                }
 
                OperationRequestRecord operationRequestRecord = new OperationRequestRecord(null,
-                                                               OperationType.OpenSession, paramAndValContainer);
+                                                               OperationType.OPEN_SESSION, paramAndValContainer);
 
 
                FENROBEXRequest request = new FENROBEXRequest();
@@ -508,7 +508,7 @@ namespace FENROBEX.Mobile.Core.Communication
             try
             {
                 originalResToStatus = await SendRequestResponseAsync(request, timeout, gatewayConnectionTypeEnum, true);
-                if(originalResToStatus.Item2 == PQZStatus.SUCCESS)
+                if(originalResToStatus.Item2 == PQZStatus.OK)
                 {
                         // Any successful transport exchange resets the counter of consecutive
                         // network failures.
@@ -771,7 +771,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 FENROBEXRequest openSessionRequest = CreateOpenSessionRequest(userName, password, false);
 
                 Tuple<FENROBEXResponse, PQZStatus> resAndStatus = SendResponse(openSessionRequest, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT, GatewayConnectionTypeEnum.Binary, false);
-                if (resAndStatus.Item2 == PQZStatus.SUCCESS)
+                if (resAndStatus.Item2 == PQZStatus.OK)
                 {
                        FENROBEXResponse response = resAndStatus.Item1; //first one is open session response
                        FENROBEXRecordBase record = response.GetRecord(0);
@@ -798,7 +798,7 @@ namespace FENROBEX.Mobile.Core.Communication
                        {
 
                                 OperationResponseRecord operationResponseRecord = record as OperationResponseRecord;
-                                if (operationResponseRecord.Status == PQZStatus.SUCCESS)
+                                if (operationResponseRecord.Status == PQZStatus.OK)
                                 {
                                        // The previous session is closed only after the new one is
                                        // confirmed open, so a failed login does not leave the
@@ -830,7 +830,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                         else
                         {
-                               return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.UNKNOWN);
+                               return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.Unknown);
                         }
                   }
 
@@ -880,9 +880,9 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public virtual Task<Tuple<PQZStatus, PQZDateTime>> LoadDeviceTime() { return null; }
 
-        public virtual async Task<PQZStatus> LoadTimeConfsSettings() { return PQZStatus.SUCCESS; }
+        public virtual async Task<PQZStatus> LoadTimeConfsSettings() { return PQZStatus.OK; }
 
-        public virtual async Task<PQZStatus> SetTimeSettingsWindowConfs() { return PQZStatus.SUCCESS; }
+        public virtual async Task<PQZStatus> SetTimeSettingsWindowConfs() { return PQZStatus.OK; }
 
         public virtual Dictionary<ConfigurationParameterBase, ConfValueAndState> GetTimeSettingsWindowConfValState() { return null; }
 

@@ -50,7 +50,7 @@ namespace FENROBEX.Mobile.Core.Communication
             operationConfigurationContainer.AddParamWithValue(GeneralConfigurationParameters.MACHINE_NAME, machineName);
             operationConfigurationContainer.AddParamWithValue(SessionConfigurationParameters.CLIENT_TYPE, (byte)SessionClientType.Mobile_ANDROID);
 
-            OperationRequestRecord openSessionOperationRecord = new OperationRequestRecord(null, OperationType.OpenSession,
+            OperationRequestRecord openSessionOperationRecord = new OperationRequestRecord(null, OperationType.OPEN_SESSION,
                 operationConfigurationContainer);
 
             FENROBEXRequest res = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
@@ -73,11 +73,11 @@ namespace FENROBEX.Mobile.Core.Communication
             }
             catch (WebException ex)
             {
-                return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.FailedToConnect);
+                return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.FAILED_TO_CONNECT);
             }
             catch (Exception ex)
             {
-                return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.GeneralError);
+                return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.GENERAL_ERROR);
             }
         }
         public static Tuple<IdentifyResponse, PQZStatus> Identify(string url)
@@ -114,7 +114,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 if (we.Status == WebExceptionStatus.Timeout)
                 {
                     excM = "Timeout Message: " + we.Message + " Status: " + we.Status.ToString();
-                    return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.Timeout);
+                    return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.TIME_OUT);
                 }
                 else if (we.Status == WebExceptionStatus.ConnectFailure)
                 {
@@ -124,7 +124,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                     else
                     {
-                        return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.FailedToConnect);
+                        return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.FAILED_TO_CONNECT);
                     }
                 }
                 else if (we.Status == WebExceptionStatus.NameResolutionFailure)
@@ -148,7 +148,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 {
                     excM = "Fail Connect Message: " + we.Message + " Status: " + we.Status.ToString();
 
-                    return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.FailedToConnect);
+                    return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.FAILED_TO_CONNECT);
                 }
             }
             catch (AggregateException aggEx)
@@ -161,11 +161,11 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                 }
 
-                return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.GeneralError);
+                return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.GENERAL_ERROR);
             }
             catch (Exception ex)
             {
-                return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.GeneralError);
+                return new Tuple<IdentifyResponse, PQZStatus>(null, PQZStatus.GENERAL_ERROR);
             }
         }
         public static async Task<Tuple<FENROBEXResponse, PQZStatus>> SendResponseAsync(string url, FENROBEXRequest request, TimeSpan timeout, bool isFromRefresh = false)
@@ -277,7 +277,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 }
                 else
                 {
-                    if (status == PQZStatus.FailedToConnect || status == PQZStatus.NoNetworkAccess || status == PQZStatus.CouldNotResolveIp || status == PQZStatus.Timeout)
+                    if (status == PQZStatus.FAILED_TO_CONNECT || status == PQZStatus.NoNetworkAccess || status == PQZStatus.CouldNotResolveIp || status == PQZStatus.TIME_OUT)
                     {
                         _numOfRepeatedConnectionFails++;
 
@@ -299,11 +299,11 @@ namespace FENROBEX.Mobile.Core.Communication
             }
             catch (WebException ex)
             {
-                return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.FailedToConnect);
+                return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.FAILED_TO_CONNECT);
             }
             catch (Exception ex)
             {
-                return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.GeneralError);
+                return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.GENERAL_ERROR);
             }
         }
         public static async Task<Tuple<FENROBEXResponse, PQZStatus>> HandleReconnection(string url, FENROBEXRequest request, TimeSpan timeout, Tuple<FENROBEXResponse, PQZStatus> originalResToStatus, bool isFromRefresh = false)
@@ -357,7 +357,7 @@ namespace FENROBEX.Mobile.Core.Communication
                             {
                                 if (FENROBEXApplication.Instance.ServiceSessionID != null)
                                 {
-                                    await FENROBEXApplication.Instance.CloseSession(changeConnectionState: false, sessionIDToClose: FENROBEXApplication.Instance.ServiceSessionID);
+                                    await FENROBEXApplication.Instance.CloseSession(isSetServiceInIdle: false, oldSession: FENROBEXApplication.Instance.ServiceSessionID);
                                     FENROBEXApplication.Instance.ServiceSessionID = null;
                                 }
 
@@ -425,7 +425,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                     client.DefaultRequestHeaders.Accept.Clear();
 
-                    string content = PQZxmlWriter.WriteMessage(request);
+                    string content = PQZxmlWriter.WriteMessage(request, true);
 
                     byte[] reqBytes = PQZBinaryWriter.WriteMessage(request);
 
@@ -455,7 +455,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 {
                     excM = "Timeout Message: " + we.Message + " Status: " + we.Status.ToString();
 
-                    return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.Timeout);
+                    return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.TIME_OUT);
                 }
                 else if (we.Status == WebExceptionStatus.ConnectFailure)
                 {
@@ -465,7 +465,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                     else
                     {
-                        return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.FailedToConnect);
+                        return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.FAILED_TO_CONNECT);
                     }
                 }
                 else if (we.Status == WebExceptionStatus.NameResolutionFailure)
@@ -489,14 +489,14 @@ namespace FENROBEX.Mobile.Core.Communication
                 {
                     excM = "Fail Connect Message: " + we.Message + " Status: " + we.Status.ToString();
 
-                    return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.FailedToConnect);
+                    return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.FAILED_TO_CONNECT);
                 }
             }
             catch (Exception ex)
             {
                 string excM = "Message: " + ex.Message;
 
-                return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.GeneralError);
+                return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.GENERAL_ERROR);
             }
         }
         public static async Task<Tuple<Guid, PQZStatus>> ConnectToFENROBEXServerAsync(string url, string user, string password, TimeSpan openSessionTimeout)
@@ -545,7 +545,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         {
                             OperationResponseRecord operRec = resRec as OperationResponseRecord;
                             if (operRec == null)
-                                return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.GeneralError);
+                                return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.GENERAL_ERROR);
 
                             if (operRec.Status != PQZStatus.OK)
                             {
@@ -562,12 +562,12 @@ namespace FENROBEX.Mobile.Core.Communication
                                     }
                                     else
                                     {
-                                        return new Tuple<Guid, PQZStatus>(guid, PQZStatus.GeneralError);
+                                        return new Tuple<Guid, PQZStatus>(guid, PQZStatus.GENERAL_ERROR);
                                     }
                                 }
                                 else
                                 {
-                                    return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.GeneralError);
+                                    return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.GENERAL_ERROR);
                                 }
                             }
                         }
@@ -578,16 +578,16 @@ namespace FENROBEX.Mobile.Core.Communication
             {
                 if (we.Status == WebExceptionStatus.Timeout)
                 {
-                    return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.Timeout);
+                    return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.TIME_OUT);
                 }
                 else
                 {
-                    return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.FailedToConnect);
+                    return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.FAILED_TO_CONNECT);
                 }
             }
             catch (Exception ex)
             {
-                return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.GeneralError);
+                return new Tuple<Guid, PQZStatus>(Guid.Empty, PQZStatus.GENERAL_ERROR);
             }
         }
         internal static Tuple<PushEventsRecord, PQZStatus> SendPushEvents(string uRL, FENROBEXRequest req, TimeSpan timeSpan, CancellationToken token)
@@ -627,7 +627,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                 }
                                 else if (pushEvents.Command == PushEventCommand.RestartPush)
                                 {
-                                    return new Tuple<PushEventsRecord, PQZStatus>(pushEvents, PQZStatus.Timeout);
+                                    return new Tuple<PushEventsRecord, PQZStatus>(pushEvents, PQZStatus.TIME_OUT);
                                 }
                                 else if (IsPushConnectionNeedToBeRestarted(pushEvents))
                                 {
@@ -658,22 +658,22 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         if (we.Status != WebExceptionStatus.Timeout)
                         {
-                            status = PQZStatus.GeneralError;
+                            status = PQZStatus.GENERAL_ERROR;
                         }
                         else
                         {
-                            status = PQZStatus.Timeout;
+                            status = PQZStatus.TIME_OUT;
                         }
                     }
                     catch (Exception ex)
                     {
-                        status = PQZStatus.GeneralError;
+                        status = PQZStatus.GENERAL_ERROR;
                     }
                 }
             }
             catch (Exception ex)
             {
-                status = PQZStatus.GeneralError;
+                status = PQZStatus.GENERAL_ERROR;
             }
 
             return new Tuple<PushEventsRecord, PQZStatus>(pushEvents, status);

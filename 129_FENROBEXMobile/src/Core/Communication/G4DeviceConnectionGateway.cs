@@ -79,7 +79,7 @@ namespace FENROBEX.Mobile.Core.Communication
             var resAndStatus = SendReq(req, timeout);
             var status = resAndStatus.Item2;
             Tuple<ConfigurationParameterAndValueContainer, PQZStatus> confsAndStatus;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 try
                 {
@@ -88,7 +88,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 catch (Exception)
                 {
                     confsAndStatus = new Tuple<ConfigurationParameterAndValueContainer, PQZStatus>(null,
-                        PQZStatus.DEVICE_UNREACHABLE);
+                        PQZStatus.DeviceUnreachable);
                 }
             }
             else
@@ -106,7 +106,7 @@ namespace FENROBEX.Mobile.Core.Communication
             string req = $"http://{url}/login.asp/goform/getConfData?cID=-2&rqCnt=1&a0=4822";
             var resAndStatus = SendReq(req, FENROBEXApplication.REGULAR_REQUEST_TIMEOUT);
             var status = resAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 if (!(resAndStatus.Item1.Contains("WEB_LNG_ID_Username")))
                 {
@@ -128,7 +128,7 @@ namespace FENROBEX.Mobile.Core.Communication
             string req = $"http://{url}/login.asp/goform/getConfData?cID=-2&rqCnt=1&a0=4822";
             var resAndStatus = SendReq(req, timeout);
             var status = resAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var resAndStatus2 = G4JsonUtils.ParseConfigurations(resAndStatus.Item1, confPrmList, _jsonMap);
 
@@ -150,7 +150,7 @@ namespace FENROBEX.Mobile.Core.Communication
         public override Tuple<FENROBEXResponse, PQZStatus> SendResponse(FENROBEXRequest request, TimeSpan timeout,
             GatewayConnectionTypeEnum connectionType = GatewayConnectionTypeEnum.Binary, bool isUseMapping = true)
         {
-            PQZStatus status = PQZStatus.SUCCESS;
+            PQZStatus status = PQZStatus.OK;
             FENROBEXResponse response = new FENROBEXResponse();
             Tuple<string, PQZStatus> reqRes = null;
             int errorId = 0;
@@ -159,7 +159,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 var recType = record.RecordType;
                 switch (recType)
                 {
-                    case RecordType.GET_INSTANT_DATA:
+                    case RecordType.GetInstantData:
                         var instDataRec = record as GetInstantDataRecord;
                         Dictionary<JsonParameterType, List<MeasurementParameterBase>>
                             dic = new Dictionary<JsonParameterType, List<MeasurementParameterBase>>();
@@ -180,13 +180,13 @@ namespace FENROBEX.Mobile.Core.Communication
                         {
                             switch (keyVal.Key)
                             {
-                                case JsonParameterType.COMMON:
+                                case JsonParameterType.Common:
                                     string equRMSVMTran =
                                         G4JsonUtils.CreateCommonRequest(URL, Cid, Unid, keyVal.Value, _jsonMap);
                                     reqRes = SendReq(equRMSVMTran, timeout);
                                     status = reqRes.Item2;
 
-                                    if (status == PQZStatus.SUCCESS)
+                                    if (status == PQZStatus.OK)
                                     {
                                         var resRecord = G4JsonUtils.ProcessCommonResponse(reqRes.Item1, keyVal.Value, _jsonMap);
                                         response.AddRecord(resRecord);
@@ -194,12 +194,12 @@ namespace FENROBEX.Mobile.Core.Communication
 
                                     break;
 
-                                case JsonParameterType.HARMONIC:
+                                case JsonParameterType.VoltageCurrentHarmonics:
                                     var voltageHarRequest =
                                         G4JsonUtils.CreateVoltageHarmonicsRequest(URL, Cid, Unid, keyVal.Value, _jsonMap);
                                     reqRes = SendReq(voltageHarRequest, timeout);
                                     status = reqRes.Item2;
-                                    if (status == PQZStatus.SUCCESS)
+                                    if (status == PQZStatus.OK)
                                     {
                                         response.AddRecord(
                                             G4JsonUtils.ProcessVoltageCurrentHarmonics(reqRes.Item1, keyVal.Value,
@@ -208,18 +208,18 @@ namespace FENROBEX.Mobile.Core.Communication
 
                                     break;
 
-                                case JsonParameterType.POWERHARMONIC:
+                                case JsonParameterType.PowerHarmonics:
                                     var powerHarReq = G4JsonUtils.CreatePWRHarmonicsRequest(keyVal.Value, _jsonMap, URL, Cid, Unid);
                                     reqRes = SendReq(powerHarReq, timeout);
                                     status = reqRes.Item2;
-                                    if (status == PQZStatus.SUCCESS)
+                                    if (status == PQZStatus.OK)
                                     {
                                         response.AddRecord(G4JsonUtils.ProcessPowerHarmonics(reqRes.Item1, keyVal.Value, _jsonMap));
                                     }
 
                                     break;
 
-                                case JsonParameterType.PHASORS:
+                                case JsonParameterType.Phasor:
                                     string phasorReq =
                                         G4JsonUtils.CreatePhasorRequest(keyVal.Value, _jsonMap, URL, Cid, Unid);
                                     reqRes = SendReq(phasorReq, timeout);
@@ -229,7 +229,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                         status = PQZStatus.DEVICE_CONNECTION_REQ_ERROR_NO_DATA;
                                     }
 
-                                    if (status == PQZStatus.SUCCESS)
+                                    if (status == PQZStatus.OK)
                                     {
                                         response.AddRecord(G4JsonUtils.ProcessPhasors(reqRes.Item1, keyVal.Value,
                                             _jsonMap));
@@ -244,7 +244,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                         break;
 
-                    case RecordType.GET_BASE_DATA:
+                    case RecordType.GetBaseData:
                         var getBaseDataRec = record as GetBaseDataRecord;
                         var stDt = new PQZDateTime(getBaseDataRec.StartTime);
                         var endDt = new PQZDateTime(getBaseDataRec.EndTime);
@@ -268,7 +268,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         {
                             switch (partOfWaveformPrms.Key)
                             {
-                                case JsonParameterType.WAVEFORM:
+                                case JsonParameterType.Waveform:
                                     var pqzChToJsonDataSource =
                                         G4JsonUtils.CreateMappingFromPQSCADAToJson(partOfWaveformPrms.Value, _jsonMap);
                                     string waveformRequest =
@@ -281,7 +281,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                         status = PQZStatus.DEVICE_CONNECTION_REQ_ERROR_NO_DATA;
                                     }
 
-                                    if (status == PQZStatus.SUCCESS)
+                                    if (status == PQZStatus.OK)
                                     {
                                         response.AddRecord(G4JsonUtils.ProcessWaveformResponse(
                                             stDt, endDt, reqRes.Item1, partOfWaveformPrms.Value, pqzChToJsonDataSource));
@@ -299,7 +299,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     //=========================================================================
                     //Begin Set Configuration request processing
                     //=========================================================================
-                    case RecordType.SET_INSTANT_CONFIGURATION:
+                    case RecordType.SetInstantConfiguration:
                         var setInstantConfigurationRecord = record as SetInstantConfigurationRecord;
                         var setConfAndValContainer = new ConfigurationParameterAndValueContainer();
                         var setConfsInstRec = new InstantConfigurationRecord(null, setConfAndValContainer);
@@ -309,12 +309,12 @@ namespace FENROBEX.Mobile.Core.Communication
                             var val = confAndVal.ConfigurationValue;
                             string setConfRequest = G4JsonUtils.CreateSetConfigurationRequest(URL, Cid, Unid, conf, val, _jsonMap);
                             string curSetConfRequest = setConfRequest;
-                            PQZStatus setConfStatus = PQZStatus.SUCCESS;
+                            PQZStatus setConfStatus = PQZStatus.OK;
                             int attempt = 0;
                             for (; attempt < NUMBER_OF_RETRANSMISSION_AFTER_ERR_ID; attempt++)
                             {
                                 reqRes = SendReq(curSetConfRequest, timeout);
-                                if (reqRes.Item2 != PQZStatus.SUCCESS)
+                                if (reqRes.Item2 != PQZStatus.OK)
                                 {
                                     return new Tuple<FENROBEXResponse, PQZStatus>(response, reqRes.Item2);
                                 }
@@ -335,7 +335,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                     continue;
                                 }
 
-                                if (setConfStatus != PQZStatus.SUCCESS)
+                                if (setConfStatus != PQZStatus.OK)
                                 {
                                     status = setConfStatus;
                                 }
@@ -344,7 +344,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                 break;
                             }
 
-                            if (attempt == NUMBER_OF_RETRANSMISSION_AFTER_ERR_ID && setConfStatus != PQZStatus.SUCCESS)
+                            if (attempt == NUMBER_OF_RETRANSMISSION_AFTER_ERR_ID && setConfStatus != PQZStatus.OK)
                             {
                                 status = setConfStatus;
                             }
@@ -352,20 +352,20 @@ namespace FENROBEX.Mobile.Core.Communication
 
                         response.AddRecord(setConfsInstRec);
                         break;
-                    case RecordType.GET_INSTANT_CONFIGURATION:
+                    case RecordType.GetInstantConfiguration:
                         var getInstantConfigurationRecord = record as GetInstantConfigurationRecord;
                         string getConfsReq = G4JsonUtils.CreateConfigurationRequest(URL, Cid, Unid,
                             getInstantConfigurationRecord.RequestedParameters, _jsonMap);
                         reqRes = SendReq(getConfsReq, timeout);
                         status = reqRes.Item2;
-                        if (status == PQZStatus.SUCCESS)
+                        if (status == PQZStatus.OK)
                         {
                             var response2 = reqRes.Item1;
                             var confsRes =
                                 G4JsonUtils.ParseConfigurations(response2,
                                     getInstantConfigurationRecord.RequestedParameters, _jsonMap);
                             status = confsRes.Item2;
-                            if (status == PQZStatus.SUCCESS)
+                            if (status == PQZStatus.OK)
                             {
                                 var instRecord = new InstantConfigurationRecord(Guid.Empty, confsRes.Item1);
                                 response.AddRecord(instRecord);
@@ -381,7 +381,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     //=========================================================================
                     //Begin Operation request processing
                     //=========================================================================
-                    case RecordType.OPERATION_REQUEST:
+                    case RecordType.OperationRequest:
                         var operationReqRecord = record as OperationRequestRecord;
                         bool isAdminCredentials;
                         switch (operationReqRecord.OperationType)
@@ -390,10 +390,10 @@ namespace FENROBEX.Mobile.Core.Communication
                             case OperationType.OPEN_SESSION:
                                 string username;
                                 operationReqRecord.OperationConfiguration
-                                    .TryGetConfigurationValue(StandardConfigurationEnum.USERNAME, out username);
+                                    .TryGetConfigurationValue(StandardConfigurationEnum.STD_USER_NAME, out username);
                                 string password;
                                 operationReqRecord.OperationConfiguration
-                                    .TryGetConfigurationValue(StandardConfigurationEnum.PASSWORD, out password);
+                                    .TryGetConfigurationValue(StandardConfigurationEnum.STD_PASSWORD, out password);
                                 byte isAdminCredentialsbyte;
                                 operationReqRecord.OperationConfiguration
                                     .TryGetConfigurationValue(StandardConfigurationEnum.IS_ADMIN_CREDENTIAL, out isAdminCredentialsbyte);
@@ -402,7 +402,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                     $"http://{URL}/goform/signIn?g4pwd={Uri.EscapeDataString(password ?? string.Empty)}&lang=0&lite=0&g4username={Uri.EscapeDataString(username ?? string.Empty)}";
                                 reqRes = SendReq(loginReq, timeout);
                                 status = reqRes.Item2;
-                                if (status == PQZStatus.SUCCESS)
+                                if (status == PQZStatus.OK)
                                 {
                                     var loginResult = reqRes.Item1;
                                     string tmpCid = string.Empty;
@@ -413,7 +413,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                     G4JsonUtils.ParseLoginRequest(loginResult, ref tmpCid, ref tmpUnId, ref error, ref msg);
 
                                     var returnedStatus = G4JsonUtils.ParseReturnCode(error);
-                                    if (returnedStatus == PQZStatus.SUCCESS)
+                                    if (returnedStatus == PQZStatus.OK)
                                     {
                                         TmpCid = tmpCid;
                                         TmpUnid = tmpUnId;
@@ -433,7 +433,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                 status = reqRes.Item2;
                                 // Ignore the status of closing session
                                 response.AddRecord(new OperationResponseRecord(null, OperationType.CLOSE_SESSION,
-                                    PQZStatus.SUCCESS, null));
+                                    PQZStatus.OK, null));
 
                                 break;
 
@@ -442,7 +442,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                 string req = $"http://{URL}/goform/resetParam?cID={Cid}&unID={Unid}&param=4221&val=0";
                                 reqRes = SendReq(req, TimeSpan.FromSeconds(4));
                                 status = reqRes.Item2;
-                                if (status == PQZStatus.SUCCESS)
+                                if (status == PQZStatus.OK)
                                 {
                                     var parsingStatus = G4JsonUtils.ParseRebootResponse(reqRes.Item1);
                                     if (parsingStatus == PQZStatus.DEVICE_PERMISSION_DENIED)
@@ -456,7 +456,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                     else
                                     {
                                         response.AddRecord(new OperationResponseRecord(null, OperationType.REBOOT,
-                                            PQZStatus.SUCCESS, null));
+                                            PQZStatus.OK, null));
                                     }
                                 }
 
@@ -466,12 +466,12 @@ namespace FENROBEX.Mobile.Core.Communication
                             case OperationType.GET_DATE_TIME:
                                 var confPrmDate =
                                     StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum
-                                        .DATE_TIME);
+                                        .DateTime);
                                 string getTimeRequest =
                                     G4JsonUtils.CreateGetDateRequest(URL, Cid, Unid, confPrmDate, _jsonMap);
                                 reqRes = SendReq(getTimeRequest, timeout);
                                 status = reqRes.Item2;
-                                if (status != PQZStatus.SUCCESS)
+                                if (status != PQZStatus.OK)
                                 {
                                     break;
                                 }
@@ -481,7 +481,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                 var parseDateRestmp =
                                     G4JsonUtils.ParseConfigurations(timeReqRes, confPrmSet, _jsonMap);
                                 status = parseDateRestmp.Item2;
-                                if (status != PQZStatus.SUCCESS)
+                                if (status != PQZStatus.OK)
                                 {
                                     break;
                                 }
@@ -494,13 +494,13 @@ namespace FENROBEX.Mobile.Core.Communication
                             //SetDateTime
                             case OperationType.SET_DATE_TIME:
                                 var setTimeOpRecord = record as OperationRequestRecord;
-                                var confPrm = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DATE_TIME);
+                                var confPrm = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DateTime);
                                 setTimeOpRecord.OperationConfiguration.TryGetConfigurationValue(confPrm, out PQZDateTime dt);
                                 string setTimeRequest = G4JsonUtils.CreatSetDateRequest(URL, Cid,
                                     Unid, dt, _jsonMap);
                                 reqRes = SendReq(setTimeRequest, timeout);
                                 status = reqRes.Item2;
-                                if (status != PQZStatus.SUCCESS)
+                                if (status != PQZStatus.OK)
                                 {
                                     break;
                                 }
@@ -574,7 +574,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                                 string setClampBehavior = G4JsonUtils.CreateSetClampSimulationBehaviorRequest(URL, Cid, Unid, clampChNum, set2CtrlBehavior, set1CtrlBehavior);
                                 reqRes = SendReq(setClampBehavior, timeout);
-                                if (reqRes.Item2 == PQZStatus.SUCCESS)
+                                if (reqRes.Item2 == PQZStatus.OK)
                                 {
                                     status = G4JsonUtils.ParseSetClampBehaviorResponse(reqRes.Item1);
                                 }
@@ -601,12 +601,12 @@ namespace FENROBEX.Mobile.Core.Communication
 
                                 reqRes = SendReq(getClampInfoReq, timeout);
                                 status = reqRes.Item2;
-                                if (status == PQZStatus.SUCCESS)
+                                if (status == PQZStatus.OK)
                                 {
                                     var response2 = reqRes.Item1;
                                     var clampRes = G4JsonUtils.ParseClampsInfo(response2);
                                     status = clampRes.Item2;
-                                    if (status == PQZStatus.SUCCESS)
+                                    if (status == PQZStatus.OK)
                                     {
                                         var clampInfo = clampRes.Item1;
                                         List<CustomConfigurationEnum> clampTypes = new List<CustomConfigurationEnum>() { CustomConfigurationEnum.CLAMP_SIM_BEHAVIOR_CH1, CustomConfigurationEnum.CLAMP_SIM_BEHAVIOR_CH3, CustomConfigurationEnum.CLAMP_SIM_BEHAVIOR_CH5, CustomConfigurationEnum.CLAMP_SIM_BEHAVIOR_CH7, CustomConfigurationEnum.CLAMP_SIM_BEHAVIOR_CH9 };
@@ -713,7 +713,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         using (content)
                         {
                             serverResponse = content.ReadAsStringAsync().Result;
-                            return new Tuple<string, PQZStatus>(serverResponse, PQZStatus.SUCCESS);
+                            return new Tuple<string, PQZStatus>(serverResponse, PQZStatus.OK);
                         }
                     }
                 }
@@ -730,7 +730,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         return new Tuple<string, PQZStatus>(null, PQZStatus.NETWORK_UNAVAILABLE);
                     }
-                    return new Tuple<string, PQZStatus>(null, PQZStatus.DEVICE_UNREACHABLE);
+                    return new Tuple<string, PQZStatus>(null, PQZStatus.DeviceUnreachable);
                 }
                 else if (webExc.Status == System.Net.WebExceptionStatus.NameResolutionFailure)
                 {
@@ -741,13 +741,13 @@ namespace FENROBEX.Mobile.Core.Communication
                     return new Tuple<string, PQZStatus>(null, PQZStatus.NETWORK_DNS_UNAVAILABLE);
                 }
 
-                return new Tuple<string, PQZStatus>(null, PQZStatus.DEVICE_UNREACHABLE);
+                return new Tuple<string, PQZStatus>(null, PQZStatus.DeviceUnreachable);
             }
             catch (Exception)
             {
                 if (req.Contains("resetParam"))
                 {
-                    return new Tuple<string, PQZStatus>(null, PQZStatus.SUCCESS);
+                    return new Tuple<string, PQZStatus>(null, PQZStatus.OK);
                 }
             }
 
@@ -803,7 +803,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 var openSessionRes = this
                     .SendResponse(openSessionReq, FENROBEXApplication.Instance.OPEN_SESSION_TIMEOUT,
                         GatewayConnectionTypeEnum.Binary, true);
-                if (openSessionRes.Item2 != PQZStatus.SUCCESS)
+                if (openSessionRes.Item2 != PQZStatus.OK)
                 {
                     return openSessionRes;
                 }
@@ -827,7 +827,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 else if (respond is OperationResponseRecord)
                 {
                     var opErrRec = respond as OperationResponseRecord;
-                    if (opErrRec.Status == PQZStatus.SUCCESS)
+                    if (opErrRec.Status == PQZStatus.OK)
                     {
                         ExtractSessionID(opErrRec);
                         if (ConnectionState != FENROBEXConnectionState.CredentialsMissing)
@@ -875,10 +875,10 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public override async Task<PQZStatus> LoadConfMap()
         {
-            PQZStatus status = PQZStatus.SUCCESS;
+            PQZStatus status = PQZStatus.OK;
             var statTmp = await LoadMainConfsSettings();
             status = statTmp;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var dataSource = FENROBEXApplication.Instance.DataSource;
                 if (DeviceIDForDBConfigurations == 0)
@@ -890,7 +890,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     new List<uint> { 1, 2, 3, 4, 5, 6, 7, 8, 12, 13, 14, 15, 16, 17 };
                 var resedAndStatus = await GetConfsFromDevice(enabledChList);
                 status = resedAndStatus.Item2;
-                if (status == PQZStatus.SUCCESS)
+                if (status == PQZStatus.OK)
                 {
                     var instRec = resedAndStatus.Item1;
                     var feederAndNetChMap = await GetNetFeederChannelMap(null, null);
@@ -903,7 +903,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     var phaseAndNominalRes =
                         await GetPhaseToNominalMap(feederToChPhaseMap, instRec);
                     status = phaseAndNominalRes.Item1;
-                    if (status == PQZStatus.SUCCESS)
+                    if (status == PQZStatus.OK)
                     {
                         _readWriteConfLock.EnterWriteLock();
                         try
@@ -919,7 +919,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         {
                             _readWriteConfLock.ExitWriteLock();
                         }
-                        return PQZStatus.SUCCESS;
+                        return PQZStatus.OK;
                     }
                 }
             }
@@ -928,13 +928,13 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public override async Task<PQZStatus> RefreshConfMap(bool isRefreshByUser)
         {
-            PQZStatus status = PQZStatus.SUCCESS;
+            PQZStatus status = PQZStatus.OK;
             var enabledChList =
                 new List<uint> { 1, 2, 3, 4, 5, 6, 7, 8, 12, 13, 14, 15, 16, 17 };
 
             var resedAndStatus = await GetConfsFromDevice(enabledChList);
             status = resedAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var instRec = resedAndStatus.Item1;
                 var feederToTopology = await GetFeedersTopology(FeederToChMap, instRec);
@@ -946,7 +946,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 var phaseAndNominalRes =
                     await GetPhaseToNominalMap(feederToChPhaseMap, instRec);
                 status = phaseAndNominalRes.Item1;
-                if (status == PQZStatus.SUCCESS)
+                if (status == PQZStatus.OK)
                 {
                     bool isRefreshChart = false;
                     _readWriteConfLock.EnterReadLock();
@@ -1008,7 +1008,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                         RefreshRealTimeCharts();
                     }
-                    return PQZStatus.SUCCESS;
+                    return PQZStatus.OK;
                 }
             }
 
@@ -1038,14 +1038,14 @@ namespace FENROBEX.Mobile.Core.Communication
             chConfList.Add(ch);
             var respAndStatus =
                 await Task.Run(() => FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, chConfList));
-            if (respAndStatus.Item2 == PQZStatus.SUCCESS)
+            if (respAndStatus.Item2 == PQZStatus.OK)
             {
                 var resp = respAndStatus.Item1;
                 var respond = resp.GetRecord(0);
                 var confsSetForm = respond as InstantConfigurationRecord;
                 if (null != confsSetForm)
                 {
-                    return new Tuple<InstantConfigurationRecord, PQZStatus>(confsSetForm, PQZStatus.SUCCESS);
+                    return new Tuple<InstantConfigurationRecord, PQZStatus>(confsSetForm, PQZStatus.OK);
                 }
                 else
                 {
@@ -1073,7 +1073,7 @@ namespace FENROBEX.Mobile.Core.Communication
             Dictionary<uint, List<uint>> netToChMap,
             Dictionary<uint, List<uint>> feederToChMap)
         {
-            var status = PQZStatus.SUCCESS;
+            var status = PQZStatus.OK;
 
             var feederNetDic = new Dictionary<uint, uint>();
             feederNetDic.Add((uint)GatewayChannel.NET_FEEDER, (uint)GatewayChannel.NETWORK);
@@ -1099,13 +1099,13 @@ namespace FENROBEX.Mobile.Core.Communication
                     feederToTopologyMap);
             }
 
-            return new Tuple<PQZStatus, Dictionary<uint, TopologyEnum>>(PQZStatus.SUCCESS, feederToTopologyMap);
+            return new Tuple<PQZStatus, Dictionary<uint, TopologyEnum>>(PQZStatus.OK, feederToTopologyMap);
         }
 
         public override async Task<Tuple<PQZStatus, Dictionary<uint, List<uint>>, Dictionary<uint, List<uint>>>>
             GetNetFeederChannelMap(List<uint> enabledChList, InstantConfigurationRecord rec)
         {
-            var returnedStatus = PQZStatus.SUCCESS;
+            var returnedStatus = PQZStatus.OK;
 
             Dictionary<uint, List<uint>> netToChMap = new Dictionary<uint, List<uint>>();
             var netChList = new List<uint>
@@ -1159,8 +1159,8 @@ namespace FENROBEX.Mobile.Core.Communication
                     chToPhaseMap.Add((uint)GatewayChannel.CLAMP1, PhaseMeasurementEnum.RMS_1_VOLTS_LN_11);
                     break;
 
-                case TopologyEnum.Three_Phase_Wye:
-                case TopologyEnum.Three_Phase_Delta:
+                case TopologyEnum.ThreePhaseWYE:
+                case TopologyEnum.ThreePhaseDelta:
                     chToPhaseMap.Add((uint)GatewayChannel.NETWORK, PhaseMeasurementEnum.PHASE_A_1);
                     chToPhaseMap.Add((uint)GatewayChannel.NETWORK2, PhaseMeasurementEnum.PHASE_B_2);
                     chToPhaseMap.Add((uint)GatewayChannel.NETWORK3, PhaseMeasurementEnum.PHASE_C_3);
@@ -1170,7 +1170,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     chToPhaseMap.Add((uint)GatewayChannel.CLAMP3, PhaseMeasurementEnum.RMS_3_VOLTS_LN_13);
                     chToPhaseMap.Add((uint)GatewayChannel.CLAMP4, PhaseMeasurementEnum.RMS_4_VOLTS_LN_14);
                     break;
-                case TopologyEnum.Single_Phase_3_wire:
+                case TopologyEnum.SinglePhase3Wire:
                     chToPhaseMap.Add((uint)GatewayChannel.CLAMP1_A, PhaseMeasurementEnum.V_DELTA_1_8);
                     chToPhaseMap.Add((uint)GatewayChannel.CLAMP2_A, PhaseMeasurementEnum.INDEPENDENT_CHANNEL4_16);
                     break;
@@ -1187,7 +1187,7 @@ namespace FENROBEX.Mobile.Core.Communication
             }
 
             return new Tuple<PQZStatus, Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>>>(
-                PQZStatus.SUCCESS, feederChtoPhase);
+                PQZStatus.OK, feederChtoPhase);
         }
 
         public override async Task<Tuple<PQZStatus, Dictionary<uint, Dictionary<PhaseMeasurementEnum, Single>>>>
@@ -1292,26 +1292,26 @@ namespace FENROBEX.Mobile.Core.Communication
             }
 
             feederToChToNominalMap.Add((uint)GatewayChannel.NET_FEEDER, netAndNominalDic);
-            return new Tuple<PQZStatus, Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>>(PQZStatus.SUCCESS,
+            return new Tuple<PQZStatus, Dictionary<uint, Dictionary<PhaseMeasurementEnum, float>>>(PQZStatus.OK,
                 feederToChToNominalMap);
         }
 
         public override async Task<Tuple<PQZStatus, PQZDateTime>> LoadDeviceTime()
         {
             var dateConfPrm =
-                StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DATE_TIME);
+                StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DateTime);
             ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
             container.Add(dateConfPrm, null);
             var resAndStatus =
                 await
                     FENROBEXApplication.Instance.OperationRequest(Guid.Empty, OperationType.GET_DATE_TIME, container);
             var status = resAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var opRec = ((OperationResponseRecord)resAndStatus.Item1.GetRecord(0));
                 if (opRec.OperationConfigurationResult.TryGetConfigurationValue(dateConfPrm, out PQZDateTime dt))
                 {
-                    return new Tuple<PQZStatus, PQZDateTime>(PQZStatus.SUCCESS, dt);
+                    return new Tuple<PQZStatus, PQZDateTime>(PQZStatus.OK, dt);
                 }
 
                 status = PQZStatus.CONF_PARAM_NOT_FOUND;
@@ -1322,7 +1322,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public override async Task<PQZStatus> LoadMainConfsSettings()
         {
-            PQZStatus status = PQZStatus.SUCCESS;
+            PQZStatus status = PQZStatus.OK;
             //Site Name
             var siteNameConfPrm =
                 StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PANEL_NAME);
@@ -1335,7 +1335,7 @@ namespace FENROBEX.Mobile.Core.Communication
             var respAndStatus1 = await
                  FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmFromCacheSet);
             status = respAndStatus1.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var resp = respAndStatus1.Item1;
                 //Site name
@@ -1478,7 +1478,7 @@ namespace FENROBEX.Mobile.Core.Communication
             var resedAndStatus = await
                  FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmSet);
             var status = resedAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var resp = resedAndStatus.Item1;
                 var respond = resp.GetRecord(0);
@@ -1700,11 +1700,11 @@ namespace FENROBEX.Mobile.Core.Communication
             confPrmFromCacheSet.Add(customConf);
 
             customConf = new CustomConfiguration(CustomConfigurationEnum.DEVICE_ISOLATION,
-                 FENROBEXType.FENROBEX_UINT);
+                 FENROBEXType.UINT4);
             confPrmFromCacheSet.Add(customConf);
 
             customConf = new CustomConfiguration(CustomConfigurationEnum.STATUS_DEVICE_TO_NETWORK,
-                 FENROBEXType.FENROBEX_UINT);
+                 FENROBEXType.UINT4);
             confPrmFromCacheSet.Add(customConf);
 
             customConf = new CustomConfiguration(CustomConfigurationEnum.NETWORK_RESISTANCE,
@@ -1712,17 +1712,17 @@ namespace FENROBEX.Mobile.Core.Communication
             confPrmFromCacheSet.Add(customConf);
 
             customConf = new CustomConfiguration(CustomConfigurationEnum.NETWORK_ISOLATION,
-                 FENROBEXType.FENROBEX_UINT);
+                 FENROBEXType.UINT4);
             confPrmFromCacheSet.Add(customConf);
 
             customConf = new CustomConfiguration(CustomConfigurationEnum.STATUS_NETWORK_TO_DEVICE,
-                 FENROBEXType.FENROBEX_UINT);
+                 FENROBEXType.UINT4);
             confPrmFromCacheSet.Add(customConf);
 
             var resedAndStatus = await
                  FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmFromCacheSet);
             var status = resedAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var resp = resedAndStatus.Item1;
                 var respond = resp.GetRecord(0);
@@ -1783,7 +1783,7 @@ namespace FENROBEX.Mobile.Core.Communication
         public override async Task<PQZStatus> LoadTimeConfsSettings()
         {
             HashSet<ConfigurationParameterBase> confPrmFromDBSet = new HashSet<ConfigurationParameterBase>();
-            var TimeZoneConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TIMEZONE);
+            var TimeZoneConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TimeZone);
             confPrmFromDBSet.Add(TimeZoneConf);
             var syncTimeConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SYNC_PERIOD);
             confPrmFromDBSet.Add(syncTimeConf);
@@ -1793,21 +1793,21 @@ namespace FENROBEX.Mobile.Core.Communication
             var resedAndStatus = await
                  FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmFromDBSet);
             var status = resedAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var resp = resedAndStatus.Item1;
                 var respond = resp.GetRecord(0);
                 var instRecord = (InstantConfigurationRecord)respond;
                 TimeSettingsConfigurationParametersVal = instRecord.Configuration;
                 var dateConfPrm =
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DATE_TIME);
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DateTime);
                 var container = new ConfigurationParameterAndValueContainer();
                 container.Add(dateConfPrm, null);
                 resedAndStatus =
                     await
                         FENROBEXApplication.Instance.OperationRequest(Guid.Empty, OperationType.GET_DATE_TIME, container);
                 status = resedAndStatus.Item2;
-                if (status == PQZStatus.SUCCESS)
+                if (status == PQZStatus.OK)
                 {
                     var opRec = ((OperationResponseRecord)resedAndStatus.Item1.GetRecord(0));
                     foreach (var confAndVal in opRec.OperationConfigurationResult)
@@ -1839,7 +1839,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         if (conf is StandardConfiguration)
                         {
                             var stdConf = conf as StandardConfiguration;
-                            if (stdConf.ParameterEnum == StandardConfigurationEnum.TIMEZONE && confValueAndState.ConfVal == "3")
+                            if (stdConf.ParameterEnum == StandardConfigurationEnum.TimeZone && confValueAndState.ConfVal == "3")
                             {
                                 continue;
                             }
@@ -1857,7 +1857,7 @@ namespace FENROBEX.Mobile.Core.Communication
             }
 
             var respAndStatus = new Tuple<FENROBEXResponse, PQZStatus>(null,
-                PQZStatus.SUCCESS);
+                PQZStatus.OK);
             if (0 < container.Count)
             {
                 respAndStatus =
@@ -1889,21 +1889,21 @@ namespace FENROBEX.Mobile.Core.Communication
             var resedAndStatus = await
                  FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmFromCacheSet);
             var status = resedAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var resp = resedAndStatus.Item1;
                 var respond = resp.GetRecord(0);
                 var instRecord = (InstantConfigurationRecord)respond;
                 TimeSyncSettingsConfigurationParametersVal = instRecord.Configuration;
                 var dateConfPrm =
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DATE_TIME);
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DateTime);
                 var container = new ConfigurationParameterAndValueContainer();
                 container.Add(dateConfPrm, null);
                 resedAndStatus =
                     await
                         FENROBEXApplication.Instance.OperationRequest(Guid.Empty, OperationType.GET_DATE_TIME, container);
                 status = resedAndStatus.Item2;
-                if (status == PQZStatus.SUCCESS)
+                if (status == PQZStatus.OK)
                 {
                     var confPrmFromDBSet = new HashSet<ConfigurationParameterBase>();
                     var syncTimeModeConf = new CustomConfiguration(CustomConfigurationEnum.SYNC_TIME_MODE, FENROBEXType.FENROBEX_BYTE);
@@ -1919,7 +1919,7 @@ namespace FENROBEX.Mobile.Core.Communication
                     else
                     {
                         BaseValue val = ConfigurationParametersUtils.GetConfigurationValue(syncTimeModeConf.ParameterType, "0");
-                        var confAndVal = new ConfigurationParameterAndValue(syncTimeModeConf, val, PQZStatus.SUCCESS, null);
+                        var confAndVal = new ConfigurationParameterAndValue(syncTimeModeConf, val, PQZStatus.OK, null);
                         TimeSyncSettingsConfigurationParametersVal.Add(confAndVal);
                     }
                     var opRec = ((OperationResponseRecord)resedAndStatus.Item1.GetRecord(0));
@@ -1961,7 +1961,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                 dbConfs.Add(confAndValue);
                             }
                         }
-                        else if ((conf as StandardConfiguration).ParameterEnum == StandardConfigurationEnum.DATE_TIME)
+                        else if ((conf as StandardConfiguration).ParameterEnum == StandardConfigurationEnum.DateTime)
                         {
                             opConfs.Add(confAndValue);
                         }
@@ -1979,7 +1979,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
             var respAndStatus =
                 await FENROBEXApplication.Instance.SetInstantConfiguration(Guid.Empty, container);
-            if (respAndStatus.Item2 == PQZStatus.SUCCESS)
+            if (respAndStatus.Item2 == PQZStatus.OK)
             {
                 await Task.Run(() => FENROBEXApplication.Instance.DataSource.InsertNewDeviceConf(DeviceIDForDBConfigurations, dbConfs));
                 respAndStatus = await FENROBEXApplication.Instance.OperationRequest(Guid.Empty, OperationType.SET_DATE_TIME, opConfs);
@@ -2039,7 +2039,7 @@ namespace FENROBEX.Mobile.Core.Communication
             var resedAndStatus = await
                  FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmFromCacheSet);
             var status = resedAndStatus.Item2;
-            if (status == PQZStatus.SUCCESS)
+            if (status == PQZStatus.OK)
             {
                 var resp = resedAndStatus.Item1;
                 var respond = resp.GetRecord(0);
@@ -2112,7 +2112,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public override async Task<Tuple<PQZStatus, bool>> IsAngleInDegree(Guid compGuid)
         {
-            return new Tuple<PQZStatus, bool>(PQZStatus.SUCCESS, false);
+            return new Tuple<PQZStatus, bool>(PQZStatus.OK, false);
         }
 
         private uint GetEqivalentChNum(uint chNum)

@@ -120,10 +120,10 @@ namespace FENROBEX.Mobile.Core.Communication
                 chConf = new ChannelConfiguration(StandardConfigurationEnum.RatedPrimaryVoltageLN, FENROBEXType.SingleFloat, ch);
                 chConfList.Add(chConf);
 
-                chConf = new ChannelConfiguration(StandardConfigurationEnum.NetFeederChannelMapping, FENROBEXType.Byte, ch);
+                chConf = new ChannelConfiguration(StandardConfigurationEnum.NetFeederChannelMapping, FENROBEXType.UINT1, ch);
                 chConfList.Add(chConf);
 
-                chConf = new ChannelConfiguration(StandardConfigurationEnum.NetFeederOrderValue, FENROBEXType.Byte, ch);
+                chConf = new ChannelConfiguration(StandardConfigurationEnum.NetFeederOrderValue, FENROBEXType.UINT1, ch);
                 chConfList.Add(chConf);
 
                 chConf = new ChannelConfiguration(StandardConfigurationEnum.PhaseOrder, FENROBEXType.SingleFloat, ch);

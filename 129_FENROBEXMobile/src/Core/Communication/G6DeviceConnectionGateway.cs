@@ -93,7 +93,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         // The stored Topology value chooses the current feeder: the first feeder
                         // whose topology matches it. If no feeder matches, CurFeederID keeps its
                         // previous value.
-                        var conf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Topology);
+                        var conf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TOPOLOGY);
                         MainWindowConfigurationParametersVal.TryGetConfigurationValue(conf, out byte res);
                         foreach (var item in FeederToTopologyMAP)
                         {
@@ -201,13 +201,13 @@ namespace FENROBEX.Mobile.Core.Communication
 
             foreach (var ch in enabledChList)
             {
-                ChannelConfiguration confBase = new ChannelConfiguration(StandardConfigurationEnum.Topology, FENROBEXType.UInt8, ch);
+                ChannelConfiguration confBase = new ChannelConfiguration(StandardConfigurationEnum.TOPOLOGY, FENROBEXType.UINT1, ch);
                 chConfList.Add(confBase);
-                confBase = new ChannelConfiguration(StandardConfigurationEnum.Background, FENROBEXType.Single, ch);
+                confBase = new ChannelConfiguration(StandardConfigurationEnum.Background, FENROBEXType.REAL4, ch);
                 chConfList.Add(confBase);
-                confBase = new ChannelConfiguration(StandardConfigurationEnum.EFFECTIVE_18X_TOL, FENROBEXType.Single, ch);
+                confBase = new ChannelConfiguration(StandardConfigurationEnum.EFFECTIVE_18X_TOL, FENROBEXType.REAL4, ch);
                 chConfList.Add(confBase);
-                confBase = new ChannelConfiguration(StandardConfigurationEnum.CProtectionEnable, FENROBEXType.UInt8, ch);
+                confBase = new ChannelConfiguration(StandardConfigurationEnum.CProtectionEnable, FENROBEXType.UINT1, ch);
                 chConfList.Add(confBase);
             }
             var instConfRespData = await Task.Run(() => FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, chConfList));
@@ -567,7 +567,7 @@ namespace FENROBEX.Mobile.Core.Communication
         public async Task<PQZStatus> LoadCustomFolderConfsSettings()
         {
             HashSet<ConfigurationParameterBase> confPrmSet = new HashSet<ConfigurationParameterBase>();
-            var pqzCustomPathConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PQZCustomPath);
+            var pqzCustomPathConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PQZ_CUSTOM_PATH);
             confPrmSet.Add(pqzCustomPathConf);
 
             var confsRespData = await FENROBEXApplication.Instance.GetInstantConfiguration(Guid.Empty, confPrmSet, GatewayConnectionTypeEnum.Binary);
@@ -662,7 +662,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 }
                 if (isPathInConfig)
                 {
-                    var pqzCustomPathConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PQZCustomPath);
+                    var pqzCustomPathConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PQZ_CUSTOM_PATH);
                     string confVal = string.Empty;
                     if (!resetPath)
                     {
@@ -844,7 +844,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 var resultFenrobexRecord = (InstantConfigurationRecord)fenrobexResp.GetRecord(0);
                 TimeSyncSettingsConfigurationParametersVal = resultFenrobexRecord.Configuration;
 
-                var syncTimeModeConf = new CustomConfiguration(CustomConfigurationEnum.TimeSyncMode, FENROBEXType.UInt8);
+                var syncTimeModeConf = new CustomConfiguration(CustomConfigurationEnum.TimeSyncMode, FENROBEXType.UINT1);
                 HashSet<ConfigurationParameterBase> confPrmSetFromDB = new HashSet<ConfigurationParameterBase>();
                 confPrmSetFromDB.Add(syncTimeModeConf);
 
@@ -956,15 +956,15 @@ namespace FENROBEX.Mobile.Core.Communication
             HashSet<ConfigurationParameterBase> confPrmVolatileSet = new HashSet<ConfigurationParameterBase>();
             var conf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.StorageMedia);
             confPrmVolatileSet.Add(conf);
-            conf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Protocol);
+            conf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PROTOCOL);
             confPrmVolatileSet.Add(conf);
             conf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CurrentConnectionName);
             confPrmVolatileSet.Add(conf);
-            conf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PQZCustomPath);
+            conf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_PQZ_CUSTOM_PATH);
             confPrmVolatileSet.Add(conf);
 
             HashSet<ConfigurationParameterBase> confPrmSet = new HashSet<ConfigurationParameterBase>();
-            var conf1 = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.Topology);
+            var conf1 = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TOPOLOGY);
             confPrmSet.Add(conf1);
             var conf2 = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.VoltageNominalPrimary);
             confPrmSet.Add(conf2);
@@ -1000,7 +1000,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 var resultFenrobexRecord = (InstantConfigurationRecord)fenrobexResp.GetRecord(0);
                 MainWindowConfigurationParametersVal = resultFenrobexRecord.Configuration;
                 // The fetch type is derived from the connection, not read from the device.
-                FetchTypeEnum fetchTypeEnum = IsHttps ? FetchTypeEnum.HTTPS : FetchTypeEnum.HTTP;
+                FetchTypeEnum fetchTypeEnum = IsHttps ? FetchTypeEnum.Https : FetchTypeEnum.Http;
                 var confFetchType = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PQZFetchType);
                 var confFetchTypeVal = ConfigurationParametersUtils.GetConfigurationValue(confFetchType.ParameterType, fetchTypeEnum.ToString());
                 var confFetchTypeValAndConf = new ConfigurationParameterAndValue(confFetchType, confFetchTypeVal, PQZStatus.OK);
@@ -1144,11 +1144,11 @@ namespace FENROBEX.Mobile.Core.Communication
                         var confToDev = ConnectionGateway.GetConfAndVal(stdConfPrm, confVal);
                         if (stdConfPrm.ParameterEnum == FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.StorageMedia ||
                             stdConfPrm.ParameterEnum == FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.CurrentConnectionName ||
-                            stdConfPrm.ParameterEnum == FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.PQZCustomPath)
+                            stdConfPrm.ParameterEnum == FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_PQZ_CUSTOM_PATH)
                         {
                             confsToDevContainer.Add(confToDev);
                         }
-                        else if (stdConfPrm.ParameterEnum == StandardConfigurationEnum.Topology)
+                        else if (stdConfPrm.ParameterEnum == StandardConfigurationEnum.TOPOLOGY)
                         {
                             // If the text does not parse, topoEnum keeps the default enum value,
                             // and the feeder is switched only if some feeder has that topology.
@@ -1284,7 +1284,7 @@ namespace FENROBEX.Mobile.Core.Communication
         {
             switch (conf.ParameterEnum)
             {
-                case StandardConfigurationEnum.Topology:
+                case StandardConfigurationEnum.TOPOLOGY:
                     return (float)TopologyEnum.Radial;
                 case StandardConfigurationEnum.VoltageNominalPrimary:
                 case StandardConfigurationEnum.VoltageNominalSecondary:

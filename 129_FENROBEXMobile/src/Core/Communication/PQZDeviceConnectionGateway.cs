@@ -148,7 +148,7 @@ namespace FENROBEX.Mobile.Core.Communication
                 if (wex.Status == WebExceptionStatus.Timeout)
                 {
                     string msg = "Timeout Message: " + wex.Message + " Status: " + wex.Status.ToString();
-                    return new Tuple<ConfigurationParameterAndValueContainer, PQZStatus>(null, PQZStatus.Timeout);
+                    return new Tuple<ConfigurationParameterAndValueContainer, PQZStatus>(null, PQZStatus.TIME_OUT);
                 }
                 if (wex.Status == WebExceptionStatus.ConnectFailure)
                 {
@@ -414,7 +414,7 @@ namespace FENROBEX.Mobile.Core.Communication
         {
             Guid sessionIdGuid;
             string sessionIdString = operationResponseRecord.OperationConfigurationResult.
-                GetConfigurationValue<string>(StandardConfigurationEnum.SessionID);
+                GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID);
             Guid.TryParse(sessionIdString, out sessionIdGuid);
             SessionID = sessionIdGuid;
         }
@@ -428,10 +428,10 @@ namespace FENROBEX.Mobile.Core.Communication
             var confParams = new ConfigurationParameterAndValueContainer();
             confParams.AddParamWithValue(StandardConfigurationEnum.Takeover, false);
             confParams.AddParamWithValue(StandardConfigurationEnum.UserAccessName, user);
-            confParams.AddParamWithValue(StandardConfigurationEnum.Password, pswrd);
+            confParams.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, pswrd);
 
             OperationRequestRecord closeSessionRecord =
-                new OperationRequestRecord(null, OperationType.OpenSession, confParams);
+                new OperationRequestRecord(null, OperationType.OPEN_SESSION, confParams);
             FENROBEXRequest fenrobexRequest = new FENROBEXRequest();
 
             fenrobexRequest.AddRecord(closeSessionRecord);
@@ -450,10 +450,10 @@ namespace FENROBEX.Mobile.Core.Communication
             try
             {
                 var confParams = new ConfigurationParameterAndValueContainer();
-                confParams.AddParamWithValue(StandardConfigurationEnum.SessionID, sessID.ToString());
+                confParams.AddParamWithValue(StandardConfigurationEnum.STD_SESSION_ID, sessID.ToString());
                 Guid? tmp = null;
                 OperationRequestRecord closeSessionRecord =
-                    new OperationRequestRecord(tmp, OperationType.CloseSession, confParams);
+                    new OperationRequestRecord(tmp, OperationType.CLOSE_SESSION, confParams);
                 FENROBEXRequest fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), sessID);
                 fenrobexRequest.AddRecord(closeSessionRecord);
                 
@@ -523,7 +523,7 @@ namespace FENROBEX.Mobile.Core.Communication
         }
         public override async Task<Tuple<PQZStatus, Dictionary<uint, List<uint>>, Dictionary<uint, List<uint>>>> GetNetFeederChannelMap(List<uint> enabledChList, InstantConfigurationRecord rec)
         {
-            var retTup = await FENROBEXApplication.GetFeederChannelMap(guid: Guid.Empty, inRec: rec, enabledChList: enabledChList);
+            var retTup = await FENROBEXApplication.GetFeederChannelMap(compGuid: Guid.Empty, rec: rec, chnCollection: enabledChList);
             return retTup;
         }
 
@@ -567,7 +567,7 @@ namespace FENROBEX.Mobile.Core.Communication
             {
                 fedCollection.Add(record.Key);
                 var firstCh = record.Value.First();
-                var conf = new ChannelConfiguration(StandardConfigurationEnum.FeederTopology, FENROBEXType.Init, firstCh);
+                var conf = new ChannelConfiguration(StandardConfigurationEnum.STD_FEEDER_TOPOLOGY, FENROBEXType.Init, firstCh);
                 fedTopoCollection.Add(conf);
             }
             // fedCollection and fedTopoCollection are index-aligned, as both are filled in the

@@ -317,8 +317,8 @@ namespace FENROBEX.Mobile.Core.Communication
             {
                 case 5:
                     {
-                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh5ClampType, FENROBEXType.Short);
-                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh5, FENROBEXType.Short);
+                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh5ClampType, FENROBEXType.INT2);
+                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh5, FENROBEXType.INT2);
                         HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh5, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh5, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh5, FENROBEXType.MultipleString);
@@ -327,8 +327,8 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                 case 6:
                     {
-                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh6ClampType, FENROBEXType.Short);
-                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh6, FENROBEXType.Short);
+                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh6ClampType, FENROBEXType.INT2);
+                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh6, FENROBEXType.INT2);
                         HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh6, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh6, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh6, FENROBEXType.MultipleString);
@@ -337,8 +337,8 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                 case 7:
                     {
-                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh7ClampType, FENROBEXType.Short);
-                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh7, FENROBEXType.Short);
+                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh7ClampType, FENROBEXType.INT2);
+                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh7, FENROBEXType.INT2);
                         HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh7, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh7, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh7, FENROBEXType.MultipleString);
@@ -347,8 +347,8 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                 case 8:
                     {
-                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh8ClampType, FENROBEXType.Short);
-                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh8, FENROBEXType.Short);
+                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh8ClampType, FENROBEXType.INT2);
+                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh8, FENROBEXType.INT2);
                         HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh8, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh8, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh8, FENROBEXType.MultipleString);
@@ -357,8 +357,8 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                 case 9:
                     {
-                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh9ClampType, FENROBEXType.Short);
-                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh9, FENROBEXType.Short);
+                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh9ClampType, FENROBEXType.INT2);
+                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh9, FENROBEXType.INT2);
                         HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh9, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh9, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh9, FENROBEXType.MultipleString);
@@ -368,8 +368,8 @@ namespace FENROBEX.Mobile.Core.Communication
                 // Any other channel number falls back to the channel-5 clamp parameters.
                 default:
                     {
-                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh5ClampType, FENROBEXType.Short);
-                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh5, FENROBEXType.Short);
+                        portableClampTypeConf = new CustomConfiguration(CustomConfigurationEnum.PortableCh5ClampType, FENROBEXType.INT2);
+                        clampSimulationConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationCh5, FENROBEXType.INT2);
                         HWRangeConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeCh5, FENROBEXType.REAL4);
                         clampSimulationOptionsConf = new CustomConfiguration(CustomConfigurationEnum.ClampSimulationOptionsCh5, FENROBEXType.SubHWDetection);
                         HWRangeOptionsConf = new CustomConfiguration(CustomConfigurationEnum.HWRangeOptionsCh5, FENROBEXType.MultipleString);
@@ -606,7 +606,7 @@ namespace FENROBEX.Mobile.Core.Communication
 
                         if (conf is CustomConfiguration && ((CustomConfiguration)conf).ParameterEnum == CustomConfigurationEnum.ClampSimulationCh5)
                         {
-                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh5ClampType, FENROBEXType.Short);
+                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh5ClampType, FENROBEXType.INT2);
                             if (!local_PQCurrentConfEditedMap.TryGetValue(confTrend, out ConfValueAndState presentValueTrend))
                             {
                                 // When the clamp type was not edited, this placeholder has
@@ -646,7 +646,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                         else if (conf is CustomConfiguration && ((CustomConfiguration)conf).ParameterEnum == CustomConfigurationEnum.ClampSimulationCh6)
                         {
-                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh6ClampType, FENROBEXType.Short);
+                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh6ClampType, FENROBEXType.INT2);
                             if (!local_PQCurrentConfEditedMap.TryGetValue(confTrend, out ConfValueAndState presentValueTrend))
                             {
                                 presentValueTrend = new ConfValueAndState(false, "-1");
@@ -675,7 +675,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                         else if (conf is CustomConfiguration && ((CustomConfiguration)conf).ParameterEnum == CustomConfigurationEnum.ClampSimulationCh7)
                         {
-                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh7ClampType, FENROBEXType.Short);
+                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh7ClampType, FENROBEXType.INT2);
                             if (!local_PQCurrentConfEditedMap.TryGetValue(confTrend, out ConfValueAndState presentValueTrend))
                             {
                                 presentValueTrend = new ConfValueAndState(false, "-1");
@@ -704,7 +704,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                         else if (conf is CustomConfiguration && ((CustomConfiguration)conf).ParameterEnum == CustomConfigurationEnum.ClampSimulationCh8)
                         {
-                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh8ClampType.ToString(), FENROBEXType.Short);
+                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh8ClampType.ToString(), FENROBEXType.INT2);
                             if (!local_PQCurrentConfEditedMap.TryGetValue(confTrend, out ConfValueAndState presentValueTrend))
                             {
                                 presentValueTrend = new ConfValueAndState(false, "-1");
@@ -733,7 +733,7 @@ namespace FENROBEX.Mobile.Core.Communication
                         }
                         else if (conf is CustomConfiguration && ((CustomConfiguration)conf).ParameterEnum == CustomConfigurationEnum.ClampSimulationCh9)
                         {
-                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh9ClampType, FENROBEXType.Short);
+                            ConfigurationParameterBase confTrend = new CustomConfiguration(CustomConfigurationEnum.PortableCh9ClampType, FENROBEXType.INT2);
                             if (!local_PQCurrentConfEditedMap.TryGetValue(confTrend, out ConfValueAndState presentValueTrend))
                             {
                                 presentValueTrend = new ConfValueAndState(false, "-1");

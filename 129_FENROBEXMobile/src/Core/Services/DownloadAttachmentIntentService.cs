@@ -169,7 +169,7 @@ namespace FENROBEX.Mobile.Core.Services
                     {
                         return errorRecord.Status;
                     }
-                    return PQZStatus.Fail;
+                    return PQZStatus.FAIL;
                 }
             }
             else
@@ -240,7 +240,7 @@ namespace FENROBEX.Mobile.Core.Services
                     {
                         return new Tuple<PQZStatus, byte[]> (errorRecord.Status, null);
                     }
-                    return new Tuple<PQZStatus, byte[]>(PQZStatus.Fail, null);
+                    return new Tuple<PQZStatus, byte[]>(PQZStatus.FAIL, null);
                 }
             }
             else

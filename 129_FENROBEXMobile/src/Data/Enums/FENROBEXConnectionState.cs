@@ -12,6 +12,9 @@ namespace FENROBEX.Mobile.Data.Enums
         Connected,
         AutothicationNeeded,
         FailedToConnect,
-        LicenseRequired
+        LicenseRequired,
+        // Names the app uses elsewhere.
+        CredentialsMissing,
+        LogoutOrNotConnected
     }
 }

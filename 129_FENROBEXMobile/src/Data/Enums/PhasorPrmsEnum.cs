@@ -7,6 +7,11 @@ namespace FENROBEX.Mobile.Data.Enums
     {
         SinglePrm = 0,
         PhasorSeperated = 1,
-        PureAndG5Phasor = 2
+        PureAndG5Phasor = 2,
+        // Names the app uses elsewhere.
+        PhasorTogether = 3,
+        Unbalance = 4,
+        MagnitudeAndAngle = 5,
+        UnsupportedPrms = 6
     }
 }

@@ -224,7 +224,7 @@ namespace FENROBEX.Mobile.Fragments.Component
                             // further taps; the dialog cannot be cancelled.
                             Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus> loadEventAndDataStatus = await Task.Run(() => { return FENROBEXApplication.Instance.GetDataOfEvent(selectedEvent); });
                             progressDialog.Dismiss();
-                            if (loadEventAndDataStatus.Item2 == PQZStatus.General_Success)
+                            if (loadEventAndDataStatus.Item2 == PQZStatus.OK)
                             {
                                 var activity2 = new Intent(context, typeof(PQEventActivity));
                                 context.StartActivity(activity2);

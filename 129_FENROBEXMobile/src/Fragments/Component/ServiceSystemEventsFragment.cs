@@ -373,38 +373,38 @@ namespace FENROBEX.Mobile.Fragments.Component
                     (20000 <= intClass && intClass < 21000))
                 {
                     customTextImageView.Text = "I";
-                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.INFO]));
+                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.Info]));
                 }
                 else if ((1000 <= intClass && intClass < 2000) ||
                     (21000 <= intClass && intClass < 22000) ||
                     intClass == 30990)
                 {
                     customTextImageView.Text = "W";
-                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.WARNING]));
+                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.Warning]));
                 }
                 else if ((2000 <= intClass && intClass < 3000) ||
                     (22000 <= intClass && intClass < 23000))
                 {
                     customTextImageView.Text = "E";
-                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.ERROR]));
+                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.Error]));
                 }
                 else if ((10000 <= intClass && intClass < 10999) ||
                     (25000 <= intClass && intClass < 26000))
                 {
                     customTextImageView.Text = "I";
-                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.INFO]));
+                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.Info]));
                 }
                 else if ((11000 <= intClass && intClass < 12000) ||
                     (26000 <= intClass && intClass < 27000))
                 {
                     customTextImageView.Text = "W";
-                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.WARNING]));
+                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.Warning]));
                 }
                 else if ((12000 <= intClass && intClass < 13000) ||
                     (27000 <= intClass && intClass < 28000))
                 {
                     customTextImageView.Text = "E";
-                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.ERROR]));
+                    background.SetColor((int)FENROBEXApplication.ToNativeColor(FENROBEXApplication.EVENT_LOG_SEVERITY_TO_COLOR_MAP[EventLogSeverity.Error]));
                 }
                 else
                 {

@@ -248,7 +248,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                 else if (rebootStatus == PQZStatus.UnknownDeviceCommand || rebootStatus == PQZStatus.CommadProccessing)
                 {
                     var fragmentTransaction = FragmentManager.BeginTransaction();
-                    var adminLogin = Dialogs.AdminCredentialsDialogFragment.NewInstance(reopenDialog: true);
+                    var adminLogin = Dialogs.AdminCredentialsDialogFragment.NewInstance(isRebootDeviceReq: true);
                     adminLogin.Show(fragmentTransaction, "loadLoginAsAdminDialogFragment");
                 }
                 else

@@ -241,7 +241,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                     {
                         _pqzipRecSwitch.Checked = true;
                     }
-                    ConfigurationParameterBase confPrmBase = new CustomConfiguration(CustomConfigurationEnum.PQZIP_REC_ON_OFF_SWITCH);
+                    ConfigurationParameterBase confPrmBase = new CustomConfiguration(CustomConfigurationEnum.PQZIP_REC_ON_OFF_SWITCH, FENROBEXType.BOOL);
                     _deviceConnectionGateway.ChangeToUpdatedStatus(_confValStateMap, confPrmBase, _pqzipRecSwitch.Checked.ToString(), _pqzipRecSwitchTxtView);
                 }
                 else
@@ -328,7 +328,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                 if (senderSwitch != null)
                 {
                     // We already know it's _pqzipRecSwitch (we have sent it before)
-                    ConfigurationParameterBase confPrmBase = new CustomConfiguration(CustomConfigurationEnum.PQZIP_REC_ON_OFF_SWITCH);
+                    ConfigurationParameterBase confPrmBase = new CustomConfiguration(CustomConfigurationEnum.PQZIP_REC_ON_OFF_SWITCH, FENROBEXType.BOOL);
                     // A direct tap has already flipped the switch, so its current state is the
                     // value to send.
                     _deviceConnectionGateway.ChangeToUpdatedStatus(_confValStateMap, confPrmBase, senderSwitch.Checked.ToString(), _pqzipRecSwitchTxtView);
@@ -337,7 +337,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                 else
                 {
                     // Reached for a sender that is neither a layout nor a switch.
-                    ConfigurationParameterBase siteNameconfPrmBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SITE_NAME);
+                    ConfigurationParameterBase siteNameconfPrmBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SITE_NAME);
                     _pqzipRecSwitchTxtView.SetTextColor(Android.Graphics.Color.Orange);
                     ConfValueAndState confValueAndState;
                     if (GenericTextWatcher.ConfEditedMap.TryGetValue(siteNameconfPrmBase, out confValueAndState))
@@ -358,7 +358,7 @@ namespace FENROBEX.Mobile.Fragments.Device
 
             // Site Name
 
-            ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SITE_NAME);
+            ConfigurationParameterBase configurationParameterBase = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SITE_NAME);
 
             string siteName;
             if (!_deviceConnectionGateway.MainWindowConfigurationParametersVal.TryGetConfigurationValue<string>(configurationParameterBase, out siteName))
@@ -377,7 +377,7 @@ namespace FENROBEX.Mobile.Fragments.Device
             // start pq rec 
 
             bool startPQRecord;
-            ConfigurationParameterBase startPQRecordConfigurationParameterBase = new CustomConfiguration(CustomConfigurationEnum.PQZIP_REC_ON_OFF_SWITCH);
+            ConfigurationParameterBase startPQRecordConfigurationParameterBase = new CustomConfiguration(CustomConfigurationEnum.PQZIP_REC_ON_OFF_SWITCH, FENROBEXType.BOOL);
             if (!_deviceConnectionGateway.MainWindowConfigurationParametersVal.TryGetConfigurationValue<bool>(startPQRecordConfigurationParameterBase, out startPQRecord))
             {
                 // A missing recording flag shows as off.
@@ -457,7 +457,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                 FENROBEXApplication.Instance.ShowSnackbar(Activity, _rootLayout, pqzStatus, 0, ConnectionEnum.DeviceConnected);
 
             }
-            else if (pqzStatus == PQZStatus.DeviceIsSettings || pqzStatus == PQZStatus.PermissionDenied)
+            else if (pqzStatus == PQZStatus.DeviceIsSettings || pqzStatus == PQZStatus.PERMISSION_DENIED)
             {
                 AndroidX.Fragment.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
                 AdminCredentialsDialogFragment adminCredentialsDialogFragment = new AdminCredentialsDialogFragment();

@@ -131,7 +131,7 @@ namespace FENROBEX.Mobile.Fragments.Device
             Switch senderSwitch = (Switch)sender;
             if (senderSwitch == _captureVSwitch)
             {
-                ConfigurationParameterBase confPrmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_V);
+                ConfigurationParameterBase confPrmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_V, FENROBEXType.BOOL);
                 // The new value is kept only when the map already holds this parameter; unknown
                 // keys are ignored.
                 ChangeToUpdatedStatus(_confValStateMap, confPrmBase, senderSwitch.Checked.ToString());
@@ -139,7 +139,7 @@ namespace FENROBEX.Mobile.Fragments.Device
             }
             else if (senderSwitch == _captureISwitch)
             {
-                ConfigurationParameterBase confPrmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_I);
+                ConfigurationParameterBase confPrmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_I, FENROBEXType.BOOL);
                 ChangeToUpdatedStatus(_confValStateMap, confPrmBase, senderSwitch.Checked.ToString());
                 _captureITxtView.SetTextColor(Android.Graphics.Color.Orange);
 
@@ -174,7 +174,7 @@ namespace FENROBEX.Mobile.Fragments.Device
 
             // Capture I switch
             bool captureI;
-            ConfigurationParameterBase captureIConfParmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_I);
+            ConfigurationParameterBase captureIConfParmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_I, FENROBEXType.BOOL);
             if (!_deviceConnectionGateway.PQZipModeConfigurationParametersVal.TryGetConfigurationValue<bool>(captureIConfParmBase, out captureI))
             {
                 captureI = false;
@@ -184,7 +184,7 @@ namespace FENROBEX.Mobile.Fragments.Device
 
             // Capture V switch
             bool captureV;
-            ConfigurationParameterBase captureVConfParmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_V);
+            ConfigurationParameterBase captureVConfParmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_V, FENROBEXType.BOOL);
             if (!_deviceConnectionGateway.PQZipModeConfigurationParametersVal.TryGetConfigurationValue<bool>(captureVConfParmBase, out captureV))
             {
                 captureV = false;
@@ -247,8 +247,8 @@ namespace FENROBEX.Mobile.Fragments.Device
             // Requires a prior first load, since the watchers are created only there.
             _voltageThresholdTextWatcher.ResetEditedState(); ;
             _currentThresholdTxtWatcher.ResetEditedState();
-            ConfigurationParameterBase captureIConfParmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_I);
-            ConfigurationParameterBase captureVConfParmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_V);
+            ConfigurationParameterBase captureIConfParmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_I, FENROBEXType.BOOL);
+            ConfigurationParameterBase captureVConfParmBase = new CustomConfiguration(CustomConfigurationEnum.CAPTURE_V, FENROBEXType.BOOL);
             ConfValueAndState confValAndState;
             // The switches have no watcher, so their edited flags are cleared here directly.
             if (_confValStateMap.TryGetValue(captureIConfParmBase, out confValAndState))

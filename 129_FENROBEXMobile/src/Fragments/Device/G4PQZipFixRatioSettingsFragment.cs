@@ -76,7 +76,7 @@ namespace FENROBEX.Mobile.Fragments.Device
             }
             _monthlyThresholdField.Text = monthlyThresholdValue.ToString();
 
-            CustomConfiguration monthlyRatioConfig = new CustomConfiguration(CustomConfigurationEnum.MonthlyConsumptionRatio, FENROBEXType.Short);
+            CustomConfiguration monthlyRatioConfig = new CustomConfiguration(CustomConfigurationEnum.MonthlyConsumptionRatio, FENROBEXType.INT2);
             if (!_deviceConnectionGateway.PQZipModeConfigurationParametersVal.
                TryGetConfigurationValue(monthlyRatioConfig, out short volCurRatioVal))
             {

@@ -431,14 +431,14 @@ namespace FENROBEX.Mobile.Fragments.Device
             _pqzipRecSwitch.Checked = pqzipRec == 0 ? false : true;
 
             // Net Protocol
-            FetchTypeEnum netIpProtocol = FetchTypeEnum.http;
+            FetchTypeEnum netIpProtocol = FetchTypeEnum.Http;
             ConfigurationParameterBase fetchTypeSelectionPB = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PlatformFetchingType);
             if (!_deviceConnectionGateway.MainWindowConfigurationParametersVal.TryGetConfigurationValue(fetchTypeSelectionPB, out string ipStr))
-                ipStr = FetchTypeEnum.http.ToString();
+                ipStr = FetchTypeEnum.Http.ToString();
             // On a failed parse the out value is the enum's default, not the http it started with.
             // Either way, anything other than https is shown as HTTP.
             Enum.TryParse(ipStr, out netIpProtocol);
-            if (netIpProtocol == FetchTypeEnum.https)
+            if (netIpProtocol == FetchTypeEnum.Https)
                 _netProtocolTxtView.Text = "HTTPS";
             else
                 _netProtocolTxtView.Text = "HTTP";
@@ -600,7 +600,7 @@ namespace FENROBEX.Mobile.Fragments.Device
                 }
                 FENROBEXApplication.Instance.ShowSnackbar(Activity, _rootLayout, updateStatus, DurationInterval.DefaultVal, ConnectionEnum.DeviceConnected);
             }
-            else if (updateStatus == PQZStatus.AdminLoginRequired || updateStatus == PQZStatus.WrongUsernameOrPassword)
+            else if (updateStatus == PQZStatus.AdminLoginRequired || updateStatus == PQZStatus.WrongUserNameOrPassword)
             {
                 AndroidX.Fragment.App.FragmentTransaction ft = FragmentManager.BeginTransaction();
                 AdminCredentialsDialogFragment loginAsAdminDialogFragment = new AdminCredentialsDialogFragment();

@@ -212,7 +212,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                     _sfBusyIndicator.Visibility = ViewStates.Visible;
                     _sfBusyIndicator.IsBusy = true;
 
-                    var status = PQZStatus.eOK;
+                    var status = PQZStatus.OK;
                     // A feeder id of 0 means there is no feeder to query, so the missing-data
                     // notice is shown instead of fetching.
                     if (_feederID != 0u)
@@ -241,7 +241,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                     
                             // Any non-OK status from the first fetch is shown as a notice, but
                             // only while this page is the visible one.
-                            if (status != PQZStatus.eOK)
+                            if (status != PQZStatus.OK)
                             {
                                 _snackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_userVisibleHint, 
                                 _generalConnectionGateway, FRAGMENT_SNACK_BAR_NUM, this.Activity, View, status);
@@ -504,7 +504,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
         /// </summary>
         private void HandleErrGetData(PQZStatus status)
         {
-            if (status != PQZStatus.eOK)
+            if (status != PQZStatus.OK)
             {
                 _isDataValid = false;
                 ClearData();

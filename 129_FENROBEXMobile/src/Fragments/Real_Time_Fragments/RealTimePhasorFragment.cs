@@ -316,13 +316,13 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                             maxFirstPhasorPhasePrmVal = entry.Value;
                         }
                         break;
-                    case PhaseMeasurementEnum.Ia:
-                    case PhaseMeasurementEnum.Ib:
-                    case PhaseMeasurementEnum.Ic:
+                    case PhaseMeasurementEnum.IA:
+                    case PhaseMeasurementEnum.IB:
+                    case PhaseMeasurementEnum.IC:
                     case PhaseMeasurementEnum.Iab:
                     case PhaseMeasurementEnum.Ibc:
                     case PhaseMeasurementEnum.Ica:
-                    case PhaseMeasurementEnum.In:
+                    case PhaseMeasurementEnum.IN:
                         if (maxSecondPhasorPhasePrmVal < entry.Value)
                         {
                             maxSecondPhasorPhasePrmVal = entry.Value;
@@ -348,13 +348,13 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                     case PhaseMeasurementEnum.Un:
                         _phaseToNominalMaxValMap[step] = maxFirstPhasorPhasePrmVal;
                         break;
-                    case PhaseMeasurementEnum.Ia:
-                    case PhaseMeasurementEnum.Ib:
-                    case PhaseMeasurementEnum.Ic:
+                    case PhaseMeasurementEnum.IA:
+                    case PhaseMeasurementEnum.IB:
+                    case PhaseMeasurementEnum.IC:
                     case PhaseMeasurementEnum.Iab:
                     case PhaseMeasurementEnum.Ibc:
                     case PhaseMeasurementEnum.Ica:
-                    case PhaseMeasurementEnum.In:
+                    case PhaseMeasurementEnum.IN:
                         _phaseToNominalMaxValMap[step] = maxSecondPhasorPhasePrmVal;
                         break;
                 }
@@ -646,7 +646,7 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments
                 tempInterval = 2;
             }
 
-            if (_topology == TopologyEnum.Wye || _topology == TopologyEnum.Delta || _topology == TopologyEnum.Unknown)
+            if (_topology == TopologyEnum.WYE || _topology == TopologyEnum.DELTA || _topology == TopologyEnum.Unknown)
             {
                 for (int i = 0; i < msrPrmList.Count; i += tempInterval)
                 {

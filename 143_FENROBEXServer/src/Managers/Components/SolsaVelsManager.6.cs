@@ -309,7 +309,7 @@ namespace FENROBEX.Server.Managers.Components
             else if (!_serverDBWasDeleted)
             {
                 ConfigurationParameterAndValueContainer configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
-                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.DataBase_DataBaseType, DataBaseType.SQLite.ToString());
+                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.DataBaseType, DataBaseType.SQLite.ToString());
                 configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.DataBase_Host, "");
                 configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.DataBase_UserName, "");
                 configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.DataBase_UserPassword, "");

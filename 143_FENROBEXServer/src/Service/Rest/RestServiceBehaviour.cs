@@ -163,6 +163,19 @@ namespace FENROBEX.Server.Service.Rest
 
     public class TextResponseBehavior : WebHttpBehavior
     {
+        // Mono's WCF has no OperationDescription.TaskMethod (its getter throws NotImplementedException
+        // and it describes a Task-returning operation by its SyncMethod): read it as null there.
+        private static System.Reflection.MethodInfo TaskMethodOf(OperationDescription operationDescription)
+        {
+            try
+            {
+                return operationDescription.TaskMethod;
+            }
+            catch (NotImplementedException)
+            {
+                return null;
+            }
+        }
 
 
         /// <summary>
@@ -176,7 +189,7 @@ namespace FENROBEX.Server.Service.Rest
             if (behavior!=null && operationDescription.SyncMethod!=null && operationDescription.SyncMethod.ReturnParameter.ParameterType != typeof(Stream))
             {
                 return new TextFormatter(operationDescription, endpoint);
-            } else if (behavior !=null && operationDescription.TaskMethod!=null && operationDescription.TaskMethod.ReturnParameter.ParameterType != typeof(Stream))
+            } else if (behavior !=null && TaskMethodOf(operationDescription)!=null && TaskMethodOf(operationDescription).ReturnParameter.ParameterType != typeof(Stream))
             {
                 return new TextFormatter(operationDescription, endpoint);
             }
@@ -202,7 +215,7 @@ namespace FENROBEX.Server.Service.Rest
 
                 }
             }
-            else if(behavior != null && operationDescription.TaskMethod !=null && operationDescription.TaskMethod.ReturnParameter.ParameterType !=typeof(void)  && operationDescription.TaskMethod.ReturnParameter.ParameterType!=typeof(Stream))
+            else if(behavior != null && TaskMethodOf(operationDescription) !=null && TaskMethodOf(operationDescription).ReturnParameter.ParameterType !=typeof(void)  && TaskMethodOf(operationDescription).ReturnParameter.ParameterType!=typeof(Stream))
             {
                 return new TextFormatter(operationDescription, endpoint);
             }

@@ -10,6 +10,9 @@ namespace FENROBEX.Server.Common.Jobs.SchedulerTriggeredJobs
         Daily,
         Weekly,
         Monthly,
-        Cron        
+        Cron,        
+        // Names the server and other parts use.
+        StartJobAt,
+        DoNotStartJobAt
     }
 }

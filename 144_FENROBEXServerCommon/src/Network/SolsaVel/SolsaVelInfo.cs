@@ -19,7 +19,10 @@ namespace FENROBEX.Server.Common.Network.SolsaVel
             Site,
             Server,
             // Names the server and other parts use.
-            FENROBEXServer
+            FENROBEXServer,
+            FENROBEXSite,
+            Configuration,
+            ComponentType_Server
         }
         private Version _Version;
         private string _Url;

@@ -37,7 +37,8 @@ namespace FENROBEX.Server.Common.RequestResponse.Common
             JobsOnly = 5,
             // Names the server and other parts use.
             TimeFrameOnly = 6,
-            SourceChannelOnly = 7
+            SourceChannelOnly = 7,
+            JobEvents = 8
         };
         
         private DateTime _StartTime;
@@ -184,7 +185,8 @@ namespace FENROBEX.Server.Common.RequestResponse.Common
             EndTime = 3,
             // Names the server and other parts use.
             StartTime = 4,
-            DateAndTime = 5
+            DateAndTime = 5,
+            EventTimestamp = 6
         }
 
         /// <summary>

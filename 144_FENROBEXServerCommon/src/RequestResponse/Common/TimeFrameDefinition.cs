@@ -50,6 +50,10 @@ namespace FENROBEX.Server.Common.RequestResponse.Common
             // Names the server and other parts use.
             ImplicitByEvent,
             Relative,
+            FixedTimeFrame,
+            DailyTimeFrame,
+            WeeklyTimeFrame,
+            MonthlyTimeFrame,
         }
 
         private TimeFrameTypeEnum _TimeFrameType;

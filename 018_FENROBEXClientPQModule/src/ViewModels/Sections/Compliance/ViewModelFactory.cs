@@ -29,13 +29,13 @@ namespace FENROBEX.Client.PQModule.ViewModels.Sections.Compliance
                     {
                         switch (summary.ComplianceTopology)
                         {
-                            case FENROBEX.Data.Configurations.Enums.TopologyEnum.SinglePhaseNeutral:
+                            case FENROBEX.Data.Configurations.Enums.TopologyEnum.SINGLE_LN:
                             case  FENROBEX.Data.Configurations.Enums.TopologyEnum.SplitPhase:
                                 // Single-phase-neutral and split phase share the single-phase
                                 // harmonic table.
                                 return new SinglePhaseMultiHarmonicTableViewModel(paramSummary, summary, paramSummary.StatisticRulesSummaryList, false, true);
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseDelta:
-                            case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseWye:
+                            case FENROBEX.Data.Configurations.Enums.TopologyEnum.WYE:
                                 return new MultiHarmonicsTableViewModel(paramSummary, summary, paramSummary.StatisticRulesSummaryList, false, true);
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.SinglePhase:
                             default:

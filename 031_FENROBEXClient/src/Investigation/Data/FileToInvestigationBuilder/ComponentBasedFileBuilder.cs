@@ -71,7 +71,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
             {
                 var createCompResult = CreateComponent(_fileType);
 
-                if (createCompResult.ResponseStatus != PQZStatus.Success)
+                if (createCompResult.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, createCompResult.ResponseStatus);
                 }
@@ -109,7 +109,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
                     var checkForPacketResult = TestandSetPresetConfiguration().Result;
                     switch (checkForPacketResult)
                     {
-                        case PQZStatus.Success:
+                        case PQZStatus.OK:
                             {
                                 dataService.InvokeServerRefresh(_server.GetServerCompositeKey());
                             }
@@ -168,7 +168,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
         /// </summary>
         protected virtual async Task<PQZStatus> TestandSetPresetConfiguration()
         {
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         protected virtual bool NeedCheckForAPreset()
@@ -208,13 +208,13 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
             var typeStr = TranslationManager.Instance.TranslateOrSetDefault("Investigation_AddInvestigationByDragAndDrop_InvestigationCaption", "Investigation");
             switch (fileType)
             {
-                case SupportedFileFormatType.Pqzip:
+                case SupportedFileFormatType.PQZIP:
                 case SupportedFileFormatType.PqzipV2:
                     typeStr = TranslationManager.Instance.TranslateOrSetDefault("Investigation_AddInvestigationByDragAndDrop_PQZIP_Type", "PQZIP");
                     break;
                 // PqzSimaris shares the PQZ caption here. In the second switch it has no case, so
                 // it gets no URL suffix or reader code.
-                case SupportedFileFormatType.Pqz:
+                case SupportedFileFormatType.PQZ:
                 case SupportedFileFormatType.PqzSimaris:
                     {
                         if (isPureComponent)
@@ -231,36 +231,36 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
                         }
                     }
                     break;
-                case SupportedFileFormatType.Comtrade:
+                case SupportedFileFormatType.COMTRADE:
                     typeStr = TranslationManager.Instance.TranslateOrSetDefault("Investigation_AddInvestigationByDragAndDrop_COMTRADE_Type", "COMTRADE");
                     break;
-                case SupportedFileFormatType.Pqdif:
+                case SupportedFileFormatType.PQDIF:
                     typeStr = TranslationManager.Instance.TranslateOrSetDefault("Investigation_AddInvestigationByDragAndDrop_PQDIF_Type", "PQDIF");
                     break;
                 // For None and any format not listed, the generic investigation caption is kept.
-                case SupportedFileFormatType.None:
+                case SupportedFileFormatType.NONE:
                     break;
             }
 
-            var name = typeStr + " " + utcNow.ToString(LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.LongDate_Time, true));
+            var name = typeStr + " " + utcNow.ToString(LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.LongDateTime, true));
 
             _componentName = name;
 
-            configContainer.AddParamWithValue(StandardConfigurationEnum.Name, name);
+            configContainer.AddParamWithValue(StandardConfigurationEnum.STD_NAME, name);
 
             var utOffset = LocalizationSettings.Instance.UtcOffset.GetUtcOffset();
             // The offset is stored with the entry in PQZ ticks.
-            configContainer.AddParamWithValue(StandardConfigurationEnum.UTCoffset, utOffset.TicksTelroLor);
+            configContainer.AddParamWithValue(StandardConfigurationEnum.STD_UTC_OFFSET, utOffset.TicksTelroLor);
 
             var componentReaderCode = FENROBEX.Data.Common.Attributes.AttributeHelper.GetConverterCode(fileType);
 
             switch (fileType)
             {
-                case SupportedFileFormatType.Pqzip:
+                case SupportedFileFormatType.PQZIP:
                 case SupportedFileFormatType.PqzipV2:
                     configContainer.AddParamWithValue(StandardConfigurationEnum.UrlSuffix, "Investigate_PQZIP");
                     break;
-                case SupportedFileFormatType.Pqz:
+                case SupportedFileFormatType.PQZ:
                     {
                         if (isPureComponent)
                         {
@@ -275,24 +275,24 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
                             configContainer.AddParamWithValue(StandardConfigurationEnum.UrlSuffix, "Investigate_PQZ");
                         }
 
-                        configContainer.AddParamWithValue(CustomConfigurationEnum.ComponentReaderCode.ToString(), FENROBEXType.String, componentReaderCode);
+                        configContainer.AddParamWithValue(CustomConfigurationEnum.ComponentReaderCode.ToString(), FENROBEXType.STRING, componentReaderCode);
                     }
                     break;
-                case SupportedFileFormatType.Comtrade:
+                case SupportedFileFormatType.COMTRADE:
                     {
                         configContainer.AddParamWithValue(StandardConfigurationEnum.UrlSuffix, "Investigate_Comtrade");
-                        configContainer.AddParamWithValue(CustomConfigurationEnum.ComponentReaderCode.ToString(), FENROBEXType.String, componentReaderCode);
+                        configContainer.AddParamWithValue(CustomConfigurationEnum.ComponentReaderCode.ToString(), FENROBEXType.STRING, componentReaderCode);
 
                         break;
                     }
-                case SupportedFileFormatType.Pqdif:
+                case SupportedFileFormatType.PQDIF:
                     configContainer.AddParamWithValue(StandardConfigurationEnum.UrlSuffix, "Investigate_PQDIF");
-                    configContainer.AddParamWithValue(CustomConfigurationEnum.ComponentReaderCode.ToString(), FENROBEXType.String, componentReaderCode);
+                    configContainer.AddParamWithValue(CustomConfigurationEnum.ComponentReaderCode.ToString(), FENROBEXType.STRING, componentReaderCode);
                     break;
                 // Galrebex uses a fixed reader code instead of the attribute-derived one.
                 case SupportedFileFormatType.Galrebex:
                     configContainer.AddParamWithValue(StandardConfigurationEnum.UrlSuffix, "Investigate_Galrebex");
-                    configContainer.AddParamWithValue(CustomConfigurationEnum.ComponentReaderCode.ToString(), FENROBEXType.String, "Bralevex");
+                    configContainer.AddParamWithValue(CustomConfigurationEnum.ComponentReaderCode.ToString(), FENROBEXType.STRING, "Bralevex");
                     break;
                 // PqambStandard gets no URL suffix and no reader code.
                 case SupportedFileFormatType.PqambStandard:
@@ -400,7 +400,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
 
                 var repPair = _investigationService.GetCommunicationService().Request(req, _server.URL);
 
-                if (repPair.ResponseStatus == PQZStatus.Success)
+                if (repPair.ResponseStatus == PQZStatus.OK)
                 {
                     // Only the first record of the reply is read. If it is not an instant
                     // configuration record, the values stay unchanged and the loop polls again.
@@ -469,7 +469,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
 
                     var repPair = _investigationService.GetCommunicationService().Request(req, _server.URL);
 
-                    if (repPair.ResponseStatus == PQZStatus.Success)
+                    if (repPair.ResponseStatus == PQZStatus.OK)
                     {
                         var repConfiguration = repPair.Response.GetRecords().First() as InstantConfigurationRecord;
 
@@ -538,7 +538,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
 
                 ConfigurationParameterAndValueContainer resultConfigs = null;
                 var successGetconfigss = false;
-                if (repPair.ResponseStatus == PQZStatus.Success)
+                if (repPair.ResponseStatus == PQZStatus.OK)
                 {
                     var repConfiguration = repPair.Response.GetRecords().First() as OperationResponseRecord;
 
@@ -600,7 +600,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
                 return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.CanceledOperationFromCancellationToke);
             }
 
-            return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(new List<InvestigationDataSource>() { result }, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(new List<InvestigationDataSource>() { result }, PQZStatus.OK);
         }
 
         /// <summary>

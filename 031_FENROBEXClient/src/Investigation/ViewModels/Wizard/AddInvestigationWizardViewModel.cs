@@ -296,7 +296,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         {
             // Leaving the Error or Notification state here lets a retry after a failed request
             // clear the old message.
-            VisualState = WizardVisualState.Default;
+            VisualState = WizardVisualState.DEFAULT;
 
             try
             {
@@ -374,7 +374,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 // The files are validated before the wizard closes. Any status other than Success
                 // keeps the wizard open and shows the status text.
                 UploadFilesObject uploadFilesObject = _uploadService.ValidateFilesAndFolders(_addInvestigationWizardDataSource.FilesAndFoldersPathes, false, UploadMethodType.Automatic, true);
-                if (uploadFilesObject.Status != PQZStatus.Success)
+                if (uploadFilesObject.Status != PQZStatus.OK)
                 {
                     VisualState = WizardVisualState.Error;
                     NotificationMessage = EnumHelper.Description(uploadFilesObject.Status);
@@ -739,17 +739,17 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 _addInvestigationWizardDataSource.SelectedComponents);
             try
             {
-                if (systemElectricalMapsStatus.ResponseStatus == PQZStatus.Success)
+                if (systemElectricalMapsStatus.ResponseStatus == PQZStatus.OK)
                 {
                     //store the system electrical maps
                     foreach (var serverData in systemElectricalMapsStatus.Response)
                     {
 
-                        if (serverData.Status == PQZStatus.Success)
+                        if (serverData.Status == PQZStatus.OK)
                         {
                             foreach (var systemElecticalMapContainer in serverData.Configuration)
                             {
-                                if (systemElecticalMapContainer.Status == PQZStatus.Success)
+                                if (systemElecticalMapContainer.Status == PQZStatus.OK)
                                 {
                                     SystemElectricalMap systemElecticalMap = CommonInvestigationUtils.ParseElectricalMap(systemElecticalMapContainer);
                                     // The map is cached per container key. The template builders
@@ -765,7 +765,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     selectTemplatePageVM.PageLocation = WizardPageLocation.Current;
                     selectTemplatePageVM.PageType = PageStepType.Last;
                     this.Pages.Add(selectTemplatePageVM);
-                    VisualState = WizardVisualState.Default;
+                    VisualState = WizardVisualState.DEFAULT;
 
                     // The chart type page is marked Future before the template page becomes
                     // current, following the same order as the other page builders.
@@ -912,22 +912,22 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 var respons1 = await _investigationService.GetComponentsSystemElectricalMapAsync(_addInvestigationWizardDataSource.StartTime, _addInvestigationWizardDataSource.EndTime,
                     _addInvestigationWizardDataSource.SelectedComponents);
-                if (respons1.ResponseStatus == PQZStatus.Success)
+                if (respons1.ResponseStatus == PQZStatus.OK)
                 {
                     // Every successful map is processed in turn. When there are several components
                     // or servers, the band from the last map with a nominal is the one that stays.
                     foreach (var serverData in respons1.Response)
                     {
-                        if (serverData.Status == PQZStatus.Success)
+                        if (serverData.Status == PQZStatus.OK)
                         {
                             foreach (var systemElecticalMapContainer in serverData.Configuration)
                             {
-                                if (systemElecticalMapContainer.Status == PQZStatus.Success)
+                                if (systemElecticalMapContainer.Status == PQZStatus.OK)
                                 {
                                     SystemElectricalMap map = CommonInvestigationUtils.ParseElectricalMap(systemElecticalMapContainer);
 
                                     List<uint> channelIds = null;
-                                    if (map.TryGetChannelsByType(ChannelTypeEnum.Transient, ref channelIds))
+                                    if (map.TryGetChannelsByType(ChannelTypeEnum.Transient, out channelIds))
                                     {
                                         var tagDictionary = map.GetChannelToTagMap();
 
@@ -970,7 +970,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                                             ServerCompositeKey serverCompositKey = this._dataService.GetRootServerByURL(serverUrl).GetServerCompositeKey();
                                             ChannelConfiguration configRef = new ChannelConfiguration(StandardConfigurationEnum.STD_NOMINAL, FENROBEXType.Client, selectedChannelID.Value);
                                             var respons2 = await this._configurationService.GetInstantConfigurations(serverCompositKey, compononetID, new List<ChannelConfiguration> { configRef });
-                                            if (respons2.ResponseStatus == PQZStatus.Success)
+                                            if (respons2.ResponseStatus == PQZStatus.OK)
                                             {
                                                 ConfigurationParameterAndValueContainer nominalConfig = respons2.Response;
                                                 if (nominalConfig != null)
@@ -1143,7 +1143,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 // a new parameters page.
                 if (this._wizardType == InvestigationWizardType.AddRemoveParameters || this._wizardType == InvestigationWizardType.SelectParameter)
                 {
-                    VisualState = WizardVisualState.Default;
+                    VisualState = WizardVisualState.DEFAULT;
 
                     //update finish button caption
                     this.RaisePropertyChanged("NextButtonCaption");
@@ -1187,15 +1187,15 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 Dictionary<Guid, ComponentAvailableParametersContainer> componentsAvailableParameters = new Dictionary<Guid, ComponentAvailableParametersContainer>();
                 AvailableParameterQuantityFilter availableParameterQuantityFilter = GetQuantityFilter();
-                if (parameters.ResponseStatus == PQZStatus.Success)
+                if (parameters.ResponseStatus == PQZStatus.OK)
                 {
                     foreach (var response in parameters.Response)
                     {
-                        if (response.Status == PQZStatus.Success)
+                        if (response.Status == PQZStatus.OK)
                         {
                             foreach (var keyAndconfig in response.Configuration)
                             {
-                                if (keyAndconfig.Status == PQZStatus.Success)
+                                if (keyAndconfig.Status == PQZStatus.OK)
                                 {
                                     ComponentConfigurationParameterAndValueContainer config = keyAndconfig.Configuration as ComponentConfigurationParameterAndValueContainer;
 
@@ -1221,7 +1221,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 // appended.
                 if (this._wizardType == InvestigationWizardType.AddRemoveParameters)
                 {
-                    VisualState = WizardVisualState.Default;
+                    VisualState = WizardVisualState.DEFAULT;
 
                     //update finish button caption
                     this.RaisePropertyChanged("NextButtonCaption");
@@ -1292,7 +1292,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                                         TopologyEnum topology = default(TopologyEnum);
                                         // Feeders without a known topology are skipped, since the
                                         // template charts are chosen per topology.
-                                        if (systemElectricalMap.TryGetTopologyByFeeder(currFeeder, ref topology))
+                                        if (systemElectricalMap.TryGetTopologyByFeeder(currFeeder, out topology))
                                         {
                                             TemplateTopologyEnum templateTopology = TemplateTopologyUtility.ConvertToTemplateTopologyEnum(topology);
                                             TemplateTopologyContainer charts = template.GetCharts(templateTopology);
@@ -1382,7 +1382,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                                     _addInvestigationWizardDataSource.EventsMap.TryGetValue(selectedComponent.Item2, out eventsByFeeder);
 
                                     TopologyEnum topology = default(TopologyEnum);
-                                    if (systemElectricalMap.TryGetTopologyByFeeder(currFeeder, ref topology))
+                                    if (systemElectricalMap.TryGetTopologyByFeeder(currFeeder, out topology))
                                     {
                                         TemplateTopologyEnum templateTopology = TemplateTopologyUtility.ConvertToTemplateTopologyEnum(topology);
                                         TemplateTopologyContainer charts = template.GetCharts(templateTopology);
@@ -1455,7 +1455,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 var startEndTimeStatus = await _investigationService.GetComponentsDataStartEndTimeAsync(this._addInvestigationWizardDataSource.SelectedComponents);
 
-                if (startEndTimeStatus.ResponseStatus == PQZStatus.Success && startEndTimeStatus.Response != null)
+                if (startEndTimeStatus.ResponseStatus == PQZStatus.OK && startEndTimeStatus.Response != null)
                 {
                     this._addInvestigationWizardDataSource.StartTime = startEndTimeStatus.Response.Item1;
                     this._addInvestigationWizardDataSource.EndTime = startEndTimeStatus.Response.Item2;
@@ -1509,8 +1509,8 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Sending request to server...");
                     var eventsMapStatus = await _investigationService.GetEvents(_addInvestigationWizardDataSource.SelectedComponents, _addInvestigationWizardDataSource.SystemElecticalMapCash,
                         _addInvestigationWizardDataSource.StartTime, _addInvestigationWizardDataSource.EndTime, events);
-                    VisualState = WizardVisualState.Default;
-                    if (eventsMapStatus.ResponseStatus == PQZStatus.Success)
+                    VisualState = WizardVisualState.DEFAULT;
+                    if (eventsMapStatus.ResponseStatus == PQZStatus.OK)
                     {
                         foreach (var item in eventsMapStatus.Response)
                         {
@@ -1600,7 +1600,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             CurrentPage = selectParametersPageVM;
             CurrentPage.PageLocation = WizardPageLocation.Current;
             this._wizardState = AddInvestigationWizardState.WizardConfig;
-            VisualState = WizardVisualState.Default;
+            VisualState = WizardVisualState.DEFAULT;
 
             //update finish button caption
             this.RaisePropertyChanged("NextButtonCaption");
@@ -1647,7 +1647,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         HashSet<MeasurementParameterDataSource> compParameters = null;
-                        if(this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, ref compParameters))
+                        if(this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, out compParameters))
                             statisticsChartDataSource.AddComponentParameters(selectedComponent.Item1, selectedComponent.Item2, compParameters);
                     }
 
@@ -1665,7 +1665,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         HashSet<MeasurementParameterDataSource> compParameters = null;
-                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, ref compParameters))
+                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, out compParameters))
                             energyParametersChartDataSource.AddComponentParameters(selectedComponent.Item1, selectedComponent.Item2, compParameters);
                     }
                     chartDataSource = energyParametersChartDataSource;
@@ -1696,7 +1696,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         ComponentEventsContainer componentEventsContainer = new ComponentEventsContainer(selectedComponent.Item1, selectedComponent.Item2,
-                          null, null, 0u, PQZStatus.Success);
+                          null, null, 0u, PQZStatus.OK);
                         HashSet<uint> allFeederIDs = null;
                         HashSet<uint> allNetworkIDs = null;
                         componentEventsContainer.GetPQEventsNetworkAndFeeders(out allNetworkIDs, out allFeederIDs);
@@ -1735,7 +1735,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         HashSet<MeasurementParameterDataSource> compParameters = null;
-                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, ref compParameters))
+                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, out compParameters))
                             gridChartDataSource.AddComponentParameters(selectedComponent.Item1, selectedComponent.Item2, compParameters);
                     }
 
@@ -1756,7 +1756,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         HashSet<MeasurementParameterDataSource> compParameters = null;
-                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, ref compParameters))
+                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, out compParameters))
                             chartDataSource2.AddComponentParameters(selectedComponent.Item1, selectedComponent.Item2, compParameters);
                     }
 
@@ -1804,7 +1804,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         HashSet<MeasurementParameterDataSource> compParameters = null;
-                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, ref compParameters))
+                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, out compParameters))
                         {
                             foreach (MeasurementParameterDataSource mpd in compParameters)
                             {
@@ -1852,7 +1852,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         ComponentEventsContainer componentEventsContainer = new ComponentEventsContainer(selectedComponent.Item1, selectedComponent.Item2,
-                          null, null, 0u, PQZStatus.Success);
+                          null, null, 0u, PQZStatus.OK);
                         // The event containers start empty and are filled when the chart loads.
                         eventsChartDataSource.SetEventsContainer(componentEventsContainer);
                     }
@@ -1865,7 +1865,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         ComponentEventsContainer componentEventsContainer = new ComponentEventsContainer(selectedComponent.Item1, selectedComponent.Item2,
-                          null, null, 0u, PQZStatus.Success);
+                          null, null, 0u, PQZStatus.OK);
                         alarmsChartDataSource.SetEventsContainer(componentEventsContainer);
                     }
                     chartDataSourceList.Add(alarmsChartDataSource);
@@ -1875,7 +1875,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
                         HashSet<MeasurementParameterDataSource> compParameters = null;
-                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, ref compParameters))
+                        if (this._addInvestigationWizardDataSource.SelectedParametersPerComponent.TryGetComponentSelectedParameters(selectedComponent.Item2, out compParameters))
                             measurementParametersChartDataSource.AddComponentParameters(selectedComponent.Item1, selectedComponent.Item2, compParameters);
                     }
                     chartDataSourceList.Add(measurementParametersChartDataSource);

@@ -108,7 +108,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             AvailableEventsClasses.Add(eventClassItem);
             eventClassItem=new SelectableItemWithValue<EventClass>(EnumHelper.Description(EventClass.OutputDisconnect),EventClass.OutputDisconnect,true,false);
             AvailableEventsClasses.Add(eventClassItem);
-            eventClassItem = new SelectableItemWithValue<EventClass>(EnumHelper.Description(EventClass.Harmonics), EventClass.Harmonics, true, false);
+            eventClassItem = new SelectableItemWithValue<EventClass>(EnumHelper.Description(EventClass.EVENT_CLASSIFICATION_HARMONICS), EventClass.EVENT_CLASSIFICATION_HARMONICS, true, false);
             AvailableEventsClasses.Add(eventClassItem);
             eventClassItem = new SelectableItemWithValue<EventClass>(EnumHelper.Description(EventClass.InsufficientPeakEnergy), EventClass.InsufficientPeakEnergy, true, false);
             AvailableEventsClasses.Add(eventClassItem);

@@ -264,8 +264,8 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             var container = new ConfigurationParameterAndValueContainer(new List<ConfigurationParameterAndValue>());
 
             container.AddParamWithValue(StandardConfigurationEnum.FTPHost, DeviceURL);
-            container.AddParamWithValue(StandardConfigurationEnum.FTPPort, FTPPort);
-            container.AddParamWithValue(StandardConfigurationEnum.FTPUserName, FTPUserName);
+            container.AddParamWithValue(StandardConfigurationEnum.FTP_PORT, FTPPort);
+            container.AddParamWithValue(StandardConfigurationEnum.FTP_USERNAME, FTPUserName);
             container.AddParamWithValue(StandardConfigurationEnum.FTPPassword, FTPPassword);
 
             var browseFileInitDirectory = this.BrowseFileInitDirectory;

@@ -842,7 +842,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         private void SetSelectedParameterSortedByChannel(int? harmonicNumber = null)
         {
             var measurementParameter = GetAvailableParametersContainersForCurrentSelectedComponents().First().
-                                            GetSelectedChannelParameter(_selectedParameter.Value, _selectedChannel, _selectedCalculationBase.Value, _selectedQuantity.Value, ChartDisplayType.NONE);
+                                            GetSelectedChannelParameter(_selectedParameter.Value, _selectedChannel, _selectedCalculationBase.Value, _selectedQuantity.Value, ChartDisplayType.None);
 
 
             if (measurementParameter != null)
@@ -1227,7 +1227,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                             // Units and name fall back to null.
                             if (!currentParamToCreate.TryGetChannelType(_selectedChannel, out channelType))
                             {
-                                channelType = ChannelTypeEnum.NONE;
+                                channelType = ChannelTypeEnum.none;
                             }
 
                             UnitBase currentChannelUnits = null;

@@ -1054,7 +1054,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                                 _selectedParameter.Value == Group.ChannelsVoltageInterHarmonics ||
                                 _selectedParameter.Value == Group.ChannelsVoltageSpectra ||
                                 _selectedParameter.Value == Group.ChannelsVoltageSpectraWithInterHarmonics ||
-                                _selectedParameter.Value == Group.WaveForm ||
+                                _selectedParameter.Value == Group.Waveform ||
                                 _selectedParameter.Value == Group.WaveFormRMS ||
                                 _selectedParameter.Value == Group.WaveFormSpectra) ? QuantityEnum.Instantaneous : QuantityEnum.Actual;
 
@@ -1187,7 +1187,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 groupList.RemoveAll(x => x == Group.FrequencyInterval);
                 groupList.RemoveAll(x => x == Group.Voltage10MinuteInterval);
                 groupList.RemoveAll(x => x == Group.VoltageCycle);
-                groupList.RemoveAll(x => x == Group.Wave);
+                groupList.RemoveAll(x => x == Group.WAVE);
                 groupList.RemoveAll(x => x == Group.WaveCycle);
                 groupList.RemoveAll(x => x == Group.Voltage10SecondInterval);
                 groupList.RemoveAll(x => x == Group.Voltage150_180CycleInterval);
@@ -2267,7 +2267,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
 
                                 ChannelTypeEnum channelType;
                                 if (!availableParametersContainer.TryGetChannelType(channelParam.ChannelNumber, out channelType))
-                                    channelType = ChannelTypeEnum.Unknown;
+                                    channelType = ChannelTypeEnum.UNKNOWN;
 
                                 UnitBase newUnitBase;
                                 if (!availableParametersContainer.TryGetChannelUnits(channelParam.ChannelNumber, out newUnitBase))

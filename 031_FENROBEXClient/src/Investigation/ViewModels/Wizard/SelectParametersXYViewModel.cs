@@ -691,7 +691,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             // These event-type groups are left out of the X/Y parameter choices; the same list is
             // filtered in feeder and custom modes.
             list = list.Where(x => !x.Equals(Group.SagSwell) && !x.Equals(Group.PowerFrequency)
-            && !x.Equals(Group.Transients) && !x.Equals(Group.RapidVoltageChanges) && !x.Equals(Group.Impulse) && !x.Equals(Group.Oscillatory) && !x.Equals(Group.InterruptionsMomentary) && !x.Equals(Group.InterruptionsMomentaryEvents));
+            && !x.Equals(Group.TRANSIENTS) && !x.Equals(Group.RapidVoltageChanges) && !x.Equals(Group.Impulse) && !x.Equals(Group.Oscillatory) && !x.Equals(Group.InterruptionsMomentary) && !x.Equals(Group.InterruptionsMomentaryEvents));
 
 
             var arrayList = new List<Group>(list);
@@ -749,7 +749,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             // that call throws when there are no containers.
             var parameter =
                 GetAvailableParametersContainersForCurrentSelectedComponents().First()
-                    .GetSelectedChannelParameter(_selectedParameter.Value, _selectedChannel, _selectedCalculationBase.Value, _selectedQuantity.Value, ChartDisplayType.NONE);
+                    .GetSelectedChannelParameter(_selectedParameter.Value, _selectedChannel, _selectedCalculationBase.Value, _selectedQuantity.Value, ChartDisplayType.None);
 
             if (parameter != null)
             {
@@ -851,7 +851,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 }
             }
             list = list.Where(x => !x.Equals(Group.SagSwell) && !x.Equals(Group.PowerFrequency)
-           && !x.Equals(Group.Transients) && !x.Equals(Group.RapidVoltageChanges) && !x.Equals(Group.Impulse) && !x.Equals(Group.Oscillatory) && !x.Equals(Group.InterruptionsMomentary) && !x.Equals(Group.InterruptionsMomentaryEvents));
+           && !x.Equals(Group.TRANSIENTS) && !x.Equals(Group.RapidVoltageChanges) && !x.Equals(Group.Impulse) && !x.Equals(Group.Oscillatory) && !x.Equals(Group.InterruptionsMomentary) && !x.Equals(Group.InterruptionsMomentaryEvents));
 
 
             var arrayList = new List<Group>(list);
@@ -939,7 +939,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             // Custom group names are compared with the group enum names, so a custom group named
             // after one of these events is hidden too.
             list = list.Where(x => !x.Equals(Group.SagSwell.ToString()) && !x.Equals(Group.PowerFrequency.ToString())
-                 && !x.Equals(Group.Transients.ToString()) && !x.Equals(Group.RapidVoltageChanges.ToString()) && !x.Equals(Group.Impulse.ToString()) && !x.Equals(Group.Oscillatory.ToString()) && !x.Equals(Group.InterruptionsMomentary.ToString()) && !x.Equals(Group.InterruptionsMomentaryEvents.ToString()));
+                 && !x.Equals(Group.TRANSIENTS.ToString()) && !x.Equals(Group.RapidVoltageChanges.ToString()) && !x.Equals(Group.Impulse.ToString()) && !x.Equals(Group.Oscillatory.ToString()) && !x.Equals(Group.InterruptionsMomentary.ToString()) && !x.Equals(Group.InterruptionsMomentaryEvents.ToString()));
 
 
             var arrayList = new List<string>(list);
@@ -1128,7 +1128,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
 
                             if (!availableParamsContainer.TryGetChannelType(_selectedChannel, out chanType))
                             {
-                                chanType = ChannelTypeEnum.NONE;
+                                chanType = ChannelTypeEnum.none;
                             }
 
                             UnitBase customUnits;

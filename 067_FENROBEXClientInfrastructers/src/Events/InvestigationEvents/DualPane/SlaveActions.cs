@@ -16,6 +16,11 @@ namespace FENROBEX.Client.Infrastructers.Events.InvestigationEvents.DualPane
         /// <summary>
         /// Slave view is closed.
         /// </summary>
-        Close
+        Close,
+        // Names the server and other parts use.
+        AddSlave,
+        AddSlaveWizard,
+        OpenSlaveInNewView,
+        CloseSlaveInNewView
     }
 }

@@ -24,6 +24,10 @@ namespace FENROBEX.Client.Infrastructers.Events.InvestigationEvents.TimeRangeMea
         /// <summary>
         /// An user has set current drill in time range. Indicates that inspect time must be set to the certain value.
         /// </summary>
-        SetCurrentTR
+        SetCurrentTR,
+        // Names the server and other parts use.
+        StopMouseOver,
+        StartMouseOver,
+        SelectTimeRange
     }
 }

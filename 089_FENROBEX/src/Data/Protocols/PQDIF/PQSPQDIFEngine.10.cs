@@ -106,7 +106,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 // The time series holds the event start as seconds after the
                                 // observation start. For example, an observation starting at
                                 // 10:00:00 and an event starting at 10:00:05 give 5.0.
-                                timeVector.Add((BaseValue)new FENROBEXValue<double>((startTime - timeStart).TotalSeconds, FENROBEXType.Double));
+                                timeVector.Add((BaseValue)new FENROBEXValue<double>((startTime - timeStart).TotalSeconds, FENROBEXType.REAL8));
                                 SetTimeSeriesInstance(ref OneSeriesInst, timeVector);
                                 seriesInstacesForWrite.Add(OneSeriesInst);
                                 PQDIFOneSeriesDefinition OneSeriesDef1 = new PQDIFOneSeriesDefinition();
@@ -115,10 +115,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 // All other classes keep RMS.
                                 switch (pqEvent.Class)
                                 {
-                                    case EventClass.E30013_Surge_K:
+                                    case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_UMAX:
                                         OneSeriesDef1.QuantityCharacteristicID = new QuantityCharacteristicsTag?(QuantityCharacteristicsTag.ID_QC_RVC_DELTA_UMAX);
                                         break;
-                                    case EventClass.E30014_Surge_Vln:
+                                    case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_USS:
                                         OneSeriesDef1.QuantityCharacteristicID = new QuantityCharacteristicsTag?(QuantityCharacteristicsTag.ID_QC_RVC_DELTA_USS);
                                         break;
                                     default:
@@ -136,7 +136,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 PQDIFOneSeriesInstance OneSeriesInst1 = new PQDIFOneSeriesInstance();
                                 OneSeriesInst1.SeriesValues = new List<BaseValue>()
                                 {
-                                  (BaseValue) new FENROBEXValue<double>((double) pqEvent.Value, FENROBEXType.Double)
+                                  (BaseValue) new FENROBEXValue<double>((double) pqEvent.Value, FENROBEXType.REAL8)
                                 };
                                 OneSeriesInst1.SeriesValuesType = PhysicalDataType.ID_PHYS_TYPE_REAL8;
                                 OneSeriesInst1.SeriesBaseQuantity = double.NaN;
@@ -153,7 +153,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 oneChannelDefinitionList[index1].AddOneSeriesDefinition(OneSeriesDef2);
                                 PQDIFOneSeriesInstance OneSeriesInst2 = new PQDIFOneSeriesInstance();
                                 OneSeriesInst2.SeriesValues = new List<BaseValue>();
-                                OneSeriesInst2.SeriesValues.Add((BaseValue)new FENROBEXValue<double>((pqzDateTime3 - startTime).TotalSeconds, FENROBEXType.Double));
+                                OneSeriesInst2.SeriesValues.Add((BaseValue)new FENROBEXValue<double>((pqzDateTime3 - startTime).TotalSeconds, FENROBEXType.REAL8));
                                 OneSeriesInst2.SeriesValuesType = PhysicalDataType.ID_PHYS_TYPE_REAL8;
                                 OneSeriesInst2.SeriesBaseQuantity = double.NaN;
                                 OneSeriesInst2.SeriesScale = double.NaN;
@@ -165,10 +165,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 // any other class the channel is built here but not added.
                                 switch (eventBase1.Class)
                                 {
-                                    case EventClass.E30000_Sag:
-                                    case EventClass.E30001_Swell:
-                                    case EventClass.E30013_Surge_K:
-                                    case EventClass.E30014_Surge_Vln:
+                                    case EventClass.EVENT_CLASSIFICATION_DIP:
+                                    case EventClass.EVENT_CLASSIFICATION_SWELL:
+                                    case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_UMAX:
+                                    case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_USS:
                                         ObservationRecord.AddChannelInstance(pqdifOneChannelInstance);
                                         DatasourceRecord.ChannelDefinitions.Add(oneChannelDefinitionList[index1]);
                                         break;
@@ -246,7 +246,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 key = measurementParameter2.ChannelNumber;
             if (key != (uint)int.MaxValue)
             {
-                return (double)this._configurationRecord.Configuration.GetConfigurationValue<double>((ConfigurationParameterBase)new ChannelConfiguration(StandardConfigurationEnum.CHN_Nominal, FENROBEXType.Double, key));
+                return (double)this._configurationRecord.Configuration.GetConfigurationValue<double>((ConfigurationParameterBase)new ChannelConfiguration(StandardConfigurationEnum.CHN_Nominal, FENROBEXType.REAL8, key));
             }
             throw new ArgumentException("Channel number not found");
         }
@@ -281,10 +281,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case FENROBEX.Data.Measurements.Enums.Group.Ampl_MAX:
                     case FENROBEX.Data.Measurements.Enums.Group.Ampl_MIN:
                     case FENROBEX.Data.Measurements.Enums.Group.RVC:
-                    case FENROBEX.Data.Measurements.Enums.Group.Flicker:
+                    case FENROBEX.Data.Measurements.Enums.Group.FLICKER:
                     case FENROBEX.Data.Measurements.Enums.Group.THD:
                     case FENROBEX.Data.Measurements.Enums.Group.TIF:
-                    case FENROBEX.Data.Measurements.Enums.Group.K_Factor:
+                    case FENROBEX.Data.Measurements.Enums.Group.KFactor:
                     case FENROBEX.Data.Measurements.Enums.Group.PCC:
                     case FENROBEX.Data.Measurements.Enums.Group.MSV:
                     case FENROBEX.Data.Measurements.Enums.Group.IHarm:
@@ -303,18 +303,18 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         return "ID_QU_VOLTS";
                     case FENROBEX.Data.Measurements.Enums.Group.NeutralCurrent:
                         return "ID_QU_AMPS";
-                    case FENROBEX.Data.Measurements.Enums.Group.Temperature:
+                    case FENROBEX.Data.Measurements.Enums.Group.TEMPERATURE:
                         return "ID_QU_CELCIUS";
                     case FENROBEX.Data.Measurements.Enums.Group.Hz:
-                    case FENROBEX.Data.Measurements.Enums.Group.Freq:
+                    case FENROBEX.Data.Measurements.Enums.Group.FREQ:
                         return "ID_QU_HERTZ";
                     case FENROBEX.Data.Measurements.Enums.Group.FundamentalAngle:
                     case FENROBEX.Data.Measurements.Enums.Group.Angle:
                     case FENROBEX.Data.Measurements.Enums.Group.FundamentalAngleDeviation:
                     case FENROBEX.Data.Measurements.Enums.Group.HarmonicAngle:
                     case FENROBEX.Data.Measurements.Enums.Group.InterHarmonicAngle:
-                    case FENROBEX.Data.Measurements.Enums.Group.PhasorAngle:
-                    case FENROBEX.Data.Measurements.Enums.Group.VoltageAngle:
+                    case FENROBEX.Data.Measurements.Enums.Group.Phasor_Angle:
+                    case FENROBEX.Data.Measurements.Enums.Group.Voltage_Angle:
                     case FENROBEX.Data.Measurements.Enums.Group.CurrentAngle:
                         return "ID_QU_DEGREES";
                     case FENROBEX.Data.Measurements.Enums.Group.FreqDeviation:
@@ -327,7 +327,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case FENROBEX.Data.Measurements.Enums.Group.OverDeviation:
                         return "ID_QU_PERCENT";
                     case FENROBEX.Data.Measurements.Enums.Group.RealPowerP:
-                    case FENROBEX.Data.Measurements.Enums.Group.PhasePower:
+                    case FENROBEX.Data.Measurements.Enums.Group.phasePower:
                     case FENROBEX.Data.Measurements.Enums.Group.InstPower:
                     case FENROBEX.Data.Measurements.Enums.Group.AvgPower:
                     case FENROBEX.Data.Measurements.Enums.Group.DemandPower:
@@ -348,13 +348,13 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         return "ID_QU_PF";
                     case FENROBEX.Data.Measurements.Enums.Group.Impedence:
                         return "ID_QU_OHMS";
-                    case FENROBEX.Data.Measurements.Enums.Group.RawData:
+                    case FENROBEX.Data.Measurements.Enums.Group.RAW_DATA:
                     case FENROBEX.Data.Measurements.Enums.Group.FrequencyBin:
                         // Raw and frequency-bin data take their unit from the channel's unit
                         // string in the configuration. The string must parse as a UnitsEnum and
                         // convert to a quantity unit identifier; otherwise the fallback string is
                         // returned.
-                        FENROBEX.Data.Configurations.ChannelConfiguration configurationParameter = new FENROBEX.Data.Configurations.ChannelConfiguration(StandardConfigurationEnum.CHN_Unit_String, FENROBEX.Data.Configurations.Enums.FENROBEXType.String, ((ChannelMeasurementParameter)measurementParameter).ChannelNumber);
+                        FENROBEX.Data.Configurations.ChannelConfiguration configurationParameter = new FENROBEX.Data.Configurations.ChannelConfiguration(StandardConfigurationEnum.CHN_Unit_String, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING, ((ChannelMeasurementParameter)measurementParameter).ChannelNumber);
                         string result;
                         UnitsEnum parsedEnum;
                         FENROBEX.PQDif.Common.ID.QuantityUnitsID quantityUnitsID;

@@ -52,11 +52,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         return "ID_QC_HRMS";
                     case Group.Unbalance:
                         return "ID_QC_TOTAL_THD";
-                    case Group.THD_Even:
+                    case Group.THDEVEN:
                         return "ID_QC_ODD_THD_RMS";
-                    case Group.THD_Odd:
+                    case Group.THDODD:
                         return "ID_QC_EVEN_THD_RMS";
-                    case Group.K_Factor:
+                    case Group.KFactor:
                         return "ID_QC_CREST_FACTOR";
                     case Group.Crest:
                         return "ID_QC_K_FACTOR";
@@ -77,7 +77,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case Group.Spec_Factor:
                     case Group.Spec_Zero:
                         return "ID_QC_SPECTRA_IGROUP";
-                    case Group.Bin:
+                    case Group.BIN:
                         return "ID_QC_INSTANTANEOUS";
                     case Group.Flicker_Instantaneous:
                         return "ID_QC_UNDERDEVIATION";
@@ -111,7 +111,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         return "ID_QC_Q_FUND";
                     case Group.Power_HarmonicApparent:
                         return "ID_QC_S_FUND";
-                    case Group.Power_HarmonicPF:
+                    case Group.PowerHarmonicPf:
                         return "ID_QC_PF_FUND";
                     case Group.Power_ActivePerHarmonicVoltage:
                         return "ID_QC_P_HARMONIC";
@@ -123,11 +123,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         return "ID_QC_Q_HARMONIC";
                     case Group.Power_PFPerHarmonycVoltage:
                         return "ID_QC_PF_HARMONIC";
-                    case Group.Energy_P:
+                    case Group.ENERGY_P:
                         return "ID_QC_P_IVL_INTG_POS";
-                    case Group.Energy_Q:
+                    case Group.ENERGY_Q:
                         return "ID_QC_Q_IVL_INTG_POS";
-                    case Group.Energy_S:
+                    case Group.ENERGY_S:
                         return "ID_QC_S_IVL_INTG";
                     case Group.Power_EnergyPowerAbsorbed:
                         return "ID_QC_P_IVL_INTG_NEG";
@@ -174,11 +174,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 switch (group)
                 {
                     case FENROBEX.Data.Measurements.Enums.Group.Regular:
-                    case FENROBEX.Data.Measurements.Enums.Group.TotalRMS:
+                    case FENROBEX.Data.Measurements.Enums.Group.TOTALRMS:
                     case FENROBEX.Data.Measurements.Enums.Group.Statistical_Supply:
-                    case FENROBEX.Data.Measurements.Enums.Group.THD_Even:
-                    case FENROBEX.Data.Measurements.Enums.Group.THD_Odd:
-                    case FENROBEX.Data.Measurements.Enums.Group.K_Factor:
+                    case FENROBEX.Data.Measurements.Enums.Group.THDEVEN:
+                    case FENROBEX.Data.Measurements.Enums.Group.THDODD:
+                    case FENROBEX.Data.Measurements.Enums.Group.KFactor:
                     case FENROBEX.Data.Measurements.Enums.Group.Crest:
                     case FENROBEX.Data.Measurements.Enums.Group.THD_Transposed:
                     case FENROBEX.Data.Measurements.Enums.Group.Unbalance:
@@ -191,7 +191,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case FENROBEX.Data.Measurements.Enums.Group.Spec_DPP:
                     case FENROBEX.Data.Measurements.Enums.Group.Spec_PP_H:
                     case FENROBEX.Data.Measurements.Enums.Group.HarmonicPercentege:
-                    case FENROBEX.Data.Measurements.Enums.Group.Bin:
+                    case FENROBEX.Data.Measurements.Enums.Group.BIN:
                     case FENROBEX.Data.Measurements.Enums.Group.Bin_Distress:
                     case FENROBEX.Data.Measurements.Enums.Group.Flicker_Instantaneous:
                     case FENROBEX.Data.Measurements.Enums.Group.Flicker_InstantaneousAVG:
@@ -236,7 +236,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case FENROBEX.Data.Measurements.Enums.Group.Power_HarmonicActive:
                     case FENROBEX.Data.Measurements.Enums.Group.Power_HarmonicReactive:
                     case FENROBEX.Data.Measurements.Enums.Group.Power_HarmonicApparent:
-                    case FENROBEX.Data.Measurements.Enums.Group.Power_HarmonicPF:
+                    case FENROBEX.Data.Measurements.Enums.Group.PowerHarmonicPf:
                     case FENROBEX.Data.Measurements.Enums.Group.Power_ActivePerHarmonicVoltage:
                     case FENROBEX.Data.Measurements.Enums.Group.Power_ReactivtPerHarmonicVoltage:
                     case FENROBEX.Data.Measurements.Enums.Group.Power_ActivePerHarmonicCurrent:
@@ -247,9 +247,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case FENROBEX.Data.Measurements.Enums.Group.Power_Active_Per_Harmonic_Voltage:
                     case FENROBEX.Data.Measurements.Enums.Group.Power_Reactive_Per_Harmonic_Voltage:
                         return "ID_QM_POWER";
-                    case Group.Energy_P:
-                    case Group.Energy_Q:
-                    case Group.Energy_S:
+                    case Group.ENERGY_P:
+                    case Group.ENERGY_Q:
+                    case Group.ENERGY_S:
                     case Group.Power_EnergyPowerAbsorbed:
                     case Group.Power_EnergyReactiveAbsorbed:
                         return "ID_QM_ENERGY";
@@ -303,14 +303,14 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case PhaseMeasurementEnum.V1:
                     case PhaseMeasurementEnum.V2:
                     case PhaseMeasurementEnum.V3:
-                    case PhaseMeasurementEnum.VN:
-                    case PhaseMeasurementEnum.V1N:
-                    case PhaseMeasurementEnum.V2N:
-                    case PhaseMeasurementEnum.V3N:
-                    case PhaseMeasurementEnum.V12:
-                    case PhaseMeasurementEnum.V23:
-                    case PhaseMeasurementEnum.V31:
-                    case PhaseMeasurementEnum.VTotal:
+                    case PhaseMeasurementEnum.UVN:
+                    case PhaseMeasurementEnum.UV1N:
+                    case PhaseMeasurementEnum.UV2N:
+                    case PhaseMeasurementEnum.UV3N:
+                    case PhaseMeasurementEnum.UV12:
+                    case PhaseMeasurementEnum.UV23:
+                    case PhaseMeasurementEnum.UV31:
+                    case PhaseMeasurementEnum.UV123:
                     case PhaseMeasurementEnum.V1Aux:
                     case PhaseMeasurementEnum.V2Aux:
                     case PhaseMeasurementEnum.V3Aux:
@@ -324,13 +324,13 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case PhaseMeasurementEnum.I2:
                     case PhaseMeasurementEnum.I3:
                     case PhaseMeasurementEnum.IN:
-                    case PhaseMeasurementEnum.IG:
-                    case PhaseMeasurementEnum.I12:
-                    case PhaseMeasurementEnum.I23:
-                    case PhaseMeasurementEnum.I31:
-                    case PhaseMeasurementEnum.INCalc:
+                    case PhaseMeasurementEnum.I_G:
+                    case PhaseMeasurementEnum.UI12:
+                    case PhaseMeasurementEnum.UI23:
+                    case PhaseMeasurementEnum.UI31:
+                    case PhaseMeasurementEnum.INCALC:
                     case PhaseMeasurementEnum.IGCalc:
-                    case PhaseMeasurementEnum.ITotal:
+                    case PhaseMeasurementEnum.UI123:
                         return false;
                     default:
                         return null;
@@ -355,52 +355,52 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 switch (phase)
                 {
                     case PhaseMeasurementEnum.V1:
-                    case PhaseMeasurementEnum.V1N:
+                    case PhaseMeasurementEnum.UV1N:
                     case PhaseMeasurementEnum.I1:
-                    case PhaseMeasurementEnum.P1:
+                    case PhaseMeasurementEnum.UP1:
                     case PhaseMeasurementEnum.V1Aux:
                         return "ID_PHASE_AN";
                     case PhaseMeasurementEnum.V2:
-                    case PhaseMeasurementEnum.V2N:
+                    case PhaseMeasurementEnum.UV2N:
                     case PhaseMeasurementEnum.I2:
-                    case PhaseMeasurementEnum.P2:
+                    case PhaseMeasurementEnum.UP2:
                     case PhaseMeasurementEnum.V2Aux:
                         return "ID_PHASE_BN";
                     case PhaseMeasurementEnum.V3:
-                    case PhaseMeasurementEnum.V3N:
+                    case PhaseMeasurementEnum.UV3N:
                     case PhaseMeasurementEnum.I3:
-                    case PhaseMeasurementEnum.P3:
+                    case PhaseMeasurementEnum.UP3:
                     case PhaseMeasurementEnum.V3Aux:
                         return "ID_PHASE_CN";
                     // Neutral and ground channels, both measured and calculated, collapse into the
                     // single NG phase.
-                    case PhaseMeasurementEnum.VN:
+                    case PhaseMeasurementEnum.UVN:
                     case PhaseMeasurementEnum.IN:
-                    case PhaseMeasurementEnum.IG:
-                    case PhaseMeasurementEnum.INCalc:
+                    case PhaseMeasurementEnum.I_G:
+                    case PhaseMeasurementEnum.INCALC:
                     case PhaseMeasurementEnum.IGCalc:
                     case PhaseMeasurementEnum.PN:
                     case PhaseMeasurementEnum.VNAux:
                     case PhaseMeasurementEnum.Ground:
                         return "ID_PHASE_NG";
-                    case PhaseMeasurementEnum.V12:
-                    case PhaseMeasurementEnum.I12:
-                    case PhaseMeasurementEnum.P12:
+                    case PhaseMeasurementEnum.UV12:
+                    case PhaseMeasurementEnum.UI12:
+                    case PhaseMeasurementEnum.UP12:
                     case PhaseMeasurementEnum.V12Aux:
                         return "ID_PHASE_AB";
-                    case PhaseMeasurementEnum.V23:
-                    case PhaseMeasurementEnum.I23:
-                    case PhaseMeasurementEnum.P23:
+                    case PhaseMeasurementEnum.UV23:
+                    case PhaseMeasurementEnum.UI23:
+                    case PhaseMeasurementEnum.UP23:
                     case PhaseMeasurementEnum.V23Aux:
                         return "ID_PHASE_BC";
-                    case PhaseMeasurementEnum.V31:
-                    case PhaseMeasurementEnum.I31:
-                    case PhaseMeasurementEnum.P31:
+                    case PhaseMeasurementEnum.UV31:
+                    case PhaseMeasurementEnum.UI31:
+                    case PhaseMeasurementEnum.UP31:
                     case PhaseMeasurementEnum.V31Aux:
                         return "ID_PHASE_CA";
-                    case PhaseMeasurementEnum.VTotal:
-                    case PhaseMeasurementEnum.ITotal:
-                    case PhaseMeasurementEnum.PTotal:
+                    case PhaseMeasurementEnum.UV123:
+                    case PhaseMeasurementEnum.UI123:
+                    case PhaseMeasurementEnum.UP123:
                     case PhaseMeasurementEnum.VAuxTotal:
                         return "ID_PHASE_TOTAL";
                     default:
@@ -540,7 +540,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             {
                 // Multiplying period by i, instead of adding period each time, keeps rounding
                 // error from building up along long vectors.
-                FENROBEXValue<double> time = new FENROBEXValue<double>(period * i, FENROBEXType.DOUBLE);
+                FENROBEXValue<double> time = new FENROBEXValue<double>(period * i, FENROBEXType.REAL8);
                 timevalues.Add(time);
             }
 
@@ -663,31 +663,31 @@ namespace FENROBEX.Data.Protocols.PQDIF
         {
             // Every setting is keyed by physicalChannelNumber, so calling this twice with the same
             // number adds duplicate keys to the container.
-            var physChNumConf = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelNumber, FENROBEXType.UINT16, physicalChannelNumber);
+            var physChNumConf = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelNumber, FENROBEXType.UINT2, physicalChannelNumber);
             // The channel number is cast to UInt16. A number above 65535 keeps only its low 16
             // bits in the stored value, while the configuration key still holds the full uint.
-            var physChNumValue = new FENROBEXValue<UInt16>((UInt16)physicalChannelNumber, FENROBEXType.UINT16);
+            var physChNumValue = new FENROBEXValue<UInt16>((UInt16)physicalChannelNumber, FENROBEXType.UINT2);
             configurationContianer.Add(physChNumConf, physChNumValue);
 
-            var physTypeConf = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelType, FENROBEXType.BYTE, physicalChannelNumber);
+            var physTypeConf = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelType, FENROBEXType.UINT1, physicalChannelNumber);
             // The channel type enum is stored as a single byte, so its underlying value must fit
             // in 0 to 255.
-            var physTypeValue = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.BYTE);
+            var physTypeValue = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.UINT1);
             configurationContianer.Add(physTypeConf, physTypeValue);
 
-            var physDAChNumConf = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelAssociatedDAChNumber, FENROBEXType.BYTE, physicalChannelNumber);
+            var physDAChNumConf = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelAssociatedDAChNumber, FENROBEXType.UINT1, physicalChannelNumber);
             // The associated DA channel number is always written as 0.
-            var physDAChNumValue = new FENROBEXValue<byte>(0, FENROBEXType.BYTE);
+            var physDAChNumValue = new FENROBEXValue<byte>(0, FENROBEXType.UINT1);
             configurationContianer.Add(physDAChNumConf, physDAChNumValue);
 
-            var physMutliFactorConf = new ChannelConfiguration(StandardConfigurationEnum.FolrmFactors_Multiplier, FENROBEXType.FLOAT, physicalChannelNumber);
-            var physMutliFactorValue = new FENROBEXValue<float>(multFactor, FENROBEXType.FLOAT);
+            var physMutliFactorConf = new ChannelConfiguration(StandardConfigurationEnum.FolrmFactors_Multiplier, FENROBEXType.REAL4, physicalChannelNumber);
+            var physMutliFactorValue = new FENROBEXValue<float>(multFactor, FENROBEXType.REAL4);
             // The multiplier comes from the caller, and the offset is always 0, so a stored sample
             // maps to sample * multFactor.
             configurationContianer.Add(physMutliFactorConf, physMutliFactorValue);
 
-            var physOffSetFactorConf = new ChannelConfiguration(StandardConfigurationEnum.FolrmFactors_Offset, FENROBEXType.FLOAT, physicalChannelNumber);
-            var physoffsetLValue = new FENROBEXValue<float>(0.0F, FENROBEXType.FLOAT);
+            var physOffSetFactorConf = new ChannelConfiguration(StandardConfigurationEnum.FolrmFactors_Offset, FENROBEXType.REAL4, physicalChannelNumber);
+            var physoffsetLValue = new FENROBEXValue<float>(0.0F, FENROBEXType.REAL4);
             configurationContianer.Add(physOffSetFactorConf, physoffsetLValue);
         }
 

@@ -23,70 +23,70 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                                             , double channelNominal)
         {
             ChannelConfiguration cv_channelConfigurationCommon_channelInUse = new ChannelConfiguration(StandardConfigurationEnum.ChannelInUse
-                                                                                                        , FENROBEXType.Boolean
+                                                                                                        , FENROBEXType.BOOL
                                                                                                         , virtualChannelNumber);
-            FENROBEXValue<bool> v_channelValue_channelInUse = new FENROBEXValue<bool>(true, FENROBEXType.Boolean);
+            FENROBEXValue<bool> v_channelValue_channelInUse = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
 
             configurationContianer.Add(cv_channelConfigurationCommon_channelInUse, v_channelValue_channelInUse);
 
             //////////////////////////////////////////
 
             ChannelConfiguration cv_channelConfiguration_physicalChannelType = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelTag  //269
-                                                                                                        , FENROBEXType.Byte
+                                                                                                        , FENROBEXType.UINT1
                                                                                                         , virtualChannelNumber);
-            FENROBEXValue<byte> v_channelValue_physicalChannelType = new FENROBEXValue<byte>((byte)channelTag, FENROBEXType.Byte);
+            FENROBEXValue<byte> v_channelValue_physicalChannelType = new FENROBEXValue<byte>((byte)channelTag, FENROBEXType.UINT1);
 
             configurationContianer.Add(cv_channelConfiguration_physicalChannelType, v_channelValue_physicalChannelType);
 
             //////////////////////////////////////////
 
             ChannelConfiguration cv_channelConfiguration_physicalChannelName = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelName  //359
-                                                                                                        , FENROBEXType.String
+                                                                                                        , FENROBEXType.STRING
                                                                                                         , virtualChannelNumber);
-            FENROBEXValue<string>  v_channelValue_physicalChannelName = new FENROBEXValue<string>(channelTag.ToString(), FENROBEXType.String);
+            FENROBEXValue<string>  v_channelValue_physicalChannelName = new FENROBEXValue<string>(channelTag.ToString(), FENROBEXType.STRING);
 
             configurationContianer.Add(cv_channelConfiguration_physicalChannelName, v_channelValue_physicalChannelName);
 
             //////////////////////////////////////////
 
             ChannelConfiguration cv_channelConfiguration_channelNominalValue = new ChannelConfiguration(StandardConfigurationEnum.ChannelNominalValue  //271
-                                                                                                        , FENROBEXType.Double
+                                                                                                        , FENROBEXType.REAL8
                                                                                                         , virtualChannelNumber);
-            FENROBEXValue<double> v_channelValue_channelNominalValue = new FENROBEXValue<double>(channelNominal, FENROBEXType.Double);
+            FENROBEXValue<double> v_channelValue_channelNominalValue = new FENROBEXValue<double>(channelNominal, FENROBEXType.REAL8);
 
             configurationContianer.Add(cv_channelConfiguration_channelNominalValue, v_channelValue_channelNominalValue);
 
             ///////////////////////////////////////// COMMONS                      
 
             ChannelConfiguration cv_channelConfiguration_gainValueAppliedToChannel = new ChannelConfiguration(StandardConfigurationEnum.GainValueAppliedToChannelData  //267
-                                                                                                        , FENROBEXType.UInt32
+                                                                                                        , FENROBEXType.UINT4
                                                                                                         , virtualChannelNumber);
             // Gain value and gain units are both fixed at 1, so channel data is written without
             // extra gain.
-            FENROBEXValue<UInt32> v_channelValue_gainValueAppliedToChannel = new FENROBEXValue<UInt32>(1, FENROBEXType.UInt32);
+            FENROBEXValue<UInt32> v_channelValue_gainValueAppliedToChannel = new FENROBEXValue<UInt32>(1, FENROBEXType.UINT4);
 
             configurationContianer.Add(cv_channelConfiguration_gainValueAppliedToChannel, v_channelValue_gainValueAppliedToChannel);
 
             ChannelConfiguration cv_channelConfiguration_gainUnitsAppliedToChannel = new ChannelConfiguration(StandardConfigurationEnum.GainUnitsAppliedToChannelData  //268
-                                                                                                        , FENROBEXType.UInt32
+                                                                                                        , FENROBEXType.UINT4
                                                                                                         , virtualChannelNumber);
-            FENROBEXValue<UInt32> v_channelValue_gainUnitsAppliedToChannel = new FENROBEXValue<UInt32>(1, FENROBEXType.UInt32);
+            FENROBEXValue<UInt32> v_channelValue_gainUnitsAppliedToChannel = new FENROBEXValue<UInt32>(1, FENROBEXType.UINT4);
 
             configurationContianer.Add(cv_channelConfiguration_gainUnitsAppliedToChannel, v_channelValue_gainUnitsAppliedToChannel);
 
             ChannelConfiguration cv_channelConfiguration_quantityMeasured = new ChannelConfiguration(StandardConfigurationEnum.QuantityMeasured  //276
-                                                                                                        , FENROBEXType.Byte
+                                                                                                        , FENROBEXType.UINT1
                                                                                                         , virtualChannelNumber);
-            FENROBEXValue<byte> v_channelValue_quantityMeasured = new FENROBEXValue<byte>(0x03, FENROBEXType.Byte);
+            FENROBEXValue<byte> v_channelValue_quantityMeasured = new FENROBEXValue<byte>(0x03, FENROBEXType.UINT1);
 
             configurationContianer.Add(cv_channelConfiguration_quantityMeasured, v_channelValue_quantityMeasured);
 
             ChannelConfiguration cv_channelConfiguration_phase = new ChannelConfiguration(StandardConfigurationEnum.Phase  //270
-                                                                                                        , FENROBEXType.Byte
+                                                                                                        , FENROBEXType.UINT1
                                                                                                         , virtualChannelNumber);
             // The phase entry reuses the channel type's numeric value, so ChannelTypeEnum values
             // must fit in a byte.
-            FENROBEXValue<byte> v_channelValue_phase = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.Byte);
+            FENROBEXValue<byte> v_channelValue_phase = new FENROBEXValue<byte>((byte)channelType, FENROBEXType.UINT1);
 
             configurationContianer.Add(cv_channelConfiguration_phase, v_channelValue_phase);
         }
@@ -100,13 +100,13 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                             , UInt32 virtualChannelNumber)
         {
             ChannelConfiguration cv_channelConfiguration_physicalChannelNumberAssociatedWithChannel = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelNumberAssociatedWithChannel
-                                                                                                            , FENROBEXType.UInt32
+                                                                                                            , FENROBEXType.UINT4
                                                                                                             , virtualChannelNumber);
             ChannelConfiguration cv_channelConfiguration_scalingFactorForIdealRangeToNominalRange = new ChannelConfiguration(StandardConfigurationEnum.ScalingFactorForIdealRangeToNominalRange
-                                                                                                            , FENROBEXType.Float
+                                                                                                            , FENROBEXType.REAL4
                                                                                                             , virtualChannelNumber);
-            FENROBEXValue<UInt32> v_channelValue_physicalChannelNumberAssociatedWithChannel = new FENROBEXValue<UInt32>(physicalChannelNumber, FENROBEXType.UInt32);
-            FENROBEXValue<float> v_channelValue_scalingFactorForIdealRangeToNominalRange = new FENROBEXValue<float>((float)1, FENROBEXType.Float);
+            FENROBEXValue<UInt32> v_channelValue_physicalChannelNumberAssociatedWithChannel = new FENROBEXValue<UInt32>(physicalChannelNumber, FENROBEXType.UINT4);
+            FENROBEXValue<float> v_channelValue_scalingFactorForIdealRangeToNominalRange = new FENROBEXValue<float>((float)1, FENROBEXType.REAL4);
 
             configurationContianer.Add(cv_channelConfiguration_physicalChannelNumberAssociatedWithChannel, v_channelValue_physicalChannelNumberAssociatedWithChannel);
             configurationContianer.Add(cv_channelConfiguration_scalingFactorForIdealRangeToNominalRange, v_channelValue_scalingFactorForIdealRangeToNominalRange);
@@ -119,58 +119,58 @@ namespace FENROBEX.Data.Protocols.PQDIF
         {
             //277
             ChannelConfiguration cv_channelConfiguration_quantityUnits = new ChannelConfiguration(StandardConfigurationEnum.QuantityUnits
-                                                                                                        , FENROBEXType.Byte
+                                                                                                        , FENROBEXType.UINT1
                                                                                                         , FREQUENCY_CHANNEL);
-            FENROBEXValue<byte> v_channelValue_quantityUnits = new FENROBEXValue<byte>(0x04, FENROBEXType.Byte);
+            FENROBEXValue<byte> v_channelValue_quantityUnits = new FENROBEXValue<byte>(0x04, FENROBEXType.UINT1);
 
             configurationContainer.Add(cv_channelConfiguration_quantityUnits, v_channelValue_quantityUnits);
 
             //265
             ChannelConfiguration cv_channelConfigurationCommon_channelInUse = new ChannelConfiguration(StandardConfigurationEnum.ChannelInUse
-                                                                                                        , FENROBEXType.Boolean
+                                                                                                        , FENROBEXType.BOOL
                                                                                                         , FREQUENCY_CHANNEL);
-            FENROBEXValue<bool> v_channelValue_channelInUse = new FENROBEXValue<bool>(true, FENROBEXType.Boolean);
+            FENROBEXValue<bool> v_channelValue_channelInUse = new FENROBEXValue<bool>(true, FENROBEXType.BOOL);
 
             configurationContainer.Add(cv_channelConfigurationCommon_channelInUse, v_channelValue_channelInUse);
 
             //269
             ChannelConfiguration cv_channelConfiguration_physicalChannelType = new ChannelConfiguration(StandardConfigurationEnum.PhysicalChannelTag  //269
-                                                                                                        , FENROBEXType.Byte
+                                                                                                        , FENROBEXType.UINT1
                                                                                                         , FREQUENCY_CHANNEL);
-            FENROBEXValue<byte> v_channelValue_physicalChannelType = new FENROBEXValue<byte>((byte)TagConfigEnum.Frequency, FENROBEXType.Byte);
+            FENROBEXValue<byte> v_channelValue_physicalChannelType = new FENROBEXValue<byte>((byte)TagConfigEnum.FREQUENCY, FENROBEXType.UINT1);
 
             configurationContainer.Add(cv_channelConfiguration_physicalChannelType, v_channelValue_physicalChannelType);
 
             //281
             StandardConfiguration cv_channelConfiguration_channelNominalValue = new StandardConfiguration(StandardConfigurationEnum.NominalValue
-                                                                                                        , FENROBEXType.Double);
-            FENROBEXValue<double> v_channelValue_channelNominalValue = new FENROBEXValue<double>(frequencyNominal, FENROBEXType.Double);
+                                                                                                        , FENROBEXType.REAL8);
+            FENROBEXValue<double> v_channelValue_channelNominalValue = new FENROBEXValue<double>(frequencyNominal, FENROBEXType.REAL8);
 
             configurationContainer.Add(cv_channelConfiguration_channelNominalValue, v_channelValue_channelNominalValue);
 
             //276
             ChannelConfiguration cv_channelConfiguration_quantityMeasured = new ChannelConfiguration(StandardConfigurationEnum.QuantityMeasured  //276
-                                                                                                        , FENROBEXType.Byte
+                                                                                                        , FENROBEXType.UINT1
                                                                                                         , FREQUENCY_CHANNEL);
-            FENROBEXValue<byte> v_channelValue_quantityMeasured = new FENROBEXValue<byte>(0x03, FENROBEXType.Byte);
+            FENROBEXValue<byte> v_channelValue_quantityMeasured = new FENROBEXValue<byte>(0x03, FENROBEXType.UINT1);
 
             configurationContainer.Add(cv_channelConfiguration_quantityMeasured, v_channelValue_quantityMeasured);
 
             //270
             ChannelConfiguration cv_channelConfiguration_phase = new ChannelConfiguration(StandardConfigurationEnum.Phase  //270
-                                                                                                        , FENROBEXType.Byte
+                                                                                                        , FENROBEXType.UINT1
                                                                                                         , FREQUENCY_CHANNEL);
             // The frequency channel uses the Freq type in the phase slot, in the same way as the
             // virtual channels.
-            FENROBEXValue<byte> v_channelValue_phase = new FENROBEXValue<byte>((byte)ChannelTypeEnum.Freq, FENROBEXType.Byte);
+            FENROBEXValue<byte> v_channelValue_phase = new FENROBEXValue<byte>((byte)ChannelTypeEnum.Freq, FENROBEXType.UINT1);
 
             configurationContainer.Add(cv_channelConfiguration_phase, v_channelValue_phase);
 
             //282
             ChannelConfiguration cv_channelConfiguration_frequencyReferenceChannel = new ChannelConfiguration(StandardConfigurationEnum.FrequencyReferenceChannel
-                                                                                                        , FENROBEXType.UInt16
+                                                                                                        , FENROBEXType.UINT2
                                                                                                         , FREQUENCY_CHANNEL);
-            FENROBEXValue<UInt16> v_channelValue_frequencyReferenceChannel = new FENROBEXValue<UInt16>(192, FENROBEXType.UInt16);
+            FENROBEXValue<UInt16> v_channelValue_frequencyReferenceChannel = new FENROBEXValue<UInt16>(192, FENROBEXType.UINT2);
 
             configurationContainer.Add(cv_channelConfiguration_frequencyReferenceChannel, v_channelValue_frequencyReferenceChannel);
         }

@@ -47,44 +47,44 @@ namespace FENROBEX.Data.Protocols.PQDIF
 				case PhaseID.ID_PHASE_AN:
 					physicalChannelNumber.Add(33u);
 					virtualChannelNumber.Add(1u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UAn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V1N);
 					return true;
 				case PhaseID.ID_PHASE_BN:
 					physicalChannelNumber.Add(34u);
 					virtualChannelNumber.Add(2u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UBn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V2N);
 					return true;
 				case PhaseID.ID_PHASE_CN:
 					physicalChannelNumber.Add(35u);
 					virtualChannelNumber.Add(3u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UCn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V3N);
 					return true;
 				case PhaseID.ID_PHASE_AB:
 					physicalChannelNumber.Add(44u);
 					virtualChannelNumber.Add(12u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UAb);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V12);
 					return true;
 				case PhaseID.ID_PHASE_BC:
 					physicalChannelNumber.Add(45u);
 					virtualChannelNumber.Add(13u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UBc);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V23);
 					return true;
 				case PhaseID.ID_PHASE_CA:
 					physicalChannelNumber.Add(46u);
 					virtualChannelNumber.Add(14u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UCa);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V31);
 					return true;
 				case PhaseID.ID_PHASE_NG:
 					physicalChannelNumber.Add(36u);
 					virtualChannelNumber.Add(4u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UNg);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.VN);
 					return true;
 				default:
 					return false;
@@ -99,44 +99,44 @@ namespace FENROBEX.Data.Protocols.PQDIF
 				case PhaseID.ID_PHASE_AN:
 					physicalChannelNumber.Add(37u);
 					virtualChannelNumber.Add(5u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.IAn);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I1);
 					return true;
 				case PhaseID.ID_PHASE_BN:
 					physicalChannelNumber.Add(38u);
 					virtualChannelNumber.Add(6u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.IBn);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I2);
 					return true;
 				case PhaseID.ID_PHASE_CN:
 					physicalChannelNumber.Add(39u);
 					virtualChannelNumber.Add(7u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.ICn);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I3);
 					return true;
 				case PhaseID.ID_PHASE_AB:
 					physicalChannelNumber.Add(200u);
 					virtualChannelNumber.Add(15u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.IAb);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I12);
 					return true;
 				case PhaseID.ID_PHASE_BC:
 					physicalChannelNumber.Add(201u);
 					virtualChannelNumber.Add(16u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.IBc);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I23);
 					return true;
 				case PhaseID.ID_PHASE_CA:
 					physicalChannelNumber.Add(202u);
 					virtualChannelNumber.Add(17u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.ICa);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I31);
 					return true;
 				case PhaseID.ID_PHASE_NG:
 					physicalChannelNumber.Add(203u);
 					virtualChannelNumber.Add(8u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.INg);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.IN);
 					return true;
 				default:
 					return false;
@@ -152,72 +152,72 @@ namespace FENROBEX.Data.Protocols.PQDIF
 				case PhaseID.ID_PHASE_AN:
 					physicalChannelNumber.Add(33u);
 					virtualChannelNumber.Add(1u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UAn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V1N);
 					physicalChannelNumber.Add(37u);
 					virtualChannelNumber.Add(5u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.IAn);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I1);
 					return true;
 				case PhaseID.ID_PHASE_BN:
 					physicalChannelNumber.Add(34u);
 					virtualChannelNumber.Add(2u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UBn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V2N);
 					physicalChannelNumber.Add(38u);
 					virtualChannelNumber.Add(6u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.IBn);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I2);
 					return true;
 				case PhaseID.ID_PHASE_CN:
 					physicalChannelNumber.Add(35u);
 					virtualChannelNumber.Add(3u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UCn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V3N);
 					physicalChannelNumber.Add(39u);
 					virtualChannelNumber.Add(7u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.ICn);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I3);
 					return true;
 				case PhaseID.ID_PHASE_AB:
 					physicalChannelNumber.Add(44u);
 					virtualChannelNumber.Add(12u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UAb);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V12);
 					physicalChannelNumber.Add(200u);
 					virtualChannelNumber.Add(15u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.IAb);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I12);
 					return true;
 				case PhaseID.ID_PHASE_BC:
 					physicalChannelNumber.Add(45u);
 					virtualChannelNumber.Add(13u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UBc);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V23);
 					physicalChannelNumber.Add(201u);
 					virtualChannelNumber.Add(16u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.IBc);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I23);
 					return true;
 				case PhaseID.ID_PHASE_CA:
 					physicalChannelNumber.Add(46u);
 					virtualChannelNumber.Add(14u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UCa);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V31);
 					physicalChannelNumber.Add(202u);
 					virtualChannelNumber.Add(17u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.ICa);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.I31);
 					return true;
 				case PhaseID.ID_PHASE_NG:
 					physicalChannelNumber.Add(36u);
 					virtualChannelNumber.Add(4u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UNg);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.VN);
 					physicalChannelNumber.Add(203u);
 					virtualChannelNumber.Add(8u);
-					channelType.Add(ChannelTypeEnum.GeneralCurrent);
-					tag.Add(TagConfigEnum.INg);
+					channelType.Add(ChannelTypeEnum.ElectricalCurrent);
+					tag.Add(TagConfigEnum.IN);
 					return true;
 				default:
 					return false;
@@ -242,44 +242,44 @@ namespace FENROBEX.Data.Protocols.PQDIF
 				case PhaseID.ID_PHASE_AN:
 					physicalChannelNumber.Add(33u);
 					virtualChannelNumber.Add(1u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UAn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V1N);
 					return true;
 				case PhaseID.ID_PHASE_BN:
 					physicalChannelNumber.Add(34u);
 					virtualChannelNumber.Add(2u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UBn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V2N);
 					return true;
 				case PhaseID.ID_PHASE_CN:
 					physicalChannelNumber.Add(35u);
 					virtualChannelNumber.Add(3u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UCn);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V3N);
 					return true;
 				case PhaseID.ID_PHASE_AB:
 					physicalChannelNumber.Add(44u);
 					virtualChannelNumber.Add(12u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UAb);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V12);
 					return true;
 				case PhaseID.ID_PHASE_BC:
 					physicalChannelNumber.Add(45u);
 					virtualChannelNumber.Add(13u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UBc);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V23);
 					return true;
 				case PhaseID.ID_PHASE_CA:
 					physicalChannelNumber.Add(46u);
 					virtualChannelNumber.Add(14u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UCa);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.V31);
 					return true;
 				case PhaseID.ID_PHASE_NG:
 					physicalChannelNumber.Add(36u);
 					virtualChannelNumber.Add(4u);
-					channelType.Add(ChannelTypeEnum.PhaseVoltage);
-					tag.Add(TagConfigEnum.UNg);
+					channelType.Add(ChannelTypeEnum.ElectricalVoltage);
+					tag.Add(TagConfigEnum.VN);
 					return true;
 				default:
 					return false;
@@ -297,8 +297,8 @@ namespace FENROBEX.Data.Protocols.PQDIF
 		/// </summary>
 		private void ChangeTopology(ConfigurationParameterAndValueContainer configurationContianer, bool useTopology, TopologyEnum topology, ref PQDifRecordInfo recordInfo)
 		{
-			ChannelConfiguration channelConfiguration = new ChannelConfiguration(StandardConfigurationEnum.Connection, FENROBEXType.UIntEnum, 1u);
-			ChannelConfiguration channelConfiguration2 = new ChannelConfiguration(StandardConfigurationEnum.Connection, FENROBEXType.UIntEnum, 12u);
+			ChannelConfiguration channelConfiguration = new ChannelConfiguration(StandardConfigurationEnum.CONNECTION, FENROBEXType.UIntEnum, 1u);
+			ChannelConfiguration channelConfiguration2 = new ChannelConfiguration(StandardConfigurationEnum.CONNECTION, FENROBEXType.UIntEnum, 12u);
 			if (useTopology)
 			{
 				ReplaceTopologyForConfigurations(configurationContianer, topology, 1u);
@@ -306,7 +306,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 			// Applies only when there is a connection configuration for 12 but none for 1.
 			if (!configurationContianer.Contains(channelConfiguration) && configurationContianer.Contains(channelConfiguration2))
 			{
-				ReplaceTopologyForConfigurations(configurationContianer, TopologyEnum._3ELEMENT_DELTA, 2u);
+				ReplaceTopologyForConfigurations(configurationContianer, TopologyEnum.DELTA, 2u);
 				this.ReplaceFeeders(ref recordInfo);
 			}
 		}
@@ -384,7 +384,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 		{
 			// The topology is stored as a byte, so TopologyEnum values must fit in 0–255.
 			FENROBEXValue<byte> configurationValue = new FENROBEXValue<byte>((byte)topology, FENROBEXType.UIntEnum);
-			FENROBEXValue<uint> configurationValue2 = new FENROBEXValue<uint>(feederNumber, FENROBEXType.UInt);
+			FENROBEXValue<uint> configurationValue2 = new FENROBEXValue<uint>(feederNumber, FENROBEXType.UINT4);
 			foreach (ConfigurationParameterBase item in configurationContianer.GetAllConfigurationsParameter())
 			{
 				StandardConfiguration standardConfiguration = item as StandardConfiguration;
@@ -409,21 +409,21 @@ namespace FENROBEX.Data.Protocols.PQDIF
 			switch (pqdifTopology)
 			{
 			case PQDIFTopologyEnum.ID_SINGLE_PHASE:
-				return TopologyEnum.SINGLE_PHASE_LINE_TO_NEUTRAL;
+				return TopologyEnum.SINGLE_LN;
 			case PQDIFTopologyEnum.ID_2ELEMENT_DELTA:
 				return TopologyEnum._2ELEMENT_DELTA;
 			case PQDIFTopologyEnum.ID_2_5ELEMENT_WYE:
 			case PQDIFTopologyEnum.ID_3ELMENT_WYE:
-				return TopologyEnum.THREE_PHASE_WYE_WITH_NEUTRAL;
+				return TopologyEnum.WYE;
 			case PQDIFTopologyEnum.ID_3ELEMENT_DELTA:
-				return TopologyEnum._3ELEMENT_DELTA;
+				return TopologyEnum.DELTA;
 			case PQDIFTopologyEnum.ID_SPLIT_PHASE:
-				return TopologyEnum.SPLIT_PHASE;
+				return TopologyEnum.SplitPhase;
 			case PQDIFTopologyEnum.ID_2ELEMENT_2PHASE:
 				return TopologyEnum._2ELEMENT_DELTA;
 			// When no topology is given, wye with neutral is assumed.
 			case PQDIFTopologyEnum.None:
-				return TopologyEnum.THREE_PHASE_WYE_WITH_NEUTRAL;
+				return TopologyEnum.WYE;
 			default:
 				throw new NotSupportedException();
 			}

@@ -59,7 +59,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             // Stays false unless a monitor record names a topology other than None; the topology
             // is then applied when configuration records are written.
             bool isTopologySetInThePQZProgram = false;
-            TopologyEnum topology = TopologyEnum.Ln;
+            TopologyEnum topology = TopologyEnum.SINGLE_LN;
 
 
             // Records whose author contains PQUBE_NAME get different waveform detection: phasor
@@ -172,7 +172,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 // the time series holds exactly 12 values per value of the next
                                 // series, which is read as packed absolute timestamps. For
                                 // example, 120 time values against 10 data values.
-                                if ((dsr.ChannelDefinitions[(int)channelDefnIdx].SeriesDefinitions[timeSeriseIndex].QuantityUnits == QuantityUnitsID.ID_QU_TIMESTAMP && chanelInstance.ElmementSeriesInstaces[timeSeriseIndex].SeriesValues.Count < 0 && chanelInstance.ElmementSeriesInstaces[timeSeriseIndex].SeriesValues[0].Type != FENROBEXType.FENROBEX_FLOAT64) ||
+                                if ((dsr.ChannelDefinitions[(int)channelDefnIdx].SeriesDefinitions[timeSeriseIndex].QuantityUnits == QuantityUnitsID.ID_QU_TIMESTAMP && chanelInstance.ElmementSeriesInstaces[timeSeriseIndex].SeriesValues.Count < 0 && chanelInstance.ElmementSeriesInstaces[timeSeriseIndex].SeriesValues[0].Type != FENROBEXType.REAL8) ||
                                     (chanelInstance.ElmementSeriesInstaces.Count > timeSeriseIndex + 1 && chanelInstance.ElmementSeriesInstaces[timeSeriseIndex].SeriesValues.Count == chanelInstance.ElmementSeriesInstaces[timeSeriseIndex + 1].SeriesValues.Count * 12))
                                 {
                                     GetDateAndTimeFromTimeStampPQDIF(chanelInstance.ElmementSeriesInstaces[timeSeriseIndex].SeriesValues, out timeVector, out timeStampVector);
@@ -290,7 +290,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 // pushed out by one second.
                                 if (starTime == endTime)
                                     endTime = endTime.AddSeconds(1);
-                                FENROBEXRecordBase dataRecord = new BaseDataRecord(Guid.Empty, PQZStatus.Data, starTime, endTime, PQZDateTime.MinValue, PQZDateTime.MinValue,
+                                FENROBEXRecordBase dataRecord = new BaseDataRecord(Guid.Empty, PQZStatus.OK, starTime, endTime, PQZDateTime.MinValue, PQZDateTime.MinValue,
                                     timeDateVector, customMeasContainer);
                                 fenrobexContainer.AddRecord(dataRecord);
                                 syncintervals.Add(fenrobexContainer.RecordsCount - 1, new Tuple<SyncInterval, double>(si, syncTimeInterval));
@@ -529,37 +529,37 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                             {
                                                 case 16:
                                                     {
-                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.SampleRate16);
+                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS16PC);
                                                     }
                                                     break;
                                                 case 32:
                                                     {
-                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.SampleRate32);
+                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS32PC);
                                                     }
                                                     break;
                                                 case 64:
                                                     {
-                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.SampleRate64);
+                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS64PC);
                                                     }
                                                     break;
                                                 case 128:
                                                     {
-                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.SampleRate128);
+                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS128PC);
                                                     }
                                                     break;
                                                 case 256:
                                                     {
-                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.SampleRate256);
+                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS256PC);
                                                     }
                                                     break;
                                                 case 512:
                                                     {
-                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.SampleRate512);
+                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS512PC);
                                                     }
                                                     break;
                                                 case 1024:
                                                     {
-                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.SampleRate1024);
+                                                        mpv.MeasurementParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS1024PC);
                                                     }
                                                     break;
                                                 default:
@@ -634,7 +634,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                                 }
                                             }
                                         }
-                                        else if (pqdifChanelInstance.ChannelDefinition.QuantityTypeID != QuantityTypeTag.ID_QT_MAGDURTIME && pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter is StandardMeasurementParameter && ((StandardMeasurementParameter)pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter).Group == FENROBEX.Data.Measurements.Enums.Group.Custom
+                                        else if (pqdifChanelInstance.ChannelDefinition.QuantityTypeID != QuantityTypeTag.ID_QT_MAGDURTIME && pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter is StandardMeasurementParameter && ((StandardMeasurementParameter)pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter).Group == FENROBEX.Data.Measurements.Enums.Group.CUSTOM
                                            && pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementValues.Count > MIN_NUMBER_FOR_SAMPLE_WAVEFORM
                                            && pqdifChanelInstance.ChannelDefinition.Phase != PhaseID.ID_PHASE_NONE && pqdifChanelInstance.FrequencyNominal != 0)
                                         {
@@ -687,7 +687,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                             if (pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter is StandardMeasurementParameter &&
                                                  ((StandardMeasurementParameter)pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter).Group == FENROBEX.Data.Measurements.Enums.Group.Upp)
                                             {
-                                                ((StandardMeasurementParameter)pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter).Group = FENROBEX.Data.Measurements.Enums.Group.Custom;
+                                                ((StandardMeasurementParameter)pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter).Group = FENROBEX.Data.Measurements.Enums.Group.CUSTOM;
                                             }
                                             pqdifChanelInstance.BaseData.Add(pqdifChanelInstance.ParameterAndValue[k - 1]);
                                             if (pqdifChanelInstance.ParameterAndValue[k - 1].MeasurementParameter.GroupCode.ToUpper().Equals("FREQ"))
@@ -754,8 +754,8 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         {
                             freqNominal = mReocrd.NominalFrequency;
                         }
-                        StandardConfiguration nominalFreq = new StandardConfiguration(StandardConfigurationEnum.NOMINAL_FREQUENCY, FENROBEXType.FENROBEX_FLOAT64);
-                        FENROBEXValue<double> baseVal = new FENROBEXValue<double>(freqNominal, FENROBEXType.FENROBEX_FLOAT64);
+                        StandardConfiguration nominalFreq = new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL8);
+                        FENROBEXValue<double> baseVal = new FENROBEXValue<double>(freqNominal, FENROBEXType.REAL8);
                         confParamValContainer.Add(nominalFreq, baseVal);
                     }
                 }
@@ -1076,11 +1076,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                             }
                                             if (isSAG)
                                             {
-                                                eventClass = EventClass.RapidVoltageChangeMax;
+                                                eventClass = EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_UMAX;
                                             }
                                             else if (isSWEL)
                                             {
-                                                eventClass = EventClass.RapidVoltageChangeSteadyState;
+                                                eventClass = EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_USS;
                                             }
                                             else
                                             {
@@ -1092,21 +1092,21 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                                 // and 5 or less is a momentary interruption.
                                                 if (value > nominalVoltage)
                                                 {
-                                                    eventClass = EventClass.SwellVoltage;
+                                                    eventClass = EventClass.EVENT_CLASSIFICATION_SWELL;
                                                 }
                                                 else if (value < nominalVoltage)
                                                 {
-                                                    eventClass = EventClass.SagVoltage;
+                                                    eventClass = EventClass.EVENT_CLASSIFICATION_DIP;
                                                 }
                                                 if (isPQDIFV4)
                                                 {
                                                     if (value > FREQ_MULTIPLY_FACTOR)
                                                     {
-                                                        eventClass = EventClass.SwellVoltage;
+                                                        eventClass = EventClass.EVENT_CLASSIFICATION_SWELL;
                                                     }
                                                     else if (value > 5)
                                                     {
-                                                        eventClass = EventClass.SagVoltage;
+                                                        eventClass = EventClass.EVENT_CLASSIFICATION_DIP;
                                                     }
                                                     else
                                                     {
@@ -1205,7 +1205,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             if (ec.Count > 0)
             {
                 recordInfo.IsContainsEvents = true;
-                fenrobexContainer.AddRecord(new EventsRecord(null, PQZStatus.Data, 0, 0, EventRequestTypeEnum.OnlyEvents, (uint)ec.Count, ec));
+                fenrobexContainer.AddRecord(new EventsRecord(null, PQZStatus.OK, 0, 0, EventRequestTypeEnum.OnlyEvents, (uint)ec.Count, ec));
             }
 
             // The shared configuration is written only when some feeder or the frequency channel

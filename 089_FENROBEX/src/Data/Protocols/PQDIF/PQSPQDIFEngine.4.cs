@@ -214,7 +214,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             List<BaseValue> values = seriesInstance.SeriesValues;
             ValidateSeriesValuesIsFloatConvertable(seriesInstance.SeriesValuesType, true, ref values);
             EditValuesIfNeeded(scale, offset, true, ref values);
-            return new MeasurementParameterAndValues(currentParameter, values, PQZStatus.None);
+            return new MeasurementParameterAndValues(currentParameter, values, PQZStatus.NONE);
         }
 
         private MeasurementParameterAndValuesContainer GetDataFromOneSeriesInstanceForHarmonics(PQDIFRecord pqdifRecord, PQDIFOneChannelDefinition channelDefiniton, PQDIFOneSeriesDefinition seriesDefinition,
@@ -240,7 +240,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 ValidateSeriesValuesIsFloatConvertable(seriesInstance.SeriesValuesType, true, ref values);
                 EditValuesIfNeeded(scale, offset, true, ref values);
 
-                MeasurementParameterAndValues mParam = new MeasurementParameterAndValues(currentParameter, values, PQZStatus.None);
+                MeasurementParameterAndValues mParam = new MeasurementParameterAndValues(currentParameter, values, PQZStatus.NONE);
                 param.Add(mParam);
 
             }
@@ -308,7 +308,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     // RMS_SIGNAL_1_HARMONIC, RMS_SIGNAL_50_HARMONICS, RMS_SIGNAL_256_HARMONICS,RMS_SIGNAL_WIDE_BAND.
 
                     case Group.RmsSignal1Harmonic:
-                        if (calcBase == CalculationBase.CalculationBase3Seconds)
+                        if (calcBase == CalculationBase.B3SEC)
                         {
                             groupConverted = Group.RmsSignal1Harmonic;
                         }
@@ -325,7 +325,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
                     case Group.RmsSignal50Harmonics:
                     case Group.RmsSignal256Harmonics:
-                        if (calcBase == CalculationBase.CalculationBase3Seconds)
+                        if (calcBase == CalculationBase.B3SEC)
                         {
                             groupConverted = Group.RmsSignal1Harmonic;
                         }
@@ -341,7 +341,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         if (seriesDefinition.QuantityUnits.HasValue && seriesDefinition.QuantityUnits.Value == QuantityUnitsID.ID_QU_PERCENT)
                         {
                             groupConverted = Group.ThdfSignal;
-                            if (calcBase == CalculationBase.CalculationBase3Seconds)
+                            if (calcBase == CalculationBase.B3SEC)
                             {
                                 groupConverted = Group.ThdfWideBandSignal;
                             }
@@ -368,7 +368,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     phase = PhaseMeasurementEnum.AllPhases;
                 }
 
-                if (phase == PhaseMeasurementEnum.NotDefinedPhase)
+                if (phase == PhaseMeasurementEnum.None)
                 {
                     if (groupConverted == Group.VoltageAngleRmsPattern || groupConverted == Group.CurrentAngleRmsPattern ||
                         groupConverted == Group.VoltageMaskDeviation || groupConverted == Group.FlickerSignal ||
@@ -402,22 +402,22 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     switch (phase)
                     {
                         case PhaseMeasurementEnum.Flicker_A:
-                            phase = PhaseMeasurementEnum.Va;
+                            phase = PhaseMeasurementEnum.UV1N;
                             break;
                         case PhaseMeasurementEnum.Flicker_B:
-                            phase = PhaseMeasurementEnum.Vb;
+                            phase = PhaseMeasurementEnum.UV2N;
                             break;
                         case PhaseMeasurementEnum.Flicker_C:
-                            phase = PhaseMeasurementEnum.Vc;
+                            phase = PhaseMeasurementEnum.UV3N;
                             break;
                         case PhaseMeasurementEnum.Flicker_AB:
-                            phase = PhaseMeasurementEnum.Vab;
+                            phase = PhaseMeasurementEnum.UV12;
                             break;
                         case PhaseMeasurementEnum.Flicker_BC:
-                            phase = PhaseMeasurementEnum.Vbc;
+                            phase = PhaseMeasurementEnum.UV23;
                             break;
                         case PhaseMeasurementEnum.Flicker_CA:
-                            phase = PhaseMeasurementEnum.Vca;
+                            phase = PhaseMeasurementEnum.UV31;
                             break;
                     }
                 }
@@ -445,7 +445,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     syncIn = new SyncInterval(IntervalSynchronized.sync2SecIntervals);
                 }
 
-                if (phase == PhaseMeasurementEnum.NotDefinedPhase || (groupConverted == Group.CurrentVector && !IsCurrentPhase(phase)))
+                if (phase == PhaseMeasurementEnum.None || (groupConverted == Group.CurrentVector && !IsCurrentPhase(phase)))
                 {
                     if (groupConverted == Group.CurrentVector)
                     {

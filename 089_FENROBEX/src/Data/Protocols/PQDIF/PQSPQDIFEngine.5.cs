@@ -29,14 +29,14 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case PhaseMeasurementEnum.AB:
                 case PhaseMeasurementEnum.BC:
                 case PhaseMeasurementEnum.CA:
-                case PhaseMeasurementEnum.NeutralCurrent:
-                case PhaseMeasurementEnum.GroundCurrent:
+                case PhaseMeasurementEnum.UIN:
+                case PhaseMeasurementEnum.UIG:
                 case PhaseMeasurementEnum.UAVBG:
                 case PhaseMeasurementEnum.UBVCG:
                 case PhaseMeasurementEnum.UCVAG:
                 case PhaseMeasurementEnum.NeutralCurrentCalculated:
                 case PhaseMeasurementEnum.ResidualCurrent:
-                case PhaseMeasurementEnum.LeakageCurrent:
+                case PhaseMeasurementEnum.UILEAK:
                     return true;
             }
             return false;
@@ -53,10 +53,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case TagConfigEnum.Ia:
                 case TagConfigEnum.Ib:
                 case TagConfigEnum.Ic:
-                case TagConfigEnum.In:
-                case TagConfigEnum.IAB:
-                case TagConfigEnum.IBC:
-                case TagConfigEnum.ICA:
+                case TagConfigEnum.IN:
+                case TagConfigEnum.I12:
+                case TagConfigEnum.I23:
+                case TagConfigEnum.I31:
                 case TagConfigEnum.ISeqZero:
                 case TagConfigEnum.ISeqPos:
                 case TagConfigEnum.ISeqNeg:
@@ -199,22 +199,22 @@ namespace FENROBEX.Data.Protocols.PQDIF
             // than on the output to tell the two cases apart.
             switch (pqzUnitsType)
             {
-                case UnitsEnum.DateTime:
+                case UnitsEnum.STD_TIMESTAMP:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_TIMESTAMP;
                     break;
-                case UnitsEnum.Second:
+                case UnitsEnum.STD_SECONDS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_SECONDS;
                     break;
-                case UnitsEnum.Cycle:
+                case UnitsEnum.STD_CYCLES:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_CYCLES;
                     break;
-                case UnitsEnum.Volt:
+                case UnitsEnum.STD_VOLT:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_VOLTS;
                     break;
-                case UnitsEnum.Amp:
+                case UnitsEnum.STD_AMP:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_AMPS;
                     break;
-                case UnitsEnum.Va:
+                case UnitsEnum.STD_VA:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_VA;
                     break;
                 case UnitsEnum.Var:
@@ -226,70 +226,70 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case UnitsEnum.Number:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_NONE;
                     break;
-                case UnitsEnum.Ohm:
+                case UnitsEnum.STD_OHMS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_OHMS;
                     break;
                 case UnitsEnum.Point:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_NONE;
                     break;
-                case UnitsEnum.VoltPerAmp:
+                case UnitsEnum.STD_VOLTSPERAMP:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_VOLTSPERAMP;
                     break;
-                case UnitsEnum.Joule:
+                case UnitsEnum.STD_JOULES:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_JOULES;
                     break;
-                case UnitsEnum.Hertz:
+                case UnitsEnum.STD_HERTZ:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_HERTZ;
                     break;
-                case UnitsEnum.Celcius:
+                case UnitsEnum.STD_CELCIUS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_CELCIUS;
                     break;
-                case UnitsEnum.Darjot:
+                case UnitsEnum.STD_DEGREES:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_DEGREES;
                     break;
-                case UnitsEnum.RadPerSec:
+                case UnitsEnum.STD_RADPERSEC:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_RADPERSEC;
                     break;
-                case UnitsEnum.Db:
+                case UnitsEnum.STD_DB:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_DB;
                     break;
-                case UnitsEnum.Percent:
+                case UnitsEnum.STD_PERCENT:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_PERCENT;
                     break;
-                case UnitsEnum.PerUnit:
+                case UnitsEnum.STD_PERUNIT:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_PERUNIT;
                     break;
-                case UnitsEnum.Samples:
+                case UnitsEnum.STD_SAMPLES:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_SAMPLES;
                     break;
-                case UnitsEnum.VaHours:
+                case UnitsEnum.STD_VAHOURS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_VAHOURS;
                     break;
-                case UnitsEnum.VarHours:
+                case UnitsEnum.STD_VARHOURS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_VARHOURS;
                     break;
-                case UnitsEnum.WattHours:
+                case UnitsEnum.STD_WATTHOURS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_WATTHOURS;
                     break;
-                case UnitsEnum.MetersPerSec:
+                case UnitsEnum.STD_MPS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_MPS;
                     break;
-                case UnitsEnum.MilesPerHour:
+                case UnitsEnum.STD_MPH:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_MPH;
                     break;
-                case UnitsEnum.Bars:
+                case UnitsEnum.STD_BARS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_BARS;
                     break;
-                case UnitsEnum.Pascals:
+                case UnitsEnum.STD_PASCALS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_PASCALS;
                     break;
-                case UnitsEnum.Newtons:
+                case UnitsEnum.STD_NEWTONS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_NEWTONS;
                     break;
-                case UnitsEnum.NewtonMeters:
+                case UnitsEnum.STD_NEWTONMETERS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_NEWTONMETERS;
                     break;
-                case UnitsEnum.Rpm:
+                case UnitsEnum.STD_RPM:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_RPM;
                     break;
                 // RadiansPerSecond and RadPerSec map to the same identifier, and so do Meter and
@@ -298,32 +298,32 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case UnitsEnum.RadiansPerSecond:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_RADPERSEC;
                     break;
-                case UnitsEnum.Meters:
+                case UnitsEnum.STD_METERS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_METERS;
                     break;
-                case UnitsEnum.WeberTurns:
+                case UnitsEnum.STD_WEBERTURNS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_WEBERTURNS;
                     break;
-                case UnitsEnum.Teslas:
+                case UnitsEnum.STD_TESLAS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_TESLAS;
                     break;
-                case UnitsEnum.Webers:
+                case UnitsEnum.STD_WEBERS:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_WEBERS;
                     break;
-                case UnitsEnum.VoltsPerVolt:
+                case UnitsEnum.STD_VOLTSPERVOLT:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_VOLTSPERVOLT;
                     break;
-                case UnitsEnum.AmpsPerAmp:
+                case UnitsEnum.STD_AMPSPERAMP:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_AMPSPERAMP;
                     break;
-                case UnitsEnum.AmpsPerVolt:
+                case UnitsEnum.STD_AMPSPERVOLT:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_AMPSPERVOLT;
                     break;
                 case UnitsEnum.Meter:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_METERS;
                     break;
                 case UnitsEnum.MonthDay:
-                case UnitsEnum.undefined:
+                case UnitsEnum.STD_UNKNOWN:
                 default:
                     pqdifUnitsTypeInput = FENROBEX.PQDif.Common.ID.QuantityUnitsID.ID_QU_NONE;
                     return false;
@@ -351,33 +351,33 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case PhysicalDataType.ID_PHYS_TYPE_BOOLEAN1:
                 case PhysicalDataType.ID_PHYS_TYPE_BOOLEAN2:
                 case PhysicalDataType.ID_PHYS_TYPE_BOOLEAN4:
-                    return FENROBEXType.FMAT_TYPE_BOOL;
+                    return FENROBEXType.BOOL;
                 case PhysicalDataType.ID_PHYS_TYPE_CHAR1:
                 case PhysicalDataType.ID_PHYS_TYPE_CHAR2:
                     return FENROBEXType.FMAT_TYPE_CHAR;
                 case PhysicalDataType.ID_PHYS_TYPE_INTEGER1:
-                    return FENROBEXType.FMAT_TYPE_INT8;
+                    return FENROBEXType.INT1;
                 case PhysicalDataType.ID_PHYS_TYPE_INTEGER2:
-                    return FENROBEXType.FMAT_TYPE_INT16;
+                    return FENROBEXType.INT2;
                 case PhysicalDataType.ID_PHYS_TYPE_INTEGER4:
-                    return FENROBEXType.FMAT_TYPE_INT32;
+                    return FENROBEXType.INT4;
                 case PhysicalDataType.ID_PHYS_TYPE_UNS_INTEGER1:
-                    return FENROBEXType.FMAT_TYPE_UINT8;
+                    return FENROBEXType.UINT1;
                 case PhysicalDataType.ID_PHYS_TYPE_UNS_INTEGER2:
-                    return FENROBEXType.FMAT_TYPE_UINT16;
+                    return FENROBEXType.UINT2;
                 case PhysicalDataType.ID_PHYS_TYPE_UNS_INTEGER4:
-                    return FENROBEXType.FMAT_TYPE_UINT32;
+                    return FENROBEXType.UINT4;
                 case PhysicalDataType.ID_PHYS_TYPE_REAL4:
-                    return FENROBEXType.FMAT_TYPE_FLOAT4;
+                    return FENROBEXType.REAL4;
                 case PhysicalDataType.ID_PHYS_TYPE_REAL8:
-                    return FENROBEXType.FMAT_TYPE_FLOAT8;
+                    return FENROBEXType.REAL8;
                 case PhysicalDataType.ID_PHYS_TYPE_COMPLEX8:
                 case PhysicalDataType.ID_PHYS_TYPE_COMPLEX16:
                 case PhysicalDataType.ID_PHYS_TYPE_TIMESTAMPPQDIF:
                 case PhysicalDataType.ID_PHYS_TYPE_GUID:
                 case PhysicalDataType.NONE:
                 default:
-                    return FENROBEXType.FMAT_TYPE_UNDEFINED;
+                    return FENROBEXType.UNKNOWN;
             }
         }
 
@@ -442,9 +442,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case PhaseMeasurementEnum.B:
                 case PhaseMeasurementEnum.C:
                 case PhaseMeasurementEnum.Neutral:
-                case PhaseMeasurementEnum.VANeutral:
-                case PhaseMeasurementEnum.VBNeutral:
-                case PhaseMeasurementEnum.VCNeutral:
+                case PhaseMeasurementEnum.UV1N:
+                case PhaseMeasurementEnum.UV2N:
+                case PhaseMeasurementEnum.UV3N:
                 case PhaseMeasurementEnum.SeqNeg:
                 case PhaseMeasurementEnum.SeqZero:
                 case PhaseMeasurementEnum.Unbalance:
@@ -456,8 +456,8 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case PhaseMeasurementEnum.AB:
                 case PhaseMeasurementEnum.BC:
                 case PhaseMeasurementEnum.CA:
-                case PhaseMeasurementEnum.NeutralCurrent:
-                case PhaseMeasurementEnum.GroundCurrent:
+                case PhaseMeasurementEnum.UIN:
+                case PhaseMeasurementEnum.UIG:
                 case PhaseMeasurementEnum.UAVBG:
                 case PhaseMeasurementEnum.UBVCG:
                 case PhaseMeasurementEnum.UCVAG:
@@ -497,13 +497,13 @@ namespace FENROBEX.Data.Protocols.PQDIF
             switch (phase)
             {
                 case PhaseMeasurementEnum.A:
-                case PhaseMeasurementEnum.VANeutral:
+                case PhaseMeasurementEnum.UV1N:
                     return 1;
                 case PhaseMeasurementEnum.B:
-                case PhaseMeasurementEnum.VBNeutral:
+                case PhaseMeasurementEnum.UV2N:
                     return 2;
                 case PhaseMeasurementEnum.C:
-                case PhaseMeasurementEnum.VCNeutral:
+                case PhaseMeasurementEnum.UV3N:
                     return 3;
                 case PhaseMeasurementEnum.Neutral:
                     return 4;
@@ -513,8 +513,8 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     return 6;
                 case PhaseMeasurementEnum.CA:
                     return 7;
-                case PhaseMeasurementEnum.NeutralCurrent:
-                case PhaseMeasurementEnum.GroundCurrent:
+                case PhaseMeasurementEnum.UIN:
+                case PhaseMeasurementEnum.UIG:
                 case PhaseMeasurementEnum.NeutralCurrentCalculated:
                 case PhaseMeasurementEnum.ResidualCurrent:
                     return 8;

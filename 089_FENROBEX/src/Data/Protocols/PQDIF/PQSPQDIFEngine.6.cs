@@ -30,42 +30,42 @@ namespace FENROBEX.Data.Protocols.PQDIF
             if (PQSPQDIFEngine.ONE_DAY_IN_SECS <= deltaMax &&
                 PQSPQDIFEngine.ONE_DAY_IN_SECS >= deltaMin)
             {
-                return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_DAILY);
+                return new SyncInterval(IntervalSynchronized.IS1DAY);
             }
             else if (PQSPQDIFEngine.TWO_HOURS_IN_SECS <= deltaMax &&
                      PQSPQDIFEngine.TWO_HOURS_IN_SECS >= deltaMin)
             {
-                return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_SEGMENTATION);
+                return new SyncInterval(IntervalSynchronized.IS2HOUR);
             }
             else if (PQSPQDIFEngine.ONE_HOUR_IN_SECS <= deltaMax &&
                      PQSPQDIFEngine.ONE_HOUR_IN_SECS >= deltaMin)
             {
-                return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_HOURLY);
+                return new SyncInterval(IntervalSynchronized.IS1HOUR);
             }
             else if (PQSPQDIFEngine.TEN_MINUTES_IN_SECS <= deltaMax &&
                      PQSPQDIFEngine.TEN_MINUTES_IN_SECS >= deltaMin)
             {
-                return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_MIN_TEN);
+                return new SyncInterval(IntervalSynchronized.IS10MIN);
             }
             else if (60 <= deltaMax &&
                      60 >= deltaMin)
             {
-                return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_MINUTE);
+                return new SyncInterval(IntervalSynchronized.IS1MIN);
             }
             else if (10 <= deltaMax &&
                      10 >= deltaMin)
             {
-                return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_TEN_SECS);
+                return new SyncInterval(IntervalSynchronized.IS10SEC);
             }
             else if (3 <= deltaMax &&
                      3 >= deltaMin)
             {
-                return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_TREE_SECS);
+                return new SyncInterval(IntervalSynchronized.IS3SEC);
             }
             else if (0.2 <= deltaMax &&
                      0.2 >= deltaMin)
             {
-                return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_PERIOD);
+                return new SyncInterval(IntervalSynchronized.IS200MS);
             }
             else
             {
@@ -87,7 +87,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     }
                     else
                     {
-                        return new SyncInterval(IntervalSynchronized.SYNC_INTERVAL_NO_SYNC);
+                        return new SyncInterval(IntervalSynchronized.ISN);
                     }
                 }
                 else
@@ -218,87 +218,87 @@ namespace FENROBEX.Data.Protocols.PQDIF
             // calculation base they choose; callers should read it back after the call.
             switch (syncEnum)
             {
-                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_SEGMENTATION:
+                case Measurements.Enums.IntervalSynchronized.IS2HOUR:
                     quantity = QuantityEnum.QUANTITY_VALUE;
-                    return Measurements.Enums.CalculationBase.TWO_HOUR_INTERVAL;
+                    return Measurements.Enums.CalculationBase.B2HOUR;
 
                 // For ten-minute data the order of the checks matters: the group tests come first,
                 // so a waveform, RMS or flicker series is decided before its quantity is looked
                 // at.
-                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_MIN_TEN:
+                case Measurements.Enums.IntervalSynchronized.IS10MIN:
                     if (group == Group.PQZIP_GROUP_WAVEFORMPOINT)
                     {
                         quantity = QuantityEnum.QUANTITY_VALUE;
-                        return Measurements.Enums.CalculationBase.TEN_MIN_INTERVAL;
+                        return Measurements.Enums.CalculationBase.B10MIN;
                     }
                     else if (group == Group.PQZIP_GROUP_WAVEFORMRMS)
                     {
                         // Waveform RMS series keep their incoming quantity here, unlike the
                         // waveform point branch above.
-                        return Measurements.Enums.CalculationBase.TWO_HOUR_INTERVAL;
+                        return Measurements.Enums.CalculationBase.B2HOUR;
                     }
                     else if (group == Group.PQZIP_GROUP_FLICKER &&
                              quantity != QuantityEnum.QUANTITY_VALUE)
                     {
-                        return Measurements.Enums.CalculationBase.TEN_SECONDS_INTERVAL;
+                        return Measurements.Enums.CalculationBase.B10SEC;
                     }
-                    else if (quantity == QuantityEnum.QUANTITY_MIN)
+                    else if (quantity == QuantityEnum.QMIN)
                     {
-                        return Measurements.Enums.CalculationBase.HALF_PERIOD;
+                        return Measurements.Enums.CalculationBase.BHCYC;
                     }
-                    else if (quantity == QuantityEnum.QUANTITY_MAX)
+                    else if (quantity == QuantityEnum.QMAX)
                     {
-                        return Measurements.Enums.CalculationBase.HALF_PERIOD;
+                        return Measurements.Enums.CalculationBase.BHCYC;
                     }
-                    else if (quantity == QuantityEnum.QUANTITY_AVG)
+                    else if (quantity == QuantityEnum.QAVG)
                     {
                         if (group == Group.PQZIP_GROUP_HARMONICS)
                         {
-                            quantity = QuantityEnum.QUANTITY_AVG;
-                            return Measurements.Enums.CalculationBase.TEN_PERIODS_INTERVAL;
+                            quantity = QuantityEnum.QAVG;
+                            return Measurements.Enums.CalculationBase.B200MS;
                         }
                         else if (group == Group.PQZIP_GROUP_FRSCPCEVALUATION ||
                                  group == Group.PQZIP_GROUP_FRSCPCAGGREGATION)
                         {
-                            return Measurements.Enums.CalculationBase.HALF_PERIOD;
+                            return Measurements.Enums.CalculationBase.BHCYC;
                         }
                         else if (isQuantityNoneExists)
                         {
-                            return Measurements.Enums.CalculationBase.TEN_PERIODS_INTERVAL;
+                            return Measurements.Enums.CalculationBase.B200MS;
                         }
                         else
                         {
                             quantity = QuantityEnum.QUANTITY_VALUE;
-                            return Measurements.Enums.CalculationBase.TEN_MIN_INTERVAL;
+                            return Measurements.Enums.CalculationBase.B10MIN;
                         }
                     }
                     else if (quantity == QuantityEnum.QUANTITY_VALUE &&
                              group == Group.PQZIP_GROUP_HARMONICS)
                     {
-                        quantity = QuantityEnum.QUANTITY_AVG;
-                        return Measurements.Enums.CalculationBase.TEN_PERIODS_INTERVAL;
+                        quantity = QuantityEnum.QAVG;
+                        return Measurements.Enums.CalculationBase.B200MS;
                     }
                     else
                     {
                         quantity = QuantityEnum.QUANTITY_VALUE;
-                        return Measurements.Enums.CalculationBase.TEN_MIN_INTERVAL;
+                        return Measurements.Enums.CalculationBase.B10MIN;
                     }
 
-                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_TEN_SECS:
+                case Measurements.Enums.IntervalSynchronized.IS10SEC:
                     quantity = QuantityEnum.QUANTITY_VALUE;
-                    return Measurements.Enums.CalculationBase.TEN_SECONDS_INTERVAL;
+                    return Measurements.Enums.CalculationBase.B10SEC;
 
-                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_TREE_SECS:
+                case Measurements.Enums.IntervalSynchronized.IS3SEC:
                     quantity = QuantityEnum.QUANTITY_VALUE;
-                    return Measurements.Enums.CalculationBase.THREE_SECONDS_INTERVAL;
+                    return Measurements.Enums.CalculationBase.B3SEC;
 
-                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_PERIOD:
+                case Measurements.Enums.IntervalSynchronized.IS200MS:
                     quantity = QuantityEnum.QUANTITY_VALUE;
-                    return Measurements.Enums.CalculationBase.TEN_PERIODS_INTERVAL;
+                    return Measurements.Enums.CalculationBase.B200MS;
 
                 case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_CONTINUOUS:
                     quantity = QuantityEnum.QUANTITY_VALUE;
-                    return Measurements.Enums.CalculationBase.PERIOD;
+                    return Measurements.Enums.CalculationBase.BCYC;
 
                 // The daily, hourly, minute and custom intervals all reach this branch. Event,
                 // flicker, frequency, angle and deviation groups go to a period base whatever
@@ -325,9 +325,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
                          group.Value == Group.PQZIP_GROUP_ANGLEEVENTTABLE ||
                          group.Value == Group.PQZIP_GROUP_DEVIATIONEVENTTABLE))
                     {
-                        return Measurements.Enums.CalculationBase.PERIOD;
+                        return Measurements.Enums.CalculationBase.BCYC;
                     }
-                    else if (sync.SyncIntervalEnum == FENROBEX.Data.Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_NO_SYNC)
+                    else if (sync.SyncIntervalEnum == FENROBEX.Data.Measurements.Enums.IntervalSynchronized.ISN)
                     {
                         // The record interval, when given, takes precedence over the frequency
                         // test below, even if it maps to no base.
@@ -337,40 +337,40 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
                             switch (intervalSync)
                             {
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_SEGMENTATION:
-                                    return Measurements.Enums.CalculationBase.TWO_HOUR_INTERVAL;
+                                case Measurements.Enums.IntervalSynchronized.IS2HOUR:
+                                    return Measurements.Enums.CalculationBase.B2HOUR;
 
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_HOURLY:
-                                    return Measurements.Enums.CalculationBase.ONE_HOUR_INTERVAL;
+                                case Measurements.Enums.IntervalSynchronized.IS1HOUR:
+                                    return Measurements.Enums.CalculationBase.B1HOUR;
 
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_MIN_TEN:
-                                    return Measurements.Enums.CalculationBase.TEN_MIN_INTERVAL;
+                                case Measurements.Enums.IntervalSynchronized.IS10MIN:
+                                    return Measurements.Enums.CalculationBase.B10MIN;
                                 
                                 // Minute record intervals map to the ten-minute base, not to a
                                 // base of their own.
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_MINUTE:
-                                    return Measurements.Enums.CalculationBase.TEN_MIN_INTERVAL;
+                                case Measurements.Enums.IntervalSynchronized.IS1MIN:
+                                    return Measurements.Enums.CalculationBase.B10MIN;
                                 
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_TEN_SECS:
-                                    return Measurements.Enums.CalculationBase.TEN_SECONDS_INTERVAL;
+                                case Measurements.Enums.IntervalSynchronized.IS10SEC:
+                                    return Measurements.Enums.CalculationBase.B10SEC;
                                 
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_MIN_3:
+                                case Measurements.Enums.IntervalSynchronized.IS3MIN:
                                     return Measurements.Enums.CalculationBase.PERIOD_SPECTRUM;
                                 
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_TREE_SECS:
-                                    return Measurements.Enums.CalculationBase.THREE_SECONDS_INTERVAL;
+                                case Measurements.Enums.IntervalSynchronized.IS3SEC:
+                                    return Measurements.Enums.CalculationBase.B3SEC;
 
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_PERIOD:
-                                    return Measurements.Enums.CalculationBase.TEN_PERIODS_INTERVAL;
+                                case Measurements.Enums.IntervalSynchronized.IS200MS:
+                                    return Measurements.Enums.CalculationBase.B200MS;
 
-                                case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_HALF_PERIOD:
-                                    return Measurements.Enums.CalculationBase.HALF_PERIOD;
+                                case Measurements.Enums.IntervalSynchronized.ISHC:
+                                    return Measurements.Enums.CalculationBase.BHCYC;
 
                                 case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_CONTINUOUS:
-                                    return Measurements.Enums.CalculationBase.PERIOD;
+                                    return Measurements.Enums.CalculationBase.BCYC;
 
                                 default:
-                                    return Measurements.Enums.CalculationBase.NO_BASE;
+                                    return Measurements.Enums.CalculationBase.None;
                             }
                         }
                         else if (delta != 0 && frequencyNominal != 0)
@@ -383,16 +383,16 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
                             if (Math.Abs(periodLong - delta) < 0.001)
                             {
-                                return Measurements.Enums.CalculationBase.PERIOD;
+                                return Measurements.Enums.CalculationBase.BCYC;
                             }
                             else if (Math.Abs(periodShort - delta) < 0.001)
                             {
-                                return Measurements.Enums.CalculationBase.HALF_PERIOD;
+                                return Measurements.Enums.CalculationBase.BHCYC;
                             }
                         }
                     }
 
-                    return Measurements.Enums.CalculationBase.NO_BASE;
+                    return Measurements.Enums.CalculationBase.None;
             }
         }
 
@@ -413,13 +413,13 @@ namespace FENROBEX.Data.Protocols.PQDIF
             switch (valueTypeID.Value)
             {
                 case FENROBEX.PQDif.Common.ID.SeriesValueTypeID.ID_SERIES_VALUE_TYPE_MIN:
-                    return QuantityEnum.QUANTITY_MIN;
+                    return QuantityEnum.QMIN;
 
                 case FENROBEX.PQDif.Common.ID.SeriesValueTypeID.ID_SERIES_VALUE_TYPE_MAX:
-                    return QuantityEnum.QUANTITY_MAX;
+                    return QuantityEnum.QMAX;
 
                 case FENROBEX.PQDif.Common.ID.SeriesValueTypeID.ID_SERIES_VALUE_TYPE_AVG:
-                    return QuantityEnum.QUANTITY_AVG;
+                    return QuantityEnum.QAVG;
 
                 default:
                     return QuantityEnum.QUANTITY_VALUE;
@@ -439,28 +439,28 @@ namespace FENROBEX.Data.Protocols.PQDIF
             {
                 // Phase-to-neutral and phase-to-ground voltages of the same line share one flicker
                 // phase.
-                case PhaseMeasurementEnum.PHASE_A_N_VOLTAGE:
-                case PhaseMeasurementEnum.PHASE_A_G_VOLTAGE:
+                case PhaseMeasurementEnum.UV1N:
+                case PhaseMeasurementEnum.UV1G:
                     return PhaseMeasurementEnum.PHASE_FLICK_A;
                     
-                case PhaseMeasurementEnum.PHASE_B_N_VOLTAGE:
-                case PhaseMeasurementEnum.PHASE_B_G_VOLTAGE:
+                case PhaseMeasurementEnum.UV2N:
+                case PhaseMeasurementEnum.UV2G:
                     return PhaseMeasurementEnum.PHASE_FLICK_B;
 
-                case PhaseMeasurementEnum.PHASE_C_N_VOLTAGE:
-                case PhaseMeasurementEnum.PHASE_C_G_VOLTAGE:
+                case PhaseMeasurementEnum.UV3N:
+                case PhaseMeasurementEnum.UV3G:
                     return PhaseMeasurementEnum.PHASE_FLICK_C;
 
-                case PhaseMeasurementEnum.PHASE_NEUTRAL_VOLTAGE:
+                case PhaseMeasurementEnum.UVN:
                     return PhaseMeasurementEnum.PHASE_FLICK_NEUTRAL;
 
-                case PhaseMeasurementEnum.PHASE_AB_VOLTAGE:
+                case PhaseMeasurementEnum.UV12:
                     return PhaseMeasurementEnum.PHASE_FLICK_AB;
 
-                case PhaseMeasurementEnum.PHASE_BC_VOLTAGE:
+                case PhaseMeasurementEnum.UV23:
                     return PhaseMeasurementEnum.PHASE_FLICK_BC;
 
-                case PhaseMeasurementEnum.PHASE_CA_VOLTAGE:
+                case PhaseMeasurementEnum.UV31:
                     return PhaseMeasurementEnum.PHASE_FLICK_CA;
 
                 default:
@@ -482,7 +482,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             if (!phaseID.HasValue ||
                 !measuredID.HasValue)
             {
-                return PhaseMeasurementEnum.PHASE_NO_INFO;
+                return PhaseMeasurementEnum.None;
             }
 
             PhaseID phase = phaseID.Value;
@@ -491,23 +491,23 @@ namespace FENROBEX.Data.Protocols.PQDIF
             switch (phase)
             {
                 case PhaseID.ID_PHASE_NONE:
-                    return PhaseMeasurementEnum.PHASE_NO_INFO;
+                    return PhaseMeasurementEnum.None;
 
                 case PhaseID.ID_PHASE_AN:
                 {
                     switch (measured)
                     {
                         case QuantityMeasuredID.ID_QM_VOLTAGE:
-                            return PhaseMeasurementEnum.PHASE_A_N_VOLTAGE;
+                            return PhaseMeasurementEnum.UV1N;
 
                         case QuantityMeasuredID.ID_QM_CURRENT:
-                            return PhaseMeasurementEnum.PHASE_A_CURRENT;
+                            return PhaseMeasurementEnum.UI1;
 
                         case QuantityMeasuredID.ID_QM_POWER:
                         // Energy is reported under the same power phase as power, so the two
                         // cannot be told apart from the result.
                         case QuantityMeasuredID.ID_QM_ENERGY:
-                            return PhaseMeasurementEnum.PHASE_A_POWER;
+                            return PhaseMeasurementEnum.UP1;
 
                         // A quantity of none on a single phase is taken as a flicker series for
                         // that phase.
@@ -515,7 +515,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             return PhaseMeasurementEnum.PHASE_FLICK_A;
 
                         default:
-                            return PhaseMeasurementEnum.PHASE_NO_INFO;
+                            return PhaseMeasurementEnum.None;
                     }
                 }
                 
@@ -524,20 +524,20 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     switch (measured)
                     {
                         case QuantityMeasuredID.ID_QM_VOLTAGE:
-                            return PhaseMeasurementEnum.PHASE_B_N_VOLTAGE;
+                            return PhaseMeasurementEnum.UV2N;
 
                         case QuantityMeasuredID.ID_QM_CURRENT:
-                            return PhaseMeasurementEnum.PHASE_B_CURRENT;
+                            return PhaseMeasurementEnum.UI2;
 
                         case QuantityMeasuredID.ID_QM_POWER:
                         case QuantityMeasuredID.ID_QM_ENERGY:
-                            return PhaseMeasurementEnum.PHASE_B_POWER;
+                            return PhaseMeasurementEnum.UP2;
 
                         case QuantityMeasuredID.ID_QM_NONE:
                             return PhaseMeasurementEnum.PHASE_FLICK_B;
 
                         default:
-                            return PhaseMeasurementEnum.PHASE_NO_INFO;
+                            return PhaseMeasurementEnum.None;
                     }
                 }
 
@@ -546,20 +546,20 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     switch (measured)
                     {
                         case QuantityMeasuredID.ID_QM_VOLTAGE:
-                            return PhaseMeasurementEnum.PHASE_C_N_VOLTAGE;
+                            return PhaseMeasurementEnum.UV3N;
 
                         case QuantityMeasuredID.ID_QM_CURRENT:
-                            return PhaseMeasurementEnum.PHASE_C_CURRENT;
+                            return PhaseMeasurementEnum.UI3;
 
                         case QuantityMeasuredID.ID_QM_POWER:
                         case QuantityMeasuredID.ID_QM_ENERGY:
-                            return PhaseMeasurementEnum.PHASE_C_POWER;
+                            return PhaseMeasurementEnum.UP3;
 
                         case QuantityMeasuredID.ID_QM_NONE:
                             return PhaseMeasurementEnum.PHASE_FLICK_C;
 
                         default:
-                            return PhaseMeasurementEnum.PHASE_NO_INFO;
+                            return PhaseMeasurementEnum.None;
                     }
                 }
 
@@ -568,20 +568,20 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     switch (measured)
                     {
                         case QuantityMeasuredID.ID_QM_VOLTAGE:
-                            return PhaseMeasurementEnum.PHASE_NEUTRAL_VOLTAGE;
+                            return PhaseMeasurementEnum.UVN;
 
                         case QuantityMeasuredID.ID_QM_CURRENT:
-                            return PhaseMeasurementEnum.PHASE_NEUTRAL_CURRENT;
+                            return PhaseMeasurementEnum.UIN;
 
                         case QuantityMeasuredID.ID_QM_POWER:
                         case QuantityMeasuredID.ID_QM_ENERGY:
-                            return PhaseMeasurementEnum.PHASE_NEUTRAL_POWER;
+                            return PhaseMeasurementEnum.UPN;
 
                         case QuantityMeasuredID.ID_QM_NONE:
                             return PhaseMeasurementEnum.PHASE_FLICK_NEUTRAL;
 
                         default:
-                            return PhaseMeasurementEnum.PHASE_NO_INFO;
+                            return PhaseMeasurementEnum.None;
                     }
                 }
 
@@ -590,20 +590,20 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     switch (measured)
                     {
                         case QuantityMeasuredID.ID_QM_VOLTAGE:
-                            return PhaseMeasurementEnum.PHASE_AB_VOLTAGE;
+                            return PhaseMeasurementEnum.UV12;
 
                         case QuantityMeasuredID.ID_QM_CURRENT:
-                            return PhaseMeasurementEnum.PHASE_AB_CURRENT;
+                            return PhaseMeasurementEnum.UI12;
 
                         case QuantityMeasuredID.ID_QM_POWER:
                         case QuantityMeasuredID.ID_QM_ENERGY:
-                            return PhaseMeasurementEnum.PHASE_AB_POWER;
+                            return PhaseMeasurementEnum.UP12;
 
                         case QuantityMeasuredID.ID_QM_NONE:
                             return PhaseMeasurementEnum.PHASE_FLICK_AB;
 
                         default:
-                            return PhaseMeasurementEnum.PHASE_NO_INFO;
+                            return PhaseMeasurementEnum.None;
                     }
                 }
 
@@ -612,20 +612,20 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     switch (measured)
                     {
                         case QuantityMeasuredID.ID_QM_VOLTAGE:
-                            return PhaseMeasurementEnum.PHASE_BC_VOLTAGE;
+                            return PhaseMeasurementEnum.UV23;
 
                         case QuantityMeasuredID.ID_QM_CURRENT:
-                            return PhaseMeasurementEnum.PHASE_BC_CURRENT;
+                            return PhaseMeasurementEnum.UI23;
 
                         case QuantityMeasuredID.ID_QM_POWER:
                         case QuantityMeasuredID.ID_QM_ENERGY:
-                            return PhaseMeasurementEnum.PHASE_BC_POWER;
+                            return PhaseMeasurementEnum.UP23;
 
                         case QuantityMeasuredID.ID_QM_NONE:
                             return PhaseMeasurementEnum.PHASE_FLICK_BC;
 
                         default:
-                            return PhaseMeasurementEnum.PHASE_NO_INFO;
+                            return PhaseMeasurementEnum.None;
                     }
                 }
 
@@ -634,20 +634,20 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     switch (measured)
                     {
                         case QuantityMeasuredID.ID_QM_VOLTAGE:
-                            return PhaseMeasurementEnum.PHASE_CA_VOLTAGE;
+                            return PhaseMeasurementEnum.UV31;
 
                         case QuantityMeasuredID.ID_QM_CURRENT:
-                            return PhaseMeasurementEnum.PHASE_CA_CURRENT;
+                            return PhaseMeasurementEnum.UI31;
 
                         case QuantityMeasuredID.ID_QM_POWER:
                         case QuantityMeasuredID.ID_QM_ENERGY:
-                            return PhaseMeasurementEnum.PHASE_CA_POWER;
+                            return PhaseMeasurementEnum.UP31;
 
                         case QuantityMeasuredID.ID_QM_NONE:
                             return PhaseMeasurementEnum.PHASE_FLICK_CA;
 
                         default:
-                            return PhaseMeasurementEnum.PHASE_NO_INFO;
+                            return PhaseMeasurementEnum.None;
                     }
                 }
 
@@ -658,14 +658,14 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     switch (measured)
                     {
                         case QuantityMeasuredID.ID_QM_VOLTAGE:
-                            return PhaseMeasurementEnum.PHASE_TOTAL_VOLT;
+                            return PhaseMeasurementEnum.UV123;
 
                         case QuantityMeasuredID.ID_QM_CURRENT:
-                            return PhaseMeasurementEnum.PHASE_TOTAL_CURRENT;
+                            return PhaseMeasurementEnum.UI123;
 
                         case QuantityMeasuredID.ID_QM_POWER:
                         case QuantityMeasuredID.ID_QM_ENERGY:
-                            return PhaseMeasurementEnum.PHASE_TOTAL_POWER;
+                            return PhaseMeasurementEnum.UP123;
 
                         // With no measured quantity, the units decide between total voltage and
                         // total current. Units that are absent or neither volts nor amps give the
@@ -676,10 +676,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 switch (units.GetValueOrDefault())
                                 {
                                     case QuantityUnitsID.ID_QU_VOLTS:
-                                        return PhaseMeasurementEnum.PHASE_TOTAL_VOLT;
+                                        return PhaseMeasurementEnum.UV123;
 
                                     case QuantityUnitsID.ID_QU_AMPS:
-                                        return PhaseMeasurementEnum.PHASE_TOTAL_CURRENT;
+                                        return PhaseMeasurementEnum.UI123;
                                 }
                             }
 
@@ -694,10 +694,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 switch (units.GetValueOrDefault())
                                 {
                                     case QuantityUnitsID.ID_QU_VOLTS:
-                                        return PhaseMeasurementEnum.PHASE_TOTAL_VOLT;
+                                        return PhaseMeasurementEnum.UV123;
 
                                     case QuantityUnitsID.ID_QU_AMPS:
-                                        return PhaseMeasurementEnum.PHASE_TOTAL_CURRENT;
+                                        return PhaseMeasurementEnum.UI123;
                                 }
                             }
 
@@ -706,7 +706,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 }
 
                 default:
-                    return PhaseMeasurementEnum.PHASE_NO_INFO;
+                    return PhaseMeasurementEnum.None;
             }
         }
         #endregion

@@ -56,7 +56,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                         // Units are tested before the value type, so a harmonic
                                         // channel in degrees becomes HARM_ANGLE even when its
                                         // value type is MAX, MIN or AVG.
-                                        return Data.Measurements.Enums.Group.HARM_ANGLE.ToString();
+                                        return Data.Measurements.Enums.Group.HRMSANG.ToString();
                                     }
 
                                     else if (valueType == FENROBEX.PQDif.Common.ID.SeriesValueTypeID.ID_SERIES_VALUE_TYPE_MAX ||
@@ -71,7 +71,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                     {
                                         // Any other value type, or a null one, is treated as the
                                         // plain harmonic magnitude.
-                                        return Data.Measurements.Enums.Group.HARMONIC.ToString();
+                                        return Data.Measurements.Enums.Group.HRMS.ToString();
                                     }
                                 }
                                 else
@@ -79,19 +79,19 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                     // The name contained "hrm" but no number followed it. The
                                     // group is still HARMONIC, and harmonicNum is 0 after the
                                     // failed parse.
-                                    return Data.Measurements.Enums.Group.HARMONIC.ToString();
+                                    return Data.Measurements.Enums.Group.HRMS.ToString();
                                 }
                             }
                             catch
                             {
-                                return Data.Measurements.Enums.Group.HARMONIC.ToString();
+                                return Data.Measurements.Enums.Group.HRMS.ToString();
                             }
                         }
                         else if (!string.IsNullOrEmpty(channelName) && channelName.ToLower().Contains("harmonic")) //translate  Voltage Ah Harmonic to harmonic 
                         {
                             // A name with "harmonic" but no "hrm" gets no harmonic order, so
                             // harmonicNum stays -1.
-                            return Data.Measurements.Enums.Group.HARMONIC.ToString();
+                            return Data.Measurements.Enums.Group.HRMS.ToString();
                         }
                         else
                             return Data.Measurements.Enums.Group.POWER_FACTOR_MIN_MAX.ToString();                    
@@ -103,59 +103,59 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_TOTAL_THD:
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_TOTAL_THD_RMS:
                     {
-                        return Data.Measurements.Enums.Group.TOTAL_THD.ToString();
+                        return Data.Measurements.Enums.Group.THD.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_EVEN_THD:
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_EVEN_THD_RMS:
                     {
-                        return Data.Measurements.Enums.Group.EVEN_THD.ToString();
+                        return Data.Measurements.Enums.Group.THDEVEN.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_ODD_THD:
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_ODD_THD_RMS:
                     {
-                        return Data.Measurements.Enums.Group.ODD_THD.ToString();
+                        return Data.Measurements.Enums.Group.THDODD.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_CREST_FACTOR:
                     {
-                        return Data.Measurements.Enums.Group.CF.ToString();
+                        return Data.Measurements.Enums.Group.CRESTF.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_S0S1:
                     {
-                        return Data.Measurements.Enums.Group.ZERO_VOLTAGE_TO_POSITIVE_UNBALANCE.ToString();
+                        return Data.Measurements.Enums.Group.ZUNBAL.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_S2S1:
                     {
-                        return Data.Measurements.Enums.Group.NEGATIVE_VOLTAGE_TO_POSITIVE_UNBALANCE.ToString();
+                        return Data.Measurements.Enums.Group.UNBAL.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_SPOS:
                     {
-                        return Data.Measurements.Enums.Group.POSITIVE_SEQ.ToString();
+                        return Data.Measurements.Enums.Group.PSEQ.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_SNEG:
                 // Both tag values map to the same group, so files using either one read the same
                 // way.
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_SNEG_FENROBEX_4_BUG:
                     {
-                        return Data.Measurements.Enums.Group.NEGATIVE_SEQ.ToString();
+                        return Data.Measurements.Enums.Group.NSEQ.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_SZERO:
                 // Both tag values map to the same group, so files using either one read the same
                 // way.
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_SZERO_FENROBEX_4_BUG:
                     {
-                        return Data.Measurements.Enums.Group.ZERO_SEQ.ToString();
+                        return Data.Measurements.Enums.Group.ZSEQ.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_IHRMS:
                     {
-                        return Data.Measurements.Enums.Group.INTER_HARMONIC_RMS.ToString();
+                        return Data.Measurements.Enums.Group.IHRMS.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_FLKR_PST:
                     {
-                        return Data.Measurements.Enums.Group.FLKR_PST.ToString();
+                        return Data.Measurements.Enums.Group.PST.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_FLKR_PLT:
                     {
-                        return Data.Measurements.Enums.Group.FLKR_PLT.ToString();
+                        return Data.Measurements.Enums.Group.PLT.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_FLKR_PINST:
                     {
@@ -167,27 +167,27 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_P:
                     {
-                        return Data.Measurements.Enums.Group.POWER_P.ToString();
+                        return Data.Measurements.Enums.Group.ACTPWR.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_Q:
                     {
-                        return Data.Measurements.Enums.Group.POWER_Q.ToString();
+                        return Data.Measurements.Enums.Group.REAPWR.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_S:
                     {
-                        return Data.Measurements.Enums.Group.POWER_S.ToString();
+                        return Data.Measurements.Enums.Group.APPPWR.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_PF:
                     {
-                        return Data.Measurements.Enums.Group.POWER_FACTOR.ToString();
+                        return Data.Measurements.Enums.Group.PowerFactor.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_P_HARMONIC:
                     {
-                        return Data.Measurements.Enums.Group.POWER_P_HARMONIC.ToString();
+                        return Data.Measurements.Enums.Group.ACTPWRH.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_Q_HARMONIC:
                     {
-                        return Data.Measurements.Enums.Group.POWER_Q_HARMONIC.ToString();
+                        return Data.Measurements.Enums.Group.REAPWRH.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_TIF:
                     {
@@ -229,7 +229,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_K_FACTOR:
                     {
-                        return Data.Measurements.Enums.Group.K_FACTOR.ToString();
+                        return Data.Measurements.Enums.Group.KFactor.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_TOLERANCE:
                     {
@@ -249,11 +249,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_PF_ARITH:
                     {
-                        return Data.Measurements.Enums.Group.POWER_FACTOR.ToString();
+                        return Data.Measurements.Enums.Group.PowerFactor.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_S_ARITH:
                     {
-                        return Data.Measurements.Enums.Group.POWER_S.ToString();
+                        return Data.Measurements.Enums.Group.APPPWR.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_S_ARITH_FUND:
                     {
@@ -266,11 +266,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     }
 	            case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_SPECTRA: //To support PQNet  as format was changed between ver 3 and 4
                     {
-                        return Data.Measurements.Enums.Group.HARMONIC.ToString();
+                        return Data.Measurements.Enums.Group.HRMS.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_SPECTRA_HGROUP: //To support PQNet  as format was changed between ver 3 and 4
                     {
-                        return Data.Measurements.Enums.Group.HARMONIC.ToString();
+                        return Data.Measurements.Enums.Group.HRMS.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_SPECTRA_IGROUP: //To support PQNet  as format was changed between ver 3 and 4
                     {
@@ -279,7 +279,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 //To support Panel
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_AVG_IMBAL:
                 {
-                    return Data.Measurements.Enums.Group.NEGATIVE_VOLTAGE_TO_POSITIVE_UNBALANCE.ToString();
+                    return Data.Measurements.Enums.Group.UNBAL.ToString();
                     }
                 case FENROBEX.PQDif.Common.ID.QuantityCharacteristicsTag.ID_QC_NONE:
                 {
@@ -305,11 +305,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
             switch (PQDIFChannelName)
             {
                 case "ZEROUNBALANCE":
-                   return Data.Measurements.Enums.Group.ZERO_VOLTAGE_TO_POSITIVE_UNBALANCE.ToString();
+                   return Data.Measurements.Enums.Group.ZUNBAL.ToString();
                 case "OVERDEVIATION":
-                    return Data.Measurements.Enums.Group.RMS_OVERDEVIATION.ToString();
+                    return Data.Measurements.Enums.Group.OVERDEV.ToString();
                 case "UNDERDEVIATION":
-                    return Data.Measurements.Enums.Group.RMS_UNDERDEVIATION.ToString();                               
+                    return Data.Measurements.Enums.Group.UNDERDEV.ToString();                               
                 default:
                     return string.Empty;
             }
@@ -328,8 +328,8 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         
                 // These two instances are created once and added for every item of an unsupported
                 // type, so all those list entries are the same object.
-                Data.Common.Values.FENROBEXValue<float> nanValue = new Data.Common.Values.FENROBEXValue<float>(float.NaN, Data.Configurations.Enums.FENROBEXType.REAL);
-                Data.Common.Values.BaseDataValue<float> nanBaseDataValue = new Data.Common.Values.BaseDataValue<float>(float.NaN, Data.Configurations.Enums.FENROBEXType.REAL);
+                Data.Common.Values.FENROBEXValue<float> nanValue = new Data.Common.Values.FENROBEXValue<float>(float.NaN, Data.Configurations.Enums.FENROBEXType.REAL4);
+                Data.Common.Values.BaseDataValue<float> nanBaseDataValue = new Data.Common.Values.BaseDataValue<float>(float.NaN, Data.Configurations.Enums.FENROBEXType.REAL4);
                 switch (physicalDataType)
                 {
                     case FENROBEX.PQDif.Common.ID.PhysicalDataType.ID_PHYS_TYPE_INTEGER1:
@@ -339,12 +339,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             var currentValue = ((Data.Common.Values.FENROBEXValue<byte>)item).Value;
                             if (doConvertToBaseData)
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                             else
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                         }
@@ -355,12 +355,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             var currentValue = ((Data.Common.Values.FENROBEXValue<short>)item).Value;
                             if (doConvertToBaseData)
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                             else
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                         }
@@ -373,12 +373,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             var currentValue = ((Data.Common.Values.FENROBEXValue<Int32>)item).Value;
                             if (doConvertToBaseData)
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                             else
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                         }
@@ -389,12 +389,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             var currentValue = ((Data.Common.Values.FENROBEXValue<byte>)item).Value;
                             if (doConvertToBaseData)
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                             else
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                         }
@@ -405,12 +405,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             var currentValue = ((Data.Common.Values.FENROBEXValue<UInt16>)item).Value;
                             if (doConvertToBaseData)
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                             else
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                         }
@@ -423,12 +423,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             var currentValue = ((Data.Common.Values.FENROBEXValue<UInt32>)item).Value;
                             if (doConvertToBaseData)
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                             else
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>(currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                         }
@@ -441,7 +441,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 // A null item, or one that is not an FENROBEXValue<float>, makes
                                 // the as-cast yield null and throws NullReferenceException on
                                 // .Value.
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>((item as Data.Common.Values.FENROBEXValue<float>).Value, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>((item as Data.Common.Values.FENROBEXValue<float>).Value, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                         }
@@ -460,12 +460,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             {
                                 // Doubles are narrowed to float. Precision is lost beyond about 7
                                 // digits, and magnitudes above float.MaxValue become infinity.
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>((float)currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.BaseDataValue<float>((float)currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                             else
                             {
-                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>((float)currentValue, Data.Configurations.Enums.FENROBEXType.REAL);
+                                Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>((float)currentValue, Data.Configurations.Enums.FENROBEXType.REAL4);
                                 newValues.Add(newValue);
                             }
                         }
@@ -521,7 +521,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         // scale and offset are cast to float before the arithmetic, so the whole
                         // sum is done in float precision. NaN input stays NaN.
                         Data.Common.Values.BaseDataValue<float> newValue = new Data.Common.Values.BaseDataValue<float>((((Data.Common.Values.FENROBEXValue<float>)item).Value) * (float)scale + (float)offset,
-                                                            FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL); 
+                                                            FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL4); 
                         newValues.Add(newValue);
                     } 
                 }
@@ -530,7 +530,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     foreach (var item in values)
                     {
                         Data.Common.Values.FENROBEXValue<float> newValue = new Data.Common.Values.FENROBEXValue<float>((((Data.Common.Values.FENROBEXValue<float>)item).Value) * (float)scale + (float)offset,
-                                                            FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL);            
+                                                            FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL4);            
                         newValues.Add(newValue);
                     } 
                 }

@@ -49,7 +49,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             var versionXml = new Version(1, 1, 1, 1);
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SOFTWARE_VERSION), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SoftwareVersion), 
                     out var paramAndValue))
             {
                 // A version string that is present but malformed makes the Version constructor
@@ -63,7 +63,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             Guid id = Guid.Empty;
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_ID), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ComponentID), 
                     out paramAndValue))
             {
                 // A malformed identifier string makes the Guid constructor throw FormatException
@@ -287,7 +287,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             var versionXml = new Version(1, 1, 1, 1);
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SOFTWARE_VERSION), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SoftwareVersion), 
                     out var paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<string> timestampConfigValue)
@@ -298,7 +298,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             Guid id = Guid.Empty;
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.COMPONENT_ID), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ComponentID), 
                     out paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<string> idValue)
@@ -452,7 +452,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
         /// </summary>
         private string GetTimeZoneID(ConfigurationParameterAndValueContainer configuration)
         {
-            if (configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TIME_ZONE_ID, out var timeZoneID))
+            if (configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TimeZoneId, out var timeZoneID))
             {
                 return timeZoneID;
             }
@@ -463,7 +463,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
         private string GetComponentVersion(ConfigurationParameterAndValueContainer configuration)
         {
-            if (configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.COMPONENT_VERSION, out var ver))
+            if (configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_VERSION, out var ver))
             {
                 return ver;
             }
@@ -479,7 +479,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
         /// </summary>
         private string GetTaskNameFromConfigurations(string pqdifConfiguration)
         {
-            if (PQZxmlReader.ReadConfigurationAndValueContainer(pqdifConfiguration).TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_NAME, out var ver))
+            if (PQZxmlReader.ReadConfigurationAndValueContainer(pqdifConfiguration).TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_NAME, out var ver))
             {
                 return ver;
             }
@@ -610,7 +610,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     {
                         return DisturbanceCategoryTag.ID_DISTURB_1159_LONGDUR_INTERRUPT;
                     }
-                case EventClass.Harmonics:
+                case EventClass.EVENT_CLASSIFICATION_HARMONICS:
                     return DisturbanceCategoryTag.ID_DISTURB_1159_WAVEDISTORT;
                 case EventClass.CurrentUnbalance:
                     return DisturbanceCategoryTag.ID_DISTURB_1159_IMBALANCE;
@@ -618,9 +618,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     return DisturbanceCategoryTag.ID_DISTURB_1159_WAVEDISTORT_HARMONIC;
                 case EventClass.VoltageFluctuation:
                     return DisturbanceCategoryTag.ID_DISTURB_1159_VOLTAGEFLUCTUATION;
-                case EventClass.Transient:
+                case EventClass.EVENT_CLASSIFICATION_TRANSIENT_WAVEFORM:
                     return DisturbanceCategoryTag.ID_DISTURB_1159_TRANSIENT;
-                case EventClass.Interharmonics:
+                case EventClass.EVENT_CLASSIFICATION_INTER_HARM:
                     return DisturbanceCategoryTag.ID_DISTURB_1159_WAVEDISTORT_INTERHARMONIC;
                 case EventClass.ShortDurationVariation:
                     return DisturbanceCategoryTag.ID_DISTURB_1159_SHORTDUR;

@@ -395,7 +395,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             
             List<BaseValue> TimeValue = new List<BaseValue>();
             // Holds the absolute event start in PQZ ticks.
-            TimeValue.Add(new FENROBEXValue<double>(TimeStart.TicksTelroLor, FENROBEXType.Double));
+            TimeValue.Add(new FENROBEXValue<double>(TimeStart.TicksTelroLor, FENROBEXType.REAL8));
             uint ChannelID = 0;
 
             // Get if any has Triggert
@@ -471,7 +471,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         List<BaseValue> _time = new List<BaseValue>();
                         // The event time is stored as seconds since the observation start. For
                         // example, an event starting 2.5 s into the observation is written as 2.5.
-                        _time.Add(new FENROBEXValue<double>((TimeStart - ObservationTimeStart).TotalSeconds, FENROBEXType.Double));
+                        _time.Add(new FENROBEXValue<double>((TimeStart - ObservationTimeStart).TotalSeconds, FENROBEXType.REAL8));
                         SetTimeSeriesInstance(ref OneSeriesInstance, _time);
                         sInst.Add(OneSeriesInstance);
 
@@ -483,10 +483,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         OneSeriesDefinition2.QuantityCharacteristicID = QuantityCharacteristicsTag.ID_QC_RMS;
                         switch (_pqEventBase.Class)
                         {
-                            case EventClass._30013_RapidVoltageChange_SS:
+                            case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_UMAX:
                                 OneSeriesDefinition2.QuantityCharacteristicID = QuantityCharacteristicsTag.ID_QC_RVC_DELTA_UMAX;
                                 break;
-                            case EventClass._30014_RapidVoltageChange_MAX:
+                            case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_USS:
                                 OneSeriesDefinition2.QuantityCharacteristicID = QuantityCharacteristicsTag.ID_QC_RVC_DELTA_USS;
                                 break;
                             default:
@@ -511,7 +511,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         PQDIFOneSeriesInstance OneSeriesInstance2 = new PQDIFOneSeriesInstance();
                         // The magnitude is a single REAL8 value, so each event channel holds
                         // exactly one point per series.
-                        OneSeriesInstance2.SeriesValues = new List<BaseValue> { new FENROBEXValue<double>(_pqEventBase.Value, FENROBEXType.Double) };
+                        OneSeriesInstance2.SeriesValues = new List<BaseValue> { new FENROBEXValue<double>(_pqEventBase.Value, FENROBEXType.REAL8) };
                         OneSeriesInstance2.SeriesValuesType = PhysicalDataType.ID_PHYS_TYPE_REAL8;
 
                         OneSeriesInstance2.SeriesBaseQuantity = Double.NaN;
@@ -541,7 +541,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         PQDIFOneSeriesInstance OneSeriesInstance3 = new PQDIFOneSeriesInstance();
                         // The duration is end minus start in seconds. For example, a 40 ms sag
                         // gives 0.04.
-                        OneSeriesInstance3.SeriesValues = new List<BaseValue> {new FENROBEXValue<double>((TimeEnd - TimeStart).TotalSeconds, FENROBEXType.Double)};
+                        OneSeriesInstance3.SeriesValues = new List<BaseValue> {new FENROBEXValue<double>((TimeEnd - TimeStart).TotalSeconds, FENROBEXType.REAL8)};
                         OneSeriesInstance3.SeriesValuesType = PhysicalDataType.ID_PHYS_TYPE_REAL8;
 
                         OneSeriesInstance3.SeriesBaseQuantity = Double.NaN;
@@ -559,10 +559,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         // Only sags, swells and rapid voltage changes are added to the record.
                         // Channels built for other classes are discarded, but ChannelID has still
                         // been advanced for them.
-                        if ((_pqEventBase.Class == EventClass._30000_Sag) ||
-                            (_pqEventBase.Class == EventClass._30001_Swell) ||
-                            (_pqEventBase.Class == EventClass._30013_RapidVoltageChange_SS) ||
-                            (_pqEventBase.Class == EventClass._30014_RapidVoltageChange_MAX)
+                        if ((_pqEventBase.Class == EventClass.EVENT_CLASSIFICATION_DIP) ||
+                            (_pqEventBase.Class == EventClass.EVENT_CLASSIFICATION_SWELL) ||
+                            (_pqEventBase.Class == EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_UMAX) ||
+                            (_pqEventBase.Class == EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_USS)
                             )
                         {
                             // The instance and the definition are added together so that their

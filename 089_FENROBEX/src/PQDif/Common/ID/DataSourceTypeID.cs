@@ -24,6 +24,8 @@ namespace FENROBEX.PQDif.Common.ID
         /// <summary>
         /// Data Source form Debug
         /// </summary>
-        DEBUG = 4
+        DEBUG = 4,
+        // Names the server and other parts use.
+        INSTANTANEOUS = 5
     }
 }

@@ -26,12 +26,12 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                     {
                         // Processing makes CanClose false, which disables all three commands while
                         // the save runs.
-                        this.VisualState = WizardVisualState.Processing;
+                        this.VisualState = WizardVisualState.PROCESSING;
                         this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Saving...");
                         var result = await save();
                         // Only Success closes with Result Save; any other status keeps the dialog
                         // open in ExceptionOccurred state.
-                        if (result == PQZStatus.Success)
+                        if (result == PQZStatus.OK)
                         {
                             this.Result = SaveConfigurationResultState.Save;
                             this.RequestClose?.Invoke(this, EventArgs.Empty);
@@ -69,7 +69,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
 
         public bool CanClose
         {
-            get { return this.VisualState != WizardVisualState.Processing; }
+            get { return this.VisualState != WizardVisualState.PROCESSING; }
         }
 
         public event EventHandler RequestClose;

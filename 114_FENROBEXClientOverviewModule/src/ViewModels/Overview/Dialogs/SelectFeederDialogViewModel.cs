@@ -3,6 +3,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.ViewModel;
     using FENROBEX.CommonUI.ViewModels;
+    using FENROBEX.Client.OverviewModule.ViewModels.PQ.FilterConfiguration.Presentation;
 
     using System;
     using System.Collections.Generic;

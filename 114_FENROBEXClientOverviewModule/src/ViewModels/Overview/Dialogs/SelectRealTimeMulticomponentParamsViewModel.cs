@@ -37,6 +37,7 @@ using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Translator;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
 {
@@ -398,7 +399,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                             {
                                 Feeder = feedParam.FeederNumber
                             };
-                            var dataSource = new MeasurementParameterDataSource(_serverKey.RootURL, compParams.Key, param, QuantityType.Mean, desc);
+                            var dataSource = new MeasurementParameterDataSource(_serverKey.RootURL, compParams.Key, param, QuantityType.Avg, desc);
                             dataSources.Add(dataSource);
                         }
                     }
@@ -409,12 +410,12 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                         {
                             Channel = chanParam.ChannelNumber
                         };
-                        var dataSource = new MeasurementParameterDataSource(_serverKey.RootURL, compParams.Key, param, QuantityType.Mean, desc);
+                        var dataSource = new MeasurementParameterDataSource(_serverKey.RootURL, compParams.Key, param, QuantityType.Avg, desc);
                         dataSources.Add(dataSource);
                     }
                     else if (param is CustomMeasurementParameter)
                     {
-                        var dataSource = new MeasurementParameterDataSource(_serverKey.RootURL, compParams.Key, param, QuantityType.Mean);
+                        var dataSource = new MeasurementParameterDataSource(_serverKey.RootURL, compParams.Key, param, QuantityType.Avg, null);
                         dataSources.Add(dataSource);
                     }
                 }
@@ -1664,7 +1665,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
         /// </summary>
         private void AddSelectedParameter(MeasurementParameterBase param)
         {
-            MeasurementParamBaseWithQuantity selectedParam = new MeasurementParamBaseWithQuantity(param, QuantityType.Mean, 0, _currentSelectedComponents.First());
+            MeasurementParamBaseWithQuantity selectedParam = new MeasurementParamBaseWithQuantity(param, QuantityType.Avg, 0, _currentSelectedComponents.First());
 
             string feederName;
             string channelName;
@@ -1890,7 +1891,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                                 ChannelName = chanName,
                                 CustomUnits = unit
                             };
-                            var paramDataSteller = new MeasurementParameterDataSource(availableParameters.ServerURL, availableParameters.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Mean, desc);
+                            var paramDataSteller = new MeasurementParameterDataSource(availableParameters.ServerURL, availableParameters.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Avg, desc);
 
                             paramDataStellers.Add(paramDataSteller);
                         }
@@ -1914,7 +1915,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                                 Feeder = _selectedFeeder,
                                 FeederName = feederName
                             };
-                            var paramDataSteller = new MeasurementParameterDataSource(availableParameters.ServerURL, availableParameters.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Mean, desc);
+                            var paramDataSteller = new MeasurementParameterDataSource(availableParameters.ServerURL, availableParameters.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Avg, desc);
 
                             paramDataStellers.Add(paramDataSteller);
                         }
@@ -1926,7 +1927,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                         ComponentAvailableParametersContainer availableParameters;
                         if (_selectedComponentsIDsWithAvailableParameters.TryGetValue(compID, out availableParameters))
                         {
-                            var paramDataSteller = new MeasurementParameterDataSource(availableParameters.ServerURL, availableParameters.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Mean);
+                            var paramDataSteller = new MeasurementParameterDataSource(availableParameters.ServerURL, availableParameters.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Avg, null);
 
                             paramDataStellers.Add(paramDataSteller);
                         }

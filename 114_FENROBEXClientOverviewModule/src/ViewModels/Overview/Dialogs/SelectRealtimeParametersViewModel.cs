@@ -157,7 +157,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                                 // The sync interval is taken from each parameter's calculation
                                 // base, so a base chosen in this dialog also sets how often the
                                 // value is synchronised.
-                                item.SyncInterval = item.CalcultionBase.GetSync(); // Update SYNC interval 
+                                item.SyncInterval = FENROBEX.Data.Measurements.Utils.GetEqualSyncAndCalcBase.GetSync(item.CalcultionBase); // Update SYNC interval 
                                 // In IDT format, CreateSelectedComponentsWithParameters moved the
                                 // power groups to their sv/av/sc form for display. This switch
                                 // maps them back to the l/ld form before they are sent. Each pair
@@ -981,7 +981,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             MeasurementParameterBase param = null;
             foreach (var selectedChannel in SelectedChannels)
             {
-                param = container.GetSelectedChannelParameter(SelectedParameter.Value, selectedChannel.Value, SelectedBase.Value, QuantityEnum.MinMax, ChartDisplayType.Scalar);
+                param = container.GetSelectedChannelParameter(SelectedParameter.Value, selectedChannel.Value, SelectedBase.Value, QuantityEnum.MIN_MAX, ChartDisplayType.Scalar);
                 AddSelectedParameters(param);
             }
         }
@@ -1217,7 +1217,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             ComponentAvailableParametersContainer container = GetAvailableParametersContainersForCurrentSelectedComponents().First();
             foreach (ValueAndDescription<PhaseMeasurementEnum> item in SelectedPhases)
             {
-                MeasurementParameterBase param = container.GetSelectedNetworkFeederParameter(SelectedFeeder, SelectedParameter.Value, item.Value, SelectedBase.Value, QuantityEnum.MinMax);
+                MeasurementParameterBase param = container.GetSelectedNetworkFeederParameter(SelectedFeeder, SelectedParameter.Value, item.Value, SelectedBase.Value, QuantityEnum.MIN_MAX);
                 AddSelectedParameters(param);
             }
         }
@@ -1259,7 +1259,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             {
                 ValueAndDescription<String> item = new ValueAndDescription<String>();
                 item.Value = parameter;
-                item.Description = TranslationManager.Instance.TranslateOrSetDefault(parameter);
+                item.Description = TranslationManager.Instance.Translate(parameter);
                 item.IsEnabled = availableParametersToCountDictionary[parameter] == _currentSelectedComponents.Count;
                 AvailableCustomGroups.Add(item);
             }
@@ -1328,7 +1328,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             MeasurementParameterBase param = null;
 
 
-            param = container.GetSelectedCustomParameter(SelectedCustomGroup, SelectedBase.Value, QuantityEnum.MinMax);
+            param = container.GetSelectedCustomParameter(SelectedCustomGroup, SelectedBase.Value, QuantityEnum.MIN_MAX);
             AddSelectedParameters(param);
         }
         /// <summary>
@@ -1890,7 +1890,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                         ComponentAvailableParametersContainer container;
                         if (_selectedComponentsIDsWithAvailableParameters.TryGetValue(componentId, out container))
                         {
-                            MeasurementParameterDataSource dataSource = new MeasurementParameterDataSource(container.ServerURL, container.CompID, param.Clone() as MeasurementParameterBase, QuantityType.MinMax);
+                            MeasurementParameterDataSource dataSource = new MeasurementParameterDataSource(container.ServerURL, container.CompID, param.Clone() as MeasurementParameterBase, QuantityType.MinMax, null);
                             dataSources.Add(dataSource);
                         }
                     }
@@ -2038,13 +2038,13 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             try
             {
                 List<ObjectConfigurationContainer<ServerCompositeKey, IEnumerable<ObjectConfigurationContainer<Guid, ConfigurationParameterAndValueContainer>>>> containers =
-                    await configurationService.GetInstantParametersOfComponents(GetServersAndComponents());
+                    (await configurationService.GetInstantParametersOfComponents(GetServersAndComponents())).ToList();
 
                 foreach (ObjectConfigurationContainer<ServerCompositeKey, IEnumerable<ObjectConfigurationContainer<Guid, ConfigurationParameterAndValueContainer>>> wrapper in containers)
                 {
                     // Servers that did not answer with success add no containers. Their components
                     // then have no available parameters and drop out of every count-based lookup.
-                    if (wrapper.Status == PQZStatus.Success)
+                    if (wrapper.Status == PQZStatus.OK)
                     {
                         foreach (ObjectConfigurationContainer<Guid, ConfigurationParameterAndValueContainer> c in wrapper.Configuration)
                         {
@@ -2067,8 +2067,8 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                                             (groupName != Group.Power_ld_held_residue_avg.ToString()))
                                         {
                                             MeasurementParameterBase newParam = paramsList.First();
-                                            newParam.SyncInterval = paramsList.First().CalcultionBase.GetSync();
-                                            newParam.Quantity = QuantityEnum.MinMax;
+                                            newParam.SyncInterval = FENROBEX.Data.Measurements.Utils.GetEqualSyncAndCalcBase.GetSync(paramsList.First().CalcultionBase);
+                                            newParam.Quantity = QuantityEnum.MIN_MAX;
                                             availableParametersWithout128.Add(newParam.ToString());
                                         }
                                     }
@@ -2179,7 +2179,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                         }
                         else if (param is CustomMeasurementParameter)
                         {
-                            MeasurementParameterDataSource source = new MeasurementParameterDataSource(serverAndCompDictionary.Key.RootURL, entryForComp.Key, param, QuantityType.MinMax);
+                            MeasurementParameterDataSource source = new MeasurementParameterDataSource(serverAndCompDictionary.Key.RootURL, entryForComp.Key, param, QuantityType.MinMax, null);
                             meausurementParameterDataSources.Add(source);
                         }
 

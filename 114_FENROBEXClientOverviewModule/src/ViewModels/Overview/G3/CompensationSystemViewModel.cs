@@ -47,6 +47,7 @@ using FENROBEX.Client.Infrastructers;
 using FENROBEX.Data.Permissions.Enums;
 using System.Windows.Controls;
 using FENROBEX.Client.OverviewModule.ViewModels.Overview.G3;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 {
@@ -141,7 +142,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 			{
 				// After the event classes are reconfigured, the cached event lists are cleared.
 				// The next poll then refills them only with the newly selected classes.
-				if (_controller.ShowConfigureEventsDialog() == PQZStatus.Success && ComponentsVM != null)
+				if (_controller.ShowConfigureEventsDialog() == PQZStatus.OK && ComponentsVM != null)
 				{
 					foreach (OverviewCompensationGroupViewModel comp in ComponentsVM)
 					{
@@ -218,11 +219,11 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
                             Server server = _dataService.GetServer(firstServerKey);
                             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                             req.AddRecord(new GetInstantConfigurationRecord(null, new List<ConfigurationParameterBase>{
-                                    new CustomConfiguration("Solution_SolutionsConfiguration", FENROBEXType.String)
+                                    new CustomConfiguration("Solution_SolutionsConfiguration", FENROBEXType.STRING)
                                 }));
                             FENROBEXResultStatusPair<FENROBEXResponse> resp = await _communicationService.RequestAsync(req, firstServerKey.RootURL);
 
-                            if (resp.ResponseStatus == PQZStatus.Success && resp.Response.RecordsCount > 0)
+                            if (resp.ResponseStatus == PQZStatus.OK && resp.Response.RecordsCount > 0)
                             {
                                 string solConfVal = null;
                                 foreach (FENROBEXRecordBase rec in resp.Response.GetRecords())
@@ -230,7 +231,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
                                     InstantConfigurationRecord confRec = rec as InstantConfigurationRecord;
                                     if (confRec != null && confRec.Configuration != null)
                                     {
-                                        if (confRec.Configuration.TryGetConfigurationValue(new CustomConfiguration("Solution_SolutionsConfiguration", FENROBEXType.String), ref solConfVal))
+                                        if (confRec.Configuration.TryGetConfigurationValue(new CustomConfiguration("Solution_SolutionsConfiguration", FENROBEXType.STRING), out solConfVal))
                                         {
                                             // Rebuild only when the configuration is new for this
                                             // server or differs from the stored text. An unchanged
@@ -385,7 +386,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 										filtersContainer.AddFilterGroup(filtersGroup);
 
 										GetEventsRecord eventsRec = new GetEventsRecord(compSysVM.GroupCompID, startTimeTicksTelroLor, endTimeTicksTelroLor,
-											EventRequestTypeEnum.All, 100000, LimitTypeEnum.FromBeginning, SegmentationTypeEnum.TimeSegmentation, filtersContainer);
+											EventRequestTypeEnum.ALL, 100000, LimitTypeEnum.FromBeginning, SegmentationTypeEnum.TimeSegmentation, filtersContainer);
 
 										// Each group component ID is requested once, even when
 										// several groups share it. This relies on the record's
@@ -398,7 +399,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 
 									var reqTask = _communicationService.RequestAsync(req, ComponentsVM[0].ServerKey.RootURL);
 									FENROBEXResultStatusPair<FENROBEXResponse> res = await reqTask;
-									if (res.ResponseStatus == PQZStatus.Success && res.Response.RecordsCount > 0)
+									if (res.ResponseStatus == PQZStatus.OK && res.Response.RecordsCount > 0)
 									{
 										UpdateEventsInUI(selectedeventsClasses, res);
 									}
@@ -538,13 +539,13 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 		{
 			switch (timeToSearchForEventsEnum)
 			{
-				case FaultLocationTimePeriod.Last_Hour:
+				case FaultLocationTimePeriod.LastHour:
 					return 1;
-				case FaultLocationTimePeriod.Last_DAY:
+				case FaultLocationTimePeriod.LastDay:
 					return 24;
-				case FaultLocationTimePeriod.Last_WEEK:
+				case FaultLocationTimePeriod.LastWeek:
 					return 168;
-				case FaultLocationTimePeriod.Last_MONTH:
+				case FaultLocationTimePeriod.LastMonth:
 					return 720;
 				default:
 					return 148;
@@ -679,7 +680,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 										var reqTask = _communicationService.RequestAsync(req, compensationGroupVM.ServerKey.RootURL);
 										FENROBEXResultStatusPair<FENROBEXResponse> task1Res = await reqTask;
 
-										if (task1Res.ResponseStatus == PQZStatus.Success)
+										if (task1Res.ResponseStatus == PQZStatus.OK)
 										{
 											if (task1Res.Response.RecordsCount > 0)
 											{
@@ -1022,7 +1023,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 		{
 			if (!inPercent)
 			{
-				return NumericFormatUtils.Format(flVal, FENROBEX.Translator.EnumHelper.Description(UnitsEnum.Volt),
+				return NumericFormatUtils.Format(flVal, FENROBEX.Translator.EnumHelper.Description(UnitsEnum.STD_VOLT),
 					LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
 			}
 			else
@@ -1365,14 +1366,14 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 GetInstantConfigurationRecord confRequestRecord = new GetInstantConfigurationRecord(null);
-                confRequestRecord.AddCnfiguration(new CustomConfiguration("Solution_SolutionsConfiguration", FENROBEXType.String));
+                confRequestRecord.AddCnfiguration(new CustomConfiguration("Solution_SolutionsConfiguration", FENROBEXType.STRING));
                 req.AddRecord(confRequestRecord);
                 Task.Run(async () =>
                 {
                     var reqTask = _communicationService.RequestAsync(req, server.RootServer.URL);
                     FENROBEXResultStatusPair<FENROBEXResponse> task1Res = await reqTask;
 
-                    if (task1Res.ResponseStatus == PQZStatus.Success)
+                    if (task1Res.ResponseStatus == PQZStatus.OK)
                     {
                         if (task1Res.Response.RecordsCount > 0)
                         {
@@ -1382,8 +1383,8 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
                                 InstantConfigurationRecord confRec = rec as InstantConfigurationRecord;
                                 if (confRec != null && confRec.Configuration != null)
                                 {
-                                    if (confRec.Configuration.TryGetConfigurationValue(new CustomConfiguration("Solution_SolutionsConfiguration", FENROBEXType.String),
-                                        ref configuration))
+                                    if (confRec.Configuration.TryGetConfigurationValue(new CustomConfiguration("Solution_SolutionsConfiguration", FENROBEXType.STRING),
+                                        out configuration))
                                     {
                                         if (!string.IsNullOrEmpty(configuration))
                                         {

@@ -234,7 +234,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 				    {
 				        return simpleValue + " / " +
                              NumericFormatUtils.Format(Math.Abs(PerUnit),
-                                 EnumHelper.Description(UnitsEnum.PerCent),
+                                 EnumHelper.Description(UnitsEnum.STD_PERCENT),
                                  LocalizationSettings.Instance.NumberFormatSettings.GetCulture(),
                                  LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces)
                             ;
@@ -251,7 +251,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 
                             return simpleValue + " / " +
                              NumericFormatUtils.Format(Math.Abs(_qtotalPercentage),
-                                 EnumHelper.Description(UnitsEnum.PerCent),
+                                 EnumHelper.Description(UnitsEnum.STD_PERCENT),
                                  LocalizationSettings.Instance.NumberFormatSettings.GetCulture(),
                                  LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces)
                             ;

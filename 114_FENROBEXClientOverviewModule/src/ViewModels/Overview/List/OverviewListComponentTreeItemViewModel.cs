@@ -52,7 +52,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.List
         /// </summary>
         private object _lock;
 
-        public OverviewListComponentTreeItemViewModel(Guid guid, ServerCompositeKey serverKey, ServerCompositeKey rootServerKey, IEnumerable<Data.Configurations.ConfigurationParameterAndValue> configurations,
+        public OverviewListComponentTreeItemViewModel(Guid guid, ServerCompositeKey serverKey, ServerCompositeKey rootServerKey, IEnumerable<FENROBEX.Data.Configurations.ConfigurationParameterAndValue> configurations,
             IDataService dataservice, TreeViewModel treeView)
             : base(guid, serverKey, rootServerKey, configurations, dataservice)
         {
@@ -265,7 +265,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.List
         private string GetParameterNameIncludingFeeder(MeasurementParameterBase param)
         {
             var server = _dataservice.GetServer(this.RootServerKey);
-            Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter NtwkFeederparam = param as Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
+            FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter NtwkFeederparam = param as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
             string parameterName = CommonUI.Utils.MeasurementParameterTranslationExtentsion.GetParameterTranslatedName(param);
             if (NtwkFeederparam == null)
                 return parameterName;
@@ -277,7 +277,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.List
                 if (parameterComponent.TryGetConfigurationValue<string>(StandardConfigurationEnum.NetworksMappingFileContent, out systemMappingFileContent))
                 {
                     Dictionary<uint, Tuple<string, uint>> feedersNames = new Dictionary<uint, Tuple<string, uint>>();
-                    Data.Configurations.Utilities.XMLSystemElectricalMappingUtils.ReadFeedersNamesAndNetworks(systemMappingFileContent, out feedersNames);
+                    FENROBEX.Data.Configurations.Utilities.XMLSystemElectricalMappingUtils.ReadFeedersNamesAndNetworks(systemMappingFileContent, out feedersNames);
 
                     Tuple<string, uint> feederNetMap;
 

@@ -21,6 +21,7 @@ using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RemoveComponentFromMapArgs = FENROBEX.Client.OverviewModule.Events.RemoveComponentFromMapArgs;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 {
@@ -383,7 +384,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
             {
                 SaveConfigurationResultState result = _overviewController.SaveMapConfigurationDialog(async () =>
                 {
-                    var status = PQZStatus.SUCCESS;
+                    var status = PQZStatus.OK;
 
                     try
                     {
@@ -404,11 +405,11 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                                     _overviewService.SaveGeoMapComponentsCoordinates(GeoMapDataSource?.GeoMapComponentLocations));
                         }
 
-                        if (status == PQZStatus.SUCCESS)
+                        if (status == PQZStatus.OK)
                         {
                             List<ComponentDropArgs> args = new List<ComponentDropArgs>();
 
-                            if (status == PQZStatus.SUCCESS)
+                            if (status == PQZStatus.OK)
                             {
                                 // Other views are told the saved coordinates per server before the
                                 // changes are cleared, because clearing empties

@@ -32,6 +32,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
+using RemoveComponentFromMapArgs = FENROBEX.Client.OverviewModule.Events.RemoveComponentFromMapArgs;
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 {
     /// <summary>
@@ -242,7 +243,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
         {
             try
             {
-                if (serverConnectionState == ConnectionState.Connected)
+                if (serverConnectionState == ConnectionState.LoggedIn)
                 {
                     // Reconnecting reloads the diagram list but does not select any item.
                     await LoadDiagramsAsync(serverKey);
@@ -259,7 +260,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                             {
                                 // Image workspaces hold the placed components, so those are
                                 // cleared before the workspace is dropped.
-                                if (Workspace.WorkspaceType == FileExtensionType.IMAGE)
+                                if (Workspace.WorkspaceType == FileExtensionType.Image)
                                 {
                                     (Workspace as OverviewImageWorkspaceViewModel).Components.Clear();
                                 }
@@ -283,7 +284,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
         public override void AddComponents(IEnumerable<OverviewComponentViewModel> componentsToAdd, bool onDrop = false)
         {
-            if (Workspace != null && Workspace.WorkspaceType == FileExtensionType.IMAGE)
+            if (Workspace != null && Workspace.WorkspaceType == FileExtensionType.Image)
             {
                 var vm = Workspace as OverviewImageWorkspaceViewModel;
                 foreach (OverviewComponentViewModel item in componentsToAdd)
@@ -402,7 +403,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                     // already added is skipped.
                     Items.Clear();
 
-                    if (respAutocad.ResponseStatus == PQZStatus.ResponseOK)
+                    if (respAutocad.ResponseStatus == PQZStatus.RESPONSE_OK)
                     {
                         foreach (ElectricalDiagram vec in respAutocad.Response)
                         {
@@ -410,11 +411,11 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                         }
                     }
 
-                    if (images.ResponseStatus == PQZStatus.ResponseOK)
+                    if (images.ResponseStatus == PQZStatus.RESPONSE_OK)
                     {
                         foreach (ImageMap image in images.Response)
                         {
-                            AddItemToItems<ImageMap>(new LineDiagramItemViewModel<ImageMap>(image.Name, image, FileExtensionType.IMAGE));
+                            AddItemToItems<ImageMap>(new LineDiagramItemViewModel<ImageMap>(image.Name, image, FileExtensionType.Image));
                         }
                     }
                 }
@@ -487,7 +488,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
                 // Component placement exists only on image maps; electrical diagrams ignore
                 // removal requests.
-                if (ws != null && Workspace.WorkspaceType == FileExtensionType.IMAGE)
+                if (ws != null && Workspace.WorkspaceType == FileExtensionType.Image)
                 {
                     if (this.LineDiagramDataSource != null)
                     {
@@ -515,11 +516,11 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
             {
                 if (IsAllowedByLicense)
                 {
-                    return TranslationManager.Instance.TranslateOrSetDefault<string>("Inf_OverviewMap_ImageMap", "Line diagram");
+                    return TranslationManager.Instance.TranslateOrSetDefault("Inf_OverviewMap_ImageMap", "Line diagram");
                 }
                 else
                 {
-                    return TranslationManager.Instance.TranslateOrSetDefault<string>("Inf_OverviewMap_ImageMap_NoLicense", "Line diagram: No license");
+                    return TranslationManager.Instance.TranslateOrSetDefault("Inf_OverviewMap_ImageMap_NoLicense", "Line diagram: No license");
                 }
             }
             set
@@ -543,7 +544,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
             // The tree is still refreshed for electrical diagrams, even though only image
             // workspaces remove anything.
-            if (Workspace.WorkspaceType == FileExtensionType.IMAGE)
+            if (Workspace.WorkspaceType == FileExtensionType.Image)
             {
                 ws.RemoveComponents(componentsToRemove);
             }
@@ -666,7 +667,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                 {
                     Parent = this
                 };
-                newWorkspace.WorkspaceType = FileExtensionType.IMAGE;
+                newWorkspace.WorkspaceType = FileExtensionType.Image;
 
                 // This assignment has no effect because the property's setter stores nothing.
                 this.LineDiagramDataSource = this._lineDiagramOverviewData;
@@ -683,7 +684,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
             {
                 OverviewImageWorkspaceViewModel vm = Workspace as OverviewImageWorkspaceViewModel;
                 refreshArg = new RefreshLineDiagramTreeEventArgs(ComponentsTree,
-                   new HashSet<Guid>(vm.GetComponents()), FileExtensionType.IMAGE, Workspace.ID);
+                   new HashSet<Guid>(vm.GetComponents()), FileExtensionType.Image, Workspace.ID);
             }
            else if (_selectedLineDiagram is LineDiagramItemViewModel<ElectricalDiagram>)
             {
@@ -707,7 +708,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
             {
                 LineDiagramItemViewModel<ImageMap> e = _selectedLineDiagram as LineDiagramItemViewModel<ImageMap>;
                 refreshArg = new LineDiagramChangedArgs(ComponentsTree,
-                    e.Diagram.ID, FileExtensionType.IMAGE, false);
+                    e.Diagram.ID, FileExtensionType.Image, false);
             }
             return refreshArg;
 
@@ -723,7 +724,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                 new Func<Task<PQZStatus>>(
                 async () =>
                 {
-                    PQZStatus status = PQZStatus.ResponseOK;
+                    PQZStatus status = PQZStatus.RESPONSE_OK;
 
                     try
                     {
@@ -733,7 +734,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                         // caught and the save is reported as CannotConnectToDB.
                         switch (_currentWorkspace.WorkspaceType)
                         {
-                            case FileExtensionType.IMAGE:
+                            case FileExtensionType.Image:
                                 // All pending component locations are saved in one call, across
                                 // every server and diagram held in the data source.
                                 status = await Task.Run(() => this._overviewService.SaveLineDiagramComponentsCoordinates(this.LineDiagramDataSource?.ComponentLocationsOnLineDiagrams));
@@ -774,7 +775,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                                     if (success)
                                     {
                                         _currentWorkspace.IsChanged = true;
-                                        status = PQZStatus.ResponseOK;
+                                        status = PQZStatus.RESPONSE_OK;
 
                                         this.EventAggregator.GetEvent<ComponentLocationsUpdatedAndSavedEvent>().Publish(
                                             new CadChangedArgs(this, _currentWorkspace.ID));
@@ -791,7 +792,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
                         // Pending changes are cleared and change events fired only after a
                         // successful save, so a failed save keeps the edits for another try.
-                        if (status == PQZStatus.ResponseOK)
+                        if (status == PQZStatus.RESPONSE_OK)
                         {
                             this.LineDiagramDataSource?.ClearChanges();
                             streamData?.ClearChanges();

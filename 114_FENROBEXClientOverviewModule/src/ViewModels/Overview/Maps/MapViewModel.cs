@@ -32,6 +32,8 @@ using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common.Values;
+using RemoveComponentFromMapArgs = FENROBEX.Client.OverviewModule.Events.RemoveComponentFromMapArgs;
+using GeoMapStatus = FENROBEX.Client.OverviewModule.Enums.GeoMapStatus;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 {
@@ -438,7 +440,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                     // IsEditable is recomputed only when the selected server reports Connected.
                     // Other states keep the last value, and a server missing from configuration
                     // makes the map read-only.
-                    if (serverArgs.ServerConnectionState == ConnectionState.Connected)
+                    if (serverArgs.ServerConnectionState == ConnectionState.LoggedIn)
                     {
                         var server = _confService.GetServer(ServerKey.Value);
                         if (server != null)

@@ -36,6 +36,8 @@ using FENROBEX.Data.File;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
+using RemoveComponentFromMapArgs = FENROBEX.Client.Infrastructers.Events.OverviewEvents.RemoveComponentFromMapArgs;
+using FENROBEX.DevDept;
 
 namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 {
@@ -164,7 +166,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
             if (_server.TryGetComponent(compID, out Infrastructers.Data.Component comp))
             {
                 string rawMap;
-                if (comp.TryGetConfigurationValue<string>(StandardConfigurationEnum.ElectricalMapping, out rawMap))
+                if (comp.TryGetConfigurationValue<string>(StandardConfigurationEnum.ELECTRICAL_MAPPING, out rawMap))
                 {
                     try
                     {
@@ -324,12 +326,12 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
             ListValuesContainer<byte> filePart = new ListValuesContainer<byte>(buffer);
 
             ConfigurationParameterAndValueContainer confCont = new ConfigurationParameterAndValueContainer();
-            confCont.Add(StandardConfigurationEnum.ElectricalDiagramID, new FENROBEXValue<String>(electricDiagramID, FENROBEXType.ascii));
-            confCont.Add(StandardConfigurationEnum.DiagramType, new FENROBEXValue<String>(diagramType, FENROBEXType.ascii));
-            confCont.Add(StandardConfigurationEnum.StingOffset, new FENROBEXValue<Int64>(offset, FENROBEXType.int64));
+            confCont.Add(StandardConfigurationEnum.ElectricalDiagramID, new FENROBEXValue<String>(electricDiagramID, FENROBEXType.ASCII));
+            confCont.Add(StandardConfigurationEnum.DiagramType, new FENROBEXValue<String>(diagramType, FENROBEXType.ASCII));
+            confCont.Add(StandardConfigurationEnum.StingOffset, new FENROBEXValue<Int64>(offset, FENROBEXType.INT8));
             // StingSize carries the full stream length, not the chunk length, so every request
             // reports the same total.
-            confCont.Add(StandardConfigurationEnum.StingSize, new FENROBEXValue<Int64>(ms.Length, FENROBEXType.int64));
+            confCont.Add(StandardConfigurationEnum.StingSize, new FENROBEXValue<Int64>(ms.Length, FENROBEXType.INT8));
             confCont.AddParamWithValue(StandardConfigurationEnum.StringValue, filePart);
 
             OperationRequestRecord operReq = new OperationRequestRecord(null, OperationType.UploadElectricalDiagram, confCont);
@@ -413,7 +415,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
                         // Any failed chunk stops the upload at once, so chunks already sent stay
                         // on the server and the rest are never sent.
-                        if (response.ResponseStatus != PQZStatus.NoError)
+                        if (response.ResponseStatus != PQZStatus.OK)
                         {
                             return false;
                         }
@@ -429,7 +431,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                         {
 
                             OperationResponseRecord sor = (OperationResponseRecord)record;
-                            if (sor.Status != PQZStatus.NoError)
+                            if (sor.Status != PQZStatus.OK)
                             {
                                 return false;
                             }
@@ -546,7 +548,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
         /// <summary>
         /// shows the select feeder dialog and return the selected feeder id - -1 means no feeder was selected
         /// </summary>
-        private int ShowSelectFeederDialog(Dictionary<uint, string> feedersDic, Point mousePosition)
+        private int ShowSelectFeederDialog(Dictionary<uint, string> feedersDic, System.Windows.Point mousePosition)
         {
             try
             {

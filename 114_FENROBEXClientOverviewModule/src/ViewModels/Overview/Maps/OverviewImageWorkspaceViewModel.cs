@@ -61,7 +61,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
         {
             try
             {
-                List<OverviewComponentViewModel> allComponents = container.GetAllComponents();
+                List<OverviewComponentViewModel> allComponents = container.GetAllComponents().ToList();
                 var components = allComponents.Where(cmp => cmp.ContainsLocationOnImage(Image.ID));
                 foreach (OverviewComponentViewModel component in components)
                 {

@@ -31,6 +31,7 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Measurements.Utils;
 using devDept.Graphics;
+using FENROBEX.Client.OverviewModule.ViewModels.Overview.Wizards;
 
 namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
 {
@@ -2253,7 +2254,7 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                                     // as float parameters. The incoming container's parameters
                                     // must compare equal to these for a value to be applied. Text
                                     // that fails to parse is logged and skipped.
-                                    var newp = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(atext, FENROBEXType.T_float, null, true);
+                                    var newp = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(atext, FENROBEXType.REAL4, null, true);
                                     newCont.Add(newp);
                                 }
                                 catch (Exception ex)
@@ -2263,7 +2264,7 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                             }
                             if (container.Count > 0)
                             {
-                                foreach (var pair in container)
+                                foreach (MeasurementParameterAndValue pair in container)
                                 {
                                     if (newCont.Contains(pair.MeasurementParameter))
                                     {
@@ -2356,12 +2357,12 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                         {
                             if (measurementParameter is FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter chParam &&
                                 vm.ElectricalMap.TryGetValue(compId, out FENROBEX.Data.Configurations.ElectricalMapping.SystemElectricalMap cMap)
-                                && cMap.TryGetChannelType(chParam.ChannelNumber, ref chType))
+                                && cMap.TryGetChannelType(chParam.ChannelNumber, out chType))
                             {
                                 var group = chParam.Group;
                                 var calc = chParam.CalcultionBase;
                                 var theUnit= UnitsUtility.GetUnitsFromGroupAndPhase(group, calc, null, chType);
-                                if(theUnit == UnitsEnum.None)
+                                if(theUnit == UnitsEnum.STD_NONE)
                                 {
                                     units = string.Empty;
                                 }else
@@ -2549,10 +2550,10 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
             {
                 switch (bv.Type)
                 {
-                    case FENROBEXType.T_double:
+                    case FENROBEXType.REAL8:
                         break;
 
-                    case FENROBEXType.T_float:
+                    case FENROBEXType.REAL4:
                         FENROBEXValue<float> fVal = (FENROBEXValue<float>)bv;
                         if (fVal.Value < 0)
                         {
@@ -2568,7 +2569,7 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
             {
                 switch (bv.Type)
                 {
-                    case FENROBEXType.T_float:
+                    case FENROBEXType.REAL4:
                         FENROBEXValue<float> fVal = (FENROBEXValue<float>)bv;
                         if (fVal == null || float.IsNaN(fVal.Value))
                         {
@@ -2588,7 +2589,7 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
 
                         }
                         break;
-                    case FENROBEXType.T_double:
+                    case FENROBEXType.REAL8:
                         FENROBEXValue<double> dVal = (FENROBEXValue<double>)bv;
                         var dv = (double)dVal.Value;
                         if (double.IsNaN(dVal.Value))
@@ -2605,7 +2606,7 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                         }
 
                         break;
-                    case FENROBEXType.T_byte:
+                    case FENROBEXType.UINT1:
                         FENROBEXValue<byte> nVal = (FENROBEXValue<byte>)bv;
                         var nv = (double)nVal.Value;
                         val = nVal.ToString();

@@ -14,7 +14,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask.Data
 
             TaskID = taskID;
             Name = taskName;
-            StateCode = TaskStateCode.Empty;
+            StateCode = TaskStateCode.Starting;
             Description = "Creating pqdif files";
             // Type differs from the factory's TaskType "PQDIF" and is kept as its own string.
             Type = "ExportPQDIF";

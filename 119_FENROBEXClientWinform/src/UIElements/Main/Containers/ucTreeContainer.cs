@@ -11,9 +11,8 @@ using DevExpress.XtraGrid.Columns;
 using FENROBEX.Client.Winform.UIElements.Main.TreeList;
 using FENROBEX.Client.Winform.UIElements.Main.Map;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Server.Common.Utils.Classes;
 using FENROBEX.Client.Winform.Properties;
-using FENROBEX.Client.Winform.Utils.TreeObject;
+using static FENROBEX.Client.Winform.Utils.TreeObject;
 using FENROBEX.Server.Common.Proxy;
 using System.Net.Security;
 

@@ -8,7 +8,7 @@ using FENROBEX.Client.Winform.UIElements.Main.TreeList;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.RequestResponse.TreeList;
+using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Server.Common.RequestResponse.Utils;
 using FENROBEX.Server.Common.Site;
 using DevExpress.XtraTreeList.Nodes;
@@ -867,7 +867,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Containers
                 // set the image and rectangle size based on the component type
                 switch (tableComponent.ComponentType)
                 {
-                    case SolsaVel.SolsaVelType.Generator:
+                    case SolsaVelType.Generator:
                         pictureBox.Image = FENROBEX.Client.Winform.Properties.Resources.G4k_32x321;
                         pictureBox.Size = new Size(pictureBox.Image.Width + 10, pictureBox.Image.Height + 10);
 

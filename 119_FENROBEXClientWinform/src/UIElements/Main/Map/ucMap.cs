@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using FENROBEX.Server.Common;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Client.Winform.UIElements.Main.TreeList;
-using FENROBEX.Client.Winform.Utils.TreeObject;
+using static FENROBEX.Client.Winform.Utils.TreeObject;
 using System.IO;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraEditors;

@@ -34,7 +34,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
         {
         }
 
-        public void CreateColumn(TreeList treelist, string caption, string header, bool isVisible, bool allowSort)
+        public void CreateColumn(DevExpress.XtraTreeList.TreeList treelist, string caption, string header, bool isVisible, bool allowSort)
 		{
 			TreeListColumn col = treelist.Columns.Add();
 			col.Name = header;

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using DevExpress.XtraTreeList.Nodes;
 using FENROBEX.Server.Common;
-using FENROBEX.Server.Common.Data.Subscription;
 using FENROBEX.Server.Common.Data.EventTemplates;
 using FENROBEX.Client.Winform.Properties;
 

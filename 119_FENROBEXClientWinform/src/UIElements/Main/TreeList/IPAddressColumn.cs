@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Server.Common;
 using System.Windows.Forms;
-using FENROBEX.Client.Winform.Utils.TreeObject;
+using static FENROBEX.Client.Winform.Utils.TreeObject;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common.SolsaVel;
@@ -198,7 +198,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
             DisplayProgress = 0;
             CellStyle = ucMainTreeList.CellStatusStyle.Normal;
 
-            SolsaVel.SolsaVelStatus statusID;
+            FENROBEX.Server.Common.SolsaVel.SolsaVelStatus statusID;
             Object value = null;
             String returnValue = String.Empty;
 
@@ -284,7 +284,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                             return returnValue;
                         }
                     }
-                    else if (statusID == SolsaVel.SolsaVelStatus.Upgrade || mgr.DoesServerNeedUpgrade)
+                    else if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Upgrade || mgr.DoesServerNeedUpgrade)
                     {
                         DisplayCell = LanguagePack.Instance.Translate("MAIN_Components_ComponentNeedsUpgrade");
                         returnValue = "UPGRADE";
@@ -296,7 +296,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                         returnValue = "UPGRADE";
                         return returnValue;
                     }
-                    else if (statusID == SolsaVel.SolsaVelStatus.Newer)
+                    else if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Newer)
                     {
                         DisplayCell = LanguagePack.Instance.Translate("MAIN_Components_ServerIsNewer");
                         CellStyle = ucMainTreeList.CellStatusStyle.Attention;
@@ -339,7 +339,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                     return returnValue;
                 }
 
-                else if (statusID == SolsaVel.SolsaVelStatus.Newer)
+                else if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Newer)
                 {
                     DisplayCell = LanguagePack.Instance.Translate("MAIN_Components_ComponentIsNewer");
                     returnValue = String.Empty;
@@ -420,21 +420,21 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
 
 
             }
-            else if (statusID == SolsaVel.SolsaVelStatus.Database)
+            else if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Database)
             {
                 DisplayCell = LanguagePack.Instance.Translate("MAIN_Components_Database_GeneralError");
                 CellStyle = ucMainTreeList.CellStatusStyle.Error;
                 returnValue = "DATABASE_ERROR";
                 return returnValue;
             }
-            else if (statusID == SolsaVel.SolsaVelStatus.Stopped)
+            else if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Stopped)
             {
                 DisplayCell = LanguagePack.Instance.Translate("General_Components_Status_Stopped");
                 CellStyle = ucMainTreeList.CellStatusStyle.Attention;
                 returnValue = "STOPPED";
                 return returnValue;
             }
-            else if (statusID == SolsaVel.SolsaVelStatus.Stopping)
+            else if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Stopping)
             {
                 DisplayCell = LanguagePack.Instance.Translate("General_Components_Status_Stopping");
                 CellStyle = ucMainTreeList.CellStatusStyle.Attention;
@@ -442,13 +442,13 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                 return returnValue;
 
             }
-            else if (statusID == SolsaVel.SolsaVelStatus.Upgrade)
+            else if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Upgrade)
             {
                 DisplayCell = LanguagePack.Instance.Translate("MAIN_Components_ComponentNeedsUpgrade");
                 returnValue = "UPGRADE";
                 return returnValue;
             }
-            else if (statusID == SolsaVel.SolsaVelStatus.Newer)
+            else if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Newer)
             {
                 DisplayCell = LanguagePack.Instance.Translate("MAIN_Components_ComponentIsNewer");
                 returnValue = String.Empty;
@@ -477,7 +477,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
             {
                 if (component is SolsaVelNodeRecord)
                 {
-                    if (statusID == SolsaVel.SolsaVelStatus.Database)
+                    if (statusID == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Database)
                     {
                         DisplayTooltip = LanguagePack.Instance.Translate("MAIN_Components_ToolTip_Database_GeneralError");
                     }

@@ -10,17 +10,12 @@ using FENROBEX.Client.Winform.Utils;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.ViewInfo;
-using FENROBEX.Client.Winform.UIElements.Main.TreeList.UpgradeComponents;
 using DevExpress.XtraPrinting;
 using FENROBEX.Server.Common.RequestResponse.Utils;
 using FENROBEX.Server.Common.SolsaVel;
-using FENROBEX.Server.Common.RequestResponse.SolsaVel;
-using FENROBEX.Server.Common.Client;
-using FENROBEX.Server.Common.SNMP;
 using FENROBEX.Server.Common.Node;
 using FENROBEX.Server.Common.Site;
 using FENROBEX.Server.Common.Server;
-using FENROBEXSkin;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
 {

@@ -18,11 +18,7 @@ using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Manager;
 using FENROBEX.Server.Common.Network.SolsaVel;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Server.Common.EventManager;
-using FENROBEX.Client.Winform.UIElements.Main.Common.Controls.Messaging;
 using DevExpress.XtraTreeList.Nodes;
-using FENROBEX.Client.Winform.UIElements.Main.TreeList.ContextOperationHandler;
-using FENROBEX.Server.Common.Network.TcpServer;
 using FENROBEX.Server.Common.Proxy;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.TreeList

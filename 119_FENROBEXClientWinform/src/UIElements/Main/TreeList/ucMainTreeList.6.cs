@@ -13,24 +13,13 @@ using DevExpress.XtraTreeList.Columns;
 using DevExpress.Utils;
 
 using FENROBEX.Server.Common.Node;
-using FENROBEX.Server.Common.Node.Events;
-using DevExpress.XtraTreeList.StyleFormatConditions;
 using DevExpress.XtraBars;
 using System.Drawing;
-using FENROBEX.Server.Common.Node.EventLog;
-using FENROBEX.Shared.Utilities;
 using FENROBEX.Server.Common.Security;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Server;
-using FENROBEX.Server.Common.Events;
-using FENROBEX.Client.Winform.Sensors.Server;
-using FENROBEX.Client.Winform.Sensors.Node;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Utils.TreeObject;
-using FENROBEX.Client.Winform.Sensors.Node.Item;
-using FENROBEX.Server.Common.Node.Item;
-using FENROBEX.Client.Winform.UIElements.Main.TreeList.Nodes;
-using FENROBEX.Client.Winform.UIElements.Main.Command;
+using static FENROBEX.Client.Winform.Utils.TreeObject;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
 {
@@ -281,9 +270,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
 
                 // The attach runs on the progress helper's worker rather than the UI thread. The
                 // data object carries the parent names that the checks above resolved.
-                OperationWithProgress.DoOperationDelegate__delegate thread = new OperationWithProgress.DoOperationDelegate__delegate(AttachComponents__thread);
+                OperationWithProgress.DoOperationDelegate thread = new OperationWithProgress.DoOperationDelegate(AttachComponents__thread);
                 OperationWithProgress progressTimer = new OperationWithProgress("AttachComponentThread", LanguagePack.Instance.Translate("Server_AddNode_AttachingNode"), thread);
-                progressTimer.eOperationFinished += new OperationWithProgress.NotifyOperationFinished__delegate(operation_eOperationFinished);
+                progressTimer.eOperationFinished += new OperationWithProgress.NotifyOperationFinishedHandler(operation_eOperationFinished);
                 progressTimer.DoOperation(data);
             }
         }

@@ -254,7 +254,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                 // connection unchanged. Cancel aborts the whole operation.
                                 if (res.Result == DialogResult.Yes)
                                 {
-                                    FENROBEX.Client.Winform.UIElements.SettingsMgmt.frmModifyCompConnectionToDB frmDb = new FENROBEX.Client.Winform.UIElements.SettingsMgmt.frmModifyCompConnectionToDB();
+                                    FENROBEX.Client.Winform.UIElements.Main.frmModifyCompConnectionToDB frmDb = new FENROBEX.Client.Winform.UIElements.Main.frmModifyCompConnectionToDB();
                                     frmDb.LoadLanguage();
                                     frmDb.Component = SourceComp;
                                     ShowForm(frmDb);
@@ -407,7 +407,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                     FENROBEXServerCommon.LanguagePack.Instance.Translate("General_Msg_Operation1"), string.Empty, MessageBoxIcon.Question, MessageBoxButtons.YesNoCancel, MessageBoxDefaultButton.Button1, res);
                                 if (res.Result == DialogResult.Yes)
                                 {
-                                    FENROBEX.Client.Winform.UIElements.SettingsMgmt.frmModifyCompConnectionToDB frmDb = new FENROBEX.Client.Winform.UIElements.SettingsMgmt.frmModifyCompConnectionToDB();
+                                    FENROBEX.Client.Winform.UIElements.Main.frmModifyCompConnectionToDB frmDb = new FENROBEX.Client.Winform.UIElements.Main.frmModifyCompConnectionToDB();
                                     frmDb.LoadLanguage();
                                     frmDb.Component = SourceComp;
                                     ShowForm(frmDb);
@@ -529,7 +529,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                     FENROBEXServerCommon.LanguagePack.Instance.Translate("General_Msg_OperationError5"), string.Empty, MessageBoxIcon.Question, MessageBoxButtons.YesNoCancel, MessageBoxDefaultButton.Button1, res);
                                 if (res.Result == DialogResult.Yes)
                                 {
-                                    FENROBEX.Client.Winform.UIElements.SettingsMgmt.frmModifyCompConnectionToDB frmDb = new FENROBEX.Client.Winform.UIElements.SettingsMgmt.frmModifyCompConnectionToDB();
+                                    FENROBEX.Client.Winform.UIElements.Main.frmModifyCompConnectionToDB frmDb = new FENROBEX.Client.Winform.UIElements.Main.frmModifyCompConnectionToDB();
                                     frmDb.LoadLanguage();
                                     frmDb.Component = SourceComp;
                                     ShowForm(frmDb);

@@ -11,8 +11,7 @@ using System.Threading;
 using System.Drawing;
 using System.Data;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Utils.TreeObject;
-using FENROBEX.Client.Winform.UIElements.Main.Dialogs;
+using static FENROBEX.Client.Winform.Utils.TreeObject;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
 {

@@ -12,36 +12,20 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
-using DevExpress.Data.Filtering;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Nodes.Operations;
 using DevExpress.XtraTreeList.ViewInfo;
-using DevExpress.XtraTreeList.Menu;
-using DevExpress.XtraTreeList.StyleFormatConditions;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.Utils;
-using DevExpress.XtraTreeList.Builders;
 using DevExpress.XtraBars;
 using DevExpress.XtraLayout;
 
 using FENROBEX.Logger;
-using FENROBEX.Client.Winform.Tasks;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Utils.TreeObject;
+using static FENROBEX.Client.Winform.Utils.TreeObject;
 using FENROBEX.Client.Winform.UIElements.Main;
-using FENROBEX.Client.Winform.Components.Login;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Proxy;
-using FENROBEX.Client.Winform.Components.DataCoordinatorConfiguration;
-using FENROBEX.Client.Winform.Components.ModifyServicePropertiesDlg;
-using FENROBEX.Client.Winform.Tasks.ServerOperations;
-using FENROBEX.Client.Winform.Tasks.NodeOperations;
-using FENROBEX.Client.Winform.Tasks.SiteOperations;
-using FENROBEX.Client.Winform.Tasks.SiteOperations.SiteAuditOperations;
-using FENROBEX.Client.Winform.Tasks.SiteOperations.SiteDataOperations;
-using FENROBEX.Client.Winform.Tasks.DCOperations;
-using FENROBEX.Client.Winform.Tasks.FetcherOperations;
-using FENROBEX.Client.Winform.Tasks.DALOperations;
 
 using FENROBEX.SMS;
 using System.ServiceProcess;
@@ -143,32 +127,6 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
             ClearPopups
         }
         #region Delegates declaration
-        private enum StateImage
-        {
-            Node,
-            Site,
-            Server,
-            NodeError,
-            SiteError,
-            ServerError,
-            NodeWarning,
-            SiteWarning,
-            ServerWarning,
-            Warning,
-            NoServer,
-            JobScheduled,
-            JobEvent,
-            Template,
-            JobFolder,
-            TemplateFolder,
-            Empty
-        }
-        private enum SelectImage
-        {
-            Alert,
-            Locked,
-            Unlocked,
-        }
         public enum ColumnHeaders
         {
             Components,
@@ -180,7 +138,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
             JobStatus,
             LastOperation,
             NextOperation,
-            LastResult
+            LastResult,
+            // Names the server and other parts use.
+            EventTriggerCount,
+            JobAssociateJob
         }
 
         /// <summary>
@@ -612,7 +573,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
             NodesSitesView,
             JobsView,
             All,
-            SingleSiteNodes
+            SingleSiteNodes,
+            // Names the server and other parts use.
+            NodesAndSitesView,
+            AllComponents,
+            ComponentsView
         }
 
         enum TreeListSort
@@ -628,12 +593,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
         /// <summary>
         /// These delegates have the signatures used to marshal tree updates onto the UI thread.
         /// </summary>
-        private delegate void RefreshData__delegate();
-        private delegate void UpdateStatuses__delegate();
         private delegate void BuildTreeList__delegate();
         private delegate void RefreshTreelist__delegate();
         private delegate void ClearNodes__delegate();
-        private delegate void RefreshItemData__delegate(string rootPhysicalName);
         private delegate void RefreshItem__delegate(string physicalName, bool isDeleted);
         /// <summary>
         /// Progress and ObjectVal are passed alongside each other so that one call can update the
@@ -657,7 +619,6 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
         public delegate void SetSelectedComponents__delegate(List<object> LastSelectedComponents);
         private delegate void SetSelectedNodes__delegate();
         private delegate TreeListNode SetFocusedComponent__delegate(object SelectedComponent);
-        private delegate void ShowNodesForView__delegate();
 
         public delegate void NotifyTreeChanged__delegate();
 
@@ -699,7 +660,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
             Normal,
             Disabled,
             Attention,
-            Error
+            Error,
+            // Names the server and other parts use.
+            Default
         }
 
         public enum RecordType

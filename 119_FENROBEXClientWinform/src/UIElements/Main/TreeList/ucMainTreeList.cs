@@ -8,10 +8,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
   using DevExpress.XtraTreeList.Nodes;
   using DevExpress.XtraTreeList.Nodes.Operations;
   using FENROBEX.Client.Winform.Properties;
-  using FENROBEX.Client.Winform.UIElements.Main.TreeList.Columns;
-  using FENROBEX.Client.Winform.UIElements.Main.TreeList.Navigation;
   using FENROBEX.Client.Winform.Utils;
-  using FENROBEX.Client.Winform.Utils.TreeObject;
+  using static FENROBEX.Client.Winform.Utils.TreeObject;
   using FENROBEX.Server.Common;
 
   public partial class ucMainTreeList : UserControl {

@@ -8,16 +8,12 @@ using System.Net.Security;
 using System.Windows.Forms;
 
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Utils.TreeObject;
+using static FENROBEX.Client.Winform.Utils.TreeObject;
 using FENROBEX.Server.Common.Proxy;
 
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes.Operations;
 using DevExpress.XtraTreeList.Nodes;
-using FENROBEX.Client.Winform.Data.Admin;
-using FENROBEX.Client.Winform.Utils.ConnectionObject;
-using FENROBEX.Client.Winform.UIElements.FilteredJobList;
-using FENROBEX.Client.Winform.UIElements.Main.TreeList.Nodes;
 
 #endregion Using Directives
 
@@ -26,6 +22,20 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
     public partial class ucMainTreeList : UserControl
     {
         #region Events
+
+        // The handlers of the events below (their custom accessors keep them here).
+        private NotifyTreeChanged__delegate cd;
+        private NotifyTreeLoadFinished__delegate ce;
+        private ComponentSelectionChangedHandler cf;
+        private ComponentFocusChangedHandler cg;
+        private ContextMenuItemActivatedHandler ch;
+        private ColumnSelectionChanged__delegate ci;
+        private eColumnToolTipChanged__delegate cj;
+        private eErrorLoadingTree__delegate ck;
+        private eCheckedBoxCheckedChanged__delegate cl;
+        private NotifyNoCheckboxesChecked__delegate cm;
+        private NotifySecurityEnabledWithoutSSL__delegate cn;
+        private NotifySslPolicyErrors__delegate co;
 
         public event NotifyTreeChanged__delegate eTreeChanged
         {

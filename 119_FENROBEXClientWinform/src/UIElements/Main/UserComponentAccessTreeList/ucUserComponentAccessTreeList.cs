@@ -15,6 +15,7 @@ using DevExpress.XtraEditors.Repository;
 using FENROBEX.Server.Common.RequestResponse.Utils;
 using FENROBEX.Server.Common.Node;
 using FENROBEX.Server.Common;
+using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Client.Winform.Utils;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
@@ -312,7 +313,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
                     }
                     else
                     {
-                        if (managerServer.Status == SolsaVel.SolsaVelStatus.OnLine)
+                        if (managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.OnLine)
                         {
                             if (managerServer.IsLastConnectionSuccessful == true)
                             {
@@ -323,9 +324,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
                                 serverNameStr = LanguagePack.Instance.Translate("MAIN_ComponentsPhysicaTreeRemoteRoot") + " [" + managerServer.ServerURL + "]";
                             }
                         }
-                        else if(managerServer.Status == SolsaVel.SolsaVelStatus.MissedHeartbeat ||
-                                managerServer.Status == SolsaVel.SolsaVelStatus.Starting ||
-                                managerServer.Status == SolsaVel.SolsaVelStatus.OffLine)
+                        else if(managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.MissedHeartbeat ||
+                                managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Starting ||
+                                managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.OffLine)
                         {
                             serverNameStr = LanguagePack.Instance.Translate("MAIN_ComponentsPhysicaTreeRemoteRoot") + " [" + managerServer.ServerURL + "]"; 
                         }

@@ -3,12 +3,10 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.DBFramework;
-using FENROBEX.Client.Winform.Utils.AssemblyExtenders.AssemblyResolver;
 using FENROBEX.Server.Common.Network.Database;
 using FENROBEX.Client.Winform.UIElements.Main;
 using FENROBEX.Server.Common.Network;
 using FENROBEX.Logger;
-using DevExpress.Data.ExpressionEditor;
 using FENROBEX.Server.Common;
 
 namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
@@ -79,15 +77,15 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
 
         protected override void OnUILoadLanguage()
         {
-            this.grpDatabaseEngine.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_Group");
-            this.cmdSQLExpressInstall.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_Cmd_SQLExpress");
-            this.lblSelectDatabaseEngine.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_SelectDatabaseEngine") + ":";
-            this.lblDatabaseServerName.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_DatabaseServerName") + ":";
-            this.lblDatabaseUserName.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_Username") + ":";
-            this.lblDatabasePassword.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_Password") + ":";
-            this.cmdTestEngine.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_Cmd_Test");
-            this.chkSaveSettings.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_Checkbox_SaveSettings");
-            this.chkSetDefaultCredentials.Text = Server.Common.LanguagePack.Instance.Translate("DBEngineData_Checkbox_SetDefaultCredentials");
+            this.grpDatabaseEngine.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_Group");
+            this.cmdSQLExpressInstall.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_Cmd_SQLExpress");
+            this.lblSelectDatabaseEngine.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_SelectDatabaseEngine") + ":";
+            this.lblDatabaseServerName.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_DatabaseServerName") + ":";
+            this.lblDatabaseUserName.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_Username") + ":";
+            this.lblDatabasePassword.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_Password") + ":";
+            this.cmdTestEngine.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_Cmd_Test");
+            this.chkSaveSettings.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_Checkbox_SaveSettings");
+            this.chkSetDefaultCredentials.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("DBEngineData_Checkbox_SetDefaultCredentials");
         }
         #endregion
 

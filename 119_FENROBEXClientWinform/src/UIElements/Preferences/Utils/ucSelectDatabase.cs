@@ -11,14 +11,8 @@ using DevExpress.XtraEditors;
 
 using FENROBEX.DBFramework;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Grid;
-using FENROBEX.Client.Winform.Forms;
-using FENROBEX.Client.Winform.UIElements.Preferences.Component;
-using FENROBEX.Client.Winform.Forms.Utils;
-using FENROBEX.Client.Winform.Forms.Progress;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.SolsaVel;
-using FENROBEX.Client.Winform.UIElements.Preferences.Events;
 
 namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
 {

@@ -8,7 +8,7 @@ using DevExpress.XtraGrid.Views.Grid;
 
 namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
 {
-    public partial class ucSelectDevices : FENROBEX.Client.Winform.UIElements.Utils.ucSelectBase
+    public partial class ucSelectDevices : FENROBEX.Client.Winform.UIElements.Preferences.Utils.ucSelectBase
     {
         #region Members
 

@@ -1,6 +1,5 @@
 using System;
 using DevExpress.XtraTreeList.Nodes;
-using FENROBEX.Client.Winform.UIElements.Main.Permissions;
 using FENROBEX.Client.Winform.Utils;
 
 namespace FENROBEX.Client.Winform.UIElements.Security.Columns

@@ -61,6 +61,25 @@ namespace FENROBEX.Data.Device.G4.Enums
 		/// Clamp_None is -1, outside the 0-based sequence, so an index cast must exclude it.
 		/// </summary>
 		[LocalizedDescriptionAttribute("Common_Clamp_None", "No Probe Detected")]
-		Clamp_None = -1
+		Clamp_None = -1,
+		// Names the server and other parts use.
+		HAND_HELD_429_6_V = 16,
+		DEVICE_V = 17,
+		HAND_HELD_100_5_LEM_2 = 18,
+		HAND_HELD_420_5_I = 19,
+		HAND_HELD_10_3_V = 20,
+		HAND_HELD_2000_10_I = 21,
+		HAND_HELD_1_1_V = 22,
+		HAND_HELD_6000_10_LEM_2 = 23,
+		HAND_HELD_1_1_V_60MHZ_NOHP = 24,
+		HAND_HELD_2000_10_I_60MHZ_NOHP = 25,
+		DDC_I_1MV = 26,
+		DDC_I_100MV = 27,
+		HAND_HELD_150_1_V_LEM1 = 28,
+		HAND_HELD_150_1_V_LEM2 = 29,
+		DEVICE = 30,
+		HAND_HELD_150_5_LEM_1 = 31,
+		HAND_HELD_1000_10_LEM_2 = 32,
+		Indefinido = 33
 	}
 }

@@ -98,6 +98,8 @@ namespace FENROBEX.Data.Device.G4.Enums
 		/// NoSimulation is -1, outside the hex range.
 		/// </summary>
 		[LocalizedDescriptionAttribute("Common_SimulationBehavior_NoSimulation", "No Simulation")]
-		NoSimulation = -1
+		NoSimulation = -1,
+		// Names the server and other parts use.
+		NONE = 5506
 	}
 }

@@ -15,6 +15,13 @@ namespace FENROBEX.CommonUI.Enums
         From0To360Degrees,
         [LocalizedDescription("Investigation_AngleModeEnum_FromMinus180ToPlus180Degrees", "-180° - 180°")]
         FromMinus180ToPlus180Degrees,
-        Degrees
+        Degrees,
+        // Names the server and other parts use.
+        Radians,
+        PiRadians,
+        RadOnly,
+        AbsRadOnly,
+        DegOnly,
+        AbsDegOnly
     }
 }

@@ -24,6 +24,10 @@ namespace FENROBEX.Mobile.Data.DataGrid.Enums
         HarmonicCurrents = 15,
         HarmonicVoltageWithoutFundamental = 16,
         HarmonicCurrentWithoutFundamental = 17,
-        WaveformCharts = 18
+        WaveformCharts = 18,
+        // Names the app uses elsewhere.
+        None = 19,
+        PqGrid = 20,
+        HarmonicDistortionGrid = 21
     }
 }

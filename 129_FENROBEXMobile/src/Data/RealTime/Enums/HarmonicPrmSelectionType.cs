@@ -8,6 +8,8 @@ namespace FENROBEX.Mobile.Data.RealTime.Enums
         Even = 0,
         Odd = 1,
         All = 2,
-        None = 3
+        None = 3,
+        // Names the app uses elsewhere.
+        Fundamental = 4
     }
 }

@@ -12,6 +12,15 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
     /// </summary>
     public class PhasorContainerFragment : ContainerRealTimeFragment
     {
+        // The tags of the phasor charts, one per selection (the strings ContainerRealTimeFragment adds them under).
+        private const string chartVoltPhasorFragment = nameof(chartVoltPhasorFragment);
+        private const string chartVoltPhasorNormlizeFragment = nameof(chartVoltPhasorNormlizeFragment);
+        private const string chartAmpPhasorFragment = nameof(chartAmpPhasorFragment);
+        private const string chartAmpPhasorNormlizeFragment = nameof(chartAmpPhasorNormlizeFragment);
+        private const string chartAmpVoltPhasorFragment = nameof(chartAmpVoltPhasorFragment);
+        private const string chartAmpVoltPhasorNormlizeFragment = nameof(chartAmpVoltPhasorNormlizeFragment);
+        private const string chartEmptyPhasorFragment = nameof(chartEmptyPhasorFragment);
+        private const string chartEmptyPhasorNormlizeFragment = nameof(chartEmptyPhasorNormlizeFragment);
 
         public override bool UserVisibleHint
         {  

@@ -338,7 +338,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
                     _cur3ChBox.Visibility = ViewStates.Visible;
                 }
             }
-            else if (_topology == TopologyEnum.SINGLE)
+            else if (_topology == TopologyEnum.Single)
             {
                 _volt1ChBox.Text = "V12";
 
@@ -1214,7 +1214,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
                 var measurementContainer = new MeasurementParameterAndValuesContainer();
 
 
-                foreach (var msrPrmAndValue in container)
+                foreach (MeasurementParameterAndValue msrPrmAndValue in container)
                 {
                     MeasurementParameterAndValues measurementParameterAndValues = null;
 
@@ -1226,7 +1226,7 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
 
                         var measurementValuesList = new List<BaseValue>();
 
-                        foreach (var val in measurementValue)
+                        foreach (float val in measurementValue)
                         {
                             BaseValue singleMsrVal = new BaseDataValue<float>(val, FENROBEXType.SGL);
 

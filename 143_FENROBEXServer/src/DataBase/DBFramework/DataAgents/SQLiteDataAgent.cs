@@ -117,10 +117,11 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
             {
                 if (Trans != null)
                 {
-                    // Trans is disposed but not set to null here, so a later begin does not start
-                    // a new transaction unless the base class resets the field.
+                    // Trans is set to null once disposed, so a later begin on this agent (the
+                    // next creation script) starts a new transaction.
                     Trans.Commit();
                     Trans.Dispose();
+                    Trans = null;
                 }
             }
             catch (System.InvalidOperationException exc)
@@ -141,6 +142,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                 {
                     Trans.Rollback();
                     Trans.Dispose();
+                    Trans = null;
                 }
             }
             catch (System.InvalidOperationException exc)

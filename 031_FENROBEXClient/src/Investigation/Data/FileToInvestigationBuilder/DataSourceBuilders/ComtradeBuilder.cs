@@ -103,7 +103,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 //ask for instant configuration
                 var requestInstantconfigurationResponse = this._investigationService.GetCommunicationService().Request(instantConfigurationFENROBEXRequest, _server.URL);
 
-                if (requestInstantconfigurationResponse.ResponseStatus == PQZStatus.Success)
+                if (requestInstantconfigurationResponse.ResponseStatus == PQZStatus.OK)
                 {
                     var record = requestInstantconfigurationResponse.Response.GetRecords().First() as FENROBEX.Data.RecordsContainer.Records.InstantConfigurationRecord;                    
                     if(record != null)
@@ -214,7 +214,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 configurationFENROBEXRequest.AddRecord(operationRequest);
 
                 var requestConfigurationRespons = this._investigationService.GetCommunicationService().Request(configurationFENROBEXRequest, this._server.RootServer.URL);
-                if(requestConfigurationRespons.ResponseStatus != PQZStatus.Success)
+                if(requestConfigurationRespons.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<CommonUI.Data.InvestigationDataSource>>(null, requestConfigurationRespons.ResponseStatus);
                 }
@@ -272,7 +272,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (int i = 0; i < MAX_NUMBER_OF_CHANNLE_SIN_1_CHART; i++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(digitalInputs[index], Group.CommufacRMS_AMPLITUDE, resolution,
-                                CalculationBase.Auto, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                             index++;
                         }
@@ -282,7 +282,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (; index < digitalInputs.Count; index++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(digitalInputs[index], Group.CommufacRMS_AMPLITUDE, resolution,
-                                CalculationBase.Auto, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                         }
                     }
@@ -304,7 +304,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (int i = 0; i < MAX_NUMBER_OF_CHANNLE_SIN_1_CHART; i++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(digitalOutputs[index], Group.CommufacDIF_AMPLITUDE, resolution,
-                                CalculationBase.Auto, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                             index++;
                         }
@@ -314,7 +314,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (; index < digitalOutputs.Count; index++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(digitalOutputs[index], Group.CommufacDIF_AMPLITUDE, resolution,
-                                CalculationBase.Auto, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                         }
                     }
@@ -335,7 +335,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (int i = 0; i < MAX_NUMBER_OF_CHANNLE_SIN_1_CHART; i++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(relays[index], Group.LF_DIGITAL, resolution,
-                                CalculationBase.Auto, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                             index++;
                         }
@@ -345,7 +345,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (; index < relays.Count; index++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(relays[index], Group.LF_DIGITAL, resolution,
-                                CalculationBase.Auto, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                         }
                     }
@@ -407,7 +407,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 // the data source as far as it got, possibly with no views.
                 UILoggerUtils.LogException(ex);               
             }
-            return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(new List<InvestigationDataSource>() { investigationData }, PQZStatus.Success);
+            return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(new List<InvestigationDataSource>() { investigationData }, PQZStatus.OK);
         }
 
         protected override bool NeedCheckForAPreset()
@@ -417,7 +417,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
 
         protected override async System.Threading.Tasks.Task<PQZStatus> TestandSetPresetConfiguration()
         {
-            PQZStatus res = PQZStatus.Success;
+            PQZStatus res = PQZStatus.OK;
             // The field is reset at the start, so a preset from an earlier run is never reused
             // when this attempt fails.
             this._presetConfigurations = new ConfigurationParameterAndValueContainer();
@@ -425,7 +425,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
             {
                 var datFileName = string.Empty;
                 var cfgFileName = string.Empty;
-                this.ExtractFirstFilesNames(_filesToUpload.Files[SupportedFileFormatType.Comtrade].Response, out cfgFileName, out datFileName);
+                this.ExtractFirstFilesNames(_filesToUpload.Files[SupportedFileFormatType.COMTRADE].Response, out cfgFileName, out datFileName);
                 DirectoryInfo localDownloadFolderPathInfo = null;
                 if (this._filesToUpload.UploadMethod == UploadMethodType.FTPUpload)
                 {
@@ -454,9 +454,9 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 var presetRes = await _investigationService.TryGetComtradePreset(cfgFileName, datFileName);
                 switch (presetRes.ResponseStatus)
                 {
-                    case PQZStatus.Success:
+                    case PQZStatus.OK:
                         this._presetConfigurations = presetRes.Response;
-                        res = PQZStatus.Success;
+                        res = PQZStatus.OK;
                         break;
                     // Busy means a preset was returned that the user must confirm. Cancelling the
                     // dialog turns the whole result into Cancel.
@@ -466,7 +466,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                             // If the preset holds no start time, startTime stays MinValue, and the
                             // configuration then covers everything from MinValue onward.
                             _presetConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.CONFIG_PARM_INTERNAL_REQUEST_START_TIME, out startTime);
-                            if (_investigationDialogController.DisplayPresetConfigurationWindowCommand.Invoke(_presetConfigurations, true, false, SupportedFileFormatType.Comtrade).ResponseStatus == PQZStatus.Success)
+                            if (_investigationDialogController.DisplayPresetConfigurationWindowCommand.Invoke(_presetConfigurations, true, false, SupportedFileFormatType.COMTRADE).ResponseStatus == PQZStatus.OK)
                             {
                                 // The confirmed preset is sent back with IS_CLEAN_PROCESSED_DATA
                                 // set to false. It is keyed by MinValue and covers startTime to
@@ -555,8 +555,8 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 if (channelConfigValues.TryGetConfigurationValue(channelTypeConfig, out num))
                 {
                     var channelType = (ChannelTypeEnum)num;
-                    var networkID = new ChannelConfiguration(StandardConfigurationEnum.CONFIG_PARM_INPUT_CHANNEL_NETWORK_ID, FENROBEXType.UInt, pair.Key);
-                    var feederID = new ChannelConfiguration(StandardConfigurationEnum.CONFIG_PARM_INPUT_CHANNEL_FEEDER_ID, FENROBEXType.UInt, pair.Key);
+                    var networkID = new ChannelConfiguration(StandardConfigurationEnum.CONFIG_PARM_INPUT_CHANNEL_NETWORK_ID, FENROBEXType.UINT4, pair.Key);
+                    var feederID = new ChannelConfiguration(StandardConfigurationEnum.CONFIG_PARM_INPUT_CHANNEL_FEEDER_ID, FENROBEXType.UINT4, pair.Key);
                     switch (channelType)
                     {
                         case ChannelTypeEnum.Analog:
@@ -570,7 +570,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                                 {
                                     continue;
                                 }
-                                var phases = new ChannelConfiguration(StandardConfigurationEnum.CONFIG_PARAM_PHASE_TAG, FENROBEXType.UInt, pair.Key);
+                                var phases = new ChannelConfiguration(StandardConfigurationEnum.CONFIG_PARAM_PHASE_TAG, FENROBEXType.UINT4, pair.Key);
                                 byte val;
                                 // A channel without a phase tag is skipped, even when both IDs are
                                 // present.
@@ -658,7 +658,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 // Network and the field before the feeder are passed as 0. Only the feeder and the
                 // phase select the series here.
                 var param = new MeasurementParamBaseWithQuantity(new NetworkFeederMeasurementParameter(0,0,feeder,phase,
-                        Group.RMS, resolution.Clone() as SyncInterval, CalculationBase.Auto, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                        Group.RMS, resolution.Clone() as SyncInterval, CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                 units.Add(param);
             }
             if (units.Count > 0)

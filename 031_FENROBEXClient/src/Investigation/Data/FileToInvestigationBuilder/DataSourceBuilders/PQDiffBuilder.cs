@@ -73,7 +73,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
 
                 if (InErrorState)
                 {
-                    return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.GeneralError);
+                    return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.GENERAL_ERROR);
                 }
                 // The wait comes before each request, so even the first poll waits 2 seconds.
                 // Cancellation is only seen once per round, so it can take about 2 seconds plus
@@ -118,7 +118,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
             // Reached on timeout, or when uploading finished before the content could be parsed.
             if (!readPQDifOK)
             {
-                return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.GeneralError);
+                return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.GENERAL_ERROR);
             }
 
             #endregion  Read PQDif file
@@ -126,7 +126,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
             #region Extract Electrical map from DB   
             SystemElectricalMap electricalMap = null;
 
-            var electricalMapParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SystemElectricalMap);
+            var electricalMapParameter = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SYSTEM_ELECTRICAL_MAP);
             var configParameters1 = new List<ConfigurationParameterBase>() { electricalMapParameter };
             var getElectricalMapConfigRecord = new GetInstantConfigurationRecord(_componentID, configParameters1);
             var request1 = new FENROBEXRequest(Guid.NewGuid(), _server.SessionID);
@@ -141,7 +141,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 var instantResult = globalResult1.Response.GetRecords().First() as InstantConfigurationRecord;
                 if (instantResult != null)
                 {
-                    var electricalMapAsString = instantResult.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.SystemElectricalMap);
+                    var electricalMapAsString = instantResult.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.SYSTEM_ELECTRICAL_MAP);
                     if (!string.IsNullOrEmpty(electricalMapAsString))
                     {
                         electricalMap = new SystemElectricalMap(electricalMapAsString);
@@ -152,7 +152,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
             // the file was read.
             if (electricalMap == null)
             {
-                return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.GeneralError);
+                return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.GENERAL_ERROR);
             }
 
             #endregion
@@ -223,7 +223,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                     // The same request also sets DDSParametersCode to an empty list. Only record 0
                     // of the response is read, and only as an EventsRecord.
                     var ddsConfiguration = new ConfigurationParameterAndValueContainer();
-                    var value = new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(), FENROBEXType.ListValuesContainer);
+                    var value = new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(), FENROBEXType.VSTRING);
                     var ddsParameter = new ConfigurationParameterAndValue(StandardConfigurationEnum.DDSParametersCode, value);
                     ddsConfiguration.Add(ddsParameter);
                     var setDdsConfigRecord = new SetInstantConfigurationRecord(_componentID, ddsConfiguration);

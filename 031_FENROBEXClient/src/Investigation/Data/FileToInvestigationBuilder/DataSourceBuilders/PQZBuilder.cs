@@ -105,7 +105,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                     this._investigationService.GetCommunicationService()
                         .Request(request, this._server.URL);
 
-                if (result.ResponseStatus == PQZStatus.Success)
+                if (result.ResponseStatus == PQZStatus.OK)
                 {
                     InstantConfigurationRecord record = result.Response.GetRecords().First() as InstantConfigurationRecord;
                     if (record != null)
@@ -259,7 +259,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         this._investigationService.GetCommunicationService()
                             .Request(request, this._server.URL);
 
-                    if (result.ResponseStatus == PQZStatus.Success)
+                    if (result.ResponseStatus == PQZStatus.OK)
                     {
                         InstantConfigurationRecord record = result.Response.GetRecords().First() as InstantConfigurationRecord;
                         if (record != null)
@@ -381,7 +381,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 presetConfigurations = GetPresetConfigurationFromDpropedFiles(filePath, out isContainSummaries, out isPresetNeeded, out isPQZRecordFound);
             }
 
-            PQZStatus batchResult = PQZStatus.Success;
+            PQZStatus batchResult = PQZStatus.OK;
 
             // Only the last temp folder is removed, and only in Online mode. Folders made in
             // earlier loop rounds, or in other non-Offline modes, are left on disk.
@@ -410,7 +410,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
             FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> configurationResult =
                 new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(
                     presetConfigurations,
-                    PQZStatus.Success);
+                    PQZStatus.OK);
 
             if (isShowPresetConfigurationAfterUpload)
             {
@@ -419,12 +419,12 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         DisplayPresetConfigurationWindowCommand.
                         Invoke(presetConfigurations, false,
                             isPresetNeeded,
-                            SupportedFileFormatType.PQZip);
+                            SupportedFileFormatType.PQZIP);
             }
             // The user's choice decides whether the preset is sent. The original container, not
             // the edited one in the dialog result, is what goes to the root server. A dialog that
             // returns anything other than Success aborts with Cancelled.
-            if (configurationResult.ResponseStatus == PQZStatus.Success)
+            if (configurationResult.ResponseStatus == PQZStatus.OK)
             {
                 // Add Preset Configurations GetConfigurationResponse as an initial configuration
                 FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), _server.RootServer.SessionID);

@@ -57,7 +57,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                     var fileInfo = new System.IO.FileInfo(file);
                     try
                     {
-                        if (FileTimeUtil.TryGetFileTimeAndDuration(fileInfo, ref curStartTime, ref duration)
+                        if (FileTimeUtil.TryGetFileTimeAndDuration(fileInfo, out curStartTime, out duration)
                             && duration >= PQZTimeSpan.Zero)
                         {
                             // Takes the earliest start across all files.

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Utils.JobBase;
+using static FENROBEX.Client.Winform.Utils.JobBase;
 
 using FENROBEX.Server.Common;
 

@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using FENROBEX.Server.Common;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Utils.JobScheduleTrigger;
+using static FENROBEX.Client.Winform.Utils.JobScheduleTrigger;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
 {

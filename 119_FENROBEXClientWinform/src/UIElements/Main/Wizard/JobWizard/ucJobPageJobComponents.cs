@@ -10,11 +10,9 @@ using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.ViewInfo;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Server.CommonDB;
 using FENROBEX.Client.Winform.UIElements.Main.TreeList;
 using FENROBEX.Server.Common;
 using FENROBEX.Client.Winform.UIElements.Main.Wizard;
-using FENROBEX.Server.Common.DataContract;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
 {

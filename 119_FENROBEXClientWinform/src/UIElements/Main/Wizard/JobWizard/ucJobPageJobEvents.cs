@@ -14,11 +14,8 @@ using DevExpress.XtraTreeList.Nodes.Operations;
 
 using FENROBEX.Logger;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Proxy.Services.Common;
-using FENROBEX.Client.Winform.Controls;
 using FENROBEX.Server.Common;
 
-using FENROBEX.Client.Conductor;
 namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
 {
     public partial class ucJobPageJobEvents : ucWizardPageBase

@@ -1,5 +1,4 @@
-using FENROBEX.Client.Winform.Utils.JobBase;
-using FENROBEX.Client.Winform.Utils.Security;
+using static FENROBEX.Client.Winform.Utils.JobBase;
 using FENROBEX.Server.Common;
 using System;
 using System.ComponentModel;

@@ -9,7 +9,6 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.ViewInfo;
 
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Utils.Configuration.Users;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
 {

@@ -153,7 +153,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
         {
             // Sends the time as ticks under the "start" key, so the wizard sees every edit as it
             // happens.
-            this.NotifyValueChanged(OccurrenceType.MONTHLY, "start", this.teStartTime.Time.Ticks);
+            this.NotifyValueChanged(OccurrenceType.Monthly, "start", this.teStartTime.Time.Ticks);
         }
 
         /// <summary>

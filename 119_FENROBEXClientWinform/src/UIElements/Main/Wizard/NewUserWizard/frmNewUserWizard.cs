@@ -1,6 +1,5 @@
 using System;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.UIElements.Wizard.NewUserWizard;
 using FENROBEX.Server.Common.Security;
 using System.Windows.Forms;
 
@@ -143,7 +142,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.NewUserWizard
                         this._CurrentPageIndex = 1;
 
                         // Set Small Title
-                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" + FENROBEX.Client.Winform.Utils.LanguageManager.Translate("WizardNewUser_PageAddUser_Description");
+                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" + FENROBEX.Server.Common.LanguagePack.Instance.Translate("WizardNewUser_PageAddUser_Description");
 
                         // Show Selected Page
                         this.SetPageVisible(this._CurrentPageIndex);
@@ -169,7 +168,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.NewUserWizard
                         this._CurrentPageIndex = 2;
 
                         // Set Small Title
-                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" + FENROBEX.Client.Winform.Utils.LanguageManager.Translate("WizardNewUser_SetComponentsPage_Description");
+                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" + FENROBEX.Server.Common.LanguagePack.Instance.Translate("WizardNewUser_SetComponentsPage_Description");
 
                         // Show Selected Page
                         this.SetPageVisible(this._CurrentPageIndex);
@@ -190,7 +189,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.NewUserWizard
                         ((ucAddUserSummaryPage)this._Pages[this._CurrentPageIndex]).PrintSummary(this._UserData);
 
                         // Set Small Title
-                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" + FENROBEX.Client.Winform.Utils.LanguageManager.Translate("WizardNewUser_SummaryPage_Description");
+                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" + FENROBEX.Server.Common.LanguagePack.Instance.Translate("WizardNewUser_SummaryPage_Description");
 
                         // Hide Next Button
                         SuspendLayout();
@@ -250,7 +249,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.NewUserWizard
                         this._CurrentPageIndex = 1;
 
                         // Set Small Title
-                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" +  FENROBEX.Client.Winform.Utils.LanguageManager.Translate("WizardNewUser_PageAddUser_Description");
+                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" +  FENROBEX.Server.Common.LanguagePack.Instance.Translate("WizardNewUser_PageAddUser_Description");
 
                         // Show Selected Page
                         this.SetPageVisible(this._CurrentPageIndex);
@@ -260,7 +259,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.NewUserWizard
                         this._CurrentPageIndex = 2;
 
                         // Set Small Title
-                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" +  FENROBEX.Client.Winform.Utils.LanguageManager.Translate("WizardNewUser_SetComponentsPage_Description");
+                        this.lblSmallTitle.Text = TITLE_PREFIX + "\\" +  FENROBEX.Server.Common.LanguagePack.Instance.Translate("WizardNewUser_SetComponentsPage_Description");
 
                         // Show Selected Page
                         this.SetPageVisible(this._CurrentPageIndex);

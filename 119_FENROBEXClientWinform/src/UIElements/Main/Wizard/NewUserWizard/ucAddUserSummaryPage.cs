@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Text;
 using FENROBEX.Server.Common;
 using System.Windows.Forms;
-using FENROBEX.DBFramework.Database;
 using FENROBEX.Server.Common.Security;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.NewUserWizard

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using FENROBEX.Server.SecurityServerManagement;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.UIElements.Components;
-using FENROBEX.Client.Winform.Classes;
 using FENROBEX.Server.Common;
-using FENROBEX.Client.Winform.Classes.SecurityServerAgent;
 
 namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.NewUserWizard
 {

@@ -3,27 +3,12 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using FENROBEX.Client.Winform.Utils;
-using OfferScaleReqGraph = System.Collections.Generic.KeyValuePair<int, System.Collections.Generic.List<FENROBEX.Server.Common.Data.SocketMessageData.Report.OfferScaleValueDesc>>;
-using FENROBEX.Client.Winform.WinformComponents.Miscellaneous;
 using FENROBEX.Server.Common.Data.Event;
-using FENROBEX.Server.Common.Data.Monitoring;
-using FENROBEX.Server.Common.Data.Subscription;
-using FENROBEX.Server.Common.Devices.General;
 using FENROBEX.Server.Common.Reports;
 using FENROBEX.Server.Common.Site;
-using FENROBEX.Server.Common.PQSGUAPI;
-using PQSGUReportType = FENROBEX.Server.Common.Reports.ReportType;
-using FENROBEX.Server.Common.Monitoring;
-using FENROBEX.Server.Common.RawData;
-using FENROBEX.Server.Common.Data.SocketMessageData.Report;
 using FENROBEX.Server.Common.Data;
-using FENROBEX.Server.Common.Correlation;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data.EventTemplates;
-using FENROBEX.Client.Winform.WinformBoxes.Main.Copy;
-using FENROBEX.Server.Common.Data.DataViewer;
-using FENROBEX.Client.Winform.WinformBoxes.Main.Finder;
-using FENROBEX.Server.Common.ReactionManager;
 namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.TemplateWizard
 {
     public partial class frmTemplateWizard : frmWizardBase
@@ -123,7 +108,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.TemplateWizard
             base.OnLoad(e);
 
             InitializePages();
-            hpTemplate.HelpNamespace = FENROBEX.Client.Winform.Utils.Globals.HelpNamespace;
+            hpTemplate.HelpNamespace = FENROBEX.Client.Winform.Globals.HelpNamespace;
             hpTemplate.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             hpTemplate.SetHelpKeyword(this, "Template Wizard");
 

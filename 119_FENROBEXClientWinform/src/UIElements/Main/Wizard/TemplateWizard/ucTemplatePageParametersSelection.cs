@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using FENROBEX.Client.Winform.UIElements.Components;
-using FENROBEX.Client.Winform.Classes;
 using FENROBEX.Server.Common;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraEditors.Controls;

@@ -152,6 +152,14 @@ namespace FENROBEX.Server.Common.Data.Event
         Over_CurrentfullVoltage = 5000009,
         OverVoltageWithCurrent = 5000010,
         Over_CurrentWithVoltage = 5000011,
+        System_File_Detected_In_Folder = 5000012,
+        Information_Task_End_With_Result = 5000013,
+        Information_Module_Prepare_Result_Success = 5000014,
+        Error_Task_Prepare_Failed = 5000015,
+        Error_Task_Begin_Aborted = 5000016,
+        Error_Task_Start_Failed = 5000017,
+        Error_Task_Cancel_Failed = 5000018,
+        Information_Task_End_With_ManualSuccess = 5000019,
     }
 
     /// <summary>

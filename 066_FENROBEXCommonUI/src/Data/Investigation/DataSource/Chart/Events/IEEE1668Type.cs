@@ -19,6 +19,9 @@ namespace FENROBEX.CommonUI.Data.Investigation.DataSource.Chart.Events
         IEEE1668_2010,
         IEEE1668A,
         IEEE1668B,
-        IEEE1668C
+        IEEE1668C,
+        IsolatedOrRandomEvents,
+        RecurringInsensitiveToSpecEvents,
+        RecurringSensitiveToWVSpecEvents
     };
 }

@@ -58,7 +58,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobDeviceFirm
             {
                 // The data context is printed only for data-driven triggers. A DataContext left
                 // set on a job with another trigger type is not shown.
-                if (record.Job.TrigType == JobTriggerType.DataDriven // data context only if trig is data driven
+                if (record.Job.TrigType == JobBase.TriggerType.EventTriggered // data context only if trig is data driven
                     && !string.IsNullOrEmpty(lFW.DataContext))
                 {
                     multiLineQualitySummary.AppendLine();

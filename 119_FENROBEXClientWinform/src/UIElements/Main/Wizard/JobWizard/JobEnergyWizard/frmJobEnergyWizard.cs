@@ -332,7 +332,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
                             (_NewJobRecord.Job as JobScheduleTrigger).EffectiveOccurenceType = jPageEffectiveScheduler.EffectiveOccurenceType;
                             switch (((ucJobPageEffectiveSchedule)_Pages[_CurrentPageIndex]).EffectiveOccurenceType)
                             {
-                                case FENROBEX.Client.Winform.UIElements.ucRecurrenceBase.OccurrenceType.Daily:
+                                case FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.ucRecurrenceBase.OccurrenceType.Daily:
                                     {
                                         // For daily recurrence only the time of day is stored, as
                                         // TimeSpan ticks; for example 08:30 becomes 8.5 hours,
@@ -344,7 +344,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
                                         jScheduleTrig.SchType = JobScheduleTrigger.ScheduleType.Daily;
                                     }
                                     break;
-                                case FENROBEX.Client.Winform.UIElements.ucRecurrenceBase.OccurrenceType.Weekly:
+                                case FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.ucRecurrenceBase.OccurrenceType.Weekly:
                                     {
                                         TimeSpan jScheuleTrigStart = new TimeSpan(jPageEffectiveScheduler.StartTime);
                                         TimeSpan jScheuleTrigEnd = new TimeSpan(jPageEffectiveScheduler.EndTime);
@@ -362,7 +362,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
                                         jScheduleTrig.SchType = JobScheduleTrigger.ScheduleType.Weekly;
                                     }
                                     break;
-                                case FENROBEX.Client.Winform.UIElements.ucRecurrenceBase.OccurrenceType.Monthly:
+                                case FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.ucRecurrenceBase.OccurrenceType.Monthly:
                                     {
                                         // Monthly recurrence stores only a start time and the
                                         // starting day of the month; the end time and week days
@@ -780,11 +780,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
                         {
 
 
-                            retVal = componentSiteRecord.AssignJob(_NewJobRecord.Job as JobEventTrigger, FENROBEX.Server.Common.Site.ClientMessageType.AddJob);
+                            retVal = componentSiteRecord.AssignJob(_NewJobRecord.Job as JobEventTrigger, FENROBEX.Client.Winform.Utils.ClientMessageType.AddJob);
                         }
                         else
                         {
-                            retVal = componentSiteRecord.AssignJob(_NewJobRecord.Job as JobScheduleTrigger, FENROBEX.Server.Common.Site.ClientMessageType.AddJob);
+                            retVal = componentSiteRecord.AssignJob(_NewJobRecord.Job as JobScheduleTrigger, FENROBEX.Client.Winform.Utils.ClientMessageType.AddJob);
                         }
 
                         // A non-null return value is taken as the new task ID; null means the

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 
-using FENROBEX.Client.Winform.Controller;
 using FENROBEX.Server.Common.Jobs;
 using FENROBEX.Server.Common;
 

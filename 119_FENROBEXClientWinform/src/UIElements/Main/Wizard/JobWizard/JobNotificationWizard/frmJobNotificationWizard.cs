@@ -813,7 +813,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobNotificati
             }
             catch
             {
-                Globals.Log.Report(FENROBEX.Logger.LogType.ERROR, "An unexpected error occurred in the Notification wizard.", "system");
+                Globals.Log.Report(FENROBEX.Logger.LogType.Error, "An unexpected error occurred in the Notification wizard.", "system");
                 MessageBox.Show(this, LanguageManager.Translate("WizardJob_UnexpectedError"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             

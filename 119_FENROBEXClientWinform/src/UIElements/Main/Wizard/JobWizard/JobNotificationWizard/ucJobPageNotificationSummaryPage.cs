@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors; 
 using System.Text;
 using FENROBEX.Client.Winform.Utils;
-using FENROBEX.Client.Winform.Resources;
 using DevExpress.Utils;
 using FENROBEX.Logger;
 using FENROBEX.Server.Common.Jobs;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows.Forms;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Site;
-using FENROBEX.Server.Common.Upload;
 using FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard;
 using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common.Jobs;
@@ -906,7 +905,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQDIFWizar
             {
                 // The error is logged before the message box, so it is recorded even if the dialog
                 // is dismissed.
-                Globals.Log.Report(LogType.FATAL, "An unexpected error occurred in the PQDIF wizard.", "system");
+                Globals.Log.Report(LogType.Fatal, "An unexpected error occurred in the PQDIF wizard.", "system");
                 MessageBox.Show(this, LanguageManager.Translate("WizardJob_UnexpectedError"),
                    String.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }

@@ -641,7 +641,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
                     prms.Add("JobID", _JobID);
                     prms.Add("JobDescription", _NewJobRecord.Job.JobName);
 
-                    object result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(Server.Common.Site.OperationRequestType.ModifyJobDetails, prms, 5);
+                    object result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.ModifyJobDetails, prms, 5);
                     prms.Clear();
 
                     //Update the Components first
@@ -653,7 +653,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
                     prms.Add("JobData", null);
                     prms.Add("JobParameters", _NewJobRecord.Job.JobData);
 
-                    result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(Server.Common.Site.OperationRequestType.UpdateComponents, prms, 5);
+                    result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.UpdateComponents, prms, 5);
                     prms.Clear();
 
                     prms.Add("JobID", _JobID);
@@ -662,7 +662,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
                     // still holds the reply to the component update.
                     if (!((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).IsJobRunning(_JobID))
                     {
-                        result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(Server.Common.Site.OperationRequestType.UpdateTrigger, prms, 5);
+                        result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.UpdateTrigger, prms, 5);
                     }
 
                     // Only the reply to the last request that was sent decides which message is

@@ -176,7 +176,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobReportWiza
                 {
                     // Any exception from here on is logged and swallowed, so the caller still gets
                     // whatever text was appended before the failure rather than an error.
-                    Globals.Log.Report(LogType.ERROR, "An error occurred in Report wizard while trying to write summary", "system");
+                    Globals.Log.Report(LogType.Error, "An error occurred in Report wizard while trying to write summary", "system");
                 }
 
 

@@ -1,0 +1,12 @@
+-- Configuration history: each write invalidates the newer rows of the same name and type and adds a
+-- valid row; the newest valid row is the value (FENROBEXServerDAL, SQLiteDataAgent's STD_DB_VERSION).
+CREATE TABLE Conf_Configurations (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    ConfName TEXT NOT NULL,
+    ConfType TEXT NOT NULL,
+    ConfValue TEXT,
+    TimeStamp INTEGER NOT NULL,
+    IsValid INTEGER NOT NULL DEFAULT 1
+);
+CREATE INDEX IX_Conf_Configurations_Name ON Conf_Configurations (ConfName, ConfType, TimeStamp);
+GO

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using FENROBEX.Data.Events;
+using FENROBEX.Data.Events.Enums;
+using FENROBEX.Data.Events.Filters;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Server.DataBase.ServerDAL;
+using FENROBEX.Server.Managers.DataBase;
+using FENROBEX.Server.Managers.DataBase.Utilities;
+using TelroLor;
+using Xunit;
+
+namespace FENROBEX.Server.Tests
+{
+    /// <summary>The server's SQLite database: created from the embedded creation scripts, then written and read by PQSSQLiteServerDAL.</summary>
+    public class SQLiteServerDALTests
+    {
+        [Fact]
+        public void TheServerDatabaseIsCreatedAndKeepsASystemEvent()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "FENROBEXServerDB" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string connection = FENROBEXDataBaseManager.BuildConnectionString("Server", folder, DataBaseType.SQLite);
+            new SQLiteDatabaseUtilities().CreateServerDB(connection, new Version(5, 0, 0, 0));
+            Assert.True(File.Exists(Path.Combine(folder, "Server.sqlite")));
+
+            Guid serverGuid = Guid.NewGuid();
+            PQSSQLiteServerDAL dal = new PQSSQLiteServerDAL(connection, serverGuid);
+            PQZDateTime start = new PQZDateTime(2024, 3, 1, 12, 0, 0);
+            long id = dal.InsertEvent(new SystemEvent(serverGuid, EventClass.LOCAL_COMPLIANCE_PARSING_PROBLEM_27105, start,
+                new List<string> { "EN50160.xml", "bad element" }, 120, "", "PQServer", "checked", ""), true);
+            uint count;
+            List<SystemEvent> read = dal.GetSystemEvents(start.TicksTelroLor - 1, start.TicksTelroLor + 1, new FiltersGroupContainer(), 10, LimitTypeEnum.After, out count);
+
+            SystemEvent stored = Assert.Single(read);
+            Assert.Equal(id, stored.SystemIndex);
+            Assert.Equal(EventClass.LOCAL_COMPLIANCE_PARSING_PROBLEM_27105, stored.Class);
+            Assert.Equal(start, stored.StartTime);
+            Assert.Equal(120, stored.Severity);
+            Assert.Equal("checked", stored.Note);
+            Assert.Empty(dal.GetSystemEvents(start.TicksTelroLor + 1, start.TicksTelroLor + 2, new FiltersGroupContainer(), 10, LimitTypeEnum.After, out count));
+            Directory.Delete(folder, true);
+        }
+    }
+}

@@ -1,9 +1,7 @@
 using System;
 
-using FENROBEX.Command;
 
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels;
-using FENROBEX.CommonUI.ExportWizard.DataConnections;
 
 using FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels.Pages;
 

@@ -568,6 +568,7 @@ namespace FENROBEX.AddOn.Views.Tasks
         TimeIntresetOverflow,
         NoInnerNetworkData,
         ComponentSpecFileNotMatchTopology,
+        Started,
     }
 
     /// <summary>

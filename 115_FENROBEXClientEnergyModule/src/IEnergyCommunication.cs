@@ -20,6 +20,6 @@ namespace FENROBEX.Client.EnergyModule
         /// <summary>
         /// Returns the comparison proxy when isCompareTo is true, otherwise the primary one.
         /// </summary>
-        IEnergyProxy GetProxy(bool isCompareTo);
+        IEnergyProxy GetProxy(bool isCompareTo = false);
     }
 }

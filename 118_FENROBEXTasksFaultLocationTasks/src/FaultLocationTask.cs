@@ -120,14 +120,14 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 SetPrecision(taskConfiguration);
 
                 string language = string.Empty;
-                taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.Language, out language);
+                taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_LANGUAGE, out language);
                 InitializeLanguageManager(_taskName, language);
 
                 dataContainer.OutputDirectory = SetOutputDirectory(taskConfiguration);
 
                 var trigger = GetTaskTriggerFromConfigurations(taskConfiguration);
 
-                TaskTriggerType triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.TriggerType);
+                TaskTriggerType triggerType = (TaskTriggerType)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE);
                 dataContainer.TriggerType = triggerType;
 
                 if (triggerType == TaskTriggerType.EventTrigger)
@@ -136,7 +136,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                     {
                         if (eTrigger != null && eTrigger.SelectedEvents != null && eTrigger.SelectedEvents.Count > 0
                             && taskConfiguration.TryGetConfigurationValue<long>(StandardConfigurationEnum.EventID, out long eventID)
-                            && taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TaskComponentsAndTags, out string componentsTagsXml))
+                            && taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, out string componentsTagsXml))
                         {
                             Guid eventSourceGuid = TaskXMLUtility.ReadTaskComponentsAndTags(componentsTagsXml).SelectedComponents.First().SelectedCompID;
                             dataContainer.TriggeredEventName = GetEventNameFromSupportedEvents(eventSourceGuid, eventID);
@@ -155,26 +155,26 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                 #region Task map configuration
 
-                if (!taskConfiguration.TryGetConfigurationValue<byte>(new CustomConfiguration("FAULT_LOCATION_ALGORITHM_CODE_ID", FENROBEXType.Byte), out byte methodCode))
+                if (!taskConfiguration.TryGetConfigurationValue<byte>(new CustomConfiguration("FAULT_LOCATION_ALGORITHM_CODE_ID", FENROBEXType.UINT1), out byte methodCode))
                 {
                     errorMessage = "Input parsing:The method is not selected";
                     return false;
                 }
 
                 float nominal = float.NaN;
-                if (taskConfiguration.TryGetConfigurationValue<float>(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.Float), out nominal))
+                if (taskConfiguration.TryGetConfigurationValue<float>(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.REAL4), out nominal))
                     dataContainer.CurrentNominal = nominal;
 
                 dataContainer.AlgorithType = (AlgorithmType)methodCode;
 
                 switch (dataContainer.AlgorithType)
                 {
-                    case AlgorithmType.Takagi_Simple:
-                    case AlgorithmType.Modified_Takagi_Simple:
+                    case AlgorithmType.TakagiOneEnd:
+                    case AlgorithmType.TakagiOnceEndWithAngleCorrection:
                     case AlgorithmType.Simple:
-                    case AlgorithmType.Simple_2_End_Based:
+                    case AlgorithmType.OneEndedSI:
                         {
-                            if (!taskConfiguration.TryGetConfigurationValue<string>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID", FENROBEXType.String), out string componentSection))
+                            if (!taskConfiguration.TryGetConfigurationValue<string>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID", FENROBEXType.STRING), out string componentSection))
                             {
                                 errorMessage = "Input parsing:Failed to find components";
                                 return false;
@@ -188,7 +188,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                             dataContainer.SourceMeasurementPoint.ID = guid;
 
-                            if (!taskConfiguration.TryGetConfigurationValue<uint>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID", FENROBEXType.Uint), out uint feeder1))
+                            if (!taskConfiguration.TryGetConfigurationValue<uint>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID", FENROBEXType.UINT4), out uint feeder1))
                             {
                                 errorMessage = $"Input parsing:Failed to find feeder";
                                 return false;
@@ -198,8 +198,8 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                             break;
                         }
-                    case AlgorithmType.Simple_2_End:
-                    case AlgorithmType.Source_Impedance_Basef:
+                    case AlgorithmType.TwoEndedSimple:
+                    case AlgorithmType.TwoEndedNegativeSequenceImpedance:
                         {
                             if (!ParseUtils.ParseDualMeasurementPoints(taskConfiguration, dataContainer, ref errorMessage))
                                 return false;
@@ -208,7 +208,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                         }
                 }
 
-                if (!taskConfiguration.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_LENGTH_ID", FENROBEXType.Double), out var length))
+                if (!taskConfiguration.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_LENGTH_ID", FENROBEXType.REAL8), out var length))
                 {
                     errorMessage = "Input parsing:The method is not selected";
                     return false;
@@ -216,17 +216,17 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                 dataContainer.Line_Length = length;
 
-                if (taskConfiguration.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.Double), out var currentN))
+                if (taskConfiguration.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.REAL8), out var currentN))
                     dataContainer.CurrentNominal = currentN;
 
-                if (!taskConfiguration.TryGetConfigurationValue<byte>(new CustomConfiguration("FAULT_LOCATION_FAULT_TYPE_ID", FENROBEXType.Byte), out var faultType))
+                if (!taskConfiguration.TryGetConfigurationValue<byte>(new CustomConfiguration("FAULT_LOCATION_FAULT_TYPE_ID", FENROBEXType.UINT1), out var faultType))
                     dataContainer.FaultType = FaultType.None;
 
                 // This cast runs even when the lookup fails, so a missing value becomes
                 // (FaultType)0 rather than None.
                 dataContainer.FaultType = (FaultType)faultType;
 
-                if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.Byte), out byte inputTypeC))
+                if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.UINT1), out byte inputTypeC))
                 {
                     SetInvalidinputResult("FAULT_LOCATION_INPUT_MODE");
                     return false;
@@ -239,7 +239,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 int numberOfSections = 1;
 
                 // A failed lookup can overwrite numberOfSections, so it is reset to 1.
-                if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("FAULT_LOCATION_NUMBER_OF_LINE_SECTIONS", FENROBEXType.Int), out numberOfSections))
+                if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("FAULT_LOCATION_NUMBER_OF_LINE_SECTIONS", FENROBEXType.INT4), out numberOfSections))
                     numberOfSections = 1;
 
                 bool zParseRes = false;
@@ -270,7 +270,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                         Impedance impedance = new Impedance();
                         if (ParseUtils.Parse_R1R0X1X0_Configurations(currentCodes, taskConfiguration, impedance))
                         {
-                            CustomConfiguration sectionLenghtCodeI = new CustomConfiguration(string.Format("{0}_{1}", "FAULT_LOCATION_LINE_LENGTH_ID", i), FENROBEXType.Double);
+                            CustomConfiguration sectionLenghtCodeI = new CustomConfiguration(string.Format("{0}_{1}", "FAULT_LOCATION_LINE_LENGTH_ID", i), FENROBEXType.REAL8);
 
                             if (!taskConfiguration.TryGetConfigurationValue<double>(sectionLenghtCodeI, out double thL))
                             {
@@ -299,8 +299,8 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 switch (dataContainer.AlgorithType)
                 {
                     case AlgorithmType.Simple:
-                    case AlgorithmType.Takagi_Simple:
-                    case AlgorithmType.Simple_2_End:
+                    case AlgorithmType.TakagiOneEnd:
+                    case AlgorithmType.TwoEndedSimple:
                         {
                             zParseRes = ParseUtils.Parse_R1R0X1X0_Configurations(R_X_ParametersCodes.SImpedance, taskConfiguration, dataContainer.SImpedance);
 
@@ -311,10 +311,10 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                             break;
                         }
-                    case AlgorithmType.Simple_2_End_Based:
-                    case AlgorithmType.Source_Impedance_Basef:
+                    case AlgorithmType.OneEndedSI:
+                    case AlgorithmType.TwoEndedNegativeSequenceImpedance:
                         {
-                            if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.Byte), out byte inputType1))
+                            if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.UINT1), out byte inputType1))
                             {
                                 SetInvalidinputResult("FAULT_LOCATION_INPUT_MODE");
                                 return false;
@@ -340,11 +340,11 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                             break;
                         }
-                    case AlgorithmType.Modified_Takagi_Simple:
+                    case AlgorithmType.TakagiOnceEndWithAngleCorrection:
                         {
                             double correctionFactor = double.NaN;
 
-                            if (!taskConfiguration.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LOCAL_CORRECTION", FENROBEXType.Double), out correctionFactor))
+                            if (!taskConfiguration.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LOCAL_CORRECTION", FENROBEXType.REAL8), out correctionFactor))
                             {
                                 errorMessage = "Input parsing:Failed to parse correction factor";
                                 return false;
@@ -352,7 +352,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                             dataContainer.LocationCorrection = correctionFactor;
 
-                            if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.Byte), out byte inputType1))
+                            if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.UINT1), out byte inputType1))
                             {
                                 SetInvalidinputResult("FAULT_LOCATION_INPUT_MODE");
                                 return false;
@@ -381,7 +381,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 }
 
                 var topologyData = GetTopology(dataContainer.ReportStartTime, dataContainer.ReportEndTime, dataContainer.SourceMeasurementPoint);
-                if (topologyData.Item1 != PQZStatus.Success)
+                if (topologyData.Item1 != PQZStatus.OK)
                 {
                     errorMessage = "Input parsing:Failed to find topology";
                     return false;
@@ -392,7 +392,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                 Tuple<double, PQZStatus> freqData = GetFrequency(dataContainer.SourceMeasurementPoint, dataContainer.ReportStartTime, dataContainer.ReportEndTime);
 
-                if (freqData.Item2 != PQZStatus.Success)
+                if (freqData.Item2 != PQZStatus.OK)
                 {
                     errorMessage = "Failed to find frequency";
                     return false;
@@ -414,7 +414,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
         private string GetLineName(MeasurementPointBaseInfo measPoint)
         {
-            List<ConfigurationParameterBase> parameters = new List<ConfigurationParameterBase>() { new CustomConfiguration("LineName", FENROBEXType.String) };
+            List<ConfigurationParameterBase> parameters = new List<ConfigurationParameterBase>() { new CustomConfiguration("LineName", FENROBEXType.STRING) };
 
             FENROBEXRequest request = new FENROBEXRequest();
             string lineName = string.Empty;
@@ -433,7 +433,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
             if (recordRes is InstantConfigurationRecord record)
             {
-                record.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("LineName", FENROBEXType.String), out lineName);
+                record.Configuration.TryGetConfigurationValue<string>(new CustomConfiguration("LineName", FENROBEXType.STRING), out lineName);
             }
 
             return lineName;
@@ -561,8 +561,8 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 }
 
                 byte triggerTypeByte;
-                TaskTriggerType trigger = TaskTriggerType.OneTimeTrigger;
-                if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TriggerType, out triggerTypeByte))
+                TaskTriggerType trigger = TaskTriggerType.Immediate;
+                if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, out triggerTypeByte))
                 {
                     trigger = (TaskTriggerType)triggerTypeByte;
                 }
@@ -575,7 +575,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                     evRec = GetEventFromEventID(eventSourceGuid, evemtIndex);
 
                     StartEventTriggerType eventStartTrigger = StartEventTriggerType.WithoutStartEvent;
-                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.StartEventTriggerType, out byte startEventTriggerType))
+                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out byte startEventTriggerType))
                     {
                         eventStartTrigger = (StartEventTriggerType)startEventTriggerType;
                     }
@@ -587,11 +587,11 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                     {
                         string finishedTaskDescription = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                         _taskState.Progress = 100;
-                        HandleEngineStateChange(TaskStateCode.Finished, finishedTaskDescription);
+                        HandleEngineStateChange(TaskStateCode.FinishedSuccessfully, finishedTaskDescription);
                         return;
                     }
 
-                    if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TaskComponentsAndTags, out string TaskComponentsAndTagsDictionaryXMLString))
+                    if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, out string TaskComponentsAndTagsDictionaryXMLString))
                     {
                         List<ComponentMeasurementPoint> sectionsToProcess = TaskXMLUtility.ReadTaskComponentsAndTags(TaskComponentsAndTagsDictionaryXMLString).SelectedComponents.Where(x => x.SelectedCompID == eventSourceGuid).ToList();
 
@@ -608,7 +608,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                         {
                             string finishedTaskDescription = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                             _taskState.Progress = 100;
-                            HandleEngineStateChange(TaskStateCode.Finished, finishedTaskDescription);
+                            HandleEngineStateChange(TaskStateCode.FinishedSuccessfully, finishedTaskDescription);
                             return;
                         }
                     }
@@ -682,7 +682,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                         }
                     }
 
-                    taskState = TaskStateCode.Success;
+                    taskState = TaskStateCode.FinishedSuccessfully;
                     _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                     _taskState.Progress = 100;
                     HandleEngineStateChange(taskState, _taskState.Description);
@@ -737,7 +737,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                             }
                         }
 
-                        taskState = TaskStateCode.Success;
+                        taskState = TaskStateCode.FinishedSuccessfully;
                         _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                         _taskState.Progress = 100;
                         HandleEngineStateChange(taskState, _taskState.Description);
@@ -796,7 +796,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                         } while (dataContainer.ReportStartTime.TicksTelroLor + PQZTimeSpan.FromMilliseconds(120).TicksTelroLor < dataContainer.ReportEndTime.TicksTelroLor);
 
-                        taskState = TaskStateCode.Success;
+                        taskState = TaskStateCode.FinishedSuccessfully;
                         _taskState.Description = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                         _taskState.Progress = 100;
                         HandleEngineStateChange(taskState, _taskState.Description);
@@ -862,7 +862,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                                ConfigurationParameterAndValueContainer taskConfiguration,
                                out bool isFinishedWithError,
                                out bool isCancelled,
-                               bool runAsBasedOnEvent = false, TaskTriggerType taskTriggerType = TaskTriggerType.OneTimeTrigger)
+                               bool runAsBasedOnEvent = false, TaskTriggerType taskTriggerType = TaskTriggerType.Immediate)
         {
             isFinishedWithError = false;
             isCancelled = false;
@@ -871,10 +871,10 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
             switch (dataContainer.AlgorithType)
             {
-                case AlgorithmType.Takagi_Simple:
-                case AlgorithmType.Modified_Takagi_Simple:
+                case AlgorithmType.TakagiOneEnd:
+                case AlgorithmType.TakagiOnceEndWithAngleCorrection:
                 case AlgorithmType.Simple:
-                case AlgorithmType.Simple_2_End_Based:
+                case AlgorithmType.OneEndedSI:
                     {
                         #region Source Data
 
@@ -890,7 +890,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                                 return;
                             }
                             rawDataS1 = GetRawData(dataContainer.ReportStartTime, dataContainer.ReportEndTime, dataContainer.SourceMeasurementPoint, dataContainer.Frequency, isMultiSection);
-                            if (rawDataS1.Item1 == PQZStatus.Success && rawDataS1.Item2.I0Vector.Count > 0)
+                            if (rawDataS1.Item1 == PQZStatus.OK && rawDataS1.Item2.I0Vector.Count > 0)
                             {
                                 break;
                             }
@@ -898,7 +898,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                             System.Threading.Thread.Sleep(WAIT_FOR_DATA_IN_ML);
                         }
 
-                        if (rawDataS1.Item1 != PQZStatus.Success)
+                        if (rawDataS1.Item1 != PQZStatus.OK)
                         {
                             isFinishedWithError = true;
                             FinishWithError(eventIndex, eventSource, dataContainer, EnumHelper.Description(rawDataS1.Item1));
@@ -918,14 +918,14 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                         // In the repeated-window loop, a miss after a report was already produced
                         // ends the scan quietly. The empty DetectedFaults list is what stops the
                         // do-while in Run.
-                        if (_outputs.Count > 0 && faultDatasourceArreas.Item1 != PQZStatus.Success)
+                        if (_outputs.Count > 0 && faultDatasourceArreas.Item1 != PQZStatus.OK)
                         {
                             //one or others were detected already
                             dataContainer.DetectedFaults = new List<FaultEvent>();
                             return;
                         }
 
-                        if (faultDatasourceArreas.Item1 != PQZStatus.Success)
+                        if (faultDatasourceArreas.Item1 != PQZStatus.OK)
                         {
                             isFinishedWithError = true;
                             FinishWithError(eventIndex, eventSource, dataContainer, EnumHelper.Description(faultDatasourceArreas.Item1));
@@ -943,8 +943,8 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                         break;
                     }
-                case AlgorithmType.Simple_2_End:
-                case AlgorithmType.Source_Impedance_Basef:
+                case AlgorithmType.TwoEndedSimple:
+                case AlgorithmType.TwoEndedNegativeSequenceImpedance:
                     {
                         Tuple<PQZStatus, WaveformDataObject> rawDataS1 = null;
                         Tuple<PQZStatus, WaveformDataObject> rawDataS2Input2 = null;
@@ -959,7 +959,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                                 return;
                             }
                             rawDataS1 = GetRawData(dataContainer.ReportStartTime, dataContainer.ReportEndTime, dataContainer.SourceMeasurementPoint, dataContainer.Frequency, isMultiSection);
-                            if (rawDataS1.Item1 == PQZStatus.Success && rawDataS1.Item2.I0Vector.Count > 0)
+                            if (rawDataS1.Item1 == PQZStatus.OK && rawDataS1.Item2.I0Vector.Count > 0)
                             {
                                 needExit = false;
                                 break;
@@ -968,7 +968,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                             System.Threading.Thread.Sleep(WAIT_FOR_DATA_IN_ML);
                         }
 
-                        if (rawDataS1.Item1 != PQZStatus.Success || needExit)
+                        if (rawDataS1.Item1 != PQZStatus.OK || needExit)
                         {
                             isFinishedWithError = true;
 
@@ -1001,7 +1001,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                                 return;
                             }
                             rawDataS2Input2 = GetRawData(dataContainer.ReportStartTime, dataContainer.ReportEndTime, dataContainer.RMeasurementPoint, dataContainer.Frequency, isMultiSection);
-                            if (rawDataS2Input2.Item1 == PQZStatus.Success && rawDataS2Input2.Item2.I0Vector.Count > 0)
+                            if (rawDataS2Input2.Item1 == PQZStatus.OK && rawDataS2Input2.Item2.I0Vector.Count > 0)
                             {
                                 needExit = false;
                                 break;
@@ -1010,7 +1010,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                             System.Threading.Thread.Sleep(WAIT_FOR_DATA_IN_ML);
                         }
 
-                        if (rawDataS2Input2.Item1 != PQZStatus.Success || needExit)
+                        if (rawDataS2Input2.Item1 != PQZStatus.OK || needExit)
                         {
                             isFinishedWithError = true;
                             if (needExit)
@@ -1037,7 +1037,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                         var faultDatasourceArreas1 = FindFault(rawDataS1.Item2, dataContainer, dataContainer.SourceMeasurementPoint);
                         var faultdRremoteArreas2 = FindFault(rawDataS2Input2.Item2, dataContainer, dataContainer.RMeasurementPoint);
 
-                        if (faultDatasourceArreas1.Item1 == PQZStatus.Success && faultdRremoteArreas2.Item1 == PQZStatus.Success)
+                        if (faultDatasourceArreas1.Item1 == PQZStatus.OK && faultdRremoteArreas2.Item1 == PQZStatus.OK)
                         {
                             // One empty FaultEvent is preallocated per slot, using the larger of
                             // the two counts.
@@ -1128,8 +1128,8 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             {
                 switch (dataContainer.AlgorithType)
                 {
-                    case AlgorithmType.Simple_2_End:
-                    case AlgorithmType.Source_Impedance_Basef:
+                    case AlgorithmType.TwoEndedSimple:
+                    case AlgorithmType.TwoEndedNegativeSequenceImpedance:
                         {
                             isFinishedWithError = true;
                             FinishWithError(eventIndex, eventSource, dataContainer, EnumHelper.Description(PQZStatus.RawdataNotFoundPerIndex));
@@ -1155,7 +1155,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                                 taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.EventSourceGuid, out var eventSource1))
             {
                 var eventSourceGuid = new Guid(eventSource1);
-                GetEventBySystemIndex(eventSourceGuid, eventIndex1, ref events, ref id);
+                GetEventBySystemIndex(eventSourceGuid, eventIndex1, out events, out id);
 
                 if (events is object && events.Count > 0)
                 {
@@ -1173,8 +1173,8 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                                             _taskState.Description,
                                             TASK_GROUP,
                                             TASK_TYPE,
-                                            ref emailMessage,
-                                            ref smsMessage,
+                                            out emailMessage,
+                                            out smsMessage,
                                             selectedEvent,
                                             id,
                                             offset);
@@ -1194,7 +1194,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                 additionalConfigurations.AddParamWithValue(StandardConfigurationEnum.FaultLocationDetected, values);
 
-                string xmlConfigurationForAdditionalData = PQZxmlWriter.WriteParameterAndValueContainer(additionalConfigurations, writeWithNamespacePrefix: false);
+                string xmlConfigurationForAdditionalData = PQZxmlWriter.WriteParameterAndValueContainer(additionalConfigurations);
 
                 _taskState.AdditionalData = xmlConfigurationForAdditionalData;
             }
@@ -1445,7 +1445,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
         /// </summary>
         private Tuple<PQZStatus, List<FaultEvent>> FindFault(WaveformDataObject rawData, FaultDataContainer dataContainer, MeasurementPointBaseInfo mpi)
         {
-            PQZStatus status = PQZStatus.Error;
+            PQZStatus status = PQZStatus.GENERAL_ERROR;
 
             List<FaultEvent> faultAreas = new List<FaultEvent>();
 
@@ -1456,7 +1456,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                               dataContainer);
 
 
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 return new Tuple<PQZStatus, List<FaultEvent>>(status,
                                                                 faultAreas);
@@ -1553,7 +1553,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
             var status = DefineCurrentNominal(dataContainer, out phaseNominals);
 
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 return status;
             }
@@ -1714,9 +1714,9 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             else
             {
                 list = new List<Tuple<List<Complex>, PhaseMeasurementEnum, double>>() {
-                 new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VAVector, PhaseMeasurementEnum.VA, 0),
-                 new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VBVector, PhaseMeasurementEnum.VB, 0),
-                 new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VCVector, PhaseMeasurementEnum.VC, 0),
+                 new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VAVector, PhaseMeasurementEnum.UV1N, 0),
+                 new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VBVector, PhaseMeasurementEnum.UV2N, 0),
+                 new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VCVector, PhaseMeasurementEnum.UV3N, 0),
                  new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VABVector, PhaseMeasurementEnum.LL_VA, 0),
                  new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VBCVector, PhaseMeasurementEnum.LL_VB, 0),
                  new Tuple<List<Complex>, PhaseMeasurementEnum, double>(rawData.VCAVector, PhaseMeasurementEnum.LL_VC, 0),
@@ -1924,13 +1924,13 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             {
                 var measParamsRes = GetNominals(dataContainer.SourceMeasurementPoint, dataContainer.ReportStartTime, dataContainer.ReportEndTime);
 
-                if (measParamsRes.Item1 == PQZStatus.Success)
+                if (measParamsRes.Item1 == PQZStatus.OK)
                 {
                     phaseNominals = measParamsRes.Item2;
                 }
                 return measParamsRes.Item1;
             }
-            return PQZStatus.Success;
+            return PQZStatus.OK;
         }
 
         private List<FaultEvent> FindFaultTypes(FaultDataContainer dataContainer, WaveformDataObject sourceData, FaultArea faultAreas)
@@ -1951,35 +1951,35 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                 switch (fault)
                 {
-                    case FaultType.A:
+                    case FaultType.aTog:
                         {
                             avgMaxCurrent = sourceData.VAVector[i].Magnitude;
                             break;
                         }
-                    case FaultType.B:
+                    case FaultType.bTog:
                         {
                             avgMaxCurrent = sourceData.VBVector[i].Magnitude;
                             break;
                         }
-                    case FaultType.C:
+                    case FaultType.cTog:
                         {
                             avgMaxCurrent = sourceData.VCVector[i].Magnitude;
                             break;
                         }
-                    case FaultType.AB:
-                    case FaultType.CAG:
+                    case FaultType.aTob:
+                    case FaultType.cToaTog:
                         {
                             avgMaxCurrent = sourceData.VABVector[i].Magnitude;
                             break;
                         }
-                    case FaultType.BC:
-                    case FaultType.ABG:
+                    case FaultType.bToc:
+                    case FaultType.aTobTog:
                         {
                             avgMaxCurrent = sourceData.VBCVector[i].Magnitude;
                             break;
                         }
-                    case FaultType.CA:
-                    case FaultType.BCG:
+                    case FaultType.cToa:
+                    case FaultType.bTocTog:
                         {
                             avgMaxCurrent = sourceData.VCAVector[i].Magnitude;
                             break;
@@ -1990,7 +1990,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                             avgMaxCurrent = Math.Max(Math.Max(sourceData.VAVector[i].Magnitude, sourceData.VBVector[i].Magnitude), sourceData.VCVector[i].Magnitude);
                             break;
                         }
-                    case FaultType.Undefined:
+                    case FaultType.None:
                     default:
                         {
                             break;
@@ -2031,27 +2031,27 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             List<Complex> mag;
             double minStableRange = 2;
 
-            if (PhaseType == FaultType.A)
+            if (PhaseType == FaultType.aTog)
             {
                 mag = sourceData.IAVector;
             }
-            else if (PhaseType == FaultType.B)
+            else if (PhaseType == FaultType.bTog)
             {
                 mag = sourceData.IBVector;
             }
-            else if (PhaseType == FaultType.C)
+            else if (PhaseType == FaultType.cTog)
             {
                 mag = sourceData.ICVector;
             }
-            else if (PhaseType == FaultType.AB || PhaseType == FaultType.CAG)
+            else if (PhaseType == FaultType.aTob || PhaseType == FaultType.cToaTog)
             {
                 mag = sourceData.IABVector;
             }
-            else if (PhaseType == FaultType.BC || PhaseType == FaultType.ABG)
+            else if (PhaseType == FaultType.bToc || PhaseType == FaultType.aTobTog)
             {
                 mag = sourceData.IBCVector;
             }
-            else if (PhaseType == FaultType.CA || PhaseType == FaultType.BCG)
+            else if (PhaseType == FaultType.cToa || PhaseType == FaultType.bTocTog)
             {
                 mag = sourceData.ICAVector;
             }
@@ -2327,7 +2327,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
             foreach (var fe in detectedFaultEvents)
             {
-                if (fe.FaultType != FaultType.Undefined &&
+                if (fe.FaultType != FaultType.None &&
                     fe.GetCycleDuration() >= FaultCalcUtils.MINIMUM_STAIBLE_FAULT_LEN)
                 {
                     faultWithDurations.Add(fe);
@@ -2342,9 +2342,9 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             FaultTypeCalcSample faultSource1
                 = new FaultTypeCalcSample();
 
-            faultSource1.DeltaAmplitudeVA = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.VA], sourceData.VAVector[stableIndex]);
-            faultSource1.DeltaAmplitudeVB = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.VB], sourceData.VBVector[stableIndex]);
-            faultSource1.DeltaAmplitudeVC = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.VC], sourceData.VCVector[stableIndex]);
+            faultSource1.DeltaAmplitudeVA = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.UV1N], sourceData.VAVector[stableIndex]);
+            faultSource1.DeltaAmplitudeVB = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.UV2N], sourceData.VBVector[stableIndex]);
+            faultSource1.DeltaAmplitudeVC = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.UV3N], sourceData.VCVector[stableIndex]);
             faultSource1.DeltaAmplitudeVAB = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.LL_VA], sourceData.VABVector[stableIndex]);
             faultSource1.DeltaAmplitudeVBC = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.LL_VB], sourceData.VBCVector[stableIndex]);
             faultSource1.DeltaAmplitudeVCA = SetDeltaAmplitude(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.LL_VC], sourceData.VCAVector[stableIndex]);
@@ -2366,9 +2366,9 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 faultSource1.DeltaAmplitudeIC = SetDeltaAmplitude(stableIndex, sourceData.PreFaultCurrents[PhaseMeasurementEnum.IC], sourceData.ICVector[stableIndex]);
             }
 
-            faultSource1.DeltaPhaseVA = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.VA], sourceData.VAVector[stableIndex]);
-            faultSource1.DeltaPhaseVB = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.VB], sourceData.VBVector[stableIndex]);
-            faultSource1.DeltaPhaseVC = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.VC], sourceData.VCVector[stableIndex]);
+            faultSource1.DeltaPhaseVA = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.UV1N], sourceData.VAVector[stableIndex]);
+            faultSource1.DeltaPhaseVB = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.UV2N], sourceData.VBVector[stableIndex]);
+            faultSource1.DeltaPhaseVC = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.UV3N], sourceData.VCVector[stableIndex]);
             faultSource1.DeltaPhaseVAB = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.LL_VA], sourceData.VABVector[stableIndex]);
             faultSource1.DeltaPhaseVBC = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.LL_VB], sourceData.VBCVector[stableIndex]);
             faultSource1.DeltaPhaseVCA = SetDeltaPhase(stableIndex, sourceData.PreFaultVoltage[PhaseMeasurementEnum.LL_VC], sourceData.VCAVector[stableIndex]);
@@ -2435,7 +2435,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
         /// </summary>
         private Tuple<PQZStatus, WaveformDataObject> GetRawData(PQZDateTime reportStartTime, PQZDateTime reportEndTime, MeasurementPointBaseInfo sourceMeasurementPoint, double frequency, bool isMultiSection)
         {
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             WaveformDataObject rawData = new WaveformDataObject();
 
 
@@ -2454,7 +2454,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 WriteLog("Invalid time rage :"
                         + reportStartTime.ToString()
                         + " " + reportEndTime.ToString()
-                    , errorType: EventLogEntryType.Error);
+                    , type: EventLogEntryType.Error);
 
                 return new Tuple<PQZStatus, WaveformDataObject>(PQZStatus.DataRetrievalError, rawData);
             }
@@ -2470,9 +2470,9 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 var waveformCurrentB = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.IB, sourceMeasurementPoint.Feeder, waveformCalctype);
                 var waveformCurrentC = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.IC, sourceMeasurementPoint.Feeder, waveformCalctype);
 
-                var waveformVoltageA = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.VA, sourceMeasurementPoint.Feeder, waveformCalctype);
-                var waveformVoltageB = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.VB, sourceMeasurementPoint.Feeder, waveformCalctype);
-                var waveformVoltageC = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.VC, sourceMeasurementPoint.Feeder, waveformCalctype);
+                var waveformVoltageA = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.UV1N, sourceMeasurementPoint.Feeder, waveformCalctype);
+                var waveformVoltageB = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.UV2N, sourceMeasurementPoint.Feeder, waveformCalctype);
+                var waveformVoltageC = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.UV3N, sourceMeasurementPoint.Feeder, waveformCalctype);
 
                 List<PQZDateTime> pqZDateTimes = new List<PQZDateTime>();
 
@@ -2631,7 +2631,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             }
             catch (Exception ex)
             {
-                status = PQZStatus.Error;
+                status = PQZStatus.GENERAL_ERROR;
                 WriteLog(ex.ToString(), EventLogEntryType.Error);
             }
 
@@ -2673,18 +2673,18 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             {
                 switch (dataContainer.AlgorithType)
                 {
-                    case AlgorithmType.Takagi_Simple:
-                    case AlgorithmType.Modified_Takagi_Simple:
+                    case AlgorithmType.TakagiOneEnd:
+                    case AlgorithmType.TakagiOnceEndWithAngleCorrection:
                     case AlgorithmType.Simple:
-                    case AlgorithmType.Simple_2_End_Based:
+                    case AlgorithmType.OneEndedSI:
                         {
                             FillMeasurementPointConfigurations(dataContainer.SourceMeasurementPoint);
                             dataContainer.OneEndVirtualName = dataContainer.SourceMeasurementPoint.VirtualName;
                             dataContainer.DeviceType = dataContainer.SourceMeasurementPoint.DeviceType;
                             break;
                         }
-                    case AlgorithmType.Simple_2_End:
-                    case AlgorithmType.Source_Impedance_Basef:
+                    case AlgorithmType.TwoEndedSimple:
+                    case AlgorithmType.TwoEndedNegativeSequenceImpedance:
                         {
                             FillMeasurementPointConfigurations(dataContainer.SourceMeasurementPoint);
                             FillMeasurementPointConfigurations(dataContainer.RMeasurementPoint);
@@ -2702,7 +2702,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
         {
             FENROBEXRequest request = new FENROBEXRequest();
 
-            ConfigurationParameterBase feederName = new NetworkFeederConfiguration(StandardConfigurationEnum.Name, FENROBEXType.String, baseInfo.Feeder);
+            ConfigurationParameterBase feederName = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, baseInfo.Feeder, false);
             ConfigurationParameterBase name = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TrendingPointName);
             ConfigurationParameterBase deviceType = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DeviceType);
 
@@ -2771,23 +2771,23 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                     {
                         return new SimpleAlgorithmEngine(SendRequest, dataContainer);
                     }
-                case AlgorithmType.Takagi_Simple:
+                case AlgorithmType.TakagiOneEnd:
                     {
                         return new TakagiOneTerminalEngine(SendRequest, dataContainer);
                     }
-                case AlgorithmType.Modified_Takagi_Simple:
+                case AlgorithmType.TakagiOnceEndWithAngleCorrection:
                     {
                         return new TakagiOneTerminalModifiedEngine(SendRequest, dataContainer);
                     }
-                case AlgorithmType.Source_Impedance_Basef:
+                case AlgorithmType.TwoEndedNegativeSequenceImpedance:
                     {
                         return new TwoEndedSourceImpedanceEngine(SendRequest, dataContainer);
                     }
-                case AlgorithmType.Simple_2_End:
+                case AlgorithmType.TwoEndedSimple:
                     {
                         return new SimpleTwoEndMethodEngine(SendRequest, dataContainer);
                     }
-                case AlgorithmType.Simple_2_End_Based:
+                case AlgorithmType.OneEndedSI:
                     {
                         return new OneEndSourceImpedance(SendRequest, dataContainer);
                     }
@@ -2823,7 +2823,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             {
 
             }
-            string xmlConfigurationForAdditionalData = PQZxmlWriter.WriteParameterAndValueContainer(additionalDataParam, writeWithNamespacePrefix: false);
+            string xmlConfigurationForAdditionalData = PQZxmlWriter.WriteParameterAndValueContainer(additionalDataParam);
 
             ConfigurationParameterAndValueContainer opParam = new ConfigurationParameterAndValueContainer();
             opParam.AddParamWithValue(StandardConfigurationEnum.EventID, eventID);
@@ -2842,7 +2842,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
             List<ConfigurationParameterBase> cParams = new List<ConfigurationParameterBase>() { configParam };
 
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
 
             FENROBEXRequest request = new FENROBEXRequest();
             double frequency = double.NaN;
@@ -2871,7 +2871,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 }
                 else
                 {
-                    status = PQZStatus.Success;
+                    status = PQZStatus.OK;
                 }
             }
 
@@ -2904,12 +2904,12 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                     if (topologyPerFeeder.TryGetValue(measPoint.Feeder, out TopologyEnum top))
                     {
-                        return new Tuple<PQZStatus, TopologyEnum>(PQZStatus.Success, top);
+                        return new Tuple<PQZStatus, TopologyEnum>(PQZStatus.OK, top);
                     }
                 }
             }
 
-            return new Tuple<PQZStatus, TopologyEnum>(PQZStatus.Success, TopologyEnum.Isolated);
+            return new Tuple<PQZStatus, TopologyEnum>(PQZStatus.OK, TopologyEnum.Isolated);
         }
 
         private Tuple<BaseDataRecord, PQZStatus> GetMeasurementParameters(PQZDateTime startTime, PQZDateTime endTime, Guid component, uint feeder, CalculationTypeEnum calcType, List<MeasurementParameterBase> parameters, int wishePoint = 0)
@@ -2937,18 +2937,18 @@ namespace FENROBEX.Tasks.FaultLocationTasks
         {
             List<MeasurementParameterBase> parameters = new List<MeasurementParameterBase>();
 
-            var waveformCurrentStartIA = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.IA, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformCurrentStartIA = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.IA, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformCurrentStartIA);
-            var waveformCurrentStartIB = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.IB, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformCurrentStartIB = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.IB, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformCurrentStartIB);
-            var waveformCurrentStartIC = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.IC, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformCurrentStartIC = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.IC, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformCurrentStartIC);
 
-            var waveformCurrentStartVA = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.VA, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformCurrentStartVA = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.UV1N, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformCurrentStartVA);
-            var waveformCurrentStartVB = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.VB, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformCurrentStartVB = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.UV2N, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformCurrentStartVB);
-            var waveformCurrentStartVC = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.VC, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformCurrentStartVC = new NetworkFeederMeasurementParameter(0, 0, mpi.Feeder, PhaseMeasurementEnum.UV3N, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformCurrentStartVC);
 
             var record = GetMeasurementParameters(reportStartTime,
@@ -2957,7 +2957,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                                                                 mpi.Feeder, 
                                                                 CalculationTypeEnum.Rms, parameters);
 
-            if (record.Item2 != PQZStatus.Success)
+            if (record.Item2 != PQZStatus.OK)
             {
                 return new Tuple<PQZStatus, Dictionary<PhaseMeasurementEnum, double>>(record.Item2,
                                                                                         new Dictionary<PhaseMeasurementEnum, double>());
@@ -3051,7 +3051,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 result[waveformCurrentStartVC.Phase] = measurementParameterAndValuesVCMagStart.MeasurementParameter.Nominal.Value;
             }
 
-            return new Tuple<PQZStatus, Dictionary<PhaseMeasurementEnum, double>>(PQZStatus.Success, result);
+            return new Tuple<PQZStatus, Dictionary<PhaseMeasurementEnum, double>>(PQZStatus.OK, result);
         }
 
         private bool FindSuspectedArea(PQZDateTime peportstart, PQZDateTime reportend, out PQZDateTime suspectedStart, out PQZDateTime suspectedEnd, uint feeder, Guid component)
@@ -3061,11 +3061,11 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
             List<MeasurementParameterBase> parameters = new List<MeasurementParameterBase>();
 
-            var waveformRMSCurrentA = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.IA, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformRMSCurrentA = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.IA, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformRMSCurrentA);
-            var waveformRMSCurrentB = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.IB, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformRMSCurrentB = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.IB, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformRMSCurrentB);
-            var waveformRMSCurrentC = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.IC, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.Rms, AvgCalculationType.Rms);
+            var waveformRMSCurrentC = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.IC, Group.Basic, new SyncInterval(IntervalSynchronized.Sync1Period), CalculationBase.Base1Period, QuantityEnum.RMS, AvgCalculationType.RMS);
             parameters.Add(waveformRMSCurrentC);
 
             var record = GetMeasurementParameters(peportstart,
@@ -3074,7 +3074,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                                              feeder,
                                              CalculationTypeEnum.Rms, parameters);
 
-            if (record.Item2 != PQZStatus.Success)
+            if (record.Item2 != PQZStatus.OK)
             {
                 return false;
             }
@@ -3113,21 +3113,21 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 var add2 = paramAndValuesRMS2.MeasurementValues[i] as BaseDataValue<float>;
                 var add3 = paramAndValuesRMS3.MeasurementValues[i] as BaseDataValue<float>;
 
-                if (add1.Status == DataValueStatus.Ok && add1.Value >= swellThreashold1)
+                if (add1.Status == DataValueStatus.OK && add1.Value >= swellThreashold1)
                 {
                     suspectedStart = record.Item1.DataTimeStamps[i].AddMinutes(-WINDOWOFFSET);
                     suspectedEnd = record.Item1.DataTimeStamps[i].AddMinutes(WINDOWOFFSET + 1);
                     return true;
                 }
 
-                if (add2.Status == DataValueStatus.Ok && add2.Value >= swellThreashold2)
+                if (add2.Status == DataValueStatus.OK && add2.Value >= swellThreashold2)
                 {
                     suspectedStart = record.Item1.DataTimeStamps[i].AddMinutes(-WINDOWOFFSET);
                     suspectedEnd = record.Item1.DataTimeStamps[i].AddMinutes(WINDOWOFFSET + 1);
                     return true;
                 }
 
-                if (add3.Status == DataValueStatus.Ok && add3.Value >= swellThreashold3)
+                if (add3.Status == DataValueStatus.OK && add3.Value >= swellThreashold3)
                 {
                     suspectedStart = record.Item1.DataTimeStamps[i].AddMinutes(-WINDOWOFFSET);
                     suspectedEnd = record.Item1.DataTimeStamps[i].AddMinutes(WINDOWOFFSET + 1);
@@ -3152,21 +3152,21 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                 var add3 = paramAndValuesRMS3.MeasurementValues[i] as BaseDataValue<float>;
 
-                if (add1.Status == DataValueStatus.Ok && add1.Value >= swellThreashold1)
+                if (add1.Status == DataValueStatus.OK && add1.Value >= swellThreashold1)
                 {
                     startTime = res.Item1.DataTimeStamps[i];
                     startTimeIndex = i;
                     return true;
                 }
 
-                if (add2.Status == DataValueStatus.Ok && add2.Value >= swellThreashold2)
+                if (add2.Status == DataValueStatus.OK && add2.Value >= swellThreashold2)
                 {
                     startTime = res.Item1.DataTimeStamps[i];
                     startTimeIndex = i;
                     return true;
                 }
 
-                if (add3.Status == DataValueStatus.Ok && add3.Value >= swellThreashold3)
+                if (add3.Status == DataValueStatus.OK && add3.Value >= swellThreashold3)
                 {
                     startTime = res.Item1.DataTimeStamps[i];
                     startTimeIndex = i;
@@ -3189,9 +3189,9 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             var value2 = paramAndValuesRMS2.MeasurementValues[index] as BaseDataValue<float>;
             var value3 = paramAndValuesRMS3.MeasurementValues[index] as BaseDataValue<float>;
 
-            if (value1.Status == DataValueStatus.Ok &&
-                value2.Status == DataValueStatus.Ok &&
-                value3.Status == DataValueStatus.Ok &&
+            if (value1.Status == DataValueStatus.OK &&
+                value2.Status == DataValueStatus.OK &&
+                value3.Status == DataValueStatus.OK &&
                 value1.Value < swellThreshold1 &&
                 value2.Value < swellThreshold2 &&
                 value3.Value < swellThreshold3 &&
@@ -3240,12 +3240,12 @@ namespace FENROBEX.Tasks.FaultLocationTasks
         public IOperationStatus Stop()
         {
             _stopTask = true;
-            return new OperationStatus("", OperationCode.Success);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         public IOperationStatus Validate(string xmlConfiguration)
         {
-            return new OperationStatus("", OperationCode.Success);
+            return new OperationStatus("", OperationCode.Successfull);
         }
 
         protected override FENROBEXResponse RequestFromServer(FENROBEXRequest request)
@@ -3455,16 +3455,16 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             XtraReport report = null;
             switch (datacontainer.AlgorithType)
             {
-                case AlgorithmType.Takagi_Simple:
-                case AlgorithmType.Modified_Takagi_Simple:
+                case AlgorithmType.TakagiOneEnd:
+                case AlgorithmType.TakagiOnceEndWithAngleCorrection:
                 case AlgorithmType.Simple:
-                case AlgorithmType.Simple_2_End_Based:
+                case AlgorithmType.OneEndedSI:
                     {
                         report = new Output.FaultLocationOneEnd(datacontainer, fe);
                         break;
                     }
-                case AlgorithmType.Simple_2_End:
-                case AlgorithmType.Source_Impedance_Basef:
+                case AlgorithmType.TwoEndedSimple:
+                case AlgorithmType.TwoEndedNegativeSequenceImpedance:
                     {
                         report = new Output.FaultLocationTwoOneEnd(datacontainer);
                         break;

@@ -89,19 +89,19 @@ namespace FENROBEX.Client.Winform
                     sr = new StreamReader(lang);
                     langs = sr.ReadToEnd();
                     sr.Close();
-                    FENROBEX.Server.Common.LanguagePack.Instance.InitializeLanguage(langs, FENROBEX.Server.Common.LanguagePack.Language.Germany);
+                    FENROBEX.Server.Common.LanguagePack.Instance.InitializeLanguage(langs, FENROBEX.Server.Common.LanguagePack.Language.German);
 
                     lang = Assembly.GetExecutingAssembly().GetManifestResourceStream("FENROBEX.Client.Winform.Messages.zh.tra.FENROBEXClient.xml");
                     sr = new StreamReader(lang);
                     langs = sr.ReadToEnd();
                     sr.Close();
-                    FENROBEX.Server.Common.LanguagePack.Instance.InitializeLanguage(langs, FENROBEX.Server.Common.LanguagePack.Language.Chinese_Trad);
+                    FENROBEX.Server.Common.LanguagePack.Instance.InitializeLanguage(langs, FENROBEX.Server.Common.LanguagePack.Language.ChineseTraditional);
 
                     lang = Assembly.GetExecutingAssembly().GetManifestResourceStream("FENROBEX.Client.Winform.Messages.zh.FENROBEXClient.xml");
                     sr = new StreamReader(lang);
                     langs = sr.ReadToEnd();
                     sr.Close();
-                    FENROBEX.Server.Common.LanguagePack.Instance.InitializeLanguage(langs, FENROBEX.Server.Common.LanguagePack.Language.Chinese);
+                    FENROBEX.Server.Common.LanguagePack.Instance.InitializeLanguage(langs, FENROBEX.Server.Common.LanguagePack.Language.ChineseSimplified);
 
                     // This Chinese_Trad resource is loaded a second time with the same content, so
                     // the entry is replaced by identical data.
@@ -109,7 +109,7 @@ namespace FENROBEX.Client.Winform
                     sr = new StreamReader(lang);
                     langs = sr.ReadToEnd();
                     sr.Close();
-                    FENROBEX.Server.Common.LanguagePack.Instance.InitializeLanguage(langs, FENROBEX.Server.Common.LanguagePack.Language.Chinese_Trad);
+                    FENROBEX.Server.Common.LanguagePack.Instance.InitializeLanguage(langs, FENROBEX.Server.Common.LanguagePack.Language.ChineseTraditional);
 
                     lang = Assembly.GetExecutingAssembly().GetManifestResourceStream("FENROBEX.Client.Winform.Messages.ru.FENROBEXClient.xml");
                     sr = new StreamReader(lang);

@@ -12,7 +12,9 @@ namespace FENROBEX.Server.Common
             Bytes, KiloBytes, MegaBytes, GigaBytes, TeraBytes,
             // Names the server and other parts use.
             Giga,
-            MB
+            MB,
+            KB,
+            GB
         }
 
         /// <summary>

@@ -34,14 +34,7 @@ namespace FENROBEX.Server.Common
             OriginalDebug,
             Custom=9000,
             // Names the server and other parts use.
-            DesignLanguage = 9001,
-            EnglishUS = 9002,
-            SimplifiedChinese = 9003,
-            TraditionalChinese = 9004,
-            Polska = 9005,
-            Germany = 9006,
-            Chinese_Trad = 9007,
-            Chinese = 9008
+            DesignLanguage = 9001
         }
 
         private const Language DEFAULT_LANGUAGE = Language.English;

@@ -134,6 +134,9 @@ namespace DevExpress.Xpf.Grid
 
         public string DisplayFormat { get; set; }
 
-        public bool ShowInGroupColumnFooter { get; set; }
+        /// <summary>
+        /// The field name of the column in whose group footer the summary shows.
+        /// </summary>
+        public string ShowInGroupColumnFooter { get; set; }
     }
 }

@@ -394,6 +394,12 @@ namespace DevExpress.Xpf.Grid
 
         /// <summary>Groups by the column bound to the field: it gets the next group index, after the other
         /// grouping columns when they are kept, else as the only one.</summary>
+        public void GroupBy(GridColumn column, bool keepOtherGroups)
+        {
+            GroupBy(column.FieldName, keepOtherGroups);
+        }
+
+        /// <summary>Groups by the column bound to the field (see GroupBy(string, bool)).</summary>
         public void GroupBy(string fieldName, bool keepOtherGroups)
         {
             var column = this.Columns[fieldName];

@@ -301,6 +301,9 @@ namespace DevExpress.XtraBars.Ribbon
     /// <summary>A form with a ribbon; it finds its ribbon among its controls.</summary>
     public class RibbonForm : XtraForm
     {
+        /// <summary>Glass frame of the ribbon form (accepted; Windows Forms draws its own frame here).</summary>
+        public DevExpress.Utils.DefaultBoolean AllowFormGlass { get; set; }
+
         public RibbonControl Ribbon
         {
             get { return Controls.OfType<RibbonControl>().FirstOrDefault(); }

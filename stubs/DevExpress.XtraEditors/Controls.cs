@@ -142,6 +142,8 @@ namespace DevExpress.XtraEditors.Controls
 
     public class LookUpColumnInfoCollection : Collection<LookUpColumnInfo>
     {
+        /// <summary>Adds the column and returns its index.</summary>
+        public new int Add(LookUpColumnInfo column) { base.Add(column); return Count - 1; }
         public void AddRange(LookUpColumnInfo[] columns) { foreach (LookUpColumnInfo c in columns) Add(c); }
         public LookUpColumnInfo this[string fieldName]
         {

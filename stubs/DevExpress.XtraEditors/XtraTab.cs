@@ -100,6 +100,8 @@ namespace DevExpress.XtraTab
         }
 
         public new XtraTabPageCollection TabPages { get; private set; }
+        /// <summary>The tab control's appearance (accepted; the pages draw themselves).</summary>
+        public new AppearanceObject Appearance { get; } = new AppearanceObject();
         public UserLookAndFeel LookAndFeel { get; private set; }
         public BorderStyles BorderStyle { get; set; }
         public BorderStyles BorderStylePage { get; set; }

@@ -25,6 +25,10 @@ namespace DevExpress.XtraGrid
 
     public class GridControl : DataGridView
     {
+        /// <summary>The designer's initialization bracket (DataGridView's own, made callable).</summary>
+        public void BeginInit() { ((System.ComponentModel.ISupportInitialize)this).BeginInit(); }
+        public void EndInit() { ((System.ComponentModel.ISupportInitialize)this).EndInit(); }
+
         /// <summary>The handle of "no row".</summary>
         internal const int InvalidRowHandle = int.MinValue;
 

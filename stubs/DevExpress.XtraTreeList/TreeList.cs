@@ -512,6 +512,12 @@ namespace DevExpress.XtraTreeList
             foreach (TreeListColumn c in shownColumns.Keys.ToList()) BestFitColumn(c);
         }
 
+        /// <summary>Sizes the columns to their contents; the argument (apply to visible nodes only) changes nothing here.</summary>
+        public void BestFitColumns(bool applyAutoWidth)
+        {
+            BestFitColumns();
+        }
+
         internal void BestFitColumn(TreeListColumn column)
         {
             DataGridViewColumn shown;

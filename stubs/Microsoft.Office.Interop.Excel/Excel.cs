@@ -81,6 +81,7 @@ namespace Microsoft.Office.Interop.Excel
         string Name { get; set; }
         Range Cells { get; }
         Range Columns { get; }
+        Range UsedRange { get; }
         WorksheetRange Range { get; }
         Range get_Range(object Cell1, object Cell2 = null);
         void Copy(object Before = null, object After = null);
@@ -96,6 +97,8 @@ namespace Microsoft.Office.Interop.Excel
         int Column { get; }
         Range Cells { get; }
         Range Columns { get; }
+        Range Rows { get; }
+        int Count { get; }
         Range EntireColumn { get; }
         object Value2 { get; set; }
         object NumberFormat { get; set; }

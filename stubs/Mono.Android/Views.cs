@@ -634,7 +634,10 @@ namespace Android.Views
             if (_javaNames == null)
             {
                 var map = new Dictionary<string, Type>(StringComparer.Ordinal);
-                foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+                // Views live only in this assembly and in those that reference it (other assemblies may hold types
+                // that can't load here, e.g. WPF ones).
+                string self = typeof(View).Assembly.GetName().Name;
+                foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == typeof(View).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == self)))
                 {
                     Type[] types;
                     try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); }

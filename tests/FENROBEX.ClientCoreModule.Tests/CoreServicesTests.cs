@@ -125,5 +125,21 @@ namespace FENROBEX.ClientCoreModule.Tests
             Assert.Equal(SecurityState.Valid, security.Validate(SecurityActions.AddTags, server.ID, URL, new[] { component.ID }));
             Assert.Equal(SecurityState.Uknown, security.Validate(SecurityActions.AddTags, server.ID, URL, new[] { component.ID, Guid.NewGuid() }));
         }
+
+        [Fact]
+        public void MapLicenceKeyGoesOnlyToTheProviderItNames()
+        {
+            // The server hands out the licence of a map service; the client sets its key on that provider only.
+            var bing = new GMap.NET.MapProviders.BingMapProvider("BingMap");
+            var google = new GMap.NET.MapProviders.GoogleMapProvider();
+            const string licence = "<License><Map ProviderName=\"Bing\" Key=\"bing-key\" /></License>";
+
+            bing.SetLicense(licence);
+            google.SetLicense(licence);
+
+            Assert.Equal("bing-key", bing.ClientKey);
+            Assert.True(bing.ForceSessionIdOnTileAccess);
+            Assert.Null(google.ApiKey);
+        }
     }
 }

@@ -73,9 +73,23 @@ namespace FENROBEX.Gateways.Tests
             }
         }
 
-        private static GatewayHost Modbus(int port)
+        [Fact]
+        public void FastModbusGatewayReadsTheDevicesRegisters()
         {
-            GatewayHost host = new GatewayHost("Modbus", Map("TestMeter"));
+            using (ModbusDevice device = Meter())
+            using (GatewayHost host = Modbus(device.Port, "FastModbusGateway"))
+            {
+                // FastModbus asks for its map's name typed List, as its own device settings give it.
+                host.Set(CustomConfigurationEnum.MODBUS_GATEWAY_MAPPING_CODES, FENROBEXType.List, "TestMeter");
+                // Without a connection type it takes the device for a serial one.
+                host.Set(StandardConfigurationEnum.STD_MODBUS_CONNECTION_TYPE, FENROBEXType.INT4, (int)ModbusConnectionTypeEnum.TCP);
+                ReadsTheSettingAndTheReading(host);
+            }
+        }
+
+        private static GatewayHost Modbus(int port, string addOnCode = "Modbus")
+        {
+            GatewayHost host = new GatewayHost(addOnCode, Map("TestMeter"));
             host.Set(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING, "127.0.0.1");
             host.Set(StandardConfigurationEnum.STD_MODBUS_GATEWAY_PORT, FENROBEXType.UINT4, (uint)port);
             host.Set(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4, 1);

@@ -32,6 +32,7 @@ namespace FENROBEX.Reports.Tests
         [InlineData("ReportIEEE519", "IEEE519")]
         [InlineData("ReportGOST", "GOST")]
         [InlineData("ReportBelarusGOST", "BelarusGOST")]
+        [InlineData("ReportGeneric", "Generic")]
         public void ReportShowsTheComplianceOfTheMeasurementsAndIsWritten(string addIn, string reportFormat)
         {
             var server = new ComplianceServer { Measurements = new[] { 230f, 231f, 229f, 232f, 260f } };

@@ -98,8 +98,7 @@ namespace FENROBEX.PQDIFToPQZConverter
                 }
                 //Read the records from input stream
                 recordsContainer = engine.GetNextRecord(out log);
-                // A null container means the engine is exhausted, and this ends the task; the
-                // status is OperationFailed even though nothing went wrong.
+                // A null container means the engine is exhausted, and this ends the task.
                 if (recordsContainer == null)
                 {
                     outputStream = null;
@@ -108,7 +107,7 @@ namespace FENROBEX.PQDIFToPQZConverter
                         _covertTasksPool.Remove(ID);
                     }
                     //No More Records
-                    return new ConverterOperationStatus(StatusCode.Fail, "No More Records");
+                    return new ConverterOperationStatus(StatusCode.NoMoreRecords, "No More Records");
                 }
                 // We have records but they don't have any data
                 if (recordsContainer.RecordsCount == 0)

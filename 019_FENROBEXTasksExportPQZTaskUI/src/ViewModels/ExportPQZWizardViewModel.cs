@@ -16,12 +16,10 @@ using FENROBEX.CommonUI.ExportWizard.ViewModels;
 using FENROBEX.CommonUI.ExportWizard.Enums;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums;
-using FENROBEX.CommonUI.ExportWizard.Component;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels;
 using FENROBEX.Tasks.ExportPQZTaskUI.Data;
 using System.Windows;
 using System.Runtime.CompilerServices;
-using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Command;
 
 namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
 {
@@ -224,7 +222,7 @@ namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
                 }
                 else
                 {
-                    triggerType = TaskTriggerType.NoTrigger;
+                    triggerType = TaskTriggerType.None;
                 }
 
                 // Only a successful completion passes the task id and asks for the timer to start.
@@ -232,11 +230,11 @@ namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
                 if (_wizardState == ExportDataWizardState.WizardCompletedSuccessfully)
                 {
                     //- Invoke and tell to dispose
-                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.WizardExitWithTimerStart));
+                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Finished));
                 }
                 else
                 {
-                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.ExitWizard));
+                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Cancel));
                 }
             }
         }
@@ -295,7 +293,7 @@ namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
             {
                 case FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.EventBase:
                     {
-                        return TaskTriggerType.Event;
+                        return TaskTriggerType.EventBase;
                     }
 
                 case FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.ScheduleBase:
@@ -305,11 +303,11 @@ namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
 
                 case FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.NoTrigger:
                     {
-                        return TaskTriggerType.Manual;
+                        return TaskTriggerType.Instance;
                     }
                 case FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.FileFeeder:
                     {
-                        return TaskTriggerType.NoTrigger;
+                        return TaskTriggerType.None;
                     }
                 default:
                     {
@@ -947,9 +945,9 @@ namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
             bool histOpt = true;
             bool histHarmOpt = false;
 
-            taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEBINARIES, ref binOpt);
-            taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEHISTORICAL, ref histOpt);
-            taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEHISTORICALHARMONICS, ref histHarmOpt);
+            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEBINARIES, out binOpt)) binOpt = true;
+            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEHISTORICAL, out histOpt)) histOpt = true;
+            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEHISTORICALHARMONICS, out histHarmOpt)) histHarmOpt = false;
 
             byte tmpExportOptions;
 

@@ -12,10 +12,7 @@ namespace FENROBEX.AddOn.HostView.Converter
         Success,
         Fail,
         NoMoreRecords,
-        FileNotInitiated,
-        // Names the server and other parts use.
-        RecordWasConverted,
-        EndOfFile
+        FileNotInitiated
     }
 
     /// <summary>

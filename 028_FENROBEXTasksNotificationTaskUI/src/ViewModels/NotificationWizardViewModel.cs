@@ -164,7 +164,7 @@ namespace FENROBEX.Tasks.NotificationTaskUI.ViewModels
                 if (_wizardDataSource.TriggerType == TriggerType.None
                     || _wizardDataSource.TriggerType == TriggerType.DontExport)
                 {
-                    taskTrigger = TaskTriggerType.Unknown;
+                    taskTrigger = TaskTriggerType.None;
                 }
                 else
                 {
@@ -173,11 +173,11 @@ namespace FENROBEX.Tasks.NotificationTaskUI.ViewModels
 
                 if (_wizardState == ExportDataWizardState.WizardEndWithSuccess)
                 {
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, taskTrigger, WizardState.Closed));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, taskTrigger, WizardState.Finished));
                 }
                 else
                 {
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, taskTrigger, WizardState.Cancelled));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, taskTrigger, WizardState.Cancel));
                 }
             }
             
@@ -325,7 +325,7 @@ namespace FENROBEX.Tasks.NotificationTaskUI.ViewModels
 
             var tuple = await CreateServerSubTreeRecursiveAsync(Guid.Empty, null, null);
 
-            if (tuple.Item1 != FENROBEX.Data.Common.ZALRENORStatus.Success)
+            if (tuple.Item1 != FENROBEX.Data.Common.PQZStatus.OK)
             {
                 if (_dispatcher.CheckAccess())
                 {
@@ -554,16 +554,16 @@ namespace FENROBEX.Tasks.NotificationTaskUI.ViewModels
             switch (triggerType)
             {
                 case TriggerType.PeriodicOnly:
-                    return TaskTriggerType.Periodic;
+                    return TaskTriggerType.Schedule;
 
                 case TriggerType.EventsOnly:
-                    return TaskTriggerType.Event;
+                    return TaskTriggerType.EventBase;
 
                 case TriggerType.PeriodicAndEvents:
-                    return TaskTriggerType.PeriodicAndEvent;
+                    return TaskTriggerType.Schedule;
 
                 case TriggerType.DontExport:
-                    return TaskTriggerType.Unknown;
+                    return TaskTriggerType.None;
 
                 default:
                     throw new NotSupportedException("Not supported Task Trigger");

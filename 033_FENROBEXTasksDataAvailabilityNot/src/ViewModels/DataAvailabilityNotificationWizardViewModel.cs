@@ -3,8 +3,6 @@ using FENROBEX.AddOn.TaskUI.AddOnView.Enums;
 using FENROBEX.AddOn.TaskUI.AddOnView.Events;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.ExportWizard.Data.ExportDataWizard.Enums;
-using FENROBEX.CommonUI.ExportWizard.Data.ExportDataWizard.Pages;
 using FENROBEX.CommonUI.ExportWizard.Enums;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums;
@@ -17,8 +15,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Tasks;
-using FENROBEX.Data.Tasks.Interfaces;
-using FENROBEX.Infrastructure.Client.BaseClient;
 using FENROBEX.PQZxml;
 using System;
 using System.Collections.Generic;
@@ -399,7 +395,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
             #region Step 1: Create (recursively) Sub-Server Tree with Components + Modules:
             // Guid.Empty with a null parent starts the recursion at the root server.
             var serverWithStatus = await CreateServerSubTreeRecursiveAsync(Guid.Empty, null);
-            if (serverWithStatus.Item1 == PQZStatus.Success)
+            if (serverWithStatus.Item1 == PQZStatus.OK)
             {
                 _wizardDataSource.RootServer = serverWithStatus.Item2;
             }
@@ -626,7 +622,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
                 }
                 else
                 {
-                    taskTriggerType = TaskTriggerType.OnManual; // actually there are not used
+                    taskTriggerType = TaskTriggerType.Instance; // actually there are not used
                 }
 
                 if (_wizardState == ExportDataWizardState.TaskCanBeCreated)
@@ -637,7 +633,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
                 else
                 {
                     WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, taskTriggerType,
-                        WizardState.Canceled, null));
+                        WizardState.Cancel, null));
                 }
             }
         }
@@ -650,16 +646,16 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
             switch (triggerType)
             {
                 case TriggerType.OnBinaryWrittenAuto:
-                    return TaskTriggerType.OnBinaryWrittenAuto;
+                    return TaskTriggerType.EventBase;
 
                 case TriggerType.Periodic:
-                    return TaskTriggerType.Periodic;
+                    return TaskTriggerType.Schedule;
 
                 case TriggerType.OnRequest:
-                    return TaskTriggerType.Command;
+                    return TaskTriggerType.Instance;
 
                 case TriggerType.OnBinaryWrittenManual:
-                    return TaskTriggerType.OnManual;
+                    return TaskTriggerType.Instance;
 
                 default:
                     throw new NotSupportedException("Not supported Task Trigger");
@@ -723,13 +719,13 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
 
             // Hours are converted to seconds and truncated to long. For example, 1.5 hours gives
             // 5400 seconds.
-            addOnTaskConfigurationContainer.AddParamWithValue<long>(StandardConfigurationEnum.DurationToCheckOfDataInSeconds.ToString(), FENROBEXType.Long, (long)(dataAvailabilityDataSource.DurationToCheckOfDataInHourse * 60 * 60));
+            addOnTaskConfigurationContainer.AddParamWithValue<long>(StandardConfigurationEnum.DurationToCheckOfDataInSeconds.ToString(), FENROBEXType.INT8, (long)(dataAvailabilityDataSource.DurationToCheckOfDataInHourse * 60 * 60));
             // The threshold is stored unchanged, in the same unit as the data source.
-            addOnTaskConfigurationContainer.AddParamWithValue<float>(StandardConfigurationEnum.ThresholdOfBinaryInDB.ToString(), FENROBEXType.Float, dataAvailabilityDataSource.ThresholdOfBinaryInDB);
+            addOnTaskConfigurationContainer.AddParamWithValue<float>(StandardConfigurationEnum.ThresholdOfBinaryInDB.ToString(), FENROBEXType.REAL4, dataAvailabilityDataSource.ThresholdOfBinaryInDB);
             // Rounded up to whole seconds and stored as Int, even though the generic type is
             // float. For example, 0.0001 hours is 0.36 seconds, which is stored as 1.
             // ReadCommonExportTaskConfigurations reads this value back as int.
-            addOnTaskConfigurationContainer.AddParamWithValue<float>(StandardConfigurationEnum.DurationToCheckBinaryWritingTimeInSeconds.ToString(), FENROBEXType.Int, (int)Math.Ceiling(dataAvailabilityDataSource.DurationToCheckLastBinaryTimeInHourse * 60 * 60));
+            addOnTaskConfigurationContainer.AddParamWithValue<float>(StandardConfigurationEnum.DurationToCheckBinaryWritingTimeInSeconds.ToString(), FENROBEXType.INT4, (int)Math.Ceiling(dataAvailabilityDataSource.DurationToCheckLastBinaryTimeInHourse * 60 * 60));
 
         }
         protected override void WriteRunningTimeConfigurations(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer)
@@ -744,7 +740,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
 
             AddDataAvailabilityConfigsNotificationsToConfigurations(addOnTaskConfigurationContainer);
 
-            var componentsElectricalMapMLString = TaskXMLUtility.WriteComponentsElectricalMap(_wizardDataSource.SelectedComponentsElecricalMapping);
+            var componentsElectricalMapMLString = TaskXMLUtility.WriteComponentsElectricalMap(_wizardDataSource.SelectedComponentsElecricalMapping, false);
             addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.ExportComponentElectricalInfoConfigurations, componentsElectricalMapMLString);
         }
         protected override bool ReadCommonExportTaskConfigurations(ConfigurationParameterAndValueContainer confContainer)

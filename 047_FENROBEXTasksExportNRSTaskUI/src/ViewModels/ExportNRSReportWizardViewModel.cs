@@ -79,7 +79,7 @@ namespace FENROBEX.Tasks.ExportNRSTaskUI.ViewModels
 			return new ComplianceParametersSelection
 			{
 				ComplianceType = TASK_TYPE,
-				ComplianceParamSelectionMap = new System.Collections.Generic.Dictionary<string, bool>()
+				ComplianceParamSelectionMap =
 				{
 					{ ComplianceChapterEnum.General.ToString(), this._wizardDataSource.CompliancePrmToClientReqMap[ComplianceChapterEnum.General] },
 

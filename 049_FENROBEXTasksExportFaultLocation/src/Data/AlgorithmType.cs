@@ -28,5 +28,21 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
 
         [LocalizedDescription("FENROBEX.Tasks.FaultLocationTask_Report_AlgorithmType_TwoEndedNegativeSequenceImpedance", "Two ended negative sequence impedance method")]
         TwoEndedNegativeSequenceImpedance = 6,
+        // Names the server and other parts use.
+        Unified = 7,
+        Takagi = 8,
+        MinMagnitude = 9,
+        Two_Ended_W_Sigma = 10,
+        EquivalentLumpedModel = 11,
+        TWOVOLTAGESOURCES = 12,
+        SINGLEENDSIMPEDANCE = 13,
+        SINGLEENDLUMPEDIMPEDANCE = 14,
+        IMPEDANCEBASED = 15,
+        SIMPLEREACTANCE = 16,
+        COSTA = 17,
+        SWING = 18,
+        X_To_Y = 19,
+        MaxDeltaAngle = 20,
+        Two_Ended = 21,
     }
 }

@@ -18,5 +18,10 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
 
         [LocalizedDescription("FENROBEX.Tasks.FaultLocationTask_Report_FaultLocationInputMode_R_X_Rn_Rx", "R,X,RN/R,RX/R")]
         R_X_Rn_Rx = 4,
+        // Names the server and other parts use.
+        SecondaryAsPercent = 7,
+        IMPEDANCE_LOOP = 8,
+        K_ANGLE = 9,
+        RN_RX = 10,
     }
 }

@@ -49,5 +49,10 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
         /// None has no localized description, unlike the other members.
         /// </summary>
         None = 12,
+        // Names the server and other parts use.
+        BCGCA = 13,
+        BCGAB = 14,
+        AA0 = 15,
+        Auto_Detect = 16,
     }
 }

@@ -195,7 +195,30 @@ namespace FENROBEX.PowerQuality.Enums
         [LocalizedDescription("Common_COMPLIANCE_TDD_Daily", "TDD Daily")]
         TDD_Daily,
         [LocalizedDescription("Common_COMPLIANCE_I_T_Product", "I T Product")]
-        I_T_Product
+        I_T_Product,
+        // Names the server and other parts use.
+        General,
+        Class_A,
+        Class_S,
+        SPQ,
+        CBEMA_ITIC,
+        Area_Vulnerability,
+        RecondctedServiceCurrents,
+        RecondctedServiceVoltage,
+        ShortCircuitRatio,
+        CurrentDisortion,
+        VoltageDisortion,
+        Consummery,
+        TableList,
+        Ieee519AppandixAChapter,
+        Ieee519AppendixCChapter,
+        prm15min,
+        prm150to180,
+        prmTransients,
+        prmFlicker,
+        prmFreqDev,
+        prmVoltageHarmonics,
+        prmInterHarmonics
     }
 
     public enum ComplianceLimitTypeEnum

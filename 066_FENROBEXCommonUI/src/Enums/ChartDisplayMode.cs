@@ -15,6 +15,8 @@ namespace FENROBEX.CommonUI.Enums
         FENROBEX,
         // Names the server and other parts use.
         Percentage,
-        IndividualComponents
+        IndividualComponents,
+        View,
+        PerPhaseMultiGraph
     }
 }

@@ -77,6 +77,17 @@ namespace FENROBEX.CommonUI.Enums
         Ready,
         Executing,
         Answered,
-        Initial
+        Initial,
+        Main,
+        hasErrors,
+        ErrorMsg,
+        PleaseWaitLoadingData,
+        InvalidInitialConfiguration,
+        WAITING_STATE,
+        WORKING_STATE,
+        Finalized,
+        Successful,
+        WithErrors,
+        Message
     }
 }

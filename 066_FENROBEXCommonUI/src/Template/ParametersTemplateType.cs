@@ -31,6 +31,8 @@ namespace FENROBEX.CommonUI.Template
         EventTemplate,
         StatisticTemplate,
         GraphTemplate,
-        FileExtentions
+        FileExtentions,
+        InvestigationObject,
+        PQEvent
     }
 }

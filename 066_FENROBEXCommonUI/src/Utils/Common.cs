@@ -127,6 +127,22 @@ namespace FENROBEX.CommonUI.Utils
         }
 
         /// <summary>
+        /// The first ScrollViewer in the visual tree of the element (the element itself included), or null.
+        /// </summary>
+        public static DependencyObject GetScrollViewer(DependencyObject element)
+        {
+            if (element is ScrollViewer)
+                return element;
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                var result = GetScrollViewer(VisualTreeHelper.GetChild(element, i));
+                if (result != null)
+                    return result;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The bound item of the list box item under the point, or null when the point is on no item.
         /// </summary>
         public static object GetObjectDataFromPoint(this ListBox source, Point point)

@@ -14,6 +14,8 @@ namespace FENROBEX.Client.Infrastructers.Enums
         SingleView,
         NormalView,
         TimeSynch,
-        PositionSynch
+        PositionSynch,
+        Regular,
+        Inverted
     }
 }

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using FENROBEX.AddOn.TaskUI.AddOnView;
 using System.AddIn.Pipeline;
 using FENROBEX.Tasks.ExportCSVTaskUI.ViewModels;
-using FENROBEX.AddOn.TaskUI.Common;
 using System.AddIn;
 using FENROBEX.Tasks.ExportCSVTaskUI.Views;
 using System;

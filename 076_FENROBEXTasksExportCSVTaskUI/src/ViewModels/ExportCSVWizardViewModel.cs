@@ -136,7 +136,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 //Assign a default type for UIRequestManual type & undefined type
                 if (_wizardDataSource.TriggerType == TriggerType.UIRequestManual || _wizardDataSource.TriggerType == TriggerType.None)
                 {
-                    lTaskTriggerType = TaskTriggerType.UIRequest;
+                    lTaskTriggerType = TaskTriggerType.Instance;
                 }
                 else
                 {
@@ -146,11 +146,11 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 // aborted.
                 if (_wizardState == ExportDataWizardState.RunEndedSuccessfully)
                 {
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, lTaskTriggerType, AddOn.TaskUI.AddOnView.WizardState.AccomplishedWithSuccess, null));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, lTaskTriggerType, AddOn.TaskUI.AddOnView.WizardState.Finished, null));
                 }
                 else
                 {
-                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(Guid.Empty, lTaskTriggerType, AddOn.TaskUI.AddOnView.WizardState.Aborted, null));
+                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(Guid.Empty, lTaskTriggerType, AddOn.TaskUI.AddOnView.WizardState.Cancel, null));
                 }
             }
         }
@@ -197,13 +197,13 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
             switch (triggerType)
             {
                 case CommonUI.ExportWizard.Enums.TriggerType.Event:
-                    return TaskTriggerType.Event;
+                    return TaskTriggerType.EventBase;
                 case CommonUI.ExportWizard.Enums.TriggerType.EventBasedPeriodicData:
-                    return TaskTriggerType.EventBasedPeriodicData;
+                    return TaskTriggerType.EventBase;
                 case CommonUI.ExportWizard.Enums.TriggerType.Periodic:
-                    return TaskTriggerType.Periodic;
+                    return TaskTriggerType.Schedule;
                 case CommonUI.ExportWizard.Enums.TriggerType.UIRequestManual:
-                    return TaskTriggerType.UIRequest;
+                    return TaskTriggerType.Instance;
                 // None and any other value throw; callers map None to UIRequest before calling
                 // this.
                 default:
@@ -430,8 +430,8 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 bool lIsCombineOutputFile = _wizardDataSource.IsCombineOutputFile;
                 // Combine and scale flags go into both containers, since each is written
                 // separately below.
-                lCommonConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IS_COMBINE_OUTPUT_FILE, lIsCombineOutputFile);
-                lTaskConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IS_COMBINE_OUTPUT_FILE, lIsCombineOutputFile);
+                lCommonConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsCombineOutputFile, lIsCombineOutputFile);
+                lTaskConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsCombineOutputFile, lIsCombineOutputFile);
 
                 // Gets the value of "Write value status" from the data source and sets it in task configurations container
                 ExportDataWizardDataSource lDataSource = _wizardDataSource as ExportDataWizardDataSource;
@@ -463,8 +463,8 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 }
 
                 bool lIsScaleUnits = _wizardDataSource.IsScaleUnits;
-                lCommonConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IS_SCALE_UNITS, lIsScaleUnits);
-                lTaskConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IS_SCALE_UNITS, lIsScaleUnits);
+                lCommonConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsScaleUnits, lIsScaleUnits);
+                lTaskConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsScaleUnits, lIsScaleUnits);
 
                 // Common configurations are written into both containers before the task container
                 // is serialized.

@@ -631,7 +631,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
             {
                 if (_validationResult == ValidationResultsEnum.Fail)
                 {
-                    if (ValidationStatus == PQZStatus.NotDefined || ValidationStatus == PQZStatus.NoError)
+                    if (ValidationStatus == PQZStatus.NotDefined || ValidationStatus == PQZStatus.OK)
                     {
                         return TranslationManager.Instance.TranslateOrSetDefault("Common_WizardOutputFolder_ValidationResultMessage_Fail", "User name or password is incorrect");
                     }
@@ -761,7 +761,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 var response = PQZxmlReader.ReadMessage(_xmlRequest(xml)) as FENROBEXResponse;
                 // Reset before parsing so that a status from an earlier test does not leak into
                 // this result.
-                ValidationStatus = PQZStatus.NoError;
+                ValidationStatus = PQZStatus.OK;
                 if (response.RecordsCount < 1)
                 {
                     ValidationStatus = PQZStatus.NotDefined;
@@ -776,7 +776,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                     return;
                 }
                 OperationResponseRecord operationResponseRecord = response.GetRecord(0) as OperationResponseRecord;
-                if (operationResponseRecord == null || operationResponseRecord.Status != PQZStatus.NoError)
+                if (operationResponseRecord == null || operationResponseRecord.Status != PQZStatus.OK)
                 {
                     if (operationResponseRecord != null) ValidationStatus = operationResponseRecord.Status;
                     else ValidationStatus = PQZStatus.NotDefined;
@@ -814,8 +814,8 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
             else if (IsFTPOutputEnabled)
             {
                 configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.FTPPath, FTPOuputFolderPath);
-                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.Username, FTPUserName);
-                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.Password, FTPPassword);
+                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_USER_NAME, FTPUserName);
+                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_PASSWORD, FTPPassword);
             }
             return configurationParameterAndValueContainer;
         }

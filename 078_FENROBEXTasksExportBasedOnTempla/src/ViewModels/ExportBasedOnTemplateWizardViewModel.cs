@@ -97,7 +97,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
                     break;
 
 
-                case ParseTaskConfigurationStatus.EMPTY:
+                case ParseTaskConfigurationStatus.Empty:
                     this.CreateTaskInitialPages(true);
                     break;
 
@@ -214,18 +214,18 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
                 }
                 else
                 {
-                    triggerType = AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.Periodic_and_OnStartEvent;
+                    triggerType = AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.Schedule;
                 }
 
                 // Only a wizard that reached SelfClosingWizard reports its task ID. Every other
                 // close reports Guid.Empty with the error state.
                 if (_wizardState == ExportDataWizardState.SelfClosingWizard)
                 {
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, triggerType, AddOn.TaskUI.AddOnView.WizardState.WizardClose));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, triggerType, AddOn.TaskUI.AddOnView.WizardState.Finished));
                 }
                 else
                 {
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, AddOn.TaskUI.AddOnView.WizardState.WizardCloseAndErrorOccured));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, AddOn.TaskUI.AddOnView.WizardState.Cancel));
                 }
             }
 
@@ -365,7 +365,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
         {
             // Clears any error or message state left over from the previous step before handling
             // this one.
-            this.VisualState = WizardVisualState.Default;
+            this.VisualState = WizardVisualState.DEFAULT;
 
             try
             {
@@ -617,7 +617,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
             EventBaseEventsViewModel eventTimeConfVM = new EventBaseEventsViewModel(_wizardDataSource, false, true);
             eventTimeConfVM.InitData(_isWizardRunningInEditMode);
 
-            VisualState = WizardVisualState.Default;
+            VisualState = WizardVisualState.DEFAULT;
             NotificationMessage = "";
             // Add the page
             if (_isWizardRunningInEditMode)
@@ -872,7 +872,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
                 bool runOnlyOnTriggeredComponent = true;
                 // A missing value defaults to true, so older stored tasks run only on the
                 // triggered component.
-                if (!taskConfigurations.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.CONF_RUN_ON_EVENT_ONLY_ON_TRIGGERED_COMPONENT.ToString(), FENROBEXType.Boolean), out runOnlyOnTriggeredComponent))
+                if (!taskConfigurations.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.CONF_RUN_ON_EVENT_ONLY_ON_TRIGGERED_COMPONENT.ToString(), FENROBEXType.BOOL), out runOnlyOnTriggeredComponent))
                 {
                     runOnlyOnTriggeredComponent = true; 
                 }
@@ -930,11 +930,11 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
                 case TriggerType.NoTrigger:
                     return AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.None;
                 case TriggerType.OnAlarm:
-                    return AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.OnStartEvent;
+                    return AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.EventBase;
                 case TriggerType.Periodic:
-                    return AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.Periodic;
+                    return AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.Schedule;
                 case TriggerType.PeriodicAndOnAlarm:
-                    return AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.Periodic_and_OnStartEvent;
+                    return AddOn.TaskUI.AddOnView.Enums.TaskTriggerType.Schedule;
                 default:
                     throw new NotSupportedException("Not supported Task Trigger");
             }

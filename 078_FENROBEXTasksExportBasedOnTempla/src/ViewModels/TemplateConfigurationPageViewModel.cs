@@ -7,7 +7,6 @@ using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Tasks.ExportBasedOnTemplateCommon.Data;
-using FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.Resources;
 using FENROBEX.Translator;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

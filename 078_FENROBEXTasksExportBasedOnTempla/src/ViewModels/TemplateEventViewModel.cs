@@ -5,7 +5,6 @@ using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Tasks.ExportBasedOnTemplateCommon.Data;
-using FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.Resources;
 using FENROBEX.Translator;
 using System.IO;
 using FENROBEX.CommonUI.Template;

@@ -18,14 +18,12 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
     using FENROBEX.CommonUI.Controllers;
     using FENROBEX.CommonUI.Data;
     using FENROBEX.CommonUI.Enums;
-    using FENROBEX.CommonUI.ExportWizard.Controllers;
     using FENROBEX.CommonUI.ExportWizard.Enums;
     using ViewModels.Pages;
     using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums;
     using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels;
     using FENROBEX.CommonUI.ExportWizard.ViewModels;
     using FENROBEX.CommonUI.ExportWizard.ViewModels.Pages;
-    using FENROBEX.CommonUI.Factories;
     using FENROBEX.CommonUI.Utils;
     using FENROBEX.CommonUI.ViewModels.ComponentsTree;
     using FENROBEX.CommonUI.ViewModels.Configuration;
@@ -36,10 +34,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
     using FENROBEX.AddOn.TaskUI.AddOnView.Events;
     using FENROBEX.AddOn.TaskUI.AddOnView.Enums;
     using FENROBEX.AddOn.TaskUI.AddOnView;
-    using FENROBEX.MethodResult.Exceptions;
-    using FENROBEX.Data.Configurations.Values;
     using TelroLor;
-    using FENROBEX.CommonUI.ErrorMessages;
     using FENROBEX.PQZxml;
 
     public class UnitMaintenanceWizardViewModel : ExportDataWizardViewModel
@@ -158,7 +153,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                 _wizardDataSource.DisplayTags = displayTags;
             }
 
-            if(configurationValues.TryGetConfigurationValue(StandardConfigurationEnum.UnitType, out unitType))
+            if(configurationValues.TryGetConfigurationValue(StandardConfigurationEnum.STD_UNIT_TYPE, out unitType))
             {
                 dataSource.UnitType = unitType;
             }
@@ -218,7 +213,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
 
                 UnitMaintenanceWizardDataSource dataSource = _wizardDataSource as UnitMaintenanceWizardDataSource;
                 unitMaintenanceConfigurations.AddParamWithValue(
-                    StandardConfigurationEnum.UnitType,
+                    StandardConfigurationEnum.STD_UNIT_TYPE,
                     dataSource.UnitType);
 
                 var upgradeSendError = false;
@@ -603,8 +598,8 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
             // DisableComponent checks the same three.
             List<ConfigurationParameterBase> signalsConfigurationNamesList = new List<ConfigurationParameterBase>
             {
-                new StandardConfiguration(StandardConfigurationEnum.DeviceIP, Data.Configurations.Enums.FENROBEXType.STRING),
-                new StandardConfiguration(StandardConfigurationEnum.UpgradeIP, Data.Configurations.Enums.FENROBEXType.STRING),
+                new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_IP, Data.Configurations.Enums.FENROBEXType.STRING),
+                new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_IP, Data.Configurations.Enums.FENROBEXType.STRING),
                 new StandardConfiguration(StandardConfigurationEnum.UpdateConfigIP, Data.Configurations.Enums.FENROBEXType.STRING)
             };
 
@@ -684,9 +679,9 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                 // The task ID is reported only when the wizard reached the End state. Closing at
                 // any other point is reported as canceled with Guid.Empty.
                 if (_wizardState == ExportDataWizardState.End)
-                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, addonTrigger, WizardState.Normal));
+                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, addonTrigger, WizardState.Finished));
                 else
-                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(Guid.Empty, addonTrigger, WizardState.Canceled));
+                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(Guid.Empty, addonTrigger, WizardState.Cancel));
             }
         }
 
@@ -745,10 +740,10 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                                 deviceConfigurations.UnitType = unitType;
 
                                 StandardConfiguration deviceIpStandardConfiguration =
-                                    new StandardConfiguration(StandardConfigurationEnum.DeviceIP,
+                                    new StandardConfiguration(StandardConfigurationEnum.STD_DEVICE_IP,
                                     Data.Configurations.Enums.FENROBEXType.STRING);
                                 StandardConfiguration upgradeIpStandardConfiguration =
-                                    new StandardConfiguration(StandardConfigurationEnum.UpgradeIP,
+                                    new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_IP,
                                     Data.Configurations.Enums.FENROBEXType.STRING);
                                 StandardConfiguration updateConfigurationStandardConfiguration =
                                     new StandardConfiguration(StandardConfigurationEnum.UpdateConfigIP,
@@ -855,12 +850,12 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
             switch (triggerType)
             {
                 case TriggerType.GeneralEventsTrigger:
-                    return TaskTriggerType.Event;
+                    return TaskTriggerType.EventBase;
                 case TriggerType.ModbusEventsTrigger:
                     // The Modbus events trigger is reported to the add-on as a periodic trigger.
-                    return TaskTriggerType.Periodic;
+                    return TaskTriggerType.Schedule;
                 case TriggerType.ImmediateTrigger:
-                    return TaskTriggerType.Immediate;
+                    return TaskTriggerType.Instance;
                 case TriggerType.ZeroTrigger:
                     return TaskTriggerType.None;
                 default:
@@ -868,6 +863,36 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                     // before calling this method.
                     throw new NotSupportedException("Not supported Task Trigger");
             }
+        }
+
+        // A unit maintenance task exports no measurement records: the record pages and parameters of the export
+        // wizard base are not used (written as 033's DataAvailabilityNotificationWizardViewModel does for its unused ones).
+        protected override bool ReadPeriodicOnlyParameters(ConfigurationParameterAndValueContainer taskConfigurations)
+        {
+            return true;
+        }
+
+        protected override bool ReadEventOnlyParameters(ConfigurationParameterAndValueContainer taskConfigurations)
+        {
+            return true;
+        }
+
+        protected override bool ReadPeriodicAndEventsParameters(ConfigurationParameterAndValueContainer taskConfigurations)
+        {
+            return true;
+        }
+
+        protected override bool ReadEventBaseTaskParameters(ConfigurationParameterAndValueContainer taskConfigurations)
+        {
+            return true;
+        }
+
+        protected override void SetAddPeriodicRecordsTypeToConfigurations(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer)
+        {
+        }
+
+        protected override void SetCreatePeriodicOnlyStatePages()
+        {
         }
 
         protected override bool IsComponentFiltered(KeyValuePair<Guid, ConfigurationParameterAndValueContainer> component)

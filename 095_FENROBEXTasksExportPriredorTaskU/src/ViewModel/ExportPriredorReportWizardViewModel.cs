@@ -250,7 +250,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                     ConfigurationParameterAndValueContainer trendReportConf = PQZxmlReader.ReadConfigurationAndValueContainer(trendReportConfStr, null);
                     //component before turbine
                     string componentStrBeforeTurbine;
-                    if (!trendReportConf.TryGetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.Component4Trend, FENROBEXType.String), out componentStrBeforeTurbine))
+                    if (!trendReportConf.TryGetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.Component4Trend, FENROBEXType.STRING), out componentStrBeforeTurbine))
                     {
                         this.NotificationMessage = "Fail to configure 'Component' before turbine";
                     }
@@ -274,7 +274,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
 
                     //component after turbine
                     string componentStrAfterTurbine;
-                    if (!trendReportConf.TryGetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.Component4Trend2, FENROBEXType.String), out componentStrAfterTurbine))
+                    if (!trendReportConf.TryGetConfigurationValue<string>(new CustomConfiguration(CustomConfigurationEnum.Component4Trend2, FENROBEXType.STRING), out componentStrAfterTurbine))
                     {
 
                         this.NotificationMessage = "Fail to configure 'Component' after turbine";
@@ -299,7 +299,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                     //start time before turbine
                     PQZDateTime startTimeBT;
                     bool fullTime = true;
-                    if (!trendReportConf.TryGetConfigurationValue<PQZDateTime>(new CustomConfiguration(CustomConfigurationEnum.StartTime2Trend, FENROBEXType.DateTime), out startTimeBT))
+                    if (!trendReportConf.TryGetConfigurationValue<PQZDateTime>(new CustomConfiguration(CustomConfigurationEnum.StartTime2Trend, FENROBEXType.PQZTIME), out startTimeBT))
                     {
                         this.NotificationMessage = "Fail to configure 'start time' before turbine";
                         fullTime = false;
@@ -311,7 +311,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
 
                     //end time before turbine
                     PQZDateTime endTimeBT;
-                    if (!trendReportConf.TryGetConfigurationValue<PQZDateTime>(new CustomConfiguration(CustomConfigurationEnum.EndTime2Trend, FENROBEXType.DateTime), out endTimeBT))
+                    if (!trendReportConf.TryGetConfigurationValue<PQZDateTime>(new CustomConfiguration(CustomConfigurationEnum.EndTime2Trend, FENROBEXType.PQZTIME), out endTimeBT))
                     {
                         this.NotificationMessage = "Fail to configure 'end time' before turbine";
                         fullTime = false;
@@ -321,7 +321,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                    
                     //start time after turbine
                     PQZDateTime startTimeAT;
-                    if (!trendReportConf.TryGetConfigurationValue<PQZDateTime>(new CustomConfiguration(CustomConfigurationEnum.StartTime3Trend, FENROBEXType.DateTime), out startTimeAT))
+                    if (!trendReportConf.TryGetConfigurationValue<PQZDateTime>(new CustomConfiguration(CustomConfigurationEnum.StartTime3Trend, FENROBEXType.PQZTIME), out startTimeAT))
                     {
                         this.NotificationMessage = "Fail to configure 'start time' after turbine";
                         fullTime = false;
@@ -329,7 +329,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                     DateTime startTimeAfterConverted = TimeZoneInfo.ConvertTimeFromUtc(startTimeAT.DateTime, dstZone); 
                     //end time after turbine
                     PQZDateTime endTimeAT;
-                    if (!trendReportConf.TryGetConfigurationValue<PQZDateTime>(new CustomConfiguration(CustomConfigurationEnum.EndTime3Trend, FENROBEXType.DateTime), out endTimeAT))
+                    if (!trendReportConf.TryGetConfigurationValue<PQZDateTime>(new CustomConfiguration(CustomConfigurationEnum.EndTime3Trend, FENROBEXType.PQZTIME), out endTimeAT))
                     {
                         this.NotificationMessage = "Fail to get configure 'end time' after turbine";
                         fullTime = false;
@@ -430,9 +430,9 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
             {
                 TaskTriggerType triggerType = TaskTriggerType.None;
                 if (this._wizardState == ExportReportWizardState.TaskAddedSuccessfully)
-                    this.WizardStateChangedEvent(this, new WizardStateChangedEventArgs(this._wizardDataSource.TaskID, triggerType, WizardState.TaskSaved, null));
+                    this.WizardStateChangedEvent(this, new WizardStateChangedEventArgs(this._wizardDataSource.TaskID, triggerType, WizardState.Finished, null));
                 else
-                    this.WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, WizardState.TaskCanceled, null));
+                    this.WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, WizardState.Cancel, null));
             }
         }
 
@@ -459,7 +459,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                             // advanced after the await.
                             if (this._wizardDataSource.ComponentsTree == null)
                             {
-                                this.VisualState = WizardVisualState.Processing;
+                                this.VisualState = WizardVisualState.PROCESSING;
                                 this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_AddDataTaskWizard_TryingToCreateANewTask", "Trying to create a new task...");
 
                                 await InitializeComponentsTreeAsync(null);
@@ -499,7 +499,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                             // notifications page is reached even if the tree was never loaded.
                             if (this._wizardDataSource.ComponentsTree == null)
                             {
-                                this.VisualState = WizardVisualState.Processing;
+                                this.VisualState = WizardVisualState.PROCESSING;
                                 this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_AddDataTaskWizard_TryingToCreateANewTask", "Trying to create a new task...");
 
                                 await InitializeComponentsTreeAsync(null);
@@ -705,7 +705,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
             
             // The wizard shows the processing state until the server replies or an exception
             // occurs.
-            this.VisualState = WizardVisualState.Processing;
+            this.VisualState = WizardVisualState.PROCESSING;
             this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_AddDataTaskWizard_TryingToCreateANewTask", "Trying to create a new task...");
             try
             {
@@ -757,7 +757,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                 PQZStatus status = await ExportWizardUtils.CreateUpdateTaskAsync(this._isWizardRunningInEditMode, taskConfigurations, this._xmlRequest, this._editedTaskID);
                 // Only Ok finalizes the wizard. Any other status is shown as a warning and leaves
                 // the wizard on the notifications step, so the user can try again.
-                if (status == PQZStatus.Ok)
+                if (status == PQZStatus.OK)
                 {
                     this.VisualState = WizardVisualState.Finalized;
                     if (_isWizardRunningInEditMode)
@@ -802,11 +802,11 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                 string componentIDStringBT = dataSource.BeforeComponent.Item1.ToString()+"#"+ dataSource.BeforeComponent.Item2.ToString();
                 string componentIDStringAT = dataSource.AfterComponent.Item1.ToString() + "#" + dataSource.AfterComponent.Item2.ToString();
                 addOnTaskConfigurationContainer.AddParamWithValue<string>(CustomConfigurationEnum.Component4Trend.ToString(),
-                                                                        FENROBEXType.String,
+                                                                        FENROBEXType.STRING,
                                                                         componentIDStringBT);
 
                 addOnTaskConfigurationContainer.AddParamWithValue<string>(CustomConfigurationEnum.Component4Trend2.ToString(),
-                                                                        FENROBEXType.String,
+                                                                        FENROBEXType.STRING,
                                                                         componentIDStringAT);
 
 
@@ -823,22 +823,22 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                             var endTimeBT = new PQZDateTime(dataSource.BeforeEndTime.AddHours(-dataSource.ManualUTCOffset));
 
                             addOnTaskConfigurationContainer.AddParamWithValue<PQZDateTime>(CustomConfigurationEnum.StartTime2Trend.ToString(),
-                                                                                                    FENROBEXType.DateTime,
+                                                                                                    FENROBEXType.PQZTIME,
                                                                                                     startTimeBT);
 
                             addOnTaskConfigurationContainer.AddParamWithValue<PQZDateTime>(CustomConfigurationEnum.EndTime2Trend.ToString(),
-                                                                                                    FENROBEXType.DateTime,
+                                                                                                    FENROBEXType.PQZTIME,
                                                                                                     endTimeBT);
 
                             var startTimeAT = new PQZDateTime(dataSource.AfterStartTime.AddHours(-dataSource.ManualUTCOffset));
                             var endTimeAT = new PQZDateTime(dataSource.AfterEndTime.AddHours(-dataSource.ManualUTCOffset));
 
                             addOnTaskConfigurationContainer.AddParamWithValue<PQZDateTime>(CustomConfigurationEnum.StartTime3Trend.ToString(),
-                                                                                        FENROBEXType.DateTime,
+                                                                                        FENROBEXType.PQZTIME,
                                                                                         startTimeAT);
 
                             addOnTaskConfigurationContainer.AddParamWithValue<PQZDateTime>(CustomConfigurationEnum.EndTime3Trend.ToString(),
-                                                                                                    FENROBEXType.DateTime,
+                                                                                                    FENROBEXType.PQZTIME,
                                                                                                     endTimeAT);
                         }
                         break;
@@ -858,22 +858,22 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
 
 
                                 addOnTaskConfigurationContainer.AddParamWithValue<PQZDateTime>(CustomConfigurationEnum.StartTime2Trend.ToString(),
-                                                                                                        FENROBEXType.DateTime,
+                                                                                                        FENROBEXType.PQZTIME,
                                                                                                         startTimeBT);
 
                                 addOnTaskConfigurationContainer.AddParamWithValue<PQZDateTime>(CustomConfigurationEnum.EndTime2Trend.ToString(),
-                                                                                                        FENROBEXType.DateTime,
+                                                                                                        FENROBEXType.PQZTIME,
                                                                                                         endTimeBT);
 
                                 var startTimeAT = new PQZDateTime(TimeZoneInfo.ConvertTimeToUtc(dataSource.AfterStartTime, exportTimeZone));
                                 var endTimeAT = new PQZDateTime(TimeZoneInfo.ConvertTimeToUtc(dataSource.AfterEndTime, exportTimeZone));
 
                                 addOnTaskConfigurationContainer.AddParamWithValue<PQZDateTime>(CustomConfigurationEnum.StartTime3Trend.ToString(),
-                                                                                            FENROBEXType.DateTime,
+                                                                                            FENROBEXType.PQZTIME,
                                                                                             startTimeAT);
 
                                 addOnTaskConfigurationContainer.AddParamWithValue<PQZDateTime>(CustomConfigurationEnum.EndTime3Trend.ToString(),
-                                                                                                        FENROBEXType.DateTime,
+                                                                                                        FENROBEXType.PQZTIME,
                                                                                                         endTimeAT);
                             }
                             catch (Exception exc)

@@ -7,7 +7,6 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
     using CommonUI.ExportWizard.ViewModels.Pages;
     using FENROBEX.Data.LocalizationSettings;
     using FENROBEX.Data.LocalizationSettings.Enums;
-    using FENROBEX.Data.Parameters;
     using FENROBEX.Tasks.ExportPriredorTaskUI.View;
     using FENROBEX.Translator;
     using System.Windows;
@@ -31,7 +30,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
         /// Initializes a new instance of the <see cref="PriredorSingleConfigurationViewModel"/> class.
         ///</summary>
         public PriredorSingleConfigurationViewModel(ExportWizardDataSource exportWizardDataSource, bool isInEditMode)
-            : base(exportWizardDataSource, isInEditMode, includeStartever: true, allowPredefinedStartTime: true)
+            : base(exportWizardDataSource, isInEditMode, true, true)
         {
             _exportWizardDataSource = exportWizardDataSource as PriredorExportReportWizardDataSource;
             InitData(isInEditMode);

@@ -7,41 +7,29 @@ using System.Reflection;
 using FENROBEX.CommonUI.ExportWizard.ViewModels;
 using FENROBEX.CommonUI.ExportWizard.Enums;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels;
+using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages;
+using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.ExportWizard.ViewModels.Pages;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
 using System.Windows.Threading;
 using FENROBEX.Translator;
 using FENROBEX.Data;
-using FENROBEX.Data.Frame;
-using FENROBEX.Data.Frame.Enums;
-using FENROBEX.Data.Settings;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.System.SystemSettings;
 using FENROBEX.Data.Tasks.ExportDataTask;
-using FENROBEX.Data.Parameters;
-using FENROBEX.Data.Parameters.Enums;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Settings.SettingsConfigurationContracts;
-using FENROBEX.Data.Settings.SettingsConfigurationContracts.Enums;
 
 using FENROBEX.CommonUI.ViewModels.Wizard;
-using FENROBEX.Data.Utils;
 
 using FENROBEX.CommonUI.ExportWizard.ViewModels.Pages;
-using FENROBEX.Data.System.SettingsParameters;
-using FENROBEX.Data.System.Enums;
 using System.Windows;
-using FENROBEX.Data.System;
 using FENROBEX.CommonUI;
-using FENROBEX.Data.System.SettingsParameters.ConfigurationContracts;
 
 using FENROBEX.AddOn.TaskUI.AddOnView;
 using FENROBEX.AddOn.TaskUI.AddOnView.Enums;
 using FENROBEX.AddOn.TaskUI.AddOnView.Events;
 
-using FENROBEX.Data.Tasks.ExportDataTask.ExportConfigurations;
 using FENROBEX.Tasks.ExportPQDIFTaskUI.ViewModels.WizardPages;
 
 namespace FENROBEX.Tasks.ExportPQDIFTaskUI.ViewModels
@@ -101,12 +89,12 @@ namespace FENROBEX.Tasks.ExportPQDIFTaskUI.ViewModels
 
             switch (confStatus)
             {
-                case ParseTaskConfigurationStatus.NEW_TASK:
+                case ParseTaskConfigurationStatus.NewTask:
                     //New Task
                     SetNewTimeAndLocalizationSettings(addOnTaskConfigurationContainer);
                     CreateTaskInitialPages(true);
                     break;
-                case ParseTaskConfigurationStatus.EXISTING_TASK:
+                case ParseTaskConfigurationStatus.ExistingTask:
                     //Edit Task ()
                     _isWizardRunningInEditMode = true;
                     // Edit mode is flagged before the asynchronous load starts, so every page
@@ -191,18 +179,18 @@ namespace FENROBEX.Tasks.ExportPQDIFTaskUI.ViewModels
                 }
                 else
                 {
-                    addOnTrigger = TaskTriggerType.INVALID;
+                    addOnTrigger = TaskTriggerType.None;
                 }
 
                 // Only a wizard that reached the final notifications page counts as finished.
                 // Every other exit point reports CANCELED with an empty task ID.
                 if (_wizardState == ExportDataWizardState.FinalNotifications) //Operation was success?
                 {
-                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, addOnTrigger, WizardState.FINISHED, null));
+                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, addOnTrigger, WizardState.Finished, null));
                 }
                 else
                 {
-                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(Guid.Empty, addOnTrigger, WizardState.CANCELED, null));
+                    WizardStateChangedEvent.Invoke(this, new WizardStateChangedEventArgs(Guid.Empty, addOnTrigger, WizardState.Cancel, null));
                 }
 
             }
@@ -257,13 +245,13 @@ namespace FENROBEX.Tasks.ExportPQDIFTaskUI.ViewModels
             switch (triggerType)
             {
                 case TriggerType.DISPATCHER_AUTOMATIC: //DISPATCHER_AUTOMATIC is translated to AddOnView.Enums.TaskTriggerType.AUTOMATIC
-                    return TaskTriggerType.AUTOMATIC;
+                    return TaskTriggerType.EventBase;
                 case TriggerType.PQM_MANUAL: //PQM_MANUAL is translated to AddOnView.Enums.TaskTriggerType.SYSTEM
-                    return TaskTriggerType.SYSTEM;
+                    return TaskTriggerType.Instance;
                 case TriggerType.SCHEDULER_TASK: ////SCHEDULER_TASK is translated to AddOnView.Enums.TaskTriggerType.MANUAL
-                    return TaskTriggerType.MANUAL;
+                    return TaskTriggerType.Instance;
                 case TriggerType.INVALID_TRIGGER: //INVALID_TRIGGER is translated to AddOnView.Enums.TaskTriggerType.INVALID
-                    return TaskTriggerType.INVALID;
+                    return TaskTriggerType.None;
                 default:
                     throw new NotSupportedException("Not supported Task Trigger");
             }
@@ -632,7 +620,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTaskUI.ViewModels
                     resultString = reader.ReadToEnd();
                 }
 
-                defaultLanguage = resultString.LoadLanguageFromXMLString();
+                defaultLanguage = TranslateUtils.LoadLanguageFromXMLString(resultString);
             }
             catch
             { }

@@ -1,11 +1,8 @@
-using FENROBEX.CommonUI.UIControls.Button;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Core;
 using FENROBEX.AddOn.TaskUI.AddOnView;
-using FENROBEX.Data.Configuration;
-using FENROBEX.Data.Configuration.BusinessConfiguration;
 using FENROBEX.Tasks.FaultLocationTaskUI.ViewModel;
 using FENROBEX.Tasks.ExportFaultLocationCommon;
 

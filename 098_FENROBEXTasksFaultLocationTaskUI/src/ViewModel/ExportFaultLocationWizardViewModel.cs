@@ -23,13 +23,11 @@ using FENROBEX.AddOn.TaskUI.AddOnView.Events;
 using FENROBEX.CommonTask;
 using FENROBEX.CommonUI.ViewModels.Wizard;
 using FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.ComponentsGroup;
-using FENROBEX.CommonUI.ViewModels.Wizard.TreeViewMultiSelect;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
-using FENROBEX.Data.ExportOutputReport.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.Tasks;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
@@ -590,7 +588,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                     case AlgorithmType.IMPEDANCEBASED:
                         {
                             string valStr = string.Empty;
-                            if (!taskConfigurations.TryGetConfigurationValue<string>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID", FENROBEXType.FENROBEX_GUID), out valStr))
+                            if (!taskConfigurations.TryGetConfigurationValue<string>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID", FENROBEXType.STRING), out valStr))
                             {
                                 break;
                             }
@@ -601,7 +599,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                             }
 
                             uint feederVal;
-                            if (!taskConfigurations.TryGetConfigurationValue<uint>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID", FENROBEXType.FENROBEX_UINT), out feederVal))
+                            if (!taskConfigurations.TryGetConfigurationValue<uint>(new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID", FENROBEXType.UINT4), out feederVal))
                             {
                                 break;
                             }
@@ -1154,16 +1152,16 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                 }
                 else
                 {
-                    triggerType = TaskTriggerType.OnDependency;
+                    triggerType = TaskTriggerType.EventBase;
                 }
 
                 if (this._wizardState == ExportReportWizardState.ExportReportSucceeded)
                 {
-                    this.WizardStateChangedEvent(this, new WizardStateChangedEventArgs(this._wizardDataSource.TaskID, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.OkClose));
+                    this.WizardStateChangedEvent(this, new WizardStateChangedEventArgs(this._wizardDataSource.TaskID, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Finished));
                 }
                 else
                 {
-                    this.WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.CancelClose));
+                    this.WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Cancel));
                 }
             }
         }
@@ -1173,13 +1171,13 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             switch (triggerType)
             {
                 case TriggerType.Event:
-                    return TaskTriggerType.OnEvent;
+                    return TaskTriggerType.EventBase;
                 case TriggerType.Schedule:
-                    return TaskTriggerType.OnSchedule;
+                    return TaskTriggerType.Schedule;
                 case TriggerType.Instance:
-                    return TaskTriggerType.OnInstance;
+                    return TaskTriggerType.Instance;
                 case TriggerType.Dependency:
-                    return TaskTriggerType.OnDependency;
+                    return TaskTriggerType.EventBase;
                 default:
                     throw new NotSupportedException("Not supported Task Trigger");
             }
@@ -1270,8 +1268,8 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                 ConfigurationParameterAndValueContainer taskConfigurationContainer = new ConfigurationParameterAndValueContainer();
 
                 this.WriteCommonConfigurations(addtionalConfigurationContainer, taskConfigurationContainer, this._taskType, this._taskVersion);
-                addtionalConfigurationContainer.AddParamWithValue<string>(StandardConfigurations.Language, this._currentLanguage);
-                taskConfigurationContainer.AddParamWithValue<string>(StandardConfigurations.Language, this._currentLanguage);
+                addtionalConfigurationContainer.AddParamWithValue<string>(StandardConfigurations.STD_TASK_LANGUAGE, this._currentLanguage);
+                taskConfigurationContainer.AddParamWithValue<string>(StandardConfigurations.STD_TASK_LANGUAGE, this._currentLanguage);
                 this.WriteTaskConfigurations(addtionalConfigurationContainer, this._taskAddOnCode, this._taskVersion);
 
                 byte exportTaskOutputType = (byte)this._wizardDataSource.ExportDataOutputRecordsType;
@@ -1339,7 +1337,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
 
                 CustomConfiguration algorithmConfig = new CustomConfiguration("FAULT_LOCATION_ALGORITHM_CODE_ID", FENROBEXType.FENROBEX_ENUM);
                 // The value is tagged UINT while the key is ENUM. It is still read back as a byte.
-                addOnTaskConfigurationContainer.Add(algorithmConfig, new FENROBEXValue<byte>((byte)_faultConfigurationContainer.AlgorithType, FENROBEXType.FENROBEX_UINT));
+                addOnTaskConfigurationContainer.Add(algorithmConfig, new FENROBEXValue<byte>((byte)_faultConfigurationContainer.AlgorithType, FENROBEXType.UINT4));
 
                 CustomConfiguration faultTypeConfig = new CustomConfiguration("FAULT_LOCATION_FAULT_TYPE_ID", FENROBEXType.FENROBEX_ENUM);
                 addOnTaskConfigurationContainer.Add(faultTypeConfig, new FENROBEXValue<byte>((byte)_faultConfigurationContainer.FaultType, FENROBEXType.FENROBEX_ENUM));
@@ -1361,32 +1359,32 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                             // although they are read back as dual points. An empty selection
                             // throws, and that throw is swallowed.
                             Guid componentID = _wizardDataSource.SelectedComponents.First().ComponentID;
-                            CustomConfiguration config = new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID", FENROBEXType.FENROBEX_GUID);
-                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<string>(componentID.ToString(), FENROBEXType.FENROBEX_GUID));
+                            CustomConfiguration config = new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID", FENROBEXType.STRING);
+                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<string>(componentID.ToString(), FENROBEXType.STRING));
 
                             uint ferderIDValue = _wizardDataSource.SelectedComponents.First().FeederID;
 
-                            config = new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID", FENROBEXType.FENROBEX_UINT);
-                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<uint>(ferderIDValue, FENROBEXType.FENROBEX_UINT));
+                            config = new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID", FENROBEXType.UINT4);
+                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<uint>(ferderIDValue, FENROBEXType.UINT4));
 
                             break;
                         }
                     case AlgorithmType.SIMPLEREACTANCE:
                         {
-                            CustomConfiguration config = new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID", FENROBEXType.FENROBEX_GUID);
+                            CustomConfiguration config = new CustomConfiguration("FAULT_LOCATION_S1_COMPONENT_ID", FENROBEXType.STRING);
                             
-                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<string>(_faultConfigurationContainer.SourceMeasurementPoint.ID.ToString(), FENROBEXType.FENROBEX_GUID));
+                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<string>(_faultConfigurationContainer.SourceMeasurementPoint.ID.ToString(), FENROBEXType.STRING));
 
                             uint ferderIDValue = _faultConfigurationContainer.SourceMeasurementPoint.Feeder;
 
-                            config = new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID", FENROBEXType.FENROBEX_UINT);
-                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<uint>(_faultConfigurationContainer.SourceMeasurementPoint.Feeder, FENROBEXType.FENROBEX_UINT));
+                            config = new CustomConfiguration("FAULT_LOCATION_S1_COMPONEN_FEEDER_ID", FENROBEXType.UINT4);
+                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<uint>(_faultConfigurationContainer.SourceMeasurementPoint.Feeder, FENROBEXType.UINT4));
 
-                            config = new CustomConfiguration("FAULT_LOCATION_S2_COMPONENT_ID", FENROBEXType.FENROBEX_GUID);
-                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<string>(_faultConfigurationContainer.RMeasurementPoint.ID.ToString(), FENROBEXType.FENROBEX_GUID));
+                            config = new CustomConfiguration("FAULT_LOCATION_S2_COMPONENT_ID", FENROBEXType.STRING);
+                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<string>(_faultConfigurationContainer.RMeasurementPoint.ID.ToString(), FENROBEXType.STRING));
 
-                            config = new CustomConfiguration("FAULT_LOCATION_S2_COMPONEN_FEEDER_ID", FENROBEXType.FENROBEX_UINT);
-                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<uint>(_faultConfigurationContainer.RMeasurementPoint.Feeder, FENROBEXType.FENROBEX_UINT));
+                            config = new CustomConfiguration("FAULT_LOCATION_S2_COMPONEN_FEEDER_ID", FENROBEXType.UINT4);
+                            addOnTaskConfigurationContainer.Add(config, new FENROBEXValue<uint>(_faultConfigurationContainer.RMeasurementPoint.Feeder, FENROBEXType.UINT4));
 
                             break;
                         }

@@ -123,7 +123,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                     inputModel = new K_Z_InputViewModel(impedance);
                     break;
                 }
-                case FaultLocationInputMode.R_X:
+                case FaultLocationInputMode.R1_X1_R0_X0:
                 {
                     inputModel = new R1_X1_R0_X0_InputViewModel(impedance);
                     break;
@@ -147,8 +147,8 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
         {
             // The input mode is stored as a byte together with the four R/X values. K/angle input
             // is saved in R/X form, because AcceptChanges has already converted it.
-            var cfg01 = new CustomConfiguration(codes.INPUT_MODE, FENROBEXType.BYTE);
-            addOnTaskConfigurationContainer.Add(cfg01, new FENROBEXValue<byte>((byte)impedance.InputMethod, FENROBEXType.BYTE));
+            var cfg01 = new CustomConfiguration(codes.INPUT_MODE, FENROBEXType.UINT1);
+            addOnTaskConfigurationContainer.Add(cfg01, new FENROBEXValue<byte>((byte)impedance.InputMethod, FENROBEXType.UINT1));
 
             var cfgZ1Z0 = new CustomConfiguration(codes.R1_CODE, FENROBEXType.FLOATING_POINT);
             addOnTaskConfigurationContainer.Add(cfgZ1Z0, new FENROBEXValue<double>(impedance.R1, FENROBEXType.FLOATING_POINT));
@@ -176,8 +176,8 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                 {
                     strIndex = $"_{i}";
                 }
-                var cfg01 = new CustomConfiguration(codes.INPUT_MODE + strIndex, FENROBEXType.BYTE);
-                addOnTaskConfigurationContainer.Add(cfg01, new FENROBEXValue<byte>((byte)impedance.InputMethod, FENROBEXType.BYTE));
+                var cfg01 = new CustomConfiguration(codes.INPUT_MODE + strIndex, FENROBEXType.UINT1);
+                addOnTaskConfigurationContainer.Add(cfg01, new FENROBEXValue<byte>((byte)impedance.InputMethod, FENROBEXType.UINT1));
 
                 var cfgZ1Z0 = new CustomConfiguration(codes.R1_CODE + strIndex, FENROBEXType.FLOATING_POINT);
                 addOnTaskConfigurationContainer.Add(cfgZ1Z0, new FENROBEXValue<double>(impedance.R1, FENROBEXType.FLOATING_POINT));

@@ -17,6 +17,7 @@ using FENROBEX.Data.LocalizationSettings.Enums;
 using TelroLor;
 using FENROBEX.Client.EnergyModule.Utils;
 using FENROBEX.Translator;
+using Units = FENROBEX.Data.Common.Units;
 
 namespace FENROBEX.Client.EnergyModule.Behaviors
 {
@@ -463,7 +464,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
                 // Percent series are always drawn side by side, because stacking percentages would
                 // add them up.
-                if (seriesBase.Units == EnumHelper.Description(Units.UnitsEnum.Percent))
+                if (seriesBase.Units == EnumHelper.Description(Units.UnitsEnum.STD_PERCENT))
                 {
                     series = new BarSideBySideSeries2D();
                     deferedUnits[seriesBase.Units] = seriesBase.Units;
@@ -809,7 +810,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
                 // Percent series never stack; the compare series is side by side with a
                 // transparent model.
-                if (mainSerie.Units == EnumHelper.Description(Units.UnitsEnum.Percent))
+                if (mainSerie.Units == EnumHelper.Description(Units.UnitsEnum.STD_PERCENT))
                 {
                     mainDataItemSeries = new BarSideBySideSeries2D();
                     compareDataItemSeries = new BarSideBySideSeries2D();

@@ -570,7 +570,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
         /// <param name="axisY2D">The axis to be customized </param>
         /// <param name="maxP">The max value that will be displayed in the axis </param>
         /// <param name="min">The min value that will be displayed in the axis </param>
-        protected void SetAxisY2DMinMax(AxisY2D axisY2D, double maxP, double min)
+        protected void SetAxisY2DMinMax(AxisY2D axisY2D, double maxP, double min = Double.MaxValue)
         {
             if (axisY2D.WholeRange == null)
             {

@@ -370,7 +370,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
 			if (BillingData != null && BillingData.ResolutionObject != null && BillingData.ResolutionObject.CompareTo)
 			{
-				var comparedLocalTimestamps = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.Date, ignoreMilliseconds: true);
+				var comparedLocalTimestamps = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.Date);
 				column = new GridColumn();
 				column.MinWidth = 100;
 				column.FieldName = EnergyChartUtils.GetPropertyName(() => simpleRow.ComparedQuantity);
@@ -419,7 +419,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
 			if (BillingData != null && BillingData.ResolutionObject != null && BillingData.ResolutionObject.CompareTo)
 			{
-				var comparedLocalTimestamps = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.Date, ignoreMilliseconds: true);
+				var comparedLocalTimestamps = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.Date);
 				column = new GridColumn();
 				column.MinWidth = 150;
 				column.FieldName = EnergyChartUtils.GetPropertyName(() => simpleRow.ComparedTotal);

@@ -149,14 +149,14 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
             BaseMenuItemViewModel menuItemExportToWord = new BaseMenuItemViewModel(
                 TranslationManager.Instance.TranslateOrSetDefault(LanguageToken.Investigation_Chart_ToolsPanel_ExportChartToWord, "Export chart to Word"),
-                new DelegateCommand(() => { this._dataSource.ExportToWord(); })
+                new DelegateCommand(() => { this._dataSource.ExportChartData(this, ExportDataType.Word); })
                 );
 
             menuItemExportParent.Children.Add(menuItemExportToWord);
 
             BaseMenuItemViewModel menuItemExportToExcel = new BaseMenuItemViewModel(
                 TranslationManager.Instance.TranslateOrSetDefault(LanguageToken.Investigation_Chart_ToolsPanel_ExportChartToExcel, "Export chart to Excel"),
-                new DelegateCommand(() => { this._dataSource.ExportChartData(this); }));
+                new DelegateCommand(() => { this._dataSource.ExportChartData(this, ExportDataType.Excel); }));
 
             menuItemExportParent.Children.Add(menuItemExportToExcel);
 

@@ -17,6 +17,8 @@ using FENROBEX.Client.Infrastructers;
 using FENROBEX.Translator;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Data.Energy.DataSource;
+using SeriesData = FENROBEX.CommonUI.Data.SeriesData;
+using Units = FENROBEX.Data.Common.Units;
 
 namespace FENROBEX.Client.EnergyModule.Behaviors
 {

@@ -18,6 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using SeriesData = FENROBEX.CommonUI.Data.SeriesData;
 
 namespace FENROBEX.Client.EnergyModule.Behaviors
 {

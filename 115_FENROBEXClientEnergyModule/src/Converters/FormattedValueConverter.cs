@@ -26,11 +26,11 @@ namespace FENROBEX.Client.EnergyModule.Converters
                 }
                 else if (parameter.ToString() == "Demand")
                 {
-                    return NumericFormatUtils.Format(DemandAverageValue, EnumHelper.Description(Data.Common.Units.UnitsEnum.WATT), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
+                    return NumericFormatUtils.Format(DemandAverageValue, EnumHelper.Description(FENROBEX.Data.Common.Units.UnitsEnum.Watt), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
                 }
                 else if (parameter.ToString() == "Consumption")
                 {
-                    return NumericFormatUtils.Format(DemandAverageValue, EnumHelper.Description(Data.Common.Units.UnitsEnum.WATT_HOUR), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
+                    return NumericFormatUtils.Format(DemandAverageValue, EnumHelper.Description(FENROBEX.Data.Common.Units.UnitsEnum.STD_WATTHOURS), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
                 }
                 else
                 {

@@ -32,6 +32,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.EnergyModule.Services
 {
@@ -252,7 +253,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             }
             catch (Exception ex)
             {
-                UILoggerUtils.LogException(ex, showMessageBox: false);
+                UILoggerUtils.LogException(ex);
             }
             if (token.IsCancellationRequested)
             {
@@ -339,7 +340,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             }
 
 
-            if (nfp.Group == Group.ENERGY_ACTIVE_IMPORT)
+            if (nfp.Group == Group.ENERGYINACT)
             {
                 // The list is created on first use so that later periods of the same feeder are
                 // appended to it.
@@ -353,7 +354,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 return;
             }
 
-            if (nfp.Group == Group.ENERGY_REACTIVE_EXPORT)
+            if (nfp.Group == Group.ENERGYOUTREA)
             {
                 if (!er.ReactiveDemandMaxFromBillingDate.TryGetValue(key, out List<DemandBillingCostPerPeriod> value))
                 {
@@ -365,7 +366,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 return;
             }
 
-            if (nfp.Group == Group.ENERGY_APPARENT_TOTAL)
+            if (nfp.Group == Group.ENERGYAPP)
             {
                 if (!er.ApparentDemandMaxFromBillingDate.TryGetValue(key, out List<DemandBillingCostPerPeriod> value))
                 {
@@ -468,7 +469,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             }
             catch (Exception ex)
             {
-                UILoggerUtils.LogException(ex, showMessageBox: false);
+                UILoggerUtils.LogException(ex);
             }
         }
 
@@ -876,7 +877,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 foreach (var feeder in compFeedes)
                 {
                     feedersTous.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId,
-                        FENROBEXType.UINT4, feeder));
+                        FENROBEXType.UINT4, feeder, false));
                 }
 
                 var touperFeederRes = await _configurationService.GetComponentConfiguration(feedersTous,
@@ -901,7 +902,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 foreach (var feeder in compFeedes)
                 {
                     feedersTous.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId,
-                        FENROBEXType.UINT4, feeder));
+                        FENROBEXType.UINT4, feeder, false));
                 }
 
                 var touperFeederRes = await _configurationService.GetComponentConfiguration(feedersTous, s.GetServerCompositeKey(), compFeedes.Key);
@@ -929,7 +930,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 foreach (var feeder in compFeedes)
                 {
                     feedersTous.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId,
-                        FENROBEXType.UINT4, feeder));
+                        FENROBEXType.UINT4, feeder, false));
                 }
 
                 var touperFeederRes = await _configurationService.GetComponentConfiguration(feedersTous, s.GetServerCompositeKey(), compFeedes.Key);
@@ -961,7 +962,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             {
                 var compConfig = feederTou as NetworkFeederConfiguration;
 
-                if (!touperFeederRes.Response.TryGetConfigurationValue(feederTou, ref value))
+                if (!touperFeederRes.Response.TryGetConfigurationValue(feederTou, out value))
                 {
                     return false;
                 }
@@ -998,7 +999,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             {
                 var compConfig = feederTou as NetworkFeederConfiguration;
 
-                if (!touperFeederRes.Response.TryGetConfigurationValue(feederTou, ref value))
+                if (!touperFeederRes.Response.TryGetConfigurationValue(feederTou, out value))
                 {
                     continue;
                 }
@@ -1039,7 +1040,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             {
                 var compConfig = feederTou as NetworkFeederConfiguration;
 
-                if (!touperFeederRes.Response.TryGetConfigurationValue(feederTou, ref value))
+                if (!touperFeederRes.Response.TryGetConfigurationValue(feederTou, out value))
                 {
                     continue;
                 }
@@ -1136,16 +1137,16 @@ namespace FENROBEX.Client.EnergyModule.Services
             var responseList = new List<ConfigurationParameterBase>();
             foreach (var feeder in compFeedes)
             {
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyIn_ImportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyIn_ExportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyOut_ImportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyOut_ExportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyIn_ImportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyIn_ExportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyOut_ImportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyOut_ExportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultApparentPowerImportLimit, FENROBEXType.REAL8, feeder));
-                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultApparentPowerExportLimit, FENROBEXType.REAL8, feeder));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyIn_ImportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyIn_ExportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyOut_ImportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultActiveEnergyOut_ExportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyIn_ImportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyIn_ExportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyOut_ImportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultReactiveEnergyOut_ExportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultApparentPowerImportLimit, FENROBEXType.REAL8, feeder, false));
+                responseList.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.DefaultApparentPowerExportLimit, FENROBEXType.REAL8, feeder, false));
             }
             return responseList;
         }
@@ -1429,12 +1430,12 @@ namespace FENROBEX.Client.EnergyModule.Services
                             isValidMeasureParameter = true;
                             t = RTAggregationType.ReactiveEnergyIn;
                         }
-                        else if (std.Group ==Group.ENERGY_REACTIVE_IMPORT)
+                        else if (std.Group ==Group.ENERGYINREA)
                         {
                             isValidMeasureParameter = true;
                             t = RTAggregationType.ReactiveEnergyOut;
                         }
-                        else if (std.Group == Group.ENERGY_ACTIVE_EXPORT)
+                        else if (std.Group == Group.ENERGYOUTACT)
                         {
                             isValidMeasureParameter = true;
                             t = RTAggregationType.ActiveEnergyOut;
@@ -1777,7 +1778,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                             ListValuesContainer<string> values = null;
                             if (
                                 opResp.OperationConfigurationResult.TryGetConfigurationValue(
-                                    StandardConfigurationEnum.SupportedParametersByFeeder, ref values))
+                                    StandardConfigurationEnum.SupportedParametersByFeeder, out values))
                             {
                                 var measureParameters =GetFeederParametersFromContainer(values);
                                 foreach (var item in serverAndComps.Value)
@@ -2176,7 +2177,7 @@ namespace FENROBEX.Client.EnergyModule.Services
             }
             catch (Exception ex)
             {
-                UILoggerUtils.LogException(ex, showMessageBox: false);
+                UILoggerUtils.LogException(ex);
             }
 
             return new FENROBEXResultStatusPair<Dictionary<FeederIdObject, List<EnergyMeasurementParameterAndValues>>>(null,

@@ -87,7 +87,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
         /// Power-factor handling here is chosen by comparing the unit text with the power-factor
         /// description, not by an enum.
         /// </summary>
-        public static string FormatEnergyValue(double value2, string units)
+        public static string FormatEnergyValue(this double value2, string units)
         {
             units = units ?? string.Empty;
             if (units == UnitsEnum.Ratio_PF.Description())

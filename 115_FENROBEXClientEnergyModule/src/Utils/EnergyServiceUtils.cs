@@ -190,7 +190,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
         {
             // The time vector is assigned even when no parameter in the container is usable.
             data.ChartTimeVector = timeVector;
-            foreach (var paramVals in container)
+            foreach (MeasurementParameterAndValues paramVals in container)
             {
                 if (paramVals.Status == PQZStatus.Normal)
                 {
@@ -221,7 +221,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
         /// </summary>
         public static void ParseRawData(ref ConsumptionRawData data, Tuple<ServerCompositeKey, Guid> serverCompKey, MeasurementParameterAndValuesContainer container, List<PQZDateTime> timeVector)
         {
-            foreach (var paramVals in container)
+            foreach (MeasurementParameterAndValues paramVals in container)
             {
                 if (paramVals.Status == PQZStatus.Normal)
                 {
@@ -306,7 +306,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
         /// </summary>
         private static void ParsePFTotalRawData(ref ConsumptionRawData er, Tuple<ServerCompositeKey, Guid> serverKey, MeasurementParameterAndValuesContainer measurementContainer, List<PQZDateTime> dataTimeStamps)
         {
-            foreach (var paramVals in measurementContainer)
+            foreach (MeasurementParameterAndValues paramVals in measurementContainer)
             {
                 if (paramVals.Status == PQZStatus.Normal)
                 {
@@ -698,7 +698,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
         /// month-scale periods (plus PreviousYear and WeeksAgo52) use HourlyExt, year-scale periods
         /// use DailyInt, and anything else stays BillingCycle.
         /// </summary>
-        public static SyncInterval GetSyncIntervalByResolution(Resolution res, PQZDateTime? start, PQZDateTime? end)
+        public static SyncInterval GetSyncIntervalByResolution(this Resolution res, PQZDateTime? start, PQZDateTime? end)
         {
             SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.BillingCycle);
             switch (res)

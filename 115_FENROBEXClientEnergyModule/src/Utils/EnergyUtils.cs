@@ -29,7 +29,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 {
 	internal static class EnergyUtils
 	{
-		public static NetworkFeederMeasurementParameter CreateConsumptionParameter(SyncInterval interval, uint feeder, Group group = Group.Active)
+		public static NetworkFeederMeasurementParameter CreateConsumptionParameter(SyncInterval interval, uint feeder = 0, Group group = Group.Active)
 		{
 			return new NetworkFeederMeasurementParameter(
 				0U, 0U,
@@ -40,7 +40,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				CalculationBase.SecondarySide, QuantityEnum.Sum);
 		}
 
-		public static NetworkFeederMeasurementParameter CreateDemandParameter(SyncInterval interval, uint feeder, Group group = Group.ActiveDemand)
+		public static NetworkFeederMeasurementParameter CreateDemandParameter(SyncInterval interval, uint feeder = 0, Group group = Group.ActiveDemand)
 		{
 			return new NetworkFeederMeasurementParameter(
 				0U, 0U,
@@ -329,7 +329,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			return chartTimeVector.Count - 1;
 		}
 
-		internal static EnergyParameterType ConvertMeasurementGroupToEnergyParameterType(Group group)
+		internal static EnergyParameterType ConvertMeasurementGroupToEnergyParameterType(this Group group)
 		{
 			switch (group)
 			{
@@ -348,7 +348,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			}
 		}
 
-		internal static Group? ConvertEnergyParameterTypeToMeasurementGroup(EnergyParameterType? group)
+		internal static Group? ConvertEnergyParameterTypeToMeasurementGroup(this EnergyParameterType? group)
 		{
 			if (group == null)
 			{
@@ -1528,7 +1528,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			return intervalSynchronized;
 		}
 
-		internal static GroupingType ConvertToGroupingType(WidgetParameterArrangement arrangementType)
+		internal static GroupingType ConvertToGroupingType(this WidgetParameterArrangement arrangementType)
 		{
 			GroupingType groupingType = GroupingType.ByFeeders;
 			switch (arrangementType)

@@ -401,7 +401,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
             // Without valid billing for the selected feeders, only the first aggregation option is
             // usable, so the selection is forced back to it.
-            if (!EnergyUtils.CheckBillingOfSelectedFeedersAreOK(_rawDataSource))
+            if (!EnergyUtils.CheckBillingOfSelectedFeedersAreOK(_rawDataSource, null))
             {
                 _selectedAggregation = this.AggregateOptions[0];
             }
@@ -767,7 +767,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             List<SeriesBase> sdata = new List<SeriesBase>();
             try
             {
-                FENROBEXResultStatusPair<List<SeriesBase>> result = new FENROBEXResultStatusPair<List<SeriesBase>>(null);
+                FENROBEXResultStatusPair<List<SeriesBase>> result = new FENROBEXResultStatusPair<List<SeriesBase>>(null, PQZStatus.GENERAL_ERROR);
                 switch (aggregateType)
                 {
                     case AggregationType.PerTariff:
@@ -807,7 +807,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             List<SeriesBase> sdata = new List<SeriesBase>();
             try
             {
-                FENROBEXResultStatusPair<List<SeriesBase>> result = new FENROBEXResultStatusPair<List<SeriesBase>>(null);
+                FENROBEXResultStatusPair<List<SeriesBase>> result = new FENROBEXResultStatusPair<List<SeriesBase>>(null, PQZStatus.GENERAL_ERROR);
 
                 switch (aggregationType)
                 {

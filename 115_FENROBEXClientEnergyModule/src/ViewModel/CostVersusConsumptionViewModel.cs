@@ -115,7 +115,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         // retType null and the next line throws into the catch.
                         var retType = _energyCommunication.GetProxy()?.GetBilling(billingPeriodIDList)?.Result;
 
-                        List<EnergyBillingObject> bilData = retType.Response;
+                        List<EnergyBillingObject> bilData = retType.Value.Response;
                         Dictionary<TariffData, double> costs = new Dictionary<TariffData, double>();
                         Dictionary<TariffData, double> cons = new Dictionary<TariffData, double>();
                         if (bilData != null && bilData.Count > 0)

@@ -455,13 +455,13 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     break;
                 case WidgetType.Bars:
                     var widgetBar = wds as WidgetBarsData;
-                    var barSelParams = widgetBar.SelectedParameters.ToList();
+                    var barSelParams = widgetBar.SelectedParameters.ToList<SelectedParametersData>();
 
                     listRes = CreateMeasurementParameterBaseList(barSelParams, feeder.Item3);
                     break;
                 case WidgetType.Pie:
                     var widgetPie = wds as WidgetPieData;
-                    var pieSelParams = widgetPie.SelectedParameters.ToList();
+                    var pieSelParams = widgetPie.SelectedParameters.ToList<SelectedParametersData>();
 
                     listRes = CreateMeasurementParameterBaseList(pieSelParams, feeder.Item3);
                     break;
@@ -643,7 +643,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 }
 
 
-                await _energyCommunication.InitEnergyObject(serverURLWothComponents, null, timeRange, false);
+                await _energyCommunication.InitEnergyObject(serverURLWothComponents, null, timeRange, false, System.Threading.CancellationToken.None);
 
                 if (_resolution.CompareTo)
                 {
@@ -656,7 +656,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         Interval = EnergyIntervalEnum.FifteenMin
                     };
 
-                    await _energyCommunication.InitEnergyObject(serverURLWothComponents, null, timeRange, true);
+                    await _energyCommunication.InitEnergyObject(serverURLWothComponents, null, timeRange, true, System.Threading.CancellationToken.None);
                 }
             });
 

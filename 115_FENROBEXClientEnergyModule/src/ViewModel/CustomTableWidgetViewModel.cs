@@ -172,9 +172,9 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         /// Converts a series into export points, marking every point as a plain value. A null
         /// series gives an empty SeriesData.
         /// </summary>
-        private static SeriesData CreateCommonSeriesData(SeriesDateTime CurrentProjectSeries)
+        private static FENROBEX.CommonUI.Data.SeriesData CreateCommonSeriesData(SeriesDateTime CurrentProjectSeries)
         {
-            var result= new SeriesData();
+            var result= new FENROBEX.CommonUI.Data.SeriesData();
 
             if (  CurrentProjectSeries == null)
                 return result;

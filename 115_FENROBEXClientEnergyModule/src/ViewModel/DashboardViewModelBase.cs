@@ -341,7 +341,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             {
                 DashboardResolutionMenu = new ObservableCollection<BaseMenuItemViewModel>();
                 BaseMenuItemViewModel main, subDay, subWeek, subMonth, subYear, subCustom;
-                main = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Energy_SelectResolutionCaption", "Select resolution"));
+                main = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Energy_SelectResolutionCaption", "Select resolution"), null);
                 _mainResolutionMenu = main;
                 DashboardResolutionMenu.Add(main);
 

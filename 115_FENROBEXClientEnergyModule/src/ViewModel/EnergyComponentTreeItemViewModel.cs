@@ -71,7 +71,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             {
                 var feederInfo = new Dictionary<uint, Tuple<string, uint>>();
                 
-                XMLSystemElectricalMappingUtils.ReadFeedersNamesAndNetworks(sMap, ref feederInfo);
+                XMLSystemElectricalMappingUtils.ReadFeedersNamesAndNetworks(sMap, out feederInfo);
 
                 Children.Clear();
 

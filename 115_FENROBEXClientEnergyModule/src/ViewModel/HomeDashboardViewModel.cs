@@ -20,6 +20,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Client.EnergyModule.ViewModel
 {

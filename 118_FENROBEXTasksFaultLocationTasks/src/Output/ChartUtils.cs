@@ -9,15 +9,9 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.MinuteEvent.EventTypesEnums;
-using FENROBEX.Data.Sites;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.CommonReport;
-using FENROBEX.Data.Legacy;
-using FENROBEX.Data.UserFiles;
-using FENROBEX.Data.Measurements.MeasurementParameters;
 using TelroLor;
-using FENROBEX.Data.Diagrams;
 
 namespace FENROBEX.Tasks.FaultLocationTasks.Output
 {
@@ -442,7 +436,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
             }
             else
             {
-                step = FENROBEX.CommonUI.Utils.CommonChartUtils.CalculateStep(min, max);
+                step = FENROBEX.CommonUI.Utils.CommonChartUtils.CalculateStep(min, max, 8);
             }
 
             float firstPoint = FENROBEX.CommonUI.Utils.CommonChartUtils.FindFirstRoundedPoint(max, step);
@@ -467,7 +461,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
                 }
             }
 
-            numberOfDecimal = unitsEnum == UnitsEnum.PERCENTAGE ? FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
+            numberOfDecimal = unitsEnum == UnitsEnum.Percentage ? FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.PrecentageDecimalPlaces : FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
 
             // Spans under 1e-6 are treated as flat and skip stepping. Flat data gets a single
             // label at min only for UnitsEnum.NONE; other units get none.
@@ -486,7 +480,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
                     lab -= step;
                 }
             }
-            else if (unitsEnum == UnitsEnum.NONE)
+            else if (unitsEnum == UnitsEnum.STD_NONE)
             {
                 string text = Data.Common.NumericFormatUtils.Format(min, measurmentsUnitText, FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), numberOfDecimal);
 

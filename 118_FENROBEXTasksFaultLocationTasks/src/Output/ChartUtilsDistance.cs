@@ -124,7 +124,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
             chart.Legend.FillStyle.FillMode = FillMode.Solid;
 
             // resolve Axis Y min, max and step
-            FaultPositionCalculationResult resultObject = datacontainer.GetDistance();
+            double resultObject = datacontainer.GetDistance();
             // The range is fixed whatever the data holds, so every report shows the whole line
             // length.
             double axisYMaxValue = 100;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FENROBEX.Data.Sites;
 
 namespace FENROBEX.Tasks.FaultLocationTasks.Output
 {
@@ -10,6 +9,13 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
     [DevExpress.DataAccess.ObjectBinding.HighlightedClass]
     [System.ComponentModel.DisplayName("SectionsInput")]
     public class SectionsInputList : List<SectionInputDataObject>
+    {
+    }
+
+    /// <summary>
+    /// The rows of the multiple-faults subreport, one per detected fault.
+    /// </summary>
+    public class FaultsList : List<FaultDataObject>
     {
     }
 

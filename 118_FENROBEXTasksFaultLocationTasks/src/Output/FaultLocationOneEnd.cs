@@ -1,13 +1,10 @@
 using DevExpress.Utils;
 using DevExpress.XtraCharts;
 using DevExpress.XtraPrinting.Drawing;
-using FENROBEX.CommonReport.ChartSettings;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Configuration.MeasurementPoint;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Info;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.Measurements;
@@ -15,7 +12,6 @@ using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Tasks.ExportFaultLocationCommon.Data;
 using FENROBEX.Tasks.ExportFaultLocationCommon.Utils;
 using FENROBEX.Translator;
-using FENROBEX.Translator.Translation;
 using TelroLor;
 using System;
 using System.Collections.Generic;
@@ -432,7 +428,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
                 string format = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.ShortDateLongTime, true);
                 xrReportStartTimeValue.Text = localDateTime.ToString(format, 0);
 
-                this.xrLenghtValue.Text = NumericFormatUtils.Format((double)datacontainer.Line_Length, UnitsEnum.kM.Description(), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces);
+                this.xrLenghtValue.Text = NumericFormatUtils.Format((double)datacontainer.Line_Length, UnitsEnum.STD_KILOMETER.Description(), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces);
 
                 localDateTime = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(datacontainer.ReportEndTime);
                 xrReportEndTimeValue.Text = localDateTime.ToString(format, 0);
@@ -544,7 +540,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
             DevExpress.XtraReports.UI.XtraReport tmp = null;
             switch (datacontainer.LineImpedances.First().InputMethod)
             {
-                case FaultLocationInputMode.K_Z:
+                case FaultLocationInputMode.K_Z_Mode:
                     tmp = new InputLayout.K_ZInput(datacontainer.LineImpedances.First().Z1_Amplitude,
                                              datacontainer.LineImpedances.First().Z1_Angle,
                                              datacontainer.LineImpedances.First().K_Amplitude,
@@ -556,7 +552,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
                                                   datacontainer.LineImpedances.First().Z0_Amplitude,
                                                   datacontainer.LineImpedances.First().Z0_Angle);
                     break;
-                case FaultLocationInputMode.R_X:
+                case FaultLocationInputMode.R1_X1_R0_X0:
                     tmp = new InputLayout.Standard_input(datacontainer.LineImpedances.First().R1, datacontainer.LineImpedances.First().X1, datacontainer.LineImpedances.First().R0, datacontainer.LineImpedances.First().X0);
                     break;
             }

@@ -16,7 +16,6 @@ using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.SignalProcessing;
 using FENROBEX.Tasks.ExportFaultLocationCommon.Data;
 using FENROBEX.Tasks.FaultLocationTasks.Output.InputLayout;
 using FENROBEX.Translator;
@@ -510,7 +509,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
                 xrReportStartTimeValue.Text = startLocalTime.ToString(strTimeFormat);
 
 
-                xrLenghtValue.Text = NumericFormatUtils.Format(datacontainer.GetLineLength(),EnumHelper.Description(UnitsEnum.km), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces, null, false);
+                xrLenghtValue.Text = NumericFormatUtils.Format(datacontainer.GetLineLength(),EnumHelper.Description(UnitsEnum.STD_KILOMETER), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces, null, false);
 
 
                 var endLocalTime = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(datacontainer.ReportEndTime);
@@ -701,13 +700,13 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
             // without a source.
             switch (impedance.InputMethod)
             {
-                case FaultLocationInputMode.Z_K:
+                case FaultLocationInputMode.K_Z_Mode:
                     info = new K_ZInput(impedance.Z1_Amplitude, impedance.Z1_Angle, impedance.K_Amplitude, impedance.K_Angle);
                     break;
                 case FaultLocationInputMode.Z1_Z0:
                     info = new Z1_Z0_InputSubreport(impedance.Z1_Amplitude, impedance.Z1_Angle, impedance.Z0_Amplitude, impedance.Z0_Angle);
                     break;
-                case FaultLocationInputMode.Z1_Z0_Manual:
+                case FaultLocationInputMode.R1_X1_R0_X0:
                     info = new Standard_input(impedance.R1, impedance.X1, impedance.R0, impedance.X0);
                     break;
             }

@@ -1,8 +1,7 @@
 // Written from its callers (Program.Main shows it while the client starts and closes it when the main window
 // is shown; the original form is not in the sources): a borderless window with the application's caption,
-// run on a thread of its own so that it paints while the main thread loads.
+// painted once when shown.
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace FENROBEX.Client.Winform.UIElements
@@ -10,7 +9,6 @@ namespace FENROBEX.Client.Winform.UIElements
     public class frmSplashScreen : Form
     {
         private static frmSplashScreen _Instance;
-        private static Thread _Thread;
 
         public frmSplashScreen()
         {
@@ -32,25 +30,16 @@ namespace FENROBEX.Client.Winform.UIElements
         {
             if (_Instance != null) return;
 
-            _Thread = new Thread(() =>
-            {
-                _Instance = new frmSplashScreen();
-                Application.Run(_Instance);
-            });
-            _Thread.IsBackground = true;
-            _Thread.SetApartmentState(ApartmentState.STA);
-            _Thread.Start();
+            _Instance = new frmSplashScreen();
+            _Instance.Show();
+            _Instance.Refresh();
         }
 
         public static void CloseForm()
         {
-            frmSplashScreen frm = _Instance;
-            if (frm == null) return;
+            if (_Instance == null) return;
 
-            if (frm.IsHandleCreated)
-                frm.BeginInvoke(new MethodInvoker(frm.Close));
-            else
-                frm.HandleCreated += (s, e) => frm.BeginInvoke(new MethodInvoker(frm.Close));
+            _Instance.Close();
             _Instance = null;
         }
     }

@@ -47,7 +47,7 @@ namespace FENROBEX.Client.Winform.Utils
             _FullAccessPath = string.Empty;
             _Version = null;
             _DatabaseVersion = null;
-            _DataSourceType = DataSourceType.Undefined;
+            _DataSourceType = DataSourceType.Unknown;
             _Status = SolsaVel.SolsaVelStatus.Uninitialized;
             _IsStatusValid = false;
             _IsDataBeingRefreshed = false;
@@ -613,7 +613,7 @@ namespace FENROBEX.Client.Winform.Utils
         {
             //Create the GetParameterRequest with the params we want.
             RequestResponse.Common.GetParametersRequest<TCompParameter> GetParamsRequest = new
-                    RequestResponse.Common.GetParametersRequest<TCompParameter>();
+                    RequestResponse.Common.GetParametersRequest<TCompParameter>(Guid.Empty);
 
             foreach (TCompParameter p in ParamsList)
             {

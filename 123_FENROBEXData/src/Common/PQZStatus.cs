@@ -1226,7 +1226,16 @@ namespace FENROBEX.Data.Common
         NoBillingFoundInFeeder,
         Idle,
         Running,
-        NoBilling
+        NoBilling,
+        ObjectSuppressed,
+        ParameterDataEmpty,
+        NotDefined,
+        RawdataNotFoundPerIndex,
+        RecordIsOutOfRetention,
+        RawdataRangeTooLong,
+        DataRetrievalError,
+        ConfigurationParameterWasntFound,
+        NotSet
 
     };
 }

@@ -38,6 +38,7 @@ namespace FENROBEX.Data.RecordsContainer
         PUSH,
         ScatterChartAllEvents,
         MeterEvents,
-        BasicEvent
+        BasicEvent,
+        SupportedRetrivalWithEventCount
     }
 }

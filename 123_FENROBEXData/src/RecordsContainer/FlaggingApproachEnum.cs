@@ -25,6 +25,7 @@ namespace FENROBEX.Data.RecordsContainer
         ByUser,
         Current,
         Deprecated,
-        DataFlags
+        DataFlags,
+        HonorTimeStamp
     }
 }

@@ -908,7 +908,10 @@ namespace FENROBEX.Data.RecordsContainer
         Open_Investigation_From_Files,
         GET_COMP_SUPPORTED_PARAM_AND_VALUES,
         GET_COMP_REAL_TIME_INITIAL_DATA,
-        GetNetworkFeederEnergyParametersSupported
+        GetNetworkFeederEnergyParametersSupported,
+        GetAvailableCompliancesAndChapters,
+        ConfigValidation,
+        UpdateEventWithData
 
 
     }

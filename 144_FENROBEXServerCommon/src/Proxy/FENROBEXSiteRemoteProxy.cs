@@ -13,7 +13,7 @@ using FENROBEX.Server.Common.Security;
 
 namespace FENROBEX.Server.Common.Proxy
 {
-    public class FENROBEXSiteRemoteProxy : IPQSSite
+    public class FENROBEXSiteRemoteProxy : IPQSSite, IDisposable
     {
         String _PhysicalName;
         String _FullPath;

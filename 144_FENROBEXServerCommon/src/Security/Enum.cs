@@ -29,7 +29,10 @@ namespace FENROBEX.Server.Common.Security
   // Names the server and other parts use.
   NoSecurity,
   RemoteSecurityServer,
-  LocalSecurityServer};
+  LocalSecurityServer,
+  SRTP_SECURITY,
+  TRTP_SECURITY,
+  UNSECURED};
 
 	/// <summary>
 	/// Values cross the service boundary through the data contract serializer, so renaming a member

@@ -724,7 +724,8 @@ namespace FENROBEX.Server.Common.Server
     RemoteServerName = 329,
     DataBaseServer = 330,
     SECURITY_FENROBEX_PRIMARY = 331,
-    DESCRIPTION = 332
+    DESCRIPTION = 332,
+    ServerAlias = 333
   }
   #endregion
 }

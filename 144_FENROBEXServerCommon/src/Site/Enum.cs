@@ -127,7 +127,10 @@ namespace FENROBEX.Server.Common.Site
 		UpdateJobTrigger = 74,
 		SuspendJob = 75,
 		ModifyEffectiveOccurrence = 76,
-		ResumeJob = 77
+		ResumeJob = 77,
+		ModifyJobDetails = 78,
+		UpdateComponents = 79,
+		UpdateTrigger = 80
   }
   #endregion
 

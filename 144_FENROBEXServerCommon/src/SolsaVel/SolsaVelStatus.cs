@@ -105,6 +105,9 @@ namespace FENROBEX.Server.Common.SolsaVel
         Online = 33,
         Offline = 34,
         Obsolete = 35,
-        Newer = 36
+        Newer = 36,
+        Upgrade = 37,
+        Database = 38,
+        MissedHeartbeat = 39
     }
 }

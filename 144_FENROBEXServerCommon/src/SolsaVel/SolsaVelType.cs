@@ -36,6 +36,9 @@ namespace FENROBEX.Server.Common.SolsaVel
         FENROBEXEnvironment = 9,
         FENROBEXSun = 10,
         FENROBEXGeneva = 11,
-        FENROBEXUniverse = 12
+        FENROBEXUniverse = 12,
+        Generator = 13,
+        ClusterStructureManager = 14,
+        ClusterStructureDatabase = 15
     }
 }

@@ -89,7 +89,7 @@ namespace FENROBEX.Tasks.ExportIEEE519TaskUI.ViewModels
             // configuration contains one; otherwise the data source keeps its existing value.
             ConfigurationParameterAndValueContainer conf = PQZxmlReader.ReadConfigurationAndValueContainer(initialConf, null);
             string complianceCode = string.Empty;
-            if (conf.TryGetConfigurationValue<string>(StandardConfigurationEnum.PQNETzTaskConfigurationComplianceCode, ref complianceCode))
+            if (conf.TryGetConfigurationValue<string>(StandardConfigurationEnum.PQNETzTaskConfigurationComplianceCode, out complianceCode))
             {
                 _wizardDataSource.ComplianceCode = complianceCode;
             }
@@ -110,7 +110,7 @@ namespace FENROBEX.Tasks.ExportIEEE519TaskUI.ViewModels
             return new ComplianceParametersSelection
             {
                 ComplianceType = TASK_TYPE,
-                ComplianceParamSelectionMap = new Dictionary<string, bool>
+                ComplianceParamSelectionMap =
                 {
                     {ComplianceChapterEnum.General.ToString(), _wizardDataSource.CompliancePrmToClientReqMap[ComplianceChapterEnum.General]},
                     {ComplianceChapterEnum.RecondctedServiceCurrents.ToString(), _wizardDataSource.CompliancePrmToClientReqMap[ComplianceChapterEnum.RecondctedServiceCurrents]},

@@ -1402,7 +1402,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
                 resolutionValue = GridChartVM.Resolution.TimeIntervalInSec == TimeSpan.FromDays(7).TotalSeconds && GridChartVM.Resolution.SyncIntervalEnum != IntervalSynchronized.EventBase ? TranslationManager.Instance.TranslateOrSetDefault("Common_Measurements_IntervalSynchronized_7DAY", "7 days") : EnumHelper.Description(GridChartVM.Resolution.SyncIntervalEnum);
             }
 
-            BaseMenuItemViewModel changeResolutionMenuItem = new BaseMenuItemViewModel(string.Format("{0} ({1})", resolutiontitle, resolutionValue));
+            BaseMenuItemViewModel changeResolutionMenuItem = new BaseMenuItemViewModel(string.Format("{0} ({1})", resolutiontitle, resolutionValue), null);
 
             var resTypes = GetAvailableResolutions();
 

@@ -577,7 +577,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                     // Show fail message.
                     string title = TranslationManager.Instance.TranslateOrSetDefault("Investigation_ComponentsGroup_SaveComponentsgroupTitle", "Save Components group");
                     string message = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_FailedToSaveFile", "Failed to save file");
-                    MessageWindow msgWindow = new MessageWindow(title, message);
+                    MessageWindow msgWindow = new MessageWindow(title, message, MessageWindowButtonType.OK);
                     msgWindow.ShowDialog();
                 }
             }
@@ -614,7 +614,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                 // Show fail message invalid file path.
                 string title = TranslationManager.Instance.TranslateOrSetDefault("Investigation_ComponentsGroup_SaveComponentsgroupTitle", "Save Components group");
                 string message = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_InvalidFilePath", "Invalid file path");
-                MessageWindow msgWindow = new MessageWindow(title, message);
+                MessageWindow msgWindow = new MessageWindow(title, message, MessageWindowButtonType.OK);
                 msgWindow.ShowDialog();
             }
             catch (Exception)
@@ -622,7 +622,7 @@ namespace FENROBEX.Client.Investigation.Controllers
                 // Show fail message to load file.
                 string title = TranslationManager.Instance.TranslateOrSetDefault("Investigation_ComponentsGroup_SaveComponentsgroupTitle", "Save Components group");
                 string message = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_FailedToLoadFile", "Failed to load file");
-                MessageWindow msgWindow = new MessageWindow(title, message);
+                MessageWindow msgWindow = new MessageWindow(title, message, MessageWindowButtonType.OK);
                 msgWindow.ShowDialog();
             }
 
@@ -638,7 +638,7 @@ namespace FENROBEX.Client.Investigation.Controllers
         /// </summary>
         private void ShowOKMessage(string title,string message)
         {
-            MessageWindow messageWindow = new MessageWindow(title, message);
+            MessageWindow messageWindow = new MessageWindow(title, message, MessageWindowButtonType.OK);
             messageWindow.ShowDialog();
         }
 

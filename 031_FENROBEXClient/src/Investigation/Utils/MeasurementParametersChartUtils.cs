@@ -1378,7 +1378,7 @@ namespace FENROBEX.Client.Investigation.Utils
                             }
                             break;
                         case PhaseTypeEnum.Phase:
-                            if (pr.Group == Group.HARMONIC || pr.Group == Group.TODDFFT || pr.Group == Group.TODD)
+                            if (pr.Group == Group.HRMS || pr.Group == Group.TODDFFT || pr.Group == Group.TODD)
                             {
                                 // These harmonic-type phase parameters are moved to network 0 and
                                 // to the first feeder of that network, or to feeder 1 when no

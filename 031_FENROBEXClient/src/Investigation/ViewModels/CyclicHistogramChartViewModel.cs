@@ -598,7 +598,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
       if (ToolsPanelMenuItems == null)
       {
         ToolsPanelMenuItems = new ObservableCollection<BaseMenuItemViewModel>();
-        toolsMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ToolsMenuItemTitle", "Tools"));
+        toolsMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ToolsMenuItemTitle", "Tools"), null);
         ToolsPanelMenuItems.Add(toolsMenuItem);
       }
       else
@@ -665,7 +665,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
     private BaseMenuItemViewModel CreateExportMenuItem()
     {
-      var exportMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_Export", "Export"));
+      var exportMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_Export", "Export"), null);
 
       var copyChartToClipboardCommand = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_CopyChartToClipboard", "Copy chart to clipboard"), new DelegateCommand(this.CopyChartToClipboard));
       exportMenuItem.Children.Add(copyChartToClipboardCommand);

@@ -1097,7 +1097,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 string message = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Msg_FailedToCreateInvestigationView", "Failed to create Investigation View.");
                 message += " \n" + TranslationManager.Instance.TranslateOrSetDefault("Inf_ReferApplicationLogMessage", "For more information please refer application log.");
 
-                var window = new MessageWindow(title, message + " " + ex.Message);
+                var window = new MessageWindow(title, message + " " + ex.Message, MessageWindowButtonType.OK);
 
                 window.Show();
             }
@@ -1108,7 +1108,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 string message = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Msg_FailedToCreateInvestigationView", "Failed to create Investigation View.");
                 message += " \n" + TranslationManager.Instance.TranslateOrSetDefault("Inf_ReferApplicationLogMessage", "For more information please refer application log.");
 
-                var window = new MessageWindow(title, message);
+                var window = new MessageWindow(title, message, MessageWindowButtonType.OK);
 
                 window.Show();
             }

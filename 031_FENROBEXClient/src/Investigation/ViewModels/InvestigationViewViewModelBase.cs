@@ -680,7 +680,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         {
             List<BaseMenuItemViewModel> items = new List<BaseMenuItemViewModel>();
 
-            BaseMenuItemViewModel actions = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Common_ActionsCaption", "Actions"));
+            BaseMenuItemViewModel actions = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Common_ActionsCaption", "Actions"), null);
 
             BaseMenuItemViewModel addNewInvestigationViewChartMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_AddNewInvestigationChart_MenuTitle", "Add new chart"), AddNewInvestigationViewChartCommand);
             actions.Children.Add(addNewInvestigationViewChartMenuItem);
@@ -977,7 +977,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         protected BaseMenuItemViewModel CreateExportMenuItem()
         {
             string exportMenuitem = TranslationManager.Instance.TranslateOrSetDefault("Investigation_View_ActionsPanel_Export", "Export");
-            BaseMenuItemViewModel export = new BaseMenuItemViewModel(exportMenuitem);
+            BaseMenuItemViewModel export = new BaseMenuItemViewModel(exportMenuitem, null);
 
             if (_viewDataSource.ViewType != ViewDisplayType.Profile)
             {

@@ -111,7 +111,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 // A suppressed response leaves the chart as it is, with no status change and no
                 // update event, and Status remains Loading.
-                if (pair.ResponseStatus == Data.Common.PQZStatus.ObjectSuppressed)
+                if (pair.ResponseStatus == FENROBEX.Data.Common.PQZStatus.ObjectSuppressed)
                 {
                     return;
                 }
@@ -122,7 +122,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     LoadingDataMessage = string.Empty;
 
-                    if (pair.ResponseStatus != Data.Common.PQZStatus.Success)
+                    if (pair.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK)
                     {
                         StatusMessage = pair.ResponseStatus.Description();
                     }
@@ -141,7 +141,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // whole query as failed. The flag set here keeps a partial failure from being
                 // shown as "Getting chart data..." on the next update, so processing still goes on
                 // to show whatever data did arrive.
-                if(pair.Response.FirstOrDefault().Configuration != null && pair.Response.FirstOrDefault().Configuration.Count() > 0 && pair.Response.FirstOrDefault().Configuration.Count() > 0 && pair.Response.FirstOrDefault().Configuration.FirstOrDefault().Status != Data.Common.PQZStatus.Success)
+                if(pair.Response.FirstOrDefault().Configuration != null && pair.Response.FirstOrDefault().Configuration.Count() > 0 && pair.Response.FirstOrDefault().Configuration.Count() > 0 && pair.Response.FirstOrDefault().Configuration.FirstOrDefault().Status != FENROBEX.Data.Common.PQZStatus.OK)
                 {
                     LoadingDataMessage = string.Empty;
 
@@ -199,7 +199,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         protected override void UpdateStatusAndStatusMessage()
         {
             IEnumerable<MeasurementParameterDataSource> allActiveParameters = ParametersChartDataSource.GetAllParameterSeriesDataSourceList();
-            IEnumerable<MeasurementParameterDataSource> badParameters = allActiveParameters.Where(x => x.Status != Data.Common.PQZStatus.Success);
+            IEnumerable<MeasurementParameterDataSource> badParameters = allActiveParameters.Where(x => x.Status != FENROBEX.Data.Common.PQZStatus.OK);
             // Except compares by instance, so a parameter is "good" only when its Status is
             // Success. When every parameter is bad, the chart is marked Fail, and when only some
             // are bad it is marked PartialFail.

@@ -39,7 +39,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
             foreach (ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>> composite in data)
             {
-                if (composite.Status != Data.Common.PQZStatus.Success)
+                if (composite.Status != FENROBEX.Data.Common.PQZStatus.OK)
                 {
                     if (_chartDataSource.TryGetServerComponents(composite.Key, out compIDs))
                     {
@@ -104,18 +104,18 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
             if (measurementData.MeasurementContainer == null)
             {
-                paramDataSource.Status = Data.Common.PQZStatus.ParameterDataEmpty;
+                paramDataSource.Status = FENROBEX.Data.Common.PQZStatus.ParameterDataEmpty;
                 activeSeries.AssignData(null, null, false);
                 return;
             }
             MeasurementParameterAndValues measTuple;
             if (!measurementData.MeasurementContainer.TryGetValue(paramDataSource.Parameter, out measTuple))
             {
-                paramDataSource.Status = Data.Common.PQZStatus.ParameterDataEmpty;
+                paramDataSource.Status = FENROBEX.Data.Common.PQZStatus.ParameterDataEmpty;
                 activeSeries.AssignData(null, null, false);
                 return;
             }
-            if (measTuple.Status != Data.Common.PQZStatus.Success)
+            if (measTuple.Status != FENROBEX.Data.Common.PQZStatus.OK)
             {
                 paramDataSource.Status = measTuple.Status;
                 activeSeries.AssignData(null, null, false);
@@ -127,7 +127,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
             if (listVals == null || listVals.Count == 0)
             {
-                paramDataSource.Status = Data.Common.PQZStatus.DataNotAvailable;
+                paramDataSource.Status = FENROBEX.Data.Common.PQZStatus.DataNotAvailable;
                 activeSeries.AssignData(null, null, false);
                 return;
             }

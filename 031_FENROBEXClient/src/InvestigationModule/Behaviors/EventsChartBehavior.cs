@@ -1317,7 +1317,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         // Show message
         var dlg = new Infrastructers.View.Dialogs.MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Setup_ClientSettingsTreeItemType_InvestigationSettings", "Investigation Settings"),
-          TranslationManager.Instance.TranslateOrSetDefault("Setup_ClientSettings_InvestigationSettingsChanged", "Investigation settings are changed . The changes will take effect on creating new investigation"));
+          TranslationManager.Instance.TranslateOrSetDefault("Setup_ClientSettings_InvestigationSettingsChanged", "Investigation settings are changed . The changes will take effect on creating new investigation"), MessageWindowButtonType.OK);
         dlg.ShowDialog();
       }
     }

@@ -1716,7 +1716,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             BaseMenuItemViewModel mainMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault(
                 "Investigation_Chart_ToolsPanel_BringParameterToFrontMenuItemTitle",
-                "Bring parameter to front"));
+                "Bring parameter to front"), null);
             // Bringing to front is only useful with two or more series; with fewer it is shown
             // disabled.
             if (_paramSourceToSeries.Count < 2)
@@ -1753,7 +1753,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             BaseMenuItemViewModel mainMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault(
                 "Investigation_Chart_ToolsPanel_ChangeSeriesColorMenuItemTitle",
-                "Change color"));
+                "Change color"), null);
             foreach (MeasurementParameterDataSource paramDataSource in _paramSourceToSeries.Keys)
             {
                 BaseMenuItemViewModel currentMenuItem = new BaseMenuItemViewModel(

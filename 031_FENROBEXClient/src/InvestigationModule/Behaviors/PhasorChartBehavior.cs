@@ -986,7 +986,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             if (toolsMenu != null)
             {
                 ToolsPanelMenuItems = new ObservableCollection<BaseMenuItemViewModel>();
-                BaseMenuItemViewModel menuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ToolsMenuItemTitle", "Tools"));
+                BaseMenuItemViewModel menuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ToolsMenuItemTitle", "Tools"), null);
                 ToolsPanelMenuItems.Add(menuItem);
 
                 Binding binding = new Binding("ToolsPanelMenuItems");
@@ -1073,7 +1073,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         private BaseMenuItemViewModel CreateExportMenuItem()
         {
-            BaseMenuItemViewModel exportMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_Export", "Export"));
+            BaseMenuItemViewModel exportMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_Export", "Export"), null);
 
             BaseMenuItemViewModel copyMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_CopyChartToClipboard", "Copy chart to clipboard"), new DelegateCommand(CopyChartToClipboard));
             exportMenuItem.Children.Add(copyMenuItem);
@@ -1115,7 +1115,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         private BaseMenuItemViewModel CreateChangeDataSourceItemColorMenuItem()
         {
-            BaseMenuItemViewModel item = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ChangeSeriesColorMenuItemTitle", "Change color"));
+            BaseMenuItemViewModel item = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ChangeSeriesColorMenuItemTitle", "Change color"), null);
             foreach (MeasurementParameterDataSource paramDataSource in _paramSourceToSeries.Keys)
             {
                 BaseMenuItemViewModel dataSourceItem = new BaseMenuItemViewModel(CommonChartUtils.CreateParameterLegendName(_chartViewModel.ChartDataSource, paramDataSource), new DelegateCommand(() => { ChangeColor(paramDataSource); }));
@@ -1180,7 +1180,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         private BaseMenuItemViewModel CreateZeroOriginMenuItem()
         {
-            BaseMenuItemViewModel menuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_SetZeroOrigin", "Set zero origin"));
+            BaseMenuItemViewModel menuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_SetZeroOrigin", "Set zero origin"), null);
             foreach (ZeroOriginEnum item in EnumHelper.GetValues<ZeroOriginEnum>())
             {
                 BaseMenuItemViewModel subMenu = new BaseMenuItemViewModel(EnumHelper.Description(item), new DelegateCommand(() => { SetZeroOrigin(item); }));

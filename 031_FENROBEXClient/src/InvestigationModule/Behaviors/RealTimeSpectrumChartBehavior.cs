@@ -723,7 +723,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     continue;
 
                 int index = -1;
-                if (group == Group.Ih.ToString() || group == Group.Uh.ToString() ||
+                if (group == Group.IH.ToString() || group == Group.Uh.ToString() ||
                     group == Group.Ph.ToString())
                 {
                     // For the Ih, Uh and Ph groups the fundamental is not at index 1. It sits at

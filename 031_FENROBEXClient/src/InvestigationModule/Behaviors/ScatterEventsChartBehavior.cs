@@ -1014,7 +1014,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         private BaseMenuItemViewModel CreateChangeDataSourceItemColorMenuItem()
         {
-            BaseMenuItemViewModel changeColorMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ChangeSeriesColorMenuItemTitle", "Change color"));
+            BaseMenuItemViewModel changeColorMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ChangeSeriesColorMenuItemTitle", "Change color"), null);
 
             if (_componentSeriesToSeriesDataSource != null)
             {

@@ -1553,7 +1553,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         private BaseMenuItemViewModel CreateChangeDataSourceItemColorMenuItem()
         {
             string caption = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ChangeSeriesColorMenuItemTitle", "Change color");
-            BaseMenuItemViewModel res = new BaseMenuItemViewModel(caption);
+            BaseMenuItemViewModel res = new BaseMenuItemViewModel(caption, null);
             foreach (MeasurementParametersXYDataSource xyDataSource in ScatterParametersChartVM.ScatterParametersChartDataSource.XYDataSourceList)
             {
                 BaseMenuItemViewModel childItem = new BaseMenuItemViewModel(CommonInvestigationUtils.CreateScatterParameterLegendName(_chartViewModel.ChartDataSource, xyDataSource),
@@ -1673,7 +1673,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             string captionX = TranslationManager.Instance.TranslateOrSetDefault("Investigation_AxisSettings_AxisXCaption", "Axis X");
             string captionY = TranslationManager.Instance.TranslateOrSetDefault("Investigation_AxisSettings_AxisYCaption", "Axis Y");
 
-            BaseMenuItemViewModel item = new BaseMenuItemViewModel(caption);
+            BaseMenuItemViewModel item = new BaseMenuItemViewModel(caption, null);
             bool isAnalogPresent = false;
             foreach (string unitsCodeInList in _unitsToXAxisMap.Keys)
             {

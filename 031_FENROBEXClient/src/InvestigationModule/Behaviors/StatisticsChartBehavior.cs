@@ -1828,7 +1828,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         private BaseMenuItemViewModel CreateBringSereiesToFrontMenuItem()
         {
-            var bringToFrontMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_BringParameterToFrontMenuItemTitle", "Bring parameter to front"));
+            var bringToFrontMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_BringParameterToFrontMenuItemTitle", "Bring parameter to front"), null);
             if (_paramSourceToSeries.Count < 2)
             {
                 bringToFrontMenuItem.IsEnabled = false;
@@ -1870,7 +1870,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         private BaseMenuItemViewModel CreateChangeDataSourceItemColorMenuItem()
         {
-            var changeSeriesColorMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ChangeSeriesColorMenuItemTitle", "Change color"));
+            var changeSeriesColorMenuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_ChangeSeriesColorMenuItemTitle", "Change color"), null);
             foreach (var param in _paramSourceToSeries.Keys)
             {
                 var paramDataSource = param;

@@ -234,14 +234,14 @@ namespace FENROBEX.Tasks.NotificationTaskUI.ViewModels
                     this._wizardDataSource.TriggerType != FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.UnKnown)
                     triggerType = ConvertDataSourceTriggerTypeToAddOnTrigger(this._wizardDataSource.TriggerType);
                 else
-                    triggerType = TaskTriggerType.UnRecognized;
+                    triggerType = TaskTriggerType.None;
 
                 // Only a Done state reports the task ID; every other state, including errors, is
                 // reported as Canceled with an empty GUID.
                 if (this._wizardState == ExportDataWizardState.Done)
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(this._wizardDataSource.TaskID, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Done));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(this._wizardDataSource.TaskID, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Finished));
                 else
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Canceled));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, triggerType, FENROBEX.AddOn.TaskUI.AddOnView.WizardState.Cancel));
             }
         }
 
@@ -289,11 +289,11 @@ namespace FENROBEX.Tasks.NotificationTaskUI.ViewModels
                 case FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.EventBase:
                     return TaskTriggerType.EventBase;
                 case FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.Periodic:
-                    return TaskTriggerType.Periodic;
+                    return TaskTriggerType.Schedule;
                 case FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.PeriodicAndEvent:
-                    return TaskTriggerType.all;
+                    return TaskTriggerType.Schedule;
                 case FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.NotSupported:
-                    return TaskTriggerType.UnRecognized;
+                    return TaskTriggerType.None;
 
                 default:
                     // UnKnown and any other value land here.

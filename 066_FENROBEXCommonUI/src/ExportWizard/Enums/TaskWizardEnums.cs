@@ -90,6 +90,44 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
         /// setting configuration and the UI state will be the same as in "Failed" state.
         /// </summary>
         Empty,
+        // Names the server and other parts use.
+        ParseSuccessfully,
+        ParseSuccessfullyWithTaskIdAndEditDetails,
+        TaskIdMissing,
+        TaskIdWithoutConfiguration,
+        ParseFailed,
+        config_ok,
+        guid_ok,
+        defult_conf,
+        config_failed,
+        guid_failed,
+        CreateNew,
+        EditTask,
+        CreateAfterFailedParseEmptyConfiguration,
+        AddonConfigurationInvalidOrMissing,
+        TaskTypeInvalidOrMissing,
+        NewTaskWithSettings,
+        EditExistingTaskWithSettings,
+        NewTaskWithoutSettings,
+        EditExistingTaskWithoutSettings,
+        InvalidParameter,
+        Success,
+        WizardRunningInEditMode,
+        ConfigurationFoundInvalid,
+        EmptyOrMissingConfigurations,
+        Error_WhileParsingConfigurations,
+        NULL_CONFIGURATION,
+        INVALID_CONFIGURATION,
+        CONFIGURATION_MISSING,
+        RunningWithArgumentsForAddNewTask,
+        RunningWithArgumentsForEditTask,
+        RunningWithNoArgumentsForAddNewTask,
+        ConfigurationIsMissingForFinding,
+        ConfigurationIsMissingForNew,
+        OK,
+        OK_AND_RUNNING_IN_EDIT,
+        MISPRINTED,
+        INCOMPLETE,
     }
 
     /// <summary>
@@ -149,6 +187,10 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
       ISO8601UTC = 1,    
       [LocalizedDescriptionAttribute("Common_Wizard_TimeFormats_ISO8601Local", "ISO8601 Local")] // in local format
       ISO8601Local = 2,     
+      // Names the server and other parts use.
+      FENROBEXStandard = 3,
+      ISO8601Local_time = 4,
+      ISO8601Without_Local_Time = 5,
     }
 
     /// <summary>
@@ -199,6 +241,39 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Common_Wizard_TaskType_Continuous", "Continuous Run")]
         Continuous = 4,
+        // Names the server and other parts use.
+        PeriodicAndEvents = 5,
+        DontExport = 6,
+        PeriodicOnly = 7,
+        EventsOnly = 8,
+        NotSupported = 9,
+        UnKnown = 10,
+        Periodic = 11,
+        PeriodicAndEvent = 12,
+        FileFeeder = 13,
+        NotDefinedYet = 14,
+        ScheduleBase = 15,
+        NoTrigger = 16,
+        OnBinaryWrittenManual = 17,
+        OnManual = 18,
+        OnBinaryWrittenAuto = 19,
+        OnRequest = 20,
+        UIRequestManual = 21,
+        Event = 22,
+        EventBasedPeriodicData = 23,
+        INVALID_TRIGGER = 24,
+        DISPATCHER_MANUAL = 25,
+        DISPATCHER_AUTOMATIC = 26,
+        PQM_MANUAL = 27,
+        SCHEDULER_TASK = 28,
+        ImmediateTrigger = 29,
+        ZeroTrigger = 30,
+        GeneralEventsTrigger = 31,
+        ModbusEventsTrigger = 32,
+        Instance = 33,
+        Dependency = 34,
+        PeriodicAndOnAlarm = 35,
+        OnAlarm = 36,
     }
 
     public enum ValidationResultsEnum
@@ -208,7 +283,10 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
         /// </summary>
         None,
         Success,
-        Fail
+        Fail,
+        // Names the server and other parts use.
+        NotAnalyzed,
+        OK
     }
 
     /// <summary>

@@ -75,6 +75,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         {
         }
 
+        public override string ModuleName { get { return string.Empty; } }
+
         #endregion Inherited Implementaion
 
         #region Protected Properties
@@ -98,7 +100,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         protected abstract string LocalDefaultLanguageResourcePath { get; }
         protected abstract string TaskMessagesDirectoryPath { get; }
 
-        protected String gg = DEFAULT_LANGUAGE;
+        protected String _currentLanguage = DEFAULT_LANGUAGE;
         protected NotificationsWindowViewModel _notificationsWindow;
 
         protected Guid _newTaskID;
@@ -1029,8 +1031,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                     break;
             }
 
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, gg);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, gg);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, _currentLanguage);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, _currentLanguage);
 
             AddLocalizationSettingsConfigurations(addNewTaskConfigurationContainer);
             AddLocalizationSettingsConfigurations(addOnTaskConfigurationContainer);

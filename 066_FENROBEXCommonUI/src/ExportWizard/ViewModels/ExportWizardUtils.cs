@@ -29,7 +29,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
        public enum ReportType
         {
             CommonReport = 0,
-            FaultLocationReport=1
+            FaultLocationReport=1,
+            // Names the server and other parts use.
+            PQZip = 2
         }
 
 

@@ -45,6 +45,22 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard
         Message,
         ExtendWideface,
         Initializer,
-        Intro
+        Intro,
+        TaskSettings,
+        Event,
+        Intermediary,
+        NotNavigation,
+        Navigation,
+        InitialSettingsStep,
+        GeneralSettingsInput,
+        FirstStep,
+        Regular,
+        EventsSelection,
+        Normal,
+        Initial,
+        Standard,
+        Final,
+        Configuration,
+        EntryPage
     }
 }

@@ -32,6 +32,15 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard
         Center,
         Future,
         CurrentPage,
-        NextPage
+        NextPage,
+        Top,
+        Start,
+        End,
+        FirstPage,
+        NotFirstOrLastPage,
+        Quickwizard,
+        Normal,
+        OldPage,
+        LastPage
     }
 }

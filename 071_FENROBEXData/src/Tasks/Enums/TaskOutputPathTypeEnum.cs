@@ -18,6 +18,10 @@ namespace FENROBEX.Data.Tasks.Enums
         /// </summary>
         FTPPath,
         CUI,
-        TaskFolder
+        TaskFolder,
+        // Names the server and other parts use.
+        DefaultPQMDataPath,
+        CustomServerPath,
+        FTPServerPath
     }
 }

@@ -33,7 +33,8 @@ namespace FENROBEX.Data.Tasks.Enums
         OnInstrumentDataReceived,
         Calendar,
         SingleInstance,
-        ProfilerTriggered
+        ProfilerTriggered,
+        EventTrigger
     }
 
 }

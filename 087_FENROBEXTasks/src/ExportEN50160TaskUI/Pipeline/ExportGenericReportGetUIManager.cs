@@ -3,7 +3,6 @@ using System.AddIn;
 using System.AddIn.Pipeline;
 using FENROBEX.AddOn.TaskUI.AddOnView;
 using FENROBEX.CommonUI.ExportWizard.ViewModels;
-using FENROBEX.CommonUI.ExportWizard.Views.General;
 using FENROBEX.CommonUI.ExportWizard.Views.Pages;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports;
 using FENROBEX.CommonUI.ViewModels.Wizard;
-using FENROBEX.CommonUI.ExportWizard.DataModel;
 using FENROBEX.Data.Configurations;
 using System.IO;
 using FENROBEX.CommonUI.ExportWizard.ViewModels.Pages;
@@ -45,7 +44,7 @@ namespace FENROBEX.Tasks.ExportGenericTaskUI.ViewModels
       var pqzConfiguration = PQZxmlReader.ReadConfigurationAndValueContainer(initialConf, null);
       var complianceCode = string.Empty;
       if (pqzConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.ReportGenericComplianceCode,
-        ref complianceCode))
+        out complianceCode))
       {
         _wizardDataSource.ComplianceCode = complianceCode;
       }

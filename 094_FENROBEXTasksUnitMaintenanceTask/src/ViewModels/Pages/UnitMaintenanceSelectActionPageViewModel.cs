@@ -3,7 +3,6 @@ using System.IO;
 using System;
 using Microsoft.Practices.Prism.Commands;
 using FENROBEX.CommonUI.ViewModels.Wizard;
-using FENROBEX.CommonUI.Extensions;
 using FENROBEX.Tasks.UnitMaintenanceTaskUI.Controllers;
 using FENROBEX.Data.Component.Enum;
 using FENROBEX.Translator;

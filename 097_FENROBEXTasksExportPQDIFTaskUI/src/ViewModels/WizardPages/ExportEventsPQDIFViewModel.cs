@@ -3,8 +3,6 @@ using FENROBEX.CommonUI.ExportWizard.ViewModels.Pages;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
-using FENROBEX.Data.Tasks.ExportDataTask.ExportConfigurations;
-using FENROBEX.Data.Utils;
 using FENROBEX.Data;
 using System;
 using System.Collections.Generic;

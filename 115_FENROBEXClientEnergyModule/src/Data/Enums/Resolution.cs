@@ -81,6 +81,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
         CustomPeriod,
         // Names the server and other parts use.
         Minute,
-        Hour
+        Hour,
+        None
     }
 }

@@ -205,7 +205,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
             {
                 if (Groups.Count() == 0)
                 {
-                    var listTwo = new System.Collections.Generic.List<WidgetParameterArrangement> { WidgetParameterArrangement.Tariff, WidgetParameterArrangement.Shifts, WidgetParameterArrangement.Feeders }.GetValuesAndDescriptions().ToList();
+                    var listTwo = EnumHelper.GetValuesAndDescriptions(new System.Collections.Generic.List<WidgetParameterArrangement> { WidgetParameterArrangement.Tariff, WidgetParameterArrangement.Shifts, WidgetParameterArrangement.Feeders }).ToList();
                     Groups = new System.Collections.ObjectModel.ObservableCollection<ValueAndDescription>(listTwo);
                 }
             }

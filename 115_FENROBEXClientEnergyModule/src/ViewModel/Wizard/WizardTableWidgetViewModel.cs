@@ -80,8 +80,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
                             // The widget data and the visible list are updated together so both
                             // hold the same entries.
                             selectedParametesData.MeasurementParameter = new NetworkFeederMeasurementParameter( 0, 0, selectedfeederParam.FeederNumber, selectedfeederParam.Phase, selectedfeederParam.Group,
-                                                                                                                syncInterval: syncInterval, calculationBase: CalculationBase.AProbeMultipliedProbe,
-                                                                                                                quantityTypeVal: selectedfeederParam.Quantity );
+                                                                                                                syncInterval: syncInterval, calcBase: CalculationBase.AProbeMultipliedProbe,
+                                                                                                                quantity: selectedfeederParam.Quantity );
 
                             _widgetParamData.SelectedParameters.Add( selectedParametesData );
                             _selectedParamVM = new SelectedParameterViewModel( selectedParametesData, UnselectParameter );

@@ -96,8 +96,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
                         {
                             var syncInterval = _customDashboardDatasource.Resolution.SubResolution.GetSyncIntervalByResolution( _customDashboardDatasource.Resolution.CustomStart, _customDashboardDatasource.Resolution.CustomEnd );
                             selectedParametesData.MeasurementParameter = new NetworkFeederMeasurementParameter( 0, 0, selectedfeederParam.FeederNumber, selectedfeederParam.Phase, selectedfeederParam.Group,
-                                                                                                                syncInterval: syncInterval, calculationBase: CalculationBase.AProbeMultipliedProbe,
-                                                                                                                quantityTypeVal: selectedfeederParam.Quantity );
+                                                                                                                syncInterval: syncInterval, calcBase: CalculationBase.AProbeMultipliedProbe,
+                                                                                                                quantity: selectedfeederParam.Quantity );
 
                             _widgetParamData.SelectedParameters.Add( selectedParametesData );
                             _selectedParamVM = new SelectedParameterViewModel( selectedParametesData, UnselectParameter );

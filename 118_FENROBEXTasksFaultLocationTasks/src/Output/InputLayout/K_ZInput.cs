@@ -55,11 +55,11 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output.InputLayout
             xrZ1_Caption.Text = TranslationManager.Instance.TranslateOrSetDefault("FENROBEX.Tasks.FaultLocationTask_Report_Configuration_Z1_Caption","Z1:");
             xrK_Caption.Text = TranslationManager.Instance.TranslateOrSetDefault("FENROBEX.Tasks.FaultLocationTask_Report_Configuration_K_Caption","K:");
             xrZ1_Value.Text = NumericFormatUtils.Format(z1, "Ω", LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces);
-            xrZ1_Angle_Value.Text= NumericFormatUtils.Format(z1angle, EnumHelper.Description(UnitsEnum.Degrees), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces);
+            xrZ1_Angle_Value.Text= NumericFormatUtils.Format(z1angle, EnumHelper.Description(UnitsEnum.STD_DEGREES), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces);
             xrK_Value.Text = NumericFormatUtils.Format(z0, "Ω", LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces);
             // Only this angle is rounded to one decimal first, so 76.84 becomes 76.8 before the
             // user's decimal places are applied.
-            xrZAngleValue.Text = NumericFormatUtils.Format(Math.Round(z0angle, 1), EnumHelper.Description(UnitsEnum.Degrees), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces);
+            xrZAngleValue.Text = NumericFormatUtils.Format(Math.Round(z0angle, 1), EnumHelper.Description(UnitsEnum.STD_DEGREES), LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), decimalPlaces);
         }
         /// <summary> 
         /// Clean up any resources being used.

@@ -64,7 +64,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             this.ucMultiProgressServers1.Size = new System.Drawing.Size(547, 326);
             this.ucMultiProgressServers1.TabIndex = 0;
             this.ucMultiProgressServers1.Title = "Progress";
-            this.ucMultiProgressServers1.TotalResults = ((uint)(0u));
+            this.ucMultiProgressServers1.TotalResults = 0;
             // 
             // cmdClose
             // 

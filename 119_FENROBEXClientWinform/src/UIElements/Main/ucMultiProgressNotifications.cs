@@ -220,7 +220,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                         component = (string)(compo as SolsaVelServerRecord)[FENROBEX.Server.Common.Server.ServerParameter.ServerAlias];
                         if (String.IsNullOrEmpty(component)) component = compo.PhysicalName;
                     } else {
-                        component = (string)((compo as SolsaVelSiteRecord)[Site.SiteParameter.Name]);
+                        component = (string)((compo as SolsaVelSiteRecord)[FENROBEX.Server.Common.Site.SiteParameter.Gen_VirtualName]);
                         if (String.IsNullOrEmpty(component)) component = compo.PhysicalName;
                     }
                 }

@@ -62,7 +62,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         
         
         private SolsaVelServerRecord _Server = null;
-        private ucPQZIPViewer.Filter _PQZIPFilter = null;
+        private ucPQZIPViewer.Filter _PQZIPFilter;
         private Int32 _TotalResults = 0;
         private Boolean _IsAllSelected;
 

@@ -139,10 +139,10 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                             // picking a wrong item.
                             switch ((FTPAutoFileFetcher.DownloadMode)parameterPair.Value[0])
                             {
-                                case FTPAutoFileFetcher.DownloadMode.AllFiles:
+                                case FTPAutoFileFetcher.DownloadMode.All:
                                     this.cboFileDownloadMode.EditValue = "All";
                                     break;
-                                case FTPAutoFileFetcher.DownloadMode.OnlyPQZIPLite:
+                                case FTPAutoFileFetcher.DownloadMode.PQZipLiteOnly:
                                     this.cboFileDownloadMode.EditValue = "PQZipLiteOnly";
                                     break;
                                 default:

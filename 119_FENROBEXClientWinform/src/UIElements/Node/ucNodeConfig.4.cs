@@ -186,7 +186,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                                 changedParams.Add(NodeParameter.FileDownloadMode, FTPAutoFileFetcher.DownloadMode.All);
                                 break;
                             case "PQZipLiteOnly":
-                                changedParams.Add(NodeParameter.FileDownloadMode, FTPAutoFileFetcher.DownloadMode.PQZipLite);
+                                changedParams.Add(NodeParameter.FileDownloadMode, FTPAutoFileFetcher.DownloadMode.PQZipLiteOnly);
                                 break;
                             default:
                                 break;

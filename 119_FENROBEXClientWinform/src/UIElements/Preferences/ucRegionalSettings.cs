@@ -310,7 +310,7 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences
             string sLang = string.Empty;
             switch (lang)
             {
-                case Language.EnglishUS:
+                case Language.English:
                     sLang = "English (English US)";
                     break;
                 case Language.French:
@@ -325,16 +325,16 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences
                 case Language.Spanish:
                     sLang = "Español (Spanish)";
                     break;
-                case Language.SimplifiedChinese:
+                case Language.ChineseSimplified:
                     sLang = "正体字 (Simplified Chinese)";
                     break;
-                case Language.TraditionalChinese:
+                case Language.ChineseTraditional:
                     sLang = "正體字 (Traditional Chinese)";
                     break;
                 case Language.Swedish:
                     sLang = "Svenska (Swedish)";
                     break;
-                case Language.Polska:
+                case Language.Polish:
                     sLang = "polszczyzna (Polish)";
                     break;
                 case Language.Japanese:

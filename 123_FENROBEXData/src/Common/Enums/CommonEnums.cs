@@ -73,6 +73,12 @@ namespace FENROBEX.Data.Common.Enums
         [LocalizedDescription("Common_ExportWizard_AddTaskWizard_RunOnStartAndEndEvent", "Run on both")]
         Both,
         AllTriggers,
-        UseFirstEvent
+        UseFirstEvent,
+        // Names the server and other parts use.
+        Threshold,
+        WithoutStartEvent,
+        OnlyStartEvent,
+        All,
+        TripFlagAndValue
     }
 }

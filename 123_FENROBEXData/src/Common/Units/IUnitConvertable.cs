@@ -266,6 +266,9 @@ namespace FENROBEX.Data.Common.Units
         Ratio_PF = 96,
         PERCENT_IND = 97,
         kW_hrs = 98,
-        kW_demand = 99
+        kW_demand = 99,
+        PerWCase = 100,
+        EventsCount = 101,
+        RATE = 102
     }
 }

@@ -95,7 +95,9 @@ namespace FENROBEX.Data.Common.Values
         Inferred,
         Empty,
         Corrupted,
-        Value
+        Value,
+        DataExist,
+        UnknownDestorted
     }
 
     /// <summary>

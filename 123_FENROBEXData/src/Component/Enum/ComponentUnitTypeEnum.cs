@@ -590,6 +590,11 @@ namespace FENROBEX.Data.Component.Enum
         Channel_Voltage_SpecialVirtual,
         Channel_Voltage_MS,
         Current_Mode_Unspecified_Module_1Phase3Wire,
-        Current_Mode_Unspecified_Module_3Phase3Wire_and_1Phase2Wire
+        Current_Mode_Unspecified_Module_3Phase3Wire_and_1Phase2Wire,
+        ComponentUnitTypeANValem12,
+        PQSGPSClock,
+        PQSIII,
+        PQSIVn3,
+        PQSVI
     }
 }

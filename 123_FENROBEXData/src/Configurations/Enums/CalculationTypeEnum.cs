@@ -45,6 +45,7 @@ namespace FENROBEX.Data.Configurations.Enums
         Binary,
         CalculativeOnly,
         DbOnly,
-        NetworkFeeders
+        NetworkFeeders,
+        Rms
     }
 }

@@ -341,6 +341,19 @@ namespace FENROBEX.Data.Configurations.Enums
         MonthlyConsumptionThreshold,
         MonthlyConsumptionRatio,
         ComponentReaderCode,
-        IsRawDataRequired
+        IsRawDataRequired,
+        TASK_RUN_ONLY_ON_TRIGGERED_COMPONENTS,
+        CertificateFile,
+        CAFile,
+        Component4Trend,
+        Component4Trend2,
+        StartTime2Trend,
+        EndTime2Trend,
+        StartTime3Trend,
+        EndTime3Trend,
+        CONF_Export_Based_OnTemplate_XML_PAYLOAD,
+        CONF_ANGLE_MODE,
+        CONF_FLAGGING_APPROACH,
+        CONF_RUN_ON_EVENT_ONLY_ON_TRIGGERED_COMPONENT
     }
 }

@@ -218,7 +218,15 @@ namespace FENROBEX.Data.Configurations.Enums
         SingleFeeder,
         StringValueList,
         UInt8Extended,
-        Client
+        Client,
+        Log,
+        QBool,
+        QString,
+        UI1,
+        System,
+        FENROBEX_ENUM,
+        FLOATING_POINT,
+        String_Base64
 
 
     }

@@ -213,6 +213,7 @@ namespace FENROBEX.Data.Configurations.Enums
 		TLL,
 		SPLIT,
 		NOT_DEFINED,
-		_2ELEMENT_DELTA
+		_2ELEMENT_DELTA,
+		Isolated
 	}
 }

@@ -613,7 +613,8 @@ namespace FENROBEX.Data.Events.Enums
 		_MinLimit,
 		XAmount,
 		XAmountPerComp,
-		FromBeginning
+		FromBeginning,
+		Count
 	}
 
 	#endregion // LimitEnum

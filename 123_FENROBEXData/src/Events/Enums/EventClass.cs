@@ -2226,6 +2226,8 @@ namespace FENROBEX.Data.Events.Enums
         TransientRMS,
         TransientRMSEnd,
         MinMaxEvent,
-        MinMaxEventEnd
+        MinMaxEventEnd,
+        CurrentSwell,
+        CurrentDip
     }
 }

@@ -84,6 +84,10 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         Format5,
         ShortDateTime,
         MonthYearDate,
-        D_MM_YYYY_HH_MM_SS_OLD
+        D_MM_YYYY_HH_MM_SS_OLD,
+        OnlyDateWithOffset,
+        ShortDateLongTime,
+        ItaylianDateTime,
+        Normal
     }
 }

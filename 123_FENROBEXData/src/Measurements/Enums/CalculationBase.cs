@@ -395,5 +395,8 @@ public enum CalculationBase : ushort
     SecondarySide,
     PowerFactor,
     TotalKWh,
-    AProbeMultipliedProbe
+    AProbeMultipliedProbe,
+    InstantaneousData,
+    Base10Period,
+    Base1Period
 }

@@ -1694,6 +1694,20 @@ namespace FENROBEX.Data.Measurements.Enums
         ReactiveDemand,
         ActiveDemandExport,
         ReactiveDemandExport,
-        FeederMetering
+        FeederMetering,
+        Vk,
+        Ak,
+        Pk,
+        Uh,
+        Ph,
+        TODDFFT,
+        TODD,
+        EnergyActiveSum,
+        EnergyReactiveSum,
+        EnergyApparentSum,
+        QSUMPOWERFACTOR,
+        GENERAL_ORGANIZATION,
+        REAL_POWER,
+        Basic
     }
 }

@@ -339,6 +339,8 @@ namespace FENROBEX.Data.Measurements.Enums
         Minutes360,
         Days,
         until10Minutes,
-        M15
+        M15,
+        Sync10Periods,
+        Sync1Period
     }
 }

@@ -996,7 +996,13 @@ namespace FENROBEX.Data.Measurements.Enums
         BC_Mes,
         No_Phase_Mes,
         NotAvailable,
-        AvgPh
+        AvgPh,
+        LL_IA,
+        LL_IB,
+        LL_IC,
+        LL_VA,
+        LL_VB,
+        LL_VC
 
     }
 }

@@ -158,7 +158,6 @@ namespace FENROBEX.Data.Measurements.Enums
         Harmonics,
         Prm,
         Shrem,
-        QUANTITY_VALUE,
         MaxMin,
         avg,
         max,

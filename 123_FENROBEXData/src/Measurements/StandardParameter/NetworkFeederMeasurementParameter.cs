@@ -35,6 +35,15 @@ namespace FENROBEX.Data.Measurements.StandardParameter
             this._Phase = phase;
         }
 
+        /// <summary>
+        /// With the arithmetic average: the form the energy module (115) creates its feeder parameters in.
+        /// </summary>
+        public NetworkFeederMeasurementParameter(uint srcNumber, uint networkNumber, uint feederNumber, PhaseMeasurementEnum phase,
+            Group group, SyncInterval syncInterval, CalculationBase calcBase, QuantityEnum quantity)
+            : this(srcNumber, networkNumber, feederNumber, phase, group, syncInterval, calcBase, quantity, AvgCalculationType.Arithmetic)
+        {
+        }
+
         #endregion
 
         #region propeties

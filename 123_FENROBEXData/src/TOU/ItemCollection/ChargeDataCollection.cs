@@ -32,6 +32,14 @@ namespace FENROBEX.Data.TOU.ItemCollection
 		/// <summary>
 		/// Null when no charge has this ID.
 		/// </summary>
+		/// <summary>
+		/// Whether an equal charge (same name, ID and type) is in the collection.
+		/// </summary>
+		public bool IsExist(PlanChargeData data)
+		{
+			return this._chargeCollection.Contains(data);
+		}
+
 		public PlanChargeData GetChargeByID(int id)
 		{
 			return this._chargeCollection.FirstOrDefault(c => c != null && c.ID == id);

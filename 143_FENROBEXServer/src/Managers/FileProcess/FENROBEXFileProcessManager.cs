@@ -1308,10 +1308,10 @@ namespace FENROBEX.Server.Managers.FileProcess
                         // optional byte offset.
                         string configXml = PQZxmlWriter.WriteParameterAndValueContainer(configurations, false);
                         var status = converter.InitiateConverter(configXml, filesStream, out operationIdentifier);
-                        // Only RecordWasConverted from InitiateConverter starts the read loop. Any
+                        // Only Success from InitiateConverter starts the read loop. Any
                         // other code marks the file as failed and hands it to HandleFinishFile
                         // with Fail.
-                        if (status.StatusCode == ConverterRecordCode.RecordWasConverted)
+                        if (status.StatusCode == ConverterRecordCode.Success)
                         {
                             Stream binaryStream = new MemoryStream();
                             status = converter.GetNextRecord(operationIdentifier, ref binaryStream, out errors);
@@ -1325,11 +1325,11 @@ namespace FENROBEX.Server.Managers.FileProcess
                             {
                                 filePathAndAttempts.Status = FileProcessStatus.Failed;
                             }
-                            // The converter is polled until EndOfFile. A converter that never
-                            // returns EndOfFile keeps this loop running.
-                            while (status.StatusCode != ConverterRecordCode.EndOfFile)
+                            // The converter is polled until NoMoreRecords. A converter that never
+                            // returns NoMoreRecords keeps this loop running.
+                            while (status.StatusCode != ConverterRecordCode.NoMoreRecords)
                             {
-                                if (status.StatusCode == ConverterRecordCode.RecordWasConverted)
+                                if (status.StatusCode == ConverterRecordCode.Success)
                                 {
                                     // Per-file status rules: New becomes Success on the first good
                                     // record, and Failed becomes PartSuccess on a later good

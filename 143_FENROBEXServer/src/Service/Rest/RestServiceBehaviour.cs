@@ -88,6 +88,7 @@ namespace FENROBEX.Server.Service.Rest
         private OperationDescription _operation;
         private ServiceEndpoint _endpoint;
         const string CUSTOM_HEADER = "Access-Control-Allow-Origin";
+        private static readonly Type MonoRawMessage = typeof(WebHttpBehavior).Assembly.GetType("System.ServiceModel.Dispatcher.WebMessageFormatter+RawMessage");
         public TextFormatter(OperationDescription operation, ServiceEndpoint endpoint)
         {
             _operation = operation;
@@ -144,7 +145,11 @@ namespace FENROBEX.Server.Service.Rest
         {
             // Messages[1] is the reply message description, and its action names the outgoing
             // message.
-            Message toSend = Message.CreateMessage(messageVersion, _operation.Messages[1].Action, new TextBodyWriter(result));
+            // Mono's web encoder writes a Raw body only from its own stream message (it casts to
+            // WebMessageFormatter.RawMessage, which .NET doesn't have): the same UTF-8 bytes go in that one there.
+            Message toSend = MonoRawMessage != null
+                ? (Message)Activator.CreateInstance(MonoRawMessage, new MemoryStream(Encoding.UTF8.GetBytes(result.ToString())))
+                : Message.CreateMessage(messageVersion, _operation.Messages[1].Action, new TextBodyWriter(result));
 
             // Raw format makes the web encoder emit the Binary element's bytes as they are instead
             // of wrapping them in XML or JSON.

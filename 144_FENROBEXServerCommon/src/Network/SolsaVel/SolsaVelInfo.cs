@@ -22,7 +22,8 @@ namespace FENROBEX.Server.Common.Network.SolsaVel
             FENROBEXServer,
             FENROBEXSite,
             Configuration,
-            ComponentType_Server
+            ComponentType_Server,
+            Job
         }
         private Version _Version;
         private string _Url;

@@ -12,6 +12,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums {
         /// <summary>
         /// StartTime + EndTime
         /// </summary>
-        Period = 1
+        Period = 1,
+        // Names the server and other parts use.
+        TaskSettings = 2,
+        EventsRecordConfiguration = 3
     }
 }

@@ -6,6 +6,11 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums {
     {
         [FENROBEX.Translator.Utils.LocalizedDescription("Common_AddDataTaskWizard_TaskExportDataType_PQDIF", "PQDIF")] PQDIF,
         [FENROBEX.Translator.Utils.LocalizedDescription("Common_AddDataTaskWizard_TaskExportDataType_Excel", "Excel")] Excel,
-        [FENROBEX.Translator.Utils.LocalizedDescription("Common_AddDataTaskWizard_TaskExportDataType_CSV", "CSV")] CSV
+        [FENROBEX.Translator.Utils.LocalizedDescription("Common_AddDataTaskWizard_TaskExportDataType_CSV", "CSV")] CSV,
+        // Names the server and other parts use.
+        InSE_StoragePQDIFExport,
+        AbsoluteTime,
+        RelativeTime,
+        NumberOfSeconds
     }
 }

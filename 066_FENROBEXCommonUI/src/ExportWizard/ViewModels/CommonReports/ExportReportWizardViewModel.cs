@@ -703,7 +703,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             _wizardDataSource.StartEventSelectedValue = startEventSelectedValue;
 
             bool createComplianceSummary;
-            if (reportSettings.TryGetConfigurationValue<bool>(StandardConfigurationEnum.TASK_CREATE_COMPLIANCE_SUMMARY, out createComplianceSummary))
+            if (reportSettings.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_CREATE_COMPLIANCE_SUMMARY, out createComplianceSummary))
             {
                 _wizardDataSource.CreateComplianceSummary = createComplianceSummary;
             }
@@ -740,7 +740,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             LoadPrmSelectionToDataSource(complianceParametersSelection);
 
             double waitForDataInHours;
-            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.TASK_WAIT_FOR_DATA_HOURS, out waitForDataInHours) == false)
+            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, out waitForDataInHours) == false)
             {
                 return false;
 
@@ -1008,7 +1008,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
                 Pages.Add(pageViewModel);
             }
 
-            CreateNotificationsPage();
+            CreateNotificationsPage(false);
 
         }
 
@@ -1148,9 +1148,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
 
                 //Common task configurations;
                 WriteCommonConfigurations(taskCommonConfContainer, taskConfContainer, _taskType, _taskVersion, _wizardDataSource.SendMultipleEmails);
-                taskCommonConfContainer.AddParamWithValue(StandardConfigurationEnum.TASK_LANGUAGE, _currentLanguage);
+                taskCommonConfContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, _currentLanguage);
                 // The language is written into both containers.
-                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.TASK_LANGUAGE, _currentLanguage);
+                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, _currentLanguage);
 
 
                 byte exportDataRecordsType = (byte)_wizardDataSource.ExportDataOutputRecordsType;
@@ -1161,7 +1161,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
                 }
                 //Common tasks with extension configurations;
                 WriteTaskConfigurations(taskCommonConfContainer, _taskAddOnCode, _taskVersion); //Write configurations for task action manager
-                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.TASK_CREATE_COMPLIANCE_SUMMARY, _wizardDataSource.CreateComplianceSummary);
+                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CREATE_COMPLIANCE_SUMMARY, _wizardDataSource.CreateComplianceSummary);
                 taskConfContainer.AddParamWithValue(StandardConfigurationEnum.TASK_CREATE_COMPLIANCE_SUMMARY_PER_COMPONENT, (byte)_wizardDataSource.ComplianceSummaryFilePerComponent);
                 var orientationCustomConfiguration = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.QBool);
                 taskConfContainer.AddParamWithValue(orientationCustomConfiguration, _wizardDataSource.CreateComplianceSummaryInLandscape);
@@ -1197,7 +1197,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
                 // new task.
                 var taskStatus = await ExportWizardUtils.CreateUpdateTaskAsync(_isWizardRunningInEditMode, taskCommonConfContainer, _xmlRequest, _editedTaskID);
 
-                if (taskStatus == PQZStatus.NoError)
+                if (taskStatus == PQZStatus.OK)
                 {
                     VisualState = WizardVisualState.SuccessfulFinish;
                     if (_isWizardRunningInEditMode)

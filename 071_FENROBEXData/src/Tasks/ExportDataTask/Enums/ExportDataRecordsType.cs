@@ -20,7 +20,21 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
         RMSValues,
         // Names the server and other parts use.
         PeriodOnly,
-        ALL
+        ALL,
+        StatisticRecords,
+        EventRecords,
+        WaveformRecords,
+        AllRecordsMixed,
+        PeriodicRecordsOnly,
+        EventBaseRecordsOnly,
+        NotDefinedYet,
+        Periodic,
+        Events,
+        Invalid_Parameter,
+        EventsOnlyWithoutWaveform,
+        WaveformOnly,
+        SummaryStatistics200ms,
+        EventsRecords
 
     }
 }

@@ -219,7 +219,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             switch (syncEnum)
             {
                 case Measurements.Enums.IntervalSynchronized.IS2HOUR:
-                    quantity = QuantityEnum.QUANTITY_VALUE;
+                    quantity = QuantityEnum.NONE;
                     return Measurements.Enums.CalculationBase.B2HOUR;
 
                 // For ten-minute data the order of the checks matters: the group tests come first,
@@ -228,7 +228,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 case Measurements.Enums.IntervalSynchronized.IS10MIN:
                     if (group == Group.PQZIP_GROUP_WAVEFORMPOINT)
                     {
-                        quantity = QuantityEnum.QUANTITY_VALUE;
+                        quantity = QuantityEnum.NONE;
                         return Measurements.Enums.CalculationBase.B10MIN;
                     }
                     else if (group == Group.PQZIP_GROUP_WAVEFORMRMS)
@@ -238,7 +238,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         return Measurements.Enums.CalculationBase.B2HOUR;
                     }
                     else if (group == Group.PQZIP_GROUP_FLICKER &&
-                             quantity != QuantityEnum.QUANTITY_VALUE)
+                             quantity != QuantityEnum.NONE)
                     {
                         return Measurements.Enums.CalculationBase.B10SEC;
                     }
@@ -268,11 +268,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         }
                         else
                         {
-                            quantity = QuantityEnum.QUANTITY_VALUE;
+                            quantity = QuantityEnum.NONE;
                             return Measurements.Enums.CalculationBase.B10MIN;
                         }
                     }
-                    else if (quantity == QuantityEnum.QUANTITY_VALUE &&
+                    else if (quantity == QuantityEnum.NONE &&
                              group == Group.PQZIP_GROUP_HARMONICS)
                     {
                         quantity = QuantityEnum.QAVG;
@@ -280,24 +280,24 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     }
                     else
                     {
-                        quantity = QuantityEnum.QUANTITY_VALUE;
+                        quantity = QuantityEnum.NONE;
                         return Measurements.Enums.CalculationBase.B10MIN;
                     }
 
                 case Measurements.Enums.IntervalSynchronized.IS10SEC:
-                    quantity = QuantityEnum.QUANTITY_VALUE;
+                    quantity = QuantityEnum.NONE;
                     return Measurements.Enums.CalculationBase.B10SEC;
 
                 case Measurements.Enums.IntervalSynchronized.IS3SEC:
-                    quantity = QuantityEnum.QUANTITY_VALUE;
+                    quantity = QuantityEnum.NONE;
                     return Measurements.Enums.CalculationBase.B3SEC;
 
                 case Measurements.Enums.IntervalSynchronized.IS200MS:
-                    quantity = QuantityEnum.QUANTITY_VALUE;
+                    quantity = QuantityEnum.NONE;
                     return Measurements.Enums.CalculationBase.B200MS;
 
                 case Measurements.Enums.IntervalSynchronized.SYNC_INTERVAL_CONTINUOUS:
-                    quantity = QuantityEnum.QUANTITY_VALUE;
+                    quantity = QuantityEnum.NONE;
                     return Measurements.Enums.CalculationBase.BCYC;
 
                 // The daily, hourly, minute and custom intervals all reach this branch. Event,
@@ -407,7 +407,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             // maximum or average.
             if (!valueTypeID.HasValue)
             {
-                return QuantityEnum.QUANTITY_VALUE;
+                return QuantityEnum.NONE;
             }
 
             switch (valueTypeID.Value)
@@ -422,7 +422,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     return QuantityEnum.QAVG;
 
                 default:
-                    return QuantityEnum.QUANTITY_VALUE;
+                    return QuantityEnum.NONE;
             }
         }
 

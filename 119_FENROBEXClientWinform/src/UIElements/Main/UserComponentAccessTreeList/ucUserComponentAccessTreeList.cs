@@ -313,7 +313,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
                     }
                     else
                     {
-                        if (managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.OnLine)
+                        if (managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Online)
                         {
                             if (managerServer.IsLastConnectionSuccessful == true)
                             {
@@ -326,7 +326,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
                         }
                         else if(managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.MissedHeartbeat ||
                                 managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Starting ||
-                                managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.OffLine)
+                                managerServer.Status == FENROBEX.Server.Common.SolsaVel.SolsaVelStatus.Offline)
                         {
                             serverNameStr = LanguagePack.Instance.Translate("MAIN_ComponentsPhysicaTreeRemoteRoot") + " [" + managerServer.ServerURL + "]"; 
                         }

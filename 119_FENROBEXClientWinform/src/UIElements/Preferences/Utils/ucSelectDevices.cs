@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraGrid;
 
 namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
 {

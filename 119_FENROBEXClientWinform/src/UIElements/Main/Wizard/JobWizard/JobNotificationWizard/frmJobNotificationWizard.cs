@@ -746,7 +746,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobNotificati
                     // The effective scheduling details are written into JobData before it is sent,
                     // so the site receives the schedule chosen on page 2 together with the
                     // recipients.
-                    _NewJobRecord.Job.GetEffectiveSchedulingDetails(_NewJobRecord.Job.JobData);
+                    _NewJobRecord.Job.GetEffectiveSchedulingDetails((JobParametersBase)_NewJobRecord.Job.JobData);
 
                     parameters.Add("JobData", null);
                     parameters.Add("JobParameters", _NewJobRecord.Job.JobData);

@@ -28,6 +28,8 @@ namespace FENROBEX.Excel
         /// </summary>
         RTL = 0,
         LTR,
-        AUTO
+        AUTO,
+        // Names the server and other parts use.
+        Vertical
     }
 }

@@ -28,7 +28,7 @@ namespace UpdateApplicationModified
                 if (args.Count() > 0 && args[0].ToLower() == "version")
                 {
                     var promise = ((UpdateNumberAttribute) Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(UpdateNumberAttribute), false)[0]).Version();
-                    var text = Utils.ConvertUpdateVersionToString((UInt64)promise);
+                    var text = Utils.ConvertUpdateVersionToString(promise);
                     App.AttachConsole(ATTACH_PARENT_PROCESS);
                     Console.WriteLine(text);
                     // Shutdown does not return early, so the logging and parsing below still run

@@ -1134,7 +1134,7 @@ namespace UpdateApplicationModified
         {
             string fileName = Path.GetFileNameWithoutExtension(fileNamePath);
             var isInException = _exceptionFiles.Contains(fileName);
-            return true;
+            return isInException;
         }
 
         private bool MergeUnitConfigurations(Stream stream, string sourceFile, string readyForCopyFilePath)

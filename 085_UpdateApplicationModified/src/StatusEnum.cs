@@ -1,7 +1,5 @@
 using FENROBEX.Data;
 using FENROBEX.Data.Common;
-using FENROBEX.Data.Models;
-using FENROBEX.PQZ_XML;
 using System;
 using System.Windows.Forms;
 using UpdateApplicationModified.Data;

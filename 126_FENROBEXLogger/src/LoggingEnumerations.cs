@@ -48,6 +48,9 @@ namespace FENROBEX.Logger
         DebugOnly,
         Exception,
         CRITICAL,
+        CriticalError,
+        High,
+        Low,
     };
 
 
@@ -104,6 +107,8 @@ namespace FENROBEX.Logger
         SOLSAVEL,
         PQSSITE,
         Site,
-        Reports
+        Reports,
+        RuntimeException,
+        BusinessFlow
     }
 }

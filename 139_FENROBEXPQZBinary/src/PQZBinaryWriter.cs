@@ -2542,6 +2542,7 @@ namespace FENROBEX.PQZBinary
                     }
 
                     break;
+                case FENROBEXType.BOOL:
                 case FENROBEXType.Bool:
                     {
 

@@ -30,6 +30,11 @@ namespace FENROBEX.Server.DBScripts
             CreateDB(connectionString, dataSourceType, Resources.CreateDirectoryType.Site, version);
         }
 
+        public static void CreateServerDB(string connectionString, DataSourceType dataSourceType, Version version)
+        {
+            CreateDB(connectionString, dataSourceType, Resources.CreateDirectoryType.Server, version);
+        }
+
         public static void UpgradeNode(Version version, string connectionString, DataSourceType dataSourceType)
         {
             UpgradeDB(connectionString, dataSourceType, DatabaseType.NodeDB, version);
@@ -38,6 +43,11 @@ namespace FENROBEX.Server.DBScripts
         public static void UpgradeSite(Version version, string connectionString, DataSourceType dataSourceType)
         {
             UpgradeDB(connectionString, dataSourceType, DatabaseType.SiteDB, version);
+        }
+
+        public static void UpgradeServer(Version version, string connectionString, DataSourceType dataSourceType)
+        {
+            UpgradeDB(connectionString, dataSourceType, DatabaseType.ServerDB, version);
         }
 
         /// <summary>
@@ -163,7 +173,7 @@ namespace FENROBEX.Server.DBScripts
                         }
 
                         RunScript(dataAgent, step.CommonResourceName);
-                        RunScript(dataAgent, databaseType == DatabaseType.NodeDB ? step.NodeResourceName : step.SiteResourceName);
+                        RunScript(dataAgent, databaseType == DatabaseType.NodeDB ? step.NodeResourceName : databaseType == DatabaseType.ServerDB ? step.ServerResourceName : step.SiteResourceName);
 
                         foreach (IUpgradeItem codeStep in step.CodeUpgradeResource.Where(c => c.DBType == DatabaseType.CommonDB || c.DBType == databaseType))
                         {

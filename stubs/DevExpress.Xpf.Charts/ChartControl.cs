@@ -153,6 +153,15 @@ namespace DevExpress.Xpf.Charts
             encoder.Frames.Add(BitmapFrame.Create(bitmap));
             encoder.Save(stream);
         }
+
+        /// <summary>Writes the chart as it is shown to a PNG image file.</summary>
+        public void ExportToImage(string filePath)
+        {
+            using (var stream = File.Create(filePath))
+            {
+                ExportToImage(stream);
+            }
+        }
     }
 
     public class CrosshairOptions : ChartNonVisualElement

@@ -14,6 +14,7 @@ namespace DevExpress.Xpf.Core
     /// <summary>DevExpress' themed window: a plain WPF window here.</summary>
     public class DXWindow : Window
     {
+        public bool ShowTitle { get; set; }
     }
 
     /// <summary>A registered theme: its name and where its resources are.</summary>

@@ -668,8 +668,11 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>A list box with a DevExpress border and appearance; SortOrder sorts its items.</summary>
-    public class ListBoxControl : ListBox
+    public class ListBoxControl : ListBox, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         BorderStyles borderStyle;
         SortOrder sortOrder;
 
@@ -728,8 +731,14 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>A list of check boxes; each item is a CheckedListBoxItem with a value, a description and a check state.</summary>
-    public class CheckedListBoxControl : CheckedListBox
+    public class CheckedListBoxControl : CheckedListBox, ISupportInitialize
     {
+        /// <summary>Kept as set: the check boxes' own list selects one item at a time.</summary>
+        public new SelectionMode SelectionMode { get; set; }
+
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public CheckedListBoxControl()
         {
             Items = new CheckedListBoxItemCollection(this);

@@ -249,7 +249,13 @@ namespace DevExpress.XtraEditors
             AcceptsReturn = p.AcceptsReturn;
             ScrollBars = p.ScrollBars;
             WordWrap = p.WordWrap;
-            if (p.UseParentBackground && Parent != null && !p.Appearance.Options.UseBackColor) BackColor = Parent.BackColor;
+            if (p.UseParentBackground && Parent != null && !p.Appearance.Options.UseBackColor)
+            {
+                // A text box can't be transparent: the first opaque background up the parents is taken.
+                System.Drawing.Color c = Parent.BackColor;
+                for (Control a = Parent; c.A < 255 && a.Parent != null; a = a.Parent) c = a.Parent.BackColor;
+                if (c.A == 255) BackColor = c;
+            }
         }
 
         public override BaseEditViewInfo GetViewInfo() { return new MemoEditViewInfo(this); }

@@ -30,8 +30,11 @@ namespace DevExpress.XtraLayout
     using Padding = DevExpress.XtraLayout.Utils.Padding;
 
     /// <summary>An item of a layout: a rectangle of the layout, with an optional caption.</summary>
-    public class BaseLayoutItem : Component
+    public class BaseLayoutItem : Component, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public string Name { get; set; }
         public string Text { get; set; } = string.Empty;
         public bool TextVisible { get; set; } = true;

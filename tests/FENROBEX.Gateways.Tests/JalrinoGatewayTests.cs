@@ -18,9 +18,7 @@ namespace FENROBEX.Gateways.Tests
         private static readonly MeasurementParameterBase Voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1");
         private static readonly StandardConfiguration Nominal = new StandardConfiguration(StandardConfigurationEnum.VoltageNominal, FENROBEXType.REAL8);
 
-        // PQZ binary carries no BOOL value yet (139 PQZBinaryWriter writes FENROBEXType.Bool, not BOOL), and the gateway
-        // needs four BOOL settings; it passes with that case mended.
-        [Fact(Skip = "139 PQZBinaryWriter: BOOL values are written as no value")]
+        [Fact]
         public void JalrinoGatewayReadsTheDevicesRegisters()
         {
             // Function 4: without the addressing settings the connection takes 16-bit registers for it.
@@ -31,6 +29,8 @@ namespace FENROBEX.Gateways.Tests
             {
                 device.SetFloat(100, 231.5f);
                 device.SetFloat(200, 230f);
+                // TryCreateConnection hands these to the connection by position: the log user name is its time zone,
+                // the transaction id its register limit.
                 host.Set(StandardConfigurationEnum.NETWORK_SERVER_URI, FENROBEXType.STRING, "127.0.0.1");
                 host.Set(StandardConfigurationEnum.GATEWAY_COM_PORT, FENROBEXType.UINT4, (uint)device.Port);
                 host.Set(StandardConfigurationEnum.STD_GATEWAY_SLAVE_ID, FENROBEXType.INT4, 1);

@@ -1,6 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Numerics;
+using FENROBEX.AddOn.HostView.Tasks;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Tasks.Enums;
+using FENROBEX.Data.Triggers;
+using FENROBEX.Data.Triggers.Immediate;
 using FENROBEX.Tasks.ExportFaultLocationCommon.Algorithm;
 using FENROBEX.Tasks.ExportFaultLocationCommon.Data;
 using TelroLor;
@@ -11,7 +19,8 @@ namespace FENROBEX.Tasks.Tests
     /// <summary>
     /// The fault location algorithms (049) the Fault Location task (118, CreateFaultEngine) runs on a fault's phasors:
     /// a fault at 40% of a line (Z1 = 0.5 + 5j, Z0 = 1.5 + 15j ohm) through a 2 ohm fault resistance while load flowed,
-    /// the voltage at the measuring end being d·Z1·I + Rf·If. The distance is a share of the line.
+    /// the voltage at the measuring end being d·Z1·I + Rf·If. The distance is a share of the line. The task itself
+    /// (ReportFaultLocation) through the pipeline: a configuration without a method is reported as the code does.
     /// </summary>
     public class FaultLocationTests
     {
@@ -49,6 +58,25 @@ namespace FENROBEX.Tasks.Tests
             }
             Assert.Equal(Distance, distances[0], 6);
             Assert.NotEqual(Distance, distances[1], 2);
+        }
+
+        [Fact]
+        public void FaultLocationTaskWithoutAMethodWritesTheErrorReport()
+        {
+            var host = new TaskHost();
+            var configuration = new ConfigurationParameterAndValueContainer();
+            PQZDateTime start = new PQZDateTime(2024, 3, 1, 10, 0, 0);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, FENROBEXTriggerUtility.GetXMLString(
+                new FENROBEXImmediateTrigger(true, start.TicksTelroLor, start.TicksTelroLor, start.AddMinutes(1).TicksTelroLor)));
+            configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, Path.Combine(Path.GetTempPath(), "faults-" + Guid.NewGuid().ToString("N")));
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, "en-US");
+            ITask task = host.Create("ReportFaultLocation");
+
+            ITaskState state = host.Run(task, configuration);
+
+            Assert.Equal(new object[] { TaskStateCode.Error, "Input parsing:The method is not selected" }, new object[] { state.StateCode, state.Description });
+            Assert.StartsWith("%PDF", File.ReadAllText(task.GetOutput().Single().FullPath));
         }
 
         [Fact]

@@ -17,6 +17,10 @@ namespace FENROBEX.Client.Investigation
         public static readonly int EXPORT_GRID_HEIGHT_MARGIN = ((int)(15f * DEFAULT_DPI_RATIO));
 
         public const string MainModuleName = "InvestigationModule";
+        /// <summary>
+        /// Points asked for in raw mode by the energy chart's phasor layouts.
+        /// </summary>
+        public const int NUM_LOCAL_POINTS_48 = 48;
         public static string ToolBarItemImageName = @"settingsToolBarButton.png";
         public static string ToolbarDisplayName = "Investigation";
 

@@ -135,7 +135,7 @@ namespace FENROBEX.Client.Investigation {
             // the view model already holds is shown immediately.
             if (this._chartViewModel.ISNeedSendRequestForDataOnLoading)
             {
-                _chartViewModel.GetInvestigationViewChartData(true);
+                _chartViewModel.GetInvestigationViewChartData(true, true);
             }
             else
             {

@@ -1,7 +1,6 @@
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Enums;
-using FENROBEX.Client.Infrastructers.Enums.Processing;
 using FENROBEX.Client.SystemModule.Data;
 using FENROBEX.Client.SystemModule.Events;
 using FENROBEX.Client.SystemModule.Services;
@@ -13,19 +12,15 @@ using FENROBEX.Data.Common.AddOns;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Interfaces;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.TOU.Item;
-using FENROBEX.Data.TOU.Template;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows;
-using FENROBEX.Client.InfrastructureInterfaces;
 using FENROBEX.Data.Network.Certificate;
 using FENROBEX.Data.TOU;
-using FENROBEX.Data.TOU.Schedule;
 
 namespace FENROBEX.Client.SystemModule.Controllers
 {

@@ -30,7 +30,6 @@ using FENROBEX.Client.SystemModule.Views;
 using FENROBEX.Client.SystemModule.Views.Dialogs;
 using FENROBEX.Client.SystemModule.Views.Dialogs.TOU;
 using FENROBEX.CommonTask;
-using FENROBEX.CommonTask.Interface;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
@@ -47,7 +46,6 @@ using FENROBEX.Data.Permissions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.TOU.Item;
 using FENROBEX.Excel;
-using FENROBEX.PQZ_XML;
 using FENROBEX.Translator;
 using TelroLor;
 
@@ -282,7 +280,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                 // Per-item failures do not change the overall result: it is Cancelled if
                 // cancellation was requested, otherwise Success, even when some items returned
                 // errors.
-                PQZStatus fenrobexResult = (cancelToken.IsCancellationRequested) ? PQZStatus.Cancelled : PQZStatus.Success;
+                PQZStatus fenrobexResult = (cancelToken.IsCancellationRequested) ? PQZStatus.Cancelled : PQZStatus.OK;
                 // The refresh runs before the final callback, so the server view is reloaded on
                 // success or cancellation but not when an exception is caught below.
                 _dataService.InvokeServerRefresh(serverKey);
@@ -328,7 +326,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
 
                         PQZStatus status = _configurationService.SendOperation(serverKey, comp, deleteResults, OperationType.DeleteFilesAndFolders);
-                        if (status != PQZStatus.Success)
+                        if (status != PQZStatus.OK)
                         {
                             hasError = true;
                         }
@@ -348,7 +346,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
                 // Precedence is cancellation, then per-item error, then Success. For example,
                 // three items with one failure and no cancellation give WarningSomethingWrong.
-                PQZStatus fenrobexResult = PQZStatus.Success;
+                PQZStatus fenrobexResult = PQZStatus.OK;
                 if (cancelToken.IsCancellationRequested)
                 {
                     fenrobexResult = PQZStatus.Cancelled;
@@ -520,7 +518,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
                         PQZStatus status = _configurationService.SendOperation(serverKey, comp, updateResults, OperationType.ForceAllFilesRescanning);
 
-                        if (status != PQZStatus.Success)
+                        if (status != PQZStatus.OK)
                         {
                             hasError = true;
                         }
@@ -537,7 +535,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
                 }
 
-                PQZStatus fenrobexResult = PQZStatus.Success;
+                PQZStatus fenrobexResult = PQZStatus.OK;
                 if (cancelToken.IsCancellationRequested)
                 {
                     fenrobexResult = PQZStatus.Cancelled;
@@ -639,7 +637,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                 }
                 else
                 {
-                    MessageWindow messageWindow = new MessageWindow(title, (PQZStatus.ErrorInternalServer).ParseAndTranslatePQZStatus(),
+                    MessageWindow messageWindow = new MessageWindow(title, FENROBEX.Client.Infrastructers.Utils.IfrastructuresUtils.ParseAndTranslatePQZStatus(PQZStatus.ErrorInternalServer),
                                                                    MessageWindowButtonType.OK);
                     messageWindow.ShowDialog();
                 }
@@ -684,7 +682,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                     }
                 }
 
-                PQZStatus fenrobexResult = (cancelToken.IsCancellationRequested) ? PQZStatus.Cancelled : PQZStatus.Success;
+                PQZStatus fenrobexResult = (cancelToken.IsCancellationRequested) ? PQZStatus.Cancelled : PQZStatus.OK;
                 _dataService.InvokeServerRefresh(serverKey);
                 finalCallback(fenrobexResult, null);
             }
@@ -877,7 +875,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
             Tuple<PQZStatus, string> resultContainer = null;
 
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 resultContainer = new Tuple<PQZStatus, string>(result, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
             }
@@ -941,14 +939,14 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
                 var result = await UpdateEventConfiguration(sk, filePath);
 
-                if (result.Item1 != PQZStatus.Success)
+                if (result.Item1 != PQZStatus.OK)
                 {
                     message = result.Item2;
                 }
 
                 MessageWindow messageWindow = new MessageWindow(title, message, buttonType);
                 messageWindow.ShowDialog();
-                return result.Item1 == PQZStatus.Success;
+                return result.Item1 == PQZStatus.OK;
             }
 
             return false;
@@ -983,12 +981,12 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
                     // Event definitions are fetched again only after a successful update. The
                     // value returned by that fetch is not used here.
-                    if (result == PQZStatus.Success)
+                    if (result == PQZStatus.OK)
                     {
                         _service.GetServerEventDefinitions(serverKey);
                     }
 
-                    string response = result.ParseAndTranslatePQZStatus();
+                    string response = FENROBEX.Client.Infrastructers.Utils.IfrastructuresUtils.ParseAndTranslatePQZStatus(result);
 
                     resultContainer = new Tuple<PQZStatus, string>(result, response);
                 }
@@ -1069,7 +1067,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                     }
                 }
 
-                PQZStatus fenrobexResult = (cancelToken.IsCancellationRequested) ? PQZStatus.Cancelled : PQZStatus.Success;
+                PQZStatus fenrobexResult = (cancelToken.IsCancellationRequested) ? PQZStatus.Cancelled : PQZStatus.OK;
                 finalCallback(fenrobexResult, null);
             }
             catch (Exception ex)
@@ -1113,7 +1111,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
             Tuple<PQZStatus, string> resultContainer = null;
 
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 resultContainer = new Tuple<PQZStatus, string>(result, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
             }
@@ -1176,7 +1174,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                     message, buttonType, ((o, c, clb) =>
                     {
                         string response = string.Empty;
-                        PQZStatus result = PQZStatus.Success;
+                        PQZStatus result = PQZStatus.OK;
                         try
                         {
                             result = _configurationService.SaveConfigurationsOfComponentAsDefault(serverKey, component);
@@ -1198,7 +1196,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
                 // Any non-Success result, including a cancelled prompt, maps to SaveAndRestart.
                 // Callers therefore cannot tell a failure from a cancellation by this value.
-                if (messageWindow.Result!=PQZStatus.Success)
+                if (messageWindow.Result!=PQZStatus.OK)
                 {
                     return SaveConfigurationResultState.SaveAndRestart;
                 }
@@ -1247,7 +1245,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
             ConfigurationParameterAndValueContainer inputData = new ConfigurationParameterAndValueContainer();
             // The tag is identified by the parameter key. Its value is a placeholder of unknown
             // type.
-            inputData.Add(customTag, new NoValue(FENROBEXType.Unknown));
+            inputData.Add(customTag, new NoValue(FENROBEXType.UNKNOWN));
 
 
 
@@ -1256,7 +1254,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
             Tuple<PQZStatus, string> resultContainer = null;
 
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 resultContainer = new Tuple<PQZStatus, string>(result, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
             }
@@ -1294,7 +1292,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
         {
             // Success only means the wizard opened and closed without an exception. It does not
             // report whether an event was saved.
-            PQZStatus result = PQZStatus.Success;
+            PQZStatus result = PQZStatus.OK;
             try
             {
                 WizardDialog newEventWizard = new WizardDialog();
@@ -1362,7 +1360,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
             Tuple<PQZStatus, string> resultContainer = null;
 
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 resultContainer = new Tuple<PQZStatus, string>(result, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
             }
@@ -1408,7 +1406,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                                                                                               return await System.Threading.Tasks.Task.Run<PQZStatus>(() =>
                                                                                               {
 
-                                                                                                  PQZStatus result = PQZStatus.Success;
+                                                                                                  PQZStatus result = PQZStatus.OK;
 
 
                                                                                                   try
@@ -1565,7 +1563,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
             // Only an explicit Success counts as a logout. A cancelled prompt or a failed call
             // both return false.
-            if (userWindow.Result != PQZStatus.Success)
+            if (userWindow.Result != PQZStatus.OK)
             {
                 return false;
             }
@@ -1580,7 +1578,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
         public PQZStatus AddLineDiagram(ServerCompositeKey server)
         {
-            PQZStatus result = PQZStatus.Success;
+            PQZStatus result = PQZStatus.OK;
             try
             {
                 UploadImageViewModel uploadImageViewModel = new UploadImageViewModel(server, FileExtensionType.Xml);
@@ -1596,7 +1594,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
                 // The refresh event is published only after a successful upload, so open lists
                 // reload just then.
-                if (result == PQZStatus.Success)
+                if (result == PQZStatus.OK)
                 {
                     _eventAggregator.GetEvent<RefreshLineDiagramsListEvent>().Publish(new RefreshLineDiagramEventsArgs(server));
                 }
@@ -1611,7 +1609,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
         public PQZStatus DeleteLineDiagram(BaseNamedViewModel diagram, ServerCompositeKey serverKey)
         {
-            PQZStatus result = PQZStatus.Success;
+            PQZStatus result = PQZStatus.OK;
             try
             {
                 string message = string.Empty;
@@ -1653,7 +1651,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
                 result = deleteLineDiagram.Result;
 
-                if (result == PQZStatus.Success)
+                if (result == PQZStatus.OK)
                 {
                     _eventAggregator.GetEvent<RefreshLineDiagramsListEvent>().Publish(new RefreshLineDiagramEventsArgs(serverKey));
                 }
@@ -1673,7 +1671,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
             ServerCompositeKey serverKey = (ServerCompositeKey)dataCollection[1];
             var isImageMap = (bool)dataCollection[2];
 
-            PQZStatus result = PQZStatus.Success;
+            PQZStatus result = PQZStatus.OK;
 
             if (isImageMap)
             {
@@ -1689,7 +1687,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
             Tuple<PQZStatus, string> resultContainer = null;
 
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 resultContainer = new Tuple<PQZStatus, string>(result, TranslationManager.Instance.TranslateOrSetDefault("SystemModule_OperationSucceded", "Operation succeeded"));
             }
@@ -1748,7 +1746,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                                                                                               return await System.Threading.Tasks.Task.Run<PQZStatus>(() =>
                                                                                               {
 
-                                                                                                  PQZStatus result = PQZStatus.Success;
+                                                                                                  PQZStatus result = PQZStatus.OK;
 
                                                                                                   try
                                                                                                   {
@@ -2044,7 +2042,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
             Tuple<PQZStatus, string> resultContainer = null;
 
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 resultContainer = new Tuple<PQZStatus, string>(result, "Operation succeeded.");
             }

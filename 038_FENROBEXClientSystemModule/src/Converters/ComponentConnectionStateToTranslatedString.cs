@@ -17,7 +17,7 @@ namespace FENROBEX.Client.SystemModule.Converters
             {
                 switch ((FetchingDataStatusEnum)value)
                 {
-                    case FetchingDataStatusEnum.CONNECTED:
+                    case FetchingDataStatusEnum.Connected:
                         // The English text is used when the key has no translation.
                         return TranslationManager.Instance.TranslateOrSetDefault(
                             "SystemModule_Units_ComponentStatus_Connected",
@@ -33,7 +33,7 @@ namespace FENROBEX.Client.SystemModule.Converters
                             "SystemModule_Units_ComponentStatus_FailedToConnect",
                             "Failed to connect to device"
                         );
-                    case FetchingDataStatusEnum.NOT_CONNECTED:
+                    case FetchingDataStatusEnum.NotConnected:
                         return TranslationManager.Instance.TranslateOrSetDefault(
                             "SystemModule_Units_ComponentStatus_NotConnected",
                             "Not connected to device"

@@ -37,7 +37,7 @@ namespace FENROBEX.Client.SystemModule.Converters
                     case FileFetcherStatusEnum.Downloading:
                         strValue = TranslationManager.Instance.TranslateOrSetDefault("System_DownloadStatatus_Downloading", "Downloading");
                         break;
-                    case FileFetcherStatusEnum.FAIL_TO_CONNECT:
+                    case FileFetcherStatusEnum.FailToConnect:
                         strValue = TranslationManager.Instance.TranslateOrSetDefault("System_DownloadStatatus_FailToConnect", "Fail to connect");
                         break;
                     case FileFetcherStatusEnum.FetchingData:

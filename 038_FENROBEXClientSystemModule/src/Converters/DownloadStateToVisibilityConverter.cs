@@ -48,7 +48,7 @@ namespace FENROBEX.Client.SystemModule.Converters
                 case FileFetcherStatusEnum.Disable:
                 case FileFetcherStatusEnum.WaitForData:
                 case FileFetcherStatusEnum.Scanning:                
-                case FileFetcherStatusEnum.FAIL_TO_CONNECT:
+                case FileFetcherStatusEnum.FailToConnect:
                 case FileFetcherStatusEnum.FetchingData:
                 case FileFetcherStatusEnum.WaitForTimer:
                     return reverseCondition ? Visibility.Hidden : Visibility.Visible;

@@ -33,7 +33,7 @@ namespace FENROBEX.Client.SystemModule.Converters
                     // Stored times are UTC; they are shifted by the configured offset before
                     // formatting.
                     PQZDateTime newDate = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(pqzDateTime);
-                    return newDate.ToString(formatString, PQZDateTime.LocalZone);
+                    return newDate.ToString(formatString);
                 }
                 catch (Exception)
                 {

@@ -31,7 +31,7 @@ namespace FENROBEX.Client.SystemModule.Converters
                             IfrastructuresUtils.LoadImageFromApplicationBin(Path.Combine(DEFAULT_RESOURCE_PATH, VALID_ICON));
                     // Every kind of connection or credential failure shares the invalid icon.
                     case DeviceConnectionStatusEnum.BauDRateNotSupport:
-                    case DeviceConnectionStatusEnum.FAIL_TO_CONNECT:
+                    case DeviceConnectionStatusEnum.FailToConnect:
                     case DeviceConnectionStatusEnum.INVALID_MODEL:
                     case DeviceConnectionStatusEnum.INVALID_PASSWORD:
                     case DeviceConnectionStatusEnum.INVALID_USER:

@@ -13,7 +13,6 @@ using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Data.Models;
 
 namespace FENROBEX.Client.SystemModule.Data
 {
@@ -118,8 +117,8 @@ namespace FENROBEX.Client.SystemModule.Data
                     string name = values.GetConfigurationValue<string>(StandardConfigurationEnum.DATA_ACQUSITION_SERVICE_NAME);
                     double dataDwonSpeed = values.GetConfigurationValue<double>(StandardConfigurationEnum.DATA_DOWNLAOD_SPEED);
                     double dbSize = values.GetConfigurationValue<double>(StandardConfigurationEnum.DB_SIZE_IN_MBYTES);
-                    string ip = values.GetConfigurationValue<string>(StandardConfigurationEnum.DEVICE_IP);
-                    double dataDwonProgress = values.GetConfigurationValue<double>(StandardConfigurationEnum.DOWNLOAD_PROGRESS);
+                    string ip = values.GetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP);
+                    double dataDwonProgress = values.GetConfigurationValue<double>(StandardConfigurationEnum.STD_FILE_DOWNLOAD_PROGRESS);
                     float currentFileProgress = values.GetConfigurationValue<float>(StandardConfigurationEnum.FILE_PRECENTAGE);
                     bool fetcherOn = values.GetConfigurationValue<bool>(StandardConfigurationEnum.HD_PROCESS_RUNNING);
                     float historicalDataCalculationProgress = values.GetConfigurationValue<float>(StandardConfigurationEnum.HISTORICAL_DATA_CALC_PROGRESS);
@@ -135,7 +134,7 @@ namespace FENROBEX.Client.SystemModule.Data
                     // change detection.
                     values.TryGetConfigurationValue<string>(StandardConfigurationEnum.CURRENTLY_PROCCESSING_FILE, out processingFile);
                     string downloadedFile;
-                    values.TryGetConfigurationValue<string>(StandardConfigurationEnum.LAST_DOWNLOADED_FILE_NAME, out downloadedFile);
+                    values.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_LAST_DOWNLOADED_FILENAME, out downloadedFile);
                     CurrentlyProcessedFile = processingFile;
                     LasrDownloadedFileName = downloadedFile;
                     // The shared StatusesUtils mapping is used here, not the private
@@ -258,8 +257,8 @@ namespace FENROBEX.Client.SystemModule.Data
                     string name = values.GetConfigurationValue<string>(StandardConfigurationEnum.DATA_ACQUSITION_SERVICE_NAME);
                     double downloadSpeed = values.GetConfigurationValue<double>(StandardConfigurationEnum.DATA_DOWNLAOD_SPEED);
                     double dbSize = values.GetConfigurationValue<double>(StandardConfigurationEnum.DB_SIZE_IN_MBYTES);
-                    string ip = values.GetConfigurationValue<string>(StandardConfigurationEnum.DEVICE_IP);
-                    double downloadProgress = values.GetConfigurationValue<double>(StandardConfigurationEnum.DOWNLOAD_PROGRESS);
+                    string ip = values.GetConfigurationValue<string>(StandardConfigurationEnum.STD_DEVICE_IP);
+                    double downloadProgress = values.GetConfigurationValue<double>(StandardConfigurationEnum.STD_FILE_DOWNLOAD_PROGRESS);
                     float currentFileProgress = values.GetConfigurationValue<float>(StandardConfigurationEnum.FILE_PRECENTAGE);
                     bool fetcherOn = values.GetConfigurationValue<bool>(StandardConfigurationEnum.HD_PROCESS_RUNNING);
                     float historicalDataCalculationProgress = values.GetConfigurationValue<float>(StandardConfigurationEnum.HISTORICAL_DATA_CALC_PROGRESS);
@@ -272,7 +271,7 @@ namespace FENROBEX.Client.SystemModule.Data
                     string processingFile = string.Empty;
                     values.TryGetConfigurationValue<string>(StandardConfigurationEnum.CURRENTLY_PROCCESSING_FILE, out processingFile);
                     string downloadedFile;
-                    values.TryGetConfigurationValue<string>(StandardConfigurationEnum.LAST_DOWNLOADED_FILE_NAME, out downloadedFile);
+                    values.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_LAST_DOWNLOADED_FILENAME, out downloadedFile);
                     CurrentlyProcessedFile = processingFile;
                     LasrDownloadedFileName = downloadedFile;
                     DeviceConnectionStatusEnum deviceConnectionStatus = StatusesUtils.SetDeviceConnectionStatus(fetchingDataStatus, dStatus);
@@ -364,7 +363,7 @@ namespace FENROBEX.Client.SystemModule.Data
         {
             switch (fetchingDataStatus)
             {
-                case FetchingDataStatusEnum.NOT_CONNECTED:
+                case FetchingDataStatusEnum.NotConnected:
                     if (dStatus == FileFetcherStatusEnum.INVESTIGATION_NEEDED)
                         return DeviceConnectionStatusEnum.DISCONNECTED_RETRYING;
                     return DeviceConnectionStatusEnum.CONNECTED;
@@ -373,11 +372,11 @@ namespace FENROBEX.Client.SystemModule.Data
                     if (dStatus == FileFetcherStatusEnum.INVESTIGATION_NEEDED)
                         return DeviceConnectionStatusEnum.NOT_RUNNING_INVESTIGATE_NEEDED;
                     return DeviceConnectionStatusEnum.DISCONNECTED_RETRYING;
-                case FetchingDataStatusEnum.FETCHING:
+                case FetchingDataStatusEnum.Fetching:
                     switch (dStatus)
                     {
                         case FileFetcherStatusEnum.NONE:
-                            return DeviceConnectionStatusEnum.DISCONNECTED;
+                            return DeviceConnectionStatusEnum.Disconnected;
                         case FileFetcherStatusEnum.INITIALIZING:
                         case FileFetcherStatusEnum.REGULAR_ONLINE:
                         case FileFetcherStatusEnum.WAVEFORM_DOWNLOAD:
@@ -387,10 +386,10 @@ namespace FENROBEX.Client.SystemModule.Data
                         case FileFetcherStatusEnum.INVESTIGATION_NEEDED:
                             return DeviceConnectionStatusEnum.NOT_RUNNING_INVESTIGATE_NEEDED;
                         default:
-                            return DeviceConnectionStatusEnum.DISCONNECTED;
+                            return DeviceConnectionStatusEnum.Disconnected;
                     }
                 default:
-                    return DeviceConnectionStatusEnum.DISCONNECTED;
+                    return DeviceConnectionStatusEnum.Disconnected;
             }
         }
 
@@ -403,7 +402,7 @@ namespace FENROBEX.Client.SystemModule.Data
         public bool UpdateDetails(ComponentStatusModel status, ConfigurationParameterAndValueContainer values, bool isHistoricalDataCaluclationEnabled, bool isFileProcessEnabled)
         {
             string currentlyProcFile = values.GetConfigurationValue<string>(StandardConfigurationEnum.CURRENTLY_PROCCESSING_FILE);
-            string lastDownloadedFileName = values.GetConfigurationValue<string>(StandardConfigurationEnum.LAST_DOWNLOADED_FILE_NAME);
+            string lastDownloadedFileName = values.GetConfigurationValue<string>(StandardConfigurationEnum.STD_LAST_DOWNLOADED_FILENAME);
             int numberOfFilesToParse = values.GetConfigurationValue<int>(StandardConfigurationEnum.NUM_FILES_TO_BE_PROCESSED);
             double historicalDataCalculationProgress = values.GetConfigurationValue<double>(StandardConfigurationEnum.HISTORICAL_DATA_CALC_PROGRESS);
             PQZDateTime binaryStartTime = values.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.BINARY_START_TIME);

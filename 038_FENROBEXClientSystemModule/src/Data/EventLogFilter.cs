@@ -1,6 +1,5 @@
 using FENROBEX.Client.SystemModule.Enums;
 using FENROBEX.Data.Events.Enums;
-using FENROBEX.Data.Events.FilterCriteria;
 using TelroLor;
 using System.Collections.Generic;
 

@@ -43,7 +43,7 @@ namespace FENROBEX.Client.SystemModule.Events
             }
           
             byte eventOperation;
-            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.EVT_COMBINED_EVENTS_OPERATION, out eventOperation))
+            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_EV_AGG_LOGIC, out eventOperation))
             {
                 // Stored 1 gives Addition; any other value, including 0, gives Multiplication.
                 this.LogicBetweenEventsType = eventOperation == 1 ? LogicBetweenEventsEnum.Addition : LogicBetweenEventsEnum.Multiplication;
@@ -58,26 +58,26 @@ namespace FENROBEX.Client.SystemModule.Events
             }
 
             byte notEventIdA;
-            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.EVT_IS_NOT_EVENTA, out notEventIdA))
+            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_EV_AGG_NOTA, out notEventIdA))
             {
                 // Only exactly 1 counts as negated; for example, 2 gives false.
                 this.IsNotEventIdA = notEventIdA == 1 ? true : false;
             }
 
             byte notEventIdB;
-            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.EVT_IS_NOT_EVENTB, out notEventIdB))
+            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_EV_AGG_NOTB, out notEventIdB))
             {
                 this.IsNotEventIdB = notEventIdB == 1 ? true : false;
             }
 
             byte notEventIdC;
-            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.EVT_IS_NOT_EVENTC, out notEventIdC))
+            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_EV_AGG_NOTC, out notEventIdC))
             {
                 this.IsNotEventIdC = notEventIdC == 1 ? true : false;
             }
 
             byte notEventIdD;
-            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.EVT_IS_NOT_EVENTD, out notEventIdD))
+            if (eventConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_EV_AGG_NOTD, out notEventIdD))
             {
                 this.IsNotEventIdD = notEventIdD == 1 ? true : false;
             }
@@ -85,25 +85,25 @@ namespace FENROBEX.Client.SystemModule.Events
             // The initial 0 is overwritten by the out parameter, so EventIdA changes only when the
             // key is present.
             uint eventIdA = 0;
-            if (eventConfigurations.TryGetConfigurationValue<uint>(StandardConfigurationEnum.EVT_COMBINED_EVENTA_ID, out eventIdA))
+            if (eventConfigurations.TryGetConfigurationValue<uint>(StandardConfigurationEnum.STD_EV_AGG_EVA, out eventIdA))
             {
                 this.EventIdA = eventIdA;
             }
 
             uint eventIdB = 0;
-            if (eventConfigurations.TryGetConfigurationValue<uint>(StandardConfigurationEnum.EVT_COMBINED_EVENTB_ID, out eventIdB))
+            if (eventConfigurations.TryGetConfigurationValue<uint>(StandardConfigurationEnum.STD_EV_AGG_EVB, out eventIdB))
             {
                 this.EventIdB = eventIdB;
             }
 
             uint eventIdC = 0;
-            if (eventConfigurations.TryGetConfigurationValue<uint>(StandardConfigurationEnum.EVT_COMBINED_EVENTC_ID, out eventIdC))
+            if (eventConfigurations.TryGetConfigurationValue<uint>(StandardConfigurationEnum.STD_EV_AGG_EVC, out eventIdC))
             {
                 this.EventIdC = eventIdC;
             }
 
             uint eventIdD = 0;
-            if (eventConfigurations.TryGetConfigurationValue<uint>(StandardConfigurationEnum.EVT_COMBINED_EVENTD_ID, out eventIdD))
+            if (eventConfigurations.TryGetConfigurationValue<uint>(StandardConfigurationEnum.STD_EV_AGG_EVD, out eventIdD))
             {
                 this.EventIdD = eventIdD;
             }

@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Events;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.ViewModules;
 
 namespace FENROBEX.Client.SystemModule.Events
 {

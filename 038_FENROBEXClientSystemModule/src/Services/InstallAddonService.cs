@@ -1,11 +1,6 @@
-using FENROBEX.Client.Infrastructers.Client.Participants.Requests;
-using FENROBEX.Client.Infrastructers.Client.Participants.Responses.Containers;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Data.Containers;
-using FENROBEX.Client.Infrastructers.Participants.Containers;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.SystemModule.Enums;
-using FENROBEX.Client.SystemModule.ViewModules.DevicesGroups.Resources;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Compression;
@@ -62,7 +57,7 @@ namespace FENROBEX.Client.SystemModule.Services
             try
             {
 
-                UILoggerUtils.Log("Start read addon");
+                UILoggerUtils.Log("Start read addon", LogLevel.Info);
                 using (FileStream fs = new FileStream(addonFilePath, FileMode.Open, FileAccess.Read))
                 {
                     // The MD5 hash covers the whole file, is sent with every chunk, and reads the
@@ -74,7 +69,7 @@ namespace FENROBEX.Client.SystemModule.Services
                     System.IO.FileInfo fileinfo = new FileInfo(addonFilePath);
                     while (fs.Length > fs.Position)
                     {
-                        UILoggerUtils.Log("Read file length " + fs.Length + " position " + fs.Position);
+                        UILoggerUtils.Log("Read file length " + fs.Length + " position " + fs.Position, LogLevel.Info);
                         // The last read returns fewer bytes, so the buffer is trimmed to that
                         // length and only real data is compressed and sent.
                         int len = fs.Read(buffer, 0, (int)FILE_CHUNK_SIZE);
@@ -93,11 +88,11 @@ namespace FENROBEX.Client.SystemModule.Services
                         // InstallingAddon because the server installs after receiving it.
                         if (fs.Length == fs.Position)
                         {
-                            progressCallback(InstallAddonStage.InstallingAddon, PQZStatus.Success, ((double)(fs.Position)) / ((double)(fs.Length)) * 100);
+                            progressCallback(InstallAddonStage.InstallingAddon, PQZStatus.OK, ((double)(fs.Position)) / ((double)(fs.Length)) * 100);
                         }
                         else
                         {
-                            progressCallback(InstallAddonStage.UploadingSetupFile, PQZStatus.Success, ((double)(fs.Position)) / ((double)(fs.Length)) * 100);
+                            progressCallback(InstallAddonStage.UploadingSetupFile, PQZStatus.OK, ((double)(fs.Position)) / ((double)(fs.Length)) * 100);
                         }
 
 
@@ -108,15 +103,15 @@ namespace FENROBEX.Client.SystemModule.Services
 
                         // A transport failure, error record, or failed operation status stops the
                         // upload; later chunks are not sent.
-                        if (responseStatusPair.ResponseStatus != PQZStatus.Success)
+                        if (responseStatusPair.ResponseStatus != PQZStatus.OK)
                         {
-                            UILoggerUtils.Log(responseStatusPair.ResponseStatus.ToString());
+                            UILoggerUtils.Log(responseStatusPair.ResponseStatus.ToString(), LogLevel.Error);
                             progressCallback(InstallAddonStage.InstallFailed, responseStatusPair.ResponseStatus, 0);
                             break;
                         }
 
 
-                        var record = responseStatusPair.Response.GetRecord();
+                        var record = responseStatusPair.Response.GetRecord(0);
                         if (record is ErrorRecord)
                         {
                             var er = record as ErrorRecord;
@@ -127,7 +122,7 @@ namespace FENROBEX.Client.SystemModule.Services
                         if (record is OperationResponseRecord)
                         {
                             var op = record as OperationResponseRecord;
-                            if (op.Status != PQZStatus.Success)
+                            if (op.Status != PQZStatus.OK)
                             {
                                 progressCallback(InstallAddonStage.InstallFailed, op.Status, 0);
                                 break;
@@ -136,7 +131,7 @@ namespace FENROBEX.Client.SystemModule.Services
                             // operation response.
                             if (fs.Length == fs.Position)
                             {
-                                progressCallback(InstallAddonStage.InstallFinished, PQZStatus.Success, 0);
+                                progressCallback(InstallAddonStage.InstallFinished, PQZStatus.OK, 0);
                             }
                         }
                     }
@@ -145,7 +140,7 @@ namespace FENROBEX.Client.SystemModule.Services
             catch (Exception ex)
             {
                 UILoggerUtils.LogException(ex);
-                progressCallback(InstallAddonStage.InstallFailed, PQZStatus.Success, 0);
+                progressCallback(InstallAddonStage.InstallFailed, PQZStatus.OK, 0);
 
             }
         }
@@ -157,13 +152,13 @@ namespace FENROBEX.Client.SystemModule.Services
         /// </summary>
         private static FENROBEXRequest CreateRequest(Server server, FileStream fs, string hashString, long offset, byte[] buffer, System.IO.FileInfo fi)
         {
-            var bList = new ListValuesContainer<Byte>(Compressor.CompressBytesToBytes(buffer));
+            var bList = new ListValuesContainer<Byte>(Compressor.CompressBytesToBytes(buffer, CompressionAlgorithm.Snappy));
 
             ConfigurationParameterAndValueContainer paramContainer = new ConfigurationParameterAndValueContainer();
-            paramContainer.Add(StandardConfigurationEnum.Addon_FileName, new FENROBEXValue<string>(fi.Name, FENROBEXType.String));
-            paramContainer.Add(StandardConfigurationEnum.OpGetInstantCurrentChunkOffset, new FENROBEXValue<Int64>(offset, FENROBEXType.Int64));
-            paramContainer.Add(StandardConfigurationEnum.OpGetInstantCurrentChunkLength, new FENROBEXValue<Int64>(fs.Length, FENROBEXType.Int64));
-            paramContainer.Add(StandardConfigurationEnum.Addon_FileHashString, new FENROBEXValue<string>(hashString, FENROBEXType.String));
+            paramContainer.Add(StandardConfigurationEnum.AddOnFileName, new FENROBEXValue<string>(fi.Name, FENROBEXType.STRING));
+            paramContainer.Add(StandardConfigurationEnum.OpGetInstantCurrentChunkOffset, new FENROBEXValue<Int64>(offset, FENROBEXType.INT8));
+            paramContainer.Add(StandardConfigurationEnum.OpGetInstantCurrentChunkLength, new FENROBEXValue<Int64>(fs.Length, FENROBEXType.INT8));
+            paramContainer.Add(StandardConfigurationEnum.Addon_FileHashString, new FENROBEXValue<string>(hashString, FENROBEXType.STRING));
             paramContainer.AddParamWithValue(StandardConfigurationEnum.OpGetReadData, bList);
 
 
@@ -211,11 +206,11 @@ namespace FENROBEX.Client.SystemModule.Services
 
                 var responseStatusPair = _communicationService.Request(request, server.RootServer.URL, default(TimeSpan?), false, null);
 
-                if (responseStatusPair.ResponseStatus != PQZStatus.Success)
+                if (responseStatusPair.ResponseStatus != PQZStatus.OK)
                 {
                     return responseStatusPair.ResponseStatus;
                 }
-                var record = responseStatusPair.Response.GetRecord();
+                var record = responseStatusPair.Response.GetRecord(0);
                 if (record is ErrorRecord)
                 {
                     return (record as ErrorRecord).Status;
@@ -255,11 +250,11 @@ namespace FENROBEX.Client.SystemModule.Services
                 var responseStatusPair = _communicationService.Request(request, server.RootServer.URL, default(TimeSpan?), false, null);
 
 
-                var record = responseStatusPair.Response.GetRecord() as InstantConfigurationRecord;
+                var record = responseStatusPair.Response.GetRecord(0) as InstantConfigurationRecord;
                 ListValuesContainer<string> addons = record.Configuration.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.UninstallAddonList);
                 if (record.Configuration.TryGetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.UninstallAddonList, out addons))
                 {
-                    foreach (var a in addons)
+                    foreach (string a in addons)
                     {
                         try
                         {

@@ -1,17 +1,14 @@
-using DevExpress.Mvvm.Native;
 using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
 using FENROBEX.Client.SystemModule.ViewModels.TreeItems;
-using FENROBEX.CommonUI.Extensions;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using System.Windows;
 using FENROBEX.Data.License;
-using FENROBEX.Data.Permission;
 
 namespace FENROBEX.Client.SystemModule.Utils
 {

@@ -10,6 +10,14 @@ namespace FENROBEX.Client.SystemModule.ViewModules
     {
         internal abstract void SetValues(ConfigurationParameterAndValueContainer configurationParameterAndValueContainer);
 
+        /// <summary>
+        /// The setting this value writes back when the statuses are saved; null when it writes none.
+        /// </summary>
+        internal virtual ConfigurationParameterAndValue GetConfigurationAndValue()
+        {
+            return null;
+        }
+
         public void Update(ConfigurationParameterAndValueContainer configurationParameterAndValueContainer)
         {
             SetValues(configurationParameterAndValueContainer);

@@ -16,12 +16,8 @@ using System.Collections.Concurrent;
 using FENROBEX.Client.Infrastructers.Globals;
 using FENROBEX.Data.Device;
 using FENROBEX.Client.SystemModule.Data;
-using FENROBEX.Client.Infrastructers.Interfaces;
-using FENROBEX.Client.Infrastructers.Controllers;
 using FENROBEX.Client.Infrastructers.ViewModels;
-using FENROBEX.Data.NEXFile;
 using System.Runtime.CompilerServices;
-using FENROBEX.CommonUI.Resources.Converters;
 using FENROBEX.Data.Common.Values;
 
 namespace FENROBEX.Client.SystemModule.ViewModules
@@ -229,7 +225,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             string lastDownloadedFileName;
             // When the entry is missing, the out value is left to TryGetConfigurationValue, which
             // may set it to null; a change from an empty name to null still counts as a change.
-            configurationParameterAndValueContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.FILE_FETCHER_LAST_DOWNLOADED_FILE_NAME, out lastDownloadedFileName);
+            configurationParameterAndValueContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_LAST_DOWNLOADED_FILENAME, out lastDownloadedFileName);
 
             if (this.LastDownloadedFileName != lastDownloadedFileName)
             {

@@ -25,7 +25,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                     val = new ConfigurationParameterAndValue(simple.Configuration, FENROBEX.Data.Common.PQZStatus.Circuit_Normal, null);
                 }
 
-                if (simple.Configuration.Equals(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DeviceIP)))
+                if (simple.Configuration.Equals(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DEVICE_IP)))
                 {
                     return new DeviceIPValueViewModel(val);
                 }

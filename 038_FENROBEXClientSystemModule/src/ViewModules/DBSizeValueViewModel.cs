@@ -1,4 +1,3 @@
-using FENROBEX.Client.Infrastructers.Controllers;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;

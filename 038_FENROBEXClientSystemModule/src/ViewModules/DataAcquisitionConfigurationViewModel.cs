@@ -1,5 +1,4 @@
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Data.Common.Values.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.FileProcess;
@@ -43,7 +42,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             {
                 return null;
             }
-            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataAcquisitionEnableDataAvailability), new Data.Common.Values.FENROBEXValue<bool>(_isDownloadEnabled.Value, FENROBEXType.FENROBEXBoolean), Data.Common.PQZStatus.Good);
+            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataAcquisitionEnableDataAvailability), new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(_isDownloadEnabled.Value, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.Good);
         }
 
         internal override void SetValues(ConfigurationParameterAndValueContainer configurationParameterAndValueContainer)
@@ -59,7 +58,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                 // Status, state and progress are refreshed only when the container holds a fetcher
                 // status; otherwise the previous display is kept.
                 byte statusValue;
-                if (configurationParameterAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.FileFetcherStatus, out statusValue))
+                if (configurationParameterAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_FILE_FETCHER_STATUS, out statusValue))
                 {
                     var ffStatus = (FileFetcherStatusEnum)statusValue;
                     switch (ffStatus)

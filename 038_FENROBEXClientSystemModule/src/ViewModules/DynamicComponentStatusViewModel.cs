@@ -140,7 +140,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             if (configurationParameterAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.IsCommunicationsEnabled, out isCommEnabled) && isCommEnabled == 0x00)
             {
                 string deviceName = configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.SysName);
-                string deviceIP = configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.IPAddress);
+                string deviceIP = configurationParameterAndValueContainer.GetConfigurationValue<string>(StandardConfigurationEnum.IP_ADDRESS);
 
                 bool isDownloadEnabled;
                 if(configurationParameterAndValueContainer.TryGetConfigurationValue<bool>(StandardConfigurationEnum.DownloadEnabled, out isDownloadEnabled))

@@ -20,7 +20,6 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.License;
-using FENROBEX.Data.ModelData;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;

@@ -160,7 +160,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
                 switch (standardConfig)
                 {
-                    case StandardConfigurationEnum.IPAddress:
+                    case StandardConfigurationEnum.IP_ADDRESS:
                     case StandardConfigurationEnum.SysName:
                         return false;
                     default:

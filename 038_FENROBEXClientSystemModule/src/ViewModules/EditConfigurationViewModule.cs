@@ -1,13 +1,10 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
-using FENROBEX.Client.Infrastructers.Common.CommonUI;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Data.Common.Validators;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Update;
 using System;
 using System.Collections.Generic;
 

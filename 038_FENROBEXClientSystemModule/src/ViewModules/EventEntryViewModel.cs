@@ -199,7 +199,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                     if (dateTime != TelroLor.PQZDateTime.MaxValue.TicksTelroLor &&
                         dateTime != TelroLor.PQZDateTime.MinValue.TicksTelroLor)
                     {
-                        var dateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.ShortDateTimeFormat, true);
+                        var dateTimeFormat = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(FENROBEX.Data.LocalizationSettings.Enums.DateTimeFormatOptionEnum.ShortDateTime, true);
                         // Event times are held in UTC and shown in the configured local offset.
                         var timeFormat = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(_systemEvent.StartTime);
                         return timeFormat.ToString(dateTimeFormat);

@@ -20,6 +20,7 @@ using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.SystemModule.Controllers;
 using FENROBEX.Client.SystemModule.Data;
 using System.Collections;
+using Component = FENROBEX.Client.Infrastructers.Data.Component;
 
 namespace FENROBEX.Client.SystemModule.ViewModules
 {
@@ -27,7 +28,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
     /// View model for the event log of one server or a set of its components. It is also its own
     /// export enumerator, so only one export can walk it at a time.
     /// </summary>
-    public class EventsLogViewModel : DynamicLoadedConfigurationGroupBase, Infrastructers.Data.Export.IExportSource
+    public class EventsLogViewModel : DynamicLoadedConfigurationGroupBase, Infrastructers.Data.Export.IExportSource, IEnumerator<IEnumerable<string>>
     {
         private ISystemService _service;
         private ServerCompositeKey _serverKey;
@@ -59,7 +60,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             BaseMenuItemViewModel OpenLogFilterCMD = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("System_EventLog_LogFilterCaption", "Log filter"), new DelegateCommand(()=> {
                 try
                 {
-                    if (_systemController.ShowFilter(Filter) == Data.Common.PQZStatus.OK)
+                    if (_systemController.ShowFilter(Filter) == FENROBEX.Data.Common.PQZStatus.OK)
                     {
                         Task.Run(async () => {
                             await FetchEvents();
@@ -278,7 +279,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                 {
                     return;
                 }
-                if (eventStatus.ResponseStatus != Data.Common.PQZStatus.OK)
+                if (eventStatus.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK)
                 {
                     VisualState = WizardVisualState.Error;
                     NotificationMessage  = eventStatus.ResponseStatus.Description();
@@ -355,7 +356,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             }
             RefreshLogCommand.RaiseCanExecuteChanged();
             FENROBEXResultStatusPair<IEnumerable<SystemEvent>> eventStatus = await _service.FetchEvents(dsConf.ServerKey, components, Filter);
-            if (eventStatus.ResponseStatus != Data.Common.PQZStatus.OK)
+            if (eventStatus.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK)
             {
                 VisualState = WizardVisualState.Error;
                 NotificationMessage = eventStatus.ResponseStatus.Description();

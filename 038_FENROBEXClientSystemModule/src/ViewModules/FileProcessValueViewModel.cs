@@ -1,6 +1,5 @@
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Values.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.FileProcess;
@@ -39,7 +38,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
         internal override ConfigurationParameterAndValue GetConfigurationAndValue()
         {
-            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.FileProcessEnableDataAvailability), new FENROBEXValue<bool>(_isFileProcessEnabled, FENROBEXType.FENROBEXBoolean), Data.Common.PQZStatus.Good);
+            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.FileProcessEnableDataAvailability), new FENROBEXValue<bool>(_isFileProcessEnabled, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.Good);
         }
 
         internal override void SetValues(ConfigurationParameterAndValueContainer configurationParameterAndValueContainer)
@@ -48,7 +47,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             byte transferStatus;
             // Only a server checks the transfer status; an error or running transfer takes over
             // the display and hides progress.
-            if (_appType == FENROBEXApplicationType.Server && configurationParameterAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.TransferDataStatus, out transferStatus))
+            if (_appType == FENROBEXApplicationType.Server && configurationParameterAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.TRANSFER_DATA_STATUS, out transferStatus))
             {
                 var transferDataStatus = (TransferDataStatus)transferStatus;
                 if (transferDataStatus == TransferDataStatus.Error || transferDataStatus == TransferDataStatus.Running)

@@ -1,5 +1,4 @@
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Common.Values.Enums;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.LocalizationSettings;
@@ -33,7 +32,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
         internal override ConfigurationParameterAndValue GetConfigurationAndValue()
         {
-            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.HistoricalEnableDataAvailability), new FENROBEXValue<bool>(_isHistoricalEnabled, FENROBEXType.FENROBEXBoolean), Data.Common.PQZStatus.Good);
+            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.HistoricalEnableDataAvailability), new FENROBEXValue<bool>(_isHistoricalEnabled, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.Good);
         }
 
         internal override void SetValues(ConfigurationParameterAndValueContainer configurationParameterAndValueContainer)

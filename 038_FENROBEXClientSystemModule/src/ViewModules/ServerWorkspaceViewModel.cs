@@ -1,13 +1,10 @@
 using System.Collections.ObjectModel;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
-using FENROBEX.Client.Controls;
 using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Events;
 using FENROBEX.Client.Infrastructers.Data;
-using FENROBEX.Client.Infrastructers.Aspects;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree;
-using FENROBEX.Client.Infrastructers.ViewModels.Configuration.Presets;
 using FENROBEX.CommonUI.Enums;
 
 namespace FENROBEX.Client.SystemModule.ViewModules

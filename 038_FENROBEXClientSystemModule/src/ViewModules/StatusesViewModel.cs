@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using DevExpress.Mvvm;
 using Microsoft.Practices.Prism.ViewModel;
-using FENROBEX.Client.Infrastructers.Controllers;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Globals;
 using FENROBEX.Client.Infrastructers.Services;
@@ -248,7 +247,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
         internal bool IsNameColumn(string name)
         {
-            return EnumHelper.Description(StandardConfigurationEnum.Name) == name;
+            return EnumHelper.Description(StandardConfigurationEnum.STD_NAME) == name;
         }
 
         public event EventHandler<ReloadComponentArgs> ReloadComponent;
@@ -432,6 +431,19 @@ namespace FENROBEX.Client.SystemModule.ViewModules
         }
 
         /// <summary>
+        /// Reads the unit's database status (DBActiveStatus, sent by the server as a byte) from its values; dbStatus
+        /// keeps its value when the response holds none.
+        /// </summary>
+        private static void GetDBStatus(ConfigurationParameterAndValueContainer values, ref DataBaseStatus dbStatus)
+        {
+            byte status;
+            if (values.TryGetConfigurationValue(StandardConfigurationEnum.DBActiveStatus, out status))
+            {
+                dbStatus = (DataBaseStatus)status;
+            }
+        }
+
+        /// <summary>
         /// Reconciles the listed units with the response, which is the full current set. Units
         /// missing from it are removed, new ones are added, and shared ones are updated. If an ID
         /// is repeated in the response, the last entry wins.
@@ -541,7 +553,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                     if (dbStatus != DataBaseStatus.Deleted)
                     {
                         ComponentUnitTypeEnum unitType = ComponentUnitTypeEnum.NotSet;
-                        component.TryGetUnitType(ref unitType);
+                        component.TryGetUnitType(out unitType);
 
                         DynamicComponentStatusViewModel st = new DynamicComponentStatusViewModel(componentID, forInvestigation, unitType);
                         st.IsEditable = component.IsWritable;

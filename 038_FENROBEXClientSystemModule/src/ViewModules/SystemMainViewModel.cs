@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
-using FENROBEX.Client.CommonTask;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Enums;
@@ -30,7 +29,6 @@ using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Tag;
 using FENROBEX.Data.Permissions.Enums;
-using FENROBEX.Data.PowerMonitor.Enums;
 using FENROBEX.Translator;
 using System;
 using System.Collections.Generic;
@@ -378,7 +376,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                 {
                     if (this.ComponentsTree.SelectedServer.ServerKey.Equals(args.ServerKey))
                     {
-                        if (sdargs.ServerConnectionState != ConnectionState.Connected)
+                        if (sdargs.ServerConnectionState != ConnectionState.LoggedIn)
                         {
                             // Server events may arrive on a worker thread. Invoke runs the UI
                             // updates on the captured dispatcher and blocks until they finish.
@@ -653,7 +651,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
                 // On a failed status, the status description is shown and the workspace keeps its
                 // previous content.
-                if (result.ResponseStatus != PQZStatus.Success)
+                if (result.ResponseStatus != PQZStatus.OK)
                 {
                     this.VisualState = MessageWindowVisualState.Notification;
                     this.NotificationMessage = EnumHelper.Description((Enum)(result.ResponseStatus));
@@ -683,7 +681,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             Server currentServer = this._dataService.GetServer(sk);
             if (currentServer != null)
             {
-                if (currentServer.ConnectionState != ConnectionState.Connected)
+                if (currentServer.ConnectionState != ConnectionState.LoggedIn)
                 {
 
                     this.VisualState = MessageWindowVisualState.Notification;
@@ -700,7 +698,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             this.Workspace.ClearSelectedGroup();
             FENROBEXResultStatusPair<SelectServerResponse> result = await this._systemService.SelectServer(sk, selectedGroup);
 
-            if (result.ResponseStatus != PQZStatus.Success)
+            if (result.ResponseStatus != PQZStatus.OK)
             {
                 this.VisualState = MessageWindowVisualState.Notification;
                 this.NotificationMessage = EnumHelper.Description((Enum)(result.ResponseStatus));
@@ -803,7 +801,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
             TreeItemViewModel current = arg.SelectedTreeItems.First();
 
-            ServerCompositeKey serverKey = null;
+            ServerCompositeKey serverKey = default(ServerCompositeKey);
 
             if (current is ComponentTreeItemViewModel)
             {

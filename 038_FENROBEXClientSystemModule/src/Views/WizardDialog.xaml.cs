@@ -8,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.CommonUI.Utils;
 using System.Windows.Input;
-using FENROBEX.CommonUI.Controls;
 
 namespace FENROBEX.Client.SystemModule.Views
 {

@@ -63,6 +63,12 @@ namespace FENROBEX.CommonUI.Enums
         SortedByCustomGroups,
         ByFeedersNetwork,
         ByChannels,
-        ByCustom
+        ByCustom,
+        Type,
+        Sequence,
+        Waveform,
+        Digital,
+        ByCustomGroup,
+        NoSpecificSort
     }
 }

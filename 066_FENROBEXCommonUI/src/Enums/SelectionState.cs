@@ -47,6 +47,7 @@ namespace FENROBEX.CommonUI.Enums
         ShowProperties,
         AddQuery,
         AddToQueryWorkspace,
-        ReplaceQuery
+        ReplaceQuery,
+        SelectionCanceled
     }
 }

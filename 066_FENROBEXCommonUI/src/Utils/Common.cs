@@ -45,6 +45,14 @@ namespace FENROBEX.CommonUI.Utils
         }
 
         /// <summary>
+        /// The tooltip of a configuration parameter (a tag in the system module): its display name with its owner.
+        /// </summary>
+        public static string GetToolTip(ConfigurationParameterBase parameter)
+        {
+            return TranslateConfiguration(parameter);
+        }
+
+        /// <summary>
         /// The display name with the channel, network or feeder it belongs to: its name from the
         /// electrical map when the map has one, else its number.
         /// </summary>
@@ -95,7 +103,7 @@ namespace FENROBEX.CommonUI.Utils
         /// <summary>
         /// True for a finite value with no fractional part.
         /// </summary>
-        public static bool IsInteger(double value)
+        public static bool IsInteger(this double value)
         {
             return !double.IsNaN(value) && !double.IsInfinity(value) && Math.Floor(value) == value;
         }
@@ -143,9 +151,9 @@ namespace FENROBEX.CommonUI.Utils
         }
 
         /// <summary>
-        /// The bound item of the list box item under the point, or null when the point is on no item.
+        /// The bound item of the list item under the point, or null when the point is on no item.
         /// </summary>
-        public static object GetObjectDataFromPoint(this ListBox source, Point point)
+        public static object GetObjectDataFromPoint(this ItemsControl source, Point point)
         {
             var element = source.InputHitTest(point) as DependencyObject;
             while (element != null && element != source)

@@ -34,6 +34,14 @@ namespace FENROBEX.Client.Infrastructers.Commands
         Save,
         // Names the server and other parts use.
         Remove,
+        CreateNewGroup,
+        DeleteCategory,
+        AddButton,
+        DeleteButton,
+        Undo,
+        Main,
+        DelItem,
+        Folder,
     }
 
 

@@ -14,6 +14,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         [LocalizedDescription("Inf_AddonStatus_Valid", "Valid")]
         Valid,
         [LocalizedDescription("Inf_AddonStatus_LicenceRequered", "License  required")]
-        LicenceRequered
+        LicenceRequered,
+        // Names the server and other parts use.
+        Enabled,
+        Disabled
     }
 }

@@ -23,6 +23,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
         [LocalizedDescription("Inf_ConfigurationGroupState_LicenseExpired", "License expired!")]
         LicenseExpired,
         [LocalizedDescription("Inf_ConfigurationGroupState_LicenseMaintenanceExpired", "License maintenance expired!")]
-        LicenseMaintenanceExpired
+        LicenseMaintenanceExpired,
+        // Names the server and other parts use.
+        LicenseNotAcceptable,
+        MaintenanceExpiredLicenseAcceptable
     }
 }

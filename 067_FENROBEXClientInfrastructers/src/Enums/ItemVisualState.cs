@@ -16,6 +16,13 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Normal,
         NotChanged,
         DataModified,
-        Unpermitted
+        Unpermitted,
+        Invalid,
+        Standard,
+        New,
+        Modified,
+        Delete,
+        Edited,
+        Editable
     }
 }

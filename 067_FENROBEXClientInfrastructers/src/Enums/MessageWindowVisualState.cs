@@ -41,6 +41,15 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Succeeded,
         Progress,
         Hide,
-        None
+        None,
+        OK,
+        Loading,
+        Successfull,
+        Idle,
+        Busy,
+        Ok,
+        Hidden,
+        Notification,
+        Visible
     }
 }

@@ -20,6 +20,8 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// <summary>
         /// compliance and events recalc
         /// </summary>
-        EventsAndCompliance
+        EventsAndCompliance,
+        // Names the server and other parts use.
+        ComplianceAndEvents
     }
 }

@@ -28,6 +28,16 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Success,
         Failure,
         CantCommunicateWithNetwork,
-        Clean
+        Clean,
+        Successful,
+        SaveAndRestart,
+        None,
+        OK,
+        ProblemOccured,
+        Valid,
+        NotSelected,
+        NotSaved,
+        Succeeded,
+        InvalidValuesExist
     }
 }

@@ -64,6 +64,17 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Sound,
         GridAlert,
         MonitorAlert,
-        RemoteLog
+        RemoteLog,
+        REMOTE_CONNECTION,
+        SmsConfiguration,
+        EmailConfiguration,
+        URLS,
+        DataSource,
+        MeterTags,
+        Logged_In_Users,
+        AddonManagement,
+        SoftwareAlarms,
+        EventsHappened,
+        BillingConfiguration
     }
 }

@@ -15,6 +15,8 @@ namespace FENROBEX.Client.Infrastructers.Enums
         UserPermission,
         LicenseCheck,
         ServerConnection,
-        FTP
+        FTP,
+        ANSI,
+        ANSI_ALARMS
     }
 }

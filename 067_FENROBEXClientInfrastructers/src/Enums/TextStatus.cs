@@ -7,6 +7,9 @@ namespace FENROBEX.Client.Infrastructers.Enums
     {
         Valid,
         Warning,
-        Error
+        Error,
+        // Names the server and other parts use.
+        Red,
+        Black
     }
 }

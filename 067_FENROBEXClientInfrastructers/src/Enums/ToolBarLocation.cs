@@ -24,6 +24,10 @@ namespace FENROBEX.Client.Infrastructers.Enums
         Graphics,
         Map2,
         Both,
-        Top
+        Top,
+        ModuleButton,
+        ByFeeder,
+        ByChannel,
+        ByCustomGroup
     }
 }

@@ -812,7 +812,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
                 {
                     // A parse failure is only logged as a warning. The container keeps whatever
                     // TryParseXML left in it.
-                    var parseResult = BasedOnTemplateXMLUtility.TryParseXML(basedOnTemplatePayload, ref _basedOnTemplateDataContainer);
+                    var parseResult = BasedOnTemplateXMLUtility.TryParseXML(basedOnTemplatePayload, out _basedOnTemplateDataContainer);
 
                     if (!parseResult.Item1)
                     {

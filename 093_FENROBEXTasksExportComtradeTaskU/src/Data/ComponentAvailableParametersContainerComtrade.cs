@@ -7,7 +7,6 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.ElectricalMapping;
 using FENROBEX.Data.Common.Values;
-using FENROBEX.Data.Global.Constants;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;

@@ -1,79 +1,43 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENROBEX.AddOn.Interfaces;
-using FENROBEX.AddOn.TaskUI.ViewModel;
 using System.Windows;
 using FENROBEX.Data.Common;
 using FENROBEX.AddOn.TaskUI;
-using FENROBEX.Data.Configurations.Channels;
 using TelroLor;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
-using FENROBEX.AddOn.Interfaces.Enums;
 using FENROBEX.Tasks.ExportComtradeTaskUI.CustomControls.ParametersSelection;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.Configurations.Single;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.CommonTask.ExportComtrade;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 
-using FENROBEX.AddOn.TaskUI.Helpers;
 using FENROBEX.Tasks.ExportComtradeTaskUI.CustomControls.ParametersSelection;
 using System.Windows.Controls;
 using System.AddIn;
 using FENROBEX.Tasks.ExportComtradeTaskUI.Data;
-using FENROBEX.Data.Common.Utils;
-using TelroLor.FormatEnums;
 
 using System.Windows.Input;
-using FENROBEX.Data.Measurements.Comparers;
-using FENROBEX.Data.Common.Reports;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.PQZ_XML;
 using FENROBEX.Tasks.ExportComtradeTaskUI.Properties;
-using FENROBEX.Data.Common.Messages;
-using FENROBEX.AddOn.Interfaces.Tasks;
 using FENROBEX.AddOn.TaskUI;
-using FENROBEX.Data.Fault;
 using System.Windows.Threading;
-using FENROBEX.Data.Configurations.Containers;
 
 using Microsoft.Practices.Prism.Events;
-using FENROBEX.Common.Events;
 
-using FENROBEX.Data.Common.Utils;
 using FENROBEX.Data.Measurements;
-using FENROBEX.Data.PQZ_XML;
-using FENROBEX.Memory;
 using TelroLor;
 using FENROBEX.AddOn.TaskUI;
-using FENROBEX.AddOn.Interfaces.Enums;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
-using FENROBEX.Data.Configurations.Options.PQZMeasurements;
 using System.Runtime.InteropServices;
-using FENROBEX.Customers;
-using FENROBEX.Data.Configurations.Options;
-using FENROBEX.Data.Configurations.Single;
-using FENROBEX.Data.Frequency;
 using FENROBEX.Tasks.ExportComtradeTaskUI.Properties;
-using static FENROBEX.Data.Common.Messages.DeleteParameterMessage;
-using FENROBEX.Data.Measurements.Comparers;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
-using FENROBEX.Data.Common.Exceptions;
-using FENROBEX.CommonTask.ExportComtrade;
-using FENROBEX.Data.Fault;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Configurations;
-using FENROBEX.Data.Configurations.Channels;
 using FENROBEX.Data.Measurements.Enums;
-using FENROBEX.Data.Fault.Calculators;
-using FENROBEX.PQZRawData.PQZLibraryFaultTable;
-using FENROBEX.Data.Common.MathMethods;
-using FENROBEX.Data.Measurements.Containers;
 
 namespace FENROBEX.Tasks.ExportComtradeTaskUI.Data
 {
@@ -411,7 +375,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.Data
                         var parameter = new ChannelMeasurementParameter(channelTypes.Key, Group.GenericGroups, 
                            new SyncInterval(IntervalSynchronized.S10), 
                             CalculationBase.CyclesN, 
-                            QuantityEnum.AbsoluteValue);
+                            QuantityEnum.AbsoluteValue, AvgCalculationType.Arithmetic);
 
                         HashSet<ChannelMeasurementParameter> channelParameters;
                         if (!_groupToChannelParameterMapping.TryGetValue(Group.GenericGroups, out channelParameters))
@@ -423,16 +387,16 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.Data
                         channelParameters.Add(parameter);
                         break;
                     case ChannelTypeEnum.Digital:
-                        var parameter1 = new ChannelMeasurementParameter(channelTypes.Key, Group.Digital, 
+                        var parameter1 = new ChannelMeasurementParameter(channelTypes.Key, Group.DIGITAL, 
                             new SyncInterval(IntervalSynchronized.S10), 
                             CalculationBase.CyclesN, 
-                            QuantityEnum.AbsoluteValue);
+                            QuantityEnum.AbsoluteValue, AvgCalculationType.Arithmetic);
 
                         HashSet<ChannelMeasurementParameter> channelParameters1;
-                        if (!_groupToChannelParameterMapping.TryGetValue(Group.Digital, out channelParameters1))
+                        if (!_groupToChannelParameterMapping.TryGetValue(Group.DIGITAL, out channelParameters1))
                         {
                             channelParameters1 = new HashSet<ChannelMeasurementParameter>();
-                            _groupToChannelParameterMapping.Add(Group.Digital, channelParameters1);
+                            _groupToChannelParameterMapping.Add(Group.DIGITAL, channelParameters1);
                         }
 
                         channelParameters1.Add(parameter1);

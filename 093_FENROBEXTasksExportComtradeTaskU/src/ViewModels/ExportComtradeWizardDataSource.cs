@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels;
 using FENROBEX.CommonUI.ExportWizard.Enums;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
-using FENROBEX.CommonUI.ExportWizard.Data.Triggers;
-using FENROBEX.ID_COOR.GlobalParameters;
 using FENROBEX.Data.Tasks.ExportDataTask;
 using FENROBEX.Data;
 using FENROBEX.Translator;
@@ -75,7 +73,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 case ExportDataRecordsType.EventAndTriggeredTimeRangeRecords:
                     // Here periodic parameters never count. The selection is non-empty only when
                     // the trigger is event based and at least one event parameter is chosen.
-                    return !(TriggerType == TriggerType.EventBased && EventBasedSelectedParameters.Count > 0);
+                    return !(TriggerType == TriggerType.EventBase && EventBasedSelectedParameters.Count > 0);
                 default:
                     // An output type added to the enum but not handled here fails loudly instead
                     // of passing as "selected".

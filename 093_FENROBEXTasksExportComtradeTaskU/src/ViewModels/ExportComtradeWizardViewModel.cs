@@ -188,14 +188,14 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 if (_wizardDataSource.TriggerType != TriggerType.Manual && _wizardDataSource.TriggerType != TriggerType.OnTaskAdded)
                     taskTriggerType = ConvertDataSourceTriggerTypeToAddOnTrigger(_wizardDataSource.TriggerType);
                 else
-                    taskTriggerType = TaskTriggerType.Manual;
+                    taskTriggerType = TaskTriggerType.Instance;
 
                 if (_wizardStateComtrade == ExportComtradeWizardState.NewTaskCreated)
                 {
                     WizardStateChangedEvent(this, new WizardStateChangedEventArgs(_wizardDataSource.TaskID, taskTriggerType, WizardState.Finished, null));
                 }
                 else
-                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, taskTriggerType, WizardState.Canceled, null));
+                    WizardStateChangedEvent(this, new WizardStateChangedEventArgs(Guid.Empty, taskTriggerType, WizardState.Cancel, null));
             }
         }
         protected override void BuildInitialConfigurationPage(bool confInitSuccessfully)
@@ -239,9 +239,9 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 case CommonUI.ExportWizard.Enums.TriggerType.Instance:
                     return TaskTriggerType.Instance;
                 case CommonUI.ExportWizard.Enums.TriggerType.Event:
-                    return TaskTriggerType.Event;
+                    return TaskTriggerType.EventBase;
                 case CommonUI.ExportWizard.Enums.TriggerType.Manual:
-                    return TaskTriggerType.Manual;
+                    return TaskTriggerType.Instance;
                 default:
                     throw new NotSupportedException("Not supported Task Trigger");
             }

@@ -23,6 +23,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Input;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.ExportWizard.Enums;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
 {
@@ -951,7 +952,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 switch (param)
                 {
                     // In waveform mode, only the WAVEFORM group is offered.
-                    case Group.WAVEFORM:
+                    case Group.Waveform:
                         isParamSupported = true;
                         break;
                 }
@@ -1035,7 +1036,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
             ComponentAvailableParametersContainerData clientAvailableMeasParams = GetAvailableParametersContainersForCurrentSelectedComponents().First();
             MeasurementParameterBase measuremenrParamToAdd = null;
 
-            measuremenrParamToAdd = clientAvailableMeasParams.GetSelectedNetworkFeederParameter(_selectedParameter.Value, _selectedPhase.Value, QuantityEnum.VALUE);
+            measuremenrParamToAdd = clientAvailableMeasParams.GetSelectedNetworkFeederParameter(_selectedParameter.Value, _selectedPhase.Value, QuantityEnum.Value);
             AddSelectedParameter(measuremenrParamToAdd);
         }
         #endregion

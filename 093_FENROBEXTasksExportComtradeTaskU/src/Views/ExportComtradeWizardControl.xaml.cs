@@ -2,13 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Core;
-using FENROBEX.CommonUI.ExportWizard.ViewPages.ReportSetup;
-using FENROBEX.Tasks.CommonUI.CommonEventsExport;
-using FENROBEX.Tasks.ExportComtradeTaskUI.Contracts.IdCoor.Measurement;
 using FENROBEX.Tasks.ExportComtradeTaskUI.Data;
 using FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels;
 using FENROBEX.Tasks.ExportComtradeTaskUI.Views.Pages;
-using FENROBEX.CommonUI.ExportWizard.ViewPages.TriggerType;
 using FENROBEX.AddOn.TaskUI.AddOnView;
 
 namespace FENROBEX.Tasks.ExportComtradeTaskUI.Views

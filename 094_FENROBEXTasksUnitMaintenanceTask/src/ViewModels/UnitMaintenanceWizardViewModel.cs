@@ -173,7 +173,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
             }
 
             if (configurationValues.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CertificateFilePath,
-                FENROBEXType.STRING), ref certificateFilePath))
+                FENROBEXType.STRING), out certificateFilePath))
             {
                 dataSource.IsCertificateFile = true;
                 dataSource.CertificateSourceFilePath = certificateFilePath;
@@ -182,14 +182,14 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
             // The password flag is set only when a password value was stored. In add mode it is
             // written out only together with a certificate file.
             if (configurationValues.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CertificatePassword,
-                FENROBEXType.STRING), ref certificatePassword))
+                FENROBEXType.STRING), out certificatePassword))
             {
                 dataSource.IsCertificatePassword = true;
                 dataSource.CertificatePassword = certificatePassword;
             }
 
             if (configurationValues.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.CAFilePath,
-                FENROBEXType.STRING), ref cAFilePath))
+                FENROBEXType.STRING), out cAFilePath))
             {
                 dataSource.IsCAFile = true;
                 dataSource.CASourceFilePath = cAFilePath;
@@ -803,7 +803,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                     List<OptionViewModel<string>> valuesForAdd = new List<OptionViewModel<string>>();
                     foreach (Tuple<string, string> distinctType in distinctTypes)
                     {
-                        valuesForAdd.Add(new OptionViewModel<string>(distinctType.Item1, distinctType.Item2, isEnabled: true));
+                        valuesForAdd.Add(new OptionViewModel<string>(distinctType.Item1, distinctType.Item2, isSelectionEnabled: true));
                     }
                     // Options are ordered by their display description, not by the raw type
                     // string.

@@ -64,7 +64,7 @@ namespace FENROBEX.Data.Common
             return string.Empty;
         }
 
-        public static string Format(double value, string units, CultureInfo culture, ushort precision = DEFAULT_PRECISION,
+        public static string Format(this double value, string units, CultureInfo culture, ushort precision = DEFAULT_PRECISION,
             double? maxValue = null, bool addSpaceBetweenValueAndUnits = false)
         {
             string addSpace = string.Empty;

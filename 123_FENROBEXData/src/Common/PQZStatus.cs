@@ -1235,7 +1235,25 @@ namespace FENROBEX.Data.Common
         RawdataRangeTooLong,
         DataRetrievalError,
         ConfigurationParameterWasntFound,
-        NotSet
+        NotSet,
+        ErrorInternalServer,
+        WarningSomethingWrong,
+        ParticipantIsInTimeout,
+        InternalViewModelError,
+        INVALID_EMAIL,
+        ErrorUnexpectedException,
+        Disconnected,
+        ErrorInSomeConfigurations,
+        TimeRangeSaveInformation,
+        ServerIsNotInitilized,
+        An_error_occurred_during_testing_configuration,
+        ErrorFileMissing,
+        OperationCancelByUser,
+        Circuit_Normal,
+        DataServerDBAlreadyAdded,
+        NotOk,
+        NotSupportedOperation,
+        InvalidArguments
 
     };
 }

@@ -119,7 +119,7 @@ namespace FENROBEX.Data.Common
         /// example: 10 => Version of 10 and 0
         /// example: 10.004 => Version of 10 and 4
         /// </summary>
-        public static Version ParseUpdateVersion(string updateVerStr)
+        public static Version ParseUpdateVersion(this string updateVerStr)
         {
             Version retVersion;
             string[] parts = updateVerStr.Split('.');
@@ -153,7 +153,7 @@ namespace FENROBEX.Data.Common
             return retVersion;
         }
 
-        public static string ConvertUpdateVersionToString(Version version)
+        public static string ConvertUpdateVersionToString(this Version version)
         {
             return ConvertUpdateVersionToString(version.Major, version.Minor);
         }

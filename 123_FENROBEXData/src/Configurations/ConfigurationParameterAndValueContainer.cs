@@ -49,6 +49,15 @@ namespace FENROBEX.Data.Configurations
         /// Init a new instance of <see cref="ConfigurationParameterAndValueContainer"/>.
         /// </summary>
         /// <param name="parameterAndValue"></param>
+        public ConfigurationParameterAndValueContainer(params System.Tuple<ConfigurationParameterBase, object>[] parametersAndValues)
+            : this()
+        {
+            foreach (var parameterAndValue in parametersAndValues)
+            {
+                AddParamWithValue(parameterAndValue.Item1, parameterAndValue.Item2);
+            }
+        }
+
         public ConfigurationParameterAndValueContainer(List<ConfigurationParameterAndValue> parameterAndValue)
         {
             // Unlike the other adds, this uses Dictionary.Add, so two entries for the same

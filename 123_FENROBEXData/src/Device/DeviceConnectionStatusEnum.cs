@@ -41,5 +41,15 @@ namespace FENROBEX.Data.Device
       DeviceError = 14,
       AccessDenied = 15,
       LicenseError = 16,
+      VALID_MODEL = 17,
+      BauDRateNotSupport = 18,
+      INVALID_MODEL = 19,
+      INVALID_PASSWORD = 20,
+      INVALID_USER = 21,
+      UNDEFINED = 22,
+      DISCONNECTED_RETRYING = 23,
+      CONNECTED = 24,
+      NOT_RUNNING_INVESTIGATE_NEEDED = 25,
+      Offline = 26,
     }
 }

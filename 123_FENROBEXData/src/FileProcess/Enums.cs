@@ -37,7 +37,14 @@ namespace FENROBEX.Data.FileProcess
 		findEventTimeBase = 15,
 		running = 16,
 		NeedToRecalc = 17,
-		RecalcSuccsessfully = 18
+		RecalcSuccsessfully = 18,
+		None = 19,
+		EngineReadFile = 20,
+		EngineProcessingFile = 21,
+		WriteCalculatedInfo = 22,
+		Analyze = 23,
+		NONE = 24,
+		NotStarted = 25
 	}
 
 	#endregion // CalculationStateEnum
@@ -156,7 +163,21 @@ namespace FENROBEX.Data.FileProcess
 		NoData = 41,
 		Idle = 42,
 		Processing = 43,
-		FTP_Connection_Error = 44
+		FTP_Connection_Error = 44,
+		WaitForTimer = 45,
+		INVESTIGATION_NEEDED = 46,
+		NONE = 47,
+		INITIALIZING = 48,
+		REGULAR_ONLINE = 49,
+		WAVEFORM_DOWNLOAD = 50,
+		OFFLINE_FILE_TRANSFERRING = 51,
+		INVESTIGATION_IN_PROGRESS = 52,
+		Connecting = 53,
+		Cancelling = 54,
+		Complete = 55,
+		Failed = 56,
+		FallingBehind = 57,
+		RetryingFailedFiles = 58
 	}
 
 	#endregion // FileFetcherStatusEnum
@@ -217,7 +238,9 @@ namespace FENROBEX.Data.FileProcess
 		NotDefined = 3,
 		// Names the server and other parts use.
 		ConfigurationPushToProblem = 4,
-		ConnectionProblem = 5
+		ConnectionProblem = 5,
+		Error = 6,
+		Running = 7
 	}
 
 	#endregion // TransferDataStatus

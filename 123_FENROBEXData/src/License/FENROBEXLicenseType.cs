@@ -38,6 +38,12 @@ namespace FENROBEX.Data.License
         UpPlayer,
         ServerInstallation,
         Undefined,
-        Simulator
+        Simulator,
+        VU_License,
+        EU_License,
+        Standard,
+        CLIENT_SERVER,
+        Demo,
+        Student
     }
 }

@@ -18,6 +18,7 @@ namespace FENROBEX.Data.Map
             MapCode = mapCode;
             IsEnabled = isEnabled;
             License = license;
+            IsChanged = false;
         }
 
         public MapProvider(string xml)
@@ -26,13 +27,31 @@ namespace FENROBEX.Data.Map
             MapCode = (string)element.Attribute(MapProviderAttributes.MapProviderCode.ToString());
             IsEnabled = (string)element.Attribute(MapProviderAttributes.Status.ToString()) != MapProviderAttributes.Disable.ToString();
             License = (string)element.Attribute(MapProviderAttributes.License.ToString());
+            IsChanged = false;
         }
 
         public string MapCode { get; set; }
 
-        public bool IsEnabled { get; set; }
+        private bool _isEnabled;
 
-        public string License { get; set; }
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            set { if (_isEnabled != value) IsChanged = true; _isEnabled = value; }
+        }
+
+        private string _license;
+
+        public string License
+        {
+            get { return _license; }
+            set { if (_license != value) IsChanged = true; _license = value; }
+        }
+
+        /// <summary>
+        /// Set when IsEnabled or License changed after the provider was made; the client saves only changed providers.
+        /// </summary>
+        public bool IsChanged { get; set; }
 
         public override string ToString()
         {

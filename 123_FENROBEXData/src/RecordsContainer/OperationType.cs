@@ -911,7 +911,23 @@ namespace FENROBEX.Data.RecordsContainer
         GetNetworkFeederEnergyParametersSupported,
         GetAvailableCompliancesAndChapters,
         ConfigValidation,
-        UpdateEventWithData
+        UpdateEventWithData,
+        DeleteFilesAndFolders,
+        ForceAllFilesRescanning,
+        DeleteCustomTag,
+        DeleteEventTypeData,
+        ForceLogout,
+        OP_INSTALL_ADDON,
+        OP_UNINSTALL_ADDON,
+        Deactivate,
+        SetAdvancedConfigurations,
+        DeleteSecondaryServers,
+        ADD_LINE_DIAGRAM,
+        ADD_ELECTRICAL_DIAGRAM,
+        CHANGE_USER_PASSWORD,
+        SetEvent,
+        DeleteFromDBInTimeRange,
+        GetOneEventConfiguration
 
 
     }

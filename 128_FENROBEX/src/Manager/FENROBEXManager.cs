@@ -24,6 +24,7 @@ using FENROBEX.Server.Common.Network;
 using FENROBEX.Server.Common.Network.Device;
 using FENROBEX.Server.Common.Network.Database;
 using FENROBEX.Server.Common.Network.Database.SQL;
+using FENROBEX.Server.DBScripts;
 using FENROBEX.Server.Common.SolsaVel;
 using FENROBEX.Server.Common.Proxy;
 using FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup;

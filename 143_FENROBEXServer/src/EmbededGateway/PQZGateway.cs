@@ -70,7 +70,7 @@ namespace FENROBEX.Server.EmbededGateway
 		{
 			PQZGateway._client = new HttpClient { Timeout = TimeSpan.FromSeconds(50) };
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-			ServicePointManager.ReusePort = true;
+			try { ServicePointManager.ReusePort = true; } catch (NotImplementedException) { } // Mono has no ReusePort
 			PQZGateway._client.DefaultRequestHeaders.Accept.Clear();
 			PQZGateway._client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("text/plain"));
 
@@ -100,7 +100,7 @@ namespace FENROBEX.Server.EmbededGateway
 				 param2CodeMap, code2ParamMap, bitRangeList, sectionNameList, groupMatrix);
 
 			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-			ServicePointManager.ReusePort = true;
+			try { ServicePointManager.ReusePort = true; } catch (NotImplementedException) { } // Mono has no ReusePort
 			PQZGateway._client.DefaultRequestHeaders.Accept.Clear();
 			PQZGateway._client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("text/plain"));
 

@@ -148,5 +148,8 @@ namespace FENROBEX.Server.Common.Configuration
         IsPrimarySecurityServer,
         PrimarySecurityServerURL,
         AdminPassword,
+        SecurityServerURL,
+        IsConfigured,
+        ConfigurationRequested,
     }
 }

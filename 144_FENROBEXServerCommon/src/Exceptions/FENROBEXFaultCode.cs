@@ -28,6 +28,9 @@ namespace FENROBEX.Server.Common.Exceptions
         GeneralFault,
         AuthenticatorError,
         Unknown,
-        UnknownError
+        UnknownError,
+        BadRequest,
+        ServerError,
+        Runtime
     }
 }

@@ -18,7 +18,8 @@ namespace FENROBEX.Server.Common.Manager
         FixIncorrectSecurityServerURL,
         // Names the server and other parts use.
         KeepAliveCheck,
-        Asynchronous
+        Asynchronous,
+        CheckConfiguration
         #endregion Commands
     }
 }

@@ -108,6 +108,7 @@ namespace FENROBEX.Server.Common.SolsaVel
         Newer = 36,
         Upgrade = 37,
         Database = 38,
-        MissedHeartbeat = 39
+        MissedHeartbeat = 39,
+        Loaded = 40
     }
 }

@@ -706,7 +706,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
         {
             _grid.BeginInit();
 
-            if (addRemoveParameterArgs.Action == ChartActions.AddParameter)
+            if (addRemoveParameterArgs.Action == FENROBEX.Client.Investigation.Enums.AddRemoveParameterActionType.Add)
             {
                 AddSeries(addRemoveParameterArgs.ParameterDataSource, addRemoveParameterArgs.ParameterOriginalResolution);
             }

@@ -40,7 +40,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
         private int _countTR = 0;
         protected readonly string DATE_TIME_FORMAT_WITHOUT_MILLISECONDS
             = LocalizationSettings.Instance.TimeFormatProvider
-                .GetDateTimeFormat(addDate: true, dateTimeFormatOption: DateTimeFormatOptionEnum.Custom_DD_MM_YYYY_HH_mm_ss);
+                .GetDateTimeFormat(DateTimeFormatOptionEnum.Custom_DD_MM_YYYY_HH_mm_ss);
         public ChartControl ParentChart { get; set; }
 
         public Dictionary<Guid, RangeMeasurement> StripsDict
@@ -881,7 +881,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
             }
             catch (Exception ex)
             {
-                UILoggerUtils.LogException(ex, logAsInfo: false);
+                UILoggerUtils.LogException(ex, false);
             }
             
             return label;
@@ -946,7 +946,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
             }
             catch (Exception ex)
             {
-                UILoggerUtils.LogException(ex, logAsInfo: false);
+                UILoggerUtils.LogException(ex, false);
             }
         }
 
@@ -992,7 +992,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
             }
             catch (Exception ex)
             {
-                UILoggerUtils.LogException(ex, logAsInfo: false);
+                UILoggerUtils.LogException(ex, false);
             }
 
         }
@@ -1019,7 +1019,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
             }
             catch (Exception ex)
             {
-                UILoggerUtils.LogException(ex, logAsInfo : false);
+                UILoggerUtils.LogException(ex, false);
             }
         }
         /// <summary>

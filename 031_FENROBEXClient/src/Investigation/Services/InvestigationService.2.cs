@@ -280,18 +280,18 @@ namespace FENROBEX.Client.Investigation.Services
                                     LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out uint? timeZoneID, out long utcOffsetInMinutes);
                                     var record = new GetBaseDataRecord(
                                         serverComponent,
-                                        startPQZTime: startTimePQZTicks,
-                                        endPQZTime: endTimePQZTicks,
-                                        measurementParameterBases: new List<MeasurementParameterBase>(measurementParameterBases),
-                                        calculationType: calcType,
-                                        whishedNumOfPoints: whishedNumOfPoints,
+                                        startTimePQZTicks,
+                                        endTimePQZTicks,
+                                        new List<MeasurementParameterBase>(measurementParameterBases),
+                                        calcType,
+                                        whishedNumOfPoints,
                                         utcOffsetInMinutes,
-                                        eventFilters: null,
-                                        IsTopRecordView: false,
+                                        null,
+                                        false,
                                         timeZoneID,
-                                        IsNeedTransitionPoints: false,
-                                        IsWeekStartsOnSunday: FENROBEXClientWorkspace.Instance.LocalizationSettings.WeekStartsAt.Day == WeekStartsAtEnum.Monday,
-                                        flaggingApproach: FENROBEXClientWorkspace.Instance.InvestigationSettings.FlaggingApproach,
+                                        false,
+                                        FENROBEXClientWorkspace.Instance.LocalizationSettings.WeekStartsAt.Day == WeekStartsAtEnum.Monday,
+                                        FENROBEXClientWorkspace.Instance.InvestigationSettings.FlaggingApproach,
                                         true);
                                     request.AddRecord(record);
                                 }

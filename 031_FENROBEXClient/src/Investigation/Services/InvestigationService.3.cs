@@ -47,7 +47,7 @@ namespace FENROBEX.Client.Investigation.Services
                 // without data.
                 if (serversURLs == null || serversURLs.Count() == 0)
                 {
-                    return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, FENROBEXCommunicationConstants.OPERATION_CODE_NO_SERVER_EXISTS);
+                    return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, PQZStatus.ErrorNoAvailableServer);
                 }
 
                 #endregion
@@ -66,7 +66,7 @@ namespace FENROBEX.Client.Investigation.Services
             }
             catch
             {
-                return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, FENROBEXCommunicationConstants.OPERATION_CODE_EXCEPTION);
+                return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, PQZStatus.Exception);
             }
 
             // The combined status comes from the container, which reflects a cancel reported by
@@ -307,9 +307,9 @@ namespace FENROBEX.Client.Investigation.Services
                         null,
                         false,
                         timeZoneId,
-                        isScatterChart : false,
-                        isMomentaryGraph : false,
-                        filtersForRetrieve: FENROBEXClientWorkspace.Instance.InvestigationSettings.FlaggingApproach, rounding: true
+                        false,
+                        false,
+                        FENROBEXClientWorkspace.Instance.InvestigationSettings.FlaggingApproach, true
                         );
                     request.AddRecord(getBaseData);
                 }
@@ -335,7 +335,7 @@ namespace FENROBEX.Client.Investigation.Services
 
                 if (serversURLs == null || serversURLs.Count() == 0)
                 {
-                    return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, FENROBEXCommunicationConstants.OPERATION_CODE_NO_SERVER_EXISTS);
+                    return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, PQZStatus.ErrorNoAvailableServer);
                 }
                 #endregion
 
@@ -359,7 +359,7 @@ namespace FENROBEX.Client.Investigation.Services
             }
             catch
             {
-                return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, FENROBEXCommunicationConstants.OPERATION_CODE_EXCEPTION);
+                return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(null, PQZStatus.Exception);
             }
 
             return new FENROBEXResultStatusPair<IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>>>(paramSeriesContainer.GetItems(), paramSeriesContainer.Status);
@@ -537,8 +537,8 @@ namespace FENROBEX.Client.Investigation.Services
                         EventRequestTypeEnum.ScatterChartAllEvents,
                         (uint)chartDataSource.ChartDisplaySettings.MaximumNumberOfEvents,
                         InvestigationUtils.ToLimitTypeEnum(chartDataSource.ChartDisplaySettings.EventsOrder),
-                        segmentation: SegmentationTypeEnum.Both,
-                        filtersGroupContainer: filtersGroupContainer
+                        SegmentationTypeEnum.Both,
+                        filtersGroupContainer
                         );
                     request.AddRecord(getEvents);
 
@@ -582,33 +582,33 @@ namespace FENROBEX.Client.Investigation.Services
             var numberConfigurationParameters = new List<ConfigurationParameterBase>();
             numberConfigurationParameters.AddRange(new List<ConfigurationParameterBase>
             {
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.Elements_In_Service_SP_Enum],
-                StandardConfigurationMapping.Instance[ProConfigurationEnum.NumberOfTransformers],
-                StandardConfigurationMapping.Instance[ProConfigurationEnum.NumberOfUtilityCustomers]
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.Elements_In_Service_SP_Enum],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.NumberOfTransformers],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.NumberOfUtilityCustomers]
             });
 
             var instantConfigurationConfigurationParameters = new List<ConfigurationParameterBase>();
             instantConfigurationConfigurationParameters.AddRange(new List<ConfigurationParameterBase>
             {
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.DemandResponseParam],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.EffectiveCarrierCapabilityPA],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.EffectiveCarrierCapabilityPB],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.EffectiveCarrierCapabilityPC],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.IncrementalAndSummer],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.IncrementalAndWinter],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.IncrementalCarrierCapabilityPA],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.IncrementalCarrierCapabilityPB],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.IncrementalCarrierCapabilityPC],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.IncrementalOnlyIncremental],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.LTCDropKilowatts],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.SwitchedCapSummerKvarrated],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.SwitchedCapSummerPF],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.SwitchedCapSummerPFCorrectingDrop],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.SwitchedCapWinterKvarrated],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.SwitchedCapWinterPF],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.SwitchedCapWinterPFCorrectingDrop],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.Vmag_Nominal_SP_kV],
-                StandardConfigurationMapping.Instance[FeederConfigurationEnum.Vmag_Nominal_SP_L_N_P1]
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.DemandResponseParam],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.EffectiveCarrierCapabilityPA],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.EffectiveCarrierCapabilityPB],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.EffectiveCarrierCapabilityPC],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.IncrementalAndSummer],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.IncrementalAndWinter],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.IncrementalCarrierCapabilityPA],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.IncrementalCarrierCapabilityPB],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.IncrementalCarrierCapabilityPC],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.IncrementalOnlyIncremental],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.LTCDropKilowatts],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.SwitchedCapSummerKvarrated],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.SwitchedCapSummerPF],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.SwitchedCapSummerPFCorrectingDrop],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.SwitchedCapWinterKvarrated],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.SwitchedCapWinterPF],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.SwitchedCapWinterPFCorrectingDrop],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.Vmag_Nominal_SP_kV],
+                StandardConfigurationMapping.Instance[StandardConfigurationEnum.Vmag_Nominal_SP_L_N_P1]
             });
 
             // Each feeder is handled by an async lambda whose Result is taken at once, so feeders

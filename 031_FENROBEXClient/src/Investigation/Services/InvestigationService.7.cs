@@ -308,7 +308,7 @@ namespace FENROBEX.Client.Investigation.Services
                                 List<MeasurementParameterBase> parameters = new List<MeasurementParameterBase>();
                                 foreach (var par in paramsContainer.GetAllParameters())
                                 {
-                                    if (par.IsPowerFactorParameter())
+                                    if (FENROBEX.Data.Measurements.Utils.IsGroupTypeUtil.IsPowerFactorParameter(par))
                                     {
                                         parameters.Add(par);
                                     }

@@ -206,7 +206,7 @@ namespace FENROBEX.Client.Investigation.Services
                 measurementParmList.Add(measurementParm);
 
                 // 一個record，設定要求統計值
-                GetStatisticsRecord getStatisticsRecord = new GetStatisticsRecord(firstComponentID, startTime, endTime, measurementParmList);
+                GetStatisticsRecord getStatisticsRecord = new GetStatisticsRecord(firstComponentID, startTime, endTime, measurementParmList, CalculationTypeEnum.Interpolar);
                 // The request carries exactly one record, so the response is read only at index 0.
                 request.AddRecord(getStatisticsRecord);
 

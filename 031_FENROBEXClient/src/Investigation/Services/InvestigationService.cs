@@ -177,7 +177,7 @@ namespace FENROBEX.Client.Investigation.Services
                         List<ObjectConfigurationContainer<Tuple<string, Guid>, ConfigurationParameterAndValueContainer>> parametersPerComponent = null;
                         PQZStatus status = PQZStatus.OK;
 
-                        FENROBEXResultStatusPair<FENROBEXResponse> responseWithStatus = null;
+                        FENROBEXResultStatusPair<FENROBEXResponse> responseWithStatus = default(FENROBEXResultStatusPair<FENROBEXResponse>);
 
                         // A two-minute timeout applies to the whole batch for this server. A
                         // failed status is stored for the server with a null component list.
@@ -362,7 +362,7 @@ namespace FENROBEX.Client.Investigation.Services
                         string serverURL = serverKeyAndRequest.Item1;
                         FENROBEXRequest request = serverKeyAndRequest.Item2;
 
-                        var responseWithStatus = await _communicationService.RequestAsync(request, serverURL, ct, handleError: true, chartPrefix: INVESTIGATION_MODULE_QUERY_PREFIX);
+                        var responseWithStatus = await _communicationService.RequestAsync(request, serverURL, ct, null, true, INVESTIGATION_MODULE_QUERY_PREFIX);
 
                         ParseRealTimeResponse(paramContainer, serverURL, request, responseWithStatus);
                     }));

@@ -307,7 +307,7 @@ namespace FENROBEX.Client.Investigation.Utils
                         {
                             if (chartDisplayType == ChartDisplayType.Events || chartDisplayType == ChartDisplayType.Events2 || chartDisplayType == ChartDisplayType.FlickerEvents)
                             {
-                                EventsChartDataSource eventChartDataSource = MeasurementParametersChartUtils.CreateEventDataSource(chart, chartDisplayType, pqEvent);
+                                EventsChartDataSource eventChartDataSource = MeasurementParametersChartUtils.CreateEventDataSource(chart, chartDisplayType);
                                 eventChartDataSources.Add(eventChartDataSource);
                             }
                             else

@@ -462,7 +462,7 @@ namespace FENROBEX.Client.Investigation.Utils
         /// </summary>
         private static void WriteParametersChartDataSource(XmlTextWriter writer, MeasurementParametersChartDataSource parametersChartDataSource, bool saveRealTimeAsTimeBased)
         {
-            List<MeasurementParameterDataSource> seriesSourceList = parametersChartDataSource.GetAllParameterSeriesDataSourceList();
+            List<MeasurementParameterDataSource> seriesSourceList = parametersChartDataSource.GetAllParameterSeriesDataSourceList().ToList();
             foreach (MeasurementParameterDataSource dataSource in seriesSourceList)
             {
                 // When a live view is saved as time-based, a single Peak series on a secondary

@@ -309,7 +309,7 @@ namespace FENROBEX.Client.Investigation.Utils
                     else
                     {
                         var dataSource = new MeasurementParameterDataSource(serverURL, compID, item.Parameter, quantity,
-                            color: item.Color);
+                            new ParameterDescriptor(), color: item.Color);
 
                         parametersDataSources.Add(dataSource);
                     }
@@ -539,7 +539,7 @@ namespace FENROBEX.Client.Investigation.Utils
         public static ScatterEventsChartDataSource CreateScatterEventDataSource(TemplateChart chartDataTemplate,
             ChartDisplayType chartType)
         {
-            var result = new ScatterEventsChartDataSource(chartType);
+            var result = new ScatterEventsChartDataSource(chartType, new ScatterEventsChartSettings(ScatterEventChartTypeEnum.Event));
             if (chartType == ChartDisplayType.ScatterEvents)
             {
                 try

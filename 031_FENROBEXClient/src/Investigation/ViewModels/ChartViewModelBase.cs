@@ -589,14 +589,14 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
             // A cancelled query returns without touching status, because CancelChartDataQuery has
             // already set the cancel message and cleared loading.
-            if (result.ResponseStatus == ResultStatusFlag.Cancel)
+            if (result.ResponseStatus == FENROBEX.Data.Common.PQZStatus.CanceledOperationFromCancellationToke)
             {
                 return;
             }
             else if (result.Response == null)
             {
                 LoadingDataMessage = "";
-                if (result.ResponseStatus != ResultStatusFlag.Unknown)
+                if (result.ResponseStatus != FENROBEX.Data.Common.PQZStatus.Unknown)
                     StatusMessage = EnumHelper.Description(result.ResponseStatus);
                 else
                     StatusMessage = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_RequestedOperationFailed", "Requested operation failed");
@@ -608,7 +608,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 RaiseChartDataUpdatedEvent();
                 return;
             }
-            else if (result.ResponseStatus == ResultStatusFlag.Timeout)
+            else if (result.ResponseStatus == FENROBEX.Data.Common.PQZStatus.TIME_OUT)
             {
                 string message = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_TimeOut", "Timeout");
                 StatusMessage = message;
@@ -938,7 +938,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     currentIndex = drillEventArgs.XDiagramStartValue;
                 }
 
-                TimeRangeMeasure.TimeRangeResizeAllEventArgs t = new TimeRangeMeasure.TimeRangeResizeAllEventArgs();
+                FENROBEX.Client.Infrastructers.Events.InvestigationEvents.TimeRangeMeasure.TimeRangeResizeAllEventArgs t = new FENROBEX.Client.Infrastructers.Events.InvestigationEvents.TimeRangeMeasure.TimeRangeResizeAllEventArgs();
                 t.StartSelectedTime = startDate;
                 t.EndSelectedTime = currentTimeStamp;
                 t.StartPoint = startIndex;

@@ -99,8 +99,8 @@ namespace FENROBEX.Client.Investigation.ViewModels
             ID = EventDataSource.Event.SystemIndex;
             // Name and Type both start from the class description and may be replaced further
             // down.
-            Name = ((DisturbanceClass) EventDataSource.Event.Class).Description();
-            Type = ((DisturbanceClass) EventDataSource.Event.Class).Description();
+            Name = ((EventClass) EventDataSource.Event.Class).Description();
+            Type = ((EventClass) EventDataSource.Event.Class).Description();
             Severity = Convert.ToInt32(EventDataSource.Event.Severity);
             StartTimePQZ = EventDataSource.Event.StartTime;
             EndTimePQZ = EventDataSource.Event.EndTime;
@@ -166,7 +166,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 Message = AttributeHelper.GetTranslatedCompositeMessage(EventDataSource.Event.Class, componentsAdditionalDataContainer);
                 ListValuesContainer<string> actionsDescription;
-                if ((DisturbanceClass) EventDataSource.Event.Class ==  DisturbanceClass.Action && componentsAdditionalDataContainer.TryGetConfigurationValue(StandardConfigurationEnum.EvtFullDescription, out actionsDescription))
+                if ((EventClass) EventDataSource.Event.Class ==  EventClass.Action && componentsAdditionalDataContainer.TryGetConfigurationValue(StandardConfigurationEnum.EvtFullDescription, out actionsDescription))
                 {
                     List<string> actionsDescriptionList = new List<string>(actionsDescription);
 

@@ -626,7 +626,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         {
                             // The aggregation window is EventAggregatedDuration seconds. For
                             // example, 5 turns PQ events that fall within 5 seconds into one row.
-                            evenstDataSourceList = evenstDataSourceList.AggregatePQEvents(TelroLor.PQZTimeSpan.FromSeconds(ChartDisplaySettings.EventAggregatedDuration));
+                            evenstDataSourceList = InvestigationUtils.AggregatePQEvents(evenstDataSourceList, TelroLor.PQZTimeSpan.FromSeconds(ChartDisplaySettings.EventAggregatedDuration));
                         }
 
                         foreach (EventDataSource evt in evenstDataSourceList)
@@ -920,7 +920,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 }
                 else
                 {
-                    GetInvestigationViewChartData();
+                    GetInvestigationViewChartData(true, true);
                 }
             }
         }

@@ -650,7 +650,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                             parameterDataSource.Status = PQZStatus.OK;
                         }
 
-                        wrapper.AssignData(points: points, points2nd: points2nd, useDownsampling: false);
+                        wrapper.AssignData(points, points2nd);
                         wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.P90);
 
                         break;
@@ -658,14 +658,14 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         var tplPoints = GetPoints(measurementData: measurementData, parameter: parameterDataSource.Parameter, quantity: QuantityEnum.PeekOrDip);
                         parameterDataSource.Status = tplPoints.Item1;
                         List<Point> peakOrDipPoints = tplPoints.Item2;
-                        wrapper.AssignData(points: peakOrDipPoints, points2nd: null, useDownsampling: false);
+                        wrapper.AssignData(peakOrDipPoints);
                         wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.PeekOrDip);
                         break;
                     case QuantityType.Total:
                         var total_Points = GetPoints(measurementData: measurementData, parameter: parameterDataSource.Parameter, quantity: QuantityEnum.TOTAL);
                         parameterDataSource.Status = total_Points.Item1;
                         List<Point> totalPoints = total_Points.Item2;
-                        wrapper.AssignData(points: totalPoints, points2nd: null, useDownsampling: false);
+                        wrapper.AssignData(totalPoints);
                         wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.TOTAL);
                         break;
                     default:

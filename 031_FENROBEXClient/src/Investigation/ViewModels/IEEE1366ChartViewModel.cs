@@ -365,7 +365,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     foreach (var compID in compIDs)
                     {
                         var sysMap = GetComponentSystemElectricalMap(serverURL, compID);
-                        var feederCount = sysMap != null ? sysMap.GetNumberOfFeeders() : 0;
+                        var feederCount = sysMap != null ? sysMap.FeedersCount : 0;
                         // Feeder numbers are taken as 1-based and contiguous up to the map's
                         // feeder count. With no map, the count is 0 and nothing is added.
                         for (uint feeder = 1; feeder <= feederCount; feeder++)

@@ -861,7 +861,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     // The content is produced with data changes included, unlike the temporary
                     // cache write.
-                    var investigationContent = InvestigationXMLUtility.WriteInvestigation(this, isFileSavedAsFile: true, isSaveDataChanges: true);
+                    var investigationContent = InvestigationXMLUtility.WriteInvestigation(this);
                     File.WriteAllText(saveFileDialog.FileName, investigationContent);
                 }
                 catch (Exception ex)
@@ -893,7 +893,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // below.
                 string serialNumberFormat = "ddMMyyyy_hhmmsstt";
 
-                var investigationContent = InvestigationXMLUtility.WriteInvestigation(this, isFileSavedAsFile: true, isSaveDataChanges: true);
+                var investigationContent = InvestigationXMLUtility.WriteInvestigation(this);
                 string tempFilePath = Path.GetTempPath() + "SapphireShareInvestigation_" + DateTime.Now.ToString(serialNumberFormat) + ".inv";
 
                 // On a collision, a numbered suffix is appended. fileNum is incremented before its

@@ -79,7 +79,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         {
             SaveViewAsATemplateCommand = new DelegateCommand(SaveViewAsTemplate, CanSaveTemplate);
             CreateNewTaskCommand = new DelegateCommand(CreateNewTask, CanCreateNewTask);
-            eventAggregator.GetEvent<UserAuthorizedOperationsUpdatedEvent.UserAuthorizedOperationsUpdatedEvent>().Subscribe(OnAutorizationChanged);
+            eventAggregator.GetEvent<FENROBEX.Client.Infrastructers.Events.UserAuthorizedOperationsUpdatedEvent.UserAuthorizedOperationsUpdatedEvent>().Subscribe(OnAutorizationChanged);
             BackCommand = new DelegateCommand(() => { CalculateStartEndTimeAccordingBackActionAndRunQuery(_selectedBackInterval); }, CanExecuteQueryCommandHandler);
             AppendBackCommand = new DelegateCommand(() => { CalculateStartEndTimeAccordingAppendBackActionAndRunQuery(_selectedAppendBackInterval); }, CanExecuteQueryCommandHandler);
             ForwardCommand = new DelegateCommand(() => { CalculateStartEndTimeAccordingForwardActionAndRunQuery(_selectedForwardInterval); }, CanExecuteQueryCommandHandler);
@@ -893,7 +893,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             mainMenuItem.Children.Add(viewMenu);
 
             string captionText1 = string.Empty;
-            if (_viewDataSource.ViewDisplaySettings.ChartDisplayMode == ChartDisplayMode.RegularMode)
+            if (_viewDataSource.ViewDisplaySettings.ChartDisplayMode == ChartDisplayMode.Regular)
             {
                 captionText1 = TranslationManager.Instance.TranslateOrSetDefault("Investigation_MenuItem_RegularDisplayMode", "Regular display mode");
             }
@@ -964,7 +964,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             var createNewTaskMenu = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Investigation_InvestigationView_CreateNewTask", "Create New Task"), CreateNewTaskCommand, null);
             mainMenuItem.Children.Add(createNewTaskMenu);
             string captionText2 = string.Empty;
-            if (TrendChartHorizontalCrosshairMode == TrendChartHorizontalCrosshairMode.VeticalCrosshair)
+            if (TrendChartHorizontalCrosshairMode == TrendChartHorizontalCrosshairMode.Disable)
             {
                 captionText2 = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_ToolsPanel_VerticalCrosshairModeMenuItemTitle", "Vertical crosshair");
             }
@@ -1784,7 +1784,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     case TimeIntervalType.All:
                        
-                        var startEndTimeResult = await _investigationService.GetComponentsDataStartEndTimeAsync(_viewDataSource.SelectedComponents);
+                        var startEndTimeResult = await _investigationService.GetComponentsDataStartEndTimeAsync(_viewDataSource.SelectedComponents, CancellationToken.None);
                         if (startEndTimeResult.ResponseStatus == PQZStatus.OK && startEndTimeResult.Response != null)
                         {
                             var startDateTime = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(startEndTimeResult.Response.Item1);
@@ -2287,7 +2287,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             foreach (ChartViewModelBase chartProvider in ChartsContainer)
             {
                 chartProvider.ChartDataUpdatedEvent += ChartDataUpdatedEventHandler;
-                chartProvider.GetInvestigationViewChartData();
+                chartProvider.GetInvestigationViewChartData(false, true);
             }
 
             MasterAndSlaveTimeChangeAdornerActions();

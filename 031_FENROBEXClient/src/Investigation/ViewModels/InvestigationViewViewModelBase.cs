@@ -697,7 +697,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             actions.Children.Add(changeChartsBackgroundColorMenuItem);
 
             string chartsDisplayModeText = string.Empty;
-            if (ViewDisplaySettings.ChartDisplayMode == ChartDisplayMode.Normal_Mode)
+            if (ViewDisplaySettings.ChartDisplayMode == ChartDisplayMode.Regular)
                 chartsDisplayModeText = TranslationManager.Instance.TranslateOrSetDefault("Investigation_MenuItem_RegularDisplayMode", "Regular display mode");
             else
                 chartsDisplayModeText = TranslationManager.Instance.TranslateOrSetDefault("Investigation_MenuItem_NormalizedDisplayMode", "Normalized display mode");
@@ -812,7 +812,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             _isDataLoading = true;
 
             // Any mode other than Normal_Mode switches back to Normal_Mode.
-            ChartDisplayMode chartDisplayMode = ViewDisplaySettings.ChartDisplayMode == ChartDisplayMode.Normal_Mode ? ChartDisplayMode.Normalized_Mode : ChartDisplayMode.Normal_Mode;
+            ChartDisplayMode chartDisplayMode = ViewDisplaySettings.ChartDisplayMode == ChartDisplayMode.Regular ? ChartDisplayMode.Normalized : ChartDisplayMode.Regular;
 
             foreach (ChartViewModelBase chart in ChartsContainer)
             {
@@ -1247,7 +1247,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         /// </summary>
         private void ChangeCrosshairModeCommandHandler()
         {
-            ViewDataSource.ViewDisplaySettings.TrendChartHorizontalCrosshairMode = TrendChartHorizontalCrosshairMode == TrendChartHorizontalCrosshairMode.CrosshairMode ? TrendChartHorizontalCrosshairMode.Pan : TrendChartHorizontalCrosshairMode.CrosshairMode;
+            ViewDataSource.ViewDisplaySettings.TrendChartHorizontalCrosshairMode = TrendChartHorizontalCrosshairMode == TrendChartHorizontalCrosshairMode.Enable ? TrendChartHorizontalCrosshairMode.Disable : TrendChartHorizontalCrosshairMode.Enable;
 
             foreach (ChartViewModelBase chart in ChartsContainer)
             {

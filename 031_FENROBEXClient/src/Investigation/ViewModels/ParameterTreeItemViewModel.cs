@@ -49,7 +49,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
         public string Status => EnumHelper.Description(Value.Status);
 
-        public bool IsStatusVisible => Value.Status != StatusEnum.Valid;
+        public bool IsStatusVisible => Value.Status != FENROBEX.Data.Common.PQZStatus.OK;
 
         public ChartViewModelBase ParentChart { get; private set; }
 

@@ -267,7 +267,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 		{
 			// Toggles between Scaled and NotScaled: any mode other than the zero value switches to
 			// NotScaled, the zero value switches to Scaled.
-			ChartDisplayMode chartDisplayMode = ((_viewDataSource.ViewDisplaySettings.ChartDisplayMode != 0) ? ChartDisplayMode.NotScaled : ChartDisplayMode.Scaled);
+			ChartDisplayMode chartDisplayMode = ((_viewDataSource.ViewDisplaySettings.ChartDisplayMode != 0) ? ChartDisplayMode.Normalized : ChartDisplayMode.Regular);
 			foreach (ChartViewModelBase item in ChartsContainer)
 			{
 				item.SetChartDisplayMode(chartDisplayMode);
@@ -380,7 +380,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 						realTimeTrendChartViewModel.EnableDisableTimeRanges(enable: false);
 						if (_inPauseMode)
 						{
-							realTimeTrendChartViewModel.ResetChart(deleteSeries: true, clearYSeriesList: false);
+							realTimeTrendChartViewModel.ResetChart(true, false);
 						}
 					}
 					RealTimeChartViewModelBase realTimeChartViewModelBase = item as RealTimeChartViewModelBase;

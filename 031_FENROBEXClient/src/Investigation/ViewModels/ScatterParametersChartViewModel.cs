@@ -888,7 +888,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     ParentInvestigationView.QueryCommand.Execute();
                 } else
                 {
-                    GetInvestigationViewChartData(showStartView: true, useCachedData: true);
+                    GetInvestigationViewChartData(true, true);
                 }
             }
         }

@@ -46,7 +46,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // The store is keyed by root URL and component id together, so the same id under
                 // another root server is a separate entry.
                 List<Tuple<string, Guid, bool>> newCompsConfig = new List<Tuple<string, Guid, bool>>() { new Tuple<string, Guid, bool>(this.RootServerKey.RootURL, this.ComponentKey, _isSelected) };
-                _selectedComponentsDataSource.SelectUnselectComponents(newCompsConfig, SelectComponentsSourceType.ComponentTreeItem); // this will raise the selection changed event
+                _selectedComponentsDataSource.SelectUnselectComponents(newCompsConfig, Wizard.SelectComponentsSourceType.ComponentTreeItem); // this will raise the selection changed event
 
                 // The store is updated and its event raised before the change notice, so other
                 // tree items react first.
@@ -64,9 +64,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
         {
             try
             {
-                if (this.Parent != null && this.Parent is SelectComponentsTagTreeItemViewModel && this.Parent.Children != null)
+                if (this.Parent != null && this.Parent is Wizard.SelectComponentsTagTreeItemViewModel && this.Parent.Children != null)
                 {
-                    SelectComponentsTagTreeItemViewModel parentTag = this.Parent as SelectComponentsTagTreeItemViewModel;
+                    Wizard.SelectComponentsTagTreeItemViewModel parentTag = this.Parent as Wizard.SelectComponentsTagTreeItemViewModel;
 
                     // If any child is not a component item, All returns false, so the parent is
                     // never checked from here.

@@ -163,7 +163,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         {
             string compName = GetComponentName(eventsContainer.ServerURL, eventsContainer.ComponentID);
 
-            IsCheckSettings isCheckSettings = new IsCheckSettings(isCheckEnabled: true, isThreeState: true);
+            IsCheckSettings isCheckSettings = new IsCheckSettings(true, true);
             UnipedeComponentTreeItemVM treeItem = new UnipedeComponentTreeItemVM(eventsContainer.ServerURL, eventsContainer.ComponentID, compName, EventsChartDataSource.ID, EventsChartDataSource.ParentViewDataSource.ID, _investigationService, isCheckSettings);
             treeItem.ImageSource = _investigationService.GetComponentImage(eventsContainer.ServerURL, eventsContainer.ComponentID);
 
@@ -187,7 +187,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 foreach (var feederSuggestion in feedersWithNameSorted)
                 {
                     // A feeder already filtered for RMS variations is shown but cannot be checked.
-                    isCheckSettings = new IsCheckSettings(isCheckEnabled: !eventsContainer.EventFilter.IsNeedFilterFeeder(feederSuggestion.Key, EventType.MchRmsVariations), isThreeState: true);
+                    isCheckSettings = new IsCheckSettings(!eventsContainer.EventFilter.IsNeedFilterFeeder(feederSuggestion.Key, EventType.MchRmsVariations), true);
 
                     InvestigationValueTreeItem<uint> choiceNode
                         = new InvestigationValueTreeItem<uint>(eventsContainer.ServerURL, eventsContainer.ComponentID, EventsChartDataSource.ID, EventsChartDataSource.ParentViewDataSource.ID,

@@ -174,7 +174,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 			// The chart either asks for fresh data or draws the data it already has. Drawing is
 			// always queued through the dispatcher.
 			if (_chartViewModel.ISNeedSendRequestForDataOnLoading)
-				_chartViewModel.GetInvestigationViewChartData(true);
+				_chartViewModel.GetInvestigationViewChartData(true, true);
 			else
 				ChartDataUpdatedEventHandler(null, null);
 		}
@@ -948,7 +948,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 				if (unitsEnum != UnitsEnum.Nominal || (unitsEnum == UnitsEnum.Nominal && !isNorminalAxisExists))
 				{
 					// Axes that are explicitly hidden get no settings entry.
-					if (_unitsToYAxisMap[unitsCode].Visible.HasValue && _unitsToYAxisMap[unitsCode].Visible.HasValue && _unitsToYAxisMap[unitsCode].Visible == false)
+					if (((bool?)_unitsToYAxisMap[unitsCode].Visible).HasValue && ((bool?)_unitsToYAxisMap[unitsCode].Visible).HasValue && _unitsToYAxisMap[unitsCode].Visible == false)
 					{
 						continue;
 					}

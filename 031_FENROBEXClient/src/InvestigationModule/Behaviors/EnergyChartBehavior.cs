@@ -391,7 +391,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             (_chart.Diagram).BeginInit();
 
-            if (addRemoveParameterArgs.Action == AddRemoveParameterAction.Add)
+            if (addRemoveParameterArgs.Action == AddRemoveParameterActionType.Add)
             {
                 // When adding, all series points and min/max values must be refreshed
                 AddSeries(addRemoveParameterArgs.ParameterDataSource);

@@ -176,7 +176,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
       // Get events
       if (_chartViewModel.ISNeedSendRequestForDataOnLoading)
-        _chartViewModel.GetInvestigationViewChartData(getDataFromServerIfPossible: true, isReturnToFirstPage: false);
+        _chartViewModel.GetInvestigationViewChartData(true, false);
       else
         ChartDataUpdatedEventHandlerAsync();
     }
@@ -1353,7 +1353,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
     private void SetEventsOrderType(EventsOrderType eventsOrder)
     {
       _chartViewModel.ChartDisplaySettings.EventsOrder = eventsOrder;
-      _chartViewModel.GetInvestigationViewChartData(getDataFromServerIfPossible: true, isReturnToFirstPage: true);
+      _chartViewModel.GetInvestigationViewChartData(true, true);
     }
 
     private void SetMaxEventsToDisplay()
@@ -1365,7 +1365,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
       if (maxEvents != int.MinValue && maxEvents != EventsChartVM.ChartDisplaySettings.MaximumNumberOfEvents)
       {
         EventsChartVM.ChartDisplaySettings.MaximumNumberOfEvents = maxEvents;
-        _chartViewModel.GetInvestigationViewChartData(getDataFromServerIfPossible: true, isReturnToFirstPage: true);
+        _chartViewModel.GetInvestigationViewChartData(true, true);
       }
     }
 
@@ -1423,7 +1423,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
       {
         _chartViewModel.ChartDisplaySettings.SelectedDataAvailabilityPercentageToShowEvents = 0;
       }
-      _chartViewModel.GetInvestigationViewChartData(getDataFromServerIfPossible: true, isReturnToFirstPage: true);
+      _chartViewModel.GetInvestigationViewChartData(true, true);
     }
 
     #endregion Chart tools panel

@@ -267,7 +267,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             // All add or remove changes, legend and menu updates are batched between BeginInit and
             // EndInit so the diagram relaids out once.
             diagram.BeginInit();
-            if (addRemoveParameterArgs.Action == AddOrRemoveActionEnum.Add)
+            if (addRemoveParameterArgs.Action == FENROBEX.Client.Investigation.Enums.AddRemoveParameterActionType.Add)
             {
                 AddSeries(diagram, addRemoveParameterArgs.ParameterDataSource);
                 // Only the added unit's axis labels are recomputed, since the other axes did not

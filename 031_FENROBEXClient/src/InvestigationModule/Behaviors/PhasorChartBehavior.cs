@@ -176,7 +176,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             SubscibeToEvents();
             if (_chartViewModel.ISNeedSendRequestForDataOnLoading)
             {
-                _chartViewModel.GetInvestigationViewChartData(showProgressBar: true, isRefresh: false);
+                _chartViewModel.GetInvestigationViewChartData(true, false);
             }
             else
             {
@@ -458,7 +458,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             // The Y range is recomputed before the series is added, because CreateSeries reads
             // _currentYMax for thinning.
             SetMinMaxAxisYWholeRange();
-            if (addRemoveParameterArgs.Action == AddRemoveAction.Add)
+            if (addRemoveParameterArgs.Action == AddRemoveParameterActionType.Add)
             {                
                 AddSeries(diagram, addRemoveParameterArgs.ParameterDataSource);
             }

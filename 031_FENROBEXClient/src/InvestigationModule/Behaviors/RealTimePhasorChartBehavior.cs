@@ -334,7 +334,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             // reflects the view model's current list.
             SetMinMaxAxisYWholeRange();
 
-            if (addRemoveParameterArgs.Action == ActionEnum.Add)
+            if (addRemoveParameterArgs.Action == AddRemoveParameterActionType.Add)
             {
                 AddSeries(diagram, addRemoveParameterArgs.ParameterDataSource);
             }
@@ -765,7 +765,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             try
             {
-                Point p = e.GetPosition(_chart);
+                System.Windows.Point p = e.GetPosition(_chart);
                 ChartHitInfo cHitInfo = _chart.CalcHitInfo(p);
                 if (cHitInfo != null && cHitInfo.SeriesPoint != null)
                 {

@@ -97,7 +97,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             diagram.BeginInit();
 
             // Don't remove series, because name's will be lost.
-            if (addRemoveScatterEventsArgs.Action == AddRemoveScatterEventsActions.AddScatterEvents)
+            if (addRemoveScatterEventsArgs.Action == FENROBEX.Client.Investigation.Enums.AddRemoveParameterActionType.Add)
             {
                 // Adding events clears and rebuilds every series instead of appending, so that
                 // names are not lost.
@@ -561,7 +561,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 // Adding color to series
                 var seriesColor = _chart.Palette[colorIndex % 10];
 
-                EventsContainerDataSource color = null;
+                EventsSeriesDataSource color = null;
                 if (ScatterEventsChartVM.ScatterEventsChartDataSource.TryGetEventsContainer(eventsSeries.ComponentID, pair.Key, out color))
                 {
                     seriesData.Series = series;

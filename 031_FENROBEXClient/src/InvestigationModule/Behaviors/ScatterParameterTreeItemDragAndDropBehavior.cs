@@ -98,7 +98,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                            FENROBEX.Translator.EnumHelper.Description(FENROBEX.CommonUI.Enums.ChartDisplayType.Scatter),
                            FENROBEX.Translator.TranslationManager.Instance.TranslateOrSetDefault(
                              "Investigation_ScatterParametersChart_DragAndDrop_ErrorMsg",
-                             "Only charts with the same parameters can be merged!"), MessageWindowButtonType.OK);
+                             "Only charts with the same parameters can be merged!"), FENROBEX.Client.Infrastructers.Enums.MessageWindowButtonType.OK);
                     messageWindow.ShowDialog();
                     return;
                

@@ -158,7 +158,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             // BeginInit and EndInit bracket the change so the diagram applies series and axis
             // updates together.
             diagram.BeginInit();
-            if (addRemoveParameterArgs.Action == FENROBEX.CommonUI.Enums.VisualActionEnum.Add)
+            if (addRemoveParameterArgs.Action == AddRemoveParameterActionType.Add)
             {
                 AddSeries(diagram, addRemoveParameterArgs.XYParameterDS);
                 CalculateAxisYCustomLabels(addRemoveParameterArgs.XYParameterDS.YDataSource.GetUnitsCode());
@@ -1274,7 +1274,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             base.SetToolsMenu();
             BaseMenuItemViewModel changeScatterPointItemColorMenuItem = CreateChangeDataSourceItemColorMenuItem();
             ToolsPanelMenuItems.First().Children.Add(changeScatterPointItemColorMenuItem);
-            if (_chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.M)
+            if (_chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Regular)
             {
                 BaseMenuItemViewModel addRemoveRegressionLine = CreateRegressionLineMenuItem();
                 ToolsPanelMenuItems.First().Children.Add(addRemoveRegressionLine);
@@ -1512,7 +1512,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                         filterViewModel.DeviationB,
                         _chartViewModel.ComponentsNodes.FirstOrDefault().CompID);
                 }
-                _chartViewModel.GetInvestigationViewChartData(isNeedToRotateColors: false);
+                _chartViewModel.GetInvestigationViewChartData(true, false);
             }
         }
 
@@ -1537,7 +1537,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                             filterViewModel.DeviationB,
                             _chartViewModel.ComponentsNodes.FirstOrDefault().CompID);
                     }
-                    _chartViewModel.GetInvestigationViewChartData(isNeedToRotateColors: false);
+                    _chartViewModel.GetInvestigationViewChartData(true, false);
                 }
                 else
                 {
@@ -1546,7 +1546,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             }
             else
             {
-                _chartViewModel.GetInvestigationViewChartData(isNeedToRotateColors: false);
+                _chartViewModel.GetInvestigationViewChartData(true, false);
             }
             SetToolsMenu();
         }
@@ -1653,7 +1653,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 if (reagessionSeries != null)
                 {
                     LineSeries2D currentSeries = reagessionSeries as LineSeries2D;
-                    Color? newColor = _chartViewModel.InvestigationDialogController.GetColorCommand.Invoke(currentSeries.Brush.Color);
+                    Color? newColor = _chartViewModel.InvestigationDialogController.GetColorCommand.Invoke(((SolidColorBrush)currentSeries.Brush).Color);
                     if (newColor != null)
                     {
                         currentSeries.Brush = new SolidColorBrush((Color)newColor);
@@ -1906,7 +1906,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 GetParametersXMinMax(isXDataSourceNormalized, out minValue, out maxValue);
             }
 
-            float step = CommonChartUtils.CalculateStep(minValue, maxValue);
+            float step = CommonChartUtils.CalculateStep(minValue, maxValue, 8);
             AxisSettings result = new AxisSettings()
             {
                 Min = minValue,
@@ -1939,7 +1939,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             float minValue;
             float maxValue;
             GetAxisMinMax(axis, false, out minValue, out maxValue);
-            float step = CommonChartUtils.CalculateStep(minValue, maxValue);
+            float step = CommonChartUtils.CalculateStep(minValue, maxValue, 8);
             AxisSettings res = new AxisSettings()
             {
                 Min = minValue,

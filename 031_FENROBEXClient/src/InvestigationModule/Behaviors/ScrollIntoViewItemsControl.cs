@@ -78,7 +78,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         /// </summary>
         private void vm_ScrollToTopOfItemControl()
         {
-            var itemContol = Common.GetScrollViewer(AssociatedObject) as ScrollViewer;
+            var itemContol = FENROBEX.CommonUI.Utils.Common.GetScrollViewer(AssociatedObject) as ScrollViewer;
             if (itemContol != null)
             {
                 foreach (var item in AssociatedObject.Items)
@@ -101,7 +101,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         private void AssociatedObject_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
         {
-            var scroller = Common.GetScrollViewer(AssociatedObject) as ScrollViewer;
+            var scroller = FENROBEX.CommonUI.Utils.Common.GetScrollViewer(AssociatedObject) as ScrollViewer;
             if (scroller != null)
             {
                 // Delta is positive when the wheel turns away from the user, so subtracting it

@@ -323,7 +323,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             diagram.BeginInit();
 
             var isNormalized = CommonChartUtils.IsNorminalizationAllowed(_chartViewModel.ChartDisplaySettings.DisplayMode, _chartViewModel.ChartType, addRemoveParameterArgs.ParameterDataSource.GetUnitsCode());
-            if (addRemoveParameterArgs.Action == AddRemoveParameterAction.Add)
+            if (addRemoveParameterArgs.Action == AddRemoveParameterActionType.Add)
             {
                 AddSeries(diagram, addRemoveParameterArgs.ParameterDataSource, isNormalized);
                 AddStatisticsData(addRemoveParameterArgs.ParameterDataSource, isNormalized);
@@ -745,7 +745,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 // In normalised mode the percentage axis is shared by every parameter that can be
                 // normalised, so those are selected by normalisability instead of by their own
                 // units code.
-                var axisXParams = _chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Normalised && unitsCode == UnitsEnum.Percentage.ToString()
+                var axisXParams = _chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Normalized && unitsCode == UnitsEnum.Percentage.ToString()
                     ? _paramSourceToSeries.Keys.Where(x => CommonChartUtils.IsNorminalizationAllowed(_chartViewModel.ChartDisplaySettings.DisplayMode, _chartViewModel.ChartType, x.GetUnitsCode()))
                     : _paramSourceToSeries.Keys.Where(x => x.GetUnitsCode() == unitsCode);
 
@@ -1273,7 +1273,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         /// </summary>
         protected void CalculateAxisLabels()
         {
-            if ((_chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Normalised) && CommonChartUtils.IsChartNorminalizationAllowed(_chartViewModel.ChartType))
+            if ((_chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Normalized) && CommonChartUtils.IsChartNorminalizationAllowed(_chartViewModel.ChartType))
             {
                 var axisXParams = new List<MeasurementParameterDataSource>();
                 foreach (var ds in _paramSourceToSeries.Keys)
@@ -1915,7 +1915,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             float? min = null;
             float? max = null;
-            if (_chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Actual)
+            if (_chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Regular)
             {
                 min = StatisticsChartVM.StatisticsChartDataSource.MinRange;
                 max = StatisticsChartVM.StatisticsChartDataSource.MaxRange;
@@ -1951,7 +1951,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             var minMax = _chartViewModel.InvestigationDialogController.SetMinMaxValuesCommand(min, max);
             if ((minMax.Item1 != StatisticsChartVM.StatisticsChartDataSource.MinRange) || (minMax.Item2 != StatisticsChartVM.StatisticsChartDataSource.MaxRange))
             {
-                if (_chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Actual)
+                if (_chartViewModel.ChartDisplaySettings.DisplayMode == ChartDisplayMode.Regular)
                 {
                     StatisticsChartVM.StatisticsChartDataSource.MinRange = minMax.Item1;
                     StatisticsChartVM.StatisticsChartDataSource.MaxRange = minMax.Item2;

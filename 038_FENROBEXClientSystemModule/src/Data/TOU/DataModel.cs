@@ -4,8 +4,6 @@ using FENROBEX.Client.Infrastructers;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.SystemModule.Events.TOU;
 using FENROBEX.Data.LocalizationSettings.Enums;
-using FENROBEX.Data.Model;
-using FENROBEX.Data.Model.Extensions;
 using FENROBEX.Data.TOU;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item;

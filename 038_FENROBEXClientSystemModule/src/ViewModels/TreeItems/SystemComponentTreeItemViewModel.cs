@@ -15,7 +15,6 @@ using FENROBEX.Client.Infrastructers.Globals;
 using FENROBEX.Translator;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.PQZ_XML.ProductXmls;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -73,7 +72,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems
             this._treeView = treeView;
             // Every item starts as disconnected until a ComponentConnectionStateChangedEvent for
             // its key arrives.
-            this.ComponentStatus = FENROBEX.Data.Device.DeviceConnectionStatusEnum.DisConnected;
+            this.ComponentStatus = FENROBEX.Data.Device.DeviceConnectionStatusEnum.Disconnected;
             // The dispatcher of the constructing thread is captured so that status changes and
             // configuration events raised on other threads are applied on it. This assumes the
             // item is built on the UI thread.
@@ -289,7 +288,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems
 
                         // The two database-purge entries are offered only when the application
                         // runs as FENROBEXClient.
-                        if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.FENROBEXClient)
+                        if (FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.Client)
                         {
                             context = TranslationManager.Instance.TranslateOrSetDefault("System_ComponentTreeItem_DeleteFileAndFoldersFromDB", "Delete files and folders from database");
                             deleteFilesAndFoldersMenuItem = new BaseMenuItemViewModel(

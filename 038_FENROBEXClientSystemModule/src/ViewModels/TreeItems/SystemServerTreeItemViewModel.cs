@@ -136,7 +136,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems {
             // Each connection state offers its own set of actions; "Disconnect server" is added
             // after the switch whatever the state.
             switch (this.ConnectionState) {
-                case ConnectionState.Connected:
+                case ConnectionState.LoggedIn:
                     if (canAddComponents) {
                         BaseMenuItemViewModel action = this.BuilAddComponentMenuItem();
                         
@@ -157,7 +157,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems {
                     if (TreeUtils.IsLocalServerHideable(_treeView)) {
                         if (!Client.Infrastructers.Data.FENROBEXClientWorkspace.Instance.HideLocal) {
                             BaseMenuItemViewModel menuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Common_ServerActionsHideLocalServer", "Hide local server"), new DelegateCommand(() => {
-                                TreeUtils.HideLocalSever();
+                                TreeUtils.HideLocalSever(true);
                             }));
                             actions.Add(menuItem);
                         } else {
@@ -190,7 +190,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems {
                         }
                     }
                     break;
-                case ConnectionState.Disconnected:
+                case ConnectionState.DISCONNECTED:
                     // Login is offered only on the root node itself, not on inner or child
                     // servers.
                     if (!IsInnerServer && Parent == null) {
@@ -202,7 +202,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems {
                         }
                     }
                     break;
-                case ConnectionState.NonConnected:
+                case ConnectionState.ServerNotExists:
                     // IsRemoteServer() here means "no parent node", which differs from the keyed
                     // overload, which compares the root server.
                     if (!IsInnerServer && this.IsRemoteServer()) {
@@ -225,7 +225,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems {
                         actions.Add(menuItem);
                     }
                     break;
-                case ConnectionState.UpdateRequired:
+                case ConnectionState.ServerUpgradeRequiered:
                     BaseMenuItemViewModel item = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("System_UpgradeServerActions_Upgrade", "Upgrade"),
                         new DelegateCommand(() => {
                             _systemController.UpgradeServer(ServerKey);
@@ -319,7 +319,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems {
                 string caption = TranslationManager.Instance.TranslateOrSetDefault("Common_ServerActions", "Actions");
                 // All actions are nested under a single "Actions" parent, so the top panel always
                 // has one entry.
-                BaseMenuItemViewModel mainManu = new BaseMenuItemViewModel(caption);
+                BaseMenuItemViewModel mainManu = new BaseMenuItemViewModel(caption, null);
                 menuItems.Add(mainManu);
 
                 _treeView.Dispatcher.Invoke((new Action<List<BaseMenuItemViewModel>>((acts) => {
@@ -363,7 +363,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems {
                 // The online application type lists this server and every connected remote server
                 // as submenu targets; other types get a single item.
                 if(Client.Infrastructers.Globals.FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.FENROBEXOnline) {
-                    menuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Setup_MenuItem_AddComponentToServer", "Add component to"));
+                    menuItem = new BaseMenuItemViewModel(TranslationManager.Instance.TranslateOrSetDefault("Setup_MenuItem_AddComponentToServer", "Add component to"), null);
                     BaseMenuItemViewModel innerMenuItem = new BaseMenuItemViewModel(server.GetVirtualName(), new DelegateCommand(() => {
                         this._setupDialogController.AddComponentCommand(ServerKey, null);
                     }));
@@ -381,7 +381,7 @@ namespace FENROBEX.Client.SystemModule.ViewModels.TreeItems {
                     }
                     foreach (Server serv in serversList) {
                         // Remote servers that are not connected are left out of the submenu.
-                        if (serv.ConnectionState == ConnectionState.Connected) {
+                        if (serv.ConnectionState == ConnectionState.LoggedIn) {
                             innerMenuItem = new BaseMenuItemViewModel(serv.GetVirtualName(), new DelegateCommand(() => {
                                 // serv is a foreach variable, so each lambda captures its own
                                 // server, as C# 5 and later guarantee.

@@ -1,4 +1,3 @@
-using FENROBEX.Client.Infrastructers.Controllers;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Globals;
@@ -89,7 +88,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             });
 
             var response = await ConfigurationService.GetConfiguration(dsConf);
-            if (response.ResponseStatus == PQZStatus.Success)
+            if (response.ResponseStatus == PQZStatus.OK)
             {
                 ParseResponse(response);
                 
@@ -108,18 +107,18 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             }
             if (res.Response.Count() > 0)
             {
-                if (res.Response.First().Status != PQZStatus.Success)
+                if (res.Response.First().Status != PQZStatus.OK)
                 {
                     VisualState = CommonUI.Enums.WizardVisualState.Error;
                     NotificationMessage = res.Response.First().Status.Description();
                     return;
                 }
 
-                var container = res.Response.First().ConfigurationValue as Data.Common.Values.FENROBEXValue<Data.Common.Values.ListValuesContainer<string>>;
+                var container = res.Response.First().ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<FENROBEX.Data.Common.Values.ListValuesContainer<string>>;
                 if (container == null)
                 {
                     VisualState = CommonUI.Enums.WizardVisualState.Error;
-                    NotificationMessage = Data.Common.PQZStatus.InvalidArguments.Description();
+                    NotificationMessage = FENROBEX.Data.Common.PQZStatus.InvalidArguments.Description();
                     return;
                 }
 
@@ -131,7 +130,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     dicVers = new Dictionary<string, Tuple<Version, string, string>>();
                 }
 
-                foreach (var addon in container.Value)
+                foreach (string addon in container.Value)
                 {
                     try
                     {
@@ -176,7 +175,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             {
                 await Task.Delay(1000 * 60);//wait one minute
                 var response = await ConfigurationService.GetConfiguration(Configuration);
-                if (response.ResponseStatus == PQZStatus.Success)
+                if (response.ResponseStatus == PQZStatus.OK)
                 {
                     ParseResponse(response);
                    

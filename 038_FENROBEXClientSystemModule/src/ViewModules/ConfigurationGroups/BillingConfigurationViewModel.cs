@@ -124,7 +124,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                 switch (tous.ResponseStatus)
                 {
-                    case PQZStatus.Success:
+                    case PQZStatus.OK:
 
                         // The collection is bound to the UI, so it is rebuilt on the dispatcher
                         // thread.
@@ -570,7 +570,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         /// </summary>
         private async Task<PQZStatus> RemoveTOUConfig()
         {
-            var status = PQZStatus.Success;
+            var status = PQZStatus.OK;
 
             try
             {

@@ -380,46 +380,46 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
 			container.AddParamWithValue(StandardConfigurationEnum.EVENT_NAME, EventName);
 			// The configuration ID written is the RMS event class value, not EventConfigurationID.
-			container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_ID, (ushort)EventClass.RMS);
+			container.AddParamWithValue(StandardConfigurationEnum.STD_EV_CONFIGURATION_ID, (ushort)EventClass.RMS);
 
 			// A NOT flag is written only when it is set, as the byte 1. Cleared flags are left
 			// out.
 			if (NotOperatorA == EventNotOperatorEnum.There)
 			{
-				container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_IS_NOT_EVENT_ID_A, (byte)1);
+				container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_NOTA, (byte)1);
 			}
 			if (NotOperatorB == EventNotOperatorEnum.There)
 			{
-				container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_IS_NOT_EVENT_ID_B, (byte)1);
+				container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_NOTB, (byte)1);
 			}
 			if (NotOperatorC == EventNotOperatorEnum.There)
 			{
-				container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_IS_NOT_EVENT_ID_C, (byte)1);
+				container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_NOTC, (byte)1);
 			}
 			if (NotOperatorD == EventNotOperatorEnum.There)
 			{
-				container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_IS_NOT_EVENT_ID_D, (byte)1);
+				container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_NOTD, (byte)1);
 			}
 
-			container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIG_LOGIC_BETWEEN_EVENTS_TYPE, (byte)SelectedLogicOperator);
+			container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_LOGIC, (byte)SelectedLogicOperator);
 
 			// Only positive IDs are written. Unset slots (0) and the placeholders (-1, -2) are
 			// left out.
 			if (SelectedEventA > 0)
 			{
-				container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_EVENT_ID_A, (uint)SelectedEventA);
+				container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_EVA, (uint)SelectedEventA);
 			}
 			if (SelectedEventB > 0)
 			{
-				container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_EVENT_ID_B, (uint)SelectedEventB);
+				container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_EVB, (uint)SelectedEventB);
 			}
 			if (SelectedEventC > 0)
 			{
-				container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_EVENT_ID_C, (uint)SelectedEventC);
+				container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_EVC, (uint)SelectedEventC);
 			}
 			if (SelectedEventD > 0)
 			{
-				container.AddParamWithValue(StandardConfigurationEnum.EVENT_CONFIGURATION_EVENT_ID_D, (uint)SelectedEventD);
+				container.AddParamWithValue(StandardConfigurationEnum.STD_EV_AGG_EVD, (uint)SelectedEventD);
 			}
 
 			// The match-groups flag is always written, as the byte 0 or 1.

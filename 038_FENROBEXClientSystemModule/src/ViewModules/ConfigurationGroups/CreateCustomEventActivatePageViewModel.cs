@@ -25,6 +25,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
     using System.Linq;
     using System.Windows;
     using System.Windows.Input;
+    using Group = FENROBEX.Data.Measurements.Enums.Group;
 
     public class CreateCustomEventActivatePageViewModel : NotificationObject, IWizardPage, IDataErrorInfo
     {
@@ -227,7 +228,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             get
             {
-                if (_stage == EventConfigurationStageEnum.Cancel) return true;
+                if (_stage == EventConfigurationStageEnum.CANCEL) return true;
                 return false;
             }
         }
@@ -251,7 +252,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             get
             {
-                if (_stage == EventConfigurationStageEnum.Activate) return true;
+                if (_stage == EventConfigurationStageEnum.ACTIVATE) return true;
                 return false;
             }
         }
@@ -463,7 +464,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         #endregion Properties
 
 
-        PhaseMeasurementWithDuplicationsEnum _selectedPhase = PhaseMeasurementWithDuplicationsEnum.NONE;
+        PhaseMeasurementWithDuplicationsEnum _selectedPhase = PhaseMeasurementWithDuplicationsEnum.None;
 
         /// <summary>
         /// Init runs after the stage and class are stored, because it reads Stage.
@@ -488,7 +489,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             // Only the Activate page starts with placeholder button text. Other stages get theirs
             // when a parameter is assigned.
-            if (Stage == EventConfigurationStageEnum.Activate)
+            if (Stage == EventConfigurationStageEnum.ACTIVATE)
             {
                 ParameterA_ButtonContent = TranslationManager.Instance.TranslateOrSetDefault("Setup_CreateEvent_ParameterA", "Select parameter");
                 ParameterB_ButtonContent = TranslationManager.Instance.TranslateOrSetDefault("Setup_CreateEvent_ParameterB", "Select parameter");
@@ -502,7 +503,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             // LogicOperator is set before OperatorA exists, so IsOperatorBetween is false and the
             // B controls start hidden.
             LogicOperator = EventLogicOperatorEnum.NONE;
-            OperatorB = CustomEventOperatorEnum.LT;
+            OperatorB = CustomEventOperatorEnum.Less;
             DeviationMode = DeviationModeEnum.IndependentDeviation;
             IsParameterAButtonEnabled = true;
             IsOperatorAEnabled = true;
@@ -554,11 +555,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             {
                 case EventConfigurationStageEnum.Prtrigger:
                     return TranslationManager.Instance.TranslateOrSetDefault("System_EventWizard_CreateCustomEventPredetect_PageTitle", "Predetect");
-                case EventConfigurationStageEnum.Activate:
+                case EventConfigurationStageEnum.ACTIVATE:
                     return TranslationManager.Instance.TranslateOrSetDefault("System_EventWizard_CreateCustomEventActivate_PageTitle", "Activate");
-                case EventConfigurationStageEnum.Deactivate:
+                case EventConfigurationStageEnum.DEACTIVATE:
                     return TranslationManager.Instance.TranslateOrSetDefault("System_EventWizard_CreateCustomEventDeactivate_PageTitle", "Deactivate");
-                case EventConfigurationStageEnum.Cancel:
+                case EventConfigurationStageEnum.CANCEL:
                     return TranslationManager.Instance.TranslateOrSetDefault("System_EventWizard_CreateCustomEventCancel_PageTitle", "Cancel");
             }
             return string.Empty;
@@ -679,18 +680,18 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             // Band operators are mapped by name. This throws if OperatorA has not been chosen yet.
             switch (OperatorA.OperatorEnum)
             {
-                case CustomEventOperatorEnum.LT:
+                case CustomEventOperatorEnum.Less:
                 case CustomEventOperatorEnum.LTE:
-                case CustomEventOperatorEnum.GT:
+                case CustomEventOperatorEnum.Greater:
                 case CustomEventOperatorEnum.GTE:
                     return (byte)OperatorA.OperatorEnum;
-                case CustomEventOperatorEnum.OUT:
+                case CustomEventOperatorEnum.IsNotBetween:
                     return (byte)D_OP.OUT;
-                case CustomEventOperatorEnum.IN:
+                case CustomEventOperatorEnum.IsBetween:
                     return (byte)D_OP.IN;
-                case CustomEventOperatorEnum.OUTE:
+                case CustomEventOperatorEnum.IsNotBetweenOrEqual:
                     return (byte)D_OP.OUTE;
-                case CustomEventOperatorEnum.INE:
+                case CustomEventOperatorEnum.IsBetweenOrEqual:
                     return (byte)D_OP.INE;
             }
             // Anything outside the listed operators falls back to LT.
@@ -700,22 +701,22 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             switch (OperatorB)
             {
-                case CustomEventOperatorEnum.LT:
+                case CustomEventOperatorEnum.Less:
                 case CustomEventOperatorEnum.LTE:
-                case CustomEventOperatorEnum.GT:
+                case CustomEventOperatorEnum.Greater:
                 case CustomEventOperatorEnum.GTE:
                     return (byte)OperatorB;
-                case CustomEventOperatorEnum.OUT:
+                case CustomEventOperatorEnum.IsNotBetween:
                     // The B operator is sent inverted: OUT becomes IN, IN becomes OUT, and the
                     // same for the "E" variants. Together with the logic operator this turns a
                     // band test into two one-sided checks, so OUT with an upper bound pairs with
                     // AND and IN pairs with OR.
                     return (byte)D_OP.IN;
-                case CustomEventOperatorEnum.IN:
+                case CustomEventOperatorEnum.IsBetween:
                     return (byte)D_OP.OUT;
-                case CustomEventOperatorEnum.OUTE:
+                case CustomEventOperatorEnum.IsNotBetweenOrEqual:
                     return (byte)D_OP.INE;
-                case CustomEventOperatorEnum.INE:
+                case CustomEventOperatorEnum.IsBetweenOrEqual:
                     return (byte)D_OP.OUTE;
             }
             return (byte)D_OP.LT;
@@ -729,12 +730,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             if (IsOperatorBetween())
             {
-                if (_operatorA.OperatorEnum == CustomEventOperatorEnum.OUT
-                    || _operatorA.OperatorEnum == CustomEventOperatorEnum.OUTE)
+                if (_operatorA.OperatorEnum == CustomEventOperatorEnum.IsNotBetween
+                    || _operatorA.OperatorEnum == CustomEventOperatorEnum.IsNotBetweenOrEqual)
                 {
                     return (byte)LOGIC_OPERATOR.AND;
                 }
-                else if (_operatorA.OperatorEnum == CustomEventOperatorEnum.IN || _operatorA.OperatorEnum == CustomEventOperatorEnum.INE)
+                else if (_operatorA.OperatorEnum == CustomEventOperatorEnum.IsBetween || _operatorA.OperatorEnum == CustomEventOperatorEnum.IsBetweenOrEqual)
                 {
                     return (byte)LOGIC_OPERATOR.OR;
                 }
@@ -794,7 +795,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
             string error = null;
             // An unchecked cancel stage is never validated, and its error banner is cleared.
-            if (Stage == EventConfigurationStageEnum.Cancel && !IsCancelationChecked)
+            if (Stage == EventConfigurationStageEnum.CANCEL && !IsCancelationChecked)
             {
                 ErrorContent = "";
                 return null;
@@ -919,23 +920,23 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             // thresholds, so ActivateOperatorA, ActivateDeviationA and ActivateDeviationB must be
             // set before this page validates. A null ActivateOperatorA throws here. The Prtrigger
             // stage matches no branch below and is not constrained.
-            if (Stage != EventConfigurationStageEnum.Activate)
+            if (Stage != EventConfigurationStageEnum.ACTIVATE)
             {
                 switch (ActivateOperatorA.OperatorEnum)
                 {
-                    case CustomEventOperatorEnum.GT:
+                    case CustomEventOperatorEnum.Greater:
                     case CustomEventOperatorEnum.GTE:
                         // For a rising activate condition, deactivate must sit at or above the
                         // activate threshold, and cancel strictly below it. For example, activate
                         // GT 10 accepts a deactivate of 10 or more and a cancel of 9.9 or less.
-                        if (Stage == EventConfigurationStageEnum.Deactivate)
+                        if (Stage == EventConfigurationStageEnum.DEACTIVATE)
                         {
                             if (deviationA < ActivateDeviationA)
                             {
                                 return VALUE_SHOULD_BE_GTE_ACTIVATE_VALUE;
                             }
                         }
-                        else if (Stage == EventConfigurationStageEnum.Cancel)
+                        else if (Stage == EventConfigurationStageEnum.CANCEL)
                         {
                             if (deviationA >= ActivateDeviationA)
                             {
@@ -943,16 +944,16 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             }
                         }
                         break;
-                    case CustomEventOperatorEnum.LT:
+                    case CustomEventOperatorEnum.Less:
                     case CustomEventOperatorEnum.LTE:
-                        if (Stage == EventConfigurationStageEnum.Deactivate)
+                        if (Stage == EventConfigurationStageEnum.DEACTIVATE)
                         {
                             if (deviationA > ActivateDeviationA)
                             {
                                 return VALUE_SHOULD_BE_LTE_ACTIVATE_VALUE;
                             }
                         }
-                        else if (Stage == EventConfigurationStageEnum.Cancel)
+                        else if (Stage == EventConfigurationStageEnum.CANCEL)
                         {
                             if (deviationA <= ActivateDeviationA)
                             {
@@ -963,9 +964,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     // For band operators both bounds are compared. deviationB stays NaN when
                     // DeviationB is empty, and every comparison with NaN is false, so the
                     // second-bound check then passes silently.
-                    case CustomEventOperatorEnum.OUT:
-                    case CustomEventOperatorEnum.OUTE:
-                        if (Stage == EventConfigurationStageEnum.Deactivate)
+                    case CustomEventOperatorEnum.IsNotBetween:
+                    case CustomEventOperatorEnum.IsNotBetweenOrEqual:
+                        if (Stage == EventConfigurationStageEnum.DEACTIVATE)
                         {
                             if (deviationA > ActivateDeviationA)
                             {
@@ -976,7 +977,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                 return SECOND_VALUE_SHOULD_BE_GTE_ACTIVATES_SECOND_VALUE;
                             }
                         }
-                        else if (Stage == EventConfigurationStageEnum.Cancel)
+                        else if (Stage == EventConfigurationStageEnum.CANCEL)
                         {
                             if (deviationA <= ActivateDeviationA)
                             {
@@ -988,9 +989,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             }
                         }
                         break;
-                    case CustomEventOperatorEnum.IN:
-                    case CustomEventOperatorEnum.INE:
-                        if (Stage == EventConfigurationStageEnum.Deactivate)
+                    case CustomEventOperatorEnum.IsBetween:
+                    case CustomEventOperatorEnum.IsBetweenOrEqual:
+                        if (Stage == EventConfigurationStageEnum.DEACTIVATE)
                         {
                             if (deviationA < ActivateDeviationA)
                             {
@@ -1001,7 +1002,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                 return SECOND_VALUE_SHOULD_BE_LTE_ACTIVATES_SECOND_VALUE;
                             }
                         }
-                        else if (Stage == EventConfigurationStageEnum.Cancel)
+                        else if (Stage == EventConfigurationStageEnum.CANCEL)
                         {
                             if (deviationA >= ActivateDeviationA)
                             {
@@ -1029,10 +1030,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         public bool IsOperatorBetween()
         {
             if (_operatorA == null) return false;
-            if (_operatorA.OperatorEnum == CustomEventOperatorEnum.OUT
-            || _operatorA.OperatorEnum == CustomEventOperatorEnum.IN
-                     || _operatorA.OperatorEnum == CustomEventOperatorEnum.OUTE
-            || _operatorA.OperatorEnum == CustomEventOperatorEnum.INE)
+            if (_operatorA.OperatorEnum == CustomEventOperatorEnum.IsNotBetween
+            || _operatorA.OperatorEnum == CustomEventOperatorEnum.IsBetween
+                     || _operatorA.OperatorEnum == CustomEventOperatorEnum.IsNotBetweenOrEqual
+            || _operatorA.OperatorEnum == CustomEventOperatorEnum.IsBetweenOrEqual)
             {
                 return true;
             }
@@ -1057,9 +1058,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             {
                 #region Predetect
                 Params.AddParamWithValue(StandardConfigurationEnum.Predetect_SIGNAL_TP_N, _PredetectParameter);
-                Params.AddParamWithValue(StandardConfigurationEnum.Predetect_D_OP_A, Get_D_OPA());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_PREDETECT_D_OPA, Get_D_OPA());
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Predetect_D_Mode, Get_DeviationMode());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_PREDETECT_D_MODE, Get_DeviationMode());
 
 
                 // In independent mode the single threshold goes into the shared percent-reference
@@ -1082,7 +1083,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     }
                 }
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Predetect_RV_Type_A, Get_ReferenceType());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_PREDETECT_V_TYPE, Get_ReferenceType());
                 // For band operators in independent mode the keys written above are written again
                 // with swapped values, so the repeated calls must keep this order.
                 if (IsOperatorBetween())
@@ -1092,23 +1093,23 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         Params.AddParamWithValue(StandardConfigurationEnum.SETUP_EVENT_STANDART_PERCENT_REFERENCE_VALUE, 0f);
                         Params.AddParamWithValue(StandardConfigurationEnum.Predetect_RV_Threshold_A_Percent, float.Parse(DeviationA, NumberStyles.Any, CultureInfo.InvariantCulture));
                     }
-                    Params.AddParamWithValue(StandardConfigurationEnum.Predetect_D_OP_B, Get_D_OPB());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_PREDETECT_D_OPB, Get_D_OPB());
                     Params.AddParamWithValue(StandardConfigurationEnum.Predetect_RV_Threshold_B_Percent, float.Parse(DeviationB, NumberStyles.Any, CultureInfo.InvariantCulture));
                 }
-                Params.AddParamWithValue(StandardConfigurationEnum.Predetect_Logic_Operator, Get_Logic_Operator());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_PREDETECT_D_OP_LOGIC, Get_Logic_Operator());
 
                 if (ReferenceType == ReferenceValueTypeEnum.AverageOfNSamples)
                 {
-                    Params.AddParamWithValue(StandardConfigurationEnum.Predetect_RV_N_Avg, Get_Activate_V_N_Avg());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_PREDETECT_V_N_AVG, Get_Activate_V_N_Avg());
                 }
                 #endregion
             }
-            else if (stage == EventConfigurationStageEnum.Activate)
+            else if (stage == EventConfigurationStageEnum.ACTIVATE)
             {
                 Params.AddParamWithValue(StandardConfigurationEnum.Activate_SIGNAL_TP_N, _Parameter);
-                Params.AddParamWithValue(StandardConfigurationEnum.Activate_D_OP_A, Get_D_OPA());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_ACTIVATE_D_OPA, Get_D_OPA());
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Activate_D_Mode, Get_DeviationMode());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_ACTIVATE_D_MODE, Get_DeviationMode());
                 if (DeviationMode == DeviationModeEnum.IndependentDeviation)
                 {
                     Params.AddParamWithValue(StandardConfigurationEnum.Activate_RV_Threshlod_A, float.Parse(DeviationA, NumberStyles.Any, CultureInfo.InvariantCulture));
@@ -1131,13 +1132,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     }
                 }
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Activate_RV_Type_A, Get_ReferenceType());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_ACTIVATE_V_TYPE, Get_ReferenceType());
 
 
                 // DCS has no activate duration. Deactivate and cancel still send one.
                 if (_elass != EventClass.DCS)
                 {
-                    Params.AddParamWithValue(StandardConfigurationEnum.Activate_D_TIME_N, Get_Min_Time_N());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_ACTIVATE_D_TIME_N, Get_Min_Time_N());
                 }
 
                 if (IsOperatorBetween())
@@ -1147,23 +1148,23 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         Params.AddParamWithValue(StandardConfigurationEnum.Activate_RV_Threshlod_A, 0f);
                         Params.AddParamWithValue(StandardConfigurationEnum.Activate_RV_Threshlod_A_Percent, float.Parse(DeviationA, NumberStyles.Any, CultureInfo.InvariantCulture));
                     }
-                    Params.AddParamWithValue(StandardConfigurationEnum.Activate_D_OP_B, Get_D_OPB());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_ACTIVATE_D_OPB, Get_D_OPB());
                     Params.AddParamWithValue(StandardConfigurationEnum.Activate_RV_Threlod_B_Percent, float.Parse(DeviationB, NumberStyles.Any, CultureInfo.InvariantCulture));
                 }
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Activate_D_Logic_Operator, Get_Logic_Operator());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_ACTIVATE_D_OP_LOGIC, Get_Logic_Operator());
                 if (ReferenceType == ReferenceValueTypeEnum.AverageOfNSamples)
                 {
-                    Params.AddParamWithValue(StandardConfigurationEnum.Activate_RV_N_Avg, Get_Activate_V_N_Avg());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_ACTIVATE_V_N_AVG, Get_Activate_V_N_Avg());
                 }
 
             }
-            else if (stage == EventConfigurationStageEnum.Deactivate)
+            else if (stage == EventConfigurationStageEnum.DEACTIVATE)
             {
                 Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_and_Cancel_SIGNAL_TP_N, _Parameter);
-                Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_D_OP_A, Get_D_OPA());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_D_OPA, Get_D_OPA());
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_D_Mode, Get_DeviationMode());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_D_MODE, Get_DeviationMode());
 
 
                 if (DeviationMode == DeviationModeEnum.IndependentDeviation)
@@ -1181,9 +1182,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_RVThreshold_A, float.Parse(DeviationA, NumberStyles.Any, CultureInfo.InvariantCulture));
                 }
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_RV_Type_A, Get_ReferenceType());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_V_TYPE, Get_ReferenceType());
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_D_TIME_N, Get_Min_Time_N());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_D_TIME_N, Get_Min_Time_N());
 
                 if (IsOperatorBetween())
                 {
@@ -1192,25 +1193,25 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_RVThreshold_A_Percent, 0f);
                         Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_RVThreshold_A, float.Parse(DeviationA, NumberStyles.Any, CultureInfo.InvariantCulture));
                     }
-                    Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_D_OP_B, Get_D_OPB());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_D_OPB, Get_D_OPB());
                     Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_RVThreshold_B_Percent, float.Parse(DeviationB, NumberStyles.Any, CultureInfo.InvariantCulture));
                 }
 
-                Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_Logic_Operator, Get_Logic_Operator());
+                Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_D_OP_LOGIC, Get_Logic_Operator());
 
                 if (ReferenceType == ReferenceValueTypeEnum.AverageOfNSamples)
                 {
-                    Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_RV_N_Avg, Get_Activate_V_N_Avg());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_V_N_AVG, Get_Activate_V_N_Avg());
                 }
             }
-            else if (stage == EventConfigurationStageEnum.Cancel)
+            else if (stage == EventConfigurationStageEnum.CANCEL)
             {
                 if (IsCancelationChecked)
                 {
                     Params.AddParamWithValue(StandardConfigurationEnum.Cancel_SIGNAL_TP_N, _Parameter);
-                    Params.AddParamWithValue(StandardConfigurationEnum.Cancel_D_OP_A, Get_D_OPA());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_CANCEL_D_OPA, Get_D_OPA());
 
-                    Params.AddParamWithValue(StandardConfigurationEnum.Cancel_D_Mode, Get_DeviationMode());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_CANCEL_D_MODE, Get_DeviationMode());
 
                     if (DeviationMode == DeviationModeEnum.IndependentDeviation)
                     {
@@ -1223,21 +1224,21 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                     }
 
-                    Params.AddParamWithValue(StandardConfigurationEnum.Cancel_RV_Type_A, Get_ReferenceType());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_CANCEL_V_TYPE, Get_ReferenceType());
 
-                    Params.AddParamWithValue(StandardConfigurationEnum.Cancel_D_TIME_N, Get_Min_Time_N());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_CANCEL_D_TIME_N, Get_Min_Time_N());
 
                     if (IsOperatorBetween())
                     {
-                        Params.AddParamWithValue(StandardConfigurationEnum.Cancel_D_OP_B, Get_D_OPB());
+                        Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_CANCEL_D_OPB, Get_D_OPB());
                         Params.AddParamWithValue(StandardConfigurationEnum.Cancel_RVThreshold_B_Percent, float.Parse(DeviationB, NumberStyles.Any, CultureInfo.InvariantCulture));
                     }
 
-                    Params.AddParamWithValue(StandardConfigurationEnum.Cancel_Logic_Operator, Get_Logic_Operator());
+                    Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_CANCEL_D_OP_LOGIC, Get_Logic_Operator());
 
                     if (ReferenceType == ReferenceValueTypeEnum.AverageOfNSamples)
                     {
-                        Params.AddParamWithValue(StandardConfigurationEnum.Cancel_RV_N_Avg, Get_Activate_V_N_Avg());
+                        Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_CANCEL_V_N_AVG, Get_Activate_V_N_Avg());
                     }
                 }
                     
@@ -1250,12 +1251,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 {
                     if (MinimumNumberOfCycles.HasValue)
                     {
-                        Params.AddParamWithValue(StandardConfigurationEnum.Deactivate_RV_N_Avg, MinimumNumberOfCycles.Value);
+                        Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_V_N_AVG, MinimumNumberOfCycles.Value);
                     }
                 }
             }
 
-            if (stage == EventConfigurationStageEnum.Activate)
+            if (stage == EventConfigurationStageEnum.ACTIVATE)
             {
                 // With all channels selected, the first chosen phase selects a line pair. ABN and
                 // "no phase" both map to ABN, and any other phase adds no phase key at all.
@@ -1270,7 +1271,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             Params.AddParamWithValue(StandardConfigurationEnum.Create_Event_PHASE_MEASUREMENT, (byte)PHASE_MODE.BC);
                             break;
                         case PhaseMeasurementWithDuplicationsEnum.ABN:
-                        case PhaseMeasurementWithDuplicationsEnum.NONE:
+                        case PhaseMeasurementWithDuplicationsEnum.None:
                             Params.AddParamWithValue(StandardConfigurationEnum.Create_Event_PHASE_MEASUREMENT, (byte)PHASE_MODE.ABN);
                             break;
                     }
@@ -1279,7 +1280,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 {
                     // A single channel with a chosen phase is always sent as phase A, whichever
                     // phase was picked.
-                    if (_selectedPhase != PhaseMeasurementWithDuplicationsEnum.NONE)
+                    if (_selectedPhase != PhaseMeasurementWithDuplicationsEnum.None)
                     {
                         //One Phase Case.
                         Params.AddParamWithValue(StandardConfigurationEnum.Create_Event_PHASE_MEASUREMENT, (byte)PHASE_MODE.A);

@@ -364,8 +364,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups {
             container.AddParamWithValue(StandardConfigurationEnum.CHANNELS_MASTER_CHANNEL, (byte)0);
 
 
-            container.AddParamWithValue(StandardConfigurationEnum.MIN_TIME_N, Get_Min_Time_N());
-            container.AddParamWithValue(StandardConfigurationEnum.MAX_TIME_N, Get_Max_Time_N());
+            container.AddParamWithValue(StandardConfigurationEnum.STD_EV_MIN_TIME_N, Get_Min_Time_N());
+            container.AddParamWithValue(StandardConfigurationEnum.STD_EV_MAX_TIME_N, Get_Max_Time_N());
 
             container.AddParamWithValue(StandardConfigurationEnum.EVENT_RECORD_POST_EVENT_DATA, (byte)0);
 

@@ -555,12 +555,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             // down.
             configs.AddParamWithValue(StandardConfigurationEnum.UDefinition, float.Parse(Threshold, NumberStyles.Any, CultureInfo.InvariantCulture));
             configs.AddParamWithValue(StandardConfigurationEnum.D_a_Value, Get_Deactivate_D_A());
-            configs.AddParamWithValue(StandardConfigurationEnum.MinTime_N, Get_Min_Time_N());
-            configs.AddParamWithValue(StandardConfigurationEnum.MaxTime_N, Get_Max_Time_N());
+            configs.AddParamWithValue(StandardConfigurationEnum.STD_EV_MIN_TIME_N, Get_Min_Time_N());
+            configs.AddParamWithValue(StandardConfigurationEnum.STD_EV_MAX_TIME_N, Get_Max_Time_N());
             configs.AddParamWithValue(StandardConfigurationEnum.ThresholdReferenceChoiceFlag, (byte)Reference);
             configs.AddParamWithValue(StandardConfigurationEnum.Threshold_X_Code, Get_X_Code());
             configs.AddParamWithValue(StandardConfigurationEnum.DeactivateReference, (byte)Reference);
-            configs.AddParamWithValue(StandardConfigurationEnum.DeactivateXCode, Get_X_Code());
+            configs.AddParamWithValue(StandardConfigurationEnum.STD_EV_DEACTIVATE_X_CODE, Get_X_Code());
             //cancel condition  
 
             if (EventType == EventClassEventConfigEnum.Sag
@@ -591,7 +591,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             configs.AddParamWithValue(StandardConfigurationEnum.Enable, (byte)1);
             configs.AddParamWithValue(StandardConfigurationEnum.UserAlarmLevel, (byte)0);
             configs.AddParamWithValue(StandardConfigurationEnum.AggregationInterval, (byte)0);
-            configs.AddParamWithValue(StandardConfigurationEnum.Event_CountPerMinuteThreshold, Get_Count_Per_Minute_Threshold());
+            configs.AddParamWithValue(StandardConfigurationEnum.STD_EV_EVENT_COUNT_PER_MINUTE_THRESHOLD, Get_Count_Per_Minute_Threshold());
             configs.AddParamWithValue(StandardConfigurationEnum.Event_ReportPreDetectCriteriaFlag, (byte)0);
             configs.AddParamWithValue(StandardConfigurationEnum.Event_OperationalDetectionPhase, (byte)0);
             configs.AddParamWithValue(StandardConfigurationEnum.Event_PreDetectID, (byte)0);
@@ -619,7 +619,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             configs.AddParamWithValue(StandardConfigurationEnum.PredetectionDLogic, Get_Predetect_D_Op_B());
             // This second UDefinition entry follows the threshold-based one written above.
             configs.AddParamWithValue(StandardConfigurationEnum.UDefinition, 1f);
-            configs.AddParamWithValue(StandardConfigurationEnum.CountPerMinuteThreshold, (uint)1);
+            configs.AddParamWithValue(StandardConfigurationEnum.STD_EV_EVENT_COUNT_PER_MINUTE_THRESHOLD, (uint)1);
             configs.AddParamWithValue(StandardConfigurationEnum.isActiveUDeviationVisibleFlag, (byte)0);
             configs.AddParamWithValue(StandardConfigurationEnum.ActivateDBValue, Get_Activate_D_B());
             configs.AddParamWithValue(StandardConfigurationEnum.ActivateDLogicA, Get_Activate_D_Op_A());

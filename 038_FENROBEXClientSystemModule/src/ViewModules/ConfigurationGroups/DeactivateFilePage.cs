@@ -55,7 +55,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     UILoggerUtils.LogException(ex, false);
                     var exceptionDialog = new MessageWindow(TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_Error", "Error"),
                      TranslationManager.Instance.TranslateOrSetDefault("Core_License_LicenseWizard_FailedToExportFile", "Failed to export file."),
-                        MessageWindowButtonType.Ok);
+                        MessageWindowButtonType.OK);
 
                     exceptionDialog.ShowDialog();
                 }

@@ -198,12 +198,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                     // pressing Next again retries the whole online sequence.
                                     _wizardState = DeactivateLicenseState.Deactivation;
 
-                                    this.VisualState = WizardVisualState.Processing;
+                                    this.VisualState = WizardVisualState.PROCESSING;
                                     this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_License_GetDataFromServer", "Try to connect to server..");
                                     // The server's license code is read first. The license server
                                     // needs it to identify which activation to release.
-                                    var serr = await _service.GetInstantConfigurations(_serverKey, new List<ConfigurationParameterBase>{StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.LicenseCode)});
-                                    if (serr.ResponseStatus != PQZStatus.Success)
+                                    var serr = await _service.GetInstantConfigurations(_serverKey, new List<ConfigurationParameterBase>{StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_LICENSE_CODE)});
+                                    if (serr.ResponseStatus != PQZStatus.OK)
                                     {
                                         this.VisualState = WizardVisualState.Error;
                                         this.NotificationMessage = serr.ResponseStatus.Description();
@@ -213,7 +213,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                     string code;
                                     // A successful response can still lack the code, so its
                                     // absence is treated as an error of its own.
-                                    if (!serr.Response.TryGetConfigurationValue(StandardConfigurationEnum.LicenseCode, out code))
+                                    if (!serr.Response.TryGetConfigurationValue(StandardConfigurationEnum.STD_LICENSE_CODE, out code))
                                     {
                                         this.VisualState = WizardVisualState.Error;
                                         this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_License_FailedGetDataFromServer", "Failed to get secret code");
@@ -222,18 +222,18 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                                     var request = new FENROBEXRequest();
                                     ConfigurationParameterAndValueContainer parameters = new ConfigurationParameterAndValueContainer();
-                                    parameters.AddParamWithValue(StandardConfigurationEnum.LicenseCode, code);
+                                    parameters.AddParamWithValue(StandardConfigurationEnum.STD_LICENSE_CODE, code);
                                     // The license id is optional. An empty Guid sends only the
                                     // code.
                                     if (_licenseID != Guid.Empty)
                                     {
-                                        parameters.AddParamWithValue(StandardConfigurationEnum.LicenseId, _licenseID.ToString());
+                                        parameters.AddParamWithValue(StandardConfigurationEnum.STD_LICENSE_ID, _licenseID.ToString());
                                     }
                                     OperationRequestRecord req = new OperationRequestRecord(null, OperationType.Deactivate, parameters);
                                     request.AddRecord(req);
     
-                                    var result = await _comService.RequestToLicenseSerevrAsyncTask(request);
-                                    if (result.ResponseStatus != PQZStatus.Success)
+                                    var result = await _comService.RequestToLicenseSerevrAsyncTask(request, null);
+                                    if (result.ResponseStatus != PQZStatus.OK)
                                     {
                                         this.VisualState = WizardVisualState.Error;
                                         this.NotificationMessage = result.ResponseStatus.Description();
@@ -257,7 +257,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                             // Processing with no message.
                                             if (resp != null)
                                             {
-                                                if (resp.Status != PQZStatus.Success)
+                                                if (resp.Status != PQZStatus.OK)
                                                 {
                                                     this.VisualState = WizardVisualState.Error;
                                                     this.NotificationMessage = resp.Status.Description();
@@ -269,7 +269,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                                     // release. If this call fails, the license server
                                                     // has already released the license.
                                                     var res = await _service.SendOperation(_serverKey, OperationType.Deactivate, new ConfigurationParameterAndValueContainer());
-                                                    if (res.Item1 != PQZStatus.Success)
+                                                    if (res.Item1 != PQZStatus.OK)
                                                     {
                                                         this.VisualState = WizardVisualState.Error;
                                                         this.NotificationMessage = res.Item1.Description();
@@ -310,13 +310,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             {
                                 _wizardState = DeactivateLicenseState.Deactivation;
 
-                                this.VisualState = WizardVisualState.Processing;
+                                this.VisualState = WizardVisualState.PROCESSING;
                                 this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_License_SendDeactivateRequestToServer", "Remove license from server..");
                                 // Offline mode removes the license locally without contacting the
                                 // license server. The reply should carry the deactivation code
                                 // that the user has to take away.
                                 Tuple<PQZStatus, ConfigurationParameterAndValueContainer> ret = await _service.SendOperation(_serverKey, OperationType.Deactivate, new ConfigurationParameterAndValueContainer());
-                                if (ret.Item1 != PQZStatus.Success)
+                                if (ret.Item1 != PQZStatus.OK)
                                 {
                                     this.VisualState = WizardVisualState.Error;
                                     this.NotificationMessage = ret.Item1.Description();
@@ -327,7 +327,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                     // If the server removed the license but returned no code, the
                                     // error shown here is the only sign of it. Retrying sends
                                     // Deactivate again.
-                                    if (ret.Item2.TryGetConfigurationValue(StandardConfigurationEnum.LicenseCode, out code))
+                                    if (ret.Item2.TryGetConfigurationValue(StandardConfigurationEnum.STD_LICENSE_CODE, out code))
                                     {
                                         _deactivateCode = code;
 

@@ -35,7 +35,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 {
                     // Blocked while a test is running and until the address is a valid e-mail;
                     // exceptions count as not executable.
-                    res = _testWizardVisualState != WizardVisualState.BUSY && NetworkUtils.IsValidEmail(this.TestMailAddress);
+                    res = _testWizardVisualState != WizardVisualState.Busy && NetworkUtils.IsValidEmail(this.TestMailAddress);
                 }
                 catch (Exception ex)
                 {
@@ -54,9 +54,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             ConfigurationParameterAndValueContainer cont = new ConfigurationParameterAndValueContainer();
             // This sets the page VisualState, while the command check reads TestVisualState, which
             // stays at its previous value until the result arrives.
-            base.VisualState = WizardVisualState.BUSY;
+            base.VisualState = WizardVisualState.Busy;
             TestNotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_Configuration_TestingEmailConfiguration", "Validating...");
-            var res = PQZStatus.SUCCESSFUL_OPERATION;
+            var res = PQZStatus.OK;
             try
             {
                 foreach (var item in base.Parameters)
@@ -77,13 +77,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 UILoggerUtils.LogException(ex);
             }
 
-            if (res != PQZStatus.SUCCESSFUL_OPERATION)
+            if (res != PQZStatus.OK)
             {
                 TestVisualState = WizardVisualState.ERROR;
             }
             else
             {
-                TestVisualState = WizardVisualState.SUCCESS;
+                TestVisualState = WizardVisualState.Success;
             }
 
             TestNotificationMessage = res.Description();

@@ -1,4 +1,3 @@
-using Microsoft.Practices.Prism.CompositeCommands;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Data;
@@ -7,17 +6,14 @@ using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.SystemModule.Services;
 using FENROBEX.CommonUI.Commands;
 using FENROBEX.CommonUI.Data;
-using FENROBEX.CommonUI.Services.DataSource;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
-using FENROBEX.Data.Configurations.Utils;
 using FENROBEX.Data.TOU;
 using FENROBEX.Data.Permissions.Enums;
 using FENROBEX.Translator;
-using FENROBEX.Translator.Resources;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -251,34 +247,34 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 					// Ten UInt32 limits are requested per feeder: the P99 and E limits, each in
 					// its plain, daily, weekly, monthly and yearly form. For example, 3 feeders
 					// give 30 parameters.
-					var config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_V1, FENROBEXType.UInt32, item.Key, false);
+					var config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_DAILY_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_DAILY_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_WEEKLY_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_WEEKLY_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_MONTHLY_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_MONTHLY_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_YEARLY_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_P99_YEARLY_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_DAILY_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_DAILY_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_WEEKLY_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_WEEKLY_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_MONTHLY_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_MONTHLY_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 
-					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_YEARLY_V1, FENROBEXType.UInt32, item.Key, false);
+					config = new NetworkFeederConfiguration(StandardConfigurationEnum.LIMIT_E_YEARLY_V1, FENROBEXType.UINT4, item.Key, false);
 					configurationParameters.Add(config);
 				}
 			}
@@ -388,17 +384,17 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 			{
 				if (touPerFeeder.IsChanged)
 				{
-					var networkFeederEnergyViewmodel = new NetworkFeederConfiguration(StandardConfigurationEnum.TOU_CONFIGURATION_ID, FENROBEXType.UInt32, touPerFeeder.FeederID, false);
+					var networkFeederEnergyViewmodel = new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId, FENROBEXType.UINT4, touPerFeeder.FeederID, false);
 					if (touPerFeeder.TOUSelected != null)
 					{
-						parameterContainer.Add(networkFeederEnergyViewmodel, new FENROBEXValue<string>(touPerFeeder.TOUSelected.TouConfigurationID.ToString(), FENROBEXType.UInt32));
+						parameterContainer.Add(networkFeederEnergyViewmodel, new FENROBEXValue<string>(touPerFeeder.TOUSelected.TouConfigurationID.ToString(), FENROBEXType.UINT4));
 					}
 					else
 					{
 						// When no tariff is selected, the empty Guid string is sent, so the
 						// device's tariff link for this feeder is cleared rather than left as it
 						// was.
-						parameterContainer.Add(networkFeederEnergyViewmodel, new FENROBEXValue<string>(Guid.Empty.ToString(), FENROBEXType.UInt32));
+						parameterContainer.Add(networkFeederEnergyViewmodel, new FENROBEXValue<string>(Guid.Empty.ToString(), FENROBEXType.UINT4));
 					}
 				}
 			}
@@ -498,7 +494,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
 				foreach (var item in feedersAndNames.Keys)
 				{
-					feederConfigurationParameters.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.TOU_CONFIGURATION_ID, FENROBEXType.UInt32, item, false));
+					feederConfigurationParameters.Add(new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId, FENROBEXType.UINT4, item, false));
 				}
 
 				// No request is sent for a component without feeders, so the result stays null.
@@ -542,12 +538,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 					{
 						foreach (var feederAndName in feederAndNames)
 						{
-							var networkFeederEnergyViewmodel = new NetworkFeederConfiguration(StandardConfigurationEnum.TOU_CONFIGURATION_ID, FENROBEXType.UInt32, feederAndName.Key, false);
+							var networkFeederEnergyViewmodel = new NetworkFeederConfiguration(StandardConfigurationEnum.TOUConfigurationId, FENROBEXType.UINT4, feederAndName.Key, false);
 
 							// A feeder is left out of FeederTOUCollection when a value exists but
 							// is not a valid Guid. A feeder with no value is still added, with no
 							// tariff selected.
-							if (touPerFeederContainer.TryGetConfigurationValue(networkFeederEnergyViewmodel, ref TouId))
+							if (touPerFeederContainer.TryGetConfigurationValue(networkFeederEnergyViewmodel, out TouId))
 							{
 								if (Guid.TryParse(TouId, out Guid guidTOC))
 								{
@@ -620,11 +616,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
 						if (config != null)
 						{
-							if (config.ParameterEnum == StandardConfigurationEnum.BILLING_SUBINTERVAL)
+							if (config.ParameterEnum == StandardConfigurationEnum.STD_ENERGY_BILLING_SUB_INTERVAL)
 							{
 								this._subinterval = param;
 							}
-							else if (config.ParameterEnum == StandardConfigurationEnum.BILLING_INTERVAL)
+							else if (config.ParameterEnum == StandardConfigurationEnum.STD_ENERGY_BILLING_INTERVAL)
 							{
 								this._interval = param;
 							}

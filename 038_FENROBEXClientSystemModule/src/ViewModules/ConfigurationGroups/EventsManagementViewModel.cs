@@ -50,7 +50,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             // the list is left as it was.
             DeleteEventDefinitionsCommand = new DelegateCommand<EventViewModel>((ev) =>
             {
-                if(_systemController.DeleteEventDefinition(this.Configuration.ServerKey, ev.EventTypeID) == PQZStatus.Success)
+                if(_systemController.DeleteEventDefinition(this.Configuration.ServerKey, ev.EventTypeID) == PQZStatus.OK)
                 {
                     // The reload runs on a pool thread so the command handler returns at once.
                     // Collection changes inside it are marshalled through the Dispatcher.
@@ -63,7 +63,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
             EditEventDefinitionsCommand = new DelegateCommand<EventViewModel>((ev) =>
             {
-                if (_systemController.EditEventDefinition(this.Configuration.ServerKey, ev.EventTypeID, SupportedEvents) == PQZStatus.Success)
+                if (_systemController.EditEventDefinition(this.Configuration.ServerKey, ev.EventTypeID, SupportedEvents) == PQZStatus.OK)
                 {
                     Task.Run(async () =>
                     {
@@ -78,7 +78,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             // A null event type ID asks the controller for a new definition rather than an update
             // of an existing one.
-            if(_systemController.CreateUpdateEventDefinition(this.Configuration.ServerKey, null, SupportedEvents) == PQZStatus.Success)
+            if(_systemController.CreateUpdateEventDefinition(this.Configuration.ServerKey, null, SupportedEvents) == PQZStatus.OK)
             {
                 Task.Run(async () =>
                 {
@@ -127,7 +127,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             });
             var ret = await this.ConfigurationService.GetConfiguration(this.Configuration);
 
-            if(ret.ResponseStatus == PQZStatus.Success)
+            if(ret.ResponseStatus == PQZStatus.OK)
             {
                 this.ParseResponse(ret);
             }
@@ -146,7 +146,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             if (res.Response.Count() > 0)
             {
-                if (res.Response.First().Status != PQZStatus.Success)
+                if (res.Response.First().Status != PQZStatus.OK)
                 {
                     VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;
                     NotificationMessage = EnumHelper.Description(res.Response.First().Status);

@@ -104,7 +104,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 AddonVersion = details.UpdateVersion;
                 if (!String.IsNullOrEmpty(details.ReleaseNotes))
                 {
-                    AddonReleaseNotes = details.ReleaseNotes.ParseReleaseNotes();
+                    AddonReleaseNotes = FENROBEX.Client.Infrastructers.Utils.IfrastructuresUtils.ParseReleaseNotes(details.ReleaseNotes);
                 }
                 else
                 {

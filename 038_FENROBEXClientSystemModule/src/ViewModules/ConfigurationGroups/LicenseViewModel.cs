@@ -116,11 +116,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
             // A disconnected or unknown server shows the disconnected error and returns before the
             // refresh starts, so the page does not poll until it is loaded again.
-            if (server != null && server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.Connected)
+            if (server != null && server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.LoggedIn)
             {
                 var responce = await ConfigurationService.GetLicenseConfiguration(Configuration.ServerKey);
                
-                if(responce.ResponseStatus != PQZStatus.NoError)
+                if(responce.ResponseStatus != PQZStatus.OK)
                 {
                     // A failed response keeps the rows from the last successful load and only
                     // shows the error.
@@ -158,11 +158,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
               
                 // While the server is disconnected the loop keeps polling silently and leaves the
                 // last shown state.
-                if (server != null && server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.Connected)
+                if (server != null && server.ConnectionState == FENROBEX.Client.Infrastructers.Enums.ConnectionState.LoggedIn)
                 {
                     var responce = await ConfigurationService.GetLicenseConfiguration(Configuration.ServerKey);
                   
-                    if(responce.ResponseStatus != PQZStatus.NoError)
+                    if(responce.ResponseStatus != PQZStatus.OK)
                     {
                         NotificationMessage = EnumHelper.Description(responce.ResponseStatus);                        
                         VisualState = WizardVisualState.AcceptError;
@@ -192,11 +192,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
             // The return value is ignored: if the type is absent, licenseTypeValue keeps its
             // default of 0 and is cast to FENROBEXLicenseType as is.
-            responce.Response.TryGetConfigurationValue(StandardConfigurationEnum.SetupServicesLicenseType, out licenseTypeValue);
+            responce.Response.TryGetConfigurationValue(StandardConfigurationEnum.STD_LICENSE_TYPE, out licenseTypeValue);
             var type = (FENROBEXLicenseType)licenseTypeValue;
 
-            ClientConfigurationParameterAndValue clientConfigurationParameterAndValue = new ClientConfigurationParameterAndValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.SetupServicesLicenseType],
-                                                                                        new FENROBEXValueWithDisplayName<byte>(licenseTypeValue, FENROBEXType.Byte, EnumHelper.Description(type)), PQZStatus.NoError);
+            ClientConfigurationParameterAndValue clientConfigurationParameterAndValue = new ClientConfigurationParameterAndValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_LICENSE_TYPE],
+                                                                                        new FENROBEXValueWithDisplayName<byte>(licenseTypeValue, FENROBEXType.UINT1, EnumHelper.Description(type)), PQZStatus.OK);
 
             ConfigurationParameterViewModel licenseType = new ConfigurationParameterViewModel(clientConfigurationParameterAndValue, false, false);
             licenseType.IsEditable = false;
@@ -400,7 +400,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         private void AddLicenseExpiredDay(FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> responce, string timeValFormat)
         {
             PQZDateTime licenseExpiredDate;
-            if (responce.Response.TryGetConfigurationValue(StandardConfigurationEnum.SetupServicesLicenseExpiredDate, out licenseExpiredDate))
+            if (responce.Response.TryGetConfigurationValue(StandardConfigurationEnum.STD_LICENSE_EXPIRED_DATE, out licenseExpiredDate))
             {
                 // A date equal to now counts as expired here, while the Standard branch treats it
                 // as still current, as it uses < rather than >.
@@ -483,7 +483,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             }
             else
             {
-                "License : Issued to - not defined".LogError(false);
+                UILoggerUtils.LogError("License : Issued to - not defined", false);
             }
         }
 
@@ -532,8 +532,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             {
                 var license = server.GetLicensePermissions();
 
-                ClientConfigurationParameterAndValue clientConfigurationParameterAndValue = new ClientConfigurationParameterAndValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.SetupServicesLicenseType],
-                                                                            new FENROBEXValueWithDisplayName<byte>((byte)server.LicenseType, FENROBEXType.Byte, EnumHelper.Description(server.LicenseType)), PQZStatus.NoError);
+                ClientConfigurationParameterAndValue clientConfigurationParameterAndValue = new ClientConfigurationParameterAndValue(StandardConfigurationMapping.Instance[StandardConfigurationEnum.STD_LICENSE_TYPE],
+                                                                            new FENROBEXValueWithDisplayName<byte>((byte)server.LicenseType, FENROBEXType.UINT1, EnumHelper.Description(server.LicenseType)), PQZStatus.OK);
 
                 ConfigurationParameterViewModel licenseType = new ConfigurationParameterViewModel(clientConfigurationParameterAndValue, false, false);
                 licenseType.IsEditable = false;
@@ -545,8 +545,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                     if (server.LicenseExpiredDate.Value > PQZDateTime.NowTelroLor)
                     {
-                        ClientConfigurationParameterAndValue clientConfigurationParameterAndValue1 = new ClientConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SetupServicesLicenseExpiredDate),
-                                                                                new FENROBEXValue<string>(server.LicenseExpiredDate.Value.ToString(format)), PQZStatus.NoError);
+                        ClientConfigurationParameterAndValue clientConfigurationParameterAndValue1 = new ClientConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_LICENSE_EXPIRED_DATE),
+                                                                                new FENROBEXValue<string>(server.LicenseExpiredDate.Value.ToString(format)), PQZStatus.OK);
 
                         ConfigurationParameterViewModel expiredTime = new ConfigurationParameterViewModel(clientConfigurationParameterAndValue1, false, false);
                         expiredTime.IsEditable = false;
@@ -554,10 +554,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     }
                     else
                     {
-                        var param = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SetupServicesLicenseExpiredDate);
+                        var param = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_LICENSE_EXPIRED_DATE);
                         string expiredMessage = TranslationManager.Instance.TranslateOrSetDefault("Setup_LicenseExpiredMessage", "License expired on ") + server.LicenseExpiredDate.Value.ToString();
                         ClientConfigurationParameterAndValue clientConfigurationParameterAndValue1 = new ClientConfigurationParameterAndValue(param,
-                                                                                new FENROBEXValue<string>(expiredMessage), PQZStatus.NoError);
+                                                                                new FENROBEXValue<string>(expiredMessage), PQZStatus.OK);
 
                         ConfigurationParameterViewModel expiredTime = new ConfigurationParameterViewModel(clientConfigurationParameterAndValue1, false, false);
                         expiredTime.IsEditable = false;

@@ -3,7 +3,6 @@ using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Commands;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguation;
-using FENROBEX.Client.Infrastructers.DevDept.Controls;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.Infrastructers.ViewModels.Overview;
@@ -43,7 +42,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             this.AddLineDiagramCommand = new DelegateCommand(async () =>
                     {
                         var resp = this._controller.AddLineDiagram(this.Configuration.ServerKey);
-                        if (resp == Data.Common.PQZStatus.Ok)
+                        if (resp == FENROBEX.Data.Common.PQZStatus.OK)
                         {
                             await this.LoadConfigurationImpl(this.Configuration);
                         }
@@ -58,7 +57,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     try
                     {
                         var resp = this._controller.DeleteLineDiagram(d, this.Configuration.ServerKey);
-                        if (resp == Data.Common.PQZStatus.Ok)
+                        if (resp == FENROBEX.Data.Common.PQZStatus.OK)
                         {
                             await this.LoadConfigurationImpl(this.Configuration);
                         }
@@ -77,7 +76,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     async () =>
                     {
                         var resp = this._controller.AddLineDiagram(this.Configuration.ServerKey);
-                        if (resp == Data.Common.PQZStatus.Ok)
+                        if (resp == FENROBEX.Data.Common.PQZStatus.OK)
                         {
                             await this.LoadConfigurationImpl(this.Configuration);
                         }
@@ -91,7 +90,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     async () =>
                     {
                         var resp = this._controller.DeleteLineDiagram(this.SelectedLineDiagram, this.Configuration.ServerKey);
-                        if (resp == Data.Common.PQZStatus.Ok)
+                        if (resp == FENROBEX.Data.Common.PQZStatus.OK)
                         {
                             await this.LoadConfigurationImpl(this.Configuration);
                         }
@@ -166,7 +165,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 {
                     // A non-Ok status adds nothing and shows no error; the list simply lacks that
                     // kind of diagram.
-                    if (response.ResponseStatus == Data.Common.PQZStatus.Ok)
+                    if (response.ResponseStatus == FENROBEX.Data.Common.PQZStatus.OK)
                     {
                         foreach (var item in response.Response)
                         {
@@ -186,7 +185,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 var response2 = maps;
                 this.Dispatcher.Invoke(() =>
                 {
-                    if (response2.ResponseStatus == Data.Common.PQZStatus.Ok)
+                    if (response2.ResponseStatus == FENROBEX.Data.Common.PQZStatus.OK)
                     {
                         foreach (var item in response2.Response)
                         {

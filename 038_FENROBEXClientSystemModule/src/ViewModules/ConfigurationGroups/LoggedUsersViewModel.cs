@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.ServiceLocation;
-using FENROBEX.Client.Infrastructers.Common;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.SystemModule.Controllers;
@@ -99,7 +98,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             FENROBEXResultStatusPair<IEnumerable<LoggedUser>> response =
                 await this.ConfigurationService.GetLoggedUsers(this.Configuration.ServerKey);
 
-            if (response.ResponseStatus != Data.Common.PQZStatus.Ok)
+            if (response.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK)
             {
                 this.VisualState = CommonUI.Enums.WizardVisualState.Error;
                 this.NotificationMessage = response.ResponseStatus.Description();
@@ -135,7 +134,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     break;
                 }
                 // A failed poll keeps the last list and tries again on the next cycle.
-                if (response.ResponseStatus != Data.Common.PQZStatus.Ok)
+                if (response.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK)
                 {
                     continue;
                 }

@@ -12,7 +12,6 @@ using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Components_Configurations;
-using FENROBEX.Client.SystemModule.Views.Configurations.ComponentConfigurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Translator;
 
@@ -54,7 +53,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 			if (server.TryGetComponent(compSource.Components.First(), out comp))
 			{
 				string atr = null;
-				if(comp.TryGetConfigurationValue(StandardConfigurationEnum.GD_REMOTE_SERVER_AND_COMPONENT_SELECTION, ref atr) && !string.IsNullOrEmpty(atr))
+				if(comp.TryGetConfigurationValue(StandardConfigurationEnum.GD_REMOTE_SERVER_AND_COMPONENT_SELECTION, out atr) && !string.IsNullOrEmpty(atr))
 				{
 					// The stored value has the form "serverId$componentId". Any other number of
 					// parts leaves both IDs at Guid.Empty.

@@ -39,7 +39,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             var parameterAndValueContainer = new ConfigurationParameterAndValueContainer();
             TestVisualState = WizardVisualState.Loading;
             TestNotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_Configuration_TestingEmailConfiguration", "Validating...");
-            PQZStatus status = PQZStatus.Success;
+            PQZStatus status = PQZStatus.OK;
             try
             {
                 // Sends the values currently on screen, including unsaved edits, rather than the
@@ -53,7 +53,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 }
                 // The typed number is passed as the standard SMS phone-number parameter, so the
                 // test goes to that number.
-                parameterAndValueContainer.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SMS_R_PhoneNumber), new FENROBEXValue<string>(TestPhoneNumber, FENROBEXType.String));
+                parameterAndValueContainer.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SMS_R_PhoneNumber), new FENROBEXValue<string>(TestPhoneNumber, FENROBEXType.STRING));
 
                 status = await _service.SendTestSmsConifuration(Configuration.ServerKey, parameterAndValueContainer);
             }
@@ -65,7 +65,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 UILoggerUtils.LogException(ex);
             }
 
-            if (status != PQZStatus.Success)
+            if (status != PQZStatus.OK)
             {
                 TestVisualState = WizardVisualState.Fail;
             }

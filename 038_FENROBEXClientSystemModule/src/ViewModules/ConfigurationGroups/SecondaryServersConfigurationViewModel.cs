@@ -9,7 +9,6 @@ using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
-using FENROBEX.Client.SystemModule.ViewModules.ConfigurationDialogs;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.Data.Common;
@@ -135,7 +134,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             try
             {
-                Tuple<PQZStatus, string, ConfigurationParameterAndValueContainer> result = _service.SendOperation(Configuration.ServerKey, OperationType.DeleteSecondaryServers, new ConfigurationParameterAndValueContainer()).Result;
+                var result = _service.SendOperation(Configuration.ServerKey, OperationType.DeleteSecondaryServers, new ConfigurationParameterAndValueContainer()).Result;
 
                 return new Tuple<PQZStatus, string>(result.Item1, TranslationManager.Instance.TranslateOrSetDefault("Setup_ServerConfigurations_DeleteSecondaryServers", "Servers are deleted"));
             }

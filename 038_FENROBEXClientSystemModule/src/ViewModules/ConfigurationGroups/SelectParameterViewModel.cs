@@ -13,14 +13,10 @@ using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Enums.MeasurementParameters;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.MeasurementsParameters;
-using FENROBEX.CommonTask.Context;
 using FENROBEX.CommonUI.Commands;
-using FENROBEX.CommonUI.Controls;
-using FENROBEX.CommonUI.Controls.Tree;
 using FENROBEX.CommonUI.Converters;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
-using FENROBEX.CommonUI.Extentions;
 using FENROBEX.CommonUI.ViewModels;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Attributes;
@@ -41,6 +37,7 @@ using System.Timers;
 using System.Windows.Threading;
 using FENROBEX.Translator;
 using FENROBEX.CommonUI.Utils;
+using Group = FENROBEX.Data.Measurements.Enums.Group;
 
 
 namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
@@ -664,14 +661,14 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         private void CreateBasedOnGroups()
         {
             BasedOnGroup_Common = new List<CalculationBase>();
-            BasedOnGroup_Common.Add(CalculationBase.CYCLE_05);
+            BasedOnGroup_Common.Add(CalculationBase.Cycle_0_5);
             BasedOnGroup_Common.Add(CalculationBase.MEAN_TEN_CYCLE);
             BasedOnGroup_Common.Add(CalculationBase.MEAN_MONTH1);
             BasedOnGroup_Common.Add(CalculationBase.INTERVAL_EN50160_RESOLUTION);
             BasedOnGroup_Common.Add(CalculationBase.COMTRADE);
 
             BasedOnGroup_Current = new List<CalculationBase>();
-            BasedOnGroup_Current.Add(CalculationBase.CYCLE_05);
+            BasedOnGroup_Current.Add(CalculationBase.Cycle_0_5);
             BasedOnGroup_Current.Add(CalculationBase.MEAN_TEN_CYCLE);
             BasedOnGroup_Current.Add(CalculationBase.MEAN_MONTH1);
             BasedOnGroup_Current.Add(CalculationBase.INTERVAL_EN50160_RESOLUTION);
@@ -707,23 +704,23 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     PhasesGroup_VI.Add(param);
                 }
             }
-            PhasesGroup_VI.Add(PhaseMeasurementEnum.AVERAGE);
+            PhasesGroup_VI.Add(PhaseMeasurementEnum.Average);
             PhasesGroup_VI.Add(PhaseMeasurementEnum.MAX_AVERAGE);
 
             PhasesGroup_Volt = new List<PhaseMeasurementEnum>();
             PhasesGroup_Volt.Add(PhaseMeasurementEnum.L1);
             PhasesGroup_Volt.Add(PhaseMeasurementEnum.L2);
             PhasesGroup_Volt.Add(PhaseMeasurementEnum.L3);
-            PhasesGroup_Volt.Add(PhaseMeasurementEnum.L1L2);
-            PhasesGroup_Volt.Add(PhaseMeasurementEnum.L2L3);
-            PhasesGroup_Volt.Add(PhaseMeasurementEnum.L3L1);
+            PhasesGroup_Volt.Add(PhaseMeasurementEnum.L1_L2);
+            PhasesGroup_Volt.Add(PhaseMeasurementEnum.L2_L3);
+            PhasesGroup_Volt.Add(PhaseMeasurementEnum.L3_L1);
 
             PhasesGroup_123 = new List<PhaseMeasurementEnum>();
             foreach (PhaseMeasurementEnum param in Enum.GetValues(typeof(PhaseMeasurementEnum)))
             {
                 // Relies on POSITIVE..ZERO being contiguous, plus V0.
-                if (((int)param >= (int)PhaseMeasurementEnum.POSITIVE
-                    && (int)param <= (int)PhaseMeasurementEnum.ZERO)
+                if (((int)param >= (int)PhaseMeasurementEnum.Positive
+                    && (int)param <= (int)PhaseMeasurementEnum.Zero)
                     || param == PhaseMeasurementEnum.V0)
                 {
                     PhasesGroup_123.Add(param);
@@ -734,7 +731,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             foreach (PhaseMeasurementEnum param in Enum.GetValues(typeof(PhaseMeasurementEnum)))
             {
                 // Relies on Ln..L4 being contiguous.
-                if ((int)param >= (int)PhaseMeasurementEnum.Ln
+                if ((int)param >= (int)PhaseMeasurementEnum.LN
                     && (int)param <= (int)PhaseMeasurementEnum.L4)
                 {
                     PhasesGroup_I.Add(param);
@@ -769,7 +766,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
         private List<Group> GetUnavailableParametersByNetworkFeeder()
         {
-            return new List<Group>() { Group.POWER_INTERHARMONIC, Group.POWER_INTERHARMONIC_AGGREGATED, Group.HARMONIC_ANGLE, Group.POWER_PQZ, Group.INTERVAL_TEN_CYCLE, Group.INTERVAL_TEN_CYCLE_PQZ,
+            return new List<Group>() { Group.POWER_INTERHARMONIC, Group.POWER_INTERHARMONIC_AGGREGATED, Group.HarmonicAngle, Group.POWER_PQZ, Group.INTERVAL_TEN_CYCLE, Group.INTERVAL_TEN_CYCLE_PQZ,
                 Group.VOLTAGE_INTERHARMONIC, Group.VOLTAGE_INTERHARMONIC_AGGREGATED, Group.VOLTAGE_PQZ, Group.POWER_FULL_INTERHARMONIC, Group.POWER_FULL_INTERHARMONIC_AGGREGATED, Group.POWER_FULL_PQZ,
                 Group.ENERGY_TOTALS, Group.ANGLE_INTERHARMONIC, Group.ANGLE_INTERHARMONIC_AGGREGATED, Group.ANGLE_PQZ, Group.CURRENT_AMPLITUDE_WITH_GROUNDING_CHECK, Group.VOLTAGE_AMPLITUDE_WITH_GROUNDING_CHECK,
                 Group.VOLTAGE_AMPLITUDE_COTOUTTEST, Group.CURRENT_AMPLITUDE_COTOUTTEST, Group.CURRENT_ZERO_SEQUENCE_PERCEN_WITH_GROUNDING_CHECK, Group.CURRENT_ZERO_SEQUENCE_PERCEN_COTOUTTEST, Group.SV_TRANSIENT,
@@ -1029,7 +1026,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 SelectedParameter.Value,
                 new SyncInterval(IntervalSynchronized.SECOND_20MS),
                 SelectedBase.Value,
-                QuantityEnum.VALUE,
+                QuantityEnum.Value,
                 FENROBEX.Data.Measurements.Enums.AvgCalculationType.Percentile95,
                 harmonicNum);
             AddSelectedParameters(selctedParam);
@@ -1144,9 +1141,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             // come from GetSupportedNetworkFeederParametersPhases.
             switch (_selectedParameter.Value)
             {
-                case Group.POWER:
+                case Group.Power:
                 case Group.POWER_FULL:
-                case Group.VOLTAGE_RMS:
+                case Group.Voltage_RMS:
                 case Group.POWER_APPARENT_VECTORIAL:
                 case Group.POWER_APPARENT_ARITHMETICALLY:
                 case Group.POWER_FULL_APPARENT_VECTORIAL:
@@ -1156,7 +1153,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 case Group.HARMONIC_POWER:
                 case Group.HARMONIC_VOLTAGE:
                 case Group.HARMONIC_POWER_FULL:
-                case Group.HARMONIC_ANGLE:
+                case Group.HarmonicAngle:
                 case Group.HARMONIC_CURRENT_CH:
                 case Group.HARMONIC_VOLTAGE_CH:
                 case Group.VOLTAGE_AMPLITUDE:
@@ -1169,7 +1166,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     AvailablePhases.Add(SumValueAndDesc);
                     break;
 
-                case Group.CURRENT_RMS:
+                case Group.Current_RMS:
                 case Group.FREQUENCY_MEAN_TEN_CYCLES:
                 case Group.INTERVAL_TEN_CYLE_AGGREGATED:
                 case Group.CURRENT_EN50160:
@@ -1208,9 +1205,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 case Group.CURRENT_AMPLITUDE_ALARM_COUNT_CH:
                     return new List<CalculationBase>() { CalculationBase.CYCLE_10 };
 
-                case Group.POWER:
+                case Group.Power:
                 case Group.POWER_FULL:
-                case Group.VOLTAGE_RMS:
+                case Group.Voltage_RMS:
                 case Group.POWER_APPARENT_VECTORIAL:
                 case Group.POWER_APPARENT_ARITHMETICALLY:
                 case Group.POWER_FULL_APPARENT_VECTORIAL:
@@ -1222,13 +1219,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 case Group.CURRENT_ZERO_SEQUENCE_PERCEN:
                     return BasedOnGroup_Common;
 
-                case Group.HARMONIC_ANGLE:
+                case Group.HarmonicAngle:
                     return new List<CalculationBase>() { CalculationBase.MEAN_TEN_CYCLE };
 
                 case Group.HARMONIC_VOLTAGE:
                 case Group.HARMONIC_VOLTAGE_CH:
                 case Group.INTERVAL_TEN_CYLE_AGGREGATED:
-                    return new List<CalculationBase>() { CalculationBase.CYCLE_05 };
+                    return new List<CalculationBase>() { CalculationBase.Cycle_0_5 };
 
                 case Group.HARMONIC_POWER:
                 case Group.HARMONIC_POWER_FULL:
@@ -1241,7 +1238,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 case Group.FREQUENCY_MEAN:
                     return new List<CalculationBase>() { CalculationBase.CYCLE_10 };
 
-                case Group.CURRENT_RMS:
+                case Group.Current_RMS:
                 case Group.CURRENT_EN50160:
                 case Group.CURRENT_TDD_EN50160:
                     return BasedOnGroup_Current;
@@ -1352,9 +1349,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             switch (param)
             {
-                case Group.POWER:
+                case Group.Power:
                 case Group.POWER_FULL:
-                case Group.VOLTAGE_RMS:
+                case Group.Voltage_RMS:
                 case Group.POWER_APPARENT_VECTORIAL:
                 case Group.POWER_APPARENT_ARITHMETICALLY:
                 case Group.POWER_FULL_APPARENT_VECTORIAL:
@@ -1364,7 +1361,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 case Group.HARMONIC_POWER:
                 case Group.HARMONIC_VOLTAGE:
                 case Group.HARMONIC_POWER_FULL:
-                case Group.HARMONIC_ANGLE:
+                case Group.HarmonicAngle:
                 case Group.HARMONIC_CURRENT_CH:
                 case Group.HARMONIC_VOLTAGE_CH:
                 case Group.VOLTAGE_TDH:
@@ -1380,7 +1377,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 case Group.VOLTAGE_RCC_TIME_BASED:
                     return PhasesGroup_Volt;
 
-                case Group.CURRENT_RMS:
+                case Group.Current_RMS:
                 case Group.INTERVAL_TEN_CYLE_AGGREGATED:
                 case Group.CURRENT_EN50160:
                 case Group.CURRENT_TDD_EN50160:
@@ -1517,7 +1514,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         SelectedParameter.Value,
                         new SyncInterval(IntervalSynchronized.SECOND_20MS),
                         SelectedBase.Value,
-                        QuantityEnum.VALUE,
+                        QuantityEnum.Value,
                         FENROBEX.Data.Measurements.Enums.AvgCalculationType.Percentile95,
                         harmonicNum);
 
@@ -1534,11 +1531,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     0,
                     0,
                     1,
-                    selectedPhase.Value,
+                    (PhaseMeasurementEnum)selectedPhase.Value,
                     SelectedParameter.Value,
                     new SyncInterval(IntervalSynchronized.SECOND_20MS),
                      SelectedBase.Value,
-                    QuantityEnum.VALUE,
+                    QuantityEnum.Value,
                     FENROBEX.Data.Measurements.Enums.AvgCalculationType.Percentile95,
                     harmonicNum);
                 }
@@ -1574,7 +1571,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             List<string> messages = new List<string>();
             ConfigurationParameterAndValueContainer paramContainer = new ConfigurationParameterAndValueContainer();
             var retVal = await _configurationService.SendOperation(_serverKey, OperationType.GetConfiguration, paramContainer);
-            if (retVal.Item1 == PQZStatus.Success)
+            if (retVal.Item1 == PQZStatus.OK)
             {
                 retVal.Item2.TryGetConfigurationValue<string>(StandardConfigurationEnum.DISPLAY_TRANSMISSION_PARAMETERS, out string measurementParamsXml);
                 _customParams = PQZxmlReader.ReadCustomMeasurmentsParameters(measurementParamsXml);
@@ -1673,7 +1670,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             if (param != null)
             {
                 param.CalcultionBase = SelectedBase.Value;
-                param.Quantity = QuantityEnum.VALUE;
+                param.Quantity = QuantityEnum.Value;
                 AddSelectedParameters(param);
             }
         }
@@ -1849,7 +1846,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 _currentHarmonicMin = DEFAULT_MIN_HARMONIC_RANGE;
                 _currentHarmonicMax = 50;
             }
-            else if (SelectedParameter == Group.HARMONIC_ANGLE)
+            else if (SelectedParameter == Group.HarmonicAngle)
             {
                 // Harmonic angle is the only group that allows harmonic 0.
                 _currentHarmonicMin = 0;
@@ -1951,7 +1948,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             // IsValid both see only the new parameter.
             _selectedParameters.Clear();
             SelectedParameters.Clear();            
-            MeasurementParamBaseWithQuantity paramWithQuantity = new MeasurementParamBaseWithQuantity(param, QuantityType.VALUE);
+            MeasurementParamBaseWithQuantity paramWithQuantity = new MeasurementParamBaseWithQuantity(param, QuantityType.Value);
             string feederName = string.Empty;
 
             string phaseDup = string.Empty;
@@ -2114,7 +2111,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         // Components for which the channel type can't be resolved are silently
                         // skipped, so the result can hold fewer entries than there are selected
                         // components.
-                        if (_selectedComponentsIDsWithAvailableParameters.TryGetValue(componentId, out parametersAvailable) && parametersAvailable.TryGetChannelType(chParam.ChannelNumber, ref ch))
+                        if (_selectedComponentsIDsWithAvailableParameters.TryGetValue(componentId, out parametersAvailable) && parametersAvailable.TryGetChannelType(chParam.ChannelNumber, out ch))
                         {
                             UnitBase units;
                             // Missing units or a missing channel name become null rather than
@@ -2133,7 +2130,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             desc.ChannelType = ch;
                             desc.ChannelName = channelName;
                             desc.CustomUnits = units;
-                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(parametersAvailable.ServerURL, parametersAvailable.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.VALUE, desc, null, true);
+                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(parametersAvailable.ServerURL, parametersAvailable.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Value, desc, null, true);
                             paramDataSources.Add(data);
                         }
                     }
@@ -2154,7 +2151,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             desc.Feeder = _selectedFeeder;
                             desc.FeederName = feederName;
 
-                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(parametersAvailable.ServerURL, parametersAvailable.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.VALUE, desc, null, true);
+                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(parametersAvailable.ServerURL, parametersAvailable.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Value, desc, null, true);
                             paramDataSources.Add(data);
                         }
                     }
@@ -2165,7 +2162,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         ComponentAvailableParametersContainer parametersAvailable;
                         if (_selectedComponentsIDsWithAvailableParameters.TryGetValue(componentId, out parametersAvailable))
                         {
-                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(parametersAvailable.ServerURL, parametersAvailable.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.VALUE, null, null, true);
+                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(parametersAvailable.ServerURL, parametersAvailable.CompID, (MeasurementParameterBase)param.Clone(), QuantityType.Value, null, null, true);
                             paramDataSources.Add(data);
                         }
                     }
@@ -2407,7 +2404,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             {
                                 ParameterDescriptor desc = new ParameterDescriptor();
                                 desc.Feeder = network.FeederNumber;
-                                MeasurementParameterDataSource data = new MeasurementParameterDataSource(d.Key.RootURL, p.Key, param, QuantityType.VALUE, desc, null, true);
+                                MeasurementParameterDataSource data = new MeasurementParameterDataSource(d.Key.RootURL, p.Key, param, QuantityType.Value, desc, null, true);
                                 compParamData.Add(data);
                             }
                         }
@@ -2416,13 +2413,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             ChannelMeasurementParameter chParam = param as ChannelMeasurementParameter;
                             ParameterDescriptor desc = new ParameterDescriptor();
                             desc.Channel = chParam.ChannelNumber;
-                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(d.Key.RootURL, p.Key, param, QuantityType.VALUE, desc, null, true);
+                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(d.Key.RootURL, p.Key, param, QuantityType.Value, desc, null, true);
 
                             compParamData.Add(data);
                         }
                         else if(param is CustomMeasurementParameter)
                         {
-                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(d.Key.RootURL, p.Key, param, QuantityType.VALUE);
+                            MeasurementParameterDataSource data = new MeasurementParameterDataSource(d.Key.RootURL, p.Key, param, QuantityType.Value, null);
                             compParamData.Add (data);
                         }
                     }

@@ -321,8 +321,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 // A new list is built on every read.
                 return new List<ConnectionType>() 
                 { 
-                    ConnectionType.HTTP, 
-                    ConnectionType.HTTPS 
+                    ConnectionType.http, 
+                    ConnectionType.https 
                 }; 
             }
         }
@@ -433,9 +433,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     var res = await ConfigurationService.GetInstantConfigurations(base.Configuration.ServerKey, new List<ConfigurationParameterBase>() 
                     { 
                         StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.REMOTE_CONNECTION_WHITELIST_CERTIFICATES), 
-                        StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SSH_FINGERPRINTS) 
+                        StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_SSH_FINGERPRINTS) 
                     });
-                    if (res.ResponseStatus == PQZStatus.SUCCESSFUL_OPERATION)
+                    if (res.ResponseStatus == PQZStatus.OK)
                     {
                         try
                         {
@@ -446,7 +446,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                 ListValuesContainer<string> allowedCertificates = null;
                                 if (res.Response.TryGetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.REMOTE_CONNECTION_WHITELIST_CERTIFICATES, out allowedCertificates))
                                 {
-                                    foreach (var item in allowedCertificates)
+                                    foreach (string item in allowedCertificates)
                                     {
                                         try
                                         {
@@ -464,7 +464,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                                 string fps = string.Empty;
                                 List<string> fingerprints = new List<string>();
-                                if (res.Response.TryGetConfigurationValue<string>(StandardConfigurationEnum.SSH_FINGERPRINTS, out fps) && !string.IsNullOrEmpty(fps)) 
+                                if (res.Response.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_SSH_FINGERPRINTS, out fps) && !string.IsNullOrEmpty(fps)) 
                                 {
                                     try 
                                     {
@@ -527,7 +527,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             }
 
             var configurations = await ConfigurationService.GetConfiguration(dsConf);
-            if (configurations.ResponseStatus == PQZStatus.SUCCESSFUL_OPERATION)
+            if (configurations.ResponseStatus == PQZStatus.OK)
             {
                 this.ParseResponse(configurations);
             }
@@ -548,7 +548,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             var configurationValues = res.Response;
             ConfigurationParameterAndValueContainer c = new ConfigurationParameterAndValueContainer();
             // _oldcType is not reset here; it becomes HTTPS only when the server reports SSL.
-            _cType = ConnectionType.HTTP;
+            _cType = ConnectionType.http;
             foreach (var notUpdatedValue in configurationValues)
             {
                 c.Add(notUpdatedValue.ConfigurationParameter, notUpdatedValue.ConfigurationValue);
@@ -559,8 +559,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             {
                 if (secure)
                 {
-                    _cType = ConnectionType.HTTPS;
-                    _oldcType = ConnectionType.HTTPS;
+                    _cType = ConnectionType.https;
+                    _oldcType = ConnectionType.https;
                 }
 
                 int outHttpPort = 0;
@@ -596,7 +596,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 ListValuesContainer<String> certificates;
                 if (c.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.AVAILABLE_CERTIFICATES, out certificates))
                 {
-                    foreach (var item in certificates)
+                    foreach (string item in certificates)
                     {
                         var cert = CertificateUtility.GetCertificateFromString(item);
                         if (cert != null)
@@ -645,7 +645,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     if (ct.IsCancellationRequested)
                         break;
 
-                    if (res.ResponseStatus == PQZStatus.SUCCESSFUL_OPERATION)
+                    if (res.ResponseStatus == PQZStatus.OK)
                     {
                         this.ParseResponse(res);
                     }
@@ -680,7 +680,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             switch (Connection)
             {
-                case ConnectionType.HTTP:
+                case ConnectionType.http:
                     {
 
                         if (_httpPort != _oldhttpPort)
@@ -693,7 +693,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         }
                         break;
                     }
-                case ConnectionType.HTTPS:
+                case ConnectionType.https:
                     {
                         if (_oldhttpsPort != _httpsPort)
                         {
@@ -725,7 +725,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             if (_cleanSSHFingerprints)
             {
                 // An empty value clears the stored fingerprints on the server.
-                generalCont.AddParamWithValue<string>(StandardConfigurationEnum.SSH_FINGERPRINTS, string.Empty);
+                generalCont.AddParamWithValue<string>(StandardConfigurationEnum.STD_SSH_FINGERPRINTS, string.Empty);
             }
 
             if (IsConnectionChanged())
@@ -738,12 +738,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                 switch (_oldcType)
                 {
-                    case ConnectionType.HTTP:
+                    case ConnectionType.http:
                         {
                             restoreCont.AddParamWithValue<bool>(StandardConfigurationEnum.REMOTE_CONNECTION_SSL, false);
                             break;
                         }
-                    case ConnectionType.HTTPS:
+                    case ConnectionType.https:
                         {
                             restoreCont.AddParamWithValue<bool>(StandardConfigurationEnum.REMOTE_CONNECTION_SSL, true);
                             break;
@@ -754,13 +754,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                 switch (_cType)
                 {
-                    case ConnectionType.HTTP:
+                    case ConnectionType.http:
                         {
                             generalCont.AddParamWithValue<int>(StandardConfigurationEnum.REMOTE_CONNECTION_PORT, _httpPort);
                             generalCont.AddParamWithValue<bool>(StandardConfigurationEnum.REMOTE_CONNECTION_SSL, false);
                             break;
                         }
-                    case ConnectionType.HTTPS:
+                    case ConnectionType.https:
                         {
                             generalCont.AddParamWithValue<int>(StandardConfigurationEnum.REMOTE_CONNECTION_SSL_PORT, _httpsPort);
                             generalCont.AddParamWithValue<bool>(StandardConfigurationEnum.REMOTE_CONNECTION_SSL, true);
@@ -811,7 +811,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             switch (_cType)
             {
-                case ConnectionType.HTTP:
+                case ConnectionType.http:
                     {
                         if (_httpPort < 0 || _httpPort > MAX_VALID_PORT) 
                         {
@@ -826,7 +826,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             return true;
                         break;
                     }
-                case ConnectionType.HTTPS:
+                case ConnectionType.https:
                     {
 
 

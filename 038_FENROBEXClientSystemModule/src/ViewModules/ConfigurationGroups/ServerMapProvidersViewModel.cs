@@ -105,7 +105,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             var res = await this._mapProviderService.GetListOfServerMapProvidersAsync(this._server.GetServerCompositeKey());
 
             // A non-Ok status leaves the list empty and shows no error.
-            if (res.Item1 == Data.Common.PQZStatus.Ok)
+            if (res.Item1 == FENROBEX.Data.Common.PQZStatus.OK)
             {
                 foreach (var mapProviderInfo in res.Item2)
                 {
@@ -157,7 +157,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         protected override async Task LoadConfigurationImpl(BaseDataSourceConfiguration dsConf)
         {
             var resp = await this.ConfigurationService.GetConfiguration(dsConf);
-            if (resp.ResponseStatus != Data.Common.PQZStatus.Ok)
+            if (resp.ResponseStatus != FENROBEX.Data.Common.PQZStatus.OK)
             {
                 this.VisualState = CommonUI.Enums.WizardVisualState.Error;
                 this.NotificationMessage = resp.ResponseStatus.Description();

@@ -141,10 +141,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             {
                 // Component values equal to any of these placeholders, or a NoValue, are skipped
                 // and never listed.
-                var noValue = new FENROBEXValue<string>("NoValue", Data.Configurations.Enums.FENROBEXType.String);
-                var emptyValue = new FENROBEXValue<string>(string.Empty, Data.Configurations.Enums.FENROBEXType.String);
-                var nanDouble = new FENROBEXValue<double>(double.NaN, Data.Configurations.Enums.FENROBEXType.Double);
-                var nanFloat = new FENROBEXValue<float>(float.NaN, Data.Configurations.Enums.FENROBEXType.Float);
+                var noValue = new FENROBEXValue<string>("NoValue", FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
+                var emptyValue = new FENROBEXValue<string>(string.Empty, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
+                var nanDouble = new FENROBEXValue<double>(double.NaN, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL8);
+                var nanFloat = new FENROBEXValue<float>(float.NaN, FENROBEX.Data.Configurations.Enums.FENROBEXType.REAL4);
                 foreach (var v in componentValues)
                 {
 
@@ -197,7 +197,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             // values must not be null, since null reaches the Except call and the loop.
             var dict = new HashSet<BaseValue>(values.Except(usedValues));
 
-            var noValue = new FENROBEXValue<string>("NoValue", Data.Configurations.Enums.FENROBEXType.String);
+            var noValue = new FENROBEXValue<string>("NoValue", FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING);
             var newTagValues = new List<TagValueConfigurationViewModel>();
             foreach (var v in values)
             {

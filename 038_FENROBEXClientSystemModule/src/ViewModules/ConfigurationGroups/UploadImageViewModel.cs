@@ -13,7 +13,6 @@ using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Enums;
 using FENROBEX.CommonUI.Utils;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.CommonTask.Device;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Log;
 using FENROBEX.Data.Common.Values;
@@ -327,14 +326,14 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_UploadingData", "Uploading data...");
                         }
 
-                        var response = _communicationService.Request(uploadDiagramRequest, _server.RootServer.URL, logMessagePrefix: " UploadDiagram");
+                        var response = _communicationService.Request(uploadDiagramRequest, _server.RootServer.URL, prefix: " UploadDiagram");
 
                         // Offset moves forward only after the request is built, so each request
                         // carries the start offset of its own chunk, not the next one.
                         offset = offset + readedByte;
 
                         //ERROR
-                        if (response.ResponseStatus != PQZStatus.Success)
+                        if (response.ResponseStatus != PQZStatus.OK)
                         {
                             UILoggerUtils.Log(response.ResponseStatus.ToString(), LogLevel.Debug);
                             VisualState = WizardVisualState.Error;
@@ -357,7 +356,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         {
                             OperationResponseRecord operationResponseRecord = record as OperationResponseRecord;
 
-                            if (operationResponseRecord.Status != PQZStatus.Success)
+                            if (operationResponseRecord.Status != PQZStatus.OK)
                             {
                                 VisualState = WizardVisualState.Error;
                                 NotificationMessage = operationResponseRecord.Status.ToString();
@@ -372,7 +371,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                 {
                                     VisualState = WizardVisualState.Success;
                                     NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded", "Operation succeeded.");
-                                    Result = PQZStatus.Success;
+                                    Result = PQZStatus.OK;
                                     // A failure while publishing the refresh is only logged, so it
                                     // cannot reach the outer catch and turn a finished upload into
                                     // a Failed result.
@@ -434,16 +433,16 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             ListValuesContainer<byte> pqszip = new ListValuesContainer<byte>(buffer);
             ConfigurationParameterAndValueContainer uploadLineDiagramParameters = new ConfigurationParameterAndValueContainer();
-            uploadLineDiagramParameters.Add(StandardConfigurationEnum.LINE_DIAGRAM_ID, new FENROBEXValue<string>(lineDiagramID));
-            uploadLineDiagramParameters.Add(StandardConfigurationEnum.LINE_DIAGRAM_NAME, new FENROBEXValue<string>(ImageMapName));
+            uploadLineDiagramParameters.Add(StandardConfigurationEnum.STD_LINE_DIAGRAM_ID, new FENROBEXValue<string>(lineDiagramID));
+            uploadLineDiagramParameters.Add(StandardConfigurationEnum.STD_LINE_DIAGRAM_NAME, new FENROBEXValue<string>(ImageMapName));
             uploadLineDiagramParameters.Add(StandardConfigurationEnum.LINE_DIAGROM_EXTENSION, new FENROBEXValue<string>(Path.GetExtension(FilePath)));
-            uploadLineDiagramParameters.Add(StandardConfigurationEnum.FILE_OFFSET, new FENROBEXValue<long>(offset));
+            uploadLineDiagramParameters.Add(StandardConfigurationEnum.STD_FILE_OFFSET, new FENROBEXValue<long>(offset));
             uploadLineDiagramParameters.Add(StandardConfigurationEnum.FILE_LENGTH, new FENROBEXValue<long>(fs.Length));
-            uploadLineDiagramParameters.AddParamWithValue(StandardConfigurationEnum.FILE_DATA, pqszip);
+            uploadLineDiagramParameters.AddParamWithValue(StandardConfigurationEnum.STD_FILE_DATA, pqszip);
 
-            OperationRequestRecord req = new OperationRequestRecord(
-                opType: OperationType.ADD_LINE_DIAGRAM,
-                parameters: uploadLineDiagramParameters
+            OperationRequestRecord req = new OperationRequestRecord(objectID: null,
+                operationType: OperationType.ADD_LINE_DIAGRAM,
+                operationConfiguration: uploadLineDiagramParameters
             );
 
             FENROBEXRequest uploadDiagramRequest = new FENROBEXRequest
@@ -466,16 +465,16 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             ListValuesContainer<byte> pqszip = new ListValuesContainer<byte>(buffer);
             ConfigurationParameterAndValueContainer uploadElectricalDiagramParameters = new ConfigurationParameterAndValueContainer();
-            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.ELECTRICAL_DIAGRAM_ID, new FENROBEXValue<string>(electricDiagramID));
+            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.ElectricalDiagramID, new FENROBEXValue<string>(electricDiagramID));
             uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.ELECTRICAL_DIAGRAM_NAME, new FENROBEXValue<string>(ImageMapName));
             uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.ELECTRICAL_DIAGRAM_EXTENSION, new FENROBEXValue<string>(Path.GetExtension(FilePath)));
-            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.FILE_OFFSET, new FENROBEXValue<long>(offset));
+            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.STD_FILE_OFFSET, new FENROBEXValue<long>(offset));
             uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.FILE_LENGTH, new FENROBEXValue<long>(fs.Length));
-            uploadElectricalDiagramParameters.AddParamWithValue(StandardConfigurationEnum.FILE_DATA, pqszip);
+            uploadElectricalDiagramParameters.AddParamWithValue(StandardConfigurationEnum.STD_FILE_DATA, pqszip);
 
-            OperationRequestRecord req = new OperationRequestRecord(
-                opType: OperationType.ADD_ELECTRICAL_DIAGRAM,
-                parameters: uploadElectricalDiagramParameters
+            OperationRequestRecord req = new OperationRequestRecord(objectID: null,
+                operationType: OperationType.ADD_ELECTRICAL_DIAGRAM,
+                operationConfiguration: uploadElectricalDiagramParameters
             );
 
             FENROBEXRequest uploadDiagramRequest = new FENROBEXRequest

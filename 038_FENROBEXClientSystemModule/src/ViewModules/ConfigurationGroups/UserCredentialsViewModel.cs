@@ -49,8 +49,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                     
 
-                    container.AddParamWithValue<string>(StandardConfigurationEnum.Common_UserValidation_Password, NewPassword.EncryptWithTripleDES());
-                    container.AddParamWithValue<string>(StandardConfigurationEnum.Common_UserValidation_OldPassword, OldPassword.EncryptWithTripleDES());
+                    container.AddParamWithValue<string>(StandardConfigurationEnum.Common_UserValidation_Password, FENROBEX.Security.Encryption.EncryptWithTripleDES(NewPassword));
+                    container.AddParamWithValue<string>(StandardConfigurationEnum.Common_UserValidation_OldPassword, FENROBEX.Security.Encryption.EncryptWithTripleDES(OldPassword));
                     
                     
                    
@@ -62,7 +62,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     
                     var dialogs = ServiceLocator.Current.GetInstance<IDialogController>();
                     string msg = string.Empty;
-                    if (changeResult.Item1 == PQZStatus.SUCCESS)
+                    if (changeResult.Item1 == PQZStatus.OK)
                     {
                         msg = TranslationManager.Instance.TranslateOrSetDefault("System_Title_ChangePasswordSuccessful", "Password was successfully changed");
                     }
@@ -74,7 +74,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
 
                     dialogs.ShowMessage(TranslationManager.Instance.TranslateOrSetDefault("System_Title_ChangePassword", "Change password"), msg);
-                    if (changeResult.Item1 == PQZStatus.SUCCESS)
+                    if (changeResult.Item1 == PQZStatus.OK)
                     {
                         ShowResetPassword = false;
 
@@ -132,7 +132,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 }
                 else
                 {
-                    return PQZStatus.CONFIGURATION_NOT_EXIST.Description();
+                    return PQZStatus.CONFIGURATION_NOT_EXISTS.Description();
                 }
                 switch (columnName)
                 {
@@ -237,7 +237,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             if (s != null)
             {
                 s = s.RootServer;
-                return s.Credentials.Password.DecryptWithTripleDES() == OldPassword;
+                return FENROBEX.Security.Encryption.DecryptWithTripleDES(s.Credentials.Password) == OldPassword;
             }
 
             return false;

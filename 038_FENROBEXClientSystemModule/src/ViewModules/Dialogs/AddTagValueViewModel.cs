@@ -94,7 +94,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             switch (_type)
             {
                 case FENROBEXType.ZBYTE:
-                case FENROBEXType.BYTE:
+                case FENROBEXType.UINT1:
                     byte byteVal;
                     // Integer types use TryParse with the current culture and default styles, so
                     // out-of-range text is refused, for example "256" for a byte.
@@ -124,7 +124,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     }
                     break;
 
-                case FENROBEXType.USHORT:
+                case FENROBEXType.UINT2:
                     ushort uintVal;
                     if (ushort.TryParse(value, out uintVal))
                     {
@@ -166,7 +166,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     }
                     break;
 
-                case FENROBEXType.LONG:
+                case FENROBEXType.INT8:
                     long longVal;
                     if (long.TryParse(value, out longVal))
                     {
@@ -180,7 +180,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     }
                     break;
 
-                case FENROBEXType.ULONG:
+                case FENROBEXType.UINT4:
                     long ulongVal;
                     // ULONG is parsed as a signed long and stored as FENROBEXValue<long>. Negative
                     // text is accepted, and anything above long.MaxValue is refused.
@@ -196,7 +196,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     }
                     break;
 
-                case FENROBEXType.FLOAT:
+                case FENROBEXType.REAL4:
                     float floatVal;
                     // Floating-point types parse with the invariant culture and NumberStyles.Any,
                     // so "." is always the decimal separator. Thousands separators and currency
@@ -213,7 +213,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     }
                     break;
 
-                case FENROBEXType.DOUBLE:
+                case FENROBEXType.REAL8:
                     double doubleVal;
                     if (double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out doubleVal))
                     {

@@ -103,10 +103,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             {
                 if (_createNewTagViewModel.IsConfigurationValidForAdding())
                 {
-                    VisualState = Enums.WizardVisualState.Ok;
+                    VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.OK;
                     return true;
                 }
-                VisualState = Enums.WizardVisualState.Error;
+                VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;
                 NotificationMessage = _createNewTagViewModel.GetErrorMessage();
                 return false;
             }
@@ -147,7 +147,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
         /// </summary>
         private async void StartLoadTags()
         {
-            VisualState = Enums.WizardVisualState.Working;
+            VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Working;
             NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Setup_Tags_Msg_LoadingTags", "Loading tags..");
             try
             {
@@ -156,14 +156,14 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
 
                 // On a failed status the list is left as it was, empty after a reload triggered by
                 // UpdateTags.
-                if (result.ResponseStatus != PQZStatus.Success)
+                if (result.ResponseStatus != PQZStatus.OK)
                 {
-                    VisualState = Enums.WizardVisualState.Error;
+                    VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;
                     NotificationMessage = EnumHelper.Description(result.ResponseStatus);
                 }
                 else
                 {
-                    VisualState = Enums.WizardVisualState.Ok;
+                    VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.OK;
                     LoadAvailableTaggableParameters(result.Response);
                 }
             }
@@ -217,19 +217,19 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 // Check if it's a valid custom tag
                 if (_createNewTagViewModel.IsConfigurationValidForAdding())
                 {
-                    VisualState = Enums.WizardVisualState.Working;
+                    VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Working;
                     NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Setup_Tags_Msg_AddCustomConfiguration", "Create custom configuration");
                     // The final false argument is passed as is; GetValues hands over a copy of the
                     // entered values.
                     FENROBEXResultStatusPair<ConfigurationParameterBase> result = await _configurationService.CreateUpdateCustomConfiguration(_rootServerKey, _serverKey, _createNewTagViewModel.ConfigurationName, _createNewTagViewModel.Description, _createNewTagViewModel.IsExtendable, _createNewTagViewModel.IsEditable,  _createNewTagViewModel.GetValues(), false);
-                    if (result.ResponseStatus != PQZStatus.Success)
+                    if (result.ResponseStatus != PQZStatus.OK)
                     {
-                        VisualState = Enums.WizardVisualState.Error;
+                        VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;
                         NotificationMessage = EnumHelper.Description(result.ResponseStatus);
                     }
                     else
                     {
-                        VisualState = Enums.WizardVisualState.Ok;
+                        VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.OK;
                         // The server's returned parameter is added, not a local object, so the
                         // caller gets what the service stored.
                         SelectedTags.Add(result.Response);
@@ -238,7 +238,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 }
                 else
                 {
-                    VisualState = Enums.WizardVisualState.Error;
+                    VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;
                     NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Setup_Tags_Msg_CustomConfigurationInvalid", "Custom configuration invalid");
                 }
             }

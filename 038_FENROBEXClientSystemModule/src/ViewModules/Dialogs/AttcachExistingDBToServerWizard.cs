@@ -85,7 +85,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 {
 
                     this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_AttachExistingServerDBWizardCaption", "Searching for existing DB");
-                    this.VisualState = WizardVisualState.Processing;
+                    this.VisualState = WizardVisualState.PROCESSING;
                     if (_chooseDBType == null)
                     {
                         // Guard in case the page field was cleared; the current page is then the
@@ -95,7 +95,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     // Null user name or password are sent as empty strings, which is what Windows
                     // or SQLite authentication leave them as.
                     FENROBEXResultStatusPairStrings result = await _configurationService.GetExistingDBServices(_serverKey, _chooseDBType.DBType, _chooseDBType.DBURL, _chooseDBType.DBUserServerName ?? string.Empty, _chooseDBType.DBServerPassword ?? string.Empty, _chooseDBType.UseWindowsAuth);
-                    if (result.ResponseStatus == PQZStatus.Success)
+                    if (result.ResponseStatus == PQZStatus.OK)
                     {
                         var servers = ServerComponentInfoUtil.ParseServerInfoXML(result.Response);
                         // An empty or unparsable answer keeps the user on the first page with an
@@ -132,7 +132,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 }
                 else
                 {
-                    this.VisualState = WizardVisualState.Processing;
+                    this.VisualState = WizardVisualState.PROCESSING;
                     NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault(
                         "Common_Msg_Sending_Request_To_Server",
                         "Sending request to server...");
@@ -141,7 +141,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     PQZStatus result = await _configurationService.AttachExistingServerDB(_serverKey,
                         _chooseDBType.DBType, _chooseDBType.DBURL, _chooseDBType.DBUserServerName ?? string.Empty,
                         _chooseDBType.DBServerPassword ?? string.Empty, _chooseDBType.UseWindowsAuth, _selectDB.DBGuid.Value);
-                    if (result == PQZStatus.Success)
+                    if (result == PQZStatus.OK)
                     {
                         Component c = _dataService.GetServer(_serverKey);
                         if (c != null)
@@ -304,7 +304,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             _validationMap["DBUserServerName"] = this.ValidateUserName;
             _validationMap["DBServerPassword"] = this.ValidatePassword;
             _validationMap["DBURL"] = this.ValidateDBServer;
-            this.DBType = DataBaseType.MSSQLServer;
+            this.DBType = DataBaseType.MSSqlServer;
             this.TestDBCommand = new RelayCommand(() => { this.TestDBSettings(); }, this.IsValidDBSettings);
         }
 
@@ -460,7 +460,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             dbSetting.Password = DBServerPassword;
             dbSetting.UseWindowsAuth = UseWindowsAuth;
             PQZStatus result = await this._configurationService.TestDBSettings(this._serverKey, dbSetting);
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 this.VisualState = MessageWindowVisualState.Successfull;
                 NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded",
@@ -523,7 +523,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             this.LoadAvailableDBServicesCommand.RaiseCanExecuteChanged();
             this.RaisePropertyChanged("IsSelectionOfDBTypeEnabled", "CanExecuteCreateDB");
             FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> result = await this._dataService.GetDBServersAsync(this._serverKey, this.DBType);
-            if (result.ResponseStatus == PQZStatus.Success)
+            if (result.ResponseStatus == PQZStatus.OK)
             {
                 List<string> teml = new List<string>();
                 ListValuesContainer<string> list;
@@ -660,7 +660,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             {
                 return new List<DataBaseType>
                 {
-                    DataBaseType.MSSQLServer,
+                    DataBaseType.MSSqlServer,
                     DataBaseType.SQLite,
                     DataBaseType.MySQLServer
                 };
@@ -831,7 +831,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             // Any other DB type leaves the page invalid.
             switch (this.DBType)
             {
-                case DataBaseType.MSSQLServer:
+                case DataBaseType.MSSqlServer:
                 case DataBaseType.MSSQLExpress:
                     res = IsCredentialsValid() && true;
                     break;

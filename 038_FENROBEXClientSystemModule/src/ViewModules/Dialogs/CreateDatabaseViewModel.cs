@@ -111,7 +111,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             dbSetting.UseWindowsAuth = UseWindowsAuthentication;
 
             var result = await _configurationService.TestDBSettings(_serverKey, dbSetting);
-            if (result == PQZStatus.Success)
+            if (result == PQZStatus.OK)
             {
                 VisualState = MessageWindowVisualState.Success;
                 NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded", "Operation succeeded.");
@@ -216,7 +216,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 {
                     case DataBaseType.None:
                     case DataBaseType.MSSQLExpress:
-                    case DataBaseType.MSSQLServer:
+                    case DataBaseType.MSSqlServer:
 
                         if (VisualState == MessageWindowVisualState.Busy || VisualState == MessageWindowVisualState.Ok)
                             return false;
@@ -436,7 +436,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
         {
             try
             {
-                if (pqzSt == PQZStatus.Success)
+                if (pqzSt == PQZStatus.OK)
                 {
                     List<string> dbs = new List<string>();
                     ListValuesContainer<string> lsRes;
@@ -535,7 +535,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
         /// </summary>
         private void OnEndSendingAddDBRequest(PQZStatus pqzStatus)
         {
-            if (pqzStatus == PQZStatus.Success)
+            if (pqzStatus == PQZStatus.OK)
             {
                 _dispatcher.Invoke(new Action<PQZStatus>(s =>
                 {

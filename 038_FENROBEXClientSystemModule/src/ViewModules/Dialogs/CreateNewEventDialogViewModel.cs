@@ -22,6 +22,7 @@ using TelroLor;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using FENROBEX.CommonUI.Utils;
+using Component = FENROBEX.Client.Infrastructers.Data.Component;
 
 namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
 {
@@ -94,7 +95,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                         // selected name is not found, IndexOf returns -1 and logSourceId keeps its
                         // default value.
                         _sourceIds.TryGetValue(_source.IndexOf(this.SelectedSourceName), out logSourceId);
-                        if (server != null && server.ConnectionState == Infrastructers.Enums.ConnectionState.Connected)
+                        if (server != null && server.ConnectionState == Infrastructers.Enums.ConnectionState.LoggedIn)
                         {
                             // The name and the details travel in one description string, split by
                             // '%'. For example, name "Sag" with details "feeder 2" is sent as
@@ -122,7 +123,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                                 this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_AddCustomEvent_MinServerVersion", "Failed to save the event, please check server version.");
                                 return;
                             }
-                            else if (_statusCode != PQZStatus.Ok)
+                            else if (_statusCode != PQZStatus.OK)
                             {
                                 this.VisualState = WizardVisualState.Failed;
                                 this.NotificationMessage = _statusCode.Description();
@@ -171,9 +172,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 { this.VisualState = WizardVisualState.Working; this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Save file"); });
                 var serverResp = await service.GetInstantConfigurations(this._serverKey, new List<ConfigurationParameterBase>()
                                 {
-                                    new StandardConfiguration(StandardConfigurationEnum.EventsList, FENROBEXType.ListValuesContainer_String),
+                                    new StandardConfiguration(StandardConfigurationEnum.EventsList, FENROBEXType.VSTRING),
                                 });
-                if (serverResp.ResponseStatus == PQZStatus.Ok)
+                if (serverResp.ResponseStatus == PQZStatus.OK)
                 {
                     ListValuesContainer<string> names;
                     if (serverResp.Response.TryGetConfigurationValue(StandardConfigurationEnum.EventsList, out names))

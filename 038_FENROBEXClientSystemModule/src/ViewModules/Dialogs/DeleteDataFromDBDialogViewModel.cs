@@ -109,7 +109,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     {
                         compName = comp.GetVirtualName();
                     }
-                    ProcessedItemViewModel item = new ProcessedItemViewModel(compName, compId.ToString(), PQZStatus.Operation_In_Progress);
+                    ProcessedItemViewModel item = new ProcessedItemViewModel(compName, compId.ToString(), PQZStatus.OperationInProgress);
                     this.ResultItems.Add(item);
                     // Keyed by the id string so the background loop can find the row for each
                     // operation result; a duplicate id keeps only the last row in this map while
@@ -143,7 +143,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             get
             {
                 // The dialog must not close while requests are still being sent.
-                return this.VisualState != WizardVisualState.Processing;
+                return this.VisualState != WizardVisualState.PROCESSING;
             }
         }
 
@@ -252,7 +252,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             // starts the delete.
             switch (this.VisualState)
             {
-                case WizardVisualState.Processing:
+                case WizardVisualState.PROCESSING:
                     return;
 
                 case WizardVisualState.Completed:
@@ -283,7 +283,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             {
                 try
                 {
-                    this.VisualState = WizardVisualState.Processing;
+                    this.VisualState = WizardVisualState.PROCESSING;
                     this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault(
                         "Common_Msg_Sending_Request_To_Server",
                         "Sending request to server...");
@@ -320,12 +320,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
 
                         // The overall result is always Success even if individual components
                         // failed; per-component failures show only in their rows.
-                        return PQZStatus.Success;
+                        return PQZStatus.OK;
                     });
 
                     // Because the task always returns Success, the else branch is reached only if
                     // that return changes.
-                    if (result == PQZStatus.Success)
+                    if (result == PQZStatus.OK)
                     {
                         this.VisualState = WizardVisualState.Completed;
                         this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault(
@@ -375,7 +375,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
         private bool CanInvokeOkCommand()
         {
             // OK stays disabled while sending and whenever the range is invalid.
-            return this.VisualState != WizardVisualState.Processing && this.IsDateTimeRangeValid();
+            return this.VisualState != WizardVisualState.PROCESSING && this.IsDateTimeRangeValid();
         }
 
         /// <summary>

@@ -208,7 +208,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
         /// </summary>
         private void ApplySettings()
         {
-            Result = PQZStatus.Success;
+            Result = PQZStatus.OK;
             _filter.PeriodType = _periodType;
             _filter.CustomStartTime = CustomStartTime;
             _filter.CustomEndTime = CustomEndTime;

@@ -250,12 +250,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     FENROBEXResultStatusPair<IEnumerable<Tuple<Guid, PQZStatus>>> result =
                             await _systemService.Recalculate(_serverKey, _componentIDs, pqzStartTime, pqzEndTime, recalcOptions, ClearAllOldRecords, IgnoreFetchFromDevice);
 
-                    if (result.ResponseStatus == PQZStatus.Success)
+                    if (result.ResponseStatus == PQZStatus.OK)
                     {
                         this.OKButtonCaption = TranslationManager.Instance.TranslateOrSetDefault("Common_CloseButtonCaption", "Close");
                         this.IsDateTimeRangeEditable = false;
                         this.RaisePropertyChanged("OKButtonCaption", "IsDateTimeRangeEditable");
-                        this.NotificationMessage = EnumHelper.Description(PQZStatus.Success);
+                        this.NotificationMessage = EnumHelper.Description(PQZStatus.OK);
                         VisualState = WizardVisualState.Information;
 
                         if (result.Response != null)

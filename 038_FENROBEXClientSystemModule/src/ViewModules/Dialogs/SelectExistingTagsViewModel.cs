@@ -103,7 +103,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             // Runs synchronously; on a non-success status nothing is raised and the list stays
             // unchanged.
             var result = _systemController.DeleteCustomTag(_serverKey, tag.Parameter);
-            if(result == PQZStatus.Success)
+            if(result == PQZStatus.OK)
             {
                 TagUpdatedEvent?.Invoke(null, null);
             }
@@ -118,7 +118,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             // Passes every listed parameter so the editor can check a renamed tag against the
             // others.
             var result = _systemController.EditCustomTag(_rootServerKey, _serverKey, tag, this.AvailableTags.Select(x => x.Parameter).ToList());
-            if(result == PQZStatus.Success)
+            if(result == PQZStatus.OK)
             {
                 TagUpdatedEvent?.Invoke(null, null);
             }

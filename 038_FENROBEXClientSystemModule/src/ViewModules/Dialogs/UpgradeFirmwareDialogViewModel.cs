@@ -62,7 +62,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 var locator = ServiceLocator.Current;
                 _confService = locator.GetInstance<IConfigurationService>();
                 _dataService = locator.GetInstance<IDataService>();
-                var localNow = Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(TelroLor.PQZDateTime.UtcNowTelroLor).DateTime;
+                var localNow = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(TelroLor.PQZDateTime.UtcNowTelroLor).DateTime;
                 CancelCommand = new DelegateCommand(Cancel, CanInvokeCancel);
                 UpgradeCommand = new DelegateCommand(UpgradeCommandHandler, CanInvokeOkCommand);
                 _itemsMap = new Dictionary<string, UpgradeFirwareVersionItemViewModel>();
@@ -96,7 +96,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     if (server.TryGetComponent(componentInfo.Item1, out Component component))
                     {
                         name = component.GetVirtualName();
-                        if (component.TryGetUnitType(ref unitType))
+                        if (component.TryGetUnitType(out unitType))
                         {
                             if (unitType == ComponentUnitTypeEnum.G5_PURE_UNKNOWN_TYPE)
                             {

@@ -200,7 +200,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.MainViewModel
             }
 
 
-            var svr = _sController.SaveConfigurations(ch);
+            var svr = _sController.SaveConfigurations(ch, true);
 
             r = svr.Item1;
             switch (svr.Item1)
@@ -439,7 +439,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.MainViewModel
          }
 
          _statuses = null;
-         if (res.ResponseStatus == PQZStatus.Success)
+         if (res.ResponseStatus == PQZStatus.OK)
          {
 
 
@@ -457,7 +457,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.MainViewModel
                var cnfg = new ServerDataSourceConfiguration(res.Response.ServerKey);
 
                _statuses.Statuses.IsAtLeastOneComponentInDeleteStatus = false;
-               _statuses.SetConfiguration(cnfg);
+               _statuses.SetConfiguration(cnfg, true);
 
             }
 
@@ -580,7 +580,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.MainViewModel
             _statuses.Statuses.ComponentsDeleteStatusChanged -= OnDeletingStatusChanged;
          }
          _statuses = null;
-         if (res.ResponseStatus == PQZStatus.Success)
+         if (res.ResponseStatus == PQZStatus.OK)
          {
             var cnfg = new ComponentDataSourceConfiguration(res.Response.ServerKey, res.Response.SelectedComponents);
             if (_statuses == null)
@@ -589,7 +589,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.MainViewModel
                _statuses.Statuses.ReloadComponent += OnReloadComponent;
                _statuses.Statuses.ComponentsDeleteStatusChanged += OnDeletingStatusChanged;
             }
-            _statuses.SetConfiguration(cnfg);
+            _statuses.SetConfiguration(cnfg, true);
 
 
             List<DynamicLoadedConfigurationGroupBase> groups = new List<DynamicLoadedConfigurationGroupBase>();

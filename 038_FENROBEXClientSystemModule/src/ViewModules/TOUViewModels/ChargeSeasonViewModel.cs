@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
-using FENROBEX.Data.DevDept;
 using FENROBEX.Data.TOU.Item;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item.PlanRecord;
@@ -105,10 +104,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             // Year 4 is a leap year, so the span from 1 January to 31 December covers every
             // calendar day including 29 February.
             PlanRecordSeasonData p = new PlanRecordSeasonData(Guid.NewGuid(), new TimePeriodData(new DateTime(4, 1, 1), new DateTime(4, 12, 31)),
-                                        (int)DayType.Monday, groupData, "Steps", "#00000000");
+                                        (int)DayType.Monday, groupData, "Steps", color: "#00000000");
 
             _chargeSeasonAndSpecialDaysData.SelectdSeasonOrSpecialDay = p;
-            _selectedSeason = new PlanBaseViewModel(_dataModel, p, TouVM);
+            _selectedSeason = new PlanBaseViewModel(_dataModel, p, TouVM, null);
             this.RaisePropertyChanged(nameof(SelectedWeekStructure));
             this.RaisePropertyChanged(nameof(CalculationMethod));
         }

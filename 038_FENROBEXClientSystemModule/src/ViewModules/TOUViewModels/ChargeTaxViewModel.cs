@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Translator;
-using FENROBEX.Data.DevDept;
 using FENROBEX.Client.SystemModule.Data.TOU;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item;

@@ -25,8 +25,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
 
             ToolBarValuesCommands = new List<ICommand>
             {
-                new ToolbarCommand(AddChargeValues),
-                new ToolbarCommand(RemoveChargeValues, () => ChargeSelected != null ,image: ToolbarButtonType.Remove)
+                new ToolbarCommand(AddChargeValues, null, ToolbarButtonType.Add),
+                new ToolbarCommand(RemoveChargeValues, () => ChargeSelected != null , ToolbarButtonType.Remove)
             };
 
             foreach (PlanChargeData chargeData in dataModel.Charges.Items)

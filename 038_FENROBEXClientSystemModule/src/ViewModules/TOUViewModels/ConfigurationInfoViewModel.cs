@@ -13,7 +13,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
     /// View model for the General tab: calendar name, description, currency, billing day and week
     /// start.
     /// </summary>
-    public class ConfigurationInfoViewModel : FENROBEX.CommonUI.Data.ViewModelBase
+    public class ConfigurationInfoViewModel : ViewModelBase
     {
         #region Public Properties     
         /// <summary>

@@ -110,7 +110,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 case WeekDays.Thursday:
                 case WeekDays.Friday:
                 case WeekDays.Saturday:
-                    var dayIndex = DateTimeManipulations.GetIndexOfDay(daySetType, WeekStartsAt);
+                    var dayIndex = DateTimeManipulations.GetIndexOfDay((System.DayOfWeek)daySetType, WeekStartsAt);
                     // The parts are copied into a new list, but the DayPartData objects are shared
                     // with the template, so editing one part changes the template as well.
                     foreach (var dayPart in templateData.DayCollection[dayIndex].DayPartCollection)
@@ -166,7 +166,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 case WeekDays.Saturday:
                     // The index depends on WeekStartsAt at the moment of the call. If the week
                     // start changes between a load and a store, a different slot is written.
-                    var dayIndex = DateTimeManipulations.GetIndexOfDay(daySetType, WeekStartsAt);
+                    var dayIndex = DateTimeManipulations.GetIndexOfDay((System.DayOfWeek)daySetType, WeekStartsAt);
                     templateData.DayCollection[dayIndex].DayPartCollection.Clear();
                     foreach (var dayPart in _DayParts)
                     {

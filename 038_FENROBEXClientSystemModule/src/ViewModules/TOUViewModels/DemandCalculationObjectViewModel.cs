@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Commands;
 using FENROBEX.Data.TOU.Enums;
-using FENROBEX.Data.TOU.Interfaces;
 using FENROBEX.Translator;
 
 namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels

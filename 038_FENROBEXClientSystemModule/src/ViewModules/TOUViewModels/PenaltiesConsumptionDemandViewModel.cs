@@ -73,23 +73,23 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 switch (_penaltyParameter)
                 {
                     case ChargeTypeEnum.ConsumptionCharge:
-                        unitsToExclude.Add(ChargeUnitsEnum.kWh);
-                        unitsToExclude.Add(ChargeUnitsEnum.kVArh);
+                        unitsToExclude.Add(ChargeUnitsEnum.KWh);
+                        unitsToExclude.Add(ChargeUnitsEnum.KVArh);
                         unitsToExclude.Add(ChargeUnitsEnum.None);
 
                         if (!unitsToExclude.Contains(UnitSelected))
-                            UnitSelected = ChargeUnitsEnum.kWh;
+                            UnitSelected = ChargeUnitsEnum.KWh;
 
                         break;
 
                     case ChargeTypeEnum.DemandCharge:
 
-                        unitsToExclude.Add(ChargeUnitsEnum.kW);
-                        unitsToExclude.Add(ChargeUnitsEnum.kVA);
+                        unitsToExclude.Add(ChargeUnitsEnum.KW);
+                        unitsToExclude.Add(ChargeUnitsEnum.KVA);
                         unitsToExclude.Add(ChargeUnitsEnum.kQ);
 
                         if (!unitsToExclude.Contains(UnitSelected))
-                            UnitSelected = ChargeUnitsEnum.kW;
+                            UnitSelected = ChargeUnitsEnum.KW;
 
                         break;
                 }

@@ -19,7 +19,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
     /// List of seasons, or of special days when isSpecialDay is set, shown as one tab. Both kinds
     /// live in the shared SeasonsAndSpecialDays collection and are told apart by Priority.
     /// </summary>
-    public class PlanBaseListViewModel : FENROBEX.CommonUI.Data.ViewModelBase
+    public class PlanBaseListViewModel : ViewModelBase
     {
         #region Public Properties
         public ObservableCollection<PlanBaseViewModel> PlanBaseList { get; private set; }
@@ -69,19 +69,19 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             foreach (var item in _dataModel.SeasonsAndSpecialDays)
             {
                 // Entries that are not PlanRecordSeasonData are skipped. Records loaded here are
-                // created with isEmptySeason true, while new ones added by Add pass false.
+                // created with isEditMode true, while new ones added by Add pass false.
                 var season = item as PlanRecordSeasonData;
                 if (season == null) continue;
                 if (isSpecialDay)
                 {
-                    if (item.Priority == (int)ChargeableMeasureTypeEnum.Special_Day)
+                    if (item.Priority == (int)PriorityType.HolidayPriority)
                     {
-                        PlanBaseList.Add(new PlanBaseViewModel(_dataModel, season, _parent, this, isEmptySeason: true, isSpecialDay: true));
+                        PlanBaseList.Add(new PlanBaseViewModel(_dataModel, season, _parent, this, isEditMode: true, isSpecialDay: true));
                     }
                 }
-                else if (item.Priority == (int)ChargeableMeasureTypeEnum.Season)
+                else if (item.Priority == (int)PriorityType.SeasonPriority)
                 {
-                    PlanBaseList.Add(new PlanBaseViewModel(_dataModel, season, _parent, this, isEmptySeason: true, isSpecialDay: false));
+                    PlanBaseList.Add(new PlanBaseViewModel(_dataModel, season, _parent, this, isEditMode: true, isSpecialDay: false));
                 }
             }
 
@@ -109,12 +109,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 if (_isSpecialDay)
                 {
                     newSeasonName = TranslationManager.Instance.TranslateOrSetDefault("System_TOU_ChargeTab_SpetcialDay", "Special Day");
-                    priority = (int)ChargeableMeasureTypeEnum.Special_Day;
+                    priority = (int)PriorityType.HolidayPriority;
                 }
                 else
                 {
                     // Add other season
-                    priority = (int)ChargeableMeasureTypeEnum.Season;
+                    priority = (int)PriorityType.SeasonPriority;
                     newSeasonName = TranslationManager.Instance.TranslateOrSetDefault("System_TOU_ChargeTab_Season", "Season");
                 }
                 // The base name is made unique across both seasons and special days.

@@ -1,8 +1,6 @@
-using DevExpress.Mvvm.POCO;
 using FENROBEX.Client.SystemModule.Data.TOU;
 using FENROBEX.Client.SystemModule.Utils.TOU;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.Data.TOU.Dal;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item.PlanRecord;
 using FENROBEX.Data.TOU.Utils;
@@ -344,7 +342,7 @@ namespace  FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 int year = DateTime.Now.Year;
                 // The final false argument marks this as an end date; its exact handling by
                 // GetDateAccordinLeapYear is not shown here.
-                DateTime start = DateTimeManipulations.GetDateAccordinLeapYear(year, StartMonth, StartDay);
+                DateTime start = DateTimeManipulations.GetDateAccordinLeapYear(year, StartMonth, StartDay, true);
                 DateTime end = DateTimeManipulations.GetDateAccordinLeapYear(year,EndMonth, EndDay,false);
 
                 if (StartDateType == DateTypeEnum.ByWeekday)
@@ -564,7 +562,7 @@ namespace  FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 {
                     if (item != this)
                     {
-                        DateTime curStart = DateTimeManipulations.GetDateAccordinLeapYear(date.Year, item.StartMonth, item.StartDay);
+                        DateTime curStart = DateTimeManipulations.GetDateAccordinLeapYear(date.Year, item.StartMonth, item.StartDay, true);
                         DateTime curEnd = DateTimeManipulations.GetDateAccordinLeapYear(date.Year,item.EndMonth, item.EndDay,false);
                         if (item.StartDateType == DateTypeEnum.ByWeekday)
                         {
@@ -625,7 +623,7 @@ namespace  FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
         private bool seosonOverLappedValidation()
         {
             int year = DateTime.Now.Year;
-            DateTime start = DateTimeManipulations.GetDateAccordinLeapYear(year, StartMonth, StartDay);
+            DateTime start = DateTimeManipulations.GetDateAccordinLeapYear(year, StartMonth, StartDay, true);
             DateTime end = DateTimeManipulations.GetDateAccordinLeapYear(year, EndMonth, EndDay, false);
             string result = null;
 

@@ -58,7 +58,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
 												new ToolbarCommand(SaveRangeToTemplate, () => RangeParts.Count > 0 && !HasInvalidValues(),
 																	ToolbarButtonType.Folder, TranslationManager.Instance.TranslateOrSetDefault("System_TOU_AddNewDayStructure_SaveTemplate","Save as template")),
 												new ToolbarCommand(LoadRangeFomTemplate, () => _dataModel.TemplatesList.Where(x => x is RageRecordData).Count() > 0,
-																	ToolbarButtonType.OpenFile, TranslationManager.Instance.TranslateOrSetDefault("System_TOU_AddNewDayStructure_LoadTemplate","Load template"))
+																	ToolbarButtonType.Open, TranslationManager.Instance.TranslateOrSetDefault("System_TOU_AddNewDayStructure_LoadTemplate","Load template"))
 			};
 		}
 		#endregion

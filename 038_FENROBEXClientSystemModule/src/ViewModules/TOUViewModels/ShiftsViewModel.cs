@@ -44,7 +44,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             // assume ShiftSelected is not null.
             ToolBarValuesCommands = new List<ICommand>()
             {
-                new ToolbarCommand(AddShiftsValues),
+                new ToolbarCommand(AddShiftsValues, null, ToolbarButtonType.Add),
                 new ToolbarCommand(RemoveShiftsValues, IsRowSelected, ToolbarButtonType.Remove)
             };
 
@@ -70,7 +70,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 }
                 catch (Exception ex)
                 {
-                    UILoggerUtils.LogException(ex, show: false);
+                    UILoggerUtils.LogException(ex, false);
                 }
             }, (color) => true);
         }
@@ -216,7 +216,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             }
             catch (Exception ex)
             {
-                UILoggerUtils.LogException(ex, show: false);
+                UILoggerUtils.LogException(ex, false);
             }
         }
 

@@ -36,7 +36,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             // TariffSelected is not null.
             ToolBarValuesCommands = new List<ICommand>()
             {
-                new ToolbarCommand(AddTariffValues),
+                new ToolbarCommand(AddTariffValues, null, ToolbarButtonType.Add),
                 new ToolbarCommand(RemoveTariffValues, IsRowSelected, ToolbarButtonType.Remove)
             };
 
@@ -61,7 +61,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 }
                 catch (System.Exception ex)
                 {
-                    UILoggerUtils.LogException(ex, show: false);
+                    UILoggerUtils.LogException(ex, false);
                 }
             }, (color) => true);
         }

@@ -26,7 +26,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
         {
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                MessageWindow messageDialog = new MessageWindow(title, message);
+                MessageWindow messageDialog = new MessageWindow(title, message, FENROBEX.Client.Infrastructers.Enums.MessageWindowButtonType.OK);
                 messageDialog.ShowDialog();
             }));
         }

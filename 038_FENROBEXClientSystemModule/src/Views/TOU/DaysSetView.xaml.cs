@@ -144,7 +144,7 @@ namespace FENROBEX.Client.SystemModule.Views.TOU
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    MessageWindow messageBox = new MessageWindow("Warning", "Add Tariffs before configure day part!", MessageWindowButtonType.Ok);
+                    MessageWindow messageBox = new MessageWindow("Warning", "Add Tariffs before configure day part!", MessageWindowButtonType.OK);
                     messageBox.ShowDialog();
                 });
                 return;

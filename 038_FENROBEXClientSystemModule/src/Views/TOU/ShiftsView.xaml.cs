@@ -114,7 +114,7 @@ namespace FENROBEX.Client.SystemModule.Views.TOU
                 var duration = new TimeSpan(hour, min, 0);
                 // Writes the new duration into the shift before the total is computed, so the
                 // total includes the edited value even when it is then rejected.
-                item.Duration = new Data.TOU.Item.HoursAndMinutesData(hour, min);
+                item.Duration = new FENROBEX.Data.TOU.Item.HoursAndMinutesData(hour, min);
 
                 int totalHoursOfShifts = 0;
                 int totalMinsOfShifts = 0;

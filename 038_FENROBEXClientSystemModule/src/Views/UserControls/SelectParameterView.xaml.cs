@@ -1,11 +1,5 @@
 using FENROBEX.Client.Infrastructers.Utils;
 using FENROBEX.Client.Infrastructers.ViewModels;
-using FENROBEX.Client.Infrastructers.ViewModels.Rms.CustomParameter;
-using FENROBEX.Client.Infrastructers.ViewModels.Rms.CustomParameter.AggregatedParameter;
-using FENROBEX.Client.Infrastructers.ViewModels.Rms.CustomParameter.FormulaBasedParameter;
-using FENROBEX.Client.Infrastructers.ViewModels.Rms.CustomParameter.HarmonicParameter;
-using FENROBEX.Client.Infrastructers.ViewModels.Rms.TOU;
-using FENROBEX.Client.Infrastructers.ViewModels.Sorting;
 using System.Windows;
 using System.Windows.Controls;
 

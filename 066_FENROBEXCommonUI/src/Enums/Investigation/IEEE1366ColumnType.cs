@@ -61,6 +61,7 @@ namespace FENROBEX.CommonUI.Enums.Investigation
         DateTime,
         Value,
         Unit,
-        Units
+        Units,
+        Description
     }
 }

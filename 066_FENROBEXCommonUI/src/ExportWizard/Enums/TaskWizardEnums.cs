@@ -128,6 +128,11 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
         OK_AND_RUNNING_IN_EDIT,
         MISPRINTED,
         INCOMPLETE,
+        UpdateExistTask,
+        AddNewTask,
+        NotExistScenario,
+        MissingInitialConfigurationContainer,
+        RequiredConfigurationRetrivalFailure,
     }
 
     /// <summary>
@@ -204,7 +209,10 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
         None,
         Left,
         Center,
-        Right
+        Right,
+        // Names the server and other parts use.
+        TopLeft,
+        TopRight
     }
 
     /// <summary>
@@ -274,6 +282,10 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
         Dependency = 34,
         PeriodicAndOnAlarm = 35,
         OnAlarm = 36,
+        Manual = 37,
+        OnTaskAdded = 38,
+        Continuos = 39,
+        OneTime = 40,
     }
 
     public enum ValidationResultsEnum

@@ -61,6 +61,12 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard
         Standard,
         Final,
         Configuration,
-        EntryPage
+        EntryPage,
+        BetweenStartAndEnd,
+        Both,
+        Intermediate,
+        Custom,
+        Review,
+        TitleOnly
     }
 }

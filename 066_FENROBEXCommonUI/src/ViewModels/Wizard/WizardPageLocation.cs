@@ -41,6 +41,9 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard
         Quickwizard,
         Normal,
         OldPage,
-        LastPage
+        LastPage,
+        InList,
+        Prev,
+        Selected
     }
 }

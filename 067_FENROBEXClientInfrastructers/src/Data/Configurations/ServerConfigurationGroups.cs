@@ -29,6 +29,8 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
     /// </summary>
     public enum TagConfigurationState
     {
-        Added, Removed, Changed
+        Added, Removed, Changed,
+        // Names the server and other parts use.
+        Modified
     }
 }

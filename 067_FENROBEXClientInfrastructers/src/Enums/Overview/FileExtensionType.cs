@@ -10,6 +10,10 @@ namespace FENROBEX.Client.Infrastructers.Enums.Overview
         // Names the server and other parts use.
         StreamFile,
         Txt,
-        ELD_LINE_DIAGRAM
+        ELD_LINE_DIAGRAM,
+        Xml,
+        Svg,
+        LineDiagram,
+        ElectronDiagram
     }
 }

@@ -21,6 +21,8 @@ namespace FENROBEX.Data.Tasks.Enums
         /// </summary>
         [LocalizedDescriptionAttribute("Common_AddTaskWizard_DataDuration_Month", "Month")]
         Month,
-        Custom
+        Custom,
+        // Names the server and other parts use.
+        Months
     }
 }

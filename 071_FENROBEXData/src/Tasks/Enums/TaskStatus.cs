@@ -81,6 +81,8 @@ namespace FENROBEX.Data.Tasks.Enums
         Created,
         Queued,
         Finished,
-        MaxTimeRangeReached
+        MaxTimeRangeReached,
+        Cancel,
+        Error
     }
 }

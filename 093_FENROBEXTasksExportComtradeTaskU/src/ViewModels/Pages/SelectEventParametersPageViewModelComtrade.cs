@@ -40,7 +40,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels.Pages
                 var parameters = CurrentWorkspace.GetSelectedParameters();
                 // A fresh set replaces the old one on every save, so parameters unselected since
                 // the last save are not carried over and duplicates collapse to one entry.
-                _wizardDataSource.EventBasedSelectedParameters = new HashSet<Data.Measurements.MeasurementParameterBase>();
+                _wizardDataSource.EventBasedSelectedParameters = new HashSet<FENROBEX.Data.Measurements.MeasurementParameterBase>();
                 foreach (var par in parameters)
                 {
                     _wizardDataSource.EventBasedSelectedParameters.Add(par);

@@ -39,7 +39,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels.Pages
                 var parameters = CurrentWorkspace.GetSelectedParameters();
                 // Rebuilt on each save so the stored set matches the current selection exactly,
                 // without duplicates.
-                _wizardDataSource.PeriodicSelectedParameters = new HashSet<Data.Measurements.MeasurementParameterBase>();
+                _wizardDataSource.PeriodicSelectedParameters = new HashSet<FENROBEX.Data.Measurements.MeasurementParameterBase>();
                 foreach (var par in parameters)
                 {
                     _wizardDataSource.PeriodicSelectedParameters.Add(par);

@@ -1,7 +1,5 @@
-using FENROBEX.Tasks.ExportComtradeTaskUI.Views.ViewTabConfigurations;
 using System.Windows;
 using System.Windows.Controls;
-using FENROBEX.Tasks.CommonUI.CommonEventsExport;
 using FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels;
 using FENROBEX.Data;
 

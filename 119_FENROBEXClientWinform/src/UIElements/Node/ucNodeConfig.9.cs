@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraTab;
+using FENROBEX.Client.Winform.UIElements.Main.WeekSelector;
 using FENROBEX.Client.Winform.UIElements.Main;
 using DevExpress.XtraEditors;
 using FENROBEX.Server.Common;

@@ -62,6 +62,9 @@ namespace FENROBEX.Data.Common.Fetching
         ActiveFetch,
         FTPSecure,
         async_sorted_by_time,
-        async_reverse_sorted_by_time
+        async_reverse_sorted_by_time,
+        FetchFile,
+        FetchCIT,
+        alarms
     }
 }

@@ -51,7 +51,11 @@ namespace FENROBEX.Data.Common.Statuses
         Incompatible,
         Empty,
         Ready_TimestampRead,
-        Approved
+        Approved,
+        CanNotFindADC,
+        Outdated,
+        Upgrading,
+        Deleted
     }
 
     /// <summary>
@@ -82,6 +86,10 @@ namespace FENROBEX.Data.Common.Statuses
         DataFetchingDenied,
         Receiving,
         Error,
+        TIMEOUT_WITHOUT_RETRY,
+        FAIL_TO_CONNECT,
+        CONNECTING,
+        RECONNECTING,
     }
 
     /// <summary>

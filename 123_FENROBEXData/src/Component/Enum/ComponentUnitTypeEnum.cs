@@ -595,6 +595,16 @@ namespace FENROBEX.Data.Component.Enum
         PQSGPSClock,
         PQSIII,
         PQSIVn3,
-        PQSVI
+        PQSVI,
+        Pq_Recorder_V3_A,
+        Pq_Recorder_V3_A_8000_series,
+        FENROBEX_Device,
+        FENROBEX_Group,
+        G5_PURE_UNKNOWN_TYPE,
+        G5_UNKNOWN_TYPE,
+        G4_G_FIX,
+        G4_G_PORT,
+        GenericServer,
+        NotSet
     }
 }

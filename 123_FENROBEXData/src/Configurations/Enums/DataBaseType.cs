@@ -42,6 +42,9 @@ namespace FENROBEX.Data.Configurations.Enums
         SQLEXPRESS,
         TimeScaleDB,
         SQLServerExpress,
-        Investigation
+        Investigation,
+        MySQLServer,
+        MSSQLExpress,
+        None
     }
 }

@@ -32,6 +32,12 @@ namespace FENROBEX.Data.Configurations.Enums
         QualityAnalyzer,
         LocalAnalysis,
         G5,
-        GMax
+        GMax,
+        FENROBEXOnline,
+        Dashboard,
+        Administrator,
+        User,
+        ServerStore,
+        ProductionSoftware
     }
 }

@@ -226,7 +226,15 @@ namespace FENROBEX.Data.Configurations.Enums
         System,
         FENROBEX_ENUM,
         FLOATING_POINT,
-        String_Base64
+        String_Base64,
+        StringListContainer,
+        EMAIL_ADDRESS,
+        ZBYTE,
+        SHORT,
+        UINTEGER,
+        UTF8STRING,
+        TAG,
+        Type3
 
 
     }

@@ -214,6 +214,7 @@ namespace FENROBEX.Data.Configurations.Enums
 		SPLIT,
 		NOT_DEFINED,
 		_2ELEMENT_DELTA,
-		Isolated
+		Isolated,
+		ThreePhase3Wire
 	}
 }

@@ -258,6 +258,27 @@ namespace FENROBEX.Data.Configurations.SystemElectricalMapping
         }
 
         /// <summary>
+        /// get the network that the feeder is (or was) attached to
+        /// </summary>
+        /// <param name="feederID"></param>
+        /// <param name="networkNumber">the feeder's network</param>
+        /// <returns>true if a network has the feeder</returns>
+        public bool TryGetNetwork(uint feederID, out uint networkNumber)
+        {
+            foreach (KeyValuePair<uint, NetworkMappingSortedByTime> network in this.NetworkMapping)
+            {
+                if (network.Value.FeederCollection.ContainsKey(feederID))
+                {
+                    networkNumber = network.Key;
+                    return true;
+                }
+            }
+
+            networkNumber = 0;
+            return false;
+        }
+
+        /// <summary>
         /// if the mapping is empty
         /// </summary>
         /// <returns></returns>

@@ -9,6 +9,7 @@ namespace FENROBEX.Data.Events.Enums
 
 		Aggregated = 1,
 		// Names the server and other parts use.
-		PerCurve = 2
+		PerCurve = 2,
+		Aggreagatable = 3
 	}
 }

@@ -51,6 +51,18 @@ namespace FENROBEX.Data.Events.Enums
 		NotIncludingBetween,
 		IsBetweenInclusive,
 		IsNotBetweenInclusive,
-		Equal
+		Equal,
+		MoreOrEqual,
+		AndNot_IsLess,
+		AndNot_IsLessOrEqual,
+		More,
+		OrNot_IsMore,
+		LessOrEqual,
+		OrNot_IsMoreOrEqual,
+		GreaterOrEqual,
+		Outside,
+		Inside,
+		OutsideOrEqual,
+		InsideOrEqual
 	}
 }

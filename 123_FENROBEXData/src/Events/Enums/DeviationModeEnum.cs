@@ -18,6 +18,13 @@ namespace FENROBEX.Data.Events.Enums
 		Percentage = 0,
 
 		[LocalizedDescriptionAttribute("Setup_CreateEvent_DeviationMode_NumericValuePlus", "+")]
-		NumericValuePlus = 1
+		NumericValuePlus = 1,
+		// Names the server and other parts use.
+		Values = 4,
+		Default = 5,
+		IndependentDeviation = 6,
+		UnitDeviation = 7,
+		PercentageDeviation = 8,
+		Absolute = 9
 	}
 }

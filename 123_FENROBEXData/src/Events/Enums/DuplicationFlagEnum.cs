@@ -26,6 +26,14 @@ namespace FENROBEX.Data.Events.Enums
       DuplicationAllRegularVoltNotNuturalOrDC = 17,
       DuplicationAllRegularVoltAndRMSCNotNuturalOrDC = 18,
       DuplicationAllRegularCurrNotNuturalOrDC = 19,
-      DuplicationIDChannelRangeAndNotNuturalOrDC = 20
+      DuplicationIDChannelRangeAndNotNuturalOrDC = 20,
+      Store = 21,
+      Store_Duplication_Only_1st_Stop_if_found = 22,
+      Store_Duplication_Only_1st_Continue = 23,
+      Store_Duplication_Only_1st = 24,
+      Store_Duplication_Only_2nd_Stop_if_found = 25,
+      Store_Duplication_Only_2nd = 26,
+      Store_Duplication_Only_3rd_Stop_if_found = 27,
+      Store_Duplication_Only_3rd = 28
    }
 }

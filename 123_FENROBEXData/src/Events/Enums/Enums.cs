@@ -60,7 +60,60 @@ namespace FENROBEX.Data.Events.Enums
 		[LocalizedDescription("Common_EventClass_Aggregated", "Aggregated event")]
 		EVENT_CLASSIFICATION_AGGREGATED = 12,
 		[LocalizedDescription("Common_EventClass_OSCILATION", "Oscilation event")]
-		EVENT_CLASSIFICATION_OSCILATION = 13
+		EVENT_CLASSIFICATION_OSCILATION = 13,
+		// Names the server and other parts use.
+		回路跌落 = 14,
+		供电电压跌落 = 15,
+		直流暂升 = 16,
+		直流暂降 = 17,
+		短时中断 = 18,
+		电压暂升 = 19,
+		电压暂降 = 20,
+		瞬变 = 21,
+		RVC = 22,
+		门槛窗 = 23,
+		自定义门槛窗 = 24,
+		限制电压 = 25,
+		Dip_Swell = 26,
+		Dip = 27,
+		OverDeviationDip = 28,
+		Interruption = 29,
+		Swell = 30,
+		Transient_Oscilation = 31,
+		Transient_Peak = 32,
+		TransientRMS = 33,
+		LongRMSVariation = 34,
+		AggEvent = 35,
+		InRushEvent = 36,
+		DIP = 37,
+		Overvoltage = 38,
+		Undervoltage = 39,
+		Voltage_Dip = 40,
+		Sag = 41,
+		UndefinedEvent = 42,
+		ChangeInIndependentMeasurements = 43,
+		HarmonicVoltage = 44,
+		HarmonicCurrent = 45,
+		Interharmonic = 46,
+		PqEvent = 47,
+		Custom = 48,
+		MnVoltage_NOT2 = 49,
+		MnVoltage_NOT3 = 50,
+		MnVoltage_NOT4 = 51,
+		sag = 52,
+		swell = 53,
+		interruption = 54,
+		lowFreqePhenomena = 55,
+		highFreqePhenomena = 56,
+		transientOscillation = 57,
+		transientImpulse = 58,
+		rvc = 59,
+		rcm = 60,
+		unbaland = 61,
+		freqeuncyDeviation = 62,
+		customEvent = 63,
+		customEventRMS = 64,
+		eventAggregation = 65
 	}
 
 	#endregion // EventClassEventConfigEnum
@@ -76,7 +129,13 @@ namespace FENROBEX.Data.Events.Enums
 		PREDETECT = 0,
 		ACTIVATE = 1,
 		DEACTIVATE = 2,
-		CANCEL = 3
+		CANCEL = 3,
+		// Names the server and other parts use.
+		Prtrigger = 4,
+		Activation = 5,
+		Deactivation = 6,
+		Cancelling = 7,
+		Predetection = 8
 	}
 
 	#endregion // EventConfigurationStageEnum
@@ -163,7 +222,12 @@ namespace FENROBEX.Data.Events.Enums
 		[LocalizedDescription("Setup_CreateEvent_LogicOperator_BNotA", "B Not A")]
 		BNotA = 5,   //B Not A,
 		[LocalizedDescription("Setup_CreateEvent_LogicOperator_AXorB", "A Xor B")]
-		AXorB = 6    //A Xor B	   
+		AXorB = 6,    //A Xor B	   
+		// Names the server and other parts use.
+		AndNot = 7,
+		OrNot = 8,
+		XOR = 9,
+		NONE = 10
 	}
 
 	#endregion // EventLogicOperatorEnum
@@ -179,7 +243,10 @@ namespace FENROBEX.Data.Events.Enums
 		[LocalizedDescription("Setup_CreateEvent_LogicOperator_Not", "Not")]
 		Not = 0,
 		[LocalizedDescription("Setup_CreateEvent_LogicOperator_Yes", "   ")]
-		Yes = 1
+		Yes = 1,
+		// Names the server and other parts use.
+		There = 2,
+		NotThere = 3
 	}
 
 	#endregion // EventNotOperatorEnum
@@ -213,7 +280,8 @@ namespace FENROBEX.Data.Events.Enums
 		OneOtherPhase = 14,
 		OtherPhase = 15,
 		SetContainingAll = 16,
-		PositiveNegativeZeroSequence1 = 17
+		PositiveNegativeZeroSequence1 = 17,
+		LogicWiseSelection = 18
 	}
 
 	#endregion // EventPhaseTypeEnum
@@ -303,7 +371,12 @@ namespace FENROBEX.Data.Events.Enums
 		[LocalizedDescription("Setup_CreateEvent_TransientType_Transient", "Transient")]
 		Transient = 0,
 		[LocalizedDescription("Setup_CreateEvent_TransientType_Notch", "Notch (Negative transient)")]
-		Notch = 1
+		Notch = 1,
+		// Names the server and other parts use.
+		Overvoltage = 2,
+		Level_1_A = 3,
+		Level_1_A1 = 4,
+		FirstHalfCycle = 5
 	}
 
 	#endregion // EventTransientTypeEnum
@@ -455,7 +528,9 @@ namespace FENROBEX.Data.Events.Enums
 		PQZ_EVTLOG_SEVERITY_WARNING = 12,
 		PQZ_EVTLOG_SEVERITY_ERROR = 13,
 		PQZ_EVTLOG_SEVERITY_DEBUG = 14,
-		NORMAL = 15
+		NORMAL = 15,
+		Events = 16,
+		Logging = 17
 	}
 
 	#endregion // EventLogSeverity
@@ -648,7 +723,9 @@ namespace FENROBEX.Data.Events.Enums
 		// Names the server and other parts use.
 		AndOperator = 3,
 		IndependentOrCase = 4,
-		IndependentAndCase = 5
+		IndependentAndCase = 5,
+		Addition = 6,
+		Multiplication = 7
 	}
 
 	#endregion // LogicBetweenEventsEnum
@@ -832,7 +909,17 @@ namespace FENROBEX.Data.Events.Enums
 		/// </summary>
 		[FENROBEX.Data.Common.Attributes.Type("Unknown")]
 		[LocalizedDescription("Common_Measurements_PhaseMeasurementEnum_None", "None")]
-		None = 255
+		None = 255,
+		// Names the server and other parts use.
+		AB = 208,
+		BC = 209,
+		ABN = 210,
+		AVERAGE_ALL = 211,
+		NETWORK = 212,
+		SUM = 213,
+		First_Phase_Duration = 214,
+		Second_Phase_Duration = 215,
+		Third_Phase_Duration = 216
 	}
 
 	#endregion // PhaseMeasurementEnum
@@ -891,7 +978,8 @@ namespace FENROBEX.Data.Events.Enums
 		FromLocationRefMeasurement = 40,
 		FromCurrentMeasurementAvg = 41,
 		FromCurrentMeasurement = 42,
-		None = 43
+		None = 43,
+		Rated = 44
 	}
 
 	#endregion // ReferenceTypeEnum
@@ -918,7 +1006,13 @@ namespace FENROBEX.Data.Events.Enums
 		/// match numeric order.
 		/// </summary>
 		[LocalizedDescription("Setup_CreateEvent_ReferenceValueType_PreviousInterval", "Previous sample")]
-		PreviousInterval = 5
+		PreviousInterval = 5,
+		// Names the server and other parts use.
+		MovingAverage = 7,
+		AverageOfNSamples = 8,
+		None = 9,
+		PercentOfNominal = 10,
+		RMS_1_2 = 11
 	}
 
 	#endregion // ReferenceValueTypeEnum
@@ -1002,7 +1096,8 @@ namespace FENROBEX.Data.Events.Enums
 		Deviation = 42,
 		Frequency = 43,
 		FrequencyHigh = 44,
-		FrequencyLow = 45
+		FrequencyLow = 45,
+		RMS = 46
 	}
 
 	#endregion // SubEngineEnum

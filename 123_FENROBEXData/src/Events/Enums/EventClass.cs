@@ -2228,6 +2228,17 @@ namespace FENROBEX.Data.Events.Enums
         MinMaxEvent,
         MinMaxEventEnd,
         CurrentSwell,
-        CurrentDip
+        CurrentDip,
+        RMS,
+        DCS,
+        EC_CUSTOM,
+        EC_WINDOW,
+        EC_ALWAYS_IN_NORMAL,
+        EC_STATISTICS,
+        PQevent,
+        UserCustomEvent,
+        Oscillatory,
+        AcquisitionStateChanged,
+        Action
     }
 }

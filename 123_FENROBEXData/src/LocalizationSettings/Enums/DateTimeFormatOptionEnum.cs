@@ -88,6 +88,8 @@ namespace FENROBEX.Data.LocalizationSettings.Enums
         OnlyDateWithOffset,
         ShortDateLongTime,
         ItaylianDateTime,
-        Normal
+        Normal,
+        dateTimeFormatDefault,
+        DateTimeShort
     }
 }

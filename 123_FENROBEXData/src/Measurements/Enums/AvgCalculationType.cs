@@ -87,6 +87,7 @@ namespace FENROBEX.Data.Measurements.Enums
         Avg95Value14AndNumOfWeeks4 = 53,
         Weighted = 54,
         Aggregated = 55,
-        NotCalculated = 56
+        NotCalculated = 56,
+        Percentile95 = 57
     }
 }

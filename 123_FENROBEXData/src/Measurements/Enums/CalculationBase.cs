@@ -398,5 +398,12 @@ public enum CalculationBase : ushort
     AProbeMultipliedProbe,
     InstantaneousData,
     Base10Period,
-    Base1Period
+    Base1Period,
+    CyclesN,
+    MEAN_TEN_CYCLE,
+    MEAN_MONTH1,
+    INTERVAL_EN50160_RESOLUTION,
+    COMTRADE,
+    CYCLE_10,
+    MONTH1
 }

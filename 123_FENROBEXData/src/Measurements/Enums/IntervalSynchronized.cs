@@ -341,6 +341,12 @@ namespace FENROBEX.Data.Measurements.Enums
         until10Minutes,
         M15,
         Sync10Periods,
-        Sync1Period
+        Sync1Period,
+        S10,
+        Range_10_25_A,
+        DIRECT_50,
+        Sync11Cycles,
+        Sync19Cycles,
+        SECOND_20MS
     }
 }

@@ -1002,7 +1002,15 @@ namespace FENROBEX.Data.Measurements.Enums
         LL_IC,
         LL_VA,
         LL_VB,
-        LL_VC
+        LL_VC,
+        S0,
+        P0,
+        Q0,
+        L4,
+        MAX_AVERAGE,
+        NEUTRAL_TO_GND,
+        AVERAGE_VOLTAGE,
+        NETWORK
 
     }
 }

@@ -183,6 +183,7 @@ namespace FENROBEX.Data.Measurements.Enums
         Integrated,
         Peak,
         BadC,
-        ActiveEnergyConsumption
+        ActiveEnergyConsumption,
+        AbsoluteValue
     }
 }

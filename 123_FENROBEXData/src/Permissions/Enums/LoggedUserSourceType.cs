@@ -36,5 +36,6 @@ namespace FENROBEX.Data.Permissions.Enums
         // Names the server and other parts use.
         MobileInternet,
         Internal,
+        Terminal,
     }
 }

@@ -56,6 +56,8 @@ namespace FENROBEX.Data.Permissions.Enums
         CreateOVCompensationSystems,
         ReadOnly,
         Scheduling,
-        ViewModule
+        ViewModule,
+        EnergyModule_View,
+        ConfigureServer
     };
 }

@@ -8,6 +8,8 @@ namespace FENROBEX.Data.TOU.Enums
     {
         Group = 1,
         Tariff = 2,
-        Empty = 3
+        Empty = 3,
+        // Names the server and other parts use.
+        Plan = 4
     }
 }

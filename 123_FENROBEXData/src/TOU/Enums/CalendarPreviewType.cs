@@ -7,6 +7,9 @@ namespace FENROBEX.Data.TOU.Enums
     {
         Year = 1,
         Month = 2,
-        Day = 3
+        Day = 3,
+        // Names the server and other parts use.
+        LargeDayItem = 4,
+        SmallDayItem = 5
     }
 }

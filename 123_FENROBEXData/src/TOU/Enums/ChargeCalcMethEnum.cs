@@ -10,6 +10,12 @@ namespace FENROBEX.Data.TOU.Enums
         [LocalizedDescription("System_TOU_ChargeTab_CalcMethod_TOU", "TOU")]
         TOU,
         [LocalizedDescription("System_TOU_ChargeTab_CalcMethod_Steps", "Steps")]
-        Steps
+        Steps,
+        // Names the server and other parts use.
+        MaxDemand,
+        TimeOfUse,
+        SeasonAndSpecialDays,
+        Flat,
+        Daily
     }
 }

@@ -13,6 +13,10 @@ namespace FENROBEX.Data.TOU.Enums
         [LocalizedDescription("System_TOU_ChargeTab_DemandCalc_Rolover", "Rolover")]
         XMonth,
         Day,
-        Week
+        Week,
+        // Names the server and other parts use.
+        CurrentOnMaxPower,
+        Undefined,
+        RolloverPower
     }
 }

@@ -34,6 +34,9 @@ namespace FENROBEX.Data.TOU.Enums
         MaximumDemand,
         MaximumDemandReset,
         Constant,
-        TimeOfUse
+        TimeOfUse,
+        Measurement,
+        ConsumptionCharge,
+        DemandCharge
     }
 }

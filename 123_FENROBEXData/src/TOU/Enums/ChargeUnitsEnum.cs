@@ -39,6 +39,18 @@ namespace FENROBEX.Data.TOU.Enums
         AppPeakDemand,
         PowerFactor,
         WhPerHour,
-        Reactive
+        Reactive,
+        Per_kWh,
+        Curr_L1,
+        Curr_L2,
+        Undefined,
+        Max_Current,
+        Max_Power_L1,
+        Max_Power_L2,
+        kQ,
+        ActiveEnergyDiff,
+        ReactiveEnergyDiff,
+        ApparentEnergyDiff,
+        Demand
     }
 }

@@ -11,6 +11,11 @@ namespace FENROBEX.Data.TOU.Enums
         EffectiveStartDate,
         EffectiveEndDate,
         WeekStartsAt,
-        SeasonRemoved
+        SeasonRemoved,
+        // Names the server and other parts use.
+        Calendar,
+        SeasonAndSpecialDays,
+        Season,
+        SeasonsAndSpecialDays
     }
 }

@@ -6,6 +6,10 @@ namespace FENROBEX.Data.TOU.Enums
     public enum DateTypeEnum
     {
         CalendarDate,
-        OnTheXNumberXDayXMonth
+        OnTheXNumberXDayXMonth,
+        // Names the server and other parts use.
+        DayAndMonth,
+        ByDay,
+        ByWeekday
     }
 }

@@ -14,5 +14,7 @@ namespace FENROBEX.Data.TOU.Enums
         Thursday = 4, 
         Friday = 5, 
         Saturday = 6,
+        // Names the server and other parts use.
+        Sun = 7,
     }
 }

@@ -27,5 +27,7 @@ namespace FENROBEX.Data.TOU.Enums
         Friday = 5, 
 		[LocalizedDescription("Common_AddTaskWizard_RangeofRecurrence_Saturday", "Saturday")]
         Saturday = 6,
+        // Names the server and other parts use.
+        UnKnown = 7,
     }
 }

@@ -30,7 +30,12 @@ namespace FENROBEX.Data.TOU.Enums
         IsBetweenAndEqual,
 
         [LocalizedDescription("RelationalOperator_NotBetween", "Is not between")]
-        IsNotBetween
+        IsNotBetween,
+        // Names the server and other parts use.
+        Equal,
+        IsInBetween,
+        InListOfTwo,
+        InListOfThree
     }
 
     public enum StatementParameterTypeEnum
@@ -62,13 +67,23 @@ namespace FENROBEX.Data.TOU.Enums
         Value,
 
         [LocalizedDescription("System_TOU_Tariff", "Tariff")]
-        Tariff
+        Tariff,
+        // Names the server and other parts use.
+        Consumption,
+        ConsumptionDifference,
+        ReactiveEnergy,
+        ReactiveEnergyDiff,
+        ApparentEnergy,
+        ApparentEnergyDiff,
+        Demand
     }
 
     public enum TariffUnitType
     {
         Currency,
-        Percentage
+        Percentage,
+        // Names the server and other parts use.
+        Percent
     };
 
     public enum WeekDays
@@ -94,7 +109,39 @@ namespace FENROBEX.Data.TOU.Enums
         Friday_Saturday,
         Monday_Sunday,
         Monday_Friday,
-        Saturday_Sunday
+        Saturday_Sunday,
+        // Names the server and other parts use.
+        ALL,
+        MonToSun,
+        SunToThu,
+        FriToSat,
+        MonToFri,
+        SatToSun,
+        Fri,
+        Sat,
+        Sun,
+        Mon,
+        Tue,
+        Wed,
+        Thu,
+        WeekDays,
+        SundayToThursday,
+        FridayToSaturday,
+        MondayToSunday,
+        MondayToFriday,
+        SaturdayToSunday,
+        WeekDay,
+        Weekend,
+        WorkDay,
+        NonWorkDay,
+        WeekEnd,
+        DayOff,
+        All,
+        Weekdays,
+        Weekends,
+        Sun_Through_Thu,
+        Sun_Through_Fri,
+        Fri_Through_Sat
     };
 
     public enum WeekStructure
@@ -133,7 +180,27 @@ namespace FENROBEX.Data.TOU.Enums
         BusinessDaysSatSun,
 
         [LocalizedDescription("System_TOU_WeekStructure_AllDaysDifferent", "All Days Different")]
-        AllDaysDifferentWeekStartsAtMonday
+        AllDaysDifferentWeekStartsAtMonday,
+        // Names the server and other parts use.
+        OneSet,
+        SunAllDays,
+        MonAllDays,
+        SunWeekdayWeekend,
+        MonWeekdayWeekend,
+        SunWeekdayFriSat,
+        MonWeekdaySatSun,
+        SevenDays,
+        MonSevenDays,
+        oneSet_Business,
+        twoSets_BusinessWE,
+        threeSets_BusinessSatSun,
+        oneSet,
+        twoSets_WE,
+        threeSets_SatSun,
+        workHolidayFridaySat,
+        holidayWEM_SatSun,
+        fourSets_BusinessSatSunWorkHoliday,
+        fourSets_SatSunWorkHoliday
     };
 
     public enum XmlAttributes

@@ -21,9 +21,9 @@ namespace FENROBEX.Data.TOU.Item
             get { return new HoursAndMinutesData(HOURS_IN_DAY - 1, MINUTES_IN_HOUR - 1); }
         }
 
-        public int Hours { get; private set; }
+        public int Hours { get; set; }
 
-        public int Minutes { get; private set; }
+        public int Minutes { get; set; }
 
         public HoursAndMinutesData(int hours, int minutes)
         {

@@ -19,6 +19,15 @@ namespace FENROBEX.Data.TOU.Item
             Duration = new HoursAndMinutesData(0, 0);
         }
 
+        public ShiftData(int id, string name, TimeSpan startAt, HoursAndMinutesData duration, string color)
+        {
+            ID = id;
+            Name = name;
+            StartAt = startAt;
+            Duration = duration;
+            Color = color;
+        }
+
         public int ID { get; set; }
 
         public string Name { get; set; }

@@ -20,6 +20,13 @@ namespace FENROBEX.Data.TOU.Item
             PriceList = new List<PriceData>();
         }
 
+        public TariffData(int id, string name, string color) : this()
+        {
+            ID = id;
+            Name = name;
+            Color = color;
+        }
+
         public int ID { get; set; }
 
         public string Name { get; set; }

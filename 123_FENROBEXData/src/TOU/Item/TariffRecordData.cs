@@ -13,6 +13,11 @@ namespace FENROBEX.Data.TOU.Item
 
         public long Start { get; set; }
 
+        /// <summary>
+        /// Where the record ends (in ticks), for the client's calendar preview.
+        /// </summary>
+        public long End { get; set; }
+
         public TariffData Tariff { get; set; }
 
         public override string ToString()

@@ -40,6 +40,24 @@ namespace FENROBEX.Data.TOU.ItemCollection
 			return this._chargeCollection.Contains(data);
 		}
 
+		public void Remove(PlanChargeData data)
+		{
+			this._chargeCollection.Remove(data);
+		}
+
+		/// <summary>
+		/// The smallest ID from 1 up that no charge uses.
+		/// </summary>
+		public int GetFirstAvailableID()
+		{
+			int num = 1;
+			while (this._chargeCollection.Any(c => c != null && c.ID == num))
+			{
+				num++;
+			}
+			return num;
+		}
+
 		public PlanChargeData GetChargeByID(int id)
 		{
 			return this._chargeCollection.FirstOrDefault(c => c != null && c.ID == id);

@@ -16,7 +16,7 @@ namespace FENROBEX.Manager.Requests
     public class ManagerRequestManager : RequestManager
     {
         private const string MANAGER_NAME = "Manager";
-        private WeakReference<FENROBEXManager> _Manager;
+        private FENROBEX.Server.Common.WeakReference<FENROBEXManager> _Manager;
 
         public ManagerRequestManager(FENROBEXManager Manager, SolsaVelLog Logger) :
             base(MANAGER_NAME, Logger) 

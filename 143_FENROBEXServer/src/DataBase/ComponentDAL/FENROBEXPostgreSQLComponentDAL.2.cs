@@ -67,9 +67,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 ConfigurationParameterBase confBase = confAndVal.ConfigurationParameter;
                 cachedVal = null;
 
-                // Only values with status Valid or PhaseNotDetermined are stored. Any other status
+                // Only values with status OK or PhaseNotDetermined are stored. Any other status
                 // is dropped from the save set.
-                if (confAndVal.Status != PQZStatus.Valid && confAndVal.Status != PQZStatus.PhaseNotDetermined)
+                if (confAndVal.Status != PQZStatus.OK && confAndVal.Status != PQZStatus.PhaseNotDetermined)
                 {
                     toBeSavedContainer.Remove(confAndVal.ConfigurationParameter);
                     continue;
@@ -577,7 +577,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (ConfigurationParameterAndValue confAndVal in confAndValues)
             {
                 // Only Valid and PhaseNotDetermined values are stored.
-                if (confAndVal.Status != PQZStatus.Valid && confAndVal.Status != PQZStatus.PhaseNotDetermined)
+                if (confAndVal.Status != PQZStatus.OK && confAndVal.Status != PQZStatus.PhaseNotDetermined)
                 {
                     configurationValueContainer.Remove(confAndVal.ConfigurationParameter);
                     continue;

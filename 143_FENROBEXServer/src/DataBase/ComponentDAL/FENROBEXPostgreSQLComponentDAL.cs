@@ -539,7 +539,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (ConfigurationParameterAndValue confAndValue in confAndValues)
             {
                 // removing not valid configurations
-                if (confAndValue.Status != PQZStatus.Valid || confAndValue.Status == PQZStatus.ValidDefault)
+                if (confAndValue.Status != PQZStatus.OK || confAndValue.Status == PQZStatus.ValidDefault)
                 {
                     confAndValuesForCheck.Remove(confAndValue.ConfigurationParameter);
                     continue;

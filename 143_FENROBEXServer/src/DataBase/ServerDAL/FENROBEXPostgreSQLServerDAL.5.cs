@@ -58,7 +58,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             {
                 // Invalid entries are removed from the working set so they are neither written nor
                 // cached.
-                if (confAndValue.Status != PQZStatus.Valid)
+                if (confAndValue.Status != PQZStatus.OK)
                 {
                     allConfigurationParameter.Remove(confAndValue.ConfigurationParameter);
                     continue;
@@ -330,7 +330,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             // A cache hit returns at once without reading the database.
             if (_configurationCache.TryGetConfiguration(confName, out confValue, out timeStamp))
             {
-                return new ConfigurationParameterAndValue(confName, confValue, PQZStatus.Valid);
+                return new ConfigurationParameterAndValue(confName, confValue, PQZStatus.OK);
             }
 
             SelectQuery query = new SelectQuery(@"SELECT ConfValue, TimeStamp FROM Conf_Configurations C1 INNER JOIN " +
@@ -372,7 +372,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 }
             }
             _configurationCache.SetConfiguration(confName, confValue, configTimeStamp);
-            return new ConfigurationParameterAndValue(confName, confValue, PQZStatus.Valid);
+            return new ConfigurationParameterAndValue(confName, confValue, PQZStatus.OK);
         }
 
         /// <summary>
@@ -640,10 +640,10 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     eventAdditionalData = PQZxml.PQZxmlWriter.WriteEventAdditionalData(sEvent, false, null);
                 // lastval() returns the last sequence value produced in this session, which is the
                 // ID just generated for Ev_Events. This insert must therefore run immediately
-                // after that one, on the same connection.
+                // after that one, on the same connection. RETURNING ID hands that ID to the reader below.
                 strQuery = @"INSERT INTO Ev_SystemEvents VALUES (" + 
                             @"lastval(), " + sEvent.StartTime.TicksTelroLor + 
-                            @", " + sEvent.Severity + @", @additionalData)";
+                            @", " + sEvent.Severity + @", @additionalData) RETURNING ID";
             }
             else if (eventBase is PQEvent)
             {
@@ -701,7 +701,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                             @", " + networksArr[1] +
                             @", " + networksArr[2] +
                             @", " + pqEvent.VoltagePhases.BytePhases +
-                            @", @additionalData); ";
+                            @", @additionalData) RETURNING ID; ";
             }
                         
             query = new ScriptQuery(strQuery);

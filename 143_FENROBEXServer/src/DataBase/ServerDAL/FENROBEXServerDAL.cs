@@ -427,9 +427,9 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             ScriptQuery query;
             foreach (var confAndvalue in confAndValues)
             {
-                // Only entries with status QG_SIGNAL are written. Any other status drops the entry
+                // Only entries with status OK are written. Any other status drops the entry
                 // entirely, so it is neither stored nor cached.
-                if (confAndvalue.Status != PQZStatus.QG_SIGNAL
+                if (confAndvalue.Status != PQZStatus.OK
                                         || confAndvalue.Status == PQZStatus.IEC61000_FAIL)
                 {
                     containerForSelet.Remove(confAndvalue.ConfigurationParameter);
@@ -748,7 +748,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
         /// <summary>
         /// Returns the newest valid value for a parameter, from the cache when present. A cache hit
-        /// returns a null timestamp, and its status is QG_SIGNAL even when the cached value is
+        /// returns a null timestamp, and its status is OK even when the cached value is
         /// null.
         /// </summary>
         public virtual ConfigurationParameterAndValue GetLastConfiguration(ConfigurationParameterBase confName)
@@ -757,7 +757,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             long cachedValueTimestamp = 0;
             if (_configurationCache.TryGetConfiguration(confName, out baseValue, out cachedValueTimestamp))
             {
-                return new ConfigurationParameterAndValue(confName, baseValue, PQZStatus.QG_SIGNAL, null);
+                return new ConfigurationParameterAndValue(confName, baseValue, PQZStatus.OK, null);
             }
 
             // This is the same newest-valid-row join as the batch write, restricted to one name
@@ -809,7 +809,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             // NULL.
             _configurationCache.SetConfiguration(confName, baseValue, timestamp);
 
-            return new ConfigurationParameterAndValue(confName, baseValue, PQZStatus.QG_SIGNAL, null);
+            return new ConfigurationParameterAndValue(confName, baseValue, PQZStatus.OK, null);
         }
 
         /// <summary>

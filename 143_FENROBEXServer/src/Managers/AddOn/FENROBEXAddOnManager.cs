@@ -1794,7 +1794,7 @@ namespace FENROBEX.Server.Managers.AddOn
             var _convertersFolder = GetConverterFolder();
             AddInStore.UpdateAddIns(_convertersFolder);
 
-            Collection<AddInToken> tokens = AddInStore.FindAddIns(typeof(ITaskFactory), GetAddOnsPipelineFolder(),
+            Collection<AddInToken> tokens = AddInStore.FindAddIns(typeof(IConverter), GetAddOnsPipelineFolder(),
                 _convertersFolder);
             foreach (AddInToken token in tokens)
             {
@@ -1802,11 +1802,11 @@ namespace FENROBEX.Server.Managers.AddOn
                 {
                     bool isLicenceValid = IsLicenceAdded(token);
 
-                    TaskWrapper wrapper = CreateTaskWraper(token, isLicenceValid, false);
+                    ConverterWrapper wrapper = new ConverterWrapper(token, isLicenceValid, false);
                     wrapper.Initialize("", null, null, RequestBinary, RequestXML);
-                    lock (_taskLock)
+                    lock (_converterLock)
                     {
-                        this._tasksMap.Add(wrapper.GetAddOnCode(), wrapper);
+                        this._converterMap[token.Name] = wrapper;
                     }
 
                 }

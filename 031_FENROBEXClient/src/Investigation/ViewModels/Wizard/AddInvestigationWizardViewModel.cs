@@ -736,7 +736,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             // This request runs outside the try. If it throws, the Notification state stays and
             // nothing is caught here.
             var systemElectricalMapsStatus = await _investigationService.GetComponentsSystemElectricalMapAsync(_addInvestigationWizardDataSource.StartTime, _addInvestigationWizardDataSource.EndTime,
-                _addInvestigationWizardDataSource.SelectedComponents);
+                _addInvestigationWizardDataSource.SelectedComponents, CancellationToken.None);
             try
             {
                 if (systemElectricalMapsStatus.ResponseStatus == PQZStatus.OK)
@@ -911,7 +911,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             try
             {
                 var respons1 = await _investigationService.GetComponentsSystemElectricalMapAsync(_addInvestigationWizardDataSource.StartTime, _addInvestigationWizardDataSource.EndTime,
-                    _addInvestigationWizardDataSource.SelectedComponents);
+                    _addInvestigationWizardDataSource.SelectedComponents, CancellationToken.None);
                 if (respons1.ResponseStatus == PQZStatus.OK)
                 {
                     // Every successful map is processed in turn. When there are several components
@@ -1303,7 +1303,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                                                 // investigation. The by-view variant passes null
                                                 // instead.
                                                 templateInvestigationViewDataSource = MeasurementParametersChartUtils.CreateDataSourceFromFeeder(investigationDataSource, startTime, endTime,
-                    selectedComponent, systemElectricalMap, currFeeder, templateTopology, charts);
+                    selectedComponent, systemElectricalMap, currFeeder, templateTopology, charts, null);
                                                 templateInvestigationViewDataSource.DisplayName = template.Name + " " + templateInvestigationViewDataSource.DisplayName;
                                                 // A feeder whose view creation throws is logged and
                                                 // skipped, but its event views are still added
@@ -1390,7 +1390,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                                         try
                                         {
                                             templateInvestigationViewDataSource = MeasurementParametersChartUtils.CreateDataSourceFromFeeder(null, _addInvestigationWizardDataSource.StartTime, _addInvestigationWizardDataSource.EndTime,
-                selectedComponent, systemElectricalMap, currFeeder, templateTopology, charts);
+                selectedComponent, systemElectricalMap, currFeeder, templateTopology, charts, null);
                                             templateInvestigationViewDataSource.DisplayName = template.Name + " " + templateInvestigationViewDataSource.DisplayName;
                                             result.Add(templateInvestigationViewDataSource);
                                         }
@@ -1451,9 +1451,9 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             // Only the RecordingTime choice replaces the start, end and resolution with the
             // server's data range. Every other interval type keeps the values that SaveData stored
             // from the page.
-            if (currentPageVM.SelectedTimeIntervalType == TimeInterval.RecordingTime)
+            if (currentPageVM.SelectedTimeIntervalType == TimeIntervalType.All)
             {
-                var startEndTimeStatus = await _investigationService.GetComponentsDataStartEndTimeAsync(this._addInvestigationWizardDataSource.SelectedComponents);
+                var startEndTimeStatus = await _investigationService.GetComponentsDataStartEndTimeAsync(this._addInvestigationWizardDataSource.SelectedComponents, CancellationToken.None);
 
                 if (startEndTimeStatus.ResponseStatus == PQZStatus.OK && startEndTimeStatus.Response != null)
                 {
@@ -1723,8 +1723,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     ScatterEventsChartDataSource scatterEventsChartDataSource = new ScatterEventsChartDataSource(this._addInvestigationWizardDataSource.ChartType, settings);
                     foreach (Tuple<string, Guid> selectedComponent in this._addInvestigationWizardDataSource.SelectedComponents)
                     {
-                        EventsSeriesDataSource eventsSeriesDataSource = new EventsSeriesDataSource(selectedComponent.Item1, selectedComponent.Item2, null,
-                        computed: true);
+                        EventsSeriesDataSource eventsSeriesDataSource = new EventsSeriesDataSource(selectedComponent.Item1, selectedComponent.Item2, null);
                         scatterEventsChartDataSource.SetEventsContainer(eventsSeriesDataSource);
                     }
                     chartDataSource = scatterEventsChartDataSource;
@@ -1793,7 +1792,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 case ChartDisplayType.EnergyMeasureTableForReport:
                     // This helper decides how the components and parameters are split across
                     // charts.
-                    IEnumerable<KeyValuePair<Tuple<string ,Guid>, HashSet<MeasurementParameterDataSource>>> dic1 = this._addInvestigationWizardDataSource.SelectedParametersPerComponent.GetComponentsWithParameters();
+                    Dictionary<Guid, HashSet<MeasurementParameterDataSource>> dic1 = this._addInvestigationWizardDataSource.SelectedParametersPerComponent.GetComponentsWithParameters();
                     foreach (MeasurementParametersChartDataSource chart in MeasurementParametersChartUtils.CreateChartDataSourceList(dic1, this._addInvestigationWizardDataSource.ChartType))
                     {
                         chartDataSourceList.Add(chart);
@@ -1833,8 +1832,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                         settings.IEEE1668Type = this._addInvestigationWizardDataSource.IEEE1668Type;
                         ScatterEventsChartDataSource scatterEventsChartDataSource = new ScatterEventsChartDataSource(this._addInvestigationWizardDataSource.ChartType, settings);
 
-                        EventsSeriesDataSource eventsSeriesDataSource = new EventsSeriesDataSource(selectedComponent.Item1, selectedComponent.Item2, null, 
-                            computed:true);
+                        EventsSeriesDataSource eventsSeriesDataSource = new EventsSeriesDataSource(selectedComponent.Item1, selectedComponent.Item2, null);
 
                         scatterEventsChartDataSource.SetEventsContainer(eventsSeriesDataSource);
                         // The AS6100 status bar message, if any, is shown on every scatter chart.

@@ -849,7 +849,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 if (harmonicNumber != null)
                 {
-                    measurementParameter = measurementParameter.CloneWithDiffrentHarmonic(harmonicNumber) as MeasurementParameterBase;
+                    measurementParameter = measurementParameter.CloneWithDiffrentHarmonic(harmonicNumber) as FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter;
                 }
                 AddSelectedParameter(measurementParameter);
             }
@@ -1001,7 +1001,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 if (harmonicNumber != null)
                 {
-                    measurementParameter = measurementParameter.CloneWithDiffrentHarmonic(harmonicNumber) as MeasurementParameterBase;
+                    measurementParameter = measurementParameter.CloneWithDiffrentHarmonic(harmonicNumber) as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
                 }
                 AddSelectedParameter(measurementParameter);
             }

@@ -2330,7 +2330,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
 
 
                             MeasurementParameterDataSource paramDS = new FENROBEX.CommonUI.Data.MeasurementParameterDataSource(availableParametersContainer.ServerURL, availableParametersContainer.CompID, param.Clone() as MeasurementParameterBase,
-                                        _selectedQuantity.Value);
+                                        _selectedQuantity.Value, new ParameterDescriptor());
 
                             measurementParameterDataSources.Add(paramDS);
                         }

@@ -757,7 +757,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 {
                     // A harmonic number makes a copy at that harmonic instead of changing the
                     // looked-up parameter.
-                    parameter = parameter.CloneWithDiffrentHarmonic(harmonicNumber) as MeasurementParameterBase;
+                    parameter = parameter.CloneWithDiffrentHarmonic(harmonicNumber) as FENROBEX.Data.Measurements.StandardParameter.ChannelMeasurementParameter;
                 }
                 AddSelectedParameter(parameter);
             }
@@ -911,7 +911,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 if (harmonicNumber.HasValue)
                 {
-                    parameter = parameter.CloneWithDiffrentHarmonic(harmonicNumber) as MeasurementParameterBase;
+                    parameter = parameter.CloneWithDiffrentHarmonic(harmonicNumber) as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
                 }
                 AddSelectedParameter(parameter);
             }
@@ -950,7 +950,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 var item = new ValueAndDescription<string>();
                 item.Value = group;
                 // Custom group names are used as translation keys for their display text.
-                item.Description = TranslationManager.Instance.TranslateOrSetDefault(group);
+                item.Description = TranslationManager.Instance.TranslateOrSetDefault(group, group);
                 item.IsEnabled = true;
 
                 AvailableCustomGroups.Add(item);
@@ -1183,7 +1183,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                         if (_addInvestigationDataSource.SelectedComponentsIDsWithAvailableParameters.TryGetValue(compID, out availableParamsContainer))
                         {
                             var paramDataSource = new MeasurementParameterDataSource(availableParamsContainer.ServerURL, availableParamsContainer.CompID,
-                                param.Clone() as MeasurementParameterBase, ChartUtils.ConvertQuantityEnumToQuantityType(_selectedQuantity.Value));
+                                param.Clone() as MeasurementParameterBase, ChartUtils.ConvertQuantityEnumToQuantityType(_selectedQuantity.Value), new ParameterDescriptor());
                             list.Add(paramDataSource);
                         }
                     }

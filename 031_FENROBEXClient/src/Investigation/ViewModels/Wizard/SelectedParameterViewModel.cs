@@ -50,7 +50,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         /// InitData reads every display flag and name, so they are all assigned before it is
         /// called.
         /// </summary>
-        public SelectedParameterViewModel(MeasurementParamBaseWithQuantity paramWithQuantity, bool isEnabled, Action<MeasurementParamBaseWithQuantity> removeParameter, bool displayFeeder, string compName, string feederName, string channelName,  bool displayPhase, bool displayCalcBase, bool displayQuantity) : base()
+        public SelectedParameterViewModel(MeasurementParamBaseWithQuantity paramWithQuantity, bool isEnabled, Action<MeasurementParamBaseWithQuantity> removeParameter, bool displayFeeder, string compName, string feederName, string channelName,  bool displayPhase, bool displayCalcBase, bool displayQuantity) : base("")
         {
             _paramWithQuantity = paramWithQuantity;
             IsEnabled = isEnabled;
@@ -95,7 +95,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             else if (_paramWithQuantity.Parameter is CustomMeasurementParameter)
             {
                 CustomMeasurementParameter iCustomParam = _paramWithQuantity.Parameter as CustomMeasurementParameter;
-                DisplayName += TranslationManager.Instance.TranslateOrSetDefault(iCustomParam.Group);
+                DisplayName += TranslationManager.Instance.TranslateOrSetDefault(iCustomParam.Group, iCustomParam.Group);
             }
 
             // Harmonic numbers are only added when present, for example ", Harmonic 3". The

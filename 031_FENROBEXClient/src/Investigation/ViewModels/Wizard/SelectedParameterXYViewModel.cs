@@ -35,7 +35,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         /// InitData reads _param, _seriesXYType and _displayFeeder, so all three must be set before
         /// it runs. A null param or service throws here, before the command exists.
         /// </summary>
-        public SelectedParameterXYViewModel(IInvestigationService investigationService, MeasurementParameterDataSource param, SeriesXYType seriesXYType, Action<MeasurementParameterDataSource, SeriesXYType> removeParameter, bool displayFeeder, bool isEnabled = true) : base()
+        public SelectedParameterXYViewModel(IInvestigationService investigationService, MeasurementParameterDataSource param, SeriesXYType seriesXYType, Action<MeasurementParameterDataSource, SeriesXYType> removeParameter, bool displayFeeder, bool isEnabled = true) : base("")
         {
             _investigationService = investigationService;
             _param = param;
@@ -78,7 +78,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             else if (_param.Parameter is CustomMeasurementParameter)
             {
                 CustomMeasurementParameter iCustomParam = _param.Parameter as CustomMeasurementParameter;
-                DisplayName += TranslationManager.Instance.TranslateOrSetDefault(iCustomParam.Group);
+                DisplayName += TranslationManager.Instance.TranslateOrSetDefault(iCustomParam.Group, iCustomParam.Group);
             }
 
             // A harmonic parameter without a harmonic number gets no harmonic suffix. For

@@ -1,8 +1,6 @@
 using Microsoft.Practices.Prism.ViewModel;
 
-using FENROBEX.Client.Library.Models;
 
-using FENROBEX.Client.SystemModule.Models;
 
 namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
 {

@@ -10,7 +10,6 @@ using FENROBEX.Client.Infrastructers.ViewModels;
 using FENROBEX.Client.Infrastructers.ViewModels.Dialogs;
 using FENROBEX.Client.SystemModule.Data.TOU;
 using FENROBEX.Client.SystemModule.Enums;
-using FENROBEX.Client.SystemModule.Interfaces;
 using FENROBEX.Client.SystemModule.Services;
 using FENROBEX.Client.SystemModule.Utils;
 using FENROBEX.CommonUI.Data;
@@ -117,7 +116,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
                   // In PQ and unit modes, EnableIgnoreFetch stays true only if no resolved
                   // component reports a unit type outside the two V3_A recorder types. Components
                   // that are not found, or whose type cannot be read, do not clear it.
-                  if (component.TryGetUnitType(ref type) &&
+                  if (component.TryGetUnitType(out type) &&
                     type != ComponentUnitTypeEnum.Pq_Recorder_V3_A &&
                     type != ComponentUnitTypeEnum.Pq_Recorder_V3_A_8000_series)
                   {
@@ -198,7 +197,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
         if (server.TryGetComponent(changedConfigutation.Components.First(), out component))
         {
           ComponentUnitTypeEnum unitType = default(ComponentUnitTypeEnum);
-          component.TryGetUnitType(ref unitType);          
+          component.TryGetUnitType(out unitType);          
         }
       }
       return false;
@@ -373,7 +372,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
               var operation_status = await _confServer.SendOperationAsync(_componentDataSource.ServerKey,
                 _componentDataSource.Components.First(), _componentDataSource.ChangedConfigurationsOnly, OperationType.SetAdvancedConfigurations);
 
-              if (operation_status == PQZStatus.Succes)
+              if (operation_status == PQZStatus.OK)
               {
                 res = await _confServer.UpdateUnitConfigurationAsync(this._componentDataSource.ServerKey,
                    this._componentDataSource.Components.First(),
@@ -417,7 +416,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
                 {
                   // The component GUID is added so the fetch test can identify the component. Only
                   // the first component is used.
-                  _componentDataSource.AdditionalConfigurations.AddParamWithValue(StandardConfigurationEnum.ComponentGUID, _componentDataSource.Components.First().ToString());
+                  _componentDataSource.AdditionalConfigurations.AddParamWithValue(StandardConfigurationEnum.ComponentGuid, _componentDataSource.Components.First().ToString());
                 }
 
                 FetchTypeEnum type;
@@ -451,7 +450,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
         }
         // The cached save data is cleared whatever the outcome of the request.
         Client.Infrastructers.Data.SaveModuleDataContainer.Instance.Clear();
-        if (res.ResponseStatus == PQZStatus.Succes)
+        if (res.ResponseStatus == PQZStatus.OK)
         {
           // The call succeeded but returned per-parameter errors. An empty or null list means
           // everything was saved.
@@ -473,7 +472,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
 
               // The configuration itself was saved. Only storing it as default failed, and the
               // dialog offers another try.
-              if (result != PQZStatus.Succes)
+              if (result != PQZStatus.OK)
               {
                 this.VisualState = WizardVisualState.TryAgain;
                 this.NotificationMessage = result.Description();
@@ -665,7 +664,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
 
           // The cache is cleared after every request, including the one that fails.
           FENROBEX.Client.Infrastructers.Data.SaveModuleDataContainer.Instance.Clear();
-          if (resp != PQZStatus.Succes)
+          if (resp != PQZStatus.OK)
           {
             res = SaveConfigurationResultState.ProblemOccured;
             break;
@@ -703,7 +702,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
 
         FENROBEX.Client.Infrastructers.Data.SaveModuleDataContainer.Instance.Clear();
 
-        if (res.ResponseStatus == PQZStatus.Succes)
+        if (res.ResponseStatus == PQZStatus.OK)
         {
           if (res.Response != null && res.Response.Count > 0)
           {

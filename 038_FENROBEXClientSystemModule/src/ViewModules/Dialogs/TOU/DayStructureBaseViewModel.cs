@@ -2,7 +2,6 @@ using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.SystemModule.ViewModules.TOUViewModels;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.CommonUI.Utils;
-using FENROBEX.CommonUI.Views.DataGridClasses;
 using FENROBEX.Data.TOU;
 using FENROBEX.Data.TOU.Item;
 

@@ -22,7 +22,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs.TOU
         {
             ToolBarValuesCommands = new List<ICommand>
 			{
-				new ToolbarCommand(AddDayStructureValues),
+				new ToolbarCommand(AddDayStructureValues, null, ToolbarButtonType.Add),
 				new ToolbarCommand(RemoveDayStructureValue, () => DayStructureValueSelected != null, ToolbarButtonType.Remove)
 			};
         }

@@ -71,18 +71,18 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
             // _TariffDataCollection, which later tariff colouring needs.
             SetCalendarYear(_DataModel.Configuration.EffectiveStartDate.Year);
 
-            DisplayYearPreviewCommand = new RelayCommand(() => DisplayPreview(CalendarPreviewType.YEAR));
-            DisplayMonthPreviewCommand = new RelayCommand(() => DisplayPreview(CalendarPreviewType.MONTH));
-            DisplayDayPreviewCommand = new RelayCommand(() => DisplayPreview(CalendarPreviewType.DAY));
+            DisplayYearPreviewCommand = new RelayCommand(() => DisplayPreview(CalendarPreviewType.Year));
+            DisplayMonthPreviewCommand = new RelayCommand(() => DisplayPreview(CalendarPreviewType.Month));
+            DisplayDayPreviewCommand = new RelayCommand(() => DisplayPreview(CalendarPreviewType.Day));
             PagingLeftCommand = new RelayCommand(() => PagingLeft());
             PagingRightCommand = new RelayCommand(() => PagingRight());
 
             YearData yearData = _YearsCollection.GetYear(_DataModel.Configuration.EffectiveStartDate.Year);
 
-            _YearPreview = new YearViewModel(_DataModel, yearData, CalendarMode.TARIFF);
-            _MonthPreview = new MonthViewModel(_DataModel, yearData.GetMonth(MonthNames.JANUARY), CalendarMode.TARIFF);
-            _DayPreview = new DayPreviewViewModel(yearData.GetMonth(MonthNames.JANUARY).GetDay(1), CalendarMode.TARIFF);
-            _CurrentCalendarMode = CalendarMode.TARIFF;
+            _YearPreview = new YearViewModel(_DataModel, yearData, CalendarMode.Tariff);
+            _MonthPreview = new MonthViewModel(_DataModel, yearData.GetMonth(MonthNames.January), CalendarMode.Tariff);
+            _DayPreview = new DayPreviewViewModel(yearData.GetMonth(MonthNames.January).GetDay(1), CalendarMode.Tariff);
+            _CurrentCalendarMode = CalendarMode.Tariff;
         }
 
         /// <summary>
@@ -95,23 +95,23 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
             SetCalendarYear(_DataModel.Configuration.EffectiveStartDate.Year);
             YearData yearData = _YearsCollection.GetYear(_DataModel.Configuration.EffectiveStartDate.Year);
 
-            _YearPreview = new YearViewModel(_DataModel, yearData, CalendarMode.TARIFF);
-            _MonthPreview = new MonthViewModel(_DataModel, yearData.GetMonth(MonthNames.JANUARY), CalendarMode.TARIFF);
-            _DayPreview = new DayPreviewViewModel(yearData.GetMonth(MonthNames.JANUARY).GetDay(1), CalendarMode.TARIFF);
-            _CurrentCalendarMode = CalendarMode.TARIFF;
-            DisplayPreview(CalendarPreviewType.YEAR);
+            _YearPreview = new YearViewModel(_DataModel, yearData, CalendarMode.Tariff);
+            _MonthPreview = new MonthViewModel(_DataModel, yearData.GetMonth(MonthNames.January), CalendarMode.Tariff);
+            _DayPreview = new DayPreviewViewModel(yearData.GetMonth(MonthNames.January).GetDay(1), CalendarMode.Tariff);
+            _CurrentCalendarMode = CalendarMode.Tariff;
+            DisplayPreview(CalendarPreviewType.Year);
         }
 
         public void SetCurrentWorkspaceToDay(DayData dayData)
         {
             _DayPreview = new DayPreviewViewModel(dayData, _CurrentCalendarMode);
-            DisplayPreview(CalendarPreviewType.DAY);
+            DisplayPreview(CalendarPreviewType.Day);
         }
 
         public void SetCurrentWorkspaceToMonth(MonthData monthData)
         {
             _MonthPreview = new MonthViewModel(_DataModel, monthData, _CurrentCalendarMode);
-            DisplayPreview(CalendarPreviewType.MONTH);
+            DisplayPreview(CalendarPreviewType.Month);
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
         {
             switch (type)
             {
-                case CalendarPreviewType.YEAR:
+                case CalendarPreviewType.Year:
 
                     IsWorking = true;
 
@@ -223,13 +223,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
 
                     CurrentWorkspace = _YearPreview;
                     Title = _YearPreview.YearData.Year.ToString();
-                    _CurrentPreviewType = CalendarPreviewType.YEAR;
+                    _CurrentPreviewType = CalendarPreviewType.Year;
 
                     IsWorking = false;
 
                     break;
 
-                case CalendarPreviewType.MONTH:
+                case CalendarPreviewType.Month:
 
                     if (_CurrentCalendarMode != _MonthPreview.CalendarMode)
                     {
@@ -239,11 +239,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
                     CurrentWorkspace = _MonthPreview;
                     // "Y" is the culture's year-month pattern.
                     Title = _MonthPreview.MonthData.Date.ToString("Y");
-                    _CurrentPreviewType = CalendarPreviewType.MONTH;
+                    _CurrentPreviewType = CalendarPreviewType.Month;
 
                     break;
 
-                case CalendarPreviewType.DAY:
+                case CalendarPreviewType.Day:
 
                     if (_CurrentCalendarMode != _DayPreview.CalendarMode)
                     {
@@ -252,7 +252,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
 
                     CurrentWorkspace = _DayPreview;
                     Title = _DayPreview.DayData.Date.DayOfWeek.ToString() + " " + _DayPreview.DayData.Date.ToString("d");
-                    _CurrentPreviewType = CalendarPreviewType.DAY;
+                    _CurrentPreviewType = CalendarPreviewType.Day;
 
                     break;
             }
@@ -262,7 +262,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
         {
             switch (_CurrentPreviewType)
             {
-                case CalendarPreviewType.YEAR:
+                case CalendarPreviewType.Year:
                     int yearPrevious = _YearPreview.YearData.Year - 1;
 
                     // Year paging stops at the years of the effective start and end dates.
@@ -276,10 +276,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
                     YearData yearPreData = _YearsCollection.GetYear(yearPrevious);
 
                     _YearPreview = new YearViewModel(_DataModel, yearPreData, _CurrentCalendarMode);
-                    DisplayPreview(CalendarPreviewType.YEAR);
+                    DisplayPreview(CalendarPreviewType.Year);
                     break;
 
-                case CalendarPreviewType.MONTH:
+                case CalendarPreviewType.Month:
 
                     DateTime monthDatePrevious = new DateTime(_MonthPreview.MonthData.Date.Year, _MonthPreview.MonthData.Date.Month, 1).AddMonths(-1);
 
@@ -305,10 +305,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
                     }
 
                     _MonthPreview = new MonthViewModel(_DataModel, monthPreData, _CurrentCalendarMode);
-                    DisplayPreview(CalendarPreviewType.MONTH);
+                    DisplayPreview(CalendarPreviewType.Month);
                     break;
 
-                case CalendarPreviewType.DAY:
+                case CalendarPreviewType.Day:
 
                     DateTime dateDayPrevious = new DateTime(_DayPreview.DayData.Date.Year, _DayPreview.DayData.Date.Month, _DayPreview.DayData.Date.Day).AddDays(-1);
 
@@ -331,7 +331,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
                     }
 
                     _DayPreview = new DayPreviewViewModel(dayPreData, _CurrentCalendarMode);
-                    DisplayPreview(CalendarPreviewType.DAY);
+                    DisplayPreview(CalendarPreviewType.Day);
                     break;
 
                 default:
@@ -343,7 +343,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
         {
             switch (_CurrentPreviewType)
             {
-                case CalendarPreviewType.YEAR:
+                case CalendarPreviewType.Year:
                     int yearNext = _YearPreview.YearData.Year + 1;
 
                     if (yearNext > _DataModel.Configuration.EffectiveEndDate.Year) return;
@@ -356,10 +356,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
                     YearData yearNextData = _YearsCollection.GetYear(yearNext);
 
                     _YearPreview = new YearViewModel(_DataModel, yearNextData, _CurrentCalendarMode);
-                    DisplayPreview(CalendarPreviewType.YEAR);
+                    DisplayPreview(CalendarPreviewType.Year);
                     break;
 
-                case CalendarPreviewType.MONTH:
+                case CalendarPreviewType.Month:
 
                     DateTime monthDateNext = new DateTime(_MonthPreview.MonthData.Date.Year, _MonthPreview.MonthData.Date.Month, 1).AddMonths(1);
 
@@ -384,10 +384,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
                     }
 
                     _MonthPreview = new MonthViewModel(_DataModel, monthNextData, _CurrentCalendarMode);
-                    DisplayPreview(CalendarPreviewType.MONTH);
+                    DisplayPreview(CalendarPreviewType.Month);
                     break;
 
-                case CalendarPreviewType.DAY:
+                case CalendarPreviewType.Day:
 
                     DateTime dateDayNext = new DateTime(_DayPreview.DayData.Date.Year, _DayPreview.DayData.Date.Month, _DayPreview.DayData.Date.Day).AddDays(1);
 
@@ -410,7 +410,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
                     }
 
                     _DayPreview = new DayPreviewViewModel(dayNextData, _CurrentCalendarMode);
-                    DisplayPreview(CalendarPreviewType.DAY);
+                    DisplayPreview(CalendarPreviewType.Day);
                     break;
 
                 default:

@@ -36,7 +36,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
             Fill = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_DayPartData.Tariff.Color));
 
             // Time labels are only built for the day preview; in other views they stay null.
-            if (calendarPreviewType == CalendarPreviewType.DAY)
+            if (calendarPreviewType == CalendarPreviewType.Day)
             {
                 StartTime = BuildTimingString(start.Hours, start.Minutes);
                 EndTime = BuildTimingString(end.Hours, end.Minutes);

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Media;
 using FENROBEX.Client.SystemModule.Data.TOU;
 using FENROBEX.Client.SystemModule.Data.TOU.Calendar;
-using FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.MonthView;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item;
 

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using FENROBEX.Client.SystemModule.Data.TOU;
 using FENROBEX.Client.SystemModule.Data.TOU.Calendar;
-using FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.MonthView;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item;
 

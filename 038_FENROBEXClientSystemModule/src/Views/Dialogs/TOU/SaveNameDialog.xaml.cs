@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using FENROBEX.Translator;
-using FENROBEX.Client.SystemModule.ViewModules.TOU.Overview;
 
 namespace FENROBEX.Client.SystemModule.Views.Dialogs.TOU
 {

@@ -15,6 +15,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums {
         Period = 1,
         // Names the server and other parts use.
         TaskSettings = 2,
-        EventsRecordConfiguration = 3
+        EventsRecordConfiguration = 3,
+        Periodic = 4
     }
 }

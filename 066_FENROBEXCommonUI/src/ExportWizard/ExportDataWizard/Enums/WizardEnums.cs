@@ -79,6 +79,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Enums
         ScheduleConfigurations = 68,
         ScheduleDataSaveingPeriod = 69,
         CustomTaskConfiguration = 70,
+        EventsConfiguration = 71,
     }
 }
 

@@ -34,7 +34,12 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
         EventsOnlyWithoutWaveform,
         WaveformOnly,
         SummaryStatistics200ms,
-        EventsRecords
+        EventsRecords,
+        PeriodicAndEventRecords,
+        PeriodicRecords,
+        EventAndTriggeredTimeRangeRecords,
+        EventsAndPeriodic,
+        Unknown
 
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using FENROBEX.CommonUI.ViewModels;
-using FENROBEX.CommonUI.ViewModels.SelectedParameters;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.StandardParameter;

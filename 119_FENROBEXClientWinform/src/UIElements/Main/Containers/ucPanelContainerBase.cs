@@ -24,7 +24,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Containers
     {
         protected DockManager dockManager1;
         protected DockPanel leftDockPanel;
-        protected ControlContainer panelLeftDock;
+        protected PanelControl panelLeftDock;
         protected PanelControl pnlFill;
 
         public ucDockPanelContainerBase()
@@ -35,9 +35,12 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Containers
             pnlFill.Dock = DockStyle.Fill;
             leftDockPanel = new DockPanel();
             leftDockPanel.Dock = DockingStyle.Left;
-            panelLeftDock = new ControlContainer();
+            ControlContainer leftDockContainer = new ControlContainer();
+            leftDockContainer.Dock = DockStyle.Fill;
+            panelLeftDock = new PanelControl();
             panelLeftDock.Dock = DockStyle.Fill;
-            leftDockPanel.Controls.Add(panelLeftDock);
+            leftDockContainer.Controls.Add(panelLeftDock);
+            leftDockPanel.Controls.Add(leftDockContainer);
             Controls.Add(pnlFill);
             Controls.Add(leftDockPanel);
         }

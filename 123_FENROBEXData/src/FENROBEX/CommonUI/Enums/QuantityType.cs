@@ -64,6 +64,7 @@ namespace FENROBEX.CommonUI.Enums
         Actual,
         Percent,
         Phasor,
-        Instantaneous
+        Instantaneous,
+        None
     }
 }

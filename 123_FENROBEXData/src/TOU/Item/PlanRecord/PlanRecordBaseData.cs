@@ -14,7 +14,7 @@ namespace FENROBEX.Data.TOU.Item.PlanRecord
             TimePeriod = new TimePeriodData();
         }
 
-        public PlanRecordBaseData(Guid id, TimePeriodData timePeriod, int priority, DailyGroupData groupObj, string name, string color)
+        public PlanRecordBaseData(Guid id, TimePeriodData timePeriod, int priority, BaseGroupData groupObj, string name, string color)
         {
             ID = id;
             TimePeriod = timePeriod;
@@ -34,6 +34,6 @@ namespace FENROBEX.Data.TOU.Item.PlanRecord
 
         public TimePeriodData TimePeriod { get; set; }
 
-        public DailyGroupData GroupObj { get; set; }
+        public BaseGroupData GroupObj { get; set; }
     }
 }

@@ -20,12 +20,20 @@ namespace FENROBEX.Data.TOU.Item.PlanRecord
             _endDay = new SeasonRecordElementData();
         }
 
-        public PlanRecordSeasonData(Guid id, TimePeriodData timePeriod, int priority, DailyGroupData prevDayPartData, string name,
+        public PlanRecordSeasonData(Guid id, TimePeriodData timePeriod, int priority, BaseGroupData prevDayPartData, string name,
             SeasonRecordElementData startDay = null, SeasonRecordElementData endDay = null, string color = null)
             : base(id, timePeriod, priority, prevDayPartData, name, color)
         {
             _startDay = startDay ?? new SeasonRecordElementData();
             _endDay = endDay ?? new SeasonRecordElementData();
+        }
+
+        /// <summary>
+        /// Seasons and special days share one collection; a special day carries the holiday priority.
+        /// </summary>
+        public bool IsSpecialDay
+        {
+            get { return Priority == (int)PriorityType.HolidayPriority; }
         }
 
         public DateTime StartDate

@@ -20,7 +20,10 @@ namespace FENROBEX.Data.TOU.Utils.XMLStreamer
         /// <summary>
         /// XML file contains errors
         /// </summary>
-        FailToParsePartOfFile
+        FailToParsePartOfFile,
+        // Names the server and other parts use.
+        Failed,
+        FailedToParseFile
     }
 
     /// <summary>

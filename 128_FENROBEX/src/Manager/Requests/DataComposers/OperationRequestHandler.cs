@@ -25,7 +25,7 @@ namespace FENROBEX.Manager.Requests.DataComposers
                     switch (Request.OperationType)
                     {
                         // Deleting config.xml file
-                        case OperationRequestType.DeleteConfigurationFile:
+                        case OperationRequestType.Delete_ManagerConfigurationFile:
 
                             // A failed delete is reported to the client as a false result for that
                             // operation instead of as a fault.

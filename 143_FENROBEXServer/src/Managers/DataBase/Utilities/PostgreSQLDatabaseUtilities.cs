@@ -508,14 +508,14 @@ namespace FENROBEX.Server.Managers.DataBase.Utilities
                         try
                         {
                             // create tables
-                            RunCreationScripts(dataAgent, DatabaseScriptType.Common, DataBaseType.Site);
+                            RunCreationScripts(dataAgent, DatabaseScriptType.Common, DataBaseType.PostgreSQL);
                             if (scriptDatabaseType == DatabaseScriptType.Component)
                             {
-                                RunCreationScripts(dataAgent, DatabaseScriptType.Component, DataBaseType.Site);
+                                RunCreationScripts(dataAgent, DatabaseScriptType.Component, DataBaseType.PostgreSQL);
                             }
                             else if (scriptDatabaseType == DatabaseScriptType.Server)
                             {
-                                RunCreationScripts(dataAgent, DatabaseScriptType.Server, DataBaseType.Site);
+                                RunCreationScripts(dataAgent, DatabaseScriptType.Server, DataBaseType.PostgreSQL);
                             }
 
                             dataAgent.CommitTransaction();

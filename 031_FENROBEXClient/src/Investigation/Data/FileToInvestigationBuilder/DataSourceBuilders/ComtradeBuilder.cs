@@ -290,7 +290,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                     {
                         continue;
                     }
-                    var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, measurementParams);
+                    var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, measurementParams, ChartDisplayType.Trend);
                     chart.ParentViewDataSource = viewDataSource;
                     viewDataSource.ChartsContainer.Add(chart);
                 }
@@ -322,7 +322,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                     {
                         continue;
                     }
-                    var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, measurementParams);
+                    var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, measurementParams, ChartDisplayType.Trend);
                     chart.ParentViewDataSource = viewDataSource;
                     viewDataSource.ChartsContainer.Add(chart);
                 }
@@ -353,7 +353,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                     {
                         continue;
                     }
-                    var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, measurementParams);
+                    var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, measurementParams, ChartDisplayType.Trend);
                     chart.ParentViewDataSource = viewDataSource;
                     viewDataSource.ChartsContainer.Add(chart);
                 }
@@ -388,7 +388,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 }
                 foreach (KeyValuePair<string, HashSet<MeasurementParamBaseWithQuantity>> pair in customerParametersByType)
                 {
-                    var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, pair.Value.ToList());
+                    var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, pair.Value.ToList(), ChartDisplayType.Trend);
                     chart.ParentViewDataSource = viewDataSource;
                     viewDataSource.ChartsContainer.Add(chart);
                 }
@@ -663,7 +663,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
             }
             if (units.Count > 0)
             {
-                var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, units);
+                var chart = MeasurementParametersChartUtils.CreateChartDataSource(_server.RootServer.URL, _componentID.Value, networksFeedersAndChannelsMap, units, ChartDisplayType.Trend);
                 chart.ParentViewDataSource = viewDataSource;
                 viewDataSource.ChartsContainer.Add(chart);
             }

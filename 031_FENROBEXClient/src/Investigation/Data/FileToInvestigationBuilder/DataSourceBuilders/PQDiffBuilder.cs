@@ -271,7 +271,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 var chartDataSourceList = MeasurementParametersChartUtils.CreateChartDataSourceList(new Dictionary<Guid, HashSet<MeasurementParameterDataSource>>
                 {
                     {_componentID.Value, standardParametersDataSources}
-                });
+                }, ChartDisplayType.Trend);
 
                
 

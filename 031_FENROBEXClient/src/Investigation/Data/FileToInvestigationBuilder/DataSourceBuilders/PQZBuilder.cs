@@ -371,8 +371,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                             StandardConfigurationEnum.
                                 UploadingMethodType).Equals(FetchTypeEnum.ActiveFetch.ToString());
 
-                    FTPClient.Download(ftpIP, ftpPort, ftpPath, forceCreateDirectory: true,
-                        folder: workingFolderPath, showErrorMessage: true, forceCreateActiveTransfer: activeFtpFetch);
+                    FTPClient.Download(string.Empty, string.Empty, ftpPath, true, workingFolderPath, !activeFtpFetch, false);
 
                     filePath =
                         tempFolderForDownload.EnumerateFiles().First().FullName;
@@ -466,9 +465,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         FileAccess.Read))
                 {
                     using (PQZBinaryReader reader =
-                        new PQZBinaryReader(inputStream, mapping, ignoreNullParameters:
-                            false,
-                            ignoreNullEvents: false, isStub: true))
+                        new PQZBinaryReader(inputStream, mapping, false, false, true))
                     {
                         FENROBEXRecordBase record;
                         ReadRecordStatus status = reader.GetNextRecord(out record);
@@ -578,8 +575,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
 
                     string ftpPath = ComponentBasedFileBuilder.FTP_PREFIX + folderInFtp + filePath;
 
-                    FTPClient.Download(ftpIP, ftpPort, ftpPath, forceCreateDirectory: true,
-                        folder: workingFolderPath, showErrorMessage: true, forceCreateActiveTransfer: activeFtpFetch);
+                    FTPClient.Download(string.Empty, string.Empty, ftpPath, true, workingFolderPath, !activeFtpFetch, false);
 
                     filePath =
                         tempDirectory.EnumerateFiles().First().FullName;
@@ -592,9 +588,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                             FileAccess.Read))
                     {
                         using (PQZBinaryReader reader =
-                            new PQZBinaryReader(inputStream, mapping, ignoreNullParameters:
-                                false,
-                                ignoreNullEvents: false, isStub: true))
+                            new PQZBinaryReader(inputStream, mapping, false, false, true))
                         {
                             FENROBEXRecordBase record;
                             ReadRecordStatus status = reader.GetNextRecord(out record);

@@ -4,7 +4,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Dynamic.C
 {
     public class DataAvailabilityConfiguration : SimpleConfiguration
     {
-        public DataAvailabilityConfiguration(Data.Configurations.ConfigurationParameterBase config, bool canBeRemoved) : base(config, canBeRemoved)
+        public DataAvailabilityConfiguration(FENROBEX.Data.Configurations.ConfigurationParameterBase config, bool canBeRemoved) : base(config, canBeRemoved)
         {
         }
 

@@ -59,19 +59,22 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
 
         public ucRecurrenceTimeBase()
         {
-            pnlRecurrenceFill = new PanelControl();
-            pnlRecurrenceFill.Dock = DockStyle.Fill;
-            FlowLayoutPanel top = new FlowLayoutPanel();
-            top.Dock = DockStyle.Top;
-            top.Height = 28;
+            // Direct children: the derived pages' designers place them and set their order.
             lblTitle = new LabelControl();
+            lblTitle.Location = new System.Drawing.Point(3, 8);
             deStartDate = new DateEdit();
+            deStartDate.Location = new System.Drawing.Point(40, 4);
+            deStartDate.Width = 100;
             teStartTime = new TimeEdit();
-            top.Controls.Add(lblTitle);
-            top.Controls.Add(deStartDate);
-            top.Controls.Add(teStartTime);
+            teStartTime.Location = new System.Drawing.Point(146, 4);
+            teStartTime.Width = 80;
+            pnlRecurrenceFill = new PanelControl();
+            pnlRecurrenceFill.Location = new System.Drawing.Point(0, 30);
+            pnlRecurrenceFill.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            Controls.Add(lblTitle);
+            Controls.Add(deStartDate);
+            Controls.Add(teStartTime);
             Controls.Add(pnlRecurrenceFill);
-            Controls.Add(top);
         }
 
         protected override void OnUILoadLanguage()
@@ -93,21 +96,26 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
 
         public ucRecurrenceEffectiveScheduleTimeBase()
         {
-            pnlRecurrenceFill = new PanelControl();
-            pnlRecurrenceFill.Dock = DockStyle.Fill;
-            FlowLayoutPanel top = new FlowLayoutPanel();
-            top.Dock = DockStyle.Top;
-            top.Height = 28;
+            // Direct children: the derived pages' designers place them and set their order.
             lblStartTime = new LabelControl();
+            lblStartTime.Location = new System.Drawing.Point(3, 8);
             teStartTime = new TimeEdit();
+            teStartTime.Location = new System.Drawing.Point(80, 4);
+            teStartTime.Width = 80;
             lblEndTime = new LabelControl();
+            lblEndTime.Location = new System.Drawing.Point(170, 8);
             teEndTime = new TimeEdit();
-            top.Controls.Add(lblStartTime);
-            top.Controls.Add(teStartTime);
-            top.Controls.Add(lblEndTime);
-            top.Controls.Add(teEndTime);
+            teEndTime.Location = new System.Drawing.Point(250, 4);
+            teEndTime.Width = 80;
+            pnlRecurrenceFill = new PanelControl();
+            pnlRecurrenceFill.Location = new System.Drawing.Point(0, 60);
+            pnlRecurrenceFill.Size = new System.Drawing.Size(337, 60);
+            pnlRecurrenceFill.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            Controls.Add(lblStartTime);
+            Controls.Add(teStartTime);
+            Controls.Add(lblEndTime);
+            Controls.Add(teEndTime);
             Controls.Add(pnlRecurrenceFill);
-            Controls.Add(top);
         }
 
         protected override void OnUILoadLanguage()

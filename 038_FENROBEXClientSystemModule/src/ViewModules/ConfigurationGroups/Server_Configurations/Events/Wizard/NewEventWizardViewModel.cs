@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using DevExpress.Mvvm;
-using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.ServiceLocation;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Services;
@@ -97,8 +96,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
             {
                 this.VisualState = WizardVisualState.InProcces;
                 this.NotificationMessage = "Loading event's configurations from server...";
-                var receivedConfiguration = await _configurationService.SendOperation(_serverKey, Data.RecordsContainer.OperationType.GetOneEventConfiguration, _eventConfigurations);
-                if (receivedConfiguration.Item1 == PQZStatus.Success)
+                var receivedConfiguration = await _configurationService.SendOperation(_serverKey, FENROBEX.Data.RecordsContainer.OperationType.GetOneEventConfiguration, _eventConfigurations);
+                if (receivedConfiguration.Item1 == PQZStatus.OK)
                 {
                     this.VisualState = WizardVisualState.None;
                     _eventConfigurations = receivedConfiguration.Item2;
@@ -106,7 +105,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                     byte configIndex;
                     // Only the presence of the aggregation logic value matters here; its value is
                     // not used. Its presence marks the event as aggregated.
-                    if (_eventConfigurations.TryGetConfigurationValue(Data.Configurations.Enums.StandardConfigurationEnum.AggregatedEventsLogic, out configIndex))
+                    if (_eventConfigurations.TryGetConfigurationValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_EV_AGG_LOGIC, out configIndex))
                     {
                         isAggregated = true;
                         _isAggregated = true;
@@ -172,7 +171,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
         {
             EventClass elass = EventClass.UserCustomEvent;
             UInt16 evenClass;
-            if (_eventConfigurations.TryGetConfigurationValue(Data.Configurations.Enums.StandardConfigurationEnum.EventClass, out evenClass))
+            if (_eventConfigurations.TryGetConfigurationValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.EventClass, out evenClass))
             {
                 elass = (EventClass)evenClass;
                 _ec = elass;
@@ -186,7 +185,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
             {
                 PQZTimeSpan pQZTimespan;
                 Int64 evenClass2;
-                if (_eventConfigurations.TryGetConfigurationValue(Data.Configurations.Enums.StandardConfigurationEnum.OscWindowDuration, out evenClass2))
+                if (_eventConfigurations.TryGetConfigurationValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.OscWindowDuration, out evenClass2))
                 {
                     pQZTimespan = new PQZTimeSpan(evenClass2);
                 }
@@ -214,19 +213,19 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                 case DuplicationFlagEnum.Store_Duplication_Only_1st_Stop_if_found:
                 case DuplicationFlagEnum.Store_Duplication_Only_1st_Continue:
                 case DuplicationFlagEnum.Store_Duplication_Only_1st:
-                    SelectedParameterViewModel dupParam = new SelectedParameterViewModel(new MeasurementParamBaseWithQuantity(Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(eventArgs.SelectedParameter, Data.Configurations.Enums.FENROBEXType.Type3, null, true), QuantityType.None, 0, null, null),
+                    SelectedParameterViewModel dupParam = new SelectedParameterViewModel(new MeasurementParamBaseWithQuantity(FENROBEX.Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(eventArgs.SelectedParameter, FENROBEX.Data.Configurations.Enums.FENROBEXType.Type3, null, true), QuantityType.None, 0, null, null),
                         true, null, false, "", EnumHelper.Description(PhaseMeasurementWithDuplicationsEnum.First_Phase_Duration));
                     CreateCustomActivatePage.SelectedParameter = dupParam;
                     break;
                 case DuplicationFlagEnum.Store_Duplication_Only_2nd_Stop_if_found:
                 case DuplicationFlagEnum.Store_Duplication_Only_2nd:
-                    SelectedParameterViewModel dupParam1 = new SelectedParameterViewModel(new MeasurementParamBaseWithQuantity(Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(eventArgs.SelectedParameter, Data.Configurations.Enums.FENROBEXType.Type3, null, true), QuantityType.None, 0, null, null),
+                    SelectedParameterViewModel dupParam1 = new SelectedParameterViewModel(new MeasurementParamBaseWithQuantity(FENROBEX.Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(eventArgs.SelectedParameter, FENROBEX.Data.Configurations.Enums.FENROBEXType.Type3, null, true), QuantityType.None, 0, null, null),
                         true, null, false, "", EnumHelper.Description(PhaseMeasurementWithDuplicationsEnum.Second_Phase_Duration));
                     CreateCustomActivatePage.SelectedParameter = dupParam1;
                     break;
                 case DuplicationFlagEnum.Store_Duplication_Only_3rd_Stop_if_found:
                 case DuplicationFlagEnum.Store_Duplication_Only_3rd:
-                    SelectedParameterViewModel dupParam2 = new SelectedParameterViewModel(new MeasurementParamBaseWithQuantity(Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(eventArgs.SelectedParameter, Data.Configurations.Enums.FENROBEXType.Type3, null, true), QuantityType.None, 0, null, null),
+                    SelectedParameterViewModel dupParam2 = new SelectedParameterViewModel(new MeasurementParamBaseWithQuantity(FENROBEX.Data.Measurements.MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(eventArgs.SelectedParameter, FENROBEX.Data.Configurations.Enums.FENROBEXType.Type3, null, true), QuantityType.None, 0, null, null),
                         true, null, false, "", EnumHelper.Description(PhaseMeasurementWithDuplicationsEnum.Third_Phase_Duration));
                     CreateCustomActivatePage.SelectedParameter = dupParam2;
                     break;
@@ -253,7 +252,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                 CreateCustomActivatePage.DeviationMode = eventArgs.DeviationMode;
             }
             CreateCustomActivatePage.ReferenceType = eventArgs.ReferenceType;
-            if (CreateCustomActivatePage.ReferenceType == Data.Events.Enums.ReferenceValueTypeEnum.Average)
+            if (CreateCustomActivatePage.ReferenceType == FENROBEX.Data.Events.Enums.ReferenceValueTypeEnum.Average)
             {
                 CreateCustomActivatePage.NumberSamplesAverage = eventArgs.AvgSamples.ToString();
             }
@@ -387,9 +386,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                     isAdd = false;
                 }
                 PQZStatus msg = await _communicationService.CreateOrUpdateEvent(_serverKey, _eventConfigurations, isAdd, _isAggregated);
-                if (msg == PQZStatus.Success)
+                if (msg == PQZStatus.OK)
                 {
-                    this.VisualState = WizardVisualState.Done;
+                    this.VisualState = WizardVisualState.DONE;
                     this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_OperationSucceeded", "Operation succeeded.");
                     _state = NewEventWizardState.EventAdded;
                     _wizardStateFlow.Push(NewEventWizardState.EventAdded);
@@ -427,12 +426,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                         if (_eventArgs.EventType == EventClassEventConfigEnum.customEvent)
                         {
                             eventConf = CreateConfigurationsCustomEvent();
-                            eventConf.AddParamWithValue<uint>(Data.Configurations.Enums.StandardConfigurationEnum.EventConfigurationID, _eventArgs.EventConfigurationID);
+                            eventConf.AddParamWithValue<uint>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_EV_CONFIGURATION_ID, _eventArgs.EventConfigurationID);
                         }
                         else if (_eventArgs.EventType == EventClassEventConfigEnum.eventAggregation)
                         {
                             eventConf = CreateConfigurationsAggregatedEvent();
-                            eventConf.AddParamWithValue<uint>(Data.Configurations.Enums.StandardConfigurationEnum.EventConfigurationID, _eventArgs.EventConfigurationID);
+                            eventConf.AddParamWithValue<uint>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_EV_CONFIGURATION_ID, _eventArgs.EventConfigurationID);
                         }
                         else
                         {
@@ -442,7 +441,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                                 return null;
                             }
                             eventConf = page.GetConfigurationsContainer(_isEditMode);
-                            eventConf.AddParamWithValue<uint>(Data.Configurations.Enums.StandardConfigurationEnum.EventConfigurationID, _eventArgs.EventConfigurationID);
+                            eventConf.AddParamWithValue<uint>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_EV_CONFIGURATION_ID, _eventArgs.EventConfigurationID);
                         }
                         return eventConf;
                     }
@@ -453,11 +452,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                 }
                 else
                 {
-                    if (fPage.GetValue().Equals(EventClassEventConfigEnum.customEvent) || fPage.GetValue().Equals(EventClassEventConfigEnum.customEventRMS))
+                    if (fPage.GetValue().Value.Equals(EventClassEventConfigEnum.customEvent) || fPage.GetValue().Value.Equals(EventClassEventConfigEnum.customEventRMS))
                     {
                         eventConf = CreateConfigurationsCustomEvent();
                     }
-                    else if (fPage.GetValue().Equals(EventClassEventConfigEnum.eventAggregation))
+                    else if (fPage.GetValue().Value.Equals(EventClassEventConfigEnum.eventAggregation))
                     {
                         eventConf = CreateConfigurationsAggregatedEvent();
                     }
@@ -512,7 +511,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                 // SelectedParameter must be set on the activation page before saving, or this
                 // dereference throws. GetConfigurations catches that exception and reports it as
                 // an error.
-                eventConf.AddParamWithValue<bool>(Data.Configurations.Enums.StandardConfigurationEnum.AddMinDurationAndMaxDurationToCommonAggEvent, actPage.SelectedParameter.IsAggregatedEvent);
+                eventConf.AddParamWithValue<bool>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.AddMinDurationAndMaxDurationToCommonAggEvent, actPage.SelectedParameter.IsAggregatedEvent);
                 eventConf.AddRange(actPage.GetConfigurationsContainer(EventConfigurationStageEnum.Activation));
                 eventConf.AddRange(actPage.GetConfigurationsContainer(EventConfigurationStageEnum.Predetection));
             }
@@ -531,7 +530,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                 {
                     if(page4.MinimumNumberOfCycles != null)
                     {
-                        eventConf.AddParamWithValue<uint>(Data.Configurations.Enums.StandardConfigurationEnum.OscCancelConditionMinDuration, page4.MinimumNumberOfCycles.Value);
+                        eventConf.AddParamWithValue<uint>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.OscCancelConditionMinDuration, page4.MinimumNumberOfCycles.Value);
                     }
                 }
             }
@@ -539,11 +538,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
             // seek duration that the user cannot edit.
             if (_ec == EventClass.Oscillatory)
             {
-                eventConf.AddParamWithValue<byte>(Data.Configurations.Enums.StandardConfigurationEnum.EventCalculationMethod, (byte)EventCalculationMethodEnum.DC_component);
-                eventConf.AddParamWithValue<byte>(Data.Configurations.Enums.StandardConfigurationEnum.EventAlgorithmID, (byte)EventAlgorithmEnum.DC_Component);
-                eventConf.AddParamWithValue<float>(Data.Configurations.Enums.StandardConfigurationEnum.OscHysteresis, 100.0f);
-                eventConf.AddParamWithValue<float>(Data.Configurations.Enums.StandardConfigurationEnum.SeekDuration, 100.0f);
-                eventConf.AddParamWithValue<float>(Data.Configurations.Enums.StandardConfigurationEnum.OscCancelConditionHysteresis, 100.0f);
+                eventConf.AddParamWithValue<byte>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.EventCalculationMethod, (byte)EventCalculationMethodEnum.DC_component);
+                eventConf.AddParamWithValue<byte>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.EventAlgorithmID, (byte)EventAlgorithmEnum.DC_Component);
+                eventConf.AddParamWithValue<float>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.OscHysteresis, 100.0f);
+                eventConf.AddParamWithValue<float>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.SeekDuration, 100.0f);
+                eventConf.AddParamWithValue<float>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.OscCancelConditionHysteresis, 100.0f);
             }
             return eventConf;
         }
@@ -552,20 +551,20 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
             SelectEventTypePageViewModel fPage = this.CurrentPage as SelectEventTypePageViewModel;
             if (fPage != null)
             {
-                if (fPage.GetValue().Equals(EventClassEventConfigEnum.customEvent) || fPage.GetValue().Equals(EventClassEventConfigEnum.customEventRMS))
+                if (fPage.GetValue().Value.Equals(EventClassEventConfigEnum.customEvent) || fPage.GetValue().Value.Equals(EventClassEventConfigEnum.customEventRMS))
                 {
                     // In create mode _eventConfigurations is null, so the class comes from the
                     // selection: RMS custom events become Oscillatory and all others become
                     // UserCustomEvent.
                     EventClass eClass = EventClass.UserCustomEvent;
                     UInt16 evenClass;
-                    if (_eventConfigurations != null && _eventConfigurations.TryGetConfigurationValue(Data.Configurations.Enums.StandardConfigurationEnum.EventClass, out evenClass))
+                    if (_eventConfigurations != null && _eventConfigurations.TryGetConfigurationValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.EventClass, out evenClass))
                     {
                         eClass = (EventClass)evenClass;
                     }
                     else
                     {
-                        if (fPage.GetValue().Equals(EventClassEventConfigEnum.customEventRMS))
+                        if (fPage.GetValue().Value.Equals(EventClassEventConfigEnum.customEventRMS))
                         {
                             eClass = EventClass.Oscillatory;
                             _ec = EventClass.Oscillatory;
@@ -590,7 +589,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                     SetNewCustomCancelPage(eClass, CreateCustomCancelPage);
                     this.Pages.Add(CreateCustomCancelPage);
                 }
-                else if (fPage.GetValue().Equals(EventClassEventConfigEnum.eventAggregation))
+                else if (fPage.GetValue().Value.Equals(EventClassEventConfigEnum.eventAggregation))
                 {
                     _state = NewEventWizardState.EventAggregationConfiguration;
                     _wizardStateFlow.Push(NewEventWizardState.EventAggregationConfiguration);
@@ -604,7 +603,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                 }
                 else
                 {
-                    CreateStandardEventPageViewModel CreateStandardEventPage = new CreateStandardEventPageViewModel(fPage.GetValue());
+                    CreateStandardEventPageViewModel CreateStandardEventPage = new CreateStandardEventPageViewModel(fPage.GetValue().Value);
                     CreateStandardEventPage.PageType = PageStepType.Single;
                     _state = NewEventWizardState.EventConfiguration;
                     _wizardStateFlow.Push(NewEventWizardState.EventConfiguration);
@@ -944,7 +943,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                     }
                     else
                     {
-                        if (fPage.GetValue() != EventClassEventConfigEnum.customEvent && fPage.GetValue() != EventClassEventConfigEnum.customEventRMS && fPage.GetValue() != EventClassEventConfigEnum.eventAggregation)
+                        if (fPage.GetValue().Value != EventClassEventConfigEnum.customEvent && fPage.GetValue().Value != EventClassEventConfigEnum.customEventRMS && fPage.GetValue().Value != EventClassEventConfigEnum.eventAggregation)
                         {
                             _state = NewEventWizardState.EventConfiguration;
                         }

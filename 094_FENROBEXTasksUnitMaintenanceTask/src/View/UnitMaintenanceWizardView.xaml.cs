@@ -1,0 +1,16 @@
+using FENROBEX.AddOn.TaskUI.AddOnView;
+
+namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.View
+{
+    /// <summary>
+    /// The unit maintenance wizard's view (missing from the sources; written in the plainest form of its
+    /// siblings, e.g. ExportExcelWizardView): the host binds the wizard view model as DataContext.
+    /// </summary>
+    public partial class UnitMaintenanceWizardView : UIElementView
+    {
+        public UnitMaintenanceWizardView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+-- Configuration history: each write invalidates the newer rows of the same name and type and adds a
+-- valid row; the newest valid row is the value (FENROBEXPostgreSQLServerDAL, PostgreSQLDataAgent's STD_DB_VERSION);
+-- GetAllConfiguration takes the last row written per name and type by InsertIndex.
+CREATE TABLE Conf_Configurations (
+    InsertIndex BIGSERIAL PRIMARY KEY,
+    ConfName TEXT NOT NULL,
+    ConfType TEXT NOT NULL,
+    ConfValue TEXT,
+    TimeStamp BIGINT NOT NULL,
+    IsValid BOOLEAN NOT NULL DEFAULT TRUE
+);
+CREATE INDEX IX_Conf_Configurations_Name ON Conf_Configurations (ConfName, ConfType, TimeStamp);
+GO

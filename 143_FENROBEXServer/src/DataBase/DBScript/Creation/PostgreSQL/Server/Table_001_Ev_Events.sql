@@ -1,0 +1,13 @@
+-- Every event's base row; its ID (from the sequence) is shared by the row of its kind in Ev_SystemEvents or
+-- Ev_PQEvents, which InsertEvent adds through lastval().
+CREATE TABLE Ev_Events (
+    ID BIGSERIAL PRIMARY KEY,
+    DeviceID BIGINT NOT NULL,
+    Class INTEGER NOT NULL,
+    EventStatus SMALLINT NOT NULL DEFAULT 0,
+    GeneratedBy TEXT,
+    Note TEXT,
+    Attachments TEXT,
+    IsMasked BOOLEAN NOT NULL DEFAULT FALSE
+);
+GO

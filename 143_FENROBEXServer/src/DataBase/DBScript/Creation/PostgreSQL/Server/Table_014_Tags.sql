@@ -1,0 +1,7 @@
+-- Tag configurations (AddTagConfiguration writes name and type in this order; ON CONFLICT DO NOTHING keeps one each).
+CREATE TABLE Tags (
+    ConfigurationName TEXT NOT NULL,
+    ConfigurationType TEXT NOT NULL,
+    PRIMARY KEY (ConfigurationName, ConfigurationType)
+);
+GO

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using FENROBEX.Data.Events;
+using FENROBEX.Data.Events.Enums;
+using FENROBEX.Data.Events.Filters;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Server.DataBase.DBFramework.DataAgents;
+using FENROBEX.Server.DataBase.DBFramework.Queries;
+using FENROBEX.Server.DataBase.ServerDAL;
+using FENROBEX.Server.Managers.DataBase;
+using FENROBEX.Server.Managers.DataBase.Utilities;
+using TelroLor;
+using Xunit;
+
+namespace FENROBEX.Server.Tests
+{
+    /// <summary>
+    /// The server's PostgreSQL database: created from the embedded creation scripts on the local cluster (role and
+    /// password fenrobex, which .ci/run creates), then written and read by FENROBEXPostgreSQLServerDAL.
+    /// </summary>
+    public class PostgreSQLServerDALTests
+    {
+        [Fact]
+        public void TheServerDatabaseIsCreatedAndKeepsASystemEvent()
+        {
+            string name = "server_" + Guid.NewGuid().ToString("N");
+            string connection = FENROBEXDataBaseManager.BuildConnectionString(name, "127.0.0.1", DataBaseType.PostgreSQL, "fenrobex", "fenrobex");
+            new PostgreSQLDatabaseUtilities().CreateServerDB(connection, new Version(5, 0, 0, 0));
+            try
+            {
+                Guid serverGuid = Guid.NewGuid();
+                FENROBEXPostgreSQLServerDAL dal = new FENROBEXPostgreSQLServerDAL(connection, serverGuid);
+                PQZDateTime start = new PQZDateTime(2024, 3, 1, 12, 0, 0);
+                long id = dal.InsertEvent(new SystemEvent(serverGuid, EventClass.LOCAL_COMPLIANCE_PARSING_PROBLEM_27105, start,
+                    new List<string> { "EN50160.xml", "bad element" }, 120, "", "PQServer", "checked", ""), true);
+                uint count;
+                List<SystemEvent> read = dal.GetSystemEvents(start.TicksTelroLor - 1, start.TicksTelroLor + 1, new FiltersGroupContainer(), 10, LimitTypeEnum.After, out count);
+
+                SystemEvent stored = Assert.Single(read);
+                Assert.Equal(id, stored.SystemIndex);
+                Assert.Equal(EventClass.LOCAL_COMPLIANCE_PARSING_PROBLEM_27105, stored.Class);
+                Assert.Equal(start, stored.StartTime);
+                Assert.Equal(120, stored.Severity);
+                Assert.Equal("checked", stored.Note);
+                Assert.Empty(dal.GetSystemEvents(start.TicksTelroLor + 1, start.TicksTelroLor + 2, new FiltersGroupContainer(), 10, LimitTypeEnum.After, out count));
+            }
+            finally
+            {
+                // GetSystemEvents leaves its connection open (its agent is never closed): the drop forces it.
+                using (DataAgent master = new PostgreSQLDataAgent(connection).GetMasterDataAgent())
+                    master.ExecuteNonQueryWithoutTransaction(new ScriptQuery("DROP DATABASE " + name + " WITH (FORCE)"));
+            }
+        }
+    }
+}

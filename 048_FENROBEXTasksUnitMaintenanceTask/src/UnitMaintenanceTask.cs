@@ -2828,7 +2828,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 else
                 {
                     int reqIndex = request.IndexOf("<Req>");
-                    indexOfInsert = reqIndex + 6;
+                    indexOfInsert = reqIndex + 5;
                 }
             }
 

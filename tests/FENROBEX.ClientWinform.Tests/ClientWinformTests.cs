@@ -1,56 +1,88 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Configuration;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 
 using FENROBEX.Client.Winform;
 using FENROBEX.Client.Winform.UIElements.Main;
+using FENROBEX.Client.Winform.UIElements.Preferences;
+using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;
+
+using DevExpress.XtraEditors;
 
 using Xunit;
 
 namespace FENROBEX.ClientWinform.Tests
 {
-    // The Windows Forms client (119) under Xvfb: its language files and its main window.
+    // The Windows Forms client (119) under Xvfb: its main window, adding a server, the preferences' language.
     public class ClientWinformTests
     {
-        private static string ReadLanguageFile(string lang)
+        private static void LoadLanguage(string lang, LanguagePack.Language language)
         {
-            Assembly client = typeof(frmMain).Assembly;
-            using (Stream stream = client.GetManifestResourceStream("FENROBEX.Client.Winform.Messages." + lang + ".FENROBEXClient.xml"))
+            using (Stream stream = typeof(frmMain).Assembly.GetManifestResourceStream("FENROBEX.Client.Winform.Messages." + lang + ".FENROBEXClient.xml"))
             using (StreamReader reader = new StreamReader(stream))
-                return reader.ReadToEnd();
+                LanguagePack.Instance.InitializeLanguage(reader.ReadToEnd(), language);
         }
 
-        [Fact]
-        public void LanguageFilesTranslateTheConnectDialogAndTheSelectedLanguageWins()
+        // Answers as 128's manager does the two calls adding a server makes (Ping, GetServerDescriptor), over
+        // the SOAP of 144's FENROBEXManagerProxy (BasicHttp), and any other call with a SOAP fault, as a WCF host
+        // does an operation it can't serve (128's own host can't open under Mono).
+        private static HttpListener StartManager(string prefix)
         {
-            // As Program.Main loads them: English as the default, then the other languages.
-            LanguagePack.Instance.InitializeLanguage(ReadLanguageFile("en"), LanguagePack.Language.English);
-            LanguagePack.Instance.SetDefaultLanguage(LanguagePack.Language.English);
-            using (frmConnectToServer form = new frmConnectToServer())
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            new Thread(() =>
             {
-                form.LoadLanguage();
-                Assert.Equal("Connect To Server", form.Text);
-            }
-
-            // The French file (English until translated) loads; a French text then replaces the English one.
-            LanguagePack.Instance.InitializeLanguage(ReadLanguageFile("fr"), LanguagePack.Language.French);
-            LanguagePack.Instance.InitializeLanguage("<Messages><Message Id=\"Server_ConnectToServer_Title\">Connexion au serveur</Message></Messages>", LanguagePack.Language.French);
-            LanguagePack.Instance.SetDefaultLanguage(LanguagePack.Language.French);
-            try
-            {
-                using (frmConnectToServer form = new frmConnectToServer())
+                for (HttpListenerContext c; (c = Next(listener)) != null; c.Response.Close())
                 {
-                    form.LoadLanguage();
-                    Assert.Equal("Connexion au serveur", form.Text);
-                    // Texts French lacks come from English.
-                    Assert.Equal("Connect", LanguagePack.Instance.Translate("Server_ConnectToServer_Cmd_Connect"));
+                    string action = (c.Request.Headers["SOAPAction"] ?? string.Empty).Trim('"'), body;
+                    if (action == "FENROBEXManager/IPQSManager/Ping")
+                        body = "<PingResponse xmlns='FENROBEXManager'><PingResult>Pong</PingResult></PingResponse>";
+                    else if (action == "FENROBEXManager/IPQSManager/GetServerDescriptor")
+                        body = "<GetServerDescriptorResponse xmlns='FENROBEXManager'><GetServerDescriptorResult xmlns:a='http://schemas.datacontract.org/2004/07/FENROBEX.Server.Common.SolsaVel'>"
+                            + "<a:PhysicalName>TESTSERVER</a:PhysicalName></GetServerDescriptorResult></GetServerDescriptorResponse>";
+                    else
+                    {
+                        c.Response.StatusCode = 500;
+                        body = "<s:Fault><faultcode>s:Client</faultcode><faultstring>not served here</faultstring></s:Fault>";
+                    }
+                    byte[] bytes = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body>" + body + "</s:Body></s:Envelope>");
+                    c.Response.ContentType = "text/xml; charset=utf-8";
+                    c.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 }
-            }
-            finally
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        private static HttpListenerContext Next(HttpListener listener)
+        {
+            try { return listener.GetContext(); } catch (HttpListenerException) { return null; } catch (ObjectDisposedException) { return null; }
+        }
+
+        // A message box where the job should go on would block the run: it is closed (Cancel) and counted.
+        private static System.Windows.Forms.Timer CloseMessageBoxes(System.Collections.Generic.List<string> shown)
+        {
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
+            closer.Tick += (s, e) =>
             {
-                LanguagePack.Instance.SetDefaultLanguage(LanguagePack.Language.English);
-            }
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                if (box != null) { shown.Add(string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text))); box.Close(); }
+            };
+            closer.Start();
+            return closer;
+        }
+
+        private static void Pump(Func<bool> done)
+        {
+            for (int i = 0; i < 750 && !done(); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
         }
 
         [Fact]
@@ -63,6 +95,105 @@ namespace FENROBEX.ClientWinform.Tests
                 Assert.NotNull(form.Icon);
                 Assert.True(form.Ribbon.Pages.Count >= 2);
                 form.Close();
+            }
+        }
+
+        [Fact]
+        public void ConnectingToAServerStoresItInTheRepositoryAndTheServersFile()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string url = "http://127.0.0.1:" + port + "/FENROBEX";
+            LoadLanguage("en", LanguagePack.Language.English);
+            LanguagePack.Instance.SetDefaultLanguage(LanguagePack.Language.English);
+
+            HttpListener manager = StartManager("http://127.0.0.1:" + port + "/");
+            var messages = new System.Collections.Generic.List<string>();
+            System.Windows.Forms.Timer closer = CloseMessageBoxes(messages);
+            try
+            {
+                using (frmConnectToServer form = new frmConnectToServer())
+                {
+                    form.Show();
+                    ((ucAddServerWithURL)form.Controls.Find("ucAddServerWithURL1", true)[0]).ServerURL = url;
+                    ((Button)form.Controls.Find("cmdConnect", true)[0]).PerformClick();
+                    Pump(() => !form.Visible);
+                    Assert.Empty(messages);
+
+                    // The server's own name (from the manager's descriptor) keys it; the dialog closes.
+                    Assert.Equal(new Uri(url), FENROBEXRepository.Instance.GetServerConfiguration("TESTSERVER").ServerURL);
+                    Assert.False(FENROBEXRepository.Instance.IsRepositoryEmpty);
+                    Assert.Contains(url, File.ReadAllText(FENROBEXRepository.Instance.ConfigurationFile));
+                    Assert.False(form.Visible);
+                }
+            }
+            finally
+            {
+                FENROBEXRepository.Instance.StopSyncRepositories(TimeSpan.FromSeconds(10));
+                FENROBEXRepository.Instance.RemoveServerFromConfigurationAndRepository("TESTSERVER");
+                FENROBEXRepository.Instance.DeleteServersConfigurationFile();
+                closer.Stop();
+                manager.Close();
+            }
+        }
+
+        [Fact]
+        public void PreferencesChangingTheLanguageTranslateTheMainWindow()
+        {
+            // As Program.Main loads them; the French file (English until translated) gets one French text.
+            LoadLanguage("en", LanguagePack.Language.English);
+            LanguagePack.Instance.SetDefaultLanguage(LanguagePack.Language.English);
+            LoadLanguage("fr", LanguagePack.Language.French);
+            LanguagePack.Instance.InitializeLanguage("<Messages><Message Id=\"MAIN_FormName\">Gestion PQSCADA</Message></Messages>", LanguagePack.Language.French);
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(frmMain).Assembly.GetType("FENROBEX.Client.Winform.Properties.Settings").GetProperty("Default").GetValue(null);
+            object savedLanguage = settings["Language"];
+            using (frmMain main = new frmMain())
+            {
+                main.Show();
+                Application.DoEvents();
+                Assert.DoesNotContain("Gestion PQSCADA", main.Text);
+                string preferencesTitle = null;
+                var messages = new System.Collections.Generic.List<string>();
+                System.Windows.Forms.Timer closer = CloseMessageBoxes(messages);
+
+                // The ribbon's Preferences button opens the dialog modally: a timer picks French and applies it.
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    frmPreferences dialog = Application.OpenForms.OfType<frmPreferences>().FirstOrDefault();
+                    if (dialog == null) return;
+                    timer.Stop();
+                    ucRegionalSettings regional = dialog.Controls.Find("ucRegionalSettings", true).OfType<ucRegionalSettings>().First();
+                    PropertyInfo loading = typeof(ucBase).GetProperty("IsLoadingData", BindingFlags.NonPublic | BindingFlags.Instance);
+                    Pump(() => regional.IsHandleCreated && !(bool)loading.GetValue(regional));
+                    ((LookUpEdit)regional.Controls.Find("cmbLanguage", true)[0]).EditValue = (int)LanguagePack.Language.French;
+                    ((Button)dialog.Controls.Find("cmdApply", true)[0]).PerformClick();
+                    Pump(() => main.Text.StartsWith("Gestion PQSCADA"));
+                    preferencesTitle = dialog.Text;
+                    dialog.Close();
+                };
+                timer.Start();
+                try
+                {
+                    typeof(frmMain).GetMethod("barButtonItemPreferences_ItemClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { null, null });
+                    timer.Stop();
+
+                    Assert.Empty(messages);
+                    Assert.StartsWith("Gestion PQSCADA", main.Text);
+                    Assert.Equal("French", settings["Language"]);
+                    // Texts the French file lacks come from English.
+                    Assert.Equal("Preferences", preferencesTitle);
+                }
+                finally
+                {
+                    LanguagePack.Instance.SetDefaultLanguage(LanguagePack.Language.English);
+                    settings["Language"] = savedLanguage;
+                    settings.Save();
+                    closer.Stop();
+                    main.Close();
+                }
             }
         }
     }

@@ -20,6 +20,7 @@ using FENROBEX.Data.FileProcess;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
+using FENROBEX.Data.Protocols.PQDIF;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.Data.Tasks;
@@ -67,6 +68,7 @@ namespace FENROBEX.Export.Tests
         [InlineData("ExportCSV", "FENROBEX.Tasks.ExportCSVMessages", "ExportCSV", "ExportCSVTask_CannotCreateSheetWithoutParameters")]
         [InlineData("ExportExcel", "FENROBEX.Tasks.ExportExcelMessages", "ExportExcel", "ExportExcelTask_ExcelTaskState_CreatingExcelFiles")]
         [InlineData("ExportPQZ", "FENROBEX.Tasks.ExportPQZMessages", "ExportPQZ", "ExportPQZ_ExportDataOptions_SaveFilePerDay")]
+        [InlineData("ExportPQDIF", "FENROBEX.Tasks.ExportPQDIFTask", "ExportPQDIF", "FENROBEX.Tasks.ExportPQDIFTask_ExportPQDIFTask_TaskExecutionSummary")]
         [InlineData("ExportComtrade", "FENROBEX.Tasks.ExportComtradeMessages", "ExportComtrade", "FENROBEX.Tasks.ExportComtradeTask_ExportComtradeTask_RecordTriggerNotSupported")]
         [InlineData("ReportGeneric", "FENROBEX.Tasks.ExportGenericMessages", "FENROBEXGenericReport", "FENROBEX.Tasks.ExportGenericTask_ExportGenericTask_NoDataAndConfig")]
         public void TaskMessagesShipInTheAddInFolder(string addOnCode, string assembly, string resource, string key)
@@ -117,6 +119,23 @@ namespace FENROBEX.Export.Tests
             Assert.IsType<BaseConfigurationRecord>(records[0]);
             var values = Assert.IsType<BaseDataRecord>(records[1]).MeasurementContainer.GetAllMeasurementsParameterAndValues().Single();
             Assert.Equal(Rms.ToString(), values.MeasurementParameter.ToString());
+            Assert.Equal(new[] { 230.5f, 231.25f }, values.GetBaseDataValue<float>().Select(v => v.Value));
+        }
+
+        [Fact]
+        public void PqdifTaskWritesTheMeasurementsAsRecords()
+        {
+            // The PQDIF engine names a channel's quantity after its phase: channel 1 measures V1N.
+            var mapping = Mapping();
+            mapping.ChannelToPhaseMapping[1] = new PhaseSortedByTimes();
+            mapping.ChannelToPhaseMapping[1].Add(new PhaseAndTimes(PhaseMeasurementEnum.UV1N, PQZDateTime.MinValue.TicksTelroLor, PQZDateTime.MaxValue.TicksTelroLor));
+            string file = RunTask("ExportPQDIF", PeriodicConfiguration(), request => request is GetBaseConfigurationRecord get ? MappingRecord(get, mapping) : Answer(request)).Single();
+
+            // Read back by the PQDIF engine that the server's PQDIF converter uses.
+            FENROBEXRecordsContainer records;
+            using (var stream = File.OpenRead(file))
+                records = new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreateRecordsFromPQDIFDataFile(stream, out List<string> log);
+            var values = records.GetRecords().OfType<BaseDataRecord>().Single().MeasurementContainer.GetAllMeasurementsParameterAndValues().Single();
             Assert.Equal(new[] { 230.5f, 231.25f }, values.GetBaseDataValue<float>().Select(v => v.Value));
         }
 

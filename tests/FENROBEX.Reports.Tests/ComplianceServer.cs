@@ -15,6 +15,7 @@ using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.PowerQuality;
 using FENROBEX.PowerQuality.AdditionalInfo;
 using FENROBEX.PowerQuality.Enums;
+using FENROBEX.PowerQuality.Priredor.Results;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
 using TelroLor;
@@ -42,6 +43,8 @@ namespace FENROBEX.Reports.Tests
         public float[] Measurements;
         public string ComplianceName = "NRS 048";
         public float LowLimit = 207f, HighLimit = 253f;
+        /// <summary>A compliance over a pre-production and a production period (Priredor's), here the same week.</summary>
+        public bool TwoPeriods;
 
         public FENROBEXRecordBase Answer(FENROBEXRecordBase record)
         {
@@ -118,17 +121,28 @@ namespace FENROBEX.Reports.Tests
             {
                 int valid = Measurements.Count(v => v >= LowLimit && v <= HighLimit);
                 result = valid == Measurements.Length ? ComplianceResultEnum.Pass : ComplianceResultEnum.Fail;
-                var statistic = new ProbSummary(result, 100f, 100f, Measurements.Min(), Measurements.Max(), result, Measurements.Min(), Measurements.Max(),
-                    Measurements.Length, Measurements.Length, Measurements.Length, valid, 100f * valid / Measurements.Length, 230f, Limit(LowLimit), Limit(HighLimit));
+                StatisticSummary statistic = TwoPeriods
+                    ? new PriredorSummary(result, 100f, 100f, Measurements.Min(), Measurements.Max(), result, Measurements.Min(), Measurements.Max(),
+                        Measurements.Length, Measurements.Length, Measurements.Length, 230f, valid, 100f * valid / Measurements.Length, Limit(LowLimit), Limit(HighLimit), 1f, 0f)
+                    : new ProbSummary(result, 100f, 100f, Measurements.Min(), Measurements.Max(), result, Measurements.Min(), Measurements.Max(),
+                        Measurements.Length, Measurements.Length, Measurements.Length, valid, 100f * valid / Measurements.Length, 230f, Limit(LowLimit), Limit(HighLimit));
                 var rule = new ComplianceStatisticRuleSummary(result, 100f, 100f, new FENROBEX.Data.TimeRange(Start, End),
-                    new Dictionary<MeasurementParameterBase, StatisticSummary> { { Voltage, statistic } });
+                    new Dictionary<MeasurementParameterBase, StatisticSummary> { { Voltage, statistic } }) { SectionName = TwoPeriods ? "Voltage" : null };
                 var chart = new StatisticChartSummaryInfo(ChartTypeEnum.RegularChart, false, true, new List<short> { 0 }, new List<MeasurementParameterBase> { Voltage }, null) { ChartTitleCode = "VoltageTrend" };
                 chapters.Add(new ComplianceStatisticParamSummary(
                     new Dictionary<SyncInterval, Tuple<long, long>> { { Voltage.SyncInterval, Tuple.Create(Start.TicksTelroLor, End.TicksTelroLor) } },
                     result, 100f, "VoltageVariation", "Voltage variation", true, PQZTimeSpan.FromDays(7),
-                    new List<UIElementSummaryInfo> { chart }, new List<ComplianceStatisticRuleSummary> { rule }, true, ShowingResultSummaryConditionEnum.ShowAlways));
+                    new List<UIElementSummaryInfo> { chart }, new List<ComplianceStatisticRuleSummary> { rule }, true, ShowingResultSummaryConditionEnum.ShowAlways)
+                    { SecondTimeRangeMap = TwoPeriods ? Tuple.Create(Start.TicksTelroLor, End.TicksTelroLor) : null });
             }
-            return new ComplianceSummary(ComplianceName, result, Measurements.Length > 0 ? 100f : 0f, string.Empty, PQZTimeSpan.FromDays(7), new Version(1, 0),
+            float availability = Measurements.Length > 0 ? 100f : 0f;
+            if (TwoPeriods)
+            {
+                return new ComplianceSummaryPriredor(ComplianceName, result, availability, string.Empty, PQZTimeSpan.FromDays(7), new Version(1, 0),
+                    Start, End, 230f, 1, 1, 0, TopologyEnum.SinglePhase, Start, End, 230f, 1, 1, 0, TopologyEnum.SinglePhase, PQZTimeSpan.FromDays(7), false,
+                    new Dictionary<TimeRangeInTicks, ComplianceResultEnum>(), chapters, new ConfigurationParameterAndValueContainer());
+            }
+            return new ComplianceSummary(ComplianceName, result, availability, string.Empty, PQZTimeSpan.FromDays(7), new Version(1, 0),
                 Start, End, 230f, 1, 1, 0, TopologyEnum.SinglePhase, PQZTimeSpan.FromDays(7), false,
                 new Dictionary<TimeRangeInTicks, ComplianceResultEnum>(), chapters, new ConfigurationParameterAndValueContainer());
         }

@@ -66,6 +66,31 @@ namespace FENROBEX.Reports.Tests
             Assert.Empty(host.Requests.OfType<GetBaseDataRecord>());
         }
 
+        [Fact]
+        public void PriredorReportComparesThePreProductionAndProductionPeriods()
+        {
+            var server = new ComplianceServer { Measurements = new[] { 230f, 231f, 229f, 232f, 260f }, ComplianceName = "Priredor", TwoPeriods = true };
+            var host = new ReportTaskHost { Answer = server.Answer };
+            var configuration = Configuration(server, "Priredor");
+            // The pre-production and the production periods: the same week of the component's feeder 1.
+            foreach (var time in new[] { CustomConfigurationEnum.COMPLIANCE_EVENT_START_TIME, CustomConfigurationEnum.COMPLIANCE_EVALUATION_START_TIME })
+                configuration.AddParamWithValue(new CustomConfiguration(time, FENROBEXType.PQZTIME), ComplianceServer.Start);
+            foreach (var time in new[] { CustomConfigurationEnum.COMPLIANCE_EVENT_END_TIME, CustomConfigurationEnum.COMPLIANCE_EVALUATION_END_TIME })
+                configuration.AddParamWithValue(new CustomConfiguration(time, FENROBEXType.PQZTIME), ComplianceServer.End);
+            foreach (var component in new[] { CustomConfigurationEnum.PRIREDOR_COMPLIANCE_PREPROD_COMPONENT_ID, CustomConfigurationEnum.PRIREDOR_COMPLIANCE_PROD_COMPONENT_ID })
+                configuration.AddParamWithValue(new CustomConfiguration(component, FENROBEXType.STRING), server.Component + "#1");
+
+            string report = host.Run(host.Activate("ReportPriredor"), configuration).Single();
+
+            Assert.Equal(TaskStateCode.FinishedSuccessfully, host.FinalState.StateCode);
+            // The chapter's result, and the highest value of the production period against its limit.
+            List<string> texts = ReportTaskHost.PdfTexts(report);
+            Assert.Equal(new[] { "Voltage variation", "Fail" }, texts.SkipWhile(t => t != "Result").Skip(1).Take(2));
+            Assert.Equal(new[] { "Prod", "P100", "260", "GPS Limits", "253" }, texts.SkipWhile(t => t != "Prod").Take(5));
+            // The voltage of both periods, asked for the report's charts.
+            Assert.Equal(2, host.Requests.OfType<GetBaseDataRecord>().Count());
+        }
+
         private static ConfigurationParameterAndValueContainer Configuration(ComplianceServer server, string reportFormat)
         {
             var configuration = new ConfigurationParameterAndValueContainer();

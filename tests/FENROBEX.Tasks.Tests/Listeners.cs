@@ -5,6 +5,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using FENROBEX.Data.Common.Mapping;
+using FENROBEX.Data.RecordsContainer;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.PQZxml;
 
 namespace FENROBEX.Tasks.Tests
 {
@@ -59,6 +63,76 @@ namespace FENROBEX.Tasks.Tests
         public void Dispose()
         {
             _listener.Stop();
+        }
+    }
+
+    /// <summary>
+    /// A unit on 127.0.0.1 taking the rpqz XML requests (POST /rpqz/xml), read with the PQZ protocol map the build
+    /// puts in the development data folder: each record of a request is answered as the unit answers it and kept with
+    /// its session ID.
+    /// </summary>
+    internal sealed class RpqzUnit : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        public readonly List<Tuple<Guid, FENROBEXRecordBase>> Requests = new List<Tuple<Guid, FENROBEXRecordBase>>();
+
+        public RpqzUnit(Func<FENROBEXRecordBase, FENROBEXRecordBase> answer)
+        {
+            ProtocolMapping map;
+            using (var file = File.OpenRead(Path.Combine(TaskHost.AddOnsFolder, "..", "Configurations", "ProtocolMapping", "PQZProtocolMapping.xml")))
+            {
+                map = PQZxmlReader.BuildProtocolMapping(file);
+            }
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            _listener.Prefixes.Add("http://" + Address + "/rpqz/");
+            _listener.Start();
+            Task.Run(() =>
+            {
+                while (_listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = _listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    try
+                    {
+                        string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                        var request = (FENROBEXRequest)PQZxmlReader.ReadMessage(body, map);
+                        var response = new FENROBEXResponse(request.ID);
+                        foreach (FENROBEXRecordBase record in request.GetRecords())
+                        {
+                            lock (Requests)
+                            {
+                                Requests.Add(Tuple.Create(request.SessionID, record));
+                            }
+                            response.AddRecord(answer(record));
+                        }
+                        byte[] reply = Encoding.UTF8.GetBytes(PQZxmlWriter.WriteMessage(response, true));
+                        context.Response.ContentLength64 = reply.Length;
+                        context.Response.OutputStream.Write(reply, 0, reply.Length);
+                    }
+                    catch (Exception)
+                    {
+                        context.Response.StatusCode = 400;
+                    }
+                    context.Response.Close();
+                }
+            });
+        }
+
+        public string Address { get; }
+
+        public void Dispose()
+        {
+            _listener.Close();
         }
     }
 }

@@ -208,7 +208,8 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateCommon.Utils
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
-                        if (reader.Name == BasedOnTemplateXMLTags.ParametersTemplates.ToString())
+                        // An empty list is written as <ParametersTemplates />, which has no end tag to stop at.
+                        if (reader.Name == BasedOnTemplateXMLTags.ParametersTemplates.ToString() && !reader.IsEmptyElement)
                         {
                             // A later ParametersTemplates element replaces the earlier list rather
                             // than adding to it.

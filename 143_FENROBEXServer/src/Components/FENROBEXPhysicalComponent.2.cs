@@ -214,7 +214,7 @@ namespace FENROBEX.Server.Components
                     {
                         foreach (ConfigurationParameterAndValue confParValue in deviceDBConfParameters)
                         {
-                            if (confParValue.Status == PQZStatus.Valid)
+                            if (confParValue.Status == PQZStatus.OK)
                             {
                                 resConfParameters.Add(confParValue);
                             }
@@ -437,7 +437,7 @@ namespace FENROBEX.Server.Components
                     {
                         foreach (ConfigurationParameterAndValue confParValue in deviceDBConfParameters)
                         {
-                            if (confParValue.Status == PQZStatus.Valid)
+                            if (confParValue.Status == PQZStatus.OK)
                             {
                                 resConfParameters.Add(confParValue);
                             }
@@ -660,7 +660,7 @@ namespace FENROBEX.Server.Components
                 {
                     if (FetchingDataStatus == FetchingDataStatusEnum.Disable)
                     {
-                        if (FENROBEXFileFetcherManager.Instance.ValidateConnection(this, FetchMethodEnum.Scanner) == PQZStatus.Valid)
+                        if (FENROBEXFileFetcherManager.Instance.ValidateConnection(this, FetchMethodEnum.Scanner) == PQZStatus.OK)
                         {
                             FetchingDataStatus = FetchingDataStatusEnum.Pending;
                         }
@@ -671,7 +671,7 @@ namespace FENROBEX.Server.Components
                 {
                     if (FileFetcherStatus == FileFetcherStatusEnum.Disable)
                     {
-                        if (FENROBEXFileFetcherManager.Instance.ValidateConnection(this, FetchMethodEnum.Downloader) == PQZStatus.Valid)
+                        if (FENROBEXFileFetcherManager.Instance.ValidateConnection(this, FetchMethodEnum.Downloader) == PQZStatus.OK)
                         {
                             FileFetcherStatus = FileFetcherStatusEnum.Pending;
                         }

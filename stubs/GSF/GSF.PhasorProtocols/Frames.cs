@@ -2,8 +2,13 @@
 // protocol and their cells as the PDC parts read them (IEEE C37.118 configuration, data, header and command frames).
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using GSF.TimeSeries;
 using GSF.Units.EE;
+
+// The frame classes stay internal (their names would clash with the PDC parts' own); the gateway tests build a
+// device's frames with them.
+[assembly: InternalsVisibleTo("FENROBEX.Gateways.Tests")]
 
 namespace GSF.PhasorProtocols
 {
@@ -232,6 +237,9 @@ namespace GSF.PhasorProtocols
 
         /// <summary>TIME_BASE: the FRACSEC counts per second.</summary>
         public uint TimeBase { get; set; } = 1000000;
+
+        /// <summary>The frame as a device sends it (CFG-2).</summary>
+        public byte[] BinaryImage() => IEEEC37_118.BuildConfigurationFrame(this);
     }
 
     internal class DataFrame : ChannelFrame, IDataFrame
@@ -241,6 +249,9 @@ namespace GSF.PhasorProtocols
         public IList<IDataCell> Cells { get; } = new List<IDataCell>();
 
         public IConfigurationFrame ConfigurationFrame { get; set; }
+
+        /// <summary>The frame as a device sends it.</summary>
+        public byte[] BinaryImage() => IEEEC37_118.BuildDataFrame(this);
     }
 
     internal class HeaderFrame : ChannelFrame, IHeaderFrame

@@ -1,5 +1,5 @@
 // Stand-in for GSF.PhasorProtocols (Grid Solutions Framework; no registry serves it): IEEE C37.118 frames read
-// and written for real. Every frame starts with the sync word (0xAA, then the frame type in bits 6-4 and the version
+// and written for real (a device's CFG-2 and data frames too, through the frames' BinaryImage). Every frame starts with the sync word (0xAA, then the frame type in bits 6-4 and the version
 // in bits 3-0), the frame size, the IDCODE, SOC and FRACSEC, and ends with a CRC-CCITT of all bytes before it.
 using System;
 using System.Collections.Generic;
@@ -258,6 +258,129 @@ namespace GSF.PhasorProtocols
             if (index > offset + length - CRC_LENGTH)
                 throw new InvalidDataException("Data frame shorter than its configuration describes");
             return frame;
+        }
+
+        /// <summary>A CFG-2 frame of the configuration, laid out as ParseConfigurationFrame reads it.</summary>
+        public static byte[] BuildConfigurationFrame(ConfigurationFrame frame)
+        {
+            List<byte> body = new List<byte>();
+            Append(body, frame.TimeBase, 4);
+            Append(body, frame.Cells.Count, 2);
+            foreach (IConfigurationCell cell in frame.Cells)
+            {
+                AppendName(body, cell.StationName);
+                Append(body, cell.IDCode, 2);
+                Append(body, cell.Format, 2);
+                Append(body, cell.PhasorDefinitions.Count, 2);
+                Append(body, cell.AnalogDefinitions.Count, 2);
+                Append(body, cell.DigitalDefinitions.Count, 2);
+                foreach (IPhasorDefinition phasor in cell.PhasorDefinitions)
+                    AppendName(body, phasor.Label);
+                foreach (IAnalogDefinition analog in cell.AnalogDefinitions)
+                    AppendName(body, analog.Label);
+                foreach (IDigitalDefinition digital in cell.DigitalDefinitions)
+                {
+                    AppendName(body, digital.Label);
+                    for (int bit = 1; bit < 16; bit++)
+                        AppendName(body, string.Empty);
+                }
+                foreach (IPhasorDefinition phasor in cell.PhasorDefinitions)
+                    Append(body, (phasor.PhasorType == PhasorType.Current ? 1L << 24 : 0) | (long)Math.Round(phasor.ConversionFactor / 0.00001), 4);
+                foreach (IAnalogDefinition analog in cell.AnalogDefinitions)
+                    Append(body, 1, 4);
+                foreach (IDigitalDefinition digital in cell.DigitalDefinitions)
+                    Append(body, 0, 4);
+                Append(body, cell.NominalFrequency == LineFrequency.Hz50 ? 1 : 0, 2);
+                Append(body, 0, 2);
+            }
+            Append(body, frame.FrameRate, 2);
+            return BuildFrame(TYPE_CFG2, frame, frame.TimeBase, body);
+        }
+
+        /// <summary>A data frame, laid out by its configuration's FORMAT words as ParseDataFrame reads it.</summary>
+        public static byte[] BuildDataFrame(DataFrame frame)
+        {
+            uint timeBase = (frame.ConfigurationFrame as ConfigurationFrame)?.TimeBase ?? 1000000;
+            List<byte> body = new List<byte>();
+            foreach (IDataCell cell in frame.Cells)
+            {
+                ushort format = cell.ConfigurationCell.Format;
+                Append(body, cell.StatusFlags, 2);
+                foreach (IPhasorValue phasor in cell.PhasorValues)
+                {
+                    double first = phasor.Real, second = phasor.Imaginary;
+                    if ((format & 0x01) != 0)
+                    {
+                        first = Math.Sqrt(phasor.Real * phasor.Real + phasor.Imaginary * phasor.Imaginary);
+                        second = Math.Atan2(phasor.Imaginary, phasor.Real);
+                    }
+                    if ((format & 0x02) != 0)
+                    {
+                        AppendSingle(body, first);
+                        AppendSingle(body, second);
+                    }
+                    else
+                    {
+                        Append(body, (long)Math.Round(first / phasor.Definition.ConversionFactor), 2);
+                        Append(body, (long)Math.Round((format & 0x01) != 0 ? second * 10000 : second / phasor.Definition.ConversionFactor), 2);
+                    }
+                }
+                double frequency = cell.FrequencyValue.Measurements[0].Value, rocof = cell.FrequencyValue.Measurements[1].Value;
+                if ((format & 0x08) != 0)
+                {
+                    AppendSingle(body, frequency);
+                    AppendSingle(body, rocof);
+                }
+                else
+                {
+                    double nominal = cell.ConfigurationCell.NominalFrequency == LineFrequency.Hz50 ? 50.0 : 60.0;
+                    Append(body, (long)Math.Round((frequency - nominal) * 1000), 2);
+                    Append(body, (long)Math.Round(rocof * 100), 2);
+                }
+                foreach (IAnalogValue analog in cell.AnalogValues)
+                {
+                    if ((format & 0x04) != 0)
+                        AppendSingle(body, analog.Measurements[0].Value);
+                    else
+                        Append(body, (long)Math.Round(analog.Measurements[0].Value), 2);
+                }
+                foreach (IDigitalValue digital in cell.DigitalValues)
+                    Append(body, (long)digital.Measurements[0].Value, 2);
+            }
+            return BuildFrame(TYPE_DATA, frame, timeBase, body);
+        }
+
+        private static byte[] BuildFrame(int type, ChannelFrame frame, uint timeBase, List<byte> body)
+        {
+            int size = HEADER_LENGTH + body.Count + CRC_LENGTH;
+            long sinceEpoch = frame.Timestamp.Value - Epoch.Ticks;
+            byte[] image = new byte[size];
+            image[0] = SYNC_BYTE;
+            image[1] = (byte)((type << 4) | 0x01);
+            WriteUInt16(image, 2, size);
+            WriteUInt16(image, 4, frame.IDCode);
+            WriteUInt32(image, 6, (uint)(sinceEpoch / TimeSpan.TicksPerSecond));
+            WriteUInt32(image, 10, (uint)(sinceEpoch % TimeSpan.TicksPerSecond * timeBase / TimeSpan.TicksPerSecond) & 0x00FFFFFF);
+            body.CopyTo(image, HEADER_LENGTH);
+            WriteUInt16(image, size - CRC_LENGTH, Crc(image, 0, size - CRC_LENGTH));
+            return image;
+        }
+
+        private static void Append(List<byte> body, long value, int bytes)
+        {
+            for (int i = bytes - 1; i >= 0; i--)
+                body.Add((byte)(value >> (8 * i)));
+        }
+
+        private static void AppendSingle(List<byte> body, double value)
+        {
+            byte[] bytes = BitConverter.GetBytes((float)value);
+            body.AddRange(new[] { bytes[3], bytes[2], bytes[1], bytes[0] });
+        }
+
+        private static void AppendName(List<byte> body, string name)
+        {
+            body.AddRange(Encoding.ASCII.GetBytes((name ?? string.Empty).PadRight(16).Substring(0, 16)));
         }
 
         private static IMeasurement Value(double value, Ticks timestamp)

@@ -287,7 +287,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 return;
             }
 
-            OperationRequestRecord addUserRequest = new OperationRequestRecord(server.ID, OperationType.AddUser, userConfiguration);
+            OperationRequestRecord addUserRequest = new OperationRequestRecord(server.ID, OperationType.ADD_NEW_USER, userConfiguration);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             request.AddRecord(addUserRequest);
             object state = new object[] { callback };
@@ -312,7 +312,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 return;
             }
 
-            OperationRequestRecord addUserRequest = new OperationRequestRecord(server.ID, OperationType.AddGroup, groupConfiguration);
+            OperationRequestRecord addUserRequest = new OperationRequestRecord(server.ID, OperationType.ADD_NEW_GROUP, groupConfiguration);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             request.AddRecord(addUserRequest);
             object state = new object[] { callback };

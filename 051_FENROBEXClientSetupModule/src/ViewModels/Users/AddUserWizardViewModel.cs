@@ -484,7 +484,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_User_With_Same_Name_Alredy_exists", "Operation failed.");
                         break;
 
-                    case PQZStatus.PQZ_OK:
+                    case PQZStatus.OK:
                     {
                         // A missing response or user id leaves UserID unset, and the completion
                         // handler then publishes no update event.
@@ -553,7 +553,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         {
             try
             {
-                if (operationResult.ResponseStatus != PQZStatus.PQZ_OK)
+                if (operationResult.ResponseStatus != PQZStatus.OK)
                 {
                     VisualState = WizardVisualState.Error;
                     NotificationMessage = EnumHelper.Description(operationResult.ResponseStatus);

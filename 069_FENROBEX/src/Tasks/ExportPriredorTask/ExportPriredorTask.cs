@@ -259,6 +259,9 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                         else
                         {
                             HandleMoveFilesToCustomPath(configurationRequest, outputFiles);
+                            // The report's output names the file where the move put it.
+                            foreach (PQReportOutput output in _outputs.Where(o => outputFiles.ContainsKey(o.RelatedComponents.First())))
+                                output.OutputFullName = outputFiles[output.RelatedComponents.First()].Item2.Last();
                         }
                     }
                     catch (Exception)
@@ -1035,7 +1038,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                         switch (chartSummaryInfo.ChartType)
                         {
                             // Regular Line \ Column Chart
-                            case ChartTypeEnum.LineChart:
+                            case ChartTypeEnum.RegularChart:
                                 {
                                     if (complianceStatisticParamSummaryOfMainCompliance.IsCompliancePrmHaveChart())
                                     {
@@ -1249,7 +1252,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 switch (chartSummaryInfo.ChartType)
                 {
                     // Regular Chart 
-                    case ChartTypeEnum.LineChart:
+                    case ChartTypeEnum.RegularChart:
                         {
                             StatisticChartSummaryInfo statisticChartSummaryInfo = chartSummaryInfo as StatisticChartSummaryInfo;
                             // prmChartList is indexed by the position of the chart in

@@ -128,6 +128,7 @@ namespace FENROBEX.Data.Configurations.Enums
         /// translation shows the firmware-upgrade text for both members.
         /// </summary>
         [LocalizedDescription("Common_STD_COMPONENT_UPGRADE_CONNECTION_TYPE", "Configuration update connection type")]
+        [Type("STRING")]
         STD_COMPONENT_CONFIGURATION_UPDATE_CONNECTION_TYPE = 52,
         [LocalizedDescription("Common_STD_COMPONENT_CONFIGURATION_UPDATE_IP", "Configuration update IP")]
         STD_COMPONENT_CONFIGURATION_UPDATE_IP = 53,
@@ -4388,6 +4389,7 @@ namespace FENROBEX.Data.Configurations.Enums
         FIRMWARE_VERSION,
         [Type("STRING")]
         FETCH_TYPE,
+        [Type("STRING")]
         IP,
         MASK,
         GATEWAY,
@@ -5134,6 +5136,7 @@ namespace FENROBEX.Data.Configurations.Enums
         StopRealDataEvents,
         ScanG3DevicesInfo,
         UpgradeFilePath,
+        [Type("STRING")]
         ConfigurationFilePath,
         FingerPrints,
         PurePortNumber,
@@ -5147,6 +5150,7 @@ namespace FENROBEX.Data.Configurations.Enums
         CertificateData,
         CertificatePassword,
         ClientCertificateFingerPrints,
+        [Type("STRING")]
         BaseDirectoryForOutputFiles,
         OutputCustomPath,
         FtpDestinationsArr,
@@ -5154,7 +5158,9 @@ namespace FENROBEX.Data.Configurations.Enums
         FormatType,
         ComponentsSelected,
         ComponentsSorted,
+        [Type("STRING")]
         PQVersion,
+        [Type("BOOL")]
         KeepSessionAlive,
         AddNextIdToTaskName,
         AddTaskIsLocal,
@@ -5220,9 +5226,13 @@ namespace FENROBEX.Data.Configurations.Enums
         DigitalDefinitions,
         GatewayConnectState,
         SetupInformation,
+        [Type("STRING")]
         DeviceAddresses,
+        [Type("UINT1")]
         DevicePMUDataFormat,
+        [Type("UINT1")]
         DevicePMUCoordinateFormat,
+        [Type("UINT2")]
         DevicePMUDataRateForPublishedOutputData,
         DevicePartnerUnitID,
         DevicePartnerUnitLabel,
@@ -5230,6 +5240,7 @@ namespace FENROBEX.Data.Configurations.Enums
         CustomParameterList,
         ClientCustomMappings,
         UnitParameterList,
+        [Type("BOOL")]
         DeviceAutoPublishData,
         GatewaySetAdvancedParameters,
         RealTimeParameters,

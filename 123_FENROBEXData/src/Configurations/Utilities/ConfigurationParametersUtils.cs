@@ -394,8 +394,10 @@ namespace FENROBEX.Data.Configurations.Utilities
                     return new FENROBEXValue<ulong>(ulong.Parse(confValue, CultureInfo.InvariantCulture), conftype);
                 case FENROBEXType.PQZTIME:
                     return new FENROBEXValue<PQZDateTime>(ConvertStringToPQZDateTime(confValue), conftype);
-                // A List setting's value is the chosen item's text (the writers write it as text).
+                // A List setting's value is the chosen item's text (the writers write it as text), an XML
+                // setting's value is its XML text.
                 case FENROBEXType.List:
+                case FENROBEXType.XML:
                 case FENROBEXType.STRING:
                     return new FENROBEXValue<string>(confValue, conftype);
                 case FENROBEXType.VSTRING:

@@ -103,7 +103,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                                {
                                                       new BaseDataValue<float>(ilFixedFLT, FENROBEXType.REAL4, DataValueStatus.Valid)
                                                },
-                                               PQZStatus.Valid);
+                                               PQZStatus.OK);
                     else
                         parmatersContainer.Add(il,
                                                null,
@@ -123,7 +123,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         };
                         parmatersContainer.Add(il,
                                                listComp,
-                                               PQZStatus.Valid);
+                                               PQZStatus.OK);
 
                         return parmatersContainer;
                     }
@@ -392,7 +392,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         };
                         parmatersContainer.Add(il,
                                                rmsValsLst,
-                                               PQZStatus.Valid);
+                                               PQZStatus.OK);
                         continue;
                     }
                     else
@@ -415,7 +415,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         };
                     parmatersContainer.Add(il,
                                            rmsValsLst,
-                                           PQZStatus.Valid);
+                                           PQZStatus.OK);
                     continue;
                 }
             }

@@ -376,7 +376,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             // Defaults to true when the setting is missing, not Valid, or has no value.
             var isSupportSinCos = true;
             var sinCosConfiguration = localComp.GetLastConfiguration((StandardConfigurationEnum)894);
-            if (sinCosConfiguration != null && sinCosConfiguration.Status == FENROBEX.Data.Common.PQZStatus.Valid)
+            if (sinCosConfiguration != null && sinCosConfiguration.Status == FENROBEX.Data.Common.PQZStatus.OK)
             {
                 if (sinCosConfiguration?.ConfigurationValue != null)
                 {

@@ -333,7 +333,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 // Results are converted under the key's group, which is UserDefined at this point.
                 var finalHarmonicResult = fromDbComposer.ConvertDataToListOfBaseValues(harmonic.Key.Group, resultHarmonic.ConvertAll((p) => { return (BaseValue)p; }));
 
-                parmatersContainer.Add(harmonic.Key, finalHarmonicResult, PQZStatus.Valid, null);
+                parmatersContainer.Add(harmonic.Key, finalHarmonicResult, PQZStatus.OK, null);
 
             }
 

@@ -63,7 +63,7 @@ namespace FENROBEX.Server.Managers.Requests
             byte[] fileContent = operationConfiguration.GetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.FILE_FRAGMENT).ToList().ToArray();
             fenrobexPhysicalComponent.TransferFileToIncomingFolder(fileName, fileContent, fileSourceOffsetInBytes, fileFragmentSizeInBytes, fileChecksum, false, true);
 
-            result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.UPLOAD_FILE, PQZStatus.COMMAND_EXECUTION_SUCCESSED, null);
+            result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.UPLOAD_FILE, PQZStatus.OK, null);
           }
           else
           {
@@ -161,7 +161,7 @@ namespace FENROBEX.Server.Managers.Requests
 
           ConfigurationParameterAndValueContainer parameterContainer = new ConfigurationParameterAndValueContainer();
           parameterContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_NAME, uploadedFilePath);          
-          result = new OperationResponseRecord(null, OperationType.UPLOAD_FILE, PQZStatus.COMMAND_EXECUTION_SUCCESSED, parameterContainer);
+          result = new OperationResponseRecord(null, OperationType.UPLOAD_FILE, PQZStatus.OK, parameterContainer);
         }
         else
         {
@@ -195,7 +195,7 @@ namespace FENROBEX.Server.Managers.Requests
           {
             var fileName = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_FILE_NAME);
             fenrobexPhysicalComponent.CancelTransferFile(fileName);
-            result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.CANCEL_UPLOAD_FILE, PQZStatus.COMMAND_EXECUTION_SUCCESSED, null);
+            result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.CANCEL_UPLOAD_FILE, PQZStatus.OK, null);
           }
           else
           {
@@ -264,7 +264,7 @@ namespace FENROBEX.Server.Managers.Requests
 
             ConfigurationParameterAndValueContainer parameterContainer = new ConfigurationParameterAndValueContainer();
             parameterContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_PROGRESS, uploadedRatio);
-            result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.GET_UPLOAD_FILE_PROCESSING_STATUS, PQZStatus.COMMAND_EXECUTION_SUCCESSED, parameterContainer);
+            result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.GET_UPLOAD_FILE_PROCESSING_STATUS, PQZStatus.OK, parameterContainer);
           }
           else
           {
@@ -319,7 +319,7 @@ namespace FENROBEX.Server.Managers.Requests
 
             ConfigurationParameterAndValueContainer parameterContainer = new ConfigurationParameterAndValueContainer();
             parameterContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_PROGRESS, fileProgresXMLxml);
-            result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.GET_UPLOAD_FILE_PROCESSING_STATUS, PQZStatus.COMMAND_EXECUTION_SUCCESSED, parameterContainer);
+            result = new OperationResponseRecord(new Guid?(objectGuid.Value), OperationType.GET_UPLOAD_FILE_PROCESSING_STATUS, PQZStatus.OK, parameterContainer);
           }
           else
           {
@@ -392,7 +392,7 @@ namespace FENROBEX.Server.Managers.Requests
 
             parameterContainer.AddParamWithValue(StandardConfigurationEnum.FILE_FRAGMENT_SIZE, fileInfo.Length);
 
-            result = new OperationResponseRecord(objectGuid, operationType, PQZStatus.COMMAND_EXECUTION_SUCCESSED, parameterContainer);
+            result = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, parameterContainer);
           }
           catch (UnauthorizedAccessException)
           {

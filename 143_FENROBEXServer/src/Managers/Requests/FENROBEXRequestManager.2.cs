@@ -92,7 +92,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     // Create operation response record.
                     operationResponse = new OperationResponseRecord(objectGuid,
-                        FENROBEX.Data.RecordsContainer.OperationType.UpdateUserPassword, PQZStatus.Done,
+                        FENROBEX.Data.RecordsContainer.OperationType.UpdateUserPassword, PQZStatus.OK,
                         returnedConfigurations);
                 }
                 catch (FENROBEX.Data.Exceptions.ErrorException exp)
@@ -140,7 +140,7 @@ namespace FENROBEX.Server.Managers.Requests
                         {
                             var returnedConfigurations = new ConfigurationParameterAndValueContainer();
                             string deviceMode;
-                            var status = PQZStatus.Done;
+                            var status = PQZStatus.OK;
 
                             string unitType = String.Empty;
                             if (!physicalComponent.TryGetLastConfiguration(StandardConfigurationEnum.DeviceModel,
@@ -187,7 +187,7 @@ namespace FENROBEX.Server.Managers.Requests
                                             }
                                             else
                                             {
-                                                status = PQZStatus.Done;
+                                                status = PQZStatus.OK;
                                                 FENROBEXRecordBase responseRecord = response.GetRecord(0);
                                                 if (responseRecord is FENROBEX.Data.RecordsContainer.Records.ErrorRecord)
                                                 {
@@ -205,7 +205,7 @@ namespace FENROBEX.Server.Managers.Requests
                                         }
                                         else
                                         {
-                                            status = PQZStatus.Done;
+                                            status = PQZStatus.OK;
                                         }
                                     }
                                     else
@@ -286,7 +286,7 @@ namespace FENROBEX.Server.Managers.Requests
                         if (physicalComponent != null)
                         {
                             string deviceMode;
-                            var status = PQZStatus.Done;
+                            var status = PQZStatus.OK;
 
                             string unitType = String.Empty;
                             ConfigurationParameterAndValueContainer returnedConfigurations;
@@ -332,11 +332,11 @@ namespace FENROBEX.Server.Managers.Requests
                                             var response = physicalComponent.RequestDevice(operationRequest);
                                             if ((response == null) || (response.RecordsCount == 0))
                                             {
-                                                status = PQZStatus.Done;
+                                                status = PQZStatus.OK;
                                             }
                                             else
                                             {
-                                                status = PQZStatus.Done;
+                                                status = PQZStatus.OK;
                                                 FENROBEXRecordBase responseRecord = response.GetRecord(0);
                                                 if (responseRecord is FENROBEX.Data.RecordsContainer.Records.ErrorRecord)
                                                 {
@@ -495,7 +495,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                         // Create operation response record.
                         operationResponse = new OperationResponseRecord(objectGuid, operationType,
-                            PQZStatus.Done);
+                            PQZStatus.OK);
 
                         string UserName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(sessionID);
 

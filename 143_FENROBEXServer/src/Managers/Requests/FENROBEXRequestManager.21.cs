@@ -115,7 +115,7 @@ namespace FENROBEX.Server.Managers.Requests
                  
                     // The success reply uses the response operation type with an empty container.
                     // Failure replies echo the incoming operationType with a null container.
-                    response = new OperationResponseRecord(objectGuid, OperationType.APP_SND_RSPNS, PQZStatus.SCCSS, operationConfigurationContainer);
+                    response = new OperationResponseRecord(objectGuid, OperationType.APP_SND_RSPNS, PQZStatus.OK, operationConfigurationContainer);
                 }
                 catch (ErrorException exception)
                 {
@@ -203,7 +203,7 @@ namespace FENROBEX.Server.Managers.Requests
                     // is used and any further entries are ignored.
                     var addonName = operationConfiguration.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.AddOnJobIDs);
                    
-                    var status = PQZStatus.SCCSS;
+                    var status = PQZStatus.OK;
                     AddOnDetails addonDetails = null;
                     // A null or empty list does not throw. It is reported as ADDON_NT_SPCFD and
                     // logged as a failed uninstall event.
@@ -216,7 +216,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // reply. Any value other than SCCSS counts as failure.
                         status = FENROBEXAddOnManager.Instance.UninstallAddon(addonDetails, true);
 
-                        if (status == PQZStatus.SCCSS)
+                        if (status == PQZStatus.OK)
                         {
                             ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
                             container.Add(StandardConfigurationEnum.STD_ADD_ON_NAME, new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>() { addonDetails.DisplayName }));
@@ -449,7 +449,7 @@ namespace FENROBEX.Server.Managers.Requests
                
                     // Unlike install and uninstall, this success reply echoes the incoming
                     // operation type.
-                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.SCCSS, operationConfigurationContainer);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, operationConfigurationContainer);
                 }
                 catch (ErrorException exception)
                 {

@@ -87,7 +87,7 @@ namespace FENROBEX.Server.Managers.Requests
                                     operationConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TOU_FILE_NAME, out touFileName))
                     {
                         SolsaVelsManager.Instance.AddTOU(touFileServerPath, comptroller);
-                        rc_record = new OperationResponseRecord(objectGuid, operationType, PQZStatus.PQZ_OK);
+                        rc_record = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK);
 
                         //Raise TOU installed event
                         SystemEvent tou_added_sys_event = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.TOU_ADD_EVENT, PQZDateTime.UtcNowTelroLor, new List<string>() { touFileName }, 30, string.Empty, userName);
@@ -230,7 +230,7 @@ namespace FENROBEX.Server.Managers.Requests
                         InstantConfigurationRecord configRecord = result as InstantConfigurationRecord;
                         foreach (ConfigurationParameterAndValue config in configRecord.Configuration.GetAllConfigurationsParameterAndValues())
                         {
-                            if (config.Status != PQZStatus.PQZ_OK)
+                            if (config.Status != PQZStatus.OK)
                             {
                                 return new OperationResponseRecord(null, OperationType.CFG_RESPONSE, PQZStatus.PQZERR_Operation_InvalidParams, configRecord.Configuration);
                             }
@@ -313,7 +313,7 @@ namespace FENROBEX.Server.Managers.Requests
                             //Prepare the version answer
                             ConfigurationParameterAndValueContainer versionContainer = new ConfigurationParameterAndValueContainer();
                             versionContainer.AddParamWithValue(StandardConfigurationEnum.FIRMWARE_VERSION, actualVersion.ToString());
-                            rec = new OperationResponseRecord(objectGuid, operationType, PQZStatus.PQZ_OK, versionContainer);
+                            rec = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, versionContainer);
                         }
                         else
                         {
@@ -445,7 +445,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                         ConfigurationParameterAndValueContainer compliancesContainer = new ConfigurationParameterAndValueContainer();
                         compliancesContainer.AddParamWithValue(StandardConfigurationEnum.TASK_GUIDS_COMPLIANCE, lvc);
-                        rc_record = new OperationResponseRecord(objectGuid, operationType, PQZStatus.PQZ_OK, compliancesContainer);
+                        rc_record = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, compliancesContainer);
                     }
                     else
                     {
@@ -487,7 +487,7 @@ namespace FENROBEX.Server.Managers.Requests
                 try
                 {
                     ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
-                    rec = new OperationResponseRecord(objectGuid, operationType, PQZStatus.PQZ_OK, container);
+                    rec = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, container);
                 }
                 catch (ErrorException ex)
                 {
@@ -535,9 +535,9 @@ namespace FENROBEX.Server.Managers.Requests
                     var configContainer = new ConfigurationParameterAndValueContainer();
 
                     ConfigurationParameterBase cpb = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.UNIT_TYPE_MAP_ICON_BLOB);
-                    configContainer.Add(new ConfigurationParameterAndValue(cpb, new FENROBEXValue<ListValuesContainer<byte>>(iconBinaryContainerForSend, FENROBEXType.VINT1), PQZStatus.PQZ_OK));
+                    configContainer.Add(new ConfigurationParameterAndValue(cpb, new FENROBEXValue<ListValuesContainer<byte>>(iconBinaryContainerForSend, FENROBEXType.VINT1), PQZStatus.OK));
 
-                    rec = new OperationResponseRecord(serverGuid, operationType, PQZStatus.PQZ_OK, configContainer);
+                    rec = new OperationResponseRecord(serverGuid, operationType, PQZStatus.OK, configContainer);
                 }
                 catch (ErrorException ex)
                 {
@@ -582,7 +582,7 @@ namespace FENROBEX.Server.Managers.Requests
                     if (newTokens != null)
                     {
                         lastToken.Add(newTokens);
-                        rec = new OperationResponseRecord(objectGuid, OperationType.NET_SCAN_RESPONSE, PQZStatus.PQZ_OK, lastToken);
+                        rec = new OperationResponseRecord(objectGuid, OperationType.NET_SCAN_RESPONSE, PQZStatus.OK, lastToken);
                     }
                     else
                     {

@@ -33,7 +33,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs.TOU
                     // dialog instead of escaping the async handler.
                     var status = await remove();
 
-                    if (status == PQZStatus.Valid)
+                    if (status == PQZStatus.OK)
                     {
                         Result = SaveConfigurationResultState.Valid;
                         RequestClose?.Invoke(this, EventArgs.Empty);

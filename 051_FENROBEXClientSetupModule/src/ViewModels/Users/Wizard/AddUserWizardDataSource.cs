@@ -34,7 +34,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
         override public ConfigurationParameterAndValueContainer GetConfigurations()
         {
             ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
-            container.Add(StandardConfigurationEnum.STD_USER_NAME.GetConfiguration(), new FENROBEXValue<string>(UserName));
+            container.Add(StandardConfigurationEnum.NewUserName.GetConfiguration(), new FENROBEXValue<string>(UserName));
 
             if (!String.IsNullOrEmpty(Password))
             {
@@ -78,7 +78,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
                 container.AddParamWithValue(StandardConfigurationEnum.NewUserMail, this.Mail);
             }
 
-            container.AddParamWithValue(StandardConfigurationEnum.Priority, this.Priority);
+            container.AddParamWithValue(StandardConfigurationEnum.NewUserPriority, this.Priority);
 
             return container;
         }

@@ -45,7 +45,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 {
                     // Both groups share the RMS characteristic ID, so they cannot be told apart by
                     // this value alone.
-                    case Group.Regular:
+                    case Group.RMS:
                     case Group.NominalPercentage:
                         return "ID_QC_RMS";
                     case Group.Statistical_Supply:
@@ -173,7 +173,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 var group = standardParameter.Group;
                 switch (group)
                 {
-                    case FENROBEX.Data.Measurements.Enums.Group.Regular:
+                    case FENROBEX.Data.Measurements.Enums.Group.RMS:
                     case FENROBEX.Data.Measurements.Enums.Group.TOTALRMS:
                     case FENROBEX.Data.Measurements.Enums.Group.Statistical_Supply:
                     case FENROBEX.Data.Measurements.Enums.Group.THDEVEN:

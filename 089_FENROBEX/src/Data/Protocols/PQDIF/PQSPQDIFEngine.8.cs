@@ -77,7 +77,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             PQZDateTime startTime = PQZDateTime.MaxValue;
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STARTING_TIME), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_START_TIME), 
                     out paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<PQZDateTime> startTimeValue)
@@ -85,7 +85,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             }
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TIMEZONEGMT), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GMTOffsetInSec), 
                     out paramAndValue))
             {
                 // The configured GMT offset is subtracted from the raw ticks to bring the start
@@ -98,7 +98,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             PQZDateTime endTime = PQZDateTime.MinValue;
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ENDING_TIME), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_END_TIME), 
                     out paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<PQZDateTime> endTimeValue)
@@ -106,7 +106,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             }
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TIMEZONEGMT), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GMTOffsetInSec), 
                     out paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<long> timezoneGMTvalue)
@@ -139,7 +139,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
             if (ConfigurationRecord.Configuration.TryGetValue(
                     StandardConfigurationMapping.Instance.GetParameterBase
-                    (StandardConfigurationEnum.ELECTRICAL_MAPPING), 
+                    (StandardConfigurationEnum.SystemElectricalMappingXML), 
                     out paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<string> timeConfigValue)
@@ -308,7 +308,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             PQZDateTime startTime = PQZDateTime.MaxValue;
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STARTING_TIME), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_START_TIME), 
                     out paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<PQZDateTime> startTimeValue)
@@ -318,7 +318,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             PQZDateTime endTime = PQZDateTime.MinValue;
 
             if (ConfigurationRecord.Configuration.TryGetValue(
-                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ENDING_TIME), 
+                    StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_TASK_END_TIME), 
                     out paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<PQZDateTime> endTimeValue)
@@ -345,7 +345,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
             if (ConfigurationRecord.Configuration.TryGetValue(
                     StandardConfigurationMapping.Instance.GetParameterBase
-                    (StandardConfigurationEnum.ELECTRICAL_MAPPING), 
+                    (StandardConfigurationEnum.SystemElectricalMappingXML), 
                     out paramAndValue))
             {
                 if (paramAndValue.ConfigurationValue is FENROBEXValue<string> timeConfigValue)
@@ -468,8 +468,8 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 return ver;
             }
 
-            // not found return null
-            return null;
+            // not found: empty, the data source record's default (the writer can't write a null text)
+            return string.Empty;
         }
 
 
@@ -494,7 +494,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
         /// </summary>
         private string GetRecordNameFromConfigurations(string pqdifConfiguration)
         {
-            if (PQZxmlReader.ReadConfigurationAndValueContainer(pqdifConfiguration).TryGetConfigurationValue<string>(StandardConfigurationEnum.RECORD_NAME_FORMAT, out var ver))
+            if (PQZxmlReader.ReadConfigurationAndValueContainer(pqdifConfiguration).TryGetConfigurationValue<string>(StandardConfigurationEnum.RecordTitle, out var ver))
             {
                 return ver;
             }

@@ -148,7 +148,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs.Server_Configuration.
                 // come from the edited workspace.
                 FENROBEXResultStatusPair<ConfigurationParameterBase> resultStatus = await _configurationService.CreateUpdateCustomConfiguration(_rootServerKey, _serverKey, _tagEditVM.ConfigurationName, _tagEditVM.Description, _tagEditVM.IsExtendable, _tagEditVM.IsEditable, _tagEditVM.GetValues(), true);
                 Result = resultStatus.ResponseStatus;
-                if (resultStatus.ResponseStatus != PQZStatus.Valid)
+                if (resultStatus.ResponseStatus != PQZStatus.OK)
                 {
                     VisualState = WizardVisualState.Exception; NotificationMessage = resultStatus.ResponseStatus.Description();
                 }

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Threading;
+using FENROBEX.Client.Infrastructers.Data;
+using FENROBEX.Client.Infrastructers.Data.Configurations;
+using FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups;
+using FENROBEX.Client.SystemModule.ViewModules.TOUViewModels;
+using FENROBEX.Data.TOU;
+using FENROBEX.Data.TOU.Utils.XMLStreamer;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.ServiceLocation;
+using Xunit;
+
+namespace FENROBEX.ClientSystem.Tests
+{
+    /// <summary>
+    /// The system module's billing (TOU) view models as the System workspace joins them: a calendar edited in its
+    /// TOUMainViewModel, and what BillingConfigurationViewModel.GetUpdatedValues hands the save dialog to send to the server.
+    /// </summary>
+    public class TOUTests
+    {
+        /// <summary>The shell's MEF container as the configuration groups ask it for the event aggregator.</summary>
+        private class Shell : ServiceLocatorImplBase
+        {
+            private readonly EventAggregator _events = new EventAggregator();
+            protected override object DoGetInstance(Type serviceType, string key) => serviceType == typeof(IEventAggregator) ? _events : null;
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => new object[0];
+        }
+
+        static TOUTests()
+        {
+            var shell = new Shell();
+            ServiceLocator.SetLocatorProvider(() => shell);
+        }
+
+        internal static BillingConfigurationViewModel Billing(out TOUMainViewModel tou, ServerCompositeKey? serverKey = null)
+        {
+            var data = new TOUConfigurationData("Tariff A") { TouConfigurationID = Guid.NewGuid() };
+            tou = new TOUMainViewModel(data, null, null, true);
+            var configuration = new BaseDataSourceConfiguration { ServerKey = serverKey ?? new ServerCompositeKey("net.pipe://localhost/FENROBEX5Local", Guid.NewGuid()) };
+            var billing = new BillingConfigurationViewModel(configuration, Dispatcher.CurrentDispatcher, null, null);
+            billing.TouConfigurationsList.Add(tou);
+            return billing;
+        }
+
+        internal static PlanBaseViewModel AddSeason(TOUMainViewModel tou, string name, int startMonth, int endMonth)
+        {
+            tou.SeasonListVM.Add();
+            var season = tou.SeasonListVM.PlanBaseList.Last();
+            season.Name = name;
+            season.StartMonth = startMonth;
+            season.StartDay = 1;
+            season.EndMonth = endMonth;
+            season.EndDay = 30;
+            return season;
+        }
+
+        [Fact]
+        public void ASeasonSetInTheCalendarIsInTheConfigurationSentToTheServer()
+        {
+            var billing = Billing(out TOUMainViewModel tou);
+            AddSeason(tou, "Summer", 6, 9);
+
+            Assert.True(billing.IsConfigurationChanged());
+            var sent = billing.GetUpdatedValues();
+            var calendars = (Dictionary<Guid, Tuple<string, string>>)sent.GetType().GetProperty("TouXmlConfigurations").GetValue(sent);
+            var read = new TOUXmlRead(calendars[tou.GetConfigurationID].Item2).ReadData().Data;
+            var summer = read.Seasons.Single(s => s.Name == "Summer");
+            Assert.Equal(new DateTime(4, 6, 1), summer.StartDate);
+            Assert.Equal(new DateTime(4, 9, 30), summer.EndDate);
+            Assert.Equal("Tariff A", calendars[tou.GetConfigurationID].Item1);
+        }
+
+        [Fact]
+        public void OverlappingSeasonsStopTheSaveBeforeTheServerIsAsked()
+        {
+            // The System workspace's save asks the billing group for invalid values first.
+            var billing = Billing(out TOUMainViewModel tou);
+            AddSeason(tou, "Summer", 6, 9);
+            Assert.False(billing.HasInvalidValues());
+
+            AddSeason(tou, "Autumn", 9, 11);
+
+            Assert.True(billing.HasInvalidValues());
+        }
+    }
+}

@@ -41,30 +41,38 @@ namespace FENROBEX.ClientWinform.Tests
             listener.Start();
             new Thread(() =>
             {
-                for (HttpListenerContext c; (c = Next(listener)) != null; c.Response.Close())
-                {
-                    string action = (c.Request.Headers["SOAPAction"] ?? string.Empty).Trim('"'), body;
-                    if (action == "FENROBEXManager/IPQSManager/Ping")
-                        body = "<PingResponse xmlns='FENROBEXManager'><PingResult>Pong</PingResult></PingResponse>";
-                    else if (action == "FENROBEXManager/IPQSManager/GetServerDescriptor")
-                        body = "<GetServerDescriptorResponse xmlns='FENROBEXManager'><GetServerDescriptorResult xmlns:a='http://schemas.datacontract.org/2004/07/FENROBEX.Server.Common.SolsaVel'>"
-                            + "<a:PhysicalName>TESTSERVER</a:PhysicalName></GetServerDescriptorResult></GetServerDescriptorResponse>";
-                    else
-                    {
-                        c.Response.StatusCode = 500;
-                        body = "<s:Fault><faultcode>s:Client</faultcode><faultstring>not served here</faultstring></s:Fault>";
-                    }
-                    byte[] bytes = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body>" + body + "</s:Body></s:Envelope>");
-                    c.Response.ContentType = "text/xml; charset=utf-8";
-                    c.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                }
+                for (HttpListenerContext c; (c = Next(listener)) != null;)
+                    ThreadPool.QueueUserWorkItem(context => Answer((HttpListenerContext)context), c);
             }) { IsBackground = true }.Start();
             return listener;
         }
 
+        private static void Answer(HttpListenerContext c)
+        {
+            try
+            {
+                string action = (c.Request.Headers["SOAPAction"] ?? string.Empty).Trim('"'), body;
+                if (action == "FENROBEXManager/IPQSManager/Ping")
+                    body = "<PingResponse xmlns='FENROBEXManager'><PingResult>Pong</PingResult></PingResponse>";
+                else if (action == "FENROBEXManager/IPQSManager/GetServerDescriptor")
+                    body = "<GetServerDescriptorResponse xmlns='FENROBEXManager'><GetServerDescriptorResult xmlns:a='http://schemas.datacontract.org/2004/07/FENROBEX.Server.Common.SolsaVel'>"
+                        + "<a:PhysicalName>TESTSERVER</a:PhysicalName></GetServerDescriptorResult></GetServerDescriptorResponse>";
+                else
+                {
+                    c.Response.StatusCode = 500;
+                    body = "<s:Fault><faultcode>s:Client</faultcode><faultstring>not served here</faultstring></s:Fault>";
+                }
+                byte[] bytes = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s='http://schemas.xmlsoap.org/soap/envelope/'><s:Body>" + body + "</s:Body></s:Envelope>");
+                c.Response.ContentType = "text/xml; charset=utf-8";
+                c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                c.Response.Close();
+            }
+            catch (Exception) { } // the caller went away
+        }
+
         private static HttpListenerContext Next(HttpListener listener)
         {
-            try { return listener.GetContext(); } catch (HttpListenerException) { return null; } catch (ObjectDisposedException) { return null; }
+            try { return listener.GetContext(); } catch (Exception) { return null; } // closed
         }
 
         // A message box where the job should go on would block the run: it is closed (Cancel) and counted.
@@ -148,7 +156,7 @@ namespace FENROBEX.ClientWinform.Tests
             LoadLanguage("fr", LanguagePack.Language.French);
             LanguagePack.Instance.InitializeLanguage("<Messages><Message Id=\"MAIN_FormName\">Gestion PQSCADA</Message></Messages>", LanguagePack.Language.French);
             ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(frmMain).Assembly.GetType("FENROBEX.Client.Winform.Properties.Settings").GetProperty("Default").GetValue(null);
-            object savedLanguage = settings["Language"];
+            settings["Language"] = "English"; // as a first start finds it
             using (frmMain main = new frmMain())
             {
                 main.Show();
@@ -167,8 +175,9 @@ namespace FENROBEX.ClientWinform.Tests
                     timer.Stop();
                     ucRegionalSettings regional = dialog.Controls.Find("ucRegionalSettings", true).OfType<ucRegionalSettings>().First();
                     PropertyInfo loading = typeof(ucBase).GetProperty("IsLoadingData", BindingFlags.NonPublic | BindingFlags.Instance);
-                    Pump(() => regional.IsHandleCreated && !(bool)loading.GetValue(regional));
-                    ((LookUpEdit)regional.Controls.Find("cmbLanguage", true)[0]).EditValue = (int)LanguagePack.Language.French;
+                    LookUpEdit language = (LookUpEdit)regional.Controls.Find("cmbLanguage", true)[0];
+                    Pump(() => language.EditValue != null && !(bool)loading.GetValue(regional)); // the stored language is shown
+                    language.EditValue = (int)LanguagePack.Language.French;
                     ((Button)dialog.Controls.Find("cmdApply", true)[0]).PerformClick();
                     Pump(() => main.Text.StartsWith("Gestion PQSCADA"));
                     preferencesTitle = dialog.Text;
@@ -189,7 +198,7 @@ namespace FENROBEX.ClientWinform.Tests
                 finally
                 {
                     LanguagePack.Instance.SetDefaultLanguage(LanguagePack.Language.English);
-                    settings["Language"] = savedLanguage;
+                    settings["Language"] = "English";
                     settings.Save();
                     closer.Stop();
                     main.Close();

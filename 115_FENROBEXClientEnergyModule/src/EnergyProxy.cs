@@ -150,7 +150,7 @@ namespace FENROBEX.Client.EnergyModule
                 // Power factor parameters are left out here; GetMeasurements requests them
                 // separately per billing period. The cast assumes every parameter is a
                 // NetworkFeederMeasurementParameter, otherwise the lambda throws.
-                List<MeasurementParameterBase> paramsNoPF = parameters.Where(x => ((x as NetworkFeederMeasurementParameter).Group != Group.PowerFactor)).ToList();
+                List<MeasurementParameterBase> paramsNoPF = parameters.Where(x => ((x as NetworkFeederMeasurementParameter).Group != Group.PF)).ToList();
                 
                 var measurementsDataStatus = await _energyService.GetEnergyMeasurements(selectedComponents, paramsNoPF, _requestPerFeeder, token);
 
@@ -291,7 +291,7 @@ namespace FENROBEX.Client.EnergyModule
                         // In this branch a parameter is queued only when it is power factor; other
                         // charge parameters are not fetched here and rely on what is already
                         // loaded.
-                        if (parameter == null || parameter.Group == Group.PowerFactor)
+                        if (parameter == null || parameter.Group == Group.PF)
                         {
                             if (parameter != null && !IsParameterAlreadyExist(parameter) && !IsParameterAlreadyExist(parameter, newParams))
                             {
@@ -357,7 +357,7 @@ namespace FENROBEX.Client.EnergyModule
         {
             if (newParams.Count > 0)
             {
-                List<MeasurementParameterBase> paramsNoPF = newParams.Where(x => ((x as NetworkFeederMeasurementParameter).Group != Group.PowerFactor)).ToList();
+                List<MeasurementParameterBase> paramsNoPF = newParams.Where(x => ((x as NetworkFeederMeasurementParameter).Group != Group.PF)).ToList();
                 if (paramsNoPF != null && paramsNoPF.Count > 0)
                 {
                     var measurementsData = await _energyService.GetEnergyMeasurements(_selectedComponents, paramsNoPF, _requestPerFeeder, CancellationToken.None);
@@ -378,7 +378,7 @@ namespace FENROBEX.Client.EnergyModule
 
                 // Power factor is requested in one window per billing period instead of one span,
                 // presumably so each period is measured by itself.
-                MeasurementParameterBase pfParam = newParams.FirstOrDefault(x => (x as NetworkFeederMeasurementParameter).Group == Group.PowerFactor);
+                MeasurementParameterBase pfParam = newParams.FirstOrDefault(x => (x as NetworkFeederMeasurementParameter).Group == Group.PF);
                 if (pfParam != null)
                 {
                     // Feeders without a billing setup, or with fewer than two billing dates, get

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using FENROBEX.Client.EnergyModule.Data;
 using FENROBEX.Client.EnergyModule.ViewModel;
 using FENROBEX.Data.EnergyModule;
@@ -45,12 +46,14 @@ namespace FENROBEX.ClientPQEnergy.Tests
             for (int i = 0; i < 7; i++)
                 ((DailyGroupData)season.DayAndStepsGroupData).SetDay(i, day);
             consumption.SeasonDataList.Add(season);
-            plan.ChargeCollection.Add(new PlanChargeData(1, "Energy", ChargeTypeEnum.Consumption, consumption));
+            var charge = new PlanChargeData(1, "Energy", ChargeTypeEnum.Consumption, consumption);
+            plan.ChargeCollection.Add(charge);
 
             var start = new PQZDateTime(new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc));
             var stamps = Enumerable.Range(0, 24).Select(h => start.AddHours(h)).ToList();
-            var activeEnergy = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.UP123, Group.ENERGYINACT,
-                new SyncInterval(IntervalSynchronized.IS1HOUR), CalculationBase.B1HOUR, QuantityEnum.QSUM);
+            // The values come for the parameter the client's EnergyUtils asks the server for this charge (EnergyProxy.GetBilling).
+            var activeEnergy = (NetworkFeederMeasurementParameter)typeof(BaseBillingWidgetViewModel).Assembly.GetType("FENROBEX.Client.EnergyModule.Utils.EnergyUtils")
+                .GetMethod("CreateParameterByCharge", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new SyncInterval(IntervalSynchronized.IS1HOUR), 1u, charge });
             var feeder = new FeederEnergyObject(new FeederIdObject("127.0.0.1", Guid.NewGuid(), 1), plan,
                 new List<EnergyMeasurementParameterAndValues> { new EnergyMeasurementParameterAndValues(activeEnergy, Enumerable.Repeat(1000d, 24).ToList(), stamps) },
                 new EnergyTimeObject(start, start.AddDays(1), 3600, IntervalSynchronized.IS1HOUR));

@@ -63,8 +63,8 @@ namespace FENROBEX.Gateways.Tests
 
         /// <summary>
         /// A PMU (IDCODE 7, station STATION1, one voltage phasor VA in floating point and rectangular form, 50 frames a
-        /// second): it answers a command for configuration frame 2 with it, and a command turning real-time data on with
-        /// a few data frames (VA 230 V, 50.01 Hz).
+        /// second): it answers a command for configuration frame 2 with it, and a command turning real-time data on by
+        /// sending data frames, 50 a second (VA 230 V, 50.01 Hz).
         /// </summary>
         private sealed class PmuDevice : TcpDevice
         {
@@ -83,11 +83,20 @@ namespace FENROBEX.Gateways.Tests
                     if (command[15] == (byte)DeviceCommand.SendConfigurationFrame2)
                         reply = configuration.BinaryImage();
                     else if (command[15] == (byte)DeviceCommand.EnableRealTimeData)
-                    {
-                        DateTime now = DateTime.UtcNow;
-                        reply = Enumerable.Range(0, 5).SelectMany(i => Data(configuration, cell, now.AddMilliseconds(20 * i))).ToArray();
-                    }
-                    stream.Write(reply, 0, reply.Length);
+                        new Thread(() =>
+                        {
+                            try
+                            {
+                                while (true)
+                                {
+                                    byte[] frame = Data(configuration, cell, DateTime.UtcNow);
+                                    lock (stream) stream.Write(frame, 0, frame.Length);
+                                    Thread.Sleep(20);
+                                }
+                            }
+                            catch (Exception) { }
+                        }) { IsBackground = true }.Start();
+                    lock (stream) stream.Write(reply, 0, reply.Length);
                 }
             }
 

@@ -426,7 +426,7 @@ namespace FENROBEX.Client.PQModule.Services
       string xmlTemplate = PQZxmlWriter.WriteParameterAndValueContainer(templateContainer, false, false, null);
       container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, xmlTemplate);
 
-      OperationRequestRecord orr = new OperationRequestRecord(null, OperationType.ADD_NEW_TASK, container);
+      OperationRequestRecord orr = new OperationRequestRecord(null, OperationType.AddNewReport, container);
       preq.AddRecord(orr);
 
       settings.Callback(ReportGenerateState.CreateReportTask, PQZStatus.OK, double.NaN);
@@ -630,9 +630,9 @@ namespace FENROBEX.Client.PQModule.Services
 
       ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
 
-      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
+      container.AddParamWithValue(StandardConfigurationEnum.TaskGuid, taskID.ToString());
 
-      OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.GET_TASK_LIST, container);
+      OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.GetReport, container);
 
       req.AddRecord(orr);
 
@@ -654,7 +654,7 @@ namespace FENROBEX.Client.PQModule.Services
         container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
         container.AddParamWithValue(StandardConfigurationEnum.TASK_FORCE_DELETE, true);
 
-        OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.DELETE_TASK, container);
+        OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.DeleteReport, container);
 
         req.AddRecord(orr);
 
@@ -680,9 +680,9 @@ namespace FENROBEX.Client.PQModule.Services
 
       ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();
 
-      container.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
+      container.AddParamWithValue(StandardConfigurationEnum.TaskGuid, taskID.ToString());
 
-      OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.GET_TASK_LOG_DATA, container);
+      OperationRequestRecord orr = new OperationRequestRecord(server.ID, OperationType.GetReportLogData, container);
 
       req.AddRecord(orr);
 

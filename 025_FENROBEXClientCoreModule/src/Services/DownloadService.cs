@@ -64,7 +64,7 @@ namespace FENROBEX.Client.CoreModule.Services
             readConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_RESULT_ID_INT8, resultID);
             readConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_OFFSET_INT8, fileOffset);
             readConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_SIZE_INT4, ATTACHMENT_DOWNLOAD_CHANK_SIZE);
-            var readRequestOperationRecord = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(server.ID, OperationType.Op_Get_Result_Attachment_File, readConfigurationContainer);
+            var readRequestOperationRecord = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(server.ID, OperationType.DownloadReportAttachment, readConfigurationContainer);
             request.AddRecord(readRequestOperationRecord);
 
             // The order of this array is a contract with DownloadAttachmentCallback, which reads
@@ -470,7 +470,7 @@ namespace FENROBEX.Client.CoreModule.Services
             readConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_FILE_SIZE_INT4, ATTACHMENT_DOWNLOAD_CHANK_SIZE);
             var readRequestOperationRecord =
                 new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(server.ID,
-                    OperationType.Op_Get_Result_Attachment_File,
+                    OperationType.DownloadReportAttachment,
                     readConfigurationContainer);
             request.AddRecord(readRequestOperationRecord);
             return request;

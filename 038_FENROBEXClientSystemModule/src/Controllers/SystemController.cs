@@ -325,7 +325,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                             new ConfigurationParameterAndValueContainer();
 
 
-                        PQZStatus status = _configurationService.SendOperation(serverKey, comp, deleteResults, OperationType.DeleteFilesAndFolders);
+                        PQZStatus status = _configurationService.SendOperation(serverKey, comp, deleteResults, OperationType.FileFetcherRemoveDirectoriesAndFiles);
                         if (status != PQZStatus.OK)
                         {
                             hasError = true;
@@ -516,7 +516,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                             new ConfigurationParameterAndValueContainer();
 
 
-                        PQZStatus status = _configurationService.SendOperation(serverKey, comp, updateResults, OperationType.ForceAllFilesRescanning);
+                        PQZStatus status = _configurationService.SendOperation(serverKey, comp, updateResults, OperationType.FILE_FETCHER_FORCE_SCAN);
 
                         if (status != PQZStatus.OK)
                         {
@@ -1250,7 +1250,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
 
             // .Result blocks the thread until the operation's task completes.
-            PQZStatus result = _configurationService.SendOperation(serverKey, OperationType.DeleteCustomTag, inputData).Result.Item1;
+            PQZStatus result = _configurationService.SendOperation(serverKey, OperationType.RemoveCustomTagConfigurations, inputData).Result.Item1;
 
             Tuple<PQZStatus, string> resultContainer = null;
 
@@ -1353,10 +1353,10 @@ namespace FENROBEX.Client.SystemModule.Controllers
 
             // The id is cast to uint, so a negative id wraps to a large value. For example, -1
             // becomes 4294967295.
-            inputData.AddParamWithValue(StandardConfigurationEnum.EventTypeIDPack, (uint)eventTypeID);
+            inputData.AddParamWithValue(StandardConfigurationEnum.EventID, (uint)eventTypeID);
 
 
-            PQZStatus result = _configurationService.SendOperation(serverKey, OperationType.DeleteEventTypeData, inputData).Result.Item1;
+            PQZStatus result = _configurationService.SendOperation(serverKey, OperationType.DeleteEvent, inputData).Result.Item1;
 
             Tuple<PQZStatus, string> resultContainer = null;
 
@@ -1373,14 +1373,14 @@ namespace FENROBEX.Client.SystemModule.Controllers
         }
 
         /// <summary>
-        /// Editing reuses the creation wizard. The container holding EventTypeIDPack is what
+        /// Editing reuses the creation wizard. The container holding EventID is what
         /// identifies an existing definition.
         /// </summary>
         public PQZStatus EditEventDefinition(ServerCompositeKey serverKey, Int32 eventTypeID, ObservableCollection<EventViewModel> supportedEvents)
         {
             ConfigurationParameterAndValueContainer configurations = new ConfigurationParameterAndValueContainer();
 
-            configurations.AddParamWithValue(StandardConfigurationEnum.EventTypeIDPack, (uint)eventTypeID);
+            configurations.AddParamWithValue(StandardConfigurationEnum.EventID, (uint)eventTypeID);
 
             return CreateUpdateEventDefinition(serverKey, configurations, supportedEvents);
         }

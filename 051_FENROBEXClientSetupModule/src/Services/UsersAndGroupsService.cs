@@ -331,9 +331,9 @@ namespace FENROBEX.Client.SetupModule.Services
             if (server == null)
                 throw new ArgumentException("Server is not exist");
             var operationParamContainer = new ConfigurationParameterAndValueContainer();
-            operationParamContainer.AddParamWithValue(StandardConfigurationEnum.CurrentUser, userName);
-            operationParamContainer.AddParamWithValue(StandardConfigurationEnum.CurrentPassword, password);
-            var operationRequestRecord = new OperationRequestRecord(server.ID, OperationType.GetCurrentUserExternalFENROBEXCadaGroupNames, operationParamContainer);
+            operationParamContainer.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, userName);
+            operationParamContainer.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, password);
+            var operationRequestRecord = new OperationRequestRecord(server.ID, OperationType.GET_USER_EXTERNAL_PQSCADA_GROUPS, operationParamContainer);
             var fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             fenrobexRequest.AddRecord(operationRequestRecord);
             object[] state = { callback };
@@ -361,8 +361,8 @@ namespace FENROBEX.Client.SetupModule.Services
             if (server == null)
                 throw new ArgumentException("Server is not exist");
             var operationParamContainer = new ConfigurationParameterAndValueContainer();
-            operationParamContainer.AddParamWithValue(StandardConfigurationEnum.CurrentUserGroup, groupName);
-            var operationRequestRecord = new OperationRequestRecord(server.ID, OperationType.GetCurrentGroupExternalFENROBEXCadaUserNames, operationParamContainer);
+            operationParamContainer.AddParamWithValue(StandardConfigurationEnum.PqscadaExternalGoupName, groupName);
+            var operationRequestRecord = new OperationRequestRecord(server.ID, OperationType.GET_GROUP_EXTERNAL_PQSCADA_USERS, operationParamContainer);
             var fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             fenrobexRequest.AddRecord(operationRequestRecord);
             object[] state = { callback };

@@ -248,13 +248,13 @@ namespace FENROBEX.Client.EnergyModule.Data
             List<DemandBillingCostPerPeriod> retVal = null;
             switch (demandType)
             {
-                case ChargeUnitsEnum.ActiveDemand:
+                case ChargeUnitsEnum.KW:
                     this.ActiveDemandMaxFromBillingDate.TryGetValue(feeder, out retVal);
                     break;
-                case ChargeUnitsEnum.ApparentDemand:
+                case ChargeUnitsEnum.KVA:
                     this.ApparentDemandMaxFromBillingDate.TryGetValue(feeder, out retVal);
                     break;
-                case ChargeUnitsEnum.ReactiveDemand:
+                case ChargeUnitsEnum.KVAr:
                     this.ReactiveDemandMaxFromBillingDate.TryGetValue(feeder, out retVal);
                     break;
                 default:

@@ -225,19 +225,19 @@ namespace FENROBEX.Client.EnergyModule.Data
             {
                 switch (demandType)
                 {
-                    case ChargeUnitsEnum.ActiveDemand:
+                    case ChargeUnitsEnum.KW:
                         foreach (var act in ActiveDemandMaxValueAccordingBillingDate)
                         {
                             ret.Add(new DemandBillingCostPerPeriod() { BillingStart = act.BillingStart, PeakValue = (act.PeakValue / 1000), BillingEnd = act.BillingEnd, Percentage = act.Percentage, PeakDate = act.PeakDate });
                         }
                         break;
-                    case ChargeUnitsEnum.ReactiveDemand:
+                    case ChargeUnitsEnum.KVAr:
                         foreach (var react in ReactiveDemandMaxValueAccordingBillingDate)
                         {
                             ret.Add(new DemandBillingCostPerPeriod() { BillingStart = react.BillingStart, PeakValue = (react.PeakValue / 1000), BillingEnd = react.BillingEnd, Percentage = react.Percentage, PeakDate = react.PeakDate });
                         }
                         break;
-                    case ChargeUnitsEnum.ApparentDemand:
+                    case ChargeUnitsEnum.KVA:
                         foreach (var app in AppDemandMaxValueAccordingBillingDate)
                         {
                             ret.Add(new DemandBillingCostPerPeriod() { BillingStart = app.BillingStart, PeakValue = (app.PeakValue / 1000), BillingEnd = app.BillingEnd, Percentage = app.Percentage, PeakDate = app.PeakDate });
@@ -250,13 +250,13 @@ namespace FENROBEX.Client.EnergyModule.Data
             List<DemandBillingCostPerPeriod> list = null;
             switch (demandType)
             {
-                case ChargeUnitsEnum.ActiveDemand:
+                case ChargeUnitsEnum.KW:
                     list = ActiveDemandMaxValueAccordingBillingDate;
                     break;
-                case ChargeUnitsEnum.ReactiveDemand:
+                case ChargeUnitsEnum.KVAr:
                     list = ReactiveDemandMaxValueAccordingBillingDate;
                     break;
-                case ChargeUnitsEnum.ApparentDemand:
+                case ChargeUnitsEnum.KVA:
                     list = AppDemandMaxValueAccordingBillingDate;
                     break;
             }

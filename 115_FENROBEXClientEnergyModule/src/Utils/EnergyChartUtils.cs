@@ -588,9 +588,9 @@ namespace FENROBEX.Client.EnergyModule.Utils
             }
 
             else if (chargeVM.Charge.ChargeType == ChargeTypeEnum.Penalties &&
-                (paneltyData.PenaltyParamenterData.Unit == ChargeUnitsEnum.ActiveDemand ||
-                paneltyData.PenaltyParamenterData.Unit == ChargeUnitsEnum.ReactiveDemand ||
-                paneltyData.PenaltyParamenterData.Unit == ChargeUnitsEnum.ApparentDemand))
+                (paneltyData.PenaltyParamenterData.Unit == ChargeUnitsEnum.KW ||
+                paneltyData.PenaltyParamenterData.Unit == ChargeUnitsEnum.KVAr ||
+                paneltyData.PenaltyParamenterData.Unit == ChargeUnitsEnum.KVA))
             {
                 amount = CalculateDemandCostPerPoint(widgetData.Item2, param, tou, costObj, billingParamValuesMap, paramValuesMap, chargeVM, isCompare);
             }
@@ -651,9 +651,9 @@ namespace FENROBEX.Client.EnergyModule.Utils
 
                                 switch (penalties.PenaltyParamenterData.Unit)
                                 {
-                                    case ChargeUnitsEnum.ActiveEnergy:
-                                    case ChargeUnitsEnum.ReactiveEnergy:
-                                    case ChargeUnitsEnum.ApparentEnergy:
+                                    case ChargeUnitsEnum.KWh:
+                                    case ChargeUnitsEnum.KVArh:
+                                    case ChargeUnitsEnum.KVAh:
                                         UpdateConsumptionCostObj(tou, costObj, ref aggregatedSum, item, numOfFactor);
                                         break;
                                     default:
@@ -960,7 +960,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 
             // Active energy is the default unit, used when the charge data is neither measurement
             // nor penalty data.
-            ChargeUnitsEnum chargeUnit = ChargeUnitsEnum.ActiveEnergy;
+            ChargeUnitsEnum chargeUnit = ChargeUnitsEnum.KWh;
             var chargeMeasurmentData = chargeVM.Charge.ChargeData as ChargeMeasurementData;
             if (chargeMeasurmentData != null)
             {
@@ -1020,13 +1020,13 @@ namespace FENROBEX.Client.EnergyModule.Utils
             // Lists for other units keep whatever an earlier call left on the shared cost object.
             switch (chargeUnit)
             {
-                case ChargeUnitsEnum.ActiveEnergy:
+                case ChargeUnitsEnum.KWh:
                     costObj.ConsumptionAct = new List<Tuple<DateTime, double>>() { new Tuple<DateTime, double>(item.Item1, val) };
                     break;
-                case ChargeUnitsEnum.ApparentEnergy:
+                case ChargeUnitsEnum.KVAh:
                     costObj.ConsumptionApp = new List<Tuple<DateTime, double>>() { new Tuple<DateTime, double>(item.Item1, val) };
                     break;
-                case ChargeUnitsEnum.ReactiveEnergy:
+                case ChargeUnitsEnum.KVArh:
                     costObj.ConsumptionReact = new List<Tuple<DateTime, double>>() { new Tuple<DateTime, double>(item.Item1, val) };
                     break;
             }

@@ -29,26 +29,26 @@ namespace FENROBEX.Client.EnergyModule.Utils
 {
 	internal static class EnergyUtils
 	{
-		public static NetworkFeederMeasurementParameter CreateConsumptionParameter(SyncInterval interval, uint feeder = 0, Group group = Group.Active)
+		public static NetworkFeederMeasurementParameter CreateConsumptionParameter(SyncInterval interval, uint feeder = 0, Group group = Group.ENERGYINACT)
 		{
 			return new NetworkFeederMeasurementParameter(
 				0U, 0U,
 				feeder,
-				PhaseMeasurementEnum.Total,
+				PhaseMeasurementEnum.UP123,
 				group,
 				interval,
-				CalculationBase.SecondarySide, QuantityEnum.Sum);
+				CalculationBase.BAUTO, QuantityEnum.QSUM);
 		}
 
-		public static NetworkFeederMeasurementParameter CreateDemandParameter(SyncInterval interval, uint feeder = 0, Group group = Group.ActiveDemand)
+		public static NetworkFeederMeasurementParameter CreateDemandParameter(SyncInterval interval, uint feeder = 0, Group group = Group.DEMANDINACT)
 		{
 			return new NetworkFeederMeasurementParameter(
 				0U, 0U,
 				feeder,
-				PhaseMeasurementEnum.Total,
+				PhaseMeasurementEnum.UP123,
 				group,
 				interval,
-				CalculationBase.SecondarySide, QuantityEnum.Average);
+				CalculationBase.BAUTO, QuantityEnum.QAVG);
 		}
 
 		public static NetworkFeederMeasurementParameter CreatePFParameter(SyncInterval sync, uint feeder)
@@ -56,8 +56,8 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			return new NetworkFeederMeasurementParameter(
 				0U, 0U,
 				feeder,
-				PhaseMeasurementEnum.Total,
-				Group.PowerFactor,
+				PhaseMeasurementEnum.UP123,
+				Group.PF,
 				sync,
 				CalculationBase.PowerFactor, QuantityEnum.BadC);
 		}
@@ -67,17 +67,17 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			NetworkFeederMeasurementParameter networkFeederMeasurementParameter = null;
 			switch (unit)
 			{
-				case ChargeUnitsEnum.ActiveEnergy:
-				case ChargeUnitsEnum.ReactiveEnergy:
-				case ChargeUnitsEnum.AppEnergy:
+				case ChargeUnitsEnum.KWh:
+				case ChargeUnitsEnum.KVArh:
+				case ChargeUnitsEnum.KVAh:
 					networkFeederMeasurementParameter = EnergyUtils.CreateConsumptionParameter(interval, feederId, ConvertEnergyUnitToMeasurementGroupParam(unit));
 					break;
-				case ChargeUnitsEnum.ActivePeakDemand:
-				case ChargeUnitsEnum.ActivePeakDemandKvar:
-				case ChargeUnitsEnum.AppPeakDemand:
+				case ChargeUnitsEnum.KW:
+				case ChargeUnitsEnum.KVAr:
+				case ChargeUnitsEnum.KVA:
 					networkFeederMeasurementParameter = EnergyUtils.CreateDemandParameter(interval, feederId, ConvertEnergyUnitToMeasurementGroupParam(unit));
 					break;
-				case ChargeUnitsEnum.PowerFactor:
+				case ChargeUnitsEnum.PF:
 					// Power factor is always read hourly, whatever interval is passed.
 					networkFeederMeasurementParameter = EnergyUtils.CreatePFParameter(new SyncInterval(IntervalSynchronized.HOUR), feederId);
 					break;
@@ -333,15 +333,15 @@ namespace FENROBEX.Client.EnergyModule.Utils
 		{
 			switch (group)
 			{
-				case Group.Active:
+				case Group.ENERGYINACT:
 					return EnergyParameterType.Active;
-				case Group.Reactive:
+				case Group.ENERGYINREA:
 					return EnergyParameterType.Reactive;
-				case Group.App:
+				case Group.ENERGYAPP:
 					return EnergyParameterType.Apparent;
-				case Group.ActiveExport:
+				case Group.ENERGYOUTACT:
 					return EnergyParameterType.DemandActive;
-				case Group.ReactiveExport:
+				case Group.ENERGYOUTREA:
 					return EnergyParameterType.DemandApparent;
 				default:
 					return EnergyParameterType.Active;
@@ -359,15 +359,15 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				switch (group.GetValueOrDefault())
 				{
 					case EnergyParameterType.Active:
-						return new Group?(Group.Active);
+						return new Group?(Group.ENERGYINACT);
 					case EnergyParameterType.Reactive:
-						return new Group?(Group.Reactive);
+						return new Group?(Group.ENERGYINREA);
 					case EnergyParameterType.Apparent:
-						return new Group?(Group.App);
+						return new Group?(Group.ENERGYAPP);
 					case EnergyParameterType.DemandActive:
-						return new Group?(Group.ActiveExport);
+						return new Group?(Group.ENERGYOUTACT);
 					case EnergyParameterType.DemandApparent:
-						return new Group?(Group.ReactiveExport);
+						return new Group?(Group.ENERGYOUTREA);
 				}
 			}
 			return null;
@@ -424,7 +424,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 		{
 			switch (charge.ChargeType)
 			{
-				case ChargeTypeEnum.Energy:
+				case ChargeTypeEnum.Consumption:
 					if (charge.ChargeData is ChargeConsumptionData)
 					{
 						ChargeConsumptionData chargeConsumptionData = charge.ChargeData as ChargeConsumptionData;
@@ -446,7 +446,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 						}
 					}
 					break;
-				case ChargeTypeEnum.Penatly:
+				case ChargeTypeEnum.Penalties:
 					if (charge.ChargeData is ChargePenaltiesData)
 					{
 						ChargePenaltiesData chargePenaltiesData = charge.ChargeData as ChargePenaltiesData;
@@ -454,7 +454,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					}
 					break;
 				default:
-					return EnergyUtils.CreateParameterByUnits(ChargeUnitsEnum.ActiveEnergy, feeder, interval);
+					return EnergyUtils.CreateParameterByUnits(ChargeUnitsEnum.KWh, feeder, interval);
 			}
 			return null;
 		}
@@ -463,22 +463,22 @@ namespace FENROBEX.Client.EnergyModule.Utils
 		{
 			switch (unit)
 			{
-				case ChargeUnitsEnum.ActiveEnergy:
-					return Group.Active;
-				case ChargeUnitsEnum.ReactiveEnergy:
-					return Group.App;
-				case ChargeUnitsEnum.AppEnergy:
-					return Group.Reactive;
-				case ChargeUnitsEnum.ActivePeakDemand:
-					return Group.ActiveDemand;
-				case ChargeUnitsEnum.ActivePeakDemandKvar:
-					return Group.AppDemand;
-				case ChargeUnitsEnum.AppPeakDemand:
-					return Group.ReactiveDemand;
-				case ChargeUnitsEnum.PowerFactor:
-					return Group.PowerFactor;
+				case ChargeUnitsEnum.KWh:
+					return Group.ENERGYINACT;
+				case ChargeUnitsEnum.KVAh:
+					return Group.ENERGYAPP;
+				case ChargeUnitsEnum.KVArh:
+					return Group.ENERGYINREA;
+				case ChargeUnitsEnum.KW:
+					return Group.DEMANDINACT;
+				case ChargeUnitsEnum.KVA:
+					return Group.DEMANDAPP;
+				case ChargeUnitsEnum.KVAr:
+					return Group.DEMANDINREA;
+				case ChargeUnitsEnum.PF:
+					return Group.PF;
 				default:
-					return Group.Active;
+					return Group.ENERGYINACT;
 			}
 		}
 
@@ -631,21 +631,21 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			}
 			switch (networkFeederMeasurementParameter.Group)
 			{
-				case Group.Active:
-				case Group.ActiveExport:
+				case Group.ENERGYINACT:
+				case Group.ENERGYOUTACT:
 					return EnergyCalcType.Active;
-				case Group.Reactive:
-				case Group.ReactiveExport:
+				case Group.ENERGYINREA:
+				case Group.ENERGYOUTREA:
 					return EnergyCalcType.Reactive;
-				case Group.App:
+				case Group.ENERGYAPP:
 					return EnergyCalcType.Apparent;
-				case Group.ActiveDemand:
-				case Group.ActiveDemandExport:
+				case Group.DEMANDINACT:
+				case Group.DEMANDOUTACT:
 					return EnergyCalcType.ActiveDemand;
-				case Group.ReactiveDemand:
-				case Group.ReactiveDemandExport:
+				case Group.DEMANDINREA:
+				case Group.DEMANDOUTREA:
 					return EnergyCalcType.ReactiveDemand;
-				case Group.AppDemand:
+				case Group.DEMANDAPP:
 					return EnergyCalcType.ApparentDemand;
 				default:
 					return EnergyCalcType.None;
@@ -832,7 +832,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					{
 						aggregatedForSteps = EnergyUtils.GetBillngDateAggregatedSum(measurementParameterAndValues.MeasurementParameter, feederParameterBillingToDateMap);
 					}
-					if (netParam.Phase == PhaseMeasurementEnum.Total)
+					if (netParam.Phase == PhaseMeasurementEnum.UP123)
 					{
 						// GetValues is called with false so the UTC bucket bounds are compared
 						// against the UTC chart times. The result is converted to local time only
@@ -842,22 +842,22 @@ namespace FENROBEX.Client.EnergyModule.Utils
 						Group group = netParam.Group;
 						switch (group)
 						{
-							case Group.Active:
+							case Group.ENERGYINACT:
 								costEnergyObject.ConsumptionAct = list2;
 								break;
-							case Group.Reactive:
+							case Group.ENERGYINREA:
 								costEnergyObject.ConsumptionReact = list2;
 								break;
-							case Group.App:
+							case Group.ENERGYAPP:
 								costEnergyObject.ConsumptionApp = list2;
 								break;
-							case Group.ActiveDemand:
+							case Group.DEMANDINACT:
 								list3 = demandCostObject.ActiveDemandMaxValueAccordingBillingDate;
 								break;
-							case Group.ReactiveDemand:
+							case Group.DEMANDINREA:
 								list3 = demandCostObject.ReactiveDemandMaxValueAccordingBillingDate;
 								break;
-							case Group.AppDemand:
+							case Group.DEMANDAPP:
 								list3 = demandCostObject.AppDemandMaxValueAccordingBillingDate;
 								break;
 						}
@@ -908,20 +908,20 @@ namespace FENROBEX.Client.EnergyModule.Utils
 								group = netParam.Group;
 								switch (group)
 								{
-									case Group.ActiveDemand:
+									case Group.DEMANDINACT:
 										costEnergyObject.ActiveDemandMaxValueAccordingBillingDate = new List<DemandBillingCostPerPeriod> { demandBillingCostPerPeriod };
 										break;
-									case Group.ReactiveDemand:
+									case Group.DEMANDINREA:
 										costEnergyObject.ReactiveDemandMaxValueAccordingBillingDate = new List<DemandBillingCostPerPeriod> { demandBillingCostPerPeriod };
 										break;
-									case Group.AppDemand:
+									case Group.DEMANDAPP:
 										costEnergyObject.AppDemandMaxValueAccordingBillingDate = new List<DemandBillingCostPerPeriod> { demandBillingCostPerPeriod };
 										break;
 								}
 							}
 						}
 						group = netParam.Group;
-						if (group == Group.Active || group == Group.Reactive || group == Group.App)
+						if (group == Group.ENERGYINACT || group == Group.ENERGYINREA || group == Group.ENERGYAPP)
 						{
 							costEnergyObject.AggregatedSumOfValuesFromBillingDate = aggregatedForSteps;
 						}
@@ -1042,15 +1042,15 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				}
 				switch (demandUnits)
 				{
-					case ChargeUnitsEnum.ActivePeakDemand:
+					case ChargeUnitsEnum.KW:
 						periodly.ActiveDemandMaxValueAccordingBillingDate.Clear();
 						periodly.ActiveDemandMaxValueAccordingBillingDate.Add(demandBillingCostPerPeriod);
 						break;
-					case ChargeUnitsEnum.ActivePeakDemandKvar:
+					case ChargeUnitsEnum.KVAr:
 						periodly.AppDemandMaxValueAccordingBillingDate.Clear();
 						periodly.AppDemandMaxValueAccordingBillingDate.Add(demandBillingCostPerPeriod);
 						break;
-					case ChargeUnitsEnum.AppPeakDemand:
+					case ChargeUnitsEnum.KVA:
 						periodly.ReactiveDemandMaxValueAccordingBillingDate.Clear();
 						periodly.ReactiveDemandMaxValueAccordingBillingDate.Add(demandBillingCostPerPeriod);
 						break;
@@ -1086,13 +1086,13 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				}
 				switch (demandUnits)
 				{
-					case ChargeUnitsEnum.ActivePeakDemand:
+					case ChargeUnitsEnum.KW:
 						periodly.ActiveDemandMaxValueAccordingBillingDate.Add(demandBillingCostPerPeriod2);
 						break;
-					case ChargeUnitsEnum.ActivePeakDemandKvar:
+					case ChargeUnitsEnum.KVAr:
 						periodly.AppDemandMaxValueAccordingBillingDate.Add(demandBillingCostPerPeriod2);
 						break;
-					case ChargeUnitsEnum.AppPeakDemand:
+					case ChargeUnitsEnum.KVA:
 						periodly.ReactiveDemandMaxValueAccordingBillingDate.Add(demandBillingCostPerPeriod2);
 						break;
 				}
@@ -1222,7 +1222,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					Dictionary<DateTime, Tuple<DateTime, double>> perBillingDate = null;
 					if (!(netParam == null))
 					{
-						if (netParam.Group == Group.AppDemand || netParam.Group == Group.ActiveDemand || netParam.Group == Group.ReactiveDemand)
+						if (netParam.Group == Group.DEMANDAPP || netParam.Group == Group.DEMANDINACT || netParam.Group == Group.DEMANDINREA)
 						{
 							List<Tuple<DateTime, double>> list2 = new List<Tuple<DateTime, double>>();
 							int num = 1;
@@ -1233,21 +1233,21 @@ namespace FENROBEX.Client.EnergyModule.Utils
 							list2.AddRange(EnergyUtils.GetValuesByParamenter(measurementParameterAndValues.MeasurementParameter, feedeParameterMap, WidgetData.Item2.ChartTimeVector, out numOfeederWithParam));
 							perBillingDate = EnergyUtils.CalculateDemandPerBillingDay(list2, touconfigurationData.ConfigurationCollection.BillingDay);
 						}
-						if (netParam.Group == Group.ActiveDemand)
+						if (netParam.Group == Group.DEMANDINACT)
 						{
-							EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate, ChargeUnitsEnum.ActivePeakDemand, costEnergyObject, null, numOfeederWithParam);
+							EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate, ChargeUnitsEnum.KW, costEnergyObject, null, numOfeederWithParam);
 						}
 						else
 						{
-							if (netParam.Group == Group.AppDemand)
+							if (netParam.Group == Group.DEMANDAPP)
 							{
-								EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate, ChargeUnitsEnum.ActivePeakDemandKvar, costEnergyObject, null, numOfeederWithParam);
+								EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate, ChargeUnitsEnum.KVAr, costEnergyObject, null, numOfeederWithParam);
 							}
 							else
 							{
-								if (netParam.Group == Group.ReactiveDemand)
+								if (netParam.Group == Group.DEMANDINREA)
 								{
-									EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate, ChargeUnitsEnum.AppPeakDemand, costEnergyObject, null, numOfeederWithParam);
+									EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate, ChargeUnitsEnum.KVA, costEnergyObject, null, numOfeederWithParam);
 								}
 							}
 						}
@@ -1263,26 +1263,26 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					Dictionary<DateTime, Tuple<DateTime, double>> perBillingDate2 = null;
 					if (!(netParam2 == null))
 					{
-						if (netParam2.Group == Group.AppDemand || netParam2.Group == Group.ActiveDemand || netParam2.Group == Group.ReactiveDemand)
+						if (netParam2.Group == Group.DEMANDAPP || netParam2.Group == Group.DEMANDINACT || netParam2.Group == Group.DEMANDINREA)
 						{
 							List<Tuple<DateTime, double>> valuesByParamenter = EnergyUtils.GetValuesByParamenter(measurementParameterAndValues2.MeasurementParameter, feedeParameterMap, WidgetData.Item2.ChartTimeVector, out numOfeederWithParam);
 							perBillingDate2 = EnergyUtils.CalculateDemandPerBillingDay(valuesByParamenter, touconfigurationData.ConfigurationCollection.BillingDay);
 						}
-						if (netParam2.Group == Group.ActiveDemand)
+						if (netParam2.Group == Group.DEMANDINACT)
 						{
-							EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate2, ChargeUnitsEnum.ActivePeakDemand, costEnergyObject, null, numOfeederWithParam);
+							EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate2, ChargeUnitsEnum.KW, costEnergyObject, null, numOfeederWithParam);
 						}
 						else
 						{
-							if (netParam2.Group == Group.AppDemand)
+							if (netParam2.Group == Group.DEMANDAPP)
 							{
-								EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate2, ChargeUnitsEnum.ActivePeakDemandKvar, costEnergyObject, null, numOfeederWithParam);
+								EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate2, ChargeUnitsEnum.KVAr, costEnergyObject, null, numOfeederWithParam);
 							}
 							else
 							{
-								if (netParam2.Group == Group.ReactiveDemand)
+								if (netParam2.Group == Group.DEMANDINREA)
 								{
-									EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate2, ChargeUnitsEnum.AppPeakDemand, costEnergyObject, null, numOfeederWithParam);
+									EnergyUtils.UpdateBillingDemandCostObject(startTime, endTime, perBillingDate2, ChargeUnitsEnum.KVA, costEnergyObject, null, numOfeederWithParam);
 								}
 							}
 						}

@@ -511,7 +511,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     // it.
                     switch (charge.ChargeType)
                     {
-                        case ChargeTypeEnum.FixedCharge:
+                        case ChargeTypeEnum.Fix:
                             continue;
                         case ChargeTypeEnum.Consumption:
                             var chargeConsumption = ((charge.ChargeData as ChargeConsumptionData) as ChargeMeasurementData);
@@ -527,7 +527,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                                 dictionaryRes[chargeDemand.Unit] = (EnergyUtils.CreateParameterByUnits(chargeDemand.Unit, feederId, interval) as MeasurementParameterBase);
                             }
                             continue;
-                        case ChargeTypeEnum.Penalty:
+                        case ChargeTypeEnum.Penalties:
                             break;
                         default:
                             continue;

@@ -484,7 +484,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             var value = new FENROBEXValue<string>(serverToRemove.ID.ToString(), Data.Configurations.Enums.FENROBEXType.Text);
             requestData.Add(confPar, value);
 
-            var opRecord = new OperationRequestRecord(parentServer.ID, OperationType.Delete_remote_server, requestData);
+            var opRecord = new OperationRequestRecord(parentServer.ID, OperationType.DELETE_REMOTE_SERVERS, requestData);
             var fenrobexRequest = new FENROBEXRequest(Guid.NewGuid(), serverToRemove.RootServer.SessionID);
             fenrobexRequest.AddRecord(opRecord);
 

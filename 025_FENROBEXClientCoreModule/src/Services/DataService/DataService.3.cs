@@ -339,11 +339,11 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             }
             #endregion
             FENROBEXValue<ListValuesContainer<string>> userIDs = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { userID.ToString() }, FENROBEXType.StringCollection);
-            ConfigurationParameterAndValue userIDsParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.UserIDs, userIDs);
+            ConfigurationParameterAndValue userIDsParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.UsersGuidsToRemove, userIDs);
             ConfigurationParameterAndValueContainer parameters = new ConfigurationParameterAndValueContainer();
             parameters.Add(userIDsParam);
 
-            OperationRequestRecord DeleteUserRequest = new OperationRequestRecord(server.ID, OperationType.DeleteUser, parameters);
+            OperationRequestRecord DeleteUserRequest = new OperationRequestRecord(server.ID, OperationType.REMOVE_USERS, parameters);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             request.AddRecord(DeleteUserRequest);
             FENROBEXResultStatusPair<FENROBEXResponse> responseAndStatus = _communicationService.Request(request, server.URL);
@@ -362,11 +362,11 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             }
             #endregion
             FENROBEXValue<ListValuesContainer<string>> userIDs = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string> { groupID.ToString() }, FENROBEXType.StringCollection);
-            ConfigurationParameterAndValue userIDsParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.GroupIDs, userIDs);
+            ConfigurationParameterAndValue userIDsParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.GroupsGuidsToRemove, userIDs);
             ConfigurationParameterAndValueContainer parameters = new ConfigurationParameterAndValueContainer();
             parameters.Add(userIDsParam);
 
-            OperationRequestRecord DeleteGroupRequest = new OperationRequestRecord(server.ID, OperationType.DeleteGroup, parameters);
+            OperationRequestRecord DeleteGroupRequest = new OperationRequestRecord(server.ID, OperationType.REMOVE_GROUPS, parameters);
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             request.AddRecord(DeleteGroupRequest);
             FENROBEXResultStatusPair<FENROBEXResponse> responseAndStatus = _communicationService.Request(request, server.URL);

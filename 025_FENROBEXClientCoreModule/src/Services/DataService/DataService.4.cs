@@ -210,7 +210,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             var parameters = new ConfigurationParameterAndValueContainer();
             parameters.AddParamWithValue(StandardConfigurationEnum.DataBaseType, dbEngine.ToString());
             var operationRecord = new OperationRequestRecord(chosenServer.ID,
-                OperationType.GetServerDataBasesInstances, parameters);
+                OperationType.GET_DB_SERVICES, parameters);
             request.AddRecord(operationRecord);
             request.SessionID = chosenServer.RootServer.SessionID;
             return request;
@@ -224,7 +224,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 var chosenServer = GetServer(serverKey);
                 var request = new FENROBEXRequest(Guid.NewGuid(), chosenServer.SessionID);
                 var parameters = new ConfigurationParameterAndValueContainer();
-                var operationRecord = new OperationRequestRecord(chosenServer.ID, OperationType.UpgradeServerRequest, parameters);
+                var operationRecord = new OperationRequestRecord(chosenServer.ID, OperationType.UpgradeServer, parameters);
                 request.AddRecord(operationRecord);
                 request.SessionID = chosenServer.RootServer.SessionID;
                 var resultPair = _communicationService.Request(request, chosenServer.RootServer.URL);

@@ -49,15 +49,15 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                     
 
-                    container.AddParamWithValue<string>(StandardConfigurationEnum.Common_UserValidation_Password, FENROBEX.Security.Encryption.EncryptWithTripleDES(NewPassword));
-                    container.AddParamWithValue<string>(StandardConfigurationEnum.Common_UserValidation_OldPassword, FENROBEX.Security.Encryption.EncryptWithTripleDES(OldPassword));
+                    container.AddParamWithValue<string>(StandardConfigurationEnum.NewUserPassword, FENROBEX.Security.Encryption.EncryptWithTripleDES(NewPassword));
+                    container.AddParamWithValue<string>(StandardConfigurationEnum.UserOldPassword, FENROBEX.Security.Encryption.EncryptWithTripleDES(OldPassword));
                     
                     
                    
 
 
 
-                    var changeResult = await ConfigurationService.SendOperation(Configuration.ServerKey, OperationType.CHANGE_USER_PASSWORD, container);
+                    var changeResult = await ConfigurationService.SendOperation(Configuration.ServerKey, OperationType.UpdateUserPassword, container);
                     
                     
                     var dialogs = ServiceLocator.Current.GetInstance<IDialogController>();

@@ -104,16 +104,16 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                             ConfigurationParameterAndValueContainer setEventContainer = new ConfigurationParameterAndValueContainer();
                             string eventXml = PQZxmlWriter.WriteEvent(new SystemEvent(logSourceId, EventClass.AcquisitionStateChanged,
                                 this.Time.Value, new List<string> { description }), true);
-                            setEventContainer.AddParamWithValue(StandardConfigurationEnum.SetEvent, eventXml);
+                            setEventContainer.AddParamWithValue(StandardConfigurationEnum.EVENT_XML, eventXml);
                             PQZStatus _statusCode = PQZStatus.NotOk;
                             Component component;
                             ds.TryGetComponent(logSourceId, out component);
                             // When no component is known for the source id, the operation goes to
                             // the server as a whole. Otherwise it is sent for that source.
                             if (component == null)
-                                _statusCode = (await service.SendOperation(this._serverKey, OperationType.SetEvent, setEventContainer)).Item1;
+                                _statusCode = (await service.SendOperation(this._serverKey, OperationType.INSERT_EVENT, setEventContainer)).Item1;
                             else
-                                _statusCode = await service.SendOperationAsync(this._serverKey, logSourceId, setEventContainer, OperationType.SetEvent);
+                                _statusCode = await service.SendOperationAsync(this._serverKey, logSourceId, setEventContainer, OperationType.INSERT_EVENT);
 
                             // An unsupported operation gets its own message so the user is pointed
                             // to the server version rather than to a generic status text.

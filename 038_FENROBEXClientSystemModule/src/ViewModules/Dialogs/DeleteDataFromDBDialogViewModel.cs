@@ -306,11 +306,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                             ProcessedItemViewModel item;
 
                             valueContainer = new ConfigurationParameterAndValueContainer();
-                            valueContainer.AddParamWithValue<TelroLor.PQZDateTime>(StandardConfigurationEnum.StartTimeCalcParameters, lStart);
-                            valueContainer.AddParamWithValue<TelroLor.PQZDateTime>(StandardConfigurationEnum.EndTimeCalcParameters, lEnd);
-                            valueContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsDistanceFaultAnalysisEvent, this.DeleteSystemEvents);
+                            valueContainer.AddParamWithValue<TelroLor.PQZDateTime>(StandardConfigurationEnum.START_TIME, lStart);
+                            valueContainer.AddParamWithValue<TelroLor.PQZDateTime>(StandardConfigurationEnum.END_TIME, lEnd);
+                            valueContainer.AddParamWithValue<bool>(StandardConfigurationEnum.STD_IS_DELETE_SYSTEM_EVENTS, this.DeleteSystemEvents);
 
-                            var res = await this._confService.SendOperationAsync(_serverKey, id, valueContainer, OperationType.DeleteFromDBInTimeRange);
+                            var res = await this._confService.SendOperationAsync(_serverKey, id, valueContainer, OperationType.DeleteDataFromDBInTimeRange);
                             if (_itemsMap.TryGetValue(id.ToString(), out item))
                             {
                                 // Item status is bound to the view, so it is set on the UI thread.

@@ -1009,7 +1009,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             // add it back when the task is edited.
             addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.ItemCreationUTCTime, gmtOffsetTicks);
 
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, taskTriggerXml);
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, taskTriggerXml);
             addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, taskTriggerXml);
             String taskConfiguration = TaskXMLUtility.WriteComponentsElectricalMap(_wizardDataSource.SelectedComponentsElecricalMapping,false);
             addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskElectricalNetworkParameters, taskConfiguration);
@@ -1057,7 +1057,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             ConfigurationParameterAndValueContainer containter = new ConfigurationParameterAndValueContainer();
 
             String taskTriggerXml = FENROBEXTriggerUtility.GetXMLString(_wizardDataSource.TaskTrigger, true);
-            containter.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, taskTriggerXml);
+            containter.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, taskTriggerXml);
 
             return containter;
         }
@@ -1494,7 +1494,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             // record's object id.
             addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, _editedTaskID.ToString());
 
-            OperationRequestRecord modifyObjectRequest = new OperationRequestRecord(null, OperationType.UPDATE_TASK, addNewTaskConfigurationContainer);
+            OperationRequestRecord modifyObjectRequest = new OperationRequestRecord(null, OperationType.UpdateReport, addNewTaskConfigurationContainer);
 
             requestFENROBEXRecordsContainer.AddRecord(modifyObjectRequest);
 
@@ -1720,7 +1720,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 FENROBEXRequest getSchedueNextExeTimeRequest = new FENROBEXRequest();
                 ConfigurationParameterAndValueContainer taskTriggerConfiguration = GetScheduleTriggerConfiguration();
 
-                OperationRequestRecord calcNextExeRecord = new OperationRequestRecord(null, OperationType.TASK_GET_NEXT_EXECUTION, taskTriggerConfiguration);
+                OperationRequestRecord calcNextExeRecord = new OperationRequestRecord(null, OperationType.GetReportNextExecuteTime, taskTriggerConfiguration);
 
                 getSchedueNextExeTimeRequest.AddRecord(calcNextExeRecord);
 

@@ -150,7 +150,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         public static async Task<PQZStatus> CreateANewTaskAsync(ConfigurationParameterAndValueContainer addNewTaskConfigurationContainer, Func<string, string> xmlRequest)
         {
             var addTaskRequest = new FENROBEXRequest();
-            var operationRequestRecord = new OperationRequestRecord(null, OperationType.ADD_NEW_TASK, addNewTaskConfigurationContainer);
+            var operationRequestRecord = new OperationRequestRecord(null, OperationType.AddNewReport, addNewTaskConfigurationContainer);
             addTaskRequest.AddRecord(operationRequestRecord);
             string requestXML = PQZxmlWriter.WriteMessage(addTaskRequest, true);
 
@@ -177,9 +177,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
         {
             var updateTaskRequest = new FENROBEXRequest();
 
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.TaskGuid, editedTaskID.ToString());
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, editedTaskID.ToString());
 
-            var operationRequestRecord = new OperationRequestRecord(null, OperationType.UPDATE_TASK, addNewTaskConfigurationContainer);
+            var operationRequestRecord = new OperationRequestRecord(null, OperationType.UpdateReport, addNewTaskConfigurationContainer);
             updateTaskRequest.AddRecord(operationRequestRecord);
             string requestXML = PQZxmlWriter.WriteMessage(updateTaskRequest, true);
 

@@ -417,10 +417,10 @@ namespace FENROBEX.Client.ScheduleModule.Services
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
             var configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
-            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCStartTime, new TelroLor.PQZDateTime(dt.Start.Value));
-            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCEndTime, new TelroLor.PQZDateTime(dt.End.Value));
-            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GET_ALL_TASKS_LOG_DATA, configurationParameterAndValueContainer);
-            OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GET_TASKS_LIST, null);
+            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.ASSIGNED_SESSION_LOG_TIME_START, new TelroLor.PQZDateTime(dt.Start.Value));
+            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.ASSIGNED_SESSION_LOG_TIME_END, new TelroLor.PQZDateTime(dt.End.Value));
+            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GetReportsLogDataByTime, configurationParameterAndValueContainer);
+            OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GetReportsList, null);
             req.AddRecord(opeRequestLoggedTasks);
             req.AddRecord(opeRequestTasks);
             return req;
@@ -997,15 +997,15 @@ namespace FENROBEX.Client.ScheduleModule.Services
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
             var configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
-            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCStartTime, new TelroLor.PQZDateTime(startTime));
-            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCEndTime, new TelroLor.PQZDateTime(endTime));
-            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GET_ALL_TASKS_LOG_DATA, configurationParameterAndValueContainer);
+            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.ASSIGNED_SESSION_LOG_TIME_START, new TelroLor.PQZDateTime(startTime));
+            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.ASSIGNED_SESSION_LOG_TIME_END, new TelroLor.PQZDateTime(endTime));
+            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GetReportsLogDataByTime, configurationParameterAndValueContainer);
             req.AddRecord(opeRequestLoggedTasks);
             if (removeItems)
             {
                 dt.ClearAll();
 
-                OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GET_TASKS_LIST, null);
+                OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GetReportsList, null);
                 req.AddRecord(opeRequestTasks);
             }
             else
@@ -1076,14 +1076,14 @@ namespace FENROBEX.Client.ScheduleModule.Services
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
             var configurationParameterAndValueContainer = new ConfigurationParameterAndValueContainer();
-            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCStartTime, new TelroLor.PQZDateTime(startTime));
-            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.HistoryUTCEndTime, new TelroLor.PQZDateTime(endTime));
-            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GET_ALL_TASKS_LOG_DATA, configurationParameterAndValueContainer);
+            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.ASSIGNED_SESSION_LOG_TIME_START, new TelroLor.PQZDateTime(startTime));
+            configurationParameterAndValueContainer.AddParamWithValue(StandardConfigurationEnum.ASSIGNED_SESSION_LOG_TIME_END, new TelroLor.PQZDateTime(endTime));
+            OperationRequestRecord opeRequestLoggedTasks = new OperationRequestRecord(server.ID, OperationType.GetReportsLogDataByTime, configurationParameterAndValueContainer);
             req.AddRecord(opeRequestLoggedTasks);
             if (removeItems)
             {
                 dt.ClearAll();
-                OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GET_TASKS_LIST, null);
+                OperationRequestRecord opeRequestTasks = new OperationRequestRecord(server.ID, OperationType.GetReportsList, null);
                 req.AddRecord(opeRequestTasks);
             }
             else
@@ -1147,7 +1147,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             {
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
                 pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DELETE_TASK, pv);
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DeleteReport, pv);
                 req.AddRecord(deleteRecord);
                 _taskMap[i] = taskID;
                 i++;
@@ -1188,8 +1188,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.RUN_TASK, pv);
+                pv.AddParamWithValue(StandardConfigurationEnum.TaskGuid, taskID.ToString());
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.RunReport, pv);
                 req.AddRecord(deleteRecord);
                 _communicationService.Request(req, serverKey.RootURL);
             }
@@ -1201,7 +1201,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             if (server != null)
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(null, OperationType.ADD_NEW_TASK, taskConfiguration);
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(null, OperationType.AddNewReport, taskConfiguration);
                 req.AddRecord(deleteRecord);
                 return await _communicationService.RequestAsync(req, serverKey.RootURL);
             }
@@ -1222,8 +1222,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             object[] states = new object[] { configurationsCallback, serverKey, clientConfigurations };
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-            pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
-            OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.GET_TASK_CONFIGURATIONS, pv);
+            pv.AddParamWithValue(StandardConfigurationEnum.TaskGuid, task.ToString());
+            OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.GetReportConfigurations, pv);
             req.AddRecord(deleteRecord);
             _communicationService.RequestAsync(req, server.RootServer.URL, RequestTaskConfigurationsCallback, states);
         }
@@ -1235,8 +1235,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.GET_TASK_CONFIGURATIONS, pv);
+                pv.AddParamWithValue(StandardConfigurationEnum.TaskGuid, task.ToString());
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.GetReportConfigurations, pv);
                 req.AddRecord(deleteRecord);
                 return await _communicationService.RequestAsync(req, server.RootServer.URL);
             }
@@ -1280,7 +1280,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
                 pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
                 pv.AddParamWithValue(StandardConfigurationEnum.DeleteMode, false);
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DELETE_TASK, pv);
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DeleteReport, pv);
                 req.AddRecord(deleteRecord);
                 return _communicationService.Request(req, serverKey.RootURL).ResponseStatus;
             }
@@ -1295,8 +1295,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             {
                 FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, task.ToString());
-                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.STOP_TASK, pv);
+                pv.AddParamWithValue(StandardConfigurationEnum.TaskGuid, task.ToString());
+                OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.StopRunningReport, pv);
                 req.AddRecord(deleteRecord);
                 return _communicationService.Request(req, serverKey.RootURL).ResponseStatus;
             }
@@ -1315,8 +1315,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 foreach (var taskID in tasks)
                 {
                     ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
-                    pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_ID, taskID.ToString());
-                    OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.RUN_TASK, pv);
+                    pv.AddParamWithValue(StandardConfigurationEnum.TaskGuid, taskID.ToString());
+                    OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.RunReport, pv);
                     req.AddRecord(deleteRecord);
                     _taskMap[i] = taskID;
                     i++;
@@ -1377,7 +1377,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
             FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             ConfigurationParameterAndValueContainer pv = new ConfigurationParameterAndValueContainer();
             pv.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RESULT_ID, taskResultID);
-            OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DELETE_RESULT_TASK, pv);
+            OperationRequestRecord deleteRecord = new OperationRequestRecord(server.ID, OperationType.DeleteReportResult, pv);
             req.AddRecord(deleteRecord);
             FENROBEXResultStatusPair<FENROBEXResponse> result = _communicationService.Request(req, serverKey.RootURL);
             if (result.ResponseStatus != PQZStatus.OK) { return result.ResponseStatus; }

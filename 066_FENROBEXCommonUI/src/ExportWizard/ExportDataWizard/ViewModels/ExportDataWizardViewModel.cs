@@ -1316,7 +1316,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         {
             //Create the request
             var request = new FENROBEXRequest();
-            var operationRequest = new OperationRequestRecord(null, OperationType.ADD_NEW_TASK, addNewTaskConfigurationContainer);
+            var operationRequest = new OperationRequestRecord(null, OperationType.AddNewReport, addNewTaskConfigurationContainer);
 
             request.AddRecord(operationRequest);
 

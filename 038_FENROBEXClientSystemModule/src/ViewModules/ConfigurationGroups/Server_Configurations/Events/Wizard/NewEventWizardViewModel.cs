@@ -96,7 +96,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
             {
                 this.VisualState = WizardVisualState.InProcces;
                 this.NotificationMessage = "Loading event's configurations from server...";
-                var receivedConfiguration = await _configurationService.SendOperation(_serverKey, FENROBEX.Data.RecordsContainer.OperationType.GetOneEventConfiguration, _eventConfigurations);
+                var receivedConfiguration = await _configurationService.SendOperation(_serverKey, FENROBEX.Data.RecordsContainer.OperationType.GetEventConfigurations, _eventConfigurations);
                 if (receivedConfiguration.Item1 == PQZStatus.OK)
                 {
                     this.VisualState = WizardVisualState.None;

@@ -17,40 +17,6 @@ using Xunit;
 
 namespace FENROBEX.ClientCommunication.Tests
 {
-    /// <summary>
-    /// The server (143) started as its service host starts it, over plain http: 112's FENROBEX.config in the
-    /// development data folder (SCADA_ENV=development: &lt;repo&gt;/bin/FENROBEX), the binding of this folder's App.config,
-    /// then OpenServiceHost, Init, Start. Only the port is changed, to a free one, through the server's own setting.
-    /// </summary>
-    public sealed class RunningServer : IDisposable
-    {
-        public readonly FENROBEXServiceServer Server;
-        public readonly int Port;
-
-        public RunningServer()
-        {
-            Environment.SetEnvironmentVariable("SCADA_ENV", "development");
-            string dataFolder = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX");
-            Directory.CreateDirectory(dataFolder);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FENROBEX.config"), Path.Combine(dataFolder, "FENROBEX.config"), true);
-
-            Server = new FENROBEXServiceServer(false, "Europe", "en-US");
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            FENROBEXGlobalConfigurations.Instance.ServiceHttpPort = Port;
-            Server.OpenServiceHost("", false);
-            Server.Init();
-            Server.Start();
-        }
-
-        public void Dispose()
-        {
-            Server.Stop();
-        }
-    }
-
     public class ServerRoundTripTests : IClassFixture<RunningServer>
     {
         private readonly RunningServer _running;

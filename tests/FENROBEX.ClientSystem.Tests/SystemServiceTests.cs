@@ -19,6 +19,7 @@ using FENROBEX.Server.Managers.Security;
 using FENROBEX.Server.Service;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
+using FENROBEX.ClientSetup.Tests;
 using Xunit;
 
 namespace FENROBEX.ClientSystem.Tests

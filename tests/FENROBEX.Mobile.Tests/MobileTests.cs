@@ -1,15 +1,11 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Android.App;
 using Android.Widget;
 using AndroidX.ViewPager2.Widget;
 using FENROBEX.Data.Common;
+using FENROBEX.ClientCommunication.Tests;
 using FENROBEX.Data.Common.Statuses;
 using FENROBEX.Mobile.Core.Communication;
-using FENROBEX.Server.Common.GlobalConfigurations;
-using FENROBEX.Server.Service;
 using Google.Android.Material.TextField;
 using Xunit;
 
@@ -29,21 +25,9 @@ namespace FENROBEX.Mobile.Tests
         {
             // The server started as its service host starts it (112's FENROBEX.config in the development data
             // folder, plain http), on a free port given through its own setting.
-            Environment.SetEnvironmentVariable("SCADA_ENV", "development");
-            string dataFolder = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX");
-            Directory.CreateDirectory(dataFolder);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FENROBEX.config"), Path.Combine(dataFolder, "FENROBEX.config"), true);
-            var server = new FENROBEXServiceServer(false, "Europe", "en-US");
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            FENROBEXGlobalConfigurations.Instance.ServiceHttpPort = port;
-            server.OpenServiceHost("", false);
-            server.Init();
-            server.Start();
-            try
+            using (var running = new RunningServer())
             {
+                int port = running.Port;
                 // GET http://127.0.0.1:port/FENROBEX5/rpqz/identify, as the login screen sends it.
                 var result = FENROBEXCommunicationUtils.IdentifyAsync(string.Format(FENROBEXCommunicationUtils.HTTP_URL_PATTERN, "127.0.0.1:" + port), false).Result;
                 Assert.Equal(PQZStatus.OK, result.Item2);
@@ -54,11 +38,6 @@ namespace FENROBEX.Mobile.Tests
                 var missing = FENROBEXCommunicationUtils.Identify("http://127.0.0.1:" + port + "/FENROBEX4");
                 Assert.Null(missing.Item1);
                 Assert.Equal(PQZStatus.HttpError, missing.Item2);
-            }
-            finally
-            {
-                server.Stop();
-                server.CloseServiceHost();
             }
         }
 

@@ -438,9 +438,7 @@ namespace FENROBEX.Client.Winform
                                     // site, or at the root when the parent is null.
                                     if ((TreeNodeType)node.Tag != TreeNodeType.FENROBEXSite) continue;
 
-                                    // GetValue is called with the column index turned into a
-                                    // string, so the column is looked up by that name.
-                                    phName = (String)node.GetValue(((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName).ToString());
+                                    phName = (String)node.GetValue((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName);
                                     this.treeContainer.SetFocusedComponent(phName);
                                     break;
                                 }
@@ -553,7 +551,7 @@ namespace FENROBEX.Client.Winform
                                 {
                                     try
                                     {
-                                        string nodePhysicalName = (string)node.GetValue(((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName).ToString());
+                                        string nodePhysicalName = (string)node.GetValue((int)ucMainTreeList.ColumnHeaders.ComponentPhysicalName);
                                         this.treeContainer.UnselectComponent(nodePhysicalName);
                                         this.treeContainer.UnfocusNode();
                                     }

@@ -16,6 +16,8 @@ using FENROBEX.Client.Winform.Utils;
 using FENROBEX.Server.Common;
 
 using DevExpress.XtraEditors;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Nodes;
 
 using Xunit;
 
@@ -144,6 +146,39 @@ namespace FENROBEX.ClientWinform.Tests
                 FENROBEXRepository.Instance.DeleteServersConfigurationFile();
                 closer.Stop();
                 manager.Close();
+            }
+        }
+
+        private static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        [Fact]
+        public void SwitchingToTheTasksViewUnselectsMeasurementNodes()
+        {
+            using (frmMain main = new frmMain())
+            {
+                main.Show();
+                Application.DoEvents();
+                // A server's site with a measurement node, as the tree lays them out from a server (none runs here).
+                TreeList tree = (TreeList)Field(Field(Field(main, "treeContainer"), "treeList"), "treeList");
+                TreeListNode server = tree.AppendNode(new object[] { "Server", "SERVER1" }, null, TreeObject.TreeNodeType.FENROBEXServer);
+                TreeListNode site = tree.AppendNode(new object[] { "Site", "SITE1" }, server, TreeObject.TreeNodeType.FENROBEXSite);
+                TreeListNode node = tree.AppendNode(new object[] { "Node", "NODE1" }, site, TreeObject.TreeNodeType.FENROBEXNode);
+                try
+                {
+                    // Tasks: a selected measurement node is unselected (the jobs view doesn't show it).
+                    tree.Selection.Add(node);
+                    ((DevExpress.XtraBars.BarButtonItem)Field(main, "barButtonItemTasks")).Down = true; // as a click leaves the check button
+                    typeof(frmMain).GetMethod("barButtonItemTasks_ItemClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { null, null });
+                    Assert.False(tree.Selection.Contains(node));
+                }
+                finally
+                {
+                    tree.ClearNodes();
+                    main.Close();
+                }
             }
         }
 

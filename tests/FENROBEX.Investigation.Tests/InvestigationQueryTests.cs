@@ -9,7 +9,7 @@ using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.PQZxml;
-using FENROBEX.Server.Service;
+using FENROBEX.LocalService.Tests;
 using TelroLor;
 using Xunit;
 
@@ -19,8 +19,7 @@ namespace FENROBEX.Investigation.Tests
     {
         // The investigation chart's query for one component over a day, built as InvestigationService's
         // CreateGetChartMeasurementDataRequestList builds it (one GetBaseDataRecord per component), in the PQZ XML
-        // the client sends. The server reads the component and the period; a local server that no client has opened
-        // a session on answers that another client holds it.
+        // the client sends in the master admin's session to the started local server, which looks the component up (none here).
         [Fact]
         public void TheQueryForAComponentAndADayReachesTheServerWhichAnswersIt()
         {
@@ -29,7 +28,9 @@ namespace FENROBEX.Investigation.Tests
             var activePower = new NetworkFeederMeasurementParameter(0, 0, 1, PhaseMeasurementEnum.UP123, Group.ACTPWR,
                 new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.B10MIN, QuantityEnum.QAVG);
             LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out uint? timeZoneID, out long utcOffsetInMinutes);
-            var request = new FENROBEXRequest(Guid.NewGuid(), Guid.NewGuid());
+            using var local = new LocalServer(DataBaseType.SQLite);
+            var opened = (OperationResponseRecord)((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(LocalServer.LogInRequest()))).GetRecord(0);
+            var request = new FENROBEXRequest(Guid.NewGuid(), Guid.Parse(opened.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID)));
             request.AddRecord(new GetBaseDataRecord(component, start.TicksTelroLor, start.AddDays(1).TicksTelroLor, new List<MeasurementParameterBase> { activePower },
                 CalculationTypeEnum.ExcludingBadData, 0, utcOffsetInMinutes, null, false, timeZoneID, false, true, FlaggingApproachEnum.PolyPhase, true));
             string xml = PQZxmlWriter.WriteMessage(request, true);
@@ -40,10 +41,8 @@ namespace FENROBEX.Investigation.Tests
             Assert.Equal(start.AddDays(1).TicksTelroLor, read.EndTime);
             Assert.Equal(Group.ACTPWR, ((NetworkFeederMeasurementParameter)read.Parameters[0]).Group);
 
-            var server = new FENROBEXServiceServer(true, "Europe", "en-US");
-            server.Start();
-            var answer = (FENROBEXResponse)PQZxmlReader.ReadMessage(server.RequestXML(xml));
-            Assert.Equal(PQZStatus.ClientConnectedToLocalServer, ((ErrorRecord)answer.GetRecord(0)).Status);
+            var answer = (FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(xml));
+            Assert.Equal(PQZStatus.No_Such_Object, ((ErrorRecord)answer.GetRecord(0)).Status);
         }
     }
 }

@@ -575,6 +575,26 @@ namespace DevExpress.XtraEditors
         public bool Collapsed { get; private set; }
     }
 
+    /// <summary>One side of a SplitContainerControl, filling the SplitterPanel.</summary>
+    public class SplitGroupPanel : Panel
+    {
+        readonly SplitContainerControl owner;
+        readonly bool first;
+
+        internal SplitGroupPanel(SplitContainerControl owner, bool first)
+        {
+            this.owner = owner;
+            this.first = first;
+            Dock = DockStyle.Fill;
+        }
+
+        public new int Width
+        {
+            get { return base.Width; }
+            set { owner.SplitterPosition = first ? value : owner.Width - value - owner.SplitterWidth; }
+        }
+    }
+
     /// <summary>Two panels with a splitter; Horizontal puts them side by side.</summary>
     public class SplitContainerControl : SplitContainer
     {
@@ -586,7 +606,15 @@ namespace DevExpress.XtraEditors
             Appearance = new AppearanceObject();
             LookAndFeel = new UserLookAndFeel(this);
             Orientation = Orientation.Vertical;
+            Panel1 = new SplitGroupPanel(this, true);
+            Panel2 = new SplitGroupPanel(this, false);
+            base.Panel1.Controls.Add(Panel1);
+            base.Panel2.Controls.Add(Panel2);
         }
+
+        /// <summary>The panels' contents; unlike a SplitterPanel, their Width can be set (it moves the splitter).</summary>
+        public new SplitGroupPanel Panel1 { get; private set; }
+        public new SplitGroupPanel Panel2 { get; private set; }
 
         public AppearanceObject Appearance { get; private set; }
         public UserLookAndFeel LookAndFeel { get; private set; }

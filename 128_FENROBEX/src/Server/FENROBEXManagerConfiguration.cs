@@ -316,12 +316,11 @@ namespace FENROBEX.Server
                 xmlWriter.WriteElementString(@"NamedPipeHostAdressURI", NamedPipeHostAdressURIString);
                 xmlWriter.WriteElementString(@"HttpsHostAddressURI", HttpsAddressURIString);
 
-                // bool.ToString writes "True" or "False". Load reads these with
-                // ReadElementContentAsBoolean, which follows XML Schema rules and accepts only the
-                // lowercase "true" and "false" or "1" and "0".
-                xmlWriter.WriteElementString(@"EnableBasicHttpHost", EnableBasicHttpHost.ToString());
-                xmlWriter.WriteElementString(@"EnableNamedPipeHost", EnableNamedPipeHost.ToString());
-                xmlWriter.WriteElementString(@"EnableHttpsHost", EnableHttpsHost.ToString());
+                // Written as XML Schema booleans ("true"/"false"), the only form Load's
+                // ReadElementContentAsBoolean accepts besides "1" and "0".
+                xmlWriter.WriteElementString(@"EnableBasicHttpHost", XmlConvert.ToString(EnableBasicHttpHost));
+                xmlWriter.WriteElementString(@"EnableNamedPipeHost", XmlConvert.ToString(EnableNamedPipeHost));
+                xmlWriter.WriteElementString(@"EnableHttpsHost", XmlConvert.ToString(EnableHttpsHost));
 
                 // Enum.ToString writes a name for a defined member. For the -1 default it writes
                 // "-1", which Enum.Parse in Load accepts and turns back into -1.

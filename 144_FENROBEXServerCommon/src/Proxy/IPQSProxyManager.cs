@@ -1,29 +1,15 @@
-using System;
 using System.ServiceModel;
-using FENROBEX.Server.Common.Exceptions;
 using FENROBEX.Server.Common.SolsaVel;
 
 namespace FENROBEX.Server.Common.Proxy
 {
     /// <summary>
-    /// The part of the manager contract that any manager version answers: its version and its
-    /// server descriptor. FENROBEXProxyVersion uses it to learn which proxy version to build.
+    /// The contract the manager's service host serves: the whole IPQSManager contract, whose GetVersion and
+    /// GetServerDescriptor FENROBEXProxyVersion uses to learn which proxy version to build and whose other operations
+    /// FENROBEXManagerProxy calls.
     /// </summary>
     [ServiceContractAttribute(Namespace = "FENROBEXManager")]
-    public interface IPQSProxyManager
+    public interface IPQSProxyManager : IPQSManager
     {
-        /// <summary>
-        /// Called to Get the Version of the Manager
-        /// </summary>
-        [OperationContract]
-        [FaultContract(typeof(FENROBEXFault))]
-        Version GetVersion();
-
-        /// <summary>
-        /// Called to Get Server Descriptor Information
-        /// </summary>
-        [OperationContract]
-        [FaultContract(typeof(FENROBEXFault))]
-        SolsaVelDescriptor GetServerDescriptor();
     }
 }

@@ -119,7 +119,7 @@ namespace FENROBEX.Client.EnergyModule
 
 
         /// <summary>
-        /// Monthly is treated as a fixed 30 days, not a calendar month. Any unlisted value is
+        /// Month1 is treated as a fixed 30 days, not a calendar month. Any unlisted value is
         /// logged and one hour is returned instead of throwing to the caller.
         /// </summary>
         internal static TimeSpan ConvertIntervalEnumToTimeSpan(EnergyIntervalEnum intervals)
@@ -128,25 +128,25 @@ namespace FENROBEX.Client.EnergyModule
             {
                 switch (intervals)
                 {
-                    case EnergyIntervalEnum.MiniteOne:
+                    case EnergyIntervalEnum.Minute1:
                         return TimeSpan.FromMinutes(1);
-                    case EnergyIntervalEnum.MiniteFive:
+                    case EnergyIntervalEnum.Minute5:
                         return TimeSpan.FromMinutes(5);
-                    case EnergyIntervalEnum.MinuteTen:
+                    case EnergyIntervalEnum.Minute10:
                         return TimeSpan.FromMinutes(10);
-                    case EnergyIntervalEnum.MiniteFifteen:
+                    case EnergyIntervalEnum.Minute15:
                         return TimeSpan.FromMinutes(15);
-                    case EnergyIntervalEnum.MiniteThirty:
+                    case EnergyIntervalEnum.Minute30:
                         return TimeSpan.FromMinutes(30);
-                    case EnergyIntervalEnum.Hour:
+                    case EnergyIntervalEnum.Hour1:
                         return TimeSpan.FromMinutes(60);
                     case EnergyIntervalEnum.Hour2:
                         return TimeSpan.FromMinutes(120);
                     case EnergyIntervalEnum.Hour2_NotDisplay:
                         return TimeSpan.FromHours(2);
-                    case EnergyIntervalEnum.Weekly:
+                    case EnergyIntervalEnum.Week1:
                         return TimeSpan.FromDays(7);
-                    case EnergyIntervalEnum.Monthly:
+                    case EnergyIntervalEnum.Month1:
                         return TimeSpan.FromDays(30);
                 }
 

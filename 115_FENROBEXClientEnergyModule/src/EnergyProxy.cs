@@ -102,12 +102,12 @@ namespace FENROBEX.Client.EnergyModule
             // SyncInterval of parameters created later from charges.
             if (EnergyTimeUtils.IsMinutesCalculation((requestSettings.End - requestSettings.Start).TotalDays))
             {
-                _energyInterval = EnergyIntervalEnum.Interval1Min;
+                _energyInterval = EnergyIntervalEnum.Minute1;
                 _stampsInrerval = IntervalSynchronized.IS1MIN;
             }
             else
             {
-                _energyInterval = EnergyIntervalEnum.Interval1Hour;
+                _energyInterval = EnergyIntervalEnum.Hour1;
                 _stampsInrerval = IntervalSynchronized.IS1HOUR;
             }
 

@@ -321,26 +321,26 @@ namespace FENROBEX.Client.EnergyModule.Services
         /// </summary>
         private void ParseBillingDemand(ConsumptionRawData er, Dictionary<FENROBEXRecordBase, FENROBEXRecordBase> dayligthsTuning, BaseDataRecord baseRec, MeasurementParameterAndValues paramAndVal, NetworkFeederMeasurementParameter nfp, Tuple<ServerCompositeKey, Guid, uint> key)
         {
-            if (nfp.Group == Group.EnergyActiveSum)
+            if (nfp.Group == Group.ENERGYINACT)
             {
                 er.ConsumptionActiveSumFromBillingDate[key] = EnergyUtils.GetFENROBEXValue(paramAndVal.MeasurementValues.First());
                 return;
             }
 
-            if (nfp.Group == Group.EnergyReactiveSum)
+            if (nfp.Group == Group.ENERGYINREA)
             {
                 er.ConsumptionReactiveSumFromBillingDate[key] = EnergyUtils.GetFENROBEXValue(paramAndVal.MeasurementValues.First());
                 return;
             }
 
-            if (nfp.Group == Group.EnergyApparentSum)
+            if (nfp.Group == Group.ENERGYAPP)
             {
                 er.ConsumptionAppSumFromBillingDate[key] = EnergyUtils.GetFENROBEXValue(paramAndVal.MeasurementValues.First());
                 return;
             }
 
 
-            if (nfp.Group == Group.ENERGYINACT)
+            if (nfp.Group == Group.DEMANDINACT)
             {
                 // The list is created on first use so that later periods of the same feeder are
                 // appended to it.
@@ -354,7 +354,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 return;
             }
 
-            if (nfp.Group == Group.ENERGYOUTREA)
+            if (nfp.Group == Group.DEMANDINREA)
             {
                 if (!er.ReactiveDemandMaxFromBillingDate.TryGetValue(key, out List<DemandBillingCostPerPeriod> value))
                 {
@@ -366,7 +366,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 return;
             }
 
-            if (nfp.Group == Group.ENERGYAPP)
+            if (nfp.Group == Group.DEMANDAPP)
             {
                 if (!er.ApparentDemandMaxFromBillingDate.TryGetValue(key, out List<DemandBillingCostPerPeriod> value))
                 {
@@ -541,7 +541,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 netFeederParameterList.Add(qSumPowerfactor);
             }
             return new GetBaseDataRecord(feeders.Key, start.TicksTelroLor, end.TicksTelroLor, 
-                netFeederParameterList, CalculationTypeEnum.CalculativeOnly, 0, utcOffset, null, false, 
+                netFeederParameterList, CalculationTypeEnum.FORCE_RAW_DATA, 0, utcOffset, null, false, 
                 timeZoneID, false, false, FlaggingApproachEnum.DataFlags, true);
         }
 
@@ -1187,34 +1187,34 @@ namespace FENROBEX.Client.EnergyModule.Services
         {
             switch (item)
             {
-                case EnergyIntervalEnum._1minute:
+                case EnergyIntervalEnum.Minute1:
                     return PQZTimeSpan.FromMinutes(1);
 
-                case EnergyIntervalEnum._5minutes:
+                case EnergyIntervalEnum.Minute5:
                     return PQZTimeSpan.FromMinutes(5);
 
-                case EnergyIntervalEnum._10minutes:
+                case EnergyIntervalEnum.Minute10:
                     return PQZTimeSpan.FromMinutes(10);
 
-                case EnergyIntervalEnum._15minutes:
+                case EnergyIntervalEnum.Minute15:
                     return PQZTimeSpan.FromMinutes(15);
 
-                case EnergyIntervalEnum._30minutes:
+                case EnergyIntervalEnum.Minute30:
                     return PQZTimeSpan.FromMinutes(30);
 
-                case EnergyIntervalEnum._1hour:
+                case EnergyIntervalEnum.Hour1:
                     return PQZTimeSpan.FromHours(1);
 
-                case EnergyIntervalEnum._2hours:
+                case EnergyIntervalEnum.Hour2:
                     return PQZTimeSpan.FromHours(2);
 
-                case EnergyIntervalEnum._1day:
+                case EnergyIntervalEnum.Day1:
                     return PQZTimeSpan.FromHours(24);
 
-                case EnergyIntervalEnum._1week:
+                case EnergyIntervalEnum.Week1:
                     return PQZTimeSpan.FromHours(24 * 6);
 
-                case EnergyIntervalEnum._1month:
+                case EnergyIntervalEnum.Month1:
                     return PQZTimeSpan.FromDays(30);
 
                 default:
@@ -1415,22 +1415,22 @@ namespace FENROBEX.Client.EnergyModule.Services
                         // Parameters of any other group are ignored; the initial value is only a
                         // placeholder until a group matches.
                         RTAggregationType t = RTAggregationType.ActiveEnergyOut;
-                        if (std.Group == Group.EnergyActiveSum)
+                        if (std.Group == Group.ENERGYINACT)
                         {
                             isValidMeasureParameter = true;
                             t = RTAggregationType.ActiveEnergyIn;
                         }
-                        else if (std.Group == Group.EnergyApparentSum)
+                        else if (std.Group == Group.ENERGYAPP)
                         {
                             isValidMeasureParameter = true;
                             t = RTAggregationType.ApparentEnergy;
                         }
-                        else if (std.Group == Group.EnergyReactiveSum)
+                        else if (std.Group == Group.ENERGYINREA)
                         {
                             isValidMeasureParameter = true;
                             t = RTAggregationType.ReactiveEnergyIn;
                         }
-                        else if (std.Group ==Group.ENERGYINREA)
+                        else if (std.Group ==Group.ENERGYOUTREA)
                         {
                             isValidMeasureParameter = true;
                             t = RTAggregationType.ReactiveEnergyOut;
@@ -1922,7 +1922,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                 foreach (var syncMeasures in measureParameterBySync)
                 {
                     var baseDataRec = new GetBaseDataRecord(selectedFeeder.Item2,
-                        timeRange.Item1.TicksTelroLor, timeRange.Item2.TicksTelroLor, syncMeasures.Value, CalculationTypeEnum.DbOnly, 
+                        timeRange.Item1.TicksTelroLor, timeRange.Item2.TicksTelroLor, syncMeasures.Value, CalculationTypeEnum.FORCE_DB_DATA, 
                         0, utcOffset, null, false,
                         timeZoneID, false, false, FlaggingApproachEnum.DataFlags, true);
                     fenrobexReq.AddRecord(baseDataRec);
@@ -1953,7 +1953,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                         // record with interval none sets it only if nothing has set it yet, and a
                         // later synchronized record replaces it.
                         if (dbData.MeasurementContainer.GetAllMeasurementsParameterAndValues()
-                                .ToList().First().MeasurementParameter.SyncInterval.SyncIntervalEnum != IntervalSynchronized.none ||
+                                .ToList().First().MeasurementParameter.SyncInterval.SyncIntervalEnum != IntervalSynchronized.ISN ||
                             chartTimeVector.Count == 0)
                         {
                             chartTimeVector.Clear();
@@ -2063,10 +2063,10 @@ namespace FENROBEX.Client.EnergyModule.Services
                     var chartTimeVectorPerFeeder = new Dictionary<Guid, Tuple<PQZStatus, EnergyIntervalEnum>>();
                     // Every parameter is expected to be a NetworkFeederMeasurementParameter;
                     // anything else throws here and ends in GeneralError.
-                    var nonePFMeasureParams = parameters.Where((x) => (x as NetworkFeederMeasurementParameter).Group != Group.QSUMPOWERFACTOR).ToList();
+                    var nonePFMeasureParams = parameters.Where((x) => (x as NetworkFeederMeasurementParameter).Group != Group.PF).ToList();
                     // Power factor is not sent with the other parameters; it gets its own total
                     // request per time window.
-                    var qSumPowerfactor = parameters.FirstOrDefault((x) => (x as NetworkFeederMeasurementParameter).Group == Group.QSUMPOWERFACTOR);
+                    var qSumPowerfactor = parameters.FirstOrDefault((x) => (x as NetworkFeederMeasurementParameter).Group == Group.PF);
                     foreach (var comps in feedersByComp)
                     {
                         foreach (var uInt in comps)
@@ -2196,32 +2196,32 @@ namespace FENROBEX.Client.EnergyModule.Services
             var difference = settings.End - settings.Start;
             switch (settings.GetIntervalSync())
             {
-                case IntervalSynchronized.years:
+                case IntervalSynchronized.IS1YEAR:
                     calcVal = difference.TotalDays / 365;
                     break;
 
-                case IntervalSynchronized.months:
+                case IntervalSynchronized.IS1MONTH:
                     calcVal = difference.TotalDays / 12;
                     break;
 
                 // Weeks, none and seconds leave the count at zero, so no window is returned and
                 // the caller adds no record for these settings.
-                case IntervalSynchronized.none:
-                case IntervalSynchronized.weeks:
+                case IntervalSynchronized.ISN:
+                case IntervalSynchronized.IS1WEEK:
                     break;
 
-                case IntervalSynchronized.days:
+                case IntervalSynchronized.IS1DAY:
                     calcVal = difference.TotalDays;
                     break;
 
-                case IntervalSynchronized.hours:
+                case IntervalSynchronized.IS1HOUR:
                     calcVal = difference.TotalHours;
                     break;
 
-                case IntervalSynchronized.seconds:
+                case IntervalSynchronized.IS1SEC:
                     break;
 
-                case IntervalSynchronized.minutes:
+                case IntervalSynchronized.IS1MIN:
                     calcVal = difference.TotalMinutes;
                     break;
             }
@@ -2258,23 +2258,23 @@ namespace FENROBEX.Client.EnergyModule.Services
             PQZDateTime endTime;
             switch (syncInterval)
             {
-                case IntervalSynchronized.years:
+                case IntervalSynchronized.IS1YEAR:
                     endTime = startReq.AddYears(wishedNumOfPoint);
                     break;
 
-                case IntervalSynchronized.months:
+                case IntervalSynchronized.IS1MONTH:
                     endTime = startReq.AddMonths(wishedNumOfPoint);
                     break;
 
-                case IntervalSynchronized.days:
+                case IntervalSynchronized.IS1DAY:
                     endTime = startReq.AddDays(wishedNumOfPoint);
                     break;
 
-                case IntervalSynchronized.hours:
+                case IntervalSynchronized.IS1HOUR:
                     endTime = startReq.AddHours(wishedNumOfPoint);
                     break;
 
-                case IntervalSynchronized.minutes:
+                case IntervalSynchronized.IS1MIN:
                     endTime = startReq.AddMinutes(wishedNumOfPoint);
                     break;
 

@@ -845,11 +845,11 @@ namespace FENROBEX.Client.EnergyModule.Utils
                 case Resolution.Month:
                     switch (resObject.GetUTCTimeRange().Item4)
                     {
-                        case EnergyIntervalEnum.Hour:
-                        case EnergyIntervalEnum.Day:
+                        case EnergyIntervalEnum.Hour1:
+                        case EnergyIntervalEnum.Day1:
                             dateFormatOption = DateTimeFormatOptionEnum.ShortDateTime;
                             break;
-                        case EnergyIntervalEnum.Month:
+                        case EnergyIntervalEnum.Month1:
                         case EnergyIntervalEnum.Year:
                             dateFormatOption = DateTimeFormatOptionEnum.MonthYearDate;
                             break;

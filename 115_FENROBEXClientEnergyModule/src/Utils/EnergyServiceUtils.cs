@@ -45,24 +45,24 @@ namespace FENROBEX.Client.EnergyModule.Utils
 
             #region Consumption Parameter
             // Item3 of the time range is passed as the billing day only when the chosen interval
-            // is BillingCycle; for hourly or daily sampling it is forced to 0.
+            // is IS1MONTH (the billing cycle); for hourly or daily sampling it is forced to 0.
             int billingDay = timeRange.Item3;
             // Unlisted resolutions, and Custom or PreviousPeriod without both start and end, fall
-            // back to BillingCycle here. In that case the billing day from Item3 is kept.
+            // back to IS1MONTH here. In that case the billing day from Item3 is kept.
             SyncInterval syncByRes = GetSyncIntervalByResolution(resolution, timeRange.Item1, timeRange.Item2);
-            if (syncByRes.SyncIntervalEnum != IntervalSynchronized.BillingCycle)
+            if (syncByRes.SyncIntervalEnum != IntervalSynchronized.IS1MONTH)
             {
                 billingDay = 0;
             }
             foreach (var feeder in compFeedes)
             {
-                var consumetionParameter = EnergyUtils.CreateConsumptionParameter(syncByRes, feeder, Group.EnergyRealConsumptionTotalSign);
+                var consumetionParameter = EnergyUtils.CreateConsumptionParameter(syncByRes, feeder, Group.ENERGYINACT);
                 parameters.Add(consumetionParameter);
 
 
-                // Power factor is requested as an average on the Secondary calculation base, the
+                // Power factor is requested as an average on the BAUTO calculation base, the
                 // same pairing GetCalculationBase and GetQuantityType return for this group.
-                var totalPFtotalParameter = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.PowerFactorTotalSign, syncByRes, CalculationBase.Secondary, QuantityEnum.Avg);
+                var totalPFtotalParameter = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.PF, syncByRes, CalculationBase.BAUTO, QuantityEnum.QAVG);
 
                 parameters.Add(totalPFtotalParameter);
             }
@@ -92,14 +92,14 @@ namespace FENROBEX.Client.EnergyModule.Utils
 
         /// <summary>
         /// Records the energy interval of each component from an instant-configuration response.
-        /// Nothing is written when the response status is not Normal, so those components stay
+        /// Nothing is written when the response status is not OK, so those components stay
         /// missing from the map and the next BuildBillingIntervalRequest asks for them again.
         /// </summary>
         public static void ParseBillingResponse(
             ref Dictionary<Guid, Tuple<PQZStatus, EnergyIntervalEnum>> compBillingIntervalMap,
             FENROBEXResultStatusPair<FENROBEXResponse> billingResp)
         {
-            if (billingResp.ResponseStatus == PQZStatus.Normal)
+            if (billingResp.ResponseStatus == PQZStatus.OK)
             {
                 foreach (var rec in billingResp.Response.GetRecords())
                 {
@@ -126,7 +126,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
                                 var interval = (EnergyIntervalEnum)energyInterval;
                                 // When several records share an ObjectID, the last one processed
                                 // wins.
-                                compBillingIntervalMap[rec.ObjectID.Value] = new Tuple<PQZStatus, EnergyIntervalEnum>(PQZStatus.Normal, interval);
+                                compBillingIntervalMap[rec.ObjectID.Value] = new Tuple<PQZStatus, EnergyIntervalEnum>(PQZStatus.OK, interval);
                             }
                         }
                     }
@@ -183,7 +183,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 
         /// <summary>
         /// Stores the chart series for one component, keyed by server, component and feeder number.
-        /// Parameters without Normal status are dropped, and a later entry for the same key
+        /// Parameters without OK status are dropped, and a later entry for the same key
         /// overwrites an earlier one.
         /// </summary>
         public static void ParseChartRawData(ref ConsumptionRawData data, Tuple<ServerCompositeKey, Guid> serverCompKey, MeasurementParameterAndValuesContainer container, List<PQZDateTime> timeVector)
@@ -192,7 +192,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
             data.ChartTimeVector = timeVector;
             foreach (MeasurementParameterAndValues paramVals in container)
             {
-                if (paramVals.Status == PQZStatus.Normal)
+                if (paramVals.Status == PQZStatus.OK)
                 {
                     var netFeedParam = paramVals.MeasurementParameter as NetworkFeederMeasurementParameter;
                     if (netFeedParam != null)
@@ -202,10 +202,10 @@ namespace FENROBEX.Client.EnergyModule.Utils
                         // BuildChartRequest are kept; any other group is ignored.
                         switch (netFeedParam.Group)
                         {
-                            case Group.EnergyRealConsumptionTotalSign:
+                            case Group.ENERGYINACT:
                                 data.ChartConsumptionParameter[nfObje] = paramVals;
                                 break;
-                            case Group.PowerFactorTotalSign:
+                            case Group.PF:
                                 data.ChartPFParameter[nfObje] = paramVals;
                                 break;
                         }
@@ -216,14 +216,14 @@ namespace FENROBEX.Client.EnergyModule.Utils
 
         /// <summary>
         /// Sorts consumption and demand values into their dictionaries by group, keyed by server,
-        /// component and feeder number. Entries without Normal status or that are not feeder
+        /// component and feeder number. Entries without OK status or that are not feeder
         /// parameters are skipped.
         /// </summary>
         public static void ParseRawData(ref ConsumptionRawData data, Tuple<ServerCompositeKey, Guid> serverCompKey, MeasurementParameterAndValuesContainer container, List<PQZDateTime> timeVector)
         {
             foreach (MeasurementParameterAndValues paramVals in container)
             {
-                if (paramVals.Status == PQZStatus.Normal)
+                if (paramVals.Status == PQZStatus.OK)
                 {
                     var netFeedParam = paramVals.MeasurementParameter as NetworkFeederMeasurementParameter;
                     if (netFeedParam != null)
@@ -231,29 +231,29 @@ namespace FENROBEX.Client.EnergyModule.Utils
                         var nfObje = new Tuple<ServerCompositeKey, Guid, uint>(serverCompKey.Item1, serverCompKey.Item2, netFeedParam.FeederNumber);
                         switch (netFeedParam.Group)
                         {
-                            case Group.EnergyRealConsumptionTotalSign:
+                            case Group.ENERGYINACT:
                                 // The consumption time vector is set only when a real consumption
                                 // series arrives. If only reactive or apparent series arrive, the
                                 // vector keeps its previous value.
                                 data.ConsumptionTimeVector = timeVector;
                                 data.ConsumptionActiveParameter[nfObje] = paramVals;
                                 break;
-                            case Group.EnergyReactConsumptionTotalSign:
+                            case Group.ENERGYINREA:
                                 data.ConsumptionRectiveParameter[nfObje] = paramVals;
                                 break;
-                            case Group.EnergyAppConsumptionTotalSign:
+                            case Group.ENERGYAPP:
                                 data.ConsumptionAppParameter[nfObje] = paramVals;
                                 break;
-                            case Group.PowerActiveWattsIECTotal:
+                            case Group.DEMANDINACT:
                                 // Likewise, the demand time vector is set only by an active demand
                                 // series.
                                 data.DemandTimeVector = timeVector;
                                 data.DemandActiveParameter[nfObje] = paramVals;
                                 break;
-                            case Group.PowerReactiveWattsIECTotal:
+                            case Group.DEMANDINREA:
                                 data.DemandReactiveParameter[nfObje] = paramVals;
                                 break;
-                            case Group.PowerApparentWattsIECTotal:
+                            case Group.DEMANDAPP:
                                 data.DemandAppParameter[nfObje] = paramVals;
                                 break;
                         }
@@ -301,14 +301,14 @@ namespace FENROBEX.Client.EnergyModule.Utils
         }
 
         /// <summary>
-        /// Keeps only Normal-status PowerFactorTotalSign values from the container. Its time stamps
+        /// Keeps only OK-status PF values from the container. Its time stamps
         /// are not stored.
         /// </summary>
         private static void ParsePFTotalRawData(ref ConsumptionRawData er, Tuple<ServerCompositeKey, Guid> serverKey, MeasurementParameterAndValuesContainer measurementContainer, List<PQZDateTime> dataTimeStamps)
         {
             foreach (MeasurementParameterAndValues paramVals in measurementContainer)
             {
-                if (paramVals.Status == PQZStatus.Normal)
+                if (paramVals.Status == PQZStatus.OK)
                 {
                     var netFeedParam = paramVals.MeasurementParameter as NetworkFeederMeasurementParameter;
                     if (netFeedParam != null)
@@ -316,7 +316,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
                         var nfObje = new Tuple<ServerCompositeKey, Guid, uint>(serverKey.Item1, serverKey.Item2, netFeedParam.FeederNumber);
                         switch (netFeedParam.Group)
                         {
-                            case Group.PowerFactorTotalSign:
+                            case Group.PF:
                                 er.TotalPFParameter[nfObje] = paramVals;
                                 break;
                         }
@@ -337,8 +337,8 @@ namespace FENROBEX.Client.EnergyModule.Utils
             #region PFToatl
             foreach (var feeder in compFeedes)
             {
-                var param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.PowerFactorTotalSign,
-                    new SyncInterval(IntervalSynchronized._10Min), CalculationBase.Secondary, QuantityEnum.Avg);
+                var param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.PF,
+                    new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.BAUTO, QuantityEnum.QAVG);
                 parameters.Add(param);
             }
             #endregion PFToatl
@@ -371,7 +371,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
             #region Consumption Parameter
             foreach (var feeder in compFeedes)
             {
-                var consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.BillingCycle), feeder, Group.EnergyRealConsumptionTotalSign);
+                var consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.IS1MONTH), feeder, Group.ENERGYINACT);
                 parameters.Add(consumetionParameter);
             }
             #endregion Consumption Parameter
@@ -407,7 +407,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
             #region Consumption Parameter
             foreach (var feeder in compFeedes)
             {
-                var consumetionParameter = EnergyUtils.CreateConsumptionParameter(demandTimeSync, feeder, Group.EnergyRealConsumptionTotalSign);
+                var consumetionParameter = EnergyUtils.CreateConsumptionParameter(demandTimeSync, feeder, Group.ENERGYINACT);
                 parameters.Add(consumetionParameter);
             }
             #endregion Consumption Parameter
@@ -444,25 +444,25 @@ namespace FENROBEX.Client.EnergyModule.Utils
             #region RTEnergy
             foreach (var feeder in compFeedes)
             {
-                var param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.EnergyRealConsumptionTotalSign,
-                    demandTimeSync, CalculationBase.Secondary, QuantityEnum.Integrated);
+                var param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.ENERGYINACT,
+                    demandTimeSync, CalculationBase.BAUTO, QuantityEnum.QSUM);
                 parameters.Add(param);
 
-                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.EnergyRealImportTotalSign,
-                    demandTimeSync, CalculationBase.Secondary, QuantityEnum.Integrated);
+                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.EnergyRealImportTotalSign,
+                    demandTimeSync, CalculationBase.BAUTO, QuantityEnum.QSUM);
                 parameters.Add(param);
 
 
-                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.EnergyAppConsumptionTotalSign,
-                    demandTimeSync, CalculationBase.Secondary, QuantityEnum.Integrated);
+                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.ENERGYAPP,
+                    demandTimeSync, CalculationBase.BAUTO, QuantityEnum.QSUM);
                 parameters.Add(param);
 
-                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.EnergyReactConsumptionTotalSign,
-                    demandTimeSync, CalculationBase.Secondary, QuantityEnum.Integrated);
+                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.ENERGYINREA,
+                    demandTimeSync, CalculationBase.BAUTO, QuantityEnum.QSUM);
                 parameters.Add(param);
 
-                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.EnergyRealExportTotalSign,
-                    demandTimeSync, CalculationBase.Secondary, QuantityEnum.Integrated);
+                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.ENERGYOUTACT,
+                    demandTimeSync, CalculationBase.BAUTO, QuantityEnum.QSUM);
                 parameters.Add(param);
             }
             #endregion RTDemand
@@ -501,16 +501,16 @@ namespace FENROBEX.Client.EnergyModule.Utils
             // Demand energy
             foreach (var feeder in compFeedes)
             {
-                var param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.PowerActiveWattsIECTotal,
-                    demandTimeSync, CalculationBase.InclusiveErrorIntervals, QuantityEnum.Peak);
+                var param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.DEMANDINACT,
+                    demandTimeSync, CalculationBase.BAUTO, QuantityEnum.QMAX);
                 parameters.Add(param);
 
-                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.PowerReactiveWattsIECTotal,
-                    demandTimeSync, CalculationBase.InclusiveErrorIntervals, QuantityEnum.Peak);
+                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.DEMANDINREA,
+                    demandTimeSync, CalculationBase.BAUTO, QuantityEnum.QMAX);
                 parameters.Add(param);
 
-                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Total, Group.PowerApparentWattsIECTotal,
-                    demandTimeSync, CalculationBase.InclusiveErrorIntervals, QuantityEnum.Peak);
+                param = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.UP123, Group.DEMANDAPP,
+                    demandTimeSync, CalculationBase.BAUTO, QuantityEnum.QMAX);
                 parameters.Add(param);
             }
             #endregion Demand
@@ -538,7 +538,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
         }
 
         /// <summary>
-        /// Requests hourly (HourlyInt) real, apparent and reactive consumption for each feeder. The
+        /// Requests hourly (IS1HOUR) real, apparent and reactive consumption for each feeder. The
         /// interval does not depend on the length of the range.
         /// </summary>
         public static GetBaseDataRecord BuildConsumptionRequest(Tuple<PQZDateTime, PQZDateTime, int, EnergyIntervalEnum> timeRange, IGrouping<Guid, uint> compFeedes)
@@ -550,15 +550,15 @@ namespace FENROBEX.Client.EnergyModule.Utils
             foreach (var feeder in compFeedes)
             {
                 //ConsumptionTotalSign
-                var consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.HourlyInt), feeder, Group.EnergyRealConsumptionTotalSign);
+                var consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.IS1HOUR), feeder, Group.ENERGYINACT);
                 parameters.Add(consumetionParameter);
 
                 //ApparentConsumptionTotalSign
-                consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.HourlyInt), feeder, Group.EnergyAppConsumptionTotalSign);
+                consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.IS1HOUR), feeder, Group.ENERGYAPP);
                 parameters.Add(consumetionParameter);
 
                 //ReactiveConsumptionTotalSign
-                consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.HourlyInt), feeder, Group.EnergyReactConsumptionTotalSign);
+                consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.IS1HOUR), feeder, Group.ENERGYINREA);
                 parameters.Add(consumetionParameter);
             }
             #endregion Consumption Parameter
@@ -588,13 +588,13 @@ namespace FENROBEX.Client.EnergyModule.Utils
             var parameters = new List<MeasurementParameterBase>();
 
             #region Consumption Parameter
-            var consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.BillingCycle), compAndFeeder.Item2, Group.EnergyRealConsumptionTotalSign);
+            var consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.IS1MONTH), compAndFeeder.Item2, Group.ENERGYINACT);
             parameters.Add(consumetionParameter);
 
-            consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.BillingCycle), compAndFeeder.Item2, Group.EnergyReactConsumptionTotalSign);
+            consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.IS1MONTH), compAndFeeder.Item2, Group.ENERGYINREA);
             parameters.Add(consumetionParameter);
 
-            consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.BillingCycle), compAndFeeder.Item2, Group.EnergyAppConsumptionTotalSign);
+            consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.IS1MONTH), compAndFeeder.Item2, Group.ENERGYAPP);
             parameters.Add(consumetionParameter);
             #endregion Consumption Parameter
 
@@ -617,7 +617,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 
         /// <summary>
         /// Requests active, reactive and apparent demand for a single feeder. The interval is
-        /// HourlyExt by default and HourlyInt when dayLigthsTuning is true.
+        /// IS1HOUR, whether dayLigthsTuning is true or not.
         /// </summary>
         public static GetBaseDataRecord BuildDemandBillingDateRequest(Tuple<PQZDateTime, PQZDateTime> timeRange, Tuple<Guid, uint> compAndFeeder, bool dayLigthsTuning=false)
         {
@@ -626,17 +626,17 @@ namespace FENROBEX.Client.EnergyModule.Utils
             #region Demand Parameter
             SyncInterval syncIntv;
             if (!dayLigthsTuning)
-                syncIntv = new SyncInterval(IntervalSynchronized.HourlyExt);
+                syncIntv = new SyncInterval(IntervalSynchronized.IS1HOUR);
             else
-                syncIntv = new SyncInterval(IntervalSynchronized.HourlyInt);
+                syncIntv = new SyncInterval(IntervalSynchronized.IS1HOUR);
 
-            var demandParameter = EnergyUtils.CreateDemandParameter(syncIntv, compAndFeeder.Item2, Group.PowerActiveWattsIECTotal);
+            var demandParameter = EnergyUtils.CreateDemandParameter(syncIntv, compAndFeeder.Item2, Group.DEMANDINACT);
             parameters.Add(demandParameter);
 
-            demandParameter = EnergyUtils.CreateDemandParameter(syncIntv, compAndFeeder.Item2, Group.PowerReactiveWattsIECTotal);
+            demandParameter = EnergyUtils.CreateDemandParameter(syncIntv, compAndFeeder.Item2, Group.DEMANDINREA);
             parameters.Add(demandParameter);
 
-            demandParameter = EnergyUtils.CreateDemandParameter(syncIntv, compAndFeeder.Item2, Group.PowerApparentWattsIECTotal);
+            demandParameter = EnergyUtils.CreateDemandParameter(syncIntv, compAndFeeder.Item2, Group.DEMANDAPP);
             parameters.Add(demandParameter);
             #endregion Demand Parameter
 
@@ -669,10 +669,10 @@ namespace FENROBEX.Client.EnergyModule.Utils
             var parameters = new List<MeasurementParameterBase>();
 
             #region Consumption Parameter
-            var consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.BillingCycle), compAndFeeder.Item2, Group.EnergyRealConsumptionTotalSign);
+            var consumetionParameter = EnergyUtils.CreateConsumptionParameter(new SyncInterval(IntervalSynchronized.IS1MONTH), compAndFeeder.Item2, Group.ENERGYINACT);
             parameters.Add(consumetionParameter);
 
-            var demandParameter = EnergyUtils.CreateDemandParameter(new SyncInterval(IntervalSynchronized.BillingCycle), compAndFeeder.Item2, Group.PowerActiveWattsIECTotal);
+            var demandParameter = EnergyUtils.CreateDemandParameter(new SyncInterval(IntervalSynchronized.IS1MONTH), compAndFeeder.Item2, Group.DEMANDINACT);
             parameters.Add(demandParameter);
             #endregion Consumption Parameter
 
@@ -694,13 +694,13 @@ namespace FENROBEX.Client.EnergyModule.Utils
         }
 
         /// <summary>
-        /// Maps a resolution to a sample interval. Day-long periods use HourlyInt, week- to
-        /// month-scale periods (plus PreviousYear and WeeksAgo52) use HourlyExt, year-scale periods
-        /// use DailyInt, and anything else stays BillingCycle.
+        /// Maps a resolution to a sample interval. Day-long periods and week- to month-scale
+        /// periods (plus PreviousYear and WeeksAgo52) use IS1HOUR, year-scale periods use IS1DAY,
+        /// and anything else stays IS1MONTH (the billing cycle).
         /// </summary>
         public static SyncInterval GetSyncIntervalByResolution(this Resolution res, PQZDateTime? start, PQZDateTime? end)
         {
-            SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.BillingCycle);
+            SyncInterval intervalSync = new SyncInterval(IntervalSynchronized.IS1MONTH);
             switch (res)
             {
                 case Resolution.Today:
@@ -710,7 +710,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
                 case Resolution.SameDayLastYear:
                 case Resolution.SameDayOfWeekLastYear:
                 case Resolution.Day:
-                    intervalSync = new SyncInterval(IntervalSynchronized.HourlyInt);
+                    intervalSync = new SyncInterval(IntervalSynchronized.IS1HOUR);
                     break;
                 case Resolution.Week:
                 case Resolution.Month:
@@ -723,33 +723,32 @@ namespace FENROBEX.Client.EnergyModule.Utils
                 case Resolution.FourWeekAgo:
                 case Resolution.PreviousYear:
                 case Resolution.WeeksAgo52:
-                    intervalSync = new SyncInterval(IntervalSynchronized.HourlyExt);
+                    intervalSync = new SyncInterval(IntervalSynchronized.IS1HOUR);
                     break;
                 case Resolution.Year:
                 case Resolution.Last12Month:
                 case Resolution.ThisYear:
                 case Resolution.LastYear:
-                    intervalSync = new SyncInterval(IntervalSynchronized.DailyInt);
+                    intervalSync = new SyncInterval(IntervalSynchronized.IS1DAY);
                     break;
                 case Resolution.Custom:
                 case Resolution.CustomPeriod:
-                    // Without both start and end, a custom range keeps the BillingCycle default.
+                    // Without both start and end, a custom range keeps the IS1MONTH default.
                     if (start.HasValue && end.HasValue)
                     {
                         PQZTimeSpan diff = new PQZTimeSpan();
                         diff = (end.Value - start.Value);
-                        // The thresholds are on diff.Days. For example, a span with Days = 1 gives
-                        // HourlyInt, Days = 30 gives HourlyExt, and Days = 98 or more gives
-                        // DailyInt.
+                        // The thresholds are on diff.Days. For example, a span with Days = 1 or
+                        // Days = 30 gives IS1HOUR, and Days = 98 or more gives IS1DAY.
                         if (diff.Days < 2)
-                            intervalSync = new SyncInterval(IntervalSynchronized.HourlyInt);
+                            intervalSync = new SyncInterval(IntervalSynchronized.IS1HOUR);
                         else if (diff.Days < 98)
                         {
-                            intervalSync = new SyncInterval(IntervalSynchronized.HourlyExt);
+                            intervalSync = new SyncInterval(IntervalSynchronized.IS1HOUR);
                         }
                         else
                         {
-                            intervalSync = new SyncInterval(IntervalSynchronized.DailyInt);
+                            intervalSync = new SyncInterval(IntervalSynchronized.IS1DAY);
                         }
                     }
                     break;
@@ -758,17 +757,17 @@ namespace FENROBEX.Client.EnergyModule.Utils
                     {
                         PQZTimeSpan diff = new PQZTimeSpan();
                         diff = (end.Value - start.Value);
-                        // PreviousPeriod switches to HourlyExt one day earlier than Custom does. A
-                        // span with Days = 1 gives HourlyInt for Custom but HourlyExt here.
+                        // PreviousPeriod leaves its first branch one day earlier than Custom does;
+                        // both branches give IS1HOUR.
                         if (diff.Days < 1)
-                            intervalSync = new SyncInterval(IntervalSynchronized.HourlyInt);
+                            intervalSync = new SyncInterval(IntervalSynchronized.IS1HOUR);
                         else if (diff.Days < 98)
                         {
-                            intervalSync = new SyncInterval(IntervalSynchronized.HourlyExt);
+                            intervalSync = new SyncInterval(IntervalSynchronized.IS1HOUR);
                         }
                         else
                         {
-                            intervalSync = new SyncInterval(IntervalSynchronized.DailyInt);
+                            intervalSync = new SyncInterval(IntervalSynchronized.IS1DAY);
                         }
                     }
                     break;
@@ -819,8 +818,8 @@ namespace FENROBEX.Client.EnergyModule.Utils
         public static GetBaseDataRecord BuildPFTotalRequestRecord(Tuple<PQZDateTime, PQZDateTime> timeRange, Tuple<Guid, uint> feeder)
         {
             var parameters = new List<MeasurementParameterBase>();
-            var param = new NetworkFeederMeasurementParameter(0, 0, feeder.Item2, PhaseMeasurementEnum.Total, Group.PowerFactorTotalSign,
-                    new SyncInterval(IntervalSynchronized._10Min), CalculationBase.Secondary, QuantityEnum.Avg);
+            var param = new NetworkFeederMeasurementParameter(0, 0, feeder.Item2, PhaseMeasurementEnum.UP123, Group.PF,
+                    new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.BAUTO, QuantityEnum.QAVG);
             parameters.Add(param);
 
             Nullable<uint> timezoneIDstd;
@@ -840,64 +839,63 @@ namespace FENROBEX.Client.EnergyModule.Utils
         }
 
         /// <summary>
-        /// Only the power factor groups use the Secondary base. Every other group, listed or not,
-        /// gets InclusiveErrorIntervals.
+        /// Every group, listed or not, gets the BAUTO base.
         /// </summary>
         private static CalculationBase GetCalculationBase(Group group)
         {
-            CalculationBase calcBase = CalculationBase.InclusiveErrorIntervals;
+            CalculationBase calcBase = CalculationBase.BAUTO;
             switch (group)
             {
-                case Group.PowerFactorTotalSign:
+                case Group.PF:
                 case Group.PowerFactorAvgSign:
-                    calcBase = CalculationBase.Secondary;
+                    calcBase = CalculationBase.BAUTO;
                     break;
-                case Group.EnergyRealConsumptionTotalSign:
-                case Group.EnergyReactConsumptionTotalSign:
-                case Group.EnergyAppConsumptionTotalSign:
+                case Group.ENERGYINACT:
+                case Group.ENERGYINREA:
+                case Group.ENERGYAPP:
                 case Group.EnergyRealImportTotalSign:
-                case Group.EnergyRealExportTotalSign:
-                    calcBase = CalculationBase.InclusiveErrorIntervals;
+                case Group.ENERGYOUTACT:
+                    calcBase = CalculationBase.BAUTO;
                     break;
-                case Group.PowerActiveWattsIECTotal:
+                case Group.DEMANDINACT:
                 case Group.PowerActiveWattsIECAvg:
-                case Group.PowerReactiveWattsIECTotal:
+                case Group.DEMANDINREA:
                 case Group.PowerReactiveWattsIECAvg:
-                case Group.PowerApparentWattsIECTotal:
+                case Group.DEMANDAPP:
                 case Group.PowerApparentWattsIECAvg:
-                    calcBase = CalculationBase.InclusiveErrorIntervals;
+                    calcBase = CalculationBase.BAUTO;
                     break;
             }
             return calcBase;
         }
 
         /// <summary>
-        /// Power factor maps to Avg and power groups map to Peak. Energy groups and any unlisted
-        /// group get Integrated.
+        /// Power factor maps to QAVG and power groups map to QMAX. Energy groups and any unlisted
+        /// group get QSUM.
         /// </summary>
         private static QuantityEnum GetQuantityType(Group group)
         {
-            QuantityEnum qt = QuantityEnum.Integrated;
+            QuantityEnum qt = QuantityEnum.QSUM;
             switch (group)
             {
-                case Group.PowerFactorTotalSign:
+                case Group.PF:
                 case Group.PowerFactorAvgSign:
-                    qt = QuantityEnum.Avg;
+                    qt = QuantityEnum.QAVG;
                     break;
-                case Group.EnergyRealConsumptionTotalSign:
-                case Group.EnergyReactConsumptionTotalSign:
-                case Group.EnergyAppConsumptionTotalSign:
+                case Group.ENERGYINACT:
+                case Group.ENERGYINREA:
+                case Group.ENERGYAPP:
                 case Group.EnergyRealImportTotalSign:
-                case Group.EnergyRealExportTotalSign:
-                    qt = QuantityEnum.Integrated;
+                case Group.ENERGYOUTACT:
+                    qt = QuantityEnum.QSUM;
                     break;
-                case Group.PowerActiveWattsIECTotal:
+                case Group.DEMANDINACT:
                 case Group.PowerActiveWattsIECAvg:
-                case Group.PowerReactiveWattsIECTotal:
+                case Group.DEMANDINREA:
                 case Group.PowerReactiveWattsIECAvg:
-                case Group.PowerApparentWattsIECTotal:
+                case Group.DEMANDAPP:
                 case Group.PowerApparentWattsIECAvg:
-                    qt = QuantityEnum.Peak;
+                    qt = QuantityEnum.QMAX;
                     break;
             }
             return qt;

@@ -59,7 +59,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				PhaseMeasurementEnum.UP123,
 				Group.PF,
 				sync,
-				CalculationBase.PowerFactor, QuantityEnum.BadC);
+				CalculationBase.BAUTO, QuantityEnum.QAVG);
 		}
 
 		public static NetworkFeederMeasurementParameter CreateParameterByUnits(ChargeUnitsEnum unit, uint feederId, SyncInterval interval)
@@ -79,7 +79,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					break;
 				case ChargeUnitsEnum.PF:
 					// Power factor is always read hourly, whatever interval is passed.
-					networkFeederMeasurementParameter = EnergyUtils.CreatePFParameter(new SyncInterval(IntervalSynchronized.HOUR), feederId);
+					networkFeederMeasurementParameter = EnergyUtils.CreatePFParameter(new SyncInterval(IntervalSynchronized.IS1HOUR), feederId);
 					break;
 			}
 			return networkFeederMeasurementParameter;
@@ -162,27 +162,27 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			switch (energyIntervalEnum)
 			{
 				case EnergyIntervalEnum.NotPossible:
-					return new SyncInterval(IntervalSynchronized.Auto);
-				case EnergyIntervalEnum.FiveMinute:
+					return new SyncInterval(IntervalSynchronized.ISX);
+				case EnergyIntervalEnum.Minute5:
 					return new SyncInterval(300.0);
-				case EnergyIntervalEnum.TenMinute:
-					return new SyncInterval(IntervalSynchronized.Minutes_10);
-				case EnergyIntervalEnum.FifteenMinute:
-					return new SyncInterval(IntervalSynchronized.Minute15);
-				case EnergyIntervalEnum.ThirtyMinute:
-					return new SyncInterval(IntervalSynchronized.Minutes_30);
-				case EnergyIntervalEnum.OneHour:
-					return new SyncInterval(IntervalSynchronized.Minute60);
-				case EnergyIntervalEnum.TwoHours:
-					return new SyncInterval(IntervalSynchronized.Minutes_120);
+				case EnergyIntervalEnum.Minute10:
+					return new SyncInterval(IntervalSynchronized.IS10MIN);
+				case EnergyIntervalEnum.Minute15:
+					return new SyncInterval(IntervalSynchronized.IS15MIN);
+				case EnergyIntervalEnum.Minute30:
+					return new SyncInterval(IntervalSynchronized.IS30MIN);
+				case EnergyIntervalEnum.Hour1:
+					return new SyncInterval(IntervalSynchronized.IS1HOUR);
+				case EnergyIntervalEnum.Hour2:
+					return new SyncInterval(IntervalSynchronized.IS2HOUR);
 				case EnergyIntervalEnum.ThreeHours:
 					return new SyncInterval(IntervalSynchronized.Minutes180);
 				case EnergyIntervalEnum.SixHours:
 					return new SyncInterval(IntervalSynchronized.Minutes360);
-				case EnergyIntervalEnum.OneDay:
-					return new SyncInterval(IntervalSynchronized.Days);
+				case EnergyIntervalEnum.Day1:
+					return new SyncInterval(IntervalSynchronized.IS1DAY);
 			}
-			return new SyncInterval(IntervalSynchronized.Minute60);
+			return new SyncInterval(IntervalSynchronized.IS1HOUR);
 		}
 
 		internal static SyncInterval GetConsDemandSync(Tuple<PQZStatus, EnergyIntervalEnum> tuple, EnergyIntervalEnum ee)
@@ -192,18 +192,18 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			EnergyIntervalEnum energyIntervalEnum = ((ee > tuple.Item2) ? tuple.Item2 : ee);
 			switch (energyIntervalEnum)
 			{
-				case EnergyIntervalEnum.OneHour:
-					return new SyncInterval(IntervalSynchronized.Minute60);
-				case EnergyIntervalEnum.TwoHours:
-					return new SyncInterval(IntervalSynchronized.Minutes_120);
+				case EnergyIntervalEnum.Hour1:
+					return new SyncInterval(IntervalSynchronized.IS1HOUR);
+				case EnergyIntervalEnum.Hour2:
+					return new SyncInterval(IntervalSynchronized.IS2HOUR);
 				case EnergyIntervalEnum.ThreeHours:
 					return new SyncInterval(IntervalSynchronized.Minutes180);
 				case EnergyIntervalEnum.SixHours:
 					return new SyncInterval(IntervalSynchronized.Minutes360);
-				case EnergyIntervalEnum.OneDay:
-					return new SyncInterval(IntervalSynchronized.Days);
+				case EnergyIntervalEnum.Day1:
+					return new SyncInterval(IntervalSynchronized.IS1DAY);
 			}
-			return new SyncInterval(IntervalSynchronized.Minute60);
+			return new SyncInterval(IntervalSynchronized.IS1HOUR);
 		}
 
 		public static Color ColorFromHSV(double hue, double saturation, double value)
@@ -334,17 +334,17 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			switch (group)
 			{
 				case Group.ENERGYINACT:
-					return EnergyParameterType.Active;
+					return EnergyParameterType.ENERGYINACT;
 				case Group.ENERGYINREA:
-					return EnergyParameterType.Reactive;
+					return EnergyParameterType.ENERGYINREA;
 				case Group.ENERGYAPP:
-					return EnergyParameterType.Apparent;
+					return EnergyParameterType.ENERGYAPP;
 				case Group.ENERGYOUTACT:
 					return EnergyParameterType.DemandActive;
 				case Group.ENERGYOUTREA:
 					return EnergyParameterType.DemandApparent;
 				default:
-					return EnergyParameterType.Active;
+					return EnergyParameterType.ENERGYINACT;
 			}
 		}
 
@@ -358,11 +358,11 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			{
 				switch (group.GetValueOrDefault())
 				{
-					case EnergyParameterType.Active:
+					case EnergyParameterType.ENERGYINACT:
 						return new Group?(Group.ENERGYINACT);
-					case EnergyParameterType.Reactive:
+					case EnergyParameterType.ENERGYINREA:
 						return new Group?(Group.ENERGYINREA);
-					case EnergyParameterType.Apparent:
+					case EnergyParameterType.ENERGYAPP:
 						return new Group?(Group.ENERGYAPP);
 					case EnergyParameterType.DemandActive:
 						return new Group?(Group.ENERGYOUTACT);
@@ -633,20 +633,20 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			{
 				case Group.ENERGYINACT:
 				case Group.ENERGYOUTACT:
-					return EnergyCalcType.Active;
+					return EnergyCalcType.ConsuptionAct;
 				case Group.ENERGYINREA:
 				case Group.ENERGYOUTREA:
-					return EnergyCalcType.Reactive;
+					return EnergyCalcType.ConsumtionReact;
 				case Group.ENERGYAPP:
-					return EnergyCalcType.Apparent;
+					return EnergyCalcType.ConsumptionApp;
 				case Group.DEMANDINACT:
 				case Group.DEMANDOUTACT:
-					return EnergyCalcType.ActiveDemand;
+					return EnergyCalcType.DemandAct;
 				case Group.DEMANDINREA:
 				case Group.DEMANDOUTREA:
-					return EnergyCalcType.ReactiveDemand;
+					return EnergyCalcType.DemandReact;
 				case Group.DEMANDAPP:
-					return EnergyCalcType.ApparentDemand;
+					return EnergyCalcType.DemandApp;
 				default:
 					return EnergyCalcType.None;
 			}
@@ -1510,19 +1510,19 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			switch (energyInteval)
 			{
 				case EnergyIntervalEnum.NotPossible:
-					intervalSynchronized = IntervalSynchronized.Auto;
+					intervalSynchronized = IntervalSynchronized.ISX;
 					break;
-				case EnergyIntervalEnum.OneHour:
-					intervalSynchronized = IntervalSynchronized.Minute60;
+				case EnergyIntervalEnum.Hour1:
+					intervalSynchronized = IntervalSynchronized.IS1HOUR;
 					break;
 				case EnergyIntervalEnum.ThreeHours:
 					intervalSynchronized = IntervalSynchronized.Minutes180;
 					break;
-				case EnergyIntervalEnum.OneDay:
-					intervalSynchronized = IntervalSynchronized.Days;
+				case EnergyIntervalEnum.Day1:
+					intervalSynchronized = IntervalSynchronized.IS1DAY;
 					break;
 				default:
-					intervalSynchronized = IntervalSynchronized.Minute60;
+					intervalSynchronized = IntervalSynchronized.IS1HOUR;
 					break;
 			}
 			return intervalSynchronized;

@@ -627,7 +627,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     End = _resolution.EndQuery,
                     Resolution = _resolution.Resolution,
                     SubResolution = _resolution.SubResolution,
-                    Interval = EnergyIntervalEnum.FifteenMin
+                    Interval = EnergyIntervalEnum.Minute15
                 };
 
                 Dictionary<string, List<Tuple<Guid, uint>>> serverURLWothComponents = new Dictionary<string, List<Tuple<Guid, uint>>>();
@@ -653,7 +653,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         End = _resolution.EndCompareQuery,
                         Resolution = _resolution.Resolution,
                         SubResolution = _resolution.SubResolution,
-                        Interval = EnergyIntervalEnum.FifteenMin
+                        Interval = EnergyIntervalEnum.Minute15
                     };
 
                     await _energyCommunication.InitEnergyObject(serverURLWothComponents, null, timeRange, true, System.Threading.CancellationToken.None);

@@ -384,7 +384,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
                 parameterName = parameterName + networkParam.Group.Description();
 
-                if (networkParam.Phase != FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Unknown)
+                if (networkParam.Phase != FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.None)
                     parameterName = parameterName + " " + networkParam.Phase.Description();
             }
             else

@@ -226,7 +226,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         /// </summary>
         private SyncInterval GetSyncInterval(ResolutionObject resolution)
         {
-            return new SyncInterval(IntervalSynchronized.until10Minutes);
+            return new SyncInterval(IntervalSynchronized.IS10MIN);
         }
 
         /// <summary>

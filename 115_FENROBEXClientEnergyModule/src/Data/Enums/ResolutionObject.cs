@@ -38,7 +38,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
             PQZDateTime maxValue = PQZDateTime.MaxValue;
             PQZDateTime minValue = PQZDateTime.MinValue;
             int length = 0;
-            EnergyIntervalEnum interval = EnergyIntervalEnum.EnergyHourInterval;
+            EnergyIntervalEnum interval = EnergyIntervalEnum.Hour1;
             // SubResolution picks the period only when neither isCompare nor CompareTo is set.
             var currRes = SubResolution;
             if (isCompare)
@@ -62,18 +62,18 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     if (span.TotalDays < 2)
                     {
                         length = (int)span.TotalHours;
-                        interval = EnergyIntervalEnum.EnergyHourInterval;
+                        interval = EnergyIntervalEnum.Hour1;
                     }
                     else if (span.TotalDays < 90)
                     {
                         length = (int)span.TotalDays;
-                        interval = EnergyIntervalEnum.EnergyDayInterval;
+                        interval = EnergyIntervalEnum.Day1;
                     }
                     else
                     {
                         // Integer division after the cast, so partial months are dropped.
                         length = (int)span.TotalDays / 30;
-                        interval = EnergyIntervalEnum.EnergyMonthInterval;
+                        interval = EnergyIntervalEnum.Month1;
                     }
                     break;
 
@@ -85,7 +85,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     // Hours is the hour component, not TotalHours; the range is under one day, so
                     // the two agree.
                     length = (maxValue - minValue).Hours;
-                    interval = EnergyIntervalEnum.EnergyHourInterval;
+                    interval = EnergyIntervalEnum.Hour1;
                     break;
                 case Resolution.Yesterday:
                     maxValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(new PQZDateTime(now.Year, now.Month, now.Day, 0, 0, 0));
@@ -93,7 +93,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     // Normally 24; across a change in the configured offset the count follows the
                     // real UTC span.
                     length = (int)((maxValue - minValue).TotalHours);
-                    interval = EnergyIntervalEnum.EnergyHourInterval;
+                    interval = EnergyIntervalEnum.Hour1;
                     break;
                 case Resolution.Last7Days:
                     maxValue = currTime;
@@ -102,7 +102,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     minValue = maxValue.AddDays(-6);
                     minValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(new PQZDateTime(minValue.Year, minValue.Month, minValue.Day));
                     length = 7;
-                    interval = EnergyIntervalEnum.EnergyDayInterval;
+                    interval = EnergyIntervalEnum.Day1;
                     break;
                 case Resolution.ThisWeek:
                     minValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(EnergyDateTimeUtils.GetStartOfWeek(now));
@@ -112,12 +112,12 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     if (diffDates.TotalHours > 48)
                     {
                         length = (int)diffDates.TotalDays;
-                        interval = EnergyIntervalEnum.EnergyDayInterval;
+                        interval = EnergyIntervalEnum.Day1;
                     }
                     else
                     {
                         length = (int)diffDates.TotalHours;
-                        interval = EnergyIntervalEnum.EnergyHourInterval;
+                        interval = EnergyIntervalEnum.Hour1;
                     }
                     break;
                 case Resolution.LastWeek:
@@ -127,7 +127,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     maxValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(lastWeek);
                     minValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(lastWeek.AddDays(-7));
                     length = 7;
-                    interval = EnergyIntervalEnum.EnergyDayInterval;
+                    interval = EnergyIntervalEnum.Day1;
                     break;
                 case Resolution.Last30Days:
                     maxValue = currTime;
@@ -135,7 +135,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     minValue = maxValue.AddDays(-29);
                     minValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(new PQZDateTime(minValue.Year, minValue.Month, minValue.Day));
                     length = 30;
-                    interval = EnergyIntervalEnum.EnergyDayInterval;
+                    interval = EnergyIntervalEnum.Day1;
                     break;
                 case Resolution.ThisMonth:
                     maxValue = currTime;
@@ -144,12 +144,12 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     if (diff.TotalHours > 48)
                     {
                         length = (int)diff.TotalDays;
-                        interval = EnergyIntervalEnum.EnergyDayInterval;
+                        interval = EnergyIntervalEnum.Day1;
                     }
                     else
                     {
                         length = (int)diff.TotalHours;
-                        interval = EnergyIntervalEnum.EnergyHourInterval;
+                        interval = EnergyIntervalEnum.Hour1;
                     }
 
                     break;
@@ -159,7 +159,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     minValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(new PQZDateTime(lastMonth.Year, lastMonth.Month, 1));
                     maxValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(new PQZDateTime(now.Year, now.Month, 1));
                     length = (int)(maxValue - minValue).TotalDays;
-                    interval = EnergyIntervalEnum.EnergyDayInterval;
+                    interval = EnergyIntervalEnum.Day1;
                     break;
                 case Resolution.Last12Month:
                     maxValue = currTime;
@@ -167,7 +167,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     // Current month plus the eleven before it gives 12 monthly points.
                     minValue = minValue.AddMonths(-11);
                     length = 12;
-                    interval = EnergyIntervalEnum.EnergyMonthInterval;
+                    interval = EnergyIntervalEnum.Month1;
                     break;
                 case Resolution.ThisYear:
                     maxValue = currTime;
@@ -178,24 +178,24 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     if (diffSpan.TotalHours < 48)
                     {
                         length = (int)(diffSpan.TotalHours);
-                        interval = EnergyIntervalEnum.EnergyHourInterval;
+                        interval = EnergyIntervalEnum.Hour1;
                     }
                     else if (diffSpan.TotalDays < 98)
                     {
                         length = (int)(diffSpan.TotalDays);
-                        interval = EnergyIntervalEnum.EnergyDayInterval;
+                        interval = EnergyIntervalEnum.Day1;
                     }
                     else
                     {
                         length = (int)(maxValue - minValue).TotalDays / 30;
-                        interval = EnergyIntervalEnum.EnergyMonthInterval;
+                        interval = EnergyIntervalEnum.Month1;
                     }
                     break;
                 case Resolution.LastYear:
                     maxValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(new PQZDateTime(now.Year, 1, 1));
                     minValue = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(new PQZDateTime(now.Year - 1, 1, 1));
                     length = 12;
-                    interval = EnergyIntervalEnum.EnergyMonthInterval;
+                    interval = EnergyIntervalEnum.Month1;
                     break;
                 default:
                     break;
@@ -205,8 +205,8 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
             // moves one hour later so the current partial hour is included.
             if (!EnergyTimeUtils.IsMinutesCalculation((maxValue - minValue).TotalDays))
             {
-                minValue = EnergyTimeUtils.FloorTime(minValue, IntervalSynchronized.Interval60Sync);
-                maxValue = EnergyTimeUtils.FloorTime(maxValue, IntervalSynchronized.Interval60Sync).AddHours(1);
+                minValue = EnergyTimeUtils.FloorTime(minValue, IntervalSynchronized.IS1HOUR);
+                maxValue = EnergyTimeUtils.FloorTime(maxValue, IntervalSynchronized.IS1HOUR).AddHours(1);
             }
             // Main query bounds are stored before the compare shift below changes minValue and
             // maxValue.
@@ -219,7 +219,7 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                     case Resolution.PreviousDay:
                         // Hours component only; a full 24-hour span yields 0 here.
                         length = (int)(maxValue - minValue).Hours;
-                        interval = EnergyIntervalEnum.EnergyHourInterval;
+                        interval = EnergyIntervalEnum.Hour1;
                         minValue = minValue.AddDays(-1);
                         maxValue = maxValue.AddDays(-1);
                         break;
@@ -312,8 +312,8 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                 // Same hour snapping as the main range, applied after the shift.
                 if (!EnergyTimeUtils.IsMinutesCalculation((maxValue - minValue).TotalDays))
                 {
-                    minValue = EnergyTimeUtils.FloorTime(minValue, IntervalSynchronized.Interval60Sync);
-                    maxValue = EnergyTimeUtils.FloorTime(maxValue, IntervalSynchronized.Interval60Sync).AddHours(1);
+                    minValue = EnergyTimeUtils.FloorTime(minValue, IntervalSynchronized.IS1HOUR);
+                    maxValue = EnergyTimeUtils.FloorTime(maxValue, IntervalSynchronized.IS1HOUR).AddHours(1);
                 }
                 this.StartCompareQuery = minValue;
                 this.EndCompareQuery = maxValue;

@@ -99,11 +99,11 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
                         // parameter matched sets the measurement for every entry added here.
                         if (group == EnergyUtils.ConvertEnergyParameterTypeToMeasurementGroup(_selectedParameterGroup) && selectedParam.Phase == phase && selectedParam.Quantity == QuantityEnum.ActiveEnergyConsumption)
                         {
-                            var syncInterval = new SyncInterval(IntervalSynchronized.M15);
+                            var syncInterval = new SyncInterval(IntervalSynchronized.IS15MIN);
                             // The parameter is always built on the first selected feeder with a
                             // fixed 15 minute interval. That call throws when no feeder is
                             // selected.
-                            var measurement = new NetworkFeederMeasurementParameter(0, 0, _customDashboardDatasource.SelectedFeeders.First().Item3, selectedParam.Phase, selectedParam.Group, syncInterval, CalculationBase.TotalKWh, selectedParam.Quantity, AvgCalculationType.NotCalculated);
+                            var measurement = new NetworkFeederMeasurementParameter(0, 0, _customDashboardDatasource.SelectedFeeders.First().Item3, selectedParam.Phase, selectedParam.Group, syncInterval, CalculationBase.TotalKWh, selectedParam.Quantity, AvgCalculationType.None);
 
                             widgetData.MeasurementParameter = measurement;
                             _selectedParamVM = new SelectedParameterViewModel(widgetData, UnselectParameter);

@@ -94,8 +94,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
                         {
                             // Phase entries always use a fixed 15 minute interval on the first
                             // selected feeder.
-                            var syncInterval = new SyncInterval(IntervalSynchronized.M15);
-                            var measurement = new NetworkFeederMeasurementParameter(0, 0, _customDashboardDatasource.SelectedFeeders.First().Item3, selectedParam.Phase, selectedParam.Group, syncInterval, CalculationBase.TotalKWh, selectedParam.Quantity, AvgCalculationType.NotCalculated);
+                            var syncInterval = new SyncInterval(IntervalSynchronized.IS15MIN);
+                            var measurement = new NetworkFeederMeasurementParameter(0, 0, _customDashboardDatasource.SelectedFeeders.First().Item3, selectedParam.Phase, selectedParam.Group, syncInterval, CalculationBase.TotalKWh, selectedParam.Quantity, AvgCalculationType.None);
 
                             // The first matching feeder parameter that passes the duplicate check
                             // is used, and the loop stops there. As a result, each phase adds at

@@ -913,15 +913,15 @@ namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
         if (_pqzWizardDataSource != null)
         {
             //- Export options
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.PQZREOPT_INCLUDEHISTORICAL, _pqzWizardDataSource.IncludeHistoricalData);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.PQZREOPT_INCLUDEBINARIES, _pqzWizardDataSource.IncludeBinary);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_DATA, _pqzWizardDataSource.IncludeHistoricalData);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_INCLUDE_BINARY_DATA, _pqzWizardDataSource.IncludeBinary);
 
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.PQZREOPT_INCLUDEHISTORICALHARMONICS, _pqzWizardDataSource.IncludeHistoricalHarmonicsData);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA, _pqzWizardDataSource.IncludeHistoricalHarmonicsData);
 
             // Export options are stored as a one-byte custom parameter. The enum is cast to byte
             // here and cast back in ReadDataTaskConfigurations, so its underlying values must stay
             // within 0–255.
-            addOnTaskConfigurationContainer.Add(new CustomConfiguration("PQZTASK_EXPORTOPTION", FENROBEXType.UI1), new FENROBEXValue<byte>((byte)_exportOptions, FENROBEXType.UI1));
+            addOnTaskConfigurationContainer.Add(new CustomConfiguration("PQZTASK_EXPORTOPTION", FENROBEXType.UINT1), new FENROBEXValue<byte>((byte)_exportOptions, FENROBEXType.UINT1));
         }
     }
 
@@ -945,15 +945,15 @@ namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
             bool histOpt = true;
             bool histHarmOpt = false;
 
-            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEBINARIES, out binOpt)) binOpt = true;
-            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEHISTORICAL, out histOpt)) histOpt = true;
-            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PQZREOPT_INCLUDEHISTORICALHARMONICS, out histHarmOpt)) histHarmOpt = false;
+            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_INCLUDE_BINARY_DATA, out binOpt)) binOpt = true;
+            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_DATA, out histOpt)) histOpt = true;
+            if (!taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_INCLUDE_HISTORICAL_HARMONICS_DATA, out histHarmOpt)) histHarmOpt = false;
 
             byte tmpExportOptions;
 
             // If the parameter is absent, _exportOptions keeps its current value, which is the
             // field default for a new instance.
-            if (taskConfigurations.TryGetConfigurationValue(new CustomConfiguration("PQZTASK_EXPORTOPTION", FENROBEXType.UI1), out tmpExportOptions))
+            if (taskConfigurations.TryGetConfigurationValue(new CustomConfiguration("PQZTASK_EXPORTOPTION", FENROBEXType.UINT1), out tmpExportOptions))
             {
                 _exportOptions = (ExportDataOptions)tmpExportOptions;
             }

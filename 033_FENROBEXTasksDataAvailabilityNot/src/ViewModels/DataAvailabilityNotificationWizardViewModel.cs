@@ -719,13 +719,13 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
 
             // Hours are converted to seconds and truncated to long. For example, 1.5 hours gives
             // 5400 seconds.
-            addOnTaskConfigurationContainer.AddParamWithValue<long>(StandardConfigurationEnum.DurationToCheckOfDataInSeconds.ToString(), FENROBEXType.INT8, (long)(dataAvailabilityDataSource.DurationToCheckOfDataInHourse * 60 * 60));
+            addOnTaskConfigurationContainer.AddParamWithValue<long>(StandardConfigurationEnum.AVAILABLE_TIME_IN_Second.ToString(), FENROBEXType.INT8, (long)(dataAvailabilityDataSource.DurationToCheckOfDataInHourse * 60 * 60));
             // The threshold is stored unchanged, in the same unit as the data source.
-            addOnTaskConfigurationContainer.AddParamWithValue<float>(StandardConfigurationEnum.ThresholdOfBinaryInDB.ToString(), FENROBEXType.REAL4, dataAvailabilityDataSource.ThresholdOfBinaryInDB);
+            addOnTaskConfigurationContainer.AddParamWithValue<float>(StandardConfigurationEnum.STD_DA_THRESHOLD.ToString(), FENROBEXType.REAL4, dataAvailabilityDataSource.ThresholdOfBinaryInDB);
             // Rounded up to whole seconds and stored as Int, even though the generic type is
             // float. For example, 0.0001 hours is 0.36 seconds, which is stored as 1.
             // ReadCommonExportTaskConfigurations reads this value back as int.
-            addOnTaskConfigurationContainer.AddParamWithValue<float>(StandardConfigurationEnum.DurationToCheckBinaryWritingTimeInSeconds.ToString(), FENROBEXType.INT4, (int)Math.Ceiling(dataAvailabilityDataSource.DurationToCheckLastBinaryTimeInHourse * 60 * 60));
+            addOnTaskConfigurationContainer.AddParamWithValue<float>(StandardConfigurationEnum.STD_DA_DELAY_BETWEEN_CHECKS_IN_SEC.ToString(), FENROBEXType.INT4, (int)Math.Ceiling(dataAvailabilityDataSource.DurationToCheckLastBinaryTimeInHourse * 60 * 60));
 
         }
         protected override void WriteRunningTimeConfigurations(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer)
@@ -735,7 +735,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
             // selected components.
             AddExportDataOutputFileRecordsTypeToConfigurations(addOnTaskConfigurationContainer);
 
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WaitForDataInHours, _wizardDataSource.WaitForDataInHours);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, _wizardDataSource.WaitForDataInHours);
             AddTaskOutputFolderConfigurations(addOnTaskConfigurationContainer);
 
             AddDataAvailabilityConfigsNotificationsToConfigurations(addOnTaskConfigurationContainer);
@@ -749,16 +749,16 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
 
             // With no stored task settings, the read fails and edit mode is marked incorrect by
             // the caller.
-            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.ExportDataTaskConfigs, out readConfigString))
+            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out readConfigString))
             {
                 return false;
             }
 
             var exportDataTaskConfigs = PQZxmlReader.ReadConfigurationAndValueContainer(readConfigString);
             // Each value is read with the same type it was written with: long, float, int.
-            var durationToCheckOfDataInHourse = exportDataTaskConfigs.GetConfigurationValue<long>(StandardConfigurationEnum.DurationToCheckOfDataInSeconds);
-            var thresholdOfBinaryInDB = exportDataTaskConfigs.GetConfigurationValue<float>(StandardConfigurationEnum.ThresholdOfBinaryInDB);
-            var durationToCheckLastBinaryTimeInHourse = exportDataTaskConfigs.GetConfigurationValue<int>(StandardConfigurationEnum.DurationToCheckBinaryWritingTimeInSeconds);
+            var durationToCheckOfDataInHourse = exportDataTaskConfigs.GetConfigurationValue<long>(StandardConfigurationEnum.AVAILABLE_TIME_IN_Second);
+            var thresholdOfBinaryInDB = exportDataTaskConfigs.GetConfigurationValue<float>(StandardConfigurationEnum.STD_DA_THRESHOLD);
+            var durationToCheckLastBinaryTimeInHourse = exportDataTaskConfigs.GetConfigurationValue<int>(StandardConfigurationEnum.STD_DA_DELAY_BETWEEN_CHECKS_IN_SEC);
 
             var dataAvailabilityDataSource = _wizardDataSource as ExportDANotificationsWizardDataSource;
 

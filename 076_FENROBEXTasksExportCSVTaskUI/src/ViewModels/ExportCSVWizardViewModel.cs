@@ -425,13 +425,13 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 ConfigurationParameterAndValueContainer lTaskConfContainer = new ConfigurationParameterAndValueContainer(); // The full task confs include the common + task specific confs
 
                 // The separator goes only into the full task container, not the common one.
-                lTaskConfContainer.AddParamWithValue(StandardConfigurationEnum.CSV_SEPARATOR_CHAR, GetDataSourceAsCSV().SelectedCSVChar);
+                lTaskConfContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_EXPORT_CSV_SEPARATOR, GetDataSourceAsCSV().SelectedCSVChar);
 
                 bool lIsCombineOutputFile = _wizardDataSource.IsCombineOutputFile;
                 // Combine and scale flags go into both containers, since each is written
                 // separately below.
-                lCommonConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsCombineOutputFile, lIsCombineOutputFile);
-                lTaskConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsCombineOutputFile, lIsCombineOutputFile);
+                lCommonConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, lIsCombineOutputFile);
+                lTaskConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, lIsCombineOutputFile);
 
                 // Gets the value of "Write value status" from the data source and sets it in task configurations container
                 ExportDataWizardDataSource lDataSource = _wizardDataSource as ExportDataWizardDataSource;
@@ -439,7 +439,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 // data source value as it was.
                 if (lDataSource.WriteValueStatus)
                 {
-                    lTaskConfContainer.Add(new CustomConfiguration("CSV_WRITE_STATUS", FENROBEXType.Bool), new FENROBEXValue<bool>(lDataSource.WriteValueStatus, FENROBEXType.Bool));
+                    lTaskConfContainer.Add(new CustomConfiguration("CSV_WRITE_STATUS", FENROBEXType.BOOL), new FENROBEXValue<bool>(lDataSource.WriteValueStatus, FENROBEXType.BOOL));
                 }
 
                 // The time format is stored as two flags: Standard is false/false, local ISO is
@@ -447,24 +447,24 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 switch (_wizardDataSource.TimeFormat)
                 {
                     case TimeFormats.FENROBEXStandard:
-                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601", FENROBEXType.Bool), new FENROBEXValue<bool>(false, FENROBEXType.Bool));
-                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.Bool), new FENROBEXValue<bool>(false, FENROBEXType.Bool));
+                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601", FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
+                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
                         break;
 
                     case TimeFormats.ISO8601Local_time:
-                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601", FENROBEXType.Bool), new FENROBEXValue<bool>(true, FENROBEXType.Bool));
-                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.Bool), new FENROBEXValue<bool>(true, FENROBEXType.Bool));
+                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601", FENROBEXType.BOOL), new FENROBEXValue<bool>(true, FENROBEXType.BOOL));
+                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.BOOL), new FENROBEXValue<bool>(true, FENROBEXType.BOOL));
                         break;
 
                     case TimeFormats.ISO8601Without_Local_Time:
-                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601", FENROBEXType.Bool), new FENROBEXValue<bool>(true, FENROBEXType.Bool));
-                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.Bool), new FENROBEXValue<bool>(false, FENROBEXType.Bool));
+                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601", FENROBEXType.BOOL), new FENROBEXValue<bool>(true, FENROBEXType.BOOL));
+                        lTaskConfContainer.Add(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.BOOL), new FENROBEXValue<bool>(false, FENROBEXType.BOOL));
                         break;
                 }
 
                 bool lIsScaleUnits = _wizardDataSource.IsScaleUnits;
-                lCommonConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsScaleUnits, lIsScaleUnits);
-                lTaskConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsScaleUnits, lIsScaleUnits);
+                lCommonConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.STD_TASK_IS_FORMAT_VALUES, lIsScaleUnits);
+                lTaskConfContainer.AddParamWithValue<bool>(StandardConfigurationEnum.STD_TASK_IS_FORMAT_VALUES, lIsScaleUnits);
 
                 // Common configurations are written into both containers before the task container
                 // is serialized.
@@ -476,7 +476,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 // The full task container is serialized to XML and stored inside the common
                 // container, which is what gets saved.
                 string lAllConfigurations = PQZxmlWriter.WriteParameterAndValueContainer(lTaskConfContainer);
-                lCommonConfContainer.AddParamWithValue(StandardConfigurationEnum.ALL_CONFIGURATIONS_VALUE_CONTAINER, lAllConfigurations);
+                lCommonConfContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, lAllConfigurations);
 
                 bool lResult = false;
                 if (!_isWizardRunningInEditMode)
@@ -507,7 +507,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
 
             // Without the embedded full configuration nothing CSV specific is read and data source
             // defaults stay.
-            if (configuration.TryGetConfigurationValue(StandardConfigurationEnum.ALL_CONFIGURATIONS_VALUE_CONTAINER, out lAllConfigurations))
+            if (configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out lAllConfigurations))
             {
                 // Ger all the configurations for the task (common + task specific configurations)
                 ConfigurationParameterAndValueContainer taskConfigurations = PQZxmlReader.ReadConfigurationAndValueContainer(lAllConfigurations);
@@ -517,7 +517,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 // Read the separator char configuration if exist, and set the value in the data source
                 string csvSeparatorChar;
                 // A missing separator entry keeps the current separator.
-                if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.CSV_SEPARATOR_CHAR, out csvSeparatorChar))
+                if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_EXPORT_CSV_SEPARATOR, out csvSeparatorChar))
                 {
                     GetDataSourceAsCSV().SelectedCSVChar = csvSeparatorChar;
                 }
@@ -527,7 +527,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 #region Read csv values if it was selected by the user when he started the task creation/modification
 
                 BaseValue lWriteValueStatusBaseValue;
-                if (taskConfigurations.TryGetConfigurationValue(new CustomConfiguration("CSV_WRITE_STATUS", FENROBEXType.Bool), out lWriteValueStatusBaseValue))
+                if (taskConfigurations.TryGetConfigurationValue(new CustomConfiguration("CSV_WRITE_STATUS", FENROBEXType.BOOL), out lWriteValueStatusBaseValue))
                 {
                     FENROBEXValue<bool> lStatus = lWriteValueStatusBaseValue as FENROBEXValue<bool>;
                     if (lStatus != null)
@@ -540,8 +540,8 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
 
                 // A missing flag reads as false, so a configuration without either flag maps to
                 // the Standard format.
-                taskConfigurations.TryGetConfigurationValue(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.Bool), out lUseIso8601UTC);
-                taskConfigurations.TryGetConfigurationValue(new CustomConfiguration("USE_ISO8601", FENROBEXType.Bool), out lUseIso8601);
+                taskConfigurations.TryGetConfigurationValue(new CustomConfiguration("USE_ISO8601_UTC_TIME", FENROBEXType.BOOL), out lUseIso8601UTC);
+                taskConfigurations.TryGetConfigurationValue(new CustomConfiguration("USE_ISO8601", FENROBEXType.BOOL), out lUseIso8601);
 
                 // The UTC flag is tested first: true/true maps to local ISO, true/false to ISO
                 // without local time.

@@ -744,7 +744,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
 
         private const string SELECTION_ERROR = "Output Path Is Disabled";
         /// <summary>
-        /// Sends a ConfigValidation request through the XML request function and reads the first
+        /// Sends a TestReportFTP request through the XML request function and reads the first
         /// response record. An error record, a missing record, a non-success status or any
         /// exception sets Fail. Only a NoError operation response sets OK.
         /// </summary>
@@ -754,7 +754,7 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
             {
                 FENROBEXRequest validationPQZ = new FENROBEXRequest();
                 var validationConfigurations = GetValidationPathConfigurations();
-                OperationRequestRecord operationRequest = new OperationRequestRecord(null, Data.RecordsContainer.OperationType.ConfigValidation, validationConfigurations);
+                OperationRequestRecord operationRequest = new OperationRequestRecord(null, Data.RecordsContainer.OperationType.TestReportFTP, validationConfigurations);
                 validationPQZ.AddRecord(operationRequest);
 
                 string xml = PQZxmlWriter.WriteMessage(validationPQZ, true, null);
@@ -806,16 +806,16 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
             {
                 return null;
             }
-            configurationParameterAndValueContainer.AddParamWithValue<bool>(StandardConfigurationEnum.IsPassive, _isPassive);
+            configurationParameterAndValueContainer.AddParamWithValue<bool>(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, _isPassive);
             if (IsServerOutputEnabled)
             {
-                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.ServerPath, ServerOuputFolderPath);
+                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, ServerOuputFolderPath);
             }
             else if (IsFTPOutputEnabled)
             {
-                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.FTPPath, FTPOuputFolderPath);
-                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_USER_NAME, FTPUserName);
-                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_PASSWORD, FTPPassword);
+                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_FTP_PATH, FTPOuputFolderPath);
+                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_FTP_USERNAME, FTPUserName);
+                configurationParameterAndValueContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_FTP_PASSWORD, FTPPassword);
             }
             return configurationParameterAndValueContainer;
         }

@@ -784,7 +784,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
             string localContainer = string.Empty;
             // If the task XML is missing, taskConfigurations stays null and the flag is cleared,
             // so the branch that reads it is skipped.
-            if (!confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.CONF_TaskConfXML, out localContainer))
+            if (!confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out localContainer))
             {
                 _isConfigurationCorrectInEditMode = false;
             }
@@ -823,7 +823,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
 
                 // POWER FACTOR DISPLAY MODE
                 int powerFactorDisplayMode = 0;
-                if (taskConfigurations.TryGetConfigurationValue<int>(StandardConfigurationEnum.CONF_POWER_FACTOR_DISPLAY_MODE, out powerFactorDisplayMode))
+                if (taskConfigurations.TryGetConfigurationValue<int>(StandardConfigurationEnum.ExportBasedOnTemplate_PowerFactorMode, out powerFactorDisplayMode))
                 {
                     // Stored as an int, matching the int cast in
                     // WriteBaseOnTemplateConfigurations.
@@ -872,7 +872,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
                 bool runOnlyOnTriggeredComponent = true;
                 // A missing value defaults to true, so older stored tasks run only on the
                 // triggered component.
-                if (!taskConfigurations.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.CONF_RUN_ON_EVENT_ONLY_ON_TRIGGERED_COMPONENT.ToString(), FENROBEXType.BOOL), out runOnlyOnTriggeredComponent))
+                if (!taskConfigurations.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(), FENROBEXType.BOOL), out runOnlyOnTriggeredComponent))
                 {
                     runOnlyOnTriggeredComponent = true; 
                 }
@@ -883,7 +883,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
                 // is cast straight to the enum.
                 StartEventTriggerType eventTriggerType = StartEventTriggerType.TripFlagAndValue;
                 byte localEventTriggerType;
-                if (taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.CONF_START_EVENT_TRIGGER_TYPE, out localEventTriggerType))
+                if (taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out localEventTriggerType))
                 {
                     eventTriggerType = (StartEventTriggerType)localEventTriggerType;
                 }
@@ -960,8 +960,8 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
 
             
             // power factor display mode
-            addNewTaskConfigurationContainer.AddParamWithValue<int>(StandardConfigurationEnum.CONF_POWER_FACTOR_DISPLAY_MODE, (int)_basedOnTemplateDataContainer.PowerFactorDisplayMode);
-            runningTimeTaskConfigurationContainer.AddParamWithValue<int>(StandardConfigurationEnum.CONF_POWER_FACTOR_DISPLAY_MODE, (int)_basedOnTemplateDataContainer.PowerFactorDisplayMode);
+            addNewTaskConfigurationContainer.AddParamWithValue<int>(StandardConfigurationEnum.ExportBasedOnTemplate_PowerFactorMode, (int)_basedOnTemplateDataContainer.PowerFactorDisplayMode);
+            runningTimeTaskConfigurationContainer.AddParamWithValue<int>(StandardConfigurationEnum.ExportBasedOnTemplate_PowerFactorMode, (int)_basedOnTemplateDataContainer.PowerFactorDisplayMode);
 
             // angle
             addNewTaskConfigurationContainer.AddParamWithValue<AngleModeEnum>(CustomConfigurationEnum.CONF_ANGLE_MODE.ToString(), FENROBEXType.String_Base64, _basedOnTemplateDataContainer.AngelMode);

@@ -552,9 +552,9 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 WriteRunningTimeConfigurations(addOnTaskConfigurationContainer);
                 // WriteRunningTimeConfigurations must run before this line. The add-on container
                 // is serialised to XML and stored as a single value inside the common container
-                // under ParamsContainer.
+                // under STD_TASK_CONFIGURATIONS.
                 string addOnTaskConfigurationXML = PQZxmlWriter.WriteParameterAndValueContainer(addOnTaskConfigurationContainer, false, false, null);
-                commonTaskConfigurations.AddParamWithValue<string>(StandardConfigurationEnum.ParamsContainer, addOnTaskConfigurationXML);
+                commonTaskConfigurations.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, addOnTaskConfigurationXML);
                 bool confSuccess = false; ;
                 // A new task is created in add mode; in edit mode the existing task is updated
                 // with the same configuration shape.
@@ -611,7 +611,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
         protected override void WriteRunningTimeConfigurations(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer)
         {
             AddExportDataOutputFileRecordsTypeToConfigurations(addOnTaskConfigurationContainer);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.WaitForDataInHours, _wizardDataSource.WaitForDataInHours);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, _wizardDataSource.WaitForDataInHours);
 
             AddTaskOutputFolderConfigurations(addOnTaskConfigurationContainer);
 
@@ -649,7 +649,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
         {
             int sampleRateHz = GetDataSourceAsComtrade().EventBasedSampleRate;
             string paramListForEventsResulution = TaskXMLUtility.WriteTaskParameters(GetDataSourceAsComtrade().EventBasedSelectedParameters, true);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.EventsSampleRate, sampleRateHz);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE, sampleRateHz);
             addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.EventsParamsList, paramListForEventsResulution);
         }
         protected override void SetAddPeriodicRecordsTypeToConfigurations(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer)
@@ -661,8 +661,8 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
             int sampleRateHz = GetDataSourceAsComtrade().PeriodicSampleRate;
             string paramListForPeriodicResulution = TaskXMLUtility.WriteTaskParameters(GetDataSourceAsComtrade().PeriodicSelectedParameters, true);
 
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.PeriodicSampleRate, sampleRateHz);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.PeriodicParamsList, paramListForPeriodicResulution);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE, sampleRateHz);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS, paramListForPeriodicResulution);
 
         }
         protected override void AddEventsRecordsTypeToConfigurations(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer)
@@ -670,13 +670,13 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
             // The events to record and their margins are nested as their own XML container, which
             // ReadComtradeEventsRecordsConfigurations parses back.
             string paramListForEventsToRecords = PQZxmlWriter.WriteParameterAndValueContainer(GetEventsToRecordsToDataFile(), false, false, null);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.EventsToRecordsCodes, paramListForEventsToRecords);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventToRecordsParameters, paramListForEventsToRecords);
             // The event sample rate and parameter list use the same keys as
             // AddEventBaseParametersToConfigurations, so event-triggered and record-type flows are
             // read back alike.
             int sampleRateHz = GetDataSourceAsComtrade().EventBasedSampleRate;
             string paramListForEventsResulution = TaskXMLUtility.WriteTaskParameters(GetDataSourceAsComtrade().EventBasedSelectedParameters, true);
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.EventsSampleRate, sampleRateHz);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE, sampleRateHz);
             addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.EventsParamsList, paramListForEventsResulution);
         }
         #endregion
@@ -1141,14 +1141,14 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
             ConfigurationParameterAndValueContainer myToRecordsCodes = new ConfigurationParameterAndValueContainer();
 
             string listEvent = EventXMLUtility.WriteEventsAndCustomEvents(GetDataSourceAsComtrade().EventRecordsSelectedEvents.SelectedEvents, GetDataSourceAsComtrade().EventRecordsSelectedEvents.SelectedCustomEVents, true);
-            myToRecordsCodes.AddParamWithValue(StandardConfigurationEnum.SelectedEventsToRecord, listEvent);
+            myToRecordsCodes.AddParamWithValue(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, listEvent);
 
 
             // The margins are stored as long PQZ ticks. ReadEventsDataRecords turns them back into
             // PQZTimeSpan values.
-            myToRecordsCodes.AddParamWithValue<long>(StandardConfigurationEnum.ExportToPQXMarginEvents, GetDataSourceAsComtrade().EventRecordsSelectedEvents.PreEventMargin.TicksTelroLor);
+            myToRecordsCodes.AddParamWithValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent, GetDataSourceAsComtrade().EventRecordsSelectedEvents.PreEventMargin.TicksTelroLor);
 
-            myToRecordsCodes.AddParamWithValue<long>(StandardConfigurationEnum.ExportToPQXPostMarginEvents, GetDataSourceAsComtrade().EventRecordsSelectedEvents.PostEventMargin.TicksTelroLor);
+            myToRecordsCodes.AddParamWithValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent, GetDataSourceAsComtrade().EventRecordsSelectedEvents.PostEventMargin.TicksTelroLor);
 
             return myToRecordsCodes;
         }
@@ -1165,7 +1165,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 return false;
 
             int sampleRate;
-            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.EventsSampleRate, out sampleRate))
+            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE, out sampleRate))
             {
                 GetDataSourceAsComtrade().EventBasedSampleRate = sampleRate;
             }
@@ -1178,7 +1178,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
         bool ReadPeriodBaseWaveformParametersConfigurations(ConfigurationParameterAndValueContainer taskConfigurations)
         {
             string xmlPQParameterList = null;
-            if ( taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PeriodicParamsList, out xmlPQParameterList))
+            if ( taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS, out xmlPQParameterList))
             {
                 GetDataSourceAsComtrade().PeriodicSelectedParameters = TaskXMLUtility.ReadTaskParameters(xmlPQParameterList);
             }
@@ -1186,7 +1186,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 return false;
 
             int sampleRate;
-            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.PeriodicSampleRate, out sampleRate))
+            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE, out sampleRate))
             {
                 GetDataSourceAsComtrade().PeriodicSampleRate = sampleRate;
             }
@@ -1197,7 +1197,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
         bool ReadComtradeEventsRecordsConfigurations(ConfigurationParameterAndValueContainer taskConfigurations)
         {
             string eventsToRecords;
-            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.EventsToRecordsCodes, out eventsToRecords))
+            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.XMLTaskEventToRecordsParameters, out eventsToRecords))
             {
                 // Events to write to record
                 ConfigurationParameterAndValueContainer eventsConf = PQZxmlReader.ReadConfigurationAndValueContainer(eventsToRecords, null);
@@ -1219,21 +1219,21 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
 
             // Any missing margin or event-list key fails the whole read, leaving earlier fields
             // already assigned.
-            if ( eventsToRecords.TryGetConfigurationValue(StandardConfigurationEnum.ExportToPQXMarginEvents, out pretrigerMargin_pqzTicks))
+            if ( eventsToRecords.TryGetConfigurationValue(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent, out pretrigerMargin_pqzTicks))
                 GetDataSourceAsComtrade().EventRecordsSelectedEvents.PreEventMargin = new TelroLor.PQZTimeSpan(pretrigerMargin_pqzTicks);
             else
                 return false;
 
             long postTriggerMargin_pqzTicks;
 
-            if ( eventsToRecords.TryGetConfigurationValue(StandardConfigurationEnum.ExportToPQXPostMarginEvents, out postTriggerMargin_pqzTicks))
+            if ( eventsToRecords.TryGetConfigurationValue(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent, out postTriggerMargin_pqzTicks))
                 GetDataSourceAsComtrade().EventRecordsSelectedEvents.PostEventMargin = new TelroLor.PQZTimeSpan(postTriggerMargin_pqzTicks);
             else
                 return false;
 
 
             string  eventsList;
-            if ( eventsToRecords.TryGetConfigurationValue(StandardConfigurationEnum.SelectedEventsToRecord, out eventsList))
+            if ( eventsToRecords.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, out eventsList))
             {
 
                 List<EventClass> eventClassesList;

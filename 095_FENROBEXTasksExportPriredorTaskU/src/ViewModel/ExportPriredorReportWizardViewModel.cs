@@ -221,7 +221,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
 
             string trendTaskConfStr;
             ConfigurationParameterAndValueContainer trendTaskConf = null;
-            if (!confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.TaskConfigurationAndValueContainer, out trendTaskConfStr))
+            if (!confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out trendTaskConfStr))
             {
                 this._isConfigurationCorrectInEditMode = false;
             }
@@ -245,7 +245,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
             try
             {
                 string trendReportConfStr;
-                if (confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.TaskConfigurationAndValueContainer, out trendReportConfStr))
+                if (confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out trendReportConfStr))
                 {
                     ConfigurationParameterAndValueContainer trendReportConf = PQZxmlReader.ReadConfigurationAndValueContainer(trendReportConfStr, null);
                     //component before turbine
@@ -681,7 +681,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
             byte outputDataTypeAsByte;
             // Reading stops at the first missing value, and false is returned. A record type
             // already read is still kept.
-            if (!taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.ExportDataTypeOfRecords, out outputDataTypeAsByte))
+            if (!taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.TaskInDataRecordsType, out outputDataTypeAsByte))
             {
                 return false;
             }
@@ -691,7 +691,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
 
             double waitForDataInHours;
             // This is the number of hours to wait for data, stored as a double.
-            if (!taskConfigurations.TryGetConfigurationValue<double>(StandardConfigurationEnum.ExportDataWaitForDataInHours, out waitForDataInHours))
+            if (!taskConfigurations.TryGetConfigurationValue<double>(StandardConfigurationEnum.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, out waitForDataInHours))
             {
                 return false;
             }
@@ -720,8 +720,8 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                 this.WriteCommonConfigurations(taskConfigurations, runtimeConfigurations, this._taskType, this._taskVersion, false);
 
                 //language
-                taskConfigurations.AddParamWithValue<string>(StandardConfigurationEnum.GenerationLanguage, _currentLanguage);
-                runtimeConfigurations.AddParamWithValue<string>(StandardConfigurationEnum.GenerationLanguage, _currentLanguage);
+                taskConfigurations.AddParamWithValue<string>(StandardConfigurationEnum.STD_LANGUAGE_ACRONYM, _currentLanguage);
+                runtimeConfigurations.AddParamWithValue<string>(StandardConfigurationEnum.STD_LANGUAGE_ACRONYM, _currentLanguage);
 
 
                 // Add Task type, Version and AddOn Code
@@ -732,7 +732,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                 byte dataOutputType = (byte) this._wizardDataSource.ExportDataOutputRecordsType;
                 // The record type is sent as its byte value, which ReadReportTaskConfigurations
                 // reads back as a byte.
-                runtimeConfigurations.AddParamWithValue<byte>(StandardConfigurationEnum.ExportDataTypeOfRecords, dataOutputType);
+                runtimeConfigurations.AddParamWithValue<byte>(StandardConfigurationEnum.TaskInDataRecordsType, dataOutputType);
 
                 // The client configuration starts from the text passed to the constructor. Its
                 // common time settings are removed, then the culture date-time and language

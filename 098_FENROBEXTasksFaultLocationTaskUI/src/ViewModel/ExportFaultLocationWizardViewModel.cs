@@ -424,7 +424,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             // taskConfigurations stays null when the report parameters key is missing. The calls
             // that follow then receive null.
             ConfigurationParameterAndValueContainer taskConfigurations = null;
-            if (!confContainer.TryGetConfigurationValue<string>(StandardConfigurations.ReportParametersAndValues, out reportParamsInOneString))
+            if (!confContainer.TryGetConfigurationValue<string>(StandardConfigurations.STD_TASK_CONFIGURATIONS, out reportParamsInOneString))
             {
                 this._isConfigurationCorrectInEditMode = false;
             }
@@ -443,7 +443,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             byte startEventTriggerType;
             // The start event type defaults to All when the saved task does not specify it.
             StartEventTriggerType eventStartTriggerType = StartEventTriggerType.All;
-            if (taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurations.EventTriggerType, out startEventTriggerType))
+            if (taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurations.STD_TASK_START_EVENT_TRIGGER_TYPE, out startEventTriggerType))
             {
                 eventStartTriggerType = (StartEventTriggerType)startEventTriggerType;
             }
@@ -466,7 +466,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
         private bool ReadTaskEvents(ConfigurationParameterAndValueContainer eventsContainer)
         {
             long eventPreMarginValMicroSeconds;
-            if (eventsContainer.TryGetConfigurationValue<long>(StandardConfigurations.PreEventMarginMicroSeconds, out eventPreMarginValMicroSeconds))
+            if (eventsContainer.TryGetConfigurationValue<long>(StandardConfigurations.PreMargin, out eventPreMarginValMicroSeconds))
             {
                 this._wizardDataSource.EventRecordsSelectedEvents.PreEventMargin = new PQZTimeSpan(eventPreMarginValMicroSeconds);
             }
@@ -476,7 +476,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             }
 
             long eventPostMarginValMicroSeconds;
-            if (eventsContainer.TryGetConfigurationValue<long>(StandardConfigurations.PostEventMarginMicroSeconds, out eventPostMarginValMicroSeconds))
+            if (eventsContainer.TryGetConfigurationValue<long>(StandardConfigurations.PostMargin, out eventPostMarginValMicroSeconds))
             {
                 this._wizardDataSource.EventRecordsSelectedEvents.PostEventMargin = new PQZTimeSpan(eventPostMarginValMicroSeconds);
             }
@@ -486,7 +486,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             }
 
             string selectedEventsInOneString;
-            if (eventsContainer.TryGetConfigurationValue<string>(StandardConfigurations.SelectedEvents, out selectedEventsInOneString))
+            if (eventsContainer.TryGetConfigurationValue<string>(StandardConfigurations.STD_TASK_SELECTED_EVENTS, out selectedEventsInOneString))
             {
                 List<FENROBEX.Data.Events.Enums.EventClass> standardEvents;
                 List<Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>> customEvents;
@@ -508,7 +508,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             Dictionary<Guid, SystemElectricalMappingByTime> elementsElectricalMap = null;
 
             byte exportRecordType;
-            if (!taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurations.ExportDataOutputType, out exportRecordType))
+            if (!taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurations.ExportDataTypes, out exportRecordType))
             {
                 return false;
             }
@@ -517,7 +517,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             if (this._wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.EventsRecords)
             {
                 string eventsParamInOneString;
-                if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurations.EventsRecordsParams, out eventsParamInOneString))
+                if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurations.CATSelectedEvents, out eventsParamInOneString))
                 {
                     ConfigurationParameterAndValueContainer eventsFromXML = PQZxmlReader.ReadConfigurationAndValueContainer(eventsParamInOneString);
                     if (!this.ReadTaskEvents(eventsFromXML))
@@ -537,7 +537,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             // and goes straight to the wait time and mapping checks.
             bres = true;
             if (taskConfigurations.TryGetConfigurationValue<byte>(
-                new CustomConfiguration("FAULT_LOCATION_ALGORITHM_CODE_ID", FENROBEXType.FENROBEX_ENUM),
+                new CustomConfiguration("FAULT_LOCATION_ALGORITHM_CODE_ID", FENROBEXType.UINT1),
                 out bbres))
             {
                 bres = false;
@@ -549,7 +549,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             {
 
                 double dres;
-                if (taskConfigurations.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_LENGTH_ID", FENROBEXType.FENROBEX_DOUBLE), out dres))
+                if (taskConfigurations.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_LENGTH_ID", FENROBEXType.REAL8), out dres))
                 {
                     _faultConfigurationContainer.Line_Length = dres;
                     // The first line impedance entry holds the main section, so the base line
@@ -560,12 +560,12 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                         _faultConfigurationContainer.LineImpedances.First().SectionLength = dres;
                     }
                 }
-                if (taskConfigurations.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LOCAL_CORRECTION", FENROBEXType.FENROBEX_DOUBLE), out dres))
+                if (taskConfigurations.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LOCAL_CORRECTION", FENROBEXType.REAL8), out dres))
                 {
                     _faultConfigurationContainer.LocationCorrection = dres;
                 }
 
-                if (taskConfigurations.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.FENROBEX_DOUBLE), out dres))
+                if (taskConfigurations.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.REAL8), out dres))
                 {
                     _faultConfigurationContainer.CurrentNominal = dres;
                 }
@@ -631,14 +631,14 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
 
                 byte resByte;
 
-                if (taskConfigurations.TryGetConfigurationValue<byte>(new CustomConfiguration("FAULT_LOCATION_FAULT_TYPE_ID", FENROBEXType.FENROBEX_ENUM), out resByte))
+                if (taskConfigurations.TryGetConfigurationValue<byte>(new CustomConfiguration("FAULT_LOCATION_FAULT_TYPE_ID", FENROBEXType.UINT1), out resByte))
                 {                    
                     _faultConfigurationContainer.FaultType = (FaultType)resByte;
                 }
                 
                 // This writes into LineImpedances.First(), so the container must already hold at
                 // least one line impedance. An empty list throws here.
-                if (taskConfigurations.TryGetConfigurationValue<byte>(new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.FENROBEX_ENUM), out resByte))
+                if (taskConfigurations.TryGetConfigurationValue<byte>(new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.UINT1), out resByte))
                 {
                     _faultConfigurationContainer.LineImpedances.First().InputMethod = (FaultLocationInputMode)resByte;
                 }
@@ -656,7 +656,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                 // A missing section count defaults to a single section. Any count of 1 or less
                 // adds no extra sections.
                 nLinessection = 1;
-                if (!taskConfigurations.TryGetConfigurationValue<int>(new CustomConfiguration("FAULT_LOCATION_NUMBER_OF_LINE_SECTIONS", FENROBEXType.FENROBEX_INT), out nLinessection))
+                if (!taskConfigurations.TryGetConfigurationValue<int>(new CustomConfiguration("FAULT_LOCATION_NUMBER_OF_LINE_SECTIONS", FENROBEXType.INT4), out nLinessection))
                 {
                     nLinessection = 1;
                 }
@@ -682,7 +682,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                         if (bresaaa)
                         {
                             double doubleRes;
-                            if (!taskConfigurations.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_LENGTH_ID" + "_" + i, FENROBEXType.FENROBEX_DOUBLE), out doubleRes))
+                            if (!taskConfigurations.TryGetConfigurationValue<double>(new CustomConfiguration("FAULT_LOCATION_LINE_LENGTH_ID" + "_" + i, FENROBEXType.REAL8), out doubleRes))
                             {
                                 return false;
                             }
@@ -753,7 +753,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             // The wait time and the electrical mapping are required for every algorithm. They are
             // read even when no fault settings were present.
             double waitTimeInHoursVal;
-            if (!taskConfigurations.TryGetConfigurationValue<double>(StandardConfigurations.WaitTimeInHours, out waitTimeInHoursVal))
+            if (!taskConfigurations.TryGetConfigurationValue<double>(StandardConfigurations.STD_TASK_WAIT_FOR_DATA_TIME_IN_HOURS, out waitTimeInHoursVal))
             {
                 return false;
             }
@@ -763,7 +763,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
 
             string mappinginOneString;
 
-            if (!taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurations.StudiedComponentsElectricalMapping, out mappinginOneString))
+            if (!taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurations.TaskElectricalMapping, out mappinginOneString))
             {
                 return false;
             }
@@ -1273,7 +1273,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                 this.WriteTaskConfigurations(addtionalConfigurationContainer, this._taskAddOnCode, this._taskVersion);
 
                 byte exportTaskOutputType = (byte)this._wizardDataSource.ExportDataOutputRecordsType;
-                taskConfigurationContainer.AddParamWithValue<byte>(StandardConfigurations.ExportDataOutputType, exportTaskOutputType);
+                taskConfigurationContainer.AddParamWithValue<byte>(StandardConfigurations.ExportDataTypes, exportTaskOutputType);
                 if (this._wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.EventsRecords)
                 {
                     ExportWizardUtils.AddSelectedEvents(taskConfigurationContainer, _wizardDataSource, ExportWizardUtils.ReportType.PQZip);
@@ -1335,15 +1335,15 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             {
                 #region ORIGINAL
 
-                CustomConfiguration algorithmConfig = new CustomConfiguration("FAULT_LOCATION_ALGORITHM_CODE_ID", FENROBEXType.FENROBEX_ENUM);
-                // The value is tagged UINT while the key is ENUM. It is still read back as a byte.
+                CustomConfiguration algorithmConfig = new CustomConfiguration("FAULT_LOCATION_ALGORITHM_CODE_ID", FENROBEXType.UINT1);
+                // The value is tagged UINT while the key is UINT1. It is still read back as a byte.
                 addOnTaskConfigurationContainer.Add(algorithmConfig, new FENROBEXValue<byte>((byte)_faultConfigurationContainer.AlgorithType, FENROBEXType.UINT4));
 
-                CustomConfiguration faultTypeConfig = new CustomConfiguration("FAULT_LOCATION_FAULT_TYPE_ID", FENROBEXType.FENROBEX_ENUM);
-                addOnTaskConfigurationContainer.Add(faultTypeConfig, new FENROBEXValue<byte>((byte)_faultConfigurationContainer.FaultType, FENROBEXType.FENROBEX_ENUM));
+                CustomConfiguration faultTypeConfig = new CustomConfiguration("FAULT_LOCATION_FAULT_TYPE_ID", FENROBEXType.UINT1);
+                addOnTaskConfigurationContainer.Add(faultTypeConfig, new FENROBEXValue<byte>((byte)_faultConfigurationContainer.FaultType, FENROBEXType.UINT1));
 
-                CustomConfiguration inputModeConfig = new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.FENROBEX_ENUM);
-                addOnTaskConfigurationContainer.Add(inputModeConfig, new FENROBEXValue<byte>((byte)_faultConfigurationContainer.LineImpedances.First().InputMethod, FENROBEXType.FENROBEX_ENUM));
+                CustomConfiguration inputModeConfig = new CustomConfiguration("FAULT_LOCATION_INPUT_MODE", FENROBEXType.UINT1);
+                addOnTaskConfigurationContainer.Add(inputModeConfig, new FENROBEXValue<byte>((byte)_faultConfigurationContainer.LineImpedances.First().InputMethod, FENROBEXType.UINT1));
 
                 switch (_faultConfigurationContainer.AlgorithType)
                 {
@@ -1395,10 +1395,10 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                 InputUtils.Fill_Line_K_Z_Values(addOnTaskConfigurationContainer, _faultConfigurationContainer.LineImpedances, R_X_ParametersCodes.LineImpedance);
                 #endregion
 
-                CustomConfiguration sectionNumber = new CustomConfiguration("FAULT_LOCATION_NUMBER_OF_LINE_SECTIONS", FENROBEXType.FENROBEX_INT);
+                CustomConfiguration sectionNumber = new CustomConfiguration("FAULT_LOCATION_NUMBER_OF_LINE_SECTIONS", FENROBEXType.INT4);
                 // The section count equals the length of the line impedance list, which matches
                 // the suffix scheme used on read.
-                addOnTaskConfigurationContainer.Add(sectionNumber, new FENROBEXValue<int>(_faultConfigurationContainer.LineImpedances.Count, FENROBEXType.FENROBEX_INT));
+                addOnTaskConfigurationContainer.Add(sectionNumber, new FENROBEXValue<int>(_faultConfigurationContainer.LineImpedances.Count, FENROBEXType.INT4));
                 
                     // A missing or NaN nominal current is written as an explicit NoValue, so the
                     // key is always present.
@@ -1406,16 +1406,16 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                     {
                     if (!Double.IsNaN(_faultConfigurationContainer.CurrentNominal.Value))
                     {
-                        addOnTaskConfigurationContainer.Add(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.FENROBEX_DOUBLE), new FENROBEXValue<double>(_faultConfigurationContainer.CurrentNominal.Value, FENROBEXType.FENROBEX_DOUBLE));
+                        addOnTaskConfigurationContainer.Add(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.REAL8), new FENROBEXValue<double>(_faultConfigurationContainer.CurrentNominal.Value, FENROBEXType.REAL8));
                         }
                         else
                         {
-                        addOnTaskConfigurationContainer.Add(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.FENROBEX_DOUBLE), new NoValue(FENROBEXType.FENROBEX_DOUBLE));
+                        addOnTaskConfigurationContainer.Add(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.REAL8), new NoValue(FENROBEXType.REAL8));
                     }
                 }
                 else
                 {                    
-                    addOnTaskConfigurationContainer.Add(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.FENROBEX_DOUBLE), new NoValue(FENROBEXType.FENROBEX_DOUBLE));
+                    addOnTaskConfigurationContainer.Add(new CustomConfiguration("FAULT_LOCATION_LINE_CURRENT_NOMINAL", FENROBEXType.REAL8), new NoValue(FENROBEXType.REAL8));
                 
                 }
                    
@@ -1425,7 +1425,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                         InputUtils.Fill_K_Z_Values(addOnTaskConfigurationContainer, _faultConfigurationContainer.SImpedance, R_X_ParametersCodes.SImpedance);
                         InputUtils.Fill_K_Z_Values(addOnTaskConfigurationContainer, _faultConfigurationContainer.RImpedance, R_X_ParametersCodes.RImpedance);
                         // Only the two-source algorithm stores the location correction.
-                        addOnTaskConfigurationContainer.Add(new CustomConfiguration("FAULT_LOCATION_LOCAL_CORRECTION", FENROBEXType.FENROBEX_DOUBLE), new FENROBEXValue<double>(this._faultConfigurationContainer.LocationCorrection, FENROBEXType.FENROBEX_DOUBLE));
+                        addOnTaskConfigurationContainer.Add(new CustomConfiguration("FAULT_LOCATION_LOCAL_CORRECTION", FENROBEXType.REAL8), new FENROBEXValue<double>(this._faultConfigurationContainer.LocationCorrection, FENROBEXType.REAL8));
                         break;
                     case AlgorithmType.SINGLEENDSIMPEDANCE:
                     case AlgorithmType.SINGLEENDLUMPEDIMPEDANCE:

@@ -194,8 +194,8 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
 
                 // Unlike the other keys, the line length key is a fixed string rather than a value
                 // from codes.
-                var sectionLength =new CustomConfiguration($"FAULT_LOCATION_LINE_LENGTH_ID{strIndex}", FENROBEXType.FLOATING_POINT);
-                addOnTaskConfigurationContainer.Add(sectionLength, new FENROBEXValue<double>(impedance.SectionLength, FENROBEXType.FLOATING_POINT));
+                var sectionLength =new CustomConfiguration($"FAULT_LOCATION_LINE_LENGTH_ID{strIndex}", FENROBEXType.REAL8);
+                addOnTaskConfigurationContainer.Add(sectionLength, new FENROBEXValue<double>(impedance.SectionLength, FENROBEXType.REAL8));
             }
         }
     }

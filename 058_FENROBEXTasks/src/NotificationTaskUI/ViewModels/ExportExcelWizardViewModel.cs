@@ -175,13 +175,13 @@ namespace FENROBEX.Tasks.NotificationTaskUI.ViewModels
                 bool isCombineOutputFile = _wizardDataSource.IsCombineOutputFile;
                 // Both flags go into the add-on container and into the task container, because the
                 // task container is serialized separately into the PQZ document below.
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.IsCombineOutputFile, isCombineOutputFile);
-                taskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.IsCombineOutputFile, isCombineOutputFile);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, isCombineOutputFile);
+                taskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_IS_COMBINE_OUTPUTS, isCombineOutputFile);
 
                 // Is Scale Units
                 bool scaleUnits = _wizardDataSource.IsScaleUnits;
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.IsScaleUnits, scaleUnits);
-                taskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.IsScaleUnits, scaleUnits);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_IS_FORMAT_VALUES, scaleUnits);
+                taskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_IS_FORMAT_VALUES, scaleUnits);
 
                 // Task settings are written before the running time settings and before the PQZ
                 // document, which is built from the task container and stored as one string value
@@ -192,7 +192,7 @@ namespace FENROBEX.Tasks.NotificationTaskUI.ViewModels
                 WriteRunningTimeConfigurations(taskConfigurationContainer);
                 // Write PQZ Document Configurations
                 string pqZxmlConfStr = PQZxmlWriter.WriteParameterAndValueContainer(taskConfigurationContainer, false);
-                addOnTaskConfigurationContainer.AddParamWithValue<string>(StandardConfigurationEnum.PQZDocConfiguration, pqZxmlConfStr);
+                addOnTaskConfigurationContainer.AddParamWithValue<string>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, pqZxmlConfStr);
                 
                 
                 // Write Xml to Add On Configurations for the Application Manager

@@ -873,7 +873,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             String taskTriggerXml;
             IPQSTrigger triggerTime = null;
-            if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, out taskTriggerXml))
+            if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out taskTriggerXml))
             {
                 ConfigurationParameterAndValueContainer paramAndValueContainer = PQZxmlReader.ReadConfigurationAndValueContainer(taskTriggerXml);
                 // GetConfigurationValue is used rather than TryGet, so a trigger container without
@@ -995,7 +995,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, type);
             // This is stored as a custom key named after the enum member, not as a standard
             // parameter.
-            addOnTaskConfigurationContainer.AddParamWithValue(CustomConfigurationEnum.IsTriggeredComponetOnly.ToString(), FENROBEXType.BOOL, _wizardDataSource.RunOnlyOnTriggeredComponent);
+            addOnTaskConfigurationContainer.AddParamWithValue(CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(), FENROBEXType.BOOL, _wizardDataSource.RunOnlyOnTriggeredComponent);
             addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, (Byte)_wizardDataSource.StartEventSelectedValue);
             String taskSelectedComponentsAndTags = TaskXMLUtility.WriteTaskComponentsAndTags(GetTaskSelectedComponentsAndTags(), true);
             addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, taskSelectedComponentsAndTags);
@@ -1751,8 +1751,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                         }
                         else
                         {
-                            PQZDateTime resDateTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_NEXT_EXECUTION_TIME);
-                            Boolean validTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<Boolean>(StandardConfigurationEnum.STD_TASK_IS_SELECTED_TIME_VALID);
+                            PQZDateTime resDateTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.TASK_NEXT_EXECUTIION_TIME);
+                            Boolean validTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<Boolean>(StandardConfigurationEnum.TASK_IS_CONTINUOUS);
                             
                             // The server returns the next execution as UTC; the local machine's
                             // offset at that instant is added so the page shows local time.
@@ -1764,7 +1764,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
                             if (!validTime)
                             {
-                                PQZDateTime timeAndDirection = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.STD_TASK_TIME_TO_CHANGE_TO_GET_VALID);
+                                PQZDateTime timeAndDirection = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.TASK_TIME_TO_CANCEL);
 
                                 TimeSpan timeToChange = new TimeSpan(timeAndDirection.TicksTelroLor);
                                 _wizardDataSource.TimeToChangeToGetValid = timeToChange;

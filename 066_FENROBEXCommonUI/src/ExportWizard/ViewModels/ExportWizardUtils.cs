@@ -100,13 +100,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
 
         /// <summary>
-        /// The add-on settings travel as one XML string inside the task's OperationParameters
+        /// The add-on settings travel as one XML string inside the task's STD_TASK_CONFIGURATIONS
         /// entry.
         /// </summary>
         public static void WriteAddOnConfigurations(ConfigurationParameterAndValueContainer addNewTaskConfigurationContainer, ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer)
         {
             string confParamsString = PQZxmlWriter.WriteParameterAndValueContainer(addOnTaskConfigurationContainer);
-            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.OperationParameters,
+            addNewTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS,
                 confParamsString);
         }
 
@@ -136,8 +136,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             // Margins always come from the event-records selection, whichever event list was
             // written.
-            confParamAndValueCont.AddParamWithValue<long>(StandardConfigurationEnum.STD_TASK_EVENT_PRE_MARGIN_TIME_SPAN_TICKS, wizardDataSource.EventRecordsSelectedEvents.PreEventMargin.TicksTelroLor);
-            confParamAndValueCont.AddParamWithValue<long>(StandardConfigurationEnum.STD_TASK_EVENT_POST_MARGIN_TIME_SPAN_TICKS, wizardDataSource.EventRecordsSelectedEvents.PostEventMargin.TicksTelroLor);           
+            confParamAndValueCont.AddParamWithValue<long>(StandardConfigurationEnum.PreMargin, wizardDataSource.EventRecordsSelectedEvents.PreEventMargin.TicksTelroLor);
+            confParamAndValueCont.AddParamWithValue<long>(StandardConfigurationEnum.PostMargin, wizardDataSource.EventRecordsSelectedEvents.PostEventMargin.TicksTelroLor);           
 
             return confParamAndValueCont;
         }
@@ -162,7 +162,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             }
 
             var operationResponseRecord = responseAddTask.GetRecord(0) as OperationResponseRecord;
-            if (!operationResponseRecord.OperationConfigurationResult.Contains(StandardConfigurationEnum.TaskGuid))
+            if (!operationResponseRecord.OperationConfigurationResult.Contains(StandardConfigurationEnum.STD_TASK_ID))
             {
                 throw new Exception("Fail to add task");
             }

@@ -1117,6 +1117,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [Type("BOOL")]
         STD_TASK_IS_COMBINE_OUTPUTS = 648,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_IS_FORMAT_VALUES", "Format the values")]
+        [Type("BOOL")]
         STD_TASK_IS_FORMAT_VALUES = 649,
         [LocalizedDescription("Common_StandardConfiguration_STD_TASK_SEND_MULTIPLE_EMAILS", "Send multiple emails")]
         [Type("BOOL")]
@@ -1430,6 +1431,7 @@ namespace FENROBEX.Data.Configurations.Enums
         STD_LOW_RESOLUTION_PARAMETERS = 840,
         [Type("INT4")]
         STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE = 841,
+        [Type("INT4")]
         STD_EVENT_BASED_SAMPLE_RATE_COMTRADE = 842,
         STD_EVENT_BASED_HIGH_RESOLUTION_SELECTED = 843,
         STD_EVENT_BASED_WAVEFORM_RESOLUTION_SELECTED = 844,
@@ -5362,6 +5364,7 @@ namespace FENROBEX.Data.Configurations.Enums
         ExportBasedScheduleTask_EventsPreMargin,
         ExportBasedScheduleTask_EventsPostMargin,
         EventsPublisher_EventsPublisherEvents,
+        [Type("INT4")]
         ExportBasedOnTemplate_PowerFactorMode,
         CommonOutput_FormatDateTimeFileCustomCultureName,
         Common_SystemElectricalConfigs,
@@ -6058,6 +6061,7 @@ namespace FENROBEX.Data.Configurations.Enums
         ExportEventsConfiguration,
         EventsAndCustomEvents,
         EventSourceGuid,
+        [Type("UINT1")]
         ExportDataTypes,
         FaultLocationDetected,
         TrendingPointName,

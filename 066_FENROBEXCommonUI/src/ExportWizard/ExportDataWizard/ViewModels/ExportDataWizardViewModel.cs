@@ -528,7 +528,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 confContainer = PQZxmlReader.ReadConfigurationAndValueContainer(initialXMLConfiguration, null);
                 Guid tempID;
-                if (confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskIDString, out string tempIDString) &&
+                if (confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_ID, out string tempIDString) &&
                     Guid.TryParse(tempIDString, out tempID))
                 {
                     taskID = tempID;
@@ -768,7 +768,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         protected bool ReadLowParametersConfigurations(ConfigurationParameterAndValueContainer taskConfigurations)
         {
             //8.	Low Resolution parameters
-            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskLowRes, out string xmlTaskLowRes))
+            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_LOW_RESOLUTION_PARAMETERS, out string xmlTaskLowRes))
             {
                 GetDataSourceAsData().SelectedLowResParameters = TaskXMLUtility.ReadTaskResolutionParameters(xmlTaskLowRes);
             }
@@ -850,7 +850,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         protected bool ReadPeriodBaseHighParametersConfigurations(ConfigurationParameterAndValueContainer taskConfigurations)
         {
             //18.	Periodic high resolution parameters
-            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskHighRes, out string xmlTaskHighRes))
+            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_HIGH_RESOLUTION_PARAMETERS, out string xmlTaskHighRes))
             {
                 GetDataSourceAsData().SelectedPeriodHighResParameters = TaskXMLUtility.ReadTaskResolutionParameters(xmlTaskHighRes);
             }
@@ -879,7 +879,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         protected bool ReadPeriodBaseWaveformParametersConfigurations(ConfigurationParameterAndValueContainer taskConfigurations)
         {
             //20.	Periodic wave form resolution parameters
-            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskWaveForm, out string xmlTaskWaveForm))
+            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS, out string xmlTaskWaveForm))
             {
                 GetDataSourceAsData().SelectedPeriodWaveformResParameters = TaskXMLUtility.ReadTaskParameters(xmlTaskWaveForm);
             }
@@ -890,7 +890,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
             //21.	Periodic wave form resolution type
 
-            if (taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.XMLTaskWavePeriodResType, out byte waveformPeriodResolutionType))
+            if (taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED, out byte waveformPeriodResolutionType))
             {
                 GetDataSourceAsData().SelectedPeriodWaveformResolution = (ResolutionTypeData)waveformPeriodResolutionType;
             }
@@ -910,7 +910,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         protected bool ReadEnergyParametersConfigurations(ConfigurationParameterAndValueContainer taskConfigurations)
         {
             //22.	Energy resolution parameters
-            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEnergyRes, out string xmlTaskEnergyRes))
+            if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_ENERGY_RESOLUTION_PARAMETERS, out string xmlTaskEnergyRes))
             {
                 GetDataSourceAsData().SelectedEnergyResParameters = TaskXMLUtility.ReadTaskParameters(xmlTaskEnergyRes);
             }
@@ -921,7 +921,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
             //23.	Energy resolution type
 
-            if (taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.XMLTaskEnergyResType, out byte resolutionType))
+            if (taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_PERIOD_BASED_ENERGY_RESOLUTION_SELECTED, out byte resolutionType))
             {
                 GetDataSourceAsData().SelectedEnergyResolution = (EnergyResolutionTypeData)resolutionType;
             }
@@ -936,7 +936,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         protected void AddExportDataOutputFileRecordsTypeToConfigurations(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer)
         {
             var dataRecordsTypeAsByte = (byte)_wizardDataSource.ExportDataOutputRecordsType;
-            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskExportDataOutputFileDataRecordsType, dataRecordsTypeAsByte);
+            addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE, dataRecordsTypeAsByte);
         }
 
         protected void AddPeriodicRecordsTypeToConfigurations(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer, bool doWriteLowRes, bool doWriteHighRes, bool doWriteWaveRes, bool doWriteEnergyRes, bool doWriteEventLog)
@@ -948,7 +948,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 var selectedLowResParameters = TaskXMLUtility.WriteTaskResolutionParameters(AddMinQuantity(GetDataSourceAsData().SelectedLowResParameters), true);
 
                 addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskLowResType, selectedLowResolutionAsByte);
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskLowRes, selectedLowResParameters);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_LOW_RESOLUTION_PARAMETERS, selectedLowResParameters);
             }
 
             if (doWriteHighRes)
@@ -958,7 +958,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 var selectedPeriodHighResParameters = TaskXMLUtility.WriteTaskResolutionParameters(AddMinQuantity(GetDataSourceAsData().SelectedPeriodHighResParameters), true);
 
                 addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskHighPeriodResType, selectedPeriodHighResolutionAsByte);
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskHighRes, selectedPeriodHighResParameters);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_HIGH_RESOLUTION_PARAMETERS, selectedPeriodHighResParameters);
             }
 
             if (doWriteWaveRes)
@@ -967,8 +967,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
                 var selectedPeriodWaveformResParameters = TaskXMLUtility.WriteTaskParameters(GetDataSourceAsData().SelectedPeriodWaveformResParameters, true);
 
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskWavePeriodResType, selectedPeriodWaveformResolotionAsByte);
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskWaveForm, selectedPeriodWaveformResParameters);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED, selectedPeriodWaveformResolotionAsByte);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS, selectedPeriodWaveformResParameters);
             }
 
             if (doWriteEnergyRes)
@@ -977,8 +977,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
                 var selectedEnergyResParameters = TaskXMLUtility.WriteTaskParameters(GetDataSourceAsData().SelectedEnergyResParameters, true);
 
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskEnergyResType, selectedEnergyResolotionAsByte);
-                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.XMLTaskEnergyRes, selectedEnergyResParameters);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_ENERGY_RESOLUTION_SELECTED, selectedEnergyResolotionAsByte);
+                addOnTaskConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_ENERGY_RESOLUTION_PARAMETERS, selectedEnergyResParameters);
             }
 
             if (doWriteEventLog)
@@ -1200,7 +1200,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
                 //set the task configurations
                 string taskConfContainerStr = PQZxmlWriter.WriteParameterAndValueContainer(taskConfigurations, false, false, null);
-                basicConfigurations.AddParamWithValue(StandardConfigurationEnum.XMLTaskAttrContainerStr, taskConfContainerStr);
+                basicConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, taskConfContainerStr);
 
                 //create new task configuration
                 bool wizardEndedSuccessfully = false;
@@ -1336,7 +1336,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             {
                 throw new System.Exception(TranslationManager.Instance.TranslateOrSetDefault("Common_ExceptionsMessages_FailToAddTask", "Fail to add task"));
             }
-            if (!operationRec.OperationConfigurationResult.Contains(StandardConfigurationEnum.XMLTaskIDString))
+            if (!operationRec.OperationConfigurationResult.Contains(StandardConfigurationEnum.STD_TASK_ID))
             {
                 throw new System.Exception(TranslationManager.Instance.TranslateOrSetDefault("Common_ExceptionsMessages_FailToAddTask", "Fail to add task"));
             }
@@ -1353,7 +1353,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 this._isConfigurationCorrectInEditMode = false;
 
             ConfigurationParameterAndValueContainer taskConfigurations = null;
-            if (!confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskAttrContainerStr, out string taskConfContainerStr))
+            if (!confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out string taskConfContainerStr))
             {
                 this._isConfigurationCorrectInEditMode = false;
             }
@@ -1375,7 +1375,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 }
                 this._wizardDataSource.IsCombineOutputFile = isCombineFile;
 
-                if (!taskConfigurations.TryGetConfigurationValue<bool>(StandardConfigurationEnum.XMLTaskIsScaleUnits, out bool isScaleUnits))
+                if (!taskConfigurations.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_IS_FORMAT_VALUES, out bool isScaleUnits))
                 {
                     isScaleUnits = true;
                 }
@@ -1851,7 +1851,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         protected virtual bool ReadDataTaskConfigurations(ConfigurationParameterAndValueContainer taskConfigurations)
         {
             //10. Export data output file data records type
-            if (!taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.XMLTaskExportDataOutputFileDataRecordsType, out byte exportDataOutputFileDataRecordsType))
+            if (!taskConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE, out byte exportDataOutputFileDataRecordsType))
             {
                 return false;
             }

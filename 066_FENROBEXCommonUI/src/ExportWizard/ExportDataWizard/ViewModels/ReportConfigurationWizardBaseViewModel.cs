@@ -228,7 +228,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 return;
             }
 
-            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.ReportGenerationFilterAndSettingsPQZ, out string task))
+            if (!confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out string task))
             {
                 _isConfigurationCorrectInEditMode = false;
                 return;

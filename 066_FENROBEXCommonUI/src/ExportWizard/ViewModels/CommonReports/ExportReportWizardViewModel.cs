@@ -672,7 +672,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
 
             string reportSettingsStr;
             ConfigurationParameterAndValueContainer reportSettings=null;
-            if (confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_REPORT_BODY_SETTINGS, out reportSettingsStr)==false)
+            if (confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out reportSettingsStr)==false)
             {
                 _isConfigurationCorrectInEditMode = false;
             }
@@ -687,7 +687,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
 
             // When the value is missing, the task runs only on the triggered components.
             bool taskMode = true;
-            if (reportSettings.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.TASK_RUN_ONLY_ON_TRIGGERED_COMPONENTS.ToString(), FENROBEXType.QBool), out taskMode) == false)
+            if (reportSettings.TryGetConfigurationValue<bool>(new CustomConfiguration(CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(), FENROBEXType.BOOL), out taskMode) == false)
             {
                 taskMode = true;
             }
@@ -696,25 +696,25 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             // Export Disturbances Start Event
             StartEventTriggerType startEventSelectedValue = StartEventTriggerType.Threshold;
             byte val;
-            if (reportSettings.TryGetConfigurationValue(StandardConfigurationEnum.TASK_EXPORTED_DISTURBANCES_START_EVENT, out val))
+            if (reportSettings.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, out val))
             {
                 startEventSelectedValue = (StartEventTriggerType)val;                
             }
             _wizardDataSource.StartEventSelectedValue = startEventSelectedValue;
 
             bool createComplianceSummary;
-            if (reportSettings.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_TASK_CREATE_COMPLIANCE_SUMMARY, out createComplianceSummary))
+            if (reportSettings.TryGetConfigurationValue<bool>(StandardConfigurationEnum.BOOL_MERGEFILESCHANNELS, out createComplianceSummary))
             {
                 _wizardDataSource.CreateComplianceSummary = createComplianceSummary;
             }
             byte filePerComponent;
-            if (reportSettings.TryGetConfigurationValue<byte>(StandardConfigurationEnum.TASK_CREATE_COMPLIANCE_SUMMARY_PER_COMPONENT, out filePerComponent))
+            if (reportSettings.TryGetConfigurationValue<byte>(StandardConfigurationEnum.FILE_PER_COMPONENT_SETTING, out filePerComponent))
             {
                 _wizardDataSource.ComplianceSummaryFilePerComponent = (FilePerComponentSettingEnum)filePerComponent;
             }
             // The landscape flag is stored as a custom configuration and not as a standard one.
             // Task creation writes it under the same name and type.
-            var orientationCustomConfiguration = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.QBool);
+            var orientationCustomConfiguration = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.BOOL);
             bool createInLandscape;
             if (reportSettings.TryGetConfigurationValue<bool>(orientationCustomConfiguration, out createInLandscape))
             {
@@ -730,11 +730,11 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
         {
             Dictionary<Guid, SystemElectricalMappingByTime> selectedComponentsElectricalMapping = null;
             string selectedComponentsAsStr;
-            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.TASK_SELECTED_COMPONENTS, out selectedComponentsAsStr) == false)
+            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.STR_EXPORT_REPORT_SELECTED_DATA_LOG, out selectedComponentsAsStr) == false)
             {
                 return false;
             }
-            // TASK_SELECTED_COMPONENTS holds the compliance parameter selection text. The same key
+            // STR_EXPORT_REPORT_SELECTED_DATA_LOG holds the compliance parameter selection text. The same key
             // is written from GetXMLComplianceParametersStr when the task is created.
             ComplianceParametersSelection complianceParametersSelection = PowerQualityUtility.ParseSelectedComplianceParameters(selectedComponentsAsStr);
             LoadPrmSelectionToDataSource(complianceParametersSelection);
@@ -748,7 +748,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             _wizardDataSource.WaitForDataInHours = waitForDataInHours;
 
             byte tempByte;
-            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.TASK_EXPORT_DATA_OUTPUT_TYPE, out tempByte) == false)
+            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.TaskInDataRecordsType, out tempByte) == false)
             {
                 return false;
             }
@@ -759,7 +759,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             string xmlSelectedEvents;
             if (_wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.EventRecords)
             {
-                if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_EXPORT_DATA_XML_SELECTED_EVENTS, out xmlSelectedEvents))
+                if (taskConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.CATSelectedEvents, out xmlSelectedEvents))
                 {
                     ConfigurationParameterAndValueContainer eventsContainer = PQZxmlReader.ReadConfigurationAndValueContainer(xmlSelectedEvents);
                     if (ReadTaskEvents(eventsContainer) == false)
@@ -769,7 +769,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
                 }
             }
             string componentsElectricalMapping;
-            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.TASK_SELECTED_COMPONENTS_ELECTRICAL_MAPPING, out componentsElectricalMapping) == false)
+            if (taskConfigurations.TryGetConfigurationValue(StandardConfigurationEnum.TaskElectricalMapping, out componentsElectricalMapping) == false)
             {
                 return false;
             }
@@ -785,7 +785,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
         private bool ReadTaskEvents(ConfigurationParameterAndValueContainer eventsContainer)
         {
             long tempLong;
-            if (eventsContainer.TryGetConfigurationValue(StandardConfigurationEnum.TASK_SELECTED_EVENTS_PRE_MARGIN, out tempLong))
+            if (eventsContainer.TryGetConfigurationValue(StandardConfigurationEnum.PreMargin, out tempLong))
             {
                 // Margins are stored as raw long values and turned back into PQZTimeSpan.
                 _wizardDataSource.EventRecordsSelectedEvents.PreEventMargin = new PQZTimeSpan(tempLong);
@@ -794,7 +794,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             {
                 return false;
             }
-            if (eventsContainer.TryGetConfigurationValue(StandardConfigurationEnum.TASK_SELECTED_EVENTS_POST_MARGIN, out tempLong))
+            if (eventsContainer.TryGetConfigurationValue(StandardConfigurationEnum.PostMargin, out tempLong))
             {
                 _wizardDataSource.EventRecordsSelectedEvents.PostEventMargin = new PQZTimeSpan(tempLong);
             }
@@ -803,7 +803,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
                 return false;
             }
             string xmlEventsAndCustomEvents;
-            if (eventsContainer.TryGetConfigurationValue(StandardConfigurationEnum.TASK_SELECTED_EVENTS_EVENT_CLASSES, out xmlEventsAndCustomEvents))
+            if (eventsContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, out xmlEventsAndCustomEvents))
             {
                 List<EventClass> selectedEvents;
                 List<Tuple<EventClass, uint>> selectedCustomEvents;
@@ -979,10 +979,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             if (IsGenericReport())
             {
                 string complianceCode = _wizardDataSource.ComplianceCode;
-                BaseValue complianceCodeValue = ConfigurationParametersUtils.GetConfigurationValue(FENROBEXType.QString, complianceCode);
-                ConfigurationParameterAndValue complianceCodeParameter = new ConfigurationParameterAndValue(StandardConfigurationEnum.COMPLIANCE_TYPE_CODE, complianceCodeValue, null);
+                BaseValue complianceCodeValue = ConfigurationParametersUtils.GetConfigurationValue(FENROBEXType.STRING, complianceCode);
+                ConfigurationParameterAndValue complianceCodeParameter = new ConfigurationParameterAndValue(StandardConfigurationEnum.COMPLIANCE_METHODNAME, complianceCodeValue, null);
                 ConfigurationParameterAndValueContainer requestConfigurations = new ConfigurationParameterAndValueContainer(new List<ConfigurationParameterAndValue>() { complianceCodeParameter });
-                OperationRequestRecord requestRecord = new OperationRequestRecord(null, OperationType.GetAvailableCompliancesAndChapters, requestConfigurations);
+                OperationRequestRecord requestRecord = new OperationRequestRecord(null, OperationType.GetComplianceChaptersCode, requestConfigurations);
                 FENROBEXRequest request = new FENROBEXRequest();
                 request.AddRecord(requestRecord);
                 byte[] requestBytes = PQZBinaryWriter.WriteMessage(request, null);
@@ -991,7 +991,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
                 string compliancesAndChaptersCode;
                 // When the response lacks the list, the value parsed on an earlier call, or null,
                 // is passed to the page.
-                if (responseRecord.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.AVAILABLE_COMPLIANCES_AND_CHAPTERS, out compliancesAndChaptersCode))
+                if (responseRecord.OperationConfigurationResult.TryGetConfigurationValue<string>(StandardConfigurationEnum.COMPLIANCE_CHAPTERS_AND_CODES, out compliancesAndChaptersCode))
                 {
                     _availableComplianceAndChapters = PowerQualityUtility.ParseCompliancesAndChaptersCode(compliancesAndChaptersCode);
                 }
@@ -1154,23 +1154,23 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
 
 
                 byte exportDataRecordsType = (byte)_wizardDataSource.ExportDataOutputRecordsType;
-                taskConfContainer.AddParamWithValue<byte>(StandardConfigurationEnum.TASK_EXPORT_DATA_OUTPUT_TYPE, exportDataRecordsType);
+                taskConfContainer.AddParamWithValue<byte>(StandardConfigurationEnum.TaskInDataRecordsType, exportDataRecordsType);
                 if (_wizardDataSource.ExportDataOutputRecordsType == ExportDataRecordsType.EventRecords)
                 {
                     ExportWizardUtils.AddSelectedEvents(taskConfContainer, _wizardDataSource, ExportWizardUtils.ReportType.CommonReport);
                 }
                 //Common tasks with extension configurations;
                 WriteTaskConfigurations(taskCommonConfContainer, _taskAddOnCode, _taskVersion); //Write configurations for task action manager
-                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CREATE_COMPLIANCE_SUMMARY, _wizardDataSource.CreateComplianceSummary);
-                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.TASK_CREATE_COMPLIANCE_SUMMARY_PER_COMPONENT, (byte)_wizardDataSource.ComplianceSummaryFilePerComponent);
-                var orientationCustomConfiguration = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.QBool);
+                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.BOOL_MERGEFILESCHANNELS, _wizardDataSource.CreateComplianceSummary);
+                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.FILE_PER_COMPONENT_SETTING, (byte)_wizardDataSource.ComplianceSummaryFilePerComponent);
+                var orientationCustomConfiguration = new CustomConfiguration("TASK_CREATE_COMPLIANCE_SUMMARY_IN_LANDSCAPE", FENROBEXType.BOOL);
                 taskConfContainer.AddParamWithValue(orientationCustomConfiguration, _wizardDataSource.CreateComplianceSummaryInLandscape);
 
                 //Report Parameter
                 ComplianceParametersSelection complianceParamteresSelection = CreatePrmSelectionMap();
                 string paramSectionStr = PowerQualityUtility.GetXMLComplianceParametersStr(complianceParamteresSelection, true);
 
-                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.TASK_SELECTED_COMPONENTS, paramSectionStr);
+                taskConfContainer.AddParamWithValue(StandardConfigurationEnum.STR_EXPORT_REPORT_SELECTED_DATA_LOG, paramSectionStr);
                 taskConfContainer.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_TYPE_CODE, complianceParamteresSelection.ComplianceType);
 
                 //Other Configuration

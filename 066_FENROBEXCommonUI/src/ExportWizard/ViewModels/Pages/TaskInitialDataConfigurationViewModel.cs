@@ -625,7 +625,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 
 				var configurations = GetValidationPathConfigurations();
 
-				OperationRequestRecord record = new OperationRequestRecord(null, OperationType.VALIDATE_WRITE_PERMISSION_PATH, configurations);
+				OperationRequestRecord record = new OperationRequestRecord(null, OperationType.TestReportFTP, configurations);
 				request.AddRecord(record);
 				String xml = PQZxmlWriter.WriteMessage(request, true, null, false);
 

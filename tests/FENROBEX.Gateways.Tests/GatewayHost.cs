@@ -14,6 +14,10 @@ using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
 using Xunit;
 
+// One gateway test at a time: Mono 6.8 crashes now and then (SIGSEGV in mono_assembly_load_reference) when several
+// tests load the add-ins' assemblies at the same moment.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace FENROBEX.Gateways.Tests
 {
     /// <summary>

@@ -215,9 +215,9 @@ namespace GSF.PhasorProtocols
         {
             byte[] buffer = new byte[65536];
             int length = 0;
+            NetworkStream stream = _stream;
             try
             {
-                NetworkStream stream = _stream;
                 while (Enabled && stream != null)
                 {
                     int read = stream.Read(buffer, length, buffer.Length - length);
@@ -235,7 +235,8 @@ namespace GSF.PhasorProtocols
             catch (ObjectDisposedException)
             {
             }
-            if (Enabled)
+            // Only the connection that ended is stopped: after a Stop and Start the parser's new connection is not this one.
+            if (Enabled && _stream == stream)
                 Stop();
         }
 

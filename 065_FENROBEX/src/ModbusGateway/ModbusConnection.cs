@@ -838,7 +838,7 @@ namespace FENROBEX.ModbusGateway
         mergedRequests[unionListIndex].StartTime = requetsInfo.StartTime;
         if (numOfGapRegisters > 0)
         {
-          MeasurementParameterBase dummyparam = new ChannelMeasurementParameter(1, Group.None, new SyncInterval(IntervalSynchronized.none), CalculationBase.SkipInterval,
+          MeasurementParameterBase dummyparam = new ChannelMeasurementParameter(1, Group.None, new SyncInterval(IntervalSynchronized.ISN), CalculationBase.SkipInterval,
             QuantityEnum.FirstOrder, AvgCalculationType.AvgOfAvg, null);
           // The filler size is in bytes. For example, 3 gap registers at 2 bytes each give 6
           // bytes.
@@ -910,7 +910,7 @@ namespace FENROBEX.ModbusGateway
         mergedRequests[unionListIndex].EndTime = endAddress;
         if (numOfGapRegisters > 0)
         {
-          MeasurementParameterBase dummyparam = new ChannelMeasurementParameter(1, Group.None, new SyncInterval(IntervalSynchronized.none), CalculationBase.SkipInterval,
+          MeasurementParameterBase dummyparam = new ChannelMeasurementParameter(1, Group.None, new SyncInterval(IntervalSynchronized.ISN), CalculationBase.SkipInterval,
             QuantityEnum.FirstOrder, AvgCalculationType.AvgOfAvg, null);
           int sumOflengthInBytesForGap = _proxy.GetNumOfBytesInOneRegister(requetsInfo.FunctionCode) * numOfGapRegisters;
           mergedRequests[unionListIndex].AddParam((int)startGap, dummyparam, numOfGapRegisters, FENROBEXType.NoValue, sumOflengthInBytesForGap, 1, FENROBEXType.NoValue);
@@ -1055,7 +1055,7 @@ namespace FENROBEX.ModbusGateway
           {
             List<BaseValue> values = new List<BaseValue>();
             values.Add(item.Value);
-            pAndVs.Add(item.Key, values, PQZStatus.Normal);
+            pAndVs.Add(item.Key, values, PQZStatus.OK);
           }
         }
 
@@ -1100,7 +1100,7 @@ namespace FENROBEX.ModbusGateway
           MeasurementParameterAndValuesContainer currentGroupPAndVs = new MeasurementParameterAndValuesContainer();
           foreach (KeyValuePair<MeasurementParameterBase, List<BaseValue>> param in data.Item2)
           {
-            currentGroupPAndVs.Add(param.Key, param.Value, PQZStatus.Normal);
+            currentGroupPAndVs.Add(param.Key, param.Value, PQZStatus.OK);
           }
           foreach (Guid compID in _componentList)
           {
@@ -1425,7 +1425,7 @@ namespace FENROBEX.ModbusGateway
     /// </summary>
     private async Task InsertToBufferResponseRealTimeData(ISourceBlock<Tuple<long, byte[], int>> buffer)
     {
-      PQZStatus error = PQZStatus.Normal;
+      PQZStatus error = PQZStatus.OK;
       long endTimeOfOldGroup = 0;
       while (await buffer.OutputAvailableAsync() && !_rtTokenSource.IsCancellationRequested)
       {

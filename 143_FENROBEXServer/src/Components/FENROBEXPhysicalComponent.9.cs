@@ -148,10 +148,10 @@ namespace FENROBEX.Server.Components
                 // parameter, and a Nominal/MedianAverage pair is kept if that first parameter is
                 // one of those.
                 syncCasesEnum =  SyncCasesEnum.WithoutSync;
-                if (IntervalSynchronized.WithoutSync != syncEnum)
+                if (IntervalSynchronized.ISN != syncEnum)
                 {
                     var currSync = new SyncInterval(syncEnum);
-                    // -2 keeps WithoutSync. Any other interval that differs from the sync period
+                    // -2 keeps ISN. Any other interval that differs from the sync period
                     // means only SCADA is synchronized. For example, a prmInterval of 600 with a
                     // 900 s sync interval gives SyncInScadaOnly.
                     if (prmInterval != -2 && prmInterval != currSync.TimeIntervalInSec)

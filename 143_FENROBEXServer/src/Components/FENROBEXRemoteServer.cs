@@ -891,7 +891,7 @@ namespace FENROBEX.Server.Components
 			{
 				throw new Exception("Fail to request operation");
 			}
-			else if (opResp.Status != PQZStatus.OK && opResp.Status != PQZStatus.RESPONSE_OK)
+			else if (opResp.Status != PQZStatus.OK)
 			{
 				throw new Exception("Fail to request operation");
 			}
@@ -915,7 +915,7 @@ namespace FENROBEX.Server.Components
             {
                 throw new Exception("Fail to request operation");
             }
-            else if (opResp.Status != PQZStatus.OK && opResp.Status != PQZStatus.RESPONSE_OK)
+            else if (opResp.Status != PQZStatus.OK)
             {
                 throw new Exception("Fail to request operation");
             }
@@ -939,7 +939,7 @@ namespace FENROBEX.Server.Components
             {
                 throw new Exception("Fail to request operation");
             }
-            else if (opResp.Status != PQZStatus.OK && opResp.Status != PQZStatus.RESPONSE_OK)
+            else if (opResp.Status != PQZStatus.OK)
             {
                 throw new Exception("Fail to request operation");
             }
@@ -966,7 +966,7 @@ namespace FENROBEX.Server.Components
 			{
 				throw new Exception("Fail to request operation");
 			}
-			else if (opResp.Status != PQZStatus.OK && opResp.Status != PQZStatus.RESPONSE_OK)
+			else if (opResp.Status != PQZStatus.OK)
 			{
 				throw new Exception("Fail to request operation");
 			}

@@ -217,13 +217,13 @@ namespace FENROBEX.Server.Common.PowerQuality
                                                     // updatedMsrPrmList therefore holds one entry per
                                                     // source parameter and rule, and
                                                     // measurementParametersForCompliance holds two.
-                                                    quantity = QuantityEnum.MAX;
+                                                    quantity = QuantityEnum.QMAX;
                                                     msrPrmMax = new NetworkFeederMeasurementParameter(netWorkId, feederId, sourceId, msrPrmNFPhase, msrPrmNFGroup,
                                                       syncInterval, msrPrmNFCalcultionBase, quantity, msrPrmNFAvgType, msrPrmNF.HarmonicNum);
                                                     updatedMsrPrmList.Add(msrPrmMax);
                                                     measurementParametersForCompliance.Add(msrPrmMax);
 
-                                                    quantity = QuantityEnum.MIN;
+                                                    quantity = QuantityEnum.QMIN;
                                                     msrPrmMin = new NetworkFeederMeasurementParameter(netWorkId, feederId, sourceId, msrPrmNFPhase, msrPrmNFGroup,
                                                       syncInterval, msrPrmNFCalcultionBase, quantity, msrPrmNFAvgType, msrPrmNF.HarmonicNum);
                                                     measurementParametersForCompliance.Add(msrPrmMin);
@@ -232,7 +232,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                                 {
                                                     // Interruptions are checked on the AVG variant,
                                                     // stored as the single entry for this parameter.
-                                                    quantity = QuantityEnum.AVG;
+                                                    quantity = QuantityEnum.QAVG;
                                                     msrPrmMin = new NetworkFeederMeasurementParameter(netWorkId, feederId, sourceId, msrPrmNFPhase, msrPrmNFGroup,
                                                       syncInterval, msrPrmNFCalcultionBase, quantity, msrPrmNFAvgType, msrPrmNF.HarmonicNum);
                                                     updatedMsrPrmList.Add(msrPrmMin);
@@ -270,20 +270,20 @@ namespace FENROBEX.Server.Common.PowerQuality
                                             {
                                                 if (false == isInterruption)
                                                 {
-                                                    quantity = QuantityEnum.MAX;
+                                                    quantity = QuantityEnum.QMAX;
                                                     msrPrmMax = new NetworkFeederMeasurementParameter(netWorkId, feederId, sourceId, msrPrmNFPhase, msrPrmNFGroup,
                                                       syncInterval, msrPrmNFCalcultionBase, quantity, msrPrmNFAvgType, msrPrmNF.HarmonicNum);
                                                     updatedMsrPrmList.Add(msrPrmMax);
                                                     measurementParametersForCompliance.Add(msrPrmMax);
 
-                                                    quantity = QuantityEnum.MIN;
+                                                    quantity = QuantityEnum.QMIN;
                                                     msrPrmMin = new NetworkFeederMeasurementParameter(netWorkId, feederId, sourceId, msrPrmNFPhase, msrPrmNFGroup,
                                                       syncInterval, msrPrmNFCalcultionBase, quantity, msrPrmNFAvgType, msrPrmNF.HarmonicNum);
                                                     measurementParametersForCompliance.Add(msrPrmMin);
                                                 }
                                                 else
                                                 {
-                                                    quantity = QuantityEnum.AVG;
+                                                    quantity = QuantityEnum.QAVG;
                                                     msrPrmMin = new NetworkFeederMeasurementParameter(netWorkId, feederId, sourceId, msrPrmNFPhase, msrPrmNFGroup,
                                                       syncInterval, msrPrmNFCalcultionBase, quantity, msrPrmNFAvgType, msrPrmNF.HarmonicNum);
                                                     updatedMsrPrmList.Add(msrPrmMin);
@@ -319,13 +319,13 @@ namespace FENROBEX.Server.Common.PowerQuality
                                             if (false == isInterruption)
                                             {
                                                 msrPrmMax = msrPrm.Clone() as MeasurementParameterBase;
-                                                msrPrmMax.Quantity = QuantityEnum.MAX;
+                                                msrPrmMax.Quantity = QuantityEnum.QMAX;
                                                 msrPrmMax.SyncInterval = syncInterval;
                                                 updatedMsrPrmList.Add(msrPrmMax);
                                                 measurementParametersForCompliance.Add(msrPrmMax);
 
                                                 msrPrmMin = msrPrm.Clone() as MeasurementParameterBase;
-                                                msrPrmMin.Quantity = QuantityEnum.MIN;
+                                                msrPrmMin.Quantity = QuantityEnum.QMIN;
                                                 msrPrmMin.SyncInterval = syncInterval;
                                                 measurementParametersForCompliance.Add(msrPrmMin);
 
@@ -335,7 +335,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                                 // Unlike the network and feeder branch, this AVG
                                                 // clone keeps its original SyncInterval.
                                                 msrPrmMin = msrPrm.Clone() as MeasurementParameterBase;
-                                                msrPrmMin.Quantity = QuantityEnum.AVG;
+                                                msrPrmMin.Quantity = QuantityEnum.QAVG;
 
                                                 measurementParametersForCompliance.Add(msrPrmMin);
                                                 updatedMsrPrmList.Add(msrPrmMin);
@@ -473,7 +473,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                 // whole requested range. For example, a 600 s interval gives a sample stamped at t
                 // an end of t + 600 s. With no sync and a one-hour range, the end is the start
                 // plus 3600 s.
-                if (syncInterval.SyncIntervalEnum != IntervalSynchronized.none)
+                if (syncInterval.SyncIntervalEnum != IntervalSynchronized.ISN)
                 {
                     intervalSpanInSec = syncInterval.TimeIntervalInSec;
                 }
@@ -573,7 +573,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     {
                         // An AVG entry occupies one slot. Its series is packed once i has filled a
                         // complete group.
-                        if (QuantityEnum.AVG == measurementParametersForCompliance[i].Quantity)
+                        if (QuantityEnum.QAVG == measurementParametersForCompliance[i].Quantity)
                         {
                             baseDataRecord.MeasurementContainer.TryGetValue(measurementParametersForCompliance[i], out MeasurementParameterAndValues minMaxAndDateValuesList);
 

@@ -234,17 +234,17 @@ namespace FENROBEX.Server.Common.PowerQuality
                                                     // only Max goes into updatedMsrPrmList. The read
                                                     // loop expects Min at countOut + 1, straight after
                                                     // Max.
-                                                    firstPrmQuantity = QuantityEnum.Max;
+                                                    firstPrmQuantity = QuantityEnum.QMAX;
                                                     outputPrm1 = new NetworkFeederMeasurementParameter(trueNetwork, trueFeeder, trueSource, phase, group, syncInterval, curCalcBase, firstPrmQuantity, curAvgType);
                                                     updatedMsrPrmList.Add(outputPrm1);
                                                     outputPrmHierarchy.Add(outputPrm1);
-                                                    firstPrmQuantity = QuantityEnum.Min;
+                                                    firstPrmQuantity = QuantityEnum.QMIN;
                                                     outputPrm2 = new NetworkFeederMeasurementParameter(trueNetwork, trueFeeder, trueSource, phase, group, syncInterval, curCalcBase, firstPrmQuantity, curAvgType);
                                                     outputPrmHierarchy.Add(outputPrm2);
                                                 }
                                                 else
                                                 {
-                                                    firstPrmQuantity = QuantityEnum.Avg;
+                                                    firstPrmQuantity = QuantityEnum.QAVG;
                                                     outputPrm = new NetworkFeederMeasurementParameter(trueNetwork, trueFeeder, trueSource, phase, group, syncInterval, curCalcBase, firstPrmQuantity, curAvgType);
                                                     updatedMsrPrmList.Add(outputPrm);
                                                     outputPrmHierarchy.Add(outputPrm);
@@ -276,18 +276,18 @@ namespace FENROBEX.Server.Common.PowerQuality
                                             {
                                                 if (!isMin)
                                                 {
-                                                    firstPrmQuantity = QuantityEnum.Max;
+                                                    firstPrmQuantity = QuantityEnum.QMAX;
                                                     outputPrm1 = new NetworkFeederMeasurementParameter(trueNetwork, trueFeeder, trueSource, phase, group, syncInterval, curCalcBase, firstPrmQuantity, curAvgType, InputPrm.HarmonicNum);
                                                     updatedMsrPrmList.Add(outputPrm1);
                                                     outputPrmHierarchy.Add(outputPrm1);
-                                                    firstPrmQuantity = QuantityEnum.Min;
+                                                    firstPrmQuantity = QuantityEnum.QMIN;
                                                     outputPrm2 = new NetworkFeederMeasurementParameter(trueNetwork, trueFeeder, trueSource, phase, group, syncInterval, curCalcBase, firstPrmQuantity, curAvgType, InputPrm.HarmonicNum);
                                                     outputPrmHierarchy.Add(outputPrm2);
 
                                                 }
                                                 else
                                                 {
-                                                    firstPrmQuantity = QuantityEnum.Avg;
+                                                    firstPrmQuantity = QuantityEnum.QAVG;
                                                     outputPrm = new NetworkFeederMeasurementParameter(trueNetwork, trueFeeder, trueSource, phase, group, syncInterval, curCalcBase, firstPrmQuantity, curAvgType, InputPrm.HarmonicNum);
                                                     updatedMsrPrmList.Add(outputPrm);
                                                     outputPrmHierarchy.Add(outputPrm);
@@ -321,19 +321,19 @@ namespace FENROBEX.Server.Common.PowerQuality
                                             if (!isMin)
                                             {
                                                 outputPrm1 = (MeasurementParameterBase)curParam.Clone();
-                                                outputPrm1.Quantity = QuantityEnum.Max;
+                                                outputPrm1.Quantity = QuantityEnum.QMAX;
                                                 outputPrm1.SyncInterval = syncInterval;
                                                 updatedMsrPrmList.Add(outputPrm1);
                                                 outputPrmHierarchy.Add(outputPrm1);
                                                 outputPrm2 = (MeasurementParameterBase)curParam.Clone();
-                                                outputPrm2.Quantity = QuantityEnum.Min;
+                                                outputPrm2.Quantity = QuantityEnum.QMIN;
                                                 outputPrm2.SyncInterval = syncInterval;
                                                 outputPrmHierarchy.Add(outputPrm2);
                                             }
                                             else
                                             {
                                                 outputPrm = (MeasurementParameterBase)curParam.Clone();
-                                                outputPrm.Quantity = QuantityEnum.Avg;
+                                                outputPrm.Quantity = QuantityEnum.QAVG;
                                                 outputPrmHierarchy.Add(outputPrm);
                                                 updatedMsrPrmList.Add(outputPrm);
 
@@ -553,7 +553,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             parameterDataContainer.AddMinMaxAvgPrm(testTimeMin, testTimeMax, testTimeAvg);
                         }
                     }
-                    else if (outputPrmHierarchy[countOut].Quantity == QuantityEnum.Avg)
+                    else if (outputPrmHierarchy[countOut].Quantity == QuantityEnum.QAVG)
                     {
                         MeasurementParameterAndValues storedRecord;
                         retrivedData.MeasurementContainer.TryGetValue(outputPrmHierarchy[countOut], out storedRecord);

@@ -271,7 +271,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             uint sourceNEW;
             uint networkNEW;
             uint feederNEW;
-            GetSourceNetworkFeeder(network, feeder, source, PhaseMeasurementEnum.Total, Group.EnergyInfo, out sourceNEW,
+            GetSourceNetworkFeeder(network, feeder, source, PhaseMeasurementEnum.UP123, Group.EnergyInfo, out sourceNEW,
                 out networkNEW, out feederNEW);
 
             NetworkFeederMeasurementParameter msrPrm = new NetworkFeederMeasurementParameter(

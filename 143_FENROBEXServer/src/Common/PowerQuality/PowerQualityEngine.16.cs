@@ -365,7 +365,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         // requested.
                         if (!isTakePrmAsItDefined)
                         {
-                            quantity = QuantityEnum.Avg;
+                            quantity = QuantityEnum.QAVG;
                         }
                         else
                         {

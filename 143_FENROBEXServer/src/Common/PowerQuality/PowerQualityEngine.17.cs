@@ -83,7 +83,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         // different ids.
                         GetSourceNetworkFeeder(network, feeder, source, phase, group, out source_ID, out network_ID, out feeder_ID);
                         CalculationBase calculationBase = networkFeederMsrPrm.CalcultionBase;
-                        QuantityEnum quantity = QuantityEnum.Max;
+                        QuantityEnum quantity = QuantityEnum.QMAX;
                         AvgCalculationType avgCalculationType = networkFeederMsrPrm.AvgType;
 
                         // In the subset case the requested quantity is forced to Max regardless of
@@ -114,10 +114,10 @@ namespace FENROBEX.Server.Common.PowerQuality
                             // Avg then Min, in that order. Only the Avg one goes into
                             // updatedMsrPrmList, so updatedMsrPrmList is half the length of
                             // lstMsrPrm here.
-                            measurementOneQuantity = new NetworkFeederMeasurementParameter(source_ID, network_ID, feeder_ID, phase, group, syncInterval, calculationBase, QuantityEnum.Avg, avgCalculationType, networkFeederMsrPrm.HarmonicNum);
+                            measurementOneQuantity = new NetworkFeederMeasurementParameter(source_ID, network_ID, feeder_ID, phase, group, syncInterval, calculationBase, QuantityEnum.QAVG, avgCalculationType, networkFeederMsrPrm.HarmonicNum);
                             updatedMsrPrmList.Add(measurementOneQuantity);
                             lstMsrPrm.Add(measurementOneQuantity);
-                            MeasurementZeroQuantity = new NetworkFeederMeasurementParameter(source_ID, network_ID, feeder_ID, phase, group, syncInterval, calculationBase, QuantityEnum.Min, avgCalculationType, networkFeederMsrPrm.HarmonicNum);
+                            MeasurementZeroQuantity = new NetworkFeederMeasurementParameter(source_ID, network_ID, feeder_ID, phase, group, syncInterval, calculationBase, QuantityEnum.QMIN, avgCalculationType, networkFeederMsrPrm.HarmonicNum);
                             lstMsrPrm.Add(MeasurementZeroQuantity);
                         }
                     }
@@ -138,11 +138,11 @@ namespace FENROBEX.Server.Common.PowerQuality
                         // Same Avg-then-Min expansion for parameters that are not network/feeder
                         // ones, using clones so the caller's objects keep their original quantity.
                         measurementOneQuantity = (MeasurementParameterBase)tempMsrPrm.Clone();
-                        measurementOneQuantity.Quantity = QuantityEnum.Avg;
+                        measurementOneQuantity.Quantity = QuantityEnum.QAVG;
                         updatedMsrPrmList.Add(measurementOneQuantity);
                         lstMsrPrm.Add(measurementOneQuantity);
                         MeasurementZeroQuantity = (MeasurementParameterBase)tempMsrPrm.Clone();
-                        MeasurementZeroQuantity.Quantity = QuantityEnum.Min;
+                        MeasurementZeroQuantity.Quantity = QuantityEnum.QMIN;
                         lstMsrPrm.Add(MeasurementZeroQuantity);
                     }
                 }

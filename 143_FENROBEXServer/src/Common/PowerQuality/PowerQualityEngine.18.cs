@@ -107,7 +107,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     //get source
                     GetSourceNetworkFeeder(network, feeder, source, phase, group, out sourceNetwork, out sourceFeeder, out sourceIED);
                     var calcBase = networkMsr.CalcultionBase;
-                    var quantity = QuantityEnum.Average;
+                    var quantity = QuantityEnum.QAVG;
                     var avaType = networkMsr.AvgType;
 
                     // Both study-flag branches request a single Average series. The HarmonicNum
@@ -115,7 +115,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     // into the new parameter.
                     if (forHarmAndNormal) //if(harmonic summary set without Avg)
                     {
-                        quantity = QuantityEnum.Average;
+                        quantity = QuantityEnum.QAVG;
                         if (!networkMsr.HarmonicNum.HasValue)
                         {
                             updatedMsrPrm = new NetworkFeederMeasurementParameter(sourceNetwork, sourceFeeder, sourceIED,
@@ -162,14 +162,14 @@ namespace FENROBEX.Server.Common.PowerQuality
                     }
                     else
                     {
-                        quantity = QuantityEnum.Max;
+                        quantity = QuantityEnum.QMAX;
                         if (!networkMsr.HarmonicNum.HasValue)
                         {
                             var updatedParam1 = new NetworkFeederMeasurementParameter(sourceNetwork, sourceFeeder,
                                 sourceIED, phase, group, syncInterval, calcBase, quantity, avaType,
                                 harmonicNum: default(int?));
                             var updatedParam2 = new NetworkFeederMeasurementParameter(sourceNetwork, sourceFeeder,
-                                sourceIED, phase, group, syncInterval, calcBase, QuantityEnum.Min, avaType,
+                                sourceIED, phase, group, syncInterval, calcBase, QuantityEnum.QMIN, avaType,
                                 harmonicNum: default(int?));
                             updatedMsrPrm = updatedParam1;
 
@@ -182,7 +182,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 sourceIED, phase, group, syncInterval, calcBase, quantity, avaType,
                                 networkMsr.HarmonicNum);
                             var updatedParam2 = new NetworkFeederMeasurementParameter(sourceNetwork, sourceFeeder,
-                                sourceIED, phase, group, syncInterval, calcBase, QuantityEnum.Min, avaType,
+                                sourceIED, phase, group, syncInterval, calcBase, QuantityEnum.QMIN, avaType,
                                 networkMsr.HarmonicNum);
                             updatedMsrPrm = updatedParam1;
 
@@ -194,7 +194,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                 else if (forHarmAndNormal || forNormalStudy)
                 {
                     updatedMsrPrm = (MeasurementParameterBase)msrPrm.Clone();
-                    updatedMsrPrm.Quantity = QuantityEnum.Max; // change the quantity to MAX
+                    updatedMsrPrm.Quantity = QuantityEnum.QMAX; // change the quantity to MAX
                     measurmentsParam.Add(updatedMsrPrm);
                 }
                 else if (isTakePrmAsItDefined)
@@ -205,11 +205,11 @@ namespace FENROBEX.Server.Common.PowerQuality
                 else
                 {
                     var updatedParam1 = (MeasurementParameterBase)msrPrm.Clone();
-                    updatedParam1.Quantity = QuantityEnum.Max; // change the quantity to Max
+                    updatedParam1.Quantity = QuantityEnum.QMAX; // change the quantity to Max
                     updatedMsrPrm = updatedParam1;
 
                     var updatedParam2 = (MeasurementParameterBase)msrPrm.Clone();
-                    updatedParam2.Quantity = QuantityEnum.Min; // change the quantity to Min
+                    updatedParam2.Quantity = QuantityEnum.QMIN; // change the quantity to Min
 
                     measurmentsParam.Add(updatedParam1);
                     measurmentsParam.Add(updatedParam2);
@@ -341,12 +341,12 @@ namespace FENROBEX.Server.Common.PowerQuality
                     List<BaseValue> baseValuesMax = null;
                     List<BaseValue> baseValuesMin = null;
                     var currentParameter = measurmentParam.First();
-                    if (currentParameter.MeasurementParameter.Quantity == QuantityEnum.Max)
+                    if (currentParameter.MeasurementParameter.Quantity == QuantityEnum.QMAX)
                     {
                         baseValuesMax = currentParameter.MeasurementValues;
                         baseValuesMin = measurmentParam.ElementAt(1).MeasurementValues;
                     }
-                    else if (currentParameter.MeasurementParameter.Quantity == QuantityEnum.Min)
+                    else if (currentParameter.MeasurementParameter.Quantity == QuantityEnum.QMIN)
                     {
                         baseValuesMin = currentParameter.MeasurementValues;
                         baseValuesMax = measurmentParam.ElementAt(1).MeasurementValues;
@@ -611,7 +611,7 @@ namespace FENROBEX.Server.Common.PowerQuality
             // Builds a fresh float parameter from the code of msrPrm, so changing its quantity and
             // interval below does not touch the caller's parameter.
             var avgMsrPrm = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(msrPrm.BuidCodeFromParameter(), FENROBEXType.REAL4, null, true);
-            avgMsrPrm.Quantity = QuantityEnum.Average;
+            avgMsrPrm.Quantity = QuantityEnum.QAVG;
             avgMsrPrm.SyncInterval = new SyncInterval(IntervalSynchronized.Dynamic); //take synce from summary
             var measurmentsParam = new List<MeasurementParameterBase>() { avgMsrPrm };
 

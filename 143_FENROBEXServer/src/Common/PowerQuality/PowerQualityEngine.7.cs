@@ -41,9 +41,9 @@ namespace FENROBEX.Server.Common.PowerQuality
                     if (!isPrmWithFLKMinExist)
                     {
                         MeasurementParameterBase flkPrmFor1Minute = (MeasurementParameterBase)originalPrm.Clone();
-                        flkPrmFor1Minute.SyncInterval = new SyncInterval(IntervalSynchronized.Sync_1min);
+                        flkPrmFor1Minute.SyncInterval = new SyncInterval(IntervalSynchronized.IS1MIN);
                         flkPrmFor1Minute.CalcultionBase = CalculationBase.Value;
-                        flkPrmFor1Minute.Quantity = QuantityEnum.Avg;
+                        flkPrmFor1Minute.Quantity = QuantityEnum.QAVG;
                         bool isPrmWithFLKAvgExist = comp.IsMsrPrmExistsInSummary(flkPrmFor1Minute, false);
 
                         if (isPrmWithFLKAvgExist)
@@ -57,9 +57,9 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 foreach (MeasurementParameterBase flkPrm in topologyToParamList.Value)
                                 {
                                     MeasurementParameterBase flkTmpPrm = (MeasurementParameterBase)flkPrm.Clone();
-                                    flkTmpPrm.SyncInterval = new SyncInterval(IntervalSynchronized.Sync_1min);
+                                    flkTmpPrm.SyncInterval = new SyncInterval(IntervalSynchronized.IS1MIN);
                                     flkTmpPrm.CalcultionBase = CalculationBase.Value;
-                                    flkTmpPrm.Quantity = QuantityEnum.Avg;
+                                    flkTmpPrm.Quantity = QuantityEnum.QAVG;
                                     flkPrmList.Add(flkTmpPrm);
                                 }
 
@@ -131,7 +131,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         // justify using it directly. msrPrm is the shared parameter object, so
                         // Quantity must be restored to tmpQuant afterwards, and nothing between
                         // may return or throw past that restore.
-                        msrPrm.Quantity = QuantityEnum.Avg;
+                        msrPrm.Quantity = QuantityEnum.QAVG;
                     }
 
                     bool isIgnoreExistenceCheck = compliance.IsNeedToIgnoreExistanceOfLessThan60SecPrm;
@@ -175,7 +175,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     if ((int)numOfIntervalsInMin == numOfIntervalsInMin)
                     {
                         //for all tolerance high/low avg rules - try to find all relev params in list on 5m level
-                        msrPrm.SyncInterval = new SyncInterval(IntervalSynchronized.Sync_5min);
+                        msrPrm.SyncInterval = new SyncInterval(IntervalSynchronized.IS5MIN);
 
                         double numOfIntervalsInFullData = NumOfIntervalsInFullData(evaluationPeriod, msrPrm);
                         long evaluationPeriodMayBe = evaluationPeriod;
@@ -194,7 +194,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             if (isNoNeedOfIgnoringEventsInEvalPeriod && isMsrPrmExistsInSummary == false)
                             {
                                 //no events in evaluation period and no 60s msr prms in table
-                                syncInervalToLoadFromDB = new SyncInterval(IntervalSynchronized.Sync_5min);
+                                syncInervalToLoadFromDB = new SyncInterval(IntervalSynchronized.IS5MIN);
                                 maxNumOfMsrPrmToGetTogether = maxNumOfMsrPrmToGetTogetherFor5MinRes;
                                 isFullDataOfMsrPrmCanBeLoadedAtOnce = true;
                                 // This is the number of original-interval samples per minute, for
@@ -221,7 +221,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                     // for detail.
                                     if (evaluationPeriodMayBe == tmpObservPeriod)
                                     {
-                                        syncInervalToLoadFromDB = new SyncInterval(IntervalSynchronized.Sync_5min);
+                                        syncInervalToLoadFromDB = new SyncInterval(IntervalSynchronized.IS5MIN);
                                         isNeedToTemporaryChangeSyncIntervalToGetMoreData = true;
                                         maxNumOfMsrPrmToGetTogether = maxNumOfMsrPrmToGetTogetherFor5MinRes;
                                         isFullDataOfMsrPrmCanBeLoadedAtOnce = true;
@@ -238,7 +238,7 @@ namespace FENROBEX.Server.Common.PowerQuality
 
                                     if (evaluationPeriodMayBe == evaluationPeriod)
                                     {
-                                        syncInervalToLoadFromDB = new SyncInterval(IntervalSynchronized.Sync_5min);
+                                        syncInervalToLoadFromDB = new SyncInterval(IntervalSynchronized.IS5MIN);
                                         isNeedToTemporaryChangeSyncIntervalToGetMoreData = true;
                                         maxNumOfMsrPrmToGetTogether = maxNumOfMsrPrmToGetTogetherFor5MinRes;
                                         isFullDataOfMsrPrmCanBeLoadedAtOnce = true;

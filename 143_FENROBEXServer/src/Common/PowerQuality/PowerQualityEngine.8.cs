@@ -580,7 +580,7 @@ namespace FENROBEX.Server.Common.PowerQuality
 
                 var calcBase = msrPrm.CalcultionBase;
                 var sync = msrPrm.SyncInterval;
-                var quantity = QuantityEnum.Avg;
+                var quantity = QuantityEnum.QAVG;
                 var aggType = msrPrm.AvgType;
                 var harmonic = msrPrm.HarmonicNum;
                 if (harmonic == null)

@@ -501,8 +501,8 @@ namespace FENROBEX.Server.Common.PowerQuality
                 updatedMsrPrm = updatedMsrPrmList[j];
                 ParameterDataAndTimeRange<float> fullMsrPrmDataMAX;
                 ParameterDataAndTimeRange<float> fullMsrPrmDataMIN;
-                parameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.Max, j, out fullMsrPrmDataMAX);
-                parameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.Min, j, out fullMsrPrmDataMIN);
+                parameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.QMAX, j, out fullMsrPrmDataMAX);
+                parameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.QMIN, j, out fullMsrPrmDataMIN);
                 // With a single time range the full series is used as it is, without a copy. With
                 // several ranges each one gets its own trimmed series.
                 if (numOfTimeRange > 1)
@@ -526,9 +526,9 @@ namespace FENROBEX.Server.Common.PowerQuality
                 updatedMsrPrm = updatedMsrPrmList[j];
                 ParameterDataAndTimeRange<float> fullMsrPrmDataAVG;
                 // Parameters with no average series fall back to the maximum series.
-                if (!parameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.Avg, j, out fullMsrPrmDataAVG))
+                if (!parameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.QAVG, j, out fullMsrPrmDataAVG))
                 {
-                    parameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.Max, j, out fullMsrPrmDataAVG);
+                    parameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.QMAX, j, out fullMsrPrmDataAVG);
                 }
 
                 if (numOfTimeRange > 1)

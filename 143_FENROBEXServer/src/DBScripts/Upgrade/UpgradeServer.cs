@@ -89,15 +89,15 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                             SyncInterval syncInterval;
                             switch(parameterPair.Key)
                             {
-                                case ResolutionTypeData.Type1: syncInterval = new SyncInterval(IntervalSynchronized.INT_1SECOND);  break;
-                                case ResolutionTypeData.Type2: syncInterval = new SyncInterval(IntervalSynchronized.INT_1MINUTE);  break;
-                                case ResolutionTypeData.Type3: syncInterval = new SyncInterval(IntervalSynchronized.INT_10SECONDS); break;
+                                case ResolutionTypeData.Type1: syncInterval = new SyncInterval(IntervalSynchronized.IS1SEC);  break;
+                                case ResolutionTypeData.Type2: syncInterval = new SyncInterval(IntervalSynchronized.IS1MIN);  break;
+                                case ResolutionTypeData.Type3: syncInterval = new SyncInterval(IntervalSynchronized.IS10SEC); break;
                                 // Type4 and Type7 are dropped from the rewritten set, because they
                                 // are not added to the updated dictionary.
                                 case ResolutionTypeData.Type4: continue;
                                 case ResolutionTypeData.Type5: 
                                 // Type5 and Type6 both map to the ten-minute interval.
-                                case ResolutionTypeData.Type6: syncInterval = new SyncInterval(IntervalSynchronized.INT_10MINUTES); break;
+                                case ResolutionTypeData.Type6: syncInterval = new SyncInterval(IntervalSynchronized.IS10MIN); break;
                                 case ResolutionTypeData.Type7: continue;
                                 default: continue;
                             }
@@ -110,7 +110,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                                 MeasurementParameterBase newMeasurement = parameter.Clone() as MeasurementParameterBase;
                                 newMeasurement.CalcultionBase = CalculationBase.CalcAbsoluteValueDivided;
                                 newMeasurement.SyncInterval = syncInterval;
-                                newMeasurement.Quantity = QuantityEnum.TOTAL;
+                                newMeasurement.Quantity = QuantityEnum.QTOTAL;
                                 updatedMeasurements.Add(newMeasurement);
                             }
 
@@ -139,12 +139,12 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                             SyncInterval syncInterval;
                             switch (parameterPair.Key)
                             {
-                                case ResolutionTypeData.Type1: syncInterval = new SyncInterval(IntervalSynchronized.INT_1SECOND); break;
-                                case ResolutionTypeData.Type2: syncInterval = new SyncInterval(IntervalSynchronized.INT_1MINUTE); break;
-                                case ResolutionTypeData.Type3: syncInterval = new SyncInterval(IntervalSynchronized.INT_10SECONDS); break;
+                                case ResolutionTypeData.Type1: syncInterval = new SyncInterval(IntervalSynchronized.IS1SEC); break;
+                                case ResolutionTypeData.Type2: syncInterval = new SyncInterval(IntervalSynchronized.IS1MIN); break;
+                                case ResolutionTypeData.Type3: syncInterval = new SyncInterval(IntervalSynchronized.IS10SEC); break;
                                 case ResolutionTypeData.Type4: continue;
                                 case ResolutionTypeData.Type5:
-                                case ResolutionTypeData.Type6: syncInterval = new SyncInterval(IntervalSynchronized.INT_10MINUTES); break;
+                                case ResolutionTypeData.Type6: syncInterval = new SyncInterval(IntervalSynchronized.IS10MIN); break;
                                 case ResolutionTypeData.Type7: continue;
                                 default: continue;
                             }
@@ -155,7 +155,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                                 MeasurementParameterBase newMeasurement = parameter.Clone() as MeasurementParameterBase;
                                 newMeasurement.CalcultionBase = CalculationBase.CalcAbsoluteValueDivided;
                                 newMeasurement.SyncInterval = syncInterval;
-                                newMeasurement.Quantity = QuantityEnum.TOTAL;
+                                newMeasurement.Quantity = QuantityEnum.QTOTAL;
                                 updatedMeasurements.Add(newMeasurement);
                             }
 

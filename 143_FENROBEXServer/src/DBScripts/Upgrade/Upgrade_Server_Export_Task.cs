@@ -93,7 +93,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                             switch (valuePairParams.Key)
                             {
                                 case ResolutionTypeData.OneCycle:
-                                    {calcInterval = new SyncInterval(IntervalSynchronized.OneCycle);}
+                                    {calcInterval = new SyncInterval(IntervalSynchronized.ISCYC);}
                                     break;
                                 case ResolutionTypeData.OneInterval:
                                     {calcInterval = new SyncInterval(IntervalSynchronized.OneInterval);}
@@ -155,7 +155,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                             switch (valuePairParams.Key)
                             {
                                 case ResolutionTypeData.OneCycle:
-                                    {calcInterval = new SyncInterval(IntervalSynchronized.OneCycle);}
+                                    {calcInterval = new SyncInterval(IntervalSynchronized.ISCYC);}
                                     break;
                                 case ResolutionTypeData.OneInterval:
                                     {calcInterval = new SyncInterval(IntervalSynchronized.OneInterval);}

@@ -75,18 +75,18 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
         /// <summary>
         /// Turns a stored sync-interval name and a historical period in seconds into fetch timing.
-        /// Any name that does not parse falls back to NotSynchronized instead of throwing.
+        /// Any name that does not parse falls back to ISN instead of throwing.
         /// </summary>
         private FetchParametersInfo GetFetchingInfo(string syncIntervalString, float fetchingHistoricalPeriod)
         {
             if (!Enum.TryParse<IntervalSynchronized>(syncIntervalString, out var syncInterval))
             {
-                syncInterval = IntervalSynchronized.NotSynchronized;
+                syncInterval = IntervalSynchronized.ISN;
             }
 
             // With no synchronization there is no interval length, so the historical period fills
             // both timing slots.
-            if (syncInterval == IntervalSynchronized.NotSynchronized)
+            if (syncInterval == IntervalSynchronized.ISN)
             {
                 return new FetchParametersInfo(fetchingHistoricalPeriod, fetchingHistoricalPeriod, SyncCasesEnum.WithoutSync, syncInterval);
             }

@@ -284,7 +284,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
             var stdQAvgParams = new List<string>(stdParams.Where(p => p.StartsWith("STD_" + Group.FundmentalReactivePower.ToString()) && p.Contains("#QAVG")));
             var stdQFundParams = new List<string>(stdParams.Where(p => p.StartsWith("STD_" + Group.FundmentalReactivePowerPerHarmonicOrder.ToString()) && p.Contains("#QAVG")));
             var stdKVAAvgParams = new List<string>(stdParams.Where(p => p.StartsWith("STD_" + Group.ApparentPowerPerHarmonicOrder.ToString()) && p.Contains("#QAVG")));
-            var stdPFParams = new List<string>(stdParams.Where(p => p.StartsWith("STD_" + Group.PowerFactor.ToString())));
+            var stdPFParams = new List<string>(stdParams.Where(p => p.StartsWith("STD_" + Group.PF.ToString())));
 
             // For unit types other than PQZ and LNConnectPlus, existing power factor entries
             // ending in "QAVG" are dropped first, so only the loop below can produce a QAVG power
@@ -309,7 +309,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
                 // Both the per-harmonic reactive and the apparent average must exist for this
                 // phase. Otherwise no power factor entry is added or changed.
                 if (stdQFundParams.Where(p => p.StartsWith(reactiveParam)).Count() > 0 && stdKVAAvgParams.Where(p => p.StartsWith(apparentParam)).Count() > 0) {
-                    var powerFactorParam = phasenumber.Replace("STD_" + Group.FundmentalReactivePower.ToString(), "STD_" + Group.PowerFactor.ToString());
+                    var powerFactorParam = phasenumber.Replace("STD_" + Group.FundmentalReactivePower.ToString(), "STD_" + Group.PF.ToString());
 
                     // The query is built over the stdPFParams snapshot, not over stdParams, so
                     // stdParams can be changed inside the loop.
@@ -327,7 +327,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
                         stdParams.Add(powerFactorParam);
                     }
 
-                    var powerFactorTrueParam = phasenumber.Replace("STD_" + Group.FundmentalReactivePower.ToString(), "STD_" + Group.PowerFactorTrue.ToString());
+                    var powerFactorTrueParam = phasenumber.Replace("STD_" + Group.FundmentalReactivePower.ToString(), "STD_" + Group.PFTRUE.ToString());
 
                     var pftrparms = stdPFParams.Where(p => p.StartsWith(powerFactorTrueParam));
                     if (pftrparms.Count() > 0) {

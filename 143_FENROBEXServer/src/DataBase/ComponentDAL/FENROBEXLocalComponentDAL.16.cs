@@ -48,7 +48,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         private void RemoveClassAParametersFor400HzNominal(long startTime, long endTime, ref HashSet<string> standardParameters)
         {
             ComponentConfigurationCache componentConfigurationCache = this._configurationCache as ComponentConfigurationCache;
-            NetworkFeederMeasurementParameter tempNetworkFeederParameter = new NetworkFeederMeasurementParameter(1, 0, 0, PhaseMeasurementEnum.Not_PhaseMeasurement, Group.Net_400Hz, new SyncInterval(IntervalSynchronized.No), CalculationBase.StandardAvg, QuantityEnum.V, AvgCalculationType.Harmonic, null);
+            NetworkFeederMeasurementParameter tempNetworkFeederParameter = new NetworkFeederMeasurementParameter(1, 0, 0, PhaseMeasurementEnum.Not_PhaseMeasurement, Group.Net_400Hz, new SyncInterval(IntervalSynchronized.ISN), CalculationBase.StandardAvg, QuantityEnum.V, AvgCalculationType.Harmonic, null);
             bool networkNominalFreqIs400 = false;
             List<ConfigurationValueAndTimes<BaseValue>> res = this.GetConfigurationByTime(new StandardConfiguration(StandardConfigurationEnum.NetworkNominalFrequency, FENROBEXType.REAL8), startTime, endTime);
             if (res != null && res.Count > 0)

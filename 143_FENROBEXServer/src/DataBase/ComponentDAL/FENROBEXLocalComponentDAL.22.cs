@@ -44,7 +44,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     string indexTable = GetIndexTableName(param_kvp.Key.HistoricalIndexTableID);
                     // Every parameter in paramMap gets exactly one entry. A parameter value
                     // repeated under two keys makes Add throw.
-                    if (param.SyncInterval.SyncIntervalEnum != IntervalSynchronized.NonSynchronized)
+                    if (param.SyncInterval.SyncIntervalEnum != IntervalSynchronized.ISN)
                     {
                         StringBuilder reqQuerySb = new StringBuilder();
                         // COUNT(column) counts only non-NULL values, so rows where this parameter
@@ -127,7 +127,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             using (DataAgent dataAgent = GetDataAgent())
             {
                 dataAgent.OpenConnection();
-                if (interval != IntervalSynchronized.NonSynchronized)
+                if (interval != IntervalSynchronized.ISN)
                 {
                     StringBuilder reqQuerySb = new StringBuilder();
                     // For TenPulses only the row count is queried. The actual start and end stay

@@ -544,9 +544,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             List<long> tempOverlapedSyncedStartTimeList = null;
             List<long> tempOverlapedSyncedEndTimeList = null;
             int reccounter = 0;
-            // MINUTE is tried before TenSecond. The order decides which table wins when both have
+            // IS1MIN is tried before IS10MIN. The order decides which table wins when both have
             // data.
-            List<IntervalSynchronized> sycList = new List<IntervalSynchronized>() { IntervalSynchronized.MINUTE, IntervalSynchronized.TenSecond };
+            List<IntervalSynchronized> sycList = new List<IntervalSynchronized>() { IntervalSynchronized.IS1MIN, IntervalSynchronized.IS10MIN };
 
             for (int interval = 0; interval < sycList.Count; interval++)
             {
@@ -572,7 +572,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         tempOverlapedSyncedStartTimeList, out tempOverlapedSyncedEndTimeList);
 
                         // In this mode the interval with the most ranges wins. On a tie the
-                        // earlier one (MINUTE) is kept. If neither has ranges, both outputs stay
+                        // earlier one (IS1MIN) is kept. If neither has ranges, both outputs stay
                         // null.
                         if (tempOverlapedSyncedStartTimeList.Count > reccounter)
                         {
@@ -627,14 +627,14 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             PQZTimeSpan longestMinuteTimeRange = PQZTimeSpan.MinValue;
             PQZTimeSpan longestTenSecondTimeRange = PQZTimeSpan.MinValue;
 
-            if (tableIdMapping.TryGetValue(IntervalSynchronized.MINUTE, out indexID))
+            if (tableIdMapping.TryGetValue(IntervalSynchronized.IS1MIN, out indexID))
             {
-                longestMinuteTimeRange = GetDataPercentageInTimeRange(startTimeInTicks, endTimeInTicks, indexID, IntervalSynchronized.MINUTE);
+                longestMinuteTimeRange = GetDataPercentageInTimeRange(startTimeInTicks, endTimeInTicks, indexID, IntervalSynchronized.IS1MIN);
             }
 
-            if (tableIdMapping.TryGetValue(IntervalSynchronized.TenSecond, out indexID))
+            if (tableIdMapping.TryGetValue(IntervalSynchronized.IS10MIN, out indexID))
             {
-                longestTenSecondTimeRange = GetDataPercentageInTimeRange(startTimeInTicks, endTimeInTicks, indexID, IntervalSynchronized.TenSecond);
+                longestTenSecondTimeRange = GetDataPercentageInTimeRange(startTimeInTicks, endTimeInTicks, indexID, IntervalSynchronized.IS10MIN);
             }
 
             // The interval with the longer covered duration is used, not the sum of both.
@@ -643,7 +643,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             //If both do not exist, it means we have only one value in each
             if (longestRange == PQZTimeSpan.MinValue)
             {
-                // Neither MINUTE nor TenSecond exists, so the first entry of the mapping,
+                // Neither IS1MIN nor IS10MIN exists, so the first entry of the mapping,
                 // whichever interval that is, is used instead.
                 KeyValuePair<IntervalSynchronized, int> firstEntry = tableIdMapping.First();
 
@@ -684,39 +684,39 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             {
                 switch (interval)
                 {
-                    case IntervalSynchronized.DAY:
+                    case IntervalSynchronized.IS1DAY:
                         {
                             // Examples: 6 rows of HOUR give 6 hours, and 2 rows of DAY give 2
                             // days.
                             durationFromNumOfRow = PQZTimeSpan.FromDays(prmNumOfRows);
                             break;
                         }
-                    case IntervalSynchronized.HOUR:
+                    case IntervalSynchronized.IS1HOUR:
                         {
                             durationFromNumOfRow = PQZTimeSpan.FromHours(prmNumOfRows);
                             break;
                         }
-                    case IntervalSynchronized.TenSecond:
+                    case IntervalSynchronized.IS10MIN:
                         {
-                            // TenSecond counts 10 minutes per row here. For example, 3 rows give
+                            // IS10MIN counts 10 minutes per row here. For example, 3 rows give
                             // 30 minutes.
                             durationFromNumOfRow = PQZTimeSpan.FromMinutes(prmNumOfRows * 10);
                             break;
                         }
-                    case IntervalSynchronized.MINUTE:
+                    case IntervalSynchronized.IS1MIN:
                         {
                             durationFromNumOfRow = PQZTimeSpan.FromMinutes(prmNumOfRows);
                             break;
                         }
-                    case IntervalSynchronized.SyncInSec:
+                    case IntervalSynchronized.IS10SEC:
                         {
-                            // SyncInSec counts 10 seconds per row, SecHarmonics 3,
-                            // ThreeSecondAndPeriodics 30, SyncInHalfPeriod 5, and
-                            // StabilizationHalfSec 1.
+                            // IS10SEC counts 10 seconds per row, IS3SEC 3,
+                            // IS30SEC 30, IS5SEC 5, and
+                            // IS1SEC 1.
                             durationFromNumOfRow = PQZTimeSpan.FromSeconds(prmNumOfRows * 10);
                             break;
                         }
-                    case IntervalSynchronized.SecHarmonics:
+                    case IntervalSynchronized.IS3SEC:
                         {
                             durationFromNumOfRow = PQZTimeSpan.FromSeconds(prmNumOfRows * 3);
                             break;
@@ -728,17 +728,17 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             durationFromNumOfRow = PQZTimeSpan.FromSeconds(prmNumOfRows * new SyncInterval(interval).TimeIntervalInSec);
                             break;
                         }
-                    case IntervalSynchronized.ThreeSecondAndPeriodics:
+                    case IntervalSynchronized.IS30SEC:
                         {
                             durationFromNumOfRow = PQZTimeSpan.FromSeconds(prmNumOfRows * 30);
                             break;
                         }
-                    case IntervalSynchronized.SyncInHalfPeriod:
+                    case IntervalSynchronized.IS5SEC:
                         {
                             durationFromNumOfRow = PQZTimeSpan.FromSeconds(prmNumOfRows * 5);
                             break;
                         }
-                    case IntervalSynchronized.StabilizationHalfSec:
+                    case IntervalSynchronized.IS1SEC:
                         {
                             durationFromNumOfRow = PQZTimeSpan.FromSeconds(prmNumOfRows);
                             break;
@@ -754,7 +754,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 //Convert to the requested Range, instead of just the interval time. Represents better the real data
                 if (reqEndTimeTicks != 0L && durationFromNumOfRow != PQZTimeSpan.Zero && 
-                    interval != IntervalSynchronized.MINUTE)
+                    interval != IntervalSynchronized.IS1MIN)
                 {
                     if (reqEndTimeTicks < endTimeInTicks)
                     {

@@ -106,7 +106,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // The clone is changed, not the caller's parameter, which is later used as
                         // the key in the returned dictionary.
                         var newParam = param.Clone() as MeasurementParameterBase;
-                        newParam.SyncInterval = new SyncInterval(IntervalSynchronized.FifteenMinutes);
+                        newParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS15MIN);
                         newParam.CalcultionBase = CalculationBase.Per1s;
                         // Cache keys are matched by their full string form, so the clone's
                         // interval and base are set first; otherwise its string would not match
@@ -123,7 +123,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     else if (param.GroupCode.Equals(Group.DurationOfSwell.ToString()))
                     {
                         var newParam = param.Clone() as MeasurementParameterBase;
-                        newParam.SyncInterval = new SyncInterval(IntervalSynchronized.FifteenMinutes);
+                        newParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS15MIN);
                         newParam.CalcultionBase = CalculationBase.Per1s;
                         // Same rule as the mean-amplitude case, with the duration-above-threshold
                         // group paired with the low threshold group.
@@ -174,7 +174,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     else if (param.GroupCode.Equals(Group.MeanAmplitudeOfSwell.ToString()))
                     {
                         var newParam = param.Clone() as MeasurementParameterBase;
-                        newParam.SyncInterval = new SyncInterval(IntervalSynchronized.FifteenMinutes);
+                        newParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS15MIN);
                         newParam.CalcultionBase = CalculationBase.Per1s;
                         var tmpPer1Pp = _historicalCache.Where(kv => kv.Key.ToString().Equals(newParam.ToString().Replace(Group.MeanAmplitudeOfSwell.ToString(), Group.HighThresholdForSwell.ToString()))).ToList();
                         var tmpPer1Th = _historicalCache.Where(kv => kv.Key.ToString().Equals(newParam.ToString().Replace(Group.MeanAmplitudeOfSwell.ToString(), Group.LowThresholdForSwell.ToString()))).ToList();
@@ -186,7 +186,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     else if (param.GroupCode.Equals(Group.DurationOfSwell.ToString()))
                     {
                         var newParam = param.Clone() as MeasurementParameterBase;
-                        newParam.SyncInterval = new SyncInterval(IntervalSynchronized.FifteenMinutes);
+                        newParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS15MIN);
                         newParam.CalcultionBase = CalculationBase.Per1s;
                         var tmpPer1Pp = _historicalCache.Where(kv => kv.Key.ToString().Equals(newParam.ToString().Replace(Group.DurationOfSwell.ToString(), Group.DurationAboveThresholdForSwell.ToString()))).ToList();
                         var tmpPer1Th = _historicalCache.Where(kv => kv.Key.ToString().Equals(newParam.ToString().Replace(Group.DurationOfSwell.ToString(), Group.LowThresholdForSwell.ToString()))).ToList();

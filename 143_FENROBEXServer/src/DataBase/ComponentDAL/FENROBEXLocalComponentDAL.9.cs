@@ -109,9 +109,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             analogInputChannels = new Dictionary<uint, List<StandardMeasurementParameter>>();
             foreach (uint channel in analogInputs)
             {
-                ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.Avg, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.Max, AvgCalculationType.None);
-                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.Min, AvgCalculationType.None);
+                ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.QAVG, AvgCalculationType.Calculate);
+                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.QMAX, AvgCalculationType.None);
+                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.Analog, sync, CalculationBase.Singal, QuantityEnum.QMIN, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(avgParam); commonTypes.Add(maxParam);
@@ -123,9 +123,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             analogOuptputChannels = new Dictionary<uint, List<StandardMeasurementParameter>>();
             foreach (uint channel in analogOutput)
             {
-                ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.Avg, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.Max, AvgCalculationType.None);
-                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.Min, AvgCalculationType.None);
+                ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.QAVG, AvgCalculationType.Calculate);
+                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.QMAX, AvgCalculationType.None);
+                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.AnalogOutput, sync, CalculationBase.Singal, QuantityEnum.QMIN, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(avgParam); commonTypes.Add(maxParam);
@@ -137,9 +137,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             customChannels = new Dictionary<uint, List<StandardMeasurementParameter>>();
             foreach (uint channel in customChannel)
             {
-                ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Avg, AvgCalculationType.Calculate);
-                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Max, AvgCalculationType.None);
-                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.Min, AvgCalculationType.None);
+                ChannelMeasurementParameter avgParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.QAVG, AvgCalculationType.Calculate);
+                ChannelMeasurementParameter maxParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.QMAX, AvgCalculationType.None);
+                ChannelMeasurementParameter minParam = new ChannelMeasurementParameter(channel, Group.CUSTOM, sync, CalculationBase.Singal, QuantityEnum.QMIN, AvgCalculationType.None);
 
                 List<StandardMeasurementParameter> commonTypes = new List<StandardMeasurementParameter>();
                 commonTypes.Add(avgParam); commonTypes.Add(maxParam);

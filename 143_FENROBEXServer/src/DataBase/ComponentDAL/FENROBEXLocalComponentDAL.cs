@@ -629,7 +629,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
             Dictionary<uint, TopologyEnum> feederToTopology,
             Dictionary<uint, uint> feederToNetworkMap,
             byte resolutionNum,
-            IntervalSynchronized intervalSynchronized = IntervalSynchronized.Unsynchronized);
+            IntervalSynchronized intervalSynchronized = IntervalSynchronized.ISN);
 
         public abstract HashSet<string> GetParametersForRecalcRes(Dictionary<uint, ChannelTypeEnum> channels,
             List<uint> notEmptyFeeders,
@@ -638,7 +638,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
             byte resolutionNum,
             List<Group>groupList,
             List<CalculationBase>calcBaseList,
-            IntervalSynchronized intervalSynchronized = IntervalSynchronized.Unsynchronized);
+            IntervalSynchronized intervalSynchronized = IntervalSynchronized.ISN);
         /// <summary>
         /// get the measurement parameters that are needed for the fetch command in the real-time dataFetcher,
         /// after this we will populate into this lists.

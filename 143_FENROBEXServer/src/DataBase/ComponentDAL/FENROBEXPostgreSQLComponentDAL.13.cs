@@ -59,13 +59,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     switch (prm.Quantity)
                     {
-                        case QuantityEnum.Maximum:
+                        case QuantityEnum.QMAX:
                             columnString = "MAX(" + columnName + ")";
                             break;
-                        case QuantityEnum.Minimum:
+                        case QuantityEnum.QMIN:
                             columnString = "MIN(" + columnName + ")";
                             break;
-                        case QuantityEnum.Average:
+                        case QuantityEnum.QAVG:
                             if (tt.Value.AvgType == AvgCalculationType.SUM_Avg)
                             {
                                 // Nulls add 0 to the sum and are left out of the count, so the

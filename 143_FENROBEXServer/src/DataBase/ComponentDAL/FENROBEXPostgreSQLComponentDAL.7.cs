@@ -243,12 +243,12 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public override PQZDateTime GetHistoricalDataStartTimeFromRmsFunParameter(string paramName)
         {
             //try to get start time for 10/12 cycles sync            
-            PQZDateTime minDate = GetStartTimeForPrmSync(paramName, IntervalSynchronized.RMS10_12.ToString());
+            PQZDateTime minDate = GetStartTimeForPrmSync(paramName, IntervalSynchronized.IS200MS.ToString());
             // The 10/12-cycle interval is tried first, and the 150/180-cycle interval only when
             // the first gave no start time, signalled by MaxValue.
             if (minDate == PQZDateTime.MaxValue)
             {
-                minDate = GetStartTimeForPrmSync(paramName, IntervalSynchronized.RMS150_180.ToString());
+                minDate = GetStartTimeForPrmSync(paramName, IntervalSynchronized.IS3SEC.ToString());
             }
 
             return minDate;

@@ -607,13 +607,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         }
 
         /// <summary>
-        /// The request manager answers a handled operation with OK or RESPONSE_OK.
+        /// The request manager answers a handled operation with OK.
         /// </summary>
         private OperationResponseRecord RequestOperation(OperationType operationType, ConfigurationParameterAndValueContainer operationConfiguration)
         {
             OperationResponseRecord response = RequestRecord<OperationResponseRecord>(new OperationRequestRecord(_compGuid, operationType, operationConfiguration));
 
-            if (response.Status != PQZStatus.OK && response.Status != PQZStatus.RESPONSE_OK)
+            if (response.Status != PQZStatus.OK)
             {
                 throw new ErrorException(response.Status, "Operation " + operationType + " failed on remote component " + _compGuid);
             }

@@ -283,13 +283,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     switch (param.Quantity)
                     {
-                        case QuantityEnum.MIN:
+                        case QuantityEnum.QMIN:
                             avg_min_max_part_out = "MIN(" + commonColumnsHolderString + ")";
                             break;
-                        case QuantityEnum.MAX:
+                        case QuantityEnum.QMAX:
                             avg_min_max_part_out = "MAX(" + commonColumnsHolderString + ")";
                             break;
-                        case QuantityEnum.AVG:
+                        case QuantityEnum.QAVG:
                             if (paramsKVP.Value.AvgType == AvgCalculationType.Mathematic)
                             {
                                 // Mathematic average: sum of non-null values over the count of

@@ -433,7 +433,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// Returns the names of the parameters read for resolution 2 or 3. Rows whose
         /// FetchDataMethodFlag is None are excluded.
         /// </summary>
-        public override HashSet<string> GetParametersForRecalcRes(Dictionary<uint, ChannelTypeEnum> channels, List<uint> notEmptyFeeders, Dictionary<uint, TopologyEnum> feederToTopology, Dictionary<uint, uint> feederToNetworkMap, byte resolutionNum, IntervalSynchronized intervalSynchronized = IntervalSynchronized.FifiteenMin)
+        public override HashSet<string> GetParametersForRecalcRes(Dictionary<uint, ChannelTypeEnum> channels, List<uint> notEmptyFeeders, Dictionary<uint, TopologyEnum> feederToTopology, Dictionary<uint, uint> feederToNetworkMap, byte resolutionNum, IntervalSynchronized intervalSynchronized = IntervalSynchronized.IS15MIN)
         {
             HashSet<string> calcGroupParametersSet = new HashSet<string>();
             Dictionary<uint, Tuple<TagConfigEnum, string>> uniqueRulesIdsWithOrigin = new Dictionary<uint, Tuple<TagConfigEnum, string>>();

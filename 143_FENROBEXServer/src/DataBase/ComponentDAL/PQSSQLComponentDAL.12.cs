@@ -683,7 +683,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // as a key, so one entry per parameter gathers every quantity found. The
                         // original quantity is saved first.
                         mParameter.SyncInterval = new SyncInterval(IntervalSynchronized.Sync);
-                        mParameter.Quantity = QuantityEnum.AVG;
+                        mParameter.Quantity = QuantityEnum.QAVG;
 
                         HashSet<QuantityEnum> quantityList;
                         if (!measurementsParametersToQuantityList.TryGetValue(mParameter, out quantityList))
@@ -705,7 +705,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // "#QMIN#QMAX#QAVG" suffix and any quantities already appended are
                         // dropped. Otherwise each quantity is appended, for example
                         // "...#QMAX#QMIN". The order follows the HashSet and is not guaranteed.
-                        if (item == QuantityEnum.AVG)
+                        if (item == QuantityEnum.QAVG)
                         {
                             param = key.Key.BuildCodeStrWithoutQuantity() + "#QMIN#QMAX#QAVG";
                             break;

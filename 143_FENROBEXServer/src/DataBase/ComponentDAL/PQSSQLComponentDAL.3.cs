@@ -711,10 +711,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         {
             // One-minute data is tried first. One-second data is used only when nothing one-minute
             // is found, which is signalled by MaxValue.
-            PQZDateTime startTime = GetStartTimeForPrmSync(paramName, IntervalSynchronized.SYN_1MIN.ToString());
+            PQZDateTime startTime = GetStartTimeForPrmSync(paramName, IntervalSynchronized.IS1MIN.ToString());
             if (startTime == PQZDateTime.MaxValue)
             {
-                startTime = GetStartTimeForPrmSync(paramName, IntervalSynchronized.SYN_1SEC.ToString());
+                startTime = GetStartTimeForPrmSync(paramName, IntervalSynchronized.IS1SEC.ToString());
             }
 
             return startTime;

@@ -226,8 +226,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             // group under a single dictionary entry.
                             QuantityEnum _qunatityFromSet = _paramSet.Quantity;                            
 
-                            _paramSet.SyncInterval = new SyncInterval(IntervalSynchronized.TEN_MINUTE);
-                            _paramSet.Quantity = QuantityEnum.MAX;
+                            _paramSet.SyncInterval = new SyncInterval(IntervalSynchronized.IS10MIN);
+                            _paramSet.Quantity = QuantityEnum.QMAX;
                             HashSet<QuantityEnum> _quantitiesSetForParam;
                             if (!_allParameters.TryGetValue(_paramSet, out _quantitiesSetForParam))
                             {
@@ -247,7 +247,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             // "#QMIN#QMAX#QAVG" set and any quantities already appended are
                             // discarded. Otherwise each quantity is appended, giving for example
                             // "code#QMIN#QAVG".
-                            if (_q == QuantityEnum.MAX)
+                            if (_q == QuantityEnum.QMAX)
                             {
                                 _stdString = _pair.Key.BuildCodeStrWithoutQuantity() + "#QMIN#QMAX#QAVG";
                                 break;

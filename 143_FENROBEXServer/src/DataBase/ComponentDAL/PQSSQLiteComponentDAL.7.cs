@@ -306,7 +306,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                         if (false == DBNull.Value.Equals(dr[i]))
                                         {
                                             //if the value is too big, max will remain int in sql, avg will convert to float
-                                            if (paramListInner[i].Quantity == QuantityEnum.Avg)
+                                            if (paramListInner[i].Quantity == QuantityEnum.QAVG)
                                             {
                                                 // The mean expression divides by a count multiplied
                                                 // by 1.0, so SQLite returns a real. It is read as a
@@ -416,21 +416,21 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                                     }
                                                     else
                                                     {
-                                                        if (paramListInner[i].Quantity == QuantityEnum.Max)
+                                                        if (paramListInner[i].Quantity == QuantityEnum.QMAX)
                                                         {
                                                             if (currentValues[0] < newValue)
                                                             {
                                                                 currentValues[0] = newValue;
                                                             }
                                                         }
-                                                        else if (paramListInner[i].Quantity == QuantityEnum.Min)
+                                                        else if (paramListInner[i].Quantity == QuantityEnum.QMIN)
                                                         {
                                                             if (currentValues[0] > newValue)
                                                             {
                                                                 currentValues[0] = newValue;
                                                             }
                                                         }
-                                                        else if (paramListInner[i].Quantity == QuantityEnum.Avg)
+                                                        else if (paramListInner[i].Quantity == QuantityEnum.QAVG)
                                                         {
                                                             //avg from list
                                                             currentValues.Add(newValue);
@@ -814,15 +814,15 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     switch (paramb.Quantity)
                     {
-                        case QuantityEnum.Max:
+                        case QuantityEnum.QMAX:
                             optimizedColumnNameWithValueOption = "MAX(" + optimizedColumnNameWithParamOption + ")";
                             break;
 
-                        case QuantityEnum.Min:
+                        case QuantityEnum.QMIN:
                             optimizedColumnNameWithValueOption = "MIN(" + optimizedColumnNameWithParamOption + ")";
                             break;
 
-                        case QuantityEnum.Avg:
+                        case QuantityEnum.QAVG:
                             {
                                 //replace function avg with sum/count:
                                 if (param.Value.AvgType == AvgCalculationType.CalculationByMean)

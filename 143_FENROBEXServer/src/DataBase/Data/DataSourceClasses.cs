@@ -35,7 +35,7 @@ namespace FENROBEX.Server.DataBase.Data
         public void AddSamplePrm(ParameterDataAndTimeRange<T> prmDataSAMPLE)
         {
             var quantityToPrmDataMap = new Dictionary<QuantityEnum, ParameterDataAndTimeRange<T>>();
-            quantityToPrmDataMap.Add(QuantityEnum.SAMPLE, prmDataSAMPLE);
+            quantityToPrmDataMap.Add(QuantityEnum.QSAMPLE, prmDataSAMPLE);
             ParameterDataAndTimeRangeListMap.Add(quantityToPrmDataMap);
         }
 
@@ -43,7 +43,7 @@ namespace FENROBEX.Server.DataBase.Data
         {
             var quantityToPrmDataMap = new Dictionary<QuantityEnum, ParameterDataAndTimeRange<T>>
             {
-                {QuantityEnum.AVG, prmDataAVG}
+                {QuantityEnum.QAVG, prmDataAVG}
             };
             ParameterDataAndTimeRangeListMap.Add(quantityToPrmDataMap);
         }
@@ -67,8 +67,8 @@ namespace FENROBEX.Server.DataBase.Data
         {
             var quantityToPrmDataMap = new Dictionary<QuantityEnum, ParameterDataAndTimeRange<T>>
             {
-                {QuantityEnum.MAX, prmDataMAX},
-                {QuantityEnum.MIN, prmDataMIN}
+                {QuantityEnum.QMAX, prmDataMAX},
+                {QuantityEnum.QMIN, prmDataMIN}
             };
             ParameterDataAndTimeRangeListMap.Add(quantityToPrmDataMap);
         }
@@ -77,9 +77,9 @@ namespace FENROBEX.Server.DataBase.Data
         {
             var quantityToPrmDataMap = new Dictionary<QuantityEnum, ParameterDataAndTimeRange<T>>
             {
-                {QuantityEnum.AVG, prmDataAVG},
-                {QuantityEnum.MAX, prmDataMAX},
-                {QuantityEnum.MIN, prmDataMIN}
+                {QuantityEnum.QAVG, prmDataAVG},
+                {QuantityEnum.QMAX, prmDataMAX},
+                {QuantityEnum.QMIN, prmDataMIN}
             };
             ParameterDataAndTimeRangeListMap.Add(quantityToPrmDataMap);
         }

@@ -509,7 +509,7 @@ namespace FENROBEX.Server.Managers.Components
                 throw new ErrorException(errorRecord.Status, "Error");
             }
             OperationResponseRecord opRes = resRecord as OperationResponseRecord;
-            if (opRes.Status != PQZStatus.NO_ERROR)
+            if (opRes.Status != PQZStatus.OK)
             {
                 throw new ErrorException(opRes.Status, "Error");
             }

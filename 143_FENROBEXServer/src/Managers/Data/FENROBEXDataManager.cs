@@ -1921,7 +1921,7 @@ namespace FENROBEX.Server.Managers.Data
                                         QuantityEnum quantity = SynchronizeUtils.ConvertSyncActionToQuantity(syncAction);
                                         MeasurementParameterBase aggregatedParameter = MeasurementParamName.GetParamWithDiffrentQuantity(standardParameter, quantity);
                                         aggregatedParameter.SyncInterval = new SyncInterval(IntervalSynchronized.MinAggregate1);
-                                        aggregatedContainer.Add(aggregatedParameter, composedValues, PQZStatus.Good, null);
+                                        aggregatedContainer.Add(aggregatedParameter, composedValues, PQZStatus.OK, null);
                                     }
                                 }
                             }
@@ -2019,7 +2019,7 @@ namespace FENROBEX.Server.Managers.Data
             // For a fifteen-minute fetch whose window exceeds 3 s, the window is narrowed to 2×
             // the interval. If that is still above 4 s, it drops to 1.2×. For example, a 1 s
             // interval gives 4, then 2. A 3 s interval gives 12, then 6, which is over 4, so 3.6.
-            if (3f < maxIntervalInSec && fetchInfo.IntervalSync == IntervalSynchronized.FifteenMinutes) //if this is the EN fetch but slow down
+            if (3f < maxIntervalInSec && fetchInfo.IntervalSync == IntervalSynchronized.IS15MIN) //if this is the EN fetch but slow down
             {
                 maxIntervalInSec = (2f * fetchInfo.FetchIntervalInSeconds); //each specifit NUMBER_OF_INSTANT_DATAS_IN_EN_FETCH data cannot make full 15M but relly close - decrease only 2         
                 if (4f < maxIntervalInSec) //if the slow down too much
@@ -2031,7 +2031,7 @@ namespace FENROBEX.Server.Managers.Data
 
             foreach (MeasurementParameterAndValue paramAndValue in prms)
             {
-                if (paramAndValue.Status == PQZStatus.Good)
+                if (paramAndValue.Status == PQZStatus.OK)
                 {
                     if (paramAndValue.MeasurementParameter.TimeStamp != null)
                     {
@@ -2108,7 +2108,7 @@ namespace FENROBEX.Server.Managers.Data
                                 msrToValTimeRange.Item1.EndTime = dateTime.TicksTelroLor;
                                 timeRange = msrToValTimeRange.Item1;
                                 paramAndValue = new MeasurementParameterAndValue(paramAndValue.MeasurementParameter,
-                                    msrToValTimeRange.Item2, PQZStatus.Good); //take prev val and status
+                                    msrToValTimeRange.Item2, PQZStatus.OK); //take prev val and status
                             }
                             else
                             {
@@ -2117,7 +2117,7 @@ namespace FENROBEX.Server.Managers.Data
                                 // map and becomes the start of the next span.
                                 timeRange = msrToValTimeRange.Item1;
                                 paramAndValue = new MeasurementParameterAndValue(paramAndValue.MeasurementParameter,
-                                    msrToValTimeRange.Item2, PQZStatus.Good); //take prev val and status
+                                    msrToValTimeRange.Item2, PQZStatus.OK); //take prev val and status
                             }
                         }
                         else

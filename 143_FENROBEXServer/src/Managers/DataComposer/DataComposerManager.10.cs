@@ -459,7 +459,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             newAngParamLow.CalcultionBase = originalCalc;
             // The entry is stored with Normal status even if single pairs carry another status,
             // together with the nominal phase voltage.
-            parmatersContainer.Add(newAngParamLow, currAmpValues, PQZStatus.Normal, nominalPhaseVoltageValue);
+            parmatersContainer.Add(newAngParamLow, currAmpValues, PQZStatus.OK, nominalPhaseVoltageValue);
         }
 
 

@@ -67,7 +67,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     StandardConfigurationEnum.ActivePower_Energy_Interval_ForDemand_Calc_IN,
                     FENROBEXType.UINT1);
             EnergyIntervalEnum activePowerEnergyIntervalINConfig =
-                EnergyIntervalEnum.Interval_15Minute;
+                EnergyIntervalEnum.Minute15;
             byte temp1byte;
             if (localComp.TryGetLastConfiguration(active_Power_Energy_Interval_INConfig,
                 out temp1byte))
@@ -80,7 +80,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     StandardConfigurationEnum.ActivePower_Energy_Interval_ForDemand_Calc_OUT,
                     FENROBEXType.UINT1);
             EnergyIntervalEnum activePowerEnergyIntervalOUTConfig =
-                EnergyIntervalEnum.Interval_15Minute;
+                EnergyIntervalEnum.Minute15;
             byte temp2byte;
             if (localComp.TryGetLastConfiguration(active_Power_Energy_Interval_OUTConfig,
                 out temp2byte))
@@ -357,7 +357,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 // For any sync type other than Cycle, the duration is taken from the parameter's
                 // own sync interval in seconds. This replaces the value from
                 // InitSyncDurationNotEnergyCase.
-                if (demandParameters.First().SyncInterval.SyncIntervalEnum != IntervalSynchronized.Cycle)
+                if (demandParameters.First().SyncInterval.SyncIntervalEnum != IntervalSynchronized.ISCYC)
                 {
                     syncDuration =
                         PQZTimeSpan.FromSeconds(demandParameters.First().SyncInterval.TimeIntervalInSec);

@@ -155,7 +155,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 sumAvgPrm.Group = Group.ValueA;
                 sumAvgPrm.Phase = PhaseMeasurementEnum.Avg;
                 sumAvgPrm.SyncInterval = new SyncInterval(IntervalSynchronized.MAX15MIN);
-                sumAvgPrm.Quantity = QuantityEnum.SUM;
+                sumAvgPrm.Quantity = QuantityEnum.QSUM;
                 sumAvgPrm.CalcultionBase = CalculationBase.Absolute;
                 var sumAvgList = new List<MeasurementParameterBase>();
                 sumAvgList.Add(sumAvgPrm);
@@ -260,7 +260,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     var hourlyParams = this.ConvertDemandParamToEnergyParam(sumAvgPrm,
                                                                             true,
                                                                             energyIntervalVal);
-                    hourlyParams.Quantity = QuantityEnum.SUM;
+                    hourlyParams.Quantity = QuantityEnum.QSUM;
                     var hourlyParamsList = new List<MeasurementParameterBase>()
                     {
                         hourlyParams
@@ -281,7 +281,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     if (double.IsNaN(percentage) || percentage < 100.0)
                     {
                         hourlyParams.SyncInterval = new SyncInterval(IntervalSynchronized.MAX30DAY);
-                        hourlyParams.Quantity = QuantityEnum.AVG;
+                        hourlyParams.Quantity = QuantityEnum.QAVG;
 
                         dataPercentageResult = ILCompObject.GetHistoricalPrmDataPercentage(firstMonthToCheckDt.TicksTelroLor,
                                                                                            monthUpDt.TicksTelroLor,

@@ -99,8 +99,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
                     // Phasor parameters set needLoad unless their group is Frequency. Cycle and
                     // the machine-interval bases always set it.
-                    if ((stp.Parameter.CalcultionBase == CalculationBase.Phasor && (smp == null || smp != null && smp.Group != Group.Frequency)) ||
-                        (stp.Parameter.CalcultionBase == CalculationBase.Cycle ||
+                    if ((stp.Parameter.CalcultionBase == CalculationBase.Phasor && (smp == null || smp != null && smp.Group != Group.FREQ)) ||
+                        (stp.Parameter.CalcultionBase == CalculationBase.BCYC ||
                          stp.Parameter.CalcultionBase == CalculationBase.Machine02Sec ||
                          stp.Parameter.CalcultionBase == CalculationBase.Machine03Sec ||
                          stp.Parameter.CalcultionBase == CalculationBase.Machine10Min))
@@ -156,7 +156,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     // detection, so it later takes the request's own LowRange and HighRange.
                     if (stp.Parameter is FENROBEX.Data.Measurements.CustomParameter.CustomMeasurementParameter cmp1)
                     {
-                        if (stp.Parameter.CalcultionBase == CalculationBase.Cycle ||
+                        if (stp.Parameter.CalcultionBase == CalculationBase.BCYC ||
                             stp.Parameter.CalcultionBase == CalculationBase.Machine02Sec ||
                             stp.Parameter.CalcultionBase == CalculationBase.Machine03Sec ||
                             stp.Parameter.CalcultionBase == CalculationBase.Machine10Min ||

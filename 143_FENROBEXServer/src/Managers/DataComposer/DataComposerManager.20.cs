@@ -204,7 +204,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     //because it's a wave cycle Calc - no need for sync interval
                     clonedParameter.SyncInterval = new SyncInterval(IntervalSynchronized._0Milli);
                     // Stored wave-cycle statistics are requested as the Average quantity.
-                    clonedParameter.Quantity = QuantityEnum.Average;
+                    clonedParameter.Quantity = QuantityEnum.QAVG;
                     Dictionary<MeasurementParameterBase, List<ParameterDataAndTime>> paramAndData;
                     paramsComposer.GetNewParameterWithNewSyncInterval<List<float>>(clonedParameter, out paramAndData);
                     // If the composer returns nothing for a parameter, it is reported as failed

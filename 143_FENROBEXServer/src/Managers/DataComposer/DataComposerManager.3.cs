@@ -36,7 +36,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             else
             {
 
-                if (parameter.SyncInterval.SyncIntervalEnum != FENROBEX.Data.Measurements.Enums.IntervalSynchronized.No_Synchronization)
+                if (parameter.SyncInterval.SyncIntervalEnum != FENROBEX.Data.Measurements.Enums.IntervalSynchronized.ISN)
                 {
                     //for sync intervals
                     double heuristicForOverHead = parameter.SyncInterval.TimeIntervalInSec;
@@ -50,7 +50,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
                     double timeIntervalInNs;
                     FENROBEX.Data.Measurements.Enums.CalculationBase calcBase = parameter.CalcultionBase;
-                    if (calcBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_10_12)
+                    if (calcBase == FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC)
                     {
                         FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter measurementParameter = parameter as FENROBEX.Data.Measurements.StandardParameter.StandardMeasurementParameter;
                         if (measurementParameter != null)
@@ -59,9 +59,9 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.U_Rms_1_2 ||
                                 measurementParameter.Group == FENROBEX.Data.Measurements.Enums.Group.U_DC_1_2)
                             {
-                                // The half-cycle RMS and DC groups are counted at the Cycle_1
-                                // interval instead of the Cycle_10_12 interval.
-                                calcBase = FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_1;
+                                // The half-cycle RMS and DC groups are counted at the B1024SPC
+                                // interval instead of the BCYC interval.
+                                calcBase = FENROBEX.Data.Measurements.Enums.CalculationBase.B1024SPC;
                             }
                         }
                     }
@@ -107,67 +107,67 @@ namespace FENROBEX.Server.Managers.DataComposer
             long timeIntervalInNs; ;
             switch (calcBase)
             {
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Day_1: //1 day in nsec is 
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B1DAY: //1 day in nsec is 
                     // 86,400 s times 1e9 ns per second.
                     timeIntervalInNs = 86400000000000; //1day = 86400 sec
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Hour_2: //2 Hour in nsec is 
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B2HOUR: //2 Hour in nsec is 
                     timeIntervalInNs = 7200000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Hour_1: //Hour in nsec is 
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B1HOUR: //Hour in nsec is 
                     timeIntervalInNs = 3600000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute_30: //Half hour 30min in nsec is  
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B30MIN: //Half hour 30min in nsec is  
                     timeIntervalInNs = 1800000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute_15: //.25 Hour in nsec is  
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B15MIN: //.25 Hour in nsec is  
                     timeIntervalInNs = 900000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute_10:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B10MIN:
                     timeIntervalInNs = 600000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute_5: //.083 Hour in nsec is  
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B5MIN: //.083 Hour in nsec is  
                     timeIntervalInNs = 300000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute1:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B1MIN:
                     timeIntervalInNs = 60000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Second_10:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B10SEC:
                     timeIntervalInNs = 10000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Second_3: //.05 min in nsec is
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B3SEC: //.05 min in nsec is
                     timeIntervalInNs = 3000000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Second_0_2: //200 ms in nsec is  
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B200MS: //200 ms in nsec is  
                     // Leading zeros in a C# integer literal do not make it octal, so this value is
                     // 200,000,000 ns.
                     timeIntervalInNs = 0200000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_10_12:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC:
                     timeIntervalInNs = 0020000000 * 1; //20000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Natural_Wave:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC:
                     timeIntervalInNs = 0010000000 * 1; //10000000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_4:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B16SPC:
                     timeIntervalInNs = 0001250000;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_2:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B32SPC:
                     timeIntervalInNs = 0000625000; //1250000/2
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_0_5:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B64SPC:
                     timeIntervalInNs = 312500;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_0_25:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B128SPC:
                     timeIntervalInNs = 156250;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.ADC_78125:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B256SPC:
                     timeIntervalInNs = 78125;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.ADC_39062:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B512SPC:
                     timeIntervalInNs = 39062;
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_1:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B1024SPC:
                     timeIntervalInNs = 19531;
                     break;
                 default:
@@ -408,7 +408,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     }
                     // V_AN_32 is excluded from half-cycle time alignment even when its calc base
                     // is natural wave.
-                    if (item.Key.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Natural_Wave
+                    if (item.Key.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC
                         && item.Key.Group != FENROBEX.Data.Measurements.Enums.Group.V_AN_32)
                     {
                         // In a chunk that isn't the last, a single natural-wave value is skipped,
@@ -554,7 +554,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 }
                 else if (syncInterval != null)
                 {
-                    if (syncInterval.SyncIntervalEnum != FENROBEX.Data.Measurements.Enums.IntervalSynchronized.No_Synchronization)
+                    if (syncInterval.SyncIntervalEnum != FENROBEX.Data.Measurements.Enums.IntervalSynchronized.ISN)
                     {
                         double heuristicForOverHead = syncInterval.TimeIntervalInSec;
                         PQZTimeSpan duration = new PQZTimeSpan(endTime - startTime);
@@ -637,9 +637,9 @@ namespace FENROBEX.Server.Managers.DataComposer
             FENROBEX.Data.Measurements.Enums.CalculationBase calcBase = parameters.First().CalcultionBase;
             bool mathProcessorRequested = false;
             bool otherParameterRequested = false;
-            // Under Cycle_10_12, the half-cycle RMS groups are processed by the math processor
+            // Under BCYC, the half-cycle RMS groups are processed by the math processor
             // while the others are not, so the two kinds may not be mixed in one request.
-            if (calcBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle_10_12)
+            if (calcBase == FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC)
             {
                 foreach (FENROBEX.Data.Measurements.MeasurementParameterBase item in parameters)
                 {

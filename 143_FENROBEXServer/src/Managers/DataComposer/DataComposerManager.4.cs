@@ -283,32 +283,32 @@ namespace FENROBEX.Server.Managers.DataComposer
         }
 
         /// <summary>
-        /// Returns a length in PQZ ticks. Only BillingMonth depends on startTime, because calendar
+        /// Returns a length in PQZ ticks. Only Month1 depends on startTime, because calendar
         /// months differ in length. An unknown interval yields 1 tick.
         /// </summary>
         private long GetIntervalDuration(EnergyIntervalEnum billingInterval, long startTime)
         {
             switch (billingInterval)
             {
-                case EnergyIntervalEnum.Minute:
+                case EnergyIntervalEnum.Minute1:
                     return PQZTimeSpan.FromMinutes(1).TicksTelroLor;
-                case EnergyIntervalEnum._5Min:
+                case EnergyIntervalEnum.Minute5:
                     return PQZTimeSpan.FromMinutes(5).TicksTelroLor;
-                case EnergyIntervalEnum._10Min:
+                case EnergyIntervalEnum.Minute10:
                     return PQZTimeSpan.FromMinutes(PERCENT_OF_ROW_DATA_THRESHOLD).TicksTelroLor;
-                case EnergyIntervalEnum._15Min:
+                case EnergyIntervalEnum.Minute15:
                     return PQZTimeSpan.FromMinutes(15).TicksTelroLor;
-                case EnergyIntervalEnum._30Min:
+                case EnergyIntervalEnum.Minute30:
                     return PQZTimeSpan.FromMinutes(30).TicksTelroLor;
-                case EnergyIntervalEnum.Hourly:
+                case EnergyIntervalEnum.Hour1:
                     return PQZTimeSpan.FromHours(1).TicksTelroLor;
-                case EnergyIntervalEnum._2Hourly:
+                case EnergyIntervalEnum.Hour2:
                     return PQZTimeSpan.FromHours(2).TicksTelroLor;
-                case EnergyIntervalEnum.Daily:
+                case EnergyIntervalEnum.Day1:
                     return PQZTimeSpan.FromHours(24).TicksTelroLor;
-                case EnergyIntervalEnum.Weekly:
+                case EnergyIntervalEnum.Week1:
                     return PQZTimeSpan.FromDays(7).TicksTelroLor;
-                case EnergyIntervalEnum.BillingMonth:
+                case EnergyIntervalEnum.Month1:
                     // The month length is measured from the given start. For example, a start in
                     // February gives fewer ticks than a start in March.
                     PQZDateTime tempStart = new PQZDateTime(startTime);
@@ -362,32 +362,32 @@ namespace FENROBEX.Server.Managers.DataComposer
         }
 
         /// <summary>
-        /// Returns the interval in seconds. BillingMonth is a fixed 30 days (30 × 86400 = 2592000),
+        /// Returns the interval in seconds. Month1 is a fixed 30 days (30 × 86400 = 2592000),
         /// unlike GetIntervalDuration, which uses a calendar month.
         /// </summary>
         private SyncInterval ConvertEnergyIntervalToSyncInterval(EnergyIntervalEnum billingInterval)
         {
             switch (billingInterval)
             {
-                case EnergyIntervalEnum.Minute:
+                case EnergyIntervalEnum.Minute1:
                     return new SyncInterval(60);
-                case EnergyIntervalEnum._5Min:
+                case EnergyIntervalEnum.Minute5:
                     return new SyncInterval(300);
-                case EnergyIntervalEnum._10Min:
+                case EnergyIntervalEnum.Minute10:
                     return new SyncInterval(600);
-                case EnergyIntervalEnum._15Min:
+                case EnergyIntervalEnum.Minute15:
                     return new SyncInterval(900);
-                case EnergyIntervalEnum._30Min:
+                case EnergyIntervalEnum.Minute30:
                     return new SyncInterval(1800);
-                case EnergyIntervalEnum.Hourly:
+                case EnergyIntervalEnum.Hour1:
                     return new SyncInterval(3600);
-                case EnergyIntervalEnum._2Hourly:
+                case EnergyIntervalEnum.Hour2:
                     return new SyncInterval(7200);
-                case EnergyIntervalEnum.Daily:
+                case EnergyIntervalEnum.Day1:
                     return new SyncInterval(86400);
-                case EnergyIntervalEnum.Weekly:
+                case EnergyIntervalEnum.Week1:
                     return new SyncInterval(604800);
-                case EnergyIntervalEnum.BillingMonth:
+                case EnergyIntervalEnum.Month1:
                     return new SyncInterval(2592000);
                 default:
                     throw new ArgumentOutOfRangeException("billingInterval");
@@ -441,14 +441,14 @@ namespace FENROBEX.Server.Managers.DataComposer
             StandardMeasurementParameter requestParam = demandParam.Clone() as StandardMeasurementParameter;
             switch (demandParam.Group)
             {
-                case Group.ActiveDemandWh:
-                    requestParam.Group = Group.Null_ActiveEnergyWh;
+                case Group.DEMANDINACT:
+                    requestParam.Group = Group.ENERGYINACT;
                     break;
-                case Group.ApparentDemandVAh:
-                    requestParam.Group = Group.Null_ApparentEnergyVAh;
+                case Group.DEMANDAPP:
+                    requestParam.Group = Group.ENERGYAPP;
                     break;
-                case Group.ReactiveDemandVARh:
-                    requestParam.Group = Group.Null_ReactiveEnergyVARh;
+                case Group.DEMANDINREA:
+                    requestParam.Group = Group.ENERGYINREA;
                     break;
                 case Group.Null_ActiveDemandW:
                     requestParam.Group = Group.ActiveEnergyWh;

@@ -82,7 +82,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         var netFeederParam = standardParam as NetworkFeederMeasurementParameter;
                         if (netFeederParam != null)
                         {
-                            if (netFeederParam.Phase == PhaseMeasurementEnum.Total)
+                            if (netFeederParam.Phase == PhaseMeasurementEnum.UP123)
                             {
                                 // The lookup is retried on each Total power parameter until one
                                 // succeeds. While none has succeeded, the ThreePh4w default is
@@ -94,18 +94,18 @@ namespace FENROBEX.Server.Managers.DataComposer
                                 }
 
                                 // On single-phase topologies a Total power value is read as
-                                // Phase1. The request object itself is changed in place, so a
-                                // clone keeps the Total version to map the Phase1 result back
+                                // UP1. The request object itself is changed in place, so a
+                                // clone keeps the Total version to map the UP1 result back
                                 // onto.
                                 if (checkTopologyForPowerTriplePhase && (topologyForPowerTriplePhaseAcooringToTimestamp == TopologyEnum.OnePh3w || topologyForPowerTriplePhaseAcooringToTimestamp == TopologyEnum.OnePh2w))
                                 {
                                     // The clone is taken before Phase is changed; if the order is
-                                    // swapped, the mapped-back parameter would also say Phase1.
+                                    // swapped, the mapped-back parameter would also say UP1.
                                     var orginalPowerTriplePhaseParam = netFeederParam.Clone() as MeasurementParameterBase;
-                                    netFeederParam.Phase = PhaseMeasurementEnum.Phase1;
+                                    netFeederParam.Phase = PhaseMeasurementEnum.UP1;
                                     // The changed parameter is the dictionary key, so its Phase is
                                     // not changed again after this point. Keying on a mutated
-                                    // object relies on its hash matching the Phase1 value.
+                                    // object relies on its hash matching the UP1 value.
                                     powerTriplePhaseParametersToPowerSinglePhase[netFeederParam] = orginalPowerTriplePhaseParam;
                                 }
                             }
@@ -127,7 +127,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         || standardParam.Group == Group.NetFeederPFTrueDisplayed || standardParam.Group == Group.NetFeederPFFundamentalDisplayed || standardParam.Group == Group.NetFeederPFDisplacementDisplayed
                         || standardParam.Group == Group.NetFeederTHDU || standardParam.Group == Group.NetFeederTHDI)
                     {
-                        if (standardParam.Quantity == QuantityEnum.Average)
+                        if (standardParam.Quantity == QuantityEnum.QAVG)
                         {
                             var currentPFParams = BuildPFParameters(standardParam, localComponent, requestRecord.StartTime, requestRecord.EndTime);
                             originalParameters.Add(currentPFParams.ActivePower);
@@ -221,8 +221,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                         var activePowerParam = (standardParam.Clone() as NetworkFeederMeasurementParameter);
                         activePowerParam.Group = Group.NetFeederPower;
                         activePowerParam.CalcultionBase = CalculationBase.t10Points200mSec;
-                        activePowerParam.Phase = PhaseMeasurementEnum.Total;
-                        activePowerParam.Quantity = QuantityEnum.Average;
+                        activePowerParam.Phase = PhaseMeasurementEnum.UP123;
+                        activePowerParam.Quantity = QuantityEnum.QAVG;
                         originalParameters.Add(activePowerParam);
                         ILBasedUnbalance.FeeredID = activePowerParam.FeederNumber;
                         ILBasedUnbalance.ActivePower = activePowerParam;
@@ -231,7 +231,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         RMSParamIA.Group = Group.RMS_OriginalInclTPN;
                         RMSParamIA.CalcultionBase = CalculationBase.Avg_10Sec_Center;
                         RMSParamIA.Phase = PhaseMeasurementEnum.IA;
-                        RMSParamIA.Quantity = QuantityEnum.Average;
+                        RMSParamIA.Quantity = QuantityEnum.QAVG;
                         originalParameters.Add(RMSParamIA);
                         ILBasedUnbalance.RMSI1 = RMSParamIA;
 
@@ -239,7 +239,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         RMSParamIB.Group = Group.RMS_OriginalInclTPN;
                         RMSParamIB.CalcultionBase = CalculationBase.Avg_10Sec_Center;
                         RMSParamIB.Phase = PhaseMeasurementEnum.IB;
-                        RMSParamIB.Quantity = QuantityEnum.Average;
+                        RMSParamIB.Quantity = QuantityEnum.QAVG;
                         originalParameters.Add(RMSParamIB);
                         ILBasedUnbalance.RMSI2 = RMSParamIB;
 
@@ -247,7 +247,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         RMSParamIC.Group = Group.RMS_OriginalInclTPN;
                         RMSParamIC.CalcultionBase = CalculationBase.Avg_10Sec_Center;
                         RMSParamIC.Phase = PhaseMeasurementEnum.IC;
-                        RMSParamIC.Quantity = QuantityEnum.Average;
+                        RMSParamIC.Quantity = QuantityEnum.QAVG;
                         originalParameters.Add(RMSParamIC);
                         ILBasedUnbalance.RMSI3 = RMSParamIC;
 
@@ -358,7 +358,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                         var topologyFeed = localComponent.GetTopologiesListAcoordingToFeederID(DPParam.FeederNumber, requestRecord.StartTime, requestRecord.EndTime).First().Topology;
                         switch (DFParam.Phase)
                         {
-                            case PhaseMeasurementEnum.Phase1:
+                            case PhaseMeasurementEnum.UP1:
                                 // ThreePh4w, OnePh2w and TwoPh3w use the IA/IB/IC phases; every
                                 // other topology uses PA/PB/PC. The same split applies in each
                                 // case below.
@@ -374,7 +374,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                         break;
                                 }
                                 break;
-                            case PhaseMeasurementEnum.Phase2:
+                            case PhaseMeasurementEnum.UP2:
                                 switch (topologyFeed)
                                 {
                                     case TopologyEnum.ThreePh4w:
@@ -387,7 +387,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                         break;
                                 }
                                 break;
-                            case PhaseMeasurementEnum.Phase3:
+                            case PhaseMeasurementEnum.UP3:
                                 switch (topologyFeed)
                                 {
                                     case TopologyEnum.ThreePh4w:
@@ -404,7 +404,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                             // original and fundamental RMS values on all three phases instead.
                             // DPParam becomes the first original RMS value and is added after the
                             // switch; the other five are added here.
-                            case PhaseMeasurementEnum.Total:
+                            case PhaseMeasurementEnum.UP123:
                                 DPParam.Group = Group.RMS_OriginalInclTPN;
                                 var DP2Param = DPParam.Clone() as NetworkFeederMeasurementParameter;
                                 var DP3Param = DPParam.Clone() as NetworkFeederMeasurementParameter;

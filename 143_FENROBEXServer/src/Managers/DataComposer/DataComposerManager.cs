@@ -250,7 +250,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             foreach (var msrPrm in statParams)
             {
                 StandardMeasurementParameter standardMeasurementParameter = msrPrm.Parameter as StandardMeasurementParameter;
-                if (standardMeasurementParameter != null && standardMeasurementParameter.Group == Group.WaveformCycle)
+                if (standardMeasurementParameter != null && standardMeasurementParameter.Group == Group.WAVECYCSTAT)
                 {
                     waveCycStatisticsParameters.Add(standardMeasurementParameter);
                 }
@@ -386,7 +386,7 @@ namespace FENROBEX.Server.Managers.DataComposer
             // Frequency is used as the reference parameter for the cycle times because many
             // temporal cycle calculations depend on it; the channel type is resolved for the
             // requested time range.
-            frequencyMsrPrm = new ChannelMeasurementParameter(localComp.GetFrequncyChannelTypeByTime(stratTimeRequest, endTimeRequest, out startTimeForResolution, out endTimeForResolution), Group.Frequency, syncInterval, calcBase, QuantityEnum.QAVG, AvgCalculationType.Arithmetic);
+            frequencyMsrPrm = new ChannelMeasurementParameter(localComp.GetFrequncyChannelTypeByTime(stratTimeRequest, endTimeRequest, out startTimeForResolution, out endTimeForResolution), Group.FREQ, syncInterval, calcBase, QuantityEnum.QAVG, AvgCalculationType.Arithmetic);
 
             // 3-second frequency is marked so it is not recalculated.
             if (frequencyMsrPrm.CalcultionBase == CalculationBase.Seconds3)

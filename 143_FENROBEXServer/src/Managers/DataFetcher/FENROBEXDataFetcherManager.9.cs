@@ -58,7 +58,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             foreach (var prmData in paramsGotten)
             {
 
-                if (prmData.Status == PQZStatus.Good)
+                if (prmData.Status == PQZStatus.OK)
                 {
                     float paramValue = ((FENROBEXValue<float>)prmData.MeasurementValue).Value;
                     if (IsGroupTypeUtil.IsEnergyParameter(prmData.MeasurementParameter))
@@ -134,7 +134,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                                         !float.IsNaN(value.Value))
                                     {
                                         var list = new List<BaseValue>() { valueG };
-                                        guaranteedPrmsMap.Add(prm, list, PQZStatus.Good);
+                                        guaranteedPrmsMap.Add(prm, list, PQZStatus.OK);
                                     }
                                 }
                             }
@@ -142,7 +142,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                             {
                                 // Each record is stamped with its interval start as its only data
                                 // timestamp. Creation and insertion times are left at MinValue.
-                                BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.Good,
+                                BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.OK,
                                                           startTime: startTime,
                                                           endTime: endTime,
                                                           dbStartTime: PQZDateTime.MinValue,
@@ -183,13 +183,13 @@ namespace FENROBEX.Server.Managers.DataFetcher
                             // Every value the calculator returns is relabelled as 15-minute net
                             // active demand, whatever quantity the source energy parameter had.
                             prm.Quantity = QuantityEnum.NetActive15MinDemand;
-                            listMap.Add(prm, list, PQZStatus.Good);
+                            listMap.Add(prm, list, PQZStatus.OK);
                         }
                         if (listMap.Count > 0)
                         {
                             PQZDateTime pqzStartTime = new PQZDateTime(startTime);
                             PQZDateTime pqzEndTime = new PQZDateTime(endTime);
-                            BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.Good,
+                            BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.OK,
                                                           startTime: pqzStartTime,
                                                           endTime: pqzEndTime,
                                                           dbStartTime: PQZDateTime.MinValue,
@@ -326,13 +326,13 @@ namespace FENROBEX.Server.Managers.DataFetcher
                                         !float.IsNaN(value.Value))
                                     {
                                         List<BaseValue> list = new List<BaseValue>() { valueG };
-                                        guaranteedPrmsMap.Add(prm, list, PQZStatus.Good);
+                                        guaranteedPrmsMap.Add(prm, list, PQZStatus.OK);
                                     }
                                 }
                             }
                             if (guaranteedPrmsMap.Count > 0)
                             {
-                                BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.Good,
+                                BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.OK,
                                                           startTime: startTime,
                                                           endTime: endTime,
                                                           dbStartTime: PQZDateTime.MinValue,
@@ -370,13 +370,13 @@ namespace FENROBEX.Server.Managers.DataFetcher
                             List<BaseValue> list = new List<BaseValue>() { new BaseDataValue<float>(prmValue, FENROBEXType.REAL4) };
                             // Every returned value is relabelled as 15-minute net active demand.
                             prm.Quantity = QuantityEnum.NetActive15MinDemand;
-                            listMap.Add(prm, list, PQZStatus.Good);
+                            listMap.Add(prm, list, PQZStatus.OK);
                         }
                         if (listMap.Count > 0)
                         {
                             PQZDateTime pqzStartTime = new PQZDateTime(startTime);
                             PQZDateTime pqzEndTime = new PQZDateTime(endTime);
-                            BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.Good,
+                            BaseDataRecord additionalParams = new BaseDataRecord(objectID: null, status: PQZStatus.OK,
                                                           startTime: pqzStartTime,
                                                           endTime: pqzEndTime,
                                                           dbStartTime: PQZDateTime.MinValue,
@@ -652,7 +652,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
         /// </summary>
         private bool BuildNextEventStartAndEndTimeRequest(PQZStatus status, uint numberOfEntireEvents, EventsContainer events, long limitStartTime, long limitEndTime, out long nextRequestStartTime, out long nextRequestEndTime)
         {
-            if (status != PQZStatus.Good)
+            if (status != PQZStatus.OK)
             {
                 throw (new Exception());
             }

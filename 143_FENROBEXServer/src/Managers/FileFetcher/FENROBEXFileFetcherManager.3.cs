@@ -219,7 +219,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                              port, folder, fingerPrint,out exception, false);
           // An event is raised only when validation fails and an exception text was returned. The
           // failure status is returned either way.
-          if (st !=PQZStatus.PQZ_SUCCESS
+          if (st !=PQZStatus.OK
             && !String.IsNullOrEmpty(exception))
           {
             exception = ComputerName + " ex : " + exception;

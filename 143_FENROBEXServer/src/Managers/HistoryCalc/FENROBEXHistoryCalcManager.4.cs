@@ -94,10 +94,10 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 List<BaseValue> bvList = new List<BaseValue>();
                                 switch (param.Quantity)
                                 {
-                                    case QuantityEnum.Min:
+                                    case QuantityEnum.QMIN:
                                         bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
-                                    case QuantityEnum.Max:
+                                    case QuantityEnum.QMAX:
                                         bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     default:
@@ -147,10 +147,10 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 List<BaseValue> bvList = new List<BaseValue>();
                                 switch (param.Quantity)
                                 {
-                                    case QuantityEnum.Min:
+                                    case QuantityEnum.QMIN:
                                         bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
-                                    case QuantityEnum.Max:
+                                    case QuantityEnum.QMAX:
                                         bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     default:
@@ -195,10 +195,10 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 List<BaseValue> bvList = new List<BaseValue>();
                                 switch (param.Quantity)
                                 {
-                                    case QuantityEnum.Min:
+                                    case QuantityEnum.QMIN:
                                         bvList.Add(new BaseDataValue<double>(find0, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
-                                    case QuantityEnum.Max:
+                                    case QuantityEnum.QMAX:
                                         bvList.Add(new BaseDataValue<double>(find1, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     default:
@@ -365,16 +365,16 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                             switch (param.Quantity)
                             {
-                                case QuantityEnum.Min:
+                                case QuantityEnum.QMIN:
                                     // vMaxVI holds the smallest value, so it is the Min result.
                                     // See the note where it is declared.
                                     bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
-                                case QuantityEnum.Max:
+                                case QuantityEnum.QMAX:
                                     // vMinVI holds the largest value, so it is the Max result.
                                     bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
-                                case QuantityEnum.Avg:
+                                case QuantityEnum.QAVG:
                                     bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 default:
@@ -505,13 +505,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                             switch (param.Quantity)
                             {
-                                case QuantityEnum.Min:
+                                case QuantityEnum.QMIN:
                                     bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
-                                case QuantityEnum.Max:
+                                case QuantityEnum.QMAX:
                                     bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
-                                case QuantityEnum.Avg:
+                                case QuantityEnum.QAVG:
                                     bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 default:
@@ -588,13 +588,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                             switch (param.Quantity)
                             {
-                                case QuantityEnum.Min:
+                                case QuantityEnum.QMIN:
                                     bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
-                                case QuantityEnum.Max:
+                                case QuantityEnum.QMAX:
                                     bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
-                                case QuantityEnum.Avg:
+                                case QuantityEnum.QAVG:
                                     bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                     break;
                                 default:
@@ -650,13 +650,13 @@ namespace FENROBEX.Server.Managers.HistoryCalc
 
                                 switch (param.Quantity)
                                 {
-                                    case QuantityEnum.Min:
+                                    case QuantityEnum.QMIN:
                                         bvList.Add(new BaseDataValue<double>(vMaxVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
-                                    case QuantityEnum.Max:
+                                    case QuantityEnum.QMAX:
                                         bvList.Add(new BaseDataValue<double>(vMinVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
-                                    case QuantityEnum.Avg:
+                                    case QuantityEnum.QAVG:
                                         bvList.Add(new BaseDataValue<double>(vAvgVI, FENROBEXType.REAL8, DataValueStatus.Valid));
                                         break;
                                     default:

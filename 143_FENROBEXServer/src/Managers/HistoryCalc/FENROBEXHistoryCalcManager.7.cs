@@ -150,7 +150,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                     // CalculateSummariesIO needs. For other components these stay null.
                     if (comp is FENROBEXPhysicalComponent pqp)
                     {
-                        pqp.BuildDigitalRelayAndAnalogParameters(currTimeRange.StartTime, currTimeRange.EndTime, new SyncInterval(IntervalSynchronized.Min1),
+                        pqp.BuildDigitalRelayAndAnalogParameters(currTimeRange.StartTime, currTimeRange.EndTime, new SyncInterval(IntervalSynchronized.IS1MIN),
                             out triggerTimes, out analogTriggerTimes, out analogTimes, out analogDataUnitIds, out analogParamDividesAndSummesIds, out statuses, out List<uint> relayStatuses);
                     }
 
@@ -291,7 +291,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                         GetDataAndTimeFromComputedSignalUtility.GetPhasorDataAndTimeList(computedSignalsList, parameter, out listTimes, out listDurations, out listValuesBase);
 
                                     }
-                                    else if (parameter.Group == Group.Waveform)
+                                    else if (parameter.Group == Group.WAVE)
                                     {
                                         GetDataAndTimeFromComputedSignalUtility.GetWaveCycleStatisticsData(computedSignalsList, parameter, out waveformTimes, out waveformDurations, out waveformValues);
                                     }
@@ -379,7 +379,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                             }
                                         }
                                     }
-                                    else if (parameter.Group == Group.Waveform)
+                                    else if (parameter.Group == Group.WAVE)
                                     {
 
                                         // Waveform cycle statistics go into their own sync
@@ -405,7 +405,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                         SynchronizeUtils.SyncData(listValuesBase, waveformTimes, waveformDurations, new PQZTimeSpan(PQZTimeSpan.PQZTicksPerMinute), orlginalGroup1MinFinalStartTimeList, ref listValues, out syncResult);
 
                                     }
-                                    else if (parameter.Quantity == QuantityEnum.MeanValue)
+                                    else if (parameter.Quantity == QuantityEnum.QAVG)
                                     {
                                         if (listValuesBase.Count > 0)
                                         {
@@ -590,15 +590,15 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                         }
 
                     }
-                    // Ten-minute and flicker parameters are marked as MeanValue before they are
+                    // Ten-minute and flicker parameters are marked as QAVG before they are
                     // inserted. This changes the shared parameter objects too.
                     foreach (var param in tenMinParamData)
                     {
-                        param.Key.Quantity = QuantityEnum.MeanValue;
+                        param.Key.Quantity = QuantityEnum.QAVG;
                     }
                     foreach (var param in pstParamData)
                     {
-                        param.Key.Quantity = QuantityEnum.MeanValue;
+                        param.Key.Quantity = QuantityEnum.QAVG;
                     }
 
                     groupStopwatch.Stop();

@@ -642,20 +642,20 @@ namespace FENROBEX.Server.Managers.License
             if (!serverLicense.CrestFactorSupport &&
                 serverLicense.LicenseType != FENROBEXLicenseType.LocalMachineExpress)
             {
-                standardParameters.RemoveAll(p => p.ParameterName.StartsWith(STD + Group.CrestFactor));
+                standardParameters.RemoveAll(p => p.ParameterName.StartsWith(STD + Group.CRESTF));
             }
 
             if (!serverLicense.KFactorSupport &&
                 serverLicense.LicenseType != FENROBEXLicenseType.LocalMachineExpress)
             {
-                standardParameters.RemoveAll(p => p.ParameterName.StartsWith(STD + Group.KFactor));
+                standardParameters.RemoveAll(p => p.ParameterName.StartsWith(STD + Group.KF));
             }
 
             if (!serverLicense.SequenceSupport &&
                 serverLicense.LicenseType != FENROBEXLicenseType.LocalMachineExpress)
             {
-                standardParameters.RemoveAll(p => p.ParameterName.StartsWith(STD + Group.ZeroSequence));
-                standardParameters.RemoveAll(p => p.ParameterName.StartsWith(STD + Group.NegativeSequence));
+                standardParameters.RemoveAll(p => p.ParameterName.StartsWith(STD + Group.ZSEQ));
+                standardParameters.RemoveAll(p => p.ParameterName.StartsWith(STD + Group.NSEQ));
             }
 
             if (serverLicense.LicenseType == FENROBEXLicenseType.LocalMachineExpress)
@@ -1481,7 +1481,7 @@ namespace FENROBEX.Server.Managers.License
                         throw new NotSupportedException();
                 }
             }
-            PQZStatus status = PQZStatus.ValidationOK;
+            PQZStatus status = PQZStatus.OK;
 
             if (securityActions == SecurityActions.AutoFetch)
             {
@@ -1490,19 +1490,19 @@ namespace FENROBEX.Server.Managers.License
                 operationConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.AutoFetchEnabledForComponent, out isAutofetchEnabled);
                 if (unitType == null)
                 {
-                    return PQZStatus.ValidationOK;
+                    return PQZStatus.OK;
                 }
 
                 if (!isAutofetchEnabled)
                 {
-                    return PQZStatus.ValidationOK;
+                    return PQZStatus.OK;
                 }
 
                 bool isUnitInnerBrand = FENROBEXConfigurationManager.Instance.IsUnitInnerBrand(unitType);
 
                 if (FENROBEXConfigurationManager.Instance.IsUnitInvestigation(unitType))
                 {
-                    return PQZStatus.ValidationOK;
+                    return PQZStatus.OK;
                 }
 
                 if (!_license.ServerLicense.IsAutofetchAllowed())
@@ -1525,7 +1525,7 @@ namespace FENROBEX.Server.Managers.License
                         }
                         else
                         {
-                            status = PQZStatus.ValidationOK;
+                            status = PQZStatus.OK;
                         }
                     }
                     else
@@ -1536,7 +1536,7 @@ namespace FENROBEX.Server.Managers.License
                         }
                         else
                         {
-                            status = PQZStatus.ValidationOK;
+                            status = PQZStatus.OK;
                         }
                     }
                 }
@@ -1544,7 +1544,7 @@ namespace FENROBEX.Server.Managers.License
             }
             else
             {
-                status = PQZStatus.ValidationOK;
+                status = PQZStatus.OK;
             }
 
 
@@ -1651,7 +1651,7 @@ namespace FENROBEX.Server.Managers.License
 
             return new ConfigurationParameterAndValue(standartConfig,
                 new FENROBEXValue<ListValuesContainer<byte>>(supportedTriggerTypes, FENROBEXType.VINT1),
-                PQZStatus.ValidationOK, null);
+                PQZStatus.OK, null);
         }
 
         /// <summary>

@@ -26,13 +26,13 @@ namespace FENROBEX.Server.Managers.RealTimeData
             // change of Quantity.
             MeasurementParameterBase newParam = param.Clone() as MeasurementParameterBase;
 
-            newParam.Quantity = QuantityEnum.MaxQuantity;
+            newParam.Quantity = QuantityEnum.QMAX;
             _maxAction = SynchronizeUtils.InitSyncActionParameter(newParam, true, true);
 
-            newParam.Quantity = QuantityEnum.MinQuantity;
+            newParam.Quantity = QuantityEnum.QMIN;
             _minAction = SynchronizeUtils.InitSyncActionParameter(newParam, true, true);
 
-            newParam.Quantity = QuantityEnum.AverageQuantity;
+            newParam.Quantity = QuantityEnum.QAVG;
             _avgAction = SynchronizeUtils.InitSyncActionParameter(newParam, true, true);
 
 

@@ -92,9 +92,9 @@ namespace FENROBEX.Server.Managers.Requests
                     }
                 }
 
-                // RESPONSE_OK is sent only after the chosen target returned without throwing. Any
+                // OK is sent only after the chosen target returned without throwing. Any
                 // exception skips it and the catch blocks build the reply instead.
-                result = new OperationResponseRecord(objectID, OperationType.EVENT_UPDATE_STATUS_RESPONSE, PQZStatus.RESPONSE_OK, null);
+                result = new OperationResponseRecord(objectID, OperationType.EVENT_UPDATE_STATUS_RESPONSE, PQZStatus.OK, null);
             }
             catch (ErrorException e)
             {
@@ -168,7 +168,7 @@ namespace FENROBEX.Server.Managers.Requests
                     }
                 }
 
-                result = new OperationResponseRecord(objectID, OperationType.EVENT_UPDATE_ATTACHMENT_RESPONSE, PQZStatus.RESPONSE_OK, null);
+                result = new OperationResponseRecord(objectID, OperationType.EVENT_UPDATE_ATTACHMENT_RESPONSE, PQZStatus.OK, null);
             }
             catch (ErrorException e)
             {
@@ -236,7 +236,7 @@ namespace FENROBEX.Server.Managers.Requests
                     }
                 }
 
-                result = new OperationResponseRecord(objectID, OperationType.EVENT_UPDATE_ATTACHMENT_RESPONSE, PQZStatus.RESPONSE_OK, null);
+                result = new OperationResponseRecord(objectID, OperationType.EVENT_UPDATE_ATTACHMENT_RESPONSE, PQZStatus.OK, null);
             }
             catch (ErrorException e)
             {
@@ -312,7 +312,7 @@ namespace FENROBEX.Server.Managers.Requests
                     }
                 }
 
-                result = new OperationResponseRecord(objectID, OperationType.EVENT_UPDATE_RESPONSE, PQZStatus.RESPONSE_OK, null);
+                result = new OperationResponseRecord(objectID, OperationType.EVENT_UPDATE_RESPONSE, PQZStatus.OK, null);
             }
             catch (ErrorException e)
             {
@@ -357,7 +357,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValueContainer getDetectedEventsResult = new ConfigurationParameterAndValueContainer();
                     getDetectedEventsResult.Add(eventNameAndConfigIDsConfiguration);
 
-                    result = new OperationResponseRecord(objectID, operationType, PQZStatus.RESPONSE_OK, getDetectedEventsResult);
+                    result = new OperationResponseRecord(objectID, operationType, PQZStatus.OK, getDetectedEventsResult);
                 }
                 else if (SolsaVelsManager.Instance.TryGetRemoteComponent(objectID.Value, out remoteComponent))
                 {
@@ -414,7 +414,7 @@ namespace FENROBEX.Server.Managers.Requests
                             // for every ID.
                             localComponent.UpdateEventMask(eventsIDs.ToList(), visibility);
 
-                            result = new OperationResponseRecord(objectID, operationType, PQZStatus.RESPONSE_OK, null);
+                            result = new OperationResponseRecord(objectID, operationType, PQZStatus.OK, null);
                         }
                         catch (Exception e)
                         {
@@ -494,7 +494,7 @@ namespace FENROBEX.Server.Managers.Requests
                             // method.
                             localComponent.InsertEvent(evento,true);
 
-                            result = new OperationResponseRecord(objectID, operationType, PQZStatus.RESPONSE_OK, null);
+                            result = new OperationResponseRecord(objectID, operationType, PQZStatus.OK, null);
                         }
                         catch (Exception e)
                         {
@@ -527,7 +527,7 @@ namespace FENROBEX.Server.Managers.Requests
                             // Same flag as the measuring-unit insert.
                             SolsaVelsManager.Instance.ServerDAL.InsertEvent(evento, true);
 
-                            result = new OperationResponseRecord(objectID, operationType, PQZStatus.RESPONSE_OK, null);
+                            result = new OperationResponseRecord(objectID, operationType, PQZStatus.OK, null);
                         }
                         catch (Exception e)
                         {

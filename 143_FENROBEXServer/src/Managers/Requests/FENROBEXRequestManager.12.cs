@@ -70,10 +70,10 @@ namespace FENROBEX.Server.Managers.Requests
                         // The status reports only whether any entry failed. If some entries
                         // failed, E_USERNameNotFound is returned together with the failed list,
                         // even though earlier entries in the same request were already removed and
-                        // stay removed. An empty input list gives S_OK.
+                        // stay removed. An empty input list gives OK.
                         if(!errorHappened)
                         {
-                            retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_USERS, PQZStatus.S_OK);
+                            retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_USERS, PQZStatus.OK);
                         }
                         else
                         {
@@ -155,7 +155,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // strings of the groups that failed.
                         if (!errorHappened)
                         {
-                            retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_GROUPS, PQZStatus.S_OK);
+                            retRecord = new OperationResponseRecord(objectGuid, OperationType.REMOVE_GROUPS, PQZStatus.OK);
                         }
                         else
                         {
@@ -252,11 +252,11 @@ namespace FENROBEX.Server.Managers.Requests
             PQZDateTime startDateTime = operationConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.GetSupportedParametersStartDateTime);
             PQZDateTime endDateTime = operationConfiguration.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.GetSupportedParametersEndDateTime);
 
-            // The device offset is applied only when the last stored configuration has status S_OK
+            // The device offset is applied only when the last stored configuration has status OK
             // and holds a long value. In any other case the requested window is passed through
             // unchanged.
             var externalOffset = localComp.GetLastConfiguration(StandardConfigurationEnum.ExternalDevicesOffset);
-            if(externalOffset != null && externalOffset.Status == PQZStatus.S_OK && externalOffset.ConfigurationValue != null)
+            if(externalOffset != null && externalOffset.Status == PQZStatus.OK && externalOffset.ConfigurationValue != null)
             {
                 FENROBEXValue<long> externalOffsetValue = externalOffset.ConfigurationValue as FENROBEXValue<long>;
 

@@ -333,9 +333,9 @@ namespace FENROBEX.Server.Managers.Requests
                     responseConfiguration.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_NEW_EVENT_ID, newEventID);
                     responseRecord = new OperationResponseRecord(objectGuid, operationType, responseConfiguration);
 
-                    // The system event is raised only when the response status is StatusOK; if
+                    // The system event is raised only when the response status is OK; if
                     // adding the definition throws, no system event is written.
-                    if ((responseRecord is OperationResponseRecord) && ((OperationResponseRecord)responseRecord).Status == PQZStatus.StatusOK)
+                    if ((responseRecord is OperationResponseRecord) && ((OperationResponseRecord)responseRecord).Status == PQZStatus.OK)
                     {
                         // The event is attributed to the fixed user name "admin" and timestamped
                         // with the current UTC time, whichever admin session made the request.
@@ -390,10 +390,10 @@ namespace FENROBEX.Server.Managers.Requests
                     responseConfiguration.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_NEW_EVENT_ID, newEventID);
                     responseRecord = new OperationResponseRecord(objectGuid, operationType, responseConfiguration);
 
-                    if ((responseRecord is OperationResponseRecord) && ((OperationResponseRecord)responseRecord).Status == PQZStatus.StatusOK)
+                    if ((responseRecord is OperationResponseRecord) && ((OperationResponseRecord)responseRecord).Status == PQZStatus.OK)
                     {
                         // Same system event as in AddNewEvent: fixed "admin" user, current UTC
-                        // time, and raised only after a StatusOK response.
+                        // time, and raised only after an OK response.
                         SystemEvent item = new SystemEvent(FENROBEXGlobalConfigurations.Instance.ServerGuid, EventClass.COMPLIANCE, PQZDateTime.UtcNowTelroLor, (byte)30, $"Created new event definition: ID {newEventID}", "admin", "", "", EventStatusEnum.NOT_READY);
                         FENROBEXEventManager.Instance.RaiseAndStoreEvent(item);
                     }

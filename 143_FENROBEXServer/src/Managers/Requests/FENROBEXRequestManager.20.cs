@@ -42,7 +42,7 @@ namespace FENROBEX.Server.Managers.Requests
                 // Every outdated component database is upgraded in one call, regardless of
                 // objectGuid, which is only echoed back in the response.
                 SolsaVelsManager.Instance.UpgradeAllOutdatedComponentsDB(sessionID);
-                response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_UPDATE_DB_REQUEST, PQZStatus.OPERATION_SUCCESS);
+                response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_UPDATE_DB_REQUEST, PQZStatus.OK);
             }
             catch (ErrorException ex)
             {
@@ -152,7 +152,7 @@ namespace FENROBEX.Server.Managers.Requests
                         }
                     });
 
-                    response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_DELETE_DATA_IN_REQUEST, PQZStatus.OPERATION_SUCCESS);
+                    response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_DELETE_DATA_IN_REQUEST, PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -245,7 +245,7 @@ namespace FENROBEX.Server.Managers.Requests
                         responseConfig.Add(new StandardConfiguration(StandardConfigurationEnum.End_Time_Binary_Data, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME), new FENROBEXValue<PQZDateTime>(binaryDataEndTime, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME));
                         #endregion
                     }
-                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OPERATION_SUCCESS, responseConfig);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, responseConfig);
                 }
                 catch (ErrorException ex)
                 {
@@ -353,7 +353,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     responseConfig.AddParamWithValue(new StandardConfiguration(StandardConfigurationEnum.END_TIME, FENROBEX.Data.Configurations.Enums.FENROBEXType.PQZTIME), new PQZDateTime(endTicks));
 
-                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OPERATION_SUCCESS, responseConfig);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, responseConfig);
                 }
                 catch (ErrorException ex)
                 {
@@ -420,7 +420,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValueContainer responseConfig = new ConfigurationParameterAndValueContainer();
                     responseConfig.Add(endTime);
 
-                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OPERATION_SUCCESS, responseConfig);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, responseConfig);
                 }
                 catch (ErrorException ex)
                 {
@@ -477,7 +477,7 @@ namespace FENROBEX.Server.Managers.Requests
                     ConfigurationParameterAndValue paramTime = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_UTC_OFFSET, retValue);
 
                     responseConfig.Add(paramTime);
-                    response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_GET_COMP_UTC_OFFSET, FENROBEX.Data.Common.PQZStatus.OPERATION_SUCCESS, responseConfig);
+                    response = new OperationResponseRecord(objectGuid, OperationType.OPERATION_GET_COMP_UTC_OFFSET, FENROBEX.Data.Common.PQZStatus.OK, responseConfig);
 
                 }
                 catch (ErrorException ex)

@@ -352,7 +352,7 @@ namespace FENROBEX.Server.Managers.Requests
                 }
                 catch { }
 
-                operationResponseRecord = new OperationResponseRecord(objectGuid, OperationType.TestComponent, PQZStatus.Good);
+                operationResponseRecord = new OperationResponseRecord(objectGuid, OperationType.TestComponent, PQZStatus.OK);
             }
             catch (ErrorException ex)
             {

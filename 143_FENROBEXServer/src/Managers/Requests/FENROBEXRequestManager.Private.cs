@@ -65,14 +65,14 @@ namespace FENROBEX.Server.Managers.Requests
 
                     // The security check runs before any deletion, so a refused session leaves the
                     // component untouched and the status reports why.
-                    if (deleteStatus != PQZStatus.Stat_NoError)
+                    if (deleteStatus != PQZStatus.OK)
                     {
                         return new OperationResponseRecord(objectGuid, OperationType.OT_DeleteComponent,
                             deleteStatus);
                     }
                     SolsaVelsManager.Instance.DeleteComponent(selectedComponentGuidAsGuid, deleteFromConfiguration, true, sessionID);
                     response = new OperationResponseRecord(objectGuid, OperationType.OT_DeleteComponent,
-                        PQZStatus.Stat_NoError);
+                        PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -96,7 +96,7 @@ namespace FENROBEX.Server.Managers.Requests
                 response = SendOperationRequestToRemoteServer(operationType, operationConfiguration, objectGuid);
 
                 OperationResponseRecord operationResponse = response as OperationResponseRecord;
-                if (operationResponse != null && operationResponse.Status == PQZStatus.Stat_NoError)
+                if (operationResponse != null && operationResponse.Status == PQZStatus.OK)
                 {
                     var selectedComponentGuid =
                         operationConfiguration.GetConfigurationValue<string>(
@@ -120,7 +120,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     SolsaVelsManager.Instance.DeleteAllLocalComponents(sessionID);
                     response = new OperationResponseRecord(objectGuid, OperationType.OT_RemoveAllComponents,
-                        PQZStatus.Stat_NoError);
+                        PQZStatus.OK);
                 }
                 catch (ErrorException ex)
                 {
@@ -196,7 +196,7 @@ namespace FENROBEX.Server.Managers.Requests
                     {
                         virtualComp.RemoveComp(childComp, operationStart);
                         response = new OperationResponseRecord(objectGuid, OperationType.OT_DeleteComponentFromVirtual,
-                            PQZStatus.Stat_NoError);
+                            PQZStatus.OK);
                     }
                     else
                     {
@@ -259,7 +259,7 @@ namespace FENROBEX.Server.Managers.Requests
                     {
                         virtualComp.AddComponent(childComp);
                         response = new OperationResponseRecord(objectGuid, OperationType.OT_AddComponentToVirtual,
-                            PQZStatus.Stat_NoError);
+                            PQZStatus.OK);
                     }
                     else
                     {
@@ -441,7 +441,7 @@ namespace FENROBEX.Server.Managers.Requests
                     var tasksNameValue = new FENROBEXValue<ListValuesContainer<string>>(new ListValuesContainer<string>(FENROBEXAddOnManager.Instance.GetTasksByGroup(groupName)),FENROBEXType.VSTRING);
                     ConfigurationParameterAndValue resultParam = new ConfigurationParameterAndValue(StandardConfigurationEnum.WV_STD_GROUP_TASKS, tasksNameValue);
                     resultContainer.Add(resultParam);
-                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.Stat_NoError, resultContainer);
+                    response = new OperationResponseRecord(objectGuid, operationType, PQZStatus.OK, resultContainer);
                 }
                 catch (ErrorException ex)
                 {
@@ -494,7 +494,7 @@ namespace FENROBEX.Server.Managers.Requests
 
                     // A non-error status from the task manager is not thrown; it is turned into an
                     // ErrorRecord here, so neither catch block logs it.
-                    if (taskStatus != PQZStatus.Stat_NoError)
+                    if (taskStatus != PQZStatus.OK)
                     {
                         response = new ErrorRecord(objectGuid, taskStatus);
                     }

@@ -80,17 +80,17 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             switch (quntity)
             {
-                case QuantityEnum.Min:
-                case QuantityEnum.Max:
+                case QuantityEnum.QMIN:
+                case QuantityEnum.QMAX:
                     _doMinMax = true;
                     break;
-                case QuantityEnum.Avg:
+                case QuantityEnum.QAVG:
                     _doAvg = true;
                     break;
                 case QuantityEnum.Vector:
                     _doVctor = true;
                     break;
-                case QuantityEnum.Sum:
+                case QuantityEnum.QSUM:
                     _doSum = true;
                     break;
 
@@ -523,19 +523,19 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 double value = double.NaN;
                 switch (parameter.Quantity)
                 {
-                    case QuantityEnum.Min:
+                    case QuantityEnum.QMIN:
                         value = _minValueList[i];
                         break;
-                    case QuantityEnum.Max:
+                    case QuantityEnum.QMAX:
                         value = _maxValueList[i];
                         break;
 
-                    case QuantityEnum.Sum:
+                    case QuantityEnum.QSUM:
                         // Energy in Wh from SummEnergyValues.
                         value = _sumValuesList[i]; //PowerEnergy is in wh
                         break;
 
-                    case QuantityEnum.Avg:
+                    case QuantityEnum.QAVG:
                         if (_sumTimesDurationList[i] == 0 && double.IsNaN(_minValueList[i]) && double.IsNaN(_maxValue))
                         {
                             value = double.NaN;

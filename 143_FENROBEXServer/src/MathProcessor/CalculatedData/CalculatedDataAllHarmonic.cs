@@ -75,11 +75,11 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 case QuantityEnum.Vector:
                     _doVctor = true;
                     break;
-                case QuantityEnum.Max:
-                case QuantityEnum.Min:
+                case QuantityEnum.QMAX:
+                case QuantityEnum.QMIN:
                     _doMinMax = true;
                     break;
-                case QuantityEnum.Avg:
+                case QuantityEnum.QAVG:
                     _doAvg = true;
                     break;
                 default:
@@ -322,7 +322,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
             {
                 // For frequency groups, harmonics 0 and 1 are never reported. This same filter is
                 // repeated in the summary methods.
-                if ((standardParameter.Group == Group.Frequency || standardParameter.Group == Group.InterHarmonicFrequency) && (harmonicData.Harmonic == 0 || harmonicData.Harmonic == 1))
+                if ((standardParameter.Group == Group.FREQ || standardParameter.Group == Group.InterHarmonicFrequency) && (harmonicData.Harmonic == 0 || harmonicData.Harmonic == 1))
                 {
                     continue;
                 }
@@ -358,7 +358,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
             {
                 int harmonic = 1;
 
-                if (standardParameter.Group == Group.Frequency || standardParameter.Group == Group.InterHarmonicFrequency)
+                if (standardParameter.Group == Group.FREQ || standardParameter.Group == Group.InterHarmonicFrequency)
                 {
                     harmonic = 2;
                 }
@@ -402,7 +402,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 {
                     int harmonic = 1;
 
-                    if (standardParameter.Group == Group.Frequency || standardParameter.Group == Group.InterHarmonicFrequency)
+                    if (standardParameter.Group == Group.FREQ || standardParameter.Group == Group.InterHarmonicFrequency)
                     {
                         harmonic = 2;
                     }
@@ -414,11 +414,11 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 else
                 {
                     var harmonicDataList = _harmonicsDataList[i];
-                    if (standardParameter.Quantity == QuantityEnum.Min)
+                    if (standardParameter.Quantity == QuantityEnum.QMIN)
                     {
                         foreach (var harmonicData in harmonicDataList.Values)
                         {
-                            if ((standardParameter.Group == Group.Frequency || standardParameter.Group == Group.InterHarmonicFrequency) && (harmonicData.Harmonic == 0 || harmonicData.Harmonic == 1))
+                            if ((standardParameter.Group == Group.FREQ || standardParameter.Group == Group.InterHarmonicFrequency) && (harmonicData.Harmonic == 0 || harmonicData.Harmonic == 1))
                             {
                                 continue;
                             }
@@ -434,12 +434,12 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                         }
                     }
-                    else if (standardParameter.Quantity == QuantityEnum.Max)
+                    else if (standardParameter.Quantity == QuantityEnum.QMAX)
                     {
                         foreach (var harmonicData in harmonicDataList.Values)
                         {
 
-                            if ((standardParameter.Group == Group.Frequency || standardParameter.Group == Group.InterHarmonicFrequency) && (harmonicData.Harmonic == 0 || harmonicData.Harmonic == 1))
+                            if ((standardParameter.Group == Group.FREQ || standardParameter.Group == Group.InterHarmonicFrequency) && (harmonicData.Harmonic == 0 || harmonicData.Harmonic == 1))
                             {
                                 continue;
                             }
@@ -454,12 +454,12 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                             }
                         }
                     }
-                    else if (standardParameter.Quantity == QuantityEnum.Avg)
+                    else if (standardParameter.Quantity == QuantityEnum.QAVG)
                     {
                         double avg = 0;
                         foreach (var harmonicData in harmonicDataList.Values)
                         {
-                            if ((standardParameter.Group == Group.Frequency || standardParameter.Group == Group.InterHarmonicFrequency) && (harmonicData.Harmonic == 0 || harmonicData.Harmonic == 1))
+                            if ((standardParameter.Group == Group.FREQ || standardParameter.Group == Group.InterHarmonicFrequency) && (harmonicData.Harmonic == 0 || harmonicData.Harmonic == 1))
                             {
                                 continue;
                             }
@@ -538,25 +538,25 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 {
                     int harmonic = 1;
 
-                    if (standardParameter.Group == Group.Frequency || standardParameter.Group == Group.InterHarmonicFrequency)
+                    if (standardParameter.Group == Group.FREQ || standardParameter.Group == Group.InterHarmonicFrequency)
                     {
                         harmonic = 2;
                     }
                     var value = 0.0;
                     var newSignalParameter = (StandardMeasurementParameter)standardParameter.Clone();
-                    newSignalParameter.Quantity = QuantityEnum.Max;
+                    newSignalParameter.Quantity = QuantityEnum.QMAX;
                     newSignalParameter.HarmonicNum = harmonic;
                     var newSummaryComputedSignal = new SummaryComputedSignal(i, newSignalParameter, value);
                     result.Add(newSummaryComputedSignal);
 
                     var newSignalParameter2 = (StandardMeasurementParameter)standardParameter.Clone();
-                    newSignalParameter2.Quantity = QuantityEnum.Min;
+                    newSignalParameter2.Quantity = QuantityEnum.QMIN;
                     newSignalParameter2.HarmonicNum = harmonic;
                     var newSummaryComputedSignal2 = new SummaryComputedSignal(i, newSignalParameter2, value);
                     result.Add(newSummaryComputedSignal2);
 
                     var newSignalParameter3 = (StandardMeasurementParameter)standardParameter.Clone();
-                    newSignalParameter3.Quantity = QuantityEnum.Avg;
+                    newSignalParameter3.Quantity = QuantityEnum.QAVG;
                     newSignalParameter3.HarmonicNum = harmonic;
                     var newSummaryComputedSignal3 = new SummaryComputedSignal(i, newSignalParameter3, value);
                     result.Add(newSummaryComputedSignal3);
@@ -574,7 +574,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                             value = harmonicData.MaxValue;
 
                             var newSignalParameter = (StandardMeasurementParameter)standardParameter.Clone();
-                            newSignalParameter.Quantity = QuantityEnum.Max;
+                            newSignalParameter.Quantity = QuantityEnum.QMAX;
                             newSignalParameter.HarmonicNum = harmonicData.Harmonic;
                             var newSummaryComputedSignal = new SummaryComputedSignal(i, newSignalParameter, value);
                             result.Add(newSummaryComputedSignal);
@@ -584,13 +584,13 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                             value = harmonicData.MinValue;
 
                             var newSignalParameter2 = (StandardMeasurementParameter)standardParameter.Clone();
-                            newSignalParameter2.Quantity = QuantityEnum.Min;
+                            newSignalParameter2.Quantity = QuantityEnum.QMIN;
                             newSignalParameter2.HarmonicNum = harmonicData.Harmonic;
                             var newSummaryComputedSignal2 = new SummaryComputedSignal(i, newSignalParameter2, value);
                             result.Add(newSummaryComputedSignal2);
 
                             var newSignalParameter3 = (StandardMeasurementParameter)standardParameter.Clone();
-                            newSignalParameter3.Quantity = QuantityEnum.Avg;
+                            newSignalParameter3.Quantity = QuantityEnum.QAVG;
                             newSignalParameter3.HarmonicNum = harmonicData.Harmonic;
                             double avg = 0;
 

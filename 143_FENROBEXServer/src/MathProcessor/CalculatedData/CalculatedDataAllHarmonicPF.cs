@@ -29,11 +29,11 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 case QuantityEnum.Vector:
                     _doVctor = true;
                     break;
-                case QuantityEnum.Min:
-                case QuantityEnum.Max:
+                case QuantityEnum.QMIN:
+                case QuantityEnum.QMAX:
                     _doMinMax = true;
                     break;
-                case QuantityEnum.Average:
+                case QuantityEnum.QAVG:
                     _doAvg = true;
                     break;
             }
@@ -445,7 +445,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                     switch (standardParameter.Quantity)
                     {
-                        case QuantityEnum.Min:
+                        case QuantityEnum.QMIN:
 
                             foreach (HarmonicData harmonicsValue in harmonicsData.Values)
                             {
@@ -459,7 +459,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                                 }
                             }
                             break;
-                        case QuantityEnum.Max:
+                        case QuantityEnum.QMAX:
 
                             foreach (HarmonicData harmonicsValue in harmonicsData.Values)
                             {
@@ -476,7 +476,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                             }
                             break;
 
-                        case QuantityEnum.Average:
+                        case QuantityEnum.QAVG:
                             double avg = double.NaN;
 
                             foreach (HarmonicData harmonicsValue in harmonicsData.Values)

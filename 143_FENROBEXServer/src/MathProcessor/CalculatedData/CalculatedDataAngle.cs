@@ -49,7 +49,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
             switch (quntity)
             {
 
-                case QuantityEnum.Average:
+                case QuantityEnum.QAVG:
                     _doAvg = true;
                     break;
 
@@ -288,7 +288,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                 switch (parameter.Quantity)
                 {
-                    case QuantityEnum.Average:
+                    case QuantityEnum.QAVG:
                         if (_modeList[i] == DataMode.AllZeros)
                         {
                             val = double.NaN;

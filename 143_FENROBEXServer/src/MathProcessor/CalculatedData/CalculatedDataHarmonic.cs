@@ -90,11 +90,11 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             switch (quntity)
             {
-                case QuantityEnum.Min:
-                case QuantityEnum.Max:
+                case QuantityEnum.QMIN:
+                case QuantityEnum.QMAX:
                     _doMinMax = true;
                     break;
-                case QuantityEnum.Average:
+                case QuantityEnum.QAVG:
                     _doAvg = true;
                     break;
                 case QuantityEnum.Vector:
@@ -545,14 +545,14 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                 switch (parameter.Quantity)
                 {
-                    case QuantityEnum.Min:
+                    case QuantityEnum.QMIN:
                         value = _minValueList[i];
                         break;
-                    case QuantityEnum.Max:
+                    case QuantityEnum.QMAX:
                         value = _maxValueList[i];
                         break;
 
-                    case QuantityEnum.Average:
+                    case QuantityEnum.QAVG:
                         // This test compares the current running _maxValue, not _maxValueList[i].
                         if (_sumTimesDurationList[i] == 0 && double.IsNaN(_minValueList[i]) && double.IsNaN(_maxValue))
                         {

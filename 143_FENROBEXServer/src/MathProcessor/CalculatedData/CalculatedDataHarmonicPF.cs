@@ -36,11 +36,11 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             switch (quntity)
             {
-                case QuantityEnum.Min:
-                case QuantityEnum.Max:
+                case QuantityEnum.QMIN:
+                case QuantityEnum.QMAX:
                     _doMinMax = true;
                     break;
-                case QuantityEnum.Average:
+                case QuantityEnum.QAVG:
                     _doAvg = true;
                     break;
                 case QuantityEnum.Vector:

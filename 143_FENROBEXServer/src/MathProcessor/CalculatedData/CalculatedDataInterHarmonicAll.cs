@@ -203,12 +203,12 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                     }
                     break;
 
-                case QuantityEnum.Min:
-                case QuantityEnum.Max:
+                case QuantityEnum.QMIN:
+                case QuantityEnum.QMAX:
                     _doMinMax = true;
                     break;
 
-                case QuantityEnum.Avg:
+                case QuantityEnum.QAVG:
                     _doAvg = true;
                     break;
             }
@@ -1180,7 +1180,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 quantity = parameter.Quantity;
                 switch (quantity)
                 {
-                    case QuantityEnum.Min:
+                    case QuantityEnum.QMIN:
                         {
                             for (int i = 0; i < _modeList.Count; i++)
                             {
@@ -1222,7 +1222,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                         }
                         break;
 
-                    case QuantityEnum.Max:
+                    case QuantityEnum.QMAX:
                         {
                             for (int i = 0; i < _modeList.Count; i++)
                             {
@@ -1263,7 +1263,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                         }
                         break;
 
-                    case QuantityEnum.Avg:
+                    case QuantityEnum.QAVG:
                         {
                             for (int i = 0; i < _modeList.Count; i++)
                             {
@@ -1313,7 +1313,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
             if (parameter.Group == Group.Phase_Angle || parameter.Group == Group.Inter_Harmonic_Magnitude || parameter.Group == Group.Power_Phase)
             {
-                if (parameter.Quantity == QuantityEnum.Min)
+                if (parameter.Quantity == QuantityEnum.QMIN)
                 {
                     for (int i = 0; i < _modeList.Count; i++)
                     {
@@ -1341,7 +1341,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                         }
                     }
                 }
-                else if (parameter.Quantity == QuantityEnum.Max)
+                else if (parameter.Quantity == QuantityEnum.QMAX)
                 {
                     for (int i = 0; i < _modeList.Count; i++)
                     {
@@ -1367,7 +1367,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                         }
                     }
                 }
-                else if (parameter.Quantity == QuantityEnum.Avg)
+                else if (parameter.Quantity == QuantityEnum.QAVG)
                 {
                     for (int i = 0; i < _modeList.Count; i++)
                     {
@@ -1406,7 +1406,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
             if (parameter.Group == Group.Phasor_Angle)
             {
-                if (parameter.Quantity == QuantityEnum.Min)
+                if (parameter.Quantity == QuantityEnum.QMIN)
                 {
                     for (int i = 0; i < _modeList.Count; i++)
                     {
@@ -1432,7 +1432,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                         }
                     }
                 }
-                else if (parameter.Quantity == QuantityEnum.Max)
+                else if (parameter.Quantity == QuantityEnum.QMAX)
                 {
                     for (int i = 0; i < _modeList.Count; i++)
                     {
@@ -1458,7 +1458,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                         }
                     }
                 }
-                else if (parameter.Quantity == QuantityEnum.Avg)
+                else if (parameter.Quantity == QuantityEnum.QAVG)
                 {
                     for (int i = 0; i < _modeList.Count; i++)
                     {
@@ -1516,7 +1516,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                         double maxAmplitude = 0;
                         StandardMeasurementParameter resParameter =
                                     (StandardMeasurementParameter)parameter.Clone();
-                        resParameter.Quantity = QuantityEnum.Max;
+                        resParameter.Quantity = QuantityEnum.QMAX;
                         resParameter.HarmonicNum = iterNum;
 
                         var res = new SummaryComputedSignal(i, resParameter, maxAmplitude);
@@ -1524,7 +1524,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                         double minAmplitude = 0;
                         resParameter = (StandardMeasurementParameter)parameter.Clone();
-                        resParameter.Quantity = QuantityEnum.Min;
+                        resParameter.Quantity = QuantityEnum.QMIN;
                         resParameter.HarmonicNum = iterNum;
 
                         var res2 = new SummaryComputedSignal(i, resParameter, minAmplitude);
@@ -1532,7 +1532,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                         double avgAmplitude = 0;
                         resParameter = (StandardMeasurementParameter)parameter.Clone();
-                        resParameter.Quantity = QuantityEnum.Avg;
+                        resParameter.Quantity = QuantityEnum.QAVG;
                         resParameter.HarmonicNum = iterNum;
 
                         var res3 = new SummaryComputedSignal(i, resParameter, avgAmplitude);
@@ -1546,7 +1546,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                             {
                                 double maxAmplitude = (double)_amplitudeMaxValueList[i][j];
                                 StandardMeasurementParameter resParameter = (StandardMeasurementParameter)parameter.Clone();
-                                resParameter.Quantity = QuantityEnum.Max;
+                                resParameter.Quantity = QuantityEnum.QMAX;
                                 resParameter.HarmonicNum = j;
                                 var res = new SummaryComputedSignal(i, resParameter, maxAmplitude);
                                 summaryResult.Add(res);
@@ -1555,13 +1555,13 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                                 minAmplitude = (double)_amplitudeMinValueList[i][j];
 
                                 resParameter = (StandardMeasurementParameter)parameter.Clone();
-                                resParameter.Quantity = QuantityEnum.Min;
+                                resParameter.Quantity = QuantityEnum.QMIN;
                                 resParameter.HarmonicNum = j;
                                 var res2 = new SummaryComputedSignal(i, resParameter, minAmplitude);
                                 summaryResult.Add(res2);
 
                                 resParameter = (StandardMeasurementParameter)parameter.Clone();
-                                resParameter.Quantity = QuantityEnum.Avg;
+                                resParameter.Quantity = QuantityEnum.QAVG;
                                 resParameter.HarmonicNum = j;
 
                                 double avgAmplitude = (double)_amplitudeAvgValueList[i][j];
@@ -1587,7 +1587,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                                 maxAmplitude = (double)_angleMaxValueList[i][j];
 
                             StandardMeasurementParameter resParameter = (StandardMeasurementParameter)parameter.Clone();
-                            resParameter.Quantity = QuantityEnum.Max;
+                            resParameter.Quantity = QuantityEnum.QMAX;
                             resParameter.HarmonicNum = j;
 
                             var res = new SummaryComputedSignal(i, resParameter, maxAmplitude);
@@ -1599,14 +1599,14 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                                 minAmplitude = (double)_angleMinValueList[i][j];
 
                             resParameter = (StandardMeasurementParameter)parameter.Clone();
-                            resParameter.Quantity = QuantityEnum.Min;
+                            resParameter.Quantity = QuantityEnum.QMIN;
                             resParameter.HarmonicNum = j;
 
                             var res2 = new SummaryComputedSignal(i, resParameter, minAmplitude);
                             summaryResult.Add(res2);
 
                             resParameter = (StandardMeasurementParameter)parameter.Clone();
-                            resParameter.Quantity = QuantityEnum.Avg;
+                            resParameter.Quantity = QuantityEnum.QAVG;
                             resParameter.HarmonicNum = j;
 
                             double avgAmplitude = (double)_angleAvgValueList[i][j];
@@ -1631,7 +1631,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                                 maxAmplitude = (double)_phasorAngleMaxValueList[i][j];
 
                             StandardMeasurementParameter resParameter = (StandardMeasurementParameter)parameter.Clone();
-                            resParameter.Quantity = QuantityEnum.Max;
+                            resParameter.Quantity = QuantityEnum.QMAX;
                             resParameter.HarmonicNum = j;
 
                             var res = new SummaryComputedSignal(i, resParameter, maxAmplitude);
@@ -1643,14 +1643,14 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                                 minAmplitude = (double)_phasorAngleMinValueList[i][j];
 
                             resParameter = (StandardMeasurementParameter)parameter.Clone();
-                            resParameter.Quantity = QuantityEnum.Min;
+                            resParameter.Quantity = QuantityEnum.QMIN;
                             resParameter.HarmonicNum = j;
 
                             var res2 = new SummaryComputedSignal(i, resParameter, minAmplitude);
                             summaryResult.Add(res2);
 
                             resParameter = (StandardMeasurementParameter)parameter.Clone();
-                            resParameter.Quantity = QuantityEnum.Avg;
+                            resParameter.Quantity = QuantityEnum.QAVG;
                             resParameter.HarmonicNum = j;
 
                             // This takes the phasor average angle, despite the variable name.

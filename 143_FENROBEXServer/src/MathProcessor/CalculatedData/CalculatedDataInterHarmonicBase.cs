@@ -102,8 +102,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                         _phasorAngleData = new List<double>(300);
                     }
                     break;
-                case QuantityEnum.Min:
-                case QuantityEnum.Max:
+                case QuantityEnum.QMIN:
+                case QuantityEnum.QMAX:
                     _doMinMax = true;
                     break;
                 case QuantityEnum.AvgStdDev:
@@ -634,10 +634,10 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 {
                     switch (parameter.Quantity)
                     {
-                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Min:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN:
                             dataToCalculate = _amplitudeMinValueList[i];
                             break;
-                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Max:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX:
                             dataToCalculate = _amplitudeMaxValueList[i];
                             break;
                         case FENROBEX.Data.Measurements.Enums.QuantityEnum.AvgStdDev:
@@ -672,13 +672,13 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                     switch (parameter.Quantity)
                     {
-                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Min:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN:
                             dataToCalculate = _angleMinValueList[i];
                             // Angle summaries carry the matching amplitude statistic of the same
                             // interval as a second value.
                             additionalDateToCalculate = _amplitudeMinValueList[i];
                             break;
-                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Max:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX:
                             dataToCalculate = _angleMaxValueList[i];
                            additionalDateToCalculate = _amplitudeMaxValueList[i];
                             break;
@@ -713,11 +713,11 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
                     switch (parameter.Quantity)
                     {
-                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Min:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN:
                             dataToCalculate = _phasorAngleMinValueList[i];
                             additionalDateToCalculate = _amplitudeMinValueList[i];
                             break;
-                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.Max:
+                        case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX:
                             dataToCalculate = _phasorAngleMaxValueList[i];
                             additionalDateToCalculate = _amplitudeMaxValueList[i];
                             break;

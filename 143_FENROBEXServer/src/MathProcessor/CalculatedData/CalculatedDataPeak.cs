@@ -82,8 +82,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             switch (quantity)
             {
-                case QuantityEnum.Min:
-                case QuantityEnum.Max:
+                case QuantityEnum.QMIN:
+                case QuantityEnum.QMAX:
                     _doMinMax = true;
                     break;
                 case QuantityEnum.Vector:
@@ -322,10 +322,10 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 SummaryComputedSignal scs;
                 switch (parameter.Quantity)
                 {
-                    case QuantityEnum.Min:
+                    case QuantityEnum.QMIN:
                         value = _minValueList[i];
                         break;
-                    case QuantityEnum.Max:
+                    case QuantityEnum.QMAX:
                         value = _maxValueList[i];
                         break;
                     default:
@@ -364,13 +364,13 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                
                 //Max
                 StandardMeasurementParameter spMax = (StandardMeasurementParameter)parameter.Clone();
-                spMax.Quantity = QuantityEnum.Max;
+                spMax.Quantity = QuantityEnum.QMAX;
                 SummaryComputedSignal scsMax = new SummaryComputedSignal(spMax, maxValue);
                 retList.Add(scsMax);
 
                 //Min
                 StandardMeasurementParameter spMin = (StandardMeasurementParameter)parameter.Clone();
-                spMin.Quantity = QuantityEnum.Min;
+                spMin.Quantity = QuantityEnum.QMIN;
                 SummaryComputedSignal scsMin = new SummaryComputedSignal(spMin, minValue);
                 retList.Add(scsMin);
 

@@ -28,11 +28,11 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             switch (quntity)
             {
-                case QuantityEnum.Min:
-                case QuantityEnum.Max:
+                case QuantityEnum.QMIN:
+                case QuantityEnum.QMAX:
                     _doMinMax = true;
                     break;
-                case QuantityEnum.Avg:
+                case QuantityEnum.QAVG:
                     _doAvg = true;
                     break;
                 case QuantityEnum.Vector:
@@ -291,13 +291,13 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 
                 switch (parameter.Quantity)
                 {
-                    case QuantityEnum.Min:
+                    case QuantityEnum.QMIN:
                         value = _minValueList[i];
                         break;
-                    case QuantityEnum.Max:
+                    case QuantityEnum.QMAX:
                         value = _maxValueList[i];
                         break;
-                    case QuantityEnum.Avg:
+                    case QuantityEnum.QAVG:
                         // This checks the running _maxValue, not the list entry for interval i.
                         if((_sumTimesDurationList[i] == 0) && double.IsNaN(_minValueList[i]) && double.IsNaN(_maxValue))
                         {

@@ -773,7 +773,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             foreach (StandardMeasurementParameter parameter in parameters)
             {
-                if (parameter.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Minute1)
+                if (parameter.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.B1MIN)
                 {
                     hasMinuteParameters = true;
                     hasHarmonicParameters = true;
@@ -790,7 +790,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             foreach (var parameter in posibleNotToCalculateParameters)
             {
-                if (parameter.Key.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Minute1 || parameter.Key.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.NomunalSynch
+                if (parameter.Key.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.B1MIN || parameter.Key.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.NomunalSynch
                                                 || parameter.Key.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.Minute3s)
                 {
                     hasPossibleNotToCalculateParameters = true;
@@ -838,7 +838,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 }
             }
 
-            // Only Minute1 parameters set this result. Minute3s, NomunalSynch and FourCycle
+            // Only B1MIN parameters set this result. Minute3s, NomunalSynch and FourCycle
             // parameters only cause the range to be widened.
             return hasMinuteParameters;
         }

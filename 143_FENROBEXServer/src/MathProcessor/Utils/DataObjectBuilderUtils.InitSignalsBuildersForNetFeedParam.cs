@@ -45,16 +45,16 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var netFeederIdentifier = new FENROBEX.Server.MathProcessor.Data.NetFeedSignalIdentifier(parameter.NetworkNumber, parameter.FeederNumber, parameter.Phase, isHalfCycle);
             switch (parameter.Phase)
             {
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ua:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ub:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uc:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Un:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uag:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ubg:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ucg:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uab:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ubc:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uca:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV1N:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV2N:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV3N:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UVN:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV1G:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV2G:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV3G:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV12:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV23:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV31:
                 case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederFund50_60_Uan:
                 case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.DC_V:
                     {
@@ -112,14 +112,14 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ia:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ib:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ic:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_In:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ig:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Iab:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ibc:
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ica:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI1:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI2:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI3:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UIN:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UIG:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI12:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI23:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI31:
                 case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederFund50_60_Ia:
                 case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederFund50_60_In:
                 case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.DC_A:
@@ -154,7 +154,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.fa:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UFREQUENCY:
                     {
                         // FreqChannel is nullable. Reading .Value throws InvalidOperationException
                         // when no frequency channel is set. The channel is paired with freqCompID,
@@ -166,9 +166,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         calculatedParametersCollections.FreqParameters = new KeyValuePair<Data.SignalIdentifier, CalculateParameters>(signalIdentifier, new CalculateParameters());
                         break;
                     }
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_A:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP1:
                     {
-                        // Power_A takes phase-to-neutral voltage and current on star-like
+                        // UP1 takes phase-to-neutral voltage and current on star-like
                         // topologies. It takes the line-to-line pair, Uab with Iab, on delta
                         // topologies.
                         FENROBEX.Data.Configurations.Enums.TopologyEnum topology = GetTopology(netFeederIdentifier, dataObject.TopologyDictionary);
@@ -186,11 +186,11 @@ namespace FENROBEX.Server.MathProcessor.Utils
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.SinglePhase:
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.SplitPhase:
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseStar:
-                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ua, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ia, ref UaBuilder, ref IaBuilder);
+                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV1N, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI1, ref UaBuilder, ref IaBuilder);
                                 break;
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.SinglePhaseDelta:
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseDelta:
-                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uab, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Iab, ref UaBuilder, ref IaBuilder);
+                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV12, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI12, ref UaBuilder, ref IaBuilder);
                                 break;
                             default:
                                 // Topologies outside the listed five stop setup with
@@ -201,7 +201,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         InitPowerBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, isHalfCycle, UaBuilder, IaBuilder);
                         break;
                     }
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_B:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP2:
                     {
                         FENROBEX.Data.Configurations.Enums.TopologyEnum topology = GetTopology(netFeederIdentifier, dataObject.TopologyDictionary);
 
@@ -211,7 +211,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         VirtualChannelSignalBuilder UaBuilder = null;
                         VirtualChannelSignalBuilder IaBuilder = null;
 
-                        // Power_B exists only from split phase upward. Single-phase and
+                        // UP2 exists only from split phase upward. Single-phase and
                         // single-phase delta leave both builders null. InitPowerBuilders is still
                         // called, with those null builders.
                         switch (topology)
@@ -221,11 +221,11 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                 break;
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.SplitPhase:
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseStar:
-                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ub, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ib, ref UaBuilder, ref IaBuilder);
+                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV2N, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI2, ref UaBuilder, ref IaBuilder);
                                 break;
                             // On delta topologies phase B power uses the Ubc and Ibc pair.
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseDelta:
-                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ubc, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ibc, ref UaBuilder, ref IaBuilder);
+                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV23, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI23, ref UaBuilder, ref IaBuilder);
                                 break;
                             default:
                                 throw new NotSupportedException($"topology : {topology.ToString()}");
@@ -234,7 +234,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         InitPowerBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, isHalfCycle, UaBuilder, IaBuilder);
                         break;
                     }
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_C:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP3:
                     {
                         FENROBEX.Data.Configurations.Enums.TopologyEnum topology = GetTopology(netFeederIdentifier, dataObject.TopologyDictionary);
 
@@ -243,7 +243,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         VirtualChannelSignalBuilder UaBuilder = null;
                         VirtualChannelSignalBuilder IaBuilder = null;
 
-                        // Power_C exists only on three-phase topologies. The other known
+                        // UP3 exists only on three-phase topologies. The other known
                         // topologies pass null builders to InitPowerBuilders.
                         switch (topology)
                         {
@@ -252,11 +252,11 @@ namespace FENROBEX.Server.MathProcessor.Utils
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.SinglePhaseDelta:
                                 break;
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseStar:
-                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uc, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ic, ref UaBuilder, ref IaBuilder);
+                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV3N, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI3, ref UaBuilder, ref IaBuilder);
                                 break;
                             // On delta topologies phase C power uses the Uca and Ica pair.
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseDelta:
-                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uca, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ica, ref UaBuilder, ref IaBuilder);
+                                InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV31, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI31, ref UaBuilder, ref IaBuilder);
                                 break;
                             default:
                                 throw new NotSupportedException($"topology : {topology.ToString()}");
@@ -265,7 +265,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         InitPowerBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, isHalfCycle, UaBuilder, IaBuilder);
                         break;
                     }
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_N:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UPN:
                     {
                         VirtualChannelSignalBuilder UnBuilder = null;
                         VirtualChannelSignalBuilder InBuilder = null;
@@ -273,7 +273,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                         // Neutral power uses the Un and In channels no matter what the topology
                         // is. No topology lookup is done.
-                        InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Un, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_In, ref UnBuilder, ref InBuilder);
+                        InitVoltageCurrentBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, networkId, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UVN, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UIN, ref UnBuilder, ref InBuilder);
                         InitPowerBuilders(dataObject, buildersCollections, calculatedParametersCollections, netFeederIdentifier, isHalfCycle, UnBuilder, InBuilder);
                         break;
                     }
@@ -290,9 +290,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         break;
                     }
 
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Voltage_Triple:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV123:
                     {
-                        // Voltage_Triple picks line-to-line channels for delta and
+                        // UV123 picks line-to-line channels for delta and
                         // phase-to-neutral channels for star. Single-phase and split-phase fall
                         // through with all three builders null. Any other topology also falls
                         // through, without an exception.
@@ -313,7 +313,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                     // Voltage channels are looked up by network with feeder 0,
                                     // matching the key form used for single voltage channels
                                     // above.
-                                    var UaNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uab, false);
+                                    var UaNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV12, false);
                                     Tuple<uint, Guid> clearChannelInfo;
                                     // An unmapped phase leaves its builder and identifier null.
                                     // The other phases are still registered.
@@ -330,7 +330,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                         }
                                     }
 
-                                    var UbNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ubc, false);
+                                    var UbNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV23, false);
                                     if (dataObject.NetFeedToChannels.TryGetValue(UbNetIdentifier, out clearChannelInfo))
                                     {
                                         UbChannelIdentifier = new Data.ChannelSignalIdentifiear(clearChannelInfo, false);
@@ -343,7 +343,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                     }
 
 
-                                    var UcNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uca, false);
+                                    var UcNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV31, false);
                                     if (dataObject.NetFeedToChannels.TryGetValue(UcNetIdentifier, out clearChannelInfo))
                                     {
                                         UcChannelIdentifier = new Data.ChannelSignalIdentifiear(clearChannelInfo, false);
@@ -358,7 +358,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                 }
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseStar:
                                 {
-                                    var UaNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ua, false);
+                                    var UaNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV1N, false);
                                     Tuple<uint, Guid> clearChannelInfo;
                                     if (dataObject.NetFeedToChannels.TryGetValue(UaNetIdentifier, out clearChannelInfo))
                                     {
@@ -371,7 +371,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                         }
                                     }
 
-                                    var UbNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Ub, false);
+                                    var UbNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV2N, false);
                                     if (dataObject.NetFeedToChannels.TryGetValue(UbNetIdentifier, out clearChannelInfo))
                                     {
                                         UbChannelIdentifier = new Data.ChannelSignalIdentifiear(clearChannelInfo, false);
@@ -384,7 +384,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                     }
 
 
-                                    var UcNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.FeederVoltageCurrent_Uc, false);
+                                    var UcNetIdentifier = new Data.NetFeedSignalIdentifier(networkId, 0, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UV3N, false);
                                     if (dataObject.NetFeedToChannels.TryGetValue(UcNetIdentifier, out clearChannelInfo))
                                     {
                                         UcChannelIdentifier = new Data.ChannelSignalIdentifiear(clearChannelInfo, false);
@@ -470,9 +470,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Current_Triple:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI123:
                     {
-                        // Current_Triple follows the same structure as Voltage_Triple. The
+                        // UI123 follows the same structure as UV123. The
                         // difference is that currents keep the parameter's own network and feeder
                         // numbers instead of a resolved network with feeder 0.
                         FENROBEX.Data.Configurations.Enums.TopologyEnum topology = GetTopology(netFeederIdentifier, dataObject.TopologyDictionary);
@@ -489,7 +489,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseStar:
                                 {
                                     // Star topology uses the per-phase currents Ia, Ib and Ic.
-                                    var IaNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ia, false);
+                                    var IaNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI1, false);
                                     Tuple<uint, Guid> clearChannelInfo;
                                     if (dataObject.NetFeedToChannels.TryGetValue(IaNetIdentifier, out clearChannelInfo))
                                     {
@@ -502,7 +502,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                         }
                                     }
 
-                                    var IbNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ib, false);
+                                    var IbNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI2, false);
                                     if (dataObject.NetFeedToChannels.TryGetValue(IbNetIdentifier, out clearChannelInfo))
                                     {
                                         IbChannelIdentifier = new Data.ChannelSignalIdentifiear(clearChannelInfo, false);
@@ -514,7 +514,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                         }
                                     }
 
-                                    var IcNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ic, false);
+                                    var IcNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI3, false);
                                     if (dataObject.NetFeedToChannels.TryGetValue(IcNetIdentifier, out clearChannelInfo))
                                     {
                                         IcChannelIdentifier = new Data.ChannelSignalIdentifiear(clearChannelInfo, false);
@@ -531,7 +531,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                 {
                                     // Delta topology uses the line currents Iab, Ibc and Ica,
                                     // still stored in the Ia, Ib and Ic variables.
-                                    var IaNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Iab, false);
+                                    var IaNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI12, false);
                                     Tuple<uint, Guid> clearChannelInfo;
                                     // An unmapped current phase leaves its builder and identifier
                                     // null without an error.
@@ -546,7 +546,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                         }
                                     }
 
-                                    var IbNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ibc, false);
+                                    var IbNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI23, false);
                                     if (dataObject.NetFeedToChannels.TryGetValue(IbNetIdentifier, out clearChannelInfo))
                                     {
                                         IbChannelIdentifier = new Data.ChannelSignalIdentifiear(clearChannelInfo, false);
@@ -558,7 +558,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                         }
                                     }
 
-                                    var IcNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Feeder_With_Voltage_Ica, false);
+                                    var IcNetIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UI31, false);
                                     if (dataObject.NetFeedToChannels.TryGetValue(IcNetIdentifier, out clearChannelInfo))
                                     {
                                         IcChannelIdentifier = new Data.ChannelSignalIdentifiear(clearChannelInfo, false);
@@ -631,60 +631,60 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_Triple:
+                case FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP123:
                     {
 
                         FENROBEX.Data.Configurations.Enums.TopologyEnum topology = GetTopology(netFeederIdentifier, dataObject.TopologyDictionary);
-                        // Only three-phase topologies produce a Power_Triple builder.
+                        // Only three-phase topologies produce a UP123 builder.
                         switch (topology)
                         {
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseStar:
                             case FENROBEX.Data.Configurations.Enums.TopologyEnum.ThreePhaseDelta:
                                 if (isHalfCycle)
                                 {
-                                    // Power_Triple has no builder of its own inputs. It reuses
+                                    // UP123 has no builder of its own inputs. It reuses
                                     // this method recursively, once per phase, on a clone whose
-                                    // Phase is set to Power_A, Power_B or Power_C. Cloning keeps
+                                    // Phase is set to UP1, UP2 or UP3. Cloning keeps
                                     // the caller's parameter unchanged, so its Phase stays
-                                    // Power_Triple after the calls.
+                                    // UP123 after the calls.
                                     FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter newParameterWithHeaderPos_0 = parameter.Clone() as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
-                                    newParameterWithHeaderPos_0.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_A;
+                                    newParameterWithHeaderPos_0.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP1;
                                     // Each recursive call reassigns isExistsClassAParam. The clone
                                     // keeps the same CalcultionBase, so the value it returns
                                     // matches the one computed above.
                                     InitSignalsBuildersForNetFeedParam(newParameterWithHeaderPos_0, dataObject, localComp, freqCompID, ref neededVirtualChannelSignalsClassA, ref neededNetFeedSignalsBasedOnVirtualChannelsClassA, ref netfeedSignalsInfoClassA, ref feederToNetwork, ref buildersCollections, ref calculatedParametersCollections, out isExistsClassAParam);
 
-                                    var halfNetFeederIdentifier0 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_0.NetworkNumber, newParameterWithHeaderPos_0.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_A, isHalfCycle);
-                                    // The indexer throws KeyNotFoundException unless the Power_A
+                                    var halfNetFeederIdentifier0 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_0.NetworkNumber, newParameterWithHeaderPos_0.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP1, isHalfCycle);
+                                    // The indexer throws KeyNotFoundException unless the UP1
                                     // call stored a half-cycle builder under exactly this key:
-                                    // network, feeder, Power_A and the half-cycle flag. The 'as'
+                                    // network, feeder, UP1 and the half-cycle flag. The 'as'
                                     // cast yields null for any other builder type.
                                     var PosPhase_0Builder = buildersCollections.Stage6HalfCycleBuilders[halfNetFeederIdentifier0] as HalfCyclePowerSignalBuilder;
                                     calculatedParametersCollections.HalfCyclePowerParameters[halfNetFeederIdentifier0] = new CalculateParameters();
 
 
                                     FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter newParameterWithHeaderPos_2 = parameter.Clone() as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
-                                    newParameterWithHeaderPos_2.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_B;
+                                    newParameterWithHeaderPos_2.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP2;
                                     InitSignalsBuildersForNetFeedParam(newParameterWithHeaderPos_2, dataObject, localComp, freqCompID, ref neededVirtualChannelSignalsClassA, ref neededNetFeedSignalsBasedOnVirtualChannelsClassA, ref netfeedSignalsInfoClassA, ref feederToNetwork, ref buildersCollections, ref calculatedParametersCollections, out isExistsClassAParam);
 
-                                    var halfNetFeederIdentifier2 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_2.NetworkNumber, newParameterWithHeaderPos_2.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_B, isHalfCycle);
-                                    // Same precondition for Power_B: its half-cycle power builder
+                                    var halfNetFeederIdentifier2 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_2.NetworkNumber, newParameterWithHeaderPos_2.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP2, isHalfCycle);
+                                    // Same precondition for UP2: its half-cycle power builder
                                     // must already sit in Stage6HalfCycleBuilders under this key.
                                     var PosPhase_2Builder = buildersCollections.Stage6HalfCycleBuilders[halfNetFeederIdentifier2] as HalfCyclePowerSignalBuilder;
                                     calculatedParametersCollections.HalfCyclePowerParameters[halfNetFeederIdentifier2] = new CalculateParameters();
 
 
                                     FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter newParameterWithHeaderPos_3 = parameter.Clone() as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
-                                    newParameterWithHeaderPos_3.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_C;
+                                    newParameterWithHeaderPos_3.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP3;
                                     InitSignalsBuildersForNetFeedParam(newParameterWithHeaderPos_3, dataObject, localComp, freqCompID, ref neededVirtualChannelSignalsClassA, ref neededNetFeedSignalsBasedOnVirtualChannelsClassA, ref netfeedSignalsInfoClassA, ref feederToNetwork, ref buildersCollections, ref calculatedParametersCollections, out isExistsClassAParam);
 
-                                    var halfNetFeederIdentifier3 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_3.NetworkNumber, newParameterWithHeaderPos_3.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_C, isHalfCycle);
-                                    // Same precondition for Power_C.
+                                    var halfNetFeederIdentifier3 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_3.NetworkNumber, newParameterWithHeaderPos_3.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP3, isHalfCycle);
+                                    // Same precondition for UP3.
                                     var PosPhase_3Builder = buildersCollections.Stage6HalfCycleBuilders[halfNetFeederIdentifier3] as HalfCyclePowerSignalBuilder;
                                     calculatedParametersCollections.HalfCyclePowerParameters[halfNetFeederIdentifier3] = new CalculateParameters();
 
                                     // The three-phase half-cycle builder is created once per
-                                    // identifier. A repeated Power_Triple parameter still re-runs
+                                    // identifier. A repeated UP123 parameter still re-runs
                                     // the per-phase calls and resets their slots, but keeps the
                                     // existing triple builder.
                                     if (!(buildersCollections.Stage6HalfCycleBuilders.ContainsKey(netFeederIdentifier)))
@@ -697,35 +697,35 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                 else
                                 {
                                     FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter newParameterWithHeaderPos_0 = parameter.Clone() as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
-                                    newParameterWithHeaderPos_0.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_A;
+                                    newParameterWithHeaderPos_0.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP1;
                                     InitSignalsBuildersForNetFeedParam(newParameterWithHeaderPos_0, dataObject, localComp, freqCompID, ref neededVirtualChannelSignalsClassA, ref neededNetFeedSignalsBasedOnVirtualChannelsClassA, ref netfeedSignalsInfoClassA, ref feederToNetwork, ref buildersCollections, ref calculatedParametersCollections, out isExistsClassAParam);
 
-                                    var netFeederIdentifier0 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_0.NetworkNumber, newParameterWithHeaderPos_0.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_A, isHalfCycle);
+                                    var netFeederIdentifier0 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_0.NetworkNumber, newParameterWithHeaderPos_0.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP1, isHalfCycle);
                                     // The cycle-based path reads the per-phase power builder from
                                     // Stage4Builders rather than the half-cycle stage. The key
-                                    // must match what the Power_A call registered, otherwise the
+                                    // must match what the UP1 call registered, otherwise the
                                     // indexer throws.
                                     var PosPhase_0Builder = buildersCollections.Stage4Builders[netFeederIdentifier0] as PowerSingleSignalBuilder;
                                     calculatedParametersCollections.PowerSingleParameters[netFeederIdentifier0] = new CalculateParameters();
 
 
                                     FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter newParameterWithHeaderPos_1 = parameter.Clone() as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
-                                    newParameterWithHeaderPos_1.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_B;
+                                    newParameterWithHeaderPos_1.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP2;
                                     InitSignalsBuildersForNetFeedParam(newParameterWithHeaderPos_1, dataObject, localComp, freqCompID, ref neededVirtualChannelSignalsClassA, ref neededNetFeedSignalsBasedOnVirtualChannelsClassA, ref netfeedSignalsInfoClassA, ref feederToNetwork, ref buildersCollections, ref calculatedParametersCollections, out isExistsClassAParam);
 
-                                    var netFeederIdentifier1 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_1.NetworkNumber, newParameterWithHeaderPos_1.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_B, isHalfCycle);
-                                    // Same precondition for the Power_B per-phase builder in
+                                    var netFeederIdentifier1 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_1.NetworkNumber, newParameterWithHeaderPos_1.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP2, isHalfCycle);
+                                    // Same precondition for the UP2 per-phase builder in
                                     // Stage4Builders.
                                     var PosPhase_1Builder = buildersCollections.Stage4Builders[netFeederIdentifier1] as PowerSingleSignalBuilder;
                                     calculatedParametersCollections.PowerSingleParameters[netFeederIdentifier1] = new CalculateParameters();
 
 
                                     FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter newParameterWithHeaderPos_2 = parameter.Clone() as FENROBEX.Data.Measurements.StandardParameter.NetworkFeederMeasurementParameter;
-                                    newParameterWithHeaderPos_2.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_C;
+                                    newParameterWithHeaderPos_2.Phase = FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP3;
                                     InitSignalsBuildersForNetFeedParam(newParameterWithHeaderPos_2, dataObject, localComp, freqCompID, ref neededVirtualChannelSignalsClassA, ref neededNetFeedSignalsBasedOnVirtualChannelsClassA, ref netfeedSignalsInfoClassA, ref feederToNetwork, ref buildersCollections, ref calculatedParametersCollections, out isExistsClassAParam);
 
-                                    var netFeederIdentifier2 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_2.NetworkNumber, newParameterWithHeaderPos_2.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.Power_C, isHalfCycle);
-                                    // Same precondition for the Power_C per-phase builder in
+                                    var netFeederIdentifier2 = new Data.NetFeedSignalIdentifier(newParameterWithHeaderPos_2.NetworkNumber, newParameterWithHeaderPos_2.FeederNumber, FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum.UP3, isHalfCycle);
+                                    // Same precondition for the UP3 per-phase builder in
                                     // Stage4Builders.
                                     var PosPhase_2Builder = buildersCollections.Stage4Builders[netFeederIdentifier2] as PowerSingleSignalBuilder;
                                     calculatedParametersCollections.PowerSingleParameters[netFeederIdentifier2] = new CalculateParameters();

@@ -32,7 +32,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             // Harmonic angles are supported only cycle by cycle. Any other base throws before a
             // flag is set or a result is added.
-            if (parameter.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.CBC)
+            if (parameter.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC)
             {
                 calculateParametersCollections.SimpleVirtualParameters[signalID].DoAngleHarmonics = true;
                 var h = parameter.HarmonicNum.Value;
@@ -74,7 +74,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             // Only the cycle-by-cycle base is accepted. Any other base throws without changing the
             // collections.
-            if (parameter.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.CBC)
+            if (parameter.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC)
             {
                 calculateParametersCollections.SimpleVirtualParameters[signalID].DoAngleHarmonicsRelativeToV1 = true;
                 var h = parameter.HarmonicNum.Value;
@@ -114,7 +114,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.HalfCycle:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC:
                     // When the last cycle of the previous data object is carried over, it counts
                     // as one more cycle, so the half-cycle window count below is one larger. The
                     // increment changes only the local copy, since sumNumberCycles is passed by
@@ -145,7 +145,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     var calculatedHalfCycleSignalCollection = signalCollection.SignalsCycle.InitiateCalcHalfCycleRMSNonFundamental(signalID, half, parameter.Quantity, parameter.AvgType);
                     tempCalculatedParameters.Add(parameter, calculatedHalfCycleSignalCollection.HalfCycleRMSNonFundamentalCalculation);
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.CBC:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC:
                     isCBCTimeIntervalNeeded = true;
                     calculateParametersCollections.SimpleVirtualParameters[signalID].DoRMSNonFundamental = true;
                     var calculatedCBCSignalCollection = signalCollection.SignalsCycle.InitiateCalcRMSNonFundamental(signalID, sumNumberCycles, parameter.Quantity, parameter.AvgType);
@@ -197,7 +197,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.HalfCycle:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject)
                     {
                         sumNumberCycles++;
@@ -215,7 +215,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     var calculatedHalfCycleSignalCollection = signalCollection.SignalsCycle.InitiateCalcHalfCycleRMSFundamental(signalID, half, parameter.Quantity, parameter.AvgType);
                     tempCalculatedParameters.Add(parameter, calculatedHalfCycleSignalCollection.HalfCycleRMSFundamentalCalculation);
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.CBC:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC:
                     isCBCTimeIntervalNeeded = true;
                     calculateParametersCollections.SimpleVirtualParameters[signalID].DoRMSFundamental = true;
                     var calculatedCBCSignalCollection = signalCollection.SignalsCycle.InitiateCalcRMSFundamental(signalID, sumNumberCycles, parameter.Quantity, parameter.AvgType);
@@ -264,7 +264,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (functionParametersContainer.Parameter.CalcultionBase)
             {
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.HalfCycle:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC:
 
                     if (isExistsLastCycleFromPrevDataObject)
                     {
@@ -286,7 +286,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     var calculatedHalfCycleSignalCollection = signalCollection.SignalsCycle.InitiateCalcHalfCycleRMS(signalID, half, parameter.Quantity, parameter.AvgType);
                     tempCalculatedParameters.Add(parameter, calculatedHalfCycleSignalCollection.HalfCycleRMSCalculation);
                     break;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.CBC:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC:
                     isCBCTimeIntervalNeeded = true;
                     calculateParametersCollections.SimpleVirtualParameters[signalID].DoRMS = true;
                     // Only the cycle-by-cycle RMS case copies the DC option into
@@ -341,7 +341,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var dataObject = functionParametersContainer.DataObject;
 
             // The rolling-window RMS is supported only on a half-cycle base.
-            if (functionParametersContainer.Parameter.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.HalfCycle)
+            if (functionParametersContainer.Parameter.CalcultionBase == FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC)
             {
                 if (isExistsLastCycleFromPrevDataObject)
                 {

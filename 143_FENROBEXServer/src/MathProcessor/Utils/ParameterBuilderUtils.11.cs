@@ -35,7 +35,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (calculation)
             {
                 #region HalfCycle
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject)
                     {
                         // sumNumberCycles is passed by value, so this increment is local to the
@@ -73,7 +73,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     break;
                 #endregion
                 #region cycle
-                case CalculationBase.BaseCycleCalculation:
+                case CalculationBase.BCYC:
                     // Cycle-by-cycle results need the CBC time interval; without this flag the
                     // collection created below is never driven.
                     isCBCTimeIntervalNeeded = true;
@@ -155,7 +155,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (calculation)
             {
                 #region HalfCycle
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject)
                     {
                         // This increment is local because sumNumberCycles is a value parameter. It
@@ -184,7 +184,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     break;
                 #endregion
                 #region cycle
-                case CalculationBase.BaseCycleCalculation:
+                case CalculationBase.BCYC:
                     // Cycle-based crest factor is driven through the CBC time interval.
                     isCBCTimeIntervalNeeded = true;
                     var signalSimpleVirtualParameters = calculateParametersCollections.SimpleVirtualParameters[signalID];
@@ -267,7 +267,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (calculation)
             {
                 #region HalfCycle
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject)
                     {
                         // This local increment covers the half-cycles of the cycle carried over
@@ -296,7 +296,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     break;
                 #endregion
                 #region cycle
-                case CalculationBase.BaseCycleCalculation:
+                case CalculationBase.BCYC:
                     var signalSimpleVirtualParameters = calculateParametersCollections.SimpleVirtualParameters[signalID];
 
                     signalSimpleVirtualParameters.DoTHD = true;
@@ -372,7 +372,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (calculation)
             {
                 #region HalfCycle
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject)
                     {
                         // This local increment adds the carried-over cycle from the previous data
@@ -401,7 +401,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     break;
                 #endregion
                 #region cycle
-                case CalculationBase.BaseCycleCalculation:
+                case CalculationBase.BCYC:
                     var signalSimpleVirtualParameters = calculateParametersCollections.SimpleVirtualParameters[signalID];
 
                     signalSimpleVirtualParameters.DoTHDOdd = true;
@@ -481,7 +481,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (calculation)
             {
                 #region HalfCycle
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject)
                     {
                         // This local increment adds the carried-over cycle; the caller's value
@@ -510,7 +510,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     break;
                 #endregion
                 #region cycle
-                case CalculationBase.BaseCycleCalculation:
+                case CalculationBase.BCYC:
                     var signalSimpleVirtualParameters = calculateParametersCollections.SimpleVirtualParameters[signalID];
 
                     signalSimpleVirtualParameters.DoTHDEven = true;

@@ -123,7 +123,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             MathProcessorDataObject dataObject = functionParametersContainer.DataObject;
             // Peak is supported only cycle by cycle; every other basis falls through to the
             // exception below.
-            if (functionParametersContainer.Parameter.CalcultionBase == CalculationBase.CyclesByCycle)
+            if (functionParametersContainer.Parameter.CalcultionBase == CalculationBase.BCYC)
             {
                 isCBCTimeIntervalNeeded = true;
 
@@ -176,7 +176,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters = functionParametersContainer.TempCalculatedParameters;
             MathProcessorDataObject dataObject = functionParametersContainer.DataObject;
 
-            if (functionParametersContainer.Parameter.CalcultionBase == CalculationBase.CyclesByCycle)
+            if (functionParametersContainer.Parameter.CalcultionBase == CalculationBase.BCYC)
             {
                 isCBCTimeIntervalNeeded = true;
 
@@ -223,7 +223,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters = functionParametersContainer.TempCalculatedParameters;
             MathProcessorDataObject dataObject = functionParametersContainer.DataObject;
 
-            if (functionParametersContainer.Parameter.CalcultionBase == CalculationBase.CyclesByCycle)
+            if (functionParametersContainer.Parameter.CalcultionBase == CalculationBase.BCYC)
             {
                 isCBCTimeIntervalNeeded = true;
 
@@ -276,7 +276,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             MathProcessorDataObject dataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycles:
+                case CalculationBase.BHCYC:
                     // A cycle left over from the previous data object is counted as well, so the
                     // half-cycle count includes it. This only changes the local copy; the caller's
                     // value is untouched.
@@ -311,7 +311,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     tempCalculatedParameters.Add(parameter, collectionHalfCyclePhasor.HalfCyclePhasorCalculation);
                     break;
-                case CalculationBase.CyclesByCycle:
+                case CalculationBase.BCYC:
                     isCBCTimeIntervalNeeded = true;
 
                     //into the SignalCycle parameter is calculated
@@ -503,14 +503,14 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycles:
+                case CalculationBase.BHCYC:
                     isHalfCycleTimeIntervalNeeded = true;
 
                     CalculatedBaseSignalCollection collectionTimeHalfCycles = signalCollection.SignalsCycle.InitiateTimeCalc(signalID);
 
                     tempCalculatedParameters.Add(parameter, collectionTimeHalfCycles.TimeCalc);
                     break;
-                case CalculationBase.CyclesByCycle:
+                case CalculationBase.BCYC:
                     isCBCTimeIntervalNeeded = true;
 
                     CalculatedBaseSignalCollection collectionTimeCBC = signalCollection.SignalsCycle.InitiateTimeCalc(signalID);
@@ -557,11 +557,11 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.CyclesByCycle:
+                case CalculationBase.BCYC:
                 case CalculationBase.TimeRangeFullConsolidation:
                     // The cast yields null for a signal that is not a net feed, and reading Phase
                     // then throws, so this basis requires net-feed signals.
-                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Total)
+                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections
                         .PowerTripleParameters[signalID]
@@ -629,10 +629,10 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.CyclesByCycle:
+                case CalculationBase.BCYC:
                 case CalculationBase.TimeRangeFullConsolidation:
                     // The Out builder has the same net-feed requirement as the In builder.
-                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Total)
+                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections
                         .PowerTripleParameters[signalID]

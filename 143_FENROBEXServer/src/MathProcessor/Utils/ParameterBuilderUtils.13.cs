@@ -40,15 +40,15 @@ namespace FENROBEX.Server.MathProcessor.Utils
             MathObject.Data.SignalIdentifier currSignalID = functionParametersContainer.SignalID;
             Dictionary<StandardMeasurementParameter, ICalculatedData> calculatedParameters = functionParametersContainer.TempCalculatedParameters;
 
-            // Only Cycle and HalfCycle bases are handled; any other base throws
+            // Only BCYC and BHCYC bases are handled; any other base throws
             // NotSupportedException.
             switch (currParameter.CalcultionBase)
             {
-                case CalculationBase.Cycle:
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BCYC:
+                case CalculationBase.BHCYC:
                     // The signal ID must be a NetFeedSignalIdentifier here; any other identifier
                     // type makes the cast yield null and the Phase access throw.
-                    if ((currSignalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Triple)
+                    if ((currSignalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         // Energy is derived from reactive power, so the power calculation for this
                         // signal is switched on before the energy calculation is created. The
@@ -89,11 +89,11 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (currParameter.CalcultionBase)
             {
-                case CalculationBase.Cycle:
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BCYC:
+                case CalculationBase.BHCYC:
                     // The signal ID must be a NetFeedSignalIdentifier; Phase Triple selects the
                     // three-phase collections.
-                    if ((currSignalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Triple)
+                    if ((currSignalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[currSignalID].DoReactivePower = true;
                         MathObject.CalculatedData.Collections.CalculatedBaseSignalCollection calcSignal = signalCollection.SignalsCycle.InitiateCalcReactiveEnergyOutTriple(currSignalID, sumNumberCycles, currParameter.Quantity, currParameter.AvgType);
@@ -126,9 +126,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (currParameter.CalcultionBase)
             {
-                case CalculationBase.Cycle:
-                case CalculationBase.HalfCycle:
-                    if ((currSignalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Triple)
+                case CalculationBase.BCYC:
+                case CalculationBase.BHCYC:
+                    if ((currSignalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         // Apparent power must be enabled for the signal, because the energy
                         // calculation created next builds on it.

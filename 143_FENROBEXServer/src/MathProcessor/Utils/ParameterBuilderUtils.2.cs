@@ -40,7 +40,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             // leaves the holder created but never filled.
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
 
                         // When the last cycle of the previous data object is carried over, it is
@@ -72,7 +72,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         tempCalculatedParameters.Add(parameter, calcHalfCyclePositiveSequence.HalfCyclePositiveSequenceCalculation);
                         break;
                     }
-                case CalculationBase.Cycle:
+                case CalculationBase.BCYC:
                     {
                         // Per-cycle sequence components are enabled on the triple-signal
                         // parameters of this signal. The holder created next is filled only when
@@ -161,7 +161,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             // throws.
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
                         // A carried-over cycle from the previous data object adds one to the local
                         // cycle count used for half-cycle sizing.
@@ -186,7 +186,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         tempCalculatedParameters.Add(parameter, calcHalfCycleNegativeSequence.HalfCycleNegativeSequenceCalculation);
                         break;
                     }
-                case CalculationBase.Cycle:
+                case CalculationBase.BCYC:
                     {
                         // Here the cycle-by-cycle flag is raised before registration, unlike the
                         // positive branch. Order does not matter, because the flag is only read by
@@ -262,7 +262,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
                         // The carried-over cycle is counted only for the half-cycle interval
                         // count. Other bases receive the count as passed in.
@@ -283,7 +283,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         tempCalculatedParameters.Add(parameter, calcHalfCycleZeroSequence.HalfCycleZeroSequenceCalculation);
                         break;
                     }
-                case CalculationBase.Cycle:
+                case CalculationBase.BCYC:
                     {
 
                         calculateParametersCollections.TripleSignalParameters[signalID].DoZeroSequence = true;
@@ -358,7 +358,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
                         // This local increment does not leak to the caller, because the count is
                         // passed by value.
@@ -380,7 +380,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         tempCalculatedParameters.Add(parameter, calcHalfCycleZeroUnbalance.HalfCycleZeroUnbalanceCalculation);
                         break;
                     }
-                case CalculationBase.Cycle:
+                case CalculationBase.BCYC:
                     {
 
                         calculateParametersCollections.TripleSignalParameters[signalID].DoZeroUnbalance = true;
@@ -453,7 +453,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
                         // The carried-over cycle widens the half-cycle result by two intervals.
                         if (isExistsLastCycleFromPrevDataObject)
@@ -471,7 +471,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         tempCalculatedParameters.Add(parameter, calcHalfCycleUnbalance.HalfCycleUnbalanceCalculation);
                         break;
                     }
-                case CalculationBase.Cycle:
+                case CalculationBase.BCYC:
                     {
 
                         // Per-cycle unbalance is enabled on the triple-signal parameters.
@@ -542,7 +542,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.Cycle:
+                case CalculationBase.BCYC:
                     // Resistance uses the single-signal power parameters rather than the
                     // triple-signal ones used by the sequence builders.
                     calculateParametersCollections.PowerSingleParameters[signalID].DoResistance = true;

@@ -15,7 +15,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
     {
         /// <summary>
         /// Enables the per-cycle fundamental resistance computation for one signal and registers
-        /// its result collection under the parameter. Only the CycleBC base is accepted. Any other
+        /// its result collection under the parameter. Only the BCYC base is accepted. Any other
         /// base throws NotSupportedException before any state is changed.
         /// </summary>
         private static void BuildResistanceFundamentalParameter(BuildParameterFunctionContainer functionParametersContainer,
@@ -33,7 +33,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters =
                 functionParametersContainer.TempCalculatedParameters;
 
-            if (standardParameter.CalcultionBase == CalculationBase.CycleBC)
+            if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
                 calculateParametersCollections.PowerSingleParameters[signalID].DoResistanceFundamental = true;
                 var calcDataCollection = signalCollection.SignalsCycle.InitiateCalcResistanceFundamental(signalID,
@@ -55,7 +55,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
         /// <summary>
         /// Enables the per-cycle harmonics-only resistance computation for one signal and registers
-        /// where its results go. Only CycleBC is supported.
+        /// where its results go. Only BCYC is supported.
         /// </summary>
         private static void BuildResistanceHarmonicsOnlyParameter(BuildParameterFunctionContainer functionParametersContainer,
             ref CalculatedParametersCollections calculateParametersCollections, ref SignalCollection signalCollection,
@@ -72,7 +72,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters =
                 functionParametersContainer.TempCalculatedParameters;
 
-            if (standardParameter.CalcultionBase == CalculationBase.CycleBC)
+            if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
                 calculateParametersCollections.PowerSingleParameters[signalID].DoResistanceHarmonics = true;
                 var calcDataCollection = signalCollection.SignalsCycle.InitiateCalcResistanceHarmonics(signalID,
@@ -107,7 +107,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters =
                 functionParametersContainer.TempCalculatedParameters;
 
-            if (standardParameter.CalcultionBase == CalculationBase.CycleBC)
+            if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
                 calculateParametersCollections.PowerSingleParameters[signalID].DoImpedanceAngle = true;
                 // Copies the caller's DC setting into the shared per-signal parameters. Every
@@ -147,7 +147,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters =
                 functionParametersContainer.TempCalculatedParameters;
 
-            if (standardParameter.CalcultionBase == CalculationBase.CycleBC)
+            if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
                 // This combined flag is shared with the imaginary-part builder, so requesting
                 // either part enables the shared computation.
@@ -170,7 +170,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
         }
 
         /// <summary>
-        /// Turns on the imaginary part of impedance for a signal. Only CycleBC is accepted.
+        /// Turns on the imaginary part of impedance for a signal. Only BCYC is accepted.
         /// </summary>
         private static void BuildImpedanceImaginaryParameter(BuildParameterFunctionContainer functionParametersContainer,
             ref CalculatedParametersCollections calculateParametersCollections, ref SignalCollection signalCollection,
@@ -187,7 +187,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters =
                 functionParametersContainer.TempCalculatedParameters;
 
-            if (standardParameter.CalcultionBase == CalculationBase.CycleBC)
+            if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
                 calculateParametersCollections.PowerSingleParameters[signalID].DoImpedanceRealAndImage = true;
                 calculateParametersCollections.PowerSingleParameters[signalID].IncludeDCInRMS =
@@ -225,7 +225,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters =
                 functionParametersContainer.TempCalculatedParameters;
 
-            if (standardParameter.CalcultionBase == CalculationBase.CycleBC)
+            if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
                 calculatedParametersCollections.PowerSingleParameters[signalID].DoAdmittanceAngle = true;
                 calculatedParametersCollections.PowerSingleParameters[signalID].IncludeDCInRMS =
@@ -262,7 +262,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters =
                 functionParametersContainer.TempCalculatedParameters;
 
-            if (standardParameter.CalcultionBase == CalculationBase.CycleBC)
+            if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
                 calculateParametersCollections.PowerSingleParameters[signalID].DoAdmittanceRealAndImage = true;
                 calculateParametersCollections.PowerSingleParameters[signalID].IncludeDCInRMS =
@@ -299,7 +299,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             Dictionary<StandardMeasurementParameter, ICalculatedData> tempCalculatedParameters =
                 functionParametersContainer.TempCalculatedParameters;
 
-            if (standardParameter.CalcultionBase == CalculationBase.CycleBC)
+            if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
                 calculateParametersCollections.PowerSingleParameters[signalID].DoImpedanceRealAndImage = true;
                 calculateParametersCollections.PowerSingleParameters[signalID].IncludeDCInRMS =
@@ -319,8 +319,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
         }
 
         /// <summary>
-        /// Builds active power for a signal. HalfCyclePCC uses half-cycle results counted from the
-        /// cycle total, CycleBC uses per-cycle results, and any other base throws.
+        /// Builds active power for a signal. BHCYC uses half-cycle results counted from the
+        /// cycle total, BCYC uses per-cycle results, and any other base throws.
         /// </summary>
         private static void BuildActivePowerParameter(BuildParameterFunctionContainer functionParametersContainer,
             ref CalculatedParametersCollections calculateParametersCollections, ref SignalCollection signalCollection,
@@ -342,7 +342,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch(standardParameter.CalcultionBase)
             {
-                case CalculationBase.HalfCyclePCC:
+                case CalculationBase.BHCYC:
 
                     // A cycle kept over from the previous data object adds to the span this data
                     // object covers, so it is counted before the half-cycle count is derived.
@@ -363,7 +363,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     // goes to the single collections. The signal ID must be a
                     // NetFeedSignalIdentifier here, because the cast result is read without a
                     // check.
-                    if((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Total)
+                    if((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].DoActivePower = true;
                         // The half-cycle computation needs the per-cycle waveform sample count
@@ -393,15 +393,15 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
 
                     // The half-cycle path raises only the half-cycle time-interval flag. It
-                    // returns here so the cycle-by-cycle flag set at the end of the CycleBC case
+                    // returns here so the cycle-by-cycle flag set at the end of the BCYC case
                     // is not raised as well.
                     return;
 
-                case CalculationBase.CycleBC:
+                case CalculationBase.BCYC:
                     // As in the half-cycle branch, a total-phase signal is routed to the triple
                     // power parameters. Only the single-phase path carries the IncludeDCInRMS
                     // setting.
-                    if((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Total)
+                    if((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoActivePower = true;
                         var calcDataCollection = signalCollection.SignalsCycle.InitiateCalcActivePowerTriple(signalID,
@@ -455,7 +455,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch(standardParameter.CalcultionBase)
             {
-                case CalculationBase.HalfCyclePCC:
+                case CalculationBase.BHCYC:
                     // Include the cycle carried over from the previous data object before
                     // doubling. The increment stays local, because sumNumberCycles is not passed
                     // by ref.
@@ -473,7 +473,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     // A total-phase signal uses the triple half-cycle parameters. Otherwise the
                     // per-phase half-cycle parameters are used, and they also take the DC-in-RMS
                     // setting.
-                    if((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Total)
+                    if((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
 
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].DoActivePowerFundamental = true;
@@ -501,8 +501,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     // results.
                     return;
 
-                case CalculationBase.CycleBC:
-                    if((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.Total)
+                case CalculationBase.BCYC:
+                    if((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoActivePowerFundamental =
                             true;
@@ -529,7 +529,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 default:
                     {
 
-                        // Any base other than HalfCyclePCC or CycleBC is rejected without enabling
+                        // Any base other than BHCYC or BCYC is rejected without enabling
                         // anything.
                         throw new NotSupportedException("Not supported type of CalculationBase of " + standardParameter.CalcultionBase.ToString() +
                         "for the group: " + standardParameter.Group.ToString());

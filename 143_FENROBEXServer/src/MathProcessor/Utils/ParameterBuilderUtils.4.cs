@@ -31,7 +31,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (parameter.CalcultionBase)
             {
                 
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
                         // A cycle left over from the previous data object takes part in this
                         // interval, so it is counted before converting to half-cycles. The
@@ -81,7 +81,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case CalculationBase.CBCycle:
+                case CalculationBase.BCYC:
                     {
                         if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
@@ -132,7 +132,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (parameter.CalcultionBase)
             {
                 
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
 
                         if (isExistsLastCycleFromPrevDataObject)
@@ -164,7 +164,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case CalculationBase.CBCycle:
+                case CalculationBase.BCYC:
                     {
                         // For cycle-by-cycle, only non-ABC signals get a calculation. An ABC
                         // signal adds nothing to TempCalculatedParameters, yet still sets
@@ -218,7 +218,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (parameter.CalcultionBase)
             {
                 
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
                         if (isExistsLastCycleFromPrevDataObject)
                         { sumNumberCycles++; }
@@ -245,7 +245,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case CalculationBase.CBCycle:
+                case CalculationBase.BCYC:
                     {
                         // Only this branch checks for null. A signal that is not a
                         // NetFeedSignalIdentifier falls through to the single-phase path instead
@@ -298,7 +298,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (parameter.CalcultionBase)
             {
                 
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
                         if (isExistsLastCycleFromPrevDataObject)
                         { sumNumberCycles++; }
@@ -330,7 +330,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case CalculationBase.CBCycle:
+                case CalculationBase.BCYC:
                     {
                         if ((signal as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.A_B_C)
                         {
@@ -378,7 +378,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             switch (parameter.CalcultionBase)
             {
                 
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     {
                         if (isExistsLastCycleFromPrevDataObject)
                         { sumNumberCycles++; }
@@ -407,7 +407,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         }
                         break;
                     }
-                case CalculationBase.CBCycle:
+                case CalculationBase.BCYC:
                     {
                         // Here the fully qualified type is the same NetFeedSignalIdentifier as in
                         // the other builders, so a signal of another type throws just as it does

@@ -18,8 +18,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
         /// Sets up the reactive power of one harmonic, or of all harmonics, for one signal. The
         /// harmonic number comes from the parameter's HarmonicNum, and the interval from its
         /// CalcultionBase. The collections are filled in place, and the interval flags tell the
-        /// caller which time intervals must be produced. CalculationBase values other than OneCycle
-        /// and ThreeSeconds throw NotSupportedException.
+        /// caller which time intervals must be produced. CalculationBase values other than BHCYC
+        /// and BCYC throw NotSupportedException.
         /// </summary>
         private static void BuildHarmonicsReactivePowerParameter(BuildParameterFunctionContainer functionParametersContainer, ref CalculatedParametersCollections calculateParametersCollections, ref SignalCollection signalCollection, ref SignalGroupsCollection groupCollection,
             int sumNumberCycles, bool isExistsLastCycleFromPrevDataObject,
@@ -32,7 +32,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var DataObject = functionParametersContainer.DataObject;
             switch (standardParameter.CalcultionBase)
             {
-                case CalculationBase.OneCycle:
+                case CalculationBase.BHCYC:
                     // The last cycle of the previous data object takes part in this calculation,
                     // so it is counted with the cycles of this one.
                     if (isExistsLastCycleFromPrevDataObject) { sumNumberCycles++; }
@@ -69,11 +69,11 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                     break;
 
-                case CalculationBase.ThreeSeconds:
+                case CalculationBase.BCYC:
                     // The "as" cast has no null check, so signalID must be a
                     // NetFeedSignalIdentifier. For a triple feed this case registers nothing, yet
                     // it still requests the cycle-by-cycle interval below.
-                    if ((signalID as NetFeedSignalIdentifier).Phase != PhaseMeasurementEnum.NetFeedTriple)
+                    if ((signalID as NetFeedSignalIdentifier).Phase != PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerSingleParameters[signalID].DoHarmonicsReactivePower = true;
 
@@ -125,7 +125,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var DataObject = functionParametersContainer.DataObject;
             switch (standardParameter.CalcultionBase)
             {
-                case CalculationBase.OneCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject) { sumNumberCycles++; }
                     // Same half-cycle count as elsewhere. For example, 5 cycles give 9 half
                     // cycles, or 11 when a cycle is carried over.
@@ -133,7 +133,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     isHalfCycleTimeIntervalNeeded = true;
                     // The "as" cast assumes signalID is a NetFeedSignalIdentifier. Any other type
                     // throws NullReferenceException on .Phase.
-                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.NetFeedTriple)
+                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         // The flag and the sample count are set on the triple-feed entry, so
                         // signalID must be a key of HalfCyclePowerTripleParameters.
@@ -158,8 +158,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                 // Three-second values use the cycle count directly, with no carry-over adjustment.
                 // Only the half-cycle path adds the previous object's last cycle.
-                case CalculationBase.ThreeSeconds:
-                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.NetFeedTriple)
+                case CalculationBase.BCYC:
+                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoApparentPower = true;
                         CalculatedBaseSignalCollection CalcPSCollection = signalCollection.SignalsCycle.InitiateCalcApparentPowerTriple(signalID, sumNumberCycles,
@@ -204,7 +204,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var DataObject = functionParametersContainer.DataObject;
             switch (standardParameter.CalcultionBase)
             {
-                case CalculationBase.OneCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject) { sumNumberCycles++; }
                     // Half-cycle count example: 3 cycles give 5 half cycles, or 7 when a cycle is
                     // carried over.
@@ -212,7 +212,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     isHalfCycleTimeIntervalNeeded = true;
                     // signalID must be a NetFeedSignalIdentifier, because the result of the cast
                     // is used without a null check.
-                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.NetFeedTriple)
+                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].DoApparentPowerFundamental = true;
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].NumberOfSamplesInWaveform = DataObject.NumberOfSamplesForWavePerCycle;
@@ -232,10 +232,10 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                     break;
 
-                case CalculationBase.ThreeSeconds:
+                case CalculationBase.BCYC:
                     // Same phase split as the half-cycle path. Triple feeds go to
                     // PowerTripleParameters.
-                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.NetFeedTriple)
+                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoApparentPowerFundamental = true;
                         CalculatedBaseSignalCollection CalcPSCollection = signalCollection.SignalsCycle.InitiateCalcApparentPowerFundamentalTriple(signalID, sumNumberCycles,
@@ -277,7 +277,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var DataObject = functionParametersContainer.DataObject;
             switch (standardParameter.CalcultionBase)
             {
-                case CalculationBase.OneCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject) { sumNumberCycles++; }
                     // Half-cycle count example: 8 cycles give 15 half cycles, or 17 when a cycle
                     // is carried over.
@@ -285,7 +285,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     isHalfCycleTimeIntervalNeeded = true;
                     // The cast result is dereferenced directly, so a signal of any other
                     // identifier type throws.
-                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.NetFeedTriple)
+                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].DoApparentPowerHarmonics = true;
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].NumberOfSamplesInWaveform = DataObject.NumberOfSamplesForWavePerCycle;
@@ -304,8 +304,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         TempCalculatedParameters.Add(standardParameter, CalcHCCollection.ApparentPowerHarmonicsCalculation);
                     }
                     break;
-                case CalculationBase.ThreeSeconds:
-                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.NetFeedTriple)
+                case CalculationBase.BCYC:
+                    if ((signalID as NetFeedSignalIdentifier).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoApparentPowerHarmonics = true;
                         CalculatedBaseSignalCollection CalcPSCollection = signalCollection.SignalsCycle.InitiateCalcApparentPowerHarmonicsTriple(signalID, sumNumberCycles,
@@ -324,7 +324,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     isCBCTimeIntervalNeeded = true;
                     break;
                 default:
-                    // Only OneCycle and ThreeSeconds are handled.
+                    // Only BHCYC and BCYC are handled.
                     throw new NotSupportedException("Not supported type of CalculationBase of " + standardParameter.CalcultionBase.ToString() + "for the group: " + standardParameter.Group.ToString());
 
             }
@@ -346,7 +346,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var DataObject = functionParametersContainer.DataObject;
             switch (standardParameter.CalcultionBase)
             {
-                case CalculationBase.OneCycle:
+                case CalculationBase.BHCYC:
                     if (isExistsLastCycleFromPrevDataObject) { sumNumberCycles++; }
                     // Half-cycle count example: 2 cycles give 3 half cycles, or 5 when a cycle is
                     // carried over.
@@ -375,10 +375,10 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                     break;
 
-                case CalculationBase.ThreeSeconds:
+                case CalculationBase.BCYC:
                     // Triple feeds get no three-second per-harmonic apparent power. Only the
                     // interval flag below is set for them.
-                    if ((signalID as NetFeedSignalIdentifier).Phase != PhaseMeasurementEnum.NetFeedTriple)
+                    if ((signalID as NetFeedSignalIdentifier).Phase != PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerSingleParameters[signalID].DoHarmonicsApparentPower = true;
 

@@ -17,7 +17,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
         /// calculation, registers the result collection under the parameter, and reports back
         /// through the ref flags which time intervals the caller must build. The ref flags are only
         /// ever set to true, never cleared, so one caller can collect them across many parameters.
-        /// Any base other than HalfCycle or CBC throws.
+        /// Any base other than BHCYC or BCYC throws.
         /// </summary>
         private static void BuildPowerFactorParameter(BuildParameterFunctionContainer functionParametersContainer, ref CalculatedParametersCollections calculateParametersCollections,
                                                         ref SignalCollection signalCollection, ref Node.MathTools.ClassACalculation.Collections.SignalGroupsCollection groupCollection,
@@ -31,7 +31,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (Parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:                //3. Calculate for each half cycle using time interval
+                case CalculationBase.BHCYC:                //3. Calculate for each half cycle using time interval
                                                                //if the last cycle is used from previous data object - add this cycle
                     if (isExistsLastCycleFromPrevDataObject)
                     {
@@ -53,7 +53,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     // InvalidCastException here, before any flag is set for this parameter. TriAvr
                     // signals go to the triple collections, and all other phases go to the
                     // single-signal ones.
-                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.TriAvr)
+                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].DoPowerFactor = true;
                         // The samples per cycle for the waveform are copied from the current data
@@ -87,8 +87,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                 // The CBC base uses the cycle count as passed in, without the carried-over cycle
                 // and without halving, and its settings receive no sample count or DC choice.
-                case CalculationBase.CBC:                                                        //4. For CBC data
-                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.TriAvr)
+                case CalculationBase.BCYC:                                                        //4. For CBC data
+                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoPowerFactor = true;
                         var calculationDataCollection = signalCollection.SignalsCycle.InitiateCalcPowerFactorTriple(signalID, sumNumberCycles,
@@ -106,7 +106,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
 
                     // The CBC interval is requested only after the calculation is set up, and only
-                    // on this path; HalfCycle requests the half-cycle interval instead.
+                    // on this path; BHCYC requests the half-cycle interval instead.
                     isCBCTimeIntervalNeeded = true;
                     break;
                 default:
@@ -134,7 +134,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (Parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:                //3. Calculate for each half cycle using time interval
+                case CalculationBase.BHCYC:                //3. Calculate for each half cycle using time interval
                                                                //if the last cycle is used from previous data object - add this cycle
                     if (isExistsLastCycleFromPrevDataObject)
                     {
@@ -146,7 +146,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     isHalfCycleTimeIntervalNeeded = true;
 
-                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.TriAvr)
+                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].DoPowerFactorTrue = true;
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].NumberOfSamplesInWaveform = dataObject.NumberOfSamplesForWavePerCycle;
@@ -173,8 +173,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case CalculationBase.CBC:                                                        //4. For CBC data
-                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.TriAvr)
+                case CalculationBase.BCYC:                                                        //4. For CBC data
+                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoPowerFactorTrue = true;
                         var calculationDataCollection = signalCollection.SignalsCycle.InitiateCalcPowerFactorTrueTriple(signalID, sumNumberCycles,
@@ -216,7 +216,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (Parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:                //3. Calculate for each half cycle using time interval
+                case CalculationBase.BHCYC:                //3. Calculate for each half cycle using time interval
                                                                //if the last cycle is used from previous data object - add this cycle
                     if (isExistsLastCycleFromPrevDataObject)
                     {
@@ -227,7 +227,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     int sumNumberHalfCycles = sumNumberCycles * 2 - 1;
 
                     isHalfCycleTimeIntervalNeeded = true;
-                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.TriAvr)
+                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].DoPowerFactorFundamental = true;
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].NumberOfSamplesInWaveform = dataObject.NumberOfSamplesForWavePerCycle;
@@ -251,8 +251,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case CalculationBase.CBC:                                                        //4. For CBC data
-                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.TriAvr)
+                case CalculationBase.BCYC:                                                        //4. For CBC data
+                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoPowerFactorFundamental = true;
                         var calculationDataCollection = signalCollection.SignalsCycle.InitiateCalcPowerFactorFundamentalTriple(signalID, sumNumberCycles,
@@ -293,7 +293,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (Parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:                //3. Calculate for each half cycle using time interval
+                case CalculationBase.BHCYC:                //3. Calculate for each half cycle using time interval
                                                                //if the last cycle is used from previous data object - add this cycle
                     if (isExistsLastCycleFromPrevDataObject)
                     {
@@ -303,7 +303,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     int sumNumberHalfCycles = sumNumberCycles * 2 - 1;
 
                     isHalfCycleTimeIntervalNeeded = true;
-                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.TriAvr)
+                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].DoPowerFactorHarmonics = true;
                         calculateParametersCollections.HalfCyclePowerTripleParameters[signalID].NumberOfSamplesInWaveform = dataObject.NumberOfSamplesForWavePerCycle;
@@ -327,8 +327,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case CalculationBase.CBC:                                                        //4. For CBC data
-                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.TriAvr)
+                case CalculationBase.BCYC:                                                        //4. For CBC data
+                    if (((NetFeedSignalIdentifier)signalID).Phase == PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerTripleParameters[signalID].DoPowerFactorHarmonics = true;
                         var calculationDataCollection = signalCollection.SignalsCycle.InitiateCalcPowerFactorHarmonicsTriple(signalID, sumNumberCycles,
@@ -370,7 +370,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (Parameter.CalcultionBase)
             {
-                case CalculationBase.HalfCycle:                //3. Calculate for each half cycle using time interval
+                case CalculationBase.BHCYC:                //3. Calculate for each half cycle using time interval
                                                                //if the last cycle is used from previous data object - add this cycle
                     if (isExistsLastCycleFromPrevDataObject)
                     {
@@ -412,9 +412,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
                     break;
 
-                case CalculationBase.CBC:                                                        //4. For CBC data
+                case CalculationBase.BCYC:                                                        //4. For CBC data
                     //HarmonicsPowerFactor parameter is related only to Single, N or Triple phase signal (not triple N)
-                    if (((NetFeedSignalIdentifier)signalID).Phase != PhaseMeasurementEnum.TriAvr)
+                    if (((NetFeedSignalIdentifier)signalID).Phase != PhaseMeasurementEnum.UP123)
                     {
                         calculateParametersCollections.PowerSingleParameters[signalID].DoHarmonicsPowerFactor = true;
 

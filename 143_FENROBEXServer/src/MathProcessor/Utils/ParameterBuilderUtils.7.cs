@@ -62,7 +62,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 
 
-                case CalculationBase.HalfCyclePowerCalc:
+                case CalculationBase.BHCYC:
                     {
                         // The last cycle of the previous data object is counted here, in front of
                         // the new cycles. sumNumberCycles is passed by value, so this increment
@@ -107,7 +107,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     break;
 
                 default:
-                    // Only PowerCalc and HalfCyclePowerCalc are handled. Any other base throws,
+                    // Only PowerCalc and BHCYC are handled. Any other base throws,
                     // which stops building for this parameter.
                     throw new NotSupportedException("Not supported type of CalculationBase of " + measurement.CalcultionBase.ToString() + "for the group: " + measurement.Group.ToString());
 
@@ -151,7 +151,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                     break;
 
-                case CalculationBase.HalfCyclePowerCalc:
+                case CalculationBase.BHCYC:
                     {
                         // Same carried-cycle rule as in the other half-cycle builders: one extra
                         // cycle when the previous data object left one.
@@ -223,7 +223,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                     break;
 
-                case CalculationBase.HalfCyclePowerCalc:
+                case CalculationBase.BHCYC:
                     {
                         if (isExistsLastCycleFromPrevDataObject)
                         {
@@ -293,7 +293,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                     break;
 
-                case CalculationBase.HalfCyclePowerCalc:
+                case CalculationBase.BHCYC:
                     {
                         if (isExistsLastCycleFromPrevDataObject)
                         {
@@ -377,7 +377,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     }
                     break;
 
-                case CalculationBase.HalfCyclePowerCalc:
+                case CalculationBase.BHCYC:
                     {
                         if (isExistsLastCycleFromPrevDataObject)
                         {
@@ -464,7 +464,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                     break;
 
                 default:
-                    // HalfCyclePowerCalc and any base not listed above throw here.
+                    // BHCYC and any base not listed above throw here.
                     throw new NotSupportedException("Not supported type of CalculationBase of " + measurement.CalcultionBase.ToString() + "for the group: " + measurement.Group.ToString());
 
             }

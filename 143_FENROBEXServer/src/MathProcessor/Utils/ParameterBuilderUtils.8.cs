@@ -37,7 +37,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 (parameter.CalcultionBase == CalculationBase.PhaseBased) ||
                 (parameter.CalcultionBase == CalculationBase.SignalBaseFFT) ||
                 (parameter.CalcultionBase == CalculationBase.GroupList) ||
-                (parameter.CalcultionBase == CalculationBase.CycleValue) ||
+                (parameter.CalcultionBase == CalculationBase.BCYC) ||
                 (parameter.CalcultionBase == CalculationBase.CycleWaveform)
             )
             {
@@ -72,7 +72,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 (parameter.CalcultionBase == CalculationBase.PhaseBased) ||
                 (parameter.CalcultionBase == CalculationBase.SignalBaseFFT) ||
                 (parameter.CalcultionBase == CalculationBase.GroupList) ||
-                (parameter.CalcultionBase == CalculationBase.CycleValue) ||
+                (parameter.CalcultionBase == CalculationBase.BCYC) ||
                 (parameter.CalcultionBase == CalculationBase.CycleWaveform)
             )
             {
@@ -131,7 +131,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             switch (parameter.CalcultionBase)
             {
-                case CalculationBase.CycleValue:
+                case CalculationBase.BCYC:
                     {
                         // Only the cycle-by-cycle frequency raises the CBC time-interval flag. The
                         // 10-second aggregation below enables frequency without requesting any
@@ -313,7 +313,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         isHalfCycleTimeIntervalNeeded = true;
                         break;
                     }
-                case CalculationBase.CycleValue:
+                case CalculationBase.BCYC:
                     {
                         // Per-cycle HRMS is enabled on SimpleVirtualParameters, while the
                         // group-based HRMS builders enable it on ClassAParametersPerSignal.

@@ -142,7 +142,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             var mathProcessorDataObject = functionParametersContainer.DataObject;
             switch (parameter.CalcultionBase)
             {
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.TotalInHalfCycle:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC:
                     // The carried-over last cycle of the previous data object counts as one more
                     // cycle, so it must be added before the half-cycle window is derived from the
                     // count. This increment changes only the local copy and the caller's count is

@@ -180,35 +180,35 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 
             //THDO
-            _BuildCalculatedParametersDelegateMap[Group.THDO] = BuildTHDOddParameter;
+            _BuildCalculatedParametersDelegateMap[Group.THDODD] = BuildTHDOddParameter;
 
             //THDE
-            _BuildCalculatedParametersDelegateMap[Group.THDE] = BuildTHDEvenParameter;
+            _BuildCalculatedParametersDelegateMap[Group.THDEVEN] = BuildTHDEvenParameter;
 
             //THDI
             _BuildCalculatedParametersDelegateMap[Group.THDI] = BuildTHDIParameter;
 
             //CrestFactor
-            _BuildCalculatedParametersDelegateMap[Group.CrestFactor] = BuildCrestFactorParameter;
+            _BuildCalculatedParametersDelegateMap[Group.CRESTF] = BuildCrestFactorParameter;
 
             //KFactor
-            _BuildCalculatedParametersDelegateMap[Group.KFactor] = BuildKFactorParameter;
+            _BuildCalculatedParametersDelegateMap[Group.KF] = BuildKFactorParameter;
 
 
             //Waveform
-            _BuildCalculatedParametersDelegateMap[Group.Waveform] = BuildWaveformParameter;
+            _BuildCalculatedParametersDelegateMap[Group.WAVE] = BuildWaveformParameter;
 
 
             //WaveformFundamental
-            _BuildCalculatedParametersDelegateMap[Group.WaveformFundamental] = BuildWaveformFundamentalParameter;
+            _BuildCalculatedParametersDelegateMap[Group.WAVEF] = BuildWaveformFundamentalParameter;
 
 
             //WaveformHarmonicsOnly
-            _BuildCalculatedParametersDelegateMap[Group.WaveformHarmonicsOnly] = BuildWaveformHarmonicsParameter;
+            _BuildCalculatedParametersDelegateMap[Group.WAVEH] = BuildWaveformHarmonicsParameter;
 
 
             //WaveformCycle
-            _BuildCalculatedParametersDelegateMap[Group.WaveformCycle] = BuildWafeformCycleStatisticsParameter;
+            _BuildCalculatedParametersDelegateMap[Group.WAVECYCSTAT] = BuildWafeformCycleStatisticsParameter;
 
 
             //Peak
@@ -216,108 +216,108 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 
             //Peak Fundamental
-            _BuildCalculatedParametersDelegateMap[Group.PeakFundamental] = BuildPeakFundamentalParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PEAKF] = BuildPeakFundamentalParameter;
 
 
             //Peak Harmonics
-            _BuildCalculatedParametersDelegateMap[Group.PeakHarmonics] = BuildPeakHarmonicsParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PEAKH] = BuildPeakHarmonicsParameter;
 
 
             //Frequency
-            _BuildCalculatedParametersDelegateMap[Group.Frequency] = BuildFrequencyParameter;
+            _BuildCalculatedParametersDelegateMap[Group.FREQ] = BuildFrequencyParameter;
 
             //FrequencyByPhase
-            _BuildCalculatedParametersDelegateMap[Group.FrequencyByPhase] = BuildFrequencyByPhaseParameter;
+            _BuildCalculatedParametersDelegateMap[Group.FREQBYPHASE] = BuildFrequencyByPhaseParameter;
 
 
 
             //Unbalance
-            _BuildCalculatedParametersDelegateMap[Group.Unbalance] = BuildUnbalanceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.UNBAL] = BuildUnbalanceParameter;
 
 
             //ZeroUnbalance
-            _BuildCalculatedParametersDelegateMap[Group.ZeroUnbalance] = BuildZeroUnbalanceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ZUNBAL] = BuildZeroUnbalanceParameter;
 
 
             //ZeroSequence
-            _BuildCalculatedParametersDelegateMap[Group.ZeroSequence] = BuildZeroSequenceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ZSEQ] = BuildZeroSequenceParameter;
 
 
             //NegativeSequence
-            _BuildCalculatedParametersDelegateMap[Group.NegativeSequence] = BuildNegativeSequenceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.NSEQ] = BuildNegativeSequenceParameter;
 
 
             //PositiveSequence
-            _BuildCalculatedParametersDelegateMap[Group.PositiveSequence] = BuildPositiveSequenceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PSEQ] = BuildPositiveSequenceParameter;
 
 
 
             //ActivePower
-            _BuildCalculatedParametersDelegateMap[Group.ActivePower] = BuildActivePowerParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ACTPWR] = BuildActivePowerParameter;
 
 
             //ActivePowerFundamental
-            _BuildCalculatedParametersDelegateMap[Group.ActivePowerFundamental] = BuildActivePowerFundamentalParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ACTPWRF] = BuildActivePowerFundamentalParameter;
 
             //ActivePowerHarmonicss
-            _BuildCalculatedParametersDelegateMap[Group.ActivePowerHarmonicsOnly] = BuildActivePowerHarmonicsOnlyParameter; ;
+            _BuildCalculatedParametersDelegateMap[Group.ACTPWRH] = BuildActivePowerHarmonicsOnlyParameter; ;
 
 
             //ReactivePower
-            _BuildCalculatedParametersDelegateMap[Group.ReactivePower] = BuildReactivePowerParameter;
-            _BuildCalculatedParametersDelegateMap[Group.ReactivePowerFundamental] = BuildReactivePowerFundamentalParameter;
-            _BuildCalculatedParametersDelegateMap[Group.ReactivePowerHarmonicsOnly] = BuildReactivePowerHarmonicsOnlyParameter;
+            _BuildCalculatedParametersDelegateMap[Group.REAPWR] = BuildReactivePowerParameter;
+            _BuildCalculatedParametersDelegateMap[Group.REAPWRF] = BuildReactivePowerFundamentalParameter;
+            _BuildCalculatedParametersDelegateMap[Group.REAPWRH] = BuildReactivePowerHarmonicsOnlyParameter;
 
 
             //ApparentPower
-            _BuildCalculatedParametersDelegateMap[Group.ApparentPower] = BuildApparentPowerParameter;
-            _BuildCalculatedParametersDelegateMap[Group.ApparentPowerFundamental] = BuildApparentPowerFundamentalParameter;
-            _BuildCalculatedParametersDelegateMap[Group.ApparentPowerHarmonicsOnly] = BuildApparentPowerHarmonicsOnlyParameter;
+            _BuildCalculatedParametersDelegateMap[Group.APPPWR] = BuildApparentPowerParameter;
+            _BuildCalculatedParametersDelegateMap[Group.APPPWRF] = BuildApparentPowerFundamentalParameter;
+            _BuildCalculatedParametersDelegateMap[Group.APPPWRH] = BuildApparentPowerHarmonicsOnlyParameter;
 
 
             //PowerFactor
-            _BuildCalculatedParametersDelegateMap[Group.PowerFactor] = BuildPowerFactorParameter;
-            _BuildCalculatedParametersDelegateMap[Group.PowerFactorTrue] = BuildPowerFactorTrueParameter;
-            _BuildCalculatedParametersDelegateMap[Group.PowerFactorFundamental] = BuildPowerFactorFundamentalParameter;
-            _BuildCalculatedParametersDelegateMap[Group.PowerFactorHarmonicsOnly] = BuildPowerFactorHarmonicsOnlyParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PF] = BuildPowerFactorParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PFTRUE] = BuildPowerFactorTrueParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PFF] = BuildPowerFactorFundamentalParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PFH] = BuildPowerFactorHarmonicsOnlyParameter;
 
 
             //PowerFactorSource
-            _BuildCalculatedParametersDelegateMap[Group.PowerFactorSource] = BuildPowerFactorSourceParameter;
-            _BuildCalculatedParametersDelegateMap[Group.PowerFactorTrueSource] = BuildPowerFactorTrueSourceParameter;
-            _BuildCalculatedParametersDelegateMap[Group.PowerFactorSourceFundamental] = BuildPowerFactorSourceFundamentalParameter;
-            _BuildCalculatedParametersDelegateMap[Group.PowerFactorSourceHarmonicsOnly] = BuildPowerFactorSourceHarmonicsOnlyParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PFSOURCE] = BuildPowerFactorSourceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PFTRUESOURCE] = BuildPowerFactorTrueSourceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PFFSOURCE] = BuildPowerFactorSourceFundamentalParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PFHSOURCE] = BuildPowerFactorSourceHarmonicsOnlyParameter;
 
 
             //HarmonicsActivePower
-            _BuildCalculatedParametersDelegateMap[Group.HarmonicsActivePower] = BuildHarmonicsActivePowerParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PWRHRMSACT] = BuildHarmonicsActivePowerParameter;
 
 
             //HarmonicsReactivePower
-            _BuildCalculatedParametersDelegateMap[Group.HarmonicsReactivePower] = BuildHarmonicsReactivePowerParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PWRHRMSREACT] = BuildHarmonicsReactivePowerParameter;
 
 
             //HarmonicsApparentPower
-            _BuildCalculatedParametersDelegateMap[Group.HarmonicsApparentPower] = BuildHarmonicsApparentPowerParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PWRHRMSAPP] = BuildHarmonicsApparentPowerParameter;
 
 
             //HarmonicsPowerFactor
-            _BuildCalculatedParametersDelegateMap[Group.HarmonicsPowerFactor] = BuildHarmonicsPowerFactorParameter;
-            _BuildCalculatedParametersDelegateMap[Group.HarmonicsPowerFactorSource] = BuildHarmonicsPowerFactorSourceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PWRHRMSPF] = BuildHarmonicsPowerFactorParameter;
+            _BuildCalculatedParametersDelegateMap[Group.PWRHRMSPFSOURCE] = BuildHarmonicsPowerFactorSourceParameter;
 
 
 
 
             //Resistance
-            _BuildCalculatedParametersDelegateMap[Group.Resistance] = BuildResistanceParameter;
+            _BuildCalculatedParametersDelegateMap[Group.R] = BuildResistanceParameter;
 
 
             //ResistanceFundamental
-            _BuildCalculatedParametersDelegateMap[Group.ResistanceFundamental] = BuildResistanceFundamentalParameter;
+            _BuildCalculatedParametersDelegateMap[Group.RF] = BuildResistanceFundamentalParameter;
 
 
             //ResistanceHarmonicsOnly
-            _BuildCalculatedParametersDelegateMap[Group.ResistanceHarmonicsOnly] = BuildResistanceHarmonicsOnlyParameter;
+            _BuildCalculatedParametersDelegateMap[Group.RH] = BuildResistanceHarmonicsOnlyParameter;
 
 
 
@@ -327,8 +327,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
             // parameter itself.
             _BuildCalculatedParametersDelegateMap[Group.ImpedanceFundamental] = BuildImpedanceAngleAndAmpParameter;
             _BuildCalculatedParametersDelegateMap[Group.ImpedanceHarmonic] = BuildImpedanceAngleAndAmpParameter;
-            _BuildCalculatedParametersDelegateMap[Group.ImpedanceHarmonicImg] = BuildImpedanceImaginaryParameter;
-            _BuildCalculatedParametersDelegateMap[Group.ImpedanceHarmonicReal] = BuildImpedanceRealParameter;
+            _BuildCalculatedParametersDelegateMap[Group.IMPIMG] = BuildImpedanceImaginaryParameter;
+            _BuildCalculatedParametersDelegateMap[Group.IMPREAL] = BuildImpedanceRealParameter;
 
 
 
@@ -338,8 +338,8 @@ namespace FENROBEX.Server.MathProcessor.Utils
             // parameter itself.
             _BuildCalculatedParametersDelegateMap[Group.AdmittanceFundamental] = BuildAdmittanceAngleAndAmpParameter;
             _BuildCalculatedParametersDelegateMap[Group.AdmittanceHarmonic] = BuildAdmittanceAngleAndAmpParameter;
-            _BuildCalculatedParametersDelegateMap[Group.AdmittanceHarmonicImg] = BuildAdmittanceImaginaryParameter;
-            _BuildCalculatedParametersDelegateMap[Group.AdmittanceHarmonicReal] = BuildAdmittanceRealParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ADMIMG] = BuildAdmittanceImaginaryParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ADMREAL] = BuildAdmittanceRealParameter;
 
 
 
@@ -347,11 +347,11 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 
             //OverDeviation
-            _BuildCalculatedParametersDelegateMap[Group.OverDeviation] = BuildOverDeviationParameter;
+            _BuildCalculatedParametersDelegateMap[Group.OVERDEV] = BuildOverDeviationParameter;
 
 
             //UnderDeviation
-            _BuildCalculatedParametersDelegateMap[Group.UnderDeviation] = BuildUnderDeviationParameter;
+            _BuildCalculatedParametersDelegateMap[Group.UNDERDEV] = BuildUnderDeviationParameter;
 
 
             //HRMS
@@ -364,9 +364,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             //HRMSG
             _BuildCalculatedParametersDelegateMap[Group.HRMSG] = BuildHRMSGParameter;
-            _BuildCalculatedParametersDelegateMap[Group.Hrmsp] = BuildHRMSPresentageParameter;
-            _BuildCalculatedParametersDelegateMap[Group.Hrmspincyc] = BuildHRMSPresentageInCYCParameter;
-            _BuildCalculatedParametersDelegateMap[Group.Hrmsp_g] = BuildHRMSPresentageGroupParameter;
+            _BuildCalculatedParametersDelegateMap[Group.HRMSPER] = BuildHRMSPresentageParameter;
+            _BuildCalculatedParametersDelegateMap[Group.HRMSPERINCYC] = BuildHRMSPresentageInCYCParameter;
+            _BuildCalculatedParametersDelegateMap[Group.HRMSPERG] = BuildHRMSPresentageGroupParameter;
 
 
             //IHRMS
@@ -406,31 +406,31 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
 
             //HarmonicsAngle
-            _BuildCalculatedParametersDelegateMap[Group.HarmonicsAngle] = BuildHarmonicsAngleParameter;
+            _BuildCalculatedParametersDelegateMap[Group.HRMSANG] = BuildHarmonicsAngleParameter;
 
 
             //HarmonicsAngleRelativeToV1
-            _BuildCalculatedParametersDelegateMap[Group.HarmonicsAngleRelativeToV1] = BuildHarmonicsAngleRelativeToV1Parameter;
+            _BuildCalculatedParametersDelegateMap[Group.HRMSANGREV1] = BuildHarmonicsAngleRelativeToV1Parameter;
 
 
             //ActiveEnergyIn
-            _BuildCalculatedParametersDelegateMap[Group.ActiveEnergyIn] = BuildActiveEnergyInParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ENERGYINACT] = BuildActiveEnergyInParameter;
 
 
             //ActiveEnergyOut
-            _BuildCalculatedParametersDelegateMap[Group.ActiveEnergyOut] = BuildActiveEnergyOutParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ENERGYOUTACT] = BuildActiveEnergyOutParameter;
 
 
             //ReactiveEnergyIn
-            _BuildCalculatedParametersDelegateMap[Group.ReactiveEnergyIn] = BuildReactiveEnergyInParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ENERGYINREA] = BuildReactiveEnergyInParameter;
 
 
             //ReactiveEnergyOut
-            _BuildCalculatedParametersDelegateMap[Group.ReactiveEnergyOut] = BuildReactiveEnergyOutParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ENERGYOUTREA] = BuildReactiveEnergyOutParameter;
 
 
             //ApparentEnergy
-            _BuildCalculatedParametersDelegateMap[Group.ApparentEnergy] = BuildApparentEnergyParameter;
+            _BuildCalculatedParametersDelegateMap[Group.ENERGYAPP] = BuildApparentEnergyParameter;
 
         }
 

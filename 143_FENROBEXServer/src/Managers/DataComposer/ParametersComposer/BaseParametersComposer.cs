@@ -785,10 +785,10 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 
                     }
 
-                    // The auto variant is looked up with CalculationBase.AUTO, because
+                    // The auto variant is looked up with CalculationBase.BAUTO, because
                     // all-harmonics requests with an automatic base are stored under that key.
                     if (isAutoCase)
-                        key.CalcultionBase = CalculationBase.AUTO;
+                        key.CalcultionBase = CalculationBase.BAUTO;
 
                     HashSet<int> harmonicList;
                     if (_parametersAllHarmonicsToHarmonicsList.TryGetValue(key, out harmonicList))
@@ -1298,7 +1298,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 {
                     finalResponseStartTimeList = SynchronizeUtils.BuildFinalTimeListForISX(requestStartTime, requestEndTime, syncDuration, out finalResponseEndTimeList, out lastEndTime);
                 }
-                else if (parameter.SyncInterval.SyncIntervalEnum == IntervalSynchronized.TWOHOURS)
+                else if (parameter.SyncInterval.SyncIntervalEnum == IntervalSynchronized.IS2HOUR)
                 {
                     finalResponseStartTimeList = SynchronizeUtils.BuildFinalTimeListForTwoHours(gmtOffsetTS, isCompGMT, requestStartTime, requestEndTime, syncDuration, ClientUTCOffsetFor2HourSync, out finalResponseEndTimeList, out lastEndTime);
                 }
@@ -1545,7 +1545,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     // For an ISN all-harmonics AUTO request with wished points, the expanded
                     // parameters are marked with -1 below. They then count as needing every
                     // harmonic.
-                    if (item.Key.IsHarmonicParameter && item.Key.HarmonicNum != null && item.Key.HarmonicNum.Value == -1 && item.Key.CalcultionBase == CalculationBase.AUTO && item.Key.SyncInterval.SyncIntervalEnum == IntervalSynchronized.ISN && requestWhishedPoints > 0)
+                    if (item.Key.IsHarmonicParameter && item.Key.HarmonicNum != null && item.Key.HarmonicNum.Value == -1 && item.Key.CalcultionBase == CalculationBase.BAUTO && item.Key.SyncInterval.SyncIntervalEnum == IntervalSynchronized.ISN && requestWhishedPoints > 0)
                     {
                         foreach (var tempItem in updatedParams)
                         {
@@ -1949,14 +1949,14 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     stndMeasurementParam.Group = Group.VAH;
                     stndMeasurementParam.Quantity = QuantityEnum.DATA;
                     stndMeasurementParam.CalcultionBase = CalculationBase.Integration;
-                    stndMeasurementParam.SyncInterval = new SyncInterval(IntervalSynchronized.HOUR1);
+                    stndMeasurementParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS1HOUR);
                     correctedParam = stndMeasurementParam;
                     isNeedToExpandRequestedTime = true;
                 }
                 else if (stndMeasurementParam.Group == Group.VAH || stndMeasurementParam.Group == Group.VARH)
                 {
                     stndMeasurementParam = parameter.Clone() as StandardMeasurementParameter;
-                    stndMeasurementParam.SyncInterval = new SyncInterval(IntervalSynchronized.HOUR1);
+                    stndMeasurementParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS1HOUR);
                     stndMeasurementParam.Quantity = QuantityEnum.DATA;
                     stndMeasurementParam.CalcultionBase = CalculationBase.Integration;
                     correctedParam = stndMeasurementParam;

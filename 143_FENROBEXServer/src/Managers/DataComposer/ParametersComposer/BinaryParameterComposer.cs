@@ -306,7 +306,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 //Put all harmonics (also raising flag  to know to open all the parametre and filter after) in case of binary
                 HashSet<MeasurementParameterBase> originalParameters;
 
-                // In ignore-sync mode the parameter itself is mutated to SyncNone and
+                // In ignore-sync mode the parameter itself is mutated to ISN and
                 // CalcGetFromDB. The clone registered in the quantity map holds CalcGetFromDB but
                 // keeps the original sync, so the original quantity can be restored.
                 if (_ignoreSyncInBinaryCase)
@@ -314,7 +314,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                     MeasurementParameterBase clonedParam = param.Clone() as MeasurementParameterBase;
                     clonedParam.Quantity = QuantityEnum.CalcGetFromDB;
                     _paramToOriginalQuantityForIgnoreSyncInBinary[clonedParam] = param.Quantity;
-                    param.SyncInterval = new SyncInterval(IntervalSynchronized.SyncNone);
+                    param.SyncInterval = new SyncInterval(IntervalSynchronized.ISN);
                     param.Quantity = QuantityEnum.CalcGetFromDB;
                 }
 
@@ -513,7 +513,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 
                 // An Auto base with no sync additionally maps the original straight to the updated
                 // parameter.
-                if (originalParam.CalcultionBase == CalculationBase.CalcBase_Auto && originalParam.SyncInterval.SyncIntervalEnum == IntervalSynchronized.SyncNone)
+                if (originalParam.CalcultionBase == CalculationBase.BAUTO && originalParam.SyncInterval.SyncIntervalEnum == IntervalSynchronized.ISN)
                 {
                     HashSet<MeasurementParameterBase> originalParameters_withSync;
                     if (!_convertedParametrsToOriginal.TryGetValue(updatedParam, out originalParameters_withSync))
@@ -706,10 +706,10 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 
             // A synced request is computed without sync from the database quantity. The requested
             // sync is then applied when results are combined.
-            if (parameter.SyncInterval.SyncIntervalEnum != IntervalSynchronized.SyncNone)
+            if (parameter.SyncInterval.SyncIntervalEnum != IntervalSynchronized.ISN)
             {
                 lowParam = parameter.Clone() as StandardMeasurementParameter;
-                lowParam.SyncInterval = new SyncInterval(IntervalSynchronized.SyncNone); //Calcuate the lower calc base, need to build all the requested harmonics and all of them as same sync
+                lowParam.SyncInterval = new SyncInterval(IntervalSynchronized.ISN); //Calcuate the lower calc base, need to build all the requested harmonics and all of them as same sync
                 lowParam.Quantity = QuantityEnum.CalcGetFromDB;
 
                 #region Param Changing
@@ -851,7 +851,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 // flags again.
                 if (IsRelevantParameter && standardParam.Group == Group.Flagging)
                 {
-                    if (standardParam.CalcultionBase == CalculationBase.SingleEvent || standardParam.CalcultionBase == CalculationBase.CalcBase_Auto)
+                    if (standardParam.CalcultionBase == CalculationBase.SingleEvent || standardParam.CalcultionBase == CalculationBase.BAUTO)
                     {
                         ChannelMeasurementParameter clone1 = parameter as ChannelMeasurementParameter;
                         if (clone1 == null)
@@ -868,7 +868,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                         if (clone1 != null)
                         {
                             clone1.Quantity = QuantityEnum.CalcGetFromDB;
-                            clone1.SyncInterval = new SyncInterval(IntervalSynchronized.SyncNone);
+                            clone1.SyncInterval = new SyncInterval(IntervalSynchronized.ISN);
 
                             if (localComp.IsExcectParamExistsInSummary(clone1))
                             {
@@ -933,7 +933,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
             // Auto base is resolved to a concrete base. Requests for aaa or aggregated values take
             // the smallest base. Any other quantity takes the biggest base that fits the sync
             // duration.
-            if (parameter.CalcultionBase == CalculationBase.CalcBase_Auto)
+            if (parameter.CalcultionBase == CalculationBase.BAUTO)
             {
                 isRelevantParameterAfterUpdateCalcBase = false;
                 MeasurementParameterBase cloneParam = parameter.Clone() as MeasurementParameterBase;

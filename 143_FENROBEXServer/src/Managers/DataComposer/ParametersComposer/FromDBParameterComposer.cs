@@ -91,7 +91,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 						foreach (var paramHarmonicListPair in this._parametersAllHarmonicsToHarmonicsList)
 						{
 							// A root that contains harmonics is added once any final harmonic
-							// matches a collected list. An AUTO_Base clone must also be known in
+							// matches a collected list. A BAUTO clone must also be known in
 							// the converted map. A list without a match marks the final parameter
 							// as having data in some harmonic.
 							if (paramHarmonicListPair.Value.Contains(-1) || paramHarmonicListPair.Value.Contains(finalParameterInRoot.HarmonicNum.Value))
@@ -101,7 +101,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 								{
 									paramCloneWithOriginalHarmonicNum.SyncInterval = new SyncInterval(this._syncDuration.TotalSeconds);
 								}
-								if (paramCloneWithOriginalHarmonicNum.CalcultionBase == CalculationBase.AUTO_Base)
+								if (paramCloneWithOriginalHarmonicNum.CalcultionBase == CalculationBase.BAUTO)
 								{
 									bool keyFound = false;
 									foreach (var convertedParameter in this._convertedParametrsToOriginal)
@@ -258,7 +258,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			{
 				var copyParam = paramWithoutData.CloneWithDiffrentHarmonic(-1) as MeasurementParameterBase;
 				bool isAutoBase = false;
-				if (copyParam.CalcultionBase == CalculationBase.AUTO_Base)
+				if (copyParam.CalcultionBase == CalculationBase.BAUTO)
 				{
 					isAutoBase = true;
 					copyParam.CalcultionBase = paramToBuild.CalcultionBase;
@@ -267,10 +267,10 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				isHarmonicParameter = true;
 				
 				// The base is taken from the built parameter only while the clone is made, then
-				// set back to AUTO_Base.
+				// set back to BAUTO.
 				if (isAutoBase)
 				{
-					paramWithoutData.CalcultionBase = CalculationBase.AUTO_Base; //Restore Value
+					paramWithoutData.CalcultionBase = CalculationBase.BAUTO; //Restore Value
 				}
 				changeParamHarmonicToAct = true;
 			}
@@ -421,10 +421,10 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			}
 			else
 			{
-				// Energy parameters are stored under 1Mms; the reverse lookup puts AUTO_Base back.
+				// Energy parameters are stored under BCYC; the reverse lookup puts BAUTO back.
 				if(FENROBEX.Data.Measurements.Utils.IsGroupTypeUtil.IsEnergyParameter(updatedParam as StandardMeasurementParameter))
 				{
-					updatedParam.CalcultionBase = CalculationBase._1Mms;
+					updatedParam.CalcultionBase = CalculationBase.BCYC;
 				}
 				HashSet<MeasurementParameterBase> originalPrametersList;
 				if (!this._convertedParametrsToOriginal.TryGetValue(updatedParam, out originalPrametersList))
@@ -437,7 +437,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 		}
 
 		/// <summary>
-		/// Only AUTO_Base parameters that are not energy parameters are resolved; any other
+		/// Only BAUTO parameters that are not energy parameters are resolved; any other
 		/// parameter returns its own base as the single option. An empty result means the DB holds
 		/// no data at all.
 		/// </summary>
@@ -446,7 +446,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			List<CalculationBase> result = new List<CalculationBase>();
 			isRelevantParameterAfterUpdateCalcBase = true;
 			
-			if (parameter.CalcultionBase == CalculationBase.AUTO_Base && !IsGroupTypeUtil.IsEnergyParameter(parameter as StandardMeasurementParameter))
+			if (parameter.CalcultionBase == CalculationBase.BAUTO && !IsGroupTypeUtil.IsEnergyParameter(parameter as StandardMeasurementParameter))
 			{
 				HashSet<MeasurementParameterBase> parametersToAskFromDB = new HashSet<MeasurementParameterBase>();
 				BaseParametersComposer.GetParametersToAskFromDB(parameter, ref parametersToAskFromDB, this._startTimeOfNeededData, this._endTimeOfNeededData, 
@@ -493,8 +493,8 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				
 				var calcBaseAndSync = baseOptionsListOfPareter.First();
 				
-				// The candidate bases come from the first component. For phase networks the 10min,
-				// Periodic, 3sec and 1h bases are left out so they are never read from the DB.
+				// The candidate bases come from the first component. For phase networks the B10MIN,
+				// B200MS, B3SEC and B2HOUR bases are left out so they are never read from the DB.
 				foreach (var calcBase in calcBaseAndSync.Value.Keys)
 				{
 					if (!isPhaseNetwork)
@@ -502,8 +502,8 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 						commonBaseListDictionary[calcBase] = 0;
 					}
 					//special case that we dont want to take data from DB
-					else if (calcBase != CalculationBase._10min_CalcBase && calcBase != CalculationBase._Periodic 
-					         && calcBase != CalculationBase._3Sec && calcBase != CalculationBase._1h_CalcBase)
+					else if (calcBase != CalculationBase.B10MIN && calcBase != CalculationBase.B200MS 
+					         && calcBase != CalculationBase.B3SEC && calcBase != CalculationBase.B2HOUR)
 					{
 						commonBaseListDictionary[calcBase] = 0;
 					}
@@ -549,33 +549,33 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			{
 				case CalculationBase._NoCalcBase:
 					return 0;
-				case CalculationBase._200msec:
+				case CalculationBase.BHCYC:
 					return PQZTimeSpan.FromMilliseconds(10).TicksTelroLor;
-				case CalculationBase._1Mms:
+				case CalculationBase.BCYC:
 					return PQZTimeSpan.FromMilliseconds(20).TicksTelroLor;
-				case CalculationBase._Periodic:
+				case CalculationBase.B200MS:
 					return PQZTimeSpan.FromMilliseconds(200).TicksTelroLor;
-				case CalculationBase._3Sec:
+				case CalculationBase.B3SEC:
 					return PQZTimeSpan.FromSeconds(3).TicksTelroLor;
-				case CalculationBase._10sec:
+				case CalculationBase.B10SEC:
 					return PQZTimeSpan.FromSeconds(10).TicksTelroLor;
-				case CalculationBase._10min_CalcBase:
+				case CalculationBase.B10MIN:
 					return PQZTimeSpan.FromMinutes(10).TicksTelroLor;
-				case CalculationBase._1h_CalcBase:
-					// The 1h base maps to a two-hour duration, which matches the two-hour
+				case CalculationBase.B2HOUR:
+					// B2HOUR is a two-hour duration, which matches the two-hour
 					// aggregation window.
 					return PQZTimeSpan.FromHours(2).TicksTelroLor;
-				case CalculationBase._1min_CalcBase:
+				case CalculationBase.B1MIN:
 					return PQZTimeSpan.FromMinutes(1).TicksTelroLor;
-				case CalculationBase._5min_CalcBase:
+				case CalculationBase.B5MIN:
 					return PQZTimeSpan.FromMinutes(5).TicksTelroLor;
-				case CalculationBase._15min_CalcBase:
+				case CalculationBase.B15MIN:
 					return PQZTimeSpan.FromMinutes(15).TicksTelroLor;
-				case CalculationBase._30min_CalcBase:
+				case CalculationBase.B30MIN:
 					return PQZTimeSpan.FromMinutes(30).TicksTelroLor;
-				case CalculationBase._60min_CalcBase:
+				case CalculationBase.B1HOUR:
 					return PQZTimeSpan.FromHours(1).TicksTelroLor;
-				case CalculationBase._24h_CalcBase:
+				case CalculationBase.B1DAY:
 					return PQZTimeSpan.FromHours(24).TicksTelroLor;
 				default:
 					// Unknown bases return long.MinValue. The fit check subtracts this value,
@@ -598,12 +598,12 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			}
 			else 
 			{
-				// Energy parameters with no mapping are turned back into AUTO_Base, to match the
+				// Energy parameters with no mapping are turned back into BAUTO, to match the
 				// conversion done when they were stored.
 				if(FENROBEX.Data.Measurements.Utils.IsGroupTypeUtil.IsEnergyParameter(parameter))
 				{
 					var clonedParamFromMap = parameter.Clone() as MeasurementParameterBase;
-					clonedParamFromMap.CalcultionBase = CalculationBase.AUTO_Base;
+					clonedParamFromMap.CalcultionBase = CalculationBase.BAUTO;
 					
 					return new HashSet<MeasurementParameterBase>() {clonedParamFromMap};
 				}
@@ -689,21 +689,21 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 		{
 			switch (calculationBase)
 			{
-				case CalculationBase._10min_CalcBase:
+				case CalculationBase.B10MIN:
 					return PQZTimeSpan.FromMinutes(10).TicksTelroLor;
-				case CalculationBase._1h_CalcBase:
+				case CalculationBase.B2HOUR:
 					return PQZTimeSpan.FromHours(2).TicksTelroLor;
-				case CalculationBase._1min_CalcBase:
+				case CalculationBase.B1MIN:
 					return PQZTimeSpan.FromMinutes(1).TicksTelroLor;
-				case CalculationBase._5min_CalcBase:
+				case CalculationBase.B5MIN:
 					return PQZTimeSpan.FromMinutes(5).TicksTelroLor;
-				case CalculationBase._15min_CalcBase:
+				case CalculationBase.B15MIN:
 					return PQZTimeSpan.FromMinutes(15).TicksTelroLor;
-				case CalculationBase._30min_CalcBase:
+				case CalculationBase.B30MIN:
 					return PQZTimeSpan.FromMinutes(30).TicksTelroLor;
-				case CalculationBase._60min_CalcBase:
+				case CalculationBase.B1HOUR:
 					return PQZTimeSpan.FromHours(1).TicksTelroLor;
-				case CalculationBase._24h_CalcBase:
+				case CalculationBase.B1DAY:
 					return PQZTimeSpan.FromHours(24).TicksTelroLor;
 				default:
 					throw new NotSupportedException();
@@ -830,9 +830,9 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			{
 				(aggregationParameter as StandardMeasurementParameter).Group = Group.EnergyCalculationType;
 			}
-			aggregationParameter.Quantity = QuantityEnum.Avg;
-			aggregationParameter.CalcultionBase = CalculationBase._10min_CalcBase;
-			aggregationParameter.SyncInterval = new SyncInterval(IntervalSynchronized.Period200mSec);
+			aggregationParameter.Quantity = QuantityEnum.QAVG;
+			aggregationParameter.CalcultionBase = CalculationBase.B10MIN;
+			aggregationParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS200MS);
 			
 			bool isNeedToExpandRequestedTime = true;
 			this.GetParameters_SyncCase(aggregationParameter, false, out lowHighParamList, out originalLowParmaters, out lowParamComponentsLists, isNeedToExpandRequestedTime, false, null);
@@ -841,15 +841,15 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				if (isThdGroup)
 				{
 					(aggregationParameter as StandardMeasurementParameter).Group = Group.THDAndTHFAndKFactor;
-					aggregationParameter.Quantity = QuantityEnum.Avg;
+					aggregationParameter.Quantity = QuantityEnum.QAVG;
 					aggregationParameter.CalcultionBase = parameter.CalcultionBase;
-					aggregationParameter.SyncInterval = new SyncInterval(IntervalSynchronized._2Hours);
+					aggregationParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS2HOUR);
 					this.GetParameters_SyncCase(aggregationParameter, false, out lowHighParamList, out originalLowParmaters, out lowParamComponentsLists, isNeedToExpandRequestedTime, false, null);
 				}
-				else if (parameter.CalcultionBase == CalculationBase._1h_CalcBase)
+				else if (parameter.CalcultionBase == CalculationBase.B2HOUR)
 				{
 					aggregationParameter.CalcultionBase = parameter.CalcultionBase;
-					aggregationParameter.SyncInterval = new SyncInterval(IntervalSynchronized._2Hours);
+					aggregationParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS2HOUR);
 					this.GetParameters_SyncCase(aggregationParameter, false, out lowHighParamList, out originalLowParmaters, out lowParamComponentsLists, isNeedToExpandRequestedTime, false, null);
 				}
 				if (originalLowParmaters == null)
@@ -878,7 +878,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 						(highParam as StandardMeasurementParameter).Group = Group.THDAndTHFAndKFactor;
 					}
 					highParam.Quantity = parameter.Quantity;
-					highParam.CalcultionBase = CalculationBase._1h_CalcBase;
+					highParam.CalcultionBase = CalculationBase.B2HOUR;
 				}
 				highParam.SyncInterval = parameter.SyncInterval;
 				highParamList.Add(highParam);
@@ -895,7 +895,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				{
 					var middleParam = highParam.Clone() as MeasurementParameterBase;
 					middleParam.SyncInterval = new SyncInterval(IntervalSynchronized.Specturm);
-					middleParam.Quantity = QuantityEnum.Avg;
+					middleParam.Quantity = QuantityEnum.QAVG;
 					middleParamList.Add(middleParam);
 				}
 				else
@@ -942,13 +942,13 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			{
 				var newParameter = parameter.Clone() as StandardMeasurementParameter;
 				
-				newParameter.SyncInterval = new SyncInterval(IntervalSynchronized.Period200mSec);
+				newParameter.SyncInterval = new SyncInterval(IntervalSynchronized.IS200MS);
 				
-				newParameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg;
+				newParameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG;
 				newParameter.CalcultionBase = CalculationBase._NoCalcBase;
 				
 				this.GetNewParameterWithNewSyncInterval<float>(newParameter, out parametrsWithNewSyncIntervalsAndDataAndTime, isNeedToExpandRequestedTime, false, false, syncIntervalToUse);
-				if (parametrsWithNewSyncIntervalsAndDataAndTime == null && parameter.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg)
+				if (parametrsWithNewSyncIntervalsAndDataAndTime == null && parameter.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG)
 				{
 					newParameter.Quantity = parameter.Quantity;
 					
@@ -963,11 +963,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			else 
 			{
 				this.GetNewParameterWithNewSyncInterval<float>(parameter, out parametrsWithNewSyncIntervalsAndDataAndTime, isNeedToExpandRequestedTime, false, false, syncIntervalToUse);
-				if (parameter.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg && this.IsNeedToQuerySampleQuntityFromDB(parameter, parametrsWithNewSyncIntervalsAndDataAndTime))
+				if (parameter.Quantity != FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG && this.IsNeedToQuerySampleQuntityFromDB(parameter, parametrsWithNewSyncIntervalsAndDataAndTime))
 				{
 					var newParameter = parameter.Clone() as MeasurementParameterBase;
 					
-					newParameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg;
+					newParameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG;
 					
 					this.GetNewParameterWithNewSyncInterval<float>(newParameter, out parametrsWithNewSyncIntervalsAndDataAndTWithOtherQuantity, isNeedToExpandRequestedTime, false, false, syncIntervalToUse);
 				}
@@ -1092,7 +1092,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			StandardMeasurementParameter standardParameter = parameter as StandardMeasurementParameter;
 			if (standardParameter != null)
 			{
-				if (standardParameter.CalcultionBase == CalculationBase._10min_CalcBase)
+				if (standardParameter.CalcultionBase == CalculationBase.B10MIN)
 				{
 					return false;
 				}
@@ -1149,7 +1149,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 		
 		protected override bool IsParamNeedAggregation(MeasurementParameterBase parameter)
 		{
-			if (parameter.CalcultionBase == CalculationBase._1h_CalcBase)
+			if (parameter.CalcultionBase == CalculationBase.B2HOUR)
 			{
 				return true;
 			}
@@ -1160,9 +1160,9 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			// The base, quantity and sync are set to 1Mms, Avg and Specturm only for the interval
 			// lookup, and are restored on every return path.
 			var CachedCalcBase = parameter.CalcultionBase;
-			parameter.CalcultionBase = CalculationBase._1Mms;
+			parameter.CalcultionBase = CalculationBase.BCYC;
 			var cachedQuantity = parameter.Quantity;
-			parameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg;
+			parameter.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG;
 			var cachedSync = parameter.SyncInterval;
 			parameter.SyncInterval = new SyncInterval(IntervalSynchronized.Specturm);
 			System.Collections.Generic.Dictionary<MeasurementParameterBase, long> res = this.GetLongestIntervalForPrms(requestStartTime, requestEndTime, new List<MeasurementParameterBase> { parameter });
@@ -1523,19 +1523,19 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			{
 				// A 10min non-energy parameter is read as Avg at 200ms. Energy parameters are read
 				// at 1Mms, using 10MIN_Agg for binary-only groups and Specturm otherwise.
-				if (stnadParam.CalcultionBase == CalculationBase._10min_CalcBase && stnadParam.Group != Group.EnergyCalculationType)
+				if (stnadParam.CalcultionBase == CalculationBase.B10MIN && stnadParam.Group != Group.EnergyCalculationType)
 				{
 					stnadParam = parameter.Clone() as StandardMeasurementParameter;
-					stnadParam.Quantity = QuantityEnum.Avg;
-					stnadParam.SyncInterval = new SyncInterval(IntervalSynchronized.Period200mSec);
+					stnadParam.Quantity = QuantityEnum.QAVG;
+					stnadParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS200MS);
 					parameterAfterConvertAutoForBinary = stnadParam;
 				}
 				else if (IsGroupTypeUtil.IsEnergyParameter(stnadParam))
 				{
 					stnadParam = parameter.Clone() as StandardMeasurementParameter;
-					stnadParam.CalcultionBase = CalculationBase._1Mms; 
+					stnadParam.CalcultionBase = CalculationBase.BCYC; 
 					
-					var chnagedParam = new ParameterAndCalcBase(stnadParam.GetGroupName(), CalculationBase.AUTO_Base);
+					var chnagedParam = new ParameterAndCalcBase(stnadParam.GetGroupName(), CalculationBase.BAUTO);
 					FetchingMethodEnum requestMethod;
 					if (this.localComp.ParameterToFetchType.TryGetValue(chnagedParam, out requestMethod) && requestMethod == FetchingMethodEnum.BinaryOnly)
 					{
@@ -1638,7 +1638,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				}
 				else 
 				{
-					if (calcBase == CalculationBase._10min_CalcBase)
+					if (calcBase == CalculationBase.B10MIN)
 					{
 						isEnergyCalcBaseExist = true;
 					}
@@ -1653,28 +1653,28 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 					}
 				}
 			}
-			// When a 10min base exists, the 1h base (2-hour duration) is also offered, except for
+			// When a B10MIN base exists, the B2HOUR base is also offered, except for
 			// energy and single groups.
 			if (isEnergyCalcBaseExist)
 			{
 				StandardMeasurementParameter standParam = paramter as StandardMeasurementParameter;
 					if (standParam != null && standParam.Group != Group.EnergyCalculationType && standParam.Group != Group.SingleCalculationType)
 					{
-						var durationFrom1hourBase = GetDurationForCalcBase(CalculationBase._1h_CalcBase);
+						var durationFrom1hourBase = GetDurationForCalcBase(CalculationBase.B2HOUR);
 						if (neededDuratinForBauto.TicksTelroLor - durationFrom1hourBase >= 0)
 						{
-							calcBaseOptWithHighPriority.Add(new CalcBaseWithPriority(CalculationBase._1h_CalcBase, durationFrom1hourBase));
+							calcBaseOptWithHighPriority.Add(new CalcBaseWithPriority(CalculationBase.B2HOUR, durationFrom1hourBase));
 						}
 						else
 						{
-							calcBaseOptWithLowPriority.Add(new CalcBaseWithPriority(CalculationBase._1h_CalcBase, durationFrom1hourBase));
+							calcBaseOptWithLowPriority.Add(new CalcBaseWithPriority(CalculationBase.B2HOUR, durationFrom1hourBase));
 						}
 					}
 			}
 			
 			calcBaseOptWithHighPriority.Sort();
 			calcBaseOptWithLowPriority.Sort();
-			if(paramterQuantity != QuantityEnum.Min && paramterQuantity != QuantityEnum.Max)
+			if(paramterQuantity != QuantityEnum.QMIN && paramterQuantity != QuantityEnum.QMAX)
 			{
 				calcBaseOptWithHighPriority.Reverse();
 			}
@@ -1704,7 +1704,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			// Picks the shortest base below the sync duration, starting from 24h. A 10min option
 			// lets two-hour aggregation win when that is shorter. _NoCalcBase is used only when
 			// nothing fits.
-			var mindurationForQuery = new Tuple<PQZTimeSpan, CalculationBase>(PQZTimeSpan.FromHours(24), CalculationBase._24h_CalcBase);
+			var mindurationForQuery = new Tuple<PQZTimeSpan, CalculationBase>(PQZTimeSpan.FromHours(24), CalculationBase.B1DAY);
 			bool hasNoCalcBase = false;
 			bool hasBestBase = false;
 			bool isPeriodicNearestBase = false;
@@ -1717,7 +1717,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				}
 				else
 				{
-					if (calcBaseOption.Item2 == CalculationBase._10min_CalcBase)
+					if (calcBaseOption.Item2 == CalculationBase.B10MIN)
 					{
 						isPeriodicNearestBase = true;
 					}
@@ -1733,12 +1733,12 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			}
 			if (isPeriodicNearestBase)
 			{
-				var periodicNeartestBases = new Tuple<PQZTimeSpan, CalculationBase>(PQZTimeSpan.FromHours(2), CalculationBase._1h_CalcBase);
+				var periodicNeartestBases = new Tuple<PQZTimeSpan, CalculationBase>(PQZTimeSpan.FromHours(2), CalculationBase.B2HOUR);
 				if (periodicNeartestBases.Item1.TotalMilliseconds < this._syncDuration.TotalMilliseconds)
 				{
 					if (periodicNeartestBases.Item1.TotalMilliseconds < mindurationForQuery.Item1.TotalMilliseconds)
 					{
-						parameterToGetFromDB.CalcultionBase = CalculationBase._10min_CalcBase;
+						parameterToGetFromDB.CalcultionBase = CalculationBase.B10MIN;
 						isAggregationCase = true;
 						return;
 					}
@@ -1884,7 +1884,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 					var historicalData = this.localComp.GetHistoricalData<float>(startTime, endTime, parametersToQuery);
 					// The first non-empty Specturm answer is kept only as a fallback; a later
 					// option replaces it if it covers more of the time range.
-					if (historicalData.Count <= 0 || (bestDataPercentage != 0 && (currentSync.SyncIntervalEnum == IntervalSynchronized._1Hour || currentSync.SyncIntervalEnum == IntervalSynchronized._1Day)))
+					if (historicalData.Count <= 0 || (bestDataPercentage != 0 && (currentSync.SyncIntervalEnum == IntervalSynchronized.IS1HOUR || currentSync.SyncIntervalEnum == IntervalSynchronized.IS1DAY)))
 					{
 						continue;
 					}
@@ -2088,7 +2088,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 		{
 			MeasurementParameterBase newParam = parameter.Clone() as MeasurementParameterBase;
 			newParam.SyncInterval = new SyncInterval(IntervalSynchronized._10MIN_Agg);
-			newParam.CalcultionBase = CalculationBase._200msec;
+			newParam.CalcultionBase = CalculationBase.BHCYC;
 			// The total and part series are matched by their ToString text, with the group code
 			// swapped in at 10MIN_Agg and 200msec, so this depends on ToString containing the
 			// group code exactly once.
@@ -2184,7 +2184,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 			// remains, so the list never becomes empty because of this rule.
 			if (this._isIgnoreOptionSync1Day && sortedSyncIntervals.Count > 1)
 			{
-				sortedSyncIntervals.RemoveAll(item => item.SyncIntervalValue.SyncIntervalEnum == IntervalSynchronized._1Day);
+				sortedSyncIntervals.RemoveAll(item => item.SyncIntervalValue.SyncIntervalEnum == IntervalSynchronized.IS1DAY);
 			}
 		}
 		

@@ -52,32 +52,32 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
         }
 
         /// <summary>
-        /// Window in seconds per calculation base, e.g. Min15 gives 15 × 60 = 900 and HEMF2Hours
+        /// Window in seconds per calculation base, e.g. B15MIN gives 15 × 60 = 900 and B2HOUR
         /// gives 7200.
         /// </summary>
         private static double GetNeededDuration(MeasurementParameterBase parameterName)
         {
             switch (parameterName.CalcultionBase)
             {
-                case CalculationBase.HEMF10:
+                case CalculationBase.B10SEC:
                     return PQZTimeSpan.FromSeconds(10).TotalSeconds;
-                case CalculationBase.HEMF3:
+                case CalculationBase.B3SEC:
                     return PQZTimeSpan.FromSeconds(3).TotalSeconds;
-                case CalculationBase.HEMF10Minutes:
+                case CalculationBase.B10MIN:
                     return PQZTimeSpan.FromMinutes(10).TotalSeconds;
-                case CalculationBase.HEMF2Hours:
+                case CalculationBase.B2HOUR:
                     return PQZTimeSpan.FromHours(2).TotalSeconds;
-                case CalculationBase.MIN:
+                case CalculationBase.B1MIN:
                     return PQZTimeSpan.FromMinutes(1).TotalSeconds;
-                case CalculationBase.Min5:
+                case CalculationBase.B5MIN:
                     return PQZTimeSpan.FromMinutes(5).TotalSeconds;
-                case CalculationBase.Min15:
+                case CalculationBase.B15MIN:
                     return PQZTimeSpan.FromMinutes(15).TotalSeconds;
-                case CalculationBase.Min30:
+                case CalculationBase.B30MIN:
                     return PQZTimeSpan.FromMinutes(30).TotalSeconds;
-                case CalculationBase.HOUR:
+                case CalculationBase.B1HOUR:
                     return PQZTimeSpan.FromHours(1).TotalSeconds;
-                case CalculationBase.DAY:
+                case CalculationBase.B1DAY:
                     return PQZTimeSpan.FromDays(1).TotalSeconds;
                 default:
                     // Any other calculation base cannot be partly aggregated, and the constructor

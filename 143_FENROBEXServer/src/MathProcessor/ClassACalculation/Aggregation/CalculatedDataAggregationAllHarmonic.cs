@@ -186,7 +186,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
                         //Based on the computation quantity type Max,Min or Avg it will take the value differently
                         switch (parameter.Quantity)
                         {
-                            case QuantityEnum.Min:
+                            case QuantityEnum.QMIN:
                                 valueSum = 0;
                                 foreach (var hd in harmonicsData.Values)
                                 {
@@ -202,7 +202,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
                                     }
                                 }
                                 break;
-                            case QuantityEnum.Max:
+                            case QuantityEnum.QMAX:
                                 valueSum = 0;
                                 foreach (var hd in harmonicsData.Values)
                                 {
@@ -218,7 +218,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
                                     }
                                 }
                                 break;
-                            case QuantityEnum.Avg:
+                            case QuantityEnum.QAVG:
                                 valueSum = 0;
                                 foreach (var hd in harmonicsData.Values)
                                 {
@@ -297,17 +297,17 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
 
                     double valueSum = 0;
                     StandardMeasurementParameter prmMax = (StandardMeasurementParameter)parameter.CloneWithDiffrentHarmonic(harmonic);
-                    prmMax.Quantity = QuantityEnum.Max;
+                    prmMax.Quantity = QuantityEnum.QMAX;
                     SummaryComputedSignal csZeroMax = new SummaryComputedSignal(i, prmMax, startTime, endTime, valueSum);
                     retVal.Add(csZeroMax);
 
                     StandardMeasurementParameter prmMin = (StandardMeasurementParameter)parameter.CloneWithDiffrentHarmonic(harmonic);
-                    prmMin.Quantity = QuantityEnum.Min;
+                    prmMin.Quantity = QuantityEnum.QMIN;
                     SummaryComputedSignal csZeroMin = new SummaryComputedSignal(i, prmMin, startTime, endTime, valueSum);
                     retVal.Add(csZeroMin);
 
                     StandardMeasurementParameter prmAvg = (StandardMeasurementParameter)parameter.CloneWithDiffrentHarmonic(harmonic);
-                    prmAvg.Quantity = QuantityEnum.Avg;
+                    prmAvg.Quantity = QuantityEnum.QAVG;
                     SummaryComputedSignal csZeroAvg = new SummaryComputedSignal(i, prmAvg, startTime, endTime, valueSum);
                     retVal.Add(csZeroAvg);
                 }
@@ -326,18 +326,18 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
                         {
                             double valueSum = hd.MaxValue;
                             StandardMeasurementParameter prmMax = (StandardMeasurementParameter)parameter.CloneWithDiffrentHarmonic(hd.Harmonic);
-                            prmMax.Quantity = QuantityEnum.Max;
+                            prmMax.Quantity = QuantityEnum.QMAX;
                             SummaryComputedSignal csMax = new SummaryComputedSignal(i, prmMax, startTime, endTime, valueSum);
                             retVal.Add(csMax);
 
                             valueSum = hd.MinValue;
                             StandardMeasurementParameter prmMin = (StandardMeasurementParameter)parameter.CloneWithDiffrentHarmonic(hd.Harmonic);
-                            prmMin.Quantity = QuantityEnum.Min;
+                            prmMin.Quantity = QuantityEnum.QMIN;
                             SummaryComputedSignal csMin = new SummaryComputedSignal(i, prmMin, startTime, endTime, valueSum);
                             retVal.Add(csMin);
 
                             StandardMeasurementParameter prmAvg = (StandardMeasurementParameter)parameter.CloneWithDiffrentHarmonic(hd.Harmonic);
-                            prmAvg.Quantity = QuantityEnum.Avg;
+                            prmAvg.Quantity = QuantityEnum.QAVG;
                             // NaN is kept when the interval duration is zero, so the report can
                             // show a placeholder instead of a misleading 0.
                             valueSum = Double.NaN; //needed to return XXX in interruption report.  

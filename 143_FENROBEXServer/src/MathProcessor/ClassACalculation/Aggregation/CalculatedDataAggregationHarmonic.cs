@@ -158,15 +158,15 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
 
                         switch (parameter.Quantity)
                         {
-                            case QuantityEnum.Minimum:
+                            case QuantityEnum.QMIN:
                                 m_Value = _minValueList[i];
                                 break;
 
-                            case QuantityEnum.Maximum:
+                            case QuantityEnum.QMAX:
                                 m_Value = _maxValueList[i];
                                 break;
 
-                            case QuantityEnum.Average:
+                            case QuantityEnum.QAVG:
                                 switch (_avgType)
                                 {
                                     case AvgCalculationType.Arithmetic:
@@ -223,10 +223,10 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
         {
             switch (quantity)
             { 
-                case QuantityEnum.Minimum:
+                case QuantityEnum.QMIN:
                     _minValue = Double.MaxValue;
                     break;
-                case QuantityEnum.Maximum:
+                case QuantityEnum.QMAX:
                     _maxValue = Double.MinValue;
                     break;
             }

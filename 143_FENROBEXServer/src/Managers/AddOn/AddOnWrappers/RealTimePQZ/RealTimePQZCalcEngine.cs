@@ -369,7 +369,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
             var newAsyncArParam = param.Clone() as MeasurementParameterBase;
             newAsyncArParam.CalcultionBase = CalculationBase.RealTime;
             newAsyncArParam.SyncInterval = new SyncInterval(IntervalSynchronized.Ar1C);
-            newAsyncArParam.Quantity = QuantityEnum.Mean;
+            newAsyncArParam.Quantity = QuantityEnum.QAVG;
             var newVal = new BaseDataValue<float>(((FENROBEXValue<float>)value).Value, FENROBEXType.REAL4, DataValueStatus.Valid);
             paramToValueMap.Add(newAsyncArParam, newVal);
         }

@@ -53,7 +53,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
                     NeededSyncParams.Add(param);
                     MeasurementParameterBase newParamForSync = (param.Clone() as MeasurementParameterBase);
                     newParamForSync.SyncInterval = new SyncInterval(FENROBEX.Data.Measurements.Enums.IntervalSynchronized.Sync);
-                    newParamForSync.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.Avg; //avg only
+                    newParamForSync.Quantity = FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG; //avg only
     
                     // Different Calc parameters can produce equal synced copies, so each is added
                     // once.

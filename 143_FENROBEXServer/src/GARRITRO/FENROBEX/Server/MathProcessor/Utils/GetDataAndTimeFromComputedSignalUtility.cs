@@ -192,13 +192,13 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 {
                     switch (parameter.Quantity)
                     {
-                        case QuantityEnum.MIN:
+                        case QuantityEnum.QMIN:
                             dataList.Add(new BaseDataValue<double>(signal.MinValue, FENROBEXType.REAL4));
                             break;
-                        case QuantityEnum.MAX:
+                        case QuantityEnum.QMAX:
                             dataList.Add(new BaseDataValue<double>(signal.MaxValue, FENROBEXType.REAL4));
                             break;
-                        case QuantityEnum.AVG:
+                        case QuantityEnum.QAVG:
                             dataList.Add(new BaseDataValue<double>(signal.GetAvg(), FENROBEXType.REAL4));
                             break;
                         default:

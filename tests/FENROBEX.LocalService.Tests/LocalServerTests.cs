@@ -14,7 +14,7 @@ namespace FENROBEX.LocalService.Tests
     /// The started local server called over the BasicHttp endpoint of 112's App.config (Mono's WCF client can't open
     /// named pipes), on SQLite and on PostgreSQL.
     /// </summary>
-    public class LocalServerTests
+    public partial class LocalServerTests
     {
         [Theory]
         [InlineData(DataBaseType.SQLite)]

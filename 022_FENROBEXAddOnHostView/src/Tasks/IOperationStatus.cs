@@ -20,9 +20,7 @@ namespace FENROBEX.AddOn.HostView.Tasks
         /// <summary>
         /// The state of teh operation is undefined
         /// </summary>
-        NotDefined,
-        // Names the server and other parts use.
-        ValidationSucceed
+        NotDefined
     }
 
     /// <summary>

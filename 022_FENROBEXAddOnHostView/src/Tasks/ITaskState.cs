@@ -34,18 +34,13 @@ namespace FENROBEX.AddOn.HostView.Tasks
         TopologyNotMatch,
         CalculationTimeIsTooLongDueToBinaryInvestigation,
         // Names the server and other parts use.
-        Start,
         Cancelled,
         DoNotCancel,
         CommunicationError,
         CommunicationErrorRetry,
         Passed,
-        Stop,
-        Warrning,
         Info,
-        Finished,
-        Warrning_event,
-        NoResultsFound
+        Warrning_event
     }
 
     /// <summary>

@@ -2840,20 +2840,20 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                             switch (trigType)
                             {
                                 case TaskTriggerType.Event:
-                                    task = new FENROBEXEventBaseTask(taskName, id, taskConfiguration, taskCode,
-                                                                TaskVer, triggerConf, taskType,
+                                    task = new FENROBEXEventBaseTask(taskName, id, taskType, taskCode,
+                                                                TaskVer, taskConfiguration, triggerConf,
                                                                 taskSelectedComponentsAndTags, taskRequiredNotifications, isInnerTask);
                                     break;
                                 case TaskTriggerType.Scheduled:
                                     // Scheduled tasks are rebuilt with the extra flag set to
                                     // false.
-                                    task = new FENROBEXScheduledTask(taskName, id, taskConfiguration, taskCode, 
-                                                                TaskVer, triggerConf, taskType, 
+                                    task = new FENROBEXScheduledTask(taskName, id, taskType, taskCode, 
+                                                                TaskVer, taskConfiguration, triggerConf, 
                                                                 taskSelectedComponentsAndTags, taskRequiredNotifications, false, isInnerTask);
                                     break;
                                 case TaskTriggerType.Immediate:
-                                    task = new FENROBEXImmediateTask(taskName, id, taskConfiguration, taskCode,
-                                                                TaskVer, triggerConf, taskType,
+                                    task = new FENROBEXImmediateTask(taskName, id, taskType, taskCode,
+                                                                TaskVer, taskConfiguration, triggerConf,
                                                                 taskSelectedComponentsAndTags, taskRequiredNotifications, isInnerTask);
                                     break;
                                 case TaskTriggerType.Undifined:
@@ -3418,18 +3418,18 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                                 switch (trigType)
                                 {
                                     case TaskTriggerType.Event:
-                                        task = new FENROBEXEventBaseTask(taskName, id, taskConfiguration, taskCode,
-                                                                    taskVer, triggerConf, taskType,
+                                        task = new FENROBEXEventBaseTask(taskName, id, taskType, taskCode,
+                                                                    taskVer, taskConfiguration, triggerConf,
                                                                     taskSelectedComponentsAndTags, taskRequiredNotifications, isInnerTask);
                                         break;
                                     case TaskTriggerType.Scheduled:
-                                        task = new FENROBEXScheduledTask(taskName, id, taskConfiguration, taskCode,
-                                                                    taskVer, triggerConf, taskType,
+                                        task = new FENROBEXScheduledTask(taskName, id, taskType, taskCode,
+                                                                    taskVer, taskConfiguration, triggerConf,
                                                                     taskSelectedComponentsAndTags, taskRequiredNotifications, false, isInnerTask);
                                         break;
                                     case TaskTriggerType.Immediate:
-                                        task = new FENROBEXImmediateTask(taskName, id, taskConfiguration, taskCode,
-                                                                    taskVer, triggerConf, taskType,
+                                        task = new FENROBEXImmediateTask(taskName, id, taskType, taskCode,
+                                                                    taskVer, taskConfiguration, triggerConf,
                                                                     taskSelectedComponentsAndTags, taskRequiredNotifications, isInnerTask);
                                         break;
                                     case TaskTriggerType.Undifined:

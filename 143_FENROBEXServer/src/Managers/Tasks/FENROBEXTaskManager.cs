@@ -285,7 +285,7 @@ namespace FENROBEX.Server.Managers.Tasks
                     try
                     {
                         FENROBEXImmediateTask task = new FENROBEXImmediateTask(
-                            name, id, taskCode, version, assemblyVersion, taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, doNotInsertToHistory);
+                            name, id, taskType, taskCode, assemblyVersion, taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, doNotInsertToHistory);
 
                         SolsaVelsManager.Instance.ServerDAL.InsertTask(task);
                         _immediateTasks.Add(task.ID, task);
@@ -325,7 +325,7 @@ namespace FENROBEX.Server.Managers.Tasks
                     try
                     {
                         FENROBEXEventBaseTask task = new FENROBEXEventBaseTask(
-                            name, id, taskCode, version, assemblyVersion,
+                            name, id, taskType, taskCode, assemblyVersion,
                             taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, doNotInsertToHistory);
 
                         if (!ValidateTaskConfiguration(task))
@@ -371,7 +371,7 @@ namespace FENROBEX.Server.Managers.Tasks
                     try
                     {
                         FENROBEXScheduledTask task = new FENROBEXScheduledTask(
-                            name, id, taskCode, version, assemblyVersion,
+                            name, id, taskType, taskCode, assemblyVersion,
                             taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, true, doNotInsertToHistory);
 
                         if (!ValidateTaskConfiguration(task))
@@ -535,17 +535,17 @@ namespace FENROBEX.Server.Managers.Tasks
                 case TaskTriggerType.Immediate:
                     var immediateTask = existingTaskContainer as FENROBEXImmediateTask;
                     var newImmediateTask = new FENROBEXImmediateTask(
-                        name, taskID, taskCode, version, assemblyVersion, taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, existingTaskContainer.IsInnerTask);
+                        name, taskID, taskType, taskCode, assemblyVersion, taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, existingTaskContainer.IsInnerTask);
                     return UpdateImmediateTask(immediateTask, newImmediateTask);
                 case TaskTriggerType.Event:
                     var evnetTask = existingTaskContainer as FENROBEXEventBaseTask;
                     var newEventTask = new FENROBEXEventBaseTask(
-                          name, taskID, taskCode, version, assemblyVersion, taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, existingTaskContainer.IsInnerTask);
+                          name, taskID, taskType, taskCode, assemblyVersion, taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, existingTaskContainer.IsInnerTask);
                     return UpdateEventTaskConfiguration(evnetTask, newEventTask);
                 case TaskTriggerType.Schedule:
                     var scheduleTask = existingTaskContainer as FENROBEXScheduledTask;
                     var newScheduleTask = new FENROBEXScheduledTask(
-                        name, taskID, taskCode, version, assemblyVersion, taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, true, existingTaskContainer.IsInnerTask);
+                        name, taskID, taskType, taskCode, assemblyVersion, taskConfig, triggerConfig, taskComponentsAndTags, taskNofifications, true, existingTaskContainer.IsInnerTask);
                     return UpdateScheduleTask(scheduleTask, newScheduleTask);
                 case TaskTriggerType.Manual:
                     throw new NotSupportedException();
@@ -2777,7 +2777,7 @@ namespace FENROBEX.Server.Managers.Tasks
                 var task = factory.CreateInstance(fenrobexTask.ID, fenrobexTask.Name);
                 _executingTasks.Add(fenrobexTask.ID, task);
 
-                if (task.Validate(taskConfiguration).StatusCode == OperationCode.ValidationSucceed)
+                if (task.Validate(taskConfiguration).StatusCode == OperationCode.Successfull)
                 {
                     task.TaskStateChanged += task_TaskStateChanged;
                     fenrobexTask.LastStatus = S.TaskStatus.RUN;
@@ -2853,7 +2853,7 @@ namespace FENROBEX.Server.Managers.Tasks
 
                     switch (e.TaskState.StateCode)
                     {
-                        case TaskStateCode.Start:
+                        case TaskStateCode.Starting:
                             task.LastStatus = S.TaskStatus.RUN;
                             task.Progress = e.TaskState.Progress;
                             break;
@@ -2927,7 +2927,7 @@ namespace FENROBEX.Server.Managers.Tasks
                             task.LastResult = taskResultTemp1;
                             _executingTasks.Remove(task.ID);
                             break;
-                        case TaskStateCode.Stop:
+                        case TaskStateCode.Stopped:
                             task.LastRunningEndTime = PQZDateTime.UtcNowTelroLor.TicksTelroLor;
                             executingTask.Dispose();
                             _executingTasks.Remove(task.ID);
@@ -2940,7 +2940,7 @@ namespace FENROBEX.Server.Managers.Tasks
                             task.LastRunningEndTime = PQZDateTime.UtcNowTelroLor.TicksTelroLor;
                             HandleFinishTask(e, task, executingTask, S.TaskStatus.ERR);
                             break;
-                        case TaskStateCode.Warrning:
+                        case TaskStateCode.FinishedWithErrors:
                             task.LastRunningEndTime = PQZDateTime.UtcNowTelroLor.TicksTelroLor;
 
                             HandleFinishTask(e, task, executingTask, S.TaskStatus.WARN);
@@ -2950,7 +2950,7 @@ namespace FENROBEX.Server.Managers.Tasks
 
                             HandleFinishTask(e, task, executingTask, S.TaskStatus.INFO);
                             break;
-                        case TaskStateCode.Finished:
+                        case TaskStateCode.FinishedSuccessfully:
                             task.LastRunningEndTime = PQZDateTime.UtcNowTelroLor.TicksTelroLor;
                             HandleFinishTask(e, task, executingTask, S.TaskStatus.OK);
                             break;
@@ -2961,7 +2961,7 @@ namespace FENROBEX.Server.Managers.Tasks
                         // The status is NODA while the result is stored and the notifications are
                         // handled, then DONE before the next queued run. NODA also ends a
                         // push-event loop that reads the status in the meantime.
-                        case TaskStateCode.NoResultsFound:
+                        case TaskStateCode.FinishedWithoutOutput:
                             {
                                 task.LastRunningEndTime = PQZDateTime.UtcNowTelroLor.TicksTelroLor;
                                 task.LastStatus = S.TaskStatus.NODA;
@@ -3296,7 +3296,7 @@ namespace FENROBEX.Server.Managers.Tasks
             }
 
             var task = factory.CreateInstance(fenrobexTask.ID, fenrobexTask.Name);
-            if (task.Validate(fenrobexTask.TaskConfiguration).StatusCode == OperationCode.ValidationSucceed)
+            if (task.Validate(fenrobexTask.TaskConfiguration).StatusCode == OperationCode.Successfull)
             {
                 return true;
             }

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using FENROBEX.Data.Common;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.RecordsContainer;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Data.Tasks;
+using FENROBEX.Data.Tasks.Enums;
+using FENROBEX.Data.Tasks.ExportDataTask;
+using FENROBEX.Data.Triggers;
+using FENROBEX.Data.Triggers.Immediate;
+using FENROBEX.PQZxml;
+using Xunit;
+
+namespace FENROBEX.LocalService.Tests
+{
+    // A task added to the started local server as the client adds one (AddNewReport in the master admin's session) and
+    // run by the server's task manager through the add-in it loaded from bin/FENROBEX/AddOns: the PQZ export (its
+    // Validate only reads the XML) of no component, whose run ends with the add-in's error, kept as the task's last result.
+    // In LocalServerTests, whose tests don't run side by side (one local server at a time).
+    public partial class LocalServerTests
+    {
+        [Fact]
+        public void AnImmediateTaskAddedByTheClientIsValidatedAndRunByTheServer()
+        {
+            using (var local = new LocalServer(DataBaseType.SQLite))
+            {
+                var login = (OperationResponseRecord)((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(LocalServer.LogInRequest()))).GetRecord(0);
+                Guid session = Guid.Parse(login.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID));
+                string trigger = FENROBEXTriggerUtility.GetXMLString(new FENROBEXImmediateTrigger(true, 0, 0, 0));
+                string components = TaskXMLUtility.WriteTaskComponentsAndTags(new TaskSelectedComponentsAndTags(new ComponentMeasurementPoint[0]), false);
+                var configuration = new ConfigurationParameterAndValueContainer();
+                configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N")));
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, trigger);
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, components);
+                var task = new ConfigurationParameterAndValueContainer();
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_NAME, "Export PQZ");
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CODE, "ExportPQZ");
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_VERSION, "1.0.0.0");
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TYPE, "ExportPQZ");
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, trigger);
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, components);
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, TaskXMLUtility.WriteTaskRequiredNotifications(new TaskRequiredNotifications(false), true));
+                task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, PQZxmlWriter.WriteParameterAndValueContainer(configuration, false, false, null));
+                var id = new ConfigurationParameterAndValueContainer();
+                id.AddParamWithValue(StandardConfigurationEnum.TaskGuid, Send(local, session, OperationType.AddNewReport, task).GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_ID));
+
+                TaskListData status = null;
+                for (int i = 0; i < 40 && status?.LastInstance == null; i++, Thread.Sleep(500))
+                    status = TaskXMLUtility.ReadXMLToTaskListStatus(Send(local, session, OperationType.GetReport, id).GetConfigurationValue<string>(StandardConfigurationEnum.CSA_TASKS_LIST)).Single();
+                Assert.True(status.LastInstance != null, "no result, status " + status.TaskStatus);
+                Assert.Equal("Fail to parse configuration : Error while creating files.", status.LastInstance.StatusMessage);
+            }
+        }
+
+        private static ConfigurationParameterAndValueContainer Send(LocalServer local, Guid session, OperationType operation, ConfigurationParameterAndValueContainer configuration)
+        {
+            var request = new FENROBEXRequest(Guid.NewGuid(), session);
+            request.AddRecord(new OperationRequestRecord(null, operation, configuration));
+            var response = Assert.IsType<OperationResponseRecord>(((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(PQZxmlWriter.WriteMessage(request, true)))).GetRecord(0));
+            Assert.Equal(PQZStatus.OK, response.Status);
+            return response.OperationConfigurationResult;
+        }
+    }
+}

@@ -879,20 +879,20 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
 
                     // Status is overwritten after each quantity, so the Average lookup decides the
                     // final status. Failed quantities stay NaN.
-                    GetSummaryPoint(measurementData, param, QuantityEnum.Minimum, out value, out statusCode);
+                    GetSummaryPoint(measurementData, param, QuantityEnum.QMIN, out value, out statusCode);
                     chartData.Min = (float)value;
                     compParam.Status = statusCode;
 
-                    GetSummaryPoint(measurementData, param, QuantityEnum.Maximum, out value, out statusCode);
+                    GetSummaryPoint(measurementData, param, QuantityEnum.QMAX, out value, out statusCode);
                     chartData.Max = (float)value;
                     compParam.Status = statusCode;
 
-                    GetSummaryPoint(measurementData, param, QuantityEnum.Average, out value, out statusCode);
+                    GetSummaryPoint(measurementData, param, QuantityEnum.QAVG, out value, out statusCode);
                     chartData.Avg = (float)value;
                     compParam.Status = statusCode;
 
                     FENROBEX.Data.Measurements.MeasurementParameterAndValues paramValues;
-                    // param now carries QuantityEnum.Average from the last GetSummaryPoint call,
+                    // param now carries QuantityEnum.QAVG from the last GetSummaryPoint call,
                     // so the nominal comes from the average entry. A nominal of 0 or NaN is not
                     // shown.
                     if (measurementData.MeasurementContainer.TryGetValue(param, out paramValues))
@@ -2644,17 +2644,17 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                                 {
                                     switch (param.Quantity)
                                     {
-                                        case QuantityEnum.Minimum:
+                                        case QuantityEnum.QMIN:
                                             pfSummaryData.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(item.ObjectID.Value, param,
                                                 new BaseDataValue<float>(minToConvert, FENROBEXType.REAL4, DataValueStatus.Normal)));
                                             break;
 
-                                        case QuantityEnum.Maximum:
+                                        case QuantityEnum.QMAX:
                                             pfSummaryData.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(item.ObjectID.Value, param,
                                                 new BaseDataValue<float>(maxToConvert, FENROBEXType.REAL4, DataValueStatus.Normal)));
                                             break;
 
-                                        case QuantityEnum.Average:
+                                        case QuantityEnum.QAVG:
                                             break;
                                     }
                                 }
@@ -2888,15 +2888,15 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                         foreach (MeasurementParameterBase param in componentParameters)
                         {
                             MeasurementParameterBase changedParameter = param.Clone() as MeasurementParameterBase;
-                            changedParameter.Quantity = QuantityEnum.Minimum;
+                            changedParameter.Quantity = QuantityEnum.QMIN;
                             measParameters.Add(changedParameter);
 
                             changedParameter = param.Clone() as MeasurementParameterBase;
-                            changedParameter.Quantity = QuantityEnum.Maximum;
+                            changedParameter.Quantity = QuantityEnum.QMAX;
                             measParameters.Add(changedParameter);
 
                             changedParameter = param.Clone() as MeasurementParameterBase;
-                            changedParameter.Quantity = QuantityEnum.Average;
+                            changedParameter.Quantity = QuantityEnum.QAVG;
                             measParameters.Add(changedParameter);
                         }
 

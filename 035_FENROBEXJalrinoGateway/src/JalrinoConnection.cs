@@ -624,26 +624,26 @@ namespace FENROBEX.Jalrino.Gateway
                     // under Inst. Flicker is stored under Avg. The quantity mapping below depends
                     // on this choice of keys.
                     case IntervalSynchronized.IS10MIN:
-                        if (parameters.Any(p => p.Quantity == QuantityEnum.Avg || p.Quantity == QuantityEnum.Inst))
+                        if (parameters.Any(p => p.Quantity == QuantityEnum.QAVG || p.Quantity == QuantityEnum.Inst))
                         {
                             dataBlocks[QuantityEnum.Inst] = GetSyncedValues(_avg10MinCache, startTime, endTime, JalrinoProtocolHelpers.Build10MinArchiveRequest, JalrinoProtocolHelpers.Build10MinAvgArchiveRequest, JalrinoProtocolHelpers.ParseAverageValues, NUM_OF_EXPECTED_AVG_VALUES, 10, out error);
                         }
 
                         if (parameters.Any(p => p.GroupCode == Group.K0Flick.ToString()))
                         {
-                            dataBlocks[QuantityEnum.Avg] = GetSyncedValues(_pst10MinCache, startTime, endTime, JalrinoProtocolHelpers.Build10MinArchiveRequest, JalrinoProtocolHelpers.Build10MinPstRequest, JalrinoProtocolHelpers.ParseFlickerValues, NUM_OF_EXPECTED_PST_VALUES, 10, out error);
+                            dataBlocks[QuantityEnum.QAVG] = GetSyncedValues(_pst10MinCache, startTime, endTime, JalrinoProtocolHelpers.Build10MinArchiveRequest, JalrinoProtocolHelpers.Build10MinPstRequest, JalrinoProtocolHelpers.ParseFlickerValues, NUM_OF_EXPECTED_PST_VALUES, 10, out error);
                         }                        
                         break;
                     // In the 1-minute case, Min and Max share one archive stored under Max, and
                     // the record index tells them apart.
-                    case IntervalSynchronized.Min1:
-                        if (parameters.Any(p => p.Quantity == QuantityEnum.Inst || p.Quantity == QuantityEnum.Avg))
+                    case IntervalSynchronized.IS1MIN:
+                        if (parameters.Any(p => p.Quantity == QuantityEnum.Inst || p.Quantity == QuantityEnum.QAVG))
                         {
                             dataBlocks[QuantityEnum.Inst] = GetSyncedValues(_avg1MinCache, startTime, endTime, JalrinoProtocolHelpers.Build1MinArchiveRequest, JalrinoProtocolHelpers.Build1MinAvgArchiveRequest, JalrinoProtocolHelpers.ParseAverageValues, NUM_OF_EXPECTED_AVG_VALUES, 1, out error);
                         }
-                        if (parameters.Any(p => p.Quantity == QuantityEnum.Max || p.Quantity == QuantityEnum.Min))
+                        if (parameters.Any(p => p.Quantity == QuantityEnum.QMAX || p.Quantity == QuantityEnum.QMIN))
                         {
-                            dataBlocks[QuantityEnum.Max] = GetSyncedValues(_minMax1MinCache, startTime, endTime, JalrinoProtocolHelpers.Build1MinArchiveRequest, JalrinoProtocolHelpers.Build1MinMaxArchiveRequest, JalrinoProtocolHelpers.ParseMinMaxValues, NUM_OF_EXPECTED_MINMAX_VALUES, 1, out error);
+                            dataBlocks[QuantityEnum.QMAX] = GetSyncedValues(_minMax1MinCache, startTime, endTime, JalrinoProtocolHelpers.Build1MinArchiveRequest, JalrinoProtocolHelpers.Build1MinMaxArchiveRequest, JalrinoProtocolHelpers.ParseMinMaxValues, NUM_OF_EXPECTED_MINMAX_VALUES, 1, out error);
                         }
                         break;
                 }
@@ -661,19 +661,19 @@ namespace FENROBEX.Jalrino.Gateway
                     // Rebuilds the dataBlocks key used above: Min goes to Max, Avg goes to Inst
                     // except for flicker, which stays Avg.
                     var qunatity = param.Quantity;
-                    if (param.Quantity == QuantityEnum.Min)
+                    if (param.Quantity == QuantityEnum.QMIN)
                     {
-                        qunatity = QuantityEnum.Max;
+                        qunatity = QuantityEnum.QMAX;
                     }
                     else if (param.Quantity == QuantityEnum.Inst)
                     {
                         qunatity = param.Quantity;
                     }
-                    else if (param.Quantity == QuantityEnum.Avg)
+                    else if (param.Quantity == QuantityEnum.QAVG)
                     {
                         if (param.GroupCode == Group.K0Flick.ToString())
                         {
-                            qunatity = QuantityEnum.Avg;
+                            qunatity = QuantityEnum.QAVG;
                         }
                         else
                         {
@@ -925,7 +925,7 @@ namespace FENROBEX.Jalrino.Gateway
 
                 // call UpdateRequestRealTimeInfo with rms type and not inst type
                 MeasurementParameterBase rmsParameter = parameter.Clone() as MeasurementParameterBase;
-                rmsParameter.Quantity = QuantityEnum.Avg;
+                rmsParameter.Quantity = QuantityEnum.QAVG;
                 rmsParameter.SyncInterval = GetEqualSyncAndCalcBase.GetSync(parameter.CalcultionBase);
 
                 UpdateRequestRealTimeInfo(ref requetsInfo, rmsParameter);
@@ -1273,7 +1273,7 @@ namespace FENROBEX.Jalrino.Gateway
                     // The placeholder parameter only keeps the byte layout intact so later values
                     // are found at the right offsets. It is never sent to the host because its
                     // type is NA.
-                    MeasurementParameterBase gapParamRMS = new ChannelMeasurementParameter(1, default(Group), new SyncInterval(IntervalSynchronized.IS10SEC), CalculationBase.All_Min10_RMS, QuantityEnum.Avg, AvgCalculationType.Default);
+                    MeasurementParameterBase gapParamRMS = new ChannelMeasurementParameter(1, default(Group), new SyncInterval(IntervalSynchronized.IS10SEC), CalculationBase.All_Min10_RMS, QuantityEnum.QAVG, AvgCalculationType.Default);
                     int numOfGapBytes = _proxy.GetNumOfBytesInOneRegister(requetsInfo.FunctionCode) * numOfGapRegisters;
                     mergedRequests[unionListIndex].AddParam((int)startGap, gapParamRMS, numOfGapRegisters, FENROBEXType.NA, numOfGapBytes, 1f, FENROBEXType.NA);
                 }
@@ -1338,7 +1338,7 @@ namespace FENROBEX.Jalrino.Gateway
 
                 if (numOfGapRegisters > 0)
                 {
-                    MeasurementParameterBase gapParamRMS = new ChannelMeasurementParameter(1, default(Group), new SyncInterval(IntervalSynchronized.IS10SEC), CalculationBase.All_Min10_RMS, QuantityEnum.Avg, AvgCalculationType.Default);
+                    MeasurementParameterBase gapParamRMS = new ChannelMeasurementParameter(1, default(Group), new SyncInterval(IntervalSynchronized.IS10SEC), CalculationBase.All_Min10_RMS, QuantityEnum.QAVG, AvgCalculationType.Default);
                     int numOfGapBytes = _proxy.GetNumOfBytesInOneRegister(requetsInfo.FunctionCode) * numOfGapRegisters;
                     mergedRequests[unionListIndex].AddParam((int)startGap, gapParamRMS, numOfGapRegisters, FENROBEXType.NA, numOfGapBytes, 1f, FENROBEXType.NA);
                 }
@@ -1465,7 +1465,7 @@ namespace FENROBEX.Jalrino.Gateway
                                     MeasurementParameterBase rms = messurementParameter.Clone() as MeasurementParameterBase;
                                     rms.CalcultionBase = CalculationBase.All_Sec1_RMS;
                                     rms.SyncInterval = new SyncInterval(IntervalSynchronized.IS1SEC);
-                                    rms.Quantity = QuantityEnum.Avg;
+                                    rms.Quantity = QuantityEnum.QAVG;
                                     data11.Add(rms, parsedValue);
                                 }
                             }
@@ -1649,7 +1649,7 @@ namespace FENROBEX.Jalrino.Gateway
             var copyParam = param.Clone() as MeasurementParameterBase;
             copyParam.CalcultionBase = CalculationBase.All_Sec1_RMS;
             copyParam.SyncInterval = new SyncInterval(IntervalSynchronized.IS1SEC);
-            copyParam.Quantity = QuantityEnum.Avg;
+            copyParam.Quantity = QuantityEnum.QAVG;
             paramToValueMap.Add(copyParam, value);
         }
 

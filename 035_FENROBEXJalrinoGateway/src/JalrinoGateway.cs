@@ -569,7 +569,7 @@ namespace FENROBEX.Jalrino.Gateway
                         // classified by its head. The lock serialises device access per connection
                         // across concurrent requests.
                         if (getInstantDataRecord.Parameters.Count() > 0 &&
-                            getInstantDataRecord.Parameters.First().Quantity != QuantityEnum.MIN)
+                            getInstantDataRecord.Parameters.First().Quantity != QuantityEnum.QMIN)
                         {
                             requestSent = true;
                         }
@@ -868,7 +868,7 @@ namespace FENROBEX.Jalrino.Gateway
                                         {
                                             calcBase = GetBestCalcBaseInAutoCase.GetBestCalcBaseForRealTimeParameter(sync, availableCalcBase, measurement.Quantity);
                                             measurement.CalcultionBase = calcBase;
-                                            measurement.Quantity = QuantityEnum.MIN;
+                                            measurement.Quantity = QuantityEnum.QMIN;
                                             measurement.SyncInterval = GetEqualSyncAndCalcBase.GetSync(calcBase);
 
                                             hasMapping = connection.GetModbusParameterFromMapping(ref map, measurement);

@@ -95,9 +95,9 @@ namespace FENROBEX.CommonReport
                                         // parameters give up to 6 set entries; equal clones
                                         // collapse in the HashSet.
                                         MeasurementParameterBase tmpP = (MeasurementParameterBase)tmpMeasurementParametersBase.Clone();
-                                        tmpP.Quantity = QuantityEnum.Max;
+                                        tmpP.Quantity = QuantityEnum.QMAX;
                                         MeasurementParameterBase tmpM = (MeasurementParameterBase)tmpMeasurementParametersBase.Clone();
-                                        tmpM.Quantity = QuantityEnum.Min;
+                                        tmpM.Quantity = QuantityEnum.QMIN;
                                         complianceMsrPrmSetP.Add(tmpP);
                                         complianceMsrPrmSetP.Add(tmpM);
                                     }
@@ -237,9 +237,9 @@ namespace FENROBEX.CommonReport
                                         // Max and Min clones are made the same way as for regular
                                         // charts. Cloning keeps MsrPrmsListA unchanged.
                                         MeasurementParameterBase tmpP = (MeasurementParameterBase)tmpMeasurementParametersBase.Clone();
-                                        tmpP.Quantity = QuantityEnum.Max;
+                                        tmpP.Quantity = QuantityEnum.QMAX;
                                         MeasurementParameterBase tmpM = (MeasurementParameterBase)tmpMeasurementParametersBase.Clone();
-                                        tmpM.Quantity = QuantityEnum.Min;
+                                        tmpM.Quantity = QuantityEnum.QMIN;
                                         complianceMsrPrmSetP.Add(tmpP);
                                         complianceMsrPrmSetP.Add(tmpM);
                                     }
@@ -323,7 +323,7 @@ namespace FENROBEX.CommonReport
                             {
                                 // Statistics charts request only averages.
                                 MeasurementParameterBase StatisticsP = tmpMeasurementParametersBase.Clone() as MeasurementParameterBase;
-                                StatisticsP.Quantity = QuantityEnum.Avg;
+                                StatisticsP.Quantity = QuantityEnum.QAVG;
                                 complianceMsrPrmSetP.Add(StatisticsP);
 
                             }

@@ -237,7 +237,7 @@ namespace FENROBEX.CommonReport
                                 //--add 100% -->
                                 MeasurementParameterBase hPrm100 = (MeasurementParameterBase)prmSummary.MsrPrm.Clone();
                                 hPrm100.SyncInterval = new SyncInterval(interval);
-                                hPrm100.Quantity = QuantityEnum.Max;
+                                hPrm100.Quantity = QuantityEnum.QMAX;
                                 measurementParametersList.Add(hPrm95);
                                 measurementParametersList.Add(hPrm100);
                             }

@@ -265,7 +265,7 @@ namespace FENROBEX.Json.G4
                                     {
                                         calc = GetBestCalcBaseInAutoCase.GetBestCalcBaseForRealTimeParameter(sync, calcBases, mp.Quantity);
                                         mp.CalcultionBase = calc;
-                                        mp.Quantity = QuantityEnum.Average;
+                                        mp.Quantity = QuantityEnum.QAVG;
                                         // SyncInterval is overwritten here, but the starting value
                                         // "sync" read before the loop is still what ranks the
                                         // bases.

@@ -720,7 +720,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
             // the 12 s and 1.5 s limits.
             var timeSpan = UtcStartTime - UtcEndTime;
 
-            if (parameterDataSource.Parameter.GroupCode == Group.Waveform.ToString() && timeSpan <= PQZTimeSpan.FromSeconds(12))
+            if (parameterDataSource.Parameter.GroupCode == Group.WAVE.ToString() && timeSpan <= PQZTimeSpan.FromSeconds(12))
             {
                 seriesView.Border1.Color = Color.Transparent;
 

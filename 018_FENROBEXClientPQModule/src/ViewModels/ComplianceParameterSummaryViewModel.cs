@@ -303,7 +303,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
 						// Non-harmonic charts request Max clones of the parameters.
 						// CreateDataSource then looks up both Max and Min for each one.
 						MeasurementParameterBase param = item.Clone() as MeasurementParameterBase;
-						param.Quantity = QuantityEnum.Max;
+						param.Quantity = QuantityEnum.QMAX;
 						orginals.Add(param);
 					}
 
@@ -339,13 +339,13 @@ namespace FENROBEX.Client.PQModule.ViewModels
 				if (processed == null || processed.Count == 0)
 					continue;
 
-				if (measParamAndValues.MeasurementParameter.Quantity == QuantityEnum.Min)
+				if (measParamAndValues.MeasurementParameter.Quantity == QuantityEnum.QMIN)
 				{
 					var minData = processed.Min();
 					temp.MeasurementValues.Add(minData);
 				}
 
-				else if (measParamAndValues.MeasurementParameter.Quantity == QuantityEnum.Max)
+				else if (measParamAndValues.MeasurementParameter.Quantity == QuantityEnum.QMAX)
 				{
 					var maxData = processed.Max();
 					temp.MeasurementValues.Add(maxData);
@@ -491,9 +491,9 @@ namespace FENROBEX.Client.PQModule.ViewModels
 				// lookup finds nothing. GetParametersToRequest divides the range by 300 in the
 				// same way; for a one-day range that is 86400 / 300 = 288 seconds.
 				temp.SyncInterval = ParameterQueryUtils.GetSync(start, end, 300);
-				temp.Quantity = QuantityEnum.Max;
+				temp.Quantity = QuantityEnum.QMAX;
 				var measMaxVals = measurementParametersData.GetMeasurementValues<float>(temp);
-				temp.Quantity = QuantityEnum.Min;
+				temp.Quantity = QuantityEnum.QMIN;
 				var measMinVals = measurementParametersData.GetMeasurementValues<float>(temp);
 
 				// A missing value plots as 0, but a null, infinite or flagged value plots as NaN,
@@ -563,9 +563,9 @@ namespace FENROBEX.Client.PQModule.ViewModels
 			List<Point> minPoints = new List<Point>();
 
 			var temp = parameter.Clone() as MeasurementParameterBase;
-			temp.Quantity = QuantityEnum.Max;
+			temp.Quantity = QuantityEnum.QMAX;
 			var measMaxVals = measurementParametersData.GetMeasurementValues<float>(temp);
-			temp.Quantity = QuantityEnum.Min;
+			temp.Quantity = QuantityEnum.QMIN;
 			var measMinVals = measurementParametersData.GetMeasurementValues<float>(temp);
 
 			List<BaseDataValue<float>> multipleOf;

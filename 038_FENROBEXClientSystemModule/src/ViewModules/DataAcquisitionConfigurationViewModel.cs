@@ -42,7 +42,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
             {
                 return null;
             }
-            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataAcquisitionEnableDataAvailability), new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(_isDownloadEnabled.Value, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.Good);
+            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataAcquisitionEnableDataAvailability), new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(_isDownloadEnabled.Value, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.OK);
         }
 
         internal override void SetValues(ConfigurationParameterAndValueContainer configurationParameterAndValueContainer)

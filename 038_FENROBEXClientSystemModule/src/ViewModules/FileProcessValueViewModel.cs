@@ -38,7 +38,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
         internal override ConfigurationParameterAndValue GetConfigurationAndValue()
         {
-            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.FileProcessEnableDataAvailability), new FENROBEXValue<bool>(_isFileProcessEnabled, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.Good);
+            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.FileProcessEnableDataAvailability), new FENROBEXValue<bool>(_isFileProcessEnabled, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.OK);
         }
 
         internal override void SetValues(ConfigurationParameterAndValueContainer configurationParameterAndValueContainer)

@@ -32,7 +32,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
         internal override ConfigurationParameterAndValue GetConfigurationAndValue()
         {
-            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.HistoricalEnableDataAvailability), new FENROBEXValue<bool>(_isHistoricalEnabled, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.Good);
+            return new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.HistoricalEnableDataAvailability), new FENROBEXValue<bool>(_isHistoricalEnabled, FENROBEXType.BOOL), FENROBEX.Data.Common.PQZStatus.OK);
         }
 
         internal override void SetValues(ConfigurationParameterAndValueContainer configurationParameterAndValueContainer)

@@ -250,7 +250,7 @@ namespace FENROBEX.CommonUI.Data {
             NetworkFeedersParams.Clear();
             CustomParams.Clear();
             foreach (var param in measurementparams) {
-                if (param.Key.Parameter.GetGroupName() == Group.Waveform.ToString()) {
+                if (param.Key.Parameter.GetGroupName() == Group.WAVE.ToString()) {
                     param.Key.Parameter.SyncInterval = resolution;
                 }
 

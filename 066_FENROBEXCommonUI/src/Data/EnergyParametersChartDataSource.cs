@@ -35,7 +35,7 @@ namespace FENROBEX.CommonUI.Data
             {
                 if (resolution.SyncIntervalEnum == IntervalSynchronized.Period || EnergyChartLayout == EnergyChartLayoutType.Pie)
                 {
-                    paramContainer.SetResolution(new SyncInterval(IntervalSynchronized.Unsynchronized));
+                    paramContainer.SetResolution(new SyncInterval(IntervalSynchronized.ISN));
                 }
                 else
                 {

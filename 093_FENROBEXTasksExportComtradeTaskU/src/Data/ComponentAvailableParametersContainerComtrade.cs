@@ -128,7 +128,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.Data
             {
                 // Only Min and Max quantities are kept, so every query below can return only those
                 // two quantities, and a parameter of any other quantity is never selectable.
-                if (param.Quantity == QuantityEnum.Min || param.Quantity == QuantityEnum.Max)
+                if (param.Quantity == QuantityEnum.QMIN || param.Quantity == QuantityEnum.QMAX)
                 {
                     // A parameter that is neither a channel nor a network/feeder parameter is
                     // ignored.
@@ -155,7 +155,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.Data
 
             foreach (var param in parameters)
             {
-                if (param.Quantity == QuantityEnum.Min || param.Quantity == QuantityEnum.Max)
+                if (param.Quantity == QuantityEnum.QMIN || param.Quantity == QuantityEnum.QMAX)
                 {
                     if (param is ChannelMeasurementParameter)
                         AddChannelParameter(param);

@@ -952,7 +952,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 switch (param)
                 {
                     // In waveform mode, only the WAVEFORM group is offered.
-                    case Group.Waveform:
+                    case Group.WAVE:
                         isParamSupported = true;
                         break;
                 }

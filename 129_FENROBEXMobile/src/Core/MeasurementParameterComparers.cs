@@ -25,13 +25,13 @@ namespace FENROBEX.Mobile.Core
                 if (measuremntParameterA.Phase < measuremntParameterB.Phase)
                     return -1;
                 //then check the Quantity
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX)
                     return 1;
                 // Only the MAX/AVE pair is ranked; any other quantity, or two equal quantities,
                 // falls through to 0 and keeps no defined order, because List.Sort is not stable.
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG)
                     return -1;
 
                 // Returning 0 here means two MAX entries of the same phase are equal, so their
@@ -57,11 +57,11 @@ namespace FENROBEX.Mobile.Core
                 if (measuremntParameterA.ChannelNumber < measuremntParameterB.ChannelNumber)
                     return -1;
                 //then check the Quantity
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX)
                     return 1;
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG)
                     return -1;
 
                 return 0;
@@ -96,11 +96,11 @@ namespace FENROBEX.Mobile.Core
                 if (a.MeasurementParameter.HarmonicNum < b.MeasurementParameter.HarmonicNum)
                     return -1;
                 //then check the Quantity
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX)
                     return 1;
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG)
                     return -1;
 
                 // Equal phase, harmonic and quantity give 0, so duplicates keep no guaranteed
@@ -129,11 +129,11 @@ namespace FENROBEX.Mobile.Core
                 if (a.MeasurementParameter.HarmonicNum < b.MeasurementParameter.HarmonicNum)
                     return -1;
                 //then check the Quantity
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX)
                     return 1;
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG)
                     return -1;
 
                 // Quantities other than MAX and AVE are not ranked and compare equal.

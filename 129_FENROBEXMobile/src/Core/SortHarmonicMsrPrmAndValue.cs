@@ -31,11 +31,11 @@ namespace FENROBEX.Mobile.Core
                 if (a.MeasurementParameter.HarmonicNum < b.MeasurementParameter.HarmonicNum)
                     return -1;
                 //then check the Quantity
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX)
                     return 1;
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG)
                     return -1;
 
                 // 0 for identical keys, so List.Sort may return such items in any order.
@@ -63,12 +63,12 @@ namespace FENROBEX.Mobile.Core
                 if (a.MeasurementParameter.HarmonicNum < b.MeasurementParameter.HarmonicNum)
                     return -1;
                 //then check the Quantity
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX)
                     return 1;
                 // Only MAX versus AVE is ordered; other quantity pairs return 0.
-                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.MAX
-                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.AVE)
+                if (a.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX
+                    && b.MeasurementParameter.Quantity == FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG)
                     return -1;
 
                 return 0;

@@ -99,7 +99,7 @@ namespace FENROBEX.Mobile.Data
                                     string unitsDescription;
                                     // Frequency is labelled "Hz" directly instead of using the
                                     // translator's unit lookup.
-                                    if (msrPrm.GroupCode.ToString() == Group.Frequency.ToString())
+                                    if (msrPrm.GroupCode.ToString() == Group.FREQ.ToString())
                                     {
                                         unitsDescription = "Hz";
                                     }

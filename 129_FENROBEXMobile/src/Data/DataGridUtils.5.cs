@@ -40,7 +40,7 @@ namespace FENROBEX.Mobile.Data
             if(isTemporarilyAddVoltFirstPhaseMsrPrm)
             {
                 Group groupId = Group.INSTANTANEOUSAVGRMS;
-                SyncInterval intervalId = new SyncInterval(IntervalSynchronized.none);
+                SyncInterval intervalId = new SyncInterval(IntervalSynchronized.ISN);
                 CalculationBase calcBaseId = CalculationBase.HUNDRED;
                 PhaseMeasurementEnum phase = PhaseMeasurementEnum.A;
                 // Topologies not listed here keep phase A.

@@ -73,7 +73,7 @@ namespace FENROBEX.PQZIP
                 {
                     // The parameter name uses channelNumber + index, so the names stay unique
                     // across signals only if callers pass non-overlapping channel numbers.
-                    var cusotmParam = new CustomMeasurementParameter(CHANNEL_NAME + (channelNumber + index), FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.none),
+                    var cusotmParam = new CustomMeasurementParameter(CHANNEL_NAME + (channelNumber + index), FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.ISN),
                                      CalculationBase.Instant, QuantityEnum.NONE, AvgCalculationType.Instantaneous);
                     cusotmParam.Details = new MeasurmentsParameterDetails(unit: new StandartUnits(UnitsEnum.Boolean), displayName: "channelName");
                     cusotmParam.Details.SupportInstantParam = SupportInstantParameterEnum.NotSupported;

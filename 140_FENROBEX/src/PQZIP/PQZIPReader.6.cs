@@ -414,7 +414,7 @@ namespace FENROBEX.PQZIP
 		private MeasurementParameterAndValuesContainer CreateFlickeringContainer(FlickeringEventRecord flickeringEventRec)
 		{
 			MeasurementParameterAndValuesContainer values = new MeasurementParameterAndValuesContainer();
-			var syncint = new SyncInterval(IntervalSynchronized.none);//Not synchronized parameter
+			var syncint = new SyncInterval(IntervalSynchronized.ISN);//Not synchronized parameter
 			Group group = Group.Flickering;//To Display in the numerical tab in the GUI
 			CalculationBase calBase = CalculationBase.CalcAccordingToTopology;//No NOminal needed	
 			QuantityEnum quantity = QuantityEnum.NONE;//Not needed in our case
@@ -496,7 +496,7 @@ namespace FENROBEX.PQZIP
 			PQZDateTime endDaylightSaving = new PQZDateTime(0);
 
 			#region Temperature DSP Value
-			CustomMeasurementParameter temperatureDSPParam = new CustomMeasurementParameter(TEMP_DSP, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.none),
+			CustomMeasurementParameter temperatureDSPParam = new CustomMeasurementParameter(TEMP_DSP, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.ISN),
 						CalculationBase.CalcAccordingToTopology, QuantityEnum.NONE, AvgCalculationType.None);
 			{//Init Details of parameter temperature DSP
 				temperatureDSPParam.Details = new MeasurmentsParameterDetails(new StandartUnits(UnitsEnum.Dgree),
@@ -511,7 +511,7 @@ namespace FENROBEX.PQZIP
 			#endregion
 
 			#region Temperature PSU Value
-			CustomMeasurementParameter temperaturePSUParam = new CustomMeasurementParameter(TEMP_PSU, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.none),
+			CustomMeasurementParameter temperaturePSUParam = new CustomMeasurementParameter(TEMP_PSU, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.ISN),
 						CalculationBase.CalcAccordingToTopology, QuantityEnum.NONE, AvgCalculationType.None);
 			{
 				temperaturePSUParam.Details = new MeasurmentsParameterDetails(new StandartUnits(UnitsEnum.Dgree),
@@ -526,7 +526,7 @@ namespace FENROBEX.PQZIP
 			#endregion
 
 			#region Temperature External Value
-			CustomMeasurementParameter temperatureExternalParam = new CustomMeasurementParameter(TEMP_EXTERNAL, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.none),
+			CustomMeasurementParameter temperatureExternalParam = new CustomMeasurementParameter(TEMP_EXTERNAL, FENROBEXType.REAL4, new SyncInterval(IntervalSynchronized.ISN),
 						CalculationBase.CalcAccordingToTopology, QuantityEnum.NONE, AvgCalculationType.None);
 			{
 				temperatureExternalParam.Details = new MeasurmentsParameterDetails(new StandartUnits(UnitsEnum.Dgree),

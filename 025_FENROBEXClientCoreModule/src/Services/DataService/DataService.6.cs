@@ -285,7 +285,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
             // A response with a non-GOOD status is logged and dropped, leaving the components as
             // they were.
-            if (objectRes.Status != PQZStatus.Good)
+            if (objectRes.Status != PQZStatus.OK)
             {
                 UILoggerUtils.LogError("DataService.UpdateServerComponentsBasicData: error status " + objectRes.Status.ToString());
                 return;
@@ -369,7 +369,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                     var request = DataServiceUtils.BuildRefreshServerRequest(server, out requestDictionary);
                     var state = new ServerRefreshAsyncState(server, requestDictionary);
                     var response = _communicationService.Request(request, server.RootServer.URL);
-                    if (response.ResponseStatus == PQZStatus.Good)
+                    if (response.ResponseStatus == PQZStatus.OK)
                     {
                         OnRefreshArrivedCallback(response.Response, request.ID, state, response.ResponseStatus);
                     }
@@ -402,7 +402,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                         // Requests always go to the root server's URL, even when the target is a
                         // remote server.
                         var response = await _communicationService.RequestAsync(request, server.RootServer.URL);
-                        if (response.ResponseStatus == PQZStatus.Good)
+                        if (response.ResponseStatus == PQZStatus.OK)
                         {
                             OnRefreshArrivedCallback(response.Response, request.ID, state, response.ResponseStatus);
                         }

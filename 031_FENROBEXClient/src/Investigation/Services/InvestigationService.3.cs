@@ -267,17 +267,17 @@ namespace FENROBEX.Client.Investigation.Services
                     {
                         // avg
                         var temp = item.Clone() as MeasurementParameterBase;
-                        temp.Quantity = QuantityEnum.avg;
+                        temp.Quantity = QuantityEnum.QAVG;
                         paramSeries.Add(temp);
 
                         // max
                         temp = item.Clone() as MeasurementParameterBase;
-                        temp.Quantity = QuantityEnum.max;
+                        temp.Quantity = QuantityEnum.QMAX;
                         paramSeries.Add(temp);
 
                         // min
                         temp = item.Clone() as MeasurementParameterBase;
-                        temp.Quantity = QuantityEnum.min;
+                        temp.Quantity = QuantityEnum.QMIN;
                         paramSeries.Add(temp);
                     }
 

@@ -315,7 +315,7 @@ namespace FENROBEX.Client.Investigation.Services
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle3:
                     return new SyncInterval(IntervalSynchronized.None_50_cycles);
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Seconds:
-                    return new SyncInterval(IntervalSynchronized.Second10);
+                    return new SyncInterval(IntervalSynchronized.IS10SEC);
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Seconds3:
                     return new SyncInterval(IntervalSynchronized.Second_2);
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute:
@@ -390,12 +390,12 @@ namespace FENROBEX.Client.Investigation.Services
                     break;
                 case IntervalSynchronized.Minute_5:
                 case IntervalSynchronized.Seconds_30:
-                case IntervalSynchronized.Second1:
+                case IntervalSynchronized.IS1SEC:
                 case IntervalSynchronized.Seconds_15:
                 case IntervalSynchronized.Second_2:
                     res = SetStatisticPrmIntervalForSeconds(prmBase);
                     break;
-                case IntervalSynchronized.Second10:
+                case IntervalSynchronized.IS10SEC:
                 case IntervalSynchronized.None_50_cycles:
                     res = SetStatisticPrmIntervalForCycle(prmBase);
                     break;
@@ -429,7 +429,7 @@ namespace FENROBEX.Client.Investigation.Services
             {
                 CalculationBase.Cycle => new SyncInterval(IntervalSynchronized.None_10_cycles),
                 CalculationBase.Cycle3 => new SyncInterval(IntervalSynchronized.None_50_cycles),
-                CalculationBase.Seconds => new SyncInterval(IntervalSynchronized.Second10),
+                CalculationBase.Seconds => new SyncInterval(IntervalSynchronized.IS10SEC),
                 CalculationBase.Seconds3 => new SyncInterval(IntervalSynchronized.Seconds_15),
                 CalculationBase.Minute => new SyncInterval(IntervalSynchronized.Seconds_15),
                 CalculationBase.Minutes10 => new SyncInterval(IntervalSynchronized.Seconds_15),

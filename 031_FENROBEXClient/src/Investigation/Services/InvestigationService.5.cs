@@ -418,7 +418,7 @@ namespace FENROBEX.Client.Investigation.Services
                                     var newParam = param.Clone() as MeasurementParameterBase;
                                     // The quantity is forced to MIN on every cloned parameter,
                                     // whatever quantity the chart parameter had.
-                                    newParam.Quantity = QuantityEnum.MIN;
+                                    newParam.Quantity = QuantityEnum.QMIN;
                                     newParam.SyncInterval = interval;
                                     newParam.CalcultionBase = cBase;
 

@@ -149,13 +149,13 @@ namespace FENROBEX.Client.Investigation.Services
                                 {
                                     switch (p.Quantity)
                                     {
-                                        case QuantityEnum.Min:
+                                        case QuantityEnum.QMIN:
                                             settingsValues.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(rec.ObjectID.Value, p, new BaseDataValue<float>(minFeedetImpBalanceReal, FENROBEXType.REAL4, DataValueStatus.OK)));
                                             break;
-                                        case QuantityEnum.Max:
+                                        case QuantityEnum.QMAX:
                                             settingsValues.Add(new Tuple<Guid, MeasurementParameterBase, BaseValue>(rec.ObjectID.Value, p, new BaseDataValue<float>(maxFeedetImpBalanceReal, FENROBEXType.REAL4, DataValueStatus.OK)));
                                             break;
-                                        case QuantityEnum.Average:
+                                        case QuantityEnum.QAVG:
                                             break;
                                     }
                                 }
@@ -248,7 +248,7 @@ namespace FENROBEX.Client.Investigation.Services
                                 // Min and Max of the impedance and admittance groups are dropped
                                 // from the summary request. The Average quantity of those groups
                                 // is still requested.
-                                parameters.RemoveAll(x => (x.GroupCode.Equals("IMPIMG") || x.GroupCode.Equals("IMPREAL") || x.GroupCode.Equals("ADMREAL") || x.GroupCode.Equals("ADMIMG")) && (x.Quantity == QuantityEnum.Min || x.Quantity == QuantityEnum.Max));
+                                parameters.RemoveAll(x => (x.GroupCode.Equals("IMPIMG") || x.GroupCode.Equals("IMPREAL") || x.GroupCode.Equals("ADMREAL") || x.GroupCode.Equals("ADMIMG")) && (x.Quantity == QuantityEnum.QMIN || x.Quantity == QuantityEnum.QMAX));
                                 parameters = ChangePowerFactorParametersGroupIfNeeded(parameters).ToList();
 
                                 // The null check cannot be true after ToList. The empty check

@@ -732,11 +732,11 @@ namespace FENROBEX.Client.Investigation.Utils
                     {
                         AddParameterToResult(param, QuantityType.Default, feederID, ref resultParametersWithQuantity);
                     }
-                    else if (param.Quantity == QuantityEnum.Maximum)
+                    else if (param.Quantity == QuantityEnum.QMAX)
                     {
                         AddParameterToResult(param, QuantityType.Maximum, feederID, ref resultParametersWithQuantity);
                     }
-                    else if (param.Quantity == QuantityEnum.Minimum)
+                    else if (param.Quantity == QuantityEnum.QMIN)
                     {
                         AddParameterToResult(param, QuantityType.Minimum, feederID, ref resultParametersWithQuantity);
                     }
@@ -807,19 +807,19 @@ namespace FENROBEX.Client.Investigation.Utils
             switch (parameter.Quantity)
             {
                 case QuantityType.Default:
-                    parameterString += dependencyCode + QuantityEnum.Default + "#" + QuantityEnum.SUM;
+                    parameterString += dependencyCode + QuantityEnum.Default + "#" + QuantityEnum.QSUM;
                     break;
                 case QuantityType.Sum:
-                    parameterString += dependencyCode + QuantityEnum.SUM;
+                    parameterString += dependencyCode + QuantityEnum.QSUM;
                     break;
                 case QuantityType.Minimum:
-                    parameterString += dependencyCode + QuantityEnum.Minimum;
+                    parameterString += dependencyCode + QuantityEnum.QMIN;
                     break;
                 case QuantityType.Maximum:
-                    parameterString += dependencyCode + QuantityEnum.Maximum;
+                    parameterString += dependencyCode + QuantityEnum.QMAX;
                     break;
                 case QuantityType.Aggregated:
-                    parameterString += dependencyCode + QuantityEnum.Default + "#" + QuantityEnum.SUM + "#" + QuantityEnum.Maximum;
+                    parameterString += dependencyCode + QuantityEnum.Default + "#" + QuantityEnum.QSUM + "#" + QuantityEnum.QMAX;
                     break;
                 case QuantityType.HarmonicSum:
                     parameterString += dependencyCode + QuantityEnum.HARMONIC;
@@ -1096,7 +1096,7 @@ namespace FENROBEX.Client.Investigation.Utils
                         // DEFAULT and SUM are counted as a pair: the DEFAULT version is kept only
                         // when a code yields exactly both. Other quantities are kept directly.
                         // Codes that throw are skipped.
-                        if (item.Quantity == QuantityEnum.Default || item.Quantity == QuantityEnum.SUM)
+                        if (item.Quantity == QuantityEnum.Default || item.Quantity == QuantityEnum.QSUM)
                         {
                             calculationsParameters.Add(item);
                         }
@@ -1187,7 +1187,7 @@ namespace FENROBEX.Client.Investigation.Utils
                 var parameters = MeasurementParameterFactory.GenerateListOfMeasurementParameters(paramCode);
                 foreach (var param in parameters)
                 {
-                    if (param.Quantity == QuantityEnum.Default || param.Quantity == QuantityEnum.Maximum)
+                    if (param.Quantity == QuantityEnum.Default || param.Quantity == QuantityEnum.QMAX)
                     {
                         requestedParams.Add(param);
                     }
@@ -1453,24 +1453,24 @@ namespace FENROBEX.Client.Investigation.Utils
                 }
                 else
                 {
-                    var sumParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.SUM);
+                    var sumParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QSUM);
                     if (sumParam != null)
                     {
                         result.Add(new MeasurementParamBaseWithQuantity(sumParam, QuantityType.Default));
                     }
                     else
                     {
-                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Maximum);
+                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QMAX);
                         if (maxParam != null)
                         {
                             result.Add(new MeasurementParamBaseWithQuantity(maxParam, QuantityType.Maximum));
                         }
                         else
                         {
-                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Minimum);
+                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QMIN);
                             if (minParam != null)
                             {
-                                minParam.Quantity = QuantityEnum.Maximum;
+                                minParam.Quantity = QuantityEnum.QMAX;
                                 result.Add(new MeasurementParamBaseWithQuantity(minParam, QuantityType.Maximum));
                             }
                         }
@@ -1491,24 +1491,24 @@ namespace FENROBEX.Client.Investigation.Utils
                 }
                 else
                 {
-                    var sumParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.SUM);
+                    var sumParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QSUM);
                     if (sumParam != null)
                     {
                         result.Add(new MeasurementParamBaseWithQuantity(sumParam, QuantityType.Default));
                     }
                     else
                     {
-                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Maximum);
+                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QMAX);
                         if (maxParam != null)
                         {
                             result.Add(new MeasurementParamBaseWithQuantity(maxParam, QuantityType.Maximum));
                         }
                         else
                         {
-                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Minimum);
+                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QMIN);
                             if (minParam != null)
                             {
-                                minParam.Quantity = QuantityEnum.Maximum;
+                                minParam.Quantity = QuantityEnum.QMAX;
                                 result.Add(new MeasurementParamBaseWithQuantity(minParam, QuantityType.Maximum));
                             }
                         }
@@ -1528,24 +1528,24 @@ namespace FENROBEX.Client.Investigation.Utils
                 }
                 else
                 {
-                    var sumParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.SUM);
+                    var sumParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QSUM);
                     if (sumParam != null)
                     {
                         result.Add(new MeasurementParamBaseWithQuantity(sumParam, QuantityType.Default));
                     }
                     else
                     {
-                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Maximum);
+                        var maxParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QMAX);
                         if (maxParam != null)
                         {
                             result.Add(new MeasurementParamBaseWithQuantity(maxParam, QuantityType.Maximum));
                         }
                         else
                         {
-                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.Minimum);
+                            var minParam = colection.FirstOrDefault(x => x.Quantity == QuantityEnum.QMIN);
                             if (minParam != null)
                             {
-                                minParam.Quantity = QuantityEnum.Maximum;
+                                minParam.Quantity = QuantityEnum.QMAX;
                                 result.Add(new MeasurementParamBaseWithQuantity(minParam, QuantityType.Maximum));
                             }
                         }

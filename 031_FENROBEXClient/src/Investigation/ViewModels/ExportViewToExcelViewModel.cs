@@ -662,11 +662,11 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.PeekOrDip);
                         break;
                     case QuantityType.Total:
-                        var total_Points = GetPoints(measurementData: measurementData, parameter: parameterDataSource.Parameter, quantity: QuantityEnum.TOTAL);
+                        var total_Points = GetPoints(measurementData: measurementData, parameter: parameterDataSource.Parameter, quantity: QuantityEnum.QTOTAL);
                         parameterDataSource.Status = total_Points.Item1;
                         List<Point> totalPoints = total_Points.Item2;
                         wrapper.AssignData(totalPoints);
-                        wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.TOTAL);
+                        wrapper.Nominal = GetNominal(measurementData, parameterDataSource.Parameter, QuantityEnum.QTOTAL);
                         break;
                     default:
                         break;

@@ -92,7 +92,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 // Measurements whose overall status is not NORMAL are left out entirely, so
                 // GetPoints later reports them as missing (NaN).
-                if (measurementAndValues.Status != PQZStatus.Normal)
+                if (measurementAndValues.Status != PQZStatus.OK)
                 {
                     continue;
                 }
@@ -133,13 +133,13 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                     // MAX quantities keep the largest good value and MIN quantities the smallest.
                     // Other quantities such as AVG get no value here, so they fall back to 0.
-                    if (param.Quantity == QuantityEnum.MAX)
+                    if (param.Quantity == QuantityEnum.QMAX)
                     {
                         // Max throws on an empty list, and the catch below skips that parameter.
                         // Min does the same.
                         min = values.Max() as BaseDataValue<float>;
                     }
-                    if (param.Quantity == QuantityEnum.MIN)
+                    if (param.Quantity == QuantityEnum.QMIN)
                     {
                         min = values.Min() as BaseDataValue<float>;
                     }
@@ -147,7 +147,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     // When min is null, a Good 0 is stored instead, so the point is drawn at zero
                     // rather than left empty.
                     var hourlyData = new MeasurementParameterAndValues(param,
-                        new List<BaseValue>() { (min != null ? (BaseValue)min : new BaseDataValue<float>(0, FENROBEXType.REAL4, DataValueStatus.Good)) }, PQZStatus.Normal);
+                        new List<BaseValue>() { (min != null ? (BaseValue)min : new BaseDataValue<float>(0, FENROBEXType.REAL4, DataValueStatus.Good)) }, PQZStatus.OK);
 
                     allMeasurementTimes.MeasurementContainer.Add(hourlyData);
                 }
@@ -176,54 +176,54 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     case QuantityType.MinMax:
                     {
-                        var statusAndPointsMin = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.MIN);
-                        var statusAndPointsMax = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.MAX);
+                        var statusAndPointsMin = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QMIN);
+                        var statusAndPointsMax = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QMAX);
 
                         var pointsMin = statusAndPointsMin.Item2;
                         var pointsMax = statusAndPointsMax.Item2;
 
-                        seriesParameterDataSource.Status = PQZStatus.Normal;
+                        seriesParameterDataSource.Status = PQZStatus.OK;
 
                         // If only one of min and max is NORMAL, its points fill both sides, so the
                         // band is drawn as a single line instead of staying half empty.
-                        if (statusAndPointsMin.Item1 == PQZStatus.Normal &&
-                            statusAndPointsMax.Item1 != PQZStatus.Normal)
+                        if (statusAndPointsMin.Item1 == PQZStatus.OK &&
+                            statusAndPointsMax.Item1 != PQZStatus.OK)
                         {
                             pointsMax = statusAndPointsMin.Item2;
                         }
 
                         // This else-chain overwrites the Status chosen by the first if. In the
                         // case min NORMAL and max not NORMAL, the final else sets NORMAL.
-                        if (statusAndPointsMin.Item1 != PQZStatus.Normal &&
-                            statusAndPointsMax.Item1 == PQZStatus.Normal)
+                        if (statusAndPointsMin.Item1 != PQZStatus.OK &&
+                            statusAndPointsMax.Item1 == PQZStatus.OK)
                         {
                             pointsMin = statusAndPointsMax.Item2;
                         }
-                        else if (statusAndPointsMin.Item1 != PQZStatus.Normal &&
-                                 statusAndPointsMax.Item1 != PQZStatus.Normal)
+                        else if (statusAndPointsMin.Item1 != PQZStatus.OK &&
+                                 statusAndPointsMax.Item1 != PQZStatus.OK)
                         {
                             // Both sides failed, so the max status is shown as the series status.
                             seriesParameterDataSource.Status = statusAndPointsMax.Item1;
                         }
                         else
                         {
-                            seriesParameterDataSource.Status = PQZStatus.Normal;
+                            seriesParameterDataSource.Status = PQZStatus.OK;
                         }
 
                         seriesData.AssignData(pointsMin, pointsMax);
 
                         // The nominal value is taken from the MIN parameter for the band.
-                        seriesData.Nominal = GetNominal(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.MIN);
+                        seriesData.Nominal = GetNominal(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QMIN);
                         break;
                     }
                     case QuantityType.Avg:
                     {
-                        var statusAndPoints = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.AVG);
+                        var statusAndPoints = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QAVG);
                         seriesParameterDataSource.Status = statusAndPoints.Item1;
 
                         var sPoints = statusAndPoints.Item2;
                         seriesData.AssignData(sPoints);
-                        seriesData.Nominal = GetNominal(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.AVG);
+                        seriesData.Nominal = GetNominal(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QAVG);
                         break;
                     }
                     case QuantityType.Value:
@@ -239,30 +239,30 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     }
                     case QuantityType.MinMaxAvg:
                     {
-                        var statusAndPointsMin = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.MIN);
-                        var statusAndPointsMax = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.MAX);
-                        var statusAndPointsAvg = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.AVG);
+                        var statusAndPointsMin = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QMIN);
+                        var statusAndPointsMax = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QMAX);
+                        var statusAndPointsAvg = GetPoints(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QAVG);
 
                         var pointsMin = statusAndPointsMin.Item2;
                         var pointsMax = statusAndPointsMax.Item2;
                         var pointsAvg = statusAndPointsAvg.Item2;
 
-                        seriesParameterDataSource.Status = PQZStatus.Normal;
+                        seriesParameterDataSource.Status = PQZStatus.OK;
 
-                        if (statusAndPointsMin.Item1 == PQZStatus.Normal &&
-                            statusAndPointsMax.Item1 != PQZStatus.Normal)
+                        if (statusAndPointsMin.Item1 == PQZStatus.OK &&
+                            statusAndPointsMax.Item1 != PQZStatus.OK)
                         {
                             pointsMax = statusAndPointsMin.Item2;
                         }
 
-                        if (statusAndPointsMin.Item1 != PQZStatus.Normal &&
-                            statusAndPointsMax.Item1 == PQZStatus.Normal)
+                        if (statusAndPointsMin.Item1 != PQZStatus.OK &&
+                            statusAndPointsMax.Item1 == PQZStatus.OK)
                         {
                             pointsMin = statusAndPointsMax.Item2;
                         }
-                        else if (statusAndPointsMin.Item1 != PQZStatus.Normal &&
-                                 statusAndPointsMax.Item1 != PQZStatus.Normal &&
-                                 statusAndPointsAvg.Item1 != PQZStatus.Normal)
+                        else if (statusAndPointsMin.Item1 != PQZStatus.OK &&
+                                 statusAndPointsMax.Item1 != PQZStatus.OK &&
+                                 statusAndPointsAvg.Item1 != PQZStatus.OK)
                         {
                             // This status is reported only when min, max and avg all failed. If
                             // avg alone succeeds, the series stays NORMAL.
@@ -270,14 +270,14 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         }
                         else
                         {
-                            seriesParameterDataSource.Status = PQZStatus.Normal;
+                            seriesParameterDataSource.Status = PQZStatus.OK;
                         }
 
                         // The band plus an average line. false and 2000 are passed to AssignData
                         // as they stand.
                         seriesData.AssignData(pointsMin, pointsMax, false, 2000, pointsAvg);
 
-                        seriesData.Nominal = GetNominal(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.MIN);
+                        seriesData.Nominal = GetNominal(compMeasurementData, seriesParameterDataSource.Parameter, QuantityEnum.QMIN);
                         break;
                     }
                     default:
@@ -341,7 +341,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     continue;
                 }
 
-                if (values.Status != PQZStatus.Normal)
+                if (values.Status != PQZStatus.OK)
                 {
                     points.Add(new Point(float.NaN, DataValueStatus.Good));
                     continue;
@@ -367,7 +367,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 points.Add(new Point(measurementValues[0].Value, DataValueStatus.Good));
             }
 
-            return new Tuple<PQZStatus, List<Point>>(PQZStatus.Normal, points);
+            return new Tuple<PQZStatus, List<Point>>(PQZStatus.OK, points);
         }
     }
 }

@@ -108,7 +108,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 // A failed server result clears every series of every component mapped to that
                 // server key and shows the server status.
-                if (comps.Status != PQZStatus.Normal)
+                if (comps.Status != PQZStatus.OK)
                 {
                     if (_chartDataSource.TryGetServerComponents(comps.Key, out var compIDs))
                     {
@@ -134,7 +134,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         continue;
                     }
 
-                    if (comp.Status == PQZStatus.Normal)
+                    if (comp.Status == PQZStatus.OK)
                     {
                         UpdateComponent(scontainer, comp);
                     }
@@ -227,7 +227,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 return false;
             }
 
-            if (compData.Status != PQZStatus.Normal)
+            if (compData.Status != PQZStatus.OK)
             {
                 foreach (var items in allSeries)
                 {

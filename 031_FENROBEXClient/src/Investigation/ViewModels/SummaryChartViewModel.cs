@@ -120,17 +120,17 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         param = PowerFactorParametersUtils.ChangePowerFactorParameterGroupIfNeeded(param);
                     }
 
-                    SummaryChartViewModel.GetPoint(measurementData, param, QuantityEnum.Min, out value, out status);
+                    SummaryChartViewModel.GetPoint(measurementData, param, QuantityEnum.QMIN, out value, out status);
                     data.Min = value;
                     // Status is overwritten by each quantity in turn, so the Average lookup
                     // decides the final status.
                     parameterSeries.Status = status;
 
-                    SummaryChartViewModel.GetPoint(measurementData, param, QuantityEnum.Max, out value, out status);
+                    SummaryChartViewModel.GetPoint(measurementData, param, QuantityEnum.QMAX, out value, out status);
                     data.Max = value;
                     parameterSeries.Status = status;
 
-                    SummaryChartViewModel.GetPoint(measurementData, param, QuantityEnum.Average, out value, out status);
+                    SummaryChartViewModel.GetPoint(measurementData, param, QuantityEnum.QAVG, out value, out status);
                     data.Avg = value;
                     parameterSeries.Status = status;
 
@@ -160,14 +160,14 @@ namespace FENROBEX.Client.Investigation.ViewModels
         {
             param.Quantity = quantity;
             value = float.NaN;
-            status = PQZStatus.Normal;
+            status = PQZStatus.OK;
 
             FENROBEXType type = FENROBEXType.REAL4;
 
             MeasurementParameterAndValues parameterValues;
             if (measurementData.MeasurementContainer.TryGetValue(param, out parameterValues))
             {
-                if (parameterValues.Status == PQZStatus.Normal)
+                if (parameterValues.Status == PQZStatus.OK)
                 {
                     StandardMeasurementParameter standardParam = parameterValues.MeasurementParameter as StandardMeasurementParameter;
                     if (standardParam != null)

@@ -151,13 +151,13 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     }
                     // Status is overwritten after each quantity, so the final status is the one
                     // from the average lookup.
-                    GetSummaryPoint(measurementData, param, QuantityEnum.Minimum, out point, out pointStatus);
+                    GetSummaryPoint(measurementData, param, QuantityEnum.QMIN, out point, out pointStatus);
                     summaryData.Min = point;
                     parameter.Status = pointStatus;
-                    GetSummaryPoint(measurementData, param, QuantityEnum.Maximum, out point, out pointStatus);
+                    GetSummaryPoint(measurementData, param, QuantityEnum.QMAX, out point, out pointStatus);
                     summaryData.Max = point;
                     parameter.Status = pointStatus;
-                    GetSummaryPoint(measurementData, param, QuantityEnum.Average, out point, out pointStatus);
+                    GetSummaryPoint(measurementData, param, QuantityEnum.QAVG, out point, out pointStatus);
                     summaryData.Avg = point;
                     parameter.Status = pointStatus;
                     MeasurementParameterAndValues paramValues;

@@ -1267,13 +1267,13 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                                 // This changes the parameter objects held by the chart summary
                                 // itself. Anything that reads MsrPrmsListA later sees Avg and the
                                 // prod feeder number.
-                                prm.Quantity = QuantityEnum.Avg;
+                                prm.Quantity = QuantityEnum.QAVG;
                                 NetworkFeederMeasurementParameter currNetworkFrdrMsrPrm = prm as NetworkFeederMeasurementParameter;
                                 // The cast assumes a feeder parameter. A channel parameter gives
                                 // null and throws here.
                                 currNetworkFrdrMsrPrm.FeederNumber = prodFeeder;
                                 MeasurementParameterBase prodNetworkFrdrMsrPrm = (MeasurementParameterBase)(prm.Clone());
-                                prodNetworkFrdrMsrPrm.Quantity = QuantityEnum.Min;
+                                prodNetworkFrdrMsrPrm.Quantity = QuantityEnum.QMIN;
 
                                 msrPrmHashSet.Add(prm);
                                 msrPrmHashSet.Add(prodNetworkFrdrMsrPrm);
@@ -1295,11 +1295,11 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                             msrPrmHashSet = new HashSet<MeasurementParameterBase>();
                             foreach (MeasurementParameterBase prm in statisticChartSummaryInfo.MsrPrmsListA) //add secondary msrPrms from msr charts that that was already defined in the ComplianceRules
                             {
-                                prm.Quantity = QuantityEnum.Avg;
+                                prm.Quantity = QuantityEnum.QAVG;
                                 NetworkFeederMeasurementParameter currNetworkFrdrMsrPrm = prm as NetworkFeederMeasurementParameter;
                                 currNetworkFrdrMsrPrm.FeederNumber = prodFeeder;
                                 MeasurementParameterBase prodNetworkFrdrMsrPrm = (MeasurementParameterBase)(prm.Clone());
-                                prodNetworkFrdrMsrPrm.Quantity = QuantityEnum.Min;
+                                prodNetworkFrdrMsrPrm.Quantity = QuantityEnum.QMIN;
 
                                 msrPrmHashSet.Add(prm);
                                 msrPrmHashSet.Add(prodNetworkFrdrMsrPrm);
@@ -1669,11 +1669,11 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             /// </summary>
             private static int CompareQuantity(MeasurementParameterAndValues first, MeasurementParameterAndValues second)
             {
-                if (first.MeasurementParameter.Quantity == QuantityEnum.Avg && second.MeasurementParameter.Quantity == QuantityEnum.Min)
+                if (first.MeasurementParameter.Quantity == QuantityEnum.QAVG && second.MeasurementParameter.Quantity == QuantityEnum.QMIN)
                 {
                     return 1;
                 }
-                if (first.MeasurementParameter.Quantity == QuantityEnum.Min && second.MeasurementParameter.Quantity == QuantityEnum.Avg)
+                if (first.MeasurementParameter.Quantity == QuantityEnum.QMIN && second.MeasurementParameter.Quantity == QuantityEnum.QAVG)
                 {
                     return -1;
                 }

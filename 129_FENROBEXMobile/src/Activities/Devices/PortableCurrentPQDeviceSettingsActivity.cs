@@ -519,7 +519,7 @@ namespace FENROBEX.Mobile.Activities.Devices
             {
                 PQZStatus retLoad = await _deviceConnectionGateway.LoadCurrentPowerQualityConfs(_currentChNum, false);
 
-                if (retLoad == PQZStatus.PQZ_SUCCESS)
+                if (retLoad == PQZStatus.OK)
                 {
                     // The UI is refilled only after a successful load. The snackbar shows the
                     // status either way.
@@ -550,7 +550,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
             PQZStatus retSet = await _deviceConnectionGateway.SetCurrentPowerQualityConfs();
 
-            if (retSet == PQZStatus.PQZ_SUCCESS)
+            if (retSet == PQZStatus.OK)
             {
                 // The status returned is the status of this reload, not of the send. The UI is
                 // refilled whether or not the reload worked.

@@ -146,7 +146,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 _yParamDataSource = _addInvestigationDataSource.XYDataSourceList.First().YDataSource;
                 _selectedCalculationBase = CalculationBase.Secondary;
                 _intervalSync = _xParamDataSource.Parameter.SyncInterval.SyncIntervalEnum;
-                _selectedQuantity = QuantityEnum.Average;
+                _selectedQuantity = QuantityEnum.QAVG;
                 SetSelectedParameters();
             }
             else
@@ -157,7 +157,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 _intervalSync = addInvestigationDataSource.Resolution != null && addInvestigationDataSource.Resolution.SyncIntervalEnum != IntervalSynchronized.Harmonics
                                                                                 ? addInvestigationDataSource.Resolution.SyncIntervalEnum
                                                                                 : IntervalSynchronized.HarmonicHighestResolution;
-                _selectedQuantity = QuantityEnum.Average;
+                _selectedQuantity = QuantityEnum.QAVG;
             }
 
             InitMeasurementParameterSortingTypes();

@@ -1029,7 +1029,7 @@ namespace FENROBEX.PDC.Gateway.Connection
         private MeasurementParameterBase GenerateCustomParameter(string paramName, AvgCalculationType avgCalculationType, FENROBEXType paramType = FENROBEXType.Event)
         {
             return new Data.Measurements.CustomParameter.CustomMeasurementParameter(paramName,
-                paramType, new SyncInterval(IntervalSynchronized.none), CalculationBase.None,
+                paramType, new SyncInterval(IntervalSynchronized.ISN), CalculationBase.None,
                 QuantityEnum.TimeDomain, avgCalculationType, details: new MeasurmentsParameterDetails(new StandartUnits((UnitsEnum)41), ""));
         }
 
@@ -1056,7 +1056,7 @@ namespace FENROBEX.PDC.Gateway.Connection
             }
 
             return new ParameterOfUnit(param.ToString(), (byte)PositioningTypeEnum.Local,
-                IntervalSynchronized.none.ToString(), SupportInstantParameterEnum.CannotSupportInstantParameter,
+                IntervalSynchronized.ISN.ToString(), SupportInstantParameterEnum.CannotSupportInstantParameter,
                 SupportFetchingMethodEnum.FetchingOnlyWithAvgCalculationType, FetchingMethodEnum.ApplyingAvgCalculationType,
                 0, true, true, channelDefinition.ChannelType, paramType, PQZxmlWriter.WriteMeasurementsParameterDetails(param.Details, true));
         }

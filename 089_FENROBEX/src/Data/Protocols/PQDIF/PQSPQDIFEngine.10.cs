@@ -254,11 +254,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
         {
             switch (quantity)
             {
-                case QuantityEnum.MIN:
+                case QuantityEnum.QMIN:
                     return SeriesValueTypeID.ID_SERIES_VALUE_TYPE_MIN;
-                case QuantityEnum.MAX:
+                case QuantityEnum.QMAX:
                     return SeriesValueTypeID.ID_SERIES_VALUE_TYPE_MAX;
-                case QuantityEnum.AVG:
+                case QuantityEnum.QAVG:
                     return SeriesValueTypeID.ID_SERIES_VALUE_TYPE_AVG;
                 default:
                     // Any quantity other than MIN, MAX or AVG is written as a plain value.

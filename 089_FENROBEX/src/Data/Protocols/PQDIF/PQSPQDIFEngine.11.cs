@@ -638,7 +638,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             if (doAVG)
             {
                 var avgparam = param.Clone() as MeasurementParameterBase;
-                avgparam.Quantity = QuantityEnum.AVG;
+                avgparam.Quantity = QuantityEnum.QAVG;
                 recordInfo.Parameters.Add(avgparam);
             }
         }

@@ -339,7 +339,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                                             groupName != Group.HarmVPP.ToString())
                                         {
                                             curParam.SyncInterval = FENROBEX.Data.Measurements.Utils.GetEqualSyncAndCalcBase.GetSync(paramModified.First().CalcultionBase);
-                                            curParam.Quantity = QuantityEnum.Mean;
+                                            curParam.Quantity = QuantityEnum.QAVG;
                                             parametersToExclude.Add(curParam.ToString());
                                         }
                                     }
@@ -822,7 +822,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
 
             foreach (var selectedChannel in SelectedChannels)
             {
-                paramBase = comp.GetSelectedChannelParameter(_selectedParameter.Value, selectedChannel.Value, _selectedBase.Value, QuantityEnum.Mean, ChartDisplayType.None);
+                paramBase = comp.GetSelectedChannelParameter(_selectedParameter.Value, selectedChannel.Value, _selectedBase.Value, QuantityEnum.QAVG, ChartDisplayType.None);
                 AddSelectedParameters(paramBase);
             }
 
@@ -1067,7 +1067,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             MeasurementParameterBase paramBase = null;
             foreach (var selectedPhase in SelectedPhases)
             {
-                paramBase = comp.GetSelectedNetworkFeederParameter(_selectedFeeder, _selectedParameter.Value, selectedPhase.Value, _selectedBase.Value, QuantityEnum.Mean);
+                paramBase = comp.GetSelectedNetworkFeederParameter(_selectedFeeder, _selectedParameter.Value, selectedPhase.Value, _selectedBase.Value, QuantityEnum.QAVG);
                 AddSelectedParameters(paramBase);
             }
 
@@ -1194,7 +1194,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             var comp = components.First(); // Must be only one because when we are in rt parameters mode , user can select only one comp ans swap them
             MeasurementParameterBase paramBase = null;
 
-            paramBase = comp.GetSelectedCustomParameter(_selectedCustomGroup, _selectedBase.Value, QuantityEnum.Mean);
+            paramBase = comp.GetSelectedCustomParameter(_selectedCustomGroup, _selectedBase.Value, QuantityEnum.QAVG);
             AddSelectedParameters(paramBase);
 
         }

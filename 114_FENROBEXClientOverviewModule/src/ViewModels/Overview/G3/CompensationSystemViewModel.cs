@@ -743,13 +743,13 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 			SyncInterval si, CalculationBase prmBase, AvgCalculationType ct, HashSet<NetworkFeederMeasurementParameter> prmToReq)
 		{
 			NetworkFeederMeasurementParameter val1Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_1_Calculation,
-				Group.Fundemental_Q, si, prmBase, QuantityEnum.Avg, ct);
+				Group.Fundemental_Q, si, prmBase, QuantityEnum.QAVG, ct);
             NetworkFeederMeasurementParameter val2Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_2_Calculation,
-				Group.Fundemental_Q, si, prmBase, QuantityEnum.Avg, ct);
+				Group.Fundemental_Q, si, prmBase, QuantityEnum.QAVG, ct);
             NetworkFeederMeasurementParameter val3Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_3_Calculation,
-				Group.Fundemental_Q, si, prmBase, QuantityEnum.Avg, ct);
+				Group.Fundemental_Q, si, prmBase, QuantityEnum.QAVG, ct);
 			NetworkFeederMeasurementParameter val4Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_Total_Calculaton,
-				Group.Fundemental_Q, si, prmBase, QuantityEnum.Avg, ct);
+				Group.Fundemental_Q, si, prmBase, QuantityEnum.QAVG, ct);
 
 
             // The voltages use minute sync with the reference base, unlike the Q values above.
@@ -757,9 +757,9 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
             si = new SyncInterval(IntervalSynchronized.Minute_Sync);
             prmBase = CalculationBase.Reference_VALUE;
 
-			NetworkFeederMeasurementParameter voltageAPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, phase1, Group.NotDefine, si, prmBase, QuantityEnum.Avg, ct);
-			NetworkFeederMeasurementParameter voltageBPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, phase2, Group.NotDefine, si, prmBase, QuantityEnum.Avg, ct);
-			NetworkFeederMeasurementParameter voltageCPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, phase3, Group.NotDefine, si, prmBase, QuantityEnum.Avg, ct);
+			NetworkFeederMeasurementParameter voltageAPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, phase1, Group.NotDefine, si, prmBase, QuantityEnum.QAVG, ct);
+			NetworkFeederMeasurementParameter voltageBPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, phase2, Group.NotDefine, si, prmBase, QuantityEnum.QAVG, ct);
+			NetworkFeederMeasurementParameter voltageCPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, phase3, Group.NotDefine, si, prmBase, QuantityEnum.QAVG, ct);
 
 			prmToReq.Add(val1Prm);
 			prmToReq.Add(val2Prm);
@@ -1009,7 +1009,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 					networkPhaseFromCompensation = PhaseMeasurementEnum.Voltage_Fundamental_Magnitude_C_Phase;
 					break;
 			}
-			NetworkFeederMeasurementParameter networkMeasuredPrm = new NetworkFeederMeasurementParameter(0, 0, prm.FeederNumber, networkPhaseFromCompensation, Group.NotDefine, si, prmBase, QuantityEnum.Avg,
+			NetworkFeederMeasurementParameter networkMeasuredPrm = new NetworkFeederMeasurementParameter(0, 0, prm.FeederNumber, networkPhaseFromCompensation, Group.NotDefine, si, prmBase, QuantityEnum.QAVG,
 				AvgCalculationType.Min);
             MeasurementParameterAndValue val2;
             // The key must match the voltage parameters AddParameters built: feeder, phase,

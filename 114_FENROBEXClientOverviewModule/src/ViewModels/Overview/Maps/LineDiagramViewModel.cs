@@ -403,7 +403,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                     // already added is skipped.
                     Items.Clear();
 
-                    if (respAutocad.ResponseStatus == PQZStatus.RESPONSE_OK)
+                    if (respAutocad.ResponseStatus == PQZStatus.OK)
                     {
                         foreach (ElectricalDiagram vec in respAutocad.Response)
                         {
@@ -411,7 +411,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                         }
                     }
 
-                    if (images.ResponseStatus == PQZStatus.RESPONSE_OK)
+                    if (images.ResponseStatus == PQZStatus.OK)
                     {
                         foreach (ImageMap image in images.Response)
                         {
@@ -724,7 +724,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                 new Func<Task<PQZStatus>>(
                 async () =>
                 {
-                    PQZStatus status = PQZStatus.RESPONSE_OK;
+                    PQZStatus status = PQZStatus.OK;
 
                     try
                     {
@@ -775,7 +775,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                                     if (success)
                                     {
                                         _currentWorkspace.IsChanged = true;
-                                        status = PQZStatus.RESPONSE_OK;
+                                        status = PQZStatus.OK;
 
                                         this.EventAggregator.GetEvent<ComponentLocationsUpdatedAndSavedEvent>().Publish(
                                             new CadChangedArgs(this, _currentWorkspace.ID));
@@ -792,7 +792,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
                         // Pending changes are cleared and change events fired only after a
                         // successful save, so a failed save keeps the edits for another try.
-                        if (status == PQZStatus.RESPONSE_OK)
+                        if (status == PQZStatus.OK)
                         {
                             this.LineDiagramDataSource?.ClearChanges();
                             streamData?.ClearChanges();

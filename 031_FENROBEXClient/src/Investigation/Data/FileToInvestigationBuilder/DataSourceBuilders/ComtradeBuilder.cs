@@ -272,7 +272,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (int i = 0; i < MAX_NUMBER_OF_CHANNLE_SIN_1_CHART; i++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(digitalInputs[index], Group.CommufacRMS_AMPLITUDE, resolution,
-                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.BAUTO, QuantityEnum.QAVG, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                             index++;
                         }
@@ -282,7 +282,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (; index < digitalInputs.Count; index++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(digitalInputs[index], Group.CommufacRMS_AMPLITUDE, resolution,
-                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.BAUTO, QuantityEnum.QAVG, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                         }
                     }
@@ -304,7 +304,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (int i = 0; i < MAX_NUMBER_OF_CHANNLE_SIN_1_CHART; i++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(digitalOutputs[index], Group.CommufacDIF_AMPLITUDE, resolution,
-                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.BAUTO, QuantityEnum.QAVG, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                             index++;
                         }
@@ -314,7 +314,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (; index < digitalOutputs.Count; index++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(digitalOutputs[index], Group.CommufacDIF_AMPLITUDE, resolution,
-                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.BAUTO, QuantityEnum.QAVG, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                         }
                     }
@@ -335,7 +335,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (int i = 0; i < MAX_NUMBER_OF_CHANNLE_SIN_1_CHART; i++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(relays[index], Group.LF_DIGITAL, resolution,
-                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.BAUTO, QuantityEnum.QAVG, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                             index++;
                         }
@@ -345,7 +345,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                         for (; index < relays.Count; index++)
                         {
                             MeasurementParamBaseWithQuantity param = new MeasurementParamBaseWithQuantity(new ChannelMeasurementParameter(relays[index], Group.LF_DIGITAL, resolution,
-                                CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                                CalculationBase.BAUTO, QuantityEnum.QAVG, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                             measurementParams.Add(param);
                         }
                     }
@@ -371,7 +371,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                     // display does not change the instances returned by the reader.
                     CustomMeasurementParameter customParamToDisplay = customParam.Clone() as CustomMeasurementParameter;
                     customParamToDisplay.SyncInterval = resolution;
-                    customParamToDisplay.Quantity = QuantityEnum.Avg;
+                    customParamToDisplay.Quantity = QuantityEnum.QAVG;
                     HashSet<MeasurementParamBaseWithQuantity> setOfCustomParametersByType;
                     // Custom parameters are grouped by their unit string, giving one chart per
                     // unit.
@@ -658,7 +658,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 // Network and the field before the feeder are passed as 0. Only the feeder and the
                 // phase select the series here.
                 var param = new MeasurementParamBaseWithQuantity(new NetworkFeederMeasurementParameter(0,0,feeder,phase,
-                        Group.RMS, resolution.Clone() as SyncInterval, CalculationBase.AUTO, QuantityEnum.Avg, AvgCalculationType.Weighted), QuantityType.MeasurementData);
+                        Group.RMS, resolution.Clone() as SyncInterval, CalculationBase.BAUTO, QuantityEnum.QAVG, AvgCalculationType.Weighted), QuantityType.MeasurementData);
                 units.Add(param);
             }
             if (units.Count > 0)

@@ -224,7 +224,7 @@ namespace FENROBEX.Export.Tests
             string folder = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
             configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, folder);
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
-            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS,
+            configuration.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML,
                 FENROBEXTriggerUtility.GetXMLString(new FENROBEXImmediateTrigger(true, 0, start.TicksTelroLor, end.TicksTelroLor)));
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS,
                 TaskXMLUtility.WriteTaskComponentsAndTags(new TaskSelectedComponentsAndTags(components), false));
@@ -239,9 +239,9 @@ namespace FENROBEX.Export.Tests
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS, TaskXMLUtility.WriteTaskParameters(waveforms, false));
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED, (byte)ResolutionTypeData.SamplePerCycle64);
             var eventLog = new ConfigurationParameterAndValueContainer();
-            eventLog.AddParamWithValue(StandardConfigurationEnum.TaskEventsXML, EventXMLUtility.WriteEvents(new EventClass[0], false));
-            eventLog.AddParamWithValue(StandardConfigurationEnum.TaskPreMargin, 0L);
-            eventLog.AddParamWithValue(StandardConfigurationEnum.TaskPostMargin, 0L);
+            eventLog.AddParamWithValue(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, EventXMLUtility.WriteEvents(new EventClass[0], false));
+            eventLog.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventLogPreEventMargin, 0L);
+            eventLog.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventLogPostEventMargin, 0L);
             configuration.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventLogParameters, PQZxmlWriter.WriteParameterAndValueContainer(eventLog));
             return configuration;
         }

@@ -35,7 +35,7 @@ namespace FENROBEX.LocalService.Tests
                 var configuration = new ConfigurationParameterAndValueContainer();
                 configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N")));
                 configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, trigger);
+                configuration.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, trigger);
                 configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, components);
                 var task = new ConfigurationParameterAndValueContainer();
                 task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_NAME, "Export PQZ");

@@ -95,7 +95,7 @@ namespace FENROBEX.Reports.Tests
         {
             var configuration = new ConfigurationParameterAndValueContainer();
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
-            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, FENROBEXTriggerUtility.GetXMLString(
+            configuration.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, FENROBEXTriggerUtility.GetXMLString(
                 new FENROBEXImmediateTrigger(true, ComplianceServer.Start.TicksTelroLor, ComplianceServer.Start.TicksTelroLor, ComplianceServer.End.TicksTelroLor)));
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, TaskXMLUtility.WriteTaskComponentsAndTags(
                 new TaskSelectedComponentsAndTags(new List<ConfigurationParametersAndValuesContainer>(), new[] { new ComponentMeasurementPoint(server.Component, 1) }, (SortedTagMap)null), true));

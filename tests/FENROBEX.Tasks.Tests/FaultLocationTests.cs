@@ -67,7 +67,7 @@ namespace FENROBEX.Tasks.Tests
             var configuration = new ConfigurationParameterAndValueContainer();
             PQZDateTime start = new PQZDateTime(2024, 3, 1, 10, 0, 0);
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
-            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS, FENROBEXTriggerUtility.GetXMLString(
+            configuration.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, FENROBEXTriggerUtility.GetXMLString(
                 new FENROBEXImmediateTrigger(true, start.TicksTelroLor, start.TicksTelroLor, start.AddMinutes(1).TicksTelroLor)));
             configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, Path.Combine(Path.GetTempPath(), "faults-" + Guid.NewGuid().ToString("N")));
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, "en-US");

@@ -336,7 +336,7 @@ namespace FENROBEX.Data.Tasks
 
         protected IPQSTrigger GetTaskTriggerFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration)
         {
-            string taskTrigger = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_TRIGGER_CONFIGURATIONS);
+            string taskTrigger = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.TaskTriggerXML);
             IPQSTrigger triggerConfiguration = FENROBEXTriggerUtility.ParseXMLString(taskTrigger);
 
             return triggerConfiguration;

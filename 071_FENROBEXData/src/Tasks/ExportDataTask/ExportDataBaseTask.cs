@@ -394,19 +394,19 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                 return StandardConfigurationEnum.TaskTriggerXML.ToString();
             }
             //Task Components And Channels
-            if (!configs.Contains(StandardConfigurationEnum.TaskComponentsAndChannelsList))
+            if (!configs.Contains(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS))
             {
-                return StandardConfigurationEnum.TaskComponentsAndChannelsList.ToString();
+                return StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS.ToString();
             }
             //GMT Offset
-            if (!configs.Contains(StandardConfigurationEnum.GMTOffsetInSec))
+            if (!configs.Contains(StandardConfigurationEnum.ItemCreationUTCTime))
             {
-                return StandardConfigurationEnum.GMTOffsetInSec.ToString();
+                return StandardConfigurationEnum.ItemCreationUTCTime.ToString();
             }
             //Export Data Task Output Type
-            if (!configs.Contains(StandardConfigurationEnum.ExportDataTaskOutputType))
+            if (!configs.Contains(StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE))
             {
-                return StandardConfigurationEnum.ExportDataTaskOutputType.ToString();
+                return StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE.ToString();
             }
             //Task Data Source
             if (!configs.Contains(StandardConfigurationEnum.TaskDataSource))
@@ -1336,11 +1336,11 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         /// <returns> Null - if validation passes otherwise - feedback string </returns>
         protected string ValidateOutputRecordsType(ConfigurationParameterAndValueContainer configs)
         {
-            if (!configs.Contains(StandardConfigurationEnum.ExportDataTaskOutputType))
+            if (!configs.Contains(StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE))
             {
-                return StandardConfigurationEnum.ExportDataTaskOutputType.ToString();
+                return StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE.ToString();
             }
-            ExportDataRecordsType exportDataTaskOutputType = (ExportDataRecordsType)configs.GetConfigurationValue<byte>(StandardConfigurationEnum.ExportDataTaskOutputType);
+            ExportDataRecordsType exportDataTaskOutputType = (ExportDataRecordsType)configs.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE);
 
             switch (exportDataTaskOutputType)
             {
@@ -1416,9 +1416,9 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         protected virtual string ValidateEventsOnlyParameters(ConfigurationParameterAndValueContainer configs)
         {
             //Task Events Included Filters
-            if (!configs.Contains(StandardConfigurationEnum.TaskEventsIncludedFilter))
+            if (!configs.Contains(StandardConfigurationEnum.XMLTaskEventToRecordsParameters))
             {
-                return StandardConfigurationEnum.TaskEventsIncludedFilter.ToString();
+                return StandardConfigurationEnum.XMLTaskEventToRecordsParameters.ToString();
             }
             //Export Data Task Events Custom Export Have File Name
             if (!configs.Contains(StandardConfigurationEnum.ExportDataTaskEventsCustomExportHaveFileName))
@@ -1828,18 +1828,18 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
             listOfEvents = new List<EventClass>();
             customEvents = new List<Tuple<EventClass, uint>>();
             string xmlString;
-            if (!eventsLogContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskEventsXML, out xmlString))
+            if (!eventsLogContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS, out xmlString))
             {
                 return false;
             }
             // The events are read before the margins. When a margin is missing, the method returns
             // false but the event lists are already filled.
             EventXMLUtility.ReadEventsAndCustomEVents(xmlString, out listOfEvents, out customEvents);
-            if (!eventsLogContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskPreMargin, out preMargin))
+            if (!eventsLogContainer.TryGetConfigurationValue(StandardConfigurationEnum.XMLTaskEventLogPreEventMargin, out preMargin))
             {
                 return false;
             }
-            if (!eventsLogContainer.TryGetConfigurationValue(StandardConfigurationEnum.TaskPostMargin, out postMargin))
+            if (!eventsLogContainer.TryGetConfigurationValue(StandardConfigurationEnum.XMLTaskEventLogPostEventMargin, out postMargin))
             {
                 return false;
             }

@@ -232,7 +232,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
 
             // Event-triggered runs take their sample rate from the custom SampleRate entry,
             // falling back to DEFAULT_SAMPLE_RATE, not from SampleRateEvents.
-            HashSet<MeasurementParameterBase> Parameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS));
+            HashSet<MeasurementParameterBase> Parameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EventsParamsList));
 
             if (Parameters == null || Parameters.Count == 0)
             {
@@ -673,8 +673,8 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             if (!configs.Contains(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE))
                 return StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE.ToString();
 
-            if (!configs.Contains(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS))
-                return StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.EventsParamsList))
+                return StandardConfigurationEnum.EventsParamsList.ToString();
 
             return null;
         }
@@ -687,8 +687,8 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             if (!configs.Contains(StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE))
                 return StandardConfigurationEnum.STD_EVENT_BASED_SAMPLE_RATE_COMTRADE.ToString();
 
-            if (!configs.Contains(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS))
-                return StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.EventsParamsList))
+                return StandardConfigurationEnum.EventsParamsList.ToString();
 
             return null;
         }
@@ -708,7 +708,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             out Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters,
             out HashSet<MeasurementParameterBase> waveformResParameters, out ResolutionTypeData? waveformResParametersType)
         {
-            string serializedParameters = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS);
+            string serializedParameters = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EventsParamsList);
             waveformResParameters = TaskXMLUtility.ReadTaskParameters(serializedParameters);
             // The waveform resolution type is read from SampleRateEvents and cast to
             // ResolutionTypeData.

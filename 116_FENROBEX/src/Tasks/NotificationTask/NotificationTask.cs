@@ -247,8 +247,8 @@ namespace FENROBEX.Tasks.NotificationTask
 
         protected override PeriodOnlyOutputRecordsTypeData CreatePeriodOnlyOutputRecordsTypeData(ConfigurationParameterAndValueContainer taskConfiguration)
         {
-            HashSet<MeasurementParameterBase> highResParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_NOTIFICATION_PARAMS));
-            ResolutionTypeData resType = (ResolutionTypeData)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_NOTIFICATION_RESTYPE);
+            HashSet<MeasurementParameterBase> highResParameters = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS));
+            ResolutionTypeData resType = (ResolutionTypeData)taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED);
             return new PeriodOnlyOutputRecordsTypeData(null, null, highResParameters, null, resType, null);
 
         }
@@ -289,7 +289,7 @@ namespace FENROBEX.Tasks.NotificationTask
             ConfigurationParameterAndValueContainer taskConfigContainer = PQZxmlReader.ReadConfigurationAndValueContainer(xmlConfiguration);
             // The culture from the configuration sets the time format used when the event times
             // are printed. GetValueWithUnit also reads it to format the numeric value.
-            if (taskConfigContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_CULTURE, out _culture))
+            if (taskConfigContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.WorkstationCultureDateTimeFormat, out _culture))
             {
                 LocalizationSettings.Instance.TimeFormatProvider = new CustomCultureDateTimeFormat(_culture);
             }
@@ -567,18 +567,18 @@ namespace FENROBEX.Tasks.NotificationTask
         /// </summary>
         protected override string ValidatePeriodicOnlyParameters(ConfigurationParameterAndValueContainer configs)
         {
-            if (!configs.Contains(StandardConfigurationEnum.STD_NOTIFICATION_RESTYPE))
-                return StandardConfigurationEnum.STD_NOTIFICATION_RESTYPE.ToString();
-            if (!configs.Contains(StandardConfigurationEnum.STD_NOTIFICATION_PARAMS))
-                return StandardConfigurationEnum.STD_NOTIFICATION_PARAMS.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED))
+                return StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS))
+                return StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS.ToString();
 
             return null;
         }
 
         protected override string ValidateEventsOnlyParameters(ConfigurationParameterAndValueContainer configs)
         {
-            if (!configs.Contains(StandardConfigurationEnum.STD_EVENTS_STREAM_CONFIG))
-                return StandardConfigurationEnum.STD_EVENTS_STREAM_CONFIG.ToString();
+            if (!configs.Contains(StandardConfigurationEnum.XMLTaskEventToRecordsParameters))
+                return StandardConfigurationEnum.XMLTaskEventToRecordsParameters.ToString();
 
             if (!configs.Contains(StandardConfigurationEnum.STD_NOTIFICATION_POST_MARGIN))
                 return StandardConfigurationEnum.STD_NOTIFICATION_POST_MARGIN.ToString();
@@ -606,10 +606,10 @@ namespace FENROBEX.Tasks.NotificationTask
         protected override void GetEventsDataFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration,
             out List<EventClass> eventsToRecordsList, out List<Tuple<EventClass, uint>> customEvents, out long preMargin, out long postMargin)
         {
-            ConfigurationParameterAndValueContainer eventStreamConfig = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_EVENTS_STREAM_CONFIG));
-            EventXMLUtility.ReadEventsAndCustomEVents(eventStreamConfig.GetConfigurationValue<string>(StandardConfigurationEnum.STD_EVENTS_DATA_CONFIG), out eventsToRecordsList, out customEvents);
-            preMargin = eventStreamConfig.GetConfigurationValue<long>(StandardConfigurationEnum.STD_EVENTS_STREAM_PRE_MARGIN);
-            postMargin = eventStreamConfig.GetConfigurationValue<long>(StandardConfigurationEnum.STD_EVENTS_STREAM_POST_MARGIN);
+            ConfigurationParameterAndValueContainer eventStreamConfig = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEventToRecordsParameters));
+            EventXMLUtility.ReadEventsAndCustomEVents(eventStreamConfig.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS), out eventsToRecordsList, out customEvents);
+            preMargin = eventStreamConfig.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent);
+            postMargin = eventStreamConfig.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent);
         }
 
         protected override void GetEventsParametersFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration,

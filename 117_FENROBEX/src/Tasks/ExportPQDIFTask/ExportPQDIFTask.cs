@@ -246,11 +246,11 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
             string taskSelectedTimeZone;
             Dictionary<Guid, SystemElectricalMappingByTime> electricalSystemMappingPerComp;
             Dictionary<ComponentMeasurementPoint, string> componentMeasurementPointsToMeasurements;
-            // In the event-triggered run, the record start time configuration holds the event ID
-            // and the system index holds the component ID string. Both are echoed back in
+            // In the event-triggered run, the event ID and the component ID string are read from
+            // the configuration the server adds. Both are echoed back in
             // AdditionalData.
-            long eventID = taskConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.RecordsProfiler_RecordStartTime);
-            string debuggerProfilerID = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.RecordsProfiler_SystemIndex);
+            long eventID = taskConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID);
+            string debuggerProfilerID = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EVENT_COMPONENT_ID);
             ConfigurationParameterAndValueContainer eventContainerData = new ConfigurationParameterAndValueContainer();
             eventContainerData.AddParamWithValue(StandardConfigurationEnum.RecordsProfiler_RecordStartTime, eventID);
             eventContainerData.AddParamWithValue(StandardConfigurationEnum.RecordsProfiler_SystemIndex, debuggerProfilerID);
@@ -263,7 +263,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
             Guid.TryParse(debuggerProfilerID, out selectedCompId);
             bool isRawDataRequired = true;
             // Raw data defaults to required when the custom flag is absent.
-            if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.IsRawDataRequired.ToString(), FENROBEXType.BOOL),
+            if (!taskConfiguration.TryGetConfigurationValue(new CustomConfiguration(CustomConfigurationEnum.XMLRunOnlyOnTriggeredComponent.ToString(), FENROBEXType.BOOL),
                                                                                 out isRawDataRequired))
             {
                 isRawDataRequired = true;
@@ -282,8 +282,8 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 return new Dictionary<Guid, Tuple<string, System.Collections.Generic.List<string>>>();
             }
 
-            Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> parametersOfHighResolutionPerResolutionData = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.Task_ResolutionsParametersXMLEvent));
-            HashSet<MeasurementParameterBase> waveFormParametersResolution = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.Task_WaveFormParametersXMLEvent));
+            Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> parametersOfHighResolutionPerResolutionData = TaskXMLUtility.ReadTaskResolutionParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskHighResForEvents));
+            HashSet<MeasurementParameterBase> waveFormParametersResolution = TaskXMLUtility.ReadTaskParameters(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskWaveForEvents));
 
             // Stops with no outputs only when both the high-resolution dictionary and the waveform
             // set are empty. Either one alone is enough to export.
@@ -473,12 +473,12 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 Guid selectedCompId = Guid.Empty;
                 EventBase debuggerPkfEventsBase = null;
                 long eventId;
-                // Without a record start time in the configuration, eventId is -1, which marks
+                // Without an event ID in the configuration, eventId is -1, which marks
                 // that no event was given.
-                if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.RecordsProfiler_RecordStartTime, out eventId))
+                if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.EVENT_ID, out eventId))
                 {
                     string debuggerProfilerIDStr;
-                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.RecordsProfiler_SystemIndex, out debuggerProfilerIDStr))
+                    if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, out debuggerProfilerIDStr))
                     {
                         Guid.TryParse(debuggerProfilerIDStr, out selectedCompId);
                     }
@@ -539,7 +539,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                     // FTP configuration takes priority. Otherwise the files are moved to the
                     // configured custom path. A failure in either case still finishes, with
                     // FinishedSuccessfullyFailToMoveOutputs.
-                    if (taskConfiguration.Contains(StandardConfigurationEnum.FTPConfigurationData))
+                    if (taskConfiguration.Contains(StandardConfigurationEnum.STD_TASK_FTP_PATH))
                     {
                         HandleFTPOutputRequests(taskConfiguration, endTaskResult);
                     }
@@ -578,7 +578,7 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                         string defaultFolderName;
                         // Files are moved to the default folder only when no FTP address is
                         // configured. The stored path becomes the new location.
-                        if (!(taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.FTPAddress, out defaultFolderName)))
+                        if (!(taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_PATH, out defaultFolderName)))
                         {
                             outputPaths[i] = MoveOutputFilesToDefaultFolder(outputDirectory, outputPaths[i]);
                         }
@@ -618,8 +618,8 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
                 PQZTimeSpan? offset = null;
                 long startEvent;
                 string selectedCompIdStr;
-                if (taskConfiguration.TryGetConfigurationValue<long>(StandardConfigurationEnum.RecordsProfiler_RecordStartTime, out startEvent)
-                    && taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.RecordsProfiler_SystemIndex, out selectedCompIdStr))
+                if (taskConfiguration.TryGetConfigurationValue<long>(StandardConfigurationEnum.EVENT_ID, out startEvent)
+                    && taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, out selectedCompIdStr))
                 {
                     // new Guid throws on a malformed string, unlike the TryParse calls above. A
                     // throw here ends the run with errors.
@@ -1551,28 +1551,28 @@ namespace FENROBEX.Tasks.ExportPQDIFTask
         }
 
         /// <summary>
-        /// Margins are read from the configuration in this pairing: preMargin from EventsMarginEnd
-        /// and postMargin from EventsMarginStart.
+        /// The events and both margins are read from the nested events-to-records container the
+        /// wizard writes.
         /// </summary>
         protected override void GetEventsDataFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration, out List<FENROBEX.Data.Events.Enums.EventClass> eventsToRecordsList, out List<Tuple<FENROBEX.Data.Events.Enums.EventClass, uint>> customEvents, out long preMargin, out long postMargin)
         {
-            ConfigurationParameterAndValueContainer eventsDetailsContainerConfiguration = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EventsDetailsContainer));
-            EventXMLUtility.ReadEventsAndCustomEVents(eventsDetailsContainerConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.EventsListFromMachine), out eventsToRecordsList, out customEvents);
-            preMargin = eventsDetailsContainerConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.EventsMarginEnd);
-            postMargin = eventsDetailsContainerConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.EventsMarginStart);
+            ConfigurationParameterAndValueContainer eventsDetailsContainerConfiguration = PQZxmlReader.ReadConfigurationAndValueContainer(taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskEventToRecordsParameters));
+            EventXMLUtility.ReadEventsAndCustomEVents(eventsDetailsContainerConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_SELECTED_EVENTS), out eventsToRecordsList, out customEvents);
+            preMargin = eventsDetailsContainerConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPreEvent);
+            postMargin = eventsDetailsContainerConfiguration.GetConfigurationValue<long>(StandardConfigurationEnum.XMLTaskEventRecordPrePostMarginPostEvent);
         }
 
         protected override void GetEventsParametersFromConfigurations(ConfigurationParameterAndValueContainer taskConfiguration, out Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> highResParameters, out HashSet<MeasurementParameterBase> waveformResParameters, out ResolutionTypeData? waveformResParametersType)
         {
 
 
-            string highResResolutionParametersForEventClasses = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.Task_ResolutionsParametersXMLEvent);
+            string highResResolutionParametersForEventClasses = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskHighResForEvents);
             highResParameters = TaskXMLUtility.ReadTaskResolutionParameters(highResResolutionParametersForEventClasses);
-            string waveFormParamtersForEventClasses = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.Task_WaveFormParametersXMLEvent);
+            string waveFormParamtersForEventClasses = taskConfiguration.GetConfigurationValue<string>(StandardConfigurationEnum.XMLTaskWaveForEvents);
 
             waveformResParameters = TaskXMLUtility.ReadTaskParameters(waveFormParamtersForEventClasses);
             // The byte is cast to ResolutionTypeData without a range check.
-            byte resolutionOfWaveforms = taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.ResolutionOfWaveforms);
+            byte resolutionOfWaveforms = taskConfiguration.GetConfigurationValue<byte>(StandardConfigurationEnum.XMLTaskWaveEventsResType);
             waveformResParametersType = (ResolutionTypeData)resolutionOfWaveforms;
         }
         #endregion Private Methods

@@ -6095,6 +6095,7 @@ namespace FENROBEX.Data.Configurations.Enums
         ParamsContainer,
         SelectedComponentsMapping,
         EventsSampleRate,
+        [Type("STRING")]
         EventsParamsList,
         PeriodicSampleRate,
         PeriodicParamsList,

@@ -246,13 +246,13 @@ namespace FENROBEX.Client.CoreModule.Services
 
                     ConfigurationParameterAndValueContainer config = new ConfigurationParameterAndValueContainer();
 
-                    StandardConfigurationEnum param = isImage ? StandardConfigurationEnum.GetImageByID : StandardConfigurationEnum.GetElectricalDiagramByID;
+                    StandardConfigurationEnum param = isImage ? StandardConfigurationEnum.PQ_ELECTRIC_DIAGRAM_UNIQUE_ID : StandardConfigurationEnum.ELECTRIC_DIAGRAM_UNIQUE_ID;
                     config.Add(param, new FENROBEXValue<string>(id.ToString(), FENROBEXType.STRING));
-                    config.Add(StandardConfigurationEnum.STD_FILE_OFFSET, new FENROBEXValue<long>(fileOffset, FENROBEXType.INT8));
+                    config.Add(StandardConfigurationEnum.OFFSET, new FENROBEXValue<long>(fileOffset, FENROBEXType.INT8));
                     
-                    OperationType opType = OperationType.GetImageByID;
+                    OperationType opType = OperationType.DownloadLineDiagram;
                     if (!isImage)
-                        opType = OperationType.GetElectricalDiagramByID;
+                        opType = OperationType.DownloadElectricDiagram;
                                         
                     var operationRecord = new OperationRequestRecord(null, opType, config);
                     var req = new FENROBEXRequest();
@@ -283,8 +283,8 @@ namespace FENROBEX.Client.CoreModule.Services
                         var operationConfigurationResult = opResp.OperationConfigurationResult;
                         if (operationConfigurationResult != null)
                         {
-                            var data = operationConfigurationResult.GetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.FileChunk);
-                            fileSize = operationConfigurationResult.GetConfigurationValue<long>(StandardConfigurationEnum.FileSize);
+                            var data = operationConfigurationResult.GetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.ELECTRIC_DIAGRAM_DATA);
+                            fileSize = operationConfigurationResult.GetConfigurationValue<long>(StandardConfigurationEnum.LENGTH);
                             if (data != null)
                             {
                                 arrayRes = new byte[data.Count];

@@ -153,16 +153,16 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     componentSelectedEvents.Add(et.Item3);
                 }
-                var maskEntt=StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.MASK_EVENTS);
-                var maskTypeEntt = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.MASK_UNMASK_EVENTS);
-                param.AddParamWithValue(StandardConfigurationEnum.MASK_EVENTS, componentSelectedEvents);
+                var maskEntt=StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DETECTED_EVENTS_TABLE_EVENT_CONFIG_ID);
+                var maskTypeEntt = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.EVENT_MASK);
+                param.AddParamWithValue(StandardConfigurationEnum.DETECTED_EVENTS_TABLE_EVENT_CONFIG_ID, componentSelectedEvents);
                 // A single flag applies to every component in the request: true means mask and
                 // false means unmask, as described in the summary.
-                param.AddParamWithValue(StandardConfigurationEnum.MASK_UNMASK_EVENTS, setUnsetMask);
+                param.AddParamWithValue(StandardConfigurationEnum.EVENT_MASK, setUnsetMask);
              
                 // The record id is the component id, so response records can be matched back by
                 // ObjectID.
-                rec = new OperationRequestRecord(component_EventsID.Key,OperationType.MASK_EVENTS,param);
+                rec = new OperationRequestRecord(component_EventsID.Key,OperationType.MaskUnmaskEventFromUnit,param);
                 request.AddRecord(rec);
             }
             return request;

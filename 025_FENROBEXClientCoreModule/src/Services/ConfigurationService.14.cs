@@ -75,7 +75,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 FENROBEXResultStatusPair<FENROBEXResponse> responce = _communicationService.Request(
                     req,
                     serverKey.RootURL);
-                if (responce.ResponseStatus != PQZStatus.MCO_0_Success)
+                if (responce.ResponseStatus != PQZStatus.OK)
                 {
                     return responce.ResponseStatus;
                 }
@@ -93,7 +93,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             return (rec as ErrorRecord).Status;
                         }
                     }
-                    return PQZStatus.MCO_0_Success;
+                    return PQZStatus.OK;
                 }
             }
             catch (Exception x)
@@ -165,7 +165,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
                 // Added outside the try block, so the tag is sent even when the lookup misses or
                 // the value merge fails.
-                operationParams.Add(new ConfigurationParameterAndValue(tag, PQZStatus.MCO_0_Success, null));
+                operationParams.Add(new ConfigurationParameterAndValue(tag, PQZStatus.OK, null));
             }
             OperationRequestRecord recordToSend = new OperationRequestRecord(server.ID,
                                                                              OperationType.AddParametersOperation,
@@ -266,7 +266,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         null,
                         true,
                         "GetServerConfiguration");
-                    if (responce.ResponseStatus != PQZStatus.MCO_0_Success)
+                    if (responce.ResponseStatus != PQZStatus.OK)
                     {
                         return;
                     }
@@ -314,7 +314,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     {
                         // Each tag is sent with a success status and no value, so the server
                         // treats it as a parameter to expand rather than a value to set.
-                        additionalPram.Add(new ConfigurationParameterAndValue(item, PQZStatus.MCO_0_Success,null));
+                        additionalPram.Add(new ConfigurationParameterAndValue(item, PQZStatus.OK,null));
                     }
 
                     OperationRequestRecord recordToSend = new OperationRequestRecord(server.ID,
@@ -325,7 +325,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     FENROBEXResultStatusPair<FENROBEXResponse> response = _communicationService.Request(
                         req,
                         serverKey.RootURL);
-                    if (response.ResponseStatus == PQZStatus.MCO_0_Success)
+                    if (response.ResponseStatus == PQZStatus.OK)
                     {
                         OperationResponseRecord operationResult = response.Response.GetRecord(0) as OperationResponseRecord;
                         if (operationResult != null && operationResult.OperationConfigurationResult != null)
@@ -391,7 +391,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                                                                  operationParamsContainer);
                 req.AddRecord(recordToSend);
                 FENROBEXResultStatusPair<FENROBEXResponse> respons = await _communicationService.RequestAsync(req, s.RootServer.URL);
-                if (respons.ResponseStatus != PQZStatus.MCO_0_Success)
+                if (respons.ResponseStatus != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<string>>(null, respons.ResponseStatus);
                 }
@@ -408,7 +408,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<string>>(null, PQZStatus.GeneralFailure);
                 }
-                if (opRecord.Status != PQZStatus.MCO_0_Success)
+                if (opRecord.Status != PQZStatus.OK)
                 {
                     return new FENROBEXResultStatusPair<IEnumerable<string>>(null, opRecord.Status);
                 }
@@ -418,14 +418,14 @@ namespace FENROBEX.Client.CoreModule.Services
                 // swallowed error.
                 if (opRecord.OperationConfigurationResult.TryGetConfigurationValue(StandardConfigurationEnum.ServerDbNameList, out databaseNames))
                 {
-                    return new FENROBEXResultStatusPair<IEnumerable<string>>(databaseNames, PQZStatus.MCO_0_Success);
+                    return new FENROBEXResultStatusPair<IEnumerable<string>>(databaseNames, PQZStatus.OK);
                 }
             }
             catch (Exception error)
             {
                 UILoggerUtils.LogException(error);
             }
-            return new FENROBEXResultStatusPair<IEnumerable<string>>(new List<string>(), PQZStatus.MCO_0_Success);
+            return new FENROBEXResultStatusPair<IEnumerable<string>>(new List<string>(), PQZStatus.OK);
         }
 
         /// <summary>
@@ -461,7 +461,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                                                              operationParamsContainer);
             req.AddRecord(recordToSend);
             FENROBEXResultStatusPair<FENROBEXResponse> response = await _communicationService.RequestAsync(req, s.RootServer.URL);
-            if (response.ResponseStatus != PQZStatus.MCO_0_Success)
+            if (response.ResponseStatus != PQZStatus.OK)
             {
                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, response.ResponseStatus);
             }
@@ -476,13 +476,13 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, PQZStatus.GeneralFailure);
             }
-            if (opRecord.Status != PQZStatus.MCO_0_Success)
+            if (opRecord.Status != PQZStatus.OK)
             {
                 return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(null, opRecord.Status);
             }
             // The raw result container is returned as is. It may be null even on success, since it
             // is not checked here.
-            return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(opRecord.OperationConfigurationResult, PQZStatus.MCO_0_Success);
+            return new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(opRecord.OperationConfigurationResult, PQZStatus.OK);
         }
     }
 }

@@ -452,9 +452,9 @@ namespace FENROBEX.Client.CoreModule.Services
                 foreach (string l in lvc)
                 {
                     ConfigurationParameterAndValueContainer p = new ConfigurationParameterAndValueContainer();
-                    p.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_STANDARD_CATEGORY, l);
+                    p.AddParamWithValue(StandardConfigurationEnum.COMPLIANCE_METHODNAME, l);
                     complianceConfigurationRequest.AddRecord(new OperationRequestRecord(iRec.ObjectID,
-                                                                                        Data.RecordsContainer.OperationType.GetComplianceConfiguration,
+                                                                                        Data.RecordsContainer.OperationType.GetComplianceConfigurationsAndEventsID,
                                                                                         p));
                     // The key pairs the component with the index its compliance record will have
                     // in the response, so ParseComplianceConfigurationRequest can read it back

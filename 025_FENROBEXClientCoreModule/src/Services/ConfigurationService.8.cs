@@ -69,7 +69,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // The last argument is true only in the two test paths; the other requests here
                 // leave it at its default.
                 var response = await _communicationService.RequestAsync(requestContainer, server.RootServer.URL, null, null, true);
-                if (response.ResponseStatus != PQZStatus.NoStatus)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return response.ResponseStatus;
                 }
@@ -119,7 +119,7 @@ namespace FENROBEX.Client.CoreModule.Services
                             // when that approval itself succeeds; otherwise the approval's status
                             // is returned instead of the test's.
                             var operationResult_2 = await SendOperation(server.GetServerCompositeKey(), OperationType.ApproveCertificateValidation, certConfiguration);
-                            if (operationResult_2.Item1 == PQZStatus.NoStatus)
+                            if (operationResult_2.Item1 == PQZStatus.OK)
                             {
                                 // The retry re-sends the request container already built, with the
                                 // same request ID and the original operation record, so the test
@@ -147,7 +147,7 @@ namespace FENROBEX.Client.CoreModule.Services
                              var certConfiguration = new ConfigurationParameterAndValueContainer();
                             certConfiguration.AddParamWithValue(StandardConfigurationEnum.DelivererCertificateValueMessage, certificateString);
                             var operationResult_2 = await SendOperation(server.GetServerCompositeKey(), OperationType.ApproveCertificateValidation, certConfiguration);
-                            if (operationResult_2.Item1 == PQZStatus.NoStatus)
+                            if (operationResult_2.Item1 == PQZStatus.OK)
                             {
                                 return await SendTest(requestContainer, server);
                             }
@@ -175,7 +175,7 @@ namespace FENROBEX.Client.CoreModule.Services
         private async Task<PQZStatus> SendTest(FENROBEXRequest requestContainer, Server server)
         {
             var response = await _communicationService.RequestAsync(requestContainer, server.RootServer.URL, null, null, true);
-            if (response.ResponseStatus != PQZStatus.NoStatus)
+            if (response.ResponseStatus != PQZStatus.OK)
             {
                 return response.ResponseStatus;
             }
@@ -250,7 +250,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     configurationParameterDetails.Values.Add(new FENROBEXValue<string>(value, FENROBEXType.STRING));
                 }
                
-                OperationType operationRequest = isUpdatedConf ? OperationType.UpdateCustomConfiguration : OperationType.AddCustomConfiguration;
+                OperationType operationRequest = OperationType.UPDATE_CUSTOM_CONFIGURATIONS;
                 var customConf = new CustomConfiguration(configurationName, FENROBEXType.STRING, configurationParameterDetails);
                 
                 var configurationAndValueContainer = new ConfigurationParameterAndValueContainer();
@@ -262,7 +262,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 requestContainer.AddRecord(operationRequestRecord);
 
                 var response = await _communicationService.RequestAsync(requestContainer, rootServer.RootServer.URL);
-                if (response.ResponseStatus != PQZStatus.NoStatus)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return FENROBEXResultStatusPair<ConfigurationParameterBase>.GetErrorResult(response.ResponseStatus);
                 }
@@ -279,13 +279,13 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     return FENROBEXResultStatusPair<ConfigurationParameterBase>.GetErrorResult(PQZStatus.TK_UnknownError);
                 }
-                if (operationResult.Status != PQZStatus.NoStatus)
+                if (operationResult.Status != PQZStatus.OK)
                 {
                     return FENROBEXResultStatusPair<ConfigurationParameterBase>.GetErrorResult(operationResult.Status);
                 }
                 // On success the locally built definition is returned, not anything read back from
                 // the server.
-                return new FENROBEXResultStatusPair<ConfigurationParameterBase>(customConf, PQZStatus.NoStatus);
+                return new FENROBEXResultStatusPair<ConfigurationParameterBase>(customConf, PQZStatus.OK);
             }
             catch (Exception ex)
             {
@@ -314,7 +314,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 requestContainer.AddRecord(operationRequestRecord);
 
                 var response = await _communicationService.RequestAsync(requestContainer, server.RootServer.URL);
-                if (response.ResponseStatus != PQZStatus.NoStatus)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return response.ResponseStatus;
                 }
@@ -361,7 +361,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 requestContainer.AddRecord(operationRequestRecord);
 
                 var response = _communicationService.Request(requestContainer, server.RootServer.URL);
-                if (response.ResponseStatus != PQZStatus.NoStatus)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return response.ResponseStatus;
                 }
@@ -429,7 +429,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var response = await _communicationService.RequestAsync(requestContainer, server.RootServer.URL);
                 sw.Stop();
 
-                if (response.ResponseStatus != PQZStatus.NoStatus)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return FENROBEXResultStatusPair<byte[]>.GetErrorResult(response.ResponseStatus);
                 }
@@ -480,7 +480,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     return FENROBEXResultStatusPair<byte[]>.GetErrorResult(PQZStatus.TK_UnknownError);
                 }
-                return new FENROBEXResultStatusPair<byte[]>(results, PQZStatus.NoStatus);
+                return new FENROBEXResultStatusPair<byte[]>(results, PQZStatus.OK);
             }
             catch (Exception ex)
             {
@@ -507,7 +507,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 requestContainer.AddRecord(instantConfigurationRecord);
 
                 var response = await _communicationService.RequestAsync(requestContainer, server.RootServer.URL);
-                if (response.ResponseStatus != PQZStatus.NoStatus)
+                if (response.ResponseStatus != PQZStatus.OK)
                 {
                     return FENROBEXResultStatusPair<IEnumerable<LoggedUser>>.GetErrorResult(response.ResponseStatus);
                 }
@@ -531,7 +531,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 // Only the first returned parameter's status is checked; First throws on an empty
                 // configuration, and the catch turns that into TK_UnknownError.
                 var operationConfiguration = instantResult.Configuration.GetAllConfigurationsParameterAndValues().First();
-                if (operationConfiguration.Status != PQZStatus.NoStatus)
+                if (operationConfiguration.Status != PQZStatus.OK)
                 {
                     return FENROBEXResultStatusPair<IEnumerable<LoggedUser>>.GetErrorResult(operationConfiguration.Status);
                 }
@@ -555,7 +555,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                 }
                 // A reply with no logged-users value still succeeds, with an empty list.
-                return new FENROBEXResultStatusPair<IEnumerable<LoggedUser>>(users, PQZStatus.NoStatus);
+                return new FENROBEXResultStatusPair<IEnumerable<LoggedUser>>(users, PQZStatus.OK);
             }
             catch (Exception ex)
             {

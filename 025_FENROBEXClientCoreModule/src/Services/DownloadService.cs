@@ -209,9 +209,9 @@ namespace FENROBEX.Client.CoreModule.Services
             //Get size
             FENROBEXRequest sizeRequest = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             ConfigurationParameterAndValueContainer sizeCfg = new ConfigurationParameterAndValueContainer();
-            sizeCfg.AddParamWithValue(StandardConfigurationEnum.STD_FILE_PATH_NAME, downloadFileFromEventSettings.FileName);
-            sizeCfg.AddParamWithValue(StandardConfigurationEnum.STD_EVENT_IND, (uint)downloadFileFromEventSettings.EventConfigurationID);
-            var sizeCmd = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(downloadFileFromEventSettings.CompID, FENROBEX.Data.RecordsContainer.OperationType.Op_Get_Event_Attachment_Size, sizeCfg);
+            sizeCfg.AddParamWithValue(StandardConfigurationEnum.STD_FILE_NAME, downloadFileFromEventSettings.FileName);
+            sizeCfg.AddParamWithValue(StandardConfigurationEnum.EVENT_ID, (uint)downloadFileFromEventSettings.EventConfigurationID);
+            var sizeCmd = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(downloadFileFromEventSettings.CompID, FENROBEX.Data.RecordsContainer.OperationType.GetFileSizeFromEvent, sizeCfg);
             sizeRequest.AddRecord(sizeCmd);
             var fileResponse = await _communicationService.RequestAsync(sizeRequest, downloadFileFromEventSettings.ServerUrl, downloadFileFromEventSettings.CancellationTokenSource.Token);
             if (fileResponse.ResponseStatus != PQZStatus.OK)
@@ -223,10 +223,10 @@ namespace FENROBEX.Client.CoreModule.Services
             // Assumes the first record is an OperationResponseRecord; an error record here yields
             // a null reference that is not caught, because the try block starts below.
             var sizeRequestResult = (fileResponse.Response.GetRecord(0) as OperationResponseRecord);
-            if (!sizeRequestResult.OperationConfigurationResult.TryGetConfigurationValue<long>(StandardConfigurationEnum.STD_FILE_SIZE_INT8, out fileSize))
+            if (!sizeRequestResult.OperationConfigurationResult.TryGetConfigurationValue<long>(StandardConfigurationEnum.FILE_FRAGMENT_SIZE, out fileSize))
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, PQZStatus.RecordNotFound, double.NaN);
-                _logger.Log($"DownloadService.DownloadFileFromEvent: STD_FILE_SIZE_INT8 does not exist", Category.Debug, Priority.Medium);
+                _logger.Log($"DownloadService.DownloadFileFromEvent: FILE_FRAGMENT_SIZE does not exist", Category.Debug, Priority.Medium);
                 return;
             }
 
@@ -238,11 +238,11 @@ namespace FENROBEX.Client.CoreModule.Services
                     var serverSession = server.RootServer.SessionID;
                     FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), serverSession);
                     ConfigurationParameterAndValueContainer cfg = new ConfigurationParameterAndValueContainer();
-                    cfg.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_FILE_PATH_NAME, downloadFileFromEventSettings.FileName);
-                    cfg.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_EVENT_IND, (uint)downloadFileFromEventSettings.EventConfigurationID);
-                    cfg.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_FILE_OFFSET_INT8, fileOffset);
-                    cfg.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_FILE_SIZE_INT4, ATTACHMENT_DOWNLOAD_CHANK_SIZE);
-                    var sendCmd = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(downloadFileFromEventSettings.CompID, FENROBEX.Data.RecordsContainer.OperationType.Op_Get_Event_Attachment_File, cfg);
+                    cfg.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.IncomingFilePathList, downloadFileFromEventSettings.FileName);
+                    cfg.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.EventID, (uint)downloadFileFromEventSettings.EventConfigurationID);
+                    cfg.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.OffsetLocation, fileOffset);
+                    cfg.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.NumberOfBytesToRead, ATTACHMENT_DOWNLOAD_CHANK_SIZE);
+                    var sendCmd = new FENROBEX.Data.RecordsContainer.Records.OperationRequestRecord(downloadFileFromEventSettings.CompID, FENROBEX.Data.RecordsContainer.OperationType.DownloadFileFromEvent, cfg);
                     request.AddRecord(sendCmd);
 
                     if (downloadFileFromEventSettings.CancellationTokenSource.IsCancellationRequested)
@@ -304,7 +304,7 @@ namespace FENROBEX.Client.CoreModule.Services
             }
 
             var resultConfigurationResult = operationResponseRecord.OperationConfigurationResult;
-            var dataContainer = resultConfigurationResult.GetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.STD_VALUE_BLOB);
+            var dataContainer = resultConfigurationResult.GetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.SelectedData);
 
             if (dataContainer == null)
             {

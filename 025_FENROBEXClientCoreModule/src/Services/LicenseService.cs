@@ -192,8 +192,8 @@ namespace FENROBEX.Client.CoreModule.Services
                                 if (!string.IsNullOrEmpty(FENROBEXClientGlobals.BlackList))
                                 {
                                     var configContainer = new ConfigurationParameterAndValueContainer();
-                                    configContainer.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.ClientBlackList, FENROBEXType.STRING), FENROBEXClientGlobals.BlackList);
-                                    await ServiceLocator.Current.GetInstance<IConfigurationService>().SendOperation(server.GetServerCompositeKey(), OperationType.FENROBEX_KV_SET_TYPE_SPECIFIC_CONFIGURATION_REQEST, configContainer);
+                                    configContainer.AddParamWithValue(new CustomConfiguration(CustomConfigurationEnum.AddBlackListItem, FENROBEXType.STRING), FENROBEXClientGlobals.BlackList);
+                                    await ServiceLocator.Current.GetInstance<IConfigurationService>().SendOperation(server.GetServerCompositeKey(), OperationType.UPDATE_BLACK_LIST, configContainer);
                                 }
                             }
                             catch (Exception ex)

@@ -580,7 +580,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
 
                var result = _communicationService.Request(request, localServer.URL);
 
-                if(result.ResponseStatus == PQZStatus.Successful)
+                if(result.ResponseStatus == PQZStatus.OK)
                 {
                     var record = result.Response.GetRecord(0) as InstantConfigurationRecord;
 
@@ -747,7 +747,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
                            DownLoadProgressText = TranslationManager.Instance.TranslateOrSetDefault("Common_STARTING_SETUP", "Starting setup...");
 
                            var startResult = await _communicationService.StartInstallApplication(fileToRunPath);
-                           if (startResult != PQZStatus.Successful)
+                           if (startResult != PQZStatus.OK)
                            {
                                if (isUpdate)
                                {

@@ -139,7 +139,7 @@ namespace FENROBEX.Client.CoreModule.ViewModels
             // CanClose, Cancel and CanInvoke also refuse during this state.
             RaisePropertyChanged(nameof(IsEnabled), nameof(CanExecuteLogin));
             var status = await _dataService.Login(_serverKey, UserName, Password, StayLoggedIn);
-            if (status == PQZStatus.Common_Return_Success)
+            if (status == PQZStatus.OK)
             {
                 // Permissions are refreshed before closing, so the dialog stays open in the
                 // loading state until the refresh completes.

@@ -1537,13 +1537,13 @@ namespace FENROBEX.Client.SystemModule.Controllers
                 try
                 {
                     ConfigurationParameterAndValueContainer conf = new ConfigurationParameterAndValueContainer();
-                    conf.AddParamWithValue(StandardConfigurationEnum.UserPropertyName, user.UserName);
-                    conf.AddParamWithValue(StandardConfigurationEnum.UserPropertySource, user.Source);
-                    conf.AddParamWithValue(StandardConfigurationEnum.UserPropertyURLAddres, user.URL);
+                    conf.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, user.UserName);
+                    conf.AddParamWithValue(StandardConfigurationEnum.ActiveDirectoryPassword, user.Source);
+                    conf.AddParamWithValue(StandardConfigurationEnum.ActiveDirectoryUserName, user.URL);
                     // The login time is sent as UTC ticks, with 10,000 ticks per millisecond.
-                    conf.AddParamWithValue(StandardConfigurationEnum.UserPropertyURLLoggedFrom, user.UTCLoggedFrom.Ticks);
+                    conf.AddParamWithValue(StandardConfigurationEnum.ThreadID, user.UTCLoggedFrom.Ticks);
                     // .Result blocks on the operation inside the window's callback.
-                    queryResults = _configurationService.SendOperation(serverKey, OperationType.ForceLogout, conf).Result;
+                    queryResults = _configurationService.SendOperation(serverKey, OperationType.LogoutWithoutClosingSessionByAdmin, conf).Result;
                     response = EnumHelper.Description(queryResults.Item1);
                 }
                 catch (Exception ex)

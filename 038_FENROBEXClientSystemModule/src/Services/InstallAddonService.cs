@@ -156,13 +156,13 @@ namespace FENROBEX.Client.SystemModule.Services
 
             ConfigurationParameterAndValueContainer paramContainer = new ConfigurationParameterAndValueContainer();
             paramContainer.Add(StandardConfigurationEnum.AddOnFileName, new FENROBEXValue<string>(fi.Name, FENROBEXType.STRING));
-            paramContainer.Add(StandardConfigurationEnum.OpGetInstantCurrentChunkOffset, new FENROBEXValue<Int64>(offset, FENROBEXType.INT8));
-            paramContainer.Add(StandardConfigurationEnum.OpGetInstantCurrentChunkLength, new FENROBEXValue<Int64>(fs.Length, FENROBEXType.INT8));
-            paramContainer.Add(StandardConfigurationEnum.Addon_FileHashString, new FENROBEXValue<string>(hashString, FENROBEXType.STRING));
-            paramContainer.AddParamWithValue(StandardConfigurationEnum.OpGetReadData, bList);
+            paramContainer.Add(StandardConfigurationEnum.AddOnFileLocationPosition, new FENROBEXValue<Int64>(offset, FENROBEXType.INT8));
+            paramContainer.Add(StandardConfigurationEnum.AddOnFileLength, new FENROBEXValue<Int64>(fs.Length, FENROBEXType.INT8));
+            paramContainer.Add(StandardConfigurationEnum.AddOnFileUploadJobID, new FENROBEXValue<string>(hashString, FENROBEXType.STRING));
+            paramContainer.AddParamWithValue(StandardConfigurationEnum.AddOnByteArray, bList);
 
 
-            OperationRequestRecord opRecord = new OperationRequestRecord(null, OperationType.OP_INSTALL_ADDON, paramContainer);
+            OperationRequestRecord opRecord = new OperationRequestRecord(null, OperationType.INSTALL_ADD_ON, paramContainer);
 
             FENROBEXRequest request = new FENROBEXRequest()
             {
@@ -194,10 +194,10 @@ namespace FENROBEX.Client.SystemModule.Services
                 addOns.Add(addon.ToString());
 
                 ConfigurationParameterAndValueContainer paramContainer = new ConfigurationParameterAndValueContainer();
-                paramContainer.Add(StandardConfigurationEnum.UninstallAddonList, new FENROBEXValue<ListValuesContainer<string>>(addOns, FENROBEXType.StringListContainer));
+                paramContainer.Add(StandardConfigurationEnum.AddOnJobIDs, new FENROBEXValue<ListValuesContainer<string>>(addOns, FENROBEXType.VSTRING));
                 paramContainer.AddParamWithValue(StandardConfigurationEnum.IsRequestFromFENROBEXRemote, true);
 
-                OperationRequestRecord opRecord = new OperationRequestRecord(null, OperationType.OP_UNINSTALL_ADDON, paramContainer);
+                OperationRequestRecord opRecord = new OperationRequestRecord(null, OperationType.UNINSTALL_ADD_ON, paramContainer);
 
                 FENROBEXRequest request = new FENROBEXRequest();
                 request.ID = Guid.NewGuid();

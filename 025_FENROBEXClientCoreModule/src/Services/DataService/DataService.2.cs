@@ -210,9 +210,9 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             var requestData = new ConfigurationParameterAndValueContainer();
             // Besides the credentials, the request carries this machine's URL, name and object
             // type, so the server can identify the client that opens the session.
-            requestData.AddParamWithValue(StandardConfigurationEnum.SoftAuthenticationTempPassword, true);
-            requestData.AddParamWithValue(StandardConfigurationEnum.MConnectServerUserName, serverSettings.Credentials.UserName);
-            requestData.AddParamWithValue(StandardConfigurationEnum.MConnectServerPassword, serverSettings.Credentials.Password);
+            requestData.AddParamWithValue(StandardConfigurationEnum.IsPasswordEncrypted, true);
+            requestData.AddParamWithValue(StandardConfigurationEnum.STD_USER_NAME, serverSettings.Credentials.UserName);
+            requestData.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, serverSettings.Credentials.Password);
 
 
             string localURL = NetworkUtils.GetLocalURL();
@@ -222,7 +222,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             requestData.AddParamWithValue(StandardConfigurationEnum.ObjectType, ((byte)FENROBEXObjectType.PQSCLIENT));
 
 
-            OperationRequestRecord opRecord = new OperationRequestRecord(null, OperationType.New_Session_Request, requestData);
+            OperationRequestRecord opRecord = new OperationRequestRecord(null, OperationType.ClientLogIn, requestData);
 
             // The request has an empty session ID because no session exists until this call
             // succeeds.
@@ -283,7 +283,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             // Sessions belong to the root server, so a child server is closed through its root's
             // session ID.
             opRecord.AddParamWithValue(StandardConfigurationEnum.STD_SESSION_ID, serverToCloseSession.RootServer.SessionID.ToString());
-            var op = new OperationRequestRecord(null, OperationType.Close_Session_Request, opRecord);
+            var op = new OperationRequestRecord(null, OperationType.LogoutWithoutClosingSession, opRecord);
 
 
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), serverToCloseSession.RootServer.SessionID);

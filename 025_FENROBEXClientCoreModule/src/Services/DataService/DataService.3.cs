@@ -85,9 +85,9 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 }
 
                 ConfigurationParameterAndValueContainer parameters = new ConfigurationParameterAndValueContainer();
-                parameters.AddParamWithValue(StandardConfigurationEnum.ItemsID, componentsId.ToString());
+                parameters.AddParamWithValue(StandardConfigurationEnum.OPERATION_UPGRADE_DB_COMPONENT_GUID, componentsId.ToString());
 
-                OperationRequestRecord upgradeComponentRequest = new OperationRequestRecord(server.ID, OperationType.UpgradeComponent, parameters);
+                OperationRequestRecord upgradeComponentRequest = new OperationRequestRecord(server.ID, OperationType.UPGRADE_COMPONENT_DB, parameters);
                 FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 request.AddRecord(upgradeComponentRequest);
                 FENROBEXResultStatusPair<FENROBEXResponse> responseAndStatus = _communicationService.Request(request, server.URL);

@@ -160,7 +160,7 @@ namespace FENROBEX.Client.Investigation.Services
 
             // On success every response record becomes an entry keyed by its ObjectID, carrying
             // that record's own status even when its data is missing.
-            if (statusCode == PQZStatus.NoStatus)
+            if (statusCode == PQZStatus.OK)
             {
                 foreach (var record in fenrobexResponse.GetRecords())
                 {
@@ -373,7 +373,7 @@ namespace FENROBEX.Client.Investigation.Services
 
             var curDataContainerList = new List<ObjectConfigurationContainer<Guid, IComponentData>>();
 
-            if (statusCode == PQZStatus.NoStatus)
+            if (statusCode == PQZStatus.OK)
             {
                 List<FENROBEXRecordBase> records = fenrobexResponse.GetRecords();
 
@@ -441,7 +441,7 @@ namespace FENROBEX.Client.Investigation.Services
                             // Only successful responses tied to a component can update
                             // availability; records with no ObjectID or an error status leave the
                             // default in place.
-                            if (operationResponseRecord.ObjectID.HasValue && operationResponseRecord.Status == PQZStatus.NoStatus)
+                            if (operationResponseRecord.ObjectID.HasValue && operationResponseRecord.Status == PQZStatus.OK)
                             {
                                 //Component data availability read
                                 double dataAvailability = Double.NaN;
@@ -675,7 +675,7 @@ namespace FENROBEX.Client.Investigation.Services
                 var fenrobexResultStatusPair = await _communicationService.RequestAsync(request, serverName, null, null, true);
 
                 // Any non-success status yields NaN for this feeder instead of throwing.
-                if (fenrobexResultStatusPair.ResponseStatus != PQZStatus.NoStatus)
+                if (fenrobexResultStatusPair.ResponseStatus != PQZStatus.OK)
                 {
                     return new Tuple<string, Guid, uint, double>(serverName, feederId, calctype, double.NaN);
                 }

@@ -310,17 +310,17 @@ namespace FENROBEX.Client.Investigation.Services
         {
             switch (prmBase)
             {
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC:
                     return new SyncInterval(IntervalSynchronized.None_10_cycles);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle3:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC:
                     return new SyncInterval(IntervalSynchronized.None_50_cycles);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Seconds:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B200MS:
                     return new SyncInterval(IntervalSynchronized.IS10SEC);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Seconds3:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B3SEC:
                     return new SyncInterval(IntervalSynchronized.Second_2);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B10SEC:
                     return new SyncInterval(IntervalSynchronized.Seconds_30);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minutes10:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B10MIN:
                     return new SyncInterval(IntervalSynchronized.Seconds_5);
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.HOUR:
                     return new SyncInterval(IntervalSynchronized.Minute_1);
@@ -333,23 +333,23 @@ namespace FENROBEX.Client.Investigation.Services
 
         /// <summary>
         /// Gives the seconds per sample for each base, as used in the budget check above. Unknown
-        /// bases count as Cycle.
+        /// bases count as BHCYC.
         /// </summary>
         private static double GetBaseTime(CalculationBase prmBase)
         {
             switch (prmBase)
             {
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BHCYC:
                     return 0.01;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Cycle3:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.BCYC:
                     return 0.02;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Seconds:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B200MS:
                     return 0.2;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Seconds3:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B3SEC:
                     return 3;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minute:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B10SEC:
                     return 10;
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Minutes10:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B10MIN:
                     return 600;
                 case FENROBEX.Data.Measurements.Enums.CalculationBase.HOUR:
                     return 72000;
@@ -409,30 +409,30 @@ namespace FENROBEX.Client.Investigation.Services
         }
 
         /// <summary>
-        /// Only Cycle gets 10 cycles here. Every other base gets 50 cycles.
+        /// Only BHCYC gets 10 cycles here. Every other base gets 50 cycles.
         /// </summary>
         private static SyncInterval SetStatisticPrmIntervalForCycle(CalculationBase prmBase)
         {
             return prmBase switch
             {
-                CalculationBase.Cycle => new SyncInterval(IntervalSynchronized.None_10_cycles),
+                CalculationBase.BHCYC => new SyncInterval(IntervalSynchronized.None_10_cycles),
                 _ => new SyncInterval(IntervalSynchronized.None_50_cycles),
             };
         }
 
         /// <summary>
-        /// Bases from Seconds3 upward, and any unknown base, all share 15 seconds.
+        /// Bases from B3SEC upward, and any unknown base, all share 15 seconds.
         /// </summary>
         private static SyncInterval SetStatisticPrmIntervalForSeconds(CalculationBase prmBase)
         {
             return prmBase switch
             {
-                CalculationBase.Cycle => new SyncInterval(IntervalSynchronized.None_10_cycles),
-                CalculationBase.Cycle3 => new SyncInterval(IntervalSynchronized.None_50_cycles),
-                CalculationBase.Seconds => new SyncInterval(IntervalSynchronized.IS10SEC),
-                CalculationBase.Seconds3 => new SyncInterval(IntervalSynchronized.Seconds_15),
-                CalculationBase.Minute => new SyncInterval(IntervalSynchronized.Seconds_15),
-                CalculationBase.Minutes10 => new SyncInterval(IntervalSynchronized.Seconds_15),
+                CalculationBase.BHCYC => new SyncInterval(IntervalSynchronized.None_10_cycles),
+                CalculationBase.BCYC => new SyncInterval(IntervalSynchronized.None_50_cycles),
+                CalculationBase.B200MS => new SyncInterval(IntervalSynchronized.IS10SEC),
+                CalculationBase.B3SEC => new SyncInterval(IntervalSynchronized.Seconds_15),
+                CalculationBase.B10SEC => new SyncInterval(IntervalSynchronized.Seconds_15),
+                CalculationBase.B10MIN => new SyncInterval(IntervalSynchronized.Seconds_15),
                 CalculationBase.HOUR => new SyncInterval(IntervalSynchronized.Seconds_15),
                 _ => new SyncInterval(IntervalSynchronized.Seconds_15),
             };

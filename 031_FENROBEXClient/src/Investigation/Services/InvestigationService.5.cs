@@ -32,19 +32,19 @@ namespace FENROBEX.Client.Investigation.Services
         {
             switch (prmBase)
             {
-                // The HalfCycle, OneCycle and TenCycles cases share one result and fall through
+                // The BHCYC, BCYC and B200MS cases share one result and fall through
                 // together.
-                case CalculationBase.HalfCycle:
-                case CalculationBase.OneCycle:
-                case CalculationBase.TenCycles:
+                case CalculationBase.BHCYC:
+                case CalculationBase.BCYC:
+                case CalculationBase.B200MS:
                     return new SyncInterval(IntervalSynchronized.SyncTo10Min);
-                case CalculationBase.ThreeSec:
+                case CalculationBase.B3SEC:
                     return new SyncInterval(IntervalSynchronized.SyncTo10Min);
-                case CalculationBase.TenSec:
+                case CalculationBase.B10SEC:
                     return new SyncInterval(IntervalSynchronized.SyncTo1Min);
-                case CalculationBase.TenMin:
+                case CalculationBase.B10MIN:
                     return new SyncInterval(IntervalSynchronized.SyncTo1Sec);
-                case CalculationBase.TwoHours:
+                case CalculationBase.B2HOUR:
                     return new SyncInterval(IntervalSynchronized.SyncTo1Sec);
                 default:
                     // Bases that are not listed here fall back to a one-second sync.
@@ -56,17 +56,17 @@ namespace FENROBEX.Client.Investigation.Services
         {
             switch (prmBase)
             {
-                case CalculationBase.HalfCycle:
-                case CalculationBase.OneCycle:
-                case CalculationBase.TenCycles:
+                case CalculationBase.BHCYC:
+                case CalculationBase.BCYC:
+                case CalculationBase.B200MS:
                     return new SyncInterval(IntervalSynchronized.SyncTo30Sec);
-                case CalculationBase.ThreeSec:
+                case CalculationBase.B3SEC:
                     return new SyncInterval(IntervalSynchronized.SyncTo10Min);
-                case CalculationBase.TenSec:
+                case CalculationBase.B10SEC:
                     return new SyncInterval(IntervalSynchronized.SyncTo1Min);
-                case CalculationBase.TenMin:
+                case CalculationBase.B10MIN:
                     return new SyncInterval(IntervalSynchronized.SyncTo1Min);
-                case CalculationBase.TwoHours:
+                case CalculationBase.B2HOUR:
                     return new SyncInterval(IntervalSynchronized.SyncTo1Min);
                 default:
                     return new SyncInterval(IntervalSynchronized.SyncTo1Min);
@@ -77,17 +77,17 @@ namespace FENROBEX.Client.Investigation.Services
         {
             switch (prmBase)
             {
-                case CalculationBase.HalfCycle:
-                case CalculationBase.OneCycle:
-                case CalculationBase.TenCycles:
+                case CalculationBase.BHCYC:
+                case CalculationBase.BCYC:
+                case CalculationBase.B200MS:
                     return new SyncInterval(IntervalSynchronized.SyncTo10Min);
-                case CalculationBase.ThreeSec:
+                case CalculationBase.B3SEC:
                     return new SyncInterval(IntervalSynchronized.SyncTo10Min);
-                case CalculationBase.TenSec:
+                case CalculationBase.B10SEC:
                     return new SyncInterval(IntervalSynchronized.SyncTo1Min);
-                case CalculationBase.TenMin:
+                case CalculationBase.B10MIN:
                     return new SyncInterval(IntervalSynchronized.SyncToHour);
-                case CalculationBase.TwoHours:
+                case CalculationBase.B2HOUR:
                     return new SyncInterval(IntervalSynchronized.SyncToHour);
                 default:
                     return new SyncInterval(IntervalSynchronized.SyncToHour);
@@ -95,21 +95,21 @@ namespace FENROBEX.Client.Investigation.Services
         }
 
         /// <summary>
-        /// TwoHours data is grouped by day over a week; all other bases are grouped by hour.
+        /// B2HOUR data is grouped by day over a week; all other bases are grouped by hour.
         /// </summary>
         private static SyncInterval SetStatisticPrmIntervalForWeekPeriod(FENROBEX.Data.Measurements.Enums.CalculationBase prmBase)
         {
             switch (prmBase)
             {
-                case CalculationBase.HalfCycle:
-                case CalculationBase.OneCycle:
-                case CalculationBase.TenCycles:
-                case CalculationBase.ThreeSec:
-                case CalculationBase.TenSec:
+                case CalculationBase.BHCYC:
+                case CalculationBase.BCYC:
+                case CalculationBase.B200MS:
+                case CalculationBase.B3SEC:
+                case CalculationBase.B10SEC:
                     return new SyncInterval(IntervalSynchronized.SyncToHour);
-                case CalculationBase.TenMin:
+                case CalculationBase.B10MIN:
                     return new SyncInterval(IntervalSynchronized.SyncToHour);
-                case CalculationBase.TwoHours:
+                case CalculationBase.B2HOUR:
                     return new SyncInterval(IntervalSynchronized.SyncToDay);
                 default:
                     return new SyncInterval(IntervalSynchronized.SyncToHour);
@@ -131,7 +131,7 @@ namespace FENROBEX.Client.Investigation.Services
                 adjustedInterval = ConvertBaseToTimeSync(cOldBase);
 
                 // Keeps a series to at most 100000 points. Example: a 30-day view (2592000 s) on a
-                // TenCycles base (0.2 s) would give 12960000 points, so the interval becomes
+                // B200MS base (0.2 s) would give 12960000 points, so the interval becomes
                 // 2592000 / 100000 = 25.92 s.
                 if (longDurationSpan.TotalSeconds / adjustedInterval.TimeIntervalInSec > 100000)
                 {
@@ -146,35 +146,35 @@ namespace FENROBEX.Client.Investigation.Services
         {
             switch (cOldBase)
             {
-                case CalculationBase.HalfCycle:
+                case CalculationBase.BHCYC:
                     // These values are in seconds. The cycle-based steps of 0.01, 0.02 and 0.2 s
                     // match a 50 Hz cycle of 0.02 s.
                     return new SyncInterval(0.01);
-                case CalculationBase.OneCycle:
+                case CalculationBase.BCYC:
                     return new SyncInterval(0.02);
-                case CalculationBase.TenCycles:
+                case CalculationBase.B200MS:
                     return new SyncInterval(0.2);
-                case CalculationBase.ThreeSec:
+                case CalculationBase.B3SEC:
                     return new SyncInterval(3);
-                case CalculationBase.TenSec:
+                case CalculationBase.B10SEC:
                     return new SyncInterval(10);
-                case CalculationBase.TenMin:
+                case CalculationBase.B10MIN:
                     return new SyncInterval(600);
-                case CalculationBase.TwoHours:
+                case CalculationBase.B2HOUR:
                     return new SyncInterval(7200);
-                case CalculationBase.OneMin:
+                case CalculationBase.B1MIN:
                     return new SyncInterval(60);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.FiveMin:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B5MIN:
                     return new SyncInterval(300);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.FifteenMin:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B15MIN:
                     return new SyncInterval(900);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.ThirtyMin:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B30MIN:
                     return new SyncInterval(1800);
-                case CalculationBase.OneHour:
+                case CalculationBase.B1HOUR:
                     return new SyncInterval(3600);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.Daily:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B1DAY:
                     return new SyncInterval(86400);
-                case FENROBEX.Data.Measurements.Enums.CalculationBase.OneSec:
+                case FENROBEX.Data.Measurements.Enums.CalculationBase.B1SEC:
                     return new SyncInterval(1);
                 default:
                     // An unlisted base is treated as 600 s, the ten-minute step.

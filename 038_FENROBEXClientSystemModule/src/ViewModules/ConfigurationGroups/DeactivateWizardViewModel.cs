@@ -268,7 +268,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                                     // only after the license server has confirmed the
                                                     // release. If this call fails, the license server
                                                     // has already released the license.
-                                                    var res = await _service.SendOperation(_serverKey, OperationType.Deactivate, new ConfigurationParameterAndValueContainer());
+                                                    var res = await _service.SendOperation(_serverKey, OperationType.DeactivateServerLicense, new ConfigurationParameterAndValueContainer());
                                                     if (res.Item1 != PQZStatus.OK)
                                                     {
                                                         this.VisualState = WizardVisualState.Error;
@@ -315,7 +315,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                 // Offline mode removes the license locally without contacting the
                                 // license server. The reply should carry the deactivation code
                                 // that the user has to take away.
-                                Tuple<PQZStatus, ConfigurationParameterAndValueContainer> ret = await _service.SendOperation(_serverKey, OperationType.Deactivate, new ConfigurationParameterAndValueContainer());
+                                Tuple<PQZStatus, ConfigurationParameterAndValueContainer> ret = await _service.SendOperation(_serverKey, OperationType.DeactivateServerLicense, new ConfigurationParameterAndValueContainer());
                                 if (ret.Item1 != PQZStatus.OK)
                                 {
                                     this.VisualState = WizardVisualState.Error;
@@ -327,7 +327,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                                     // If the server removed the license but returned no code, the
                                     // error shown here is the only sign of it. Retrying sends
                                     // Deactivate again.
-                                    if (ret.Item2.TryGetConfigurationValue(StandardConfigurationEnum.STD_LICENSE_CODE, out code))
+                                    if (ret.Item2.TryGetConfigurationValue(StandardConfigurationEnum.DeactivateOldLicense, out code))
                                     {
                                         _deactivateCode = code;
 

@@ -179,13 +179,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 {
                     // Each successful delete starts its own reload, so deleting three servers can
                     // start up to three reloads.
-                    if (_service.DeleteSecondaryServer(server.ServerKey) == PQZStatus.Successful)
+                    if (_service.DeleteSecondaryServer(server.ServerKey) == PQZStatus.OK)
                     {
                         Task.Run(async () => { await LoadConfigurations(); });
                     }
                 }
 
-                return new Tuple<PQZStatus, string>(PQZStatus.Successful, TranslationManager.Instance.TranslateOrSetDefault("Setup_ServerConfigurations_DeleteSecondaryServers", "Servers are deleted"));
+                return new Tuple<PQZStatus, string>(PQZStatus.OK, TranslationManager.Instance.TranslateOrSetDefault("Setup_ServerConfigurations_DeleteSecondaryServers", "Servers are deleted"));
             }
             catch (Exception ex)
             {

@@ -433,15 +433,15 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             ListValuesContainer<byte> pqszip = new ListValuesContainer<byte>(buffer);
             ConfigurationParameterAndValueContainer uploadLineDiagramParameters = new ConfigurationParameterAndValueContainer();
-            uploadLineDiagramParameters.Add(StandardConfigurationEnum.STD_LINE_DIAGRAM_ID, new FENROBEXValue<string>(lineDiagramID));
-            uploadLineDiagramParameters.Add(StandardConfigurationEnum.STD_LINE_DIAGRAM_NAME, new FENROBEXValue<string>(ImageMapName));
-            uploadLineDiagramParameters.Add(StandardConfigurationEnum.LINE_DIAGROM_EXTENSION, new FENROBEXValue<string>(Path.GetExtension(FilePath)));
-            uploadLineDiagramParameters.Add(StandardConfigurationEnum.STD_FILE_OFFSET, new FENROBEXValue<long>(offset));
-            uploadLineDiagramParameters.Add(StandardConfigurationEnum.FILE_LENGTH, new FENROBEXValue<long>(fs.Length));
-            uploadLineDiagramParameters.AddParamWithValue(StandardConfigurationEnum.STD_FILE_DATA, pqszip);
+            uploadLineDiagramParameters.Add(StandardConfigurationEnum.PQ_ELECTRIC_DIAGRAM_UNIQUE_ID, new FENROBEXValue<string>(lineDiagramID));
+            uploadLineDiagramParameters.Add(StandardConfigurationEnum.PQ_ELECTRIC_DIAGRAM_NAME, new FENROBEXValue<string>(ImageMapName));
+            uploadLineDiagramParameters.Add(StandardConfigurationEnum.PQ_ELECTRIC_DIAGRAM_TYPE, new FENROBEXValue<string>(Path.GetExtension(FilePath)));
+            uploadLineDiagramParameters.Add(StandardConfigurationEnum.OFFSET, new FENROBEXValue<long>(offset));
+            uploadLineDiagramParameters.Add(StandardConfigurationEnum.LENGTH, new FENROBEXValue<long>(fs.Length));
+            uploadLineDiagramParameters.AddParamWithValue(StandardConfigurationEnum.ELECTRIC_DIAGRAM_DATA, pqszip);
 
             OperationRequestRecord req = new OperationRequestRecord(objectID: null,
-                operationType: OperationType.ADD_LINE_DIAGRAM,
+                operationType: OperationType.UploadLineDiagram,
                 operationConfiguration: uploadLineDiagramParameters
             );
 
@@ -465,15 +465,15 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             ListValuesContainer<byte> pqszip = new ListValuesContainer<byte>(buffer);
             ConfigurationParameterAndValueContainer uploadElectricalDiagramParameters = new ConfigurationParameterAndValueContainer();
-            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.ElectricalDiagramID, new FENROBEXValue<string>(electricDiagramID));
-            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.ELECTRICAL_DIAGRAM_NAME, new FENROBEXValue<string>(ImageMapName));
-            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.ELECTRICAL_DIAGRAM_EXTENSION, new FENROBEXValue<string>(Path.GetExtension(FilePath)));
-            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.STD_FILE_OFFSET, new FENROBEXValue<long>(offset));
-            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.FILE_LENGTH, new FENROBEXValue<long>(fs.Length));
-            uploadElectricalDiagramParameters.AddParamWithValue(StandardConfigurationEnum.STD_FILE_DATA, pqszip);
+            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.ELECTRIC_DIAGRAM_UNIQUE_ID, new FENROBEXValue<string>(electricDiagramID));
+            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.STD_ELECTRIC_DIAGRAM_NAME, new FENROBEXValue<string>(ImageMapName));
+            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.STD_ELECTRIC_DIAGRAM_TYPE, new FENROBEXValue<string>(Path.GetExtension(FilePath)));
+            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.OFFSET, new FENROBEXValue<long>(offset));
+            uploadElectricalDiagramParameters.Add(StandardConfigurationEnum.LENGTH, new FENROBEXValue<long>(fs.Length));
+            uploadElectricalDiagramParameters.AddParamWithValue(StandardConfigurationEnum.ELECTRIC_DIAGRAM_DATA, pqszip);
 
             OperationRequestRecord req = new OperationRequestRecord(objectID: null,
-                operationType: OperationType.ADD_ELECTRICAL_DIAGRAM,
+                operationType: OperationType.UploadElectricDiagramData,
                 operationConfiguration: uploadElectricalDiagramParameters
             );
 

@@ -171,7 +171,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 {
                     // The reboot is sent to the first component only.
                     Guid componentGuid = (this.Configuration as ComponentDataSourceConfiguration).Components.First();
-                    return await this.ConfigurationService.SendOperationAsync(this.Configuration.ServerKey, componentGuid, new ConfigurationParameterAndValueContainer(), OperationType.ConfigurationDeviceReboot);
+                    return await this.ConfigurationService.SendOperationAsync(this.Configuration.ServerKey, componentGuid, new ConfigurationParameterAndValueContainer(), OperationType.REBOOT_DEVICE);
                 };
             this.Dispatcher.Invoke(new Action(() =>
             {

@@ -1571,12 +1571,12 @@ namespace FENROBEX.Client.ScheduleModule.Services
             while (!isDownloadFinished)
             {
                 ConfigurationParameterAndValueContainer configurationParameterAndValue = new ConfigurationParameterAndValueContainer();
-                configurationParameterAndValue.AddParamWithValue(StandardConfigurationEnum.Version, taskTypeCode);
-                configurationParameterAndValue.AddParamWithValue(StandardConfigurationEnum.DataOffset, offset);
-                configurationParameterAndValue.AddParamWithValue(StandardConfigurationEnum.DataLength, UI_INSTALLATION_DOWNLOAD_CHANK_SIZE);
+                configurationParameterAndValue.AddParamWithValue(StandardConfigurationEnum.ADD_ON_GUID, taskTypeCode);
+                configurationParameterAndValue.AddParamWithValue(StandardConfigurationEnum.OFFSET, offset);
+                configurationParameterAndValue.AddParamWithValue(StandardConfigurationEnum.CHUNK_SIZE, UI_INSTALLATION_DOWNLOAD_CHANK_SIZE);
 
                 offset += UI_INSTALLATION_DOWNLOAD_CHANK_SIZE;
-                OperationRequestRecord opRecordRecord = new OperationRequestRecord(null, OperationType.GET_TASK_UI, configurationParameterAndValue);
+                OperationRequestRecord opRecordRecord = new OperationRequestRecord(null, OperationType.GetReportUI, configurationParameterAndValue);
                 FENROBEXRequest reqd = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 reqd.AddRecord(opRecordRecord);
 
@@ -1604,14 +1604,14 @@ namespace FENROBEX.Client.ScheduleModule.Services
                 }
                 else
                 {
-                    if (!orr.OperationConfigurationResult.TryGetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.EncodingMap, out data))
+                    if (!orr.OperationConfigurationResult.TryGetConfigurationValue<ListValuesContainer<byte>>(StandardConfigurationEnum.TASK_UI, out data))
                     {
                         UILoggerUtils.LogError("TaskService.GetUITaskObjectAsync :No data", false);
                         return PQZStatus.NetworkError;
                     }
 
                     long totalSize;
-                    if (orr.OperationConfigurationResult.TryGetConfigurationValue<long>(StandardConfigurationEnum.TotalDataSize, out totalSize) && totalSize != 0)
+                    if (orr.OperationConfigurationResult.TryGetConfigurationValue<long>(StandardConfigurationEnum.DATA_FILE_LENGTH, out totalSize) && totalSize != 0)
                     {
                         String messageFormat = TranslationManager.Instance.TranslateOrSetDefault("Schedule_DownloadTaskUIServerProgressMsg", "First time downloading task wizard from server: {0}% downloaded");
                         double precent = Math.Round((double)offset / totalSize * 100, 2);

@@ -5565,8 +5565,11 @@ namespace FENROBEX.Data.Configurations.Enums
         SoftAuthenticationTempPassword,
         MConnectServerUserName,
         MConnectServerPassword,
+        [Type("STRING")]
         FENROBEXClientURL,
+        [Type("STRING")]
         FENROBEXClientName,
+        [Type("UINT1")]
         ObjectType,
         ServerID,
         IsUpdateAvailable,

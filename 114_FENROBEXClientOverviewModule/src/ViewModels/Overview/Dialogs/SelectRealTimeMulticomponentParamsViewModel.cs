@@ -294,7 +294,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             FENROBEXResultStatusPair<Dictionary<Guid, string>> res = await configurationService.GetElectricalMap(_serverKey, componentsWithindServers);
             // If the electrical map request fails, an empty map is used so the parameters still
             // load without map names.
-            if (res.ResponseStatus == PQZStatus.Successful)
+            if (res.ResponseStatus == PQZStatus.OK)
             {
                 electricalMap = res.Response;
             }
@@ -306,7 +306,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             {
                 foreach (var paramsPerServer in parameters)
                 {
-                    if (paramsPerServer.Status == PQZStatus.Successful)
+                    if (paramsPerServer.Status == PQZStatus.OK)
                     {
                         foreach (var compConfByServer in paramsPerServer.Configuration)
                         {

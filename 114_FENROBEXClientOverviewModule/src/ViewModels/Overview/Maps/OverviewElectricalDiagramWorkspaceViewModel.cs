@@ -318,7 +318,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
         /// <summary>
         /// The whole chunk record and its offset, total size and diagram ID go into one
-        /// UploadElectricalDiagram operation, tied to the server's current session. The hash
+        /// UploadElectricDiagramData operation, tied to the server's current session. The hash
         /// argument is not added to the request.
         /// </summary>
         private FENROBEXRequest CreateUploadElectricalDiagramRequest(Server server, MemoryStream ms, string hashString, long offset, byte[] buffer, string electricDiagramID, string diagramType)
@@ -326,15 +326,15 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
             ListValuesContainer<byte> filePart = new ListValuesContainer<byte>(buffer);
 
             ConfigurationParameterAndValueContainer confCont = new ConfigurationParameterAndValueContainer();
-            confCont.Add(StandardConfigurationEnum.ElectricalDiagramID, new FENROBEXValue<String>(electricDiagramID, FENROBEXType.ASCII));
-            confCont.Add(StandardConfigurationEnum.DiagramType, new FENROBEXValue<String>(diagramType, FENROBEXType.ASCII));
-            confCont.Add(StandardConfigurationEnum.StingOffset, new FENROBEXValue<Int64>(offset, FENROBEXType.INT8));
-            // StingSize carries the full stream length, not the chunk length, so every request
+            confCont.Add(StandardConfigurationEnum.ELECTRIC_DIAGRAM_UNIQUE_ID, new FENROBEXValue<String>(electricDiagramID, FENROBEXType.ASCII));
+            confCont.Add(StandardConfigurationEnum.STD_ELECTRIC_DIAGRAM_TYPE, new FENROBEXValue<String>(diagramType, FENROBEXType.ASCII));
+            confCont.Add(StandardConfigurationEnum.OFFSET, new FENROBEXValue<Int64>(offset, FENROBEXType.INT8));
+            // LENGTH carries the full stream length, not the chunk length, so every request
             // reports the same total.
-            confCont.Add(StandardConfigurationEnum.StingSize, new FENROBEXValue<Int64>(ms.Length, FENROBEXType.INT8));
-            confCont.AddParamWithValue(StandardConfigurationEnum.StringValue, filePart);
+            confCont.Add(StandardConfigurationEnum.LENGTH, new FENROBEXValue<Int64>(ms.Length, FENROBEXType.INT8));
+            confCont.AddParamWithValue(StandardConfigurationEnum.ELECTRIC_DIAGRAM_DATA, filePart);
 
-            OperationRequestRecord operReq = new OperationRequestRecord(null, OperationType.UploadElectricalDiagram, confCont);
+            OperationRequestRecord operReq = new OperationRequestRecord(null, OperationType.UploadElectricDiagramData, confCont);
 
             FENROBEXRequest request = new FENROBEXRequest { ID = Guid.NewGuid() };
             request.AddRecord(operReq);

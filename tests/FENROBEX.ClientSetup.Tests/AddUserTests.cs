@@ -12,8 +12,9 @@ using FENROBEX.Data.Permissions;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.PQZxml;
 using FENROBEX.Server.Managers.Security;
+using FENROBEX.LocalService.Tests;
+using System.Threading.Tasks;
 using FENROBEX.Server.Service;
-using FENROBEX.Server.Common.GlobalConfigurations;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
 using Xunit;
@@ -26,46 +27,39 @@ namespace FENROBEX.ClientSetup.Tests
     /// <summary>
     /// A user as the setup module's add-user wizard builds it (AddUserWizardDataSource.GetConfigurations; the wizard itself
     /// holds WPF types and doesn't load under Mono), sent as the wizard sends it: UsersAndGroupsService.AddUserAsync, the core
-    /// module's DataService, then the PQZ XML request handed to the local server's RequestXML (the named pipe's method).
+    /// module's DataService, then the PQZ XML request handed to the local server's RequestXML (the named pipe's method), in the
+    /// session the client's log-in opened.
     /// </summary>
     public class AddUserTests
     {
-        private static readonly FENROBEXServiceServer LocalServer = StartLocalServer();
-
-        private static FENROBEXServiceServer StartLocalServer()
-        {
-            Environment.SetEnvironmentVariable("SCADA_ENV", "development");
-            var server = new FENROBEXServiceServer(true, "Europe", "en-US");
-            // A new database stops in the security manager's Init: the default master-admin salt is elided from the
-            // sources. The managers before it (configurations, add-ons, components with the database, events) are up.
-            Record.Exception(() => server.Init());
-            server.Start();
-            return server;
-        }
-
-        private static ICommunicationService InProcess()
+        private static ICommunicationService InProcess(FENROBEXServiceServer localServer)
         {
             return new Answering<ICommunicationService>((name, args) =>
             {
                 var request = (FENROBEXRequest)args[0];
-                var response = (FENROBEXResponse)PQZxmlReader.ReadMessage(LocalServer.RequestXML(PQZxmlWriter.WriteMessage(request, true)));
-                ((Action<FENROBEXResponse, Guid, object, PQZStatus>)args[2])(response, request.ID, args[3], PQZStatus.OK);
-                return null;
+                var response = (FENROBEXResponse)PQZxmlReader.ReadMessage(localServer.RequestXML(PQZxmlWriter.WriteMessage(request, true)));
+                if (args[2] is Action<FENROBEXResponse, Guid, object, PQZStatus> callback)
+                {
+                    callback(response, request.ID, args[3], PQZStatus.OK);
+                    return null;
+                }
+                return Task.FromResult(new FENROBEXResultStatusPair<FENROBEXResponse>(response, PQZStatus.OK));
             }).Object;
         }
 
         [Fact]
         public void AUserAddedThroughTheSetupModuleIsStoredByTheServersSecurityManager()
         {
+            using var local = new LocalServer(DataBaseType.SQLite);
             var logger = new Answering<ILoggerFacade>((name, args) => null).Object;
-            var communication = InProcess();
+            var communication = InProcess(local.Server);
             var dataService = new DataService(new EventAggregator(), communication, logger);
             dataService.Init();
             var server = dataService.GetLocalServer();
             // The server's own ID, as the client takes it from the server's identify answer when it connects.
-            server.ID = FENROBEXGlobalConfigurations.Instance.ServerGuid;
-            // No log-in without the master-admin defaults: the session the server gives its own add-ins stands in for it.
-            server.SessionID = FENROBEXSecurityManager.Instance.AddOnSession.SessionID;
+            server.ID = local.ServerGuid;
+            // The master admin logs in as the client's log-in page does.
+            Assert.Equal(PQZStatus.OK, dataService.Login(server.GetServerCompositeKey(), "admin", "secret", false).Result);
             var users = new UsersAndGroupsService(new EventAggregator(), communication, logger, dataService);
             var wizardData = new AddUserWizardDataSource(server.GetServerCompositeKey(), users)
             {

@@ -126,7 +126,7 @@ namespace FENROBEX.Client.Investigation.Services
                     }
 
                     var paramConValCont = new ConfigurationParameterAndValueContainer();
-                    paramConValCont.AddParamWithValue(StandardConfigurationEnum.RealTimeSessionID, sessionID.ToString());
+                    paramConValCont.AddParamWithValue(StandardConfigurationEnum.ModuleGuid, sessionID.ToString());
 
                     var operation = OperationType.StopRealTimeSession;
 

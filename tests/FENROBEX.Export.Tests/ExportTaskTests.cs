@@ -1,5 +1,4 @@
 using System;
-using System.AddIn.Hosting;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -31,6 +30,7 @@ using FENROBEX.Data.Triggers;
 using FENROBEX.Data.Triggers.Immediate;
 using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
+using FENROBEX.Tasks.Tests;
 using TelroLor;
 using Xunit;
 using Group = FENROBEX.Data.Measurements.Enums.Group;
@@ -44,7 +44,6 @@ namespace FENROBEX.Export.Tests
     /// </summary>
     public class ExportTaskTests
     {
-        private static readonly string AddOnsFolder = Path.Combine(RepositoryFolder(), "bin", "FENROBEX", "AddOns");
         private static readonly Guid Component = new Guid("5d1c7a4e-39a4-4c8f-9d53-0b7d8f1c2a61");
         private static readonly PQZDateTime Start = new PQZDateTime(2024, 1, 2, 3, 0, 0);
         private static readonly ChannelMeasurementParameter Rms = new ChannelMeasurementParameter(1, Group.RMS, new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.B10MIN, QuantityEnum.QAVG, AvgCalculationType.RMS);
@@ -74,8 +73,8 @@ namespace FENROBEX.Export.Tests
         public void TaskMessagesShipInTheAddInFolder(string addOnCode, string assembly, string resource, string key)
         {
             // As BaseTask loads the task's default language: the messages assembly beside the task, its embedded XML by name.
-            var messages = FENROBEX.Translator.TranslateUtils.LoadDefaultLanguage(Path.Combine(AddOnsFolder, "Tasks", addOnCode, assembly + ".dll"),
-                assembly + ".Messages." + resource + ".xml", Path.Combine(AddOnsFolder, "Tasks", addOnCode, "FENROBEX.CommonMessages.dll"), "FENROBEX.CommonMessages.Messages.FENROBEXCommonMessages.xml");
+            var messages = FENROBEX.Translator.TranslateUtils.LoadDefaultLanguage(Path.Combine(TaskHost.AddOnsFolder, "Tasks", addOnCode, assembly + ".dll"),
+                assembly + ".Messages." + resource + ".xml", Path.Combine(TaskHost.AddOnsFolder, "Tasks", addOnCode, "FENROBEX.CommonMessages.dll"), "FENROBEX.CommonMessages.Messages.FENROBEXCommonMessages.xml");
             Assert.Contains(key, messages.Keys);
         }
 
@@ -195,23 +194,11 @@ namespace FENROBEX.Export.Tests
         /// <summary>Runs the task as the server's task manager does; the states it reported, as "code: description".</summary>
         private static List<string> Run(string addOnCode, ConfigurationParameterAndValueContainer configuration, Func<FENROBEXRecordBase, FENROBEXRecordBase> answer, out List<string> outputs)
         {
-            ITaskFactory factory = Activate(addOnCode);
-            factory.Initialize("", null, null, request => Server(request, answer), null);
-            ITask task = factory.CreateInstance(Guid.NewGuid(), "test");
-            var states = new List<string>();
-            task.TaskStateChanged += (sender, args) => states.Add(args.TaskState.StateCode + ": " + args.TaskState.Description);
-            task.Run(PQZxmlWriter.WriteParameterAndValueContainer(configuration));
+            var host = new TaskHost { Answer = answer };
+            ITask task = host.Create(addOnCode);
+            host.Run(task, configuration);
             outputs = task.GetOutput().Select(o => o.FullPath).ToList();
-            return states;
-        }
-
-        private static ITaskFactory Activate(string addOnCode)
-        {
-            string pipeline = Path.Combine(AddOnsFolder, "Pipeline"), tasks = Path.Combine(AddOnsFolder, "Tasks");
-            AddInStore.Update(pipeline);
-            AddInStore.UpdateAddIns(tasks);
-            AddInToken token = AddInStore.FindAddIns(typeof(ITaskFactory), pipeline, tasks).Single(t => t.QualificationData[AddInSegmentType.AddIn]["AddOnCode"] == addOnCode);
-            return token.Activate<ITaskFactory>(new AddInProcess(Platform.Host), AddInSecurityLevel.FullTrust);
+            return host.States.Select(s => s.StateCode + ": " + s.Description).ToList();
         }
 
         /// <summary>The Export Data wizard's configuration of a run on one hour of the component's 10 minute RMS values.</summary>
@@ -244,17 +231,6 @@ namespace FENROBEX.Export.Tests
             eventLog.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventLogPostEventMargin, 0L);
             configuration.AddParamWithValue(StandardConfigurationEnum.XMLTaskEventLogParameters, PQZxmlWriter.WriteParameterAndValueContainer(eventLog));
             return configuration;
-        }
-
-        /// <summary>The server's side of the host callback: each request record gets the record the server answers with.</summary>
-        private static byte[] Server(byte[] request, Func<FENROBEXRecordBase, FENROBEXRecordBase> answer)
-        {
-            var response = new FENROBEXResponse();
-            foreach (FENROBEXRecordBase record in ((FENROBEXRequest)PQZBinaryReader.ReadMessage(request, null)).GetRecords())
-            {
-                response.AddRecord(answer(record));
-            }
-            return PQZBinaryWriter.WriteMessage(response);
         }
 
         private static FENROBEXRecordBase Answer(FENROBEXRecordBase request)
@@ -305,16 +281,6 @@ namespace FENROBEX.Export.Tests
             var mapping = new SystemElectricalMappingByTime();
             mapping.ChannelTypeMapping[1] = voltage;
             return mapping;
-        }
-
-        private static string RepositoryFolder()
-        {
-            DirectoryInfo directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (directory != null && !directory.GetFiles("*.sln").Any())
-            {
-                directory = directory.Parent;
-            }
-            return directory.FullName;
         }
     }
 }

@@ -564,7 +564,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                                     // path.
                                     if (!taskConfiguration.TryGetConfigurationValue<string>
                                         (
-                                        StandardConfigurationEnum.TASK_CUSTOM_PATH_600,
+                                        StandardConfigurationEnum.STD_TASK_OUTPUT_PATH,
                                         out folder)
                                         )
                                     {

@@ -209,7 +209,7 @@ namespace FENROBEX.Export.Tests
         {
             var configuration = new ConfigurationParameterAndValueContainer();
             string folder = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
-            configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, folder);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, folder);
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
             configuration.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML,
                 FENROBEXTriggerUtility.GetXMLString(new FENROBEXImmediateTrigger(true, 0, start.TicksTelroLor, end.TicksTelroLor)));

@@ -33,7 +33,7 @@ namespace FENROBEX.LocalService.Tests
                 string trigger = FENROBEXTriggerUtility.GetXMLString(new FENROBEXImmediateTrigger(true, 0, 0, 0));
                 string components = TaskXMLUtility.WriteTaskComponentsAndTags(new TaskSelectedComponentsAndTags(new ComponentMeasurementPoint[0]), false);
                 var configuration = new ConfigurationParameterAndValueContainer();
-                configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N")));
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N")));
                 configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
                 configuration.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, trigger);
                 configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, components);

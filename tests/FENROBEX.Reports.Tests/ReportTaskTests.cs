@@ -100,7 +100,7 @@ namespace FENROBEX.Reports.Tests
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS, TaskXMLUtility.WriteTaskComponentsAndTags(
                 new TaskSelectedComponentsAndTags(new List<ConfigurationParametersAndValuesContainer>(), new[] { new ComponentMeasurementPoint(server.Component, 1) }, (SortedTagMap)null), true));
             configuration.AddParamWithValue(StandardConfigurationEnum.TaskInDataRecordsType, (byte)ExportDataRecordsType.PeriodOnly);
-            configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N")));
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, Path.Combine(Path.GetTempPath(), "reports-" + Guid.NewGuid().ToString("N")));
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, "en-US");
             configuration.AddParamWithValue(StandardConfigurationEnum.STR_DEFINITIONS_CONTAINER_XML, reportFormat);
             return configuration;

@@ -69,7 +69,7 @@ namespace FENROBEX.Tasks.Tests
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.Immediate);
             configuration.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, FENROBEXTriggerUtility.GetXMLString(
                 new FENROBEXImmediateTrigger(true, start.TicksTelroLor, start.TicksTelroLor, start.AddMinutes(1).TicksTelroLor)));
-            configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, Path.Combine(Path.GetTempPath(), "faults-" + Guid.NewGuid().ToString("N")));
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, Path.Combine(Path.GetTempPath(), "faults-" + Guid.NewGuid().ToString("N")));
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_LANGUAGE, "en-US");
             ITask task = host.Create("ReportFaultLocation");
 

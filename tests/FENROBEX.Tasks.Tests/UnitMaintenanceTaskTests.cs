@@ -67,7 +67,7 @@ namespace FENROBEX.Tasks.Tests
         {
             Environment.SetEnvironmentVariable("SCADA_ENV", "development");
             string folder = Path.Combine(Path.GetTempPath(), "maintenance-" + Guid.NewGuid().ToString("N"));
-            configuration.AddParamWithValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, folder);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, folder);
             configuration.AddParamWithValue(StandardConfigurationEnum.BaseDirectoryForOutputFiles, folder);
             configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_COMPONENTS_AND_TAGS,
                 TaskXMLUtility.WriteTaskComponentsAndTags(new TaskSelectedComponentsAndTags(new[] { new ComponentMeasurementPoint(Component, 0) }), false));

@@ -629,7 +629,7 @@ namespace FENROBEX.Data.Tasks
         protected void HandleMoveFilesToCustomPath(ConfigurationParameterAndValueContainer taskConfiguration, Dictionary<Guid, Tuple<string, List<string>>> outputFiles)
         {
             string customPath = null;
-            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out customPath))
+            if (taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, out customPath))
             {
 
                 if (customPath.Contains(PATH_CODE_SEPERATOR_CHARACTER))
@@ -1867,7 +1867,7 @@ namespace FENROBEX.Data.Tasks
             string retVal = string.Empty;
             string customPath = null;
 
-            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out customPath))
+            if (taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, out customPath))
             {
                 string[] filePathParts = customPath.Split(BaseTask.PATH_CODE_SEPERATOR_CHARACTER);
                 if (filePathParts != null && filePathParts.Length > 1)

@@ -379,7 +379,7 @@ namespace FENROBEX.Tasks.ExportExcelTask
                             // Files are moved into the default output folder only when no custom
                             // output path is configured. The moved path replaces the entry in
                             // place, so later steps see the final location.
-                            if (!taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out customOutputPath))
+                            if (!taskConfiguration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, out customOutputPath))
                                 outputFiles[i] = base.MoveOutputFilesToDefaultFolder(defaultOutputDirectory, outputFiles[i]);
                             if (eventOutputs != null)
                                 eventOutputs.OutputPath.Add(outputFiles[i]);

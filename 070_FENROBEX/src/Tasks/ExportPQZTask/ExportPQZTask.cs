@@ -332,7 +332,7 @@ namespace FENROBEX.Tasks.ExportPQZTask
                         // Without a configured output path, each file is moved to the default
                         // folder. The moved path replaces the entry, so outputs and event indexes
                         // refer to the final location.
-                        if (!cont.TryGetConfigurationValue(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out string outputDirectoryPath))
+                        if (!cont.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, out string outputDirectoryPath))
                         {
                             files[i] = MoveOutputFilesToDefaultFolder(outputDirectory, files[i]);
                         }

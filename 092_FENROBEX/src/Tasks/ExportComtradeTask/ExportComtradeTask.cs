@@ -455,7 +455,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                         // With no CustomPath set, each file is moved to the default folder and the
                         // list entry is replaced with the new path. This happens before
                         // ComtradeOutput and the event index record the name.
-                        if (!taskCommonConfigurationContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out customPath))
+                        if (!taskCommonConfigurationContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, out customPath))
                         {
                             compAndOutputs.Value.Item2[i] = MoveOutputFilesToDefaultFolder(outputDirectory, compAndOutputs.Value.Item2[i]);
                         }

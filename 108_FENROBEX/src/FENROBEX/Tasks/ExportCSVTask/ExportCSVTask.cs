@@ -681,7 +681,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 							// Files move from the temp folder to the default folder only when no
 							// custom output directory is set. The list entry is replaced with the
 							// new path.
-							if (!taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.TASK_CUSTOM_PATH_600, out isFtpDefaultOutputPathStr)) {
+							if (!taskConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, out isFtpDefaultOutputPathStr)) {
 								// Move each output from Temp to default output directory 
 								outputList[i] = MoveOutputFilesToDefaultFolder(materDirectory, outputList[i]);
 							}

@@ -12,6 +12,7 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.EnergyModule;
+using FENROBEX.Data.EnergyModule.Utils;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using FENROBEX.Data.Measurements;
@@ -70,12 +71,12 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				case ChargeUnitsEnum.KWh:
 				case ChargeUnitsEnum.KVArh:
 				case ChargeUnitsEnum.KVAh:
-					networkFeederMeasurementParameter = EnergyUtils.CreateConsumptionParameter(interval, feederId, ConvertEnergyUnitToMeasurementGroupParam(unit));
+					networkFeederMeasurementParameter = EnergyUtils.CreateConsumptionParameter(interval, feederId, EnergyCommonUtils.ConvertEnergyUnitToMeasurementGroupParam(unit));
 					break;
 				case ChargeUnitsEnum.KW:
 				case ChargeUnitsEnum.KVAr:
 				case ChargeUnitsEnum.KVA:
-					networkFeederMeasurementParameter = EnergyUtils.CreateDemandParameter(interval, feederId, ConvertEnergyUnitToMeasurementGroupParam(unit));
+					networkFeederMeasurementParameter = EnergyUtils.CreateDemandParameter(interval, feederId, EnergyCommonUtils.ConvertEnergyUnitToMeasurementGroupParam(unit));
 					break;
 				case ChargeUnitsEnum.PF:
 					// Power factor is always read hourly, whatever interval is passed.
@@ -428,7 +429,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					if (charge.ChargeData is ChargeConsumptionData)
 					{
 						ChargeConsumptionData chargeConsumptionData = charge.ChargeData as ChargeConsumptionData;
-						Group? group = new Group?(ConvertEnergyUnitToMeasurementGroupParam(chargeConsumptionData.Unit));
+						Group? group = new Group?(EnergyCommonUtils.ConvertEnergyUnitToMeasurementGroupParam(chargeConsumptionData.Unit));
 						if (group != null)
 						{
 							return EnergyUtils.CreateConsumptionParameter(interval, feeder, group.Value);
@@ -439,7 +440,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					if (charge.ChargeData is ChargeDemandData)
 					{
 						ChargeDemandData chargeDemandData = charge.ChargeData as ChargeDemandData;
-						Group? group2 = new Group?(ConvertEnergyUnitToMeasurementGroupParam(chargeDemandData.Unit));
+						Group? group2 = new Group?(EnergyCommonUtils.ConvertEnergyUnitToMeasurementGroupParam(chargeDemandData.Unit));
 						if (group2 != null)
 						{
 							return EnergyUtils.CreateDemandParameter(interval, feeder, group2.Value);

@@ -1,17 +1,30 @@
 using System;
+using System.IO;
+using System.Threading;
 using Android.App;
 using Android.Widget;
 using AndroidX.ViewPager2.Widget;
 using FENROBEX.Data.Common;
 using FENROBEX.ClientCommunication.Tests;
 using FENROBEX.Data.Common.Statuses;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.RecordsContainer;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.LocalService.Tests;
+using FENROBEX.Mobile.Activities.Devices;
+using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Core.Communication;
+using FENROBEX.Mobile.Data.Enums;
+using FENROBEX.PQZBinary;
+using FENROBEX.Security;
+using FENROBEX.Server.Managers.Security;
 using Google.Android.Material.TextField;
 using Xunit;
 
 namespace FENROBEX.Mobile.Tests
 {
-    /// <summary>The app on the Android stand-in: identifying the server (143), and the login screen.</summary>
+    /// <summary>The app on the Android stand-in: identifying the server (143), the login screen, logging in, the device clock screen.</summary>
     public class MobileTests
     {
         static MobileTests()
@@ -45,14 +58,7 @@ namespace FENROBEX.Mobile.Tests
         public void LoginActivityRefusesAnEmptyServerAddress()
         {
             var instrumentation = new Instrumentation();
-            var activity = (MainActivity)instrumentation.NewActivity(typeof(MainActivity), null);
-            instrumentation.CallActivityOnCreate(activity, null);
-            instrumentation.CallActivityOnStart(activity);
-            instrumentation.CallActivityOnResume(activity);
-
-            // Logged out: the pager holds the device search and the server login pages.
-            var pager = activity.FindViewById<ViewPager2>(Resource.Id.pager);
-            instrumentation.RunOnMainSync(() => pager.CurrentItem = 1);
+            var activity = StartLogIn(instrumentation);
             var login = activity.FindViewById<TextInputLayout>(Resource.Id.urlTextInputLayout);
             Assert.Equal("", login.EditText.Text);
 
@@ -63,6 +69,77 @@ namespace FENROBEX.Mobile.Tests
             Assert.Equal("Please enter URL", login.Error);
             Assert.Equal("Please enter url, username, password", activity.FindViewById<TextView>(Resource.Id.loginMessage).Text);
             Assert.True(activity.FindViewById<Button>(Resource.Id.buttConnect).Enabled);
+        }
+
+        [Fact]
+        public void ConnectPostsTheLogInToTheServerAndShowsItsAnswer()
+        {
+            using (var running = new RunningServer())
+            {
+                var instrumentation = new Instrumentation();
+                var activity = StartLogIn(instrumentation);
+                instrumentation.RunOnMainSync(() =>
+                {
+                    activity.FindViewById<TextInputLayout>(Resource.Id.urlTextInputLayout).EditText.Text = "127.0.0.1:" + running.Port;
+                    activity.FindViewById<TextInputLayout>(Resource.Id.textInputLayout).EditText.Text = "admin";
+                    activity.FindViewById<TextInputLayout>(Resource.Id.passwordTextInputLayout).EditText.Text = "secret";
+                    activity.FindViewById<Button>(Resource.Id.buttConnect).PerformClick();
+                });
+                Assert.True(SpinWait.SpinUntil(() => activity.FindViewById<Button>(Resource.Id.buttConnect).Enabled, TimeSpan.FromSeconds(60)));
+
+                // No licence is installed: the server refuses the log-in, and stays up.
+                Assert.Equal("The license is invalid", activity.FindViewById<TextView>(Resource.Id.loginMessage).Text);
+                Assert.Equal(PQZStatus.OK, FENROBEXCommunicationUtils.Identify(string.Format(FENROBEXCommunicationUtils.HTTP_URL_PATTERN, "127.0.0.1:" + running.Port)).Item2);
+            }
+        }
+
+        [Fact]
+        public void TheAppsLogInRequestGetsASessionFromTheLocalServer()
+        {
+            using (var local = new LocalServer(DataBaseType.SQLite))
+            {
+                // The request as the login screen builds it: user and password encrypted with TripleDES.
+                var request = FENROBEXCommunicationUtils.CreateOpenSessionRequest(Encryption.EncryptWithTripleDES("admin"), Encryption.EncryptWithTripleDES("secret"));
+                var answer = new MemoryStream();
+                local.Server.RequestBinary(new MemoryStream(PQZBinaryWriter.WriteMessage(request))).CopyTo(answer);
+                var opened = (OperationResponseRecord)((FENROBEXResponse)PQZBinaryReader.ReadMessage(answer.ToArray(), null, false)).GetRecord(0);
+
+                Assert.Equal(PQZStatus.OK, opened.Status);
+                Guid session = Guid.Parse(opened.OperationConfigurationResult.GetConfigurationValue<string>(SessionSettings.SessionID));
+                Assert.NotNull(FENROBEXSecurityManager.Instance.GetSession(session));
+            }
+        }
+
+        [Fact]
+        public void TheDeviceClockScreenOpens()
+        {
+            var clock = new ConfigurationParameterAndValueContainer();
+            clock.AddParamWithValue(StandardConfigurationEnum.MainSNTPAddr, "127.0.0.1");
+            FENROBEXApplication.Instance.SetDateTimeFormats(); // as MainActivity does at its start
+            FENROBEXApplication.Instance.GeneralConnectionGateway = new G6DeviceConnectionGateway { TimeSettingsConfigurationParametersVal = clock };
+
+            var instrumentation = new Instrumentation();
+            var activity = (DeviceTimeSettingsActivity)instrumentation.NewActivity(typeof(DeviceTimeSettingsActivity), null);
+            instrumentation.CallActivityOnCreate(activity, null);
+            instrumentation.CallActivityOnStart(activity);
+            instrumentation.CallActivityOnResume(activity);
+            Assert.True(DeviceTimeSettingsActivity.IsRunning);
+            Assert.Equal("127.0.0.1", activity.FindViewById<EditText>(Resource.Id.mainSNTPField).Text);
+            instrumentation.CallActivityOnStop(activity);
+        }
+
+        /// <summary>MainActivity started, logged out, on its server login page.</summary>
+        private static MainActivity StartLogIn(Instrumentation instrumentation)
+        {
+            var activity = (MainActivity)instrumentation.NewActivity(typeof(MainActivity), null);
+            instrumentation.CallActivityOnCreate(activity, null);
+            instrumentation.CallActivityOnStart(activity);
+            instrumentation.CallActivityOnResume(activity);
+
+            // Logged out: the pager holds the device search and the server login pages.
+            var pager = activity.FindViewById<ViewPager2>(Resource.Id.pager);
+            instrumentation.RunOnMainSync(() => pager.CurrentItem = 1);
+            return activity;
         }
     }
 }

@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
+using Android.OS;
 using Android.Views;
 using Android.Widget;
 using AndroidX.CoordinatorLayout.Widget;
@@ -62,6 +63,37 @@ namespace FENROBEX.Mobile.Activities.Devices
         private bool _isG4Device;
         private ConfigurationParameterBase _clockSourceConf;
         private System.Timers.Timer _timer;
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            SetContentView(Resource.Layout.DeviceTimeSettingsActivity);
+            _deviceConnectionGateway = (DeviceConnectionGateway)FENROBEXApplication.Instance.GeneralConnectionGateway;
+            _generalDeviceTypeConnectionGateway = _deviceConnectionGateway;
+            _isG4Device = _deviceConnectionGateway is G4DeviceConnectionGateway;
+            _clockSourceConf = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.ClockSource);
+            _timer = new System.Timers.Timer(REFRESH_DEVICE_TIME_PERIODICALLY.TotalMilliseconds);
+            _rootLayout = FindViewById<CoordinatorLayout>(Resource.Id.rootLayout);
+            _swipeRefreshLayout = FindViewById<SwipeRefreshLayout>(Resource.Id.swipeRefreshLayout);
+            _swipeRefreshLayout.SetOnRefreshListener(this);
+            _deviceTimeTxtView = FindViewById<TextView>(Resource.Id.deviceTimeTxtView);
+            _clockSourceTxtView = FindViewById<TextView>(Resource.Id.clockSourceTxtView);
+            _clockSourceSpinner = FindViewById<Spinner>(Resource.Id.clockSourceSpinner);
+            _clockSourceSpinner.SetOnTouchListener(new ClockSourceOnTouchListener());
+            _mainSNTPTxtView = FindViewById<TextView>(Resource.Id.mainSNTPTxtView);
+            _mainSNTPField = FindViewById<EditText>(Resource.Id.mainSNTPField);
+            _alternateSNTPTxtView = FindViewById<TextView>(Resource.Id.alternateSNTPTxtView);
+            _alternateSNTPField = FindViewById<EditText>(Resource.Id.alternateSNTPField);
+            _view = FindViewById<View>(Resource.Id.syncViewTop);
+            _view2 = FindViewById<View>(Resource.Id.syncViewBottom);
+            _syncDateSettingLayout = FindViewById<RelativeLayout>(Resource.Id.syncDateSettingLayout);
+            _syncDateSettingLayout.Click += OnSyncSectionClick;
+            _updateConfFAB = FindViewById<FloatingActionButton>(Resource.Id.updateConfFAB);
+            _updateConfFAB.Click += OnFABClick;
+            _originalColors = _clockSourceTxtView.TextColors;
+            GenericTextWatcher.ConfEditedMap = _deviceConnectionGateway.GetTimeSettingsWindowConfValState();
+            LoadConfigurationIntoUI(false);
+        }
+
         /// <summary>
         /// The edit map is taken from the gateway on each start and shared with all text watchers
         /// through a static field, so edits made on this screen all go into one map.

@@ -42,6 +42,7 @@ namespace FENROBEX.Mobile.Core.Communication
             operationConfigurationContainer.AddParamWithValue(ClientConfigurationParameters.PUSH_NOTIFICATIONS_SUPPORT, true);
             operationConfigurationContainer.AddParamWithValue(ClientConfigurationParameters.USER_NAME, user);
             operationConfigurationContainer.AddParamWithValue(ClientConfigurationParameters.PASSWORD, pswrd);
+            operationConfigurationContainer.AddParamWithValue(StandardConfigurationEnum.IsPasswordEncrypted, true);
 
             string localUrl = NetworkUtils.GetLocalURL();
             string machineName = FENROBEXApplication.Instance.GetMachineName();
@@ -50,7 +51,7 @@ namespace FENROBEX.Mobile.Core.Communication
             operationConfigurationContainer.AddParamWithValue(GeneralConfigurationParameters.MACHINE_NAME, machineName);
             operationConfigurationContainer.AddParamWithValue(SessionConfigurationParameters.CLIENT_TYPE, (byte)SessionClientType.Mobile_ANDROID);
 
-            OperationRequestRecord openSessionOperationRecord = new OperationRequestRecord(null, OperationType.OPEN_SESSION,
+            OperationRequestRecord openSessionOperationRecord = new OperationRequestRecord(null, OperationType.ClientLogIn,
                 operationConfigurationContainer);
 
             FENROBEXRequest res = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
@@ -216,7 +217,7 @@ namespace FENROBEX.Mobile.Core.Communication
                             var errRec = rec as ErrorRecord;
                             var statusToHandle = errRec.Status;
 
-                            if (statusToHandle == PQZStatus.ServiceSessionIDNotFound &&
+                            if (statusToHandle == PQZStatus.SessionExpiredOrUnauthorized &&
                                 FENROBEXApplication.Instance.ConnectionState != FENROBEXConnectionState.NotConnected
                                 && FENROBEXApplication.Instance.ConnectionState != FENROBEXConnectionState.FailedToConnectDueToWrongCradentials)
                             {
@@ -429,7 +430,10 @@ namespace FENROBEX.Mobile.Core.Communication
 
                     byte[] reqBytes = PQZBinaryWriter.WriteMessage(request);
 
-                    using (HttpResponseMessage response = client.PostAsync(string.Format(REQUEST_BINARY_URL_PATTERN, url), new ByteArrayContent(reqBytes)).Result)
+                    var binaryContent = new ByteArrayContent(reqBytes);
+                    binaryContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+
+                    using (HttpResponseMessage response = client.PostAsync(string.Format(REQUEST_BINARY_URL_PATTERN, url), binaryContent).Result)
                     {
                         if (response == null || !response.IsSuccessStatusCode)
                         {
@@ -613,6 +617,7 @@ namespace FENROBEX.Mobile.Core.Communication
                             status = PQZStatus.ServiceCanceled;
                         }
 
+                        wc.Headers[HttpRequestHeader.ContentType] = "application/octet-stream";
                         byte[] responseBytes = wc.UploadData(string.Format(REQUEST_BINARY_URL_PATTERN, uRL), byteArrayReq);
                         response = PQZBinaryReader.ReadMessage(responseBytes, null) as FENROBEXResponse;
 

@@ -198,7 +198,7 @@ namespace FENROBEX.Server.Service.Rest
             {
                 return new TextFormatter(operationDescription, endpoint);
             }
-            return base.GetReplyDispatchFormatter(operationDescription, endpoint);
+            return base.GetRequestDispatchFormatter(operationDescription, endpoint);
         }
 
         protected override IDispatchMessageFormatter GetReplyDispatchFormatter(OperationDescription operationDescription, ServiceEndpoint endpoint)

@@ -226,7 +226,8 @@ namespace FENROBEX.Client.CoreModule
                 InstantConfigurationRecord record = serverListRes[0] as InstantConfigurationRecord;
                 if (record != null)
                 {
-                    connectionState = ConnectionState.ServerIsInitalized;
+                    // The session that asked is logged in: InitServerConfigurations goes on only in this state.
+                    connectionState = ConnectionState.LoggedIn;
                     // The configuration is copied into a new container, not returned as the
                     // record's own instance.
                     parameters = new ConfigurationParameterAndValueContainer(record.Configuration);

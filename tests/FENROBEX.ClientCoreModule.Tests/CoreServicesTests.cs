@@ -127,6 +127,13 @@ namespace FENROBEX.ClientCoreModule.Tests
         }
 
         [Fact]
+        public void TheClientReadsItsApplicationTypeAsClient()
+        {
+            // The shell's bootstrapper chooses the modules it loads and the first one it opens by this type.
+            Assert.Equal(FENROBEXApplicationType.Client, FENROBEX.Client.Infrastructers.Globals.FENROBEXClientGlobals.ApplicationType);
+        }
+
+        [Fact]
         public void MapLicenceKeyGoesOnlyToTheProviderItNames()
         {
             // The server hands out the licence of a map service; the client sets its key on that provider only.

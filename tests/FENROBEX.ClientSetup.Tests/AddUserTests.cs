@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FENROBEX.Client.CoreModule.Services.DataService;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.SetupModule.Services;
 using FENROBEX.Client.SetupModule.ViewModels.Users.Wizard;
@@ -10,13 +9,13 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Permissions;
 using FENROBEX.Data.RecordsContainer;
+using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
 using FENROBEX.Server.Managers.Security;
 using FENROBEX.LocalService.Tests;
 using System.Threading.Tasks;
 using FENROBEX.Server.Service;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Logging;
 using Xunit;
 
 // The server's managers are process-wide singletons: the test classes run one after the other.
@@ -32,35 +31,43 @@ namespace FENROBEX.ClientSetup.Tests
     /// </summary>
     public class AddUserTests
     {
-        private static ICommunicationService InProcess(FENROBEXServiceServer localServer)
+        /// <summary>
+        /// 102's ICommunicationService: each request to the local server's RequestXML (a notice to its PushChanges), a request
+        /// the server fails on reported as 102 reports it; the answers are kept in order when a list is given.
+        /// </summary>
+        internal static ICommunicationService InProcess(FENROBEXServiceServer localServer, List<Tuple<FENROBEXRequest, FENROBEXResponse>> answers = null)
         {
             return new Answering<ICommunicationService>((name, args) =>
             {
                 var request = (FENROBEXRequest)args[0];
-                var response = (FENROBEXResponse)PQZxmlReader.ReadMessage(localServer.RequestXML(PQZxmlWriter.WriteMessage(request, true)));
-                if (args[2] is Action<FENROBEXResponse, Guid, object, PQZStatus> callback)
+                var result = new FENROBEXResultStatusPair<FENROBEXResponse>(null, PQZStatus.Communication_ExceptionWCF);
+                try
                 {
-                    callback(response, request.ID, args[3], PQZStatus.OK);
+                    var response = name == "NotifyRemoteServer"
+                        ? (FENROBEXResponse)PQZBinaryReader.ReadMessage(localServer.PushChanges(PQZBinaryWriter.WriteMessage(request)))
+                        : (FENROBEXResponse)PQZxmlReader.ReadMessage(localServer.RequestXML(PQZxmlWriter.WriteMessage(request, true)));
+                    answers?.Add(Tuple.Create(request, response));
+                    result = new FENROBEXResultStatusPair<FENROBEXResponse>(response, PQZStatus.OK);
+                }
+                catch (Exception)
+                {
+                }
+                if (args.Length > 3 && args[2] is Action<FENROBEXResponse, Guid, object, PQZStatus> callback)
+                {
+                    callback(result.Response, request.ID, args[3], result.ResponseStatus);
                     return null;
                 }
-                return Task.FromResult(new FENROBEXResultStatusPair<FENROBEXResponse>(response, PQZStatus.OK));
+                return name == "Request" ? (object)result : Task.FromResult(result);
             }).Object;
         }
 
         [Fact]
         public void AUserAddedThroughTheSetupModuleIsStoredByTheServersSecurityManager()
         {
-            using var local = new LocalServer(DataBaseType.SQLite);
-            var logger = new Answering<ILoggerFacade>((name, args) => null).Object;
-            var communication = InProcess(local.Server);
-            var dataService = new DataService(new EventAggregator(), communication, logger);
-            dataService.Init();
-            var server = dataService.GetLocalServer();
-            // The server's own ID, as the client takes it from the server's identify answer when it connects.
-            server.ID = local.ServerGuid;
             // The master admin logs in as the client's log-in page does.
-            Assert.Equal(PQZStatus.OK, dataService.Login(server.GetServerCompositeKey(), "admin", "secret", false).Result);
-            var users = new UsersAndGroupsService(new EventAggregator(), communication, logger, dataService);
+            using var client = new LoggedInClient();
+            var server = client.Server;
+            var users = new UsersAndGroupsService(new EventAggregator(), client.Communication, client.Logger, client.Data);
             var wizardData = new AddUserWizardDataSource(server.GetServerCompositeKey(), users)
             {
                 UserName = "Operator" + Guid.NewGuid().ToString("N").Substring(0, 8),

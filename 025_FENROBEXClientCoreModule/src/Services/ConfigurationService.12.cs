@@ -85,7 +85,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 if (server == null)
                     return new FENROBEXResultStatusPair<IEnumerable<ElectricalDiagram>>(null, PQZStatus.MediatorIsUnknownSession);
 
-                var opRecord = new OperationRequestRecord(null, OperationType.GetElectricalDiagrams, null);
+                var opRecord = new OperationRequestRecord(null, OperationType.DownloadElectricDiagramData, null);
                 var req = new FENROBEXRequest();
                 req.ID = Guid.NewGuid();
                 req.AddRecord(opRecord);
@@ -111,7 +111,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     var config = opResp.OperationConfigurationResult;
                     if (config != null)
                     {
-                        var diagramValues = config.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.ElectricalDiagramsList);
+                        var diagramValues = config.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.ELECTRIC_DIAGRAM_LIST);
                         if (diagramValues != null)
                         {
                             foreach (var diagramValue in diagramValues.ToList())
@@ -121,7 +121,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                 {
                                     ElectricalDiagram electricalDiagram = new ElectricalDiagram(new Guid(pairs[0]), //ID 
                                                                                                  pairs[1],          //Name
-                                                                                                 pairs[2],          //Path
+                                                                                                 pairs[2],          //Type
                                                                                                  null);             //FileData
                                     res.Add(electricalDiagram);
                                 }
@@ -159,7 +159,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 return new FENROBEXResultStatusPair<IEnumerable<ImageMap>>(null, PQZStatus.MediatorIsUnknownSession);
             try
             {
-                var opRecord = new OperationRequestRecord(null, OperationType.GetImageMapsList, null);
+                var opRecord = new OperationRequestRecord(null, OperationType.DownloadLineDiagrams, null);
                 var req = new FENROBEXRequest();
                 req.ID = Guid.NewGuid();
                 req.AddRecord(opRecord);
@@ -184,7 +184,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     var config = opResp.OperationConfigurationResult;
                     if (config != null)
                     {
-                        var diagramValues = config.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.ImageMapsList);
+                        var diagramValues = config.GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.PQ_ELECTRIC_DIAGRAM_LIST);
                         if (diagramValues != null)
                         {
                             foreach (var diagramValue in diagramValues.ToList())

@@ -220,7 +220,7 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 ListValuesContainer<string> grouops;
 
-                ConfigurationParameterBase WritableGroupsParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.GetWritableConfigurationGroups);
+                ConfigurationParameterBase WritableGroupsParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_UNIT_GROUPS);
                 // If the reply does not list any writable groups, no callback is made at all, and
                 // the caller gets no answer.
                 if (opt.OperationConfigurationResult.TryGetConfigurationValue(WritableGroupsParam, out grouops))
@@ -293,9 +293,9 @@ namespace FENROBEX.Client.CoreModule.Services
         {
 
             var configParams = new ConfigurationParameterAndValueContainer();
-            configParams.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, unitType);
-            configParams.AddParamWithValue(StandardConfigurationEnum.ConfigurationGroup, groupCode.ToString());
-            OperationRequestRecord opReqConf = new OperationRequestRecord(server.ID, OperationType.GetWritableConfigurationOfGroup, configParams);
+            configParams.AddParamWithValue(StandardConfigurationEnum.UnitIndicator, unitType);
+            configParams.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUP, groupCode.ToString());
+            OperationRequestRecord opReqConf = new OperationRequestRecord(server.ID, OperationType.GetUnitMandatoryOnConfigurationConfigurationsByGroup, configParams);
 
             req.AddRecord(opReqConf);
         }

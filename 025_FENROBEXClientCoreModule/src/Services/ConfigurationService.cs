@@ -105,8 +105,8 @@ namespace FENROBEX.Client.CoreModule.Services
             var configurations = new ConfigurationParameterAndValueContainer();
             // The unit type is the only parameter, and it selects which mandatory settings the
             // server returns.
-            configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_CONFIG_UNIT_TYPE, unitType);
-            var taskGetConf = new OperationRequestRecord(server.ID, OperationType.GetConfiguration, configurations);
+            configurations.AddParamWithValue(StandardConfigurationEnum.UnitIndicator, unitType);
+            var taskGetConf = new OperationRequestRecord(server.ID, OperationType.GetUnitMandatoryOnCreationGroups, configurations);
 
             // This request uses the root server's session ID, while the recalculation requests use
             // server.SessionID.
@@ -233,9 +233,11 @@ namespace FENROBEX.Client.CoreModule.Services
                 var instConfigurations = new ConfigurationParameterAndValueContainer();
                 instConfigurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_INST_PARAMS, true);
                 var configurations = new ConfigurationParameterAndValueContainer();
-                configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_START_DATE, start);
-                configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_END_DATE, end);
-                configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_PARAM_RECALCULATE_ALL, true);
+                configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_START_TIME, start);
+                configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_END_TIME, end);
+                configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_RESOLUTION_1, true);
+                configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_EVENTS, false);
+                configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_COMPLIANCE, false);
                 foreach (var cid in componentIDs)
                 {
                     if (ignoreFetchFromDevice)
@@ -250,7 +252,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // One container instance is shared by all recalculation records in this
                     // request. Later changes to it therefore show up in earlier records before the
                     // request is sent.
-                    var recalcTask = new OperationRequestRecord(cid, OperationType.RecalculateConfiguredParameters, configurations);
+                    var recalcTask = new OperationRequestRecord(cid, OperationType.RECALCULATE_DATA, configurations);
                     request.AddRecord(recalcTask);
                     // Each component gets two records in the same request: the
                     // configured-parameter recalculation, then a separate instant-configuration
@@ -341,23 +343,27 @@ namespace FENROBEX.Client.CoreModule.Services
 
             var configurations = new ConfigurationParameterAndValueContainer();
 
-            configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_START_DATE, dataSource.RecalcTimeRange.Start);
-            configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_END_DATE, dataSource.RecalcTimeRange.End);
+            configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_START_TIME, dataSource.RecalcTimeRange.Start);
+            configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_END_TIME, dataSource.RecalcTimeRange.End);
+            // The server reads all three kinds; those chosen below are set again to true.
+            configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_RESOLUTION_1, false);
+            configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_EVENTS, false);
+            configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_COMPLIANCE, false);
 
 
-            // Compliances and events each set both the recalculate-all flag and the specific list.
-            // An empty collection adds neither key.
+            // Compliances and events each set both the recalculate flag and the specific list.
+            // An empty collection leaves the flag false and adds no list.
             if (dataSource.CompliancesToRecalculate.Count > 0)
             {
-                configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_COMPLIANCE_RECALCULATE_ALL, true);
+                configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_COMPLIANCE, true);
                 var compliances = new ListValuesContainer<string>(dataSource.CompliancesToRecalculate);
-                configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_COMPLIANCE_RECALCULATE_SPECIFIC, compliances);
+                configurations.AddParamWithValue(StandardConfigurationEnum.FENROBEX_CONFIG_COMPLIANCE_TO_RECALCULATE, compliances);
             }
             if (dataSource.EventsToRecalc.Count > 0)
             {
-                configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_EVENT_RECALCULATE_ALL, true);
+                configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_EVENTS, true);
                 var events = new ListValuesContainer<uint>(dataSource.EventsToRecalc);
-                configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_EVENT_RECALCULATE_SPECIFIC, events);
+                configurations.AddParamWithValue(StandardConfigurationEnum.FENROBEX_CONFIG_EVENTS_TO_RECALCULATE, events);
             }
             if (dataSource.ParametersToRecalculate.Count > 0)
             {
@@ -370,7 +376,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
                 else
                 {
-                    configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_PARAM_RECALCULATE_ALL, true);
+                    configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_RESOLUTION_1, true);
                     var paramListToRecalc = new ListValuesContainer<string>();
                     if (!dataSource.IgnoreFetchFromDevice)
                     {
@@ -389,7 +395,7 @@ namespace FENROBEX.Client.CoreModule.Services
                                     fetchedParameters.Add(buildFromParameter);
                                 }
                                 configurations.AddParamWithValue(
-                                    StandardConfigurationEnum.PQZ_RECALCULATE_PARAM_RECALCULATE_FETCH_FROM_DEVICE,
+                                    StandardConfigurationEnum.CLIENT_DATA_REFETCH_PARAMETERS,
                                     fetchedParameters);
                             }
                             else
@@ -426,7 +432,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     // This key is added even when the list ends up empty, for example when every
                     // listed parameter was ROWSDevice.
                     configurations.AddParamWithValue(
-                        StandardConfigurationEnum.PQZ_RECALCULATE_PARAM_RECALCULATE_SPECIFIC,
+                        StandardConfigurationEnum.FENROBEX_CONFIG_PARAMETER_GROUP_TO_RECALCULATE,
                         paramListToRecalc);
 
                 }
@@ -446,13 +452,13 @@ namespace FENROBEX.Client.CoreModule.Services
                 {
                     paramListNotToRecalc.Add(parameter.BuidCodeFromParameter());
                 }
-                configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_PARAM_ARENT_RECALCULATE_SPECIFIC, paramListNotToRecalc);
+                configurations.AddParamWithValue(StandardConfigurationEnum.FENROBEX_CONFIG_PARAMTERS_TO_NONE_AND_DELETE, paramListNotToRecalc);
             }
             // Every component receives the same configurations container, so all components are
             // recalculated over the same range and with the same lists.
             foreach (var cid in dataSource.Components)
             {
-                var recalcTask = new OperationRequestRecord(cid, OperationType.RecalculateConfiguredParameters, configurations);
+                var recalcTask = new OperationRequestRecord(cid, OperationType.RECALCULATE_DATA, configurations);
                 request.AddRecord(recalcTask);
             }
             return request;
@@ -464,7 +470,7 @@ namespace FENROBEX.Client.CoreModule.Services
             // applied to the shared container that every component's record uses. Components must
             // contain at least one item, because First throws on an empty sequence.
             var allFetchedFromDeviceParameters = await GetAllFetchedFromDeviceParameters(dataSource.Components.First(), server, true);
-            configurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_PARAM_RECALCULATE_ALL, true);
+            configurations.AddParamWithValue(StandardConfigurationEnum.DATA_FETCHER_RECALCULATE_IS_RESOLUTION_1, true);
             allFetchedFromDeviceParameters.FillRecalcParams(configurations);
         }
 
@@ -499,7 +505,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 var request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
                 foreach (var compId in components)
                 {
-                    var recalcTask = new OperationRequestRecord(compId, OperationType.StopRecalculateConfiguredParameters, new ConfigurationParameterAndValueContainer());
+                    var recalcTask = new OperationRequestRecord(compId, OperationType.ClearRecalculateData, new ConfigurationParameterAndValueContainer());
                     request.AddRecord(recalcTask);
                 }
                 var responseResult = await _communicationService.RequestAsync(request, server.RootServer.URL, null, null, true, "PQ_Recalc_ClearOldValues");

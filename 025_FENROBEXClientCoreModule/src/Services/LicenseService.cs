@@ -365,7 +365,7 @@ namespace FENROBEX.Client.CoreModule.Services
         /// </summary>
         public async Task<PQZStatus> UpdateServerLicenceInService()
         {
-            OperationRequestRecord updateLicenseRequestRecord = new OperationRequestRecord(null, OperationType.CMD_INTERNAL_License_Refresh, null);
+            OperationRequestRecord updateLicenseRequestRecord = new OperationRequestRecord(null, OperationType.SyncLicense, null);
             var updateLicRequest = new FENROBEXRequest();
             updateLicRequest.AddRecord(updateLicenseRequestRecord);
             var fenrobexResp = await _communicationService.NotifyRemoteServer(updateLicRequest);

@@ -29,7 +29,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         /// <param name="configurations"></param>
         public void FillRecalcParams(ConfigurationParameterAndValueContainer configurations)
         {
-            // With no parameters, no RecalcData entry is added to the configurations.
+            // With no parameters, no list of parameters to recalculate is added to the configurations.
             if (HasParameters)
             {
                 var strParams = new ListValuesContainer<string>();
@@ -38,7 +38,7 @@ namespace FENROBEX.Client.Infrastructers.Data
                 {
                     strParams.Add(aParameter.BuidCodeFromParameter());
                 }
-                configurations.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.RecalcData, strParams);
+                configurations.AddParamWithValue(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.FENROBEX_CONFIG_PARAMETER_GROUP_TO_RECALCULATE, strParams);
             }
         }
     }

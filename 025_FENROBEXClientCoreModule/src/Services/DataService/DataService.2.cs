@@ -59,7 +59,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 {
                     // The same routine fills either the unit image or the geo-map image, and the
                     // flag is passed on to the cache so the two kinds stay apart.
-                    var configMap = isGeoMapIcon ? StandardConfigurationEnum.UnitGeoImage : StandardConfigurationEnum.UnitImage;
+                    var configMap = isGeoMapIcon ? StandardConfigurationEnum.UNIT_TYPE_MAP_ICON_BLOB : StandardConfigurationEnum.Icon;
                     var iconParam = StandardConfigurationMapping.Instance.GetParameterBase(configMap);
                     ListValuesContainer<byte> imageData;
                     if (res.OperationConfigurationResult.TryGetConfigurationValue<ListValuesContainer<byte>>(iconParam, out imageData))

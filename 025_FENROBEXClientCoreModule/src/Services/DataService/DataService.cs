@@ -556,8 +556,8 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 foreach (string unitType in supportedComponentTypes)
                 {
                     ConfigurationParameterAndValueContainer cont = new ConfigurationParameterAndValueContainer();
-                    OperationRequestRecord unitTypeRecord = new OperationRequestRecord(newServer.ID, OperationType.GetUnitTypeIconData, cont);
-                    cont.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, unitType);
+                    OperationRequestRecord unitTypeRecord = new OperationRequestRecord(newServer.ID, OperationType.GetIconPerComponent, cont);
+                    cont.AddParamWithValue(StandardConfigurationEnum.UnitIndicator, unitType);
                     recordIDUnitTypeMap[recordID] = unitType;
                     recordID++;
 
@@ -567,7 +567,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
                 foreach (string unitType in supportedComponentTypes)
                 {
                     ConfigurationParameterAndValueContainer cont = new ConfigurationParameterAndValueContainer();
-                    OperationRequestRecord unitTypeRecord = new OperationRequestRecord(newServer.ID, OperationType.GetUnitTypeGeoIconData, cont);
+                    OperationRequestRecord unitTypeRecord = new OperationRequestRecord(newServer.ID, OperationType.GetMapIconPerComponent, cont);
                     cont.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, unitType);
                     recordGeoIDUnitTypeMap[recordID] = unitType;
                     recordID++;

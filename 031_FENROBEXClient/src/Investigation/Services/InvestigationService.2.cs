@@ -439,7 +439,7 @@ namespace FENROBEX.Client.Investigation.Services
                                         FENROBEXType.VSTRING);
                                     cpm.Add(
                                         new ConfigurationParameterAndValue(
-                                            StandardConfigurationEnum.MeasurementsParameterBasesList,
+                                            StandardConfigurationEnum.SelectRealTimeParameters,
                                             pqsv, null));
                                     // Only spectrum charts add the IsForSpectrum flag. Other chart
                                     // types send just the parameter list, plus the session id when
@@ -449,7 +449,7 @@ namespace FENROBEX.Client.Investigation.Services
                                         // for spec
                                         cpm.Add(
                                         new ConfigurationParameterAndValue(
-                                        StandardConfigurationEnum.IsForSpectrum,
+                                        StandardConfigurationEnum.STD_COMPONENT_IS_SPECTRUM_REAL_TIME,
                                             new FENROBEXValue<bool>(true, FENROBEXType.BooleanValue), null));
                                     }
                                     // Last-cycle harmonics charts send no session id. Every other
@@ -459,17 +459,13 @@ namespace FENROBEX.Client.Investigation.Services
                                     {
                                         // to get last cycle spectrum not from sessionid source but from data type source
                                         cpm.Add(
-                                            new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_SESSION_ID,
+                                            new ConfigurationParameterAndValue(StandardConfigurationEnum.ModuleGuid,
                                                 new FENROBEXValue<string>(chartDataSource.ChartDisplaySettings.SessionID.ToString(), FENROBEXType.StringType), null));
                                     }
-                                    // The operation type must match the session id rule above: a
-                                    // start operation goes with a session id, and a change
-                                    // operation goes without one.
-                                    OperationType opyType = OperationType.StartRealTimeMonitoringSession; // always get a session and query the session data
-                                    if (chartDataSource.ChartType == ChartDisplayType.LastCycleHarmonics)
-                                        opyType = OperationType.ChangeRealTimeMonitoringParameters; // get last cycle data directly when data source type is current lastcycle
+                                    // The server's real-time query: with a session id it answers that
+                                    // session's data, without one (last-cycle harmonics) the component's own.
                                     var record = new OperationRequestRecord(serverComponent,
-                                        opyType, cpm);
+                                        OperationType.GetRealTimeParameters, cpm);
                                     request.AddRecord(record);
                                 }
                             }

@@ -288,8 +288,8 @@ namespace FENROBEX.Client.ScheduleModule.Services
             }
 
             ConfigurationParameterAndValueContainer configuration = new ConfigurationParameterAndValueContainer();
-            configuration.AddParamWithValue(StandardConfigurationEnum.OperationTasksIDs, Ids);
-            OperationRequestRecord orr = new OperationRequestRecord(null, OperationType.GET_TASK_COMPLIANCE_BY_TASK_ID, configuration);
+            configuration.AddParamWithValue(StandardConfigurationEnum.TaskGuid, Ids);
+            OperationRequestRecord orr = new OperationRequestRecord(null, OperationType.GetWorkOrderCompliances, configuration);
             req.AddRecord(orr);
 
 
@@ -318,7 +318,7 @@ namespace FENROBEX.Client.ScheduleModule.Services
         private void ParseTaskCompliance(Dictionary<Guid, string> res, OperationResponseRecord operationRes)
         {
             ListValuesContainer<string> allCompliance;
-            if (operationRes.OperationConfigurationResult.TryGetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.OperationTaskCompliance, out allCompliance))
+            if (operationRes.OperationConfigurationResult.TryGetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.TASK_GUIDS_COMPLIANCE, out allCompliance))
             {
                 foreach (string comp in allCompliance)
                 {

@@ -221,18 +221,18 @@ namespace FENROBEX.Json.G4
                 // reply is a flat string list of groups: name, "True"/"False", and the chosen
                 // calculation base when continuous mode is on. For example, two parameters in
                 // continuous mode give six entries.
-                case OperationType.GetListAllParameters:
+                case OperationType.IsParamSupportedInGateway:
                     {
                         if (record.OperationConfiguration != null && record.OperationConfiguration.Count > 0)
                         {
                             bool isToGetContinuousC = false;
                             ListValuesContainer<String> paramsListValues;
-                            if (!record.OperationConfiguration.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.JSON_PARAMETERS_LIST, out paramsListValues))
+                            if (!record.OperationConfiguration.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.OriginalParameterList, out paramsListValues))
                             {
                                 return new ErrorRecord(Guid.Empty, PQZStatus.MissingConfiguration);
                             }
                             // The flag is optional and stays false when the setting is absent.
-                            record.OperationConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IS_TO_GET_CONTINUOUS_COMMAND, out isToGetContinuousC);
+                            record.OperationConfiguration.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IsMeasurementRealTime, out isToGetContinuousC);
 
                             var parametersList = paramsListValues.ToList();
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
@@ -28,11 +29,17 @@ namespace FENROBEX.LocalService.Tests
         public readonly Guid ServerGuid = Guid.NewGuid();
         private readonly DataBaseType _type;
         private readonly FENROBEXServerDAL _dal;
+        private readonly string _configurationFile;
+        private readonly byte[] _configuration;
 
         public LocalServer(DataBaseType type)
         {
             Environment.SetEnvironmentVariable("SCADA_ENV", "development");
             _type = type;
+            // The server rewrites the data folder's FENROBEXLocal.config (its version, then the database's type and
+            // connection): Dispose puts the file back.
+            _configurationFile = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX", "FENROBEXLocal.config");
+            _configuration = File.ReadAllBytes(_configurationFile);
             Server = new FENROBEXServiceServer(true, "Europe", "en-US");
             FENROBEXGlobalConfigurations.Instance.ServerGuid = ServerGuid;
             ConfigurationParameterAndValueContainer database = new ConfigurationParameterAndValueContainer();
@@ -64,6 +71,9 @@ namespace FENROBEX.LocalService.Tests
 
         public void Dispose()
         {
+            // The components a test added (their databases and folders under the data folder's SolsaVels) go first:
+            // the server is removed only without components.
+            SolsaVelsManager.Instance.DeleteAllLocalComponents(Guid.Empty);
             Server.Stop();
             Server.CloseServiceHost();
             if (_type == DataBaseType.SQLite)
@@ -76,6 +86,7 @@ namespace FENROBEX.LocalService.Tests
                     master.ExecuteNonQueryWithoutTransaction(new ScriptQuery("DROP DATABASE " + new PostgreSQLDataAgent(_dal.ConnectionString).DatabaseName + " WITH (FORCE)"));
                 FENROBEXGlobalConfigurations.Instance.DataSourceConnectionString = string.Empty;
             }
+            File.WriteAllBytes(_configurationFile, _configuration);
         }
     }
 }

@@ -71,6 +71,9 @@ namespace FENROBEX.Server.Components
             // The device is asked for its calibration info at most every 10 minutes.
             MAX_TIME_TO_ASK_FOR_CALIBRATION = TimeSpan.FromMinutes(10);
             _reportDisabledPrmsList = new List<string>();
+            RequestedParamToSupportedParam = new Dictionary<MeasurementParameterBase, List<MeasurementParameterBase>>();
+            NotSupportedParametersForInstanceData = new HashSet<MeasurementParameterBase>();
+            ConvertedParamsToOriginalsMap = new ConcurrentDictionary<MeasurementParameterBase, HashSet<MeasurementParameterBase>>();
         }
 
         #region Fetch Configurations
@@ -79,7 +82,7 @@ namespace FENROBEX.Server.Components
         {
             base.Initiate();
             GetLastConfiguration<byte>(StandardConfigurationEnum.DevicesType);
-            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.SerialCommunicationPortName, FENROBEXType.STRING), out string appType))
+            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.GATEWAY_CODE, FENROBEXType.STRING), out string appType))
             {
                 try
                 {
@@ -95,7 +98,7 @@ namespace FENROBEX.Server.Components
             {
                 DeviceGateway = null;
             }
-            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.FileFetchAppType, FENROBEXType.STRING), out string FileFetechAppName))
+            if (TryGetLastConfiguration(new CustomConfiguration(CustomConfigurationEnum.FILE_GATEWAY_CODE, FENROBEXType.STRING), out string FileFetechAppName))
             {
                 try
                 {

@@ -68,6 +68,7 @@ namespace FENROBEX.Server.Managers
         private const string LABLES_POSTFIX = "Labels";
         private const string PROTOCOL_MAPPING_POSTFIX = "ProtocolMapping";
         private const string TAGS_POSTFIX = "Tags";
+        private const string FILTERS_POSTFIX = "Filters";
         private const string TIME_ZONE_MAP_POSTFIX = "TimeZoneMap";
         private const string UNIT_PARAMETERS_POSTFIX = "UnitParameters";
         private const string UNIT_CONFIGURATIONS_POSTFIX = "UnitsConfiguration";
@@ -494,6 +495,22 @@ namespace FENROBEX.Server.Managers
                         catch
                         {
                             WriteLog("Fail to copy folder : Tags", EventLogEntryType.Error);
+                        }
+                    }
+
+                    string filtersProgramDataDirectory = Path.Combine(appDataDirectory, CONFIGURATIONS_POSTFIX, FILTERS_POSTFIX);
+                    if (!Directory.Exists(filtersProgramDataDirectory))
+                    {
+                        try
+                        {
+                            WriteLog("Copy folder : Filters", EventLogEntryType.Information);
+                            string sourceDirectory = Path.Combine(defaultDirectory, CONFIGURATIONS_POSTFIX, FILTERS_POSTFIX);
+
+                            CopyDirectory(sourceDirectory, filtersProgramDataDirectory);
+                        }
+                        catch
+                        {
+                            WriteLog("Fail to copy folder : Filters", EventLogEntryType.Error);
                         }
                     }
 

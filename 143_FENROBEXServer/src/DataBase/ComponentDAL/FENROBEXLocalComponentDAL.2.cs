@@ -29,6 +29,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // Types not listed here leave _configurationCache unchanged.
             switch (compType)
             {
+                case ComponentType.Physical:
                 case ComponentType.Collector900:
                 case ComponentType.Collector1800:
                 case ComponentType.DemoCollector900:

@@ -1025,7 +1025,7 @@ namespace FENROBEX.Server.Managers.Compliance
             if (_complianceNameToComplianceObjMap.TryGetValue(selectedCompliance, out retCompliance) == false &&
                 _complianceNameToComplianceObjMap.TryGetValue(EN50160_COMPLIANCE_CODE, out retCompliance) == false)
             {
-                retCompliance = _complianceNameToComplianceObjMap.Values.First();
+                retCompliance = _complianceNameToComplianceObjMap.Values.FirstOrDefault();
             }
 
             return retCompliance;

@@ -69,14 +69,14 @@ namespace FENROBEX.Server.Managers.Components
             WriteMessageLog("AddPhysicalComponent: Passed validation", EventLogEntryType.Information);
             #endregion
 
-            if (!compConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.CompTypeAsByte, out byte enumCompTypeAsByte))
+            if (!compConfigurations.TryGetConfigurationValue<byte>(StandardConfigurationEnum.STD_COMPONENT_TYPE, out byte enumCompTypeAsByte))
             {
                 throw new ErrorException(PQZStatus.ADD_COMPONENT_FAILED_MUST_SET_UNIT_TYPE, "Must set component type");
 
             }
 
 
-            if (!compConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.CompUnitTye, out string unitType))
+            if (!compConfigurations.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_UNIT_TYPE, out string unitType))
             {
                 throw new ErrorException(PQZStatus.ADD_COMPONENT_FAILED_MUST_SET_UNIT_TYPE, "Must set unit type");
             }
@@ -162,7 +162,7 @@ namespace FENROBEX.Server.Managers.Components
                 }
             }
 
-            DataBaseType dbType = DataBaseType.Postgres;
+            DataBaseType dbType = DataBaseType.SQLite;
             string source = "source";
             string user = "user";
             string pass = "pass";
@@ -177,7 +177,7 @@ namespace FENROBEX.Server.Managers.Components
 
             try
             {
-                if (dbType != DataBaseType.Postgres)
+                if (dbType != DataBaseType.SQLite)
                 {
                     if (FENROBEXLicenseManager.Instance.SupportSQLServers)
                     {

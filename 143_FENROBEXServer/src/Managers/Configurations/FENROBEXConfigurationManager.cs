@@ -1551,7 +1551,7 @@ namespace FENROBEX.Server.Managers.Configurations
                 gatewaysTypesAsFENROBEXValue.Add(gatewayValue);
             }
 
-            var gatewayTypeconfiguration = new CustomConfiguration(CustomConfigurationEnum.GatewayType, FENROBEXType.STRING);
+            var gatewayTypeconfiguration = new CustomConfiguration(CustomConfigurationEnum.GATEWAY_CODE, FENROBEXType.STRING);
             var gatewayTypeconfigurationWithNewPossibleValues = GetConfigurationWithDetails(gatewayTypeconfiguration);
             gatewayTypeconfigurationWithNewPossibleValues.Details.Values = gatewaysTypesAsFENROBEXValue;
             ReplaceCustomConfiguration(gatewayTypeconfigurationWithNewPossibleValues);

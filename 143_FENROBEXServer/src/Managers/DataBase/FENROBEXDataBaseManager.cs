@@ -833,9 +833,9 @@ namespace FENROBEX.Server.Managers.DataBase {
             }
 
             // If the database gives no byte type value, the component falls back to
-            // ComponentType.COMP.
+            // ComponentType.Physical.
             FENROBEXValue<byte> typeIntVal = fenrobexLocalComponentDAL.GetComponentTypeFromDB() as FENROBEXValue<byte>;
-            ComponentType componentType = (typeIntVal == null) ? ComponentType.COMP : (ComponentType)typeIntVal.Value;
+            ComponentType componentType = (typeIntVal == null) ? ComponentType.Physical : (ComponentType)typeIntVal.Value;
 
             fenrobexLocalComponentDAL.Init(componentType, true);
 

@@ -198,7 +198,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             // Callbacks are registered only after a successful open, so a failed open leaves no
             // map entries behind. A reply that arrives before this point finds no entry and is
             // dropped.
-            if (result.StatusCode == StatusCode.Successfull)
+            if (result.StatusCode == StatusCode.Success)
             {
                 _callbackLock.EnterWriteLock();
                 try
@@ -271,7 +271,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             var result = Addon.RequestDevice(ConnectionID, requestID, b, out responseb);
             // The response is decoded only on success; otherwise it stays null and the status
             // carries the outcome.
-            if (result.StatusCode == StatusCode.Successfull)
+            if (result.StatusCode == StatusCode.Success)
             {
                 response = PQZBinaryReader.ReadMessage(responseb);
             }
@@ -297,7 +297,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
             byte[] responseb = null;
             var b = PQZBinaryWriter.WriteMessage(request);
             var result = Addon.RequestDevice(ConnectionID, requestID, b, out responseb);
-            if (result.StatusCode == StatusCode.Successfull)
+            if (result.StatusCode == StatusCode.Success)
             {
                 response = PQZBinaryReader.ReadMessage(responseb);
             }

@@ -23,7 +23,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
         {
             // A new instance is created on each access, so changing the description on one
             // instance never affects another.
-            get { return new PQZGatewayOperationStatus(StatusCode.Successfull, string.Empty); }
+            get { return new PQZGatewayOperationStatus(StatusCode.Success, string.Empty); }
         }
     }
 }

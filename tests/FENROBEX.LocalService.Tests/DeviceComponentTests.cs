@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.RecordsContainer;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Gateways.Tests;
+using FENROBEX.PQZxml;
+using FENROBEX.Server.Common.GlobalConfigurations;
+using Xunit;
+
+namespace FENROBEX.LocalService.Tests
+{
+    // A G4 meter (the default unit type G4_Fix, read through the G4 JSON gateway) added to the started local server with
+    // the settings 051's add-component wizard sends: the unit type's mandatory groups and their settings as the server
+    // gives them, the meter's address on this machine and its password. A client's instant data request for the new
+    // component is answered with the meter's reading. The meter's map goes into the gateway's folder before the server
+    // starts (the gateway reads its maps when it opens) and is removed afterwards.
+    public partial class LocalServerTests
+    {
+        [Fact]
+        public void ADeviceAddedByTheClientIsReadThroughItsGatewayForTheClient()
+        {
+            MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1");
+            string mappings = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX", "AddOns", "Gateway", "Json_G4", "Configurations");
+            bool created = !Directory.Exists(mappings);
+            Directory.CreateDirectory(Path.Combine(mappings, "Mappings"));
+            File.WriteAllText(Path.Combine(mappings, "Mappings", "G4.xml"), "<Map><Item><ParamName>" + voltage.BuidCodeFromParameter() + "</ParamName><Code>17</Code><ValueType>REAL4</ValueType></Item></Map>");
+            try
+            {
+                using (var meter = new HttpDevice(page => page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
+                    : page == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17" ? "{\"jsonData\":{\"a0\":231.5}}" : null))
+                using (var local = new LocalServer(DataBaseType.SQLite))
+                {
+                    var login = (OperationResponseRecord)((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(LocalServer.LogInRequest()))).GetRecord(0);
+                    Guid session = Guid.Parse(login.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID));
+                    var unit = new ConfigurationParameterAndValueContainer();
+                    unit.AddParamWithValue(StandardConfigurationEnum.UnitIndicator, "G4_Fix");
+                    var settings = new ConfigurationParameterAndValueContainer();
+                    settings.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, (byte)ComponentType.Device);
+                    settings.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, "G4_Fix");
+                    foreach (string group in Send(local, session, OperationType.GetUnitMandatoryOnCreationGroups, unit).GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_UNIT_GROUPS))
+                    {
+                        var request = new ConfigurationParameterAndValueContainer(unit);
+                        request.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUP, group);
+                        settings.AddRange(Send(local, session, OperationType.GetUnitMandatoryOnConfigurationConfigurationsByGroup, request));
+                    }
+                    settings.AddParamWithValue(StandardConfigurationEnum.J_PORT, meter.Port.ToString());
+                    settings.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, "secret");
+                    settings.AddParamWithValue(StandardConfigurationEnum.UnitTypeExtensions, string.Empty);
+                    settings.AddParamWithValue(StandardConfigurationEnum.RunningStandard, new ListValuesContainer<string>());
+                    Guid component = Guid.Parse(Send(local, session, OperationType.AddComponent, settings).GetConfigurationValue<string>(StandardConfigurationEnum.Information));
+
+                    var read = new FENROBEXRequest(Guid.NewGuid(), session);
+                    read.AddRecord(new GetInstantDataRecord(component, new[] { voltage }));
+                    var data = Assert.IsType<InstantDataRecord>(((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(PQZxmlWriter.WriteMessage(read, true)))).GetRecord(0));
+                    Assert.Equal(231.5f, ((FENROBEXValue<float>)data.MeasurementContainer.GetAllMeasurementsParameterAndValues().Single().MeasurementValue).Value);
+                }
+            }
+            finally
+            {
+                if (created)
+                    Directory.Delete(mappings, true);
+                else
+                    File.Delete(Path.Combine(mappings, "Mappings", "G4.xml"));
+            }
+        }
+    }
+}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -164,6 +165,109 @@ namespace FENROBEX.Gateways.Tests
         public void Dispose()
         {
             _listener.Close();
+        }
+    }
+
+    /// <summary>
+    /// A Telbetec G3 controller on a serial line: the master of a pseudo-terminal, whose slave (PortName) the gateway
+    /// opens as its port. Each read frame (box code, address count - 1, 0x10, the addresses, CRC) is answered with the
+    /// box code, count - 1, status 0, a word per address from Registers (0 for the others) and the CRC.
+    /// </summary>
+    internal sealed class TelbetecDevice : IDisposable
+    {
+        [DllImport("libc")] private static extern int posix_openpt(int flags);
+        [DllImport("libc")] private static extern int grantpt(int fd);
+        [DllImport("libc")] private static extern int unlockpt(int fd);
+        [DllImport("libc")] private static extern IntPtr ptsname(int fd);
+        [DllImport("libc")] private static extern int read(int fd, byte[] buffer, IntPtr count);
+        [DllImport("libc")] private static extern int write(int fd, byte[] buffer, IntPtr count);
+        [DllImport("libc")] private static extern int close(int fd);
+        [DllImport("__Internal")] private static extern void mono_dllmap_insert(IntPtr image, string dll, string func, string targetDll, string targetFunc);
+
+        static TelbetecDevice()
+        {
+            // Mono's SerialPort.Open sets DTR and RTS (set_signal), which a pseudo-terminal lacks: Mono lets that pass
+            // on the EINVAL of older kernels but fails on the ENOTTY of kernels since 4.13. In this process set_signal
+            // answers as on those kernels (libc's abs of the descriptor, never -1); the port is Mono's otherwise.
+            mono_dllmap_insert(IntPtr.Zero, "MonoPosixHelper", "set_signal", "libMonoPosixHelper.so", "abs");
+        }
+
+        private readonly int _master = posix_openpt(0x902); // O_RDWR | O_NOCTTY | O_NONBLOCK
+        private readonly ushort _boxCode;
+        private readonly Thread _thread;
+        private volatile bool _stopped;
+
+        public TelbetecDevice(ushort boxCode)
+        {
+            _boxCode = boxCode;
+            grantpt(_master);
+            unlockpt(_master);
+            PortName = Marshal.PtrToStringAnsi(ptsname(_master));
+            _thread = new Thread(Serve) { IsBackground = true };
+            _thread.Start();
+        }
+
+        public string PortName { get; }
+
+        public ConcurrentDictionary<int, ushort> Registers { get; } = new ConcurrentDictionary<int, ushort>();
+
+        private void Serve()
+        {
+            List<byte> frame = new List<byte>();
+            byte[] buffer = new byte[512];
+            while (!_stopped)
+            {
+                // Nothing to read, or the port closed (the gateway closes it after each exchange).
+                int n = read(_master, buffer, (IntPtr)buffer.Length);
+                if (n <= 0)
+                {
+                    Thread.Sleep(5);
+                    continue;
+                }
+                for (int i = 0; i < n; i++)
+                    frame.Add(buffer[i]);
+                while (frame.Count > 2 && frame.Count >= 6 + 2 * (frame[2] + 1))
+                {
+                    int count = frame[2] + 1;
+                    List<byte> reply = new List<byte> { (byte)(_boxCode >> 8), (byte)_boxCode, frame[2], 0 };
+                    for (int i = 0; i < count; i++)
+                    {
+                        Registers.TryGetValue((frame[4 + 2 * i] << 8) | frame[5 + 2 * i], out ushort value);
+                        reply.Add((byte)(value >> 8));
+                        reply.Add((byte)value);
+                    }
+                    ushort crc = Crc(reply);
+                    reply.Add((byte)(crc >> 8));
+                    reply.Add((byte)crc);
+                    write(_master, reply.ToArray(), (IntPtr)reply.Count);
+                    frame.RemoveRange(0, 6 + 2 * count);
+                }
+            }
+        }
+
+        /// <summary>The line's CRC: 16 bits, polynomial 0x8005, over the frame's words and a zero word, top bit first.</summary>
+        private static ushort Crc(List<byte> bytes)
+        {
+            ushort crc = 0;
+            for (int i = 0; i < bytes.Count + 2; i += 2)
+            {
+                int word = i < bytes.Count ? (bytes[i] << 8) | bytes[i + 1] : 0;
+                for (int bit = 15; bit >= 0; bit--)
+                {
+                    bool top = (crc & 0x8000) != 0;
+                    crc = (ushort)((crc << 1) | ((word >> bit) & 1));
+                    if (top)
+                        crc ^= 0x8005;
+                }
+            }
+            return crc;
+        }
+
+        public void Dispose()
+        {
+            _stopped = true;
+            _thread.Join();
+            close(_master);
         }
     }
 }

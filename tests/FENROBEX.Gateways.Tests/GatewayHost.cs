@@ -33,7 +33,8 @@ namespace FENROBEX.Gateways.Tests
         private static readonly string PipelineFolder = Path.Combine(AddOnsFolder, "Pipeline");
         private static readonly string GatewayFolder = Path.Combine(AddOnsFolder, "Gateway");
 
-        private readonly List<string> _files = new List<string>();
+        /// <summary>The files put in the add-in's folder, each with the shipped file it replaced (null where none).</summary>
+        private readonly Dictionary<string, byte[]> _files = new Dictionary<string, byte[]>();
 
         /// <summary>
         /// The gateway add-in, activated in this domain, with files (a device's map...) put in its folder first, as
@@ -45,8 +46,8 @@ namespace FENROBEX.Gateways.Tests
             {
                 string path = Path.Combine(GatewayFolder, addOnCode, file.Key);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
+                _files.Add(path, File.Exists(path) ? File.ReadAllBytes(path) : null);
                 File.WriteAllText(path, file.Value);
-                _files.Add(path);
             }
             Assert.Empty(AddInStore.Update(PipelineFolder));
             AddInStore.UpdateAddIns(GatewayFolder);
@@ -123,9 +124,16 @@ namespace FENROBEX.Gateways.Tests
 
         public void Dispose()
         {
-            foreach (string file in _files)
+            foreach (KeyValuePair<string, byte[]> file in _files)
             {
-                File.Delete(file);
+                if (file.Value == null)
+                {
+                    File.Delete(file.Key);
+                }
+                else
+                {
+                    File.WriteAllBytes(file.Key, file.Value);
+                }
             }
         }
 

@@ -502,7 +502,7 @@ namespace FENROBEX.Telbetec.Gateway
                                 case OperationType.GetDefaultConnectionParameters:
                                     ConfigurationParameterAndValueContainer connParams = new ConfigurationParameterAndValueContainer();
                                     connParams.AddParamWithValue(StandardConfigurationEnum.PortName, DEFAULT_SERIAL_PORT);
-                                    connParams.AddParamWithValue(StandardConfigurationEnum.PortBaudrate, DEFAULT_SERIAL_PORT_BAUDRATE);
+                                    connParams.AddParamWithValue(StandardConfigurationEnum.BaudRate, DEFAULT_SERIAL_PORT_BAUDRATE);
                                     connParams.AddParamWithValue(StandardConfigurationEnum.SerialNumber, (ushort)DEFAULT_SERIAL_PORT_BOXCODE);
                                     connParams.AddParamWithValue(StandardConfigurationEnum.DeviceSerialNumber, DEFAULT_SERIAL_PRODUCT);
 
@@ -1262,7 +1262,7 @@ namespace FENROBEX.Telbetec.Gateway
                 serialProduct = DEFAULT_SERIAL_PRODUCT;
             }
 
-            if (!fr.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.PortBaudrate, out baudrate))
+            if (!fr.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.BaudRate, out baudrate))
             {
                 baudrate = DEFAULT_SERIAL_PORT_BAUDRATE;
             }
@@ -1279,7 +1279,7 @@ namespace FENROBEX.Telbetec.Gateway
             var confsrecord = new FENROBEX.Data.RecordsContainer.Records.GetInstantConfigurationRecord(componentID);
             confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.PortName, FENROBEXType.STRING));
             confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.DeviceSerialNumber, FENROBEXType.STRING));
-            confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.PortBaudrate, FENROBEXType.INT4));
+            confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.BaudRate, FENROBEXType.INT4));
             confsrecord.RequestedParameters.Add(new StandardConfiguration(StandardConfigurationEnum.SerialNumber, FENROBEXType.UINT2));
 
             var request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);

@@ -24,6 +24,7 @@ namespace CommonFilesMap
       // and length count as duplicates.
       var commonFilesMap = ReduceToCommonFiles(MapFilesByPaths(mappingPath), minRepeatNumber, minSizeOfAggregatedFiles);
       MakeCommonFilesDir(commonFilesMap, commonFilePath);
+      Directory.CreateDirectory(xmlMappingFilePath);
       CreateXMLMappingFile(commonFilesMap, Path.Combine(xmlMappingFilePath, "CommonFiles.xml"));
       // Runs last, after the copies and the map exist, because every path in each group is
       // deleted, including the one the shared copy was taken from.

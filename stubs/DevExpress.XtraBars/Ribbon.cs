@@ -239,8 +239,8 @@ namespace DevExpress.XtraBars.Ribbon
                 foreach (RibbonPage page in Pages.Where(p => p.Visible))
                 {
                     TabPage tab = new TabPage(page.Text) { Tag = page, UseVisualStyleBackColor = true };
-                    FillTab(tab, page);
                     tabs.TabPages.Add(tab);
+                    FillTab(tab, page);
                     tabOfPage[page] = tab;
                 }
                 tabs.ResumeLayout();
@@ -252,12 +252,12 @@ namespace DevExpress.XtraBars.Ribbon
             finally { building = false; }
         }
 
-        /// <summary>The page's visible groups side by side, each a tool strip with its caption below.</summary>
+        /// <summary>The page's visible groups side by side, each a tool strip with its caption below; the page scrolls when they are wider.</summary>
         void FillTab(TabPage tab, RibbonPage page)
         {
             tab.SuspendLayout();
             foreach (Control c in tab.Controls.Cast<Control>().ToList()) { tab.Controls.Remove(c); c.Dispose(); }
-            FlowLayoutPanel flow = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, AutoScroll = false, Padding = new Padding(0), Margin = new Padding(0) };
+            FlowLayoutPanel flow = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, AutoScroll = true, Padding = new Padding(0), Margin = new Padding(0) };
             foreach (RibbonPageGroup group in page.Groups.Where(g => g.Visible))
             {
                 Panel panel = new Panel { Margin = new Padding(0, 0, 4, 0), BorderStyle = BorderStyle.None };
@@ -278,6 +278,7 @@ namespace DevExpress.XtraBars.Ribbon
                 panel.Size = new Size(Math.Max(Math.Max(60, stripSize.Width), TextRenderer.MeasureText(group.Text, caption.Font).Width + 8), GroupHeight);
                 strip.AutoSize = false;
                 strip.Size = new Size(panel.Width, Math.Max(20, panel.Height - caption.Height));
+                strip.PerformLayout(); // Mono lays a tool strip out again on its size or parent only now and then
                 flow.Controls.Add(panel);
                 flow.Controls.Add(new Label { Width = 1, Height = GroupHeight - 8, BackColor = SystemColors.ControlDark, Margin = new Padding(0, 4, 4, 4) });
             }
@@ -294,8 +295,8 @@ namespace DevExpress.XtraBars.Ribbon
             BuildPages();
         }
 
-        /// <summary>The height a group has on its page: the page area less some margin.</summary>
-        int GroupHeight { get { return Math.Max(60, tabs.DisplayRectangle.Height - 6); } }
+        /// <summary>The height a group has on its page: the page area less some margin and the scroll bar's height.</summary>
+        int GroupHeight { get { return Math.Max(60, tabs.DisplayRectangle.Height - 6 - SystemInformation.HorizontalScrollBarHeight); } }
     }
 
     /// <summary>A form with a ribbon; it finds its ribbon among its controls.</summary>

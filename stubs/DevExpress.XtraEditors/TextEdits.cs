@@ -411,15 +411,14 @@ namespace DevExpress.XtraEditors
             Size min = Properties.PopupFormMinSize;
             content.Size = new Size(Math.Max(Math.Max(Width, min.Width), content.Width), Math.Max(min.Height, content.Height));
             ToolStripControlHost host = new ToolStripControlHost(content) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = content.Size };
+            ToolStripDropDown closed = dropDown;
             dropDown = new ToolStripDropDown { Padding = Padding.Empty, DropShadowEnabled = Properties.ShowPopupShadow };
             dropDown.Items.Add(host);
-            ToolStripDropDown shown = dropDown;
-            shown.Closed += (s, args) =>
-            {
-                OnPopupClosed(content);
-                BeginInvoke(new Action(shown.Dispose));
-            };
+            dropDown.Closed += (s, args) => OnPopupClosed(content);
             dropDown.Show(this, new Point(0, Height));
+            // Mono's message loop keeps using a drop-down after it closes (its keyboard capture) until another one
+            // opens: the one that closed before is disposed only now.
+            if (closed != null) closed.Dispose();
             content.Focus();
         }
 

@@ -516,9 +516,9 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             DataGridViewColumn shown;
             if (Grid == null || !shownColumns.TryGetValue(column, out shown) || !shown.Visible) return;
-            int width = shown.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true);
+            // Mono's GetPreferredWidth gives the minimum width; AutoResizeColumn measures the header and the cells.
             syncing = true;
-            try { column.Width = width; shown.Width = width; }
+            try { Grid.AutoResizeColumn(shown.Index, DataGridViewAutoSizeColumnMode.AllCells); column.Width = shown.Width; }
             finally { syncing = false; }
         }
 

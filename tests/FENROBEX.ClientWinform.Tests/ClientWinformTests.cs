@@ -90,6 +90,17 @@ namespace FENROBEX.ClientWinform.Tests
             return closer;
         }
 
+        // A left click as Mono's message loop gets it from X: button down and up at a point of the control.
+        private static void Click(Control control, System.Drawing.Point at)
+        {
+            Assembly forms = typeof(Control).Assembly;
+            MethodInfo post = forms.GetType("System.Windows.Forms.XplatUI").GetMethods(BindingFlags.NonPublic | BindingFlags.Static).First(m => m.Name == "PostMessage" && m.GetParameters().Length == 4);
+            Type msg = forms.GetType("System.Windows.Forms.Msg");
+            IntPtr xy = (IntPtr)(at.Y << 16 | at.X);
+            post.Invoke(null, new object[] { control.Handle, Enum.ToObject(msg, 0x201), (IntPtr)1, xy }); // WM_LBUTTONDOWN
+            post.Invoke(null, new object[] { control.Handle, Enum.ToObject(msg, 0x202), IntPtr.Zero, xy }); // WM_LBUTTONUP
+        }
+
         private static void Pump(Func<bool> done)
         {
             for (int i = 0; i < 750 && !done(); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
@@ -201,22 +212,46 @@ namespace FENROBEX.ClientWinform.Tests
                 var messages = new System.Collections.Generic.List<string>();
                 System.Windows.Forms.Timer closer = CloseMessageBoxes(messages);
 
-                // The ribbon's Preferences button opens the dialog modally: a timer picks French and applies it.
+                // The ribbon's Preferences button opens the dialog modally. A timer does as a user does, one step a tick
+                // so that the dialog's own message loop takes the clicks: Regional Settings, the language drop-down
+                // opened, French clicked in its list, a click elsewhere in the dialog, Apply.
+                int step = 0, ticks = 0;
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
                 {
                     frmPreferences dialog = Application.OpenForms.OfType<frmPreferences>().FirstOrDefault();
                     if (dialog == null) return;
-                    timer.Stop();
+                    if (++ticks > 150) { timer.Stop(); dialog.Close(); return; } // stuck: the asserts below tell where
                     ucRegionalSettings regional = dialog.Controls.Find("ucRegionalSettings", true).OfType<ucRegionalSettings>().First();
                     PropertyInfo loading = typeof(ucBase).GetProperty("IsLoadingData", BindingFlags.NonPublic | BindingFlags.Instance);
                     LookUpEdit language = (LookUpEdit)regional.Controls.Find("cmbLanguage", true)[0];
-                    Pump(() => language.EditValue != null && !(bool)loading.GetValue(regional)); // the stored language is shown
-                    language.EditValue = (int)LanguagePack.Language.French;
-                    ((Button)dialog.Controls.Find("cmdApply", true)[0]).PerformClick();
-                    Pump(() => main.Text.StartsWith("Gestion PQSCADA"));
-                    preferencesTitle = dialog.Text;
-                    dialog.Close();
+                    ToolStripDropDown dropDown = (ToolStripDropDown)typeof(PopupBaseEdit).GetField("dropDown", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(language);
+                    if (step == 0 && language.EditValue != null && !(bool)loading.GetValue(regional)) // the stored language is shown
+                    {
+                        TreeList navigator = (TreeList)dialog.Controls.Find("tlNavigator", true)[0];
+                        navigator.SetFocusedNode(navigator.GetNodeByVisibleIndex(1));
+                        Control button = language.Controls.Cast<Control>().First(); // the drop-down button
+                        Click(button, new System.Drawing.Point(button.Width / 2, button.Height / 2));
+                        step++;
+                    }
+                    else if (step == 1 && dropDown != null && dropDown.Visible)
+                    {
+                        ListView list = (ListView)((ToolStripControlHost)dropDown.Items[0]).Control;
+                        ListViewItem french = list.Items.Cast<ListViewItem>().First(i => i.Text.Contains("French"));
+                        Control items = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list); // Mono's item area
+                        System.Drawing.Rectangle r = french.Bounds;
+                        Click(items, items.PointToClient(list.PointToScreen(new System.Drawing.Point(r.X + 5, r.Y + r.Height / 2))));
+                        step++;
+                    }
+                    else if (step == 2 && !dropDown.Visible) { Click(regional, new System.Drawing.Point(5, regional.Height - 5)); step++; }
+                    else if (step == 3)
+                    {
+                        timer.Stop();
+                        ((Button)dialog.Controls.Find("cmdApply", true)[0]).PerformClick();
+                        Pump(() => main.Text.StartsWith("Gestion PQSCADA"));
+                        preferencesTitle = dialog.Text;
+                        dialog.Close();
+                    }
                 };
                 timer.Start();
                 try

@@ -46,6 +46,9 @@ namespace FENROBEX.PQZIPViewer.Tests
                     Assert.Equal(new[] { "Feeder7_April.PQZip Binaries,Events", "Feeder7_March.PQZip Binaries,Events" },
                         listed.Rows.Cast<DataRow>().Select(r => r["Filename"] + " " + r["AvailableRecordTypes"]).OrderBy(s => s));
                     Assert.Equal("Incorrect file format... Skipped file.", errors[Path.Combine(folder, "Notes.PQZip")]);
+                    // The list's columns are fitted to their texts.
+                    GridControl grid = Find<GridControl>(main);
+                    Assert.True(((DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView).Columns["Filename"].Width >= TextRenderer.MeasureText("Feeder7_March.PQZip", grid.Font).Width);
                 }
             });
             Directory.Delete(folder, true);

@@ -34,5 +34,24 @@ namespace FENROBEX.Tests
             }
             Directory.Delete(root, true);
         }
+
+        [Fact]
+        public void WithACommonFilesFolderTheMapGoesToTheMappedFoldersCommonFiles()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string shared = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(root, "a"));
+            Directory.CreateDirectory(Path.Combine(root, "b"));
+            File.WriteAllBytes(Path.Combine(root, "a", "big.bin"), new byte[61440]);
+            File.WriteAllBytes(Path.Combine(root, "b", "big.bin"), new byte[61440]);
+
+            Assert.Equal(0, CommonFilesMap.CommonFilesMap.Main(new[] { root, shared }));
+
+            Assert.Equal(61440, new FileInfo(Path.Combine(shared, "big_61440.bin")).Length);
+            using (var stream = File.OpenRead(Path.Combine(root, "CommonFiles", "CommonFiles.xml")))
+                Assert.Equal(new[] { "big_61440.bin" }, CommonFilesMap.CommonFilesMap.GetMappingFiles(stream).Keys);
+            Directory.Delete(root, true);
+            Directory.Delete(shared, true);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using FENROBEX.Client.CoreModule.Services;
 using FENROBEX.Client.CoreModule.Services.DataService;
@@ -10,10 +11,17 @@ using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.ScheduleModule.Services;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Data.Common;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using FENROBEX.LocalService.Tests;
+using FENROBEX.Server.Components;
+using FENROBEX.Server.DataBase.Data;
+using FENROBEX.Server.Managers.Components;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
 using TelroLor;
@@ -60,54 +68,78 @@ namespace FENROBEX.ClientSetup.Tests
     }
 
     /// <summary>
-    /// Requests of the core (025) and schedule (107) modules, built by their services and answered by the server's routes. The
-    /// local server holds no component yet (nor a unit type to make one), so a request about a component gets the routed
-    /// handler's "component not found"; a request on no route at all gets no answer (the server throws).
+    /// Requests of the core (025) and schedule (107) modules, built by their services and answered by the server's routes;
+    /// a request on no route at all gets no answer (the server throws).
     /// </summary>
     public class ClientRequestsTests
     {
         [Fact]
-        public async Task DiagramListsMandatoryGroupsAndTheLicenceNoticeAreAnsweredByTheServersRoutes()
+        public async Task DiagramListsAndTheLicenceNoticeAreAnsweredByTheServersRoutes()
         {
             using var client = new LoggedInClient();
             var configuration = new ConfigurationService(client.Events, client.Communication, client.Logger, client.Data, null);
             var licence = new LicenseService(client.Data, client.Events, client.Communication, client.Logger);
-            PQZStatus? groups = null;
 
             var diagrams = await configuration.GetElectricalDiagramsAsync(client.Server.GetServerCompositeKey());
             var imageMaps = await configuration.GetImagelDiagramsAsync(client.Server.GetServerCompositeKey());
-            configuration.GetUnitMandatoryConfigurationOnCreationComponentAsync(client.Server.GetServerCompositeKey(), "G5", (found, status) => groups = status);
             await licence.UpdateServerLicenceInService();
 
             // The local server's licence holds no electrical module: both list handlers refuse (the check stays in force).
             Assert.Equal(PQZStatus.ElectricDiagramNotAllowed, diagrams.ResponseStatus);
             Assert.Equal(PQZStatus.ElectricDiagramNotAllowed, imageMaps.ResponseStatus);
-            // The add-component wizard's groups: the handler answers as its unit types allow, and the wizard is called back.
-            Assert.IsType<OperationResponseRecord>(client.AnswersTo(OperationType.GetUnitMandatoryOnCreationGroups).Single());
-            Assert.NotNull(groups);
             Assert.Equal(PQZStatus.OK, ((OperationResponseRecord)client.AnswersTo(OperationType.SyncLicense).Single()).Status);
         }
 
         [Fact]
-        public async Task ARecalculationAndTheClearingOfTheOldOneReachTheServersRecalculationRoutes()
+        public async Task AComponentAddedWithItsUnitTypesMandatoryGroupsIsRecalculatedAfterItsOldRecalculationIsCleared()
         {
             using var client = new LoggedInClient();
             var configuration = new ConfigurationService(client.Events, client.Communication, client.Logger, client.Data, null);
-            Guid component = Guid.NewGuid();
+            var server = client.Server.GetServerCompositeKey();
+            Dictionary<string, ConfigurationParameterAndValueContainer> groups = null;
+            PQZStatus? status = null;
+
+            // The add-component wizard's groups of the default unit type and their settings, as 025 reads them.
+            configuration.GetUnitMandatoryConfigurationOnCreationComponentAsync(server, "G4_Fix", (found, answer) => { groups = found; status = answer; });
+            Assert.Equal(PQZStatus.OK, status);
+            Assert.True(groups["DataAcquisitionAndProcessing"].TryGetConfigurationValue(new CustomConfiguration("GATEWAY_CODE", FENROBEXType.STRING), out string gateway));
+            Assert.Equal("Json_G4", gateway);
+            // A G4 meter added with them as the wizard sends them (the meter itself need not answer).
+            var settings = new ConfigurationParameterAndValueContainer();
+            settings.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, (byte)ComponentType.Device);
+            settings.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, "G4_Fix");
+            foreach (var group in groups.Values)
+                settings.AddRange(group);
+            settings.AddParamWithValue(StandardConfigurationEnum.UnitTypeExtensions, string.Empty);
+            settings.AddParamWithValue(StandardConfigurationEnum.RunningStandard, new ListValuesContainer<string>());
+            var added = await configuration.AddComponentAsync(server, settings);
             var recalculation = new PQComponentConfigurations
             {
-                ServerKey = client.Server.GetServerCompositeKey(),
-                Components = new[] { component },
+                ServerKey = server,
+                Components = new[] { Guid.Parse(added.Response.GetConfigurationValue<string>(StandardConfigurationEnum.Information)) },
                 RecalulateEvents = true,
                 ClearOLdRecordsOnRecalc = true,
                 RecalcTimeRange = new PQZDateTimeRange(PQZDateTime.UtcNowTelroLor.AddDays(-1), PQZDateTime.UtcNowTelroLor),
             };
             recalculation.EventsToRecalc.Add(1);
+            MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1");
+            recalculation.AddParameterForRecalc(FetchingMethodEnum.Custom, voltage);
 
-            await configuration.UpdateComponentPQConfigurations(recalculation);
+            var rejected = await configuration.UpdateComponentPQConfigurations(recalculation);
 
-            Assert.Equal(PQZStatus.ComponentNotFound, ((ErrorRecord)client.AnswersTo(OperationType.ClearRecalculateData).Single()).Status);
-            Assert.Equal(PQZStatus.ComponentNotFound, ((ErrorRecord)client.AnswersTo(OperationType.RECALCULATE_DATA).Single()).Status);
+            Assert.Equal(PQZStatus.OK, ((OperationResponseRecord)client.AnswersTo(OperationType.ClearRecalculateData).Single()).Status);
+            Assert.Equal(PQZStatus.OK, ((OperationResponseRecord)client.AnswersTo(OperationType.RECALCULATE_DATA).Single()).Status);
+            // The server writes the recalculation in the background: the parameters of its first group (2) at resolution 1,
+            // as the history calculation reads them from the component database.
+            Assert.True(SolsaVelsManager.Instance.TryGetLocalComponent(recalculation.Components.Single(), out FENROBEXLocalComponent component));
+            string parameters = null;
+            for (int i = 0; i < 100 && parameters == null; i++, Thread.Sleep(100))
+                parameters = component.GetConfiguratioForRecalcGroup(2, 1, CalcEnum.InCalc);
+            Assert.Equal(voltage.BuidCodeFromParameter(), parameters);
+            // The service read both answers: it reports no rejected setting and, the recalculation read, enables the history.
+            Assert.Equal(PQZStatus.OK, rejected.ResponseStatus);
+            Assert.Empty(rejected.Response);
+            Assert.Contains(client.Answers, a => a.Item1.GetRecord(0) is SetInstantConfigurationRecord);
         }
 
         [Fact]

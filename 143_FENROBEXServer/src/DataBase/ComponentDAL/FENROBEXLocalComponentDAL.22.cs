@@ -453,16 +453,16 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         }
 
         /// <summary>
-        /// Update the calcualtor status to InProcess.
+        /// Update the calcualtor status to InCalc.
         /// </summary>
         public virtual void UpdateRecordForCalculation(long startTime, long endTime, byte recalcGroupNum)
         { 
             // Start and end are passed by ref and adjusted first, so the WHERE clause only matches
             // records stored with the adjusted minute boundaries. Raw times would match nothing.
             FindTheCompleteMinute(ref startTime, ref endTime);
-            // The InProcess status is inlined as an integer literal. Only the times and group are
+            // The InCalc status is inlined as an integer literal. Only the times and group are
             // bound as parameters.
-            ScriptQuery sqString = new ScriptQuery("UPDATE HistoricalCalc SET Status = " + (int)CalcEnum.InProcess + " "
+            ScriptQuery sqString = new ScriptQuery("UPDATE HistoricalCalc SET Status = " + (int)CalcEnum.InCalc + " "
                 + "WHERE StartTime = @startTime AND EndTime = @endTime AND RecalcGroup = @recalcGroupNum;");
             sqString.AddParameter("startTime", startTime);
             sqString.AddParameter("endTime", endTime);

@@ -58,7 +58,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             for (int i = 0; i < startTimeList.Count; i++)
             {
                 ScriptQuery query = new ScriptQuery("UPDATE HistoricalCalc SET Status = @status WHERE StartTime = @startTime AND EndTime = @endTime;");
-                query.AddParameter("status", (int)CalcEnum.InProcess);
+                query.AddParameter("status", (int)CalcEnum.InCalc);
                 query.AddParameter("startTime", startTimeList[i]);
                 query.AddParameter("endTime", endTimeList[i]);
                 queries.Add(query);
@@ -104,9 +104,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public virtual int UpdateRecordForCalculation(int resolution, byte recalcGroupNum)
         {
             int isExist;
-            // Only rows of the given resolution and recalc group move to the Calc status. The
+            // Only rows of the given resolution and recalc group move to the InCalc status. The
             // return value is the number of rows changed, so 0 means no row matched.
-            ScriptQuery query = new ScriptQuery("UPDATE HistoricalCalc SET Status = " + ((int)CalcEnum.Calc).ToString() + " WHERE Resolution = @resolution AND RecalcGroup = @recalcGroupNum;");
+            ScriptQuery query = new ScriptQuery("UPDATE HistoricalCalc SET Status = " + ((int)CalcEnum.InCalc).ToString() + " WHERE Resolution = @resolution AND RecalcGroup = @recalcGroupNum;");
 
             query.AddParameter("resolution", resolution);
             query.AddParameter("recalcGroupNum", recalcGroupNum);
@@ -295,7 +295,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// </summary>
         public virtual void RemoveAllNeedToRecalcRecords()
         {
-            // The order matters. Parameter rows are removed while their Recalc records still
+            // The order matters. Parameter rows are removed while their NeedToCalc records still
             // exist, because the EXISTS test needs those records. The last statement then drops
             // parameter rows whose group has no record left at all.
             ScriptQuery queryDeleteDelete = new ScriptQuery("DELETE FROM HistoricalRecalcPrms WHERE EXISTS (SELECT * FROM HistoricalCalc WHERE Resolution = HistoricalRecalcPrms.Resolution AND RecalcGroup = HistoricalRecalcPrms.RecalcGroup AND Status = @status);" +
@@ -303,7 +303,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 " DELETE FROM HistoricalRecalcPrms WHERE NOT EXISTS (SELECT * FROM HistoricalCalc WHERE RecalcGroup = HistoricalRecalcPrms.RecalcGroup); "
                 );
 
-            queryDeleteDelete.AddParameter("status", (int)CalcEnum.Recalc);
+            queryDeleteDelete.AddParameter("status", (int)CalcEnum.NeedToCalc);
 
             using (DataAgent dataAgent = GetDataAgent())
             {

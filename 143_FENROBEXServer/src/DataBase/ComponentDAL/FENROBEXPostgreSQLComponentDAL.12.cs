@@ -236,10 +236,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public override void UpdateRecordForCalculation(long startTime, long endTime, byte recalcGroupNum)
         {
             // The times are normalised first so they match the stored StartTime and EndTime values
-            // exactly. Only an exact match is marked NoCalcContinue.
+            // exactly. Only an exact match is marked InCalc.
             FindTheCompleteMinute(ref startTime, ref endTime);
             ScriptQuery ReadQueryParameters = new ScriptQuery("UPDATE " + HISTORICAL_CALC + " SET "
-                + HISTORICAL_CALC_STATUS + " = " + Convert.ToInt32(CalcEnum.NoCalcContinue)
+                + HISTORICAL_CALC_STATUS + " = " + Convert.ToInt32(CalcEnum.InCalc)
                 + " WHERE " + HISTORICAL_CALC_STRATTIME_COL + " = "
                 + startTime + " AND " + HISTORICAL_CALC_ENDTIME_COL + " = " + endTime
                 + " AND RecalcGroup = " + recalcGroupNum);
@@ -463,7 +463,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         {
             int result;
             ScriptQuery parameters = new ScriptQuery("UPDATE " + HISTORICAL_CALC + " SET "
-                + HISTORICAL_CALC_STATUS + " = " + Convert.ToInt32(CalcEnum.NoCalcContinue)
+                + HISTORICAL_CALC_STATUS + " = " + Convert.ToInt32(CalcEnum.InCalc)
                 + " WHERE " + HISTORICAL_CALC_RESOLUTION_COL + " = " + resolution + " AND " + HISTORICAL_CALC_RECALC_GROUP_COL + " = " + recalcGroupNum);
 
             _connectionCounter++;

@@ -2465,10 +2465,10 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                 // of the fault.
                 PQZDateTime dayTrackTime = new PQZDateTime(reportStartTime.TicksTelroLor - PQZTimeSpan.FromMilliseconds(200).TicksTelroLor);
 
-                CalculationBase waveformCalctype = CalculationBase.InstantaneousData;
-                var waveformCurrentA = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.IA, sourceMeasurementPoint.Feeder, waveformCalctype);
-                var waveformCurrentB = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.IB, sourceMeasurementPoint.Feeder, waveformCalctype);
-                var waveformCurrentC = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.IC, sourceMeasurementPoint.Feeder, waveformCalctype);
+                CalculationBase waveformCalctype = CalculationBase.BCYC;
+                var waveformCurrentA = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.UI1, sourceMeasurementPoint.Feeder, waveformCalctype);
+                var waveformCurrentB = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.UI2, sourceMeasurementPoint.Feeder, waveformCalctype);
+                var waveformCurrentC = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.UI3, sourceMeasurementPoint.Feeder, waveformCalctype);
 
                 var waveformVoltageA = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.UV1N, sourceMeasurementPoint.Feeder, waveformCalctype);
                 var waveformVoltageB = AlgorithmUtils.CreateWaveform(PhaseMeasurementEnum.UV2N, sourceMeasurementPoint.Feeder, waveformCalctype);

@@ -61,11 +61,11 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Algorithm
         public static NetworkFeederMeasurementParameter CreateWaveform(PhaseMeasurementEnum phase,
             uint feeder, CalculationBase cbase)
         {
-            // A per-phase sample-value query synchronised to the position within the second. The
-            // two leading zeros are passed as given.
-            var ret = new NetworkFeederMeasurementParameter(0, 0, feeder, phase, Group.SamplesValue,
-                                                            new SyncInterval(IntervalSynchronized.IntervalPositionInSecond),
-                                                            cbase, QuantityEnum.ByPhase, AvgCalculationType.None);
+            // A per-phase waveform-sample query, named as the stored waveforms are (cycle sync,
+            // samples). The two leading zeros are passed as given.
+            var ret = new NetworkFeederMeasurementParameter(0, 0, feeder, phase, Group.WAVE,
+                                                            new SyncInterval(IntervalSynchronized.ISCYC),
+                                                            cbase, QuantityEnum.QSAMPLE, AvgCalculationType.None);
 
             return ret;
         }

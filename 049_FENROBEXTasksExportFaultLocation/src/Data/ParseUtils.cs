@@ -88,26 +88,26 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
         {
             double r1;
             if (!taskConfiguration.TryGetConfigurationValue<double>(
-                new CustomConfiguration(codes.R1_CODE, FENROBEXType.REAL4), out r1))
+                new CustomConfiguration(codes.R1_CODE, FENROBEXType.REAL8), out r1))
                 return false;
             double r0;
             if (!taskConfiguration.TryGetConfigurationValue<double>(
-                new CustomConfiguration(codes.R0_CODE, FENROBEXType.REAL4), out r0))
+                new CustomConfiguration(codes.R0_CODE, FENROBEXType.REAL8), out r0))
                 return false;
             double x1;
             if (!taskConfiguration.TryGetConfigurationValue<double>(
-                new CustomConfiguration(codes.X1_CODE, FENROBEXType.REAL4), out x1))
+                new CustomConfiguration(codes.X1_CODE, FENROBEXType.REAL8), out x1))
                 return false;
             double x0;
             if (!taskConfiguration.TryGetConfigurationValue<double>(
-                new CustomConfiguration(codes.X0_CODE, FENROBEXType.REAL4), out x0))
+                new CustomConfiguration(codes.X0_CODE, FENROBEXType.REAL8), out x0))
                 return false;
             // The impedance is set up before the input mode is read, so a missing mode still
             // leaves the impedance values changed while returning false.
             impedance.InitImpedance(r0, x0, r1, x1);
 
             byte inputModeByte;
-            if (!taskConfiguration.TryGetConfigurationValue<byte>(new CustomConfiguration(codes.INPUT_MODE, FENROBEXType.ENUM), out inputModeByte))
+            if (!taskConfiguration.TryGetConfigurationValue<byte>(new CustomConfiguration(codes.INPUT_MODE, FENROBEXType.UINT1), out inputModeByte))
                 return false;
             // The byte is cast without a range check, so a value with no named member is kept as
             // is.

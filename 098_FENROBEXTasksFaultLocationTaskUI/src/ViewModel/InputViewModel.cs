@@ -150,17 +150,17 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
             var cfg01 = new CustomConfiguration(codes.INPUT_MODE, FENROBEXType.UINT1);
             addOnTaskConfigurationContainer.Add(cfg01, new FENROBEXValue<byte>((byte)impedance.InputMethod, FENROBEXType.UINT1));
 
-            var cfgZ1Z0 = new CustomConfiguration(codes.R1_CODE, FENROBEXType.FLOATING_POINT);
-            addOnTaskConfigurationContainer.Add(cfgZ1Z0, new FENROBEXValue<double>(impedance.R1, FENROBEXType.FLOATING_POINT));
+            var cfgZ1Z0 = new CustomConfiguration(codes.R1_CODE, FENROBEXType.REAL8);
+            addOnTaskConfigurationContainer.Add(cfgZ1Z0, new FENROBEXValue<double>(impedance.R1, FENROBEXType.REAL8));
 
-            var cfgZ1 = new CustomConfiguration(codes.R0_CODE, FENROBEXType.FLOATING_POINT);
-            addOnTaskConfigurationContainer.Add(cfgZ1, new FENROBEXValue<double>(impedance.R0, FENROBEXType.FLOATING_POINT));
+            var cfgZ1 = new CustomConfiguration(codes.R0_CODE, FENROBEXType.REAL8);
+            addOnTaskConfigurationContainer.Add(cfgZ1, new FENROBEXValue<double>(impedance.R0, FENROBEXType.REAL8));
 
-            var cfgZ0L = new CustomConfiguration(codes.X1_CODE, FENROBEXType.FLOATING_POINT);
-            addOnTaskConfigurationContainer.Add(cfgZ0L, new FENROBEXValue<double>(impedance.X1, FENROBEXType.FLOATING_POINT));
+            var cfgZ0L = new CustomConfiguration(codes.X1_CODE, FENROBEXType.REAL8);
+            addOnTaskConfigurationContainer.Add(cfgZ0L, new FENROBEXValue<double>(impedance.X1, FENROBEXType.REAL8));
 
-            var cfgZ0A = new CustomConfiguration(codes.X0_CODE, FENROBEXType.FLOATING_POINT);
-            addOnTaskConfigurationContainer.Add(cfgZ0A, new FENROBEXValue<double>(impedance.X0, FENROBEXType.FLOATING_POINT));
+            var cfgZ0A = new CustomConfiguration(codes.X0_CODE, FENROBEXType.REAL8);
+            addOnTaskConfigurationContainer.Add(cfgZ0A, new FENROBEXValue<double>(impedance.X0, FENROBEXType.REAL8));
         }
 
         internal static void Fill_Line_K_Z_Values(ConfigurationParameterAndValueContainer addOnTaskConfigurationContainer, System.Collections.Generic.List<Impedance> impedances, R_X_ParametersCodes codes)
@@ -179,17 +179,17 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                 var cfg01 = new CustomConfiguration(codes.INPUT_MODE + strIndex, FENROBEXType.UINT1);
                 addOnTaskConfigurationContainer.Add(cfg01, new FENROBEXValue<byte>((byte)impedance.InputMethod, FENROBEXType.UINT1));
 
-                var cfgZ1Z0 = new CustomConfiguration(codes.R1_CODE + strIndex, FENROBEXType.FLOATING_POINT);
-                addOnTaskConfigurationContainer.Add(cfgZ1Z0, new FENROBEXValue<double>(impedance.R1, FENROBEXType.FLOATING_POINT));
+                var cfgZ1Z0 = new CustomConfiguration(codes.R1_CODE + strIndex, FENROBEXType.REAL8);
+                addOnTaskConfigurationContainer.Add(cfgZ1Z0, new FENROBEXValue<double>(impedance.R1, FENROBEXType.REAL8));
 
-                var cfgZ1 = new CustomConfiguration(codes.R0_CODE + strIndex, FENROBEXType.FLOATING_POINT);
-                addOnTaskConfigurationContainer.Add(cfgZ1, new FENROBEXValue<double>(impedance.R0, FENROBEXType.FLOATING_POINT));
+                var cfgZ1 = new CustomConfiguration(codes.R0_CODE + strIndex, FENROBEXType.REAL8);
+                addOnTaskConfigurationContainer.Add(cfgZ1, new FENROBEXValue<double>(impedance.R0, FENROBEXType.REAL8));
 
-                var cfgZ0L = new CustomConfiguration(codes.X1_CODE + strIndex, FENROBEXType.FLOATING_POINT);
-                addOnTaskConfigurationContainer.Add(cfgZ0L, new FENROBEXValue<double>(impedance.X1, FENROBEXType.FLOATING_POINT));
+                var cfgZ0L = new CustomConfiguration(codes.X1_CODE + strIndex, FENROBEXType.REAL8);
+                addOnTaskConfigurationContainer.Add(cfgZ0L, new FENROBEXValue<double>(impedance.X1, FENROBEXType.REAL8));
 
-                var cfgZ0A = new CustomConfiguration(codes.X0_CODE + strIndex, FENROBEXType.FLOATING_POINT);
-                addOnTaskConfigurationContainer.Add(cfgZ0A, new FENROBEXValue<double>(impedance.X0, FENROBEXType.FLOATING_POINT));
+                var cfgZ0A = new CustomConfiguration(codes.X0_CODE + strIndex, FENROBEXType.REAL8);
+                addOnTaskConfigurationContainer.Add(cfgZ0A, new FENROBEXValue<double>(impedance.X0, FENROBEXType.REAL8));
 
 
                 // Unlike the other keys, the line length key is a fixed string rather than a value

@@ -1,6 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using FENROBEX.AddOn.HostView.Converter;
 using FENROBEX.AddOn.HostView.Tasks;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.PQDIF.Tests;
+using FENROBEX.PQZBinary;
+using FENROBEX.PQZxml;
 using FENROBEX.Server.Common.GlobalConfigurations;
 using FENROBEX.Server.Managers.AddOn;
 using FENROBEX.Server.Managers.AddOn.AddOnWrappers;
@@ -54,6 +65,40 @@ namespace FENROBEX.AddIn.Tests
             // Tear-down through the add-in's controller: the converter's domain is unloaded and the wrapper answers alone.
             pqdif.ShutdownAddon();
             Assert.True(double.IsNaN(pqdif.GetReadingPercentage(Guid.NewGuid())));
+            pqdif.Start();
+        }
+
+        [Fact]
+        public void ServerConvertsAnIncomingPQDIFFileIntoPQZRecords()
+        {
+            // As FENROBEXFileProcessManager hands a component's incoming file to its converter and reads the records.
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pqd");
+            File.WriteAllBytes(file, PQDIFFiles.OneDayOfV1N());
+            ConfigurationParameterAndValueContainer configuration = new ConfigurationParameterAndValueContainer();
+            configuration.AddParamWithValue<string>(StandardConfigurationEnum.TempFolder, Path.GetTempPath());
+            configuration.AddParamWithValue(StandardConfigurationEnum.ComponentGuid, Guid.NewGuid().ToString());
+            IConverter converter = _manager.GetConverterByName("PQDIF");
+            List<FENROBEXRecordBase> records = new List<FENROBEXRecordBase>();
+            FENROBEX.AddOn.HostView.Converter.IOperationStatus status;
+            using (FileStream input = new FileStream(file, FileMode.Open, FileAccess.ReadWrite))
+            {
+                Assert.Equal(ConverterRecordCode.Success, converter.InitiateConverter(PQZxmlWriter.WriteParameterAndValueContainer(configuration, false), new[] { input }, out Guid id).StatusCode);
+                Stream record = new MemoryStream();
+                while ((status = converter.GetNextRecord(id, ref record, out _)).StatusCode == ConverterRecordCode.Success)
+                {
+                    record.Position = 0;
+                    records.AddRange(PQZBinaryReader.ReadMessage(record, null, false).GetRecords());
+                    record = new MemoryStream();
+                }
+            }
+            File.Delete(file);
+
+            // The file's V1N series reach the server: the minimum series first, value by value.
+            Assert.Equal(ConverterRecordCode.NoMoreRecords, status.StatusCode);
+            List<MeasurementParameterAndValues> v1n = records.OfType<BaseDataRecord>().Single().MeasurementContainer.GetAllMeasurementsParameterAndValues().ToList();
+            Assert.Equal(3, v1n.Count);
+            Assert.Equal("V1N_IS2HOUR_B2HOUR_NONE", v1n[0].MeasurementParameter.ToString());
+            Assert.Equal(new float[] { 5, 15, 25, 35, 35, 35, 35, 15, 5, -2, 0, 1 }, v1n[0].MeasurementValues.Select(v => ((BaseDataValue<float>)v).Value));
         }
 
         [Fact]

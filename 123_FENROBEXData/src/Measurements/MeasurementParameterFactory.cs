@@ -1123,6 +1123,13 @@ namespace FENROBEX.Data.Measurements
                             }
                         case "N":
                             {
+                                // The quantity NONE, as BuildCodeStr writes it, begins with N too.
+                                if (splitArray[i] == QuantityEnum.NONE.ToString())
+                                {
+                                    existsQuantity = true;
+                                    quantity = QuantityEnum.NONE;
+                                    break;
+                                }
                                 i++;
                                 network = ParseNetworkFromString(splitArray[i]);
                                 break;

@@ -214,7 +214,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
             List<BaseValue> values = seriesInstance.SeriesValues;
             ValidateSeriesValuesIsFloatConvertable(seriesInstance.SeriesValuesType, true, ref values);
             EditValuesIfNeeded(scale, offset, true, ref values);
-            return new MeasurementParameterAndValues(currentParameter, values, PQZStatus.NONE);
+            return new MeasurementParameterAndValues(currentParameter, values, PQZStatus.OK);
         }
 
         private MeasurementParameterAndValuesContainer GetDataFromOneSeriesInstanceForHarmonics(PQDIFRecord pqdifRecord, PQDIFOneChannelDefinition channelDefiniton, PQDIFOneSeriesDefinition seriesDefinition,
@@ -240,7 +240,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 ValidateSeriesValuesIsFloatConvertable(seriesInstance.SeriesValuesType, true, ref values);
                 EditValuesIfNeeded(scale, offset, true, ref values);
 
-                MeasurementParameterAndValues mParam = new MeasurementParameterAndValues(currentParameter, values, PQZStatus.NONE);
+                MeasurementParameterAndValues mParam = new MeasurementParameterAndValues(currentParameter, values, PQZStatus.OK);
                 param.Add(mParam);
 
             }

@@ -20,6 +20,7 @@ using FENROBEX.Server.Service;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
 using FENROBEX.ClientSetup.Tests;
+using FENROBEX.LocalService.Tests;
 using Xunit;
 
 namespace FENROBEX.ClientSystem.Tests
@@ -31,19 +32,8 @@ namespace FENROBEX.ClientSystem.Tests
     /// </summary>
     public class SystemServiceTests
     {
-        private static readonly FENROBEXServiceServer LocalServer = StartLocalServer();
+        private static FENROBEXServiceServer Server;
         private static readonly List<FENROBEXRequest> Sent = new List<FENROBEXRequest>();
-
-        private static FENROBEXServiceServer StartLocalServer()
-        {
-            Environment.SetEnvironmentVariable("SCADA_ENV", "development");
-            var server = new FENROBEXServiceServer(true, "Europe", "en-US");
-            // A new database stops in the security manager's Init (the default master-admin salt is elided from the
-            // sources); the managers before it are up.
-            Record.Exception(() => server.Init());
-            server.Start();
-            return server;
-        }
 
         /// <summary>102's ICommunicationService in the client, handing each request to the local server.</summary>
         private static ICommunicationService InProcess()
@@ -52,7 +42,7 @@ namespace FENROBEX.ClientSystem.Tests
             {
                 var request = (FENROBEXRequest)args[0];
                 Sent.Add(request);
-                var response = (FENROBEXResponse)PQZxmlReader.ReadMessage(LocalServer.RequestXML(PQZxmlWriter.WriteMessage(request, true)));
+                var response = (FENROBEXResponse)PQZxmlReader.ReadMessage(Server.RequestXML(PQZxmlWriter.WriteMessage(request, true)));
                 return Task.FromResult(new FENROBEXResultStatusPair<FENROBEXResponse>(response, PQZStatus.OK));
             }).Object;
         }
@@ -60,13 +50,15 @@ namespace FENROBEX.ClientSystem.Tests
         [Fact]
         public async Task ASeasonSavedInTheBillingGroupReachesTheServersTOUHandler()
         {
+            using var local = new LocalServer(DataBaseType.SQLite);
+            Server = local.Server;
             var logger = new Answering<ILoggerFacade>((name, args) => null).Object;
             var communication = InProcess();
             var dataService = new DataService(new EventAggregator(), communication, logger);
             dataService.Init();
             var server = dataService.GetLocalServer();
             server.ID = FENROBEXGlobalConfigurations.Instance.ServerGuid;
-            // No log-in without the master-admin defaults: the session the server gives its own add-ins stands in for it.
+            // The session the server gives its own add-ins stands in for a log-in.
             server.SessionID = FENROBEXSecurityManager.Instance.AddOnSession.SessionID;
             var configuration = new ConfigurationService(new EventAggregator(), communication, logger, dataService, null);
             var system = new SystemService(communication, dataService, configuration, new SecurityService(new EventAggregator(), communication, dataService, logger));

@@ -80,11 +80,12 @@ namespace FENROBEX.LocalService.Tests
                 SolsaVelsManager.Instance.RemoveServer();
             else
             {
-                // RemoveServer's script (ALTER, SELECT and DROP DATABASE in one command) is refused by PostgreSQL 14+;
-                // the data folder is left without a database, as RemoveServer leaves it.
+                // RemoveServer's script (ALTER, SELECT and DROP DATABASE in one command) is refused by PostgreSQL 14+:
+                // the database and the server's folders are removed here, as RemoveServer removes them.
                 using (DataAgent master = new PostgreSQLDataAgent(_dal.ConnectionString).GetMasterDataAgent())
                     master.ExecuteNonQueryWithoutTransaction(new ScriptQuery("DROP DATABASE " + new PostgreSQLDataAgent(_dal.ConnectionString).DatabaseName + " WITH (FORCE)"));
                 FENROBEXGlobalConfigurations.Instance.DataSourceConnectionString = string.Empty;
+                Directory.Delete(Path.Combine(SolsaVelsManager.Instance.ServersBaseDirectory, "Server_" + _dal.ServerGuid.ToString("N")), true);
             }
             File.WriteAllBytes(_configurationFile, _configuration);
         }

@@ -402,12 +402,12 @@ namespace FENROBEX.Client.CoreModule
             userParameters.Add(new StandardConfiguration(StandardConfigurationEnum.UserLoginName, FENROBEXType.STRING));
             userParameters.Add(new StandardConfiguration(StandardConfigurationEnum.DataBaseName, FENROBEXType.FENROBEXGuid));
             userParameters.Add(new StandardConfiguration(StandardConfigurationEnum.UserGroupIDs, FENROBEXType.FENROBEXGuid));
-            ObjectsRequestRecord usersRecord = new ObjectsRequestRecord(null, ObjectType.User, ObjectFilterType.TypeIDs, null, userParameters);
+            ObjectsRequestRecord usersRecord = new ObjectsRequestRecord(null, ObjectType.Users, ObjectFilterType.TypeIDs, null, userParameters);
 
             List<ConfigurationParameterBase> groupParameters = new List<ConfigurationParameterBase>();
             groupParameters.Add(new StandardConfiguration(StandardConfigurationEnum.STD_GROUP_NAME, FENROBEXType.STRING));
             groupParameters.Add(new StandardConfiguration(StandardConfigurationEnum.GroupUserIDs, FENROBEXType.FENROBEXGuid));
-            ObjectsRequestRecord groupsRecord = new ObjectsRequestRecord(null, ObjectType.Group, ObjectFilterType.TypeIDs, null, groupParameters);
+            ObjectsRequestRecord groupsRecord = new ObjectsRequestRecord(null, ObjectType.Groups, ObjectFilterType.TypeIDs, null, groupParameters);
 
             FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), sessionID);
             request.AddRecord(usersRecord);

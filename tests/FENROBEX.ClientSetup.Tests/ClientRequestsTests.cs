@@ -43,8 +43,10 @@ namespace FENROBEX.ClientSetup.Tests
         public readonly DataService Data;
         public readonly FENROBEX.Client.Infrastructers.Data.Server Server;
 
-        public LoggedInClient()
+        /// <param name="before">What is done on the server before the log-in.</param>
+        public LoggedInClient(Action<LocalServer> before = null)
         {
+            before?.Invoke(Local);
             Communication = AddUserTests.InProcess(Local.Server, Answers);
             Data = new DataService(Events, Communication, Logger);
             Data.Init();
@@ -140,6 +142,24 @@ namespace FENROBEX.ClientSetup.Tests
             Assert.Equal(PQZStatus.OK, rejected.ResponseStatus);
             Assert.Empty(rejected.Response);
             Assert.Contains(client.Answers, a => a.Item1.GetRecord(0) is SetInstantConfigurationRecord);
+        }
+
+        [Fact]
+        public void TheLogInListsTheServersMetersAndTheValueFilterListsOneByItsName()
+        {
+            Guid[] meters = null;
+            using var client = new LoggedInClient(local => meters = new[] { local.AddG4Meter(local.LogIn(), "Feeder 1", 80), local.AddG4Meter(local.LogIn(), "Feeder 2", 80) });
+            // The components the log-in asked the server for.
+            Assert.Equal(meters.OrderBy(m => m), client.Server.GetDirectComponentsIDs().OrderBy(m => m));
+
+            var name = new ConfigurationParameterAndValueContainer();
+            name.AddParamWithValue(StandardConfigurationEnum.STD_NAME, "Feeder 2");
+            var request = new FENROBEXRequest(Guid.NewGuid(), client.Server.SessionID);
+            request.AddRecord(new ObjectsRequestRecord(client.Server.ID, ObjectType.AllComponents, ObjectFilterType.ConfigurationAndValue, name, new List<ConfigurationParameterBase> { name.First().ConfigurationParameter }));
+            var filtered = (ObjectsResponseRecord)client.Communication.Request(request, client.Server.URL).Response.GetRecord(0);
+            Assert.Equal(PQZStatus.OK, filtered.Status);
+            Assert.Equal("Feeder 2", filtered.ObjectsAndConfigurations[meters[1]].GetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME));
+            Assert.Single(filtered.ObjectsAndConfigurations);
         }
 
         [Fact]

@@ -35,24 +35,8 @@ namespace FENROBEX.LocalService.Tests
                     : page == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17" ? "{\"jsonData\":{\"a0\":231.5}}" : null))
                 using (var local = new LocalServer(DataBaseType.SQLite))
                 {
-                    var login = (OperationResponseRecord)((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(LocalServer.LogInRequest()))).GetRecord(0);
-                    Guid session = Guid.Parse(login.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID));
-                    var unit = new ConfigurationParameterAndValueContainer();
-                    unit.AddParamWithValue(StandardConfigurationEnum.UnitIndicator, "G4_Fix");
-                    var settings = new ConfigurationParameterAndValueContainer();
-                    settings.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, (byte)ComponentType.Device);
-                    settings.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, "G4_Fix");
-                    foreach (string group in Send(local, session, OperationType.GetUnitMandatoryOnCreationGroups, unit).GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_UNIT_GROUPS))
-                    {
-                        var request = new ConfigurationParameterAndValueContainer(unit);
-                        request.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUP, group);
-                        settings.AddRange(Send(local, session, OperationType.GetUnitMandatoryOnConfigurationConfigurationsByGroup, request));
-                    }
-                    settings.AddParamWithValue(StandardConfigurationEnum.J_PORT, meter.Port.ToString());
-                    settings.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, "secret");
-                    settings.AddParamWithValue(StandardConfigurationEnum.UnitTypeExtensions, string.Empty);
-                    settings.AddParamWithValue(StandardConfigurationEnum.RunningStandard, new ListValuesContainer<string>());
-                    Guid component = Guid.Parse(Send(local, session, OperationType.AddComponent, settings).GetConfigurationValue<string>(StandardConfigurationEnum.Information));
+                    Guid session = local.LogIn();
+                    Guid component = local.AddG4Meter(session, "G4", meter.Port);
 
                     var read = new FENROBEXRequest(Guid.NewGuid(), session);
                     read.AddRecord(new GetInstantDataRecord(component, new[] { voltage }));

@@ -69,6 +69,49 @@ namespace FENROBEX.LocalService.Tests
             return PQZxmlWriter.WriteMessage(request, true);
         }
 
+        /// <summary>The master admin's session.</summary>
+        public Guid LogIn()
+        {
+            var login = (OperationResponseRecord)((FENROBEXResponse)PQZxmlReader.ReadMessage(Server.RequestXML(LogInRequest()))).GetRecord(0);
+            return Guid.Parse(login.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID));
+        }
+
+        /// <summary>
+        /// Adds a G4 meter named <paramref name="name"/> on 127.0.0.1:<paramref name="port"/> (the default unit type G4_Fix) with
+        /// the settings 051's add-component wizard sends: the unit type's mandatory groups and their settings as the server
+        /// gives them, the meter's port and password. Returns the component's id.
+        /// </summary>
+        public Guid AddG4Meter(Guid session, string name, int port)
+        {
+            var unit = new ConfigurationParameterAndValueContainer();
+            unit.AddParamWithValue(StandardConfigurationEnum.UnitIndicator, "G4_Fix");
+            var settings = new ConfigurationParameterAndValueContainer();
+            settings.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, (byte)ComponentType.Device);
+            settings.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, "G4_Fix");
+            settings.AddParamWithValue(StandardConfigurationEnum.STD_NAME, name);
+            foreach (string group in Send(session, OperationType.GetUnitMandatoryOnCreationGroups, unit).GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_UNIT_GROUPS))
+            {
+                var request = new ConfigurationParameterAndValueContainer(unit);
+                request.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_GROUP, group);
+                settings.AddRange(Send(session, OperationType.GetUnitMandatoryOnConfigurationConfigurationsByGroup, request));
+            }
+            settings.AddParamWithValue(StandardConfigurationEnum.J_PORT, port.ToString());
+            settings.AddParamWithValue(StandardConfigurationEnum.STD_PASSWORD, "secret");
+            settings.AddParamWithValue(StandardConfigurationEnum.UnitTypeExtensions, string.Empty);
+            settings.AddParamWithValue(StandardConfigurationEnum.RunningStandard, new ListValuesContainer<string>());
+            return Guid.Parse(Send(session, OperationType.AddComponent, settings).GetConfigurationValue<string>(StandardConfigurationEnum.Information));
+        }
+
+        private ConfigurationParameterAndValueContainer Send(Guid session, OperationType operation, ConfigurationParameterAndValueContainer configuration)
+        {
+            var request = new FENROBEXRequest(Guid.NewGuid(), session);
+            request.AddRecord(new OperationRequestRecord(null, operation, configuration));
+            var response = (OperationResponseRecord)((FENROBEXResponse)PQZxmlReader.ReadMessage(Server.RequestXML(PQZxmlWriter.WriteMessage(request, true)))).GetRecord(0);
+            if (response.Status != PQZStatus.OK)
+                throw new InvalidOperationException(operation + " answered " + response.Status);
+            return response.OperationConfigurationResult;
+        }
+
         public void Dispose()
         {
             // The components a test added (their databases and folders under the data folder's SolsaVels) go first:

@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Widget;
 using AndroidX.ViewPager2.Widget;
@@ -11,6 +15,7 @@ using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Gateways.Tests;
 using FENROBEX.LocalService.Tests;
 using FENROBEX.Mobile.Activities.Devices;
 using FENROBEX.Mobile.Core;
@@ -24,7 +29,7 @@ using Xunit;
 
 namespace FENROBEX.Mobile.Tests
 {
-    /// <summary>The app on the Android stand-in: identifying the server (143), the login screen, logging in, the device clock screen.</summary>
+    /// <summary>The app on the Android stand-in: identifying the server (143), the login screen, logging in, the component list, the device clock screen.</summary>
     public class MobileTests
     {
         static MobileTests()
@@ -97,17 +102,70 @@ namespace FENROBEX.Mobile.Tests
         public void TheAppsLogInRequestGetsASessionFromTheLocalServer()
         {
             using (var local = new LocalServer(DataBaseType.SQLite))
-            {
-                // The request as the login screen builds it: user and password encrypted with TripleDES.
-                var request = FENROBEXCommunicationUtils.CreateOpenSessionRequest(Encryption.EncryptWithTripleDES("admin"), Encryption.EncryptWithTripleDES("secret"));
-                var answer = new MemoryStream();
-                local.Server.RequestBinary(new MemoryStream(PQZBinaryWriter.WriteMessage(request))).CopyTo(answer);
-                var opened = (OperationResponseRecord)((FENROBEXResponse)PQZBinaryReader.ReadMessage(answer.ToArray(), null, false)).GetRecord(0);
+                Assert.NotNull(FENROBEXSecurityManager.Instance.GetSession(AppLogIn(local)));
+        }
 
-                Assert.Equal(PQZStatus.OK, opened.Status);
-                Guid session = Guid.Parse(opened.OperationConfigurationResult.GetConfigurationValue<string>(SessionSettings.SessionID));
-                Assert.NotNull(FENROBEXSecurityManager.Instance.GetSession(session));
+        [Fact]
+        public async Task TheAppsComponentListHoldsTheMeterAddedToTheLocalServer()
+        {
+            using (var meter = new HttpDevice(page => null))
+            using (var local = new LocalServer(DataBaseType.SQLite))
+            using (var route = new BinaryRoute(local))
+            {
+                Guid id = local.AddG4Meter(local.LogIn(), "Feeder 1", meter.Port);
+                FENROBEXApplication.Instance.ServiceSessionID = AppLogIn(local);
+                FENROBEXApplication.Instance.ServiceURL = route.Url;
+
+                // The app's refresh of its component list (all of the session's components, with their names).
+                Assert.Equal(PQZStatus.OK, await FENROBEXApplication.Instance.LoadComps());
+                var component = FENROBEXApplication.Instance.Components.Single();
+                Assert.Equal(id, component.ID);
+                Assert.Equal("Feeder 1", component.VirtualName);
             }
+        }
+
+        /// <summary>The app's log-in request as the login screen builds it (user and password encrypted with TripleDES): its session.</summary>
+        private static Guid AppLogIn(LocalServer local)
+        {
+            var request = FENROBEXCommunicationUtils.CreateOpenSessionRequest(Encryption.EncryptWithTripleDES("admin"), Encryption.EncryptWithTripleDES("secret"));
+            var answer = new MemoryStream();
+            local.Server.RequestBinary(new MemoryStream(PQZBinaryWriter.WriteMessage(request))).CopyTo(answer);
+            var opened = (OperationResponseRecord)((FENROBEXResponse)PQZBinaryReader.ReadMessage(answer.ToArray(), null, false)).GetRecord(0);
+            Assert.Equal(PQZStatus.OK, opened.Status);
+            return Guid.Parse(opened.OperationConfigurationResult.GetConfigurationValue<string>(SessionSettings.SessionID));
+        }
+
+        /// <summary>
+        /// The local server's binary requests at the address the app posts them to (Url/rpqz/bin): the local server hosts
+        /// no REST endpoint, so each post is handed to its RequestBinary.
+        /// </summary>
+        private sealed class BinaryRoute : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+            public readonly string Url;
+
+            public BinaryRoute(LocalServer local)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                Url = string.Format(FENROBEXCommunicationUtils.HTTP_URL_PATTERN, "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
+                probe.Stop();
+                _listener.Prefixes.Add(Url + "/rpqz/");
+                _listener.Start();
+                Task.Run(() =>
+                {
+                    while (_listener.IsListening)
+                        try
+                        {
+                            var context = _listener.GetContext();
+                            local.Server.RequestBinary(context.Request.InputStream).CopyTo(context.Response.OutputStream);
+                            context.Response.Close();
+                        }
+                        catch (Exception) { }
+                });
+            }
+
+            public void Dispose() => _listener.Close();
         }
 
         [Fact]

@@ -362,7 +362,7 @@ namespace FENROBEX.Client.CoreModule.Services
             else
             {
                 FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), srv.SessionID);
-                ObjectsRequestRecord objRequest = new ObjectsRequestRecord(null, ObjectType.Component, ObjectFilterType.NoFilter, null, new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.OVERVIEW_RT_LISTS) });
+                ObjectsRequestRecord objRequest = new ObjectsRequestRecord(null, ObjectType.AllComponents, ObjectFilterType.NoFilter, null, new List<ConfigurationParameterBase> { StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.OVERVIEW_RT_LISTS) });
                 request.AddRecord(objRequest);
                 var res = await _communicationService.RequestAsync(request, srv.URL);
 

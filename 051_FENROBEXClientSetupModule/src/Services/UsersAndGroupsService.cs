@@ -83,7 +83,7 @@ namespace FENROBEX.Client.SetupModule.Services
                 configurationParameterBases.Add(new StandardConfiguration(StandardConfigurationEnum.Signature, FENROBEXType.BINARY));
                 // KeyAsKeys with the single user ID as key asks for that one object; the callback
                 // looks up the result under the same ID.
-                ObjectsRequestRecord objectsRequestRecord = new ObjectsRequestRecord(userID, ObjectType.User, ObjectFilterType.KeyAsKeys, null, configurationParameterBases);
+                ObjectsRequestRecord objectsRequestRecord = new ObjectsRequestRecord(userID, ObjectType.Users, ObjectFilterType.KeyAsKeys, null, configurationParameterBases);
                 fenrobexRequest.AddRecord(objectsRequestRecord);
 
                 // This array is the only way the key, ID and callback reach the callback method;
@@ -141,7 +141,7 @@ namespace FENROBEX.Client.SetupModule.Services
                 configurationParameterBases.Add(new StandardConfiguration(StandardConfigurationEnum.ServerAccount, FENROBEXType.STRING));
                 configurationParameterBases.Add(new StandardConfiguration(StandardConfigurationEnum.GroupSignature, FENROBEXType.BINARY));
 
-                ObjectsRequestRecord objectsRequestRecord = new ObjectsRequestRecord(groupID, ObjectType.Group, ObjectFilterType.KeyAsKeys, null, configurationParameterBases);
+                ObjectsRequestRecord objectsRequestRecord = new ObjectsRequestRecord(groupID, ObjectType.Groups, ObjectFilterType.KeyAsKeys, null, configurationParameterBases);
                 fenrobexRequest.AddRecord(objectsRequestRecord);
 
                 object[] state = { serverKey, groupID, callback };

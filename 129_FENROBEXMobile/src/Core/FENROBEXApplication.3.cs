@@ -453,8 +453,8 @@ namespace FENROBEX.Mobile.Core
                 // StartTime is requested on top of the standard refresh set.
                 standaloneDataLoggerComponentConfRefresh.Add(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.StartTime));
 
-                ObjectsRequestRecord componentRequest = new ObjectsRequestRecord(null, ObjectType.Component,
-                    ObjectFilterType.FilterSelected,
+                ObjectsRequestRecord componentRequest = new ObjectsRequestRecord(null, ObjectType.AllComponents,
+                    ObjectFilterType.ConfigurationOnly,
                     null, standaloneDataLoggerComponentConfRefresh);
                 compRequest.AddRecord(componentRequest);
                 var compRes = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, compRequest, REGULAR_REQUEST_TIMEOUT);
@@ -553,7 +553,7 @@ namespace FENROBEX.Mobile.Core
                     var compRequest = new FENROBEXRequest(Guid.NewGuid(), serviceSessionGuid);
                     var standaloneDataLoggerComponentConfRefresh = GetComponentRefreshConfigurations();
                     standaloneDataLoggerComponentConfRefresh.Add(FENROBEX.Data.Configurations.StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.StartTime));
-                    ObjectsRequestRecord componentRequest = new ObjectsRequestRecord(null, ObjectType.LogicalComponent, ObjectFilterType.FilterSelected, null, standaloneDataLoggerComponentConfRefresh);
+                    ObjectsRequestRecord componentRequest = new ObjectsRequestRecord(null, ObjectType.AllComponents, ObjectFilterType.ConfigurationOnly, null, standaloneDataLoggerComponentConfRefresh);
                     compRequest.AddRecord(componentRequest);
                     var compRes = await FENROBEXCommunicationUtils.SendResponseAsync(ServiceURL, compRequest, REGULAR_REQUEST_TIMEOUT);
                     if (compRes.Item2 == PQZStatus.OK)

@@ -40,7 +40,7 @@ namespace FENROBEX.Mobile.Data {
             // This value is overwritten by the try-get, so VirtualName stays null when the name is
             // missing.
             string st = key.ToString();
-            if (values.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME, out st)) {
+            if (values.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME, out st)) {
                 VirtualName = st;
             }
             string elctMaping;

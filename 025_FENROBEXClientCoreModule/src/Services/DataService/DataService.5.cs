@@ -72,7 +72,7 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
             {
                 var request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 var configurationParameters = GlobalConfigurations.GetComponentRefreshConfigurations(FENROBEXClientGlobals.ApplicationType == FENROBEXApplicationType.QualityAnalyzer);
-                var objRequest = new ObjectsRequestRecord(server.ID, ObjectType.Object, ObjectFilterType.All, null, configurationParameters);
+                var objRequest = new ObjectsRequestRecord(server.ID, ObjectType.AllComponents, ObjectFilterType.NoFilter, null, configurationParameters);
                 request.AddRecord(objRequest);
 
                 PQZxmlWriter.WriteMessage(request, false);

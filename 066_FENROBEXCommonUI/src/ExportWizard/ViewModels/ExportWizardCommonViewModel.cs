@@ -282,9 +282,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             List<ConfigurationParameterBase> serverConfParams = new List<ConfigurationParameterBase>();
             serverConfParams.Add(nameConfParam);
 
-            ObjectsRequestRecord serversReqRecord = new ObjectsRequestRecord(serverID, ObjectType.Server, ObjectFilterType.ObjectAndSubObjects);
+            ObjectsRequestRecord serversReqRecord = new ObjectsRequestRecord(serverID, ObjectType.DirectlyConnectedRemoteServers, ObjectFilterType.ObjectAndSubObjects);
             objectsAndConfigurationsAndConfigurationRequest.AddRecord(serversReqRecord);
-            ObjectsRequestRecord componentsReqRecord = new ObjectsRequestRecord(serverID, ObjectType.Component, ObjectFilterType.ObjectAndSubObjects, null, configurationsForObjects);
+            ObjectsRequestRecord componentsReqRecord = new ObjectsRequestRecord(serverID, ObjectType.AllComponents, ObjectFilterType.NoFilter, null, configurationsForObjects);
             objectsAndConfigurationsAndConfigurationRequest.AddRecord(componentsReqRecord);
             GetInstantConfigurationRecord instantConfiguration = new GetInstantConfigurationRecord(serverID, serverConfParams);
             objectsAndConfigurationsAndConfigurationRequest.AddRecord(instantConfiguration);
@@ -451,9 +451,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             List<ConfigurationParameterBase> serverConfParams = new List<ConfigurationParameterBase>();
             serverConfParams.Add(nameConfParam);
 
-            ObjectsRequestRecord serversReqRecord = new ObjectsRequestRecord(serverID, ObjectType.Server, ObjectFilterType.ObjectAndSubObjects);
+            ObjectsRequestRecord serversReqRecord = new ObjectsRequestRecord(serverID, ObjectType.DirectlyConnectedRemoteServers, ObjectFilterType.ObjectAndSubObjects);
             objectsAndConfigurationsAndConfigurationRequest.AddRecord(serversReqRecord);
-            ObjectsRequestRecord componentsReqRecord = new ObjectsRequestRecord(serverID, ObjectType.Component, ObjectFilterType.ObjectAndSubObjects, null, configurationsForObjects);
+            ObjectsRequestRecord componentsReqRecord = new ObjectsRequestRecord(serverID, ObjectType.AllComponents, ObjectFilterType.NoFilter, null, configurationsForObjects);
             objectsAndConfigurationsAndConfigurationRequest.AddRecord(componentsReqRecord);
             GetInstantConfigurationRecord instantConfiguration = new GetInstantConfigurationRecord(serverID, serverConfParams);
             objectsAndConfigurationsAndConfigurationRequest.AddRecord(instantConfiguration);

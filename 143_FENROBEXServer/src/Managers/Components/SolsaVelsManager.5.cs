@@ -295,7 +295,7 @@ namespace FENROBEX.Server.Managers.Components
         public List<SolsaVel> GetComponentsWithExistingConfigurationAndValue(ObjectType componentType, ConfigurationParameterAndValueContainer filterConfigurations, Guid sessionID)
         {
             // The permission filtering already happens inside GetComponents for every type except
-            // ComponentsFilter, so unlike the sibling method the result is not passed through
+            // SelectedComponents, so unlike the sibling method the result is not passed through
             // GetComponentsOfUser again.
             List<SolsaVel> allComponents = GetComponents(componentType, filterConfigurations, sessionID);
             List<SolsaVel> componentsFiltered = new List<SolsaVel>();
@@ -358,7 +358,7 @@ namespace FENROBEX.Server.Managers.Components
         }
 
         /// <summary>
-        /// Chooses the source set by componentType. Every branch except ComponentsFilter is already
+        /// Chooses the source set by componentType. Every branch except SelectedComponents is already
         /// limited to components the session can read. Unsupported types throw
         /// NotSupportedException.
         /// </summary>
@@ -367,22 +367,22 @@ namespace FENROBEX.Server.Managers.Components
             List<SolsaVel> comps = new List<SolsaVel>();
             switch (componentType)
             {
-                case ObjectType.PhysicalComponent:
+                case ObjectType.physicalComponents:
                     comps = GetPhysicalComponentsAsSolsaVel(sessionID);
                     break;
-                case ObjectType.VirtualComponent:
+                case ObjectType.VirtualComponents:
                     comps = GetVirtualComponentsAsSolsaVel(sessionID);
                     break;
-                case ObjectType.PhysicalAndVirtualComponent:
+                case ObjectType.PhysicalAndVirtualComponents:
                     comps = GetPhysicalAndVirtualComponentsAsSolsaVel(sessionID);
                     break;
-                case ObjectType.RemoteComponent:
+                case ObjectType.RemoteComponents:
                     comps = GetRemoteComponentsAsFENROBEXComponen(sessionID);
                     break;
-                case ObjectType.AllComponent:
+                case ObjectType.AllComponents:
                     comps = GetAllComponentsByCurrentSession(sessionID);
                     break;
-                case ObjectType.ComponentsFilter:
+                case ObjectType.SelectedComponents:
                     {
                         ListValuesContainer<string> componenntsGuids;
                         // Entries that are not valid guids, or that match no component, are
@@ -400,7 +400,7 @@ namespace FENROBEX.Server.Managers.Components
                         }
                     }
                     break;
-                case ObjectType.ValidateLocation:
+                case ObjectType.AllComponentsWithCoordinates:
                     comps = new List<SolsaVel>();
                     foreach (var item in GetAllComponentsByCurrentSession(sessionID))
                     {
@@ -538,8 +538,8 @@ namespace FENROBEX.Server.Managers.Components
         }
 
         /// <summary>
-        /// Keeps only the components for which the session has ReadWriet or ReadOnly. A component
-        /// whose permission level cannot be resolved is dropped.
+        /// Keeps only the components for which the session has Write or Read (as the security manager
+        /// gives them). A component whose permission level cannot be resolved is dropped.
         /// </summary>
         private List<SolsaVel> GetComponentsOfUser(Guid sessionID, List<SolsaVel> components)
         {
@@ -548,7 +548,7 @@ namespace FENROBEX.Server.Managers.Components
             {
                 PermissionLevel componentPermissionLevel;
                 if (FENROBEXSecurityManager.Instance.TryGetComponentPermissionLevel(sessionID, component.CompGuid, out componentPermissionLevel))
-                    if (componentPermissionLevel == PermissionLevel.ReadWriet || componentPermissionLevel == PermissionLevel.ReadOnly)
+                    if (componentPermissionLevel == PermissionLevel.Write || componentPermissionLevel == PermissionLevel.Read)
                         comps.Add(component);
             }
 

@@ -27,18 +27,18 @@ namespace FENROBEX.Server.Managers.Requests
               { return CreateServerDoesNotExistRecord(objectGuid); }
               switch (objectType)
               {
-                  case ObjectType.RemoteServer:
+                  case ObjectType.DirectlyConnectedRemoteServers:
                             return GetServerDirectRemoteServers(objectGuid, objectFilterType, aditionalConfiguration);
 
                   
                           
-                  case ObjectType.PowerQualityDevice:
-                  case ObjectType.PowerQualityMachine:
-                  case ObjectType.GeneralPurposeComponent:
-                  case ObjectType.ConnectionPoint:
-                  case ObjectType.LoadSide:
-                  case ObjectType.CTSide:
-                  case ObjectType.PTSide:
+                  case ObjectType.physicalComponents:
+                  case ObjectType.RemoteComponents:
+                  case ObjectType.AllComponents:
+                  case ObjectType.VirtualComponents:
+                  case ObjectType.PhysicalAndVirtualComponents:
+                  case ObjectType.SelectedComponents:
+                  case ObjectType.AllComponentsWithCoordinates:
 
                       return GetComponentsAndConfigurations(objectType, objectFilterType, filterConfiguration, aditionalConfiguration, sessionID, objectGuid);
                   
@@ -48,12 +48,12 @@ namespace FENROBEX.Server.Managers.Requests
 
                   case ObjectType.Export:
                       throw new NotSupportedException("Not supported object : " + objectType.ToString());
-                  case ObjectType.User:
+                  case ObjectType.Users:
                       return GetUsers(objectType, objectFilterType, filterConfiguration, aditionalConfiguration, objectGuid, sessionID);
-                  case ObjectType.Group:
+                  case ObjectType.Groups:
                       return GetGroups(objectType, objectFilterType, filterConfiguration, aditionalConfiguration, objectGuid, sessionID);
 
-                  case ObjectType.Task:
+                  case ObjectType.Tasks:
                       return GetTasksConfigurations(objectFilterType, filterConfiguration, aditionalConfiguration, objectGuid);
 
                   default:
@@ -81,13 +81,13 @@ namespace FENROBEX.Server.Managers.Requests
                      List<SolsaVel> resComponents = null;
                      switch (filterType)
                      {
-                         case ObjectFilterType.HasConfigurationParam:
+                         case ObjectFilterType.ConfigurationOnly:
                              resComponents = SolsaVelsManager.Instance.GetComponentsWithExistingConfiguration(objectType, filterConfigurations, sessionID);
                              break;
-                         case ObjectFilterType.HasConfigurationParamWithValue:
+                         case ObjectFilterType.ConfigurationAndValue:
                              resComponents = SolsaVelsManager.Instance.GetComponentsWithExistingConfigurationAndValue(objectType, filterConfigurations, sessionID);
                              break;
-                         case ObjectFilterType.ByConfigurationAndValue:
+                         case ObjectFilterType.NoFilter:
                              resComponents = SolsaVelsManager.Instance.GetComponents(objectType, filterConfigurations, sessionID);
                              break;
                          default:
@@ -326,7 +326,7 @@ namespace FENROBEX.Server.Managers.Requests
                      configurationValues.Add(grouvpName, groupNameValue);
                  }
 
-                 response = new ObjectsResponseRecord(objectGuid, ObjectType.RemoteServer, filterType, resObjctsAndConfigurations);
+                 response = new ObjectsResponseRecord(objectGuid, ObjectType.DirectlyConnectedRemoteServers, filterType, resObjctsAndConfigurations);
              }
              else
              {
@@ -344,7 +344,7 @@ namespace FENROBEX.Server.Managers.Requests
                          FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), remoteServer.SessionID);
                          // No filter is forwarded; only the requested extra parameters are passed
                          // on.
-                         ObjectsRequestRecord keys = new ObjectsRequestRecord(objectGuid, ObjectType.RemoteServer, filterType, null, aditionalConfiguration);
+                         ObjectsRequestRecord keys = new ObjectsRequestRecord(objectGuid, ObjectType.DirectlyConnectedRemoteServers, filterType, null, aditionalConfiguration);
                          request.AddRecord(keys);
                          response = remoteServer.Request(request).GetRecord(0);
 
@@ -378,8 +378,8 @@ namespace FENROBEX.Server.Managers.Requests
                  {
                      resObjctsAndConfigurations.Add(remoteSever.ServerGuid, new ConfigurationParameterAndValueContainer());
                  }
-                 // The reply is labelled RemoteServer even though AllRemoteServers was requested.
-                 response = new ObjectsResponseRecord(objectGuid, ObjectType.RemoteServer, filterType, resObjctsAndConfigurations);
+                 // The reply is labelled DirectlyConnectedRemoteServers even though AllRemoteServers was requested.
+                 response = new ObjectsResponseRecord(objectGuid, ObjectType.DirectlyConnectedRemoteServers, filterType, resObjctsAndConfigurations);
              }
              else
              {

@@ -421,11 +421,11 @@ namespace FENROBEX.Server.Managers.Requests
             {
                 try
                 {
-                    ListValuesContainer<String> strTaskGuids;
-                    if (operationConfiguration.TryGetConfigurationValue<ListValuesContainer<String>>(StandardConfigurationEnum.TaskGuid, out strTaskGuids))
+                    String strTaskGuids;
+                    if (operationConfiguration.TryGetConfigurationValue<String>(StandardConfigurationEnum.TaskGuid, out strTaskGuids))
                     {
                         List<Guid> taskGuids = new List<Guid>();
-                        foreach (String strTaskGuid in strTaskGuids)
+                        foreach (String strTaskGuid in strTaskGuids.Split(ListValuesContainer<String>.SEPERATOR))
                         {
                             Guid tg;
                             if (Guid.TryParse(strTaskGuid, out tg))

@@ -433,7 +433,7 @@ namespace FENROBEX.Server.Managers.Requests
                 {
                     throw new NotSupportedException();
                 }
-                response = new ObjectsResponseRecord(objectGuid, ObjectType.Task, filterType, configs) { Status = PQZStatus.OK };
+                response = new ObjectsResponseRecord(objectGuid, ObjectType.Tasks, filterType, configs) { Status = PQZStatus.OK };
             }
             else
             {
@@ -451,7 +451,7 @@ namespace FENROBEX.Server.Managers.Requests
                         // remote server, not the client's session. Only the first record of the
                         // reply is returned.
                         FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), remoteServer.SessionID);
-                        ObjectsRequestRecord subrequest = new ObjectsRequestRecord(objectGuid, ObjectType.Task, filterType, filterConfigurations, aditionalConfigurations);
+                        ObjectsRequestRecord subrequest = new ObjectsRequestRecord(objectGuid, ObjectType.Tasks, filterType, filterConfigurations, aditionalConfigurations);
                         request.AddRecord(subrequest);
 
                         //send request

@@ -886,7 +886,7 @@ namespace FENROBEX.Server.Managers.Tasks
             }
             else
             {
-                var cmpsIDs = SolsaVelsManager.Instance.GetComponents(ObjectType.MeasurementPoint, null, sessionID).ConvertAll(c => c.CompGuid);
+                var cmpsIDs = SolsaVelsManager.Instance.GetComponents(ObjectType.AllComponents, null, sessionID).ConvertAll(c => c.CompGuid);
 
                 results.AddRange(GetScheduleTasksLogFilterByComponents(startTime, endTime, cmpsIDs));
                 results.AddRange(GetEventTasksLogFilterByComponents(startTime, endTime, cmpsIDs));
@@ -908,7 +908,7 @@ namespace FENROBEX.Server.Managers.Tasks
             }
             else
             {
-                var cmpsIDs = SolsaVelsManager.Instance.GetComponents(ObjectType.MeasurementPoint, null, sessionID).ConvertAll(c => c.CompGuid);
+                var cmpsIDs = SolsaVelsManager.Instance.GetComponents(ObjectType.AllComponents, null, sessionID).ConvertAll(c => c.CompGuid);
 
                 results.AddRange(GetScheduleTasksListFilterByComponents(cmpsIDs));
                 results.AddRange(GetEventTasksListFilterByComponents(cmpsIDs));

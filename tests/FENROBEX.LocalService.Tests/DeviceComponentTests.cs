@@ -24,6 +24,19 @@ namespace FENROBEX.LocalService.Tests
         [Fact]
         public void ADeviceAddedByTheClientIsReadThroughItsGatewayForTheClient()
         {
+            WithG4Meter((meter, voltage) =>
+            {
+                using (var local = new LocalServer(DataBaseType.SQLite))
+                {
+                    Guid session = local.LogIn();
+                    Assert.Equal(231.5f, ReadInstant(local, session, local.AddG4Meter(session, "G4", meter.Port), voltage));
+                }
+            });
+        }
+
+        // The meter's map in the gateway's folder (removed afterwards) and the fake meter answering its voltage, 231.5 V.
+        private static void WithG4Meter(Action<HttpDevice, MeasurementParameterBase> test)
+        {
             MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1");
             string mappings = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX", "AddOns", "Gateway", "Json_G4", "Configurations");
             bool created = !Directory.Exists(mappings);
@@ -33,16 +46,7 @@ namespace FENROBEX.LocalService.Tests
             {
                 using (var meter = new HttpDevice(page => page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
                     : page == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17" ? "{\"jsonData\":{\"a0\":231.5}}" : null))
-                using (var local = new LocalServer(DataBaseType.SQLite))
-                {
-                    Guid session = local.LogIn();
-                    Guid component = local.AddG4Meter(session, "G4", meter.Port);
-
-                    var read = new FENROBEXRequest(Guid.NewGuid(), session);
-                    read.AddRecord(new GetInstantDataRecord(component, new[] { voltage }));
-                    var data = Assert.IsType<InstantDataRecord>(((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(PQZxmlWriter.WriteMessage(read, true)))).GetRecord(0));
-                    Assert.Equal(231.5f, ((FENROBEXValue<float>)data.MeasurementContainer.GetAllMeasurementsParameterAndValues().Single().MeasurementValue).Value);
-                }
+                    test(meter, voltage);
             }
             finally
             {
@@ -51,6 +55,14 @@ namespace FENROBEX.LocalService.Tests
                 else
                     File.Delete(Path.Combine(mappings, "Mappings", "G4.xml"));
             }
+        }
+
+        private static float ReadInstant(LocalServer local, Guid session, Guid component, MeasurementParameterBase parameter)
+        {
+            var read = new FENROBEXRequest(Guid.NewGuid(), session);
+            read.AddRecord(new GetInstantDataRecord(component, new[] { parameter }));
+            var data = Assert.IsType<InstantDataRecord>(((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(PQZxmlWriter.WriteMessage(read, true)))).GetRecord(0));
+            return ((FENROBEXValue<float>)data.MeasurementContainer.GetAllMeasurementsParameterAndValues().Single().MeasurementValue).Value;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace FENROBEX.LocalService.Tests
     /// </summary>
     public sealed class LocalServer : IDisposable
     {
-        public readonly FENROBEXServiceServer Server;
+        public FENROBEXServiceServer Server { get; private set; }
         public readonly Guid ServerGuid = Guid.NewGuid();
         private readonly DataBaseType _type;
         private readonly FENROBEXServerDAL _dal;
@@ -53,6 +53,17 @@ namespace FENROBEX.LocalService.Tests
             Encryption.GenerateKeyAndSalt("secret", out key, out salt);
             _dal.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminPassword, new FENROBEXValue<string>(Encryption.EncryptConstWithTripleDESWithKey(key), FENROBEXType.STRING)));
             _dal.SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.MasterAdminSalt, new FENROBEXValue<string>(salt, FENROBEXType.STRING)));
+            Server.OpenServiceHost();
+            Server.Init();
+            Server.Start();
+        }
+
+        /// <summary>Stops the server and starts a new one on the same data folder, as 112 stops and starts it.</summary>
+        public void Restart()
+        {
+            Server.Stop();
+            Server.CloseServiceHost();
+            Server = new FENROBEXServiceServer(true, "Europe", "en-US");
             Server.OpenServiceHost();
             Server.Init();
             Server.Start();

@@ -36,6 +36,7 @@ namespace FENROBEX.Data.Configurations.Enums
         Collector1800,
         DemoCollector900,
         PQTV,
-        Device
+        // The client's name for a physical component (051's wizard offers it as "Physical").
+        Device = Physical
     }
 }

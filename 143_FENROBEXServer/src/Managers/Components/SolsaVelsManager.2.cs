@@ -330,7 +330,7 @@ namespace FENROBEX.Server.Managers.Components
             physicalComponnet.IsShowSummaryWhenBinaryExists = isComplianceAutoLimitValues;
 
             compConfigurations.AddParamWithValue(StandardConfigurationEnum.CompUID, newGuid.ToString());
-            compConfigurations.AddParamWithValue(StandardConfigurationEnum.CompDBVersion, COMPONENT_DB_VERSION.ToString());
+            compConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_DB_VERSION, COMPONENT_DB_VERSION.ToString());
             compConfigurations.AddParamWithValue(StandardConfigurationEnum.CompDBInstVersion, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
 
             // We need only to get the required parameters so we can insert them in the local component

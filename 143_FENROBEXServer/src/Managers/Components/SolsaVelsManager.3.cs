@@ -156,7 +156,7 @@ namespace FENROBEX.Server.Managers.Components
                 {
                     throw new ErrorException(PQZStatus.FailToAddComponentDueToLicenseLimitation);
                 }
-                compDAL.TryGetLastConfiguration(StandardConfigurationEnum.DataBaseVersion, out string dbVersion);
+                compDAL.TryGetLastConfiguration(StandardConfigurationEnum.STD_DB_VERSION, out string dbVersion);
                 if (string.IsNullOrEmpty(dbVersion))
                 {
                     throw new System.ArgumentException("Component must have DB version");
@@ -388,7 +388,7 @@ namespace FENROBEX.Server.Managers.Components
                         AddFoldersToPhysicalComponentType(compGuid);
                     }
 
-                    compDAL.TryGetLastConfiguration(StandardConfigurationEnum.DataBaseVersion, out string dbVersion);
+                    compDAL.TryGetLastConfiguration(StandardConfigurationEnum.STD_DB_VERSION, out string dbVersion);
                     if (string.IsNullOrEmpty(dbVersion))
                     {
                         throw new System.ArgumentException("Component must have DB version");

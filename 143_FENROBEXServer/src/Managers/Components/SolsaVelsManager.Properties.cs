@@ -97,7 +97,7 @@ namespace FENROBEX.Server.Managers.Components
                     var compType = GetComponentTypeFromDB(t_comDAL);
                     t_comDAL.Init(compType, false);
                     string t_brand;
-                    t_comDAL.TryGetLastConfiguration(StandardConfigurationEnum.BRAND, out t_brand);
+                    t_comDAL.TryGetLastConfiguration(StandardConfigurationEnum.STD_UNIT_TYPE, out t_brand);
                     bool t_isIndependentResource = FENROBEXConfigurationManager.Instance.IsUnitInnerBrand(t_brand);
                     bool t_isUnitInvestigation = FENROBEXConfigurationManager.Instance.IsUnitInvestigation(t_brand);
                     FENROBEXLocalComponent t_comp = null;
@@ -124,7 +124,7 @@ namespace FENROBEX.Server.Managers.Components
                         t_comp = new FENROBEXPhysicalComponent(comp.Item1, t_comDAL, t_isIndependentResource, t_brand, t_isUnitInvestigation);
                     }
                     string dbVersionStr;
-                    t_comDAL.TryGetLastConfiguration(StandardConfigurationEnum.DATA_BASE_VERSION, out dbVersionStr);
+                    t_comDAL.TryGetLastConfiguration(StandardConfigurationEnum.STD_DB_VERSION, out dbVersionStr);
                     if (!string.IsNullOrEmpty(dbVersionStr))
                     {
                         var dbVersion = new Version(dbVersionStr);

@@ -650,7 +650,7 @@ namespace FENROBEX.Server.Managers.Components
 			// carries the schema version it was created with (COMPONENT_DB_VERSION) and the
 			// running assembly version.
 			compConfigurations.AddParamWithValue(StandardConfigurationEnum.CompGuid, compIDValue.ToString());
-			compConfigurations.AddParamWithValue(StandardConfigurationEnum.ComponentDBVersion,
+			compConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_DB_VERSION,
 												 COMPONENT_DB_VERSION.ToString());
 			compConfigurations.AddParamWithValue(StandardConfigurationEnum.PQZVersion,
 												 Assembly.GetExecutingAssembly().GetName().Version.ToString());

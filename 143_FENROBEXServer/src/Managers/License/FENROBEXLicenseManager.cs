@@ -314,8 +314,8 @@ namespace FENROBEX.Server.Managers.License
 
         public string GetServerSecretCode()
         {
-            var operationResult = LicenseXMLUtility.SecretCodeXML(_secretCode, ProductType.ForQscadaServer, false, LicenseGlobals.CurrentLicenseFileVersionFENROBEX); 
-            return LicenseSecurityUtils.EncryptLicenseData(operationResult, LicenseVersionEnum.One);
+            var operationResult = LicenseXMLUtility.SecretCodeXML(_secretCode, ProductType.FENROBEX, false, LicenseGlobals.CurrentLicenseFileVersionFENROBEX); 
+            return LicenseSecurityUtils.EncryptLicenseData(operationResult, LicenseVersionEnum.Version1_TripleDES);
         }
 
         /// <summary>
@@ -346,10 +346,10 @@ namespace FENROBEX.Server.Managers.License
             FENROBEXLicenseType license = FENROBEXLicenseType.Unknown;
             string operationResult = LicenseSecurityUtils.DecryptLicenseData(licenseAndSercretEncrypt); 
 
-            ProductType productType = ProductType.ForQscadaServer;
+            ProductType productType = ProductType.FENROBEX;
             if (FENROBEXGlobalConfigurations.Instance.ServerType == FENROBEXApplicationType.PushServer)
             {
-                productType = ProductType.ForPushServer;
+                productType = ProductType.PushServer;
             }
             SecretCodeAndLicenseFile secretCodeAndLicenseFile = LicenseXMLUtility.XMLToSecretCodeAndLicenseFile(operationResult, productType);
             licenceFile = secretCodeAndLicenseFile.LicenseFile;
@@ -483,7 +483,7 @@ namespace FENROBEX.Server.Managers.License
                 _lock.EnterReadLock();
                 if (_license != null)
                 {
-                    license = LicenseXMLUtility.LicenseFileToXML(_license, ProductType.ForQscadaServer);
+                    license = LicenseXMLUtility.LicenseFileToXML(_license, ProductType.FENROBEX);
                 }
             }
             finally
@@ -498,7 +498,7 @@ namespace FENROBEX.Server.Managers.License
         /// <returns></returns>
         public string GetLicenseFileAndSecretCode()
         {
-            return LicenseSecurityUtils.EncryptLicenseData(LicenseXMLUtility.SecretCodeAndLicenseFileToXML(new SecretCodeAndLicenseFile(_secretCode, _license), ProductType.ForQscadaServer, false), LicenseVersionEnum.One);
+            return LicenseSecurityUtils.EncryptLicenseData(LicenseXMLUtility.SecretCodeAndLicenseFileToXML(new SecretCodeAndLicenseFile(_secretCode, _license), ProductType.FENROBEX, false), LicenseVersionEnum.Version1_TripleDES);
         }
 
         public bool IsSupportRecrodType(RecordType recrod)
@@ -882,10 +882,10 @@ namespace FENROBEX.Server.Managers.License
                     if (!string.IsNullOrEmpty(fileAllTextAsString))
                     {
                         string decryptedLicenseFileXML = LicenseSecurityUtils.DecryptLicenseData(fileAllTextAsString);
-                        ProductType productType = ProductType.ForQscadaServer;
+                        ProductType productType = ProductType.FENROBEX;
                         if (FENROBEXGlobalConfigurations.Instance.ServerType == FENROBEXApplicationType.PushServer)
                         {
-                            productType = ProductType.ForPushServer;
+                            productType = ProductType.PushServer;
                         }
                         SecretCodeAndLicenseFile secretCodeAndLicenseFile = LicenseXMLUtility.XMLToSecretCodeAndLicenseFile(decryptedLicenseFileXML, productType);
 
@@ -1735,7 +1735,7 @@ namespace FENROBEX.Server.Managers.License
                     if (!string.IsNullOrEmpty(fileAllTextAsString))
                     {
                         string decryptedLicenseFileXML = LicenseSecurityUtils.DecryptLicenseData(fileAllTextAsString);
-                        SecretCodeAndLicenseFile secretCodeAndLicenseFile = LicenseXMLUtility.XMLToSecretCodeAndLicenseFile(decryptedLicenseFileXML, ProductType.ForQscadaServer);
+                        SecretCodeAndLicenseFile secretCodeAndLicenseFile = LicenseXMLUtility.XMLToSecretCodeAndLicenseFile(decryptedLicenseFileXML, ProductType.FENROBEX);
                         if (ValidateLicense(secretCodeAndLicenseFile))
                         {
                             if (secretCodeAndLicenseFile.LicenseFile.MaintenanceInDays >= 0)

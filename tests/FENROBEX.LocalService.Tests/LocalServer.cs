@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
@@ -31,6 +32,7 @@ namespace FENROBEX.LocalService.Tests
         private readonly FENROBEXServerDAL _dal;
         private readonly string _configurationFile;
         private readonly byte[] _configuration;
+        private readonly string[] _entries;
 
         public LocalServer(DataBaseType type)
         {
@@ -40,6 +42,9 @@ namespace FENROBEX.LocalService.Tests
             // connection): Dispose puts the file back.
             _configurationFile = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX", "FENROBEXLocal.config");
             _configuration = File.ReadAllBytes(_configurationFile);
+            // The server copies its default files into the data folder where they are missing (a stale copy would hide
+            // a changed default): Dispose removes what the run added.
+            _entries = Directory.GetFileSystemEntries(Path.GetDirectoryName(_configurationFile), "*", SearchOption.AllDirectories);
             Server = new FENROBEXServiceServer(true, "Europe", "en-US");
             FENROBEXGlobalConfigurations.Instance.ServerGuid = ServerGuid;
             ConfigurationParameterAndValueContainer database = new ConfigurationParameterAndValueContainer();
@@ -142,6 +147,11 @@ namespace FENROBEX.LocalService.Tests
                 Directory.Delete(Path.Combine(SolsaVelsManager.Instance.ServersBaseDirectory, "Server_" + _dal.ServerGuid.ToString("N")), true);
             }
             File.WriteAllBytes(_configurationFile, _configuration);
+            foreach (string added in Directory.GetFileSystemEntries(Path.GetDirectoryName(_configurationFile), "*", SearchOption.AllDirectories).Except(_entries).OrderByDescending(e => e.Length))
+                if (Directory.Exists(added))
+                    Directory.Delete(added, true);
+                else
+                    File.Delete(added);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace FENROBEX.LocalService.Tests
     // the settings 051's add-component wizard sends: the unit type's mandatory groups and their settings as the server
     // gives them, the meter's address on this machine and its password. A client's instant data request for the new
     // component is answered with the meter's reading. The meter's map goes into the gateway's folder before the server
-    // starts (the gateway reads its maps when it opens) and is removed afterwards.
+    // starts (the gateway reads its maps when it opens, beside the empty map it ships) and is removed afterwards.
     public partial class LocalServerTests
     {
         [Fact]
@@ -38,10 +38,7 @@ namespace FENROBEX.LocalService.Tests
         private static void WithG4Meter(Action<HttpDevice, MeasurementParameterBase> test)
         {
             MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1");
-            string mappings = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX", "AddOns", "Gateway", "Json_G4", "Configurations");
-            bool created = !Directory.Exists(mappings);
-            Directory.CreateDirectory(Path.Combine(mappings, "Mappings"));
-            File.WriteAllText(Path.Combine(mappings, "Mappings", "G4.xml"), "<Map><Item><ParamName>" + voltage.BuidCodeFromParameter() + "</ParamName><Code>17</Code><ValueType>REAL4</ValueType></Item></Map>");
+            string map = WriteG4SiteMap(voltage);
             try
             {
                 using (var meter = new HttpDevice(page => page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
@@ -50,11 +47,16 @@ namespace FENROBEX.LocalService.Tests
             }
             finally
             {
-                if (created)
-                    Directory.Delete(mappings, true);
-                else
-                    File.Delete(Path.Combine(mappings, "Mappings", "G4.xml"));
+                File.Delete(map);
             }
+        }
+
+        /// <summary>A site's map beside the one the gateway ships: the voltage read from the meter's code 17.</summary>
+        internal static string WriteG4SiteMap(MeasurementParameterBase voltage)
+        {
+            string map = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX", "AddOns", "Gateway", "Json_G4", "Configurations", "Mappings", "G4.xml");
+            File.WriteAllText(map, "<Map><Item><ParamName>" + voltage.BuidCodeFromParameter() + "</ParamName><Code>17</Code><ValueType>REAL4</ValueType></Item></Map>");
+            return map;
         }
 
         private static float ReadInstant(LocalServer local, Guid session, Guid component, MeasurementParameterBase parameter)

@@ -144,6 +144,8 @@ namespace FENROBEX.LocalService.Tests
                 using (DataAgent master = new PostgreSQLDataAgent(_dal.ConnectionString).GetMasterDataAgent())
                     master.ExecuteNonQueryWithoutTransaction(new ScriptQuery("DROP DATABASE " + new PostgreSQLDataAgent(_dal.ConnectionString).DatabaseName + " WITH (FORCE)"));
                 FENROBEXGlobalConfigurations.Instance.DataSourceConnectionString = string.Empty;
+                // and the manager forgets the server, as RemoveServer does, so a later test can create one.
+                typeof(SolsaVelsManager).GetField("_serverDAL", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(SolsaVelsManager.Instance, null);
                 Directory.Delete(Path.Combine(SolsaVelsManager.Instance.ServersBaseDirectory, "Server_" + _dal.ServerGuid.ToString("N")), true);
             }
             File.WriteAllBytes(_configurationFile, _configuration);

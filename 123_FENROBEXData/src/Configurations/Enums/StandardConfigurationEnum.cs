@@ -338,6 +338,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_DB_UseWindowsAuth", "Use windows authentication")]
         STD_USE_WINDOWS_AUTH = 170,
         [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_DATA_ACQUISITION", "Enable data acquisition")]
+        [Type("BOOL")]
         STD_ENABLE_DATA_ACQUISITION = 171,
         [LocalizedDescription("Common_StandardConfiguration_STD_FILE_SCAN_ORDER", "File scan order")]
         STD_FILE_SCAN_ORDER = 172,
@@ -402,12 +403,15 @@ namespace FENROBEX.Data.Configurations.Enums
         [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_FETCH_PQZ_BASE_DATA_IN_MINUTES", "A time between base data fetching (in min)")]
         STD_TIME_BETWEEN_FETCH_PQZ_BASE_DATA_IN_MINUTES = 204,
         [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_HISTORICAL_DATA", "Enable historical data fetching")]
+        [Type("BOOL")]
         STD_ENABLE_FETCHING_HISTORICAL_DATA = 205,
         [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_FETCH_HISTORICAL_DATA_IN_MINUTES", "Fetch historical data every (min)")]
+        [Type("REAL8")]
         STD_TIME_BETWEEN_FETCH_HISTORICAL_DATA_IN_MINUTES = 206,
         [LocalizedDescription("Common_StandardConfiguration_STD_TIME_BETWEEN_FETCH_INSTANT_DATA_SAMPLES_IN_SECONDS", "Fetch data every (sec)")]
         STD_TIME_BETWEEN_FETCH_INSTANT_DATA_IN_SECONDS = 207,
         [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_INSTANCE_DATA", "Enable fetching instance data")]
+        [Type("BOOL")]
         STD_ENABLE_FETCHING_INSTANT_DATA = 208,
         [LocalizedDescription("Common_StandardConfiguration_STD_ENABLE_FETCHING_EVENTS", "Enable fetching events")]
         STD_ENABLE_FETCHING_EVENTS = 209,

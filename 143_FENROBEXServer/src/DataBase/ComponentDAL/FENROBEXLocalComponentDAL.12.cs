@@ -93,31 +93,31 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             string ret = string.Empty;
             switch (quantity)
             {
-                case CompositeQuantityEnum.MEAN:
-                    ret = CompositeQuantityEnum.MEAN.ToString();
+                case CompositeQuantityEnum.QAVG:
+                    ret = CompositeQuantityEnum.QAVG.ToString();
                     break;
-                case CompositeQuantityEnum.MAX:
-                    ret = CompositeQuantityEnum.MAX.ToString();
+                case CompositeQuantityEnum.QMAX:
+                    ret = CompositeQuantityEnum.QMAX.ToString();
                     break;
-                case CompositeQuantityEnum.MIN:
-                    ret = CompositeQuantityEnum.MIN.ToString();
+                case CompositeQuantityEnum.QMIN:
+                    ret = CompositeQuantityEnum.QMIN.ToString();
                     break;
-                case CompositeQuantityEnum.MAX_MEAN:
-                    ret = CompositeQuantityEnum.MAX.ToString();
-                    ret += "_" + CompositeQuantityEnum.MEAN.ToString();
+                case CompositeQuantityEnum.QMAX_QAVG:
+                    ret = CompositeQuantityEnum.QMAX.ToString();
+                    ret += "_" + CompositeQuantityEnum.QAVG.ToString();
                     break;
-                case CompositeQuantityEnum.MAX_MIN:
-                    ret = CompositeQuantityEnum.MAX.ToString();
-                    ret += "_" + CompositeQuantityEnum.MIN.ToString();
+                case CompositeQuantityEnum.QMIN_QMAX:
+                    ret = CompositeQuantityEnum.QMAX.ToString();
+                    ret += "_" + CompositeQuantityEnum.QMIN.ToString();
                     break;
-                case CompositeQuantityEnum.MEAN_MIN:
-                    ret = CompositeQuantityEnum.MEAN.ToString();
-                    ret += "_" + CompositeQuantityEnum.MIN.ToString();
+                case CompositeQuantityEnum.QMIN_QAVG:
+                    ret = CompositeQuantityEnum.QAVG.ToString();
+                    ret += "_" + CompositeQuantityEnum.QMIN.ToString();
                     break;
-                case CompositeQuantityEnum.MAX_MEAN_MIN:
-                    ret = CompositeQuantityEnum.MAX.ToString();
-                    ret += "_" + CompositeQuantityEnum.MEAN.ToString();
-                    ret += "_" + CompositeQuantityEnum.MIN.ToString();
+                case CompositeQuantityEnum.QMIN_QMAX_QAVG:
+                    ret = CompositeQuantityEnum.QMAX.ToString();
+                    ret += "_" + CompositeQuantityEnum.QAVG.ToString();
+                    ret += "_" + CompositeQuantityEnum.QMIN.ToString();
                     break;
                 case CompositeQuantityEnum.SAMPLE:
                     break;

@@ -232,7 +232,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             {
                 // Channels of any other type, e.g. ENERGY_SMI, are left out of the returned
                 // dictionary.
-                if (currType.Value == ChannelTypeEnum.ISOURCE || currType.Value == ChannelTypeEnum.VSOURCE || currType.Value == ChannelTypeEnum.UNKNOWN)
+                if (currType.Value == ChannelTypeEnum.ElectricalCurrent || currType.Value == ChannelTypeEnum.ElectricalVoltage || currType.Value == ChannelTypeEnum.ElectricalVoltageOrCurrent)
                 {
                     elrctricalChannels.Add(currType.Key, currType.Value);
                 }
@@ -268,7 +268,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             {
                 // Keeps the same three types as the time-range overload; only the order of the
                 // checks differs.
-                if (currType.Value == ChannelTypeEnum.ISOURCE || currType.Value == ChannelTypeEnum.UNKNOWN ||currType.Value ==ChannelTypeEnum.VSOURCE)
+                if (currType.Value == ChannelTypeEnum.ElectricalCurrent || currType.Value == ChannelTypeEnum.ElectricalVoltageOrCurrent ||currType.Value ==ChannelTypeEnum.ElectricalVoltage)
                 {
                     electricalChannels.Add(currType.Key, currType.Value);
                 }

@@ -458,7 +458,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             List<string> postfix;
             // With a report request, only report-instant parameters are selected; otherwise only
             // plain instant ones. The two sets never mix in one call.
-            short fetchingMethodFlag = isReportPrmReq ? (short)FetchingMethodEnum.InstantWithReport : (short)FetchingMethodEnum.Instant;
+            short fetchingMethodFlag = isReportPrmReq ? (short)FetchingMethodEnum.FETCH_REPORT : (short)FetchingMethodEnum.FETCH_INSTANT;
             _connectionCounter++;
             using (var dataAgent = new SQLiteDataAgent(ConnectionString))
             {

@@ -262,7 +262,7 @@ namespace FENROBEX.Server.DataBase.Data
             foreach (var config in configurationsList)
             {
                 var chConfig = config.ConfigParameterBase as ChannelConfiguration;
-                if (chConfig.ParameterEnum == StandardConfigurationEnum.ChannelConfiguration_ChannelType)
+                if (chConfig.ParameterEnum == StandardConfigurationEnum.STD_TYPE)
                 {
                     // Type, multiplication factor and name are appended to the end of their lists,
                     // so the list must come sorted by start time within each channel.
@@ -848,7 +848,7 @@ namespace FENROBEX.Server.DataBase.Data
             if (parameter is ChannelConfiguration)
             {
                 var _conf = parameter as ChannelConfiguration;
-                if (_conf.ParameterEnum == StandardConfigurationEnum.ChannelConfiguration_ChannelType)
+                if (_conf.ParameterEnum == StandardConfigurationEnum.STD_TYPE)
                 {
                     return TryGetChannelType(_conf.Channel, timeStamp, out value);
                 }

@@ -263,11 +263,11 @@ namespace FENROBEX.Server.Managers.DataFetcher
                                                 out notNeedToFetchConfigurations);
                                             bool notNeedToFetchRms;
                                             bool hasRmsSetting = comp.TryGetLastConfiguration<bool>(
-                                                StandardConfigurationEnum.FetchHistoricalDataEnabled,
+                                                StandardConfigurationEnum.STD_ENABLE_FETCHING_HISTORICAL_DATA,
                                                 out notNeedToFetchRms);
                                             bool notNeedToFetchInstantData;
                                             bool hasInstantDataSetting = comp.TryGetLastConfiguration<bool>(
-                                                StandardConfigurationEnum.FetchInstantDataEnabled,
+                                                StandardConfigurationEnum.STD_ENABLE_FETCHING_INSTANT_DATA,
                                                 out notNeedToFetchInstantData);
                                             bool notNeedToFetchEvents;
                                             bool hasEventsSetting = comp.TryGetLastConfiguration<bool>(
@@ -560,7 +560,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 return false;
             }
             bool historicalDataRequestEnabled;
-            if (!comp.TryGetLastConfiguration<bool>(StandardConfigurationEnum.FetchHistoricalDataEnabled,
+            if (!comp.TryGetLastConfiguration<bool>(StandardConfigurationEnum.STD_ENABLE_FETCHING_HISTORICAL_DATA,
                 out historicalDataRequestEnabled))
             {
                 historicalDataRequestEnabled = false;
@@ -665,7 +665,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             {
                 historicalDataFetchingIntervalInMinutes =
                     comp.GetLastConfiguration<double>(StandardConfigurationEnum
-                        .HistoricalDataFetchingIntervalInMinutes);
+                        .STD_TIME_BETWEEN_FETCH_HISTORICAL_DATA_IN_MINUTES);
                 PQZTimeSpan span = PQZDateTime.UtcNowTelroLor - LastHistoricalDataFetchingTime;
                 // Both the global minute interval and the per-interval seconds must have elapsed,
                 // unless a file was pushed since the last update; FetchIntervalInSeconds of 0
@@ -771,7 +771,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             {
                 historicalDataFetchingIntervalInMinutes =
                     comp.GetLastConfiguration<double>(StandardConfigurationEnum
-                        .HistoricalDataFetchingIntervalInMinutes);
+                        .STD_TIME_BETWEEN_FETCH_HISTORICAL_DATA_IN_MINUTES);
                 PQZTimeSpan span = PQZDateTime.UtcNowTelroLor - LastHistoricalDataRefetchingTime;
                 if (span.TotalMinutes <
                     historicalDataFetchingIntervalInMinutes)
@@ -808,7 +808,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
             }
 
             bool isEnabledInstantDataTransferFromRecorder;
-            if (!comp.TryGetLastConfiguration<bool>(StandardConfigurationEnum.FetchInstantDataEnabled,
+            if (!comp.TryGetLastConfiguration<bool>(StandardConfigurationEnum.STD_ENABLE_FETCHING_INSTANT_DATA,
                 out isEnabledInstantDataTransferFromRecorder))
             {
                 isEnabledInstantDataTransferFromRecorder = false;
@@ -1033,9 +1033,9 @@ namespace FENROBEX.Server.Managers.DataFetcher
         private static bool IsDataAcquisitionEnabled(FENROBEXPhysicalComponent comp)
         {
             bool res;
-            // A missing IsEnabledDataAcquisitionFromRecorder setting counts as disabled, which
+            // A missing STD_ENABLE_DATA_ACQUISITION setting counts as disabled, which
             // stops every fetch path that checks it.
-            if (comp.TryGetLastConfiguration<bool>(StandardConfigurationEnum.IsEnabledDataAcquisitionFromRecorder,
+            if (comp.TryGetLastConfiguration<bool>(StandardConfigurationEnum.STD_ENABLE_DATA_ACQUISITION,
                 out res))
             {
                 return res;
@@ -1074,7 +1074,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 {
                     if (sentRequestItem != null)
                     {
-                        if (status.StatusCode == StatusCode.Error ||
+                        if (status.StatusCode == StatusCode.Failure ||
                             status.StatusDescription == "ServiceUnavailable")
                         {
                             HandleErrorRecord(localComp, reqID, PQZStatus.UnitNotConnected, "ResponseCallBack",

@@ -98,7 +98,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
 
                 // One status applies to the whole container, so a non-normal status logs every
                 // record in it.
-                if (status.StatusCode == FENROBEX.AddOn.HostView.StatusCode.Normal)
+                if (status.StatusCode == FENROBEX.AddOn.HostView.StatusCode.Success)
                 {
                     try
                     {

@@ -402,7 +402,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
         #region GetBaseData
 
         /// <summary>
-        /// Runs one historical fetch pass over stopped components. The flag guards against reentry
+        /// Runs one historical fetch pass over started components. The flag guards against reentry
         /// but is not atomic, so two passes started together could both get past the check.
         /// </summary>
         private void FetchHistoricalDataOpp()
@@ -416,9 +416,8 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 {
                     try
                     {
-                        // Only components whose status is Stopped are considered for historical
-                        // fetching.
-                        if (component.CompStatus != ComponentStatus.Stoped)
+                        // Only started components are considered for historical fetching.
+                        if (component.CompStatus != ComponentStatus.Started)
                             continue;
 
                         if (IsComponentNeedToFetchHistoricalData(component, false) == false) continue;

@@ -472,7 +472,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 comp.GetMeasuerementParams(FetchingMethodEnum.Instant, out notInstantPrmMap, out fetchInstantPrmMap, out var fetchInstantParamsWithoutSyncUtilMap);
                 // The second call overwrites notInstantPrmMap from the first. Only its fetch-base
                 // and report maps come from this call.
-                comp.GetMeasuerementParams(FetchingMethodEnum.InstantWithoutSync, out notInstantPrmMap, out fetchBasePrmMap, out reportInstantPrmMap);
+                comp.GetMeasuerementParams(FetchingMethodEnum.Report, out notInstantPrmMap, out fetchBasePrmMap, out reportInstantPrmMap);
                 comp.InstantDataParamSet = fetchInstantPrmMap;
 
                 Tuple<InstantDataSummaryBuilder, CalcEnergyHistoricalData> summaryTuple;

@@ -449,7 +449,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             }
 
                             var paramsToInit = ConvertFinalParameterToRequestParameter(parameter);
-                            PQZStatus stt = PQZStatus.NONE;
+                            PQZStatus stt = PQZStatus.OK;
                             // Energy results are marked ServiceUnavailable when the energy chunk
                             // has to be divided, so the client can tell them from complete data.
                             if (parameter.IsEnergyParameter() && IsNeedToDevideEnergyChunk)
@@ -565,7 +565,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                                 var paramsToInit = ConvertFinalParameterToRequestParameter(parameter);
                                 foreach (var param in paramsToInit)
                                 {
-                                    parmatersContainer.Add(param, dataList, PQZStatus.NONE, nominalVal);
+                                    parmatersContainer.Add(param, dataList, PQZStatus.OK, nominalVal);
                                 }
                             }
                         }
@@ -612,7 +612,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             {
                                 var paramsToInit = ConvertFinalParameterToRequestParameter(parameter);
 
-                                PQZStatus stt = PQZStatus.NONE;
+                                PQZStatus stt = PQZStatus.OK;
                                 if (parameter.IsEnergyParameter() && IsNeedToDevideEnergyChunk)
                                     stt = PQZStatus.ServiceUnavailable;
 

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.RecordsContainer;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Gateways.Tests;
+using FENROBEX.PQZxml;
+using FENROBEX.Server.Service;
+using TelroLor;
+using Xunit;
+
+namespace FENROBEX.LocalService.Tests
+{
+    // The server's own periodic fetch of a G4 meter added as in DeviceComponentTests (the default unit type G4_Fix enables
+    // data acquisition and instant fetching, types channel 1 as voltage and lists its voltage as an instant parameter): with no client request for
+    // it, the value is read from the meter and stored in the component's database, and a client's historical request
+    // (GetBaseDataRecord, as 031's investigation service sends it) for a time range answers it.
+    public partial class LocalServerTests
+    {
+        [Fact]
+        public void TheServerFetchesAMeterByItselfAndAnswersTheStoredValueToAHistoricalRequest()
+        {
+            MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_BCYC_QAVG_CH_1");
+            string map = WriteG4SiteMap(voltage);
+            try
+            {
+                using (var meter = new HttpDevice(page => page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
+                    : page == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17" ? "{\"jsonData\":{\"a0\":231.5}}" : null))
+                using (var local = new LocalServer(DataBaseType.SQLite))
+                {
+                    PQZDateTime start = PQZDateTime.UtcNowTelroLor;
+                    Guid session = local.LogIn();
+                    Guid component = local.AddG4Meter(session, "G4", meter.Port);
+
+                    FENROBEXRecordBase answer = null;
+                    for (Stopwatch wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(30); Thread.Sleep(2000))
+                    {
+                        var read = new FENROBEXRequest(Guid.NewGuid(), session);
+                        read.AddRecord(new GetBaseDataRecord(component, start.TicksTelroLor, PQZDateTime.UtcNowTelroLor.TicksTelroLor,
+                            new List<MeasurementParameterBase> { voltage }, CalculationTypeEnum.ALL_DATA));
+                        answer = ((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(PQZxmlWriter.WriteMessage(read, true)))).GetRecord(0);
+                        if (answer is BaseDataRecord stored && stored.MeasurementContainer.GetAllMeasurementsParameterAndValues().Any(v => v.MeasurementValues?.Any(m => m.ToString() == "231.5") == true))
+                            break;
+                    }
+                    Assert.Contains(meter.Requests, r => r == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17");
+                    var values = Assert.IsType<BaseDataRecord>(answer).MeasurementContainer.GetAllMeasurementsParameterAndValues();
+                    // One reading on the request's one-second grid, the other seconds holes.
+                    Assert.Contains(values.Single().MeasurementValues, v => v.ToString() == "231.5");
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(map);
+            }
+        }
+    }
+}

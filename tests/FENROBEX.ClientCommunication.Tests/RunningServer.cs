@@ -16,13 +16,15 @@ namespace FENROBEX.ClientCommunication.Tests
     {
         public readonly FENROBEXServiceServer Server;
         public readonly int Port;
+        private readonly string _configuration;
 
         public RunningServer()
         {
             Environment.SetEnvironmentVariable("SCADA_ENV", "development");
             string dataFolder = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX");
             Directory.CreateDirectory(dataFolder);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FENROBEX.config"), Path.Combine(dataFolder, "FENROBEX.config"), true);
+            _configuration = Path.Combine(dataFolder, "FENROBEX.config");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FENROBEX.config"), _configuration, true);
 
             Server = new FENROBEXServiceServer(false, "Europe", "en-US");
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -39,6 +41,8 @@ namespace FENROBEX.ClientCommunication.Tests
         {
             Server.Stop();
             Server.CloseServiceHost();
+            // The server rewrote the data folder's FENROBEX.config (its port): the shipped file goes back.
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FENROBEX.config"), _configuration, true);
         }
     }
 }

@@ -55,6 +55,8 @@ namespace FENROBEX.LocalService.Tests
                     status = TaskXMLUtility.ReadXMLToTaskListStatus(Send(local, session, OperationType.GetReport, id).GetConfigurationValue<string>(StandardConfigurationEnum.CSA_TASKS_LIST)).Single();
                 Assert.True(status.LastInstance != null, "no result, status " + status.TaskStatus);
                 Assert.Equal("Fail to parse configuration : Error while creating files.", status.LastInstance.StatusMessage);
+                // The schedule module's compliances of the task (TaskGuid a string, as 123 types it): answered OK.
+                Send(local, session, OperationType.GetWorkOrderCompliances, id);
             }
         }
 

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Events;
+using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -51,6 +54,52 @@ namespace FENROBEX.LocalService.Tests
                     var values = Assert.IsType<BaseDataRecord>(answer).MeasurementContainer.GetAllMeasurementsParameterAndValues();
                     // One reading on the request's one-second grid, the other seconds holes.
                     Assert.Contains(values.Single().MeasurementValues, v => v.ToString() == "231.5");
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(map);
+            }
+        }
+
+        // The error path: the server's fetch has read the meter (the component is Connected), then the meter stops
+        // answering. The fetch's own failure stores no event (the gateway's ErrorRecord only ends the request); a
+        // client's instant read that fails stores the component's Communication event, and a client's events request
+        // reads it back from the component's database.
+        [Fact]
+        public void AMeterThatStopsAnsweringLeavesACommunicationEventInTheComponentDatabase()
+        {
+            MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_BCYC_QAVG_CH_1");
+            string map = WriteG4SiteMap(voltage);
+            bool answering = true;
+            try
+            {
+                using (var meter = new HttpDevice(page => !answering ? null : page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
+                    : page == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17" ? "{\"jsonData\":{\"a0\":231.5}}" : null))
+                using (var local = new LocalServer(DataBaseType.SQLite))
+                {
+                    PQZDateTime start = PQZDateTime.UtcNowTelroLor;
+                    Guid session = local.LogIn();
+                    Guid component = local.AddG4Meter(session, "G4", meter.Port);
+                    for (Stopwatch wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(20) && !meter.Requests.Contains("/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17"); Thread.Sleep(500)) { }
+                    Thread.Sleep(1000);
+                    answering = false;
+
+                    var read = new FENROBEXRequest(Guid.NewGuid(), session);
+                    read.AddRecord(new GetInstantDataRecord(component, new[] { voltage }));
+                    var data = Assert.IsType<InstantDataRecord>(((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(PQZxmlWriter.WriteMessage(read, true)))).GetRecord(0));
+                    Assert.Equal(PQZStatus.ClientOffline, data.MeasurementContainer.GetAllMeasurementsParameterAndValues().Single().Status);
+
+                    FENROBEXRecordBase answer = null;
+                    for (Stopwatch wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(10); Thread.Sleep(1000))
+                    {
+                        var events = new FENROBEXRequest(Guid.NewGuid(), session);
+                        events.AddRecord(new GetEventsRecord(component, start.TicksTelroLor, PQZDateTime.UtcNowTelroLor.TicksTelroLor));
+                        answer = ((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(PQZxmlWriter.WriteMessage(events, true)))).GetRecord(0);
+                        if ((answer as EventsRecord)?.GetEventsContainer().Any(e => e.Class == EventClass.Communication) == true)
+                            break;
+                    }
+                    Assert.Contains(Assert.IsType<EventsRecord>(answer).GetEventsContainer(), e => e is SystemEvent && e.Class == EventClass.Communication);
                 }
             }
             finally

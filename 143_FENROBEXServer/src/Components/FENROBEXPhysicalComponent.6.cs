@@ -26,7 +26,7 @@ namespace FENROBEX.Server.Components
         /// Sends the converted parameter list to the gateway under the current real-time session.
         /// Both ref mappings are filled in by CheckPrmsInGatewayMap, and the caller uses them to
         /// map gateway results back to the parameters it asked for. On any failure a communication
-        /// event is raised only while FetchingDataStatus is still OK, and the exception is always
+        /// event is raised only while FetchingDataStatus is still Connected, and the exception is always
         /// rethrown.
         /// </summary>
         public override void UpdateRealTimeDataParameters(List<MeasurementParameterBase> parameters, ref Dictionary<MeasurementParameterBase, HashSet<MeasurementParameterBase>> phasorAndAmpParamTpOriginalMapping, ref Dictionary<MeasurementParameterBase, HashSet<MeasurementParameterBase>> convertedParamsToOriginals, bool isEnableOpenConnectinPQZ)
@@ -74,10 +74,10 @@ namespace FENROBEX.Server.Components
             }
             catch (Exception ex)
             {
-                // The event is raised only on the change from OK, so repeated failures while
+                // The event is raised only on the change from Connected, so repeated failures while
                 // already failing do not flood the event store. This method never sets the status
                 // itself.
-                if (FetchingDataStatus == FetchingDataStatusEnum.OK)
+                if (FetchingDataStatus == FetchingDataStatusEnum.Connected)
                 {
                     SystemEvent systemEvent = new SystemEvent(CompGuid, EventClass.Communication, TelroLor.PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, (byte)EventSeverity.Fatal, string.Empty, GeneratedByEnum.SystemAndUsers.ToString(), "", "", EventStatusEnum.Done);
 
@@ -132,7 +132,7 @@ namespace FENROBEX.Server.Components
                 }
 
                 // Set as soon as the gateway read succeeds, before any scaling.
-                FetchingDataStatus = FetchingDataStatusEnum.OK;
+                FetchingDataStatus = FetchingDataStatusEnum.Connected;
 
                 bool isPTExists, isCTExists, isVToIExists, isPtPhaseExists, isCtPhaseExists, isVToIPhaseExists, isPtFaultExists, isCtFaultExists;
                 double pt, ct, vtoi, ptPhase, ctPhase, vtoiPhase, ptFault, ctFault;
@@ -379,16 +379,16 @@ namespace FENROBEX.Server.Components
 
                 if (updateFetchDataStatus)
                 {
-                    FetchingDataStatus = FetchingDataStatusEnum.OK;
+                    FetchingDataStatus = FetchingDataStatusEnum.Connected;
                 }
 
                 return answer;
             }
             catch (Exception ex)
             {
-                // The event is raised only on the change from OK. The status is not set to failed
+                // The event is raised only on the change from Connected. The status is not set to failed
                 // here; instead the data fetcher manager marks the connections as failed.
-                if (FetchingDataStatus == FetchingDataStatusEnum.OK)
+                if (FetchingDataStatus == FetchingDataStatusEnum.Connected)
                 {
                     SystemEvent systemEvent = new SystemEvent(CompGuid, EventClass.Communication, TelroLor.PQZDateTime.UtcNowTelroLor, new List<string>() { ex.Message }, (byte)EventSeverity.Fatal, string.Empty, "", "", "", EventStatusEnum.Done);
 

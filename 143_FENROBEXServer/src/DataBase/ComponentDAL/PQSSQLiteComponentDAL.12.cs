@@ -122,8 +122,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             PQEvent pqEvent = null;
             SystemEvent systemEvent = null;
             List<EventBase> items = new List<EventBase>();
-            var standardConfigParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PQDeeviceID);
-            // The device ID comes from the last stored PQ device ID configuration and must parse
+            var standardConfigParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GUID);
+            // The device ID comes from the last stored STD_GUID configuration and must parse
             // as a Guid. Otherwise the constructor below throws before any connection is opened.
             string pqDeviceId = (GetLastConfiguration(standardConfigParam).ConfigurationValue as FENROBEX.Data.Common.Values.FENROBEXValue<string>).Value;
             // Every event returned gets this one device Guid. The per-row DeviceID column is

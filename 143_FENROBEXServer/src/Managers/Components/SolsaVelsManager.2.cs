@@ -329,7 +329,7 @@ namespace FENROBEX.Server.Managers.Components
             FENROBEXPhysicalComponent physicalComponnet = new FENROBEXPhysicalComponent(newGuid, localComponentDAL, isInnerBrand, unitType, isInvestigation);
             physicalComponnet.IsShowSummaryWhenBinaryExists = isComplianceAutoLimitValues;
 
-            compConfigurations.AddParamWithValue(StandardConfigurationEnum.CompUID, newGuid.ToString());
+            compConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_GUID, newGuid.ToString());
             compConfigurations.AddParamWithValue(StandardConfigurationEnum.STD_DB_VERSION, COMPONENT_DB_VERSION.ToString());
             compConfigurations.AddParamWithValue(StandardConfigurationEnum.CompDBInstVersion, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
 

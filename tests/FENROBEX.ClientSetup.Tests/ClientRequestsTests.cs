@@ -108,7 +108,7 @@ namespace FENROBEX.ClientSetup.Tests
             Assert.Equal("Json_G4", gateway);
             // A G4 meter added with them as the wizard sends them (the meter itself need not answer).
             var settings = new ConfigurationParameterAndValueContainer();
-            settings.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, (byte)ComponentType.Device);
+            settings.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, (byte)ComponentType.Physical);
             settings.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, "G4_Fix");
             foreach (var group in groups.Values)
                 settings.AddRange(group);

@@ -95,7 +95,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
 			// Only physical devices are offered. LoadUnitsTypesAccordingComponent compares against
 			// this value, so it never takes the reload branch.
-			_componentType = ComponentType.Device;
+			_componentType = ComponentType.Physical;
 
 			this._eventAggregator = eventAggregator;
 			_tags = selectedTags;
@@ -173,7 +173,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 			//Work with Components
 			var res = new SelectComponentTypeViewModel();
 
-			var comp = new OptionViewModel<ComponentType>(TranslationManager.Instance.TranslateOrSetDefault("Common_ComponentType_Device", "Physical"), ComponentType.Device);
+			var comp = new OptionViewModel<ComponentType>(TranslationManager.Instance.TranslateOrSetDefault("Common_ComponentType_Device", "Physical"), ComponentType.Physical);
 			comp.IsSelected = true;
 			res.AddValue(comp);
 			comp = new OptionViewModel<ComponentType>(TranslationManager.Instance.TranslateOrSetDefault("Common_ComponentType_Virtual", "Virtual"), ComponentType.Virtual);
@@ -184,16 +184,16 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
 		private void LoadUnitsTypesAccordingComponent()
 		{
-			// Fixed to Device, so the Virtual branches below are never taken from here. The else
+			// Fixed to Physical, so the Virtual branches below are never taken from here. The else
 			// branch only returns to the first page.
-			var componentType = ComponentType.Device;
+			var componentType = ComponentType.Physical;
 			
 			if (this._componentType != componentType)
 			{
 				this._componentType = componentType;
 				switch (componentType)
 				{
-					case ComponentType.Device:
+					case ComponentType.Physical:
 						LoadDeviceTypes();
 						break;
 					case ComponentType.Virtual:

@@ -36,7 +36,6 @@ namespace FENROBEX.Data.Configurations.Enums
         Collector1800,
         DemoCollector900,
         PQTV,
-        // The client's name for a physical component (051's wizard offers it as "Physical").
-        Device = Physical
+        Device
     }
 }

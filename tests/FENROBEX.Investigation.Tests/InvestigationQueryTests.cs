@@ -29,8 +29,7 @@ namespace FENROBEX.Investigation.Tests
                 new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.B10MIN, QuantityEnum.QAVG);
             LocalizationSettingsUtils.GetTimeZoneIDAndUTCOffset(out uint? timeZoneID, out long utcOffsetInMinutes);
             using var local = new LocalServer(DataBaseType.SQLite);
-            var opened = (OperationResponseRecord)((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(LocalServer.LogInRequest()))).GetRecord(0);
-            var request = new FENROBEXRequest(Guid.NewGuid(), Guid.Parse(opened.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID)));
+            var request = new FENROBEXRequest(Guid.NewGuid(), local.LogIn());
             request.AddRecord(new GetBaseDataRecord(component, start.TicksTelroLor, start.AddDays(1).TicksTelroLor, new List<MeasurementParameterBase> { activePower },
                 CalculationTypeEnum.ExcludingBadData, 0, utcOffsetInMinutes, null, false, timeZoneID, false, true, FlaggingApproachEnum.PolyPhase, true));
             string xml = PQZxmlWriter.WriteMessage(request, true);

@@ -34,15 +34,18 @@ namespace FENROBEX.LocalService.Tests
             });
         }
 
-        // The meter's map in the gateway's folder (removed afterwards) and the fake meter answering its voltage, 231.5 V.
-        private static void WithG4Meter(Action<HttpDevice, MeasurementParameterBase> test)
+        // The meter's map in the gateway's folder beside the one it ships (removed afterwards): the voltage, by default
+        // the parameter a client asks for, read from the meter's code 17; and the fake meter answering it, 231.5 V, while
+        // answering() is true.
+        private static void WithG4Meter(Action<HttpDevice, MeasurementParameterBase> test, string parameter = "STD_RMS_IS1SEC_QAVG_CH_1", Func<bool> answering = null)
         {
-            MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1");
-            string map = WriteG4SiteMap(voltage);
+            MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(parameter);
+            string map = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX", "AddOns", "Gateway", "Json_G4", "Configurations", "Mappings", "G4.xml");
+            File.WriteAllText(map, "<Map><Item><ParamName>" + voltage.BuidCodeFromParameter() + "</ParamName><Code>17</Code><ValueType>REAL4</ValueType></Item></Map>");
             try
             {
-                using (var meter = new HttpDevice(page => page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
-                    : page == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17" ? "{\"jsonData\":{\"a0\":231.5}}" : null))
+                using (var meter = new HttpDevice(page => answering?.Invoke() == false ? null : page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
+                    : page == MeterRead ? "{\"jsonData\":{\"a0\":231.5}}" : null))
                     test(meter, voltage);
             }
             finally
@@ -51,13 +54,8 @@ namespace FENROBEX.LocalService.Tests
             }
         }
 
-        /// <summary>A site's map beside the one the gateway ships: the voltage read from the meter's code 17.</summary>
-        internal static string WriteG4SiteMap(MeasurementParameterBase voltage)
-        {
-            string map = Path.Combine(FENROBEXGlobalConfigurations.TryGetSolutionDirectoryInfo().FullName, "bin", "FENROBEX", "AddOns", "Gateway", "Json_G4", "Configurations", "Mappings", "G4.xml");
-            File.WriteAllText(map, "<Map><Item><ParamName>" + voltage.BuidCodeFromParameter() + "</ParamName><Code>17</Code><ValueType>REAL4</ValueType></Item></Map>");
-            return map;
-        }
+        // The meter's reading of code 17, as the gateway asks for it.
+        private const string MeterRead = "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17";
 
         private static float ReadInstant(LocalServer local, Guid session, Guid component, MeasurementParameterBase parameter)
         {

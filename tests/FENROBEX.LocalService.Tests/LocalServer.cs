@@ -102,7 +102,7 @@ namespace FENROBEX.LocalService.Tests
             var unit = new ConfigurationParameterAndValueContainer();
             unit.AddParamWithValue(StandardConfigurationEnum.UnitIndicator, "G4_Fix");
             var settings = new ConfigurationParameterAndValueContainer();
-            settings.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, (byte)ComponentType.Device);
+            settings.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_TYPE, (byte)ComponentType.Physical);
             settings.AddParamWithValue(StandardConfigurationEnum.STD_UNIT_TYPE, "G4_Fix");
             settings.AddParamWithValue(StandardConfigurationEnum.STD_NAME, name);
             foreach (string group in Send(session, OperationType.GetUnitMandatoryOnCreationGroups, unit).GetConfigurationValue<ListValuesContainer<string>>(StandardConfigurationEnum.STD_UNIT_GROUPS))
@@ -118,7 +118,8 @@ namespace FENROBEX.LocalService.Tests
             return Guid.Parse(Send(session, OperationType.AddComponent, settings).GetConfigurationValue<string>(StandardConfigurationEnum.Information));
         }
 
-        private ConfigurationParameterAndValueContainer Send(Guid session, OperationType operation, ConfigurationParameterAndValueContainer configuration)
+        /// <summary>An operation in the session: its answer, which must be OK.</summary>
+        public ConfigurationParameterAndValueContainer Send(Guid session, OperationType operation, ConfigurationParameterAndValueContainer configuration)
         {
             var request = new FENROBEXRequest(Guid.NewGuid(), session);
             request.AddRecord(new OperationRequestRecord(null, operation, configuration));

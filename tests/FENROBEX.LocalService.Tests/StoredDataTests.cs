@@ -28,12 +28,8 @@ namespace FENROBEX.LocalService.Tests
         [Fact]
         public void TheServerFetchesAMeterByItselfAndAnswersTheStoredValueToAHistoricalRequest()
         {
-            MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_BCYC_QAVG_CH_1");
-            string map = WriteG4SiteMap(voltage);
-            try
+            WithG4Meter((meter, voltage) =>
             {
-                using (var meter = new HttpDevice(page => page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
-                    : page == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17" ? "{\"jsonData\":{\"a0\":231.5}}" : null))
                 using (var local = new LocalServer(DataBaseType.SQLite))
                 {
                     PQZDateTime start = PQZDateTime.UtcNowTelroLor;
@@ -50,16 +46,12 @@ namespace FENROBEX.LocalService.Tests
                         if (answer is BaseDataRecord stored && stored.MeasurementContainer.GetAllMeasurementsParameterAndValues().Any(v => v.MeasurementValues?.Any(m => m.ToString() == "231.5") == true))
                             break;
                     }
-                    Assert.Contains(meter.Requests, r => r == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17");
+                    Assert.Contains(meter.Requests, r => r == MeterRead);
                     var values = Assert.IsType<BaseDataRecord>(answer).MeasurementContainer.GetAllMeasurementsParameterAndValues();
                     // One reading on the request's one-second grid, the other seconds holes.
                     Assert.Contains(values.Single().MeasurementValues, v => v.ToString() == "231.5");
                 }
-            }
-            finally
-            {
-                System.IO.File.Delete(map);
-            }
+            }, "STD_RMS_IS1SEC_BCYC_QAVG_CH_1");
         }
 
         // The error path: the server's fetch has read the meter (the component is Connected), then the meter stops
@@ -69,19 +61,15 @@ namespace FENROBEX.LocalService.Tests
         [Fact]
         public void AMeterThatStopsAnsweringLeavesACommunicationEventInTheComponentDatabase()
         {
-            MeasurementParameterBase voltage = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_BCYC_QAVG_CH_1");
-            string map = WriteG4SiteMap(voltage);
             bool answering = true;
-            try
+            WithG4Meter((meter, voltage) =>
             {
-                using (var meter = new HttpDevice(page => !answering ? null : page.StartsWith("/goform/signIn?g4pwd=secret&") ? "{\"jsonData\":{\"cID\":\"7\",\"unID\":\"9\",\"websError\":0}}"
-                    : page == "/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17" ? "{\"jsonData\":{\"a0\":231.5}}" : null))
                 using (var local = new LocalServer(DataBaseType.SQLite))
                 {
                     PQZDateTime start = PQZDateTime.UtcNowTelroLor;
                     Guid session = local.LogIn();
                     Guid component = local.AddG4Meter(session, "G4", meter.Port);
-                    for (Stopwatch wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(20) && !meter.Requests.Contains("/goform/getConfData?cID=7&unID=9&rqCnt=1&a0=17"); Thread.Sleep(500)) { }
+                    for (Stopwatch wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromSeconds(20) && !meter.Requests.Contains(MeterRead); Thread.Sleep(500)) { }
                     Thread.Sleep(1000);
                     answering = false;
 
@@ -101,11 +89,7 @@ namespace FENROBEX.LocalService.Tests
                     }
                     Assert.Contains(Assert.IsType<EventsRecord>(answer).GetEventsContainer(), e => e is SystemEvent && e.Class == EventClass.Communication);
                 }
-            }
-            finally
-            {
-                System.IO.File.Delete(map);
-            }
+            }, "STD_RMS_IS1SEC_BCYC_QAVG_CH_1", () => answering);
         }
     }
 }

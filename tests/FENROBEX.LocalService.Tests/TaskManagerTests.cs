@@ -28,8 +28,7 @@ namespace FENROBEX.LocalService.Tests
         {
             using (var local = new LocalServer(DataBaseType.SQLite))
             {
-                var login = (OperationResponseRecord)((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(LocalServer.LogInRequest()))).GetRecord(0);
-                Guid session = Guid.Parse(login.OperationConfigurationResult.GetConfigurationValue<string>(StandardConfigurationEnum.STD_SESSION_ID));
+                Guid session = local.LogIn();
                 string trigger = FENROBEXTriggerUtility.GetXMLString(new FENROBEXImmediateTrigger(true, 0, 0, 0));
                 string components = TaskXMLUtility.WriteTaskComponentsAndTags(new TaskSelectedComponentsAndTags(new ComponentMeasurementPoint[0]), false);
                 var configuration = new ConfigurationParameterAndValueContainer();
@@ -48,25 +47,16 @@ namespace FENROBEX.LocalService.Tests
                 task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, TaskXMLUtility.WriteTaskRequiredNotifications(new TaskRequiredNotifications(false), true));
                 task.AddParamWithValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, PQZxmlWriter.WriteParameterAndValueContainer(configuration, false, false, null));
                 var id = new ConfigurationParameterAndValueContainer();
-                id.AddParamWithValue(StandardConfigurationEnum.TaskGuid, Send(local, session, OperationType.AddNewReport, task).GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_ID));
+                id.AddParamWithValue(StandardConfigurationEnum.TaskGuid, local.Send(session, OperationType.AddNewReport, task).GetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_ID));
 
                 TaskListData status = null;
                 for (int i = 0; i < 40 && status?.LastInstance == null; i++, Thread.Sleep(500))
-                    status = TaskXMLUtility.ReadXMLToTaskListStatus(Send(local, session, OperationType.GetReport, id).GetConfigurationValue<string>(StandardConfigurationEnum.CSA_TASKS_LIST)).Single();
+                    status = TaskXMLUtility.ReadXMLToTaskListStatus(local.Send(session, OperationType.GetReport, id).GetConfigurationValue<string>(StandardConfigurationEnum.CSA_TASKS_LIST)).Single();
                 Assert.True(status.LastInstance != null, "no result, status " + status.TaskStatus);
                 Assert.Equal("Fail to parse configuration : Error while creating files.", status.LastInstance.StatusMessage);
                 // The schedule module's compliances of the task (TaskGuid a string, as 123 types it): answered OK.
-                Send(local, session, OperationType.GetWorkOrderCompliances, id);
+                local.Send(session, OperationType.GetWorkOrderCompliances, id);
             }
-        }
-
-        private static ConfigurationParameterAndValueContainer Send(LocalServer local, Guid session, OperationType operation, ConfigurationParameterAndValueContainer configuration)
-        {
-            var request = new FENROBEXRequest(Guid.NewGuid(), session);
-            request.AddRecord(new OperationRequestRecord(null, operation, configuration));
-            var response = Assert.IsType<OperationResponseRecord>(((FENROBEXResponse)PQZxmlReader.ReadMessage(local.Server.RequestXML(PQZxmlWriter.WriteMessage(request, true)))).GetRecord(0));
-            Assert.Equal(PQZStatus.OK, response.Status);
-            return response.OperationConfigurationResult;
         }
     }
 }

@@ -127,11 +127,14 @@ namespace System.AddIn.Hosting
             }
             try
             {
-                object addIn = Activator.CreateInstance(_addInType);
-                IContract contract = (IContract)_addInAdapterConstructor.Invoke(new[] { addIn });
-                object hostView = _hostAdapterConstructor.Invoke(new object[] { contract });
-                AddInController.Register(hostView, new AddInController(this, environment, contract));
-                return (T)hostView;
+                lock (PipelineStore.SyncRoot)
+                {
+                    object addIn = Activator.CreateInstance(_addInType);
+                    IContract contract = (IContract)_addInAdapterConstructor.Invoke(new[] { addIn });
+                    object hostView = _hostAdapterConstructor.Invoke(new object[] { contract });
+                    AddInController.Register(hostView, new AddInController(this, environment, contract));
+                    return (T)hostView;
+                }
             }
             catch (TargetInvocationException ex) when (ex.InnerException != null)
             {

@@ -29,6 +29,16 @@ namespace System.AddIn.Hosting
         private const string SYSTEM_ADDIN_CONTRACT_ASSEMBLY = "System.AddIn.Contract";
 
         private static readonly object _lock = new object();
+
+        /// <summary>
+        /// Held while the store loads assemblies and while a token activates its add-in: Mono's loader can fail a
+        /// type load when two threads load the same classes at once (the server scans and activates its gateways,
+        /// tasks and converters on three threads).
+        /// </summary>
+        internal static object SyncRoot
+        {
+            get { return _lock; }
+        }
         private static readonly Dictionary<string, Segments> _pipelines = new Dictionary<string, Segments>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, List<Type>> _addIns = new Dictionary<string, List<Type>>(StringComparer.OrdinalIgnoreCase);
         private static readonly List<string> _probingFolders = new List<string>();

@@ -231,7 +231,7 @@ namespace FENROBEX.CommonReport
         {
 
             List<ConfigurationParameterBase> confList = new List<ConfigurationParameterBase>();
-            StandardConfiguration res_config = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
+            StandardConfiguration res_config = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
             confList.Add(res_config);
             res_config = new StandardConfiguration(StandardConfigurationEnum.STD_UNIT_TYPE, FENROBEXType.STRING);
             confList.Add(res_config);
@@ -249,7 +249,7 @@ namespace FENROBEX.CommonReport
             // record is of any other type, the as-cast gives null and the reads below fail.
             InstantConfigurationRecord _instantConfigurationRecord = res.GetRecord(0) as InstantConfigurationRecord;
             // Unlike the feeder name, these two values are read with no fallback.
-            componentVirualName = _instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
+            componentVirualName = _instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME);
             componentUnitType = _instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_UNIT_TYPE);
             if (!_instantConfigurationRecord.Configuration.TryGetConfigurationValue<string>(feederConfiguration,
                out feederName))

@@ -383,7 +383,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PurePortNumber),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PureIPAddress),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PortNumber),
-                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_VIRTUAL_NAME),
+                            StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NAME),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.SecureCommunication),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.PureEnablement),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DEVICE_USER_NAME),
@@ -442,7 +442,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_COMPONENT_CONFIGURATION_UPDATE_PASSWORD, out configurationPassword);
 
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.IP, out currentIp);
-                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_VIRTUAL_NAME, out componentName);
+                            instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_NAME, out componentName);
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.SecureCommunication, out secureCommunication);
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DEVICE_USER_NAME, out componentUserName);
                             instantConfigurationRecord.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_DEVICE_PASSWORD, out componentPassword);
@@ -1606,7 +1606,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
         {
             //Get component virtual name
             List<ConfigurationParameterBase> list = new List<ConfigurationParameterBase>();
-            ConfigurationParameterBase configuration = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
+            ConfigurationParameterBase configuration = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
             list.Add(configuration);
             configuration = new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE, FENROBEXType.STRING);
             list.Add(configuration);
@@ -1619,7 +1619,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
             
             InstantConfigurationRecord instantConfigurationRecord = PQZxmlReader.ReadMessage(_xmlRequest(xmlRequest), null).GetRecord(0) as InstantConfigurationRecord;
 
-            componentVirualName = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
+            componentVirualName = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME);
             componentUnitType = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE);
             if (!instantConfigurationRecord.Configuration.TryGetConfigurationValue(configuration, out feederName))
             {

@@ -2703,7 +2703,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             FENROBEXRequest request = new FENROBEXRequest();
 
             ConfigurationParameterBase feederName = new NetworkFeederConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, baseInfo.Feeder, false);
-            ConfigurationParameterBase name = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.TrendingPointName);
+            ConfigurationParameterBase name = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NAME);
             ConfigurationParameterBase deviceType = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DeviceType);
 
             GetInstantConfigurationRecord record1 = new GetInstantConfigurationRecord(baseInfo.ID, new List<ConfigurationParameterBase>() { name, deviceType, feederName });
@@ -2720,7 +2720,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                 if (instantRec != null)
                 {
-                    if (instantRec.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.TrendingPointName, out string virtualName))
+                    if (instantRec.Configuration.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME, out string virtualName))
                     {
                         baseInfo.VirtualName = virtualName;
                     }

@@ -151,6 +151,8 @@ namespace FENROBEX.ClientSetup.Tests
             using var client = new LoggedInClient(local => meters = new[] { local.AddG4Meter(local.LogIn(), "Feeder 1", 80), local.AddG4Meter(local.LogIn(), "Feeder 2", 80) });
             // The components the log-in asked the server for.
             Assert.Equal(meters.OrderBy(m => m), client.Server.GetDirectComponentsIDs().OrderBy(m => m));
+            // Their names, from the refresh list the log-in asks (123's GetComponentRefreshConfigurations).
+            Assert.Equal(new[] { "Feeder 1", "Feeder 2" }, meters.Select(m => client.Server.GetDirectComponent(m).GetVirtualName()));
 
             var name = new ConfigurationParameterAndValueContainer();
             name.AddParamWithValue(StandardConfigurationEnum.STD_NAME, "Feeder 2");

@@ -236,7 +236,7 @@ namespace FENROBEX.Export.Tests
         private static FENROBEXRecordBase Answer(FENROBEXRecordBase request)
         {
             var configuration = new ConfigurationParameterAndValueContainer();
-            configuration.AddParamWithValue(StandardConfigurationEnum.STD_VIRTUAL_NAME, "Feeder A");
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_NAME, "Feeder A");
             configuration.AddParamWithValue(StandardConfigurationEnum.PARAMETERS_NOT_CALCULATED_BY_SERVER, new ListValuesContainer<string>(new[] { Rms.ToString() }));
             switch (request)
             {

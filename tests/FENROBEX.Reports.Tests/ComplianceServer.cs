@@ -54,7 +54,7 @@ namespace FENROBEX.Reports.Tests
                 var values = new ConfigurationParameterAndValueContainer();
                 if (instant.ObjectID == Component)
                 {
-                    values.AddParamWithValue(StandardConfigurationEnum.STD_VIRTUAL_NAME, ComponentName);
+                    values.AddParamWithValue(StandardConfigurationEnum.STD_NAME, ComponentName);
                 }
                 return new InstantConfigurationRecord(instant.ObjectID, values);
             }

@@ -92,7 +92,7 @@ namespace FENROBEX.Tasks.Tests
                     result.AddParamWithValue(StandardConfigurationEnum.STD_TASK_RQUIRED_NOTIFICATIONS, TaskXMLUtility.WriteTaskRequiredNotifications(notifications, false));
                     return new OperationResponseRecord(null, operation.OperationType, PQZStatus.OK, result);
                 case GetInstantConfigurationRecord get when get.ObjectID == Component:
-                    result.AddParamWithValue(StandardConfigurationEnum.STD_VIRTUAL_NAME, "Substation 7");
+                    result.AddParamWithValue(StandardConfigurationEnum.STD_NAME, "Substation 7");
                     result.AddParamWithValue(StandardConfigurationEnum.COMP_USE_SUMMARY_FLAG, false);
                     return new InstantConfigurationRecord(get.ObjectID, result);
                 case GetInstantConfigurationRecord get:
@@ -114,7 +114,7 @@ namespace FENROBEX.Tasks.Tests
                         1, new EventsContainer(new List<EventBase> { unbalance }));
                 case GetInstantConfigurationRecord get when get.ObjectID == Component:
                     var component = new ConfigurationParameterAndValueContainer();
-                    component.AddParamWithValue(StandardConfigurationEnum.STD_VIRTUAL_NAME, "Substation 7");
+                    component.AddParamWithValue(StandardConfigurationEnum.STD_NAME, "Substation 7");
                     component.AddParamWithValue(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP, "");
                     return new InstantConfigurationRecord(get.ObjectID, component);
                 case OperationRequestRecord operation when operation.OperationType == OperationType.GetEventNameAndConfigIDFromUnit:

@@ -174,7 +174,7 @@ namespace FENROBEX.CommonUI.Data
 
         public string GetVirtualName()
         {
-            StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.COMPONENT);
+            StandardConfiguration sc = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.COMPONENT);
             string name;
             lock (this._configurationLock)
             {

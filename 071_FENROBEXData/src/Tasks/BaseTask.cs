@@ -1597,7 +1597,7 @@ namespace FENROBEX.Data.Tasks
                 new GetInstantConfigurationRecord(compID);
             instantConfigurationRecord.AddCnfiguration(
                                             new StandardConfiguration(
-                                                        StandardConfigurationEnum.STD_VIRTUAL_NAME,
+                                                        StandardConfigurationEnum.STD_NAME,
                                                         FENROBEXType.STRING));
             request.AddRecord(instantConfigurationRecord);
 
@@ -1619,7 +1619,7 @@ namespace FENROBEX.Data.Tasks
 
                 if (records.RecordsCount > 1)
                     (records.GetRecord(1) as InstantConfigurationRecord).Configuration.
-                        TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME, out compName);
+                        TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME, out compName);
             }
             catch (Exception exception)
             {
@@ -1756,7 +1756,7 @@ namespace FENROBEX.Data.Tasks
                 Dictionary<Guid, string> componentsNames = new Dictionary<Guid, string>();
                 List<FENROBEX.Data.Configurations.ConfigurationParameterBase> confBaseListNames = new List<FENROBEX.Data.Configurations.ConfigurationParameterBase>();
 
-                ConfigurationParameterBase confBaseName = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_VIRTUAL_NAME, Configurations.Enums.FENROBEXType.STRING);
+                ConfigurationParameterBase confBaseName = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_NAME, Configurations.Enums.FENROBEXType.STRING);
                 ConfigurationParameterBase confBaseMap = new Configurations.StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP, Configurations.Enums.FENROBEXType.STRING);
 
                 confBaseListNames.Add(confBaseName);
@@ -1787,7 +1787,7 @@ namespace FENROBEX.Data.Tasks
                     {
                         ConfigurationParameterAndValue csu;
 
-                        if (instantRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_VIRTUAL_NAME), out csu))
+                        if (instantRecord.Configuration.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_NAME), out csu))
                         {
                             FENROBEXValue<string> componentDEviceName = csu.ConfigurationValue as FENROBEXValue<string>;
 

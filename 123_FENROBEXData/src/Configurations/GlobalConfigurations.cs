@@ -27,7 +27,7 @@ namespace FENROBEX.Data.Configurations
 
             // The virtual name and gateway code are built directly with a fixed UINT16 type
             // instead of through the mapping, so they carry no mapped details.
-            result.Add(new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.UINT2));
+            result.Add(new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.UINT2));
             // Each entry is whatever the shared mapping instance returns for that enum, so its
             // type and details come from the mapping.
             result.Add(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_GEOGRAPHIC_COORDINATE));

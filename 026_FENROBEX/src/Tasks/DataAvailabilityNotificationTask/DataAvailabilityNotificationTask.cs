@@ -342,7 +342,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 									InstantConfigurationRecord instantConfigurationRecord = res as InstantConfigurationRecord;
 									if (instantConfigurationRecord != null)
 									{
-										string compName = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_VIRTUAL_NAME);
+										string compName = instantConfigurationRecord.Configuration.GetConfigurationValue<string>(Configurations.Enums.StandardConfigurationEnum.STD_NAME);
 										bool compFlag = instantConfigurationRecord.Configuration.GetConfigurationValue<bool>(Configurations.Enums.StandardConfigurationEnum.COMP_USE_SUMMARY_FLAG);
 										// The map only holds components whose configuration came
 										// back. Components that return an error record are logged
@@ -917,7 +917,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 			foreach (Guid compID in componentsID)
 			{
 				GetInstantConfigurationRecord basicConfigRecords = new GetInstantConfigurationRecord(compID);
-				basicConfigRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING));
+				basicConfigRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.STD_NAME, FENROBEX.Data.Configurations.Enums.FENROBEXType.STRING));
 				basicConfigRecords.AddCnfiguration(new StandardConfiguration(Configurations.Enums.StandardConfigurationEnum.COMP_USE_SUMMARY_FLAG, FENROBEX.Data.Configurations.Enums.FENROBEXType.BOOL));
 				request.AddRecord(basicConfigRecords);
 			}

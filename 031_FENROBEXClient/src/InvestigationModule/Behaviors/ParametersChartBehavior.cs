@@ -860,7 +860,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                                         var l = tuple.Item2;
                                         ConfigurationParameterBase virtualNameConf =
                                             StandardConfigurationMapping.Instance.GetParameterBase(
-                                                StandardConfigurationEnum.STD_VIRTUAL_NAME);
+                                                StandardConfigurationEnum.STD_NAME);
                                         ConfigurationParameterAndValue confPar =
                                             l.FirstOrDefault(x => x.Item1.ConfigurationParameter.Equals(virtualNameConf))
                                                 ?.Item1;

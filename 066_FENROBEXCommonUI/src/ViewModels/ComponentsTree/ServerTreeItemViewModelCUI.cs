@@ -603,7 +603,7 @@ namespace FENROBEX.CommonUI.ViewModels.ComponentsTree
         {
             string virtualName = string.Empty;
             if (configurationParameterAndValueContainer != null)
-                virtualName = configurationParameterAndValueContainer.GetConfigurationValue<string>(new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING));
+                virtualName = configurationParameterAndValueContainer.GetConfigurationValue<string>(new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING));
 
             // A missing or empty virtual name falls back to the server model's own name, or "N/A"
             // with no model.

@@ -697,7 +697,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
 
             #region get preProd configuraion
             var confs = new List<ConfigurationParameterBase>();
-            StandardConfiguration currConf = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
+            StandardConfiguration currConf = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
             confs.Add(currConf);
             // The feeder number is passed as given. The final flag turns off subtracting one from
             // it.
@@ -717,7 +717,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             var configQueryResult = PQZxmlReader.ReadMessage(configQueryResultRequese);
             InstantConfigurationRecord queryRecord = configQueryResult.GetRecord(0) as InstantConfigurationRecord;
 
-            string preProdName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
+            string preProdName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME);
 
             string preFeeder;
             // If the server gives no feeder label, the numeric feeder ID is used in its place.
@@ -738,7 +738,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
             if (preProdComponentPhysicalName != prodComponentPhysicalName
              || preProdFeederID != prodFeederID)
             {
-                currConf = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
+                currConf = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
                 // This adds to the same confs list used for the pre-prod request, so the prod
                 // request carries each setting twice. Only the name, feeder and unit type are read
                 // back from it.
@@ -758,7 +758,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 configQueryResult = PQZxmlReader.ReadMessage(configQueryResultRequese);
                 queryRecord = configQueryResult.GetRecord(0) as InstantConfigurationRecord;
 
-                prodName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
+                prodName = queryRecord.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME);
                 if (!queryRecord.Configuration.TryGetConfigurationValue<string>(feederConf, out prodFeeder))
                 {
                     prodFeeder = prodFeederID.ToString();

@@ -342,7 +342,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         protected List<String> GetCompsNamesFromServer(IEnumerable<Guid> compsIDs)
         {
             List<String> compsNames = null;
-            ConfigurationParameterBase compConfigParam = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
+            ConfigurationParameterBase compConfigParam = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
             // The result is null for null or empty input and for an empty response. Components
             // without a name are left out, so the list can be shorter than the input and does not
             // line up with it by index.
@@ -1735,7 +1735,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
             StandardConfiguration confTimeZoneID = new StandardConfiguration(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, FENROBEXType.REAL4);
             confParams.Add(confTimeZoneID);
 
-            StandardConfiguration confRtuName = new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING);
+            StandardConfiguration confRtuName = new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING);
             confParams.Add(confRtuName);
 
             StandardConfiguration confHardwareName = new StandardConfiguration(StandardConfigurationEnum.HardwareComponentName, FENROBEXType.STRING);

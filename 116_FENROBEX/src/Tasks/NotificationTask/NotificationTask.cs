@@ -345,7 +345,7 @@ namespace FENROBEX.Tasks.NotificationTask
 
                 GetInstantConfigurationRecord getSystemConfigRecord = new GetInstantConfigurationRecord(compId);
                 getSystemConfigRecord.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP, FENROBEXType.STRING));
-                getSystemConfigRecord.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_VIRTUAL_NAME, FENROBEXType.STRING));
+                getSystemConfigRecord.AddCnfiguration(new StandardConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING));
 
                 ConfigurationParameterAndValueContainer emptyChildConfig = new ConfigurationParameterAndValueContainer();
                 OperationRequestRecord operationRecord = new OperationRequestRecord(compId, OperationType.GetEventNameAndConfigIDFromUnit, emptyChildConfig);
@@ -378,7 +378,7 @@ namespace FENROBEX.Tasks.NotificationTask
                 // map and the device name.
                 InstantConfigurationRecord getSystemConfigResponse = response.GetRecord(1) as InstantConfigurationRecord;
                 SystemElectricalMap electricalMap = new SystemElectricalMap(getSystemConfigResponse.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_COMPONENT_SYSTEM_ELECTRICAL_MAP));
-                string compName = getSystemConfigResponse.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_VIRTUAL_NAME);
+                string compName = getSystemConfigResponse.Configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_NAME);
 
                 // The configured offset is applied to both ends of the event, so the duration
                 // stays unchanged. Both message builders then print these shifted times.

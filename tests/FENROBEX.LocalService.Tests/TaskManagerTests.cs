@@ -23,7 +23,8 @@ namespace FENROBEX.LocalService.Tests
 {
     // A task added to the started local server as the client adds one (AddNewReport in the master admin's session) and
     // run by the server's task manager through the add-in it loaded from bin/FENROBEX/AddOns: the PQZ export (its
-    // Validate only reads the XML) of no component, whose run ends with the add-in's error, kept as the task's last result.
+    // Validate only reads the XML) of no component, whose run ends with the add-in's error, kept as the task's last result,
+    // and of a meter, whose run writes a file.
     // In LocalServerTests, whose tests don't run side by side (one local server at a time).
     public partial class LocalServerTests
     {
@@ -54,16 +55,8 @@ namespace FENROBEX.LocalService.Tests
                 string output = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
                 var configuration = new ConfigurationParameterAndValueContainer();
                 configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, output);
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_TIME_DAY_MONTH_ORDER, (byte)0);
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_FORMAT, (byte)0);
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_DATE_SEPERATOR, "/");
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_LOCALIZATIONSETTINGS_TIME_SEPERATOR, ":");
                 configuration.AddParamWithValue(StandardConfigurationEnum.STD_EXPORT_DATA_OUTPUT_RECORDS_TYPE, (byte)ExportDataRecordsType.PeriodicOnly);
-                string none = TaskXMLUtility.WriteTaskResolutionParameters(new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>(), false);
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_LOW_RESOLUTION_PARAMETERS, none);
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_HIGH_RESOLUTION_PARAMETERS, none);
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS, TaskXMLUtility.WriteTaskParameters(new HashSet<MeasurementParameterBase>(), false));
-                configuration.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_SELECTED, (byte)ResolutionTypeData.SamplePerCycle64);
+                configuration.AddParamWithValue(StandardConfigurationEnum.STD_LOW_RESOLUTION_PARAMETERS, TaskXMLUtility.WriteTaskResolutionParameters(new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>(), false));
                 try
                 {
                     PQZDateTime now = PQZDateTime.UtcNowTelroLor;

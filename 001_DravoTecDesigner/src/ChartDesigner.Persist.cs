@@ -585,7 +585,7 @@ namespace DravoTec.Designer
         code = TypeCode.Empty;
       else
         {
-        if( type == null )
+        if( type == null || ( isArray && type == typeof( object ) ) )
           type = obj.GetType();
 
         code = Type.GetTypeCode( type );

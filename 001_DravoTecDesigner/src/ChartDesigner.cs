@@ -78,7 +78,7 @@ namespace DravoTec.Designer
                 if (t.GetInterface("IExtensionX") == null || !(current is IComponent))
                     continue;
                 IComponent component = current as IComponent;
-                IComponentChangeService s = component.Site.GetService(typeof(IComponentChangeService)) as IComponentChangeService;
+                IComponentChangeService s = component.Site == null ? null : component.Site.GetService(typeof(IComponentChangeService)) as IComponentChangeService;
                 if (s == null)
                     continue;
                 s.OnComponentChanged(component, null, null, null);

@@ -94,7 +94,7 @@ namespace DravoTec.Designer
 							string typeName = (string)eo;
 							string assemblyName = null;
 							string applicationName = null;
-							IComponent component = context.Instance as IComponent;
+							IComponent component = context.Instance is DesignerActionList ? ((DesignerActionList)context.Instance).Component : context.Instance as IComponent;
 							ICustomTypeDescriptor custom = context.Instance as ICustomTypeDescriptor;
 
 							if (custom != null)
@@ -125,7 +125,8 @@ namespace DravoTec.Designer
 
 							if (trs != null)
 							{
-								assemblyName = trs.GetType(typeName).Assembly.FullName;
+								Type resolvedType = trs.GetType(typeName);
+								assemblyName = resolvedType != null ? resolvedType.Assembly.FullName : typeName.Substring(0, typeName.LastIndexOf('.'));
 							}
 							else
 							{

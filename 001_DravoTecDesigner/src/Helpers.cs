@@ -462,7 +462,7 @@ namespace DravoTec.Designer
         }
 
         /// <summary>
-        /// Maps a TypeCode to its type. Codes not listed, and Single, return null.
+        /// Maps a TypeCode to its type. Codes not listed return null.
         /// </summary>
         protected static Type GetTypeFromTypeCode(TypeCode c) {
             switch (c) {
@@ -479,7 +479,7 @@ namespace DravoTec.Designer
             case TypeCode.Int64:
                 return typeof(long);
             case TypeCode.Single:
-                return null;
+                return typeof(float);
             case TypeCode.Double:
                 return typeof(double);
             case TypeCode.Decimal:

@@ -191,6 +191,7 @@ namespace DravoTec.Designer
 						}
 					}
 
+					graphics.Dispose();
 					DateTimeEncoder.ReleaseDC(m.HWnd, hdc);
 
 					// Returning zero without calling the base handler keeps Windows from painting
@@ -225,7 +226,7 @@ namespace DravoTec.Designer
 				// is zero when the caption is hidden.
 				int iMovingHandleHeight = MovingHandleHeight >= 0? MovingHandleHeight: CaptionHeight;
 
-				long lParam = m.LParam.ToInt32();
+				long lParam = m.LParam.ToInt64();
 				// The screen coordinates are cast to signed 16 bits so that positions on monitors
 				// left of or above the primary one come out negative.
 				int x = (short)(lParam & 0xFFFF);

@@ -85,6 +85,7 @@ namespace DravoTec.Designer
 			n = Input.ReadInt32();
 			if (I != null)
 				I.Dispose();
+			I = null;
 			if (n != 0)
 			{
 				byte[] b = new byte[n];

@@ -74,9 +74,9 @@ namespace DravoTec.Designer
 			// tree well formed.
 			FlushChild();
 			if (name == null)
-				WriteLine("{0}", SecurityElement.Escape(o.ToString()));
+				WriteLine("{0}", SecurityElement.Escape(Convert.ToString(o, ci)));
 			else
-				WriteLine("<{2}{0}>{1}</{2}{0}>", name.ToUpper(ci), SecurityElement.Escape(o.ToString()), ext);
+				WriteLine("<{2}{0}>{1}</{2}{0}>", name.ToUpper(ci), SecurityElement.Escape(Convert.ToString(o, ci)), ext);
 			return true;
 		}
 

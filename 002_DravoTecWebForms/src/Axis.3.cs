@@ -58,7 +58,7 @@ namespace DravoTec.WebForms
             {
                 min = Math.Min(min, this.dataMin);
                 max = Math.Max(max, this.dataMax);
-                if (min <= max)
+                if (min >= max)
                 {
                     return;
                 }

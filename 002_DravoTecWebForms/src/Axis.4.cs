@@ -81,18 +81,21 @@ namespace DravoTec.WebForms {
 
 			if(IsHorizontal(scaleInfo) && (styles & AxisStyles.AutoLabelLayout) != 0 && hasLabels) {
 				AxisStateKind bestState = AxisStateKind.Unset;
+				double bestStep = System.Math.Abs(labelAngle2);
 				// Each orientation from Minimal up to, but not including, Extended is tried. A
-				// state is kept only when its step is strictly smaller than the step before it, so
+				// state is kept only when its step is strictly smaller than the best step so far, so
 				// on a tie the earlier state stays.
 				for(AxisStateKind state = AxisStateKind.Minimal; state < AxisStateKind.Extended; state++) {
-					double prevStep = System.Math.Abs(labelAngle2);
 					ApplyLabelOrientation(state);
 					ComputeStepSize(scaleInfo, range, maxSize, labelSize, hasLabels);
-					if(System.Math.Abs(labelAngle2) < prevStep)
+					if(System.Math.Abs(labelAngle2) < bestStep) {
 						bestState = state;
+						bestStep = System.Math.Abs(labelAngle2);
+					}
 				}
 				// Applying Unset when no state won brings back the plain layout.
 				ApplyLabelOrientation(bestState);
+				ComputeStepSize(scaleInfo, range, maxSize, labelSize, hasLabels);
 				if(styles != axisStyle || actualSize != labelAngle)
 					Repaint(repaintFlags);
 			}
@@ -325,7 +328,7 @@ namespace DravoTec.WebForms {
 			if(isVertical)
 				value = (xyPixel - scaleInfo.m_minYPix - scaleInfo.m_ySign * bottomPadding) / (calculatedPixelsPerUnitValue * scaleInfo.m_ySign) + scaleMin;
 			else
-				value = (xyPixel - scaleInfo.m_minXPix + scaleInfo.m_ySign * bottomPadding) / (calculatedPixelsPerUnitValue * scaleInfo.m_xSign) + scaleMin;
+				value = (xyPixel - scaleInfo.m_minXPix - scaleInfo.m_xSign * bottomPadding) / (calculatedPixelsPerUnitValue * scaleInfo.m_xSign) + scaleMin;
 
 			// Reverses ValueToPixel and converts a log position back to a linear value.
 			return ToLinear(value);

@@ -353,12 +353,12 @@ namespace DravoTec.WebForms
             title.Flags &= ~TitleFlags.Docked;
             if (IsFarSide(scale))
             {
-                title.Dock = this.IsHorizontal(scale) ? DockArea.Top : DockArea.Left;
+                title.Dock = this.IsHorizontal(scale) ? DockArea.Top : DockArea.Right;
             }
             else
             {
                 // The near side gets Bottom when horizontal, while a vertical axis uses Left on
-                // both sides.
+                // this side.
                 title.Dock = this.IsHorizontal(scale) ? DockArea.Bottom : DockArea.Left;
             }
             title.Flags |= TitleFlags.Docked;

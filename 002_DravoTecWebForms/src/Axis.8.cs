@@ -206,8 +206,8 @@ namespace DravoTec.WebForms {
 			}
 
 			// The range is put in ascending order for the sections and the label formatter, then
-			// swapped back so an inverted or reversed axis keeps its orientation.
-			bool swapped = (this.minValue > this.maxValue) || ((this.styles & AxisStyles.Inverted) != 0);
+			// swapped back so a reversed range keeps its orientation.
+			bool swapped = this.minValue > this.maxValue;
 
 			if(swapped)
 			{

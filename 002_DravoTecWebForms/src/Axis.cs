@@ -470,9 +470,9 @@ namespace DravoTec.WebForms
 			if (emptyLabels && Ambient.ScaleInfo.m_nNumMark!=Ambient.ScaleInfo.m_pointCount)
 			{
 				int n = Ambient.ScaleInfo.m_nNumMark;
-				// The bound is inclusive, so m_nNumMark+1 labels from firstVisibleLabel are
+				// The bound is exclusive, so m_nNumMark labels from firstVisibleLabel are
 				// checked against a start of m_nNumMark.
-				for (int i=0; i<=Ambient.ScaleInfo.m_nNumMark; ++i)
+				for (int i=0; i<Ambient.ScaleInfo.m_nNumMark; ++i)
 				{
 					if (labels[firstVisibleLabel+i].Length==0)
 						--n;

@@ -87,6 +87,7 @@ namespace DravoTec.WebForms
 			if(A_1 != null)
 			{
                 A_1.Dispose();
+                A_1 = null;
 			}
 			if(len != 0)
 			{
@@ -504,7 +505,7 @@ namespace DravoTec.WebForms
 			}
 			else
 			{
-                t = null;
+                t = A_0 != null ? A_0.GetType().GetElementType() : typeof(object);
                 tc = TypeCode.Object;
 			}
 

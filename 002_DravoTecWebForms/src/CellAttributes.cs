@@ -34,7 +34,7 @@ namespace DravoTec.WebForms
 		/// <summary>
 		/// Instantiate a CellAttributes
 		/// </summary>
-		public CellAttributes(IAmbient ambient)
+		public CellAttributes(IAmbient ambient) : this()
 		{
 			this.ambient=ambient;
 		}

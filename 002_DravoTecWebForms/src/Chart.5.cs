@@ -38,10 +38,10 @@ namespace DravoTec.WebForms
 			}
 			set
 			{
-				// Any value that shares a bit with AllowChanges.All is widened to Int32.MaxValue,
+				// A value that contains every bit of AllowChanges.All is widened to Int32.MaxValue,
 				// so every permission flag is set, including ones that AllowChanges.All itself
 				// does not contain.
-				if ((value & AllowChanges.All) != 0)
+				if ((value & AllowChanges.All) == AllowChanges.All)
 					value = (AllowChanges) Int32.MaxValue;
 				allowChanges = value;
 				// Permission changes affect both how attributes are applied and the layout, so

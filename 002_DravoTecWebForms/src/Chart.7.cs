@@ -330,9 +330,9 @@ namespace DravoTec.WebForms
 				stringBuilder.Append("style=\"");
 				foreach (string text in this.Style.Keys)
 				{
-					// Each style entry is written as key=value; with a trailing space inside one
+					// Each style entry is written as key:value; with a trailing space inside one
 					// quoted attribute, formatted with the chart culture.
-					stringBuilder.AppendFormat(this.Culture, "{0}={1}; ", text, this.Style[text]);
+					stringBuilder.AppendFormat(this.Culture, "{0}:{1}; ", text, this.Style[text]);
 				}
 				stringBuilder.Append("\" ");
 			}

@@ -254,9 +254,9 @@ namespace DravoTec.WebForms
 							break;
 
 						case 'v':
-							// Unlike "%x" and "%i", repeated "%v" codes do not wrap, so point +
-							// valueIndex can reach past the last point.
-							value = data.Y[series, point + valueIndex] / axisY.ScaleUnit;
+							// Like "%x" and "%i", repeated "%v" codes wrap past the last point
+							// back to the first.
+							value = data.Y[series, (point + valueIndex) % points] / axisY.ScaleUnit;
 							valueIndex++;
 							break;
 

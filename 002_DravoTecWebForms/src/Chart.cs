@@ -565,6 +565,8 @@ namespace DravoTec.WebForms
 			SeriesAttributes attrs = globalAttributes;
 			if(seriesAttributes != null)
 				attrs = seriesAttributes.GetAttributes(actual);
+			if(attrs == null)
+				attrs = globalAttributes.GetSeriesAttributes(actual);
 
 			range = attrs.PaintSeriesCount();
 			// Index rounded down to the start of its group: with actual 7 and range 3, first is 6.

@@ -72,6 +72,8 @@ internal sealed class ChartScaleInfo : DravoTec.WebForms.Internal.ScaleInfoBase 
 			m_rotatedView = tempcalc.m_rotatedView;
 			this.CalculateViewSigns(tempcalc);
 			this.CalculateChartRect(tempcalc);
+			if (m_paneInfo != null)
+				m_paneInfo = new Internal.PaneScaleInfo[m_paneInfo.Length];
 			CalculateDepth(tempcalc);
 			// Without Y data or without axes there is nothing to scale by points; both axes get
 			// default ranges and the layout stops early.

@@ -313,7 +313,11 @@ namespace DravoTec.WebForms
 						foreach( int lchildid in lparent.SubCommands ) 
 						{
 							int lchildindex = GetCommandIndex( lchildid );
-							Command lchildcmd = iCommands[lchildindex];
+							if( lchildindex == -1 ) 
+							{
+								continue;
+							}
+							Command lchildcmd = GetCommand( lchildindex );
 							if( ( ((ICommand)lchildcmd).State & CommandStates.Checked ) != 0 ) 
 							{
 								lprevIndex = lchildindex;
@@ -647,8 +651,8 @@ namespace DravoTec.WebForms
 				iCountMax = iCountResource;
 			}
 			iReservedFirst = firstId;
-			// A lastId of -1 sets the range end to the resource count.
-			iReservedLast = ( lastId == -1 ) ? iCountResource : lastId;
+			// A lastId of -1 sets the range end to the id of the last resource command.
+			iReservedLast = ( lastId == -1 ) ? firstId + iCountResource - 1 : lastId;
 			iReservedStart = iReservedNext = reservedStart;
 			if( iCommands == null ) 
 			{
@@ -942,8 +946,8 @@ namespace DravoTec.WebForms
 		/// <param name="index"></param>
 		public void CopyTo( Command[] items, int index ) 
 		{
-			// The whole backing array is copied, including unused and null slots past Count.
-			iCommands.CopyTo( items, index );
+			// The first Count slots are copied, including null gaps left by Remove.
+			Array.Copy( iCommands, 0, items, index, iCountMax );
 		}
 
 		#endregion
@@ -961,7 +965,7 @@ namespace DravoTec.WebForms
 
 		void ICollection.CopyTo( Array array, int index ) 
 		{
-			iCommands.CopyTo( array, index ) ;
+			Array.Copy( iCommands, 0, array, index, iCountMax ) ;
 		}
 
 		/// <summary>

@@ -30,6 +30,7 @@ namespace DravoTec.WebForms
             : this()
         {
             m_condition = new Condition(from, to);
+            m_condition.owner = this;
             Color = color;
         }
 

@@ -52,7 +52,7 @@ namespace DravoTec.WebForms
 			set
 			{
 				m_shared = value;
-				if (m_arrValues != null)
+				if (m_arrValues != null && value)
 					SetSize(1, m_points, true);
 			}
 		}

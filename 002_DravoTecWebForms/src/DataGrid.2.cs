@@ -84,7 +84,7 @@ public sealed partial class DataGrid : DockableBar, IRequiresAmbient, IPersistab
 			// Cell styling runs only when the cell is not highlighted, so it never overwrites the
 			// highlight font and colour.
 			if (state!=HighlightState.Highlighted) {
-				styled=this.owner.ApplyCellStyle(this.graphics,row,column,bounds,ref this.font,ref this.textColor);
+				styled|=this.owner.ApplyCellStyle(this.graphics,row,column,bounds,ref this.font,ref this.textColor);
 			}
 			if (text!=null) {
 				switch(this.highlightType) {

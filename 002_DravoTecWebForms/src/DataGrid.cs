@@ -344,8 +344,8 @@ namespace DravoTec.WebForms
 				case BarEvent.BestSize:
 				{
 					BarBestSize barBestSize = (BarBestSize)param;
-					bool hor = DrawingHelper.IsRightOrBottomDock( barBestSize.nDockPos );
-					bool ver = DrawingHelper.IsLeftOrTopDock( barBestSize.nDockPos );
+					bool hor = (DockArea)barBestSize.nDockPos == DockArea.Top || (DockArea)barBestSize.nDockPos == DockArea.Bottom;
+					bool ver = (DockArea)barBestSize.nDockPos == DockArea.Left || (DockArea)barBestSize.nDockPos == DockArea.Right;
 					int totalW = barBestSize.rTotal.Width;
 					int totalH = barBestSize.rTotal.Height;
 					// A percentage of zero means no cap. Otherwise the grid may take that share of

@@ -93,6 +93,7 @@ namespace DravoTec.WebForms.DataProviders {
 				design.SetRange(yFilter.GetMin(), yFilter.GetMax());
 				if ((points = design.DesiredPoints) != -1) {
 					this.points = points;
+					xFilter.SetPoints(points);
 				}
 			}
 			position = -1;
@@ -265,6 +266,7 @@ namespace DravoTec.WebForms.DataProviders {
 			}
 			set {
 				points = value;
+				xFilter.SetPoints(value);
 			}
 		}
 		PropertyDescriptorCollection IDataProvider.GetItemProperties() {
@@ -318,7 +320,7 @@ namespace DravoTec.WebForms.DataProviders {
 				else if(!FieldMapCollection.IsNullOrEmpty(fieldMap) && this.HasColumnHeading) {
 					pda[i] = new RandomDescriptor(String.Format(CultureInfo.CurrentCulture, "{0}{1}", CrossTabField, i), typeof(double), i);
 				}
-				else if(i == 0 && (dataStyles & RandomDataStyles.Labels) != 0) {
+				else if(i == ((dataStyles & RandomDataStyles.XValues) != 0 ? 1 : 0) && (dataStyles & RandomDataStyles.Labels) != 0) {
 					pda[i] = new RandomDescriptor("Label", typeof(String), i);
 				}
 				else {
@@ -502,8 +504,14 @@ namespace DravoTec.WebForms.DataProviders {
 					Array.Sort(allItems);
 				}
 				// The index is the provider position, so it must stay within 0..points-1. The
-				// array is built once with the point count given at Configure time.
+				// array is built with the current point count.
 				return allItems[index];
+			}
+			public void SetPoints(int points) {
+				if(this.points != points) {
+					this.points = points;
+					allItems = null;
+				}
 			}
 			public double NextSample(Random rnd, double last, bool longintval, bool fixedinterval) {
 				double range = this.delta;

@@ -152,7 +152,7 @@ namespace DravoTec.WebForms.DataProviders
 			curLine = reader.ReadLine();
 			// A line that starts with a separator is taken as a header with an unnamed legend
 			// column, even if the other cells are numeric.
-			curChar = curLine[0];
+			curChar = (curLine != null && curLine.Length > 0) ? curLine[0] : '\0';
 			separators = this.separators;
 			for(i = 0; i < separators.Length; i++)
 			{
@@ -165,7 +165,7 @@ namespace DravoTec.WebForms.DataProviders
 
 			list = new ArrayList();
 			allStrings = true;
-			end = curLine.Length;
+			end = curLine != null ? curLine.Length : 0;
 			j = 0;
 			curIndex = 0;
 			if(hasLegend)
@@ -196,7 +196,7 @@ namespace DravoTec.WebForms.DataProviders
 			if(allStrings || profiled)
 			{
 				curLine = reader.ReadLine();
-				end = curLine.Length;
+				end = curLine != null ? curLine.Length : 0;
 				j = 0;
 				curIndex = 0;
 				if(hasLegend)
@@ -204,7 +204,7 @@ namespace DravoTec.WebForms.DataProviders
 					ParseWord(curLine, end, ref j, true);
 					curIndex++;
 				}
-				for(; curIndex < count; curIndex++)
+				for(; curLine != null && curIndex < count; curIndex++)
 				{
 					flags = ParseWord(curLine, end, ref j, true);
 					ctype = GetTypeFromDataType(flags);

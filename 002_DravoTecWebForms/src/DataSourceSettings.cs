@@ -122,8 +122,18 @@ namespace DravoTec.WebForms
 			Type type; 
 			// The XML provider is loaded by name through reflection from a separate assembly, so
 			// this assembly has no compile-time reference to it.
-			System.Reflection.Assembly loadedAssembly = System.Reflection.Assembly.Load("DravoTec.WebForms.Data");
+			System.Reflection.Assembly loadedAssembly;
+			try
+			{
+				loadedAssembly = System.Reflection.Assembly.Load("DravoTec.WebForms.Data");
+			}
+			catch(System.IO.FileNotFoundException)
+			{
+				return null;
+			}
 			object createdInstance = loadedAssembly.CreateInstance("DravoTec.WebForms.DataProviders.XmlDataProvider");
+			if(createdInstance == null)
+				return null;
 			type = createdInstance.GetType();
 			type.InvokeMember("Load", System.Reflection.BindingFlags.InvokeMethod, null, createdInstance, new object[]{providerRef});
 			return createdInstance as Internal.IDataProvider;
@@ -202,9 +212,15 @@ namespace DravoTec.WebForms
 			// during the read do not request repaints.
 			mChart.BeginUpdate();
 			mFlags |= DataSourceFlags.Updating;
-			ReadData();
-			mFlags &= ~DataSourceFlags.Updating;
-			mChart.EndUpdate();
+			try
+			{
+				ReadData();
+			}
+			finally
+			{
+				mFlags &= ~DataSourceFlags.Updating;
+				mChart.EndUpdate();
+			}
 		}
 
 		void ReadData()

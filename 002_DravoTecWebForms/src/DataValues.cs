@@ -369,10 +369,10 @@ namespace DravoTec.WebForms
                     if ( AggressiveAllocation )
                         {
                         // Aggressive mode doubles the current allocation when the block size is
-                        // exceeded, which can still be below the requested count when the request
-                        // jumps far ahead.
+                        // exceeded, or takes the requested count when the request jumps further
+                        // ahead.
                         if ( points > m_MinPointsAllocated )
-                            m_PointsAllocated *= 2;
+                            m_PointsAllocated = Math.Max(m_PointsAllocated * 2, points);
                         else
                             m_PointsAllocated = m_MinPointsAllocated;
                         }

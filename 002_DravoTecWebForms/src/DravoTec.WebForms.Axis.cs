@@ -467,7 +467,7 @@ namespace DravoTec.WebForms
 					gx.CurrentObject = currrenObject;
 
 					if (bDoLabels && bShowLabel &&
-						((dLabelShift == 0) || (y + dLabelShift <= dMax) || (y + dLabelShift >= dMin)))
+						((dLabelShift == 0) || ((y + dLabelShift <= dMax) && (y + dLabelShift >= dMin))))
 					{
 						if (paintInfo.clipped && (customSteps != null))
 						{

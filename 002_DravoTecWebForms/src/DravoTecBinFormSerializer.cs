@@ -241,10 +241,12 @@ namespace DravoTec.WebForms {
 						_myBw.Write(string.Empty);
 				}
 				defaultNamespace = A_0.Namespace;
+				if (defaultNamespace == null)
+					defaultNamespace = string.Empty;
 				_myBw.Write(defaultNamespace);
 				// FullName starts with the namespace, so cutting off its length leaves the rest,
-				// including the leading dot. For a type with no namespace, Namespace is null and
-				// this line throws.
+				// including the leading dot. For a type with no namespace, an empty namespace is
+				// written and the whole FullName follows.
 				nsTypeName = A_0.FullName.Substring(defaultNamespace.Length);
 				_myBw.Write(nsTypeName);
 			}

@@ -247,9 +247,8 @@ namespace DravoTec.WebForms
 					break;
 				case ImageLayout.Center:
 					Size imageSize = image.Size;
-					gx.DrawImage(image, (bounds.Width - imageSize.Width) / 2, (bounds.Height - imageSize.Height) / 2);
-					// The centred position is relative to the graphics origin, computed from the
-					// bounds size only.
+					gx.DrawImage(image, bounds.X + (bounds.Width - imageSize.Width) / 2, bounds.Y + (bounds.Height - imageSize.Height) / 2);
+					// The centred position is computed inside the bounds.
 					break;
 				case ImageLayout.TopRight:
 					Size tileSize = image.Size;

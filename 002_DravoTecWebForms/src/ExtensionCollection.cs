@@ -101,7 +101,7 @@ namespace DravoTec.WebForms {
 				return;
 			}
 			int key = this.GetKeyOfGallery(galleryType, out int index);
-			this.galleries.Remove(key);
+			this.galleries?.Remove(key);
 			if (this.chart != null) {
 				ToolBarBuilder.RemoveSubCommand(this.chart, key);
 			}
@@ -381,7 +381,7 @@ namespace DravoTec.WebForms {
 		private static bool ResetGalleryIfOwned(object obj, Chart owner) {
 			// If this extension is the chart's current gallery type, the chart is switched to
 			// Lines before the extension goes away.
-			if (obj is IGalleryTypeEx iGalleryTypeEx && (object)owner.AllSeries.GalleryTypeEx == iGalleryTypeEx) {
+			if (owner != null && obj is IGalleryTypeEx iGalleryTypeEx && (object)owner.AllSeries.GalleryTypeEx == iGalleryTypeEx) {
 				GlobalAttributes galleryAttributes = owner.AllSeries;
 				Gallery gallery = Gallery.Lines;
 				galleryAttributes.ApplyGalleryType(gallery, (int)gallery, galleryAttributes.GetGalleryType(gallery), null, false);

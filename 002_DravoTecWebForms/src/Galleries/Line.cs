@@ -137,7 +137,7 @@ namespace DravoTec.WebForms.Galleries
 			{
 				if(xLast!=x && (paint.m_clippedFlagsLast&Outside.Vertical)==Outside.kNone)
 					DrawLineSegment(paint,x,yLast,xLast,yLast);
-				if(yLast!=y && (paint.m_clippedFlags&Outside.Left)==Outside.kNone)
+				if(yLast!=y && (paint.m_clippedFlags&Outside.Right)==Outside.kNone)
 					DrawLineSegment(paint,x,y,x,yLast);
 			}
 		}

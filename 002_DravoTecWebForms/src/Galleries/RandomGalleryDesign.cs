@@ -57,10 +57,10 @@ namespace DravoTec.WebForms.Galleries
 			else
 				return;
 
-			// High falls in the first quarter of the range and low in the last quarter, so high
-			// never exceeds low here; on an axis drawn top down the high lies above.
-			topRange = this.minVal + (this.maxVal - this.minVal)*(random.NextDouble()/4.0);
-			lowRange = this.minVal + (this.maxVal - this.minVal)*(0.75 + random.NextDouble()/4.0);
+			// High falls in the last quarter of the range and low in the first quarter, so high
+			// never falls below low here.
+			topRange = this.minVal + (this.maxVal - this.minVal)*(0.75 + random.NextDouble()/4.0);
+			lowRange = this.minVal + (this.maxVal - this.minVal)*(random.NextDouble()/4.0);
 
 			// Close and open each lie in their half of the span between the two, and are swapped
 			// half the time to give rising and falling points.

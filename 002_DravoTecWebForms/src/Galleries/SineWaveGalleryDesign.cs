@@ -12,9 +12,9 @@ namespace DravoTec.WebForms.Galleries {
 		}
 
 		void IGalleryDesign.GetRandomData(double[] data, Random rand, int s, int ss, int i, int ii) {
-			int ss0 = ss;
+			int ss0 = ss == 1 ? 2 : ss;
 			// Product of sine and cosine lies in [-1,1], so (1+p)/2 maps into [0,1] and the value
-			// stays within [gs,gt]. With ss of 1 the divisor is zero.
+			// stays within [gs,gt]. A single series is treated as two so the divisor is never zero.
 			data[0] = gs + (1 + Math.Sin(s * 2 * Math.PI / (ss0 - 1)) * Math.Cos((i + 5) * 2 * Math.PI / (ss0 - 1))) * (gt - gs) / 2;
 		}
 

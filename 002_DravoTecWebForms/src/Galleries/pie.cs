@@ -621,7 +621,7 @@ namespace DravoTec.WebForms.Galleries {
             IData data = pm.m_scaleInfo.m_data;
 
             int rotation = (!exploded && show3d && pm.m_engine3D.Rotated) ? pm.m_engine3D.AngleY : 0;
-            double current = startAngle - rotation;
+            double current = ((exploded && show3d) ? 90 : startAngle) - rotation;
             GeometryMath.NormalizeAngle(ref current);
 
             int index = 0;
@@ -673,7 +673,7 @@ namespace DravoTec.WebForms.Galleries {
                         pm.m_currentPoint = index;
                         return true;
                     }
-                    if (!pm.IsFlag(AttributesFlags.Show3D) || !(angle >= Math.PI))
+                    if (!pm.IsFlag(AttributesFlags.Show3D) || !(angle >= 180))
                         return false;
                     pm.m_currentPoint = index;
                     return mouseY + (pointY - centerY) <= depth;

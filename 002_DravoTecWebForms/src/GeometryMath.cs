@@ -40,9 +40,9 @@ namespace DravoTec.WebForms
 		{
 			x -= centerX;
 			y -= centerY;
-			// A point on either axis, including the center, skips the slope and reports the larger
-			// radius instead of a boundary distance.
-			if (x != 0 && y != 0)
+			// Only the center skips the slope and reports the larger radius instead of a boundary
+			// distance.
+			if (x != 0 || y != 0)
 			{
 				double slope = (double) y / x;
 				double angle = System.Math.Atan(slope);

@@ -41,6 +41,7 @@ namespace DravoTec.WebForms
 		/// </summary>
 		public HighlightLegendAttributes()
 		{
+            Init();
 		}
 
         internal HighlightLegendAttributes(LegendTarget target) 
@@ -157,7 +158,7 @@ namespace DravoTec.WebForms
 		}
 
         /// <summary>
-        /// Hides the base Init; the base class runs its own Init only in the targeted constructor.
+        /// Hides the base Init; the base class runs its own Init in each of its constructors.
         /// </summary>
         private void Init()
         {

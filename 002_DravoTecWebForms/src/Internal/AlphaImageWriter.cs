@@ -102,8 +102,11 @@ namespace DravoTec.WebForms.Internal
                 return;
 
             // Saves through StreamWrapper rather than the raw stream.
-            if ( stream != null )
-                bitmap.Save( new StreamWrapper( stream ), this.OutputFormat );
+            using ( bitmap )
+            {
+                if ( stream != null )
+                    bitmap.Save( new StreamWrapper( stream ), this.OutputFormat );
+            }
 
             if ( output == null )
                 return;

@@ -357,9 +357,9 @@ namespace DravoTec.WebForms.Internal
 			case AttributeCode.PointLabels_BackColor:
 				pointLabels.backColor = (Color)thisValue;
 				break;
-			// Pattern is read back as a HatchStyle but must be written as a boxed short.
+			// Pattern is read back as a HatchStyle and may be written as a HatchStyle or a boxed short.
 			case AttributeCode.Pattern:
-				pattern = (HatchStyle)(short)thisValue;
+				pattern = (thisValue is HatchStyle) ? (HatchStyle)thisValue : (HatchStyle)(short)thisValue;
 				break;
 			case AttributeCode.Border_Visible:
 				SetFlag(AttributesFlags.NoBorders, !(bool)thisValue);

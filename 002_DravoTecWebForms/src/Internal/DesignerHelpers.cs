@@ -232,7 +232,7 @@ namespace DravoTec.WebForms.Internal
 
 			// When either clip bit is set, copies the original descriptor's attributes and appends
 			// the forced ones; this requires sPropertyName to be present in dict.
-			if ((vOptions & ClipFlags.Both)!=0)
+			if ((vOptions & (ClipFlags.Left | ClipFlags.Right | ClipFlags.Both))!=0)
 			{
 				System.ComponentModel.AttributeCollection attribCollection;
 				int					iNumAttribsForced;

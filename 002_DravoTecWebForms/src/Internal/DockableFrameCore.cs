@@ -518,7 +518,7 @@ namespace DravoTec.WebForms.Internal
 
 					// Read bars go through Add, so their z-order decides their place rather than
 					// their stored order.
-					IDockableBar barX = (IDockableBar)p.Serialize("_DockableBar", null, null, ObjFlags.Verify | ObjFlags.Construct);
+					IDockableBar barX = (IDockableBar)p.Serialize("_Contents", null, null, ObjFlags.Verify | ObjFlags.Construct);
 					Add(barX, false);
 				}
 			}

@@ -63,8 +63,8 @@ namespace DravoTec.WebForms.Internal {
 		static void ReduceRectangle(IDockableBar bar, ref System.Drawing.Rectangle r) {
 			DravoTec.WebForms.DockArea dock = bar.Dock;
 			int size;
-			if ((dock & (DravoTec.WebForms.DockArea.Top | DravoTec.WebForms.DockArea.Right)) == 0) {
-				if ((dock & DravoTec.WebForms.DockArea.Right) == 0)
+			if (dock != DravoTec.WebForms.DockArea.Top && dock != DravoTec.WebForms.DockArea.Bottom) {
+				if (dock != DravoTec.WebForms.DockArea.Left && dock != DravoTec.WebForms.DockArea.Right)
 					return;
 				size = bar.Width;
 				if (dock == DravoTec.WebForms.DockArea.Left)

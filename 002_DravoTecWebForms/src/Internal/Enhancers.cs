@@ -417,6 +417,8 @@ namespace DravoTec.WebForms.Internal
 					scriptStreamWriter.Write("document.write('");
 					scriptStreamNewLine = false;
 				}
+				if ( s != null )
+					s = s.Replace( "\\", "\\\\" ).Replace( "'", "\\'" ).Replace( "\r", "\\r" ).Replace( "\n", "\\n" );
 				scriptStreamWriter.Write(s);
 			}
         }

@@ -28,6 +28,8 @@ namespace DravoTec.WebForms.Internal
 
 		private static Dictionary<PageControlKey, string> sessionFileToCleanup;
 
+		private static readonly object cleanupLock = new object();
+
 		#endregion
 
 
@@ -38,8 +40,11 @@ namespace DravoTec.WebForms.Internal
 		/// </summary>
 		IStateAndOutputHandler IStateAndOutputHandler.Create(bool persistState)
 		{
-			if (persistState && sessionFileToCleanup == null)
-				sessionFileToCleanup = new Dictionary<PageControlKey, string>();
+			lock (cleanupLock)
+			{
+				if (persistState && sessionFileToCleanup == null)
+					sessionFileToCleanup = new Dictionary<PageControlKey, string>();
+			}
 
 			return this;
 		}
@@ -325,14 +330,17 @@ namespace DravoTec.WebForms.Internal
 		{
 			PageControlKey newKey = new PageControlKey(info.page, info.control.UniqueID);
 
-			if (sessionFileToCleanup.TryGetValue(newKey, out string tmpOutputUrl))
+			lock (cleanupLock)
 			{
-				((IStateAndOutputHandler)this).RemoveEntry(tmpOutputUrl);
-				sessionFileToCleanup[newKey] = info.contentUrlName;
-				return;
+				if (sessionFileToCleanup.TryGetValue(newKey, out string tmpOutputUrl))
+				{
+					((IStateAndOutputHandler)this).RemoveEntry(tmpOutputUrl);
+					sessionFileToCleanup[newKey] = info.contentUrlName;
+					return;
+				}
+				
+				sessionFileToCleanup.Add(newKey, info.contentUrlName);
 			}
-			
-			sessionFileToCleanup.Add(newKey, info.contentUrlName);
 			info.page.Disposed += new EventHandler(Page_Disposed);
 		}
 
@@ -340,17 +348,20 @@ namespace DravoTec.WebForms.Internal
 		{
 			List<PageControlKey> al = new List<PageControlKey>();
 
-			foreach (KeyValuePair<PageControlKey, string> pair in sessionFileToCleanup)
+			lock (cleanupLock)
 			{
-				if ((object)pair.Key.Page == sender)
+				foreach (KeyValuePair<PageControlKey, string> pair in sessionFileToCleanup)
 				{
-					((IStateAndOutputHandler)this).RemoveEntry(pair.Value);
-					al.Add(pair.Key);
+					if ((object)pair.Key.Page == sender)
+					{
+						((IStateAndOutputHandler)this).RemoveEntry(pair.Value);
+						al.Add(pair.Key);
+					}
 				}
-			}
 
-			foreach (PageControlKey k in al)
-				sessionFileToCleanup.Remove(k);
+				foreach (PageControlKey k in al)
+					sessionFileToCleanup.Remove(k);
+			}
 		}
 
 		#endregion

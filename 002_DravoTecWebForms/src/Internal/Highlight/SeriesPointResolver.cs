@@ -60,7 +60,7 @@ namespace DravoTec.WebForms.Internal.Highlight
 			}
 			// Only an all-points resolver remembers the series axes, so GetState can leave those
 			// axes Normal while dimming the others.
-			if(chart!=null && point==AllPoints){
+			if(chart!=null && point==AllPoints && series!=AllSeries){
 				SeriesAttributes sa=chart.Series[series];
 				_axisY=sa.AxisY;
 				_axisX=sa.AxisX;

@@ -611,6 +611,7 @@ namespace DravoTec.WebForms.Internal
 			if( progList == null) return null;
 
 			string[] progNames = progList.Split( ',');
+			if( progNames.Length < 2) return null;
 			try
 			{	
 				ConstructorInfo constructor = null;

@@ -338,7 +338,8 @@ namespace DravoTec.WebForms.Internal
 				name.Length = 0;
 				++toread;
 
-				while(toread < numbytes && bytes[toread] != '.')
+				while(toread < numbytes && !(bytes[toread] == '.' &&
+					(toread + 1 >= numbytes || !Char.IsLetter((char) bytes[toread+1]))))
 				{
 					name.Append((char) bytes[toread++]);
 				}

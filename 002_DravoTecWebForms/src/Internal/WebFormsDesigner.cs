@@ -44,13 +44,13 @@ namespace DravoTec.WebForms.Internal {
 
         public override DesignerVerbCollection Verbs {
             get {
-                return externalDesigner.Verbs;
+                return externalDesigner != null ? externalDesigner.Verbs : base.Verbs;
             }
         }
 
         public override DesignerActionListCollection ActionLists {
             get {
-                return externalDesigner.GetActionLists(base.ActionLists);
+                return externalDesigner != null ? externalDesigner.GetActionLists(base.ActionLists) : base.ActionLists;
             }
         }
 
@@ -63,7 +63,8 @@ namespace DravoTec.WebForms.Internal {
         public override void Initialize(IComponent component) {
             base.Initialize(component);
             Chart c = (Chart) component;
-            externalDesigner.Component = component;
+            if (externalDesigner != null)
+                externalDesigner.Component = component;
             c.AdornmentDirty += new EventHandler(OnAdornmentDirty);
             // CustomPaint routes drawing to OnPaint instead of rendering the design-time HTML.
             SetViewFlags(ViewFlags.CustomPaint, true);
@@ -148,7 +149,8 @@ namespace DravoTec.WebForms.Internal {
         }
 
         public void RefreshActionList() {
-            externalDesigner.RefreshActionList();
+            if (externalDesigner != null)
+                externalDesigner.RefreshActionList();
         }
 
         public override string GetPersistenceContent()	{

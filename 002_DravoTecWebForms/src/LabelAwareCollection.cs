@@ -305,6 +305,18 @@ namespace DravoTec.WebForms
 			// Runs before removal so the old text is still at the index and is counted out.
 			UpdateText(index, string.Empty);
 			base.RemoveAt(index);
+			if (index == widestIndex || index == tallestIndex)
+			{
+				measured = false;
+			}
+			if (index < widestIndex)
+			{
+				widestIndex--;
+			}
+			if (index < tallestIndex)
+			{
+				tallestIndex--;
+			}
 		}
 
 		public override void Clear()

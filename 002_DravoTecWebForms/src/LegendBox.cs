@@ -408,6 +408,8 @@ namespace DravoTec.WebForms
 				markerHeight = iRowHeight;
 
 			r.Height = Math.Min(iRowHeight, bottom - r.Y);
+			rText.Y = r.Y;
+			rText.Height = r.Height;
 			// With HidePartial a part whose first row would be cut by the bottom is skipped
 			// entirely. The gap is excluded because the last row needs none.
 			if ((this.flags & LegendBoxStyles.HidePartial) != 0 && r.Y + iRowHeight - this.itemInternalGap > bottom)

@@ -88,9 +88,9 @@ namespace DravoTec.WebForms
         /// </summary>
         /// <param name="items">The one-dimensional Array that is the destination of the elements copied from current collection. The Array must have zero-based indexing.</param>
         /// <param name="index">The zero-based index in array at which copying begins.</param>
-        public void CopyTo(PointAttributes[] items, int index)
+        public void CopyTo(LegendItemAttributes[] items, int index)
         {
-            m_table.CopyTo(items, index);
+            m_table.Values.CopyTo(items, index);
         }
 
         /// <summary>

@@ -19,6 +19,7 @@ namespace DravoTec.WebForms
 
         /// <include file='RC.xml' path="Item[@id='ConstructorM:Line.#ctor']/*" />
         public Line()
+            : this(null, default(ElementColor))
         {
         }
         /// <include file='RC.xml' path="Item[@id='ConstructorM:Line.#ctor(DravoTec.WebForms.Internal.ElementColor)']/*" />

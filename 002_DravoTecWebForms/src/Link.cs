@@ -94,6 +94,7 @@ namespace DravoTec.WebForms
 				// PostBackValue supplies the default for the PostBack entry, so a link built with
 				// forceCallback treats postback-on as its default.
 				value = DrawingHelper.SerializeFlags(pb, "PostBack", value, (uint)LinkFlags.PostBackEnabled, (flags & LinkFlags.PostBackValue) != 0, true);
+				flags = (LinkFlags)value;
 				// Called here because the serialized strings may have changed; MacroExpansion is
 				// recomputed from them rather than trusted from stored flags.
 				Changed();

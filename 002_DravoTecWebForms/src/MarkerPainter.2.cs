@@ -38,7 +38,8 @@ internal sealed partial class MarkerPainter: PaintMarkBase
             m_lastPoint = m_scaleInfo.m_nNumMark - 1;
             m_pointSign = 1;
             m_seriesSign = 1;
-            return true;
+            visibleMarks = m_scaleInfo.m_nNumMark;
+            goto InitLoop;
         }
         // With no marks or no visible series there is nothing to lay out, so the pass is refused
         // before visibleMarks could turn negative.
@@ -83,6 +84,7 @@ internal sealed partial class MarkerPainter: PaintMarkBase
             }
         }
 
+    InitLoop:
         m_currentSeries = m_firstSeries;
         m_currentPoint = m_firstPoint;
 

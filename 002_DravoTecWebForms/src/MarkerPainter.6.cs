@@ -51,10 +51,8 @@ namespace DravoTec.WebForms
 			}
 			else if( currentFillMode == FillMode.Gradient )
 			{
-				if( this.aaj != FillMode.Gradient || color != this.aai || alternateColor != this.aak )
-				{
-					brush = this.CreateGradientBrush( color, alternateColor, bounds, horizontal );
-				}
+				// the gradient depends on the bounds and orientation, so it is built for every point
+				brush = this.CreateGradientBrush( color, alternateColor, bounds, horizontal );
 			}
 
 			// A null brush means the cached brush still matches, so the pen selection, disposal
@@ -140,6 +138,7 @@ namespace DravoTec.WebForms
 			else if( ( this.m_penBorder == null ) || ( this.m_penBorder.Color.A != 0 ) )
 			{
 				pen = new Pen( Color.Transparent );
+				this.aal.color = Color.Transparent;
 			}
 
 			if( pen != null )

@@ -422,7 +422,8 @@ namespace DravoTec.WebForms
 			}
 
 			// shades
-			color2 = m_attributesThis.alternateColor;
+			if (color2.IsEmpty)
+				color2 = m_attributesThis.alternateColor;
 			return new LinearGradientBrush( rc, color1, color2, (!m_scaleInfo.m_bHorizontal ) ? LinearGradientMode.Vertical : LinearGradientMode.Horizontal);
 		}
 	}

@@ -414,7 +414,7 @@ namespace DravoTec.WebForms
                 return hit;
             if (!ignorePane && GetInnerBounds(painter.m_scaleInfo).Contains(x, y))
                 return this;
-            if (ShowsTitle(painter) && GetTitleBounds(painter.m_scaleInfo).Contains(x, y))
+            if (visible && ShowsTitle(painter) && GetTitleBounds(painter.m_scaleInfo).Contains(x, y))
                 return title;
             return null;
         }
@@ -682,6 +682,7 @@ namespace DravoTec.WebForms
             set
             {
                 title = value;
+                AmbientUtils.SetAmbient(title, ambient);
                 Repaint(RepaintFlags.Layout | RepaintFlags.Redraw);
             }
         }

@@ -27,7 +27,7 @@ namespace DravoTec.WebForms
 		/// </summary>
 		public PersonalizeAttributes()
 		{
-			this.flags = PersonalizeFlags.None;
+			this.flags = PersonalizeFlags.Enabled | PersonalizeFlags.EnableRestore;
 		}
 
 		internal PersonalizeAttributes(Chart chart) : this()
@@ -232,7 +232,7 @@ namespace DravoTec.WebForms
 				Stream stream = new MemoryStream(bufferAsBytes, false);
 				tempChart.Import(FileFormat.Binary, stream);
 				stream.Close();
-				this.restoreStream = new MemoryStream(bufferAsBytes, true);
+				this.restoreStream = new MemoryStream();
 				tempChart.Export(FileFormat.BinaryTemplate, this.restoreStream);
 				tempChart.Dispose();
 				// The export leaves the position at its end, so rewind before importing.
@@ -256,7 +256,7 @@ namespace DravoTec.WebForms
 
 		public bool Save()
 		{
-			if ((this.flags & PersonalizeFlags.Disable) != PersonalizeFlags.None)
+			if ((this.flags & PersonalizeFlags.Disable) == PersonalizeFlags.None)
 			{
 				MemoryStream memoryStream = new MemoryStream();
 				this.chart.Export(FileFormat.BinaryTemplate, memoryStream);
@@ -268,7 +268,7 @@ namespace DravoTec.WebForms
 
 		public bool Load()
 		{
-			if ((this.flags & PersonalizeFlags.Disable) != PersonalizeFlags.None)
+			if ((this.flags & PersonalizeFlags.Disable) == PersonalizeFlags.None)
 			{
 				PersonalizeEventArgs personalizeEventArgs = new PersonalizeEventArgs(PersonalizeAction.Load, null);
 				this.chart.OnPersonalized(personalizeEventArgs);

@@ -329,7 +329,7 @@ namespace DravoTec.WebForms
 				case AttributeCode.Pattern:
 					HatchStyle hs;
 					if ((int)(hs = FallBackAttributes.pattern) >= 0)
-						v = hs;
+						v = (short)hs;
 					else
 						v = (short)(series % ColorCycleLength);
 					break;
@@ -802,7 +802,9 @@ namespace DravoTec.WebForms
 			set
 			{
 				// The previous image owned by this point is disposed before it is replaced.
-				DrawingHelper.DisposeIfPossible(GetAttribute(AttributeCode.Picture, false));
+				object oldPicture = GetAttribute(AttributeCode.Picture, false);
+				if (!object.ReferenceEquals(oldPicture, value))
+					DrawingHelper.DisposeIfPossible(oldPicture);
 
 				SetAttribute(AttributeCode.Picture, value);
 				Repaint((RepaintFlags.SeriesLook | RepaintFlags.PointLook));
@@ -852,8 +854,8 @@ namespace DravoTec.WebForms
 		{
 			get
 			{
-				// Stored patterns are shorts, and the fallback gives a short when no global
-				// pattern is set. The unboxing cast must stay short.
+				// Stored patterns and the fallback are both shorts, so the unboxing cast must stay
+				// short.
 				return (HatchStyle)(short)GetAttribute(AttributeCode.Pattern, true);
 			}
 			set

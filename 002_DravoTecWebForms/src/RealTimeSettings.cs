@@ -266,7 +266,7 @@ namespace DravoTec.WebForms
 					// head 2, size 10, 5 added gives 7.
 					this.bufferHead = (head + this.addedPoints) % bufferSize;
 				} else {
-					this.bufferHead = (head + bufferSize - this.addedPoints) % bufferSize;
+					this.bufferHead = (head + bufferSize - this.addedPoints % bufferSize) % bufferSize;
 				}
 			}
 

@@ -1326,7 +1326,7 @@ namespace DravoTec.WebForms
 				// In the horizontal branch the roles swap: deltaY comes from the X offset and
 				// deltaX from the Y offset, matching the horizontal formulas below, which use them
 				// crossed.
-				deltaY = projected.X - ellipseY;
+				deltaY = projected.X - ellipseX;
 				deltaX = ellipseY - projected.Y;
 				inside = radiusY * radiusY / ( deltaX * deltaX ) >= 1.0;
 			}

@@ -274,7 +274,7 @@ namespace DravoTec.WebForms
 				attributes.galleryTypeEx = GalleryTypeEx;
 				attributes.galleryType = GalleryType;
 				attributes.typeProp = TypeProp;
-				attributes.galleryIndex = m_galleryIndex;
+				attributes.galleryIndex = GalleryIndex;
 			}
 			return applied;
 		}

@@ -483,7 +483,7 @@ namespace DravoTec.WebForms
     {
       get
       {
-        return(DrawingHelper.IsLeftOrTopDock(this.m_eDock));
+        return(this.m_eDock == DockArea.Left || this.m_eDock == DockArea.Right);
       }
     }
 

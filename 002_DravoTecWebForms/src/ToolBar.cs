@@ -68,7 +68,7 @@ namespace DravoTec.WebForms
 			if ((areaFlags & ToolBarFlags.DirtyCommands) != 0)
 			{
 				toolBarItems = (ToolBarItem[])Store.Serialize("Items", toolBarItems, null,ObjFlags.Weak);
-				if (!bSave)
+				if (!bSave && toolBarItems != null)
 				{
 					foreach (ToolBarItem tbi in toolBarItems)
 					{
@@ -301,7 +301,7 @@ namespace DravoTec.WebForms
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public int Length
 		{
-			get { return toolBarItems.Length; }
+			get { return toolBarItems == null ? 0 : toolBarItems.Length; }
 		}
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public bool ShowImages

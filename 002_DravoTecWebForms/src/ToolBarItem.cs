@@ -71,7 +71,7 @@ namespace DravoTec.WebForms
 		/// Reattaching to a different toolbar re-resolves the stored identifier against that
 		/// toolbar's command collection, so the item picks up the new toolbar's command object.
 		/// </summary>
-		internal ToolBar ToolBar{get{return m_toolbar;}set{if(m_toolbar!=value){m_toolbar=value;CommandId=m_nCommandIndex;}}}
+		internal ToolBar ToolBar{get{return m_toolbar;}set{if(m_toolbar!=value){m_toolbar=value;CommandId=(m_command!=null)?m_command.ID:m_nCommandIndex;}}}
 		/// <summary>
 		/// Identifier of the command member.
 		/// </summary>

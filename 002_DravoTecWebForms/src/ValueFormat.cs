@@ -62,6 +62,7 @@ namespace DravoTec.WebForms
 				// earlier.
 				this.formatString = null;
 				this.separatorIndex = -1;
+				flags &= ~FormatFlags.HasCustomFormat;
 				pb.Serialize("CustomFormat", ref this.formatString);
 				if (!string.IsNullOrEmpty(this.formatString))
 				{

@@ -91,7 +91,7 @@ namespace DravoTec.WebForms
 			if ( element != null )
 			{
 				WriteSpecial( "<{2}{0}>{1}</{2}{0}>", element.ToUpper( this.culture ), 
-							  SecurityElement.Escape( value.ToString() ), 
+							  SecurityElement.Escape( Convert.ToString( value, this.culture ) ), 
 							  this.elementPrefix );
 			}
 			else

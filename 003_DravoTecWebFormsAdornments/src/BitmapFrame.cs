@@ -155,7 +155,7 @@ namespace DravoTec.WebForms.Adornments
 			{
 				int length = 200;
 				if ((part & ShapeCode.Option32768) != 0)
-					size.Width = length;
+					size.Width = length + sizexx.Width - length % sizexx.Width;
 				else if ((part & ShapeCode.Option2048) != 0)
 					size.Height = length + sizexx.Height - length % sizexx.Height;
 				else

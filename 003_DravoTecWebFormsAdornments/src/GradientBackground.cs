@@ -250,7 +250,7 @@ namespace DravoTec.WebForms.Adornments
 
 		Color IAdornment.Color {
 			get	{ return m_colors.ColorFrom; }
-			set	{ m_colors.ColorTo = value; }
+			set	{ m_colors.ColorFrom = value; }
 		}
 
 		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]

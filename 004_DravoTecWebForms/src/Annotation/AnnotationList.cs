@@ -428,12 +428,12 @@ namespace DravoTec.WebForms.Annotation
 			AnnotationGroup group;
 			AnnotationObject p;
 
-			if (!CanEditSelection())
+			if (!CanEditSelection() || !(this.Selection[0] is AnnotationGroup))
 				return;
 			base.isDirty = true;
 			this.ResetSelection(true);
-			// The cast assumes the single object in the selection is an AnnotationGroup; any other
-			// type throws here.
+			// The single object in the selection is known to be an AnnotationGroup here, as
+			// checked above.
 			p = (AnnotationObject)this.Selection[0];
 			group = (AnnotationGroup)p;
 			this.ClearSelection();

@@ -84,9 +84,9 @@ namespace DravoTec.WebForms.Annotation
         }
         internal override HitFlag HitTestHandles(Point pt)
         {
-            // Handles can be grabbed only on a visible, highlighted arrow that is being dragged.
+            // Handles can be grabbed only on a visible, highlighted arrow that may be modified.
             // In any other state this always returns NoHit.
-            if (IsVisible && Highlighted && (this.Flags & DragState.Dragging) == DragState.Dragging)
+            if (IsVisible && Highlighted && (this.Flags & DragState.Dropped) == DragState.Dropped)
             {
                 // Each handle is a 6 by 6 square centred on an end point. For example, a start at
                 // (10, 20) gives a square from (7, 17) to (13, 23).

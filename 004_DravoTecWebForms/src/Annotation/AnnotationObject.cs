@@ -470,7 +470,7 @@ namespace DravoTec.WebForms.Annotation {
 			{
 				return HitFlag.NoHit;
 			}
-			if ((Flags & DragState.Dragging) != DragState.Dragging)
+			if ((Flags & DragState.Dropped) != DragState.Dropped)
 			{
 				return HitFlag.NoHit;
 			}

@@ -47,7 +47,7 @@ namespace DravoTec.WebForms.Annotation {
         }
 
         /// <summary>
-        /// Reports a hit only while the shape is highlighted and being dragged. It records the
+        /// Reports a hit only while the shape is highlighted and may be modified. It records the
         /// vertex under the cursor and its starting position for ResizeBy.
         /// </summary>
         internal override HitFlag HitTestHandles(Point location) {
@@ -66,7 +66,7 @@ namespace DravoTec.WebForms.Annotation {
                 return HitFlag.NoHit;
             }
 
-            if ((Flags & DragState.Dragging) == DragState.Dragging) {
+            if ((Flags & DragState.Dropped) == DragState.Dropped) {
                 for (i = 0; i < this.numVertex; i++) {
                     // Each handle is a 4x4 square centred on its vertex, the same square
                     // DrawSelectionHandles fills.

@@ -216,8 +216,8 @@ namespace DravoTec.WebForms.Annotation {
             }
             else {
                 Rectangle rect = ObjectRect;
-                p.X = rect.Width / 2;
-                p.Y = rect.Height / 2;
+                p.X = rect.Left + rect.Width / 2;
+                p.Y = rect.Top + rect.Height / 2;
             }
 
             for (int i = 0; i < this.numVertex; i++) {

@@ -48,6 +48,7 @@ namespace DravoTec.WebForms.Annotation
 		internal StringAlignment horizontalAlign;
 		internal bool sizePending;
 		private DrawTextStyles m_drawStyles;
+		private bool previousFontSaved;
 
 		protected virtual Rectangle TextRect
 		{
@@ -177,7 +178,7 @@ namespace DravoTec.WebForms.Annotation
 			base.SetOwner (container);
 			// A SizeToFit asked for before the object had an owner was deferred; it runs now that
 			// a measuring Graphics is available.
-			if (sizePending)
+			if (sizePending && MyFont != null)
 			{
 				SizeToFit();
 			}
@@ -336,6 +337,7 @@ namespace DravoTec.WebForms.Annotation
 					// The old font is kept so RestoreBounds can put it back if the resize is
 					// undone.
 					previousFont = currentFont;
+					previousFontSaved = true;
 					currentFont = newFont;
 				}
 			}
@@ -348,11 +350,12 @@ namespace DravoTec.WebForms.Annotation
 			base.RestoreBounds ();
 
 			// Shrink to more conservative size
-			if (previousFont != null)
+			if (previousFontSaved)
 			{
 				currentFont.Dispose();
 				currentFont = previousFont;
 				previousFont = null;
+				previousFontSaved = false;
 			}
 		}
 

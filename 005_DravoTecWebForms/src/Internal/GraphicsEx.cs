@@ -671,10 +671,9 @@ namespace DravoTec.WebForms.Internal {
           gfx.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
           noFillSmooth = false;
         }
-        else if ((smooth & SmoothFlags.Border) != 0) {
+        else {
           gfx.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-          if ((smooth & SmoothFlags.Fill) == 0)
-            noFillSmooth = true;
+          noFillSmooth = (smooth & SmoothFlags.Fill) == 0;
         }
         // Text smoothing uses ClearType when either Text or TextSystem is set, and one-bit
         // grid-fitted text otherwise.

@@ -31,12 +31,12 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Data
         public BasedOnTemplateDataContainer BasedOnTemplateDataContainer = new BasedOnTemplateDataContainer();
 
         /// <summary>
-        /// Returns false only when there are no components and the map check passes. With no
-        /// components the loop is empty, so that check is always true.
+        /// Returns false when there are no components or when any component lacks a non-null
+        /// electrical map.
         /// </summary>
         public bool IsDataValid()
         {
-            if (Components.Count == 0 && IsElecticalMapPerEachCompsValid())
+            if (Components.Count == 0 || !IsElecticalMapPerEachCompsValid())
             {
                 return false;
             }

@@ -1050,16 +1050,15 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask
                     catch (Exception exc)
                     {
                         WriteLog(exc.ToString(), EventLogEntryType.Error);
-                        string descriptionError = "Failed to create word file for the following component: " + component.Item1;
-                        _taskState.Description += descriptionError;
+                        status = PQZStatus.Failure;
                     }
                 }
 
                 outputs.Add(filePath);
                 HanldeEngineProgressChange(progressPerThread);
 
-                // Only a successful export is re-saved through Word. Since status is still Success
-                // when the export threw, an exception also leads here.
+                // Only a successful export is re-saved through Word. An export that threw is
+                // marked as a failure and leads to the else branch.
                 if (status == PQZStatus.OK)
                 {
                     ExportUtilities.SaveDocWithWordApplication(filePath);

@@ -54,6 +54,16 @@ namespace DevExpress.XtraCharts
         internal Series Series { get; set; }
     }
 
+    public delegate void CustomDrawSeriesPointEventHandler(object sender, CustomDrawSeriesPointEventArgs e);
+
+    /// <summary>What a chart hands its handler before it draws a point's label.</summary>
+    public class CustomDrawSeriesPointEventArgs : EventArgs
+    {
+        public Series Series { get; internal set; }
+        public SeriesPoint SeriesPoint { get; internal set; }
+        public string LabelText { get; set; }
+    }
+
     public class SeriesPointCollection : Collection<SeriesPoint>
     {
         readonly Series owner;

@@ -23,6 +23,8 @@ namespace DevExpress.XtraReports.UI
         public string PaletteName { get { return Chart.PaletteName; } set { Chart.PaletteName = value; } }
         public object DataSource { get { return Chart.DataSource; } set { Chart.DataSource = value; } }
         public PaletteEntry[] GetPaletteEntries(int count) { return Chart.GetPaletteEntries(count); }
+        /// <summary>The stand-in draws no point labels, so it raises no such event.</summary>
+        public event CustomDrawSeriesPointEventHandler CustomDrawSeriesPoint { add { } remove { } }
 
         /// <summary>The series as the designer writes them.</summary>
         public Series[] SeriesSerializable

@@ -213,6 +213,8 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                     point.Color = System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
                 }
                 pieSeries.Points.Add(point);
+                chart.CustomDrawSeriesPoint -= OnPieSeriesPointCustomDraw;
+                chart.CustomDrawSeriesPoint += OnPieSeriesPointCustomDraw;
 
                 string seriesPointValueString = NumericFormatUtils.Format(
                 point.Values.First(),
@@ -224,10 +226,20 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
 
                 // The label shows the formatted value followed by the slice's share of the whole,
                 // as a percentage with two decimals.
-                pieSeries.Label.TextPattern = seriesPointValueString + " ({VP:P2})";
+                point.Tag = seriesPointValueString;
+                pieSeries.Label.TextPattern = " ({VP:P2})";
             }
 
             return pieSeries;
+        }
+
+        private void OnPieSeriesPointCustomDraw(object sender, CustomDrawSeriesPointEventArgs e)
+        {
+            string valueString = e.SeriesPoint.Tag as string;
+            if (valueString != null && e.Series.View is PieSeriesView)
+            {
+                e.LabelText = valueString + e.LabelText;
+            }
         }
 
         private Series CreatePieSeries(string seriesName, string units)
@@ -388,7 +400,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 {
                     // Only visible parameters add to the stack height, so hidden ones do not
                     // stretch the axis.
-                    if (((SingleSourceDataSourceBase)item.Key).IsVisible)
+                    if (((SingleSourceDataSourceBase)item.Key).IsVisible && !float.IsNaN(item.Value.Item1))
                     {
                         groupMaxValue += item.Value.Item2;
                         groupMinValue += item.Value.Item1;

@@ -88,7 +88,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 HashSet<Guid> componentsIDs;
                 if (EventsChartDataSource.TryGetServerComponents(serverURL, out componentsIDs))
                 {
-                    foreach (var componentId in componentIDs)
+                    foreach (var componentId in componentsIDs)
                     {
                         _chartDataSource.TryGetComponentName(componentId, out var componentName);
                         if (!string.IsNullOrEmpty(componentName))

@@ -146,7 +146,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                     chart.Series.Add(series);
 
                     var diagram = chart.Diagram as XYDiagram;
-                    var scaleRangeControl = SetAxisY(diagram, parameter, series, isNormalizedMode);
+                    var scaleRangeControl = SetAxisY(diagram, parameter, series, isNormalizedMode) ?? diagram.AxisY;
                     // The first series sets the whole and visual ranges directly from its own min
                     // and max. Every later series goes through SetAxisMinMax against the axis it
                     // was given.

@@ -209,7 +209,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                     // The colour index keeps counting across components and feeders, and the
                     // modulo wraps it every ten entries, so the eleventh series reuses the first
                     // palette colour.
-                    Color lineColor = chart.GetPaletteEntries(eventsByFeeders.Keys.Count)[colorIndex % 10].Color;
+                    Color lineColor = chart.GetPaletteEntries(10)[colorIndex % 10].Color;
 
                     // A colour already stored on the series data source wins over the palette;
                     // otherwise the palette colour is written back so the same colour is kept for
@@ -250,7 +250,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
 
             SeriesDataMinMax copyCurve = CreateSeriesDataMinMax(ref events, seriesXY2D, out xValues, out yValues);
             PointSeriesView view = seriesXY2D.View as PointSeriesView;
-            Color lineColor = chart.GetPaletteEntries(ScatterEventsChartDataSource.GetEventsSeriesValues().Count())[colorIndex % 10].Color;
+            Color lineColor = chart.GetPaletteEntries(10)[colorIndex % 10].Color;
 
             _componentSeriesToSeriesDataSource[eventsSeries] = seriesXY2D;
             // When no colour is stored, the palette colour is saved to the data source and the

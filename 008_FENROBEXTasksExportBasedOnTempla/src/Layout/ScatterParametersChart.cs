@@ -140,9 +140,9 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 currentMinMax = CalculateMinMaxAxisValues(normalizedPointsList);
             }
 
-            // This runs even when the data is not SeriesData, in which case currentMinMax and data
+            // This runs only when the data is SeriesData; otherwise currentMinMax and data
             // are null.
-            if (CommonChartUtils.IsNorminalizationAllowed(_chartDataSource.ChartDisplaySettings.DisplayMode,
+            if (data != null && CommonChartUtils.IsNorminalizationAllowed(_chartDataSource.ChartDisplaySettings.DisplayMode,
                                                           _chartDataSource.ChartType,
                                                           parameterDataSource.GetUnitsCode()))
             {

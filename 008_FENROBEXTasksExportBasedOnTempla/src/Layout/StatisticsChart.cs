@@ -475,7 +475,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
         {
             // With no parameters there is no min or max to base labels on, so the axis keeps its
             // current labels.
-            if (axisXParams == null || axisXParams.Count() == 0)
+            if (axisXParams == null || axisXParams.Count() == 0 || !_unitsToXAxisMap.ContainsKey(unitsCode))
             {
                 return;
             }

@@ -254,7 +254,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTask.Layout
                 HashSet<Guid> componentsIDs;
                 if (EventsChartDataSource.TryGetServerComponents(serverURL, out componentsIDs))
                 {
-                    foreach (var componentId in componentIDs)
+                    foreach (var componentId in componentsIDs)
                     {
                         var componentName = GetComponentName(componentId);
                         if (!string.IsNullOrEmpty(componentName))

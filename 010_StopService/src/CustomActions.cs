@@ -95,12 +95,16 @@ namespace StopService
                 serviceController = new ServiceController("FENROBEX Sapphire");
 
                 //waitng till service is stop
+                var stopDeadline = DateTime.UtcNow.AddMinutes(5);
                 while (serviceController.Status != ServiceControllerStatus.Stopped)
                 {
+                    if (DateTime.UtcNow > stopDeadline)
+                    {
+                        throw new System.TimeoutException("FENROBEX Sapphire service did not reach Stopped state in time, status: " + serviceController.Status);
+                    }
                     // A fresh controller is created each pass because an existing
                     // ServiceController keeps the status it first read until Refresh is called.
-                    // There is no timeout, so a service that never reaches Stopped keeps setup
-                    // waiting here.
+                    // A service that does not reach Stopped before the deadline fails the action.
                     serviceController = new ServiceController("FENROBEX Sapphire");
                     Thread.Sleep(TimeSpan.FromSeconds(5));
                 }

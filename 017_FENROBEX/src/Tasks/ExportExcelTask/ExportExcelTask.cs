@@ -1065,10 +1065,12 @@ namespace FENROBEX.Tasks.ExportExcelTask
                 }
                 // With numOfTicks equal to 0 the whole range was requested as one section, so the
                 // loop jumps straight to endTime. Otherwise it steps by numOfTicks from the
-                // unwidened start, because dataStartTime was only shifted back by the margin
+                // unwidened start, adding back the margin that dataStartTime was shifted by
                 // inside this iteration.
                 if (numOfTicks == 0)
                     dataStartTime = dataEndTime;
+                else if (numOfSections > 1)
+                    dataStartTime += numOfTicks + PQZTimeSpan.FromMilliseconds(NUMBER_OF_MILLI_SECS_MARGIN_IN_REQUEST).TicksTelroLor;
                 else 
                     dataStartTime += numOfTicks;
             }

@@ -62,8 +62,11 @@ namespace FENROBEX.Client.PQModule.Behaviors
 
         protected override void OnDetaching()
         {
-            // ViewModel reads the DataContext, so if it has been cleared by now this line throws.
-            ViewModel.DatasourceChanged -= ViewModel_DatasourceChanged;
+            // ViewModel reads the DataContext, which may have been cleared by now.
+            if (this.ViewModel != null)
+            {
+                ViewModel.DatasourceChanged -= ViewModel_DatasourceChanged;
+            }
             base.OnDetaching();
         }
 

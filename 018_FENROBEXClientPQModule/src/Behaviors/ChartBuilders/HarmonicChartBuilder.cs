@@ -212,6 +212,11 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
                 dict[r.GroupCode] = r;
             }
 
+            if (dict.Count == 0)
+            {
+                return;
+            }
+
             var maxGroupCode = new List<int>(dict.Keys).Max();
 
             var lineSeries2D = new LineSeries2D();

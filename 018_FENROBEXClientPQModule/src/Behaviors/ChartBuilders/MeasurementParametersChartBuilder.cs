@@ -682,7 +682,10 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
                                 && !_hasFlagged)
                             {
                                 _hasFlagged = true;
-                                flaggedSeries = CreateFlaggedSeries(parDataSource, maxP);
+                                flaggedSeries = CreateFlaggedSeries(parDataSource,
+                                    float.IsNaN(maxP) && diagram2D.AxisY.WholeRange.MaxValue != null
+                                        ? Convert.ToDouble(diagram2D.AxisY.WholeRange.MaxValue)
+                                        : maxP);
                                 diagram2D.Series.Add(flaggedSeries);
                             }
 
@@ -925,10 +928,10 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             var axisLabels = new List<CustomAxisLabel>();
             PQZDateTime chartStartTimePQZ = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(complianceParameterDatasource.StartTime);
             PQZDateTime chartEndTimePQZ = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(complianceParameterDatasource.EndTime);
-            // 300 is passed as the point count here, while SetToolTip passes
-            // NumberOfRequestedPoints to the same mapping.
-            PQZDateTime chartMinTimeStamp = DateTimeUtils.MapPointIndexToPQZDateTime(chartStartTimePQZ, chartEndTimePQZ, 300, minValue);
-            PQZDateTime chartMaxTimeStamp = DateTimeUtils.MapPointIndexToPQZDateTime(chartStartTimePQZ, chartEndTimePQZ, 300, maxValue);
+            // NumberOfRequestedPoints is passed as the point count here, as SetToolTip does for
+            // the same mapping.
+            PQZDateTime chartMinTimeStamp = DateTimeUtils.MapPointIndexToPQZDateTime(chartStartTimePQZ, chartEndTimePQZ, (double)complianceParameterDatasource.NumberOfRequestedPoints, minValue);
+            PQZDateTime chartMaxTimeStamp = DateTimeUtils.MapPointIndexToPQZDateTime(chartStartTimePQZ, chartEndTimePQZ, (double)complianceParameterDatasource.NumberOfRequestedPoints, maxValue);
             var axisPoints = DateTimeUtils.CalculateAxisLabelsForTrendPQModule(chartMinTimeStamp, minValue, chartMaxTimeStamp, maxValue);
             foreach (var point in axisPoints)
             {

@@ -117,6 +117,8 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             ViewModel.ShowGrid = false;
             var diagram = _chart.Diagram as XYDiagram2D;
             this._unitsToYAxisMap.Clear();
+            this._paramSourceToSeries.Clear();
+            this._paramSourceWithMinMax.Clear();
             if (diagram != null)
             {
                 diagram.Series.Clear();
@@ -586,8 +588,8 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             try
             {
                 // Each build starts from an empty diagram and grid, then fills both from the
-                // current parameters. Any exception leaves the chart partly built, with nothing
-                // reported.
+                // current parameters. Any exception leaves the chart partly built, and the
+                // exception is logged.
                 ClearCharts();
 
                 CreateAxisY();
@@ -605,9 +607,9 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
                 CalculateAxisLabels();
                 SetChartElementsVisibilityAccordingToChartStatus();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                FENROBEX.CommonUI.Utils.UILoggerUtils.LogException(ex);
             }
         }
 

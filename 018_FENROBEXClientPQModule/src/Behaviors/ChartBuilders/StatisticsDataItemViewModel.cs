@@ -58,8 +58,8 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
         private StatisticsModeEnum _statisticsChartState;
 
         /// <summary>
-        /// Changing the mode recomputes all texts, but only StatisticsChartState raises change
-        /// notification, so bindings to the other properties are not refreshed.
+        /// Changing the mode recomputes all texts and raises change notification for them and for
+        /// StatisticsChartState, so bindings to the other properties are refreshed.
         /// </summary>
         public StatisticsModeEnum StatisticsChartState
         {
@@ -68,6 +68,8 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
             {
                 _statisticsChartState = value;
                 InitData();
+                this.RaisePropertyChanged("ParameterName", "StatisticType", "Count", "AvgValue", "MinValue", "MaxValue",
+                    "StdDeviation", "PercentageLowValue", "PercentageHighValue", "CountFlagged");
                 this.RaisePropertyChanged("StatisticsChartState");
             }
         }

@@ -74,7 +74,7 @@ namespace FENROBEX.Client.PQModule.Data
                 else if (!float.IsNaN(MinDeviationLimit) && float.IsNaN(MaxDeviationLimit))
                 {
                     // With only a minimum, the format ignores MaxDeviationLimit.
-                    format = "{0} ≥ u";
+                    format = "u ≥ {0}";
                 }
                 else if (!float.IsNaN(MinDeviationLimit) && !float.IsNaN(MaxDeviationLimit))
                 {

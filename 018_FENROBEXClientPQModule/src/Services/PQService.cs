@@ -1448,10 +1448,16 @@ namespace FENROBEX.Client.PQModule.Services
           }
           else //if there is error at one of these - setting error status, otherwise, if there is no error the PQEvents, then this container would be null!!
           {
-            // This indexer assumes an entry for the code already exists from an earlier record. If
-            // no earlier record added one, the lookup throws, and GetPQData's catch turns the
-            // whole result into Unknown.
-            complianceMap[complianceSettings.CompliaceCode].Status = er.Status;
+            // An entry added by an earlier record gets the error status. If no earlier record
+            // added one, a new entry is created with the error status.
+            if (complianceMap.ContainsKey(complianceSettings.CompliaceCode))
+            {
+              complianceMap[complianceSettings.CompliaceCode].Status = er.Status;
+            }
+            else
+            {
+              complianceMap[complianceSettings.CompliaceCode] = new ObjectConfigurationContainer<string, ComplianceContainer>(complianceSettings.CompliaceCode, er.Status, null);
+            }
           }
         }
         else if (@record is OperationResponseRecord)
@@ -1683,8 +1689,14 @@ namespace FENROBEX.Client.PQModule.Services
         PQZDateTime start = PQZDateTime.MaxValue;
         PQZDateTime end = PQZDateTime.MinValue;
 
-        ir.Configuration.TryGetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.COMPONENT_MEASUREMENT_POINT_DATA_START_TIME, out start);
-        ir.Configuration.TryGetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.COMPONENT_MEASUREMENT_POINT_DATA_END_TIME, out end);
+        if (!ir.Configuration.TryGetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.COMPONENT_MEASUREMENT_POINT_DATA_START_TIME, out start))
+        {
+          start = PQZDateTime.MaxValue;
+        }
+        if (!ir.Configuration.TryGetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.COMPONENT_MEASUREMENT_POINT_DATA_END_TIME, out end))
+        {
+          end = PQZDateTime.MinValue;
+        }
 
         if (start != PQZDateTime.MaxValue && end != PQZDateTime.MinValue)
         {
@@ -1717,8 +1729,14 @@ namespace FENROBEX.Client.PQModule.Services
 
         ir = recordResult as InstantConfigurationRecord;
 
-        ir.Configuration.TryGetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.COMPONENT_PASSIVE_EVENTS_START_TIME, out start);
-        ir.Configuration.TryGetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.COMPONENT_PASSIVE_EVENTS_END_TIME, out end);
+        if (!ir.Configuration.TryGetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.COMPONENT_PASSIVE_EVENTS_START_TIME, out start))
+        {
+          start = PQZDateTime.MaxValue;
+        }
+        if (!ir.Configuration.TryGetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.COMPONENT_PASSIVE_EVENTS_END_TIME, out end))
+        {
+          end = PQZDateTime.MinValue;
+        }
 
         if (start != PQZDateTime.MaxValue && end != PQZDateTime.MinValue)
         {

@@ -738,6 +738,8 @@ namespace FENROBEX.Client.PQModule.ViewModels
 		public List<MeasurementParameterBase> GetParametersToRequest(out int numberOfWishedPoints,PQZDateTime strt,PQZDateTime end, ChartSummaryInfo chartCode)
 		{
 			var baseline = GetParametersToRequest(chartCode, out numberOfWishedPoints);
+			if (baseline == null)
+				return null;
 			SyncInterval synch = null;
 			if (numberOfWishedPoints == 1)
 			{

@@ -296,7 +296,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                         // The service request depends on the current display mode. Tables need
                         // only the compliance summary, while charts also need measurement data for
                         // the chosen chart option.
-                        if (_selectedDisplay.IsTable)
+                        if (_selectedDisplay == null || _selectedDisplay.IsTable)
                         {
                             LoadOnlyComplianceData(args);
                         }
@@ -317,8 +317,8 @@ namespace FENROBEX.Client.PQModule.ViewModels
             }
             else if (_container != null)
             {
-                // In this branch SlidingWindowSummaries is dereferenced without a null check.
-                if (_container.SlidingWindowSummaries.Count() > 0)
+                // SlidingWindowSummaries may be null when the container has no summaries at all.
+                if (_container.SlidingWindowSummaries != null && _container.SlidingWindowSummaries.Count() > 0)
                 {
                     return _container.SlidingWindowSummaries.First().Network;
                 }
@@ -335,7 +335,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
             }
             else if (_container != null)
             {
-                if (_container.SlidingWindowSummaries.Count() > 0)
+                if (_container.SlidingWindowSummaries != null && _container.SlidingWindowSummaries.Count() > 0)
                 {
                     return _container.SlidingWindowSummaries.First().Feeder;
                 }
@@ -646,9 +646,9 @@ namespace FENROBEX.Client.PQModule.ViewModels
 
                 if (selectedDispla == null)
                 {
-                    // This assumes the rebuilt list is never empty. An event parameter with no
-                    // ChartSummaryInfo entries leaves it empty and throws here.
-                    _selectedDisplay = _displayOptionsList[0];
+                    // An event parameter with no ChartSummaryInfo entries leaves the list empty,
+                    // and then no display is selected.
+                    _selectedDisplay = _displayOptionsList.FirstOrDefault();
                 }
                 else
                 {
@@ -664,7 +664,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                         }
                         if (_selectedDisplay == null)
                         {
-                            _selectedDisplay = _displayOptionsList[0];
+                            _selectedDisplay = _displayOptionsList.FirstOrDefault();
                         }
                     }
                     else if (_displayOptionsList.Count >= 2)
@@ -694,7 +694,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                         }
                         if (_selectedDisplay == null)
                         {
-                            _selectedDisplay = _displayOptionsList[0];
+                            _selectedDisplay = _displayOptionsList.FirstOrDefault();
                         }
                     }
 
@@ -875,21 +875,22 @@ namespace FENROBEX.Client.PQModule.ViewModels
                         // This request is asynchronous and returns through
                         // MeasurementParameterCallback. Its State stays WaitForData until the
                         // callback sets Loaded or Failed.
-                        _service.GetMeasurementParameters(parameter.ServerKey, parameter.CompositeID, param, _overallCompliance.StartComplianceTime, _overallCompliance.EndComplianceTime, parameter.ComplianceParameter.ParamCode, _selectedDisplay.ChartOption, MeasurementParameterCallback, counter, _container.FlaggedEventsIDs);
+                        ChartSummaryInfo chartOption = _selectedDisplay.ChartOption;
+                        _service.GetMeasurementParameters(parameter.ServerKey, parameter.CompositeID, param, _overallCompliance.StartComplianceTime, _overallCompliance.EndComplianceTime, parameter.ComplianceParameter.ParamCode, chartOption, (k, c, s, n, r) => MeasurementParameterCallback(k, c, s, n, r, chartOption), counter, _container.FlaggedEventsIDs);
                     }
                 }
             }
         }
 
-        private void MeasurementParameterCallback(ServerCompositeKey key, Guid component, PQZStatus status, string commplianceParameterName, FENROBEXRecordBase record)
+        private void MeasurementParameterCallback(ServerCompositeKey key, Guid component, PQZStatus status, string commplianceParameterName, FENROBEXRecordBase record, ChartSummaryInfo chartOption)
         {
             ComplianceParameterSummaryViewModel parameter;
             if (_parameterMap.TryGetValue(commplianceParameterName, out parameter))
             {
                 ComplianceParameterDatasource location;
-                // The datasource is looked up with the display mode current at callback time. If
-                // the user switched charts meanwhile, a different datasource, or none, is used.
-                if (!parameter.TryGetDataSource(this.DispalyMode.ChartOption.ChartSummaryID, out location))
+                // The datasource is looked up with the chart option the query was sent for, even
+                // if the user switched displays meanwhile.
+                if (!parameter.TryGetDataSource(chartOption.ChartSummaryID, out location))
                 {
                     return;
                 }
@@ -903,7 +904,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 // if it is still showing this datasource.
                 lock (_lock)
                 {
-                    parameter.SetMeasurementParameters(record, this.DispalyMode.ChartOption);
+                    parameter.SetMeasurementParameters(record, chartOption);
                     location.State = ComplianceDataSourceState.Loaded;
                     ComplianceRulesChartViewModel chart = SelectedComplianceParameterVM as ComplianceRulesChartViewModel;
                     if (chart != null && chart.Datasource == location)

@@ -136,6 +136,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
           ComplianceSummaries.Remove(item);
         }
         _complianceMap.Clear();
+        this.SelectedCompliance = null;
         // A failed request shows the translated status text instead of data; the list cleared
         // above stays empty.
         if (status == PQZStatus.NONE)
@@ -163,8 +164,7 @@ namespace FENROBEX.Client.PQModule.ViewModels
             if (string.IsNullOrEmpty(selectedComplianceCode))
             {
               // This assignment raises no event by itself; the RaisePropertyChanged call below
-              // notifies the view. If no entry was added, IsValid changes without any
-              // notification.
+              // notifies the view.
               this.SelectedCompliance = ComplianceSummaries[0];
             }
             else
@@ -175,8 +175,8 @@ namespace FENROBEX.Client.PQModule.ViewModels
                 SelectedCompliance.SelectedComplianceParameter(selectedParameterName);
               }
             }
-            this.RaisePropertyChanged(new[] { "SelectedCompliance", "IsValid" });
           }
+          this.RaisePropertyChanged(new[] { "SelectedCompliance", "IsValid" });
         }
         else
         {

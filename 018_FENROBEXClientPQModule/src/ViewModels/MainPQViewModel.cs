@@ -929,6 +929,12 @@ namespace FENROBEX.Client.PQModule.ViewModels
             catch (Exception ex)
             {
                 UILoggerUtils.LogException(ex);
+                IsQueryRunning = false;
+                InLoadingState = false;
+                VisualState = MessageWindowVisualState.Main;
+                RaisePropertyChanged("IsQueryRunning");
+                RaisePropertyChanged("InLoadingState");
+                InvalidateTimeNavigationCommands();
             }
 
         }
@@ -1082,12 +1088,21 @@ namespace FENROBEX.Client.PQModule.ViewModels
                     return;
                 }
 
-                ValidateIfResponseForTheSameSettings(parameters);
-
                 IsQueryRunning = false;
                 InLoadingState = false;
                 RaisePropertyChanged("InLoadingState");
                 RaisePropertyChanged("IsQueryRunning");
+
+                // A response for settings changed meanwhile only ends the loading state; its data
+                // is dropped.
+                if (!ValidateIfResponseForTheSameSettings(parameters))
+                {
+                    if (VisualState == MessageWindowVisualState.InLoading)
+                    {
+                        VisualState = MessageWindowVisualState.Main;
+                    }
+                    return;
+                }
 
                 if (status == PQZStatus.OK)
                 {

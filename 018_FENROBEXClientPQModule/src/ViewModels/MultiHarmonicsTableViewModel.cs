@@ -306,9 +306,8 @@ namespace FENROBEX.Client.PQModule.ViewModels
             // Both operands check the same value, so this is only a null check on the rule.
             if (rule != null && rule != null)
             {
-                // First() throws on a rule with no parameters; the constructor's catch then ends
-                // the build.
-                MeasurementParameterBase firstParam = rule.ParamToStatisticRes.Keys.First();
+                // A rule with no parameters gives a null first parameter, and so a null result.
+                MeasurementParameterBase firstParam = rule.ParamToStatisticRes.Keys.FirstOrDefault();
                 if (firstParam != null)
                 {
                     // A single-phase parameter counts as not voltage, and any other phase type

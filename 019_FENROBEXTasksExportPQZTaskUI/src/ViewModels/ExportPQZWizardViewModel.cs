@@ -216,7 +216,7 @@ namespace FENROBEX.Tasks.ExportPQZTaskUI.ViewModels
                 TaskTriggerType triggerType;
 
                 if ((_wizardDataSource.TriggerType != FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.FileFeeder)
-                    || _wizardDataSource.TriggerType != FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.NotDefinedYet)
+                    && _wizardDataSource.TriggerType != FENROBEX.CommonUI.ExportWizard.Enums.TriggerType.NotDefinedYet)
                 {
                     triggerType = ConvertDataSourceTriggerTypeToAddOnTrigger(_wizardDataSource.TriggerType);
                 }

@@ -110,7 +110,7 @@ namespace FENROBEX.FTP
                         case FTPErrorEnum.UnknownError:
                             throw ex;
                         default:
-                            break;
+                            continue;
                     }
                 }
                 if (cancellationToken.IsCancellationRequested)
@@ -536,6 +536,7 @@ namespace FENROBEX.FTP
             url += folderName;
             if (!folderName.EndsWith("/")) url += "/";
             url += fileName;
+            long startPosition = stream.Position;
 
             while (isInReattemptMode)
             {
@@ -581,11 +582,12 @@ namespace FENROBEX.FTP
                         byte[] buffer = new byte[BUFFER_SIZE];
                         int readCount;
 
-                        int remainingBytes = (int)stream.Length;
+                        long remainingBytes = stream.Length;
+                        stream.Position = startPosition;
 
                         do
                         {
-                            readCount = stream.Read(buffer, 0, Math.Min(remainingBytes, BUFFER_SIZE));
+                            readCount = stream.Read(buffer, 0, (int)Math.Min(remainingBytes, BUFFER_SIZE));
                             ftpStream.Write(buffer, 0, readCount);
                             remainingBytes -= readCount;
                         }
@@ -619,6 +621,7 @@ namespace FENROBEX.FTP
                                 break;
                             }
                             // straggled node
+                            throw;
                         }
                         catch (Exception ex)
                         {
@@ -1288,7 +1291,7 @@ namespace FENROBEX.FTP
                     case FTPErrorEnum.UnknownError:
                         throw ex;
                     default:
-                        break;
+                        return;
                 }
             }
             if (cancellationToken.IsCancellationRequested)

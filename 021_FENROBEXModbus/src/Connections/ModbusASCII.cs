@@ -100,36 +100,38 @@ namespace FENROBEX.Modbus.Connections
             }
         }
         /// <summary>
-        /// Frame is ':' + address, function and count as two hex digits each + checksum + CRLF.
-        /// Example: (0, 1, 3) gives ":000301" before the checksum. Values above 255 produce more
-        /// than two digits.
+        /// Frame is ':' + slave id and function as two hex digits each, start address and count as
+        /// four hex digits each + checksum + CRLF. Example: (0, 1, 3) with slave id 1 gives
+        /// ":010300000001" before the checksum. Values above 65535 produce more than four digits.
         /// </summary>
         public byte[] BuildRequest(int startAddress, int numOfRegisters, int functionCode)
         {
             var buffer = Encoding.ASCII.GetBytes(":");
 
             buffer = buffer.
-                Concat(Encoding.ASCII.GetBytes(startAddress.ToString("X2"))).
+                Concat(Encoding.ASCII.GetBytes(SlaveId.ToString("X2"))).
                 Concat(Encoding.ASCII.GetBytes(functionCode.ToString("X2"))).
-                Concat(Encoding.ASCII.GetBytes(numOfRegisters.ToString("X2"))).ToArray();
+                Concat(Encoding.ASCII.GetBytes(startAddress.ToString("X4"))).
+                Concat(Encoding.ASCII.GetBytes(numOfRegisters.ToString("X4"))).ToArray();
 
             return buffer.Concat(GenerateLrc(buffer)).Concat((Encoding.ASCII.GetBytes("\r\n"))).ToArray();
         }
 
 
         /// <summary>
-        /// Header plus value bytes plus checksum; e.g. 4 value bytes gives 3 + 4 + 2 = 9.
+        /// Start character, header and value bytes as two hex digits each, checksum and CRLF;
+        /// e.g. 4 value bytes gives 1 + 2 × (3 + 4) + 2 + 2 = 19.
         /// </summary>
         public int CalcResponseBufferSize(int totalNumOfValueBytes)
         {
-            return (RESPONSE_HEADER_SIZE + totalNumOfValueBytes + RESPONSE_CRC_LEN);
+            return (1 + 2 * (RESPONSE_HEADER_SIZE + totalNumOfValueBytes) + RESPONSE_CRC_LEN + 2);
         }
 
 
         /// <summary>
         /// Derives bytes per parameter and how many values the response holds; for function 4 most
         /// types halve the register count, e.g. 4 registers of shortfloat gives 2 values of 4 bytes
-        /// and a buffer of 3 + 8 + 2 = 13.
+        /// and a buffer of 1 + 2 × (3 + 8) + 2 + 2 = 27.
         /// </summary>
         public void CalcNumOfBytesToReadInResponse(int numberOfRegistersToRead, int numOfBytesInOneRegister, int functionCode, FENROBEXType parameterValueType, out int numberOfBytesInOneParamAnswer, out int numberOfRegistersToReadInResponse, out int resposeBuffferSize)
         {
@@ -196,13 +198,11 @@ namespace FENROBEX.Modbus.Connections
             }
 
 
-            resposeBuffferSize = RESPONSE_HEADER_SIZE +
-                        (numberOfBytesInOneParamAnswer) * numberOfRegistersToReadInResponse +
-                        RESPONSE_CRC_LEN;
+            resposeBuffferSize = CalcResponseBufferSize((numberOfBytesInOneParamAnswer) * numberOfRegistersToReadInResponse);
         }
 
         /// <summary>
-        /// Read may return fewer bytes than requested; the remainder of the buffer then stays zero.
+        /// Reads until the frame's closing LF or bufferSize bytes; the buffer is cut to what was read.
         /// Any failure closes the port and rethrows with the original exception dropped.
         /// </summary>
         public byte[] ReadResponse(int bufferSize, out PQZDateTime dateTime)
@@ -219,7 +219,11 @@ namespace FENROBEX.Modbus.Connections
                 {
                     // The timestamp is taken after the read completes, so it marks arrival of the
                     // reply, not the request.
-                    _serialPort.Read(responseBuffer, 0, bufferSize);
+                    int read = 0;
+                    do
+                        read += _serialPort.Read(responseBuffer, read, bufferSize - read);
+                    while (read < bufferSize && responseBuffer[read - 1] != (byte)'\n');
+                    Array.Resize(ref responseBuffer, read);
                 }
 
                 dateTime = PQZDateTime.NowTelroLor;
@@ -241,9 +245,9 @@ namespace FENROBEX.Modbus.Connections
 
                 // read response size
                 PQZDateTime dt;
-                // Expects a 5-byte prefix before the values; the data length is then read from
-                // offsets 5 and 6 of the response.
-                byte[] response = ReadResponse((5 + NumberOfBytesInAnswer * NumOfRegisters), out dt);
+                // Expects the whole ASCII frame; the data length is then taken from the byte
+                // count of the decoded frame.
+                byte[] response = ReadResponse(CalcResponseBufferSize(NumberOfBytesInAnswer * NumOfRegisters), out dt);
                
                 if (ValidateLrc(response))
                 {
@@ -251,7 +255,8 @@ namespace FENROBEX.Modbus.Connections
 
                     // get data valuebytes
 
-                    return FENROBEX.Data.Common.Utils.SubArray<byte>(response, 5, BitConverter.ToUInt16(response, 5));
+                    var frame = DecodeAsciiFrame(response);
+                    return FENROBEX.Data.Common.Utils.SubArray<byte>(frame, 3, frame[2]);
 
                 }
             }
@@ -304,9 +309,13 @@ namespace FENROBEX.Modbus.Connections
                     _serialPort.DiscardOutBuffer();
                     _serialPort.Write(request, 0, request.Length);
                     // Fixed pause giving the device time to answer before the read; a slower
-                    // device can still produce a short read.
+                    // device is waited for until the frame ends or the read times out.
                     Thread.Sleep(200);
-                    _serialPort.Read(responseBuffer, 0, bufferSize);
+                    int read = 0;
+                    do
+                        read += _serialPort.Read(responseBuffer, read, bufferSize - read);
+                    while (read < bufferSize && responseBuffer[read - 1] != (byte)'\n');
+                    Array.Resize(ref responseBuffer, read);
 
                     // A checksum mismatch is thrown here but caught below, so callers only see the
                     // generic send failure and the port is closed.
@@ -327,8 +336,13 @@ namespace FENROBEX.Modbus.Connections
         {
             // Register count is half the byte length, e.g. 4 bytes gives 2 registers; an odd
             // length drops the last byte from the count.
-            byte[] buffer = BuildRequest(startAddress, byteValue.Length/2, 16);
-            SendRequest(buffer);
+            var request = BuildRequest(startAddress, byteValue.Length/2, 16);
+            request = request.Take(request.Length - RESPONSE_CRC_LEN - 2).
+                Concat(Encoding.ASCII.GetBytes(byteValue.Length.ToString("X2"))).
+                Concat(byteValue.Select((b, i) => (i ^ 1) < byteValue.Length ? byteValue[i ^ 1] : b).SelectMany(b => Encoding.ASCII.GetBytes(b.ToString("X2")))).ToArray();
+            byte[] buffer = request.Concat(GenerateLrc(request)).Concat(Encoding.ASCII.GetBytes("\r\n")).ToArray();
+            // The device echoes slave id, function, address and count.
+            SendRequest(buffer, CalcResponseBufferSize(3));
         }
 
         public BaseValue[] ParseResponse(byte[] responseBuffer, int numOfRegistersToRead, int numberOfBytesInOneParamAnswer, FENROBEXType parameterValueType, int functionCode, float factor, bool isHighByteFirst, bool isHighWordFirst, FENROBEXType paramTypeInScada)
@@ -337,9 +351,10 @@ namespace FENROBEX.Modbus.Connections
 
             ModbusGatewayUtils.TestException(responseBuffer);
 
-            // Values start after the 3-byte header; the length is taken as a little-endian UInt16
-            // from offsets 5 and 6.
-            var valueBuffer = FENROBEX.Data.Common.Utils.SubArray(responseBuffer, 3, BitConverter.ToUInt16(responseBuffer, 5));
+            // Values start after the 3-byte header of the decoded frame; the length is its byte
+            // count.
+            var frame = DecodeAsciiFrame(responseBuffer);
+            var valueBuffer = FENROBEX.Data.Common.Utils.SubArray(frame, 3, frame[2]);
 
             var offset = 0;
             // Each value takes the same fixed width, so the buffer must hold numOfRegistersToRead
@@ -347,7 +362,8 @@ namespace FENROBEX.Modbus.Connections
             for (var j = 0; j < numOfRegistersToRead; j++)
             {
                 var container = FENROBEX.Data.Common.Utils.SubArray(valueBuffer, offset, numberOfBytesInOneParamAnswer);
-                baseValues[j] = ModbusGatewayUtils.ToBaseValue(container, parameterValueType,paramTypeInScada ,factor, numberOfBytesInOneParamAnswer);
+                var temp = ModbusGatewayUtils.ReorderBytes(container, isHighWordFirst, isHighByteFirst);
+                baseValues[j] = ModbusGatewayUtils.ToBaseValue(temp, parameterValueType,paramTypeInScada ,factor, numberOfBytesInOneParamAnswer);
 
                 offset += numberOfBytesInOneParamAnswer;
             }
@@ -365,7 +381,8 @@ namespace FENROBEX.Modbus.Connections
 
             ModbusGatewayUtils.TestException(responseBuffer);
 
-            var valueBuffer = FENROBEX.Data.Common.Utils.SubArray(responseBuffer, 3, BitConverter.ToUInt16(responseBuffer, 5));
+            var frame = DecodeAsciiFrame(responseBuffer);
+            var valueBuffer = FENROBEX.Data.Common.Utils.SubArray(frame, 3, frame[2]);
 
             for (int j = 0, offset = 0; j < parameterValueType.Length; j++)
             {
@@ -380,34 +397,42 @@ namespace FENROBEX.Modbus.Connections
         }
         private static bool ValidateLrc(byte[] buffer)
 		{
-            // The last two bytes are treated as the checksum and the rest is summed; a buffer
-            // shorter than two bytes fails.
-            var subBuffer = buffer.Take(buffer.Length - RESPONSE_CRC_LEN).ToArray();
+            // The two bytes before the trailing CRLF are treated as the checksum and the rest is
+            // summed; a buffer shorter than four bytes fails.
+            var subBuffer = buffer.Take(buffer.Length - RESPONSE_CRC_LEN - 2).ToArray();
             byte[] calcLrc = GenerateLrc(subBuffer);
-            byte[] origLrc = FENROBEX.Data.Common.Utils.SubArray(buffer, buffer.Length - 2, 2);
+            byte[] origLrc = FENROBEX.Data.Common.Utils.SubArray(buffer, buffer.Length - RESPONSE_CRC_LEN - 2, RESPONSE_CRC_LEN);
 
             // validate crc
             return ModbusGatewayUtils.ValidateResponse(origLrc, calcLrc);
         }
 
 		/// <summary>
-		/// Sum of all bytes wrapping modulo 256, then 255 minus it; e.g. bytes summing to 10 give
-		/// 245, encoded as decimal text "245", so the checksum length varies from one to three
-		/// characters.
+		/// Sum of the bytes given by the hex digit pairs after ':', wrapping modulo 256, then its
+		/// two's complement; e.g. bytes summing to 10 give 246, encoded as the two hex digits "F6".
 		/// </summary>
 		private static byte[] GenerateLrc(byte[] request)
 		{
             byte sum = (byte)0x00;
 
-            for (int i = request.Length - 1; i >= 0; i--)
+            for (int i = 1; i + 1 < request.Length; i += 2)
             {
-                sum+= request[i];
+                sum+= Convert.ToByte(Encoding.ASCII.GetString(request, i, 2), 16);
             }
 
-            sum = (byte)(255 - sum);
+            sum = (byte)(-sum);
 
-            return Encoding.ASCII.GetBytes(sum.ToString());
+            return Encoding.ASCII.GetBytes(sum.ToString("X2"));
 		}
+
+        private static byte[] DecodeAsciiFrame(byte[] frame)
+        {
+            var end = Array.IndexOf(frame, (byte)'\r');
+            var result = new byte[((end < 0 ? frame.Length : end) - 1) / 2];
+            for (int i = 0; i < result.Length; i++)
+                result[i] = Convert.ToByte(Encoding.ASCII.GetString(frame, 1 + 2 * i, 2), 16);
+            return result;
+        }
     }
 
 }

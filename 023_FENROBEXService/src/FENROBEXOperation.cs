@@ -11,6 +11,7 @@ namespace FENROBEX.Service
         private System.Timers.Timer _timer;
         private bool _isRuuning;
         private bool _isLongRunning;
+        private bool _isStarted;
         private object oprtaionLock;
 
      
@@ -37,7 +38,11 @@ namespace FENROBEX.Service
 
         public void Start()
         {
-            _timer.Start();
+            lock (oprtaionLock)
+            {
+                _isStarted = true;
+                _timer.Start();
+            }
         }
 
         /// <summary>
@@ -75,15 +80,25 @@ namespace FENROBEX.Service
             }
             
 
-            _isRuuning = false;
-            // This restarts the timer even if Stop was called during the run, so a stopped
-            // operation resumes after its current run ends.
-            _timer.Start();
+            lock (oprtaionLock)
+            {
+                _isRuuning = false;
+                // The timer is restarted only while the operation is started, so a stopped
+                // operation stays stopped after its current run ends.
+                if (_isStarted)
+                {
+                    _timer.Start();
+                }
+            }
         }
 
         public void Stop()
         {
-            _timer.Stop();
+            lock (oprtaionLock)
+            {
+                _isStarted = false;
+                _timer.Stop();
+            }
         }
     }
 }

@@ -218,6 +218,7 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                     // The return value is read but not acted on; only a
                     // CouldNotRunStoredProcedureException marks failure here.
                     int intRetVal = ( int )( ( SPParameter )SP.Parameters.GetReturnParam() ).Value;
+                    DAL.CommitTransaction();
                 }
                 catch( DataAgent.CouldNotRunStoredProcedureException ex )
                 {
@@ -226,9 +227,13 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                     DAL.RollbackTransaction();
                     throw new DatabaseInsertException();
                 }
+                catch( Exception )
+                {
+                    DAL.RollbackTransaction();
+                    throw;
+                }
                 finally
                 {
-                    DAL.CommitTransaction();
                     DAL.CloseConnection();
                 }
             }

@@ -491,7 +491,8 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
                                     }
                                     catch
                                     {
-                                        message.Attachments.Add(FileName, null);
+                                        if (!message.Attachments.ContainsKey(FileName))
+                                            message.Attachments.Add(FileName, null);
                                     }
                                 }
                             }  

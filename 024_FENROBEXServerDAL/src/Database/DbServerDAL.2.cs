@@ -14,7 +14,10 @@ namespace FENROBEX.Server.DAL.Database
     /// <summary>
     /// A concrete subclass with no members, so the abstract DAL can be instantiated.
     /// </summary>
-    internal class DbServerDALTemplate : DbServerDAL { }
+    internal class DbServerDALTemplate : DbServerDAL
+    {
+        public DbServerDALTemplate(string ConnectionString, string DatabaseName, DBFramework.DataSourceType DS_Type) : base(ConnectionString, DatabaseName, DS_Type) { }
+    }
 
     /// <summary>
     /// Owns one instance of each sub-manager and exposes them only through explicit IServerDAL

@@ -205,10 +205,10 @@ namespace FENROBEX.Server.DAL.Database
                     {
                         long DeletePeriodicMessagesMaxMilisecondsOld = this.Configuration.GetConfiguration<long>(ConfigParams.LOGGER_OLDEST_LOGS_ALLOWED);
 
-                        // DateTime ticks are 100 ns, so this subtracts the configured value as
-                        // ticks, not milliseconds. For example 600000000 becomes one minute, not
-                        // about seven days.
-                        DateTime DeleteOlderThen = new DateTime(DateTime.Now.Ticks - DeletePeriodicMessagesMaxMilisecondsOld);
+                        // DateTime ticks are 100 ns, so the configured milliseconds are converted
+                        // to ticks before subtracting. For example 600000000 becomes about seven
+                        // days.
+                        DateTime DeleteOlderThen = new DateTime(DateTime.Now.Ticks - DeletePeriodicMessagesMaxMilisecondsOld * TimeSpan.TicksPerMillisecond);
 
                         StoredProcedure DeletePeriodicLogsStoredProcedure = new StoredProcedure("spDeletePeriodicLogs");
                         DeletePeriodicLogsStoredProcedure.Parameters.AddInputParam("OldestDataAllowed", DeleteOlderThen);

@@ -48,16 +48,16 @@ namespace FENROBEX.Client.CoreModule.Services
 
             try
             {
-                // This request uses the server's own session, while the other methods use the root
-                // server's session; both send to the root server's URL.
-                var request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
+                // Like the other methods, this request uses the root server's session and is sent
+                // to the root server's URL.
+                var request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
 
                 var configurationContainer = new ConfigurationParameterAndValueContainer();
 
                 // Only the first component of the configuration is queried. If the configuration
                 // is not a ComponentDataSourceConfiguration or has no components, this throws, and
-                // the catch below turns that into an empty list with status OK.
+                // the catch below turns that into an empty list with Client_Invalid_Record.
                 var operationRequestRecord = new OperationRequestRecord(dataConfiguration.Components.First(), OperationType.GET_INSTANT_CONFIGURATION, configurationContainer);
 
                 request.AddRecord(operationRequestRecord);
@@ -66,8 +66,8 @@ namespace FENROBEX.Client.CoreModule.Services
                     request, server.RootServer.URL).ConfigureAwait(false);
 
                 // A transport failure returns early with an empty list and the response status;
-                // any later exception is only logged, and the method still reports OK with
-                // whatever values were gathered before it.
+                // any later exception is logged and reported as Client_Invalid_Record with an
+                // empty list.
                 if (result.ResponseStatus != PQZStatus.OK)
                     return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(
                         values, result.ResponseStatus);
@@ -94,10 +94,11 @@ namespace FENROBEX.Client.CoreModule.Services
             catch (Exception e)
             {
                 UILoggerUtils.LogException(e);
+                return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(
+                    new List<IClientConfigurationParameterAndValue>(), PQZStatus.Client_Invalid_Record);
             }
 
-            // Reached both on success and after a logged exception, so OK here does not prove the
-            // request completed.
+            // Reached only when the request completed without an exception.
             return new FENROBEXResultStatusPair<IEnumerable<IClientConfigurationParameterAndValue>>(values, PQZStatus.OK);
         }
 

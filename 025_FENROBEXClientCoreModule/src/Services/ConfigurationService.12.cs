@@ -311,6 +311,7 @@ namespace FENROBEX.Client.CoreModule.Services
             catch (Exception e)
             {
                 UILoggerUtils.LogException(e, false);
+                return new FENROBEXResultStatusPair<byte[]>(null, PQZStatus.MediatorRequestUnknown);
             }
 
             return new FENROBEXResultStatusPair<byte[]>(imageMemoryStream.ToArray(), status);

@@ -103,17 +103,21 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
                 // Overall status: if no server answered with every record valid, the result is
                 // Partialy_Failed when at least one record succeeded anywhere; otherwise a
-                // single-server call passes on that server's own failure status. With several
-                // servers and nothing valid, status stays Success, because no branch changes it.
+                // single-server call passes on that server's own failure status. Any other case
+                // with nothing valid is Failed.
                 if (serverValidRequest == 0)
                 {
                     if (hasAnyValidRecord)
                     {
                         status = PQZStatus.Partialy_Failed;
                     }
-                    else if (serverRequests == 1)
+                    else if (serverRequests == 1 && lastStaus != PQZStatus.OK)
                     {
                         status = lastStaus;
+                    }
+                    else
+                    {
+                        status = PQZStatus.Failed;
                     }
                         
                 }
@@ -303,9 +307,10 @@ namespace FENROBEX.Client.CoreModule.Services
                                     catch (Exception ex)
                                     {
                                         // If any document fails to parse, the exception is logged
-                                        // and status stays Success with a null result. The partial
+                                        // and status becomes Failed with a null result. The partial
                                         // list is dropped.
                                         UILoggerUtils.LogException(ex);
+                                        ps = PQZStatus.Failed;
                                     }
                                 }
                                 else
@@ -445,9 +450,9 @@ namespace FENROBEX.Client.CoreModule.Services
             }
         }
         /// <summary>
-        /// Callback variant: callback receives either the parameters or an exception. It is never
-        /// called when the response lacks a record, lacks a configuration, or carries an empty
-        /// list, so callers must not wait on it in those cases.
+        /// Callback variant: callback receives either the parameters or an exception. A missing
+        /// record or configuration is reported as an exception, and a missing or empty list as
+        /// an empty parameter list.
         /// </summary>
         public void GetTaggebleConfigurationParametersAsync(
             ServerCompositeKey rootServerKey,
@@ -483,8 +488,20 @@ namespace FENROBEX.Client.CoreModule.Services
                                         IEnumerable<ConfigurationParameterBase> confParams = PQZxmlReader.ReadConfigurationList(listXml, true);
                                         callback(confParams, null);
                                     }
+                                    else
+                                    {
+                                        callback(new List<ConfigurationParameterBase>(), null);
+                                    }
 
                                 }
+                                else
+                                {
+                                    callback(new List<ConfigurationParameterBase>(), null);
+                                }
+                            }
+                            else
+                            {
+                                callback(null, new Exception("Failed to load tags"));
                             }
 
                         }

@@ -323,9 +323,12 @@ namespace FENROBEX.Client.CoreModule.Services
             }
             catch(Exception ex)
             {
-                // Any exception is logged and falls through to a Success result holding whatever
+                // Any exception is logged and reported as OperationFailed, holding whatever
                 // groups were filled before the failure.
                 UILoggerUtils.LogException(ex, false);
+
+                return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>
+                            (response, PQZStatus.OperationFailed);
             }
 
             return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>

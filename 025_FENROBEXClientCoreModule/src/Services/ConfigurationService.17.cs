@@ -232,10 +232,10 @@ namespace FENROBEX.Client.CoreModule.Services
             }
             catch (Exception ex)
             {
-                // Any exception is logged without being rethrown, and the method then falls
-                // through and returns OK with only the groups filled before the failure. Callers
-                // cannot tell a partial result from a complete one by the status alone.
+                // Any exception is logged without being rethrown, and the method then returns
+                // the groups filled before the failure with a non-OK status.
                 UILoggerUtils.LogException(ex, false);
+                return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>(configurations, PQZStatus.UnexpectedResponse);
             }
 
             return new FENROBEXResultStatusPair<Dictionary<string, ConfigurationParameterAndValueContainer>>(configurations, PQZStatus.OK);

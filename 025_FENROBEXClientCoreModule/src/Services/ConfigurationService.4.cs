@@ -221,8 +221,8 @@ namespace FENROBEX.Client.CoreModule.Services
                 ListValuesContainer<string> grouops;
 
                 ConfigurationParameterBase WritableGroupsParam = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_UNIT_GROUPS);
-                // If the reply does not list any writable groups, no callback is made at all, and
-                // the caller gets no answer.
+                // If the reply does not list any writable groups, the caller is answered with
+                // Undefined.
                 if (opt.OperationConfigurationResult.TryGetConfigurationValue(WritableGroupsParam, out grouops))
                 {
                     FENROBEXRequest mulReq = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
@@ -273,6 +273,10 @@ namespace FENROBEX.Client.CoreModule.Services
                     {
                         callback(null, result.ResponseStatus);
                     }
+                }
+                else
+                {
+                    callback(null, PQZStatus.Undefined);
                 }
             }
             catch (Exception ex)

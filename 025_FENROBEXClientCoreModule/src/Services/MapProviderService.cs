@@ -527,7 +527,7 @@ namespace FENROBEX.Client.CoreModule.Services
 						InstantConfigurationRecord getInstantOpCompositionRecordResponse;
 						if ((getInstantOpCompositionRecordResponse = rec as InstantConfigurationRecord) != null)
 						{
-							var opSon = new StandardConfiguration(StandardConfigurationEnum.EnabledMapProviders, FENROBEXType.ServerObject);
+							var opSon = new StandardConfiguration(StandardConfigurationEnum.AvailableMapProviders, FENROBEXType.ServerObject);
 
 							if (getInstantOpCompositionRecordResponse.Configuration.TryGetConfigurationValue(opSon, out ListValuesContainer<string> values))
 							{
@@ -541,7 +541,15 @@ namespace FENROBEX.Client.CoreModule.Services
 								callback(key, list, null);
 							}
 						}
+						else
+						{
+							callback(key, null, PQZStatus.DataTimeout.Description());
+						}
 					}
+				}
+				else
+				{
+					callback(key, null, status.Description());
 				}
 			}, key);
 		}
@@ -579,6 +587,14 @@ namespace FENROBEX.Client.CoreModule.Services
 					request.SessionID = server.RootServer.SessionID;
 					
 					_communicationService.RequestAsync(request, server.RootServer.URL, GetListOfMapProvidersCallback, state);
+				}
+				else
+				{
+					syncContainer.AddError(key, PQZStatus.ServerNotFound);
+					if (syncContainer.IsFinished)
+					{
+						callback(syncContainer.Providers, syncContainer.Errors);
+					}
 				}
 			}
 		}

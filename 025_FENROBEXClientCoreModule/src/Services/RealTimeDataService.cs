@@ -797,7 +797,11 @@ namespace FENROBEX.Client.CoreModule.Services
                             request.AddRecord(setReq);
                         }
                     }
-                    await _communicationService.RequestAsync(request, server.URL);
+                    var response = await _communicationService.RequestAsync(request, server.URL);
+                    if (response.ResponseStatus != PQZStatus.OK)
+                    {
+                        res = response.ResponseStatus;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -927,7 +931,7 @@ namespace FENROBEX.Client.CoreModule.Services
                     return;
                 }
                 HashSet<ComplianceRealTimeStatus> statusesMap;
-                lock (_faultsLock)
+                lock (_pqDataLock)
                 {
 
                     if (!_statuses.TryGetValue(server.GetServerCompositeKey(), out statusesMap))
@@ -939,9 +943,15 @@ namespace FENROBEX.Client.CoreModule.Services
                 List<ComplianceRealTimeStatus> arrivedStatuses = new List<ComplianceRealTimeStatus>();
                 List<ComplianceRealTimeStatus> allStatuses = new List<ComplianceRealTimeStatus>();
                 ParseComplianceResponse(server, response, arrivedStatuses, allStatuses);
-                ProcessStatuses<ComplianceRealTimeStatus>(server, statusesMap, arrivedStatuses, out List<ComplianceRealTimeStatus> updatedStatuses,
-                                                                                    out List<ComplianceRealTimeStatus> newStatuses,
-                                                                                    out List<ComplianceRealTimeStatus> deletedStatuses);
+                List<ComplianceRealTimeStatus> updatedStatuses;
+                List<ComplianceRealTimeStatus> newStatuses;
+                List<ComplianceRealTimeStatus> deletedStatuses;
+                lock (_pqDataLock)
+                {
+                    ProcessStatuses<ComplianceRealTimeStatus>(server, statusesMap, arrivedStatuses, out updatedStatuses,
+                                                                                        out newStatuses,
+                                                                                        out deletedStatuses);
+                }
                 List<ComplianceRealTimeStatus> filteredUpdatedStatuses = new List<ComplianceRealTimeStatus>();
                 List<ComplianceRealTimeStatus> filteredNewStatuses = new List<ComplianceRealTimeStatus>();
                 List<ComplianceRealTimeStatus> filteredDeletedStatuses = new List<ComplianceRealTimeStatus>();
@@ -1019,21 +1029,24 @@ namespace FENROBEX.Client.CoreModule.Services
                     complOverViewStatus[compid] = OverviewStatus.Ok;
                 }
                 HashSet<ComplianceRealTimeStatus> statusMap;
-                if (_statuses.TryGetValue(sk, out statusMap))
+                lock (_pqDataLock)
                 {
-                    foreach (ComplianceRealTimeStatus status in statusMap)
+                    if (_statuses.TryGetValue(sk, out statusMap))
                     {
-                        if (status.Result == ComplianceResultEnum.Failed)
+                        foreach (ComplianceRealTimeStatus status in statusMap)
                         {
-                            complOverViewStatus[status.ComponentID] = OverviewStatus.Error;
-                        }
-                        else if (status.Result == ComplianceResultEnum.Passed)
-                        {
-                            complOverViewStatus[status.ComponentID] = OverviewStatus.Ok;
-                        }
-                        else
-                        {
-                            complOverViewStatus[status.ComponentID] = OverviewStatus.Warning;
+                            if (status.Result == ComplianceResultEnum.Failed)
+                            {
+                                complOverViewStatus[status.ComponentID] = OverviewStatus.Error;
+                            }
+                            else if (status.Result == ComplianceResultEnum.Passed)
+                            {
+                                complOverViewStatus[status.ComponentID] = OverviewStatus.Ok;
+                            }
+                            else
+                            {
+                                complOverViewStatus[status.ComponentID] = OverviewStatus.Warning;
+                            }
                         }
                     }
                 }
@@ -1306,10 +1319,13 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 var response = await _communicationService.RequestAsync(request, server.RootServer.URL);
                 HashSet<FaultStatus> statusesMap;
-                if (!_faultsMap.TryGetValue(server.GetServerCompositeKey(), out statusesMap))
+                lock (_faultsLock)
                 {
-                    statusesMap = new HashSet<FaultStatus>();
-                    _faultsMap[server.GetServerCompositeKey()] = statusesMap;
+                    if (!_faultsMap.TryGetValue(server.GetServerCompositeKey(), out statusesMap))
+                    {
+                        statusesMap = new HashSet<FaultStatus>();
+                        _faultsMap[server.GetServerCompositeKey()] = statusesMap;
+                    }
                 }
                 if (response.ResponseStatus != Data.Common.PQZStatus.OK)
                 {
@@ -1471,12 +1487,15 @@ namespace FENROBEX.Client.CoreModule.Services
         }
 
         /// <summary>
-        /// Removes the stored faults without the lock, then tells listeners that the server's
+        /// Removes the stored faults under the fault lock, then tells listeners that the server's
         /// faults are unavailable.
         /// </summary>
         private void CleanUpEvents(Server server)
         {
-            _faultsMap.Remove(server.GetServerCompositeKey());
+            lock (_faultsLock)
+            {
+                _faultsMap.Remove(server.GetServerCompositeKey());
+            }
             _eventAggregator.GetEvent<FaultsRealTimeEvent>().Publish(new PQRealtimeEventArgs<FaultStatus>(server.GetServerCompositeKey(),false));
         }
 
@@ -1567,7 +1586,10 @@ namespace FENROBEX.Client.CoreModule.Services
 
         private void CleanUpSystemErrorEvents(Server server)
         {
-            _currentStatuses.Remove(server.GetServerCompositeKey());
+            lock (_systemEventsLock)
+            {
+                _currentStatuses.Remove(server.GetServerCompositeKey());
+            }
             _eventAggregator.GetEvent<SystemFaultRealTimeEvent>().Publish(new PQRealtimeEventArgs<SystemFaultStatus>(server.GetServerCompositeKey(), false));
         }
 
@@ -1586,10 +1608,13 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 var response = await _communicationService.RequestAsync(request, server.RootServer.URL);
                 HashSet<SystemFaultStatus> statusesMap;
-                if (!_currentStatuses.TryGetValue(server.GetServerCompositeKey(), out statusesMap))
+                lock (_systemEventsLock)
                 {
-                    statusesMap = new HashSet<SystemFaultStatus>();
-                    _currentStatuses[server.GetServerCompositeKey()] = statusesMap;
+                    if (!_currentStatuses.TryGetValue(server.GetServerCompositeKey(), out statusesMap))
+                    {
+                        statusesMap = new HashSet<SystemFaultStatus>();
+                        _currentStatuses[server.GetServerCompositeKey()] = statusesMap;
+                    }
                 }
                 if (response.ResponseStatus != Data.Common.PQZStatus.OK)
                 {

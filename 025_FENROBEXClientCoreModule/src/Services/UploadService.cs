@@ -257,6 +257,7 @@ namespace FENROBEX.Client.CoreModule.Services
                         var pqnz = ValidatePQZFiles(filesMap);
                         if (pqnz)
                         {
+                            setInvalidFilesToNull = false;
                             valid = true;
                         }
                         else
@@ -278,7 +279,7 @@ namespace FENROBEX.Client.CoreModule.Services
                 }
                 // When this check runs, valid is reset to false after every group that reaches it,
                 // so a mixed selection normally ends invalid unless the encrypted/plain PQZip pair
-                // set the flag.
+                // or the PQNZ/PQZ pair set the flag.
                 if (setInvalidFilesToNull)
                 {
                     valid = false;
@@ -722,13 +723,15 @@ namespace FENROBEX.Client.CoreModule.Services
                         }
                     }
                 }
-                // Clears the in-flight mark so the 2.5 second timer may poll this server again. It
-                // is reached only when no exception is thrown before it.
-                _runningServicesProgressScan.Remove(serverKey);
             }
             catch (Exception e)
             {
                 UILoggerUtils.LogException(e);
+            }
+            finally
+            {
+                // Clears the in-flight mark so the 2.5 second timer may poll this server again.
+                _runningServicesProgressScan.Remove(serverKey);
             }
         }
 
@@ -1204,8 +1207,8 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             var server = _dataService.GetServer(queue.ServerKey);
             // For the local server, files are copied straight into its incoming folder one after
-            // another. The loop skips any file whose copy fails, and JustUploadedFilesCount counts
-            // failed files too.
+            // another. The loop marks any file whose copy fails as Error, and JustUploadedFilesCount
+            // counts only copied files.
             if (IsLocalServer(server))
             {
                 #region  local file server
@@ -1218,6 +1221,12 @@ namespace FENROBEX.Client.CoreModule.Services
                     {
                         try
                         {
+                            if (String.IsNullOrEmpty(remoteFilePath))
+                            {
+                                fileToUpload.Status = FileStatus.Error;
+                                _eventAggregator.GetEvent<UploadFileStatusChangedEvent>().Publish(new UploadFileStatusArg(queue.ServerKey, queue.ComponentID, new List<FileUploadDownloadStatus>() { fileToUpload }));
+                                continue;
+                            }
                             fileToUpload.Status = FileStatus.InUpload;
                             _eventAggregator.GetEvent<UploadFileStatusChangedEvent>().Publish(new UploadFileStatusArg(queue.ServerKey, queue.ComponentID, new List<FileUploadDownloadStatus>() { fileToUpload }));
 
@@ -1225,12 +1234,14 @@ namespace FENROBEX.Client.CoreModule.Services
                             File.Copy(fileToUpload.FilePath, target);
                             queue.InsertIntoProcessQueue(fileToUpload);
                             _eventAggregator.GetEvent<UploadFileStatusChangedEvent>().Publish(new UploadFileStatusArg(queue.ServerKey, queue.ComponentID, new List<FileUploadDownloadStatus>() { fileToUpload }));
+                            queue.JustUploadedFilesCount++;
                         }
                         catch (Exception e)
                         {
                             UILoggerUtils.LogException(e);
+                            fileToUpload.Status = FileStatus.Error;
+                            _eventAggregator.GetEvent<UploadFileStatusChangedEvent>().Publish(new UploadFileStatusArg(queue.ServerKey, queue.ComponentID, new List<FileUploadDownloadStatus>() { fileToUpload }));
                         }
-                        queue.JustUploadedFilesCount++;
                     }
                     queue.ClearUploadFiles();
                 }
@@ -1564,6 +1575,8 @@ namespace FENROBEX.Client.CoreModule.Services
                     {
                         fileToDownload.Status = FileStatus.Error;
                         _eventAggregator.GetEvent<UploadFileStatusChangedEvent>().Publish(new UploadFileStatusArg(fileToDownload.ServerID, fileToDownload.ComponentID, new List<FileUploadDownloadStatus>() { fileToDownload }));
+                        fs.Dispose();
+                        return;
                     }
                 }
             }

@@ -1226,7 +1226,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTask
 				}
 				catch (ArgumentException)
 				{
-					wrongEmails.Add(new MailAddress(recipient));
+
 				}
 				catch (System.FormatException)
 				{

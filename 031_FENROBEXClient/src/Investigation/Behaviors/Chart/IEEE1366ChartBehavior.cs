@@ -376,11 +376,11 @@ namespace FENROBEX.Client.Investigation.Behaviors.Chart
         /// </summary>
         protected void ChartDataUpdatedEventHandlerAsync()
         {
+            // Checked before the try, so a call after detaching does not reach the finally block,
+            // which dereferences _grid and _chartViewModel.
+            if (_chartViewModel == null || AssociatedObject == null) return;
             try
             {
-                // This early return still passes through the finally block, which dereferences
-                // _grid and _chartViewModel.
-                if (_chartViewModel == null || AssociatedObject == null) return;
                 _grid.IsEnabled = false;
                 _grid.BeginInit();
                 _chartViewModel?.RebuildWorkspace(true);
@@ -408,8 +408,8 @@ namespace FENROBEX.Client.Investigation.Behaviors.Chart
             try
             {
                 // Only switching from separated to aggregated asks for a duration. If the dialog
-                // is cancelled the method returns with the flag already toggled and the workspace
-                // not rebuilt.
+                // is cancelled the flag is restored and the method returns without rebuilding
+                // the workspace.
                 bool isPQEventsAggregatedInitState = _chartViewModel.ChartDisplaySettings.IsPQEventsAggregated;
                 _chartViewModel.ChartDisplaySettings.IsPQEventsAggregated = !_chartViewModel.ChartDisplaySettings.IsPQEventsAggregated;
                 if (!isPQEventsAggregatedInitState)
@@ -420,7 +420,11 @@ namespace FENROBEX.Client.Investigation.Behaviors.Chart
                     {
                         _chartViewModel.ChartDisplaySettings.EventAggregatedDuration = aggregatedDuration;
                     }
-                    else return;
+                    else
+                    {
+                        _chartViewModel.ChartDisplaySettings.IsPQEventsAggregated = isPQEventsAggregatedInitState;
+                        return;
+                    }
                 }
                 // The workspace is rebuilt but not re-bound here, unlike the show/hide masked
                 // handler, which also calls ChartDataUpdatedEventHandlerAsync.

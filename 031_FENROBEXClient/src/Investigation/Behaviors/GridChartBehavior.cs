@@ -205,6 +205,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
         /// </summary>
         protected void ChartDataUpdatedEventHandlerAsync()
         {
+            bool isInitOpen = false;
             try
             {
                 if ((_chartViewModel == null) || (AssociatedObject == null)) { return; }
@@ -214,6 +215,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
                 // input meanwhile.
                 _grid.IsEnabled = false;
                 _grid.BeginInit();
+                isInitOpen = true;
 
                 // Order matters here. Widths are saved before ClearChartItems drops the columns,
                 // and rows are built before columns, so the columns are rebuilt on top of matching
@@ -233,6 +235,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
                 SetToolsMenu();
 
                 _grid.EndInit();
+                isInitOpen = false;
                 _grid.IsEnabled = true;
                 // Saved visual positions are only put back when status columns are off. With
                 // statuses on there are extra columns, so positions saved without them would not
@@ -247,6 +250,19 @@ namespace FENROBEX.Client.Investigation.Behaviors
             catch (Exception e)
             {
                 UILoggerUtils.LogException(e);
+                if (isInitOpen)
+                {
+                    _grid.EndInit();
+                }
+                if (_grid != null)
+                {
+                    _grid.IsEnabled = true;
+                }
+                if (_chartViewModel != null)
+                {
+                    _chartViewModel.IsDataLoading = false;
+                    _chartViewModel.NotifyParentViewLoadingDataFinished();
+                }
             }
         }
 
@@ -1258,7 +1274,12 @@ namespace FENROBEX.Client.Investigation.Behaviors
                         }
                         if (parameterDataSource.GetUnitsCode() == UnitsEnum.Wh.ToString())
                         {
-                            double minMaxValue = normalizedPoints[rowIndex].Y < normalizedMaxPoints[rowIndex].Y ? normalizedMaxPoints[rowIndex].Y : normalizedPoints[rowIndex].Y;
+                            if (normalizedPoints == null || normalizedMaxPoints == null)
+                            {
+                                normalizedPoints = CommonChartUtils.NormalizeCapIndPoints(seriesData.Points, FENROBEX.Client.Infrastructers.Data.FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode, parameterDataSource.IsAnalogIO);
+                                normalizedMaxPoints = CommonChartUtils.NormalizeCapIndPoints(seriesData.MaxPoints, FENROBEX.Client.Infrastructers.Data.FENROBEXClientWorkspace.Instance.InvestigationSettings.PowerFactorDisplayMode, parameterDataSource.IsAnalogIO);
+                            }
+                            double minMaxValue = normalizedPoints.Count > rowIndex && normalizedPoints[rowIndex].Y > normalizedMaxPoints[rowIndex].Y ? normalizedPoints[rowIndex].Y : normalizedMaxPoints[rowIndex].Y;
 
                             string whUnits = EnumHelper.Description(UnitsEnum.Wh);
                             string prefix = string.Empty;
@@ -1284,7 +1305,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
                         rowData.ColumnsProperties.Add(float.NaN.ToString(currentCulture));
                         if (_chartViewModel.ChartDisplaySettings.ShowValuesStatus is true)
                         {
-                            if (seriesData.MaxPoints.Count > rowIndex)
+                            if (seriesData.MaxPoints != null && seriesData.MaxPoints.Count > rowIndex)
                             {
                                 rowData.ColumnsProperties.Add(EnumHelper.Description(seriesData.MaxPoints[rowIndex].Status));
                             }
@@ -1295,6 +1316,22 @@ namespace FENROBEX.Client.Investigation.Behaviors
                                 rowData.ColumnsProperties.Add(DataValueStatus.None.ToString());
                             }
                         }
+                    }
+                }
+            }
+            else
+            {
+                rowData.ColumnsProperties.Add(float.NaN.ToString(currentCulture));
+                if (_chartViewModel.ChartDisplaySettings.ShowValuesStatus is true)
+                {
+                    rowData.ColumnsProperties.Add(EnumHelper.Description(DataValueStatus.None));
+                }
+                if (parameterDataSource.Quantity == QuantityType.MinMaxAvg)
+                {
+                    rowData.ColumnsProperties.Add(float.NaN.ToString(currentCulture));
+                    if (_chartViewModel.ChartDisplaySettings.ShowValuesStatus is true)
+                    {
+                        rowData.ColumnsProperties.Add(DataValueStatus.None.ToString());
                     }
                 }
             }

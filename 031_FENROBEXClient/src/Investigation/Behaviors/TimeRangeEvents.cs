@@ -279,6 +279,8 @@ namespace FENROBEX.Client.Investigation.Behaviors
                     {
                         RemoveCurrentStrip();
                     }
+                    _currentRange = null;
+                    _isValid = false;
                      return;
                 }
 

@@ -161,15 +161,15 @@ namespace FENROBEX.Client.Investigation.Behaviors
 
         protected void ChartDataUpdatedEventHandlerAsync()
         {
+            // The handler is queued through the dispatcher, so the behavior may have detached
+            // in the meantime; detaching nulls the view model.
+            if (_chartViewModel == null || _gridDips == null || AssociatedObject == null)
+            {
+                return;
+            }
+
             try
             {
-                // The handler is queued through the dispatcher, so the behavior may have detached
-                // in the meantime; detaching nulls the view model.
-                if (_chartViewModel == null || AssociatedObject == null)
-                {
-                    return;
-                }
-
                 // The dips grid is disabled and held in BeginInit while its source is replaced;
                 // finally always runs EndInit and re-enables it so an exception cannot leave it
                 // frozen.
@@ -223,7 +223,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
         {
             // The aggregator event is shared by all views; only events for this chart's parent
             // view are handled.
-            if (chartManipulationEventArgs.InvestigationViewID != _chartViewModel.ParentViewID)
+            if (_chartViewModel == null || chartManipulationEventArgs.InvestigationViewID != _chartViewModel.ParentViewID)
             {
                 return;
             }
@@ -402,9 +402,9 @@ namespace FENROBEX.Client.Investigation.Behaviors
         {
             try
             {
-                // The flag flips before the dialog; if the dialog is cancelled, the method returns
-                // with the flag already flipped, and neither the workspace nor the menu is
-                // rebuilt.
+                // The flag flips before the dialog; if the dialog is cancelled, the flag is
+                // restored and the method returns without rebuilding the workspace or the
+                // menu.
                 bool isNeedArggregation = !_chartViewModel.ChartDisplaySettings.IsPQEventsAggregated;
                 _chartViewModel.ChartDisplaySettings.IsPQEventsAggregated = !_chartViewModel.ChartDisplaySettings.IsPQEventsAggregated;
 
@@ -420,6 +420,7 @@ namespace FENROBEX.Client.Investigation.Behaviors
                     }
                     else
                     {
+                        _chartViewModel.ChartDisplaySettings.IsPQEventsAggregated = !isNeedArggregation;
                         return;
                     }
                 }
@@ -596,10 +597,18 @@ namespace FENROBEX.Client.Investigation.Behaviors
         #region Overrides of Behavior<Grid>
 
         /// <summary>
-        /// The event subscriptions made on attach are not removed here.
+        /// The event subscriptions made on attach are removed here.
         /// </summary>
         protected override void OnDetaching()
         {
+            if (_chartViewModel != null)
+            {
+                _chartViewModel.ChartDataUpdatedEvent -= ChartDataUpdatedEventHandler;
+                _chartViewModel.ChartOptionsUpdatedEvent -= ChartOptionsUpdatedEventHandler;
+                _chartViewModel.NotifyChartBehaviorQueryStartedEvent -= NotifyChartBehaviorQueryStartedEventHandler;
+                _chartViewModel.EventAggregator.GetEvent<ChartManipulationEvent>().Unsubscribe(ChartManipulationEventHandler);
+            }
+
             _gridDips = null;
             _chartViewModel = null;
 

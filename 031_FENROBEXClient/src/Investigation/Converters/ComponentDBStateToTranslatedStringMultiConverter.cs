@@ -17,9 +17,9 @@ namespace FENROBEX.Client.Investigation.Converters
             DataBaseStatus dbStatus = values[1] is DataBaseStatus ? (DataBaseStatus)values[1] : DataBaseStatus.Ready_TimestampRead;
             int maxNumberOfComponents = values[2] is int ? (int)values[2] : -1;
 
-            // When the flag is false and the status is Ready_TimestampRead, the maximum-components
+            // When the flag is true and the status is Ready_TimestampRead, the maximum-components
             // message is shown. For example, with 20 the text reads "(20)".
-            if (!isMaxNumberOfComponentsExceeded && dbStatus == DataBaseStatus.Ready_TimestampRead)
+            if (isMaxNumberOfComponentsExceeded && dbStatus == DataBaseStatus.Ready_TimestampRead)
             {
                 returnV = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Wizard_MaximumNumberOfComponentsIsExceeded_Msg", "The maximum number of components per investigation ({0}) is exceeded");
                 returnV = string.Format(returnV, maxNumberOfComponents);

@@ -153,6 +153,11 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
                     RemoveInvestigation(_componentID.Value);
                     return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.CanceledOperationFromCancellationToke);
                 }
+
+                if (result.ResponseStatus != PQZStatus.OK)
+                {
+                    RemoveInvestigation(_componentID.Value);
+                }
             }
             catch (Exception ex)
             {

@@ -403,9 +403,9 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
             }
             catch (Exception ex)
             {
-                // Any failure while building is logged only. The method still returns Success with
-                // the data source as far as it got, possibly with no views.
-                UILoggerUtils.LogException(ex);               
+                // Any failure while building is logged and reported as an input/output failure.
+                UILoggerUtils.LogException(ex);
+                return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(null, PQZStatus.InputOutputException);
             }
             return new FENROBEXResultStatusPair<IEnumerable<InvestigationDataSource>>(new List<InvestigationDataSource>() { investigationData }, PQZStatus.OK);
         }
@@ -565,8 +565,8 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                                 uint feederIDVal, netWorkIDVal;
                                 // Analog and phasor channels missing either ID setting are skipped
                                 // entirely.
-                                if (!channelConfigValues.TryGetConfigurationValue(networkID, out feederIDVal) ||
-                                    !channelConfigValues.TryGetConfigurationValue(feederID, out netWorkIDVal))
+                                if (!channelConfigValues.TryGetConfigurationValue(networkID, out netWorkIDVal) ||
+                                    !channelConfigValues.TryGetConfigurationValue(feederID, out feederIDVal))
                                 {
                                     continue;
                                 }
@@ -637,9 +637,13 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 uint feeder;
                 if(needToMatchFeederByChannelID.TryGetValue(keyVal.Key, out feeder))
                 {
-                    // Dictionary.Add throws if the feeder already has a voltage list from directly
-                    // assigned channels. The exception propagates to CreateDataSource's catch.
-                    voltageByFeeder.Add(feeder, keyVal.Value);
+                    // If the feeder already has a voltage list from directly assigned channels,
+                    // the network-level tags are appended to it.
+                    List<TagConfigEnum> existing;
+                    if (voltageByFeeder.TryGetValue(feeder, out existing))
+                        existing.AddRange(keyVal.Value);
+                    else
+                        voltageByFeeder.Add(feeder, keyVal.Value);
                 }
             }
         }
@@ -712,11 +716,11 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
                 case TagConfigEnum.A15:
                     return PhaseMeasurementEnum.A15_Mes;
                 case TagConfigEnum.Phase1:
-                    return PhaseMeasurementEnum.AggregatePhase3_Mes;
-                case TagConfigEnum.Phase2:
                     return PhaseMeasurementEnum.Phase1_Mes;
-                case TagConfigEnum.Phase3:
+                case TagConfigEnum.Phase2:
                     return PhaseMeasurementEnum.Phase2_Mes;
+                case TagConfigEnum.Phase3:
+                    return PhaseMeasurementEnum.AggregatePhase3_Mes;
                 case TagConfigEnum.AB:
                     return PhaseMeasurementEnum.AB_Mes;
                 case TagConfigEnum.BC:

@@ -47,8 +47,8 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder.DataSour
             // Server components take the chunk times instead of reading the files.
             if (_isServerComponent.HasValue && _isServerComponent.Value)
             {
-                curStartTime = _chunkStartTime;
-                endTimeBeforeMargin = _chunkEndTime;
+                startTime = _chunkStartTime;
+                endTime = _chunkEndTime;
             }
             else
             {

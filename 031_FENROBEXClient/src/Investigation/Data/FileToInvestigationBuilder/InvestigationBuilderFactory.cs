@@ -15,7 +15,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
             switch (filesToUpload.FileFormat)
             {
                 case SupportedFileFormatType.PQDIFF:
-                    return new InvestigationFileBuilder(filesToUpload, cancellationToken);
+                    return new PQDiffBuilder(filesToUpload, cancellationToken);
 
                 case SupportedFileFormatType.PQZ:
                     return new PQZBuilder(filesToUpload, cancellationToken);
@@ -23,8 +23,7 @@ namespace FENROBEX.Client.Investigation.Data.FileToInvestigationBuilder
                 case SupportedFileFormatType.COMTRADE:
                     return new ComtradeBuilder(filesToUpload, cancellationToken);
 
-                // Channel uploads go to the PQDiff reader, while PQDIFF uploads go to the
-                // saved-session reader.
+                // Channel uploads also go to the PQDiff reader.
                 case SupportedFileFormatType.CHANNELS:
                     return new PQDiffBuilder(filesToUpload, cancellationToken);
 

@@ -471,6 +471,7 @@ namespace FENROBEX.Client.Investigation.Services
 
                 foreach (var record in request.GetRecords())
                 {
+                    if (record.ObjectID == null) continue;
                     curDataContainerList.Add(new ObjectConfigurationContainer<Guid, IComponentData>((Guid)record.ObjectID,
                         statusCode,
                         null
@@ -483,6 +484,7 @@ namespace FENROBEX.Client.Investigation.Services
             {
                 foreach (var record in request.GetRecords())
                 {
+                    if (record.ObjectID == null) continue;
                     curDataContainerList.Add(new ObjectConfigurationContainer<Guid, IComponentData>((Guid)record.ObjectID,
                         statusCode,
                         null
@@ -629,9 +631,8 @@ namespace FENROBEX.Client.Investigation.Services
 
                 FENROBEXRequest request;
 
-                // One request per server name: the first feeder on a server creates it with the
-                // two configuration records, and later feeders on that server append their records
-                // to the same request.
+                // One request per feeder: each feeder creates it with the two configuration
+                // records and appends its own records; the request is dropped once it is sent.
                 if (!requestDic.TryGetValue(serverName, out request))
                 {
                     request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
@@ -673,6 +674,7 @@ namespace FENROBEX.Client.Investigation.Services
 
 
                 var fenrobexResultStatusPair = await _communicationService.RequestAsync(request, serverName, null, null, true);
+                requestDic.Remove(serverName);
 
                 // Any non-success status yields NaN for this feeder instead of throwing.
                 if (fenrobexResultStatusPair.ResponseStatus != PQZStatus.OK)

@@ -84,17 +84,17 @@ namespace FENROBEX.Client.Investigation.Services
                             foreach (IGrouping<uint, MeasurementParameterBase> group in parRes.Response.Item1.GetAllMeasurementsParameter().Where(p => p is NetworkFeederMeasurementParameter).GroupBy(p => ((NetworkFeederMeasurementParameter)p).FeederNumber, newGroup => newGroup))
                             {
                                 // The min/max accumulators start at the opposite extremes. If no
-                                // non-NaN value is found in the group, the Min and Max written
-                                // below stay at float.MaxValue and float.MinValue.
+                                // non-NaN value is found in the group, no Min or Max is written
+                                // below and the server's own values stay.
                                 float minFeedetImpBalanceReal = float.MaxValue;
                                 float maxFeedetImpBalanceReal = float.MinValue;
                                 float minFeedetImpBalanceRealPF = float.MaxValue;
                                 float maxFeedetImpBalanceRealPF = float.MinValue;
                                 // Only the first two parameters of each feeder group are scanned.
-                                // A group with fewer than two members throws here, so the group
-                                // must hold at least two parameters, in the order GroupBy keeps
-                                // from GetAllMeasurementsParameter.
-                                for (int i = 0; i < 2; i++)
+                                // A group with fewer than two members is scanned only as far as
+                                // it goes, in the order GroupBy keeps from
+                                // GetAllMeasurementsParameter.
+                                for (int i = 0; i < 2 && i < group.Count(); i++)
                                 {
                                     MeasurementParameterBase parameter = group.ToList()[i];
                                     MeasurementParameterAndValues parValues;
@@ -145,6 +145,10 @@ namespace FENROBEX.Client.Investigation.Services
                                 // Every parameter in the group, not only the two scanned, gets the
                                 // same computed Min or Max, depending on its Quantity. Average
                                 // parameters are left as the server returned them.
+                                if (minFeedetImpBalanceReal == float.MaxValue && maxFeedetImpBalanceReal == float.MinValue)
+                                {
+                                    continue;
+                                }
                                 foreach (var p in group)
                                 {
                                     switch (p.Quantity)

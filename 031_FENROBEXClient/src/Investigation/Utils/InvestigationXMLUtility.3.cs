@@ -282,8 +282,8 @@ namespace FENROBEX.Client.Investigation.Utils
             paramDescriptor.RelativeSeriesCustomLegendName = relativeSeriesCustomLegendName;
             paramDescriptor.CumulativeSeriesCustomLegendName = cumulativeSeriesCustomLegendName;
 
-            // Quantity is read as nullable but is passed on with .Value here.
-            MeasurementParameterDataSource ds = new MeasurementParameterDataSource(serverURL, compID, measurementParameter, quntityType.Value, paramDescriptor, color, isVisible);
+            // Quantity is read as nullable; when it is absent the enum default is passed on.
+            MeasurementParameterDataSource ds = new MeasurementParameterDataSource(serverURL, compID, measurementParameter, quntityType.GetValueOrDefault(), paramDescriptor, color, isVisible);
             ds.Data = itemData;
             ds.Status = status;
             return ds;

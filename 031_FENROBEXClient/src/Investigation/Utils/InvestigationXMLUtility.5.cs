@@ -435,8 +435,8 @@ namespace FENROBEX.Client.Investigation.Utils
             }
 
             // Percentile series are written after the regular series, under the same
-            // ParameterDataSource element name. Exceptions while writing them are swallowed, so
-            // elements written before the failure remain.
+            // ParameterDataSource element name. Exceptions while writing them are passed on to
+            // the caller, since an element may be left open.
             var allPercentiles = gridChartDataSource.GetAllPercentileParameterSeriesDataSourceList();
             try
             {
@@ -452,6 +452,7 @@ namespace FENROBEX.Client.Investigation.Utils
             }
             catch (Exception)
             {
+                throw;
             }
 
         }

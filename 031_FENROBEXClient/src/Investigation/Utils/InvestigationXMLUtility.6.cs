@@ -99,11 +99,12 @@ namespace FENROBEX.Client.Investigation.Utils
                 writer.WriteElementString(InvestigationXMLAttributes.CustomName.ToString(), scatterEventsChartDataSource.CustomName);
             }
 
+            // Fetched once, and the feeder series are written only after the first top-level
+            // series. They have no EventDataSource children.
+            IEnumerable<EventsSeriesDataSource> relatedFeedersEventsSeries = scatterEventsChartDataSource.GetEventsSeriesValuesByFeeders();
+
             foreach (var eventsSeriesDataSource in scatterEventsChartDataSource.GetEventsSeriesValues())
             {
-                // Fetched inside the loop, so the feeder series are written again after every
-                // top-level series. Each copy has no EventDataSource children.
-                IEnumerable<EventsSeriesDataSource> relatedFeedersEventsSeries = scatterEventsChartDataSource.GetEventsSeriesValuesByFeeders();
 
                 writer.WriteStartElement(InvestigationXMLAttributes.EventsSeriesDataSource.ToString());
                 writer.WriteElementString(InvestigationXMLAttributes.ServerURL.ToString(), eventsSeriesDataSource.ServerURL);
@@ -145,6 +146,7 @@ namespace FENROBEX.Client.Investigation.Utils
                         writer.WriteElementString(InvestigationXMLAttributes.Feeder.ToString(), relatedEventsSeriesDataSource.Feeder.ToString());
                         writer.WriteEndElement();
                    }
+                    relatedFeedersEventsSeries = Enumerable.Empty<EventsSeriesDataSource>();
                 }
             }
         }

@@ -317,10 +317,10 @@ namespace FENROBEX.Client.Investigation.Utils
                             }
                             catch
                             {
-                                // A failed container is skipped by scanning to the end of a View
-                                // at the container depth; the loop then resumes at the next
+                                // A failed container is skipped by scanning to the end of the
+                                // ViewContainer at its depth; the loop then resumes at the next
                                 // ViewContainer.
-                                ScanToEndAttribute(reader, InvestigationXMLAttributes.View, recordDepth);
+                                ScanToEndAttribute(reader, InvestigationXMLAttributes.ViewContainer, recordDepth);
                             }
                         }
 

@@ -357,10 +357,14 @@ namespace FENROBEX.Client.Investigation.Utils
                         param3.Add(chartDataTemplate.Parameters[0]);
                         param3.Add(chartDataTemplate.Parameters[1]);
                         var resolutionParam = chartDataTemplate.Parameters[2];
-                        var parameters = GetTemplateParametersByFeeder(param3, feeder, lastSystemElectricalMap,
+                        var xParameters = GetTemplateParametersByFeeder(new List<string> { param3[0] }, feeder, lastSystemElectricalMap,
                             templateTopology, supportedParameters, channels);
-                        var parametersDatasourceCollection = CreateParametersDataSources(compID, serverURL,
-                            lastSystemElectricalMap, parameters);
+                        var yParameters = GetTemplateParametersByFeeder(new List<string> { param3[1] }, feeder, lastSystemElectricalMap,
+                            templateTopology, supportedParameters, channels);
+                        var xDatasourceCollection = CreateParametersDataSources(compID, serverURL,
+                            lastSystemElectricalMap, xParameters);
+                        var yDatasourceCollection = CreateParametersDataSources(compID, serverURL,
+                            lastSystemElectricalMap, yParameters);
 
                         SyncInterval resolution;
                         IntervalSynchronized ints;
@@ -372,14 +376,16 @@ namespace FENROBEX.Client.Investigation.Utils
                         else
                             resolution = new SyncInterval(double.Parse(resolutionParam.Substring(3)));
 
-                        // ElementAt(0) and ElementAt(1) throw when fewer than two data sources
-                        // were produced, for example when a channel is missing from the map.
-                        // Because the set is a HashSet, X and Y are not guaranteed to keep the
-                        // template order.
-                        var xyDataSource = new MeasurementParametersXYDataSource(parametersDatasourceCollection.ElementAt(0),
-                            parametersDatasourceCollection.ElementAt(1));
+                        // X comes from the first template code and Y from the second. When either
+                        // code produces no data source, for example when a channel is missing from
+                        // the map, the scatter chart is returned with no data.
+                        if (xDatasourceCollection.Count > 0 && yDatasourceCollection.Count > 0)
+                        {
+                            var xyDataSource = new MeasurementParametersXYDataSource(xDatasourceCollection.First(),
+                                yDatasourceCollection.First());
 
-                        scatterDataSource.AddDataSourceItem(xyDataSource);
+                            scatterDataSource.AddDataSourceItem(xyDataSource);
+                        }
                         scatterDataSource.SetResolution(resolution);
                     }
                     return scatterDataSource;

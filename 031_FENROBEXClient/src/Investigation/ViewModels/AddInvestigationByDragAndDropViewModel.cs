@@ -383,9 +383,14 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 return;
             }
-            // Uses only the private address; when a public address was set, listed paths keep
-            // their host prefix, because the first pass stripped "host:public" instead.
+            // Builds the same "host:public" address the first pass used, so listed paths lose
+            // their host prefix in the same way.
             var deviceURL = _ftpConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.FTPDevicePrivateIP);
+            var publicIP = _ftpConfigurations.GetConfigurationValue<string>(StandardConfigurationEnum.FTPDevicePublicIP);
+            if (!string.IsNullOrEmpty(publicIP))
+            {
+                deviceURL += ":" + publicIP;
+            }
             List<string> filePaths = new List<string>();
             var deviceURLWithProtocol = "ftp://" + deviceURL;
 

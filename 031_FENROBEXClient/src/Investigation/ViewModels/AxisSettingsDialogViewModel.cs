@@ -117,9 +117,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // Writing the fields directly skips the Minimum/Maximum setters, so no
                 // cross-property notifications fire mid-update while the three values are still
                 // mismatched.
-                _min = axisSettings.Min.ToString();
-                _max = axisSettings.Max.ToString();
-                _step = axisSettings.Step.ToString();
+                _min = axisSettings.Min.ToString(CultureInfo.InvariantCulture);
+                _max = axisSettings.Max.ToString(CultureInfo.InvariantCulture);
+                _step = axisSettings.Step.ToString(CultureInfo.InvariantCulture);
                 this.RaisePropertyChanged("Minimum", "Maximum", "Step");
                 CloseCommand.RaiseCanExecuteChanged();
                 ApplyAxisSettingsCommand.RaiseCanExecuteChanged();
@@ -137,9 +137,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
         private void InitData()
         {
             AxisSettings axisSettings = _axisSettingsProvider.GetAxisCurrentSettings(_unitsCode, _isAxisY);
-            _min = axisSettings.Min.ToString();
-            _max = axisSettings.Max.ToString();
-            _step = axisSettings.Step.ToString();
+            _min = axisSettings.Min.ToString(CultureInfo.InvariantCulture);
+            _max = axisSettings.Max.ToString(CultureInfo.InvariantCulture);
+            _step = axisSettings.Step.ToString(CultureInfo.InvariantCulture);
             _isAutoSettings = axisSettings.IsAutoSettings;
         }
 
@@ -281,7 +281,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             float value;
             // Invariant culture is used here and in every other parse, so "1.5" is accepted and
             // "1,5" is not, whatever the user's locale.
-            if (!float.TryParse(valueStr, NumberStyles.Any, CultureInfo.InvariantCulture, out value))
+            if (!float.TryParse(valueStr, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 return propertyFieldName + " " + TranslationManager.Instance.TranslateOrSetDefault("Investigation_AxisSettings_InvalidMsg", "value is invalid");
 
             if (needCheckIfgreaterThanZero && value <= 0)

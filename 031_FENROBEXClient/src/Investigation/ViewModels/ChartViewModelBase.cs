@@ -613,6 +613,10 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 string message = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_TimeOut", "Timeout");
                 StatusMessage = message;
                 StatusMessageTooltip = message;
+                LoadingDataMessage = "";
+                Status = ChartDataStatus.Fail;
+                IsDataLoading = false;
+                RaiseChartDataUpdatedEvent();
                 return;
             }
             else

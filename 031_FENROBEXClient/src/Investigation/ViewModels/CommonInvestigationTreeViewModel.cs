@@ -142,18 +142,16 @@ namespace FENROBEX.Client.Investigation.ViewModels
         }
 
         /// <summary>
-        /// Pushes the state down the whole subtree. It stops early at any node that already has the
-        /// state, so that node's descendants are not visited.
+        /// Pushes the state down the whole subtree. A node that already has the state is left as it
+        /// is, but its descendants are still visited.
         /// </summary>
         public void SetIsCheckedAndChildrenIsChecked(bool isChecked)
         {
-            if (_isChecked == isChecked)
+            if (_isChecked != isChecked)
             {
-                return;
+                _isChecked = isChecked;
+                this.RaisePropertyChanged("IsChecked");
             }
-
-            _isChecked = isChecked;
-            this.RaisePropertyChanged("IsChecked");
 
             foreach (var child in Children)
             {

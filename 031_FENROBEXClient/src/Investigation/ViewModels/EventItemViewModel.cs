@@ -413,8 +413,13 @@ namespace FENROBEX.Client.Investigation.ViewModels
         private void OpenAttachmentCommandHandler(string fileName)
         {
             // The file name is looked up in the map filled from this event's attachments. The
-            // event is cast to PQEvent to get the configuration ID.
-            _dialogController.OpenDownloadFileFromEventDialog(EventDataSource.ServerURL, EventDataSource.ComponentID, (EventDataSource.Event as PQEvent).ConfigurationID, fileNameToFilePathMap[fileName]);
+            // event is cast to PQEvent to get the configuration ID; other events use the default.
+            _dialogController.OpenDownloadFileFromEventDialog(EventDataSource.ServerURL, EventDataSource.ComponentID, GetPQValueOrDefault(EventDataSource.Event as PQEvent, e => e.ConfigurationID), fileNameToFilePathMap[fileName]);
+        }
+
+        private static T GetPQValueOrDefault<T>(PQEvent pqEvent, Func<PQEvent, T> selector)
+        {
+            return pqEvent != null ? selector(pqEvent) : default(T);
         }
 
         public long ID { get; private set; }

@@ -42,9 +42,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
 			set
 			{
 				_isNeedAddRemoveInvestigationEvents = value;
-				// The raised property name differs from this property's name, so bindings to
-				// IsNeedAddRemoveInvestigationEvents get no change notice.
-				RaisePropertyChanged("IsNeedAddRemoveInvestigationParameters");
+				// The raised property name matches this property's name, so bindings to
+				// IsNeedAddRemoveInvestigationEvents get a change notice.
+				RaisePropertyChanged("IsNeedAddRemoveInvestigationEvents");
 			}
 		}
 
@@ -157,14 +157,15 @@ namespace FENROBEX.Client.Investigation.ViewModels
 				investigationComponentTreeItemViewModel.UpdateComponentStatus(PQZStatus.INVALID_COMPONENT);
 				return false;
 			}
-			// The checks below do not return early, so a later check can overwrite the status;
-			// data that is not ComponentEventsData finally reports VersionMismatch.
+			// A failed component status returns at once; the later checks do not return early,
+			// so a later check can overwrite the status; data that is not ComponentEventsData
+			// finally reports VersionMismatch.
 			if (compData.Status != 0)
 			{
 				eventsContainer.ClearContainer();
 				eventsContainer.Status = compData.Status;
 				investigationComponentTreeItemViewModel.UpdateComponentStatus(compData.Status);
-				result = false;
+				return false;
 			}
 			if (compData.Configuration == null)
 			{

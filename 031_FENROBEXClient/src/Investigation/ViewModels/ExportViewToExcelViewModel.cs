@@ -782,7 +782,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     if (dataValues[i] == null || float.IsInfinity(dataValues[i].Value) || dataValues[i].Status == DataValueStatus.Invalid)
                     {
-                        points.Add(new Point(float.NaN, dataValues[i].Status));
+                        points.Add(new Point(float.NaN, dataValues[i] == null ? DataValueStatus.Invalid : dataValues[i].Status));
                     }
                     else
                     {

@@ -54,6 +54,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
         /// re-checked, so an empty dictionary means no feeder filtering.
         /// </summary>
         private Dictionary<Guid, HashSet<uint>> _filteredFeeders = new Dictionary<Guid, HashSet<uint>>();
+        private int _totalRowStartIndex;
         protected readonly string DEFAULT_DISPLAY_NAME = TranslationManager.Instance.TranslateOrSetDefault("Investigation_IEEE1366Chart_DefaultDisplayNameTitle", "IEEE 1366 Table");
 
         public IEEE1366ChartViewModel(IEventAggregator eventAggregator,
@@ -216,6 +217,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         if (feeders != null)
                             foreach (var feeder in feeders)
                             {
+                                HashSet<uint> excludedFeeders;
+                                if (_filteredFeeders.TryGetValue(interrupt.ComponentID, out excludedFeeders) && excludedFeeders.Contains(feeder))
+                                    continue;
                                 // Feeders with no customers-served entry produce no row data for
                                 // this event.
                                 var dataFromCustomerServed = CustomerServedParams.FirstOrDefault(data =>
@@ -233,49 +237,51 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 if (fromDB.Count <= 0)
                     continue;//Skipping this componentEvent since it has no feeder's customer served data
 
+                _totalRowStartIndex = Workspace.Count;
+
                 // The first entry opens the run. Runs are compared on server, component and
                 // feeder, in the order the entries were added.
                 int eventsAmount = 1;
                 var dataToBundle = fromDB.ElementAt(0);
 
-                double duration = dataToBundle.Item5.Event.Duration.TotalSeconds;
+                double duration = dataToBundle.Item5.Event.Duration.TotalMinutes;
 
 
                 if (fromDB.Count > 1)
                 {
                     for (int i = 1; i < fromDB.Count; i++)
                     {
-                        //checking if there is a new combination of component, feeder, duration and events or its the last interruption
+                        //checking if there is a new combination of component, feeder, duration and events
                         if (fromDB[i].Item1 == dataToBundle.Item1
                                    && fromDB[i].Item2 == dataToBundle.Item2
-                                   && fromDB[i].Item3 == dataToBundle.Item3
-                                   && i < fromDB.Count - 1)
+                                   && fromDB[i].Item3 == dataToBundle.Item3)
                         {
                             //adding the next duration to the previous one and adding one count to the amount of events
-                            duration += fromDB[i - 1].Item5.Event.Duration.TotalSeconds;
+                            duration += fromDB[i].Item5.Event.Duration.TotalMinutes;
                             eventsAmount++;
                         }
                         else
                         {
-                            AddRowToWorkspace(sysMap, fromDB, eventsAmount, duration, i);
+                            AddRowToWorkspace(sysMap, fromDB, eventsAmount, duration, i - 1);
                             dataToBundle = fromDB.ElementAt(i);
-                            eventsAmount = 0;
+                            eventsAmount = 1;
+                            duration = dataToBundle.Item5.Event.Duration.TotalMinutes;
                         }
 
                     }
+                    AddRowToWorkspace(sysMap, fromDB, eventsAmount, duration, fromDB.Count - 1);
                 }
                 else //if the list only contains one component with no duplicates, a normal row is added
                 {
                     AddRowToWorkspace(sysMap, fromDB, eventsAmount, duration, 0);
                 }
-                // Called inside the component loop, so a totals row follows each component's rows
-                // and later totals also include earlier totals rows.
+                // Called inside the component loop, so a totals row follows each component's rows.
                 AddTheTotalRow();
             }
         }
 
         /// <summary>
-        /// CS, CI and CMI are summed. SAIDI, SAIFI and CAIDI are averaged over the rows present.
+        /// CS, CI and CMI are summed. SAIDI, SAIFI and CAIDI are averaged over the current component's rows.
         /// For example, two rows with SAIDI 2 and 4 give 3. A NaN in any row makes that average
         /// NaN.
         /// </summary>
@@ -287,7 +293,8 @@ namespace FENROBEX.Client.Investigation.ViewModels
             double totalSAIDIe = 0;
             double totalSAIFIe = 0;
             double totalCAIDI = 0;
-            foreach (var item in Workspace)
+            int rowCount = Workspace.Count - _totalRowStartIndex;
+            foreach (var item in Workspace.Skip(_totalRowStartIndex))
             {
                 totalCS += item.CS;
                 totalCI += item.CI;
@@ -304,9 +311,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 CS = totalCS,
                 CI = totalCI,
                 CMI = totalCMI,
-                SAIDI = totalSAIDIe / Workspace.Count,
-                SAIFI = totalSAIFIe / Workspace.Count,
-                CAIDI = totalCAIDI / Workspace.Count
+                SAIDI = totalSAIDIe / rowCount,
+                SAIFI = totalSAIFIe / rowCount,
+                CAIDI = totalCAIDI / rowCount
             });
             // Raises change notification so the grid refreshes the new row's bound values.
             Workspace.ElementAt(Workspace.Count - 1).NotifyChange();

@@ -12,6 +12,8 @@ namespace FENROBEX.Base.Tests
         {
             public int Runs;
             public readonly SemaphoreSlim Ran = new SemaphoreSlim(0);
+            // A run ends once Release is set.
+            public readonly ManualResetEventSlim Release = new ManualResetEventSlim(true);
 
             public CountingService() : base("Counting")
             {
@@ -19,7 +21,7 @@ namespace FENROBEX.Base.Tests
 
             public override void Init()
             {
-                AddOperation(1, () => { Interlocked.Increment(ref Runs); Ran.Release(); }, PQZTimeSpan.FromMilliseconds(200));
+                AddOperation(1, () => { Interlocked.Increment(ref Runs); Ran.Release(); Release.Wait(5000); }, PQZTimeSpan.FromMilliseconds(200));
             }
         }
 
@@ -42,6 +44,22 @@ namespace FENROBEX.Base.Tests
             Assert.Equal(FENROBEXServiceStatusEnum.Stopped, service.Status);
             Assert.Equal(runs, service.Runs);
             Assert.Throws<ArgumentException>(() => service.RunOperation(2));
+        }
+
+        [Fact]
+        public void AServiceStoppedDuringARunDoesNotRunAgain()
+        {
+            CountingService service = new CountingService();
+            service.Release.Reset();
+            service.Init();
+            service.Start();
+            Assert.True(service.Ran.Wait(5000));
+
+            service.Stop();
+            service.Release.Set();
+            Thread.Sleep(600);
+
+            Assert.Equal(1, service.Runs);
         }
     }
 }

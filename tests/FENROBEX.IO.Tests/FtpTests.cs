@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -11,7 +12,7 @@ using Xunit;
 namespace FENROBEX.IO.Tests
 {
     /// <summary>
-    /// FTPClient.Download against a one-file passive-mode FTP server that the test runs on 127.0.0.1.
+    /// FTPClient.Download and Upload against a one-file passive-mode FTP server that the test runs on 127.0.0.1.
     /// </summary>
     public class FtpTests
     {
@@ -27,7 +28,7 @@ namespace FENROBEX.IO.Tests
             try
             {
                 string restOffset = null;
-                int port = ServeOnce(offset => restOffset = offset);
+                int port = Serve(offset => restOffset = offset, null, "226 done");
 
                 int received = FTPClient.Download("user", "secret", "ftp://127.0.0.1:" + port + "/data/log.pqz", false, folder, true, false);
 
@@ -42,16 +43,34 @@ namespace FENROBEX.IO.Tests
             }
         }
 
+        [Fact]
+        public void AnUploadRetriedAfterAFailedTransferSendsTheWholeFile()
+        {
+            var stored = new List<byte[]>();
+            // The first transfer is refused after its data arrived; the next one is taken.
+            int port = Serve(null, stored, "451 local error", "226 done");
+
+            FTPClient.Upload("user", "secret", "ftp://127.0.0.1:" + port, "", "log.pqz", new MemoryStream(Content), false, true, false);
+
+            lock (stored)
+            {
+                Assert.Equal(2, stored.Count);
+                Assert.Equal(Content, stored[1]);
+            }
+        }
+
         /// <summary>
-        /// Serves one control connection: login, passive data connections, REST and RETR of Content
-        /// from the REST offset on. Returns the control port.
+        /// Serves one control connection per transfer reply: login, passive data connections, REST and RETR of
+        /// Content from the REST offset on, STOR whose bytes are added to stored and answered with the reply.
+        /// Returns the control port.
         /// </summary>
-        private static int ServeOnce(Action<string> onRest)
+        private static int Serve(Action<string> onRest, List<byte[]> stored, params string[] transferReplies)
         {
             var control = new TcpListener(IPAddress.Loopback, 0);
             control.Start();
             Task.Run(() =>
             {
+                foreach (string transferReply in transferReplies)
                 using (var client = control.AcceptTcpClient())
                 using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
                 using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
@@ -60,7 +79,8 @@ namespace FENROBEX.IO.Tests
                     int offset = 0;
                     writer.WriteLine("220 ready");
                     string line;
-                    while ((line = reader.ReadLine()) != null)
+                    bool open = true;
+                    while (open && (line = reader.ReadLine()) != null)
                     {
                         string verb = line.Split(' ')[0].ToUpperInvariant(), arg = line.Length > verb.Length ? line.Substring(verb.Length + 1) : "";
                         switch (verb)
@@ -82,9 +102,19 @@ namespace FENROBEX.IO.Tests
                                 using (var transfer = data.AcceptTcpClient())
                                     transfer.GetStream().Write(Content, offset, Content.Length - offset);
                                 data.Stop();
-                                writer.WriteLine("226 done");
+                                writer.WriteLine(transferReply);
                                 break;
-                            case "QUIT": writer.WriteLine("221 bye"); return;
+                            case "STOR":
+                                writer.WriteLine("150 receiving");
+                                var received = new MemoryStream();
+                                using (var transfer = data.AcceptTcpClient())
+                                    transfer.GetStream().CopyTo(received);
+                                data.Stop();
+                                lock (stored)
+                                    stored.Add(received.ToArray());
+                                writer.WriteLine(transferReply);
+                                break;
+                            case "QUIT": writer.WriteLine("221 bye"); open = false; break;
                             default: writer.WriteLine("502 not implemented"); break;
                         }
                     }

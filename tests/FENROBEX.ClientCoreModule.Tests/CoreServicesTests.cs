@@ -4,7 +4,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using FENROBEX.Client.CoreModule.Services;
 using FENROBEX.Client.Infrastructers.Data;
+using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Enums;
+using FENROBEX.Client.Infrastructers.Enums.Upload;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Data.Common;
@@ -14,6 +16,7 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Permissions.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
+using Microsoft.Practices.Prism.Events;
 using Xunit;
 
 namespace FENROBEX.ClientCoreModule.Tests
@@ -42,6 +45,13 @@ namespace FENROBEX.ClientCoreModule.Tests
             var container = new ConfigurationParameterAndValueContainer();
             container.AddParamWithValue(parameter, value);
             return container;
+        }
+
+        private static Task<FENROBEXResultStatusPair<FENROBEXResponse>> Reply(FENROBEXRecordBase record)
+        {
+            var response = new FENROBEXResponse();
+            response.AddRecord(record);
+            return Task.FromResult(new FENROBEXResultStatusPair<FENROBEXResponse>(response, PQZStatus.OK));
         }
 
         [Fact]
@@ -147,6 +157,63 @@ namespace FENROBEX.ClientCoreModule.Tests
             Assert.Equal("bing-key", bing.ClientKey);
             Assert.True(bing.ForceSessionIdOnTileAccess);
             Assert.Null(google.ApiKey);
+        }
+
+        [Fact]
+        public async Task DeviceConfigurationOfAServerBehindARootServerIsAskedInTheRootSession()
+        {
+            // Only the root server holds a session; a server below it is reached through the root server.
+            Server root = LoggedInServer();
+            root.SessionID = Guid.NewGuid();
+            Server child = new Server(Guid.NewGuid(), "net.tcp://127.0.0.1:8002/FENROBEX", default(Credentials), root, ConnectionState.LoggedIn);
+            Guid device = Guid.NewGuid();
+            var communication = new Recorded<ICommunicationService>((name, args) =>
+                ((FENROBEXRequest)args[0]).SessionID == root.SessionID
+                    ? Reply(new OperationResponseRecord(device, OperationType.GET_INSTANT_CONFIGURATION, PQZStatus.OK, Values(StandardConfigurationEnum.SerialNumber, "G3-0001")))
+                    : Reply(new ErrorRecord(device, PQZStatus.MediatorIsUnknownSession)));
+            var service = new ConfigurationService(null, communication.Object, null, Servers(child).Object, null);
+
+            var result = await service.GetG3DeviceConfiguration(new ComponentDataSourceConfiguration(child.GetServerCompositeKey(), new[] { device }));
+
+            Assert.Equal(PQZStatus.OK, result.ResponseStatus);
+            Assert.Single(result.Response);
+            Assert.Equal(URL, communication.Calls.Single().Item2[1]);
+        }
+
+        [Fact]
+        public async Task ImageWhoseDownloadBreaksAfterTheFirstChunkIsNotGivenAsWhole()
+        {
+            // A 6 byte image comes in chunks; the connection is lost after the first 3 bytes.
+            Server server = LoggedInServer();
+            var chunk = Values(StandardConfigurationEnum.ELECTRIC_DIAGRAM_DATA, new ListValuesContainer<byte> { 1, 2, 3 });
+            chunk.AddParamWithValue(StandardConfigurationEnum.LENGTH, 6L);
+            int calls = 0;
+            var communication = new Recorded<ICommunicationService>((name, args) => ++calls == 1
+                ? Reply(new OperationResponseRecord(null, OperationType.DownloadLineDiagram, PQZStatus.OK, chunk))
+                : Task.FromException<FENROBEXResultStatusPair<FENROBEXResponse>>(new TimeoutException("connection lost")));
+            var service = new ConfigurationService(null, communication.Object, null, Servers(server).Object, null);
+
+            var image = await service.GetImageChunkAndAppendToMemory(server.GetServerCompositeKey(), Guid.NewGuid(), true);
+
+            Assert.Equal(2, communication.Calls.Count);
+            Assert.NotEqual(PQZStatus.OK, image.ResponseStatus);
+            Assert.Null(image.Response);
+        }
+
+        [Fact]
+        public void PQNZFilesListedBeforeTheirPQZFilesAreAValidUpload()
+        {
+            var upload = new UploadService(new EventAggregator(), null, null, Servers().Object);
+            try
+            {
+                var files = upload.ValidateFilesAndFolders(new[] { "feeder1.pqnz", "feeder1.pqz" }, false, UploadMethodType.FTPGet);
+
+                Assert.Equal(PQZStatus.OK, files.Status);
+            }
+            finally
+            {
+                upload.Stop();
+            }
         }
     }
 }

@@ -299,6 +299,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                 IsSlaveVisible = true;
 
+                MasterVM.IsSelected = false;
                 foreach (ChartViewModelBase chart in MasterVM.ChartsContainer)
                     if (chart.IsSelected)
                         chart.IsSelected = false;

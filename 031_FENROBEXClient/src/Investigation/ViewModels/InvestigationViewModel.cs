@@ -352,7 +352,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     this.Views.Clear();
                     CleanUp();
-                    _investigationViewViewModelsMap.Remove(this.ID);
+                    _investigationViewViewModelsMap.Clear();
                     // The data source is disposed only after the session XML has been written to
                     // disk, because the file is the only copy left.
                     InvestigationDataSource.Dispose();

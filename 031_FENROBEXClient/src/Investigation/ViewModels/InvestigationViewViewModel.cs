@@ -2182,8 +2182,8 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
         private void QueryCommandHandler()
         {
-            // An empty view never starts a query. Callers that already set IsQueryRunning to true
-            // leave it set in that case.
+            // An empty view never starts a query. If a caller already set IsQueryRunning to true,
+            // it is cleared in that case.
             if (ChartsContainer.Count > 0)
             {
                 // The query is queued at Background priority and then run through the current
@@ -2196,6 +2196,10 @@ namespace FENROBEX.Client.Investigation.ViewModels
                         RunQuery(true, true);
                     }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
                 }), DispatcherPriority.Background);
+            }
+            else
+            {
+                IsQueryRunning = false;
             }
         }
 

@@ -1352,7 +1352,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 ChartViewModelBase newChartVM = _chartFactory.CreateChart(chartDataSource);
                 newChartVM.NotifyParentViewQueryStartedEvent += ChartDataQueryStartedEventHandler;
-                _viewDataSource.ChartsContainer.Add(chartDataSource);
+                _viewDataSource.ChartsContainer.Insert(newChartInsertIndex, chartDataSource);
                 _chartsViewModelMap.Add(chartDataSource.ID, newChartVM);
                 ChartsContainer.Insert(newChartInsertIndex, newChartVM);
                 // Only statistics charts ask for data again when they load. The other split parts

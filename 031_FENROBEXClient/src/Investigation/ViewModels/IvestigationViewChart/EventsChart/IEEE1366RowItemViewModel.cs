@@ -60,7 +60,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.IvestigationViewChart.EventsC
 
         internal void NotifyChange()
         {
-            // SAIFI and ValueCaption are not in this list, so bindings to them are not refreshed
+            // ValueCaption is not in this list, so bindings to it are not refreshed
             // here.
             RaisePropertyChanged("ComponentName",
                                  "FeederName",
@@ -68,6 +68,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.IvestigationViewChart.EventsC
                                  "CI",
                                  "CMI",
                                  "SAIDI",
+                                 "SAIFI",
                                  "CAIDI");
         }
 

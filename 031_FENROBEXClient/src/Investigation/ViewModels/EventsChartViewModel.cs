@@ -456,6 +456,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                             if (EventsChartDataSource.TryGetEventsContainer(componentID, out var compEventContainer))
                             {
                                 compEventContainer.ClearContainer();
+                                compEventContainer.Status = connectionSettings.Status;
                             }
                         }
                     }

@@ -479,6 +479,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                             if (ScatterEventsChartDataSource.TryGetEventsContainer(componentID, out eventsSeriesDataSource))
                             {
                                 eventsSeriesDataSource.ClearContainer();
+                                eventsSeriesDataSource.Status = configContainer.Status;
                             }
                         }
                     }

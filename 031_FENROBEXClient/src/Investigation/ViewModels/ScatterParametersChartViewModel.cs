@@ -249,7 +249,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 // The filter series is refreshed from every component in the response, but
                 // UpdateFilterDataSource only acts on the component whose ID matches the filter's
                 // CompID.
-                if (ScatterParametersChartDataSource.FilterParamSource != null && ScatterParametersChartDataSource.FilterParamSource.Parameter != null)
+                if (measurementData != null && ScatterParametersChartDataSource.FilterParamSource != null && ScatterParametersChartDataSource.FilterParamSource.Parameter != null)
                 {
                     UpdateFilterDataSource(compData.Key, measurementData);
                 }

@@ -36,7 +36,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
             {
                 // A disabled item ignores any write, so neither the store nor the parent tag
                 // changes.
-                if (!_isEnabled)
+                if (!IsEnabled)
                 {
                     return;
                 }

@@ -80,14 +80,15 @@ namespace FENROBEX.Client.Investigation.ViewModels
             }
             set
             {
-                // Changing the state rebuilds every string from the other statistics block, but
-                // only StatisticsChartState raises a change notification, so bound text for the
-                // values updates only if the view rereads them.
+                // Changing the state rebuilds every string from the other statistics block, and
+                // each rebuilt value raises a change notification so bound text updates.
                 _statisticsChartState = value;
 
                 InitData(_displayParameterFeeder);
 
                 RaisePropertyChanged("StatisticsChartState");
+                RaisePropertyChanged("ParameterName", "StatisticType", "Count", "AvgValue", "MinValue", "MaxValue",
+                    "StdDeviation", "PercentageLowValue", "PercentageHighValue", "CountFlagged");
             }
         }
 

@@ -666,6 +666,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
                                 catch (Exception ex)
                                 {
                                     UILoggerUtils.LogException(ex);
+                                    throw;
                                 }
                             });
 

@@ -410,10 +410,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 HashSet<uint> feeders;
                 if (_filteredFeeders.TryGetValue(eventDS.ComponentID, out feeders))
                 {
-                    // Assumes every event is a PQEvent with a non-null Feeders list. Otherwise
-                    // this throws.
-                    var allowedFeeders = ((eventDS.Event as PQEvent).Feeders).Except(feeders).ToList();
-                    if (allowedFeeders.Count > 0)
+                    // An event that is not a PQEvent or has no Feeders list is kept.
+                    var pqEvent = eventDS.Event as PQEvent;
+                    if (pqEvent == null || pqEvent.Feeders == null || pqEvent.Feeders.Except(feeders).ToList().Count > 0)
                         filteredList.Add(eventDS);
                 }
                 else

@@ -473,7 +473,8 @@ namespace FENROBEX.Client.Investigation.ViewModels
                 {
                     // An event is kept while at least one of its feeders is not filtered. It is
                     // dropped only when all of its feeders are filtered.
-                    if ((eventDS.Event as PQEvent).Feeders.Except(filteredFeedersList).ToList().Count > 0)
+                    var pqEvent = eventDS.Event as PQEvent;
+                    if (pqEvent == null || pqEvent.Feeders == null || pqEvent.Feeders.Except(filteredFeedersList).ToList().Count > 0)
                     {
                         resultList.Add(eventDS);
                     }

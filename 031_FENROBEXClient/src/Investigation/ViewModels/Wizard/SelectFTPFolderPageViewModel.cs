@@ -427,7 +427,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         }
 
         /// <summary>
-        /// This is async void, so an exception from the service call is not caught here.
+        /// This is async void, so an exception from the service call is caught and shown here.
         /// </summary>
         private async void TestConnectionCommandHandler()
         {
@@ -440,8 +440,18 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             ConfigurationParameterAndValueContainer configurationsContainer = GetFTPConfigurations();
 
             
-            PQZStatus result = await this._configurationService.TestFetchConfiguration(
-                this.LocalServerKey, configurationsContainer, TestConnectionType.FTP);
+            PQZStatus result;
+            try
+            {
+                result = await this._configurationService.TestFetchConfiguration(
+                    this.LocalServerKey, configurationsContainer, TestConnectionType.FTP);
+            }
+            catch (Exception exc)
+            {
+                this.TestConnectionVisualState = MessageWindowVisualState.Error;
+                this.TestConnectionNotificationMessage = exc.Message;
+                return;
+            }
 
             if (result != PQZStatus.NoErrors)
             {
@@ -590,19 +600,20 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             IsListOfDevicesShown = false;
             RaisePropertyChanged(nameof(IsListOfDevicesShown));
 
-            // A failure status is handled below, but an exception thrown by the awaited call
-            // itself is not caught.
-            FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> results =
-              await this._configurationService.GetListOfDevicesAsync(this.LocalServerKey, string.Empty);
-
+            // A failure status and an exception thrown by the awaited call are both handled
+            // below.
             try
             {
+                FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> results =
+                  await this._configurationService.GetListOfDevicesAsync(this.LocalServerKey, string.Empty);
+
                 if (results.ResponseStatus != PQZStatus.NoErrors)
                 {
                     this.VisualState = MessageWindowVisualState.Error;
                     this.NotificationMessage = IfrastructuresUtils.ParseAndTranslatePQZStatus(results.ResponseStatus);
                     // The early returns leave IsListOfDevicesShown false. Scan is re-enabled
-                    // through the Error state when its can-execute is next queried.
+                    // by raising its can-execute after the Error state is set.
+                    ScanDevicesCommand.RaiseCanExecuteChanged();
                     return;
                 }
 
@@ -622,6 +633,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 this.VisualState = MessageWindowVisualState.Error;
                 this.NotificationMessage = exc.Message;
+                ScanDevicesCommand.RaiseCanExecuteChanged();
                 return;
             }
 

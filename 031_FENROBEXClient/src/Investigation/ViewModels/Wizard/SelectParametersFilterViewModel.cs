@@ -234,7 +234,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 // When the text equals the translated watermark, it is treated as no filter and
                 // every parameter is returned.
-                if (_filter.Equals(FilterWatermark))
+                if (string.IsNullOrEmpty(_filter) || _filter.Equals(FilterWatermark))
                 {
                     return AvailableParameters;
                 }
@@ -355,7 +355,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         {
             get
             {
-                if (_customGroupsFilter.Equals(FilterWatermark))
+                if (string.IsNullOrEmpty(_customGroupsFilter) || _customGroupsFilter.Equals(FilterWatermark))
                 {
                     return AvailableCustomGroups;
                 }
@@ -1193,9 +1193,9 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             {
                 _selectedParameters.Remove(paramDataSource);
                 SelectedParameters.Remove(itemToRemove);
-                // Any series other than X clears Y. Filter rows therefore clear Y, even though
-                // filter mode stores its value in X.
-                if (seriesXYType == SeriesXYType.X)
+                // X and Filter rows clear X, since filter mode stores its value in X. Any other
+                // series clears Y.
+                if (seriesXYType == SeriesXYType.X || seriesXYType == SeriesXYType.Filter)
                 {
                     _xParamDataSource = null;
                 }

@@ -208,9 +208,9 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         {
             get
             {
-                // Before any text is entered, the box holds the watermark and the whole list is
-                // shown. _filter must never be null when this is read.
-                if (_filter.Equals(FilterWatermark))
+                // Before any text is entered, the box holds the watermark (or no text yet) and the
+                // whole list is shown.
+                if (string.IsNullOrEmpty(_filter) || _filter.Equals(FilterWatermark))
                     return AvailableParameters;
                 return AvailableParameters.Where(param => param.Description.IndexOf(_filter.ToLower(), 0, StringComparison.InvariantCultureIgnoreCase) > -1).ToList();
             }
@@ -365,7 +365,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         {
             get
             {
-                if (_customGroupsFilter.Equals(FilterWatermark))
+                if (string.IsNullOrEmpty(_customGroupsFilter) || _customGroupsFilter.Equals(FilterWatermark))
                     return AvailableCustomGroups;
                 return AvailableCustomGroups.Where(param => param.Description.IndexOf(_customGroupsFilter.ToLower(), 0, StringComparison.InvariantCultureIgnoreCase) > -1).ToList();
             }

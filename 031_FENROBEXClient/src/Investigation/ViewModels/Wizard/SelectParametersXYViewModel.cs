@@ -200,8 +200,8 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             get
             {
                 // The filter text equals the watermark when the box is empty, and then the whole
-                // list is shown. _filter must be set before this is read, or Equals throws.
-                if (_filter.Equals(FilterWatermark))
+                // list is shown, as it is while no filter text was set yet.
+                if (string.IsNullOrEmpty(_filter) || _filter.Equals(FilterWatermark))
                 {
                     return AvailableParameters;
                 }
@@ -294,7 +294,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
         {
             get
             {
-                if (_customGroupsFilter.Equals(FilterWatermark))
+                if (string.IsNullOrEmpty(_customGroupsFilter) || _customGroupsFilter.Equals(FilterWatermark))
                 {
                     return AvailableCustomGroups;
                 }

@@ -62,8 +62,8 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
 
         /// <summary>
         /// The components tree must exist before the tags view and workspace are wired, because
-        /// both read from it. If InitComponentsTree fails, its exception is swallowed and
-        /// ComponentsTree stays null, so the lines after it throw.
+        /// both read from it. If InitComponentsTree fails before the tree is built, its exception
+        /// is logged and thrown on to the caller.
         /// </summary>
         public void Init()
         {
@@ -327,6 +327,11 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             }
             catch (Exception ex)
             {
+                _logger.Log(ex.ToString(), Microsoft.Practices.Prism.Logging.Category.Exception, Microsoft.Practices.Prism.Logging.Priority.High);
+                if (ComponentsTree == null)
+                {
+                    throw;
+                }
             }
         }
 

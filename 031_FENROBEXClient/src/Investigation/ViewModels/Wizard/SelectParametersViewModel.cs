@@ -1615,11 +1615,10 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 var availableQuantityViewModel = new ValueAndDescription<QuantityType>();
                 availableQuantityViewModel.Value = quantityType;
                 availableQuantityViewModel.Description = EnumHelper.Description(quantityType);
-                // In the custom view the count is compared with the component count alone, even
-                // though the loop above runs once per selected base. With more than one base
-                // selected, a quantity's count can go past the component count.
+                // In the custom view the loop above runs once per selected base for each
+                // component, so the target is components × bases.
                 availableQuantityViewModel.IsEnabled = quantityTypesWithCounts[quantityType] ==
-                    _currentSelectedComponents.Count;
+                    _currentSelectedComponents.Count * SelectedBases.Count;
                 AvailableQuantities.Add(availableQuantityViewModel);
             }
         }
@@ -1937,10 +1936,9 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                             IEnumerable<int> harmonicHumbers = GetHarmonicHumbers(HarmonicRange, out errorMessage);
                             // Harmonic parameters are expanded into one clone per harmonic number.
                             // Odd keeps 1,3,5…, Even keeps 0,2,4…, and Triplet keeps multiples of
-                            // 3 (0 is included). This step reads
-                            // _selectedHarmonicSelectionType.Value, so a harmonic type has to be
-                            // chosen before a quantity is chosen here.
-                            switch (_selectedHarmonicSelectionType.Value)
+                            // 3 (0 is included). When no harmonic type was chosen, all numbers
+                            // in the range are kept.
+                            switch (_selectedHarmonicSelectionType.GetValueOrDefault(HarmonicSelectionType.EvenAndOdd))
                             {
                                 case HarmonicSelectionType.Odd:
                                     harmonicHumbers = harmonicHumbers.Where(x => (x % 2) != 0);
@@ -2156,10 +2154,11 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             foreach (MeasurementParamBaseWithQuantityFeederNameChannelName paramWithQuantityFeederNameChannelName in parameters)
             {
                 bool canRemove = true;
-                // Feeder is set to 0 here, so the key matches AddSelectedParameter only for
-                // parameters that are not feeder parameters.
+                // Feeder is taken the same way as in AddSelectedParameter, so the keys match.
                 MeasurementParamBaseWithQuantity paramWithQuantity = new MeasurementParamBaseWithQuantity(paramWithQuantityFeederNameChannelName.Parameter,
-                    paramWithQuantityFeederNameChannelName.Quantity, 0, paramWithQuantityFeederNameChannelName.CompID);//for compute hash
+                    paramWithQuantityFeederNameChannelName.Quantity,
+                    (paramWithQuantityFeederNameChannelName.Parameter is NetworkFeederMeasurementParameter) ? (paramWithQuantityFeederNameChannelName.Parameter as NetworkFeederMeasurementParameter).FeederNumber : 0,
+                    paramWithQuantityFeederNameChannelName.CompID);//for compute hash
                 bool showChannelName = true;
                 bool showComponentName = true;
                 switch (ChartType)

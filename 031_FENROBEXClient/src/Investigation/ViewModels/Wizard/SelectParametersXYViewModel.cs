@@ -1090,7 +1090,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
 
         /// <summary>
         /// Called back by a SelectedParameterXYViewModel when it is removed. The axis is cleared
-        /// only if the data source was found, and any series other than X clears Y.
+        /// only if the data source was found; X and Filter clear X, and any other series clears Y.
         /// </summary>
         private void UnselectParameter(MeasurementParameterDataSource paramDataSource, SeriesXYType seriesXYType)
         {
@@ -1100,7 +1100,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 _selectedParameters.Remove(paramDataSource);
                 SelectedParameters.Remove(item);
 
-                if (seriesXYType == SeriesXYType.X)
+                if (seriesXYType == SeriesXYType.X || seriesXYType == SeriesXYType.Filter)
                 {
                     _xParamDataSource = null;
                 }

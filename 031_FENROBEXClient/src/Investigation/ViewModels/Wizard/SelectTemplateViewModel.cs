@@ -120,10 +120,9 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
             get
             {
                 // While the filter still holds the watermark text, every template is shown.
-                // _filter is null until something sets Filter, so this getter throws if the view
-                // reads it before then. Otherwise the match is a case-insensitive substring test
-                // on the display name.
-                return _filter.Equals(FilterWatermark) ? AvailableTemplates : AvailableTemplates.Where(param => param.DisplayName.IndexOf(_filter.ToLower(), 0, StringComparison.InvariantCultureIgnoreCase) > -1).ToList();
+                // The same applies while _filter is still null. Otherwise the match is a
+                // case-insensitive substring test on the display name.
+                return (_filter == null || _filter.Equals(FilterWatermark)) ? AvailableTemplates : AvailableTemplates.Where(param => param.DisplayName.IndexOf(_filter.ToLower(), 0, StringComparison.InvariantCultureIgnoreCase) > -1).ToList();
             }
         }
 
@@ -199,6 +198,12 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     if (_selectedTemplates.TryGetValue(template, out vm))
                     {
                         SelectedTemplates.Remove(vm);
+                        _selectedTemplates.Remove(template);
+                    }
+
+                    foreach (var templatesForComponent in _selectedComponentToTemplateMap.Values)
+                    {
+                        templatesForComponent.RemoveAll(t => t == template);
                     }
 
                     AvailableTemplates.Remove(item);
@@ -242,9 +247,8 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                     // that do not have it yet.
                     if(!_selectedTemplates.ContainsKey(vm.Template))
                     {
-                        // The template is added to every currently chosen feeder. A new row is
-                        // created for each feeder, so two feeders produce two identical rows, and
-                        // the dictionary keeps only the last row created.
+                        // The template is added to every currently chosen feeder, and a single
+                        // row is shown for it.
                         foreach (var selectedComponent in _currentSelectedComponents)
                         {
                             List<TemplateBase> templatesForComponent;
@@ -256,11 +260,11 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                             }
                             
                             templatesForComponent.Add(vm.Template);
-
-                            SelectedTemplateViewModel tvm = new SelectedTemplateViewModel(vm.Template, true, UnselectTemplate);
-                            SelectedTemplates.Add(tvm);
-                            _selectedTemplates[vm.Template] = tvm;
                         }
+
+                        SelectedTemplateViewModel tvm = new SelectedTemplateViewModel(vm.Template, true, UnselectTemplate);
+                        SelectedTemplates.Add(tvm);
+                        _selectedTemplates[vm.Template] = tvm;
                     }
                 }
                 else if(!_inSelectChanged)
@@ -284,7 +288,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
 
         /// <summary>
         /// Rebuilds the displayed rows from the map for the chosen feeders. A template shared by
-        /// several feeders gets one row per feeder.
+        /// several feeders gets a single row.
         /// </summary>
         private void SetSelectedTemplates()
         {
@@ -294,7 +298,7 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
 
                 if (_selectedComponentToTemplateMap.TryGetValue(new Tuple<Guid, uint>(comp.Item1, comp.Item2), out templates))
                 {
-                    foreach (TemplateBase template in templates)
+                    foreach (TemplateBase template in templates.Where(t => !_selectedTemplates.ContainsKey(t)))
                     {
                         SelectedTemplateViewModel tvm = new SelectedTemplateViewModel(template, true, UnselectTemplate);
 

@@ -234,8 +234,8 @@ namespace FENROBEX.Client.Investigation.ViewModels.Wizard
                 case TimeIntervalType.ThisMonth:
                 {
                         _selectedStartDate = new DateTime(localUtcNow.Year, localUtcNow.Month, 1);
-                        // Ends at midnight at the start of today, so today's data is not included.
-                        _selectedEndDate = new DateTime(localUtcNow.Year, localUtcNow.Month, localUtcNow.Day);
+                        // Ends at the current time, so today's data is included.
+                        _selectedEndDate = localUtcNow;
                         break;
                     }
                 case TimeIntervalType.Today:

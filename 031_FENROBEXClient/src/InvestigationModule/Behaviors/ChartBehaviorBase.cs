@@ -1263,7 +1263,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 							foreach (var item in timeRangeItemsList)
 							{
 								var finalTimeRange = _timeRangeItemsList.FirstOrDefault(x => x.OldLegendName.Equals(item.OldLegendName) && item.OriginalLegendName.Equals(x.OriginalLegendName));
-								if (finalTimeRange != null && !item.OldLegendName.Equals(item.NewLegendName))
+								if (finalTimeRange != null && !string.IsNullOrEmpty(item.NewLegendName) && !item.OldLegendName.Equals(item.NewLegendName))
 								{
 									finalTimeRange.OldLegendName = item.NewLegendName;
 								}

@@ -732,12 +732,12 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 {
                     if (min == max)
                     {
-                        max += (max) * 0.03f;
-                        min -= (min) * 0.03f;
+                        max += Math.Abs(max) * 0.03f;
+                        min -= Math.Abs(min) * 0.03f;
                     }
                     else
                     {
-                        max += (max) * 0.1f;
+                        max += Math.Abs(max) * 0.1f;
                     }
 
                     axis2D.WholeRange.SetAuto();
@@ -1256,9 +1256,9 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 }
                 else
                 {
-                    // Series.Count here is the number of pie series (groups), so slices in the
-                    // same group draw the same palette entry.
-                    var color = _chart.Palette[_chart.Diagram.Series.Count - 1];
+                    // The slice was registered above, so the registered point count minus one
+                    // is this slice's own palette index.
+                    var color = _chart.Palette[_paramSourceToPieSeriesPoints.Count - 1];
                     seriesPoint.Brush = new SolidColorBrush(color);
                     parameterDataSource.SetColor(color, DataVisualStateUpdatedEventSender.SeriesDataSource, true);
                 }
@@ -1268,7 +1268,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 }
 
                 pieSeries.Points.Add(seriesPoint);
-                var formattedValue = NumericFormatUtils.Format(seriesPoint.Value, parameterDataSource.Units, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces, null, true);
+                var formattedValue = "{V:N2} " + parameterDataSource.Units;
                 // {VP:P2} appends the slice's share as a percentage with two decimals, for example
                 // "12.5 kWh (25.00%)".
                 pieSeries.Label.TextPattern = formattedValue + " ({VP:P2})";
@@ -2181,9 +2181,9 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     // Iterate all series of with specific group and sum values for every series, getting sum of points  
                     foreach (var pair in item)
                     {
-                        for (int i = 0; i < this._chartNumberOfPoints; i++)
+                        for (int i = 0; i < this._chartNumberOfPoints && i < pair.Value.Points.Count; i++)
                         {
-                            // Assumes every series has at least _chartNumberOfPoints points.
+                            // A series shorter than _chartNumberOfPoints adds only the points it has.
                             var currentPoint = pair.Value.Points[i];
                             if (!double.IsNaN(currentPoint.Value))
                             {
@@ -2742,6 +2742,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
                 // A new drill-in adorner is created on each switch to advanced mode, while the
                 // clone-view adorner is created once and reused.
+                if (_diagramAdoner != null)
+                {
+                    _diagramAdoner.StopLisining();
+                    AdornerLayer.GetAdornerLayer(_barTrendDiagram).Remove(_diagramAdoner);
+                }
                 _diagramAdoner = new DrillInDiagramAdorner(_barTrendDiagram);
                 _diagramAdoner.ParentChart = _chart;
                 AdornerLayer.GetAdornerLayer(_barTrendDiagram).Add(_diagramAdoner);

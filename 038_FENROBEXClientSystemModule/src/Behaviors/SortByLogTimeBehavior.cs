@@ -32,8 +32,8 @@ namespace FENROBEX.Client.SystemModule.Behaviors
             {
                 try
                 {
-                    var v1 = AssociatedObject.GetRow(e.ListSourceRowIndex1) as EventEntryViewModel;
-                    var v2 = AssociatedObject.GetRow(e.ListSourceRowIndex2) as EventEntryViewModel;
+                    var v1 = AssociatedObject.GetRowByListIndex(e.ListSourceRowIndex1) as EventEntryViewModel;
+                    var v2 = AssociatedObject.GetRowByListIndex(e.ListSourceRowIndex2) as EventEntryViewModel;
 
                     // Rows that are not EventEntryViewModel fall back to comparing the displayed
                     // text.

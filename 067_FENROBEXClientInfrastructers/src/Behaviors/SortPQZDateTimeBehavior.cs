@@ -30,8 +30,8 @@ namespace FENROBEX.Client.Infrastructers.Behaviors
                 try
                 {
                     // The row objects are read through the list-source indices given in the event.
-                    ITimeOrderViewModel value1 = this.AssociatedObject.GetRow(e.ListSourceRowIndex1) as ITimeOrderViewModel;
-                    ITimeOrderViewModel value2 = this.AssociatedObject.GetRow(e.ListSourceRowIndex2) as ITimeOrderViewModel;
+                    ITimeOrderViewModel value1 = this.AssociatedObject.GetRowByListIndex(e.ListSourceRowIndex1) as ITimeOrderViewModel;
+                    ITimeOrderViewModel value2 = this.AssociatedObject.GetRowByListIndex(e.ListSourceRowIndex2) as ITimeOrderViewModel;
                     
                     // If either row is not an ITimeOrderViewModel, the cell values are compared as
                     // text.
@@ -55,8 +55,8 @@ namespace FENROBEX.Client.Infrastructers.Behaviors
             {
                 try
                 {
-                    ITimeOrderViewModel value1 = this.AssociatedObject.GetRow(e.ListSourceRowIndex1) as ITimeOrderViewModel;
-                    ITimeOrderViewModel value2 = this.AssociatedObject.GetRow(e.ListSourceRowIndex2) as ITimeOrderViewModel;
+                    ITimeOrderViewModel value1 = this.AssociatedObject.GetRowByListIndex(e.ListSourceRowIndex1) as ITimeOrderViewModel;
+                    ITimeOrderViewModel value2 = this.AssociatedObject.GetRowByListIndex(e.ListSourceRowIndex2) as ITimeOrderViewModel;
 
                     if (value1 != null && value2 != null)
                         e.Result = value1.EndTimePQZ.CompareTo(value2.EndTimePQZ);

@@ -131,6 +131,13 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
       // model to detach from its events.
       UnSubscribeFromEvents();
 
+      if (_grid != null)
+      {
+        _grid.LayoutUpdated -= Grid_LayoutUpdated;
+        _grid.CustomColumnSort -= _grid_CustomColumnSort;
+        _grid.MouseDoubleClick -= _grid_MouseDoubleClick;
+      }
+
       _grid = null;
 
       _chartViewModel = null;
@@ -386,6 +393,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     }
                     
                   }
+                  selectedFeeders.Clear();
                 }
               }
             }
@@ -637,7 +645,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
       // filtered rows unchanged.
       UpdateFilteredRows(filterChartByTreeEventArgs.IsChecked, compEvents);
       // Rebuilds from the cached sets instead of recomputing IsNeedFilterEvent. Masked rows are
-      // excluded here whatever HideMaskedEvents says.
+      // excluded here only when HideMaskedEvents is set.
       _grid.ItemsSource = ReBuidEventViewModelList();
       EventsChartVM.UpdateEventsNumberMessage(_rowIndexToEventDSMap.Count - _filteredRows.Count);
     }
@@ -748,8 +756,8 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
           // Compares the underlying time values instead of the displayed text, so that order
           // follows time, not string order.
-          var timeOrder1 = _grid.GetRow(e.ListSourceRowIndex1) as ITimeOrderViewModel;
-          var timeOrder2 = _grid.GetRow(e.ListSourceRowIndex2) as ITimeOrderViewModel;
+          var timeOrder1 = _grid.GetRowByListIndex(e.ListSourceRowIndex1) as ITimeOrderViewModel;
+          var timeOrder2 = _grid.GetRowByListIndex(e.ListSourceRowIndex2) as ITimeOrderViewModel;
 
           if (timeOrder1 != null && timeOrder2 != null)
           {
@@ -774,8 +782,8 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
       {
         try
         {
-          var timeOrder1 = _grid.GetRow(e.ListSourceRowIndex1) as ITimeOrderViewModel;
-          var timeOrder2 = _grid.GetRow(e.ListSourceRowIndex2) as ITimeOrderViewModel;
+          var timeOrder1 = _grid.GetRowByListIndex(e.ListSourceRowIndex1) as ITimeOrderViewModel;
+          var timeOrder2 = _grid.GetRowByListIndex(e.ListSourceRowIndex2) as ITimeOrderViewModel;
 
           if (timeOrder1 != null && timeOrder2 != null)
           {
@@ -1483,7 +1491,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
       {
         EventItemViewModel eventDataSource = EventsChartVM.Workspace[rowIndex];
         if (!_filteredRows.Contains(eventDataSource) &&
-            !eventDataSource.IsMasked)
+            (!eventDataSource.IsMasked || !_chartViewModel.ChartDisplaySettings.HideMaskedEvents))
         {
           eventViewModels.Add(eventDataSource);
         }

@@ -95,7 +95,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 double lastHardBlockHeight = 0;
                 if (finalItemCount > 3)
                 {
-                    if (_viewVM.BestFitMode == FitModeEnum.Full)
+                    if ((_viewVM != null) && _viewVM.BestFitMode == FitModeEnum.Full)
                     {
                         // With more than three charts in Full mode, a 100-unit block is reserved
                         // and added to the last chart. For example, 1000 over 4 charts gives 224
@@ -120,7 +120,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     var trendChartVM = containerList[i].DataContext as TrendChartViewModel;
                     // Only Full mode marks the last chart as last and gives it the extra height.
                     // Every other mode gives all charts the same height and clears the mark.
-                    if (_viewVM.BestFitMode == FitModeEnum.Full)
+                    if ((_viewVM != null) && _viewVM.BestFitMode == FitModeEnum.Full)
                     {
                         if (i == (containerList.Count - 1))
                         {

@@ -289,9 +289,9 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         /// </summary>
         protected void SetMinMaxAxisYWholeRange(float? max = null)
         {
-            // With an empty workspace yMax stays at float.MinValue and the margin is then applied
-            // to that value.
-            float yMax = float.MinValue;
+            // With an empty workspace yMax stays at 0 and the margin is then applied to that
+            // value.
+            float yMax = 0;
             foreach (var parameterDataSource in PhasorChartVM.Workspace)
             {
                 bool isNorminalizationAllowed = CommonChartUtils.IsNorminalizationAllowed(_chartViewModel.ChartDisplaySettings.DisplayMode, _chartViewModel.ChartType, parameterDataSource.GetUnitsCode());

@@ -289,6 +289,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         /// </summary>
         protected void SetMinMaxAxisYWholeRange(float? max = null)
         {
+            if (!max.HasValue && _limitSeries != null && _chartViewModel.ChartDisplaySettings.PhasorLimitSeriesRadius != -1)
+            {
+                max = (float)_limitSeries.Points.First().Value;
+            }
+
             // With an empty workspace yMax stays at 0 and the margin is then applied to that
             // value.
             float yMax = 0;

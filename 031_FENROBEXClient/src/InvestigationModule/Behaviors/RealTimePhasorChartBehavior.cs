@@ -139,6 +139,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             {
                 PhasorChartVM.ChartAddRemoveParameterEvent -= new ParametersChartViewModel.ChartAddRemoveParameter(ChartAddRemoveParameterEventHandler);
             }
+
+            foreach (var paramSource in _paramSourceToSeries.Keys)
+            {
+                paramSource.VisualStateUpdatedEvent -= new VisualStateUpdated(seriesDataSource_VisualStateUpdatedEvent);
+            }
         }
 
         /// <summary>
@@ -227,8 +232,8 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 }
 
                 // The limit circle is created once per display. Later data updates keep the
-                // existing _limitSeries and, unlike this first pass, do not widen the axis to its
-                // radius again.
+                // existing _limitSeries, and SetMinMaxAxisYWholeRange above widens the axis to its
+                // radius.
                 if (_chartViewModel.ChartDisplaySettings.PhasorLimitSeriesRadius != -1 && _limitSeries == null)
                 {
                     _limitSeries = CreateLimitSeries(_chartViewModel.ChartDisplaySettings.PhasorLimitSeriesRadius);
@@ -291,6 +296,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     var diagram = _chart.Diagram as PolarDiagram2D;
                     foreach (var paramSource in _paramSourceToSeries.Keys.ToList())
                     {
+                        paramSource.VisualStateUpdatedEvent -= new VisualStateUpdated(seriesDataSource_VisualStateUpdatedEvent);
                         diagram.Series.Remove(_paramSourceToSeries[paramSource]);
                     }
                     _paramSourceToSeries.Clear();
@@ -355,6 +361,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             if (_paramSourceToSeries.ContainsKey(parameterDataSource))
             {
+                parameterDataSource.VisualStateUpdatedEvent -= new VisualStateUpdated(seriesDataSource_VisualStateUpdatedEvent);
                 diagram.Series.Remove(_paramSourceToSeries[parameterDataSource]);
                 _paramSourceToSeries.Remove(parameterDataSource);
             }
@@ -452,11 +459,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 yMinMax = data.GetMinMaxOfMaxPointsValues();
             }
 
-            if (isNormalized)
+            if (isNormalized && yMinMax != null)
             {
                 // Normalized bounds are percentages of nominal. Example: a max of 11500 with
-                // nominal 11000 gives 104.55. This dereferences yMinMax and data, so a source
-                // whose Data is not SeriesData must not reach this branch with isNormalized true.
+                // nominal 11000 gives 104.55. A source whose Data is not SeriesData has no
+                // bounds and skips this branch.
                 var min = yMinMax.Item1 / data.Nominal * ONE_HUNDRED_PERCENTAGE;
                 var max = yMinMax.Item2 / data.Nominal * ONE_HUNDRED_PERCENTAGE;
 
@@ -468,6 +475,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
 
         protected void SetMinMaxAxisYWholeRange(float? max = null)
         {
+            if (!max.HasValue && _limitSeries != null)
+            {
+                max = (float)_limitSeries.Points.First().Value;
+            }
+
             var totalMax = float.MinValue;
             foreach (var paramDataSource in PhasorChartVM.Workspace)
             {
@@ -475,18 +487,25 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 Tuple<float, float> yMinMax = CalculateYMinMax(paramDataSource, isNormalized);
 
                 // Only visible sources set the range, but CalculateYMinMax is still called for
-                // hidden ones, so each source must give a non-null result.
-                if (totalMax < yMinMax.Item2 && paramDataSource.IsVisible)
+                // hidden ones; a source with no series data yet gives null and is skipped.
+                if (yMinMax != null && totalMax < yMinMax.Item2 && paramDataSource.IsVisible)
                 {
                     totalMax = yMinMax.Item2;
                 }
             }
 
             // A 10% margin keeps the largest phasor off the outer ring. Example: totalMax 230
-            // becomes 253. If nothing is visible, totalMax is still float.MinValue, and
-            // multiplying it by 1.1 overflows to negative infinity.
-            totalMax *= DEFAULT_AXIX_Y_MAX_MARGIN;
-            _currentYMax = totalMax;
+            // becomes 253. If nothing is visible, totalMax stays float.MinValue and the range
+            // is kept unless a max is requested.
+            if (totalMax != float.MinValue)
+            {
+                totalMax *= DEFAULT_AXIX_Y_MAX_MARGIN;
+                _currentYMax = totalMax;
+            }
+            else if (!max.HasValue)
+            {
+                return;
+            }
 
             var diagram = this._chart.Diagram as PolarDiagram2D;
 
@@ -511,8 +530,9 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             var lineSeries = CreateSeries(parameterDataSource);
             // The indexer replaces any series already mapped to this source, but the old one stays
-            // in the diagram and its handler stays attached.
+            // in the diagram.
             _paramSourceToSeries[parameterDataSource] = lineSeries;
+            parameterDataSource.VisualStateUpdatedEvent -= new VisualStateUpdated(seriesDataSource_VisualStateUpdatedEvent);
             parameterDataSource.VisualStateUpdatedEvent += new VisualStateUpdated(seriesDataSource_VisualStateUpdatedEvent);
 
             lineSeries.Tag = parameterDataSource;

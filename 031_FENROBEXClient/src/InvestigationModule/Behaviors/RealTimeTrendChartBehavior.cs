@@ -217,9 +217,9 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     SetSeriesVisibilityByMeasurementParameterSortingType(ParametersChartVM.SelectedMeasurementParameterSortingType);
                 }
 
-                // This dereferences _timeRangeEvents without a null check. It relies on
-                // SetChartNavigationMode having already run in a mode other than zoom and scroll.
-                _timeRangeEvents.TimeRangeResizeAll();
+                // _timeRangeEvents exists only once SetChartNavigationMode has run in a mode other
+                // than zoom and scroll, so the resize is skipped until then.
+                _timeRangeEvents?.TimeRangeResizeAll();
                 SetToolsMenu();
                 
             }

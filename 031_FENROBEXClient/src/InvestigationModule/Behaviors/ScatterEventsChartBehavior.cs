@@ -442,6 +442,14 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             List<SeriesDataMinMax> result = new List<SeriesDataMinMax>();
 
+            if (_componentSeriesToSeriesDataSource != null)
+            {
+                foreach (EventsSeriesDataSource oldSeriesDataSource in _componentSeriesToSeriesDataSource.Keys)
+                {
+                    oldSeriesDataSource.VisualStateUpdatedEvent -= seriesDataSource_VisualStateUpdatedEvent;
+                }
+            }
+
             _componentSeriesToSeriesDataSource = new Dictionary<EventsSeriesDataSource, XYSeries2D>();
 
             IEnumerable<EventsSeriesDataSource> eventsSeriesValues = ScatterEventsChartVM.ScatterEventsChartDataSource.GetEventsSeriesValues();
@@ -476,6 +484,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         private List<SeriesDataMinMax> CreatePointsByFeeder(EventsSeriesDataSource eventsSeries, Dictionary<uint, IEnumerable<EventDataSource>> eventsByFeeders, ref int colorIndex)
         {
             List<SeriesDataMinMax> result = new List<SeriesDataMinMax>();
+            eventsSeries.VisualStateUpdatedEvent -= seriesDataSource_VisualStateUpdatedEvent;
             eventsSeries.VisualStateUpdatedEvent += seriesDataSource_VisualStateUpdatedEvent;
 
             var compSystem = ScatterEventsChartVM.GetComponentSystemElectricalMap(eventsSeries.ServerURL, eventsSeries.ComponentID);

@@ -110,7 +110,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             {
                 foreach (Series series in diagram.Series)
                 {                    
-                    removedSeries.Add(series.Tag as MeasurementParametersXYDataSource);
+                    MeasurementParametersXYDataSource oldDataSource = series.Tag as MeasurementParametersXYDataSource;
+                    if (oldDataSource != null)
+                    {
+                        removedSeries.Add(oldDataSource);
+                    }
                 }
             }
             ClearChartItems();
@@ -918,10 +922,10 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             {
                 if (xyDS.Color != null)
                 {
-                    if (_chart.Diagram.Series.Count > 0)
+                    if (_xyDSToSeriesMap.ContainsKey(xyDS))
                     {
-                        // The new color is applied to the first series in the diagram.
-                        var series = _chart.Diagram.Series[0] as XYSeries2D;
+                        // The new color is applied to the series of this data source.
+                        var series = _xyDSToSeriesMap[xyDS];
                         if (series != null)
                         {
                             series.Brush = new SolidColorBrush(xyDS.Color.Value);

@@ -26,9 +26,8 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
             base.OnDetaching();
             AssociatedObject.Loaded -= AssociatedObject_Loaded;
 
-            // Only view models of this derived type are unhooked, while Loaded hooks any
-            // InvestigationViewViewModelBase.
-            var vm = AssociatedObject.DataContext as InvestigationViewViewModel;
+            // Any InvestigationViewViewModelBase is unhooked, matching what Loaded hooks.
+            var vm = AssociatedObject.DataContext as InvestigationViewViewModelBase;
             if (vm != null)
             {
                 vm.ChartSelectionChangedHandler -= vm_ChartSelectionChangedHandler;

@@ -488,7 +488,8 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
         {
             foreach (var unitsCode in _unitsToXAxisMap.Keys)
             {
-                var axisXParams = _paramSourceToSeries.Keys.Where(x => x.GetUnitsCode() == unitsCode);
+                // A normalised parameter sits on the percentage axis, as AddSeries keys it.
+                var axisXParams = _paramSourceToSeries.Keys.Where(x => (CommonChartUtils.IsNorminalizationAllowed(_chartViewModel.ChartDisplaySettings.DisplayMode, _chartViewModel.ChartType, x.GetUnitsCode()) ? UnitsEnum.Percentage.ToString() : x.GetUnitsCode()) == unitsCode);
 
                 float minValue, maxValue;
                 CalculateParametersListMinMax(axisXParams, out minValue, out maxValue);
@@ -498,18 +499,18 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                     var statisticsData = param.Data as StatisticsData;
                     if (statisticsData != null)
                     {
-                        if (CommonChartUtils.IsNorminalizationAllowed(_chartViewModel.ChartDisplaySettings.DisplayMode, _chartViewModel.ChartType, unitsCode))
+                        var lowRange = minValue;
+                        var highRange = maxValue;
+                        if (CommonChartUtils.IsNorminalizationAllowed(_chartViewModel.ChartDisplaySettings.DisplayMode, _chartViewModel.ChartType, param.GetUnitsCode()))
                         {
-                            // The shared min/max is converted per parameter into percent of its
-                            // nominal. The converted value is written back into minValue/maxValue,
-                            // so each later parameter in the loop starts from an already converted
-                            // value.
-                            minValue = minValue / statisticsData.Nominal * 100;
-                            maxValue = maxValue / statisticsData.Nominal * 100;
+                            // The shared min/max is in percent of nominal, so it is converted per
+                            // parameter back into real values of that parameter.
+                            lowRange = minValue * statisticsData.Nominal / 100f;
+                            highRange = maxValue * statisticsData.Nominal / 100f;
                         }
 
-                        statisticsData.LowRange = minValue;
-                        statisticsData.HighRange = maxValue;
+                        statisticsData.LowRange = lowRange;
+                        statisticsData.HighRange = highRange;
                     }
                 }
             }
@@ -584,14 +585,15 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 if (!flag)
                 {
                     var mergedCode = canAxisBeMerged ? UnitsEnum.Percentage.ToString() : unitsCode;
-                    var unitAxisX = _unitsToXAxisMap[mergedCode];
+                    AxisX2D unitAxisX;
+                    _unitsToXAxisMap.TryGetValue(mergedCode, out unitAxisX);
                     if (unitAxisX is SecondaryAxisX2D)
                     {
                         var secondAxisX = unitAxisX as SecondaryAxisX2D;
                         _unitsToXAxisMap.Remove(mergedCode);
                         diagram.SecondaryAxesX.Remove(secondAxisX);
                     }
-                    else   // AxisX2D
+                    else if (unitAxisX != null)   // AxisX2D
                     {
                         // If the freed axis is the primary X axis, it is not removed; this branch
                         // hides the primary Y axis instead.
@@ -862,7 +864,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                         }
                     }
                 }
-                _unitsToXAxisMap[UnitsEnum.Percentage.ToString()].Visible = visible;
+                AxisX2D percentageAxisX;
+                if (_unitsToXAxisMap.TryGetValue(UnitsEnum.Percentage.ToString(), out percentageAxisX))
+                {
+                    percentageAxisX.Visible = visible;
+                }
             }
             else
             {
@@ -877,7 +883,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                         break;
                     }
                 }
-                _unitsToXAxisMap[unitsCode].Visible = visible;
+                AxisX2D unitsAxisX;
+                if (_unitsToXAxisMap.TryGetValue(unitsCode, out unitsAxisX))
+                {
+                    unitsAxisX.Visible = visible;
+                }
             }
         }
 
@@ -2005,8 +2015,11 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 var stat = ds.Data as StatisticsData;
                 // The stored ranges are reset to the widest float span, and
                 // IgnoreVMAutoDetectSettings is set before the query is requested.
-                stat.LowRange = float.MinValue;
-                stat.HighRange = float.MaxValue;
+                if (stat != null)
+                {
+                    stat.LowRange = float.MinValue;
+                    stat.HighRange = float.MaxValue;
+                }
             }
             StatisticsChartVM.IgnoreVMAutoDetectSettings = true;
             _chartViewModel.GetInvestigationViewChartData(true, true);

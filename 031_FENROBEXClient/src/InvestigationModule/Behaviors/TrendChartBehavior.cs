@@ -195,9 +195,9 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                 SetChartElementsVisibilityAccordingToChartStatus();
 
                 // Time-range strips are resized after the axes are rebuilt so they match the new
-                // scale. If TimeRange mode was never entered, _timeRangeEvents is null here, and
-                // any exception is caught and logged.
-                _timeRangeEvents.TimeRangeResizeAll();
+                // scale. If TimeRange mode was never entered, _timeRangeEvents is null here and
+                // the resize is skipped.
+                _timeRangeEvents?.TimeRangeResizeAll();
                 SetToolsMenu();
             }
             catch (Exception ex)

@@ -228,13 +228,12 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
                         {
                             var selectComponentsPageVm = this.CurrentPage as SelectComponentsPageViewModel;
 
-                            // Compares only the first previously selected component with the first
-                            // one now selected in the tree. A change to any other component does
-                            // not set the flag. Reading the tree selection assumes at least one
-                            // component is selected; otherwise FirstOrDefault returns null before
-                            // .ComponentID is read.
-                            if (_wizardDataSource.SelectedComponents.Count > 0 && _wizardDataSource.SelectedComponents.FirstOrDefault().ComponentID != _wizardDataSource.SelectComponentsSelectedItemsDataSource.
-                                GetSelectedComponents().FirstOrDefault().ComponentID)
+                            // Compares all previously selected components with those now selected
+                            // in the tree. Any added, removed or changed component sets the flag.
+                            var previousComponentIds = _wizardDataSource.SelectedComponents.Select(c => c.ComponentID).ToList();
+                            var currentComponentIds = _wizardDataSource.SelectComponentsSelectedItemsDataSource.
+                                GetSelectedComponents().Select(c => c.ComponentID).ToList();
+                            if (previousComponentIds.Count != currentComponentIds.Count || previousComponentIds.Except(currentComponentIds).Any())
                             {
                                 _isAnotherComponentSelected = true;
                             }
@@ -262,7 +261,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
                             }
 
                             // Cleared after every pass, so a later round trip that keeps the same
-                            // first component keeps the page's data.
+                            // components keeps the page's data.
                             _isAnotherComponentSelected = false;
                             break;
                         }

@@ -46,8 +46,8 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
             if (isInEditMode)
             {
                 ExportDANotificationsWizardDataSource wizardGeneralSource = _wizardDataSource as ExportDANotificationsWizardDataSource;
-                // These ToString calls use the current culture, while IsValid parses the threshold
-                // with the invariant culture, so the two can disagree on the decimal separator.
+                // These ToString calls use the current culture, the same culture IsValid and
+                // SaveData use when parsing the threshold.
                 DurationToCheckPercentageOfDataInSec = wizardGeneralSource.DurationToCheckOfDataInHourse.ToString();
                 DurationToCheckLastBinaryTimeInSec   = wizardGeneralSource.DurationToCheckLastBinaryTimeInHourse.ToString();
                 ThresholdOfBinaryInDB                = wizardGeneralSource.ThresholdOfBinaryInDB.ToString();
@@ -105,7 +105,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
 				return false;
 			// Runs only after the float check above succeeded, so this Parse is not reached with
 			// empty or non-numeric text.
-			if (float.Parse(ThresholdOfBinaryInDB, NumberStyles.Any, CultureInfo.InvariantCulture) > PERCENTAGE_THRESHOLD_OF_BINARY_DATA_IN_DB)
+			if (float.Parse(ThresholdOfBinaryInDB, NumberStyles.Any, CultureInfo.CurrentCulture) > PERCENTAGE_THRESHOLD_OF_BINARY_DATA_IN_DB)
 				return false;
 			if (!String.IsNullOrEmpty(CommonChartUtils.ValidateFloatNumberEmptyOrZero(DurationToCheckLastBinaryTimeInSec)))
 				return false;
@@ -152,7 +152,7 @@ namespace FENROBEX.Tasks.DataAvailabilityNotificationTaskUI.ViewModels
 					error = CommonChartUtils.ValidateFloatNumberEmptyOrZero(ThresholdOfBinaryInDB);
 					// Stops on the first error. The range check runs only when the text already
 					// parsed, so Parse does not throw here.
-					if (!String.IsNullOrEmpty(error) || !(float.Parse(ThresholdOfBinaryInDB, NumberStyles.Any, CultureInfo.InvariantCulture) > PERCENTAGE_THRESHOLD_OF_BINARY_DATA_IN_DB))
+					if (!String.IsNullOrEmpty(error) || !(float.Parse(ThresholdOfBinaryInDB, NumberStyles.Any, CultureInfo.CurrentCulture) > PERCENTAGE_THRESHOLD_OF_BINARY_DATA_IN_DB))
 						break;
 					// A threshold such as 150 passes the number check but is above 100, so it gets
 					// the max-value message.

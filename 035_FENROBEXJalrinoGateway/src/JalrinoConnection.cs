@@ -809,7 +809,7 @@ namespace FENROBEX.Jalrino.Gateway
                                 // is less than a day after the requested start. Otherwise the
                                 // device answered from elsewhere, and the slots are filled with
                                 // NaN at the requested times.
-                                if ((recordDateTime.DateTime - startTime.DateTimeUTC).Days < 1)
+                                if ((recordDateTime.DateTime - measStartTime.DateTimeUTC).Days < 1)
                                 {
                                     for (int i = 0; i < numOfRecords; ++i)
                                     {
@@ -824,7 +824,7 @@ namespace FENROBEX.Jalrino.Gateway
                                     for (int i = 0; i < numOfRecords; ++i)
                                     {
                                         var convertedValue = Enumerable.Repeat(new BaseDataValue<float>(float.NaN, FENROBEXType.REAL4), numOfExpectedValues).ToList();
-                                        returnValue[startTime.AddMinutes(minMult * i)] = convertedValue;
+                                        returnValue[measStartTime.AddMinutes(minMult * i)] = convertedValue;
                                     }
                                 }
                             }
@@ -1055,9 +1055,12 @@ namespace FENROBEX.Jalrino.Gateway
                             unoinAddressList[i].EndTime = endAddress;
                             // Appending may close the gap to the next request, for example
                             // [100,102) + [102,104) touching [104,110). The next request is then
-                            // absorbed, when its function code matches, so one read covers all
+                            // absorbed, when its function code matches, it needs no write before
+                            // read and the register limit allows it, so one read covers all
                             // three.
-                            if (i + 1 < unoinAddressList.Count && unoinAddressList[i].EndTime == unoinAddressList[i + 1].StartTime && unoinAddressList[i].FunctionCode == unoinAddressList[i + 1].FunctionCode)
+                            if (i + 1 < unoinAddressList.Count && unoinAddressList[i].EndTime == unoinAddressList[i + 1].StartTime && unoinAddressList[i].FunctionCode == unoinAddressList[i + 1].FunctionCode
+                                && !unoinAddressList[i + 1].IsWriteBeforeRead
+                                && CheckIfMergeOfReuqestIsValid(unoinAddressList[i + 1].FunctionCode, unoinAddressList[i + 1].NumOfRegisters, unoinAddressList, i, numOfGapRegisters: 0))
                             {
                                 foreach (ParamRequest param1 in unoinAddressList[i + 1].SortedParamters)
                                 {
@@ -1241,7 +1244,7 @@ namespace FENROBEX.Jalrino.Gateway
                 startGap = requetsInfo.EndTime;
                 numOfGapRegisters = (int)(mergedRequests[choiseIndexToMergeAndIsTimeAfterRequest.Item1].StartTime -
                                           startGap);
-                return MergeTheRequestBeforeExistingRequest(requetsInfo, mergedRequests, unionListIndex,
+                return MergeTheRequestBeforeExistingRequest(requetsInfo, mergedRequests, choiseIndexToMergeAndIsTimeAfterRequest.Item1,
                     startGap, numOfGapRegisters);
             }
         }
@@ -1858,8 +1861,8 @@ namespace FENROBEX.Jalrino.Gateway
                 {
                     BaseValue newValue;
                     // GetGroupName returns a string while Group.Inst is an enum, so this Equals
-                    // compares against the boxed enum.
-                    if (singleParam.GetGroupName().Equals(Group.Inst))
+                    // compares against the enum's name.
+                    if (singleParam.GetGroupName().Equals(Group.Inst.ToString()))
                     {
                         newValue = new FENROBEXValue<ListValuesContainer<float>>(((FENROBEXValue<ListValuesContainer<float>>)(ModbusGatewayUtils.ParsePhasorAmplitudeValue(singleParam, responseValues, _isDegreesForAngleParam) as BaseDataValue<ListValuesContainer<float>>)).Value, FENROBEXType.VREAL4);
                     }

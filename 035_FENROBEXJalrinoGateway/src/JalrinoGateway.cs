@@ -350,10 +350,9 @@ namespace FENROBEX.Jalrino.Gateway
                 {
                     if (_connectionIdMapping.TryGetValue(connectionID, out var connection))
                     {
-                        RequestDevice(connectionID, requestID, request, out var response);
-                        // The callback always reports success, even when RequestDevice failed and
-                        // response is null.
-                        connection.BinaryCallback?.Invoke(connectionID, requestID, response, OperationStatus.SuccessfullStatus, null);
+                        var requestStatus = RequestDevice(connectionID, requestID, request, out var response);
+                        // The callback reports the status returned by RequestDevice.
+                        connection.BinaryCallback?.Invoke(connectionID, requestID, response, requestStatus, null);
                     }
                 }, source.Token);
             }
@@ -376,8 +375,8 @@ namespace FENROBEX.Jalrino.Gateway
                 {
                     if (_connectionIdMapping.TryGetValue(connectionID, out var connection))
                     {
-                        RequestDevice(connectionID, requestID, request, out var response);
-                        connection.XmlCallback?.Invoke(connectionID, requestID, response, OperationStatus.SuccessfullStatus, null);
+                        var requestStatus = RequestDevice(connectionID, requestID, request, out var response);
+                        connection.XmlCallback?.Invoke(connectionID, requestID, response, requestStatus, null);
                     }
                 }, source.Token);
             }
@@ -766,6 +765,8 @@ namespace FENROBEX.Jalrino.Gateway
         /// <param name="connection">The connection to handle the operation.</param>
         private FENROBEXRecordBase SendOperationRequest(FENROBEXRecordBase record, JalrinoConnection connection)
         {
+            try
+            {
             if (record is OperationRequestRecord operationRequest)
             {
                 switch (operationRequest.OperationType)
@@ -998,6 +999,15 @@ namespace FENROBEX.Jalrino.Gateway
                 }
             }
             return new ErrorRecord(record.ObjectID, PQZStatus.E_INCORRECT_DATA);
+            }
+            catch (Exception e)
+            {
+                var err = PQZStatus.E_INCORRECT_DATA;
+                var isParsed = Enum.TryParse(e.Message, out err);
+                err = isParsed ? err : PQZStatus.E_FAIL_SDK;
+                Logger.LogError($"SendOperationRequest failed with following exception: {e}");
+                return new ErrorRecord(record.ObjectID, err);
+            }
         }
         #endregion
 

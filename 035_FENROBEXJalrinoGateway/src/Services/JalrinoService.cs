@@ -204,11 +204,18 @@ namespace FENROBEX.Jalrino.Gateway.Services
                     Thread.Sleep(200 * i);
                 }
 
-                // A single Receive may return fewer than 24 bytes, and any remaining header bytes
-                // are read later as payload.
+                // A single Receive may return fewer than 24 bytes, so reading repeats until the
+                // whole header has arrived or the connection closes.
                 byte[] header = new byte[HEADER_LENGTH];
                 // Device returns first serialized bytes in this chunk.
-                _clientSocket.Receive(header);
+                int headerRead = 0;
+                while (headerRead < HEADER_LENGTH)
+                {
+                    int n = _clientSocket.Receive(header, headerRead, HEADER_LENGTH - headerRead, SocketFlags.None);
+                    if (n == 0)
+                        break;
+                    headerRead += n;
+                }
 
                 data.AddRange(header);
 
@@ -219,10 +226,13 @@ namespace FENROBEX.Jalrino.Gateway.Services
                 do
                 {
                     Thread.Sleep(5);
-                    // When nothing is available, this buffer is empty, Receive reads 0 bytes, and
-                    // the loop waits for the next retry.
-                    byte[] responseBuffer = new byte[_clientSocket.Available];
+                    // While bytes are still expected, Receive blocks until the next chunk arrives.
+                    // Otherwise, when nothing is available, this buffer is empty, Receive reads 0
+                    // bytes, and the loop waits for the next retry.
+                    byte[] responseBuffer = new byte[remainingBytes > 0 ? Math.Max(_clientSocket.Available, Math.Min(remainingBytes, CHUNK_SIZE)) : _clientSocket.Available];
                     readBytes = _clientSocket.Receive(responseBuffer);
+                    if (readBytes > 0)
+                        retryTimes = MAX_RETRY_COUNT;
 
                     // Append the newest data received.
                     data.AddRange(Utils.SubArray(responseBuffer, 0, readBytes));

@@ -248,8 +248,8 @@ namespace FENROBEX.Jalrino.Gateway.Utilities
             if (endTime.Minute < 10)
             {
                 // The last hour is dropped only when the end time is less than an hour before now.
-                var diff = PQZDateTime.NowTelroLor - endTime;
-                if (diff.Hours < 1)
+                var diff = PQZDateTime.NowTelroLor.DateTime - endTime.DateTime;
+                if (diff.TotalHours < 1)
                 {
                     intervalTime -= 1;
                 }
@@ -289,8 +289,8 @@ namespace FENROBEX.Jalrino.Gateway.Utilities
             var calls = (endTime.DateTime - startTime.DateTime).TotalMinutes / 6;
             for (; index < calls; index++ )
             {
-                // Each request's start time advances by index minutes, not index times 6.
-                requests.Add(requestHandler(jalrinoId, (ushort)numOfRequests, startTime.Add(PQZTimeSpan.FromMinutes(index))));
+                // Each request's start time advances by index times 6 minutes.
+                requests.Add(requestHandler(jalrinoId, (ushort)numOfRequests, startTime.Add(PQZTimeSpan.FromMinutes(index * 6))));
             }
 
             return requests;

@@ -49,21 +49,27 @@ namespace FENROBEX.Client.SystemModule.Behaviors
                 {
                     return;
                 }
-                var components = new List<Guid>();
+                var components = new Dictionary<ServerCompositeKey, List<Guid>>();
                 var parentKey = default(ServerCompositeKey);
                 foreach (var selectedItem in AssociatedObject.SelectedItems)
                 {
                     if (selectedItem is ComponentTreeItemViewModel)
                     {
                         var component = selectedItem as ComponentTreeItemViewModel;
-                        // The key handed to DeleteComponentsCommand is the one taken from the last
-                        // component seen in the selection.
+                        // Each component is handed to DeleteComponentsCommand with its own parent
+                        // server key.
                         parentKey = component.ParentServerKey;
                         // Components the user may not write to are skipped silently rather than
                         // blocking the rest.
                         if (_securityService.IsComponentWritable(parentKey, component.ComponentKey))
                         {
-                            components.Add(component.ComponentKey);
+                            List<Guid> keys;
+                            if (!components.TryGetValue(parentKey, out keys))
+                            {
+                                keys = new List<Guid>();
+                                components.Add(parentKey, keys);
+                            }
+                            keys.Add(component.ComponentKey);
                         }
                     }
                     else if (selectedItem is ServerTreeItemViewModel)
@@ -93,7 +99,10 @@ namespace FENROBEX.Client.SystemModule.Behaviors
                 // Nothing is sent when no writable component was selected.
                 if (components.Count > 0)
                 {
-                    _setupDialogController.DeleteComponentsCommand(parentKey, components);
+                    foreach (var group in components)
+                    {
+                        _setupDialogController.DeleteComponentsCommand(group.Key, group.Value);
+                    }
                 }
             }
             catch (Exception err)

@@ -71,9 +71,8 @@ namespace FENROBEX.Client.SystemModule.Behaviors
             {
                 if (AssociatedObject != null)
                 {
-                    AssociatedObject.Loaded -= AssociatedObject_Loaded;
                     // CustomDrawCrosshair is never subscribed in this class, so this removal has
-                    // no effect; CustomDrawSeriesPoint and Unloaded stay attached until the
+                    // no effect; Loaded, CustomDrawSeriesPoint and Unloaded stay attached until the
                     // behavior is detached.
                     AssociatedObject.CustomDrawCrosshair -= Chart_CustomDrawCrosshair;
                     if (_attachedVM != null)
@@ -196,6 +195,7 @@ namespace FENROBEX.Client.SystemModule.Behaviors
                         break;
                     case EventClassEventConfigEnum.电压暂升://电压暂升特性
                         diagram.Series.Clear();
+                        diagram.AxisY.ConstantLinesInFront.Clear();
                         // The axis range is set before the series are added so the cancel line
                         // stays visible when the cancel value lies outside 0 to 700.
                         ChartSwellResizingByCancel(diagram);
@@ -209,6 +209,7 @@ namespace FENROBEX.Client.SystemModule.Behaviors
                         break;
                     case EventClassEventConfigEnum.电压暂降://电压暂降特性
                         diagram.Series.Clear();
+                        diagram.AxisY.ConstantLinesInFront.Clear();
                         RedrawBlackChart(diagram, 100, 15, 100);
                         RedrawThreshold(diagram);
                         RedrawHysteresis(diagram);
@@ -217,6 +218,7 @@ namespace FENROBEX.Client.SystemModule.Behaviors
                         break;
                     case EventClassEventConfigEnum.瞬变://瞬变特性
                         diagram.Series.Clear();
+                        diagram.AxisY.ConstantLinesInFront.Clear();
 
                         RedrawBlackChart(diagram, 100, 15, 100);
                         RedrawThreshold(diagram);
@@ -303,8 +305,8 @@ namespace FENROBEX.Client.SystemModule.Behaviors
                     case EventClassEventConfigEnum.限制电压:
                         // The transient chart is only rebuilt when the threshold or the transient
                         // type actually changed, so repeated updates with the same values keep the
-                        // existing series. Both cached values are updated only by
-                        // RedrawTransientChart.
+                        // existing series. Both cached values are set by RedrawTransientChart,
+                        // and the cached threshold is reset when the type changes.
                         if (_threshold != _oldThreshold || _selectedTransientType != _oldTransientType)
                         {
                             RedrawTransientChart(diagram);
@@ -438,7 +440,7 @@ namespace FENROBEX.Client.SystemModule.Behaviors
 
                         break;
                     case EventClassEventConfigEnum.电压暂降:
-
+                        ChartSwellResizingByCancel(diagram);
                         break;
                     case EventClassEventConfigEnum.RVC://RVC暂态-通用事件
                         diagram.AxisY.Range.SetMinMaxValues(80, 120);
@@ -450,6 +452,7 @@ namespace FENROBEX.Client.SystemModule.Behaviors
                         // The transient sine wave has an amplitude of 100, so -200 to 200 leaves
                         // room for threshold lines up to 100 on either side.
                         diagram.AxisY.Range.SetMinMaxValues(-200, 200);
+                        _oldThreshold = double.NaN;
                         break;
 
                     default:
@@ -467,6 +470,7 @@ namespace FENROBEX.Client.SystemModule.Behaviors
             // Every transient series is rebuilt from scratch because the threshold lines depend on
             // both the threshold and the transient type.
             diagram.Series.Clear();
+            diagram.AxisY.ConstantLinesInFront.Clear();
 
             //黑色曲线
             LineSeries2D line0 = new LineSeries2D();

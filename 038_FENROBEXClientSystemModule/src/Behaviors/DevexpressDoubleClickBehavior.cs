@@ -134,11 +134,13 @@ namespace FENROBEX.Client.SystemModule.Behaviors
             view.RowDoubleClick -= View_RowDoubleClick;
             view.RowDoubleClick += View_RowDoubleClick;
 
-            // Unlike the other handlers, this assumes Tag is a StatusesViewModel and throws if it
-            // is not.
-            StatusesViewModel vm = AssociatedObject.Tag as StatusesViewModel;
-            vm.ValuesAdded -= Vm_ValuesAdded;
-            vm.ValuesAdded += Vm_ValuesAdded;
+            // Takes the StatusesViewModel from Tag, or from DataContext when Tag does not hold one.
+            StatusesViewModel vm = AssociatedObject.Tag as StatusesViewModel ?? AssociatedObject.DataContext as StatusesViewModel;
+            if (vm != null)
+            {
+                vm.ValuesAdded -= Vm_ValuesAdded;
+                vm.ValuesAdded += Vm_ValuesAdded;
+            }
         }
 
         private void View_ShowFilterPopup(object sender, FilterPopupEventArgs e)

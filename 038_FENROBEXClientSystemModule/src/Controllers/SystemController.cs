@@ -1492,6 +1492,7 @@ namespace FENROBEX.Client.SystemModule.Controllers
                                                                                                   catch (Exception ex)
                                                                                                   {
                                                                                                       UILoggerUtils.LogException(ex);
+                                                                                                      result = PQZStatus.ErrorInternalServer;
                                                                                                   }
 
                                                                                                   return result;

@@ -239,7 +239,7 @@ namespace FENROBEX.Client.SystemModule.Data
             if (ServerKey.HasValue && ServerKey.Value.Equals(serverKey)) {
                 ComponentStatusModel csModel;
                 if (_statusesMap.TryGetValue(componentID, out csModel)) {
-                    csModel.ShowDetails = true;
+                    csModel.ShowDetails = foolDataFlag;
                 }
             }
         }

@@ -113,8 +113,10 @@ namespace FENROBEX.Client.SystemModule.Data.TOU.Calendar
                     // 6:00 gives a filler ending at 5:59.
                     tmpData.AddMinutes(-1);
 
-                    empty.End = tmpData;
-                    newPartsList.Add(empty);
+                    newPartsList.Add(new DayPartData(new HoursAndMinutesData(empty.End.Hours, empty.End.Minutes),
+                            tmpData, TariffData.Empty));
+                    empty.Start = part.Start;
+                    empty.End = part.End;
                 }
             }
 

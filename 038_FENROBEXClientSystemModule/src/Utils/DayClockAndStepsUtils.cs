@@ -31,6 +31,7 @@ namespace FENROBEX.Client.SystemModule.Utils
                 //WeekStructure All days
                 case WeekStructure.OneSet:
                     newRangeSetVM = new RangeSetViewModel(_DataModel, rGroup, WeekDays.ALL, touMainVM);
+                    BestSetList.Add(newRangeSetVM);
                     break;
                 case WeekStructure.SunAllDays:
                     newRangeSetVM = new RangeSetViewModel(_DataModel, rGroup, WeekDays.ALL, touMainVM);
@@ -129,6 +130,7 @@ namespace FENROBEX.Client.SystemModule.Utils
                 //WeekStructure All days
                 case WeekStructure.OneSet:
                     daySetVM = new DaySetViewModel(dataModel, group, WeekDays.ALL, daySetIsEditable, touMainVM);
+                    BestSetList.Add(daySetVM);
                     break;
                 case WeekStructure.SunAllDays:
                     daySetVM = new DaySetViewModel(dataModel, group, WeekDays.ALL, daySetIsEditable, touMainVM);
@@ -238,9 +240,9 @@ namespace FENROBEX.Client.SystemModule.Utils
         /// </summary>
         public static IEnumerable<BestSetViewModel> InitGroup(ChargeCalcMethEnum calcMeth, DayType weekStartsAt, DataModel dataModel, TOUMainViewModel parent, BaseGroupData groupData)
         {
-            // This reads groupData before the null check, so a null groupData throws here and the
-            // later null branches are not reached.
-            var noOfDaySets = (int)groupData.DaysSetNumber;
+            // A null groupData starts from the default set count and reaches the later null
+            // branches, which create a new group.
+            var noOfDaySets = 0;
             WeekStructure wStructure;
             if (groupData != null)
             {

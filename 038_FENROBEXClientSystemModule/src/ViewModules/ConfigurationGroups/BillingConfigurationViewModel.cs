@@ -377,15 +377,6 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 // taken.
                 var tousToBeRemoved = _touConfigurationsList.Select(x => x.DisplayName).ToList();
 
-                // Clears the changed flag on the selected calendar before a new one is added, so
-                // its pending edits are not reported as changed any more.
-                if (tousToBeRemoved != null && _selectedConfigurationWorkspace != null && _selectedConfigurationWorkspace.IsConfigurationChanged)
-                {
-
-                    if (_selectedConfigurationWorkspace != null)
-                        _selectedConfigurationWorkspace.IsConfigurationChanged = false;
-                }
-
                 string tousName = _controller.NewTOUConfigurationNameDialog(tousToBeRemoved, "");
 
                 // The name dialog returns an empty string when the user cancels.

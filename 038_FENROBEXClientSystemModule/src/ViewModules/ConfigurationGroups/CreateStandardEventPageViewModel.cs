@@ -484,25 +484,25 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         }
 
         /// <summary>
-        /// Values are parsed with the current culture and parse failures are ignored, so a bad
+        /// Values are parsed with the invariant culture and parse failures are ignored, so a bad
         /// entry reaches listeners as 0. GetConfigurationsContainer parses with the invariant
-        /// culture instead.
+        /// culture as well.
         /// </summary>
         private void RaiseDataChanged()
         {
             if (EventSettingsDataChangedEvent != null)
             {
                 double threshold;
-                Double.TryParse(Threshold, out threshold);
+                Double.TryParse(Threshold, NumberStyles.Any, CultureInfo.InvariantCulture, out threshold);
 
                 double cancel_Condition;
-                Double.TryParse(CancelCondition, out cancel_Condition);
+                Double.TryParse(CancelCondition, NumberStyles.Any, CultureInfo.InvariantCulture, out cancel_Condition);
 
                 double cancel_swell;
-                Double.TryParse(CancelSwell, out cancel_swell);
+                Double.TryParse(CancelSwell, NumberStyles.Any, CultureInfo.InvariantCulture, out cancel_swell);
 
                 double delta_Steady_State;
-                Double.TryParse(DeltaSteadyState, out delta_Steady_State);
+                Double.TryParse(DeltaSteadyState, NumberStyles.Any, CultureInfo.InvariantCulture, out delta_Steady_State);
 
                 // This sends the same deactivation value that is written to D_a_Value. For a Sag
                 // with the defaults 90 and 2, that value is 92.

@@ -100,9 +100,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 			try
 			{
 				// The parameters are cleared first so that a reload does not add them twice.
-				// FeederTOUCollection and EnergyLimits are not cleared here; they only receive
-				// more items.
+				// FeederTOUCollection and EnergyLimits are cleared here as well.
 				ClearParameters();
+				Dispatcher.Invoke(() =>
+				{
+					this.FeederTOUCollection.Clear();
+					this.EnergyLimits.Clear();
+				});
 
 				var configurationResponse = await ConfigurationService.GetConfiguration(this.Configuration);
 

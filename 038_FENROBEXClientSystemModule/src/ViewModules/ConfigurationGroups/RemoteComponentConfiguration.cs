@@ -50,7 +50,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
 			// The saved choice is read from the first component of this data source, so only that
 			// component's value counts.
-			if (server.TryGetComponent(compSource.Components.First(), out comp))
+			if (server != null && server.TryGetComponent(compSource.Components.First(), out comp))
 			{
 				string atr = null;
 				if(comp.TryGetConfigurationValue(StandardConfigurationEnum.GD_REMOTE_SERVER_AND_COMPONENT_SELECTION, out atr) && !string.IsNullOrEmpty(atr))

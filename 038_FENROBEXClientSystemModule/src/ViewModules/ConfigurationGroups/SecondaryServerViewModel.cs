@@ -82,7 +82,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             this.RaisePropertyChanged(
                 "ConnectionState",
                 "URL",
-                "DependancyServers"
+                "SecondaryServers"
                 );
         }
 

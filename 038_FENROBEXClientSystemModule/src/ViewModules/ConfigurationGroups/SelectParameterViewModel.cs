@@ -361,7 +361,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         {
             get
             {
-                if (_filter.Equals(FilterWatermark))
+                if (string.IsNullOrEmpty(_customGroupsFilter) || _customGroupsFilter.Equals(FilterWatermark))
                 {
                     return AvailableCustomGroups;
                 }
@@ -1183,8 +1183,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     break;
             }
 
-            // Throws on a null list; groups mapped to null must never reach this point.
-            foreach (PhaseMeasurementWithDuplicationsEnum phase in GetSupportedNetworkFeederParametersPhases(_selectedParameter.Value))
+            // Groups mapped to null add no per-line phases.
+            foreach (PhaseMeasurementWithDuplicationsEnum phase in GetSupportedNetworkFeederParametersPhases(_selectedParameter.Value) ?? new List<PhaseMeasurementEnum>())
             {
                 ValueAndDescription<PhaseMeasurementWithDuplicationsEnum> item = new ValueAndDescription<PhaseMeasurementWithDuplicationsEnum>();
                 item.Value = phase;
@@ -1915,10 +1915,15 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
         private void TryGetFeederOrChannelName(MeasurementParamBaseWithQuantity selectedParam, out string feederName, out string channelName)
         {
-            // First() throws when no selected component has an available-parameters container.
+            // No names are given when no selected component has an available-parameters container.
             // Names are taken from the first container only.
-            ComponentAvailableParametersContainer parametersAvailableFirstContainer = GetAvailableParametersContainersForCurrentSelectedComponents().First();
-            if (selectedParam.Parameter is ChannelMeasurementParameter)
+            ComponentAvailableParametersContainer parametersAvailableFirstContainer = GetAvailableParametersContainersForCurrentSelectedComponents().FirstOrDefault();
+            if (parametersAvailableFirstContainer == null)
+            {
+                feederName = null;
+                channelName = null;
+            }
+            else if (selectedParam.Parameter is ChannelMeasurementParameter)
             {
                 ChannelMeasurementParameter chParam = selectedParam.Parameter as ChannelMeasurementParameter;
 

@@ -80,8 +80,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
             this._server = this._service.GetServer(configuration.ServerKey);
 
-            // Providers load once at construction from an async void method, so the list fills
-            // after the constructor returns and load errors are not caught here.
+            // Providers load at construction from an async void method, so the list fills
+            // after the constructor returns; load errors are shown as the group's error state.
             LoadMapProviders();
         }
 
@@ -102,7 +102,17 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 this.Providers.Clear();
             }
 
-            var res = await this._mapProviderService.GetListOfServerMapProvidersAsync(this._server.GetServerCompositeKey());
+            Tuple<FENROBEX.Data.Common.PQZStatus, List<MapProvider>> res;
+            try
+            {
+                res = await this._mapProviderService.GetListOfServerMapProvidersAsync(this._server.GetServerCompositeKey());
+            }
+            catch (Exception ex)
+            {
+                this.VisualState = CommonUI.Enums.WizardVisualState.Error;
+                this.NotificationMessage = ex.Message;
+                return;
+            }
 
             // A non-Ok status leaves the list empty and shows no error.
             if (res.Item1 == FENROBEX.Data.Common.PQZStatus.OK)
@@ -115,11 +125,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         }
 
         /// <summary>
-        /// This only empties the list and does not fetch again.
+        /// Empties the list and fetches the providers again.
         /// </summary>
         public void ReloadProviders()
         {
-            this.Providers.Clear();
+            LoadMapProviders();
         }
 
         /// <summary>

@@ -535,6 +535,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             IEnumerable<ConfigurationParameterBase> addedTags =
                 _systemController.AddTagsToServer(parentServerCompositeKey, Configuration.ServerKey, addedTagKeys);
             if (addedTags != null) {
+                var newTagVMs = new List<TagConfigurationViewModel>();
                 try {
                     var itemVisualState = ItemVisualState.New;
                     Dictionary<ConfigurationParameterBase, List<BaseValue>> compMap =
@@ -556,6 +557,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         var tagVM = new TagConfigurationViewModel(tag, optionalValues, componentValues, itemVisualState);
                         tagVM.SelectionChanged += this.HandleSelectUnselectTag;
                         tags.Add(tagVM);
+                        newTagVMs.Add(tagVM);
                         _tagsViewModelMap[tag] = tagVM;
                     }
 
@@ -567,6 +569,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                         Tags.Add(tag);
                     }
                 } catch (Exception) {
+                    foreach (TagConfigurationViewModel newTagVM in newTagVMs) {
+                        newTagVM.SelectionChanged -= this.HandleSelectUnselectTag;
+                        _tagsViewModelMap.Remove(newTagVM.Parameter);
+                        Tags.Remove(newTagVM);
+                    }
                 }
             }
         }

@@ -421,9 +421,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                 {
                     if (_isEditMode)
                     {
-                        // In edit mode only customEvent takes the custom path. customEventRMS
-                        // falls into the standard branch, whose cast fails, so null is returned.
-                        if (_eventArgs.EventType == EventClassEventConfigEnum.customEvent)
+                        // In edit mode both customEvent and customEventRMS take the custom path.
+                        if (_eventArgs.EventType == EventClassEventConfigEnum.customEvent || _eventArgs.EventType == EventClassEventConfigEnum.customEventRMS)
                         {
                             eventConf = CreateConfigurationsCustomEvent();
                             eventConf.AddParamWithValue<uint>(FENROBEX.Data.Configurations.Enums.StandardConfigurationEnum.STD_EV_CONFIGURATION_ID, _eventArgs.EventConfigurationID);
@@ -476,6 +475,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
             {
                 this.VisualState = WizardVisualState.Error;
                 this.NotificationMessage = ex.Message;
+                throw;
             }
             return eventConf;
         }
@@ -570,6 +570,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                             _ec = EventClass.Oscillatory;
                         }
                     }
+                    _ec = eClass;
                     // Only the general page becomes current. The activation, deactivation and
                     // cancel pages are added after it in that fixed order, which the index
                     // arithmetic elsewhere depends on.
@@ -709,11 +710,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                     }
                     else
                     {
-                        ExecuteNextPage();
                         SelectEventTypePageViewModel vm = this.CurrentPage as SelectEventTypePageViewModel;
+                        ExecuteNextPage();
                         if (vm != null)
                         {
-                            if (vm.SelectedValue.Value == EventClassEventConfigEnum.customEvent)
+                            if (vm.SelectedValue.Value == EventClassEventConfigEnum.customEvent || vm.SelectedValue.Value == EventClassEventConfigEnum.customEventRMS)
                             {
                                 _state = NewEventWizardState.CustomGeneralConfig;
                                 _wizardStateFlow.Push(NewEventWizardState.CustomGeneralConfig);
@@ -900,10 +901,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Server_Co
                 }
                 else
                 {
-                    // This condition is true for every value, since no value can equal both
-                    // customEvent and customEventRMS. So with more than two pages the pages are
-                    // always rebuilt.
-                    if (!fPage.SelectedValue.Value.Equals(EventClassEventConfigEnum.customEvent) || !fPage.SelectedValue.Value.Equals(EventClassEventConfigEnum.customEventRMS))
+                    // With more than two pages the pages are rebuilt unless a custom type is
+                    // selected that matches the class the custom pages were built for.
+                    bool isRms = fPage.SelectedValue.Value.Equals(EventClassEventConfigEnum.customEventRMS);
+                    if ((!fPage.SelectedValue.Value.Equals(EventClassEventConfigEnum.customEvent) && !isRms) || isRms != (_ec == EventClass.Oscillatory))
                     {
                         return true;
                     }

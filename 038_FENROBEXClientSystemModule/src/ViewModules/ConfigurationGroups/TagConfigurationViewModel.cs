@@ -95,6 +95,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         public void AssignTag(ConfigurationParameterBase tag, IEnumerable<BaseValue> optinalValues, IEnumerable<BaseValue> componentValues)
         {
             _tag = tag;
+            _areOldTagValuesEditable = tag.Details != null && tag.Details.IsValuesExtendable;
             State = ItemVisualState.Normal;
             CreateTagValues(optinalValues, componentValues);
             SortValues();
@@ -204,7 +205,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 //nemuze parametr obsahovat noValue
                 if (v is NoValue || v.Equals(noValue)) continue;
                 var isRemovable = IsTagValuesRemovable() && !dict.Contains(v);
-                newTagValues.Add(new TagValueConfigurationViewModel(v, ItemVisualState.Normal, isRemovable));
+                newTagValues.Add(new TagValueConfigurationViewModel(v, ItemVisualState.Normal, isRemovable) { UsedState = DefineUseStateOfOptionalValues() });
             }
             newTagValues.Sort();
             foreach (var newValue in newTagValues)

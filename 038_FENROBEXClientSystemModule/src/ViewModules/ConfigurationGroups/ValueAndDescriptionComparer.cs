@@ -17,12 +17,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         }
 
         /// <summary>
-        /// Hashes the whole object, so entries that Equals treats as equal can still get different
-        /// hash codes.
+        /// Hashes the Value string only, so entries that Equals treats as equal get the same
+        /// hash code.
         /// </summary>
         public int GetHashCode(ValueAndDescription<string> obj)
         {
-            return obj.GetHashCode();
+            return obj.Value?.GetHashCode() ?? 0;
         }
     }
 }

@@ -44,6 +44,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 RaisePropertyChanged(nameof(Message));
                 // CanExecute depends on Path, so Validate has to be re-queried after Path changes.
                 ValidateCertificateCommand.RaiseCanExecuteChanged();
+                AddCertificateCommand.RaiseCanExecuteChanged();
             });
 
             ValidateCertificateCommand = new DelegateCommand(() =>

@@ -181,12 +181,12 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     break;
 
                 case FENROBEXType.UINT4:
-                    long ulongVal;
-                    // ULONG is parsed as a signed long and stored as FENROBEXValue<long>. Negative
-                    // text is accepted, and anything above long.MaxValue is refused.
-                    if (long.TryParse(value, out ulongVal))
+                    uint ulongVal;
+                    // ULONG (UINT4) is parsed as a 32-bit unsigned value and stored as
+                    // FENROBEXValue<uint>, the type UINT4 values have elsewhere. Negative text is refused.
+                    if (uint.TryParse(value, out ulongVal))
                     {
-                        Value = new FENROBEXValue<long>(ulongVal, _type);
+                        Value = new FENROBEXValue<uint>(ulongVal, _type);
                     }
                     else
                     {

@@ -221,7 +221,18 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Setup_Tags_Msg_AddCustomConfiguration", "Create custom configuration");
                     // The final false argument is passed as is; GetValues hands over a copy of the
                     // entered values.
-                    FENROBEXResultStatusPair<ConfigurationParameterBase> result = await _configurationService.CreateUpdateCustomConfiguration(_rootServerKey, _serverKey, _createNewTagViewModel.ConfigurationName, _createNewTagViewModel.Description, _createNewTagViewModel.IsExtendable, _createNewTagViewModel.IsEditable,  _createNewTagViewModel.GetValues(), false);
+                    FENROBEXResultStatusPair<ConfigurationParameterBase> result;
+                    try
+                    {
+                        result = await _configurationService.CreateUpdateCustomConfiguration(_rootServerKey, _serverKey, _createNewTagViewModel.ConfigurationName, _createNewTagViewModel.Description, _createNewTagViewModel.IsExtendable, _createNewTagViewModel.IsEditable,  _createNewTagViewModel.GetValues(), false);
+                    }
+                    catch (Exception ex)
+                    {
+                        UILoggerUtils.LogException(ex);
+                        VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;
+                        NotificationMessage = ex.Message;
+                        return;
+                    }
                     if (result.ResponseStatus != PQZStatus.OK)
                     {
                         VisualState = FENROBEX.CommonUI.Enums.WizardVisualState.Error;

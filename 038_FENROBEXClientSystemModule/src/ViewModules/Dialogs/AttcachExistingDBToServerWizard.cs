@@ -137,7 +137,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                         "Common_Msg_Sending_Request_To_Server",
                         "Sending request to server...");
                     // Assumes a database was picked on the list page; DBGuid.Value throws when
-                    // none is set, and the exception is only logged.
+                    // none is set, and the exception is logged and shown as an error.
                     PQZStatus result = await _configurationService.AttachExistingServerDB(_serverKey,
                         _chooseDBType.DBType, _chooseDBType.DBURL, _chooseDBType.DBUserServerName ?? string.Empty,
                         _chooseDBType.DBServerPassword ?? string.Empty, _chooseDBType.UseWindowsAuth, _selectDB.DBGuid.Value);
@@ -173,6 +173,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             catch (Exception e)
             {
                 UILoggerUtils.LogException(e);
+                this.VisualState = WizardVisualState.Error;
+                NotificationMessage = e.Message;
             }
         }
 

@@ -157,9 +157,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     }
                     catch (Exception ex)
                     {
-                        // An exception is logged only: VisualState stays Working and
-                        // NotificationMessage keeps the sending text.
+                        // An exception is logged and the dialog is set to Failed with its message.
                         UILoggerUtils.LogException(ex);
+                        this.VisualState = WizardVisualState.Failed;
+                        this.NotificationMessage = ex.Message;
                     }
                 },
                 this.CanSave);
@@ -168,6 +169,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
             // through _dispatcher, which was captured in the constructor on the creating thread.
             Task.Run(async () =>
             {
+              try
+              {
                 _dispatcher.Invoke(() =>
                 { this.VisualState = WizardVisualState.Working; this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Save file"); });
                 var serverResp = await service.GetInstantConfigurations(this._serverKey, new List<ConfigurationParameterBase>()
@@ -210,6 +213,16 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                         this.NotificationMessage = serverResp.ResponseStatus.Description();
                     }));
                 }
+              }
+              catch (Exception ex)
+              {
+                UILoggerUtils.LogException(ex);
+                _dispatcher.Invoke(new Action(() =>
+                {
+                    this.VisualState = WizardVisualState.Failed;
+                    this.NotificationMessage = ex.Message;
+                }));
+              }
             });
         }
         public string Title

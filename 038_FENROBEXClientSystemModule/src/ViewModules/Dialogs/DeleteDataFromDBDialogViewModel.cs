@@ -354,6 +354,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 catch (Exception e)
                 {
                     UILoggerUtils.LogException(e);
+                    this.VisualState = WizardVisualState.Ready;
+                    this.NotificationMessage = e.Message;
+                    this.CancelCommand.RaiseCanExecuteChanged();
+                    this.OkCommand.RaiseCanExecuteChanged();
                 }
             }
             else

@@ -225,7 +225,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
 
         /// <summary>
         /// This is async void, so callers cannot await it. Exceptions inside the try are logged and
-        /// not rethrown, and the dialog then stays in ExecutingAction with OK and Cancel disabled.
+        /// not rethrown, and the dialog then moves to Error so that OK and Cancel are enabled again.
         /// </summary>
         private async void SendRequest()
         {
@@ -296,6 +296,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 catch (Exception ex)
                 {
                     UILoggerUtils.LogException(ex, false);
+                    VisualState = WizardVisualState.Error;
+                    this.NotificationMessage = ex.Message;
+                    this.CancelCommand.RaiseCanExecuteChanged();
+                    this.OkCommand.RaiseCanExecuteChanged();
                 }
             }
             else

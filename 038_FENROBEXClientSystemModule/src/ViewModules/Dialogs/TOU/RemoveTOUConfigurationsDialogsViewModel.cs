@@ -26,6 +26,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs.TOU
                 try
                 {
                     VisualState = WizardVisualState.Busy;
+                    RaiseCommandsCanExecuteChanged();
                     NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault(
                         "System_TOU_RemoveConfiguration_RemovingProcess",
                         "Removing...");
@@ -41,6 +42,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs.TOU
                     else
                     {
                         VisualState = WizardVisualState.Exception;
+                        RaiseCommandsCanExecuteChanged();
                     }
 
                     // The status text is set even after a successful close request.
@@ -49,6 +51,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs.TOU
                 catch (Exception e)
                 {
                     VisualState = WizardVisualState.Exception;
+                    RaiseCommandsCanExecuteChanged();
                     NotificationMessage = e.Message;
                 }
                 
@@ -70,6 +73,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs.TOU
         public bool CanClose => VisualState != WizardVisualState.Busy;
 
         public event EventHandler RequestClose;
+
+        private void RaiseCommandsCanExecuteChanged()
+        {
+            CancelCommand.RaiseCanExecuteChanged();
+            OKCommand.RaiseCanExecuteChanged();
+            DoNotSaveCommand.RaiseCanExecuteChanged();
+        }
 
         /// <summary>
         /// In the Error state Cancel reports DoNotSave; in any other state it reports NotSelected.

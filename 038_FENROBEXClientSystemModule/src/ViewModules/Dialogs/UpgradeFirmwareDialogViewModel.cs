@@ -229,7 +229,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
 
             // A download error also cancels the token through UpdateStatusError, so this check
             // skips the upload step after such an error as well.
-            if (!_cancel.IsCancellationRequested)
+            if (!_cancel.IsCancellationRequested && VisualState != WizardVisualState.ValidationError)
             {
                 await UpgradeUnits();
             }
@@ -317,9 +317,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     var taskInfo = await _systemService.CreateTaskOnServer(_serverKey, _g5ComponandIds, ComponentUnitTypeEnum.G5_UNKNOWN_TYPE.ToString(), remoteFilePath, DoUpgradeNow, UpgradeScheduleTime, _cancel.Token);
                     // An empty task ID means the server did not create the task; the state becomes
                     // ValidationError but the loop goes on to the next family, and the final
-                    // status block can still overwrite this state with Success.
+                    // status block reports the family's Error status.
                     if (taskInfo.Item1 == Guid.Empty)
                     {
+                        g5Status = TaskStatus.Error;
                         VisualState = WizardVisualState.ValidationError;
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_UpgradeFrimareFailToUPgradeFirmware", "Fail to upgrade firmware");
                         UpgradeCommand.RaiseCanExecuteChanged();
@@ -375,6 +376,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     var taskInfo = await _systemService.CreateTaskOnServer(_serverKey, _pureComponandIds, ComponentUnitTypeEnum.G5_PURE_UNKNOWN_TYPE.ToString(), remoteFilePath, DoUpgradeNow, UpgradeScheduleTime, _cancel.Token);
                     if (taskInfo.Item1 == Guid.Empty)
                     {
+                        pureStatus = TaskStatus.Error;
                         VisualState = WizardVisualState.ValidationError;
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_UpgradeFrimareFailToUPgradeFirmware", "Fail to upgrade firmware");
                         UpgradeCommand.RaiseCanExecuteChanged();
@@ -422,6 +424,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
 
                     if (taskInfo.Item1 == Guid.Empty)
                     {
+                        g4FixStatus = TaskStatus.Error;
                         VisualState = WizardVisualState.ValidationError;
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_UpgradeFrimareFailToUPgradeFirmware", "Fail to upgrade firmware");
                         UpgradeCommand.RaiseCanExecuteChanged();
@@ -467,6 +470,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     var taskInfo = await _systemService.CreateTaskOnServer(_serverKey, _g4PortableComponandIds, ComponentUnitTypeEnum.G4_G_PORT.ToString(), remoteFilePath, DoUpgradeNow, UpgradeScheduleTime, _cancel.Token);
                     if (taskInfo.Item1 == Guid.Empty)
                     {
+                        g4PortableStatus = TaskStatus.Error;
                         VisualState = WizardVisualState.ValidationError;
                         NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_UpgradeFrimareFailToUPgradeFirmware", "Fail to upgrade firmware");
                         UpgradeCommand.RaiseCanExecuteChanged();
@@ -504,10 +508,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                 }
                 else
                 {
-                    // Only statuses other than Success, Cancel and Error are reported here, and
+                    // Only statuses other than Success and Cancel are reported here, and
                     // only the first such family in the order G5, Pure, G4 fixed, G4 portable is
                     // shown; a family that was not needed keeps its initial Success.
-                    if (g5Status != TaskStatus.Success && g5Status != TaskStatus.Cancel && g5Status != TaskStatus.Error)
+                    if (g5Status != TaskStatus.Success && g5Status != TaskStatus.Cancel)
                     {                   
                         VisualState = WizardVisualState.ValidationError;
                         NotificationMessage = EnumHelper.Description(g5Status);
@@ -517,7 +521,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                     }
                     else
                     {
-                        if (pureStatus != TaskStatus.Success && pureStatus != TaskStatus.Cancel && pureStatus != TaskStatus.Error)
+                        if (pureStatus != TaskStatus.Success && pureStatus != TaskStatus.Cancel)
                         {
                             VisualState = WizardVisualState.ValidationError;
                             NotificationMessage = EnumHelper.Description(pureStatus);
@@ -527,7 +531,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                         }
                         else
                         {
-                            if (g4FixStatus != TaskStatus.Success && g4FixStatus != TaskStatus.Cancel && g4FixStatus != TaskStatus.Error)
+                            if (g4FixStatus != TaskStatus.Success && g4FixStatus != TaskStatus.Cancel)
                             {
                                 VisualState = WizardVisualState.ValidationError;
                                 NotificationMessage = EnumHelper.Description(g4FixStatus);
@@ -537,7 +541,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.Dialogs
                             }
                             else
                             {
-                                if (g4PortableStatus != TaskStatus.Success && g4PortableStatus != TaskStatus.Cancel && g4PortableStatus != TaskStatus.Error)
+                                if (g4PortableStatus != TaskStatus.Success && g4PortableStatus != TaskStatus.Cancel)
                                 {
                                     VisualState = WizardVisualState.ValidationError;
                                     NotificationMessage = EnumHelper.Description(g4PortableStatus);

@@ -77,17 +77,6 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                             {
                                 var selectedColumns = (CurrentWorkspace as ColumnSelectorViewModel)
                                   .GetSelectedColumns().ToList();
-                                // Selected columns first get counters starting at Count+100, so
-                                // any column that has no earlier position sorts after every kept
-                                // column. With 3 selected columns they get 103, 104 and 105, while
-                                // kept columns reuse their old small counters.
-                                int counter = selectedColumns.Count() + 100;
-                                foreach (var column in selectedColumns)
-                                {
-                                    column.VisualCounter = counter;
-                                    counter++;
-                                }
-
                                 // Old counters are read from _selectedConfiguration before any
                                 // overwrite. Lookup depends on the configurations' equality, so a
                                 // column that compares equal to a kept one takes back the kept
@@ -97,6 +86,17 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                                 foreach (var col in _selectedConfiguration)
                                 {
                                     dictionary[col] = col.VisualCounter;
+                                }
+
+                                // Selected columns first get counters starting at Count+100, so
+                                // any column that has no earlier position sorts after every kept
+                                // column. With 3 selected columns they get 103, 104 and 105, while
+                                // kept columns reuse their old small counters.
+                                int counter = selectedColumns.Count() + 100;
+                                foreach (var column in selectedColumns)
+                                {
+                                    column.VisualCounter = counter;
+                                    counter++;
                                 }
                                 //Set old visual counters
                                 foreach (var col in selectedColumns)
@@ -622,6 +622,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                 {
                     var configView = new EditConfigurationViewModule(ds, () =>
                        {
+                           _inColumnSettingsMode = false;
                            ShowColumnSettingsButton = true;
                            CurrentWorkspace = _statusesViewModel;
                            this.RaisePropertyChanged("CurrentWorkspace", "ShowColumnSettingsButton");

@@ -65,6 +65,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                 if (configurationParameterAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.DataManagementIsDeleting, out isDeleting) && isDeleting)
                 {
                     State = TranslationManager.Instance.TranslateOrSetDefault(StandardTranslationConstants.System_Units_DeletingData.ToString(), @"Deleting data");
+                    ShowProgress = false;
                 }
                 else
                 {

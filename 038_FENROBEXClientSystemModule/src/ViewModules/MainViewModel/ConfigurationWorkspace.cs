@@ -232,7 +232,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.MainViewModel
          catch (Exception ex)
          {
             UILoggerUtils.LogException(ex, false);
-
+            r = SaveConfigurationResultState.NotSaved;
          }
          finally
          {

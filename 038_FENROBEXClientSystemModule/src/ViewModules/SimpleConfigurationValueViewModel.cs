@@ -101,8 +101,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules
 
         public override int GetHashCode()
         {
-            // The hash is taken from the whole _val, not from the value that Equals compares.
-            return _val != null ? _val.GetHashCode() : base.GetHashCode();
+            // The hash is taken from the configuration value, the same value that Equals compares.
+            return _val != null && _val.ConfigurationValue != null ? _val.ConfigurationValue.GetHashCode() : 0;
         }
 
         #region IConfigurationViewModel members

@@ -451,7 +451,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules
         public void ProcessResponse(IEnumerable<Tuple<Guid, ConfigurationParameterAndValueContainer>> response)
         {
             // Components are looked up on the root server. If the server is missing, s stays null,
-            // and any update or add then throws and is logged by the outer catch.
+            // new units are skipped, and any update then throws and is logged.
             Server s = _dataService.GetServer(_serverKey);
             if (s != null)
                 s = s.RootServer;
@@ -541,9 +541,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                 foreach (Guid componentID in forAdd)
                 {
                     Infrastructers.Data.Component component = null;
-                    // The return value is ignored. If the component is unknown, component stays
-                    // null, the next line throws, and the remaining new units are skipped.
-                    s.TryGetComponent(componentID, out component);
+                    // A unit unknown to the root server, or a missing server, is skipped for now.
+                    if (s == null || !s.TryGetComponent(componentID, out component))
+                    {
+                        continue;
+                    }
 
                     bool forInvestigation = component.IsInvestigation();
 

@@ -434,8 +434,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules
                     // avoid loading the configurations multiple times
                     this._dispatcher.Invoke(async () =>
                     {
-                        // One reload is made, using the first entry of UpdatedComponents.
-                        await LoadComponentConfigurations(args.ServerKey, null, new List<Guid>() { ceargs.UpdatedComponents.First().Item1 });
+                        // One reload is made, using the components of the current selection.
+                        await LoadComponentConfigurations(args.ServerKey, null, GetSelectedComponents(this.ComponentsTree.SelectedNodes));
                     });
                 }
             }

@@ -43,6 +43,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             // RolloverPower and Undefined.
             _demandCaculation = EnumHelper.GetValuesAndDescriptions<ChargeDemandCalcEnum>(new List<ChargeDemandCalcEnum> { ChargeDemandCalcEnum.CurrentOnMaxPower });
             _savedDemandCalc = _chargeDemandData.DemandCalculation;
+            SpecialList = new ObservableCollection<ChargeSeasonViewModel>();
             DemandCalculationObject = SetDemandCalcObject(_chargeDemandData.DemandCalculation);
 
             SpecialBarValuesCommands = new List<ICommand>()

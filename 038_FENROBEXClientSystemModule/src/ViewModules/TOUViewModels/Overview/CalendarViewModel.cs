@@ -76,6 +76,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
             DisplayDayPreviewCommand = new RelayCommand(() => DisplayPreview(CalendarPreviewType.Day));
             PagingLeftCommand = new RelayCommand(() => PagingLeft());
             PagingRightCommand = new RelayCommand(() => PagingRight());
+            DisplayGroupModeCommand = new RelayCommand(() => SetCalendarMode(CalendarMode.Group));
+            DisplayTariffModeCommand = new RelayCommand(() => SetCalendarMode(CalendarMode.Tariff));
 
             YearData yearData = _YearsCollection.GetYear(_DataModel.Configuration.EffectiveStartDate.Year);
 

@@ -87,9 +87,10 @@ namespace  FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             {
                 {
                     _planRecordData.Name = value;
-                    // The change flag follows the name only: typing a name and then restoring the
-                    // saved one clears the flag again, even if a date was changed before.
-                    _touMain.IsConfigurationChanged = value != _savedName;
+                    // A name that differs from the saved one sets the change flag; restoring the
+                    // saved name leaves the flag as it is, so earlier changes stay tracked.
+                    if (value != _savedName)
+                        _touMain.IsConfigurationChanged = true;
                 }
             }
         }

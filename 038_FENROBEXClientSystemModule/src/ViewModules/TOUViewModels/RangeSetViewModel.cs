@@ -427,13 +427,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
 					}
 					break;
 				case WeekDays.Sun_Through_Thu:
-					for (int i = 0; i < 7; i++)
+					for (int i = 0; i < 5; i++)
 					{
 						templateData.RangeCollection[i].RangePartCollection.Clear();
 					}
 					foreach (var rangePartVM in RangeParts)
 					{
-						for (int i = 0; i < 7; i++)
+						for (int i = 0; i < 5; i++)
 						{
 							templateData.RangeCollection[i].RangePartCollection.Add(rangePartVM.ConsumpRangeData);
 						}
@@ -453,13 +453,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
 					}
 					break;
 				case WeekDays.Fri_Through_Sat:
-					// Fri_Through_Sat writes Saturday and Sunday, indexes 6 and 0.
+					// Fri_Through_Sat writes Saturday and Friday, indexes 6 and 5.
 					templateData.RangeCollection[6].RangePartCollection.Clear();
-					templateData.RangeCollection[0].RangePartCollection.Clear();
+					templateData.RangeCollection[5].RangePartCollection.Clear();
 					foreach (var rangePartVM in RangeParts)
 					{
 						templateData.RangeCollection[6].RangePartCollection.Add(rangePartVM.ConsumpRangeData);
-						templateData.RangeCollection[0].RangePartCollection.Add(rangePartVM.ConsumpRangeData);
+						templateData.RangeCollection[5].RangePartCollection.Add(rangePartVM.ConsumpRangeData);
 					}
 					break;
 			}

@@ -43,10 +43,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
         /// <param name="parent">A reference to the parent TOUMainViewModel.</param>
         public ShiftsDataViewModel(ShiftsViewModel sVM, int id, string name, TimeSpan startTime, TOUMainViewModel parent)
         {
-            // The default duration runs from the start time to midnight, but the hour and minute
-            // parts are subtracted separately, so a 06:30 start gives 18 hours and 30 minutes, and
-            // a start on the hour always carries 60 minutes rather than 0.
-            _shiftData = new ShiftData(id, name, startTime, new HoursAndMinutesData(24 - startTime.Hours, 60 - startTime.Minutes), Colors.DarkBlue.ToString());
+            // The default duration runs from the start time to midnight, so a 06:30 start gives
+            // 17 hours and 30 minutes, and a start on the hour carries 0 minutes.
+            _shiftData = new ShiftData(id, name, startTime, new HoursAndMinutesData(23 - startTime.Hours + (startTime.Minutes == 0 ? 1 : 0), (60 - startTime.Minutes) % 60), Colors.DarkBlue.ToString());
             _parent = parent;
             _sVM = sVM;
         }
@@ -314,7 +313,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
 
                     // In this first pass, a shift that starts exactly where the other ends is not
                     // an overlap, because the end bounds are compared strictly.
-                    var startAtOfFirstInRange = firstStartAt < secondEndAt && secondEndAt < firstEndAt;
+                    var startAtOfFirstInRange = secondStartAt <= firstStartAt && firstStartAt < secondEndAt;
                     var startAtOfSecondInRange = firstStartAt <= secondStartAt && secondStartAt < firstEndAt;
                     if (startAtOfFirstInRange || startAtOfSecondInRange)
                     {
@@ -326,17 +325,17 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                         // that a shift after midnight can be compared with it. For example, 22:00
                         // for 4 hours ends on the next day, so a 01:00 shift is tested as 01:00
                         // the following day.
-                        if (secondEndAt.Day > firstEndAt.Day) // Case: First starts from today, second starts from tomorrow.
+                        if (secondEndAt.Date > firstEndAt.Date) // Case: First starts from today, second starts from tomorrow.
                         {
                             firstStartAt = firstStartAt.AddDays(1);
                             firstEndAt = firstEndAt.AddDays(1);
                         }
-                        else if (firstEndAt.Day > secondEndAt.Day)// Case: Second starts from today, first starts from tomorrow.
+                        else if (firstEndAt.Date > secondEndAt.Date)// Case: Second starts from today, first starts from tomorrow.
                         {
                             secondStartAt = secondStartAt.AddDays(1);
                             secondEndAt = secondEndAt.AddDays(1);
                         }
-                        startAtOfFirstInRange = firstStartAt < secondEndAt && secondEndAt < firstEndAt;
+                        startAtOfFirstInRange = secondStartAt < firstStartAt && firstStartAt < secondEndAt;
                         // In this second pass the start comparison is strict, so shifts that start
                         // at the same moment only count as overlapping through the first pass.
                         startAtOfSecondInRange = firstStartAt < secondStartAt && secondStartAt < firstEndAt;

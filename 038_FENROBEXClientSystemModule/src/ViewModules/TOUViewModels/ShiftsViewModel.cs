@@ -59,13 +59,14 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             {
                 try
                 {
-                    // The colour dialog acts on ShiftSelected, not on the command parameter;
-                    // failures are logged without being shown to the user.
-                    var color = _sdc.GetColorCommand.Invoke(ShiftSelected.Color);
+                    // The colour dialog acts on the command parameter, or on ShiftSelected when no
+                    // parameter is given; failures are logged without being shown to the user.
+                    var target = shift ?? ShiftSelected;
+                    var color = _sdc.GetColorCommand.Invoke(target.Color);
 
                     if (color.HasValue)
                     {
-                        ShiftSelected.Color = color.Value;
+                        target.Color = color.Value;
                     }
                 }
                 catch (Exception ex)
@@ -315,7 +316,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 }
             }
             var calculatedNext = vtimeSpan + vtimeEnd;
-            if (calculatedNext.TotalHours > 24)
+            if (calculatedNext.TotalHours >= 24)
             {
                 return calculatedNext - TimeSpan.FromDays(1);
             }
@@ -370,14 +371,14 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                         }
                     }
                 }
-                if (!isThereOverlap)
-                {
-                    // With fewer than two shifts this block never runs, so a stale overlap message
-                    // and stale flags are left in place.
-                    _parent.ShiftsErrorList.Remove(msgToBeDisplay);
-                    foreach (var shift in ShiftList)
-                        shift.IsOverlaped = false;
-                }
+            }
+            if (!isThereOverlap)
+            {
+                // This also runs with fewer than two shifts, so no stale overlap message or flag
+                // is left in place.
+                _parent.ShiftsErrorList.Remove(msgToBeDisplay);
+                foreach (var shift in ShiftList)
+                    shift.IsOverlaped = false;
             }
             return isThereOverlap;
         }

@@ -37,9 +37,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
 
         public TariffData Tariff
         {
-            get { return _statementData.Tariff; }
+            get { return _statementData?.Tariff; }
             set
             {
+                if (_statementData == null)
+                    return;
                 _statementData.Tariff = value;
                 // The change flag is set only when a real tariff is chosen.
                 if(Tariff!=null)

@@ -154,9 +154,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             }
             set
             {
-                // Choosing the original colour again sets the change flag back to false, even if
-                // other fields were edited. Other setters always set it to true.
-                _parent.IsConfigurationChanged = !value.ToString().Equals(_prevColor);
+                // Choosing a colour different from the original sets the change flag to true.
+                // Other setters always set it to true.
+                if (!value.ToString().Equals(_prevColor))
+                    _parent.IsConfigurationChanged = true;
                 _tariffData.Color = value.ToString();
                 this.RaisePropertyChanged("Color");
             }
@@ -261,9 +262,10 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
         public void SortPriceCollection()
         {
             PriceList = new RangeObservableCollection<PriceViewModel>(PriceList.OrderBy(x => x.StartDate));
-            // This throws if _tariffData.PriceList is null. Only the constructor that loads
+            // A null _tariffData.PriceList is left as it is. Only the constructor that loads
             // existing data allows a null list.
-            _tariffData.PriceList = _tariffData.PriceList.OrderBy(x => x.EffectiveStartDate).ToList();
+            if (_tariffData.PriceList != null)
+                _tariffData.PriceList = _tariffData.PriceList.OrderBy(x => x.EffectiveStartDate).ToList();
             this.RaisePropertyChanged("PriceList");
         }
 

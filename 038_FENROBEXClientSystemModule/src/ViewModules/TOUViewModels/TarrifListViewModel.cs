@@ -50,13 +50,14 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
             {
                 try
                 {
-                    // The colour dialog uses TariffSelected, not the command parameter; errors are
-                    // logged without being shown to the user.
-                    var color = _sdc.GetColorCommand.Invoke(TariffSelected.Color);
+                    // The colour dialog uses the command parameter, or TariffSelected when none is
+                    // given; errors are logged without being shown to the user.
+                    var target = tariff ?? TariffSelected;
+                    var color = _sdc.GetColorCommand.Invoke(target.Color);
 
                     if (color.HasValue)
                     {
-                        TariffSelected.Color = color.Value;
+                        target.Color = color.Value;
                     }
                 }
                 catch (System.Exception ex)

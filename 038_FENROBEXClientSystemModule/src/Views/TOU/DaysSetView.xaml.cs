@@ -203,6 +203,7 @@ namespace FENROBEX.Client.SystemModule.Views.TOU
                 // The last part always runs to the end of the day, whatever End it carried.
                 var lastItem = model.SelectedDayPartDataList.Last();
                 DayClock.AddNewPiece(lastItem.Start, HoursAndMinutesData.Last, lastItem.Tariff);
+                lastItem.End = HoursAndMinutesData.Last;
             }
 
             // DayParts now refers to the dialog's own list, including the End values rewritten

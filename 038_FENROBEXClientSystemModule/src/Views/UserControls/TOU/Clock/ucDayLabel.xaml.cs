@@ -46,8 +46,8 @@ namespace FENROBEX.Client.SystemModule.Views.UserControls.TOU.Clock
             set
             {
                 _InnerAngle = value;
-                double ang = ((RotateTransform)(this.gridOutterFrame.RenderTransform)).Angle;
-                ((RotateTransform)(this.gridInnerFrame.RenderTransform)).Angle = _InnerAngle - ang;
+                double ang = ((RotateTransform)(((TransformGroup)this.gridOutterFrame.RenderTransform).Children[2])).Angle;
+                ((RotateTransform)(((TransformGroup)this.gridInnerFrame.RenderTransform).Children[2])).Angle = _InnerAngle - ang;
             }
             get { return _InnerAngle; }
         }

@@ -71,10 +71,10 @@ namespace FENROBEX.ComtradeEngine
                 var b_onOff = new byte[numOfChars];
                 for (var i = 0; i < numOfSamplesPerCycle; i++)
                 {
-                    // Input bits are read MSB first, and offset moves only the byte index. The
-                    // bit-within-byte index k ignores offset.
+                    // Input bits are read MSB first, and offset moves both the byte index and the
+                    // bit-within-byte index k.
                     var j = (s1 + i + offset) / NUM_OF_BITS_IN_BYTE;
-                    var k = (s1 + i) % NUM_OF_BITS_IN_BYTE;
+                    var k = (s1 + i + offset) % NUM_OF_BITS_IN_BYTE;
                     byte data = 0;
                     if (j < Data.Count)
                     {
@@ -169,7 +169,7 @@ namespace FENROBEX.ComtradeEngine
             if (outputArrayIndex >= NUM_OF_BITS_DIGITAL_DATA)
                 return outputArray;
 
-            var startIndexInOuterArray = outputArrayIndex / NUM_OF_BITS_IN_BYTE;
+            var startIndexInOuterArray = (outputArrayIndex - 1) / NUM_OF_BITS_IN_BYTE;
             var startIndexInInnerArray = outputArrayIndex % NUM_OF_BITS_IN_BYTE;
             if (startIndexInInnerArray > 0)
                 startIndexInInnerArray--;
@@ -179,8 +179,9 @@ namespace FENROBEX.ComtradeEngine
                 b = 1;
             while (outputArrayIndex < NUM_OF_BITS_DIGITAL_DATA)
             {
-                outputArray[startIndexInOuterArray] = (byte) (outputArray[startIndexInOuterArray] << 1);
-                outputArray[startIndexInOuterArray] = (byte) (outputArray[startIndexInOuterArray] | b);
+                var indexInSmallArray = outputArrayIndex / NUM_OF_BITS_IN_BYTE;
+                outputArray[indexInSmallArray] = (byte) (outputArray[indexInSmallArray] << 1);
+                outputArray[indexInSmallArray] = (byte) (outputArray[indexInSmallArray] | b);
                 outputArrayIndex++;
             }
             return outputArray;

@@ -202,7 +202,7 @@ namespace FENROBEX.ComtradeEngine
             byte third = (byte)stream.ReadByte();
             byte second = (byte)stream.ReadByte();
             byte first = (byte)stream.ReadByte();
-            sample = (Int32)((((first << 8) | third) << 8 | second) << 8 | first);
+            sample = (Int32)((((third << 8) | second) << 8 | first) << 8);
             return sample;
         }
 

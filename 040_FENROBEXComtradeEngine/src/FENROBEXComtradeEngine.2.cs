@@ -519,7 +519,7 @@ namespace FENROBEX.ComtradeEngine
                                 // ChannelNominal is overwritten for every block, so the value from
                                 // the last block built is the one written into the configuration
                                 // below.
-                                analogue.ChannelNominal = nominal * analogue.PrimaryFactor / analogue.SecondaryFactor;
+                                analogue.ChannelNominal = nominal * ((analogue.PrimaryFactor != 0 && analogue.SecondaryFactor != 0) ? analogue.PrimaryFactor / analogue.SecondaryFactor : 1);
 
                                 chunkData.AddChannel(analogue.PhysicalChannelNumber, Guid.Empty, analogueChannelAverage);
                             }
@@ -569,7 +569,7 @@ namespace FENROBEX.ComtradeEngine
 
                // Sample offset of this block. The cycles already used by the first partial block
                // are skipped, so blocks follow each other without gaps.
-               int startIndex = i* totalSamplesForChunk + sumCyclesInSecondChunk;
+               int startIndex = i* numOfSamplesInSecondChuncks * numCycles + sumCyclesInSecondChunk;
                 // Clamps the last block to the samples that actually exist after resampling.
                 if (startIndex + totalSamplesForChunk > totalNumOfSamples)
                     totalSamplesForChunk = totalNumOfSamples - startIndex;
@@ -595,7 +595,7 @@ namespace FENROBEX.ComtradeEngine
                             {
                                 ChannelHarmonicsAverage analogueChannelAverage = BinaryEngine.BuildChannelHarmonicDataWithMultFactor(analogue.GetDataInDouble(startIndex, totalSamplesForChunk), numCycles,
                                 analogue.GetMultFactor(), out chunkNominal, (analogue.ChannelMult * analogue.UnitMult), analogue.ChannelOffset);
-                                analogue.ChannelNominal = chunkNominal * analogue.PrimaryFactor / analogue.SecondaryFactor;
+                                analogue.ChannelNominal = chunkNominal * ((analogue.PrimaryFactor != 0 && analogue.SecondaryFactor != 0) ? analogue.PrimaryFactor / analogue.SecondaryFactor : 1);
 
                                 chunkData.AddChannel(analogue.PhysicalChannelNumber, Guid.Empty, analogueChannelAverage);
                             }

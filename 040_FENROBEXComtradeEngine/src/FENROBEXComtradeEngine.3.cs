@@ -547,12 +547,14 @@ namespace FENROBEX.ComtradeEngine
                         foreach (SignalChannelNum signalChNum in channelsList.Value)
                         {
                             ChannelMappingSortedByTime physicalsByTime;
-                            channelsMappingByTime.VirtualToPhysicals.TryGetValue(signalChNum.ChannelNum, out physicalsByTime);
+                            if (!channelsMappingByTime.VirtualToPhysicals.TryGetValue(signalChNum.ChannelNum, out physicalsByTime) || physicalsByTime == null)
+                            {
+                                continue;
+                            }
 
                             // Each virtual channel overwrites PhysicalsByTime, so a signal made of
-                            // several virtual channels keeps only the last mapping. If the virtual
-                            // channel has no mapping, TryGetValue leaves this null and the loop
-                            // below throws NullReferenceException.
+                            // several virtual channels keeps only the last mapping. A virtual
+                            // channel with no mapping is skipped.
                             analogChannel.PhysicalsByTime = physicalsByTime;
 
                             // Go over sorted list and add in order DC offset, phase shift and multi factor for each virtual cahnnel

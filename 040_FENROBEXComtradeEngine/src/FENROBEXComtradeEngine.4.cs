@@ -550,6 +550,7 @@ namespace FENROBEX.ComtradeEngine
                                     samplesNumberDataFile += values.Count;
                             }
                         }
+                        samplesNumberDataFileFirstTime = false;
                     }
                 }
                 #endregion Digital
@@ -706,13 +707,13 @@ namespace FENROBEX.ComtradeEngine
                 SignalChannelMultFactor tempSignChanlFactor = null;
                 // Takes the last multiplier entry that starts before the chunk's end. This assumes
                 // the list is in time order. If the first entry starts after the chunk's end,
-                // tempSignChanlFactor stays null when it is read.
+                // the chunk's own multiplier is used.
                 for (; i < mfList.Count && mfList[i].StartTime < chunkWrapper.Chunk.EndTime; i++)
                 {
                     tempSignChanlFactor = mfList[i];
                 }
 
-                multFactor = tempSignChanlFactor.MultFactor;
+                multFactor = tempSignChanlFactor != null ? tempSignChanlFactor.MultFactor : (float)channel.MultFactor.Value;
             }
             else
             {
@@ -737,7 +738,7 @@ namespace FENROBEX.ComtradeEngine
 
                 // Same selection rule as the multiplier: the latest DC offset that starts before
                 // the chunk's end.
-                dcOffset = tempSignChanlDCOffset.DCOffset;
+                dcOffset = tempSignChanlDCOffset != null ? tempSignChanlDCOffset.DCOffset : (float)channel.DCOffset.Value;
             }
             else
             {

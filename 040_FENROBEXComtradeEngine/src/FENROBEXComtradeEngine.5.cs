@@ -218,7 +218,7 @@ namespace FENROBEX.ComtradeEngine
             {
                 return;
             }
-            writer.Write(configurationAndData.Frequency);
+            writer.Write(configurationAndData.Frequency.ToString(CurrentCulture));
             writer.WriteLine();
 
             if (_stopTask)
@@ -227,7 +227,7 @@ namespace FENROBEX.ComtradeEngine
             }
             writer.Write(configurationAndData.NumberOfSamples.ToString());
             writer.WriteLine();
-            writer.Write(configurationAndData.SampleRatePerSec);
+            writer.Write(configurationAndData.SampleRatePerSec.ToString(CurrentCulture));
             writer.Write(",");
             writer.Write(configurationAndData.EndSample.ToString());
             writer.WriteLine();
@@ -255,7 +255,7 @@ namespace FENROBEX.ComtradeEngine
             {
                 return;
             }
-            writer.Write(configurationAndData.TimeStampMultFactor);
+            writer.Write(configurationAndData.TimeStampMultFactor.ToString(CurrentCulture));
             writer.WriteLine();
 
             if (_stopTask)
@@ -267,10 +267,10 @@ namespace FENROBEX.ComtradeEngine
             // of 5 h 30 min gives "5h30,5h30", and a zero offset gives "0,0".
             if (configurationAndData.UTCOffset != PQZTimeSpan.Zero)
             {
-                var localTimeCode = configurationAndData.UTCOffset.Hours + "h";
+                var localTimeCode = Math.Abs(configurationAndData.UTCOffset.Hours) + "h";
                 if (configurationAndData.UTCOffset.Minutes != 0)
                 {
-                    localTimeCode += configurationAndData.UTCOffset.Minutes;
+                    localTimeCode += Math.Abs(configurationAndData.UTCOffset.Minutes);
                 }
                 if (configurationAndData.UTCOffset < PQZTimeSpan.Zero)
                 {
@@ -344,7 +344,7 @@ namespace FENROBEX.ComtradeEngine
                         // so column positions stay aligned.
                         if (!float.IsNaN(analogSignals.Data[i]))
                         {
-                            sb.Append(analogSignals.Data[i]);
+                            sb.Append(analogSignals.Data[i].ToString(CultureInfo.InvariantCulture));
                         }
                         sb.Append(",");
                     }
@@ -746,7 +746,7 @@ namespace FENROBEX.ComtradeEngine
             if (configurationAndData.SampleRatePerSec == 0)
             {
                 long sampleTimeApart = configurationAndData.TimeStampsDataFile[configurationAndData.TimeStampsDataFile.Count - 1] - configurationAndData.TimeStampsDataFile[configurationAndData.TimeStampsDataFile.Count - 2];
-                configurationAndData.EndTime = configurationAndData.StartTime + PQZTimeSpan.FromMicroseconds((double)(((configurationAndData.TimeStampsDataFile.Last()) + sampleTimeApart) * configurationAndData.TimeStampMultFactor));
+                configurationAndData.EndTime = configurationAndData.StartTime + PQZTimeSpan.FromMicroseconds((double)((configurationAndData.TimeStampsDataFile.Last()) + sampleTimeApart));
                 configurationAndData.SampleRatePerSec = (float)(counterForEvery8DigitalSamples / (configurationAndData.EndTime - configurationAndData.StartTime).TotalSeconds);
             }
             else

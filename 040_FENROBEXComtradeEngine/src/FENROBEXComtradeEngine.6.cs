@@ -71,10 +71,8 @@ namespace FENROBEX.ComtradeEngine
                             // The cast to byte drops any bit shifted past bit 7.
                             dataInBitsInChannels[j * A2D_NORMALIZATION_ANALOG_FACTOR + channelIndexInBitsSequence] = (byte)(dataInBitsInChannels[j * A2D_NORMALIZATION_ANALOG_FACTOR + channelIndexInBitsSequence] << 1);
                             dataInBitsInChannels[j * A2D_NORMALIZATION_ANALOG_FACTOR + channelIndexInBitsSequence] = (byte)(dataInBitsInChannels[j * A2D_NORMALIZATION_ANALOG_FACTOR + channelIndexInBitsSequence] | tempTwoBit);
-                            // OriginalData gets the partly filled shift byte after every sample,
-                            // not the single bit. Its values therefore depend on how many samples
-                            // have already been collected in the current group of eight.
-                            configurationAndData.DigitalSignals[j * A2D_NORMALIZATION_ANALOG_FACTOR + channelIndexInBitsSequence].OriginalData.Add(dataInBitsInChannels[j * A2D_NORMALIZATION_ANALOG_FACTOR + channelIndexInBitsSequence]);
+                            // OriginalData gets the single bit of every sample.
+                            configurationAndData.DigitalSignals[j * A2D_NORMALIZATION_ANALOG_FACTOR + channelIndexInBitsSequence].OriginalData.Add((byte)tempTwoBit);
 
                             bitShiftCounter >>= 1;
                         }
@@ -430,7 +428,6 @@ namespace FENROBEX.ComtradeEngine
                             case ComtradeSignalsTags.IL12:
                             case ComtradeSignalsTags.CURRENT_I12:
                             case ComtradeSignalsTags.I12:
-                            case ComtradeSignalsTags.IL23:
                                 // Tags in this group are treated as the line-to-line pair between
                                 // the first two phases.
                                 _isL12Exissts = true;
@@ -447,10 +444,11 @@ namespace FENROBEX.ComtradeEngine
                             case ComtradeSignalsTags.VL31:
                             case ComtradeSignalsTags.VBR:
                             case ComtradeSignalsTags.I23:
+                            case ComtradeSignalsTags.V31:
                                 _isDeltaPhaseExists = true;
                                 break;
-                            case ComtradeSignalsTags.V31:
                             case ComtradeSignalsTags.CURRENT_I23:
+                            case ComtradeSignalsTags.IL23:
                             case ComtradeSignalsTags.IL31:
                             case ComtradeSignalsTags.CURRENT_I31:
                             case ComtradeSignalsTags.I31:

@@ -521,11 +521,11 @@ namespace FENROBEX.CommonReport
                                 if (complianceStatisticParamSummaryOfMainCompliance.ComplianceResultType != ComplianceResultEnum.NoData)
                                 {
                                     FENROBEXResponse fenrobexResponse;
-                                    // When the chart response map holds more than one entry, the
-                                    // statistics response is looked up by parameter code and chart
-                                    // title code and may be null; with a single entry, the first
-                                    // statistics response is used as is.
-                                    if (1 < complianceChapterAndChartToResData.Count)
+                                    // When the statistics response map does not hold exactly one
+                                    // entry, the statistics response is looked up by parameter code
+                                    // and chart title code and may be null; with a single entry,
+                                    // that statistics response is used as is.
+                                    if (1 != complianceChapterAndStatisticChartToResData.Count)
                                     {
                                         if (!complianceChapterAndStatisticChartToResData.TryGetValue(new ComplianceChapterAndChartCode(complianceStatisticParamSummaryOfMainCompliance.ParamCode, chartInfoForPresent.ChartTitleCode), out fenrobexResponse))
                                         {

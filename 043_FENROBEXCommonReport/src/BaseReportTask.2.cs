@@ -528,11 +528,15 @@ namespace FENROBEX.CommonReport
                                 {
                                     HandleEngineStateChange(complianceSummaryReportTaskResult, "Selected feeder does not have network");
                                 }
+                                if (complianceSummaryReportTaskResult != TaskStateCode.FinishedSuccessfully)
+                                {
+                                    errors.Add(Tuple.Create(Guid.Empty, 0u, _taskState.Description));
+                                }
 
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
-
+                                errors.Add(Tuple.Create(Guid.Empty, 0u, "Task Inner Exception: " + ex.Message));
                             }
                         }
 

@@ -85,10 +85,11 @@ namespace FENROBEX.CommonReport
                                     continue;
                                 }
 
-                                // A new dictionary is made for every matching record, but
-                                // msrPrmPresent is the same list each time. It goes in under key
+                                // A new dictionary and a new msrPrmPresent list are made for every
+                                // matching record. The list goes in under key
                                 // -1 before the values are appended, so the appended values show
                                 // up in the dictionary too.
+                                msrPrmPresent = new List<MeasurementParameterAndValues>();
                                 dictDataRecord = new Dictionary<float, List<MeasurementParameterAndValues>>();
                                 dictDataRecord.Add(-1, msrPrmPresent);
 
@@ -156,6 +157,10 @@ namespace FENROBEX.CommonReport
                     KeyValuePair<float, List<MeasurementParameterAndValues>> keyValuePair = dictDataRecord.First();
                     msrPrmPresent = keyValuePair.Value;
                 }
+            }
+            if (dictDataRecord == null)
+            {
+                return new Dictionary<float, List<MeasurementParameterAndValues>>();
             }
             // sort the collection by measurement parameter
             SortHarmonicMsrPrm sortMP = new SortHarmonicMsrPrm();

@@ -525,7 +525,8 @@ namespace FENROBEX.CommonReport
 
 
         /// <summary>
-        /// Moves the file into the default folder and returns the new path; an existing file with
+        /// Moves the file into the default folder and returns the new path, or the original path
+        /// when the move fails; an existing file with
         /// the same name is never overwritten, because a free name is chosen first.
         /// </summary>
         protected string MoveOutputFilesToDefaultFolder(string defaultFolderPath, string filePath)
@@ -555,6 +556,7 @@ namespace FENROBEX.CommonReport
             }
             catch (Exception)
             {
+                newFilePath = filePath;
                 
             }
 

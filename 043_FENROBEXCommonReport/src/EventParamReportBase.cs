@@ -164,7 +164,7 @@ namespace FENROBEX.CommonReport
 
             xrTable.BeginInit();
 
-            xrTable.LocationF = new PointF(0, 0);
+            xrTable.LocationF = new PointF(0, DetailBandPostionY);
 
             XRControlStyle styleEvenRows;
             CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.EvenRowsStyle, out styleEvenRows);
@@ -338,8 +338,8 @@ namespace FENROBEX.CommonReport
 
             xrTable.EndInit();
 
-            // The cursor moves past the table plus an 8-unit gap. The table itself is placed at Y
-            // 0, not at the current cursor.
+            // The cursor moves past the table plus an 8-unit gap. The table itself is placed at
+            // the current cursor.
             DetailBandPostionY += xrTable.HeightF + 8;
         }
 
@@ -891,6 +891,9 @@ namespace FENROBEX.CommonReport
             }
 
             xrTable.EndInit();
+
+            DetailBandPostionY += xrTable.HeightF;
+            DetailBandPostionY += 8;
         }
 
         public void AddEventNotchTable(List<EventsData> eventsDataList, PQZTimeSpan GMTOffset, int maxNumOfEventDetails, bool isEventCountAboveLimit,
@@ -1639,6 +1642,7 @@ namespace FENROBEX.CommonReport
             if (isEventCountAboveLimit)
             {
                 AddMaxEventToShowLimitReached(maxNumOfEventDetails, preTranslationStr, baseReport);
+                xrTable.LocationF = new PointF(0, DetailBandPostionY);
             }
             // Order eventsDataList by date
             eventsDataList = eventsDataList.OrderBy(e => e.StartTime).ToList();
@@ -1890,6 +1894,7 @@ namespace FENROBEX.CommonReport
             // Title Of The Chart:
             XRLabel durationOfCategoryTitle = new XRLabel();
             durationOfCategoryTitle.Text = chartTitle;
+            durationOfCategoryTitle.LocationF = new PointF(0, DetailBandPostionY);
             durationOfCategoryTitle.WidthF = timeRangeBarWidth;
             Detail.Controls.Add(durationOfCategoryTitle);
             DetailBandPostionY += durationOfCategoryTitle.HeightF;

@@ -2051,6 +2051,7 @@ namespace FENROBEX.CommonReport
 
                             var chapterTxt = baseReport.TranslateOrSetDefault(preTranslationStr + "_" +
                                  complianceStatisticPrmSummaryList[i].ParamCode, complianceStatisticPrmSummaryList[i].ParamDisplayName);
+                            tableCell.Text = chapterTxt;
 
                             // The zero-limit row of a sequence parameter gets the " Sequence"
                             // suffix instead of " 0%". Every other limit gets " <limit>%".

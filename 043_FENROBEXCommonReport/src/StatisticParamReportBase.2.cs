@@ -371,8 +371,6 @@ public partial class StatisticParamReportBase : XtraReport
                     limitSeries.Points.Add(seriesPoint);
                 }
 
-                limitSeries.Points.Add(seriesPoint);
-
                 // The right end of the flat segment is at the same height as its left end, which
                 // makes the step horizontal.
                 seriesPoint = new SeriesPoint(harmonicNumList[i] + HARMONIC_NUMBER_DELTA,

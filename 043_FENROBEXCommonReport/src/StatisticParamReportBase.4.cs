@@ -196,15 +196,15 @@ namespace FENROBEX.CommonReport
 
                 TableCell = new XRTableCell();
                 TableRowHeader2.Cells.Add(TableCell);
-                // The phase captions are taken from the first three sorted entries, so this needs
-                // at least three entries; with fewer, the indexer throws. The order of these three
+                // The phase captions are taken from the first three sorted entries; a caption whose
+                // entry is missing stays empty. The order of these three
                 // is the column order used for every data row below.
-                if (harmonicSummaryList[0].MsrPrm is NetworkFeederMeasurementParameter)
+                if (harmonicSummaryList.Count > 0 && harmonicSummaryList[0].MsrPrm is NetworkFeederMeasurementParameter)
                 {
                     Phase1Str = EnumHelper.Description((harmonicSummaryList[0].MsrPrm as NetworkFeederMeasurementParameter).Phase);
                     TableCell.Text = Phase1Str;
                 }
-                else if (harmonicSummaryList[0].MsrPrm is ChannelMeasurementParameter)
+                else if (harmonicSummaryList.Count > 0 && harmonicSummaryList[0].MsrPrm is ChannelMeasurementParameter)
                 {
                     Phase1Str = (harmonicSummaryList[0].MsrPrm as ChannelMeasurementParameter).ChannelNumber.ToString();
                     TableCell.Text = Phase1Str;
@@ -213,12 +213,12 @@ namespace FENROBEX.CommonReport
 
                 TableCell = new XRTableCell();
                 TableRowHeader2.Cells.Add(TableCell);
-                if (harmonicSummaryList[1].MsrPrm is NetworkFeederMeasurementParameter)
+                if (harmonicSummaryList.Count > 1 && harmonicSummaryList[1].MsrPrm is NetworkFeederMeasurementParameter)
                 {
                     Phase2Str = EnumHelper.Description((harmonicSummaryList[1].MsrPrm as NetworkFeederMeasurementParameter).Phase);
                     TableCell.Text = Phase2Str;
                 }
-                else if (harmonicSummaryList[1].MsrPrm is ChannelMeasurementParameter)
+                else if (harmonicSummaryList.Count > 1 && harmonicSummaryList[1].MsrPrm is ChannelMeasurementParameter)
                 {
                     Phase2Str = (harmonicSummaryList[1].MsrPrm as ChannelMeasurementParameter).ChannelNumber.ToString();
                     TableCell.Text = Phase2Str;
@@ -227,12 +227,12 @@ namespace FENROBEX.CommonReport
 
                 TableCell = new XRTableCell();
                 TableRowHeader2.Cells.Add(TableCell);
-                if (harmonicSummaryList[2].MsrPrm is NetworkFeederMeasurementParameter)
+                if (harmonicSummaryList.Count > 2 && harmonicSummaryList[2].MsrPrm is NetworkFeederMeasurementParameter)
                 {
                     Phase3Str = EnumHelper.Description((harmonicSummaryList[2].MsrPrm as NetworkFeederMeasurementParameter).Phase);
                     TableCell.Text = Phase3Str;
                 }
-                else if (harmonicSummaryList[2].MsrPrm is ChannelMeasurementParameter)
+                else if (harmonicSummaryList.Count > 2 && harmonicSummaryList[2].MsrPrm is ChannelMeasurementParameter)
                 {
                     Phase3Str = (harmonicSummaryList[2].MsrPrm as ChannelMeasurementParameter).ChannelNumber.ToString();
                     TableCell.Text = Phase3Str;

@@ -82,6 +82,12 @@ namespace FENROBEX.CommonReport
                     isOptionalMsrPrm = true;
                 }
                 groupCodes.Add(firstParam.GroupCode);
+                foreach (var kvp in prms.ParamToStatisticRes)
+                {
+                    if (!complianceStatisticParamSummary.IsNeedToShowResult(kvp.Value.Result)) { continue; }
+                    if (!float.IsNaN(kvp.Value.LowLimit.LimitDefinition)) { needToShowLowLimit = true; }
+                    if (!float.IsNaN(kvp.Value.HighLimit.LimitDefinition)) { needToShowHighLimit = true; }
+                }
             }
             // With more than one group code, a phase or channel alone would be ambiguous, so full
             // names are used.
@@ -163,8 +169,8 @@ namespace FENROBEX.CommonReport
                         row.Cells.Add(cell);
                     }
 
-                    // Sticky flag: once any row has a defined low limit, every later row gets a
-                    // low-limit cell, so the columns line up with the header.
+                    // Set in the first pass when any shown row has a defined low limit; then every
+                    // row gets a low-limit cell, so the columns line up with the header.
                     if (!float.IsNaN(summaryForRule.LowLimit.LimitDefinition)) { needToShowLowLimit = true; }
                     if (needToShowLowLimit)
                     {
@@ -302,7 +308,7 @@ namespace FENROBEX.CommonReport
                         baseReport.TranslateOrSetDefault(preTranslationStr + "_Phase_Channel", "Phase/Channel");
                     headerCell.Text = phaseString;
                     headerRow.Cells.Add(headerCell);
-                    headerCell.WidthF = maxSeqNumWidthInches[i2];
+                    if (maxSeqNumWidthInches.Count > i2) { headerCell.WidthF = maxSeqNumWidthInches[i2]; }
                     i2++;
                 }
 
@@ -320,7 +326,7 @@ namespace FENROBEX.CommonReport
                         var maxPowerNumbers = NumericFormatUtils.GetPrefixKey((float?)columnTypeToValInfo[ColumnType.MinLimit].BiggestPower) + unitType;
                         var regMinStr = baseReport.TranslateOrSetDefault(preTranslationStr + "_Reg_Min", "Regulation min");
                         headerMinLimitCell.Text = regMinStr + "[" + maxPowerNumbers + "]";
-                        headerMinLimitCell.WidthF = maxSeqNumWidthInches[i2];
+                        if (maxSeqNumWidthInches.Count > i2) { headerMinLimitCell.WidthF = maxSeqNumWidthInches[i2]; }
                         headerMinLimitCell.TextAlignment = TextAlignment.MiddleCenter;
                         i2++;
                         headerRow.Cells.Add(headerMinLimitCell);
@@ -331,7 +337,7 @@ namespace FENROBEX.CommonReport
                     {
                         var regMinStr = baseReport.TranslateOrSetDefault(preTranslationStr + "_Reg_Min", "Regulation min");
                         headerMinLimitCell.Text = regMinStr;
-                        headerMinLimitCell.WidthF = maxSeqNumWidthInches[i2];
+                        if (maxSeqNumWidthInches.Count > i2) { headerMinLimitCell.WidthF = maxSeqNumWidthInches[i2]; }
                         headerMinLimitCell.TextAlignment = TextAlignment.MiddleCenter;
                         i2++;
                         headerRow.Cells.Add(headerMinLimitCell);
@@ -351,7 +357,7 @@ namespace FENROBEX.CommonReport
                         var maxPowerNumbers = NumericFormatUtils.GetPrefixKey((float?)columnTypeToValInfo[ColumnType.MaxLimit].BiggestPower) + unitType;
                         var regMaxStr = baseReport.TranslateOrSetDefault(preTranslationStr + "_Reg_Max", "Regulation max");
                         headerMaxLimitCell.Text = regMaxStr + "[" + maxPowerNumbers + "]";
-                        headerMaxLimitCell.WidthF = maxSeqNumWidthInches[i2];
+                        if (maxSeqNumWidthInches.Count > i2) { headerMaxLimitCell.WidthF = maxSeqNumWidthInches[i2]; }
                         headerMaxLimitCell.TextAlignment = TextAlignment.MiddleCenter;
                         i2++;
                         headerRow.Cells.Add(headerMaxLimitCell);
@@ -362,7 +368,7 @@ namespace FENROBEX.CommonReport
                     {
                         var regMaxStr = baseReport.TranslateOrSetDefault(preTranslationStr + "_Reg_Max", "Regulation max");
                         headerMaxLimitCell.Text = regMaxStr;
-                        headerMaxLimitCell.WidthF = maxSeqNumWidthInches[i2];
+                        if (maxSeqNumWidthInches.Count > i2) { headerMaxLimitCell.WidthF = maxSeqNumWidthInches[i2]; }
                         headerMaxLimitCell.TextAlignment = TextAlignment.MiddleCenter;
                         i2++;
                         headerRow.Cells.Add(headerMaxLimitCell);
@@ -373,7 +379,7 @@ namespace FENROBEX.CommonReport
 
                 var headerMaxNumOfFlickers = new XRTableCell();
                 headerMaxNumOfFlickers.WordWrap = true;
-                headerMaxNumOfFlickers.WidthF = maxSeqNumWidthInches[i2];
+                if (maxSeqNumWidthInches.Count > i2) { headerMaxNumOfFlickers.WidthF = maxSeqNumWidthInches[i2]; }
                 headerMaxNumOfFlickers.TextAlignment = TextAlignment.MiddleCenter;
                 headerMaxNumOfFlickers.Text =
                     baseReport.TranslateOrSetDefault(preTranslationStr + "_AllowSequence", "Allow Sequence Cross");
@@ -382,7 +388,7 @@ namespace FENROBEX.CommonReport
 
                 var headerMaxNumOfSeqFlickers = new XRTableCell();
                 headerMaxNumOfSeqFlickers.WordWrap = true;
-                headerMaxNumOfSeqFlickers.WidthF = maxSeqNumWidthInches[i2];
+                if (maxSeqNumWidthInches.Count > i2) { headerMaxNumOfSeqFlickers.WidthF = maxSeqNumWidthInches[i2]; }
                 headerMaxNumOfSeqFlickers.TextAlignment = TextAlignment.MiddleCenter;
                 headerMaxNumOfSeqFlickers.Text =
                     baseReport.TranslateOrSetDefault(preTranslationStr + "_MaxSequence", "Max Sequence Cross");
@@ -395,7 +401,7 @@ namespace FENROBEX.CommonReport
                 headerResult.WordWrap = true;
                 var resultStr = baseReport.TranslateOrSetDefault(preTranslationStr + "_Result", "Result [% within the limits]");
                 headerResult.Text = resultStr;
-                headerResult.WidthF = maxSeqNumWidthInches[i2];
+                if (maxSeqNumWidthInches.Count > i2) { headerResult.WidthF = maxSeqNumWidthInches[i2]; }
                 headerResult.TextAlignment = TextAlignment.MiddleCenter;
 
                 i2++;

@@ -25,6 +25,11 @@ namespace FENROBEX.CommonReport
                 return false;
             }
 
+            if (ReferenceEquals(this, obj))
+            {
+                return true;
+            }
+
             TrianglePos pos = (TrianglePos)obj;
             // Equals is not symmetric: it only checks that obj's small and big values lie below
             // this instance's BigX and BigY.

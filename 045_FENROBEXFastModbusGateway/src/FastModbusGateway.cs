@@ -231,9 +231,9 @@ namespace FENROBEX.FastModbusGateway
                 if (_connectionIDToIPMap.TryGetValue(ConnectionID, out string ip)&&
                     _connectionMap.TryGetValue(ip,out FastModbusConnection connection))
                 {
-                    // This path does not pass the connection ID, so operations that look up a
-                    // component by connection ID use the default Guid.
-                    var resp = HandleRequestResponse(fenrobexRequestBase, connection);
+                    // The connection ID is passed so operations that look up a component by
+                    // connection ID find the right one.
+                    var resp = HandleRequestResponse(fenrobexRequestBase, connection, ConnectionID);
                     response = PQZxmlWriter.WriteMessage(resp, false, null, false);
                     return new OperationStatus("", StatusCode.Success);
                 }
@@ -367,7 +367,7 @@ namespace FENROBEX.FastModbusGateway
             try
             {
                 var fenrobexRequestBase = PQZxmlReader.ReadMessage(request, null, false) as FENROBEXRequest;
-                ret = PQZxmlWriter.WriteMessage(HandleRequestResponse(fenrobexRequestBase, connection), false, null, false);
+                ret = PQZxmlWriter.WriteMessage(HandleRequestResponse(fenrobexRequestBase, connection, connectionID), false, null, false);
                 OperationStatus status = new OperationStatus("", StatusCode.Success);
                 connection.XmlCallback(connectionID, requestID, ret, status, null);
             }
@@ -624,10 +624,10 @@ namespace FENROBEX.FastModbusGateway
                                             OperationResponseRecord getSettingsResponseRecord = new OperationResponseRecord(Guid.Empty, OperationType.FetchingDataStatus);
                                             response.AddRecord(getSettingsResponseRecord);
 
-                                            // The lookup condition is negated. The component is
-                                            // fetched from the host and added only when the
-                                            // connection does not already know this connection ID.
-                                            if (!conn.TryGetCompIDByConnectionID(connectionId, out var componentId))
+                                            // The component is fetched from the host and added
+                                            // only when the connection already knows this
+                                            // connection ID.
+                                            if (conn.TryGetCompIDByConnectionID(connectionId, out var componentId))
                                             {
                                                 GetDeviceConfigurationFromHost(componentId, out var deviceConfigObj);
                                                 if (_deviceMappings.TryGetValue(deviceConfigObj.ModbusMapName, out var mappingItem))

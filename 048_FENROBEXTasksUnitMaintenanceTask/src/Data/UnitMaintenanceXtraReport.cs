@@ -120,7 +120,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask.Data
 			}
 			catch (Exception)
 			{
-
+				throw;
 			}
 		}
 
@@ -217,8 +217,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask.Data
 			}
 
 			// The top margin is set to TOP_MARGIN only when no image was found. When an image
-			// exists, the top margin keeps the height assigned in InitializeComponent and holds
-			// the picture.
+			// exists, the top margin is made tall enough to hold the picture.
 			if (string.IsNullOrEmpty(imagePath))
 			{
 				TopMargin.HeightF = TOP_MARGIN;
@@ -227,6 +226,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask.Data
 
 			var xrPicture = CreateXRPictureBox(imagePath);
 
+			TopMargin.HeightF = xrPicture.TopF + xrPicture.HeightF;
 			TopMargin.Controls.Add(xrPicture);
 		}
 
@@ -646,7 +646,6 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask.Data
 			xrTable.Name = tableName + "XrTable";
 			xrTable.Rows.Add(headerRow);
 			xrTable.WidthF = _pageWidth;
-			xrTable.BeginInit();
 		}
 
 		/// <summary>

@@ -327,7 +327,10 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                     Task t = new Task(new Action(() =>
                     {
                         ManualResetEvent manualResetEvent = new ManualResetEvent(false);
-                        _waitForFileToBeLoadList.Add(manualResetEvent);
+                        lock (_reultLock)
+                        {
+                            _waitForFileToBeLoadList.Add(manualResetEvent);
+                        }
 
                         ComponentUnitTypeEnum unitTypeEnum;
                         FetchTypeEnum upgradeFetchType = FetchTypeEnum.FTPS;
@@ -967,7 +970,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                                 }
                                             } 
 
-                                            if (!string.IsNullOrEmpty(configurationPortNumber))
+                                            if (!string.IsNullOrEmpty(configurationPortNumber) && !currentIp.EndsWith(":" + configurationPortNumber))
                                             {
                                                 currentIp = currentIp + ":" + configurationPortNumber;
                                             }
@@ -1736,9 +1739,12 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
         {
             _stopTask = true;
 
-            foreach(ManualResetEvent mre in _waitForFileToBeLoadList)
+            lock (_reultLock)
             {
-                mre.Set();
+                foreach(ManualResetEvent mre in _waitForFileToBeLoadList)
+                {
+                    mre.Set();
+                }
             }
 
             return new OperationStatus("", OperationCode.Successfull);
@@ -2670,9 +2676,9 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                 try
                 {
-                    Uri uri = new Uri(urlPatternHttp);
+                    Uri uri = new Uri(urlPattern);
                     client.DefaultRequestHeaders.Accept.Clear();
-                    using (HttpResponseMessage response = client.PostAsync(urlPatternHttp, new StringContent(requestXMl)).Result)
+                    using (HttpResponseMessage response = client.PostAsync(urlPattern, new StringContent(requestXMl)).Result)
                     {
                         if (response.IsSuccessStatusCode)
                         {
@@ -2685,9 +2691,9 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 }
                 catch
                 {
-                    Uri uri = new Uri(urlPattern);
+                    Uri uri = new Uri(urlPatternHttp);
                     client.DefaultRequestHeaders.Accept.Clear();
-                    using (HttpResponseMessage response = client.PostAsync(urlPattern, new StringContent(requestXMl)).Result)
+                    using (HttpResponseMessage response = client.PostAsync(urlPatternHttp, new StringContent(requestXMl)).Result)
                     {
                         if (response.IsSuccessStatusCode)
                         {
@@ -2815,8 +2821,8 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
             if (sessiodIDIndex != -1)
             {
                 int sessionIDEndIndex = request.IndexOf("</SessionID>");
-                indexOfInsert = sessiodIDIndex + 11;
-                request = request.Remove(indexOfInsert, sessionIDEndIndex - indexOfInsert);
+                indexOfInsert = sessiodIDIndex;
+                request = request.Remove(indexOfInsert, sessionIDEndIndex + "</SessionID>".Length - indexOfInsert);
             }
             else
             {

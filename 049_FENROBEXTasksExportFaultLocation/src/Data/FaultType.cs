@@ -40,10 +40,10 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
         aTobToc = 10,
 
         /// <summary>
-        /// The description reads A to C to G although the member name lists all three phases to
+        /// The description reads A to B to C to G, as the member name lists all three phases to
         /// ground.
         /// </summary>
-        [LocalizedDescription("FENROBEX.Tasks.FaultLocationTask_Report_FaultType_aTobTocTog", "A to C to G")]
+        [LocalizedDescription("FENROBEX.Tasks.FaultLocationTask_Report_FaultType_aTobTocTog", "A to B to C to G")]
         aTobTocTog = 11,
         /// <summary>
         /// None has no localized description, unlike the other members.

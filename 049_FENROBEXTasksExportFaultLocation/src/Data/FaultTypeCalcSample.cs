@@ -240,7 +240,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
                 // All three currents are raised. A phase that dominates both others becomes a
                 // single-phase fault. A pair that both dominate the third becomes a phase-to-phase
                 // fault. If no phase or pair dominates, the result is a three-phase fault.
-                if(DeltaAmplitudeIA > voltageFaultThreshold && DeltaAmplitudeIB > voltageFaultThreshold && DeltaAmplitudeIC > voltageFaultThreshold)
+                if(DeltaAmplitudeIA > currentFaultThreshold && DeltaAmplitudeIB > currentFaultThreshold && DeltaAmplitudeIC > currentFaultThreshold)
                 {
                     // The changes on A and B are both 0 in the fallback case only if they fail the
                     // > test above, so a zero divisor cannot reach here. An IA of NaN makes every
@@ -287,7 +287,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
                             faultType = FaultType.aTob;
                         }
                     }
-                    else if (lResultIB_IC > FaultCalcUtils.CURRENT_FAULT_DELTA_AMP_BETWEEN_TOW_PHASES
+                    else if (lResultIB_IA > FaultCalcUtils.CURRENT_FAULT_DELTA_AMP_BETWEEN_TOW_PHASES
                         && lResultIC_IA > FaultCalcUtils.CURRENT_FAULT_DELTA_AMP_BETWEEN_TOW_PHASES)
                     {
                             if (DeltaPhaseVAtoVB < FaultCalcUtils.VOLTAGE_PHASE_DELTA_VN_TO_VN_UPPER_LIMIT &&
@@ -389,7 +389,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
                     isTypeIndicated = true;
                 }
             }
-            else if (lResultIB_IC > FaultCalcUtils.CURRENT_FAULT_DELTA_AMP_BETWEEN_TOW_PHASES
+            else if (lResultIB_IA > FaultCalcUtils.CURRENT_FAULT_DELTA_AMP_BETWEEN_TOW_PHASES
                 && lResultIC_IA > FaultCalcUtils.CURRENT_FAULT_DELTA_AMP_BETWEEN_TOW_PHASES)
             {
                 if (IsBCorBCNFaultSuggestion())
@@ -643,7 +643,7 @@ namespace FENROBEX.Tasks.ExportFaultLocationCommon.Data
             }
             else if (IsSuggested_aTobTogFault_ver_1())
             {
-                suggestedFaultType = FaultType.aTob;
+                suggestedFaultType = FaultType.aTobTog;
             }
             else if (IsSuggested_aTobTogFault_ver_2())
             {

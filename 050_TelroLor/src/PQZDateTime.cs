@@ -310,12 +310,12 @@ namespace TelroLor
 
 			int nanoseconds = 0;
 			if (numberOfNanosecondsDigits == 3) nanoseconds = this.Nanosecond;
-			else if (numberOfNanosecondsDigits == 2) nanoseconds = this.Nanosecond / 100;
-			else if (numberOfNanosecondsDigits == 1) nanoseconds = this.Nanosecond / 10;
+			else if (numberOfNanosecondsDigits == 2) nanoseconds = this.Nanosecond / 10;
+			else if (numberOfNanosecondsDigits == 1) nanoseconds = this.Nanosecond / 100;
 			// A zero value appends nothing, so the output length varies with the value.
 			if (nanoseconds != 0)
 			{
-				result += string.Format("{0:0" + "00" + "}", nanoseconds);
+				result += string.Format("{0:" + new string('0', numberOfNanosecondsDigits) + "}", nanoseconds);
 			}
 
 			if (isTT)
@@ -388,10 +388,15 @@ namespace TelroLor
 				return false;
 			}
 
-			if(year < 0 || year > 9999)
+			if(year < 1970 || year > 9999)
             {
 				return false;
             }
+
+			if (day > DateTime.DaysInMonth(year, month))
+			{
+				return false;
+			}
 
 			string[] time = parts[1].Split(':');
 			if (time.Length != 3)
@@ -447,7 +452,7 @@ namespace TelroLor
 				return false;
 			}
 
-			if (hour < 0 || hour > 24)
+			if (hour < 0 || hour > 23)
 			{
 				return false;
 			}
@@ -540,8 +545,8 @@ namespace TelroLor
 			try
 			{
 				// In an unchecked context, a sum past Int64.MaxValue wraps to a negative value. A
-				// negative sum returns MaxValue here instead of throwing.
-				if (d.TicksTelroLor + t.TicksTelroLor < 0)
+				// positive span whose sum wraps negative returns MaxValue here instead of throwing.
+				if (t.TicksTelroLor > 0 && d.TicksTelroLor + t.TicksTelroLor < 0)
 				{
 					return PQZDateTime.MaxValue;
                 }

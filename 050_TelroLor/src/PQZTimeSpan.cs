@@ -252,52 +252,58 @@ namespace TelroLor
 			StringBuilder sb = new StringBuilder(30);
 			// Layout is d:hh:mm:ss:fff:uuu:nnn. For example, 1 day 2 h 3 min 4 s 5 ms 6 µs 7 ns
 			// gives "1:02:03:04:005:006:007".
-			sb.Append(Days.ToString() + ":");
-			if(Hours < 10)
+			if (TicksTelroLor < 0)
+			{
+				sb.Append("-");
+			}
+			int days = Math.Abs(Days), hours = Math.Abs(Hours), minutes = Math.Abs(Minutes), seconds = Math.Abs(Seconds);
+			int milliseconds = Math.Abs(Milliseconds), microseconds = Math.Abs(Microseconds), nanoseconds = Math.Abs(Nanoseconds);
+			sb.Append(days.ToString() + ":");
+			if(hours < 10)
             {
 				sb.Append("0");
             }
-			sb.Append(Hours.ToString() + ":");
-			if (Minutes < 10)
+			sb.Append(hours.ToString() + ":");
+			if (minutes < 10)
 			{
 				sb.Append("0");
 			}
-			sb.Append(Minutes.ToString() + ":");
-			if (Seconds < 10)
+			sb.Append(minutes.ToString() + ":");
+			if (seconds < 10)
 			{
 				sb.Append("0");
 			}
-			sb.Append(Seconds.ToString() + ":");
+			sb.Append(seconds.ToString() + ":");
 
-			if (Milliseconds < 10)
+			if (milliseconds < 10)
 			{
 				sb.Append("00");
 			}
-			else if (Milliseconds < 100)
+			else if (milliseconds < 100)
 			{
 				sb.Append("0");
 			}
-			sb.Append(Milliseconds.ToString() + ":");
+			sb.Append(milliseconds.ToString() + ":");
 
-			if (Microseconds < 10)
+			if (microseconds < 10)
 			{
 				sb.Append("00");
 			}
-			else if (Microseconds < 100)
+			else if (microseconds < 100)
 			{
 				sb.Append("0");
 			}
-			sb.Append(Microseconds.ToString() + ":");
+			sb.Append(microseconds.ToString() + ":");
 
-			if (Nanoseconds < 10)
+			if (nanoseconds < 10)
 			{
 				sb.Append("00");
 			}
-			else if (Nanoseconds < 100)
+			else if (nanoseconds < 100)
 			{
 				sb.Append("0");
 			}
-			sb.Append(Nanoseconds.ToString());
+			sb.Append(nanoseconds.ToString());
 
 			return sb.ToString();
 		}

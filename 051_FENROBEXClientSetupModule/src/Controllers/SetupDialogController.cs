@@ -269,7 +269,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
                     builder.Append(item);
                     if(item != predefinedFileFormats.Last())
                     {
-                        builder.Append("*,");
+                        builder.Append(";");
                     }
                 }
                 builder.Append(")");
@@ -281,7 +281,7 @@ namespace FENROBEX.Client.SetupModule.Controllers
                     extensions.Append(item);
                     if (item != predefinedFileFormats.Last())
                     {
-                        extensions.Append("*,");
+                        extensions.Append(";");
                     }
                 }
 
@@ -435,6 +435,14 @@ namespace FENROBEX.Client.SetupModule.Controllers
 
             string template = TranslationManager.Instance.TranslateOrSetDefault("Setup_DeleteServerDBApprovelMessage", "Are your sure you want to delete {0} database?");
             string title= TranslationManager.Instance.TranslateOrSetDefault("Setup_DeleteServerDB","Delete server DB");
+
+            if (server == null)
+            {
+                new MessageWindow(title,
+                   IfrastructuresUtils.ParseAndTranslatePQZStatus(PQZStatus.NotValidServerKey),
+                   MessageWindowButtonType.OK).ShowDialog();
+                return;
+            }
 
             // The server's virtual name fills the {0} placeholder of the confirmation template.
             string message = string.Format(template, server.GetVirtualName());

@@ -121,6 +121,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
                 // Captured on the constructing thread so timer callbacks, which run on a
                 // thread-pool thread, can marshal focus changes back to it.
                 _dispatcher = Dispatcher.CurrentDispatcher;
+                _filter = FilterWatermark;
                 // Setting the sorting type here loads the available parameters and starts the
                 // first-time focus timer, so AvailableParameters and the dispatcher must already
                 // be assigned above.

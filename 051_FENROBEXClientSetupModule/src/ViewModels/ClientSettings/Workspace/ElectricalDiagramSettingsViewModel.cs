@@ -25,13 +25,16 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
             _setupDialogController = setupDialogController;
 
             // The null-conditional only guards a missing OverviewSettings; the property reads
-            // below still throw if the diagram settings are null.
+            // below are skipped if the diagram settings are null.
             _settings = Infrastructers.Data.FENROBEXClientWorkspace.Instance.OverviewSettings?.ElectricalDiagram;
 
-            FontSize = _settings.FontSize;
-            ErrorColor = _settings.ErrorColor;
-            ConnectedColor = _settings.ConnectedColor;
-            EventColor = _settings.EventColor;
+            if (_settings != null)
+            {
+                FontSize = _settings.FontSize;
+                ErrorColor = _settings.ErrorColor;
+                ConnectedColor = _settings.ConnectedColor;
+                EventColor = _settings.EventColor;
+            }
 
             OpenChooseColorDialog = new DelegateCommand<string>((type) =>
             {

@@ -518,7 +518,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
             var currentProxy = FENROBEXClientWorkspace.Instance.ProxySettings.CurrentProxy;
 
             // The switch has no default. Any other proxy type leaves every option false.
-            switch (currentProxy.ProxyType)
+            switch (currentProxy?.ProxyType)
             {
                 case ProxyType.NoProxy:
                     NoProxyOption = true;
@@ -554,7 +554,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
                     
             }
 
-            if (currentProxy.ProxyType != ProxyType.ManualConfiguration)
+            if (currentProxy?.ProxyType != ProxyType.ManualConfiguration)
             {
                 NoProxyForSettings = DEFAULT_NOPROXY_FOR_URLS;
             }

@@ -19,9 +19,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.ClientSettings.Workspace
 
         public int GetHashCode(ValueAndDescription<string> obj)
         {
-            // Hashes the whole object while Equals compares only Value, so entries with equal
-            // Values can hash differently and hash-based lookups may treat them as distinct.
-            return obj.GetHashCode();
+            // Hashes only Value, matching Equals, so entries with equal Values hash the same.
+            return obj.Value == null ? 0 : obj.Value.GetHashCode();
         }
     }
 }

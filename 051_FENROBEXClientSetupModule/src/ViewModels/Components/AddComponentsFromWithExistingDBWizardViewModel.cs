@@ -279,8 +279,13 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                         break;
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                CurrentPage.IsEnabled = true;
+                VisualState = WizardVisualState.Error;
+                NotificationMessage = ex.Message;
+                UILoggerUtils.LogException(ex, false);
+            }
         }
 
         async void TryToAddComponents()
@@ -321,12 +326,14 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 }
                 else
                 {
+                    CurrentPage.IsEnabled = true;
                     VisualState = WizardVisualState.Error;
                     NotificationMessage = IfrastructuresUtils.ParseAndTranslatePQZStatus(result.ResponseStatus);
                 }
             }
             catch (Exception ex)
             {
+                CurrentPage.IsEnabled = true;
                 VisualState = WizardVisualState.Error;
                 NotificationMessage = ex.Message;
             }

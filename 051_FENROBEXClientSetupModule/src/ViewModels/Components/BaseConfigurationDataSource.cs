@@ -52,7 +52,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                 }
             }
 
-            if (TagMap.Count > 0)
+            if (TagMap != null)
             {
                 foreach (List<ClientConfigurationParameterAndValue> items in this._configurationParametersGroups.Values)
                 {

@@ -90,7 +90,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
 
                 ConfigurationParameterViewModel oldVm;
                 // For a parameter already on the page, the new row takes the old row's index and
-                // its value is pushed to the data source; the map is only written for a first add.
+                // its value is pushed to the data source; the map then points at the new row.
                 if (_configurationMap.TryGetValue(vm.Parameter, out oldVm))
                 {
                     int index = Parameters.IndexOf(oldVm);
@@ -100,6 +100,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
                         Parameters.Insert(index, vm);
                         _configurationsDataSource.UpdateConfigurationProperty("DataAcquisitionAndProcessing", vm.Value, vm.Parameter);
                     }
+                    _configurationMap[vm.Parameter] = vm;
                 }
                 else
                 {

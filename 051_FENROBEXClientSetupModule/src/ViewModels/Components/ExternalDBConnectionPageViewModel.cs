@@ -129,6 +129,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
         {
             this.AvailableDBNames.Clear();
             this.DBName = string.Empty;
+            this.ClearDevices();
         }
         #endregion
 
@@ -198,8 +199,17 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Components
         {
             ClearDevices();
             NotifyWizard?.Invoke(WizardVisualState.Waiting, TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Sending request to server..."));
-            FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> getResult = await this._service
-             .GetDeviceAndFeederMapFromExternalDB(_serverKey, DBType, SelectedDBURL, UserName, Password, this._datasource.GetDeviceType(), DBName);
+            FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> getResult;
+            try
+            {
+                getResult = await this._service
+                 .GetDeviceAndFeederMapFromExternalDB(_serverKey, DBType, SelectedDBURL, UserName, Password, this._datasource.GetDeviceType(), DBName);
+            }
+            catch (Exception e)
+            {
+                NotifyWizard?.Invoke(WizardVisualState.Failed, e.Message);
+                return;
+            }
             if (getResult.ResponseStatus == PQZStatus.OK)
             {
                 if (getResult.Response.TryGetConfigurationValue(StandardConfigurationEnum.ExternalDatabaseDeviceFeederMap, out string map))

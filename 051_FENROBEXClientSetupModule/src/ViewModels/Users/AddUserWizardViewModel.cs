@@ -358,6 +358,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     _addUserWizardDataSource.AuthenticationProvider = selectPageViewModel.GetValue().Value;
 
                     ClearOldWizardPages(SELECT_AUTHENTICATION_PROVIDER_PAGE_INDEX);
+                    _isGroupPageAdded = false;
 
                     switch (_addUserWizardDataSource.AuthenticationProvider)
                     {

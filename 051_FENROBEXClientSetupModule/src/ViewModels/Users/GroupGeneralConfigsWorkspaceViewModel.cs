@@ -161,10 +161,14 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                     foreach (string name in fenrobexCADAUsers)
                     {
                         Guid userID = _usersAndGroupsService.GetUserID(_groupDataSource.ServerKey, name);
-                        // This flag is shared by all pending callbacks, so each callback reads the
-                        // value left by the last loop pass, not the one for its own user.
-                        _isSessionUser = _usersAndGroupsService.IsSessionUser(_groupDataSource.ServerKey, name);
-                        _usersAndGroupsService.GetUserConfigurationsAsync(_groupDataSource.ServerKey, userID, GetUserPermissionsCallback);
+                        // Each callback sets the shared flag to the value for its own user before
+                        // the item is built.
+                        bool isSessionUser = _usersAndGroupsService.IsSessionUser(_groupDataSource.ServerKey, name);
+                        _usersAndGroupsService.GetUserConfigurationsAsync(_groupDataSource.ServerKey, userID, (configurations, workspaceState, errorMsg) =>
+                        {
+                            _isSessionUser = isSessionUser;
+                            GetUserPermissionsCallback(configurations, workspaceState, errorMsg);
+                        });
                     }
                 }
             }

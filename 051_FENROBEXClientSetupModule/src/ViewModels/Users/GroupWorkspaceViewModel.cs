@@ -197,7 +197,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 Sections.Add(new PermissionsConfigsWorkspceViewModel(_usersAndGroupsService, _groupDataSource, _groupWorkspaceIndexes, _setupDialogController));
             }           
             RaisePropertyChanged("Sections");
-            SelectedSection = Sections[selectedIdx];
+            SelectedSection = Sections[Math.Min(selectedIdx, Sections.Count - 1)];
         }
         private void RefreshSections()
         {

@@ -50,6 +50,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 if (value != null && value != _selectedTag)
                 {
                     _selectedTag = value;
+                    _selectedTagValue = null;
+                    RaisePropertyChanged("SelectedTagValue");
                     // The value is reset to NoValue because a value chosen for the old tag would
                     // not fit the new tag's type.
                     _userGroupDataSource.UpdateRulePart(RuleIndex, RulePartIndex, new ConfigurationParameterAndValue(value, new NoValue(value.ParameterType), PQZStatus.OK));

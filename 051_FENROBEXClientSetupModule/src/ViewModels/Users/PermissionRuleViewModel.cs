@@ -110,7 +110,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         }
 
         /// <summary>
-        /// This takes the current tag and value of every part in the list, including parts marked
+        /// This takes the current tag and value of every part in the list, except parts marked
         /// Deleted. It is used to add the rule back after the whole rule is restored.
         /// </summary>
         public IEnumerable<ConfigurationParameterAndValue> GetRuleParts()
@@ -118,6 +118,10 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             List<ConfigurationParameterAndValue> parts = new List<ConfigurationParameterAndValue>();
             foreach (var rulePart in RuleParts)
             {
+                if (rulePart.VisualState == ItemVisualState.Deleted)
+                {
+                    continue;
+                }
                 parts.Add(new ConfigurationParameterAndValue(rulePart.SelectedTag, rulePart.SelectedTagValue, PQZStatus.OK));
             }
             return parts;
@@ -177,6 +181,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             var availableTags = GetAvailableTags();
             PermissionPartRuleViewModel newRuleVM = new PermissionPartRuleViewModel(RuleIndex, index, availableTags, _usersAndGroupsService, _userGroupDataSource);
             newRuleVM.VisualState = ItemVisualState.Added;
+            newRuleVM.SelectedTagChanged += SelectedTagChangedHandler;
             if (RuleParts.Count != 0)
             {
                 RuleParts[RuleParts.Count - 1].IsNotLastRulePart = true;

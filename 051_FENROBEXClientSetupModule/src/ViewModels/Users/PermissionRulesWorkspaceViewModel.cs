@@ -144,8 +144,12 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
             }
             else if (SelectedItem.VisualState == ItemVisualState.Deleted)
             {
-                SelectedItem.RuleIndex = _userGroupDataSource.AddRule(SelectedItem.SelectedPermissionLevel, SelectedItem.GetRuleParts());
-                SelectedItem.VisualState = ItemVisualState.Changed;
+                int restoredIndex = _userGroupDataSource.AddRule(SelectedItem.SelectedPermissionLevel, SelectedItem.GetRuleParts());
+                var restoredVM = new PermissionRuleViewModel(_usersAndGroupsService, _userGroupDataSource.GetRules()[restoredIndex], restoredIndex, _userGroupDataSource);
+                restoredVM.VisualState = ItemVisualState.Changed;
+                Rules[Rules.IndexOf(SelectedItem)] = restoredVM;
+                SelectedItem = restoredVM;
+                RaisePropertyChanged("SelectedItem");
             }
         }
 

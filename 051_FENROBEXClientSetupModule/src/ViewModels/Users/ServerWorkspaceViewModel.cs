@@ -171,8 +171,11 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 
 			RaisePropertyChanged("Sections");
 
-			// Only one section exists, so any stored index other than 0 throws here.
-			// LoadConfigurations catches it and marks the page as failed.
+			// A stored index outside the current sections falls back to the first section.
+			if (index < 0 || index >= Sections.Count)
+			{
+				index = 0;
+			}
 			SelectedSection = Sections[index];
 		}
 

@@ -146,9 +146,9 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 				// _permissions when it was first read.
 				_permissions.SetRulesContainer(permissionRuleContainer);
 
-				// Also written into the loaded container, so a later call sees the saved XML.
+				// Also written into the loaded container, if any, so a later call sees the saved XML.
 				_configurationParameterAndValueContainer
-					.AddParamWithValue(StandardConfigurationEnum.UserGroupPermissionsXML, _permissions.GetXMLString());
+					?.AddParamWithValue(StandardConfigurationEnum.UserGroupPermissionsXML, _permissions.GetXMLString());
 
 				result.AddParamWithValue(StandardConfigurationEnum.UserGroupPermissionsXML, _permissions.GetXMLString());
 

@@ -306,8 +306,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         {
             foreach (var group in args.AddedGroups)
             {
-                // The groups collection node is built from _usersVM, not _groupsVM.
-                var groupVM = new GroupTreeItemViewModel(group.Item1, _usersVM, RootServerKey, group.Item2, _dataService, _setupDialogController);
+                // The groups collection node is the parent of each new group item.
+                var groupVM = new GroupTreeItemViewModel(group.Item1, _groupsVM, RootServerKey, group.Item2, _dataService, _setupDialogController);
                 _groupsVM.AddGroup(groupVM);
             }
         }

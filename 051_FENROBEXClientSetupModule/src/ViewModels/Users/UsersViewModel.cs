@@ -210,6 +210,12 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         {
             try
             {
+                if (!_dispatcher.CheckAccess())
+                {
+                    // The server map is only touched on the dispatcher thread.
+                    _dispatcher.Invoke(new Action<BaseDataUpdatedEventArgs>(UpdateTreeData), args);
+                    return;
+                }
                 if (args is ServerAddedEventArgs)
                 {
                     if (_securityService.Validate(Data.Permissions.Enums.SecurityActions.View, args.ServerKey.InnerID, args.ServerKey.RootURL) == Data.Permissions.Enums.SecurityState.Allowed)

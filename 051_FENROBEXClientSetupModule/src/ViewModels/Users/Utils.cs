@@ -47,6 +47,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
         {
 
 			bool isUserAdmin;
+			bool isDevice;
 			bool isReadOnly;
 			bool enableConfig;
 
@@ -64,6 +65,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
 				isUserAdmin = false;
 				//no info mean is not an admin
 			}
+			// A missing IsUserDevice value is treated as not a device.
+			configurations.TryGetConfigurationValue<bool>(StandardConfigurationEnum.STD_IS_USER_DEVICE, out isDevice);
 
             //this show list item
             if (userName != null && !isReadOnly)
@@ -73,7 +76,7 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users
                 // edit their own entry.
                 selectableItem = new SelectableItem(userName, !isSessionUser, false);
 
-				selectableItem.IsEnabled = EnableDisableUser(isAdminGroup, enableConfig, isUserAdmin);			
+				selectableItem.IsEnabled = EnableDisableUser(isAdminGroup, isUserAdmin, isDevice);			
 			}
 
 			return selectableItem;

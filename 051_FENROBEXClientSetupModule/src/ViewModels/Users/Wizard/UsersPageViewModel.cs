@@ -79,8 +79,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
         #region Private Helpers Methods
 
         /// <summary>
-        /// Rebuilds both lists and drops any members already chosen in the view; the data source
-        /// member list is not cleared here.
+        /// Rebuilds both lists and drops any members already chosen in the view; those members are
+        /// also removed from the data source.
         /// </summary>
         private void InitData()
         {
@@ -102,8 +102,24 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
                         Guid userID = _usersAndGroupsService.GetUserID(_serverKey, user);
                         // One asynchronous fetch per user; items arrive in completion order, not
                         // in name order.
-                        _usersAndGroupsService.GetUserConfigurationsAsync(_serverKey, userID, GetUserPermissionsCallback);
+                        var sourceItems = SourceItemsCollection;
+                        _usersAndGroupsService.GetUserConfigurationsAsync(_serverKey, userID, (configurations, workspaceState, errorMsg) => Dispatcher.Invoke(() =>
+                        {
+                            if (sourceItems == SourceItemsCollection)
+                            {
+                                GetUserPermissionsCallback(configurations, workspaceState, errorMsg);
+                            }
+                        }));
                     }
+                }
+            }
+
+            if (DestinationItemsCollection != null)
+            {
+                DestinationItemsCollection.CollectionChanged -= OnCollectionChanged;
+                foreach (SelectableItem oldItem in DestinationItemsCollection)
+                {
+                    _addGroupWizardDataSource.RemoveGroupUser(oldItem.DisplayName);
                 }
             }
 
@@ -117,8 +133,8 @@ namespace FENROBEX.Client.SetupModule.ViewModels.Users.Wizard
             {
                 if (workspaceState == WorkspaceState.Loaded)
                 {
-                    // Runs on the service callback thread and adds straight to the collection,
-                    // unlike the error branch, which uses the dispatcher.
+                    // Runs on the UI thread through the dispatcher and adds straight to the
+                    // collection.
                     SelectableItem userItem = Utils.GetSelectableUserItem(configurations, false, _selectedGroupIsAdmin);
                     if (userItem != null)
                     {

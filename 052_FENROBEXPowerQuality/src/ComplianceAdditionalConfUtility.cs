@@ -306,7 +306,7 @@ namespace FENROBEX.PowerQuality
 
             // Every remaining element is scanned, at any depth, so a Prm nested anywhere below the
             // root is picked up, not only direct children.
-            while (reader.Read())
+            do
             {
                 if (reader.NodeType == XmlNodeType.Element) // The node is an element.
                 {
@@ -317,7 +317,7 @@ namespace FENROBEX.PowerQuality
                         ParseChapterAdditionalInfo(prmCodeToAdditionalInfoMap, reader);
                     }
                 }
-            }
+            } while (reader.Read());
             
             AdditionalReportInfo result = new AdditionalReportInfo(isNeedToShowAvailability, isOmitReportFooter, isOmitReportImage, numOfMinorTicksInTrend, footerTag, footerConfs);
             // The parsed map replaces the empty one made by the constructor.

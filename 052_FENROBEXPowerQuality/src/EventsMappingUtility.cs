@@ -72,7 +72,7 @@ namespace FENROBEX.PowerQuality
 
                 writer.WriteElementString(PQEventMapProperty.EventClass.ToString(), eventClass.ToString());
                 // IDs are joined with commas, for example 3, 17 and 40 become "3,17,40". An empty
-                // list gives an empty string, which the parser cannot read back.
+                // list gives an empty string, which the parser reads back as an empty list.
                 writer.WriteElementString(PQEventMapProperty.ConfsID.ToString(), string.Join<uint>(",", confIDs));
             }
         }
@@ -123,14 +123,14 @@ namespace FENROBEX.PowerQuality
 
             reader.ReadStartElement();
 
-            while (reader.Read())
+            while (!reader.EOF)
             {
                 if (reader.NodeType == XmlNodeType.Element) // The node is an element.
                 {
                     if (reader.Name == PQEventMapProperty.EventClass.ToString())
                     {
-                        // ReadElementString leaves the reader on the following element, and the
-                        // outer Read then moves past it, so this relies on ConfsID being an
+                        // ReadElementString leaves the reader on the following node, which the
+                        // loop examines next, so this relies on ConfsID being an
                         // element with text only.
                         string eventClassString = reader.ReadElementString();
                         string confIdsString = reader.ReadElementString();
@@ -140,9 +140,10 @@ namespace FENROBEX.PowerQuality
                         Enum.TryParse(eventClassString, out eventClass);
 
                         List<uint> confIdsint = new List<uint>();
-                        // An empty or malformed ID, such as "" or "3,,4", makes uint.Parse throw,
+                        // An empty string gives an empty list. An empty or malformed ID, such as in
+                        // "3,,4", makes uint.Parse throw,
                         // and a negative or too-large number throws an OverflowException.
-                        foreach (string confIDString in confIdsString.Split(new char[] { ',' }))
+                        foreach (string confIDString in confIdsString.Length == 0 ? new string[0] : confIdsString.Split(new char[] { ',' }))
                         {
                             uint confID = uint.Parse(confIDString);
                             confIdsint.Add(confID);
@@ -151,8 +152,11 @@ namespace FENROBEX.PowerQuality
                         // A repeated event class, including two unknown names that both fall back
                         // to the default value, throws an ArgumentException.
                         result.Add(eventClass, confIdsint);
+                        continue;
                     }
                 }
+
+                reader.Read();
             }
 
             return result;

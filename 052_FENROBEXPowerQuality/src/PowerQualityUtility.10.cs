@@ -152,6 +152,7 @@ namespace FENROBEX.PowerQuality
                 }
 
                 // handle chart title
+                reader.MoveToContent(); /* Move To next Element */
                 if (reader.Name == ResultProperty.ChartTitle.ToString())
                 {
                     chartTitle = reader.ReadElementString(); // <chartTitle> end */
@@ -329,13 +330,13 @@ namespace FENROBEX.PowerQuality
 
         /// <summary>
         /// Reads sync-interval entries until the data-availability element is reached, and leaves
-        /// the reader on that element. Production ticks stay 0 when no StartPrmTime follows an
+        /// the reader on that element. Production ticks stay Int64.MinValue when no StartPrmTime follows an
         /// interval. If the same interval appears twice, Dictionary.Add throws.
         /// </summary>
         private static void ParseSyncInterval(System.Xml.XmlReader reader, out long productionStartTimeInTicks, out long productionEndTimeInTicks, ref Dictionary<SyncInterval, Tuple<long, long>> syncIntervalToComplianceTimeRangeMap)
         {
-            productionStartTimeInTicks = 0;
-            productionEndTimeInTicks = 0;
+            productionStartTimeInTicks = Int64.MinValue;
+            productionEndTimeInTicks = Int64.MinValue;
 
             //Get rule summaries
             while (reader.Read())

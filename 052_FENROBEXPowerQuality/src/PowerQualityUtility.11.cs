@@ -168,16 +168,16 @@ namespace FENROBEX.PowerQuality
                                 // ReadElementString throw.
                                 var numberOfRanges = uint.Parse(reader.ReadElementString(ResultProperty.NumberOFRanges.ToString()));
 
-                                // These float values are parsed without an explicit culture, so
-                                // they follow the current thread culture.
+                                // These float values are parsed with the invariant culture, so a
+                                // decimal point is expected regardless of locale.
                                 var highOutLiersLimit =
-                                    float.Parse(reader.ReadElementString(ResultProperty.PercentileHigh.ToString()));
+                                    float.Parse(reader.ReadElementString(ResultProperty.PercentileHigh.ToString()), CultureInfo.InvariantCulture);
                                 var lowOutLiersLimit =
-                                    float.Parse(reader.ReadElementString(ResultProperty.PercentileLow.ToString()));
+                                    float.Parse(reader.ReadElementString(ResultProperty.PercentileLow.ToString()), CultureInfo.InvariantCulture);
                                 var autoDetectMinMax =
                                     bool.Parse(reader.ReadElementString(ResultProperty.AutoDetectMinMax.ToString()));
-                                var highGlobalRange = float.Parse(reader.ReadElementString(ResultProperty.HighRange.ToString()));
-                                var lowGlobalRange = float.Parse(reader.ReadElementString(ResultProperty.LowRange.ToString()));
+                                var highGlobalRange = float.Parse(reader.ReadElementString(ResultProperty.HighRange.ToString()), CultureInfo.InvariantCulture);
+                                var lowGlobalRange = float.Parse(reader.ReadElementString(ResultProperty.LowRange.ToString()), CultureInfo.InvariantCulture);
                                 var autoRound = bool.Parse(reader.ReadElementString(ResultProperty.AutoRound.ToString()));
                                 var includeFlaggedData = bool.Parse(
                                     reader.ReadElementString(ResultProperty.IncludeFlaggedData.ToString()));
@@ -385,12 +385,13 @@ namespace FENROBEX.PowerQuality
 
                             if (chartType != ChartTypeEnum.Static)
                             {
-                                // EventsClassForChart is optional. When it is absent, the chart
+                                // EventClass is optional. When it is absent, the chart
                                 // gets an empty class list rather than null.
-                                if (reader.Name == ResultProperty.EventsClassForChart.ToString())
+                                reader.MoveToContent();
+                                if (reader.Name == ResultProperty.EventClass.ToString())
                                 {
                                     EventClass temp;
-                                    foreach (var str in reader.ReadElementString(ResultProperty.EventsClassForChart.ToString()).Split(','))
+                                    foreach (var str in reader.ReadElementString(ResultProperty.EventClass.ToString()).Split(','))
                                     {
                                         // Each comma-separated token that does not match an
                                         // EventClass still adds the enum's zero value, so the list

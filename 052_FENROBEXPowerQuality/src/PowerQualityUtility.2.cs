@@ -20,7 +20,7 @@ namespace FENROBEX.PowerQuality
         /// <summary>
         /// Writes one compliance standard as child elements of whatever element the caller has
         /// open. It first writes the global settings and event lists, then one Prm element per
-        /// measured parameter that has statistic rules. The caller owns the writer and must close
+        /// measured parameter that has statistic or event rules. The caller owns the writer and must close
         /// the enclosing element.
         /// </summary>
         private static void BuildXML(ComplianceData complianceClass, XmlWriter writer)
@@ -91,9 +91,10 @@ namespace FENROBEX.PowerQuality
 
             foreach (var complianceParam in complianceClass.ComplianceParamList)
             {
-                // A parameter with no statistic rules is skipped entirely, so its event rules are
-                // not written either. Count throws NullReferenceException if the list is null.
-                if (complianceParam.ListOfStatisticRuleAndParams.Count == 0)
+                // A parameter with neither statistic rules nor event rules is skipped entirely.
+                // Count throws NullReferenceException if the statistic list is null.
+                if (complianceParam.ListOfStatisticRuleAndParams.Count == 0
+                    && (complianceParam.ListOfEventRuleAndEvent == null || complianceParam.ListOfEventRuleAndEvent.Count == 0))
                 {
                     continue;
                 }

@@ -280,16 +280,16 @@ namespace FENROBEX.PowerQuality
                                         if (reader.Name.Equals(Property.PercentageLow.ToString()))
                                         {
                                             string percentageLowStr = reader.ReadElementString(Property.PercentageLow.ToString());
-                                            // This parse, unlike the axis limits, uses the current
-                                            // culture, so the decimal separator depends on the
-                                            // machine locale.
-                                            statisticsChartInfo.PercentageLow = float.Parse(percentageLowStr);
+                                            // This parse, like the axis limits, uses the invariant
+                                            // culture, so the decimal separator does not depend on
+                                            // the machine locale.
+                                            statisticsChartInfo.PercentageLow = float.Parse(percentageLowStr, System.Globalization.CultureInfo.InvariantCulture);
                                             reader.MoveToContent();
                                         }
                                         if (reader.Name.Equals(Property.PercentageHigh.ToString()))
                                         {
                                             string percentageHighStr = reader.ReadElementString(Property.PercentageHigh.ToString());
-                                            statisticsChartInfo.PercentageHigh = float.Parse(percentageHighStr);
+                                            statisticsChartInfo.PercentageHigh = float.Parse(percentageHighStr, System.Globalization.CultureInfo.InvariantCulture);
                                             reader.MoveToContent();
                                         }
                                         if (reader.Name.Equals(Property.StatisticalMode.ToString()))
@@ -571,9 +571,9 @@ namespace FENROBEX.PowerQuality
                         if (reader.Name == Property.Topologies.ToString())
                         {
                             reader.ReadEndElement();
-                            // Returning on the end of Topologies means the optional reference
-                            // block below is reached only if the reader runs out of input first.
-                            return;
+                            // Leaving the loop on the end of Topologies continues to the optional
+                            // reference block below.
+                            goto TopologiesEnd;
                         }
                         break;
 
@@ -582,9 +582,10 @@ namespace FENROBEX.PowerQuality
                 }
             }
 
+            TopologiesEnd:
             reader.MoveToContent();
             //This is not mandatory field, can be missed                       
-            if (reader.Name.Equals(Property.ReferancePrmsLimit))
+            if (reader.Name.Equals(Property.ReferancePrmsLimit.ToString()))
             {
                 reader.ReadStartElement(Property.ReferancePrmsLimit.ToString());
                 topologyToRefParamList = new Dictionary<TopologyEnum, List<MeasurementParameterBase>>();

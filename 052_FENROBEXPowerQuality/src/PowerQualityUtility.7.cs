@@ -27,15 +27,14 @@ namespace FENROBEX.PowerQuality
             writer.WriteElementString(ResultProperty.ComplianceName.ToString(), complianceResult.ComplianceName.ToString());
             writer.WriteElementString(ResultProperty.Result.ToString(), complianceResult.Result.ToString());
             // float.MaxValue marks the availability as undefined. Here a real value is written
-            // with the current culture's default format, whereas the per-parameter header uses "R"
-            // with the invariant culture.
+            // with "R" and the invariant culture, as in the per-parameter header.
             if (complianceResult.DataAvailablePercent == float.MaxValue)
             {
                 writer.WriteElementString(ResultProperty.DataAvailabilityPercent.ToString(), NOT_DEFINED);
             }
             else
             {
-                writer.WriteElementString(ResultProperty.DataAvailabilityPercent.ToString(), complianceResult.DataAvailablePercent.ToString());
+                writer.WriteElementString(ResultProperty.DataAvailabilityPercent.ToString(), complianceResult.DataAvailablePercent.ToString("R", CultureInfo.InvariantCulture));
             }
 
             // Production-side fields are written only for Priredor summaries, and they come before
@@ -387,11 +386,11 @@ namespace FENROBEX.PowerQuality
                             writer.WriteElementString(ResultProperty.ParameterCollectionA.ToString(), msrPrmList);
 
                             writer.WriteElementString(ResultProperty.NumberOFRanges.ToString(), statisticChartInfo.NumberOfRanges.ToString());
-                            writer.WriteElementString(ResultProperty.PercentileHigh.ToString(), statisticChartInfo.PercentileHigh.ToString());
-                            writer.WriteElementString(ResultProperty.PercentileLow.ToString(), statisticChartInfo.PercentileLow.ToString());
+                            writer.WriteElementString(ResultProperty.PercentileHigh.ToString(), statisticChartInfo.PercentileHigh.ToString("R", CultureInfo.InvariantCulture));
+                            writer.WriteElementString(ResultProperty.PercentileLow.ToString(), statisticChartInfo.PercentileLow.ToString("R", CultureInfo.InvariantCulture));
                             writer.WriteElementString(ResultProperty.AutoDetectMinMax.ToString(), statisticChartInfo.AutoDetectMinMax.ToString());
-                            writer.WriteElementString(ResultProperty.HighRange.ToString(), statisticChartInfo.GetHighRange().ToString());
-                            writer.WriteElementString(ResultProperty.LowRange.ToString(), statisticChartInfo.GetLowRange().ToString());
+                            writer.WriteElementString(ResultProperty.HighRange.ToString(), statisticChartInfo.GetHighRange().ToString("R", CultureInfo.InvariantCulture));
+                            writer.WriteElementString(ResultProperty.LowRange.ToString(), statisticChartInfo.GetLowRange().ToString("R", CultureInfo.InvariantCulture));
                             writer.WriteElementString(ResultProperty.AutoRound.ToString(), statisticChartInfo.AutoRound.ToString());
                             writer.WriteElementString(ResultProperty.IncludeFlaggedData.ToString(), statisticChartInfo.IncludeFlaggedData.ToString());
                             writer.WriteElementString(ResultProperty.StatisticsMode.ToString(), statisticChartInfo.StatisticsMode.ToString());

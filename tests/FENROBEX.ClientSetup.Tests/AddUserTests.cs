@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using FENROBEX.Client.Infrastructers.Services;
+using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.SetupModule.Services;
+using FENROBEX.Client.SetupModule.ViewModels.Users;
 using FENROBEX.Client.SetupModule.ViewModels.Users.Wizard;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Data.Common;
+using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Permissions;
@@ -86,6 +90,26 @@ namespace FENROBEX.ClientSetup.Tests
             Assert.NotEqual(wizardData.Password, stored.Credentials.Password);
             // The wizard tells this one apart ("a user with the same name already exists").
             Assert.Equal(PQZStatus.CantSaveduplicateKey, results[1].ResponseStatus);
+        }
+
+        [Fact]
+        public void ARuleRestoredAfterItsRemovalKeepsTheValuesEditedInItsParts()
+        {
+            var tag = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_USER_NAME);
+            var users = new Answering<IUsersAndGroupsService>((name, args) => name == "GetServerTags" ? new List<ConfigurationParameterBase> { tag } : null).Object;
+            var data = new UserGroupDataSourceBase(new ServerCompositeKey("net.pipe://localhost/test", Guid.NewGuid()));
+            data.AddRule(PermissionLevel.Allow, new[] { new ConfigurationParameterAndValue(tag, new FENROBEXValue<string>("North", FENROBEXType.STRING), PQZStatus.OK) });
+            var rules = new PermissionRulesWorkspaceViewModel(users, data);
+            var commands = rules.Commands.ToList();
+
+            // The rule is removed, then the removal is cancelled, and its part is given another value.
+            rules.SelectedItem = rules.Rules[0];
+            commands[1].Execute(null);
+            commands[2].Execute(null);
+            rules.Rules[0].RuleParts[0].SelectedTagValue = new FENROBEXValue<string>("South", FENROBEXType.STRING);
+
+            var stored = data.GetRules().Values.Single().Cast<ConfigurationParameterAndValue>().Single();
+            Assert.Equal("South", ((FENROBEXValue<string>)stored.ConfigurationValue).Value);
         }
     }
 }

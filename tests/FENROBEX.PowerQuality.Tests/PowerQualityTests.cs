@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.PowerQuality.Enums;
+using FENROBEX.PowerQuality.AdditionalInfo;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
@@ -25,6 +27,34 @@ namespace FENROBEX.PowerQuality.Tests
             Assert.Null(parsed.FindPrmDescForNominalNetwork("L-N_VRMS", 253));      // the maximum is not
             Assert.Null(parsed.FindPrmDescForNominalNetwork("L-N_VRMS", 260));
             Assert.Null(parsed.FindPrmDescForNominalNetwork("FREQ", 230));
+        }
+
+        [Fact]
+        public void ReportAdditionalInfoWrittenAndParsedKeepsEveryChapter()
+        {
+            var info = new AdditionalReportInfo(true, false, false, 4, null, null);
+            info.PrmCodeToAdditionalInfoMap["THD_V"] = new AdditionalReportChapterInfo { IsShowTrendForDailyFailedHarmonic = true };
+            info.PrmCodeToAdditionalInfoMap["THD_I"] = new AdditionalReportChapterInfo { IsShowTrendForFailedHarmonicInAllComplianceTimeRnage = true };
+
+            AdditionalReportInfo parsed = ComplianceAdditionalConfUtility.ParseReportAdditionalInfoString(ComplianceAdditionalConfUtility.GetXMLComplianceString(info));
+
+            Assert.Equal(new[] { "THD_I", "THD_V" }, new SortedSet<string>(parsed.PrmCodeToAdditionalInfoMap.Keys));
+            Assert.True(parsed.PrmCodeToAdditionalInfoMap["THD_V"].IsShowTrendForDailyFailedHarmonic);
+        }
+
+        [Fact]
+        public void EventMappingWrittenAndParsedKeepsAClassWithoutConfigurations()
+        {
+            var map = new Dictionary<EventClass, List<uint>>
+            {
+                { EventClass.EVENT_CLASSIFICATION_STD_DEVICE_INFO_STARTUP_SEQUENCE_INITIATED, new List<uint> { 3, 17 } },
+                { EventClass.EVENT_CLASSIFICATION_STD_DEVICE_INFO_STARTUP_SEQUENCE_DONE, new List<uint>() },
+            };
+
+            Dictionary<EventClass, List<uint>> parsed = EventsMappingUtility.ParseEventClassToConfseString(EventsMappingUtility.GetEventClassToConfsString(map));
+
+            Assert.Equal(new uint[] { 3, 17 }, parsed[EventClass.EVENT_CLASSIFICATION_STD_DEVICE_INFO_STARTUP_SEQUENCE_INITIATED]);
+            Assert.Empty(parsed[EventClass.EVENT_CLASSIFICATION_STD_DEVICE_INFO_STARTUP_SEQUENCE_DONE]);
         }
 
         [Fact]

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Windows.Threading;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
+using FENROBEX.Client.SystemModule.Controllers;
 using FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups;
 using FENROBEX.Client.SystemModule.ViewModules.TOUViewModels;
 using FENROBEX.Data.TOU;
@@ -34,12 +37,23 @@ namespace FENROBEX.ClientSystem.Tests
             ServiceLocator.SetLocatorProvider(() => shell);
         }
 
-        internal static BillingConfigurationViewModel Billing(out TOUMainViewModel tou, ServerCompositeKey? serverKey = null)
+        /// <summary>The controller's name dialog as a user answers it with a new calendar's name.</summary>
+        private class NameDialog : RealProxy
+        {
+            public NameDialog() : base(typeof(ISystemController)) { }
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                return new ReturnMessage(call.MethodName == nameof(ISystemController.NewTOUConfigurationNameDialog) ? "Tariff B" : null, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        internal static BillingConfigurationViewModel Billing(out TOUMainViewModel tou, ServerCompositeKey? serverKey = null, ISystemController controller = null)
         {
             var data = new TOUConfigurationData("Tariff A") { TouConfigurationID = Guid.NewGuid() };
             tou = new TOUMainViewModel(data, null, null, true);
             var configuration = new BaseDataSourceConfiguration { ServerKey = serverKey ?? new ServerCompositeKey("net.pipe://localhost/FENROBEX5Local", Guid.NewGuid()) };
-            var billing = new BillingConfigurationViewModel(configuration, Dispatcher.CurrentDispatcher, null, null);
+            var billing = new BillingConfigurationViewModel(configuration, Dispatcher.CurrentDispatcher, null, controller);
             billing.TouConfigurationsList.Add(tou);
             return billing;
         }
@@ -70,6 +84,21 @@ namespace FENROBEX.ClientSystem.Tests
             Assert.Equal(new DateTime(4, 6, 1), summer.StartDate);
             Assert.Equal(new DateTime(4, 9, 30), summer.EndDate);
             Assert.Equal("Tariff A", calendars[tou.GetConfigurationID].Item1);
+        }
+
+        [Fact]
+        public void ACalendarEditedBeforeAnotherIsAddedIsStillSentToTheServer()
+        {
+            var billing = Billing(out TOUMainViewModel tou, controller: (ISystemController)new NameDialog().GetTransparentProxy());
+            billing.SelectedConfigurationWorkspace = tou;
+            AddSeason(tou, "Summer", 6, 9);
+
+            billing.AddTOUCommand.Execute();
+
+            Assert.Equal("Tariff B", billing.TouConfigurationsList.Last().DisplayName);
+            var sent = billing.GetUpdatedValues();
+            var calendars = (Dictionary<Guid, Tuple<string, string>>)sent.GetType().GetProperty("TouXmlConfigurations").GetValue(sent);
+            Assert.True(calendars.ContainsKey(tou.GetConfigurationID));
         }
 
         [Fact]

@@ -158,6 +158,15 @@ namespace FENROBEX.Tasks.Tests
         }
 
         [Fact]
+        public void AllThreeCurrentsRaisedWithOneDominantIsClassifiedAsItsGroundFault()
+        {
+            // Currents above the 10 % limit but far below the 1000 % voltage limit; no detector with voltages matches.
+            var sample = new FaultTypeCalcSample { DeltaAmplitudeIA = 100, DeltaAmplitudeIB = 20, DeltaAmplitudeIC = 20 };
+            var source = new WaveformDataObject { CurrentFaultThresholdPercentage = 10, VoltageFaultThresholdPercentage = 1000 };
+            Assert.Equal(FaultType.aTog, sample.GetFaultType(new FaultDataContainer(), source));
+        }
+
+        [Fact]
         public void AGroundFaultIsLocatedWithTheZeroSequenceCurrent()
         {
             FaultDataContainer container = Fault(FaultType.aTog);

@@ -26,6 +26,12 @@ namespace FENROBEX.Tests
         }
 
         [Fact]
+        public void TryParseRejectsADayPastTheEndOfTheMonth()
+        {
+            Assert.False(PQZDateTime.TryParse("31/02/2020 03:04:05.006.7.8", out _));
+        }
+
+        [Fact]
         public void TimeSpansAddAndSubtractInNanoseconds()
         {
             var start = new PQZDateTime(2021, 6, 1);

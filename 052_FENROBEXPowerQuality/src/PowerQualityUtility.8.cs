@@ -574,8 +574,8 @@ namespace FENROBEX.PowerQuality
         /// <param name="writer">The writer.</param>
         private static void IntervalRuleByTargetToXML(StatisticSummary statisticSummaryOfCurRule, ComplianceStatisticRuleSummary statisticRuleResult, ComplianceLimitTypeEnum complianceLimitType, XmlWriter writer)
         {
-            // The by-target limits written below for each parameter come from this first summary,
-            // not from each parameter's own summary.
+            // The first summary of the rule; the by-target limits written below for each parameter
+            // come from that parameter's own summary.
             IntervalByTargetSummary intervalTargetSummaryresult = statisticSummaryOfCurRule as IntervalByTargetSummary;
             writer.WriteElementString(ResultProperty.TimePercent.ToString(), statisticRuleResult.TimePercentLimit.ToString(CultureInfo.InvariantCulture));
 
@@ -660,17 +660,17 @@ namespace FENROBEX.PowerQuality
 
                 // Calculated by-target limits use the same sentinels: MaxValue for high and
                 // MinValue for low become "NaN".
-                if (intervalTargetSummaryresult.HighLimitByTarget.CalculatedLimit != float.MaxValue)
+                if (intervalSummaryresult.HighLimitByTarget.CalculatedLimit != float.MaxValue)
                 {
-                    writer.WriteElementString(ResultProperty.HighLimitCalculatedByTarget.ToString(), intervalTargetSummaryresult.HighLimitByTarget.CalculatedLimit.ToString("R", CultureInfo.InvariantCulture));
+                    writer.WriteElementString(ResultProperty.HighLimitCalculatedByTarget.ToString(), intervalSummaryresult.HighLimitByTarget.CalculatedLimit.ToString("R", CultureInfo.InvariantCulture));
                 } else
                 {
                     writer.WriteElementString(ResultProperty.HighLimitCalculatedByTarget.ToString(), float.NaN.ToString(CultureInfo.InvariantCulture));
                 }
 
-                if (intervalTargetSummaryresult.LowLimitByTarget.CalculatedLimit != float.MinValue)
+                if (intervalSummaryresult.LowLimitByTarget.CalculatedLimit != float.MinValue)
                 {
-                    writer.WriteElementString(ResultProperty.LowLimitCalculatedByTarget.ToString(), intervalTargetSummaryresult.LowLimitByTarget.CalculatedLimit.ToString("R", CultureInfo.InvariantCulture));
+                    writer.WriteElementString(ResultProperty.LowLimitCalculatedByTarget.ToString(), intervalSummaryresult.LowLimitByTarget.CalculatedLimit.ToString("R", CultureInfo.InvariantCulture));
                 } else
                 {
                     writer.WriteElementString(ResultProperty.LowLimitCalculatedByTarget.ToString(), float.NaN.ToString(CultureInfo.InvariantCulture));

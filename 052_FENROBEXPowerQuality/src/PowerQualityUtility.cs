@@ -591,7 +591,7 @@ namespace FENROBEX.PowerQuality
 
             // Everything after ComplianceType is scanned for PrmCode elements up to the end of
             // input; other elements are ignored.
-            while (reader.Read())
+            while (!reader.EOF)
             {
                 if (reader.NodeType == XmlNodeType.Element)
                 {
@@ -606,8 +606,11 @@ namespace FENROBEX.PowerQuality
                         bool isSelected = bool.Parse(reader.ReadElementString());
                         // A repeated PrmCode throws ArgumentException from Add.
                         complianceParametersSelection.ComplianceParamSelectionMap.Add(paramCode, isSelected);
+                        continue;
                     }
                 }
+
+                reader.Read();
             }
 
             return complianceParametersSelection;

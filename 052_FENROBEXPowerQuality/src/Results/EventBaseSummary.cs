@@ -5,6 +5,7 @@ using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Rules;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events.Enums;
 
@@ -74,9 +75,9 @@ namespace FENROBEX.PowerQuality.Results
                         // last value wins.
                         if (recordData[0] == AdditionalDataEnum.NOTCH_UNIT_lms_times_deg_.ToString())
                         {
-                            // float.Parse uses the current culture, so a decimal point may be read
-                            // differently on systems that use a comma separator.
-                            notchArea = float.Parse(recordData[1]);
+                            // float.Parse uses the invariant culture, so a decimal point is read
+                            // the same on systems that use a comma separator.
+                            notchArea = float.Parse(recordData[1], CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -96,7 +97,7 @@ namespace FENROBEX.PowerQuality.Results
 
                     if (recordData[0] == AdditionalDataEnum.NOTCH_UNIT_lms_times_deg_.ToString())
                     {
-                        notchArea = float.Parse(recordData[1]);
+                        notchArea = float.Parse(recordData[1], CultureInfo.InvariantCulture);
                     }
                 }
             }

@@ -119,9 +119,13 @@ namespace FENROBEX.PDC.Gateway
         public IOperationStatus Close()
         {
             IOperationStatus overallStaus = OperationStatus.SuccessfullStatus;
-            foreach (Guid connectionId in _connectionsMap.Keys)
+            foreach (Guid connectionId in _connectionIdMap.Keys)
             {
-                overallStaus = CloseConnection(connectionId);
+                IOperationStatus status = CloseConnection(connectionId);
+                if (status != OperationStatus.SuccessfullStatus)
+                {
+                    overallStaus = status;
+                }
             }
 
             return overallStaus;
@@ -346,7 +350,13 @@ namespace FENROBEX.PDC.Gateway
             Task.Factory.StartNew(() =>
             {
                 byte[] response;
-                return RequestDevice(connectionID, requestID, request, out response);
+                IOperationStatus status = RequestDevice(connectionID, requestID, request, out response);
+                PdcConnection connection;
+                if (_connectionIdMap.TryGetValue(connectionID, out connection))
+                {
+                    connection.BinaryCallback?.Invoke(connectionID, requestID, response, status, null);
+                }
+                return status;
             }).ConfigureAwait(false);
 
             return OperationStatus.SuccessfullStatus;
@@ -357,7 +367,13 @@ namespace FENROBEX.PDC.Gateway
             Task.Factory.StartNew(() =>
             {
                 string response;
-                return RequestDevice(connectionID, requestID, request, out response);
+                IOperationStatus status = RequestDevice(connectionID, requestID, request, out response);
+                PdcConnection connection;
+                if (_connectionIdMap.TryGetValue(connectionID, out connection))
+                {
+                    connection.XmlCallback?.Invoke(connectionID, requestID, response, status, null);
+                }
+                return status;
             }).ConfigureAwait(false);
 
             return OperationStatus.SuccessfullStatus;
@@ -479,6 +495,10 @@ namespace FENROBEX.PDC.Gateway
         private FENROBEXRecordBase SetInstantConfiguration(FENROBEXRecordBase record, PdcConnection connection)
         {
             SetInstantConfigurationRecord cfgRecord = record as SetInstantConfigurationRecord;
+            if (connection == null)
+            {
+                return new ErrorRecord(record.ObjectID, PQZStatus.DeviceUnreachable);
+            }
             if (cfgRecord != null)
             {
                 ConfigurationParameterAndValueContainer cpvContainer = cfgRecord.ConfigurationParameters;
@@ -492,6 +512,10 @@ namespace FENROBEX.PDC.Gateway
         private FENROBEXRecordBase GetInstantConfiguration(FENROBEXRecordBase record, PdcConnection connection)
         {
             GetInstantConfigurationRecord iCfgRecord = record as GetInstantConfigurationRecord;
+            if (connection == null)
+            {
+                return new ErrorRecord(record.ObjectID, PQZStatus.DeviceUnreachable);
+            }
             if (iCfgRecord != null)
             {
                 HashSet<ConfigurationParameterBase> requestedParameters = iCfgRecord.RequestedParameters;

@@ -367,7 +367,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     if (_lastConfFileSizeInBytes == 0)
                         _lastConfFileSizeInBytes = 1024;
 
-                    string _downLoadUrlZLP = string.Format(URL_BASE_HTTP, URL) + downloadPath;
+                    string _downLoadUrlZLP = string.Format(_isHttps ? URL_BASE_HTTPS : URL_BASE_HTTP, URL) + downloadPath;
 
                     string _fileFullPath = incomingFileFullPath;
                     //output type list to build the list of Bytes to download
@@ -502,12 +502,12 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 xdoc.LoadXml(events);
                 XmlNodeList nodes = xdoc.DocumentElement.SelectNodes("event");
 
-                List<int> phases = new List<int>();
                 List<uint> channels = new List<uint>() { 1 };
                 foreach (XmlNode node in nodes)
 				{
 					try
                     {
+                        List<int> phases = new List<int>();
                         Data.Events.Enums.EventClass eventClass = Data.Events.Enums.EventClass.Swell;
 
                         double timestampSeconds = double.Parse(node.Attributes[1].Value, System.Globalization.CultureInfo.InvariantCulture);
@@ -1211,6 +1211,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
             {
                 xnList = xRoot.SelectNodes("time");
                 string time = xnList[0].SelectNodes("value")[0].InnerText;
+                _GMTOffset = new PQZTimeSpan();
 
                 if (time.Contains("+"))
                 {
@@ -1223,8 +1224,8 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                 {
                     string[] times = time.Split('-');
                     times = times[times.Length - 1].Split(':');
-                    _GMTOffset = _GMTOffset.Add(PQZTimeSpan.FromHours(double.Parse(times[0], System.Globalization.CultureInfo.InvariantCulture)));
-                    _GMTOffset = _GMTOffset.Add(PQZTimeSpan.FromMinutes(double.Parse(times[1], System.Globalization.CultureInfo.InvariantCulture)));
+                    _GMTOffset = _GMTOffset.Add(PQZTimeSpan.FromHours(-double.Parse(times[0], System.Globalization.CultureInfo.InvariantCulture)));
+                    _GMTOffset = _GMTOffset.Add(PQZTimeSpan.FromMinutes(-double.Parse(times[1], System.Globalization.CultureInfo.InvariantCulture)));
                 }
             }
             catch

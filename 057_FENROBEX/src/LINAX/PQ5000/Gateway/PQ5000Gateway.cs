@@ -939,6 +939,11 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                                 // Only the status of the last attempt decides the outcome. Earlier
                                 // failures that were followed by success are not reported.
+                                if (statusOut == null)
+                                {
+                                    return new OperationStatus(StatusCode.Failure, "Download failed");
+                                }
+
                                 if (statusOut != null && statusOut.StatusCode != StatusCode.Success)
                                 {
                                     StatusCode statusCode = statusOut.StatusCode;

@@ -373,7 +373,7 @@ namespace FENROBEX.ModbusGateway
                   int mSecondsFromSeconds = (int)mSecondsFromSecond / 1000;
                   int secondFromMillis = (int)mSecondsFromSecond - (mSecondsFromSeconds * 1000);
 
-                  PQZDateTime dateTime = new PQZDateTime(year, dayFromMonth, hoursFromDay, minutesFromHour, secondsFromMinute, mSecondsFromSeconds, secondFromMillis);
+                  PQZDateTime dateTime = new PQZDateTime(year, monthFromYear, dayFromMonth, hoursFromDay, minutesFromHour, secondsFromMinute, secondFromMillis);
                   timestamp = dateTime.TicksTelroLor;
 
                   //get timezone offset and reduce from timestamp
@@ -610,7 +610,8 @@ namespace FENROBEX.ModbusGateway
               // Appending may close the hole up to the next block. When the two now touch and use
               // the same function code, they are folded into one block, so the list never holds
               // two adjacent blocks that could be read together.
-              if (index + 1 < unionAddressList.Count && unionAddressList[index].EndTime == unionAddressList[index + 1].StartTime && unionAddressList[index].FunctionCode == unionAddressList[index + 1].FunctionCode)
+              if (index + 1 < unionAddressList.Count && unionAddressList[index].EndTime == unionAddressList[index + 1].StartTime && !unionAddressList[index + 1].IsWriteBeforeRead &&
+                CheckIfMergeOfReuqestIsValid(unionAddressList[index + 1].FunctionCode, unionAddressList[index + 1].NumOfRegisters, unionAddressList, index, 0))
               {
                 foreach (ParamRequest param1 in unionAddressList[index + 1].SortedParamters)
                 {
@@ -814,7 +815,7 @@ namespace FENROBEX.ModbusGateway
       {
         long startGap = requetsInfo.EndTime;
         int numOfGapRegisters = (int)(mergedRequests[choiseIndexToMergeAndIsTimeAfterRequest.Item1].StartTime - startGap);
-        return MergeTheRequestBeforeExistingRequest(requetsInfo, mergedRequests, unionListIndex, startGap, numOfGapRegisters);
+        return MergeTheRequestBeforeExistingRequest(requetsInfo, mergedRequests, choiseIndexToMergeAndIsTimeAfterRequest.Item1, startGap, numOfGapRegisters);
       }
     }
 
@@ -1134,7 +1135,7 @@ namespace FENROBEX.ModbusGateway
           BaseValue resultVal;
 
           //odd case
-          if (param.GetGroupName().Equals(Group.Phasors))
+          if (param.GetGroupName().Equals(Group.Phasors.ToString()))
           {
             BaseValue parsedVal = ModbusGatewayUtils.ParsePhasorAmplitudeValue(param, responseValues, _isDegreesForAngleParam);
             resultVal = new FENROBEXValue<ListValuesContainer<float>>((parsedVal as BaseDataValue<ListValuesContainer<float>>).Value, FENROBEXType.VREAL4);
@@ -1352,7 +1353,6 @@ namespace FENROBEX.ModbusGateway
       lock (this)
       {
         CreateRequestForRealTimeParameters(parameters);
-        _rtTokenSource = tokenSource;
         // The bounded buffer makes the producer's SendAsync wait when 100 responses are pending,
         // so polling cannot outrun decoding.
         BufferBlock<Tuple<long, byte[], int>> buffer = new BufferBlock<Tuple<long, byte[], int>>(new DataflowBlockOptions { BoundedCapacity = 100 });
@@ -1360,6 +1360,7 @@ namespace FENROBEX.ModbusGateway
         //Start running tasks until cancel is requested
         if (!_isInit)
         {
+          _rtTokenSource = tokenSource;
           Task tGetData = Task.Run(async () =>
           {
             await GetRealTimeData(buffer, requestDelayInMS);
@@ -1391,7 +1392,8 @@ namespace FENROBEX.ModbusGateway
     /// </summary>
     private async Task GetRealTimeData(ITargetBlock<Tuple<long, byte[], int>> buffer, int requestDelayInMS)
     {
-      while (!_rtTokenSource.IsCancellationRequested)
+      CancellationToken token = _rtTokenSource.Token;
+      while (!token.IsCancellationRequested)
       {
         try
         {
@@ -1400,11 +1402,14 @@ namespace FENROBEX.ModbusGateway
           {
             byte[] response = null;
             RealTimeRequestInfo requetsInfo = _requetsInfoRealTime[index];
-            if (requetsInfo.IsWriteBeforeRead)
+            lock (_requestResponseLock)
             {
-              _proxy.WriteValueBeforeRead(requetsInfo.WriteAddress, requetsInfo.WriteValue);
+              if (requetsInfo.IsWriteBeforeRead)
+              {
+                _proxy.WriteValueBeforeRead(requetsInfo.WriteAddress, requetsInfo.WriteValue);
+              }
+              response = _proxy.SendRequest(requetsInfo.RequestBytes, requetsInfo.ResponseBufferSize);
             }
-            response = _proxy.SendRequest(requetsInfo.RequestBytes, requetsInfo.ResponseBufferSize);
             await buffer.SendAsync(new Tuple<long, byte[], int>(currentTimeGroup.TicksTelroLor, response, index));
 
           }

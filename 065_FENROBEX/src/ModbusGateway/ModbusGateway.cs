@@ -222,6 +222,7 @@ namespace FENROBEX.ModbusGateway
             try
             {
                 string ip;
+                lock (_collectionLock)
                 if (_connectionsToIP.TryGetValue(connectionID, out ip))
                 {
                     _connectionsToIP.Remove(connectionID);
@@ -318,7 +319,7 @@ namespace FENROBEX.ModbusGateway
                 object groupLocker;
                 // The ID must resolve to a key, a connection and a group lock; if any lookup fails
                 // the call returns Failed and the response stays null.
-                if (_connectionsToIP.TryGetValue(ConnectionID, out ip) && _ipToModbusConnection.TryGetValue(ip, out connection) && _modbusConnectionLock.TryGetValue(ip, out groupLocker))
+                if (GetIPSafe(ConnectionID, out ip) && GetConnectionSafe(ip, out connection) && GetSafeModbusConnectionLock(ip, out groupLocker))
                 {
                     FENROBEXResponse fenrobexResponse = HandleRequestResponse(fenrobexRequest, connection, groupLocker);
                     response = PQZBinaryWriter.WriteMessage(fenrobexResponse, null);
@@ -343,7 +344,7 @@ namespace FENROBEX.ModbusGateway
                 string ip;
                 ModbusConnection connection;
                 object groupLocker;
-                if (_connectionsToIP.TryGetValue(ConnectionID, out ip) && _ipToModbusConnection.TryGetValue(ip, out connection) && _modbusConnectionLock.TryGetValue(ip, out groupLocker))
+                if (GetIPSafe(ConnectionID, out ip) && GetConnectionSafe(ip, out connection) && GetSafeModbusConnectionLock(ip, out groupLocker))
                 {
                     FENROBEXResponse xmlResponse = HandleRequestResponse(xmlReq, connection, groupLocker);
                     response = PQZxmlWriter.WriteMessage(xmlResponse, false, null);
@@ -414,7 +415,8 @@ namespace FENROBEX.ModbusGateway
             _connectionToIPLock.EnterReadLock();
             try
             {
-                result = _modbusConnectionLock.TryGetValue(ip, out locker);
+                lock (_collectionLock)
+                    result = _modbusConnectionLock.TryGetValue(ip, out locker);
             }
             finally
             {
@@ -429,7 +431,8 @@ namespace FENROBEX.ModbusGateway
             _connectionToIPLock.EnterReadLock();
             try
             {
-                result = _connectionsToIP.TryGetValue(connectionID, out ip);
+                lock (_collectionLock)
+                    result = _connectionsToIP.TryGetValue(connectionID, out ip);
             }
             finally
             {
@@ -444,7 +447,8 @@ namespace FENROBEX.ModbusGateway
             _gateLock.EnterReadLock();
             try
             {
-                result = _ipToModbusConnection.TryGetValue(ip, out gc);
+                lock (_collectionLock)
+                    result = _ipToModbusConnection.TryGetValue(ip, out gc);
             }
             finally
             {

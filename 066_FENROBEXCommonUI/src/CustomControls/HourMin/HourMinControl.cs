@@ -237,7 +237,7 @@ namespace FENROBEX.CommonUI.CustomControls.HourMin
             new UIPropertyMetadata(0, (sender, e) =>
             {
                 var timePicker = (HourMinTimePicker)sender;
-                var newMinutes = MathUtil.ValidateNumber(timePicker.SelectedMinute, timePicker.MinuteMinValue, timePicker.MinuteMaxValue);
+                var newMinutes = MathUtil.ValidateNumber(timePicker.SelectedMinute, timePicker.CurrentMinuteMinValue(), timePicker.CurrentMinuteMaxValue());
                 if (newMinutes != timePicker.SelectedMinute)
                 {
                     timePicker.SelectedMinute = newMinutes;
@@ -304,6 +304,17 @@ namespace FENROBEX.CommonUI.CustomControls.HourMin
             this.seconds.KeyUp += SecondsKeyUp;
             this.seconds.GotFocus += TextGotFocus;
             this.seconds.GotMouseCapture += TextGotFocus;
+
+            ButtonBase increaseButton = this.GetTemplateChild("PART_IncreaseTime") as ButtonBase;
+            if (increaseButton != null)
+            {
+                increaseButton.Click += IncreaseTime;
+            }
+            ButtonBase decrementButton = this.GetTemplateChild("PART_DecrementTime") as ButtonBase;
+            if (decrementButton != null)
+            {
+                decrementButton.Click += DecrementTime;
+            }
 
             if (HourMinTimePicker.IsAmPm(this))
             {
@@ -501,7 +512,7 @@ namespace FENROBEX.CommonUI.CustomControls.HourMin
             }
             else if (this.minutes == this.currentlySelectedTextBox)
             {
-                this.SelectedMinute = MathUtil.IncrementDecrementNumber(this.minutes.Text, this.MinuteMinValue, this.MinuteMaxValue, increment);
+                this.SelectedMinute = MathUtil.IncrementDecrementNumber(this.minutes.Text, this.CurrentMinuteMinValue(), this.CurrentMinuteMaxValue(), increment);
             }
         }
 
@@ -531,9 +542,19 @@ namespace FENROBEX.CommonUI.CustomControls.HourMin
 
         private int ValidateAndSetMinute(string text)
         {
-            int newMinutes = MathUtil.ValidateNumber(text, MinuteMinValue, MinuteMaxValue);
+            int newMinutes = MathUtil.ValidateNumber(text, CurrentMinuteMinValue(), CurrentMinuteMaxValue());
             this.SelectedMinute = newMinutes;
             return newMinutes;
+        }
+
+        private int CurrentMinuteMinValue()
+        {
+            return this.SelectedHour == this.HourMinValue ? this.MinuteMinValue : 0;
+        }
+
+        private int CurrentMinuteMaxValue()
+        {
+            return this.SelectedHour == this.HourMaxValue ? this.MinuteMaxValue : 59;
         }
 
         private int ValidateAndSetSeconds(string text)

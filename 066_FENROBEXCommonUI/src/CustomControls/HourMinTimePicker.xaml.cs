@@ -18,8 +18,8 @@ namespace FENROBEX.CommonUI.CustomControls
     public partial class HourMinTimePicker : UserControl
     {
         /// <summary>
-        /// Changing MinTime copies its hour, minute and second parts into the per-field lower
-        /// limits, then re-coerces SelectedTime so it is clamped into the new range.
+        /// Changing MinTime copies its hour part into the hour lower limit, then re-coerces
+        /// SelectedTime so it is clamped into the new range.
         /// </summary>
         public static readonly DependencyProperty MinTimeProperty =
             DependencyProperty.Register("MinTime", typeof(TimeSpan), typeof(HourMinTimePicker),
@@ -27,8 +27,8 @@ namespace FENROBEX.CommonUI.CustomControls
                                         {
                                             var timePicker = (HourMinTimePicker)sender;
                                             timePicker.HourMinValue = timePicker.MinTime.Hours;
-                                            timePicker.MinuteMinValue = timePicker.MinTime.Minutes;
-                                            timePicker.SecondMinValue = timePicker.MinTime.Seconds;
+                                            timePicker.MinuteMinValue = 0;
+                                            timePicker.SecondMinValue = 0;
                                             timePicker.CoerceValue(SelectedTimeProperty);
                                         }));
 
@@ -41,9 +41,9 @@ namespace FENROBEX.CommonUI.CustomControls
                                         new UIPropertyMetadata(TimeSpan.MaxValue, (sender, e) =>
                                         {
                                             var timePicker = (HourMinTimePicker)sender;
-                                            timePicker.HourMaxValue = timePicker.MaxTime.Hours;
-                                            timePicker.MinuteMaxValue = timePicker.MaxTime.Minutes;
-                                            timePicker.SecondMaxValue = timePicker.MaxTime.Seconds;
+                                            timePicker.HourMaxValue = timePicker.MaxTime.TotalHours >= 23 ? 23 : timePicker.MaxTime.Hours;
+                                            timePicker.MinuteMaxValue = 59;
+                                            timePicker.SecondMaxValue = 59;
                                             timePicker.CoerceValue(SelectedTimeProperty);
                                         }));
 

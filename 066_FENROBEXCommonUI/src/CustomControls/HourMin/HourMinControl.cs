@@ -29,7 +29,7 @@ namespace FENROBEX.CommonUI.CustomControls.HourMin
         /// <summary>
         /// The MinTime/MaxTime callbacks overwrite these limits, and those callbacks fire only when
         /// the property is set. Until then the initializers apply. Only the Hours component is
-        /// taken, so MaxTime 1.02:30 gives HourMaxValue 2, not 26.
+        /// taken, but a MaxTime of a whole day or more gives the limits 23:59.
         /// </summary>
         private int HourMinValue = 0;
         private int HourMaxValue = 23;
@@ -89,8 +89,8 @@ namespace FENROBEX.CommonUI.CustomControls.HourMin
                 new UIPropertyMetadata(TimeSpan.MaxValue, (sender, e) =>
                 {
                     HourMinTimePicker hourMinTimePicker = (HourMinTimePicker)sender;
-                    hourMinTimePicker.HourMaxValue = hourMinTimePicker.MaxTime.Hours;
-                    hourMinTimePicker.MinuteMaxValue = hourMinTimePicker.MaxTime.Minutes;
+                    hourMinTimePicker.HourMaxValue = hourMinTimePicker.MaxTime.TotalHours >= 24 ? 23 : hourMinTimePicker.MaxTime.Hours;
+                    hourMinTimePicker.MinuteMaxValue = hourMinTimePicker.MaxTime.TotalHours >= 24 ? 59 : hourMinTimePicker.MaxTime.Minutes;
                     hourMinTimePicker.SecondMaxValue = hourMinTimePicker.MaxTime.Seconds;
                     hourMinTimePicker.CoerceValue(SelectedTimeProperty);
                 }));

@@ -30,7 +30,7 @@ namespace FENROBEX.CommonUI.CustomControls
         private System.Collections.ObjectModel.ObservableCollection<ISelectableGroupItem> _soureItemsCollection;
         private System.Collections.ObjectModel.ObservableCollection<ISelectableGroupItem> _destinationItemsCollection;
         private List<ISelectableGroupItem> _hiddenDestinationItemsCollection = new List<ISelectableGroupItem>();
-        private static System.Collections.ObjectModel.ObservableCollection<ISelectableGroupItem> _hiddenSoureItemsList = new System.Collections.ObjectModel.ObservableCollection<ISelectableGroupItem>();
+        private System.Collections.ObjectModel.ObservableCollection<ISelectableGroupItem> _hiddenSoureItemsList = new System.Collections.ObjectModel.ObservableCollection<ISelectableGroupItem>();
         private const string NON_ASCII_CHARS_REX = "[^ -~]";
         /// <summary>
         /// Longest search text kept. ValidateFilter cuts anything longer.
@@ -211,6 +211,7 @@ namespace FENROBEX.CommonUI.CustomControls
         public SelectItemTreeGroupControl()
         {
             this.InitializeComponent();
+            this.SetCurrentValue(HiddenDestinationItemsProperty, new ObservableCollection<ISelectableGroupItem>());
             // Assigned before the views are taken, so the views wrap these instances.
             SourceItemsCollection = new System.Collections.ObjectModel.ObservableCollection<ISelectableGroupItem>();
             DestinationItemsCollection = new System.Collections.ObjectModel.ObservableCollection<ISelectableGroupItem>();
@@ -389,6 +390,17 @@ namespace FENROBEX.CommonUI.CustomControls
                                 foreach (var item3 in item.Events)
                                 {
                                     item2.Events.Add(item3);
+                                }
+                            }
+                        }
+                        foreach (var item2 in DestinationItemsCollection)
+                        {
+                            if (item2.GroupEnum == item.GroupEnum)
+                            {
+                                foreach (var item3 in item.Events)
+                                {
+                                    if (!item2.Events.Contains(item3))
+                                        item2.Events.Add(item3);
                                 }
                             }
                         }
@@ -841,6 +853,17 @@ namespace FENROBEX.CommonUI.CustomControls
                         }
                     }
                 }
+                foreach (var item2 in DestinationItemsCollection)
+                {
+                    if (item2.GroupEnum == selection.GroupEnum)
+                    {
+                        foreach (var item3 in selection.Events)
+                        {
+                            if (!item2.Events.Contains(item3))
+                                item2.Events.Add(item3);
+                        }
+                    }
+                }
                 if (!isFoundInDestination)
                 {
                     DestinationItemsCollection.Add(new SelectedGroupEvent(selection));
@@ -1096,7 +1119,13 @@ namespace FENROBEX.CommonUI.CustomControls
 
                             if (existingGroup == null)
                             {
-                                existingGroup = new SelectedGroupEvent(group.GroupEnum, true);
+                                ObservableCollection<ISelectableGroupItem> shownCollection = ReferenceEquals(collecion, SourceItems) ? SourceItemsCollection : DestinationItemsCollection;
+                                existingGroup = shownCollection.FirstOrDefault(x => x.DisplayName == group.DisplayName);
+                                if (existingGroup == null)
+                                {
+                                    existingGroup = new SelectedGroupEvent(group.GroupEnum, true);
+                                    shownCollection.Add(existingGroup);
+                                }
                                 collecion.Add(existingGroup);
                             }
 

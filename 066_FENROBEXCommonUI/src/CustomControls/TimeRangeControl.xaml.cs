@@ -24,7 +24,7 @@ namespace FENROBEX.CommonUI.CustomControls
             DependencyProperty.Register("EndTime", typeof(DateTime), typeof(TimeRangeControl), new PropertyMetadata(DateTime.Now, OnEndTimeChanged));
 
         public static readonly DependencyProperty DistanceProperty =
-            DependencyProperty.Register("DistanceProperty", typeof(float), typeof(TimeRangeControl), new PropertyMetadata(10f));
+            DependencyProperty.Register("Distance", typeof(float), typeof(TimeRangeControl), new PropertyMetadata(10f));
 
         public static readonly DependencyProperty IsTimeRangeValidProperty =
             DependencyProperty.Register("IsTimeRangeValid", typeof(bool), typeof(TimeRangeControl), new PropertyMetadata(true));

@@ -161,11 +161,10 @@ namespace FENROBEX.CommonUI.CustomControls
         }
 
         /// <summary>
-        /// Registered under the name "DistanceProperty", so bindings and styles must use that name;
-        /// the 10.0f default keeps the float type the metadata requires.
+        /// The 10.0f default keeps the float type the metadata requires.
         /// </summary>
         public static readonly DependencyProperty DistanceProperty =
-            DependencyProperty.Register("DistanceProperty", typeof(float), typeof(VerticalTimeRange), new PropertyMetadata(10.0f));
+            DependencyProperty.Register("Distance", typeof(float), typeof(VerticalTimeRange), new PropertyMetadata(10.0f));
 
         public bool IsTimeRangeValid
         {

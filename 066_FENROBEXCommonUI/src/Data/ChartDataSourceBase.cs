@@ -134,12 +134,11 @@ namespace FENROBEX.CommonUI.Data
         public Boolean TryGetComponentName(Guid compID, out string compName)
         {
             // Throws if ParentViewDataSource or its investigation source is unset. Returns false
-            // when the names map is null; when the lookup fails, TryGetValue leaves compName null,
-            // so the IsNullOrEmpty check makes the result true with a null name.
+            // when the names map is null, when the lookup fails, or when the name found is empty.
             compName = string.Empty;
             return ParentViewDataSource.ParentInvestigationDataSource.ComponentsNamesMap != null &&
                 (ParentViewDataSource.ParentInvestigationDataSource.ComponentsNamesMap.TryGetValue(compID, out compName)
-                || string.IsNullOrEmpty(compName));
+                && !string.IsNullOrEmpty(compName));
         }
 
         /// <summary>

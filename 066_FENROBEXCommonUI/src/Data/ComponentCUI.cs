@@ -10,7 +10,7 @@ namespace FENROBEX.CommonUI.Data
 {
     /// <summary>
     /// Holds one component's configuration as a map from parameter to parameter-and-value. Every
-    /// method except GetConfiguration reads or writes that map only under _configurationLock.
+    /// method reads or writes that map only under _configurationLock.
     /// </summary>
     public class ComponentCUI
     {
@@ -204,8 +204,10 @@ namespace FENROBEX.CommonUI.Data
         }
         public ConfigurationParameterAndValue GetConfiguration(StandardConfiguration config)
         {
-            // This read is made without taking _configurationLock.
-            return this._configuration.GetConfigurationValue(config);
+            lock (this._configurationLock)
+            {
+                return this._configuration.GetConfigurationValue(config);
+            }
         }
         public IEnumerable<ConfigurationParameterBase> GetAllConfigurationParameters()
         {

@@ -65,9 +65,11 @@ namespace FENROBEX.CommonUI.Data
             GetPQEvents = other.GetPQEvents;
             GetIOEvents = other.GetIOEvents;
             GetCustomEvents = other.GetCustomEvents;
-            // The copy starts with an empty column list and does not carry over the source's
-            // columns or selected feeders.
-            ColumnsToDisplay = new List<string>();
+            // The copy gets its own column list and selected feeders taken from the source.
+            ColumnsToDisplay = other.ColumnsToDisplay != null ? new List<string>(other.ColumnsToDisplay) : new List<string>();
+            ComponentSelectedFeedersByTemplate = other.ComponentSelectedFeedersByTemplate != null
+                ? other.ComponentSelectedFeedersByTemplate.ToDictionary(p => p.Key, p => p.Value != null ? new HashSet<uint>(p.Value) : null)
+                : new Dictionary<Guid, HashSet<uint>>();
             _componentIDToEventsDataSourceMap = new Dictionary<Guid, ComponentEventsContainer>();
             // Clone _componentIDToEventsDataSourceMap ...
             if (other._componentIDToEventsDataSourceMap != null && other._componentIDToEventsDataSourceMap.Count > 0)
@@ -135,11 +137,11 @@ namespace FENROBEX.CommonUI.Data
                 }
                 if (compData != null)
                     result = result.Concat(compData);
-                // Aggregation runs inside the loop over the running result, so events from earlier
-                // components are aggregated again on each later pass.
-                if (ChartDisplaySettings.IsPQEventsAggregated)
-                    result = InvestigationUtils.AggregatePQEvents(result, PQZTimeSpan.Zero);
             }
+
+            // Aggregation runs once over the combined events of all components.
+            if (ChartDisplaySettings.IsPQEventsAggregated)
+                result = InvestigationUtils.AggregatePQEvents(result, PQZTimeSpan.Zero);
 
             return result;
         }
@@ -255,15 +257,16 @@ namespace FENROBEX.CommonUI.Data
                 if (_serversURLsAndComponentsIDsMap.TryGetValue(item.Item1, out componentsInURLSet))
                 {
                     componentsInURLSet.Add(item.Item2);
+                    if (!_componentIDToEventsDataSourceMap.ContainsKey(item.Item2))
+                        _componentIDToEventsDataSourceMap[item.Item2] = new ComponentEventsContainer(item.Item1, item.Item2, null, null);
                 }
                 else
                 {
                     componentsInURLSet = new HashSet<Guid>();
                     componentsInURLSet.Add(item.Item2);
                     _serversURLsAndComponentsIDsMap[item.Item1] = componentsInURLSet;
-                    // An empty container is created only when the server URL is new; a further
-                    // component on an already known server gets no container here, and its replies
-                    // are then ignored by UpdateData.
+                    // An empty container is created for the component of a new server URL; a further
+                    // component on an already known server gets one above if it has none yet.
                     _componentIDToEventsDataSourceMap[item.Item2] = new ComponentEventsContainer(item.Item1, item.Item2, null, null);
                 }
             }

@@ -198,8 +198,8 @@ namespace FENROBEX.CommonUI.Data
             if (exportDataType == ExportDataType.Excel)
             {
                 // A zero nanosecond count is written as "000" so the appended part always has
-                // three characters. Counts of one or two digits are appended without padding.
-                nanoSeconds = eventDS.Event.Duration.Nanoseconds == 0 ? "000" : eventDS.Event.Duration.Nanoseconds.ToString();
+                // three characters. Counts of one or two digits are zero-padded to three.
+                nanoSeconds = eventDS.Event.Duration.Nanoseconds == 0 ? "000" : eventDS.Event.Duration.Nanoseconds.ToString("000");
             }
 
             // A zero duration is exported as an empty cell, so the nanosecond suffix is never

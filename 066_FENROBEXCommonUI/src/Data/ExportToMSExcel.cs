@@ -2019,7 +2019,7 @@ namespace FENROBEX.CommonUI.Data
                                 }
                                 if (isPF)
                                 {
-                                    double valuePoint = (double)(normalizedPoints[rowIndex].Y < normalizedMaxPoints[rowIndex].Y ? normalizedPoints[rowIndex].Y : normalizedMaxPoints[rowIndex].Y);
+                                    double valuePoint = parameterDataSource.Quantity == QuantityType.MinMax ? (double)(normalizedPoints[rowIndex].Y < normalizedMaxPoints[rowIndex].Y ? normalizedPoints[rowIndex].Y : normalizedMaxPoints[rowIndex].Y) : (double)normalizedPoints[rowIndex].Y;
                                     string pfUnitsCode = UnitsEnum.STD_CAP_IND.Description();
                                     string resultPointRounded = string.Empty;
                                     CommonChartUtils.NormalizeToCapIndIfNeeded(ref pfUnitsCode, ref valuePoint, pfDisplayMode);
@@ -3045,16 +3045,15 @@ namespace FENROBEX.CommonUI.Data
                         dataRow.Add(resultPointRounded);
 
                         // The cumulative column shows the bucket's upper bound. Normalized and
-                        // angle values take that already converted bound and convert it again
-                        // here.
+                        // angle values use that already converted bound as it is.
                         resultPointRounded = string.Format(GetPFFormat(numberOfDecimalDigits), maxValue);
                         if (isNormalized)
                         {
-                            resultPointRounded = ((maxValue / statsData.Nominal) * 100d).ToString();
+                            resultPointRounded = maxValue.ToString();
                         }
                         else if (isAngle)
                         {
-                            resultPointRounded = ((float)CommonChartUtils.ConvertAngleInRadiansToValueAccordingAngeMode(maxValue, angleMode)).ToString();
+                            resultPointRounded = ((float)maxValue).ToString();
                         }
                         else if (isPF)
                         {

@@ -140,8 +140,8 @@ namespace FENROBEX.CommonUI.Data
                     // Both lists are rebuilt for every parameter in every row, but only the W
                     // branches read them. They hold the average and max points after cap/ind
                     // normalisation, so their ordering can differ from the raw points.
-                    List<Point> temp1 = CommonChartUtils.NormalizeCapIndPoints(srsData.Points, powerFactorDisplayMode, pDataSrc.IsAnalogIO);
-                    List<Point> temp2 = CommonChartUtils.NormalizeCapIndPoints(srsData.MaxPoints, powerFactorDisplayMode, pDataSrc.IsAnalogIO);
+                    List<Point> temp1 = srsData != null ? CommonChartUtils.NormalizeCapIndPoints(srsData.Points, powerFactorDisplayMode, pDataSrc.IsAnalogIO) : null;
+                    List<Point> temp2 = srsData != null ? CommonChartUtils.NormalizeCapIndPoints(srsData.MaxPoints, powerFactorDisplayMode, pDataSrc.IsAnalogIO) : null;
 
                     if (srsData != null)
                     {
@@ -563,8 +563,8 @@ namespace FENROBEX.CommonUI.Data
                         {
                            
 
-                            string units = unitSymbol;
-                            ushort minMaxDecimalPlaces = decimalPlaces;
+                            string units = paramDataSrc.Units;
+                            ushort minMaxDecimalPlaces = LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces;
                             // The nominal is formatted with the parameter's own unit before the
                             // unit symbol is switched to percent. The legend then shows the
                             // nominal value in brackets next to the caption.

@@ -173,11 +173,11 @@ namespace FENROBEX.CommonUI.Data
                 var data = msParameter.Data as SummaryData;
                 if (data != null)
                 {
-                    // When nominalization is allowed, units is already the percent description. So
-                    // this path always formats with the percentage decimal places.
+                    // When nominalization is allowed, units is already the percent description, so
+                    // the nominal is formatted with the parameter's own unit and number decimals.
                     if (isNominalizationAllowed)
                     {
-                        string formattedNominal = NumericFormatUtils.Format(data.Nominal, units, currentCulture, decimalDigits);
+                        string formattedNominal = NumericFormatUtils.Format(data.Nominal, msParameter.Units, currentCulture, LocalizationSettings.Instance.NumberFormatSettings.NumbersDecimalPlaces);
                         // The nominal value is appended to the parameter name, so the reader can
                         // convert the percentages back to the original units.
                         item1 += " (" + NOMINAL_CAPTION + ": " + formattedNominal + ")";

@@ -159,6 +159,7 @@ namespace FENROBEX.CommonUI.Data
             foreach (var msParameter in msParameters)
             {
                 componentID = GetComponentName(msParameter.ComponentID, chartLayoutProvider);
+                item2 = item3 = item4 = string.Empty;
                 item1 = CommonChartUtils.CreateParameterLegendName(chartLayoutProvider.ChartDataSource, msParameter, false, true, true, false);
 
                 bool isNominalizationAllowed = CommonChartUtils.IsNorminalizationAllowed(chartLayoutProvider.ChartDisplayMode, chartLayoutProvider.ChartDataSource.ChartType, msParameter.GetUnitsCode());
@@ -245,8 +246,7 @@ namespace FENROBEX.CommonUI.Data
                     }
                 }
                 // A row is added even when Data is not SummaryData. In that case Min, Max and
-                // Average keep the strings from the previous parameter, or stay empty for the
-                // first one.
+                // Average stay empty.
                 tableData.DataRows.Add(new List<string>() { componentID, item1, item2, item3, item4 });
             }
 
@@ -405,7 +405,7 @@ namespace FENROBEX.CommonUI.Data
 
             double columnWidth;
             // A width without a '%' is still read as a percentage.
-            if (!double.TryParse(widthPercent.Replace("%", "").Trim(), out columnWidth))
+            if (!double.TryParse((widthPercent ?? string.Empty).Replace("%", "").Trim(), out columnWidth))
             {
                 // A missing or unparsable width falls back to the full page width with the default
                 // (autofit) layout.

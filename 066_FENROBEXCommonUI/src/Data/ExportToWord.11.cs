@@ -557,7 +557,7 @@ namespace FENROBEX.CommonUI.Data
                     // the cell shows one solid background color.
                     tableCellProperties.Append(new Shading() { Val = ShadingPatternValues.Clear, Color = headerTextBackgroundColor, Fill = headerTextBackgroundColor });
                 }
-                tableCell.Append(tableCellProperties);
+                tableCell.PrependChild(tableCellProperties);
                 tableRow.Append(tableCell);
             }
             table.Append(tableRow);

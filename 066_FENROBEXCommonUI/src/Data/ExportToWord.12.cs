@@ -83,7 +83,7 @@ namespace FENROBEX.CommonUI.Data
                             tblCellProperties.Append(new Shading() { Val = ShadingPatternValues.Clear, Color = backgroundColor, Fill = backgroundColor });
                         }
 
-                        dataCell.Append(tblCellProperties);
+                        dataCell.PrependChild(tblCellProperties);
 
                         tableRow.Append(dataCell);
                     }
@@ -200,13 +200,13 @@ namespace FENROBEX.CommonUI.Data
 
             var adjStyleID = wordStyle.Name;
             // Heading names get the built-in style id and the paragraph type, so Word treats them
-            // as its own headings; for example, "heading 2" becomes "Heading2". Other styles get
-            // no StyleId or Type.
+            // as its own headings; for example, "heading 2" becomes "Heading2". Other styles use
+            // their name as StyleId and get no Type.
             if (CheckIfStyleBelongsToStandardHeadingStyles(wordStyle.Name, ref adjStyleID))
             {
-                style.StyleId = adjStyleID;
                 style.Type = StyleValues.Paragraph;
             }
+            style.StyleId = adjStyleID;
 
             //core style properties
             foreach (var currentStyleProperty in wordStyle.GetStyleProperties())

@@ -207,9 +207,9 @@ namespace FENROBEX.CommonUI.Data
                     }
 
 
-                    // Only the first top-level section break is taken, on every non-widget
-                    // element, whatever its position relative to the current element.
-                    _nextSectionBreak = wordTemplate.DocumentStructure.FirstOrDefault(element => element.ElementType == WordElementType.SectionBreak) as ContainerElement;
+                    // The first top-level section break after the current element is taken for
+                    // every non-widget element.
+                    _nextSectionBreak = wordTemplate.DocumentStructure.SkipWhile(element => !ReferenceEquals(element, wordElement)).Skip(1).FirstOrDefault(element => element.ElementType == WordElementType.SectionBreak) as ContainerElement;
 
                     var elements = CreateWordElements(mainPartMemoryStream, wordElement, wordTemplate.StylesMap, null, null,
                                                       widgetsLayoutProvider.FirstOrDefault(), tableWidgetsLayoutProvider.FirstOrDefault(), tableLayout.FirstOrDefault(), widgetsLayoutProvider, tableWidgetsLayoutProvider, tableLayout, commonLayoutProviderList);

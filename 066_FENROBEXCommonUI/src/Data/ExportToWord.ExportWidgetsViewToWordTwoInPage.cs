@@ -54,7 +54,7 @@ namespace FENROBEX.CommonUI.Data
                     if (wordElement.ElementType == WordElementType.Widget)
                     {
                         // Widget elements take the first SectionContainer as the next break, while
-                        // every other element takes the first SectionBreak.
+                        // every other element takes the first SectionBreak after it.
                         _nextSectionBreak = wordTemplate.DocumentStructure.FirstOrDefault(s => s.ElementType == WordElementType.SectionContainer) as ContainerElement;
 
                         List<OpenXmlElement> elementList = new List<OpenXmlElement>();
@@ -156,7 +156,7 @@ namespace FENROBEX.CommonUI.Data
                     }
                     else
                     {
-                        _nextSectionBreak = wordTemplate.DocumentStructure.FirstOrDefault(w => w.ElementType == WordElementType.SectionBreak) as ContainerElement;
+                        _nextSectionBreak = wordTemplate.DocumentStructure.SkipWhile(w => !ReferenceEquals(w, wordElement)).Skip(1).FirstOrDefault(w => w.ElementType == WordElementType.SectionBreak) as ContainerElement;
 
                         var elements = CreateWordElements(mainPart, wordElement, wordTemplate.StylesMap, null, null, widgetsLayoutProvider.FirstOrDefault(),
                                             tableWidgetsLayoutProvider.FirstOrDefault(), tableLayout.FirstOrDefault(), widgetsLayoutProvider, tableWidgetsLayoutProvider, tableLayout, commonLayoutProviderList, null, null);

@@ -476,15 +476,18 @@ namespace FENROBEX.CommonUI.Data
                 {
                     var row = item as DataRow;
                     List<string> stringRow = new List<string>();
-                    // Only string cells are kept. Any other value, including DBNull, is dropped,
-                    // so a row can come out shorter than the header list. For example, cells ("A",
-                    // 5, "B") give the row ["A", "B"] under three headers.
+                    // Every cell is kept in its column. Non-string values are converted to text,
+                    // and null or DBNull become an empty string, so each row matches the header list.
                     foreach (var data in row.ItemArray)
                     {
                         if (data is string)
                         {
                             var dataString = data as string;
                             stringRow.Add(dataString);
+                        }
+                        else
+                        {
+                            stringRow.Add(Convert.ToString(data));
                         }
                     }
 

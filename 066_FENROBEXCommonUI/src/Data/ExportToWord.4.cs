@@ -201,10 +201,11 @@ namespace FENROBEX.CommonUI.Data
 
             foreach (var item in topValues)
             {
-                uint.TryParse(item, out var margin);
-                // The margin is parsed as a whole number, so a value such as "2.5" fails
-                // uint.TryParse and yields 0; CENTIMETERS_PER_INCH times POINTS_PER_INCH turns
-                // centimetres into the twentieths of a point that PageMargin expects.
+                float.TryParse(item, NumberStyles.Float, CultureInfo.InvariantCulture, out var margin);
+                // The margin is parsed as a decimal number with a dot on every locale, so a value
+                // such as "2.5" is kept and only an unparsable value yields 0; CENTIMETERS_PER_INCH
+                // times POINTS_PER_INCH turns centimetres into the twentieths of a point that
+                // PageMargin expects.
                 uint m = (uint)(margin * CENTIMETERS_PER_INCH * POINTS_PER_INCH);
                 marginsList.Add(m);
             }

@@ -133,7 +133,8 @@ namespace FENROBEX.CommonUI.Data
                     text = text.Replace(viewStartTimeTemp, startTime.ToString(startTimeFormat));
                 }
                 else if (chartLayoutProvider != null &&
-                         chartLayoutProvider.ChartDataSource is CustomWidgetChartDataSourceBase)
+                         chartLayoutProvider.ChartDataSource is CustomWidgetChartDataSourceBase &&
+                         (chartLayoutProvider.ChartDataSource as CustomWidgetChartDataSourceBase).Series.First().Points.Any())
                 {
                     // The start time is the timestamp of the first point in the first series. The
                     // end time below uses the last point of the same series, so the points are
@@ -180,7 +181,8 @@ namespace FENROBEX.CommonUI.Data
                     text = text.Replace(viewEndTimeTemp, endTime.ToString(endTimeFormat));
                 }
                 else if (chartLayoutProvider != null &&
-                         chartLayoutProvider.ChartDataSource is CustomWidgetChartDataSourceBase)
+                         chartLayoutProvider.ChartDataSource is CustomWidgetChartDataSourceBase &&
+                         (chartLayoutProvider.ChartDataSource as CustomWidgetChartDataSourceBase).Series.First().Points.Any())
                 {
                     // Despite its name, this variable holds the last point of the first series,
                     // which gives the end time.
@@ -337,11 +339,11 @@ namespace FENROBEX.CommonUI.Data
                         text = string.Empty;
                     }
                 }
-                else if (chartLayoutProvider != null && chartLayoutProvider is IWidgetLayoutProvider)
+                else if (chartLayoutProvider != null && chartLayoutProvider is IWidgetLayoutProvider &&
+                         (chartLayoutProvider.ChartDataSource as CustomWidgetChartDataSourceBase).Series.First().Points.Any())
                 {
-                    // The chart data source is assumed to be a CustomWidgetChartDataSourceBase
-                    // with at least one point in its first series, because the result of the cast
-                    // is used directly.
+                    // The chart data source is assumed to be a CustomWidgetChartDataSourceBase,
+                    // because the result of the cast is used directly.
                     CustomWidgetChartDataSourceBase chart =
                         chartLayoutProvider.ChartDataSource as CustomWidgetChartDataSourceBase;
                     IWidgetLayoutProvider widget = chartLayoutProvider as IWidgetLayoutProvider;
@@ -405,7 +407,8 @@ namespace FENROBEX.CommonUI.Data
                         text = string.Empty;
                     }
                 }
-                else if (chartLayoutProvider != null && chartLayoutProvider is IWidgetLayoutProvider)
+                else if (chartLayoutProvider != null && chartLayoutProvider is IWidgetLayoutProvider &&
+                         (chartLayoutProvider.ChartDataSource as CustomWidgetChartDataSourceBase).Series.First().Points.Any())
                 {
                     CustomWidgetChartDataSourceBase chart =
                         chartLayoutProvider.ChartDataSource as CustomWidgetChartDataSourceBase;
@@ -468,9 +471,9 @@ namespace FENROBEX.CommonUI.Data
                         // below, it means unparseable, zero or negative values add no Indentation
                         // element.
                         int parsedIndentationValue = -1;
-                        // This parse uses the current culture, unlike the font-size parse, so the
-                        // decimal separator follows the user's locale.
-                        if (double.TryParse(elementPropertyValue, out indentationValue))
+                        // This parse uses the invariant culture, like the font-size parse, so the
+                        // decimal separator is the same on every locale.
+                        if (double.TryParse(elementPropertyValue, NumberStyles.Float, CultureInfo.InvariantCulture, out indentationValue))
                         {
                             parsedIndentationValue = (int)(indentationValue * DEFAULT_INDENTATION);
                         }

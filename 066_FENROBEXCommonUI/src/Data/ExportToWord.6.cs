@@ -216,12 +216,12 @@ namespace FENROBEX.CommonUI.Data
                     case WordElementPropertyType.Style:
                         p = new ParagraphProperties { ParagraphStyleId = new ParagraphStyleId { Val = value } };
                         WordStyle st = null;
-                        // When the style is not in the map, alignment stays at the "center"
-                        // default; when TryGetPropertyValue fails it may leave the alignment null,
-                        // which would then fail at ToLower below.
+                        // When the style is not in the map, or defines no alignment, alignment
+                        // stays at the "center" default.
                         if (stylesMap.TryGetValue(value, out st))
                         {
-                            st.TryGetPropertyValue(WordStylePropertyType.Alignment, out horizontalAlignment);
+                            if (!st.TryGetPropertyValue(WordStylePropertyType.Alignment, out horizontalAlignment) || horizontalAlignment == null)
+                                horizontalAlignment = "center";
                         }
                         break;
                     case WordElementPropertyType.Path:

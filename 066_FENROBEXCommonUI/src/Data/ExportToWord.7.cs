@@ -405,7 +405,8 @@ namespace FENROBEX.CommonUI.Data
             // Charts are forced to fit the screen while the image is rendered. The finally block
             // restores the previous fit mode even when rendering throws. A failed render adds no
             // element.
-            viewLayoutProvider.ViewDataSource.ViewDisplaySettings.BestFitMode = FitModeEnum.FitChartsToScreen;
+            if (viewLayoutProvider.ViewDataSource != null && viewLayoutProvider.ViewDataSource.ViewDisplaySettings != null)
+                viewLayoutProvider.ViewDataSource.ViewDisplaySettings.BestFitMode = FitModeEnum.FitChartsToScreen;
             try
             {
                 var createdImagePart = CreateImagePart(part, viewLayoutProvider, wordElement);

@@ -161,7 +161,7 @@ namespace FENROBEX.CommonUI.Data
                     tableCellProperties.Append (new Shading { Val = ShadingPatternValues.Clear, Color = headerBackgroundColor, Fill = headerBackgroundColor });
                 }
 
-                tableCell.Append (tableCellProperties);
+                tableCell.PrependChild (tableCellProperties);
 
                 tableRow.Append (tableCell);
             }
@@ -210,7 +210,7 @@ namespace FENROBEX.CommonUI.Data
                         tableCellProperties.Append (new Shading { Val = ShadingPatternValues.Clear, Color = bodyBackgroundColor, Fill = bodyBackgroundColor });
                     }
 
-                    tableCell.Append (tableCellProperties);
+                    tableCell.PrependChild (tableCellProperties);
 
                     tableRow.Append (tableCell);
                 }

@@ -19,8 +19,8 @@ namespace FENROBEX.CommonUI.Data
         public GridChartDataSource(ChartDisplayType type) : base(type) { }
 
         /// <summary>
-        /// Assumes other.Resolution is set; cloning a source whose resolution was never assigned
-        /// throws.
+        /// Copies other.Resolution when it is set; a source whose resolution was never assigned
+        /// clones with no resolution.
         /// </summary>
         protected GridChartDataSource(GridChartDataSource other) : base(other)
         {
@@ -29,8 +29,13 @@ namespace FENROBEX.CommonUI.Data
                 TimeVector = new List<PQZDateTime>(other.TimeVector);
             }
 
-            _resolution = (SyncInterval)other.Resolution.Clone();
+            if (other.Resolution != null)
+            {
+                _resolution = (SyncInterval)other.Resolution.Clone();
+            }
             this.UseViewResolution = other.UseViewResolution;
+            _percentile = other.Percentile;
+            this.UsePercentile = other.UsePercentile;
         }
         public List<PQZDateTime> TimeVector { get; set; }
 

@@ -1827,6 +1827,8 @@ namespace FENROBEX.CommonUI.Data.Investigation.DataSource.Chart.Events
             point = new SeriesPoint(seriesData.XminMax.Item2, 80);
             swell.Points.Add(point);
 
+            diagram.Series.Add(swell);
+
             //Unaffected region
             var unaffectedGreenRectangleArea = new RangeAreaSeries2D
             {

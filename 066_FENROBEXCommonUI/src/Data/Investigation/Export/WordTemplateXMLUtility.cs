@@ -174,6 +174,13 @@ namespace FENROBEX.CommonUI.Data.Investigation.Export
                 throw new FormatException("The expected record of the xml is invalid. The root Record should be 'Styles'");
             }
 
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                reader.MoveToContent();
+                return new Dictionary<string, WordStyle>();
+            }
+
             reader.ReadStartElement(WordXMLAttributes.Styles.ToString());
             reader.MoveToContent();
 
@@ -311,6 +318,13 @@ namespace FENROBEX.CommonUI.Data.Investigation.Export
         {
             var containerElement = new ContainerElement(ConvertToWordElementType(nodeType));
 
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                reader.MoveToContent();
+                return containerElement;
+            }
+
             reader.ReadStartElement(nodeType.ToString());
             reader.MoveToContent();
 
@@ -368,6 +382,13 @@ namespace FENROBEX.CommonUI.Data.Investigation.Export
         private static ContainerElement ReadSectionBreak(XmlReader reader, WordXMLAttributes sectionBreak)
         {
             var containerElement = new ContainerElement(ConvertToWordElementType(sectionBreak));
+
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                reader.MoveToContent();
+                return containerElement;
+            }
 
             reader.ReadStartElement(sectionBreak.ToString());
             reader.MoveToContent();

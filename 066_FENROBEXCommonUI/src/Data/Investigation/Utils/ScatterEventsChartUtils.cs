@@ -301,8 +301,9 @@ namespace FENROBEX.CommonUI.Data.Investigation.Utils
         }
 
         /// <summary>
-        /// A null entry maps to float.MaxValue. If that wins the Max, the merge is skipped and the
-        /// type default is returned instead, which keeps the axis from growing to infinity.
+        /// Null entries are skipped; if every entry is null, the Transparent default stands in. If
+        /// the max is float.MaxValue, the merge is skipped and the type default is returned
+        /// instead, which keeps the axis from growing to infinity.
         /// </summary>
         public static Tuple<float, float> GetAxisYMinMaxByType(ScatterEventsChartSettings scatterEventsChartSettings, List<Tuple<float, float>> currentMinMax = null)
         {
@@ -315,7 +316,7 @@ namespace FENROBEX.CommonUI.Data.Investigation.Utils
             }
             else
             {
-                max = currentMinMax.Max(m => m == null ? float.MaxValue : m.Item2);
+                max = currentMinMax.Where(m => m != null).Select(m => m.Item2).DefaultIfEmpty(TRANSPARENT_AXIS_Y_MAX_DEFAULT).Max();
             }
 
             switch (scatterEventsChartSettings.ScatterEventChartType)

@@ -383,8 +383,8 @@ namespace FENROBEX.CommonUI.Data
         }
 
         /// <summary>
-        /// Returns false when the reply cannot be charted. Checks run in order and later ones can
-        /// overwrite an earlier status; any exception also yields false.
+        /// Returns false when the reply cannot be charted. Checks run in order and a later one does
+        /// not overwrite the status of an earlier failure; any exception also yields false.
         /// </summary>
         protected bool ValidateData(ComponentParametersContainer seriesContainer, ObjectConfigurationContainer<Guid, IComponentData> compData, out ComponentMeasurementParametersData measurementData)
         {
@@ -411,7 +411,7 @@ namespace FENROBEX.CommonUI.Data
                     }
                     result = false;
                 }
-                if (compData.Configuration == null)
+                else if (compData.Configuration == null)
                 {
                     foreach (MeasurementParameterDataSource item3 in parameterDataSourceList)
                     {
@@ -425,7 +425,10 @@ namespace FENROBEX.CommonUI.Data
                 {
                     foreach (MeasurementParameterDataSource item4 in parameterDataSourceList)
                     {
-                        item4.Status = PQZStatus.ValidationInvalidData;
+                        if (result)
+                        {
+                            item4.Status = PQZStatus.ValidationInvalidData;
+                        }
                         item4.Data.Clear();
                     }
                     result = false;

@@ -751,9 +751,13 @@ namespace FENROBEX.CommonUI.Data
             // Also remove the series server URL from the map:
             if (_serversURLsAndComponentsIDsMap.ContainsKey(eventsSeries.ServerURL))
             {
-                // The whole server URL entry is removed, together with the full set of component
-                // IDs under it.
-                _serversURLsAndComponentsIDsMap.Remove(eventsSeries.ServerURL);
+                // Only this component's ID is removed. The server URL entry is removed once no
+                // component IDs remain under it.
+                _serversURLsAndComponentsIDsMap[eventsSeries.ServerURL].Remove(eventsSeries.ComponentID);
+                if (_serversURLsAndComponentsIDsMap[eventsSeries.ServerURL].Count == 0)
+                {
+                    _serversURLsAndComponentsIDsMap.Remove(eventsSeries.ServerURL);
+                }
             }
         }
 
@@ -921,9 +925,9 @@ namespace FENROBEX.CommonUI.Data
             }
 
             // This cast runs even when a status check above has already failed. Any configuration
-            // that is not ComponentEventsData clears the series and marks it EmptyData.
+            // that is not ComponentEventsData, when the checks above passed, clears the series and marks it EmptyData.
             eventsData = compData.Configuration as ComponentEventsData;
-            if (eventsData == null)
+            if (res && eventsData == null)
             {
                 eventsSeries.ClearContainer();
                 eventsSeries.Status = PQZStatus.EmptyData;

@@ -145,9 +145,8 @@ namespace FENROBEX.CommonUI.Data
         }
         
         /// <summary>
-        /// Runs every check instead of stopping at the first failure, so a later failing check
-        /// overwrites an earlier status. For example, a non-Ok status with a null Configuration
-        /// ends as InvalidRequest.
+        /// The first failing check sets the status; later checks do not overwrite it. For example,
+        /// a non-Ok status with a null Configuration keeps that status.
         /// </summary>
         private bool ValidateData(ComponentParametersContainer seriesContainer, ObjectConfigurationContainer<Guid, IComponentData> compData, out ComponentStatisticsData statisticsData)
         {
@@ -178,7 +177,7 @@ namespace FENROBEX.CommonUI.Data
                 retVal = false;
             }
 
-            if (compData.Configuration == null)
+            else if (compData.Configuration == null)
             {
                 foreach (var parameterDataSource in paramSourceList)
                 {
@@ -190,7 +189,7 @@ namespace FENROBEX.CommonUI.Data
             }
 
             statisticsData = compData.Configuration as ComponentStatisticsData;
-            if (statisticsData == null)
+            if (retVal && statisticsData == null)
             {
                 foreach (var parameterDataSource in paramSourceList)
                 {

@@ -43,7 +43,7 @@ namespace FENROBEX.CommonUI.Data
             }
             TagParameterAndValue = tagParamAndValue;
             DoAddTagOrRemove = doAddTagOrRemove;
-            DisplayName = this.CreateDisplayName(tagHierarchy, tagParamAndValue);
+            DisplayName = this.CreateDisplayName(TagHierarchy, tagParamAndValue);
 
         }
 

@@ -102,9 +102,8 @@ namespace FENROBEX.CommonUI.Data
             {
                 throw new ArgumentNullException("component");
             }
-            // The component map is changed under _remoteServersLock, but GetDirectComponentsIDs
-            // and TryGetComponent read it under _componentLock, and GetDirectComponent reads it
-            // under _lock.
+            // The component map is changed under _remoteServersLock, and GetDirectComponentsIDs,
+            // TryGetComponent and GetDirectComponent read it under the same lock.
             lock (this._remoteServersLock)
             {
                 // An existing component with the same ID is replaced.
@@ -138,9 +137,9 @@ namespace FENROBEX.CommonUI.Data
         public ComponentCUI GetDirectComponent(Guid componentID)
         {
             ComponentCUI component = null;
-            lock (this._lock)
+            lock (this._remoteServersLock)
             {
-                // This reads the component map while holding _lock.
+                // This reads the component map while holding _remoteServersLock.
                 this._directComponentsMap.TryGetValue(componentID, out component);
             }
             return component;
@@ -174,7 +173,7 @@ namespace FENROBEX.CommonUI.Data
         public IEnumerable<Guid> GetDirectComponentsIDs()
         {
             List<Guid> returnValue = null;
-            lock (this._componentLock)
+            lock (this._remoteServersLock)
             {
                 returnValue = new List<Guid>(this._directComponentsMap.Keys);
             }
@@ -219,7 +218,7 @@ namespace FENROBEX.CommonUI.Data
             bool returnValue = false;
             component = null;
 
-            lock (this._componentLock)
+            lock (this._remoteServersLock)
             {
                 // This server is searched first, then each child subtree in turn. The first match
                 // found is returned.
@@ -298,8 +297,8 @@ namespace FENROBEX.CommonUI.Data
         public ServerCUI GetDirectRemoteServer(Guid remoteServerID)
         {
             ServerCUI remoteServer = null;
-            // This reads the child server map while holding _lock, not _remoteServersLock.
-            lock (this._lock)
+            // This reads the child server map while holding _remoteServersLock.
+            lock (this._remoteServersLock)
             {
                 this._directRemoteServersMap.TryGetValue(remoteServerID, out remoteServer);
             }
@@ -446,7 +445,7 @@ namespace FENROBEX.CommonUI.Data
             {
                 this._directRemoteServersMap.Clear();
             }
-            lock (this._componentLock)
+            lock (this._remoteServersLock)
             {
                 this._directComponentsMap.Clear();
             }

@@ -110,7 +110,11 @@ namespace FENROBEX.CommonUI.ExportWizard.Behaviors
             this.AssociatedObject.GotFocus += OnInputTextBoxGotFocus;
             this.AssociatedObject.LostFocus += OnInputTextBoxLostFocus;
            
-            //init style 
+            //init text and style 
+            if (string.IsNullOrEmpty(this.AssociatedObject.Text))
+            {
+                this.AssociatedObject.Text = GetWatermarkText(this);
+            }
             OnWatermarkTextStyleChanged(this, new DependencyPropertyChangedEventArgs());
         }
 

@@ -39,8 +39,8 @@ namespace FENROBEX.CommonUI.ExportWizard.Converters
                             break;
                         case MeasurementParameterSortingType.ByNetworkFeeder:
                             {
-                                // values[1] must be a boxed bool, or this cast throws.
-                                if (!(bool)values[1])
+                                // values[1] must be a boxed bool; anything else leaves the column collapsed.
+                                if (values[1] is bool && !(bool)values[1])
                                 {
                                     visibility = Visibility.Visible;
                                 };

@@ -38,9 +38,9 @@ namespace FENROBEX.CommonUI.ExportWizard.Converters
                             break;
                         case MeasurementParameterSortingType.ByNetworkFeeder:
                             {
-                                // A direct cast, so values[1] must be a boxed bool; an unset
-                                // binding value would throw here.
-                                if (!(bool)values[1])
+                                // values[1] counts only when it is a boxed bool; an unset
+                                // binding value leaves the column collapsed.
+                                if (values[1] is bool && !(bool)values[1])
                                 {
                                         visibility = Visibility.Visible;
                                 };

@@ -248,7 +248,7 @@ namespace FENROBEX.CommonUI.ExportWizard.Enums
         /// No trigger type
         /// </summary>
         [LocalizedDescriptionAttribute("Common_Wizard_TaskType_Continuous", "Continuous Run")]
-        Continuous = 4,
+        Continuous = 0,
         // Names the server and other parts use.
         PeriodicAndEvents = 5,
         DontExport = 6,

@@ -380,6 +380,10 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                         if (_wizardDataSource.TriggerType == CommonUI.ExportWizard.Enums.TriggerType.Event)
                         {
                             await InitialAvailableParameters(false);
+                            if (_availableParametersRequestFailed)
+                            {
+                                break;
+                            }
                             _wizardStateComtrade = ExportComtradeWizardState.WaveformParametersEventBaseConfiguration;
                             _wizardStateFlowComtrade.Push(ExportComtradeWizardState.WaveformParametersEventBaseConfiguration);
                         }

@@ -65,6 +65,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
         protected string _taskType;
 
         protected bool _needToInitialParams = true;
+
+        protected bool _availableParametersRequestFailed;
         #endregion protected Members
 
         #region Constructors
@@ -990,6 +992,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
 
         protected virtual async Task worker_DoWorkInitialAvailableParametersFromServer(object sender, DoWorkEventArgs e)
         {
+            _availableParametersRequestFailed = false;
             if (_needToInitialParams)
             {//Connect to the server
 
@@ -1090,7 +1093,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         }
                         try
                         {
-                            compFeederIDForComponent = selectedCompfeederIDs.ElementAt(i / 2).Value;
+                            compFeederIDForComponent = new HashSet<uint> { selectedCompfeederIDsUn[i / 2] };
                         }
                         catch
                         {
@@ -1115,7 +1118,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                         }
                         try
                         {
-                            compFeederIDForComponent = selectedCompfeederIDs.ElementAt(i / 2).Value;
+                            compFeederIDForComponent = new HashSet<uint> { selectedCompfeederIDsUn[i / 2] };
                         }
                         catch
                         {
@@ -1132,7 +1135,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 }
                 catch
                 {
-                    //do nothing
+                    _availableParametersRequestFailed = true;
                 }
             }
         }
@@ -1308,6 +1311,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
             this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Sending request to server...");
 
             await worker_DoWorkInitialAvailableParametersFromServer(this, null);
+
+            if (_availableParametersRequestFailed)
+            {
+                this.VisualState = WizardVisualState.Fail;
+                this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_FailedToLoadFile", "Failed to load");
+                return;
+            }
 
             worker_RunWorkerCompletedInitialAvailableParametersFromServer(this, null);
         }

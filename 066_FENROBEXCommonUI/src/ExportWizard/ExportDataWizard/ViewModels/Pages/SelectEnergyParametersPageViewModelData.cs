@@ -253,15 +253,15 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
             }
             EnergyResolutionTypeData currentEnergyResType = SelectedResolution.Value;
             var dataDurationPQZTimeSpan = new PQZTimeSpan(dataDurationPQZTicks);
-            // Each branch divides the duration in minutes by a per-resolution divisor and compares
-            // the result with MAX_NUM_OF_POINTS_ALLOWED. For example, a 30-day period is 43,200
-            // minutes; under GR60s that gives 720. The flag is true only when the quotient is
-            // strictly greater than the limit. Any resolution without its own case sets the flag
-            // false.
+            // Each branch divides the duration by the length of one resolution step (seconds for
+            // the seconds-based cases, minutes for the day case) and compares the result with
+            // MAX_NUM_OF_POINTS_ALLOWED. For example, a 30-day period is 2,592,000 seconds; under
+            // GR60s that gives 43,200. The flag is true only when the quotient does not exceed
+            // the limit. Any resolution without its own case sets the flag false.
             switch (currentEnergyResType)
             {
                 case EnergyResolutionTypeData.GR1s:
-                    if (dataDurationPQZTimeSpan.TotalMinutes > MAX_NUM_OF_POINTS_ALLOWED)
+                    if (dataDurationPQZTimeSpan.TotalMinutes * 60 <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -272,7 +272,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     break;
                 case EnergyResolutionTypeData.GR5s:
 
-                    if (dataDurationPQZTimeSpan.TotalMinutes / 5 > MAX_NUM_OF_POINTS_ALLOWED)
+                    if (dataDurationPQZTimeSpan.TotalMinutes * 60 / 5 <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -283,7 +283,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     break;
                 case EnergyResolutionTypeData.GR10s:
 
-                    if (dataDurationPQZTimeSpan.TotalMinutes / 10 > MAX_NUM_OF_POINTS_ALLOWED)
+                    if (dataDurationPQZTimeSpan.TotalMinutes * 60 / 10 <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -294,7 +294,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     break;
                 case EnergyResolutionTypeData.GR15s:
 
-                    if (dataDurationPQZTimeSpan.TotalMinutes / 15 > MAX_NUM_OF_POINTS_ALLOWED)
+                    if (dataDurationPQZTimeSpan.TotalMinutes * 60 / 15 <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -305,7 +305,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     break;
                 case EnergyResolutionTypeData.GR30s:
 
-                    if (dataDurationPQZTimeSpan.TotalMinutes / 30 > MAX_NUM_OF_POINTS_ALLOWED)
+                    if (dataDurationPQZTimeSpan.TotalMinutes * 60 / 30 <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -316,7 +316,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     break;
                 case EnergyResolutionTypeData.GR60s:
 
-                    if (dataDurationPQZTimeSpan.TotalMinutes / 60 > MAX_NUM_OF_POINTS_ALLOWED)
+                    if (dataDurationPQZTimeSpan.TotalMinutes * 60 / 60 <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -329,7 +329,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                 case EnergyResolutionTypeData.OneDay:
 
                     // The divisor is 1,440 (60 * 24), the number of minutes in a day.
-                    if (dataDurationPQZTimeSpan.TotalMinutes / (60*24) > MAX_NUM_OF_POINTS_ALLOWED)
+                    if (dataDurationPQZTimeSpan.TotalMinutes / (60*24) <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }

@@ -454,7 +454,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
             switch (resType)
             {
                 case ResolutionTypeData.Res200ms:
-                    if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_HALF_CYCLE) > MAX_NUM_OF_POINTS_ALLOWED)
+                    if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_HALF_CYCLE) <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -464,7 +464,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     }
                     break;
                 case ResolutionTypeData.Res50HzRate:
-                    if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_CYCLE) > MAX_NUM_OF_POINTS_ALLOWED)
+                    if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_CYCLE) <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -474,7 +474,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     }
                     break;
                 case ResolutionTypeData.Base10_12:
-                    if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_10_12) > MAX_NUM_OF_POINTS_ALLOWED)
+                    if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_10_12) <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }
@@ -484,7 +484,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     }
                     break;
                 case ResolutionTypeData.Base150_180:
-                    if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_150_180) > MAX_NUM_OF_POINTS_ALLOWED)
+                    if ((dataDurationSpan.TotalMilliseconds / NUM_OF_MILLIS_IN_150_180) <= MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
                     }

@@ -417,45 +417,45 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     // gives 201,600 points.
                     if (pQZTimeSpan.TotalSeconds / NUM_OF_SECS_IN_150_180 > MAX_NUM_OF_POINTS_ALLOWED)
                     {
-                        IsNumberOfRequestedPointsOK = true;
+                        IsNumberOfRequestedPointsOK = false;
                         return;
                     }
-                    IsNumberOfRequestedPointsOK = false;
+                    IsNumberOfRequestedPointsOK = true;
                     return;
                 case ResolutionTypeData.minute150grid150hz:
                     // At this resolution the point count equals the number of minutes. For
                     // example, 30 days gives 43,200 points.
                     if (pQZTimeSpan.TotalMinutes > MAX_NUM_OF_POINTS_ALLOWED)
                     {
-                        IsNumberOfRequestedPointsOK = true;
+                        IsNumberOfRequestedPointsOK = false;
                         return;
                     }
-                    IsNumberOfRequestedPointsOK = false;
+                    IsNumberOfRequestedPointsOK = true;
                     return;
                 case ResolutionTypeData.tenMinutes23172grid150hz:
                     // The point count is minutes divided by ten. A duration must exceed 10,000,000
                     // minutes before this branch changes the flag.
                     if (pQZTimeSpan.TotalMinutes / 10 > MAX_NUM_OF_POINTS_ALLOWED)
                     {
-                        IsNumberOfRequestedPointsOK = true;
+                        IsNumberOfRequestedPointsOK = false;
                         return;
                     }
-                    IsNumberOfRequestedPointsOK = false;
+                    IsNumberOfRequestedPointsOK = true;
                     return;
                 case ResolutionTypeData.twoHours9360grid150hz:
                     // The point count is hours divided by two. For example, 30 days is 720 hours,
                     // giving 360 points.
                     if (pQZTimeSpan.TotalHours / 2 > MAX_NUM_OF_POINTS_ALLOWED)
                     {
-                        IsNumberOfRequestedPointsOK = true;
+                        IsNumberOfRequestedPointsOK = false;
                         return;
                     }
-                    IsNumberOfRequestedPointsOK = false;
+                    IsNumberOfRequestedPointsOK = true;
                     return;
                 // Resolutions with no case here, such as five minutes, half hour and hour, always
-                // set the flag to false whatever the duration.
+                // set the flag to true whatever the duration.
                 default:
-                    IsNumberOfRequestedPointsOK = false;
+                    IsNumberOfRequestedPointsOK = true;
                     return;
             }
         }

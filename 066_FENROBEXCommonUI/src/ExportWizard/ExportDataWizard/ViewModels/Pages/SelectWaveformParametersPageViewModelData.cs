@@ -362,7 +362,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     // Points are milliseconds divided by the 20 ms cycle, then multiplied by
                     // samples per cycle. For example, 1 hour is 3,600,000 ms, which gives 180,000
                     // cycles; at 64 samples that is 11,520,000, compared against 1,000,000.
-                    if (dataDurationTimeFormat.TotalMilliseconds/NUM_OF_MILLIS_IN_CYCLE*NUMBER_OF_SAMPLES_IN_64 >
+                    if (dataDurationTimeFormat.TotalMilliseconds/NUM_OF_MILLIS_IN_CYCLE*NUMBER_OF_SAMPLES_IN_64 <=
                         MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
@@ -373,7 +373,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     }
                     break;
                 case ResolutionTypeData.SamplePerCycle128:
-                    if (dataDurationTimeFormat.TotalMilliseconds/NUM_OF_MILLIS_IN_CYCLE*NUMBER_OF_SAMPLES_IN_128 >
+                    if (dataDurationTimeFormat.TotalMilliseconds/NUM_OF_MILLIS_IN_CYCLE*NUMBER_OF_SAMPLES_IN_128 <=
                         MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;
@@ -384,7 +384,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels.Pages
                     }
                     break;
                 case ResolutionTypeData.SamplePerCycle1024:
-                    if (dataDurationTimeFormat.TotalMilliseconds/NUM_OF_MILLIS_IN_CYCLE*NUMBER_OF_SAMPLES_IN_1024 >
+                    if (dataDurationTimeFormat.TotalMilliseconds/NUM_OF_MILLIS_IN_CYCLE*NUMBER_OF_SAMPLES_IN_1024 <=
                         MAX_NUM_OF_POINTS_ALLOWED)
                     {
                         IsNumberOfRequestedPointsOK = true;

@@ -145,7 +145,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 case EnergyResolutionTypeData._10min_nd:
                     _currenltySelectedResolution = ResolutionTypeData.EnergyE10Min_nd; break;
                 case EnergyResolutionTypeData._10min_t:
-                    _currenltySelectedResolution = ResolutionTypeData.EnergyE1hr_d; break;
+                    _currenltySelectedResolution = ResolutionTypeData.EnergyE10Min_t; break;
                 case EnergyResolutionTypeData._2hr_d:
                     _currenltySelectedResolution = ResolutionTypeData.EnergyE2hr_d; break;
                 case EnergyResolutionTypeData._2hr_nd:

@@ -115,6 +115,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask.Enums
         OneCycle,
         One10CyclesSync,
         FundamentalSync,
-        FourIntervalSync
+        FourIntervalSync,
+        EnergyE10Min_t
     }
 }

@@ -107,8 +107,14 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 }
             }
 
-            // The map is never filled, so this method always returns 0 whatever groups were found.
+            // The map holds each gathered group once, with the number of times it was found.
             var groupsUsage = new Dictionary<Group, int>();
+            foreach (var g in groups)
+            {
+                int usage;
+                groupsUsage.TryGetValue(g, out usage);
+                groupsUsage[g] = usage + 1;
+            }
 
             return groupsUsage.Count;
         }
@@ -139,8 +145,14 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.ViewModels
                 }
             }
 
-            // The map is never filled, so this method always returns 0.
+            // The map holds each gathered group once, with the number of times it was found.
             var groupsUsage = new Dictionary<Group, int>();
+            foreach (var g in groups)
+            {
+                int usage;
+                groupsUsage.TryGetValue(g, out usage);
+                groupsUsage[g] = usage + 1;
+            }
 
             return groupsUsage.Count;
         }

@@ -671,7 +671,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
             }
 
             string reportSettingsStr;
-            ConfigurationParameterAndValueContainer reportSettings=null;
+            ConfigurationParameterAndValueContainer reportSettings=new ConfigurationParameterAndValueContainer();
             if (confContainer.TryGetConfigurationValue<string>(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out reportSettingsStr)==false)
             {
                 _isConfigurationCorrectInEditMode = false;
@@ -923,16 +923,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
         }
         /// <summary>
         /// With the previous choice waveform, the events page is inserted right after the current
-        /// page, ahead of the pages that already exist. With statistics it is appended. With the
+        /// page, ahead of the pages that already exist. With statistics it is appended, or in edit
+        /// mode inserted right after the current page, because the later pages already exist. With the
         /// previous choice already event records, the page exists and is not added again.
         /// </summary>
         private void CreateEventsRecordsPage()
         {
-            // In edit mode with statistics, no events page is added.
-            if (_recordsTypePreviousSelection == ExportDataRecordsType.StatisticRecords && _isWizardRunningInEditMode == true)
-            {
-                return;
-            }
             EventsRecordsEventsViewModel eventsRecordsEventsViewModel =
                 new EventsRecordsEventsViewModel(_wizardDataSource, _isWizardRunningInEditMode);
             eventsRecordsEventsViewModel.InitData(_isWizardRunningInEditMode);
@@ -949,7 +945,14 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.CommonReports
                     }
                 case ExportDataRecordsType.StatisticRecords:
                     {
-                        Pages.Add(eventsRecordsEventsViewModel);
+                        if (_isWizardRunningInEditMode == true)
+                        {
+                            InsertPageAtIndex(CurrentPageIndex + 1, eventsRecordsEventsViewModel);
+                        }
+                        else
+                        {
+                            Pages.Add(eventsRecordsEventsViewModel);
+                        }
 
                         break;
                     }

@@ -911,10 +911,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                     paramAndValueContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, out isUsingPassiveFTP);
 
                     // An FTP entry with an empty path is ignored, and the previous output type
-                    // stays in place. The passive FTP flag that was read is not copied to the data
-                    // source.
+                    // stays in place.
                     if (!String.IsNullOrEmpty(serverCustomPath))
                     {
+                        _wizardDataSource.IsUsingPassiveFTP = isUsingPassiveFTP;
                         _wizardDataSource.FTPCustomPath = serverCustomPath;
                         _wizardDataSource.FTPUsername = FTPUsername;
                         _wizardDataSource.FTPPassword = FTPPassword;
@@ -1445,15 +1445,20 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                 case TriggerType.Single:
                 {
                     FENROBEXImmediateTrigger triggerTime = _wizardDataSource.TaskTrigger as FENROBEXImmediateTrigger;
-                    // RunNow means no specific time is set. The same trigger values fill both the
-                    // local and the UTC times, because the offset was already applied when the
-                    // trigger was read.
+                    // RunNow means no specific time is set. The UTC times take away the stored
+                    // offset that was added when the trigger was read.
+                    long gmtOffset = 0;
+                    String taskTriggerXml;
+                    if (confContainer.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_CONFIGURATIONS, out taskTriggerXml))
+                    {
+                        PQZxmlReader.ReadConfigurationAndValueContainer(taskTriggerXml).TryGetConfigurationValue<long>(StandardConfigurationEnum.ItemCreationUTCTime, out gmtOffset);
+                    }
                     _wizardDataSource.IsSpecificRunningTime = !triggerTime.RunNow;
                     _wizardDataSource.RunningTime = new PQZDateTime(triggerTime.RunningTime);
                     _wizardDataSource.DataStartTime = new PQZDateTime(triggerTime.DataStartTime);
                     _wizardDataSource.DataEndTime = new PQZDateTime(triggerTime.DataEndTime);
-                    _wizardDataSource.DataStartTimeUTC = new PQZDateTime(triggerTime.DataStartTime);
-                    _wizardDataSource.DataEndTimeUTC = new PQZDateTime(triggerTime.DataEndTime);
+                    _wizardDataSource.DataStartTimeUTC = new PQZDateTime(triggerTime.DataStartTime - gmtOffset);
+                    _wizardDataSource.DataEndTimeUTC = new PQZDateTime(triggerTime.DataEndTime - gmtOffset);
                     break;
                 }
             }
@@ -1688,6 +1693,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             _worker.DoWork -= new DoWorkEventHandler(worker_DoWorkGetRootServerAndSubTreeFromServer);
             _worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(worker_RunWorkerCompletedGetRootServerAndSubTreeFromServerOnEditMode);
 
+            if (e.Error != null || _wizardDataSource.RootServer == null)
+            {
+                VisualState = WizardVisualState.Fail;
+                return;
+            }
+
             GetRootServerTagMap(_wizardDataSource.RootServer);
 
             List<ServerCUI> servers = new List<ServerCUI>();
@@ -1754,10 +1765,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                             PQZDateTime resDateTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<PQZDateTime>(StandardConfigurationEnum.TASK_NEXT_EXECUTIION_TIME);
                             Boolean validTime = getSchedueNextExeTimeResponseRecord.OperationConfigurationResult.GetConfigurationValue<Boolean>(StandardConfigurationEnum.TASK_IS_CONTINUOUS);
                             
-                            // The server returns the next execution as UTC; the local machine's
+                            // The server returns the next execution as UTC; the task's
                             // offset at that instant is added so the page shows local time.
                             // Example: a 10:00 UTC result with a +02:00 offset becomes 12:00.
-                            resDateTime = resDateTime.AddDateTimeTicks(TimeZoneInfo.Local.GetUtcOffset(resDateTime.DateTime).Ticks);
+                            resDateTime = resDateTime.AddDateTimeTicks(TimeSpan.FromMilliseconds(LocalizationSettings.Instance.UtcOffset.GetUtcOffset(resDateTime.DateTime).TotalMilliseconds).Ticks);
                             _wizardDataSource.NextExecutionTime = new DateTime(resDateTime.TicksDateTimeFormat);
 
                             _wizardDataSource.IsSelectedTimeValid = validTime;
@@ -1775,6 +1786,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             }
             catch
             {
+                _wizardDataSource.IsGeneralErrorOccured = true;
             }
         }
 

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
@@ -49,10 +50,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
         /// </summary>
         public const string MatchUIntPattern = @"^\d+$";  // Match The Begining String "^" . Match any number of this class "\d" . + or * "+" . end of string "end with $"
         /// <summary>
-        /// Any character except a digit, a space, a dot or a line break; those characters are kept
-        /// while typing.
+        /// Any character except a digit, a space, a dot, the current decimal separator or a line
+        /// break; those characters are kept while typing.
         /// </summary>
-        private const string MATCH_NOT_DIGIT = @"[^0-9 ." + "\r\n]";
+        private readonly string MATCH_NOT_DIGIT = @"[^0-9 ." + Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Replace("]", @"\]").Replace("-", @"\-") + "\r\n]";
 
 
         #region CTOR
@@ -191,6 +192,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
         {
             double dataDurationValue;
             if (!Double.TryParse(DataDurationAccordingToDataLengthType, out dataDurationValue))
+            {
+                return false;
+            }
+            if (dataDurationValue == 0 || (DataLengthType == DataDurationLength.Month && !ValidateNumOfMonthInIntFormat()))
             {
                 return false;
             }

@@ -156,15 +156,16 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                         groupEvent = allSelectionItem.FirstOrDefault(e => e.Class == eventClass && e.DisplayName.ToLower() == eventName.ToLower());
                     }
 
-                    // This sets doNotAdd only when an entry was found that still has EventConfigID
-                    // 0. That entry then takes this config's ID and name instead of getting a
-                    // second list item.
-                    TrySetEventNameAndConfID(groupEvent, ref doNotAdd, eventConfID, eventName);
+                    // This sets doNotAdd only when a Source entry was found that still has
+                    // EventConfigID 0. That entry then takes this config's ID and name instead of
+                    // getting a second list item.
+                    if (!(DestinationItemsCollection[1].Events.Contains(groupEvent) || DestinationItemsCollection[2].Events.Contains(groupEvent) || DestinationItemsCollection[3].Events.Contains(groupEvent)))
+                        TrySetEventNameAndConfID(groupEvent, ref doNotAdd, eventConfID, eventName);
 
                     // An edit-mode selection overrides the step above. Any Source copy with the
                     // same class and config ID is removed before the Destination entry is added,
-                    // so the pair never shows in both lists. An entry renamed in place into
-                    // Destination is added again here as a separate item.
+                    // so the pair never shows in both lists. Destination entries are not renamed
+                    // in place, so a selected plain class stays selected.
                     if (isInEditMode && _wizardDataSource.EventBaseSelectedEvents.SelectedCustomEVents.Contains(new Tuple<EventClass, uint>(eventClass, eventConfID)))
                     {
                         doNotAdd = true;

@@ -172,8 +172,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 					}
 
 					// This may set updatedEventConf through the ref argument. If it does, no extra
-					// source entry is created for this config below.
-					TrySetEventNameAndConfID(eventToUpdate, ref updatedEventConf, eventConfID, eventName);
+					// source entry is created for this config below. Destination entries are not
+					// renamed in place, so a selected plain class stays selected.
+					if (!(DestinationItemsCollection[1].Events.Contains(eventToUpdate) || DestinationItemsCollection[2].Events.Contains(eventToUpdate) || DestinationItemsCollection[3].Events.Contains(eventToUpdate)))
+						TrySetEventNameAndConfID(eventToUpdate, ref updatedEventConf, eventConfID, eventName);
 
 					// Saved custom selections are keyed by the (class, config ID) pair. A match
 					// moves the entry from the source to the destination.

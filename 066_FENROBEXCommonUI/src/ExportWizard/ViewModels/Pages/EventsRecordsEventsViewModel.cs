@@ -173,9 +173,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                         selectedGroupEvent = allGroupEvents.FirstOrDefault(e => e.Class == eventClass && e.DisplayName.ToLower() == eventName.ToLower());
                     }
 
-                    // Gives an existing entry its configured name and ID, and may set added so
-                    // that no duplicate is created below.
-                    TrySetEventNameAndConfID(selectedGroupEvent, ref added, eventConfID, eventName);
+                    // Gives an existing Source entry its configured name and ID, and may set added
+                    // so that no duplicate is created below. Destination entries are not renamed.
+                    if (!(DestinationItemsCollection[1].Events.Contains(selectedGroupEvent) || DestinationItemsCollection[2].Events.Contains(selectedGroupEvent) || DestinationItemsCollection[3].Events.Contains(selectedGroupEvent)))
+                        TrySetEventNameAndConfID(selectedGroupEvent, ref added, eventConfID, eventName);
 
                     // Saved config-specific selections are matched on the pair (class, config ID).
                     // A source entry with the same pair is removed first, so the event does not

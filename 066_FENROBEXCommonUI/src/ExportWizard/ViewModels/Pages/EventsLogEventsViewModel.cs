@@ -206,7 +206,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 							DestinationItemsCollection[2].Events.Add(new SelectedGroupEvent(eventConfig.Item3, eventConfig.Item1, eventConfig.Item2, EventTypesEnum.EVENT_TYPE_IO, true));
 
 						}
-						else if ((int)eventConfig.Item3 >= 40001 && (int)eventConfig.Item3 <= 41999)
+						else
 						{
 							itemToRemove = SourceItemsCollection[3].Events.FirstOrDefault(e => (e.Class == eventClass) && (e.EventConfigID == eventConfID));
 							if (itemToRemove != null)

@@ -578,7 +578,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                     }
                     else //hh
                     {
-                        AmPmPart = DateTime.Now.ToString("tt", CultureInfo.InvariantCulture).ToUpper();
+                        AmPmPart = hourToSet < 12 ? "AM" : "PM";
                         DateTime tmpDate = new DateTime(DateTime.Now.Year,
                             DateTime.Now.Month, DateTime.Now.Day, hourToSet, 0, 0);
                         HoursPart = short.Parse(tmpDate.ToString("hh", CultureInfo.InvariantCulture));
@@ -629,12 +629,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                                 break;
                         }
                     }
-                    HoursPart = (short)weeklyTrigger.TimeSpanSinceMidnight.Hours;
+                    SetHoursPartFrom24Hour((short)weeklyTrigger.TimeSpanSinceMidnight.Hours);
                     MinutesPart = (short)weeklyTrigger.TimeSpanSinceMidnight.Minutes;
                     SecondsPart = (short)weeklyTrigger.TimeSpanSinceMidnight.Seconds;
                     RecurrenceVM = weeklyRecurrencePatternVM;
                     _scheduleTimePeriod = ScheduleTimePeriod.Weekly;
-                    RecurrenceStartTime = new TimeSpan(HoursPart, MinutesPart, SecondsPart);
+                    RecurrenceStartTime = new TimeSpan(HoursPartFormatted, MinutesPart, SecondsPart);
                 }
                 
                 MonthlyTrigger monthlyTrigger = _exportWizardDataSource.TaskTrigger as MonthlyTrigger;
@@ -642,10 +642,14 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                 {
                     // The monthly type must be set before the pattern view model is built, because
                     // it is passed to the constructor. It stays SpecificDateRecurrence unless the
-                    // stored mode is LastMonthDay.
+                    // stored mode is LastMonthDay or NotFixedDayInMonth.
                     if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.LastMonthDay)
                     {
                         _monthlyRecurrenceType = RecurrencePattern.MonthlyRecurrenceTypes.LastDayEachMonth;
+                    }
+                    else if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.NotFixedDayInMonth)
+                    {
+                        _monthlyRecurrenceType = RecurrencePattern.MonthlyRecurrenceTypes.WeekDayRecurrence;
                     }
                     MonthlyRecurrencePatternVM monthlyRecurrencePatternVM = new MonthlyRecurrencePatternVM(_monthlyRecurrenceType);
                     if (monthlyTrigger.ScheduleMode == ScheduleModeEnum.FixedDayInMonth)
@@ -660,12 +664,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                         monthlyRecurrencePatternVM.DayNumberOfOccurrenceInMonth = (WeeksNumInMonth)monthlyTrigger.IndexOfWeekDayInMonth;
                         monthlyRecurrencePatternVM.SelectedDayInWeek = (WeekDaysNames)(byte)monthlyTrigger.WeekDay;
                     }
-                    HoursPart = (short)monthlyTrigger.TimeSpanSinceMidnight.Hours;
+                    SetHoursPartFrom24Hour((short)monthlyTrigger.TimeSpanSinceMidnight.Hours);
                     MinutesPart = (short)monthlyTrigger.TimeSpanSinceMidnight.Minutes;
                     SecondsPart = (short)monthlyTrigger.TimeSpanSinceMidnight.Seconds;
                     RecurrenceVM = monthlyRecurrencePatternVM;
                     _scheduleTimePeriod = ScheduleTimePeriod.Monthly;
-                    RecurrenceStartTime = new TimeSpan(HoursPart, MinutesPart, SecondsPart);
+                    RecurrenceStartTime = new TimeSpan(HoursPartFormatted, MinutesPart, SecondsPart);
                 }
                 
                 YearlyTrigger yearlyTrigger = _exportWizardDataSource.TaskTrigger as YearlyTrigger;
@@ -689,12 +693,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                         yearlyRecurrencePatternVM.SelectedMonth = (MonthNames)(byte)yearlyTrigger.Month;
                     }
 
-                    HoursPart = (short)yearlyTrigger.TimeSpanSinceMidnight.Hours;
+                    SetHoursPartFrom24Hour((short)yearlyTrigger.TimeSpanSinceMidnight.Hours);
                     MinutesPart = (short)yearlyTrigger.TimeSpanSinceMidnight.Minutes;
                     SecondsPart = (short)yearlyTrigger.TimeSpanSinceMidnight.Seconds;
                     RecurrenceVM = yearlyRecurrencePatternVM;
                     _scheduleTimePeriod = ScheduleTimePeriod.Yearly;
-                    RecurrenceStartTime = new TimeSpan(HoursPart, MinutesPart, SecondsPart);
+                    RecurrenceStartTime = new TimeSpan(HoursPartFormatted, MinutesPart, SecondsPart);
                 }
             }
             else
@@ -786,6 +790,19 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
             else
             {
                 return _notHourlyToolTip;
+            }
+        }
+
+        private void SetHoursPartFrom24Hour(short hour)
+        {
+            if (AmPmPart == null)
+            {
+                HoursPart = hour;
+            }
+            else
+            {
+                AmPmPart = hour < 12 ? "AM" : "PM";
+                HoursPart = (short)(hour % 12 == 0 ? 12 : hour % 12);
             }
         }
 
@@ -1064,7 +1081,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
             switch (LocalizationSettings.Instance.WeekStartsAt)
             {
                 case WeekStartsAtEnum.Auto:
-                    if (CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek == DayOfWeek.Monday)
+                    if (CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek != DayOfWeek.Monday)
                     {
                         isWeekStartOnSunday = true;
                     }
@@ -1073,8 +1090,8 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
                     isWeekStartOnSunday = true;
                     break;
             }
-            result.IsStartOfWeekIsSunday = !isWeekStartOnSunday;
-            result.IsStartOfWeekIsMonday = isWeekStartOnSunday;
+            result.IsStartOfWeekIsSunday = isWeekStartOnSunday;
+            result.IsStartOfWeekIsMonday = !isWeekStartOnSunday;
             return result;
         }
         private WeeklyRecurrencePatternVM BuildWeeklyRecurrencePattern()

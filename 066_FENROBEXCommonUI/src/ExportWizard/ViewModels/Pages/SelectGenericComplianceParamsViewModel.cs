@@ -19,6 +19,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
         protected ExportWizardDataSource _wizardDataSource;
         public ObservableCollection<ComplianceParameterViewModel> ComplianceParameters { get; set; }
         private string _selectedCompliance;
+        private string _complianceCode;
         public string ComplianceType { get; set; }
         public List<string> CompliancePrmsList { get; private set; }
         private bool _createComplianceSummary;
@@ -58,8 +59,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
             if (0 < availableComplianceAndChapters.ComplianceCodeToComplianceChaptersMap.Count)
             {
                 string compliance = availableComplianceAndChapters.ComplianceCodeToComplianceChaptersMap.First().Key;
-                // ComplianceType holds the translated name, and SaveData stores it as
-                // ComplianceCode, so the saved value depends on the translation.
+                // ComplianceType holds the translated name, and SaveData stores the untranslated
+                // code as ComplianceCode.
+                _complianceCode = compliance;
                 ComplianceType =
                     TranslationManager.Instance.TranslateOrSetDefault("Common_ComplianceName_" + compliance, compliance);
                 CompliancePrmsList = availableComplianceAndChapters.ComplianceCodeToComplianceChaptersMap.First().Value;
@@ -72,7 +74,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 
         public override void SaveData()
         {
-            _wizardDataSource.ComplianceCode = ComplianceType;
+            _wizardDataSource.ComplianceCode = _complianceCode;
 
             // The map is cleared and refilled, so chapters no longer listed are dropped. Unticked
             // chapters are kept with the value false.

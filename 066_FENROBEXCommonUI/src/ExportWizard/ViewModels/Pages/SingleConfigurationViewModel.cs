@@ -106,9 +106,9 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
         {
             get
             {
-                // True only while no error is recorded; the other two flags are true only for
+                // True only for the running-time error, as the other two flags are true only for
                 // their own field's error.
-                if (_errorState == SingleConfigurationErrorState.NoError)
+                if (_errorState == SingleConfigurationErrorState.SpecificRunningTimeError)
                 {
                     return true;
                 }

@@ -94,9 +94,8 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
                 "|"
             };
 
-            // InitData runs before the command and request functions are assigned and before the
-            // FTP protocol is reset to passive. Any FTP mode it loads in edit mode is therefore
-            // overwritten just below.
+            // InitData runs before the command and request functions are assigned. The FTP
+            // protocol is then set to passive for a new task; edit mode keeps the loaded mode.
             InitData(isEditMode);
             
             TestPathCommand = new RelayCommand(ValidatePathAtServerSide, () => CanTestPath);
@@ -105,7 +104,8 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
             // Starts as Fail, although InitData and the property setters set NotAnalyzed along the
             // way.
             ValidationResult = ValidationResultsEnum.Fail;
-            SelectedFTPProtocolType = FTPProtocolTypeEnum.FTPPPassive;
+            if (!isEditMode)
+                SelectedFTPProtocolType = FTPProtocolTypeEnum.FTPPPassive;
             WriteValueStatus = wizardDataSource.WriteValueStatus;
             TimeFormat = wizardDataSource.TimeFormat;
         }
@@ -162,8 +162,8 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
 
         /// <summary>
         /// Runs the same checks as the field errors, but in a different form. The server branch
-        /// fails only on the server-path character error, and the FTP branch checks only that the
-        /// path and name are non-empty. Characters, user name and password are not checked there.
+        /// fails only on the server-path character error, and the FTP branch needs a path without
+        /// forbidden characters, a name and non-empty credentials.
         /// </summary>
         public override bool IsValid()
         {
@@ -189,7 +189,8 @@ namespace FENROBEX.Tasks.ExportCSVTaskUI.ViewModels
             }
             else if (IsFTPOutputEnabled)
             {
-                return (FTPOuputFolderPath.Length > 0 && TaskName.Length > 0);
+                return (FTPOuputFolderPath.Length > 0 && TaskName.Length > 0 && ValidateFTPOutputPath() == null
+                    && !string.IsNullOrEmpty(FTPUserName) && !string.IsNullOrEmpty(FTPPassword));
             }
             return TaskName.Length > 0;
         }

@@ -152,9 +152,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 			_binaryRequest = binaryRequest;
 			_xmlRequest = xmlRequest;
 			// Set after SetInitialInput, which had set None, so the page starts in Fail. The FTP
-			// mode is then forced to Passive even in edit mode, overriding a stored Active choice.
+			// mode is then set to Passive for a new task; edit mode keeps the stored choice.
 			ValidationResult = ValidationResultsEnum.Fail;
-			SelectedFTPProtocolType = FTPProtocolTypeEnum.Passive;
+			if (!isInEditMode)
+				SelectedFTPProtocolType = FTPProtocolTypeEnum.Passive;
 		}
 
 		#endregion Constructors
@@ -174,6 +175,7 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 				TaskName = _wizardDataSource.TaskName;
 				IsCombinedOutputFile = _wizardDataSource.IsCombineOutputFile;
 				IsScaleUnits = _wizardDataSource.IsScaleUnits;
+				TimeFormat = _wizardDataSource.TimeFormat;
 				switch (_wizardDataSource.TaskOutputPathType)
 				{
 					case TaskOutputPathTypeEnum.Defualt:
@@ -403,9 +405,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels.Pages
 			}
 			else if (IsFTPOutputEnabled)
 			{
-				// The FTP branch checks only that the path is non-empty; forbidden characters and
-				// credentials are not checked here.
-				if ((TaskName.Length > 0) && (FTPOuputFolderPath.Length > 0))
+				// The FTP branch needs a non-empty path without forbidden characters and non-empty
+				// credentials.
+				if ((TaskName.Length > 0) && (FTPOuputFolderPath.Length > 0) && ValidateFTPOutputPath() == null
+					&& !string.IsNullOrEmpty(FTPUserName) && !string.IsNullOrEmpty(FTPPassword))
 					return true;
 
 				return false;

@@ -279,7 +279,8 @@ namespace FENROBEX.CommonUI.ParameterColorManager
         {
             var pr = new List<Tuple<Color, FENROBEX.Data.Measurements.Enums.QuantityEnum>>();
             QuantityMap map = null;
-            while (reader.Read())
+            bool empty = reader.IsEmptyElement;
+            while (!empty && reader.Read())
             {
                 // The name is checked on every node type, so the KeyAndColour end tag of a
                 // non-empty element is also passed to ReadQuantityColor.
@@ -313,7 +314,8 @@ namespace FENROBEX.CommonUI.ParameterColorManager
             bool pp = true;
             var pr = new List<Tuple<Color, FENROBEX.Data.Measurements.Enums.QuantityEnum>>();
             QuantityMap map = null;
-            while (reader.Read())
+            bool empty = reader.IsEmptyElement;
+            while (!empty && reader.Read())
             {
                 if (reader.Name == ParameterColorsXMLAttributes.KeyAndColour.ToString())
                 {

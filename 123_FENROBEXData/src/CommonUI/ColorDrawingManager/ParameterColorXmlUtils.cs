@@ -280,8 +280,9 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
         private static void ReadChannelQuantity(XmlReader reader, uint channel, ref List<KeyValuePair<uint, QuantityMap>> list)
         {
             List<Tuple<Color, QuantityEnum>> quantity = new List<Tuple<Color, QuantityEnum>>();
+            bool empty = reader.IsEmptyElement;
 
-            while (reader.Read())
+            while (!empty && reader.Read())
             {
                 if (reader.Name == ParameterColorsXMLAttributes.KeyAndColour.ToString())
                 {
@@ -314,8 +315,9 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
             // a quantity colour.
             bool isRead = true;
             List<Tuple<Color, QuantityEnum>> quantity = new List<Tuple<Color, QuantityEnum>>();
+            bool empty = reader.IsEmptyElement;
 
-            while (reader.Read())
+            while (!empty && reader.Read())
             {
                 if (reader.Name == ParameterColorsXMLAttributes.KeyAndColour.ToString())
                 {

@@ -169,7 +169,7 @@ namespace FENROBEX.CommonUI.Security
 
         /// <summary>
         /// Any failure, including a provider not yet set or no attached element, is logged and
-        /// swallowed, leaving the element unchanged.
+        /// swallowed, and the attached element, if any, is disabled or hidden.
         /// </summary>
         void Validate()
         {
@@ -248,6 +248,45 @@ namespace FENROBEX.CommonUI.Security
                         }
 
                         break;
+                }
+            }
+            catch (Exception ex)
+            {
+                UILoggerUtils.LogException(ex, false);
+                DenyOnFailure();
+            }
+        }
+
+        /// <summary>
+        /// Disables or hides the attached element, according to the behavior type, when the check
+        /// could not be completed.
+        /// </summary>
+        private void DenyOnFailure()
+        {
+            try
+            {
+                Action deny = () =>
+                {
+                    if (this.AssociatedObject == null)
+                    {
+                        return;
+                    }
+                    if (_securityBehaviorType == SecurityBehaviorType.Visibility)
+                    {
+                        this.AssociatedObject.Visibility = Visibility.Collapsed;
+                    }
+                    else if (_securityBehaviorType == SecurityBehaviorType.Enable)
+                    {
+                        this.AssociatedObject.IsEnabled = false;
+                    }
+                };
+                if (this.Dispatcher.CheckAccess())
+                {
+                    deny();
+                }
+                else
+                {
+                    this.Dispatcher.Invoke(deny, new object[] { });
                 }
             }
             catch (Exception ex)

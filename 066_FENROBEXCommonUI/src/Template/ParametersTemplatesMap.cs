@@ -113,10 +113,11 @@ namespace FENROBEX.CommonUI.Template
 
         public IEnumerable<string> GetTemplateNames(ParametersTemplateType templateType)
         {
-            // Report names are also taken from the investigation map, not from _reportTemplates.
-            if (templateType == ParametersTemplateType.Investigation
-                || templateType == ParametersTemplateType.Report)
+            // Report names are taken from _reportTemplates, not from the investigation map.
+            if (templateType == ParametersTemplateType.Investigation)
                 return _investigationTemplateMap.Keys.ToList();
+            if (templateType == ParametersTemplateType.Report)
+                return _reportTemplates.Keys.ToList();
 
             return new List<string>();
         }

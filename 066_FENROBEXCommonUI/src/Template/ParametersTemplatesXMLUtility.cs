@@ -173,8 +173,8 @@ namespace FENROBEX.CommonUI.Template
                     // A flat parameter list is wrapped in a single chart of type "Trend".
                     var chart = new TemplateChart("Trend");
                     chart.Parameters = new List<string>(measurementParameterCodes);
-                    // The flat branch never reads the end tag of TopologyParameters, so one flat
-                    // block followed by another sibling element would misread the rest.
+                    // Closes the TopologyParameters element of the flat layout.
+                    reader.ReadEndElement();
                     resutl.AddTopology(new TemplateTopologyContainer(topology, new List<TemplateChart>() { chart }, null), topology);
                 }
                 else
@@ -200,7 +200,7 @@ namespace FENROBEX.CommonUI.Template
                         }
                         reader.ReadEndElement();
                     }
-                    // Closes the TopologyParameters element. It is read only in this branch.
+                    // Closes the TopologyParameters element.
                     reader.ReadEndElement();
 
                     var topologyT = new TemplateTopologyContainer(topology, charts, events);

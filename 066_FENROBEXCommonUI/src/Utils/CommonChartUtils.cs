@@ -351,7 +351,7 @@ namespace FENROBEX.CommonUI.Utils
 
             // Rounds min down to a multiple of step. For example, min 7 with step 5 gives 5, and
             // min -7 with step 5 gives -10.
-            return (min - Math.Abs(min % step));
+            return (min - (((min % step) + step) % step));
         }
 
         /// <summary>
@@ -602,11 +602,11 @@ namespace FENROBEX.CommonUI.Utils
                     break;
                 case AngleModeEnum.From0To360Degrees:
                     {
-                        // Values below π are raised by π rather than 2π before conversion. For
-                        // example, 0 radians gives 180 degrees.
-                        if (valueDouble < Math.PI) // Convert to from 0 to 2 PI radians
+                        // Negative values are raised by 2π before conversion. For example,
+                        // 0 radians gives 0 degrees.
+                        if (valueDouble < 0) // Convert to from 0 to 2 PI radians
                         {
-                            valueDouble += Math.PI;
+                            valueDouble += 2 * Math.PI;
                         }
 
                         //value in degrees = (value in radians / PI) * 180

@@ -62,12 +62,11 @@ namespace FENROBEX.Data.CommonUI
         }
 
         /// <summary>
-        /// For negative min, % keeps the sign, so subtracting its absolute value moves further
-        /// down; e.g. min -7, step 5 gives -9.
+        /// Rounds min down to a multiple of step; e.g. min -7, step 5 gives -10.
         /// </summary>
         public static float FindFirstRoundedPoint(float min, float step)
         {
-            return min - Math.Abs(min % step);
+            return min - (((min % step) + step) % step);
         }
 
         /// <summary>

@@ -369,7 +369,7 @@ namespace FENROBEX.CommonUI.Utils
 
         /// <summary>
         /// A null tag leaves an empty TagNameInXML element while still being counted in the number
-        /// written above. Details and Description are read without null checks here.
+        /// written above. Details is read without a null check here.
         /// </summary>
         private static void WriteParameterAndPathToXML(XmlWriter writer, TagViewModel tagItem)
         {
@@ -385,7 +385,10 @@ namespace FENROBEX.CommonUI.Utils
             // configuration parameter details
             writer.WriteStartElement(PQZXMLAttributes.ConfigurationParameterDetailsInXML.ToString());
 
-            writer.WriteElementString(PQZXMLAttributes.Description.ToString(), tagItem.TagParamAndValue.ConfigurationParameter.Details.Description.ToString());
+            if (!string.IsNullOrEmpty(tagItem.TagParamAndValue.ConfigurationParameter.Details.Description))
+            {
+                writer.WriteElementString(PQZXMLAttributes.Description.ToString(), tagItem.TagParamAndValue.ConfigurationParameter.Details.Description.ToString());
+            }
 
             // always save tags hierarchy to xml, make sure to write the hierarchy for each new tag
             if (null != tagItem.TagHierarchy && tagItem.TagHierarchy.Count > 0)

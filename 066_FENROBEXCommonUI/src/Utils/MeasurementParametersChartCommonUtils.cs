@@ -148,8 +148,11 @@ namespace FENROBEX.CommonUI.Utils
                             // tail. Nothing here catches that.
                             sync = new SyncInterval(double.Parse(syncBy.Substring(3)));
                         }                 
-                        MeasurementParametersXYDataSource paramsXYDS = new MeasurementParametersXYDataSource(parameterDataSources.ElementAt(0), parameterDataSources.ElementAt(1), null, null);
-                        scatterParamsChartDataSource.AddDataSourceItem(paramsXYDS);
+                        if (parameterDataSources.Count >= 2)
+                        {
+                            MeasurementParametersXYDataSource paramsXYDS = new MeasurementParametersXYDataSource(parameterDataSources.ElementAt(0), parameterDataSources.ElementAt(1), null, null);
+                            scatterParamsChartDataSource.AddDataSourceItem(paramsXYDS);
+                        }
                         scatterParamsChartDataSource.SetResolution(sync);
                     }
                     return scatterParamsChartDataSource;
@@ -522,11 +525,14 @@ namespace FENROBEX.CommonUI.Utils
                     // Only the first XY pair is stored. The third key is the X parameter's sync
                     // interval, and it must parse back through the sync-code rule used when
                     // loading.
-                    string xKey = ConvertParameterToTemplateCodeString(scatterParamsChartDataSource.XYDataSourceList.First().XDataSource,templateType);
-                    string yKey = ConvertParameterToTemplateCodeString(scatterParamsChartDataSource.XYDataSourceList.First().YDataSource,templateType);
-                    paramsKeys.Add(xKey);
-                    paramsKeys.Add(yKey);
-                    paramsKeys.Add(scatterParamsChartDataSource.XYDataSourceList.First().XDataSource.Parameter.SyncInterval.ToString());
+                    if (scatterParamsChartDataSource.XYDataSourceList.Any())
+                    {
+                        string xKey = ConvertParameterToTemplateCodeString(scatterParamsChartDataSource.XYDataSourceList.First().XDataSource,templateType);
+                        string yKey = ConvertParameterToTemplateCodeString(scatterParamsChartDataSource.XYDataSourceList.First().YDataSource,templateType);
+                        paramsKeys.Add(xKey);
+                        paramsKeys.Add(yKey);
+                        paramsKeys.Add(scatterParamsChartDataSource.XYDataSourceList.First().XDataSource.Parameter.SyncInterval.ToString());
+                    }
                     break;
                 case ChartDisplayType.Event:
                 case ChartDisplayType.Unipede:

@@ -599,14 +599,17 @@ namespace FENROBEX.Client.Investigation.Utils
                     break;
                 case ChartDisplayType.Scatter:
                     var scatterData = chartDataSource as ScatterParametersChartDataSource;
-                    string param1 = ConvertParameterToTemplateCodeString(scatterData.XYDataSourceList.First().XDataSource, templateType);
-                    string param2 = ConvertParameterToTemplateCodeString(scatterData.XYDataSourceList.First().YDataSource, templateType);
-                    resultParametersKeysList.Add(param1);
-                    resultParametersKeysList.Add(param2);
-                    // The third key records the X parameter's sync interval, which matches the
-                    // three-entry layout that the Scatter case of CreateDataSouceFromTemplate
-                    // reads.
-                    resultParametersKeysList.Add(scatterData.XYDataSourceList.First().XDataSource.Parameter.SyncInterval.ToString());
+                    if (scatterData.XYDataSourceList.Any())
+                    {
+                        string param1 = ConvertParameterToTemplateCodeString(scatterData.XYDataSourceList.First().XDataSource, templateType);
+                        string param2 = ConvertParameterToTemplateCodeString(scatterData.XYDataSourceList.First().YDataSource, templateType);
+                        resultParametersKeysList.Add(param1);
+                        resultParametersKeysList.Add(param2);
+                        // The third key records the X parameter's sync interval, which matches the
+                        // three-entry layout that the Scatter case of CreateDataSouceFromTemplate
+                        // reads.
+                        resultParametersKeysList.Add(scatterData.XYDataSourceList.First().XDataSource.Parameter.SyncInterval.ToString());
+                    }
                     break;
                 case ChartDisplayType.Event:
                 case ChartDisplayType.PowerQualityEvent:

@@ -14,6 +14,6 @@ namespace FENROBEX.CommonUI.ViewModels.ComponentsTree
         }
 
         public string SearchCriteria { get; set; }
-        private DelegateCommand SearchCommand { get; set; }
+        public DelegateCommand SearchCommand { get; private set; }
     }
 }

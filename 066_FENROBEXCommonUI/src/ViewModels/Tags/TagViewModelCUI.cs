@@ -209,6 +209,10 @@ namespace FENROBEX.CommonUI.ViewModels.Tags
             {
                 _valuesMap.Remove(value);
                 Values.Remove(tagValueVM);
+                if (tagValueVM.IsSelected)
+                {
+                    _numberOfSelectedTagValues--;
+                }
             }
         }
 

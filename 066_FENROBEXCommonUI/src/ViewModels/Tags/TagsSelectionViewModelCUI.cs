@@ -36,9 +36,8 @@ namespace FENROBEX.CommonUI.ViewModels.Tags
         private bool _isVisible;
         private SortedTagMap? _lastSelectedTagsValuesAndComponents;
         /// <summary>
-        /// Set only from the data source in the constructor. CancelSelection restores this map, so
-        /// cancelling returns to the selection that existed when this instance was built, not to
-        /// the last save.
+        /// Set from the data source in the constructor and again on each save. CancelSelection
+        /// restores this map, so cancelling returns to the last saved selection.
         /// </summary>
         private SortedTagMap? _initSelectedTagsValuesAndComponents;
         private bool _lastDisplayTags;
@@ -420,6 +419,7 @@ namespace FENROBEX.CommonUI.ViewModels.Tags
         public void SaveSelection()
         {
             _lastSelectedTagsValuesAndComponents = GetSelectedTags();
+            _initSelectedTagsValuesAndComponents = _lastSelectedTagsValuesAndComponents;
             // This needs a server item, since it is dereferenced without a check.
             _serverTreeItemVM.SetSelection(_lastSelectedTagsValuesAndComponents, DisplayTags);
             // Storing the map in the data source makes it survive this view model. Later instances

@@ -255,6 +255,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage
                     }
                     else
                     {
+                        selectedTag = null;
                         foreach (TagViewModel alreadyExistTag in _selectedTags)
                         {
                             bool isParentTagSame = true;

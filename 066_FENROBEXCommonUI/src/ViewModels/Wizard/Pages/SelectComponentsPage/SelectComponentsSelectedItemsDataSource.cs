@@ -247,16 +247,15 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage
         {
             SelectTagIsInSelectedDataSource(tagTreeVM, sourceType);
             
-            SelectComponentsTagTreeItemViewModelCUI tagRoot = tagTreeVM;
+            SelectComponentsTagTreeItemViewModelCUI tagRoot = tagTreeVM.Parent as SelectComponentsTagTreeItemViewModelCUI;
 
             while (tagRoot != null)
             {
-                // The hierarchy and tag are built from tagTreeVM on every pass, not from tagRoot.
-                // Each pass therefore repeats the same test and only the number of passes depends
-                // on the tree depth.
-                var tagHierarchy = CreateTagHierarchy(tagTreeVM);
+                // The hierarchy and tag are built from tagRoot, so each pass tests one ancestor,
+                // from the nearest parent up.
+                var tagHierarchy = CreateTagHierarchy(tagRoot);
 
-                SelectedTag tag = new SelectedTag(tagTreeVM.DisplayName, tagTreeVM.TagAndValue, tagHierarchy, null);
+                SelectedTag tag = new SelectedTag(tagRoot.DisplayName, tagRoot.TagAndValue, tagHierarchy, null);
 
                 bool addTagSelection = false;
 
@@ -284,7 +283,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage
 
                 if (addTagSelection)
                 {
-                    tagTreeVM.SetIsSelectedWithoutRaiseTagIsCheckedChangedEvent(true);
+                    tagRoot.SetIsSelectedWithoutRaiseTagIsCheckedChangedEvent(true);
 
                     List<SelectedTag> selectedTags = new List<SelectedTag>();
 

@@ -431,9 +431,9 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
                     }
                 }
 
-                // The target tag is searched only below another tag node; a tag sitting directly
-                // under the server is not matched here.
-                if (parentComp is SelectComponentsTagTreeItemViewModelCUI)
+                // The target tag is searched below the tag node reached, or directly under the
+                // server when no tag node was reached.
+                if (parentComp is SelectComponentsTagTreeItemViewModelCUI || parentComp == this)
                 {
                     SelectComponentsTagTreeItemViewModelCUI singleTagComp =
                         FindChildTagFromGivenParam(parentComp, selectedTag.TagParameterAndValue) as SelectComponentsTagTreeItemViewModelCUI;

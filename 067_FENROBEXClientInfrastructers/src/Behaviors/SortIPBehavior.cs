@@ -34,7 +34,7 @@ namespace FENROBEX.Client.Infrastructers.Behaviors
                 catch (Exception)
                 {
                     // If either value does not parse, both are compared as text.
-                    e.Result = e.Value1.ToString().CompareTo(e.Value2.ToString());
+                    e.Result = string.Compare(Convert.ToString(e.Value1), Convert.ToString(e.Value2));
                 }
                 e.Handled = true;
             }

@@ -1126,10 +1126,13 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
 
             // A pending edit of IgnoreTransportTimeAtSync takes precedence. Otherwise the value
             // stored in the advanced group is used, and the default is true when neither exists.
-            // When the edit lookup fails, it sets ret to false, so the default of true holds only
-            // if the group lookup also fails.
-            if (!container.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IgnoreTransportTimeAtSync, out ret)
-                && _multipleComponentConfigurations.TryGetValue("AdvancedComponentConfiguration", out groupFound)
+            // The edit lookup writes to its own variable, so a failed lookup keeps the default.
+            bool edited;
+            if (container.TryGetConfigurationValue<bool>(StandardConfigurationEnum.IgnoreTransportTimeAtSync, out edited))
+            {
+                ret = edited;
+            }
+            else if (_multipleComponentConfigurations.TryGetValue("AdvancedComponentConfiguration", out groupFound)
                 && groupFound.TryGetConfiguration(StandardConfigurationEnum.IgnoreTransportTimeAtSync, out val))
             {
                 value = val as FENROBEXValue<bool>;

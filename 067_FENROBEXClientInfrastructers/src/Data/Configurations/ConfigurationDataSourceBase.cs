@@ -107,7 +107,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
         if (x.ConfigurationParameter.Equals(_dbTYpe))
          return 1;
         if(y.ConfigurationParameter.Equals(_dbTYpe))
-          return 1;
+          return -1;
         if (x.ConfigurationParameter.Equals(_dbUserNameParameter))
         {
           if(y.ConfigurationParameter.Equals(_dbUserPasswordParameter))

@@ -1,3 +1,4 @@
+using System.Globalization;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
 
@@ -31,9 +32,8 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
         return;
       }
       double v;
-      // Parses with the current culture, unlike the float wrapper which uses the invariant
-      // culture.
-      if (double.TryParse(value, out v))
+      // Parses with the invariant culture, like the float wrapper.
+      if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out v))
       {
         Value = v;
       }

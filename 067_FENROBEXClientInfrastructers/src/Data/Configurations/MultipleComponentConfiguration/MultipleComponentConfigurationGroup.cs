@@ -50,7 +50,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.MultipleComponentCo
                 }
                 else
                 {
-                    // Shared only if the remaining components are all within allComponents.
+                    // Shared only if every component in allComponents still holds a value.
                     val.IsShared = val.DoesContainValuesForAllComponets(allComponents);
                 }
             }

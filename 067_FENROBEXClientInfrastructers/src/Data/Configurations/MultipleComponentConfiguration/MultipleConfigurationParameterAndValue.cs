@@ -78,8 +78,8 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations.MultipleComponentCo
 
         public bool DoesContainValuesForAllComponets(IEnumerable<Guid> fullListOfcomponents)
         {
-            // True when every component holding a value is in the list; a null list gives false.
-            return fullListOfcomponents != null && this._value.Components.Except<Guid>(fullListOfcomponents).Count<Guid>() == 0;
+            // True when every component in the list holds a value; a null list gives false.
+            return fullListOfcomponents != null && fullListOfcomponents.Except<Guid>(this._value.Components).Count<Guid>() == 0;
         }
 
    

@@ -45,6 +45,8 @@ namespace FENROBEX.Client.Infrastructers.Data.Configurations
           
         _oldFetchingMethod = p.FetchingMethod;
         _initialFetchingMethod = p.FetchingMethod;
+        if (p.FetchingMethod == FetchingMethodEnum.AutomaticCreate || p.FetchingMethod == FetchingMethodEnum.AutomaticFetch)
+          _oneOfComponentsHasAutoCalc = true;
       }
       Key = key;
       

@@ -8,8 +8,7 @@ using System.Linq;
 namespace FENROBEX.Client.Infrastructers.Data.RTData
 {
     /// <summary>
-    /// Maps each component of one server to its subscribed parameters. Access is guarded by _lock
-    /// in most methods.
+    /// Maps each component of one server to its subscribed parameters. Access is guarded by _lock.
     /// </summary>
     public class ServerRTContainer
     {
@@ -117,16 +116,16 @@ namespace FENROBEX.Client.Infrastructers.Data.RTData
         }
 
 
-        /// <summary>
-        /// Reads the map without taking _lock, unlike the other readers.
-        /// </summary>
         public IEnumerable<MeasurementParameterBase> GetParametersOfComponent(Guid component)
         {
 
             HashSet<MeasurementParameterBase> paramArry = null;
-            if (_componentParamsMap.TryGetValue(component, out paramArry))
+            lock (_lock)
             {
-                return new List<MeasurementParameterBase>(paramArry);
+                if (_componentParamsMap.TryGetValue(component, out paramArry))
+                {
+                    return new List<MeasurementParameterBase>(paramArry);
+                }
             }
             return new List<MeasurementParameterBase>();
         }
@@ -207,7 +206,7 @@ namespace FENROBEX.Client.Infrastructers.Data.RTData
         }
 
         /// <summary>
-        /// Keeps only the components in keys, done without taking _lock.
+        /// Keeps only the components in keys, done under _lock.
         /// </summary>
         public void ResetComponents(IEnumerable<Guid> keys)
         {
@@ -216,9 +215,12 @@ namespace FENROBEX.Client.Infrastructers.Data.RTData
 
                 // ToList materialises the keys first, so removing entries does not change the
                 // dictionary during enumeration.
-                foreach (var toDelete in _componentParamsMap.Keys.Except(keys).ToList())
+                lock (_lock)
                 {
-                    _componentParamsMap.Remove(toDelete);
+                    foreach (var toDelete in _componentParamsMap.Keys.Except(keys).ToList())
+                    {
+                        _componentParamsMap.Remove(toDelete);
+                    }
                 }
 
 

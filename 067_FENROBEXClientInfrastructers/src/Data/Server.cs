@@ -174,7 +174,7 @@ namespace FENROBEX.Client.Infrastructers.Data
             {
                 throw new ArgumentNullException("component");
             }
-            lock (this._remoteServersLock)
+            lock (this._componentLock)
             {
                 this._directComponentsMap[component.ID] = component;
             }
@@ -190,7 +190,7 @@ namespace FENROBEX.Client.Infrastructers.Data
             {
                 throw new ArgumentNullException("range");
             }
-            lock (this._remoteServersLock)
+            lock (this._componentLock)
             {
                 foreach (Component component in range)
                 {
@@ -201,7 +201,7 @@ namespace FENROBEX.Client.Infrastructers.Data
 
         public void DeleteDirectComponent(Guid componentID)
         {
-            lock (this._remoteServersLock)
+            lock (this._componentLock)
             {
                 this._directComponentsMap.Remove(componentID);
             }
@@ -210,7 +210,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         public Component GetDirectComponent(Guid componentID)
         {
             Component component = null;
-            lock (this._lock)
+            lock (this._componentLock)
             {
                 this._directComponentsMap.TryGetValue(componentID, out component);
             }
@@ -227,7 +227,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         {
             List<Component> components = new List<Component>();
 
-            lock (this._remoteServersLock)
+            lock (this._componentLock)
             {
                 foreach (Component comp in this._directComponentsMap.Values)
                 {
@@ -371,7 +371,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         public Server GetDirectRemoteServerByInnerID(Guid remoteServerInnerID)
         {
             Server result = null;
-            lock (this._lock)
+            lock (this._remoteServersLock)
             {
                 this._directRemoteServersMap.TryGetValue(remoteServerInnerID, out result);
             }
@@ -721,8 +721,11 @@ namespace FENROBEX.Client.Infrastructers.Data
                 {
                     this._directComponentsMap.Clear();
                 }
-                this._usersMap.Clear();
-                this._groupsMap.Clear();
+                lock (this._usersAndGroupsLock)
+                {
+                    this._usersMap.Clear();
+                    this._groupsMap.Clear();
+                }
 
                 if (this._userAuthorizedOperations != null)
                 {
@@ -773,9 +776,9 @@ namespace FENROBEX.Client.Infrastructers.Data
         /// </summary>
         public bool ContainsComponent(Guid guid)
         {
-            if (!_directComponentsMap.ContainsKey(guid))
+            if (GetDirectComponent(guid) == null)
             {
-                foreach (Server server in _directRemoteServersMap.Values)
+                foreach (Server server in GetDirectRemoteServers())
                 {
                     if (server.ContainsComponent(guid))
                         return true;
@@ -827,7 +830,7 @@ namespace FENROBEX.Client.Infrastructers.Data
         public Server GetDirectRemoteServerByServerID(Guid serverID)
         {
             List<Server> dircetRemoteServers;
-            lock (this._lock)
+            lock (this._remoteServersLock)
             {
                 dircetRemoteServers = new List<Server>(this._directRemoteServersMap.Values);
             }

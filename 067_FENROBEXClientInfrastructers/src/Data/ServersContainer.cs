@@ -94,7 +94,10 @@ namespace FENROBEX.Client.Infrastructers.Data
 
         public void DeleteRootServer(ServerCompositeKey serverKey)
         {
-            this._rootServersMap.Remove(serverKey);
+            lock (this._ServersLock)
+            {
+                this._rootServersMap.Remove(serverKey);
+            }
         }
 
         public void DeleteServer(ServerCompositeKey serverKey)

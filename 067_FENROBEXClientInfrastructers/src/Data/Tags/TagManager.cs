@@ -86,7 +86,12 @@ namespace FENROBEX.Client.Infrastructers.Data.Tags
                     if (!taus.ParentServerKey.HasValue)
                     {
                         ServerWithTags s;
-                        if (_serversMap.TryGetValue(args.ServerKey.RootURL, out s))
+                        Boolean found;
+                        lock (_lock)
+                        {
+                            found = _serversMap.TryGetValue(args.ServerKey.RootURL, out s);
+                        }
+                        if (found)
                         {
                             ValidateTagsOfServer(s);
                         }
@@ -334,9 +339,8 @@ namespace FENROBEX.Client.Infrastructers.Data.Tags
         public void SetTagHierarchy(String url, SortedTagMap tags, Boolean dispalyTags, Boolean showSecondaryServers)
         {
             ServerWithTags s;
-            // This locks the dictionary itself, not _lock, so it does not exclude the other
-            // methods that use _lock.
-            lock (_serversMap)
+            // Uses the same _lock as the other methods that touch the map.
+            lock (_lock)
             {
                 if (!_serversMap.TryGetValue(url, out s))
                 {
@@ -365,7 +369,11 @@ namespace FENROBEX.Client.Infrastructers.Data.Tags
         /// </summary>
         public Boolean TryGetServer(String rootURL, out ServerWithTags serverWithTags)
         {
-            Boolean result = _serversMap.TryGetValue(rootURL, out serverWithTags);
+            Boolean result;
+            lock (_lock)
+            {
+                result = _serversMap.TryGetValue(rootURL, out serverWithTags);
+            }
             if (serverWithTags != null)
             {
                 ValidateTagsOfServer(serverWithTags);

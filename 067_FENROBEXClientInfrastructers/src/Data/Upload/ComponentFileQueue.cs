@@ -156,9 +156,8 @@ namespace FENROBEX.Client.Infrastructers.Data.Upload
                 double toRetrun = 0;
                 if (_filesToUpload.Count > 0)
                 {
-                    // Divides by the files still queued, not the total, so the value grows as the
-                    // queue shrinks and can pass 10.
-                    toRetrun = Math.Round(10 * this.JustUploadedFilesCount / ((double)_filesToUpload.Count), 2);
+                    // Divides by the total file count, so the upload share stays within 10.
+                    toRetrun = Math.Round(10 * this.JustUploadedFilesCount / ((double)_fileCount), 2);
                 }
                 else 
                 {

@@ -55,6 +55,11 @@ namespace FENROBEX.Client.Infrastructers.Data.Workspace.Proxy
             string[] split = NoProxyFor.Split(',');
             if (split != null) 
             {
+                for (int i = 0; i < split.Length; i++)
+                {
+                    split[i] = split[i].Trim();
+                }
+
                 return split;
             }
 

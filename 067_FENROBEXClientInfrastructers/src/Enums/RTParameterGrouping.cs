@@ -15,7 +15,7 @@ namespace FENROBEX.Client.Infrastructers.Enums
         /// <summary>
         /// Grouping by network and feeder
         /// </summary>
-        [LocalizedDescription("Inf_RTParameterGrouping_ByChannel", "By network/feeder")]
+        [LocalizedDescription("Inf_RTParameterGrouping_ByNetworkFeeder", "By network/feeder")]
         ByNetworkFeeder,
     }
 }

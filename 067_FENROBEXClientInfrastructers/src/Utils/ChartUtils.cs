@@ -20,7 +20,7 @@ namespace FENROBEX.Client.Infrastructers.Utils
             switch (quantity)
             {
                 case QuantityEnum.Voltage:
-                    return QuantityType.Current;
+                    return QuantityType.Voltage;
                 case QuantityEnum.Current:
                     return QuantityType.Current;
                 case QuantityEnum.Power:
@@ -42,8 +42,10 @@ namespace FENROBEX.Client.Infrastructers.Utils
         {
             switch (quantity)
             {
-                case QuantityType.Current:
+                case QuantityType.Voltage:
                     return QuantityEnum.Voltage;
+                case QuantityType.Current:
+                    return QuantityEnum.Current;
                 case QuantityType.Power:
                     return QuantityEnum.Power;
                 case QuantityType.Energy:

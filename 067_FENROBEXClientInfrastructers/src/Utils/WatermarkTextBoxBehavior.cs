@@ -82,6 +82,8 @@ namespace FENROBEX.Client.Infrastructers.Utils
             // Applies the watermark style as soon as the behaviour attaches, saving the TextBox's
             // own style.
             OnWatermarkTextStyleChanged(this, default(DependencyPropertyChangedEventArgs));
+            if (string.IsNullOrEmpty(AssociatedObject.Text))
+                AssociatedObject.Text = GetWatermarkText(this);
         }
 
         protected override void OnDetaching()

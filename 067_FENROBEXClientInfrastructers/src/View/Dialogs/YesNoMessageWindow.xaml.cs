@@ -321,9 +321,8 @@ namespace FENROBEX.Client.Infrastructers.View.Dialogs
                     break;
             }
 
-            // Always calls the synchronous handler, even on windows built with the async
-            // constructor, where the worker has no DoWork handler.
-            RunOperationCommandHandler();
+            // Runs through the command, which each constructor binds to its own path.
+            RunOperationCommand.Execute(null);
         }
 
         /// <summary>

@@ -121,7 +121,7 @@ namespace FENROBEX.Client.Infrastructers.View.Dialogs
 
         /// <summary>
         /// Constructor for the async path. Only RunOperationCommand runs the async action; the
-        /// Loaded handler always runs the worker path instead.
+        /// Loaded handler runs it through that command.
         /// </summary>
         public MessageWindow(String title, String message, MessageWindowButtonType buttonType, Boolean closeOnSuccess, Func<Object, CancellationToken, Action<String, Double>, Task<Tuple<PQZStatus, String>>> asyncAction = null, Object actionParams = null)
         {
@@ -308,8 +308,8 @@ namespace FENROBEX.Client.Infrastructers.View.Dialogs
                     YesOkButton.Focus();
                     break;
             }
-            // Starts the worker operation as soon as the window loads, with no click needed.
-            this.RunOperationCommandHandler();
+            // Starts the operation as soon as the window loads, with no click needed.
+            this.RunOperationCommand.Execute(null);
         }
 
         /// <summary>

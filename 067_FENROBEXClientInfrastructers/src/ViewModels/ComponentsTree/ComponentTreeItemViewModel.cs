@@ -135,8 +135,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
         {
             var dataService = ServiceLocator.Current.GetInstance<IDataService>();
             var parent = this.Parent;
-            // The loop does not move to the next parent, so it only ends when the direct parent is
-            // a server or there is no parent.
+            // The loop moves up one parent at a time until it reaches a server or runs out of
+            // parents.
             while (parent != null)
             {
                 if (parent is ServerTreeItemViewModel)
@@ -144,6 +144,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
                     (parent as ServerTreeItemViewModel).TryToSetComponentIcon(guid, serverCompositeKey, dataService, this);
                     break;
                 }
+                parent = parent.Parent;
             }
         }
 

@@ -11,8 +11,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
         }
         public string SearchCriteria { get; set; }
         /// <summary>
-        /// The command is private, so a binding outside this class cannot reach it.
+        /// The command is public, so a binding outside this class can reach it.
         /// </summary>
-        private DelegateCommand SearchCommand { get; set; }
+        public DelegateCommand SearchCommand { get; private set; }
     }
 }

@@ -543,9 +543,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
             ServerTreeItemViewModel parentServerTreeItemVM = FindServer(args.ParentServerKey.Value);
             if (parentServerTreeItemVM != null)
             {
-                // The parent server, not the removed child, is cleaned up first;
-                // RemoveDirectRemoteServer then cleans the child.
-                parentServerTreeItemVM.CleanUp();
+                // RemoveDirectRemoteServer removes the child and cleans it up.
                 parentServerTreeItemVM.RemoveDirectRemoteServer(args.ServerKey);
             }
         }
@@ -596,6 +594,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
             }
 
             FindAndRemoveRemoteServer(args);
+            foreach (Guid componentKey in _allComponentsMap.Values.Where(cmp => cmp.ParentServerKey.Equals(args.ServerKey))
+                .Select(cmp => cmp.ComponentKey).ToList())
+            {
+                _allComponentsMap.Remove(componentKey);
+            }
         }
 
         private void RemoveRemoteServerComponentsInSimpleHierarchyModeRemoteServersNotSupported(
@@ -606,6 +609,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
             {
                 Children.Remove(componentVM);
                 _directComponentsMap.Remove(componentVM.ComponentKey);
+                _allComponentsMap.Remove(componentVM.ComponentKey);
                 componentVM.CleanUp();
             }
 
@@ -621,6 +625,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
                     {
                         Children.Remove(component);
                         _directComponentsMap.Remove(componentKey);
+                        _allComponentsMap.Remove(componentKey);
                         component.CleanUp();
                     }
                 }
@@ -1140,11 +1145,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
 
         /// <summary>
         /// Walks upward, removing each node left with no children, and stops at the first node that
-        /// still has children or has no parent.
+        /// still has children, has no parent or is a server.
         /// </summary>
         private void ClearComponentTreeBranchInTagHirarchyMode(TreeItemViewModel treeItemVM)
         {
-            if (treeItemVM.Children.Count == 0 && treeItemVM.Parent != null)
+            if (treeItemVM.Children.Count == 0 && treeItemVM.Parent != null &&
+                !(treeItemVM is ServerTreeItemViewModel))
             {
                 TagTreeItemViewModel tagVM = treeItemVM.Parent as TagTreeItemViewModel;
                 if (tagVM != null)
@@ -1154,6 +1160,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
                 else
                 {
                     treeItemVM.Parent.Children.Remove(treeItemVM);
+                    foreach (var key in _tagValuesHierarchyMap.Where(p => ReferenceEquals(p.Value, treeItemVM))
+                        .Select(p => p.Key).ToList())
+                    {
+                        _tagValuesHierarchyMap.Remove(key);
+                    }
                 }
 
                 // The parent reference is read after the removal, so this relies on the removal
@@ -1455,11 +1466,23 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
 
         /// <summary>
         /// A rebuild that starts while another is running is skipped rather than queued. A call
-        /// made off the UI thread hands the work to the dispatcher and returns, and the finally
-        /// block then clears IsBuildingTree before the dispatched build has finished.
+        /// made off the UI thread runs the whole rebuild on the dispatcher and waits for it
+        /// without holding the lock.
         /// </summary>
         public void CreateTree(HashSet<Guid> filterdComponents = null)
         {
+            if (!_treeView.Dispatcher.CheckAccess())
+            {
+                try
+                {
+                    _treeView.Dispatcher.Invoke(() => { this.CreateTree(filterdComponents); });
+                }
+                catch (Exception)
+                {
+                }
+                return;
+            }
+
             lock (_lock)
             {
                 try

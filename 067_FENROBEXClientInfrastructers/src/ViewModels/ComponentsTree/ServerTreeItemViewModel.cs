@@ -971,7 +971,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
             {
                 // The component is removed from its tag parent, not from this server, and empty
                 // tag branches above it are then pruned.
-                component.Parent.Children.Remove(component);
+                TagTreeItemViewModel tagParent = component.Parent as TagTreeItemViewModel;
+                if (tagParent != null)
+                    tagParent.DeleteChild(component);
+                else
+                    component.Parent.Children.Remove(component);
                 this.ClearComponentTreeBranchInTagHirarchyMode(component.Parent);
 
                 _directComponentsMap.Remove(componentKey);

@@ -86,6 +86,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
             }
             else if (treeItemVM is ComponentTreeItemViewModel)
             {
+                _components.Remove(((ComponentTreeItemViewModel)treeItemVM).ComponentKey);
                 Children.Remove(treeItemVM);
             }
         }

@@ -92,7 +92,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
                 _searchCriteria = value;
                 if (searchChanged)
                 {
-                    OnSearchChanged(this, new SearchCriteriaArgs(_searchCriteria));
+                    OnSearchChanged?.Invoke(this, new SearchCriteriaArgs(_searchCriteria));
                 }
 
             }
@@ -430,6 +430,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
 
                         }
                     }
+
+                    if (_selectedServer == serverTree)
+                    {
+                        SelectedServer = RootServers.Count > 0 ? RootServers[0] as ServerTreeItemViewModel : null;
+                    }
                 }
             }
             catch (Exception ex)
@@ -536,6 +541,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.ComponentsTree
             }
             _rootServersMap.Clear();
             RootServers.Clear();
+            _selectedViewModels.Clear();
+            SelectedServer = null;
 
             SelectedNodesCache = null;
         }

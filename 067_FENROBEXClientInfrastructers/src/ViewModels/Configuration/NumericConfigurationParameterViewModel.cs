@@ -36,15 +36,28 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             base.SetNewValue(value);
             // Re-derives the display text from the new value so the editor shows it; setting
             // NumericValue also parses it again.
-            NumericValue = value.ToString();
+            NumericValue = ToNumericText(value);
             RaisePropertyChanged(nameof(NumericValue));
         }
 
         public override void SetValue(FENROBEX.Data.Common.Values.BaseValue value, bool setAsChanged)
         {
             base.SetValue(value, setAsChanged);
-            NumericValue = value.ToString();
+            NumericValue = ToNumericText(value);
             RaisePropertyChanged(nameof(NumericValue));
+        }
+
+        /// <summary>
+        /// Float and double values are written in the configured number format, which the editors parse with.
+        /// </summary>
+        private static string ToNumericText(FENROBEX.Data.Common.Values.BaseValue value)
+        {
+            var culture = FENROBEX.Data.LocalizationSettings.LocalizationSettings.Instance.NumberFormatSettings.GetCulture();
+            if (value is FENROBEX.Data.Common.Values.FENROBEXValue<float> floatValue)
+                return floatValue.Value.ToString(culture);
+            if (value is FENROBEX.Data.Common.Values.FENROBEXValue<double> doubleValue)
+                return doubleValue.Value.ToString(culture);
+            return value.ToString();
         }
 
         protected override string ValidateInput(string columnName)

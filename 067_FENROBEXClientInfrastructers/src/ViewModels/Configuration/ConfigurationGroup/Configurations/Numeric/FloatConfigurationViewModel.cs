@@ -22,9 +22,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
         {
             if (paramValue.ConfigurationValue is FENROBEXValue<float> numeric)
             {
-                // The starting text uses the current thread culture rather than the configured
-                // number format.
-                NumericValue = numeric.Value.ToString();
+                // The starting text uses the configured number format.
+                NumericValue = numeric.Value.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
             }
         }
 

@@ -25,9 +25,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
 
             if (val != null)
             {
-                // The float is shown with the current thread culture, while parsing uses the
-                // configured number culture.
-                NumericValue = val.Value.ToString();
+                // The float is shown with the configured number culture, which parsing also uses.
+                NumericValue = val.Value.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
             }
         }
 

@@ -130,11 +130,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
         {
             if (Parameter.Details != null)
             {
-                // A MaxValue without a MinValue skips the whole check, so the maximum alone is
-                // never enforced.
+                // A MaxValue without a MinValue is checked on its own.
                 if( Parameter.Details.MinValue == null && Parameter.Details.MaxValue != null)
                 {
-                    return true;
+                    var onlyMaxValue = Parameter.Details.MaxValue as FENROBEXValue<int>;
+                    return onlyMaxValue == null || onlyMaxValue.Value >= value;
                 }
                 try
                 {

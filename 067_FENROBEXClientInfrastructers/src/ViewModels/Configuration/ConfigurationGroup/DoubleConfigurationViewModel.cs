@@ -25,9 +25,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
             var value = paramValue.ConfigurationValue as FENROBEXValue<double>;
             if (value != null)
             {
-                // Formatted with the current thread culture, while parsing uses the culture from
-                // the number-format settings, so the two can disagree on the decimal separator.
-                NumericValue = value.Value.ToString();
+                // Formatted with the culture from the number-format settings, the same culture
+                // used when parsing, so the decimal separator agrees.
+                NumericValue = value.Value.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
             }
         }
 

@@ -357,16 +357,16 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
             // The options are restored only when the last requirement has been removed.
             if (_requredForEventsMap.Count == 0 && _compliancesRequeredThisParameter.Count == 0 && _group != null && !_group.ContainsAutoMethods())
             {
-                // Looks at _options[_options.Count - 1], which throws if the list is empty.
-                if (!_options.Contains(_noFetchNoCalcOption) && _options[_options.Count - 1].Value != FetchingMethodEnum.DoNotCalculateHistoricalFromServer
+                // Looks at _options[_options.Count - 1] only when the list is not empty.
+                if (!_options.Contains(_noFetchNoCalcOption) && (_options.Count == 0 || _options[_options.Count - 1].Value != FetchingMethodEnum.DoNotCalculateHistoricalFromServer)
                     && _noFetchNoCalcOption != null)
                 {
                     // add the none and calc
                     _options.Add(_noFetchNoCalcOption);
                 }
 
-                if (!_options.Contains(_noneAndDeleteCalcOption) && _options[_options.Count - 1].Value !=
-                    FetchingMethodEnum.DoNotCalculatAndDeleteHistoricalData && _noneAndDeleteCalcOption != null)
+                if (!_options.Contains(_noneAndDeleteCalcOption) && (_options.Count == 0 || _options[_options.Count - 1].Value !=
+                    FetchingMethodEnum.DoNotCalculatAndDeleteHistoricalData) && _noneAndDeleteCalcOption != null)
                 {
                     // add the delete and calc
                     _options.Add(_noneAndDeleteCalcOption);

@@ -17,8 +17,22 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
         protected override void OnAttached()
         {
             base.OnAttached();
-            // Only the nearest enclosing Expander is hooked; if none is found, the behavior does
-            // nothing.
+            // Only the nearest enclosing Expander is hooked; if none is found yet, the lookup is
+            // repeated once the border has loaded.
+            _expander = FENROBEX.CommonUI.Utils.Common.FindVisualParent<Expander>(base.AssociatedObject);
+            if (_expander != null)
+            {
+                _expander.MouseDoubleClick += new MouseButtonEventHandler(Expander_MouseDoubleClick);
+            }
+            else
+            {
+                base.AssociatedObject.Loaded += AssociatedObject_Loaded;
+            }
+        }
+
+        private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
+        {
+            base.AssociatedObject.Loaded -= AssociatedObject_Loaded;
             _expander = FENROBEX.CommonUI.Utils.Common.FindVisualParent<Expander>(base.AssociatedObject);
             if (_expander != null)
             {
@@ -61,6 +75,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
         protected override void OnDetaching()
         {
             base.OnDetaching();
+            if (base.AssociatedObject != null)
+            {
+                base.AssociatedObject.Loaded -= AssociatedObject_Loaded;
+            }
             if (_expander != null)
             {
                 _expander.MouseDoubleClick -= new MouseButtonEventHandler(Expander_MouseDoubleClick);

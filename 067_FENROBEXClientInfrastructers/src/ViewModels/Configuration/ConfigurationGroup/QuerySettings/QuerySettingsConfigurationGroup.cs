@@ -329,13 +329,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 {
                     CreateParameter(elemetns, stndrd, responseContainer);
                 }
-                // CreateParameter appends only when the parameter is in the response, so these
-                // index-from-the-end reads assume all four ratio parameters were present. If one
-                // is missing, the slots shift and the casts pick up the wrong element or null.
-                primaryPT = elemetns[elemetns.Count - 4] as ConfigurationParameterViewModel;
-                secPT = elemetns[elemetns.Count - 3] as ConfigurationParameterViewModel;
-                primaryCt = elemetns[elemetns.Count - 2] as ConfigurationParameterViewModel;
-                secCt = elemetns[elemetns.Count - 1] as ConfigurationParameterViewModel;
+                // CreateParameter appends only when the parameter is in the response, so each
+                // ratio parameter is looked up by its descriptor and is null when missing.
+                primaryPT = FindParameter(elemetns, _PRM_PT_CONFIGURATION);
+                secPT = FindParameter(elemetns, _SEC_PT_CONFIGURATION);
+                primaryCt = FindParameter(elemetns, _PRM_CT_CONFIGURATION);
+                secCt = FindParameter(elemetns, _SEC_CT_CONFIGURATION);
 
 
                 ConfigurationParameterBase phC = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.CONF_VPH_RATIO);
@@ -390,10 +389,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 // If any stored neutral value differs from its main value, the neutral settings
                 // start unlocked so the user's separate values are shown as editable instead of
                 // being overwritten by the sync handlers below.
-                if (!primaryCt.Value.Equals(res_n_ct_pri.Value)
-                    || !secCt.Value.Equals(res_n_ct_sec.Value)
-                    || !primaryPT.Value.Equals(res_n_pt_pri.Value)
-                    || !secPT.Value.Equals(res_n_pt_sec.Value))
+                if (NeutralDiffers(primaryCt, res_n_ct_pri)
+                    || NeutralDiffers(secCt, res_n_ct_sec)
+                    || NeutralDiffers(primaryPT, res_n_pt_pri)
+                    || NeutralDiffers(secPT, res_n_pt_sec))
                 {
                     eds.IsChecked = true;
                 }
@@ -401,34 +400,38 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                 // While the neutral settings are locked, each main ratio edit is copied straight
                 // into its neutral counterpart. The handlers capture the local view models, so
                 // they stay bound to this build of the parameters.
-                primaryPT.UpdateValueEvent += (o, a) =>
-                {
-                    if (!eds.IsChecked)
+                if (primaryPT != null)
+                    primaryPT.UpdateValueEvent += (o, a) =>
                     {
-                        res_n_pt_pri.SetValue(a.Value, true);
-                    }
-                };
-                secPT.UpdateValueEvent += (o, a) =>
-                {
-                    if (!eds.IsChecked)
+                        if (!eds.IsChecked)
+                        {
+                            res_n_pt_pri.SetValue(a.Value, true);
+                        }
+                    };
+                if (secPT != null)
+                    secPT.UpdateValueEvent += (o, a) =>
                     {
-                        res_n_pt_sec.SetValue(a.Value, true);
-                    }
-                };
-                primaryCt.UpdateValueEvent += (o, a) =>
-                {
-                    if (!eds.IsChecked)
+                        if (!eds.IsChecked)
+                        {
+                            res_n_pt_sec.SetValue(a.Value, true);
+                        }
+                    };
+                if (primaryCt != null)
+                    primaryCt.UpdateValueEvent += (o, a) =>
                     {
-                        res_n_ct_pri.SetValue(a.Value, true);
-                    }
-                };
-                secCt.UpdateValueEvent += (o, a) =>
-                {
-                    if (!eds.IsChecked)
+                        if (!eds.IsChecked)
+                        {
+                            res_n_ct_pri.SetValue(a.Value, true);
+                        }
+                    };
+                if (secCt != null)
+                    secCt.UpdateValueEvent += (o, a) =>
                     {
-                        res_n_ct_sec.SetValue(a.Value, true);
-                    }
-                };
+                        if (!eds.IsChecked)
+                        {
+                            res_n_ct_sec.SetValue(a.Value, true);
+                        }
+                    };
 
                 // Only the CT neutral pair is kept in fields; the PT neutral pair is reachable
                 // only through the closures above.
@@ -452,9 +455,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     double currentPrimNeutralCurrent;
                     if (!responseContainer.TryGetConfigurationValue<double>(stindVCNS, out currentPrimNeutralCurrent))
                     {
-                        // This fallback dereferences _vToi, which is only set when both phase
-                        // ratio parameters were in the response.
-                        currentPRimNeutral = _vToi.VValue;
+                        // This fallback takes the phase ratio when it was built, else the value
+                        // from the response.
+                        currentPRimNeutral = _vToi != null ? _vToi.VValue : (BaseValue)confParamAndValueVc.ConfigurationValue;
                     }
                     else
                     {
@@ -463,7 +466,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
                     double currentSecNeutralCurrent;
                     if (!responseContainer.TryGetConfigurationValue<double>(stindICNS, out currentSecNeutralCurrent))
                     {
-                        currentSecNeutral = _vToi.IValue;
+                        currentSecNeutral = _vToi != null ? _vToi.IValue : (BaseValue)confParamAndValueIc.ConfigurationValue;
                     }
                     else
                     {
@@ -472,18 +475,18 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
 
                     // A neutral ratio that differs from the phase ratio also unlocks the neutral
                     // settings, on top of the check against the CT and PT neutral values above.
-                    if (!currentSecNeutral.Equals(_vToi.IValue) 
-                        || !currentPRimNeutral.Equals(_vToi.VValue))
+                    if (_vToi != null && (!currentSecNeutral.Equals(_vToi.IValue) 
+                        || !currentPRimNeutral.Equals(_vToi.VValue)))
                     {
                         eds.IsChecked = true;
                     }
 
                     // Neutral editability follows the lock state decided from both checks, so it
                     // is applied only after both have run.
-                    res_n_ct_pri.IsEditable = eds.IsChecked;
-                    res_n_ct_sec.IsEditable = eds.IsChecked;
-                    res_n_pt_pri.IsEditable = eds.IsChecked;
-                    res_n_pt_sec.IsEditable = eds.IsChecked;
+                    if (res_n_ct_pri != null) res_n_ct_pri.IsEditable = eds.IsChecked;
+                    if (res_n_ct_sec != null) res_n_ct_sec.IsEditable = eds.IsChecked;
+                    if (res_n_pt_pri != null) res_n_pt_pri.IsEditable = eds.IsChecked;
+                    if (res_n_pt_sec != null) res_n_pt_sec.IsEditable = eds.IsChecked;
 
                     VToIRationConfigurationViewModel vNToi = new VToIRationConfigurationViewModel(
                     confParamAndValueIc.ConfigurationParameter,
@@ -567,9 +570,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
 
         /// <summary>
         /// Builds the neutral counterpart of a main ratio parameter. When the response has no
-        /// double value for it, the neutral parameter is seeded from the main parameter's current
-        /// value, so a meter without stored neutral values starts in step. Either way it is
-        /// appended to the element list and hooked to change validation.
+        /// double value for it and the main parameter exists, the neutral parameter is seeded from
+        /// the main parameter's current value, so a meter without stored neutral values starts in
+        /// step. Either way, when created, it is appended to the element list and hooked to change
+        /// validation.
         /// </summary>
         private ConfigurationParameterViewModel CreateNeutralConfiguration(List<IConfigurationElement> elemetns, ConfigurationParameterAndValueContainer cpv,
             ConfigurationParameterViewModel originalValue, StandardConfigurationEnum stndrdConf)
@@ -579,7 +583,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
             ConfigurationParameterBase residualConfigurationParameter =
                 StandardConfigurationMapping.Instance.GetParameterBase(stndrdConf);
             double currentResValue;
-            if (!cpv.TryGetConfigurationValue<double>(residualConfigurationParameter, out currentResValue))
+            if (!cpv.TryGetConfigurationValue<double>(residualConfigurationParameter, out currentResValue) && originalValue != null)
             {
                 resT =
                     ConfigurationParameterFactory.CreateParameter(
@@ -716,14 +720,30 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
         }
 
         /// <summary>
-        /// Unlike ApplyNewValues, this has no null checks, so it assumes both ratio view models
-        /// were built during load.
+        /// Like ApplyNewValues, this restores only the ratio view models that were built during
+        /// load.
         /// </summary>
         public override void RestoreOldValues()
         {
             base.RestoreOldValues();
-            _vToi.LoadOldValues();
-            _vnToi.LoadOldValues();
+            if (_vToi != null)
+            {
+                _vToi.LoadOldValues();
+            }
+            if (_vnToi != null)
+            {
+                _vnToi.LoadOldValues();
+            }
+        }
+
+        private static ConfigurationParameterViewModel FindParameter(List<IConfigurationElement> elemetns, ConfigurationParameterBase parameter)
+        {
+            return elemetns.OfType<ConfigurationParameterViewModel>().FirstOrDefault(p => p.Parameter.Equals(parameter));
+        }
+
+        private static bool NeutralDiffers(ConfigurationParameterViewModel main, ConfigurationParameterViewModel neutral)
+        {
+            return main != null && neutral != null && !main.Value.Equals(neutral.Value);
         }
     }
 }

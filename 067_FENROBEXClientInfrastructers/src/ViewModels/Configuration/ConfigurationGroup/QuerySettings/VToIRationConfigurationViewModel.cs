@@ -252,8 +252,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration.ConfigurationG
         {
             IValue = this._oldIValue;
             VValue = this._oldVValue;
-            VStringValue = VValue.ToString();
-            IStringValue = IValue.ToString();
+            VStringValue = VValue?.ToString();
+            IStringValue = IValue?.ToString();
             RaisePropertyChanged("VStringValue");
             RaisePropertyChanged("IStringValue");
         }

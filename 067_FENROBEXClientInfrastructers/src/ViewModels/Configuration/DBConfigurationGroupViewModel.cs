@@ -113,7 +113,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 if (dict.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataService_AppendPortNumber), out res))
                 {
                     ConfigurationParameterViewModel conf = ConfigurationParameterFactory.CreateParameter(res, false, null, null);
-                    Parameters.Add(conf);
+                    Dispatcher.Invoke(() =>
+                    {
+                        Parameters.Add(conf);
+                    }
+                    );
                     dict.Remove(conf.Parameter);
                 }
                 if (dict.TryGetValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.DataService_AzureSQLPort), out res))

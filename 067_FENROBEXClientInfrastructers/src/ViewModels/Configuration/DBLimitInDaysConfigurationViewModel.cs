@@ -101,8 +101,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
         protected override bool ValidateIfValueInRange(int value)
         {
-            // With no details, or with only a maximum given, no range is enforced.
-            if (Parameter.Details is null || (Parameter.Details.MinValue is null && Parameter.Details.MaxValue != null))
+            // With no details, or with neither bound given, no range is enforced.
+            if (Parameter.Details is null || (Parameter.Details.MinValue is null && Parameter.Details.MaxValue is null))
             {
                 return true;
             }

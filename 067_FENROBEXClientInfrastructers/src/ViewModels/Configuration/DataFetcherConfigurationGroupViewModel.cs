@@ -119,6 +119,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 if (
                     start_time != null
+                    && _endTime != null
                     && _endTime.Value != null
                     )
                 {
@@ -139,6 +140,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 if (
                     end_time != null
+                    && _startTime != null
                     && _startTime.Value != null
                     )
                 {
@@ -183,8 +185,15 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
                 // Both parameters are removed on success, since an earlier error may have been
                 // registered under the other field.
-                _configurationsDataSource.RemoveInvalidParameter(_startTime.Parameter);
-                _configurationsDataSource.RemoveInvalidParameter(_endTime.Parameter);
+                if (_startTime != null)
+                {
+                    _configurationsDataSource.RemoveInvalidParameter(_startTime.Parameter);
+                }
+
+                if (_endTime != null)
+                {
+                    _configurationsDataSource.RemoveInvalidParameter(_endTime.Parameter);
+                }
             }
         }
 
@@ -210,11 +219,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     _endTime.IsEditable = value.Value;
                 }
 
-                ValidateTimeRange(
-                    _startTime.Parameter,
-                    _startTime.Value,
-                    _startTime
-                    );
+                if (_startTime != null)
+                {
+                    ValidateTimeRange(
+                        _startTime.Parameter,
+                        _startTime.Value,
+                        _startTime
+                        );
+                }
             }
         }
 

@@ -42,8 +42,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
         /// <summary>
         /// Empty input builds a 01:00-03:00 working window but a 00:00-23:59 baseline, so the two
-        /// differ from the start. A parse failure is swallowed and leaves both fields null, and
-        /// later property reads then throw.
+        /// differ from the start. A parse failure falls back to the same defaults as empty input.
         /// </summary>
         private void InidData(string xmlValues)
         {
@@ -61,7 +60,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                     // the baseline object.
                     _oldataFetcher = DataFetcherSchdeuleXMLUtility.XMLToDataFetcherSchdeule(xmlValues);
                 }
-                catch (Exception e) { }
+                catch (Exception e) { InidData(null); }
             }
         }
 

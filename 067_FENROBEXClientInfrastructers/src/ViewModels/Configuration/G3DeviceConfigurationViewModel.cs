@@ -96,7 +96,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                                                           new List<string>()
                                                           {
                                                             confText,
-                                                            (conf.Value).ToString()
+                                                            (conf.Value)?.ToString()
                                                           }));
                                     }
                                     // Header rows keep the two-column shape by writing an empty

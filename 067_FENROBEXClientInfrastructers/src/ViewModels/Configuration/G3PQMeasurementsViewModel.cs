@@ -191,10 +191,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         protected async Task LoadG3PQMeasurementsConfigurationImpl(BaseDataSourceConfiguration dsConf)
         {
             Version v = ConfigurationService.GetServer(dsConf.ServerKey).GetVersion();
-            // Servers at or below the header version, and server data sources, use the flat
+            // Servers below the header version, and server data sources, use the flat
             // retrieval; parameters are cleared first because that path builds them from scratch
             // each time.
-            if (((v != null && v <= new Version(FENROBEXClientGlobals.MIN_VERSION_FOR_CONFIGURATION_HEADERS))) || Configuration is ServerDataSourceConfiguration)
+            if (((v != null && v < new Version(FENROBEXClientGlobals.MIN_VERSION_FOR_CONFIGURATION_HEADERS))) || Configuration is ServerDataSourceConfiguration)
             {
                 // clear the parameters to support refresh (because now the parameters are built only the first time)
                 ClearParameters();
@@ -538,8 +538,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                                 {
                                     // Insert by the parameter's position in the reply keeps the
                                     // first column in device order even when earlier entries were
-                                    // skipped; an index past the current count throws.
-                                    node.PQMeasurementHeader.ParametersCol1.Insert(indexOfConf, G3PQTest);
+                                    // skipped; an index past the current count appends at the end.
+                                    node.PQMeasurementHeader.ParametersCol1.Insert(Math.Min(indexOfConf, node.PQMeasurementHeader.ParametersCol1.Count), G3PQTest);
                                 }); 
                             }
                         }

@@ -33,7 +33,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
     protected override async Task LoadConfigurationImpl(BaseDataSourceConfiguration dsConf)
     {
       Version version = this.ConfigurationService.GetServer(dsConf.ServerKey).GetVersion();
-      if ((version != null && version <= new Version(FENROBEXClientGlobals.MIN_VERSION_FOR_CONFIGURATION_HEADERS)) || this.Configuration is ServerDataSourceConfiguration)
+      if ((version != null && version < new Version(FENROBEXClientGlobals.MIN_VERSION_FOR_CONFIGURATION_HEADERS)) || this.Configuration is ServerDataSourceConfiguration)
       {
         this.ClearParameters();
         var response = await this.ConfigurationService.GetConfiguration(this.Configuration);

@@ -55,6 +55,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             OldCapacitorNominal = capacitorNominal.ToString();
 
             OldSelectedComponentAndFeeder = selectedCompAndFeeder;
+            _selectedComponentAndFeeder = selectedCompAndFeeder;
 
             // The old percent is copied from the property after formatting, so both hold identical
             // text.

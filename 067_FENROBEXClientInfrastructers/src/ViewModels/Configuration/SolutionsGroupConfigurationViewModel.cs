@@ -239,9 +239,6 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                                                         groupData.CapacitorNominal,
                                                         groupData.GroupWarningPercent,
                                                         componentWithFeeder);
-                                                    // Assigned again after construction, apparently so
-                                                    // the selection is set even if the constructor only
-                                                    // records it as the old value.
                                                     groupMD.SelectedComponentAndFeeder = componentWithFeeder;
                                                     solutionMD.GroupsList.Add(groupMD);
                                                 }

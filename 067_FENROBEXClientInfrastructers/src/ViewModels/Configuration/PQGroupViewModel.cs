@@ -938,6 +938,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 if (this._parametersVMMap != null)
                     this._parametersVMMap.Clear();
                 this._supportedEventsMap.Clear();
+                this._componentMeasurementsParametersMap.Clear();
+                this.EnergySettings.Clear();
 
                 this._parametersVMMap.Clear();
                 // The setters run here on collections that are already empty, so only the flags

@@ -25,7 +25,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             // Snapshot of the initial selection. HashChanged compares IsSelected against it, so it
             // stays fixed until a derived class overwrites it.
             _oldSelectedValue = isSelected;
-            this._isEnabled = true;
+            this._isEnabled = isEnabled;
         }
 
         /// <summary>

@@ -53,6 +53,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             UseCredentialsSystemDefaults = FENROBEXClientWorkspace.Instance.ProxySettings.UseCredentialsSystemDefaults;
             
 
+            SaveCredentials = FENROBEXClientWorkspace.Instance.ProxySettings.SaveCredentials;
             if(!UseCredentialsSystemDefaults && FENROBEXClientWorkspace.Instance.ProxySettings.Credentials != null)
             {
                 NetworkPassword = FENROBEXClientWorkspace.Instance.ProxySettings.Credentials.NetworkPassword;

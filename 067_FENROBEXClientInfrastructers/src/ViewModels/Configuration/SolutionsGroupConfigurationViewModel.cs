@@ -48,6 +48,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         private bool _isNeedToRefresh;
         private bool _isInRefresh;
         private int _numberOfInitialSolutions;
+        private int _loadVersion;
 
         private Dispatcher _dispatcher;
         private ObservableCollection<ComponentWithFeederViewModel> _componentWithFeeders;
@@ -170,12 +171,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         /// </summary>
         public async void TryLoadExistingConfigurations()
         {
+            var loadVersion = ++_loadVersion;
             try
             {
                 if (SolutionsList != null)
                 {
                     SolutionsList.Clear();
                 }
+                _numberOfInitialSolutions = 0;
 
                 var configurationSvc = ServiceLocator.Current.GetInstance<IConfigurationService>();
                 if (configurationSvc != null)
@@ -202,9 +205,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                             config
                         });
 
+                        if (loadVersion != _loadVersion)
+                        {
+                            return;
+                        }
+
                         string solutionsXml;
                         // A missing, empty or failed configuration leaves the list empty and
-                        // _numberOfInitialSolutions unchanged.
+                        // _numberOfInitialSolutions at zero.
                         if (resp.ResponseStatus == PQZStatus.OK && resp.Response != null && resp.Response.Count > 0 &&
                             resp.Response.TryGetConfigurationValue<string>(config, out solutionsXml) && !string.IsNullOrEmpty(solutionsXml))
                         {

@@ -96,11 +96,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                             this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Common_Msg_Sending_Request_To_Server", "Sending request to server...");
 
                             // Refresh reruns the whole load, which replaces AdvancedConfigurations
-                            // and this command; exceptions are swallowed.
+                            // and this command; exceptions are logged.
                             await LoadConfigurationImpl(Configuration);
                         }
                         catch (Exception ex)
                         {
+                            UILoggerUtils.LogException(ex, false);
+                            this.VisualState = WizardVisualState.Normal;
                         }
                     });
 
@@ -234,16 +236,16 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
 
         public override void ApplyNewValues(IEnumerable<ConfigurationParameterBase> notUpdatedValues)
         {
+            // Skipped when AdvancedConfigurations is null, as after a failed load.
             if (AdvancedConfigurations != null)
             {
                 AdvancedConfigurations.ApplyNewValues();
+
+                // The current values become the new baseline for later restores.
+                _oldContainer = new ConfigurationParameterAndValueContainer(_container);
+
+                AdvancedConfigurations.Clear();
             }
-
-            // The current values become the new baseline for later restores.
-            _oldContainer = new ConfigurationParameterAndValueContainer(_container);
-
-            // Called outside the null check, so this throws when AdvancedConfigurations is null.
-            AdvancedConfigurations.Clear();
         }
 
         protected override async Task StartRefresh(System.Threading.CancellationToken ct)

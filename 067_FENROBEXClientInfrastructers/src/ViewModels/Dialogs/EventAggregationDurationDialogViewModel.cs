@@ -18,12 +18,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
     {
         public EventAggregationDurationDialogViewModel(double currentDuration)
         {
-            // The text is produced with the current culture but parsed with the invariant culture.
-            // Where the decimal separator is a comma, a value such as 2.5 shows as "2,5", which
-            // the invariant parse does not read as 2.5.
+            // The text is produced and parsed with the current culture, as the caller parses it.
             EventAggregationDuration = currentDuration.ToString();
-            // OK is enabled only while IsValid passes. The setter raises no change notification,
-            // so the enabled state is re-queried only when the command manager asks.
+            // OK is enabled only while IsValid passes. The setter re-raises the command's
+            // can-execute state whenever the text changes.
             CloseCommand = new DelegateCommand(CloseCommandHandler, CanCloseCommandHandler);
             CancelCommand = new DelegateCommand(Cancel);
         }
@@ -80,7 +78,17 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
         #endregion Commands declarations
 
         #region UI Fields
-        public string EventAggregationDuration { get; set; }
+        private string eventAggregationDuration;
+        public string EventAggregationDuration
+        {
+            get { return eventAggregationDuration; }
+            set
+            {
+                eventAggregationDuration = value;
+                if (CloseCommand != null)
+                    CloseCommand.RaiseCanExecuteChanged();
+            }
+        }
         #endregion UI Fields
 
         public bool IsValid()
@@ -105,7 +113,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
                     "value can not be empty");
 
             float val;
-            bool res = float.TryParse(valueStr, NumberStyles.Any, CultureInfo.InvariantCulture, out val);
+            bool res = float.TryParse(valueStr, NumberStyles.Float, CultureInfo.CurrentCulture, out val);
             if (!res)
                 return propertyFieldName + " " + TranslationManager.Instance.TranslateOrSetDefault("Investigation_AxisSettings_InvalidMsg",
                     "value is invalid");

@@ -239,7 +239,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
 		private void SendRequest()
 		{
 			// The delegate runs on a pool thread so the UI stays responsive. Any exception it
-			// throws is logged, and the dialog then stays in progress.
+			// throws is logged, and the dialog then moves to the failed, finished state.
 			System.Threading.ThreadPool.QueueUserWorkItem((o) =>
 			{
 				try
@@ -257,6 +257,12 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
 				catch(Exception ex)
 				{
 					UILoggerUtils.LogException(ex, false);
+					this._dispatcher.BeginInvoke(new Action(() =>
+					{
+						this.VisualState = WizardVisualState.Failed;
+						this.NotificationMessage = ex.Message;
+						this.State = DialogState.Finished;
+					}));
 				}
 			}, this._data);
 		}

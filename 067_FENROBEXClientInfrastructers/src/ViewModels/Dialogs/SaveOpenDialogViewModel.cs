@@ -44,9 +44,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
                     this.Progress = 0.0;
                     this.VisualState = WizardVisualState.Running;
                     // The commands are only assigned further down in this constructor. If this
-                    // line runs before that, it throws and the catch reports the error.
-                    this.SaveCommand.RaiseCanExecuteChanged();
-                    this.OpenCommand.RaiseCanExecuteChanged();
+                    // line runs before that, the notifications are skipped.
+                    this.SaveCommand?.RaiseCanExecuteChanged();
+                    this.OpenCommand?.RaiseCanExecuteChanged();
                     NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Inf_Start_ToExportMessage",
                                                             "Exporting data...");
                     var ct = _tokenSource.Token;
@@ -96,8 +96,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
                 {
                     // since after processing is finished on success, the VisualState should be Save, we omit 
                     // the setting of the VisualState here and do it upper.
-                    this.SaveCommand.RaiseCanExecuteChanged();
-                    this.OpenCommand.RaiseCanExecuteChanged();
+                    this.SaveCommand?.RaiseCanExecuteChanged();
+                    this.OpenCommand?.RaiseCanExecuteChanged();
                 }
             });
             // Writes the buffer to a new GUID-named file in the temp folder, closes the dialog,
@@ -134,6 +134,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
                         this.VisualState = WizardVisualState.FinishedWithErrors;
                         NotificationMessage = ex.Message;
                         UILoggerUtils.LogException(ex);
+                        this.SaveCommand.RaiseCanExecuteChanged();
+                        this.OpenCommand.RaiseCanExecuteChanged();
                     }
                 }, CanOpenSave);
             this.SaveCommand = new DelegateCommand(
@@ -163,6 +165,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
                     catch (Exception ex)
                     {
                         UILoggerUtils.LogException(ex);
+                        this.VisualState = WizardVisualState.FinishedWithErrors;
+                        NotificationMessage = ex.Message;
+                        this.SaveCommand.RaiseCanExecuteChanged();
+                        this.OpenCommand.RaiseCanExecuteChanged();
                     }
                 }, CanOpenSave
             );

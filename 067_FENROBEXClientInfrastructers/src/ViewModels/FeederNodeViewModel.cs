@@ -124,11 +124,6 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 // First() throws when no tag is free. The catch below only logs it, so nothing is
                 // added.
                 var newTag = _availableChannelsTags.First();
-                _availableChannelsTags.Remove(newTag);
-                if (AvailableTagsChanged != null)
-                {
-                    AvailableTagsChanged(this, EventArgs.Empty);
-                }
 
                 VirtualChannel newChannel = new VirtualChannel(_source, newTag, true)
                 {
@@ -137,10 +132,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                     Factor1 = 1
                 };
                 IEnumerable<uint> sourcePhysChannels = _source.GetAvailablePhysicalIDs(newTag);
-                // First() throws if the source has no free physical channel for this tag. By then
-                // the tag has already been taken from the free set and listeners have been told,
-                // and the catch does not put it back.
+                // First() throws if the source has no free physical channel for this tag; the tag
+                // then stays in the free set.
                 newChannel.PhysicalChannel1 = sourcePhysChannels.First();
+                _availableChannelsTags.Remove(newTag);
+                if (AvailableTagsChanged != null)
+                {
+                    AvailableTagsChanged(this, EventArgs.Empty);
+                }
                 newChannel.VisualState = ItemVisualState.Added;
 
                 uint newId = _source.GetAvailableFirstVirtualChannelID();

@@ -312,9 +312,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
 
                         var feederNameConfig = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c167_Field_ItemName, FENROBEXType.STRING, feeder.Key, false);
                         string feederName;
-                        // This path uses presetConfigurations without a null check, unlike the
+                        // When presetConfigurations is null, the default name is used, as in the
                         // fallback path below.
-                        if(!presetConfigurations.TryGetConfigurationValue<string>( feederNameConfig, out feederName))
+                        if(presetConfigurations == null || !presetConfigurations.TryGetConfigurationValue<string>( feederNameConfig, out feederName))
                         {
                             feederName = TranslationManager.Instance.TranslateOrSetDefault("Common_Feeder", "Feeder") + " " + feeder.Key.ToString();
                         }
@@ -322,7 +322,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                         double feederFactor;
                         var factorConfig = new FENROBEX.Data.Configurations.NetworkFeederConfiguration(StandardConfigurationEnum.c2A_Field_HarmRatioBase, FENROBEXType.REAL4, feeder.Key, false);
 
-                        if (!presetConfigurations.TryGetConfigurationValue<double>(factorConfig, out feederFactor))
+                        if (presetConfigurations == null || !presetConfigurations.TryGetConfigurationValue<double>(factorConfig, out feederFactor))
                         {
                             feederFactor = 1.0; // default
                         }
@@ -553,15 +553,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 // exception would be logged.
                 TagConfigEnum tag = _availableLogicalChannelsTags.First();
 
-                _availableLogicalChannelsTags.Remove(tag);
-
                 VirtualChannel virtualChannel = new VirtualChannel(_source, tag, true);
                 virtualChannel.TagSource = this;
                 virtualChannel.Factor1 = 1;//default 
 
                 var channels = _source.GetAvailablePhysicalIDs(tag);
-                // Throws if the tag has no physical channel available; the tag removed above is
-                // then not put back into the free set.
+                // Throws if the tag has no physical channel available; the tag then stays in
+                // the free set.
                 virtualChannel.PhysicalChannel1 = channels.First();
                 
                 virtualChannel.VisualState = ItemVisualState.Added;
@@ -583,6 +581,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 {
                     virtualChannel.Feeder = 0;
                 }
+
+                _availableLogicalChannelsTags.Remove(tag);
 
                 _source.FireVirtualChanneChange(virtualChannel, ItemVisualState.Added);
 

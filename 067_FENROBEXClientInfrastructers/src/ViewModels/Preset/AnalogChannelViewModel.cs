@@ -104,6 +104,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
 
             this._roundAt = roundAt;
 
+            this._resolution = resolution;
             this._resolutionStr = resolution.ToString();
 
             // Only units that ShowInUI allows are listed; each is also indexed by its description,
@@ -137,12 +138,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
             _lowTargVal = lowestTargetRangeValue;
             _highTargVal = highestTargetRangeValue;
 
-            // The text fields are built from the float properties, so they use ToString with the
-            // current culture, not the culture used for parsing.
-            _lowSourceValStr = LowestSourceRangeValue.ToString( );
-            _highSourceValStr = HighestSourceRangeValue.ToString( );
-            _lowTargValStr = LowestTargetRangeValue.ToString( );
-            _highTargValStr = HighestTargetRangeValue.ToString( );
+            // The text fields are built from the float properties in the culture used for parsing.
+            _lowSourceValStr = LowestSourceRangeValue.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
+            _highSourceValStr = HighestSourceRangeValue.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
+            _lowTargValStr = LowestTargetRangeValue.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
+            _highTargValStr = HighestTargetRangeValue.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
 
             // Resolved here rather than injected; AddUnitCommand and the Units setter both depend
             // on it being set.
@@ -185,13 +185,13 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Preset
                 _channelType = value;
                 if(value == ChannelTypeEnum.CHANNEL_A)
                 {
-                    LowestSourceRangeValueStr = ANALOG_A_MIN.ToString();
-                    HighestSourceRangeValueStr = ANALOG_A_MAX.ToString();
+                    LowestSourceRangeValueStr = ANALOG_A_MIN.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
+                    HighestSourceRangeValueStr = ANALOG_A_MAX.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                 }
                 else if(value == ChannelTypeEnum.CHANNEL_V)
                 {
-                    LowestSourceRangeValueStr = ANALOG_V_MIN.ToString();
-                    HighestSourceRangeValueStr = ANALOG_V_MAX.ToString();
+                    LowestSourceRangeValueStr = ANALOG_V_MIN.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
+                    HighestSourceRangeValueStr = ANALOG_V_MAX.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                 }
                 // The text setters do not raise change notification themselves, so it is raised
                 // here so the view and validation see the reset limits.

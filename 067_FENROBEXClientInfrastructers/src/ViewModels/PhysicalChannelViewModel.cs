@@ -42,18 +42,17 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
 
             if (Primary.HasValue)
             {
-                _prmStr = Primary.Value.ToString();
+                _prmStr = Primary.Value.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
             }
 
             if (Secondary.HasValue)
             {
-                _scndStr = Secondary.Value.ToString();
+                _scndStr = Secondary.Value.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
             }
 
-            // ToString on a nullable float gives the number, or an empty string if it has no
-            // value.
-            _phaseShiftStr = _phaseShift.ToString();
-            _DCoffsetStr = _DCoffset.ToString();
+            // The number in the configured culture, or an empty string if it has no value.
+            _phaseShiftStr = _phaseShift?.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture()) ?? string.Empty;
+            _DCoffsetStr = _DCoffset?.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture()) ?? string.Empty;
         }
 
         public ChannelTypeEnum ChannelType { get; set; }

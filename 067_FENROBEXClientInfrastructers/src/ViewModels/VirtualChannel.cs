@@ -253,15 +253,15 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 {
                     if (Math.Abs(_nominal.Value) > 1.0)
                     {
-                        _nominalStr = Math.Round(_nominal.Value, PRECISION).ToString();
+                        _nominalStr = Math.Round(_nominal.Value, PRECISION).ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                     }
                     else if (Math.Abs(_nominal.Value) > 0.01)
                     {
-                        _nominalStr = Math.Round(_nominal.Value, PRECISION).ToString();
+                        _nominalStr = Math.Round(_nominal.Value, PRECISION).ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                     }
                     else
                     {
-                        _nominalStr = _nominal.Value.ToString("E");
+                        _nominalStr = _nominal.Value.ToString("E", LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                     }
                 }
                 // A null nominal is not reported. The last valid value stays pending until
@@ -415,10 +415,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 _factor1 = value;
                 if (_factor1.HasValue)
                 {
-                    // The text is rebuilt rounded to three decimals in the current culture, so
+                    // The text is rebuilt rounded to three decimals in the configured culture, so
                     // 1.23456 shows as 1.235. This rewrite happens even when the value came from
                     // the same text.
-                    _fact1Str = Math.Round((double)_factor1.Value, PRECISION).ToString();
+                    _fact1Str = Math.Round((double)_factor1.Value, PRECISION).ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                 }
 
                 // A null factor is sent to the device as 0 (see UpdateFactor).
@@ -492,7 +492,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 _factor2 = value;
                 if (_factor2.HasValue)
                 {
-                    _fact2Str = Math.Round((double)_factor2.Value, PRECISION).ToString();
+                    _fact2Str = Math.Round((double)_factor2.Value, PRECISION).ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                 }
                 // Slot 3 is enabled by the presence of factor 2, not of physical channel 2. The
                 // binding has to be refreshed whenever this factor changes.
@@ -606,7 +606,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 _factor3 = value;
                 if (_factor3.HasValue)
                 {
-                    _fact3Str = Math.Round((double)_factor3.Value, PRECISION).ToString();
+                    _fact3Str = Math.Round((double)_factor3.Value, PRECISION).ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                 }
                 // Slot 4 depends on factor 3 in the same way, so its enabled state is refreshed
                 // here.
@@ -737,7 +737,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
                 _factor4 = value;
                 if (_factor4.HasValue)
                 {
-                    _fact4Str = Math.Round((double)_factor4.Value, PRECISION).ToString();
+                    _fact4Str = Math.Round((double)_factor4.Value, PRECISION).ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture());
                 }
                 UpdateFactor(StandardConfigurationEnum.VIRTUAL_CHANNEL_FACTOR_4_CONFIG, value);
             }

@@ -58,7 +58,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.SystemConfig
                 {
                     // Rounded to three places for display, so 2.34567 shows as 2.346; null leaves
                     // the previous text in place.
-                    _manualStr = Math.Round(this._manualVALo.Value,3).ToString() ;
+                    _manualStr = Math.Round(this._manualVALo.Value,3).ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture()) ;
                 }
             }
         }
@@ -223,9 +223,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.SystemConfig
                     ErrorMessage = TranslationManager.Instance.TranslateOrSetDefault("Inf_InputValidation_NullIsNotAllowed", "Null is not allowed");
                     return ErrorMessage;
                 }
-                // This check uses the current culture, unlike the setter, so the same text can
-                // parse in one and not the other.
-                if(!float.TryParse(ManualValueStr,out float val))
+                // Parsed with the configured culture, as in the setter.
+                if(!float.TryParse(ManualValueStr,NumberStyles.Any, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(), out float val))
                 {
                     ErrorMessage = TranslationManager.Instance.TranslateOrSetDefault("Inf_InputValidation_ValueShouldBeNumeric", "Should be numeric");
                     return ErrorMessage;
@@ -256,7 +255,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.SystemConfig
             CalcType =_calcTypOld;
             _manualVALo = _manualVALoLD;
             // Goes through ManualValueStr so the text and value agree again after restoring.
-            this.ManualValueStr = _manualVALo.HasValue? this._manualVALo.Value.ToString():null;
+            this.ManualValueStr = _manualVALo.HasValue? this._manualVALo.Value.ToString(LocalizationSettings.Instance.NumberFormatSettings.GetCulture()):null;
             RaisePropertyChanged("CalculateMode","Total","ByPhase","ManualValueStr");
         }
     

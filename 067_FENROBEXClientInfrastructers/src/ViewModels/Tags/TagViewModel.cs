@@ -88,8 +88,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Tags
         }
 
         /// <summary>
-        /// An unknown value is ignored. The selected count is not lowered here, even if the removed
-        /// value was ticked.
+        /// An unknown value is ignored. The selected count is lowered when the removed value was
+        /// ticked.
         /// </summary>
         public void RemoveTagValue(BaseValue value)
         {
@@ -98,6 +98,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Tags
             {
                 _valuesMap.Remove(value);
                 Values.Remove(valueVM);
+                if (valueVM.IsSelected)
+                {
+                    _numberOfSelectedTagValues--;
+                }
             }
         }
 

@@ -166,13 +166,16 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Upload
             if (fileToCancel != null)
             {
                 this._uploadFilesService.CancelUploadFile(fileToCancel.ServerKey, fileToCancel.ComponentID, fileToCancel.FilePath);
-                this._filesInProcess.Remove(fileToCancel.FilePath);
-                string messaget = TranslationManager.Instance.TranslateOrSetDefault("Inf_UploadManager_Process", "{0} files left");
-                this.CurrentStateMessage = string.Format(messaget, this._filesInProcess.Count);
+                lock (this._filesInProcess)
+                {
+                    this._filesInProcess.Remove(fileToCancel.FilePath);
+                    string messaget = TranslationManager.Instance.TranslateOrSetDefault("Inf_UploadManager_Process", "{0} files left");
+                    this.CurrentStateMessage = string.Format(messaget, this._filesInProcess.Count);
 
-                // Update the close state
-                CanCloseUploadManager = this._filesInProcess.Count == 0 && !HasComponentsToProcess();
-                this.RaisePropertyChanged("CurrentStateMessage", "CanCloseUploadManager");
+                    // Update the close state
+                    CanCloseUploadManager = this._filesInProcess.Count == 0 && !HasComponentsToProcess();
+                    this.RaisePropertyChanged("CurrentStateMessage", "CanCloseUploadManager");
+                }
             }
         }
 
@@ -281,6 +284,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Upload
             // Check the "close" state
             try
             {
+              lock (this._filesInProcess)
+              {
                 UploadFileStatusArg uploadStatusArgs = uploadFilesArgs as UploadFileStatusArg;
                 bool isDownloadFileStart = false;
 
@@ -352,7 +357,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Upload
                     this.ShowHideUploadFileList = true;
                     this.RaisePropertyChanged("ShowUploadManager", "ShowHideUploadFileList");
                 }
-
+              }
             }
             catch (Exception ex)
             {

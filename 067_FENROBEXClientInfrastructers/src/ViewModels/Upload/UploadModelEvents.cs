@@ -89,12 +89,14 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Upload
         /// <returns></returns>
         public bool HasFilesInProcess()
         {
-            // Only the four waiting or transferring states count as in process. Error, failed and
-            // removed files do not keep a transfer open, and an empty map returns false.
+            // Only the waiting, transferring and processing states count as in process. Error,
+            // failed and removed files do not keep a transfer open, and an empty map returns false.
             foreach (var fileViewModel in _filesMap.Values)
             {
                 if (fileViewModel.Status == FileStatus.Waiting ||
                     fileViewModel.Status == FileStatus.Uploading ||
+                    fileViewModel.Status == FileStatus.Downloading ||
+                    fileViewModel.Status == FileStatus.Proccessing ||
                     fileViewModel.Status == FileStatus.WaitingForProcess ||
                     fileViewModel.Status == FileStatus.WaitingForDownload)
                 {
@@ -263,10 +265,10 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Upload
                     List<FileUploadDownloadStatus> newFiles = new List<FileUploadDownloadStatus>();
                     foreach (var fileUpld in filesArg.FileStatuses)
                     {
-                        // This read of _filesMap happens off the UI thread. A path can be added
-                        // between this check and the dispatched work, so the UI-side code writes
-                        // with the indexer instead of Add and rechecks with TryGetValue.
-                        if (_filesMap.ContainsKey(fileUpld.FilePath))
+                        // This read of _filesMap is marshalled to the UI thread. A path can still
+                        // be added between this check and the dispatched work, so the UI-side code
+                        // writes with the indexer instead of Add and rechecks with TryGetValue.
+                        if ((bool)_dispatcher.Invoke(new Func<bool>(() => _filesMap.ContainsKey(fileUpld.FilePath))))
                         {
                             existingFiled.Add(fileUpld);
                         }

@@ -526,10 +526,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels
             set
             {
                 UpdateAvailableIDs(_physical2, value, AvailablePhysicals2);
-                // wasKept is read before _physical2 changes, so it reflects whether slot 3 is
-                // empty. A fresh default factor of 1 is only applied when no later slot depends on
-                // this one.
-                var wasKept = !_physical3.HasValue;
+                // wasKept is read before _physical2 changes, so it is true only when slot 2 was
+                // empty. A fresh default factor of 1 is only applied when the slot is first filled.
+                var wasKept = !_physical2.HasValue;
                 _physical2 = value;
                 RaisePropertyChanged("Factor2Enabled");
 

@@ -141,6 +141,7 @@ namespace FENROBEX.PQZIPImporter
         public void CloseStream()
         {
             _LogWriter.Close();
+            _ErrorLogFile.Refresh();
 
             // An empty log means nothing went wrong, so the file is removed rather than left
             // behind.
@@ -194,8 +195,7 @@ namespace FENROBEX.PQZIPImporter
                     {
                         var currentRecord = _PQZIPReader.Read();
                         // In header-and-info-only mode a null read ends the loop after this pass.
-                        // The null converts to null and is not added, but the reader's last info
-                        // record is still added below.
+                        // The null converts to null and is not added.
                         if (currentRecord == null && _PQZIPReader.ReadHeaderAndInfoRecordsOnly)
                             _ContinueReadingData = false;
                         else if (currentRecord == null || !currentRecord.GetType().IsSubclassOf(typeof(PQZIP.Records.Record)))//If it's null or unknown type
@@ -204,12 +204,6 @@ namespace FENROBEX.PQZIPImporter
                             continue;
                         }
                         var ToStorageRecord = ConvertStreamRecordToStorageRecord(currentRecord);
-
-                        // In header-and-info-only mode the reader's LastInfoRecord object is added
-                        // as it stands, without being passed through
-                        // ConvertStreamRecordToStorageRecord.
-                        if (_PQZIPReader.ReadHeaderAndInfoRecordsOnly)
-                            returnPackage.Add(_PQZIPReader.LastInfoRecord);
 
                         if (ToStorageRecord != null)
                             returnPackage.Add(ToStorageRecord);
@@ -613,9 +607,10 @@ namespace FENROBEX.PQZIPImporter
         }
         private void OnNotifyFinishedReading()
         {
-            // The writer is closed before the length is read so that buffered text reaches the
+            // The writer is flushed before the length is read so that buffered text reaches the
             // file. The error flag is then simply whether anything was logged.
-            _LogWriter.Close();
+            _LogWriter.Flush();
+            _ErrorLogFile.Refresh();
 
             // The flag reflects everything logged since the importer was created, not only during
             // this call.

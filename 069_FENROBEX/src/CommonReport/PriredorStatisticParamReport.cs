@@ -1111,6 +1111,8 @@ namespace FENROBEX.CommonReport
                             }
 
                             farmContribLabel.HeightF = lableHeight;
+
+                            base.DetailBandPostionY = base.DetailBandPostionY + lableHeight;
                         }
                         else if (numOfRows == 1)
                         {

@@ -596,7 +596,8 @@ namespace FENROBEX.Data.Tasks
 
                     taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_USERNAME, out ftpUserName);
                     taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_PASSWORD, out ftpPassword);
-                    taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, out ftpUsePassive);
+                    if (!taskConfiguration.TryGetConfigurationValue(StandardConfigurationEnum.STD_TASK_FTP_IS_PASSIVE, out ftpUsePassive))
+                        ftpUsePassive = true;
 
                     foreach (KeyValuePair<Guid, Tuple<string, List<string>>> pair in outputFiles)
                     {
@@ -610,9 +611,8 @@ namespace FENROBEX.Data.Tasks
 
                             using (FileStream stream = new FileStream(pair.Value.Item2[i], FileMode.Open, FileAccess.Read))
                             {
-                                // The upload passes keepAlive true and SSL false. The usePassive
-                                // argument is passed, but FTPUpload always sets UsePassive to
-                                // true.
+                                // The upload passes keepAlive true and SSL false, along with the
+                                // configured usePassive setting.
                                 this.FTPUpload(ftpUserName, ftpPassword, url, folderNameToCreate, fileName, stream, true, ftpUsePassive, false);
                             }
                         }
@@ -724,7 +724,7 @@ namespace FENROBEX.Data.Tasks
                     request.Credentials = new NetworkCredential(userName, password);
                     request.UseBinary = true;
                     request.KeepAlive = keepAlive;
-                    request.UsePassive = true;
+                    request.UsePassive = usePassive;
                     request.Timeout = (int)timeOut.TotalMilliseconds;
                     request.ServicePoint.MaxIdleTime = 20000;
                     request.ContentLength = stream.Length;
@@ -760,6 +760,7 @@ namespace FENROBEX.Data.Tasks
                         int readBytes = 0;
                         // The length is cast to int, so the file must be smaller than 2 GB.
                         int len = (int)stream.Length;
+                        stream.Position = 0;
                         do
                         {
                             readBytes = stream.Read(buffer, 0, Math.Min(len, BUFFER_SIZE));

@@ -390,14 +390,14 @@ namespace FENROBEX.Data.Tasks
             ConfigurationParameterBase param = ReadConfigurationNameAndType(reader);
 
             //skip the details, they are not kept
-            while (reader.Name != PQZXMLAttributes.Details.ToString())
+            while (reader.Name != PQZXMLAttributes.Details.ToString() && reader.Name != PQZXMLAttributes.Values.ToString())
             {
                 if (!reader.Read())
                     break;
             }
             if (reader.Name == PQZXMLAttributes.Details.ToString())
             {
-                while (reader.Name != PQZXMLAttributes.Path.ToString())
+                while (reader.Name != PQZXMLAttributes.Path.ToString() && reader.Name != PQZXMLAttributes.Values.ToString())
                 {
                     if (!reader.Read())
                         break;

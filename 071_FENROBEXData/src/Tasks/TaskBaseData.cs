@@ -181,10 +181,11 @@ namespace FENROBEX.Data.Tasks
             if (listTask.IsPopupNeeded != IsPopupNeeded)
                 return false;
 
-            // When both last instances exist, their result decides the outcome by itself, so
-            // NextExecutionTime is not compared in that case.
+            // When both last instances exist, they must match; NextExecutionTime is still compared
+            // afterwards.
             if (listTask.LastInstance != null && LastInstance != null)
-                return listTask.LastInstance.IsTheSame(LastInstance);
+                if (!listTask.LastInstance.IsTheSame(LastInstance))
+                    return false;
             if (listTask.NextExecutionTime != NextExecutionTime)
                 return false;
 

@@ -280,6 +280,7 @@ namespace FENROBEX.Data.Tasks
                             HashSet<MeasurementParameterBase> currResParameters = new HashSet<MeasurementParameterBase>();
                             if (reader.IsStartElement(Attributes.Parameters.ToString()))
                             {
+                                bool isEmptyParameters = reader.IsEmptyElement;
                                 reader.ReadStartElement(Attributes.Parameters.ToString());
                                 reader.MoveToContent();
                                 if (reader.IsStartElement(Attributes.Parameter.ToString()))
@@ -295,18 +296,16 @@ namespace FENROBEX.Data.Tasks
                                         }
                                     }
                                 }
-                                // Both end tags, Parameters and then ResolutionAndParameters, are
-                                // read only when parameters were found. An empty resolution entry
-                                // is left unconsumed, and the loop condition then ends reading
-                                // there.
-                                if (currResParameters.Count > 0)
+                                // The Parameters end tag is read only when the element was not
+                                // self-closing.
+                                if (!isEmptyParameters)
                                 {
-                                    reader.ReadEndElement();
-                                    reader.MoveToContent();
                                     reader.ReadEndElement();
                                     reader.MoveToContent();
                                 }
                             }
+                            reader.ReadEndElement();
+                            reader.MoveToContent();
 
                             // Resolutions with no parameters are dropped. A repeated resolution
                             // throws from Dictionary.Add.
@@ -936,6 +935,7 @@ namespace FENROBEX.Data.Tasks
             long eventIndex = long.Parse(reader.ReadElementString(Attributes.EventIndex.ToString()));
             reader.MoveToContent();
 
+            bool isEmptyOutputs = reader.IsEmptyElement;
             reader.ReadStartElement(Attributes.Outputs.ToString());
             reader.MoveToContent();
             List<string> outputs = new List<string>();
@@ -945,9 +945,12 @@ namespace FENROBEX.Data.Tasks
                 outputs.Add(output);
                 reader.MoveToContent();
             }
-            // This closes the Outputs element. The caller closes EventAndOutpus.
-            reader.ReadEndElement();
-            reader.MoveToContent();
+            // This closes the Outputs element when it was not self-closing. The caller closes EventAndOutpus.
+            if (!isEmptyOutputs)
+            {
+                reader.ReadEndElement();
+                reader.MoveToContent();
+            }
             return new EventToOutputs(compID, eventIndex, outputs);
         }
 
@@ -1008,8 +1011,7 @@ namespace FENROBEX.Data.Tasks
             // the next read still works.
             string taskStatusMessage = reader.ReadElementString(Attributes.StatusMessage.ToString());
             double taskProgress;
-            // Progress is parsed with the invariant culture, but the writers use the current
-            // culture. A culture with a comma decimal separator can therefore misread the value.
+            // Progress is parsed with the invariant culture, the culture the writers use.
             double.TryParse(reader.ReadElementString(Attributes.Progress.ToString()), NumberStyles.Any, CultureInfo.InvariantCulture, out taskProgress);
             reader.MoveToContent();
             long taskStartTime = long.Parse(reader.ReadElementString(Attributes.StartTime.ToString()));
@@ -1022,11 +1024,15 @@ namespace FENROBEX.Data.Tasks
             reader.MoveToContent();
             TaskSelectedComponentsAndTags taskSelectedComponents = taskLogComponents;
             // The components element exists only when the flag is false. The writer also omits it
-            // when the components are null, and the read then fails.
+            // when the components are null, and they are then read back as null.
             if (!useTaskLogGompnents)
             {
-                taskSelectedComponents = ReadTaskComponentsAndTags(reader.ReadElementString(Attributes.TaskComponentsAndTags.ToString()));
-                reader.MoveToContent();
+                taskSelectedComponents = null;
+                if (reader.IsStartElement(Attributes.TaskComponentsAndTags.ToString()))
+                {
+                    taskSelectedComponents = ReadTaskComponentsAndTags(reader.ReadElementString(Attributes.TaskComponentsAndTags.ToString()));
+                    reader.MoveToContent();
+                }
             }
 
             Dictionary<string, long> attachments = ReadAttachments(reader);
@@ -1250,22 +1256,24 @@ namespace FENROBEX.Data.Tasks
 
             values =new List<BaseValue>();
 
+            bool isEmptyValues = reader.IsEmptyElement;
             reader.ReadStartElement(Attributes.Values.ToString());
             reader.MoveToContent();
             while (reader.IsStartElement(Attributes.Value.ToString()))
             {
                 if (reader.Name == Attributes.Value.ToString())
                 {
+                    bool isEmptyValue = reader.IsEmptyElement;
                     reader.ReadStartElement(Attributes.Value.ToString());
                     reader.MoveToContent();
                     string valueString = string.Empty;
-                    if (reader.Name == Attributes.NumOfValues.ToString())
+                    if (!isEmptyValue && reader.Name == Attributes.NumOfValues.ToString())
                     {
                         // The count is read only to move past it. The value string alone drives
                         // parsing.
                         reader.ReadElementString(Attributes.NumOfValues.ToString());
                     }
-                    if (reader.Name == Attributes.Values.ToString())
+                    if (!isEmptyValue && reader.Name == Attributes.Values.ToString())
                     {
                         valueString = reader.ReadElementString(Attributes.Values.ToString());
                         // A Values element that is present but empty is rejected. A missing one
@@ -1278,12 +1286,18 @@ namespace FENROBEX.Data.Tasks
                     }
                     BaseValue currVal = Configurations.Utilities.ConfigurationParametersUtils.GetConfigurationValue(conf.ParameterType, valueString);
                     values.Add(currVal);
-                    reader.ReadEndElement();
+                    if (!isEmptyValue)
+                    {
+                        reader.ReadEndElement();
+                    }
                 }
             }
 
-            // This closes the outer Values element and then the Item.
-            reader.ReadEndElement();
+            // This closes the outer Values element, unless it was self-closing, and then the Item.
+            if (!isEmptyValues)
+            {
+                reader.ReadEndElement();
+            }
             reader.ReadEndElement();
             reader.MoveToContent();
         }
@@ -1342,12 +1356,12 @@ namespace FENROBEX.Data.Tasks
                 writer.WriteElementString(Attributes.Status.ToString(), currInstanceStatus.Status.ToString());
                 // StatusMessage.ToString throws if the message is null.
                 writer.WriteElementString(Attributes.StatusMessage.ToString(), currInstanceStatus.StatusMessage.ToString());
-                writer.WriteElementString(Attributes.Progress.ToString(), currInstanceStatus.Progress.ToString());
+                writer.WriteElementString(Attributes.Progress.ToString(), currInstanceStatus.Progress.ToString(CultureInfo.InvariantCulture));
                 writer.WriteElementString(Attributes.StartTime.ToString(), currInstanceStatus.StartTime.ToString());
                 writer.WriteElementString(Attributes.EndTime.ToString(), currInstanceStatus.EndTime.ToString());
                 writer.WriteElementString(Attributes.UseTaksLogDataComopnents.ToString(), currInstanceStatus.UseTaksLogDataComopnents.ToString());
                 // The components are omitted when the flag is true or when they are null. The
-                // reader requires them whenever the flag is false.
+                // reader reads them back as null when the flag is false and they are absent.
                 if (!currInstanceStatus.UseTaksLogDataComopnents && currInstanceStatus.TaskComponentsAndTags != null)
                 {
                     xmlTaskComponents = WriteTaskComponentsAndTags(currInstanceStatus.TaskComponentsAndTags, isUTF8);
@@ -1384,7 +1398,7 @@ namespace FENROBEX.Data.Tasks
             writer.WriteElementString(Attributes.TaskComponentsAndTags.ToString(), xmlTaskComponents);
 
             writer.WriteElementString(Attributes.TaskAddOnCode.ToString(), taskListData.TaskAddOnCode);
-            writer.WriteElementString(Attributes.Progress.ToString(), taskListData.Progress.ToString());
+            writer.WriteElementString(Attributes.Progress.ToString(), taskListData.Progress.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString(Attributes.IsPopupNeeded.ToString(), taskListData.IsPopupNeeded.ToString());
             // NextExecutionTime.ToString on a long? writes the plain number, which the reader
             // parses back with long.TryParse.
@@ -1401,7 +1415,7 @@ namespace FENROBEX.Data.Tasks
                 writer.WriteStartElement(Attributes.TaskInstance.ToString());
                 writer.WriteElementString(Attributes.Status.ToString(), inst.Status.ToString());
                 writer.WriteElementString(Attributes.StatusMessage.ToString(), inst.StatusMessage.ToString());
-                writer.WriteElementString(Attributes.Progress.ToString(), inst.Progress.ToString());
+                writer.WriteElementString(Attributes.Progress.ToString(), inst.Progress.ToString(CultureInfo.InvariantCulture));
                 writer.WriteElementString(Attributes.StartTime.ToString(), inst.StartTime.ToString());
                 writer.WriteElementString(Attributes.EndTime.ToString(), inst.EndTime.ToString());
                 writer.WriteElementString(Attributes.UseTaksLogDataComopnents.ToString(), inst.UseTaksLogDataComopnents.ToString());

@@ -175,8 +175,8 @@ namespace FENROBEX.Data.Triggers
             }
             
             // The parser reads both double values with the invariant culture.
-            writer.WriteElementString(Property.ShiftFromExecution.ToString(), scheduleTrigger.ShiftFromNextExecutionInHours.ToString());
-            writer.WriteElementString(Property.DataDurationAccordingToType.ToString(), scheduleTrigger.DataTimeDurationAccordingToType.ToString());
+            writer.WriteElementString(Property.ShiftFromExecution.ToString(), scheduleTrigger.ShiftFromNextExecutionInHours.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            writer.WriteElementString(Property.DataDurationAccordingToType.ToString(), scheduleTrigger.DataTimeDurationAccordingToType.ToString(System.Globalization.CultureInfo.InvariantCulture));
             writer.WriteElementString(Property.DataDurationType.ToString(), scheduleTrigger.DataDurationType.ToString());
             writer.WriteEndElement();
 

@@ -178,11 +178,12 @@ namespace CopyFilesOnStartup
             if (Directory.Exists(sourceModbusMapping))
             {
                 DirectoryInfo sourceDirInfo = new DirectoryInfo(sourceModbusMapping);
+                Directory.CreateDirectory(destinationModbusMapping);
                 DirectoryInfo destinationDirInfo = new DirectoryInfo(destinationModbusMapping);
 
                 FileInfo[] sourceFiles = sourceDirInfo.GetFiles();
-                // GetFiles throws if the user's mapping folder does not exist. It is not created
-                // here.
+                // GetFiles throws if the user's mapping folder does not exist, so it is created
+                // above when missing.
                 FileInfo[] destinationFiles = destinationDirInfo.GetFiles();
                 foreach (FileInfo sourceFile in sourceFiles)
                 {

@@ -86,5 +86,18 @@ namespace FENROBEX.PowerQuality.Tests
             UpdateRes.UpdateComplianceRuleOrParamResult(ComplianceResultEnum.Pass, ref result, custom);
             Assert.Equal(1000, (int)result);
         }
+
+        [Fact]
+        public void ParameterSelectionWrittenAndParsedKeepsTheFirstParameter()
+        {
+            var selection = new ComplianceParametersSelection();
+            selection.ComplianceParamSelectionMap["FLICKER"] = true;
+            selection.ComplianceParamSelectionMap["500_EVENTS"] = false;
+
+            ComplianceParametersSelection parsed = PowerQualityUtility.ParseSelectedComplianceParameters(PowerQualityUtility.GetXMLComplianceParametersStr(selection));
+
+            Assert.Equal(new[] { "500_EVENTS", "FLICKER" }, new SortedSet<string>(parsed.ComplianceParamSelectionMap.Keys));
+            Assert.True(parsed.ComplianceParamSelectionMap["FLICKER"]);
+        }
     }
 }

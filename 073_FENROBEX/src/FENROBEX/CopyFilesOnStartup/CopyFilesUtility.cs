@@ -30,9 +30,9 @@ namespace FENROBEX.CopyFilesOnStartup
         private const string G5_FILE_NAME = "G5.xml";
         private const string G5_AUTO_FETCH_FILE_NAME = "G5_Auto_Fetch_Data.xml";
         private const string G3_FILE_NAME = "G3.xml";
-        private const string PURE_3_PHASE = "Pure_3_Phase";
-        private const string PURE_SINGLE_PHASE = "Pure_Single_Phase";
-        private const string PURE_SINGLE_PHASE_VOLTAGE_ONLY = "Pure_Single_Phase_Only_Voltage";
+        private const string PURE_3_PHASE = "Pure_3_Phase.xml";
+        private const string PURE_SINGLE_PHASE = "Pure_Single_Phase.xml";
+        private const string PURE_SINGLE_PHASE_VOLTAGE_ONLY = "Pure_Single_Phase_Only_Voltage.xml";
 
         /// <summary>
         /// Installations older than this version get their configuration directory rebuilt from the
@@ -55,9 +55,9 @@ namespace FENROBEX.CopyFilesOnStartup
         };
 
         /// <summary>
-        /// In development (SCADA_ENV equals "development") this is the bin folder next to the
-        /// nearest .sln file; otherwise it is the FENROBEX folder under the roaming application
-        /// data.
+        /// In development (SCADA_ENV equals "development") this is the FENROBEX folder in the bin
+        /// folder next to the nearest .sln file; otherwise it is the FENROBEX folder under the
+        /// roaming application data.
         /// </summary>
         public static string BaseDir
         {
@@ -68,7 +68,7 @@ namespace FENROBEX.CopyFilesOnStartup
                 {
                     // If no .sln file is found above the working directory,
                     // TryGetSolutionDirectoryInfo returns null and FullName throws.
-                    return Path.Combine(TryGetSolutionDirectoryInfo().FullName, "bin");
+                    return Path.Combine(TryGetSolutionDirectoryInfo().FullName, "bin", FENROBEX_DIRECTORY);
                 }
 
                 return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), FENROBEX_DIRECTORY);
@@ -87,7 +87,7 @@ namespace FENROBEX.CopyFilesOnStartup
                 // step and the merge below depend on it.
                 bool deleteExistsFiles = CopyFilesUtility.DeleteUserDirectoryIfRequired(appDataFENROBEXDirectory, CONFIGURATION_DIRECTORY_NAME, UPGRADE_SERVER_VERSION, localVersion, false);
 
-                var replacePath = Path.Combine(BaseDir, FENROBEX_DIRECTORY, CONFIGURATION_DIRECTORY_NAME);
+                var replacePath = Path.Combine(BaseDir, CONFIGURATION_DIRECTORY_NAME);
                 // A null localVersion skips this deletion, since a comparison with null is false.
                 if(localVersion != null && localVersion < UPGRADE_PURE_CONFIGURATIONS)
                 {
@@ -159,10 +159,8 @@ namespace FENROBEX.CopyFilesOnStartup
                                     {
                                         if (removeItem.Value.TryGetValue(currentConfFileName, out List<string> removeConfigs))
                                         {
-                                            // Keys such as "Pure_Single_Phase" have no .xml
-                                            // extension, while FileInfo.Name includes it, so this
-                                            // test and the matching lookup only succeed for a file
-                                            // with no extension.
+                                            // Keys such as "Pure_Single_Phase.xml" include the .xml
+                                            // extension, as FileInfo.Name does.
                                             if(currentConfFileName == PURE_SINGLE_PHASE)
                                                 EventLog.WriteEntry("Application", $"UnitsConfiguration custom action first conf to remove: {removeConfigs[0]}", EventLogEntryType.Warning, 1024);
 
@@ -194,10 +192,9 @@ namespace FENROBEX.CopyFilesOnStartup
 
                             if (isFileChanged)
                             {
-                                // FileMode.Open without truncation: if the new content is shorter
-                                // than the old, trailing bytes of the old file stay after the
-                                // written data.
-                                using (var stream = new FileStream(currentConfillePath, FileMode.Open, FileAccess.Write))
+                                // FileMode.Create truncates the existing file, so no trailing
+                                // bytes of the old file stay after the written data.
+                                using (var stream = new FileStream(currentConfillePath, FileMode.Create, FileAccess.Write))
                                 {
                                     PQZxmlWriter.WriteUnitConfigurations(currentConfigurations, stream);
                                 }

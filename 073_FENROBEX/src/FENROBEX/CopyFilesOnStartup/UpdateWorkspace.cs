@@ -16,8 +16,9 @@ namespace FENROBEX.CopyFilesOnStartup
         public static readonly Version UPGRADE_SERVER_VERSION = new Version(1, 0, 2, 24);
 
         /// <summary>
-        /// With SCADA_ENV set to "development" the base is the "bin" folder next to the nearest
-        /// solution file; otherwise it is the roaming application data FENROBEX folder.
+        /// With SCADA_ENV set to "development" the base is the FENROBEX folder in the "bin" folder
+        /// next to the nearest solution file; otherwise it is the roaming application data
+        /// FENROBEX folder.
         /// </summary>
         public static string BaseDir
         {
@@ -29,7 +30,7 @@ namespace FENROBEX.CopyFilesOnStartup
                     // Returns null when no ancestor contains a .sln file, and Path.Combine then
                     // throws on slnInfo.FullName.
                     var slnInfo = TryGetSolutionDirectoryInfo();
-                    return Path.Combine(slnInfo.FullName, "bin");
+                    return Path.Combine(slnInfo.FullName, "bin", FENROBEX_DIRECTORY_NAME);
                 }
 
                 return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), FENROBEX_DIRECTORY_NAME);
@@ -45,7 +46,7 @@ namespace FENROBEX.CopyFilesOnStartup
         {
             try
             {
-                string appDataFENROBEXDirectory = Path.Combine(BaseDir, FENROBEX_DIRECTORY_NAME);
+                string appDataFENROBEXDirectory = BaseDir;
                 if (Directory.Exists(appDataFENROBEXDirectory))
                 {
                     string clientWorkspaceFile = Path.Combine(appDataFENROBEXDirectory, FENROBEX_CLIENT_WORKSPACE_NAME);

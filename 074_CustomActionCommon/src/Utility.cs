@@ -290,6 +290,7 @@ namespace CustomActionCommon
             if (Directory.Exists(mappingFolderService))
             {
                 DirectoryInfo serviceDirInfo = new DirectoryInfo(mappingFolderService);
+                Directory.CreateDirectory(mappingFolderClient);
                 DirectoryInfo clientDirInfo = new DirectoryInfo(mappingFolderClient);
                 FileInfo[] serviceMappingFiles = serviceDirInfo.GetFiles();
                 FileInfo[] clientMappingFiles = clientDirInfo.GetFiles();
@@ -306,8 +307,8 @@ namespace CustomActionCommon
                     }
                     
                     // Only mappings missing from the client are copied, so client-edited files
-                    // with the same name are kept. GetFiles on the client folder throws if that
-                    // folder does not exist.
+                    // with the same name are kept. The client folder is created first if it
+                    // does not exist.
                     if (!isFileExistsInClient)
                     {
                         string destinationFilePath = Path.Combine(mappingFolderClient, serviceMappingFile.Name);

@@ -525,9 +525,16 @@ namespace FENROBEX.Json.G4
                         connection.BinaryBurstCallback = null;
                         connection.XmlCallback = null;
                         connection.XmlBurstCallback = null;
-                        // This removal happens outside _gLock, unlike every other change to these
+                        // This removal happens under _gLock, like every other change to these
                         // dictionaries.
-                        _jsonConnectionsMapByIP.Remove(ip);
+                        lock (_gLock)
+                        {
+                            JsonConnection current;
+                            if (_jsonConnectionsMapByIP.TryGetValue(ip, out current) && current == connection)
+                            {
+                                _jsonConnectionsMapByIP.Remove(ip);
+                            }
+                        }
                     }
                 }
 
@@ -951,8 +958,8 @@ namespace FENROBEX.Json.G4
 
         /// <summary>
         /// Returns Success as soon as the work is queued. The real result arrives later through the
-        /// connection's XmlCallback. If the work fails, the error is logged and no callback is
-        /// made, so the host does not hear back about that request.
+        /// connection's XmlCallback. If the work fails, the error is logged and reported through
+        /// XmlCallback with a failure status.
         /// </summary>
         public IOperationStatus RequestDeviceAsync(Guid ConnectionID, Guid requestID, string request)
         {
@@ -987,6 +994,9 @@ namespace FENROBEX.Json.G4
                     catch (Exception e)
                     {
                         LogError(e.ToString());
+                        var callback = conn.XmlCallback;
+                        if (callback != null)
+                            callback(ConnectionID, requestID, null, new GatewayOperationStatus(e.Message, StatusCode.Failure), e);
                     }
                 }).ConfigureAwait(false);
 
@@ -1000,7 +1010,7 @@ namespace FENROBEX.Json.G4
 
         /// <summary>
         /// Binary version of RequestDeviceAsync; the result arrives through BinaryCallback, and
-        /// failures are logged only.
+        /// failures are logged and reported through BinaryCallback with a failure status.
         /// </summary>
         public IOperationStatus RequestDeviceAsync(Guid connectionID, Guid requestID, byte[] request)
         {
@@ -1033,6 +1043,9 @@ namespace FENROBEX.Json.G4
                     catch (Exception e)
                     {
                         LogError(e.ToString());
+                        var callback = conn.BinaryCallback;
+                        if (callback != null)
+                            callback(connectionID, requestID, null, new GatewayOperationStatus(e.Message, StatusCode.Failure), e);
                     }
                 }).ConfigureAwait(false);
 

@@ -737,8 +737,18 @@ namespace FENROBEX.Json.G4
             string request = String.Format(@"http://{0}/goform/signIn?g4pwd={1}&lang=0&lite=0&g4username={2}", ip, EscapeQueryValue(pswrd), EscapeQueryValue(userName));
             string response;
             string error;
+            bool sent;
+            try
+            {
+                sent = TrySendRequest(request, out response, out error);
+            }
+            catch (AggregateException ex)
+            {
+                G4JasonGateway.LogError(ex.ToString());
+                return false;
+            }
 
-            if (TrySendRequest(request, out response, out error))
+            if (sent)
             {
                 JObject jLogin = JsonConvert.DeserializeObject(response) as JObject;
                 string cid = String.Empty;

@@ -25,6 +25,7 @@ namespace FENROBEX.Json.G4.Realtime
     internal class RealtimeEngine
     {
         CancellationTokenSource _source;
+        private readonly object _sessionLock = new object();
 
         // 0 - NotInRealTime
         // 1 - inRealTime
@@ -56,6 +57,8 @@ namespace FENROBEX.Json.G4.Realtime
         {
             // Settings are built before the realtime flag is set, so a newly started download loop
             // never reads a null _currentParameterSettings on its first pass.
+            lock (_sessionLock)
+            {
             InitOnNewOrAddParameters(parameters);
 
             // Interlocked.Exchange makes the 0 to 1 transition atomic, so concurrent callers start
@@ -64,6 +67,7 @@ namespace FENROBEX.Json.G4.Realtime
             if (Interlocked.Exchange(ref _inRealtime, 1) == 0)
             {
                 Start();
+            }
             }
         }
 
@@ -177,6 +181,8 @@ namespace FENROBEX.Json.G4.Realtime
 
         public void Stop()
         {
+            lock (_sessionLock)
+            {
             try
             {
                 // The flag is cleared first, so a Start request arriving during teardown begins a
@@ -200,6 +206,7 @@ namespace FENROBEX.Json.G4.Realtime
             }
             catch (Exception)
             {
+            }
             }
         }
 

@@ -178,7 +178,7 @@ namespace FENROBEX.Telbetec.Gateway
 
                 // Parameters with no mapping are never requested and do not appear in the returned
                 // dictionary.
-                if (_deviceMapping.ContainsKey(parameterCode))
+                if (_deviceMapping.ContainsKey(parameterCode) && !measurementParameters.ContainsKey(parameter))
                 {
                     measurementParameters.Add(parameter, null);
                 }
@@ -198,7 +198,7 @@ namespace FENROBEX.Telbetec.Gateway
 
                     foreach (var measVal in measurementParameters)
                     {
-                        // A parameter that appears twice in the input is read twice but only its
+                        // A parameter that appears in two batches is read twice but only its
                         // first value is kept.
                         if (!measurementValues.Keys.Contains(measVal.Key))
                         {
@@ -436,8 +436,8 @@ namespace FENROBEX.Telbetec.Gateway
             // The result starts with every device already known, so it is not empty even when the
             // scan finds nothing new.
             HashSet<G3DeviceInfo> devices = new HashSet<G3DeviceInfo>(this.SerialToG3InfoDevices.Values);
-            // Baud rates are tried in list order, and the scan stops at the first rate after which
-            // the result set is not empty.
+            // Baud rates are tried in list order, and the scan stops at the first rate at which
+            // any device answers.
             foreach (Int32 baudrate in this.LIST_OF_BAUDRATE)
             {
                 lock (this.LockerRequestResponse)
@@ -449,6 +449,7 @@ namespace FENROBEX.Telbetec.Gateway
                         this._serialPort = GetNewSerialPort(port, baudrate);
 
                         var lstDev = this.ScanDevices();
+                        bool isAnyDeviceAnswered = lstDev.Count > 0;
                         lstDev.RemoveWhere(u => this.SerialToG3InfoDevices.ContainsKey(u.SerialNumber));
 
                         foreach (G3DeviceInfo dev in lstDev)
@@ -460,9 +461,9 @@ namespace FENROBEX.Telbetec.Gateway
                             }
                         }
 
-                        // Because the result already holds known devices, a port with any known
-                        // device stops after the first baud rate.
-                        if (devices.Count > 0)
+                        // Known devices in the result do not stop the scan; only a device that
+                        // answered at this rate does.
+                        if (isAnyDeviceAnswered)
                         {
                             if (this._serialPort.IsOpen)
                             {

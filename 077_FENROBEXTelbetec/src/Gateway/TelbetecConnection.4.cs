@@ -477,9 +477,9 @@ namespace FENROBEX.Telbetec.Gateway
                 }
             }
 
-            // All stored events were consumed without hitting the end time or the limit. The
-            // position after the last batch is saved, so a later call continues from there.
-            if (!didReachedEndTime) //we reached the last event stored without reaching the end of filter - next event might be with time >= endtime.
+            // All stored events were consumed without hitting the end time or the limit. When
+            // events were read, the position after the last batch is saved, so a later call continues from there.
+            if (!didReachedEndTime && lastTimeStampOfReadedEvent != 0) //we reached the last event stored without reaching the end of filter - next event might be with time >= endtime.
             {
 
                 lastEventInfo.IndexOfFirstEventPageToGet = currentPage;

@@ -124,9 +124,8 @@ namespace FENROBEX.Telbetec.Gateway
                 var numSteps = ((Data.Common.Values.FENROBEXValue<ushort>)ParseByteTypeConfigValue(response, currentByteToRead));
                 currentByteToRead += 2;
                 // The step size is a DSP float built from a two-byte mantissa and a two-byte
-                // exponent, and is cast to the type of the G3_NUM_OF_STEPS parameter before it is
-                // multiplied.
-                var stepSize = ((Data.Common.Values.FENROBEXValue<float>)CalculateDSPFloatValue(configsToRemove2, response.SubArray(currentByteToRead, 2), response.SubArray(currentByteToRead + 2, 2)));
+                // exponent, and is decoded as a float before it is multiplied.
+                var stepSize = new FENROBEXValue<float>((float)(Converters.ConvertSignedByteArrToShort(response.SubArray(currentByteToRead, 2)) / Math.Pow(2, 15) * Math.Pow(2, Converters.ConvertSignedByteArrToShort(response.SubArray(currentByteToRead + 2, 2)))), FENROBEXType.REAL4);
                 currentByteToRead += 4;
                 validatedConfigurations.Remove(configsToRemove1);
                 validatedConfigurations.Remove(configsToRemove2);

@@ -43,9 +43,12 @@ namespace FENROBEX.Telbetec.Gateway
         /// </summary>
         public void Start(string serial)
         {
-            _timer.Start();
-            _serial.Add(serial);
-            IsOperationActiveForDevice[serial] = true;
+            lock (oprtaionLock)
+            {
+                _timer.Start();
+                _serial.Add(serial);
+                IsOperationActiveForDevice[serial] = true;
+            }
         }
         public async void Run()
         {
@@ -60,45 +63,64 @@ namespace FENROBEX.Telbetec.Gateway
                 _isRuuning = true;
             }
             _timer.Stop();
-            string goodResultSerial = string.Empty;
+            List<string> goodResultSerials = new List<string>();
             try
             {
-                foreach (var serial in _serial)
+                List<string> serials;
+                lock (oprtaionLock)
+                {
+                    serials = new List<string>(_serial);
+                }
+                foreach (var serial in serials)
                 {
                     // Each serial runs on a pool thread in turn; the next one starts only after
                     // the previous result arrives.
                     if (await Task.Factory.StartNew(() => { return Operation(serial); }))
                     {
                         IsOperationActiveForDevice[serial] = false;
-                        goodResultSerial = serial;
+                        goodResultSerials.Add(serial);
                     }
                 }
-                // Only the last serial that succeeded in this pass is removed; others that
-                // succeeded stay and run again next pass.
-                if (!string.IsNullOrEmpty(goodResultSerial))
+                // Every serial that succeeded in this pass is removed.
+                lock (oprtaionLock)
                 {
-                    _serial.Remove(goodResultSerial);
+                    foreach (var goodResultSerial in goodResultSerials)
+                    {
+                        _serial.Remove(goodResultSerial);
+                    }
                 }
-                if (_serial.Count > 0)
-                {
-                    _timer.Start();
-                }
-                _isRuuning = false;
             }
             catch { }
+            finally
+            {
+                lock (oprtaionLock)
+                {
+                    if (_serial.Count > 0)
+                    {
+                        _timer.Start();
+                    }
+                    _isRuuning = false;
+                }
+            }
         }
         public void Stop(string serial)
         {
-            _serial.Remove(serial);
-            if (_serial.Count == 0)
+            lock (oprtaionLock)
             {
-                _timer.Stop();
+                _serial.Remove(serial);
+                if (_serial.Count == 0)
+                {
+                    _timer.Stop();
+                }
             }
         }
         public void Stop()
         {
-            _serial.Clear();
-            _timer.Stop();
+            lock (oprtaionLock)
+            {
+                _serial.Clear();
+                _timer.Stop();
+            }
         }
     }
 

@@ -208,7 +208,7 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateTaskUI.ViewModels
             if (WizardStateChangedEvent != null)
             {
                 FENROBEX.AddOn.TaskUI.AddOnView.Enums.TaskTriggerType triggerType;
-                if (_wizardDataSource.TriggerType != TriggerType.PeriodicAndOnAlarm || _wizardDataSource.TriggerType != TriggerType.None)
+                if (_wizardDataSource.TriggerType != TriggerType.PeriodicAndOnAlarm && _wizardDataSource.TriggerType != TriggerType.None)
                 {
                     triggerType = ConvertDataSourceTriggerTypeToAddOnTrigger(_wizardDataSource.TriggerType);
                 }

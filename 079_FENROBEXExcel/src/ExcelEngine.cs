@@ -569,11 +569,11 @@ namespace FENROBEX.Excel
                 else
                 {
                     DateTime dt;
-                    // The last six characters are dropped before parsing, so a trailing zone
-                    // suffix such as "+02:00" is never read. The parsed value is then stored as an
+                    // A trailing "Z" or six-character zone suffix such as "+02:00" is dropped
+                    // before parsing and never read. The parsed value is then stored as an
                     // OLE Automation date number with StyleIndex 1 (the date-time style), written
                     // in invariant culture so the decimal separator is always a dot.
-                    bool canParse = DateTime.TryParse(value.Substring(0, value.Length - 6), out dt);
+                    bool canParse = DateTime.TryParse(value.Substring(0, value.EndsWith("Z") ? value.Length - 1 : value.Length - 6), out dt);
                     if (canParse)
                         retVal = new Cell()
                         {

@@ -130,12 +130,12 @@ namespace FENROBEX.CommonReport
             float shortCircuit = float.NaN;
             if (complianceSummary.ComplianceAdditionalData != null)
             {
-                complianceSummary.ComplianceAdditionalData.TryGetConfigurationValue(StandardConfigurationEnum.SHORT_CIRCUIT_CURRENTS, out shortCircuit);
-                complianceSummary.ComplianceAdditionalData.TryGetConfigurationValue(StandardConfigurationEnum.UNIT_CURRENT_RATING, out deviceRating);
+                complianceSummary.ComplianceAdditionalData.TryGetConfigurationValue(StandardConfigurationEnum.SHORT_CIRCUIT_CURRENTS, out deviceRating);
+                complianceSummary.ComplianceAdditionalData.TryGetConfigurationValue(StandardConfigurationEnum.UNIT_CURRENT_RATING, out shortCircuit);
             }
 
-            // The sixth value line is filled from the unit current rating while its caption reads
-            // "Current Short Circuit"; the actual short-circuit value goes on its own row below.
+            // The sixth value line is filled from the short-circuit current to match its caption
+            // "Current Short Circuit"; the unit current rating goes on its own row below.
             if (!float.IsNaN(deviceRating))
             {
                 var deviceRatingStr = NumericFormatUtils.FormatValueWithoutUnits(deviceRating, LocalizationSettings.Instance.NumberFormatSettings.GetCulture(),
@@ -157,8 +157,8 @@ namespace FENROBEX.CommonReport
                 Multiline = true,
                 Lines = captionsWithData.ToArray()
             };
-            // The short-circuit row sits under the data label; its Y depends on the data label's
-            // height, not on the caption label's.
+            // The load-current (I_L) row, filled from the unit current rating, sits under the data
+            // label; its Y depends on the data label's height, not on the caption label's.
             posY += labelData.HeightF;
 
             XRRichText labelUnit = new XRRichText()

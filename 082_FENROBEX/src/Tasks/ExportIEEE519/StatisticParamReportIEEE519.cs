@@ -31,8 +31,9 @@ namespace FENROBEX.Tasks.ExportIEEE519
             XRLabel lblTransformerHeating = new XRLabel();
             lblTransformerHeating.Text = transformerHeatingDesc;
             lblTransformerHeating.WidthF = (float)this._pageWidth;
-			// The position is advanced, but the label keeps its default location, so it is not
-			// placed at the previous DetailBandPostionY.
+			lblTransformerHeating.LocationF = new PointF(0, this.DetailBandPostionY);
+			// The label is placed at the current DetailBandPostionY, and the position is then
+			// advanced past it.
 			this.DetailBandPostionY += lblTransformerHeating.HeightF;
             
             Detail.Band.Controls.Add(lblTransformerHeating);

@@ -158,6 +158,9 @@ namespace FENROBEX.ExcelEngine.Writer
             sheetData.AppendChild(colData);
             sheetData.AppendChild(emptyRow);
             sheetData.AppendChild(rowTemp);
+
+            xlPackage.WorkbookPart.Workbook.Save();
+            xlPackage.Close();
         }
 
         public void ResetLastPointMeasured()
@@ -271,6 +274,9 @@ namespace FENROBEX.ExcelEngine.Writer
             SheetData sheetData = parts[(int)_sheetDataCounter].Worksheet.GetFirstChild<SheetData>();
 
             FillSheetDataWithEventsLog(Events, GMTOffset, sheetData);
+
+            xlPackage.WorkbookPart.Workbook.Save();
+            xlPackage.Close();
 
 
 
@@ -778,7 +784,7 @@ namespace FENROBEX.ExcelEngine.Writer
 
     
         /// <summary>
-        /// Adds a sheet with id 1 and no rows.
+        /// Adds a sheet with the next data sheet id and no rows.
         /// </summary>
         private void InsertEmptyDataTableUsingOpenxml( string sheetTitle)
         {
@@ -792,7 +798,7 @@ namespace FENROBEX.ExcelEngine.Writer
 
             // Add blank table
             DataTable emptySheetAsDataTable = new DataTable();
-            UInt32Value currentSheetID = 1;
+            UInt32Value currentSheetID = _sheetDataCounter++ + 2;
 
             // Create new worksheets, rows and cells
             WorksheetPart worksheetPart = workbookPart.AddNewPart<WorksheetPart>();
@@ -1191,6 +1197,12 @@ namespace FENROBEX.ExcelEngine.Writer
                 testCell = new Cell()
                 {
                     DataType = CellValues.String,
+                    CellValue = new CellValue(PQEventObject is null ? string.Empty : PQEventObject.VoltagePhases.ToString()),
+                    StyleIndex = 4
+                }; rowTemp.AppendChild(testCell);
+                testCell = new Cell()
+                {
+                    DataType = CellValues.String,
                     CellValue = new CellValue(eventObject.Severity.ToString()),
                     StyleIndex = 4
                 }; rowTemp.AppendChild(testCell);
@@ -1214,16 +1226,10 @@ namespace FENROBEX.ExcelEngine.Writer
                     CellValue = new CellValue(temp.ToString()),
                     StyleIndex = 4
                 }; rowTemp.AppendChild(testCell);
-                // Phases, value and deviation are written only for PQ events, so other rows are
-                // shorter than the header. The cell order here also differs from the header order.
+                // Value and deviation are written only for PQ events, so other rows are
+                // shorter than the header.
                 if (!(PQEventObject is null))
                 {
-                    testCell = new Cell()
-                    {
-                        DataType = CellValues.String,
-                        CellValue = new CellValue(PQEventObject.VoltagePhases.ToString()),
-                        StyleIndex = 4
-                    }; rowTemp.AppendChild(testCell);
                     testCell = new Cell()
                     {
                         DataType = CellValues.String,
@@ -1448,7 +1454,7 @@ namespace FENROBEX.ExcelEngine.Writer
                                     // 1,500,000 into 1.5 with a mega-prefixed unit.
                                     newVal = (float)(newVal / (Math.Pow(1000, power)));
                                 }
-                                data.Add(newVal.ToString());
+                                data.Add(FormatNumberToStr(newVal));
                             }
                             else
                             {
@@ -1464,7 +1470,7 @@ namespace FENROBEX.ExcelEngine.Writer
                         {
                             if (value.Status != Data.Common.Values.DataValueStatus.Bad)
                             {
-                                data.Add(((Data.Common.Values.FENROBEXValue<float>)value).Value.ToString());
+                                data.Add(FormatNumberToStr(((Data.Common.Values.FENROBEXValue<float>)value).Value));
                             }
                             else
                             {
@@ -1476,6 +1482,11 @@ namespace FENROBEX.ExcelEngine.Writer
                 TupleList.Add(new Tuple<string, List<string>>(measure, data));
             }
             return TupleList;
+        }
+
+        private string FormatNumberToStr(float value)
+        {
+            return float.IsNaN(value) ? string.Empty : value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private string FormatValueToStr(float normalizedVal, string units)

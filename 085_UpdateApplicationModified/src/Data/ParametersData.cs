@@ -34,17 +34,17 @@ namespace UpdateApplicationModified.Data
                 // Equality depends on how many fields this instance fills in, so a.Equals(b) and
                 // b.Equals(a) can differ.
                 if(!string.IsNullOrEmpty(ParameterName) && !string.IsNullOrEmpty(Quantity) && !string.IsNullOrEmpty(SyncInterval))
-                    return prmDta.ParameterName.Equals(ParameterName) && prmDta.Quantity.Equals(Quantity) && prmDta.SyncInterval.Equals(SyncInterval);
+                    return ParameterName.Equals(prmDta.ParameterName) && Quantity.Equals(prmDta.Quantity) && SyncInterval.Equals(prmDta.SyncInterval);
 
 
                 if (!string.IsNullOrEmpty(ParameterName) && !string.IsNullOrEmpty(Quantity))
-                    return prmDta.ParameterName.Equals(ParameterName) && prmDta.Quantity.Equals(Quantity);
+                    return ParameterName.Equals(prmDta.ParameterName) && Quantity.Equals(prmDta.Quantity);
 
 
                 // With only the name set, a case-insensitive substring match is enough, so "ab"
                 // equals "XABY".
                 if (!string.IsNullOrEmpty(ParameterName))
-                    return prmDta.ParameterName.ToUpper().Contains(ParameterName.ToUpper());
+                    return prmDta.ParameterName != null && prmDta.ParameterName.ToUpper().Contains(ParameterName.ToUpper());
 
                 // An instance without a name equals nothing, not even itself.
                 return false;

@@ -112,11 +112,10 @@ namespace FENROBEX.Tasks.ExportGenericTaskUI.ViewModels
       
       _wizardDataSource.ComplianceCode = complianceParametersSelection.ComplianceType;
 
-      // Dictionary.Add throws ArgumentException when a key already exists, so loading a selection
-      // whose codes are already in the map fails partway through.
+      // A code that is already in the map takes the loaded value.
       foreach (var prm in complianceParametersSelection.ComplianceParamSelectionMap)
       {
-        _wizardDataSource.CompliancePrmCodeToClientGenericReqMap.Add(prm.Key, prm.Value);
+        _wizardDataSource.CompliancePrmCodeToClientGenericReqMap[prm.Key] = prm.Value;
       }
     }
     #endregion

@@ -1083,8 +1083,8 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
             resultLabel.LocationF = new PointF(xLocationInReportHeader, PositionY);
             resultLabel.Html = 
                  "<b>Заключение.</b>Измерения проведены в соответствии с требованиями ГОСТ 30804.4.30, класс А. "+
-                 "Из результатов испытаний ЭЭ на соответствие требованиям ГОСТ 32144 в пункте контроля, указанном в пунктах 3-5 протокола, за период "+
-                 "времени, установленного в пункте 4 протокола, следует, что значения показателей качества электроэнергии:";
+                 "Из результатов испытаний ЭЭ на соответствие требованиям ГОСТ 32144 в пункте контроля, указанном в пунктах 4-6 протокола, за период "+
+                 "времени, установленного в пункте 9 протокола, следует, что значения показателей качества электроэнергии:";
             resultLabel.ForeColor = Color.Blue;
             resultLabel.WidthF = (float)_pageWidth;
 
@@ -1097,8 +1097,8 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
             float summaryTablesHeight = AddSummaryTables(Detail, complianceSummary, complianceParametersSelection, preTranslationStr, baseReport);
 
             // AddSummaryTables returns an absolute Y position that already includes PositionY;
-            // adding it pushes the signatures further down by the starting offset.
-            PositionY += summaryTablesHeight + 14;
+            // it replaces PositionY rather than being added to it.
+            PositionY = summaryTablesHeight + 14;
                        
             var manualSignLabel = BuildManualSignLabel(xLocationInReportHeader, PositionY, _pageWidth);
             Detail.Controls.Add(manualSignLabel);

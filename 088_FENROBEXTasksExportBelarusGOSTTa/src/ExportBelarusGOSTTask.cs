@@ -266,14 +266,14 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
                     BelarusGOSTEventParamReport eventReport = null;
 
                     // Create sub report for this param
-                    if (compEventParam.ChartSummaryList.Count > 0 && compEventParam.ChartSummaryList[0] is ChartSummaryInfo)
+                    if (compEventParam.ChartSummaryList.Count > 0)
                     {
                         var firstChart = compEventParam.ChartSummaryList[0] as ChartSummaryInfo;
 
                         // A parameter whose only chart is a DetectionThreshold gets no sub-report.
                         // eventReport stays null and only the ThresholdTableMultipleChart branch,
                         // which does not touch eventReport, can then run.
-                        if (compEventParam.ChartSummaryList.Count > 1 || firstChart.ChartType != ChartTypeEnum.DetectionThreshold)
+                        if (compEventParam.ChartSummaryList.Count > 1 || firstChart == null || firstChart.ChartType != ChartTypeEnum.DetectionThreshold)
                         {
                             eventReport = (BelarusGOSTEventParamReport)this.BuildEventSubReport();
                             var translatedParamName = TranslateOrSetDefault(_preTranslationStr + "_" + compEventParam.ParamCode, compEventParam.ParamDisplayName);
@@ -281,7 +281,7 @@ namespace FENROBEX.Tasks.ExportBelarusGOSTTask
                             // A DetectionThreshold first chart always gets a title. Other
                             // parameters get one only for the first parameter that builds a
                             // report, and paramCounter stops the title from repeating.
-                            if (firstChart.ChartType == ChartTypeEnum.DetectionThreshold) // Should be the only single chart or last
+                            if (firstChart != null && firstChart.ChartType == ChartTypeEnum.DetectionThreshold) // Should be the only single chart or last
                             {
                                 eventReport.AddTitle();
                             }

@@ -89,11 +89,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             for (int index1 = 0; index1 < phaseIdSet.Count; ++index1)
                             {
                                 PQDIFSeriesInstaces seriesInstacesForWrite = new PQDIFSeriesInstaces();
-                                // The channel index comes from num1, which counts up across all
-                                // events and phases in this call. Each new channel instance
+                                // The channel index comes from num1, which counts the channels
+                                // added to the records in this call. Each new channel instance
                                 // therefore gets the next position, in the same order as the
                                 // definitions appended at line 142.
-                                PQDIFOneChannelInstance pqdifOneChannelInstance = new PQDIFOneChannelInstance(num1++, seriesInstacesForWrite, double.NaN, -1, double.NaN);
+                                PQDIFOneChannelInstance pqdifOneChannelInstance = new PQDIFOneChannelInstance(num1, seriesInstacesForWrite, double.NaN, -1, double.NaN);
                                 PQDIFOneSeriesDefinition OneSeriesDef = new PQDIFOneSeriesDefinition();
                                 // Series are added in a fixed order: time, then magnitude, then
                                 // duration. Each definition is followed by its matching instance,
@@ -171,6 +171,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                     case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_USS:
                                         ObservationRecord.AddChannelInstance(pqdifOneChannelInstance);
                                         DatasourceRecord.ChannelDefinitions.Add(oneChannelDefinitionList[index1]);
+                                        ++num1;
                                         break;
                                 }
                             }
@@ -341,7 +342,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case FENROBEX.Data.Measurements.Enums.Group.NegSeqPower:
                     case FENROBEX.Data.Measurements.Enums.Group.ZeroSeqPower:
                     case FENROBEX.Data.Measurements.Enums.Group.UnbalancePower:
-                        return "ID_QU_VAHOURS";
+                        return "ID_QU_VA";
                     case FENROBEX.Data.Measurements.Enums.Group.PowerFactor:
                     case FENROBEX.Data.Measurements.Enums.Group.PowerFactorInd:
                     case FENROBEX.Data.Measurements.Enums.Group.PowerFactorCap:

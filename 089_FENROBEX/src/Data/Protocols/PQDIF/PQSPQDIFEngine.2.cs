@@ -242,11 +242,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             ConfigurationParameterAndValueContainer confParamContainer = null;
                             ChunkData chunkdata = null;
                             List<PQDIFOneChannelInstanceWithInfo> waveformsWithRefrences = null;
+                            int dataRecordKey = -1;
                             // Instances with matching stamp vectors share one data record.
                             // Waveform instances also share that block's configuration and
                             // waveform records, but only when a waveform record exists for the
-                            // key. If it does not, the dictionary lookup throws and the instance
-                            // is dropped.
+                            // key. If it does not, the first waveform instance of the block
+                            // creates them below.
                             foreach (KeyValuePair<int, List<double>> t in baseTimeStamps)
                             {
                                 if (CompareTimeStampsVectors(t.Value, timeStampVector))
@@ -257,7 +258,8 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                     si = syncintervals[t.Key].Item1;
                                     syncTimeInterval = syncintervals[t.Key].Item2;
                                     timeVector = ((BaseDataRecord)record).DataTimeStamps;
-                                    if (currnetFoundInChannel && baseRecordDic.Count > 0)
+                                    dataRecordKey = t.Key;
+                                    if (currnetFoundInChannel && baseRecordDic.ContainsKey(t.Key))
                                     {
                                         bpqz = baseRecordDic[t.Key];
                                         chunkdata = bpqz.Chunks[0];
@@ -294,14 +296,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                     timeDateVector, customMeasContainer);
                                 fenrobexContainer.AddRecord(dataRecord);
                                 syncintervals.Add(fenrobexContainer.RecordsCount - 1, new Tuple<SyncInterval, double>(si, syncTimeInterval));
+                                dataRecordKey = fenrobexContainer.RecordsCount - 1;
                             }
 
                             // The first waveform channel of a block creates the configuration
-                            // record and then the waveform record. After these two adds,
-                            // RecordsCount-2 and RecordsCount-3 both equal the block's data record
-                            // index, but only if no other record was added after that data record.
-                            // A second new block inserted in between would break this lookup by
-                            // key.
+                            // record and then the waveform record. Both are keyed by the block's
+                            // data record index.
                             if (!isContainsWaveformInTime)
                             {
                                 if (currnetFoundInChannel)
@@ -311,7 +311,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                     baseConfigurationRecord.AddConfigurations(timeVector.First(), confParamContainer);
 
                                     fenrobexContainer.AddRecord(baseConfigurationRecord);
-                                    configRecordDic.Add(fenrobexContainer.RecordsCount - 2, baseConfigurationRecord);
+                                    configRecordDic.Add(dataRecordKey, baseConfigurationRecord);
                                     ///waveform record
 
 
@@ -320,9 +320,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                     bpqz.Chunks = new List<ChunkData>();
                                     bpqz.Chunks.Add(chunkdata);
                                     fenrobexContainer.AddRecord(bpqz);
-                                    baseRecordDic.Add(fenrobexContainer.RecordsCount - 3, bpqz);
+                                    baseRecordDic.Add(dataRecordKey, bpqz);
                                     waveformsWithRefrences = new List<PQDIFOneChannelInstanceWithInfo>();
-                                    waveformsOfPqz.Add(fenrobexContainer.RecordsCount - 3, waveformsWithRefrences);
+                                    waveformsOfPqz.Add(dataRecordKey, waveformsWithRefrences);
                                 }
 
                             }
@@ -464,7 +464,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                                 recordInfo.Parameters.Add(mpv.MeasurementParameter);
                                                 foreach (var item in allChannelInstances)
                                                 {
-                                                    if (item.ParameterAndValue != null && item.ParameterAndValue.Count > 0 && item.ParameterAndValue.First().MeasurementParameter.GroupCode == "FREQ")
+                                                    if (item.ParameterAndValue != null && item.ParameterAndValue.Count > 0 && item.ParameterAndValue.First() != null && item.ParameterAndValue.First().MeasurementParameter.GroupCode == "FREQ")
                                                     {
                                                         if (item.ChannelDefinition.Phase == PhaseID.ID_PHASE_AN)
                                                         {
@@ -576,12 +576,15 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             // The block's end is cut to a whole number of cycles. With 1000 stamps
                             // and 256 samples per cycle, the cut is at index 1000 - 232 - 1 = 767.
                             // If no channel had a frequency in range, sampleRate is 0 here and the
-                            // modulo throws. That exception is not caught here.
-                            int cutIndex = referenceChannels[0].Timestamps.Count - (referenceChannels[0].Timestamps.Count % sampleRate) - 1;
-                            baseRecordDic[waveformswithReferences.Key].StartTime = referenceChannels[0].Timestamps.First();
-                            baseRecordDic[waveformswithReferences.Key].EndTime = referenceChannels[0].Timestamps[cutIndex];
-                            baseRecordDic[waveformswithReferences.Key].Chunks.First().StartTime = referenceChannels[0].Timestamps.First();
-                            baseRecordDic[waveformswithReferences.Key].Chunks.First().EndTime = referenceChannels[0].Timestamps[cutIndex];
+                            // block's times are left as they are.
+                            if (sampleRate != 0)
+                            {
+                                int cutIndex = referenceChannels[0].Timestamps.Count - (referenceChannels[0].Timestamps.Count % sampleRate) - 1;
+                                baseRecordDic[waveformswithReferences.Key].StartTime = referenceChannels[0].Timestamps.First();
+                                baseRecordDic[waveformswithReferences.Key].EndTime = referenceChannels[0].Timestamps[cutIndex];
+                                baseRecordDic[waveformswithReferences.Key].Chunks.First().StartTime = referenceChannels[0].Timestamps.First();
+                                baseRecordDic[waveformswithReferences.Key].Chunks.First().EndTime = referenceChannels[0].Timestamps[cutIndex];
+                            }
                         }
                     }
                     #endregion
@@ -600,6 +603,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                             {
                                 measParam = pqdifChanelInstance.ParameterAndValue.First().MeasurementParameter;
                             }
+                            bool isResponseBaseDataAdded = false;
                             for (int k = 1; k < pqdifChanelInstance.ChannelInstance.ElmementSeriesInstaces.Count; k++)
                             {
                                 // A failing series skips only that series. The error is discarded.
@@ -609,10 +613,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                     {
                                         if (pqdifChanelInstance.ChannelDefinition.QuantityTypeID == QuantityTypeTag.ID_QT_RESPONSE)
                                         {
-                                            for (int i = 0; i < pqdifChanelInstance.ParameterAndValue.Count; i++)
+                                            for (int i = 0; !isResponseBaseDataAdded && i < pqdifChanelInstance.ParameterAndValue.Count; i++)
                                             {
                                                 pqdifChanelInstance.BaseData.Add(pqdifChanelInstance.ParameterAndValue[i]);
                                             }
+                                            isResponseBaseDataAdded = true;
                                             // Response channels configure their feeders in the
                                             // shared container, with a nominal of 5 for current
                                             // tags and DEFAULT_NOMINAL_VOLTAGE otherwise.
@@ -763,7 +768,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
 
             #region allowEmptyConfigurations
-            // Indexes to remove are gathered during the scan in ascending order, so the scan's
+            // Indexes to remove are gathered during the scan and sorted before removal, so the scan's
             // indexes stay valid. An index can be added twice, once through item.Item1 and once
             // directly, and that would remove a wrong record.
             List<int> recordForRemove = new List<int>();
@@ -909,6 +914,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     }
                 }
             }
+            recordForRemove.Sort();
             int removedIndex = 0;
             foreach (int removeIndex in recordForRemove)
             {

@@ -115,12 +115,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
                     Boolean isFind = false;
 
-                    // A spacing within 0.01 seconds of one already seen snaps to that stored
-                    // value, so slightly jittered time stamps share one interval instead of each
-                    // creating its own.
+                    // A spacing within 0.01 seconds of one already seen, and within a tenth of the
+                    // shorter of the two, snaps to that stored value, so slightly jittered time
+                    // stamps share one interval instead of each creating its own.
                     foreach (double d in this._syncForTimeInterval)
                     {
-                        if (Math.Abs(delta - d) <= 0.01)
+                        if (Math.Abs(delta - d) <= Math.Min(0.01, Math.Min(Math.Abs(delta), Math.Abs(d)) / 10))
                         {
                             delta = d;
                             isFind = true;

@@ -374,7 +374,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
             if (baseDataRecords.Count == 0)
             {
-                ThrowExceptionWithLog("PQZ must contain at least one data record", out log);
+                return ThrowExceptionWithLog("PQZ must contain at least one data record", out log);
             }
 
             // 4 : create pqdif container record

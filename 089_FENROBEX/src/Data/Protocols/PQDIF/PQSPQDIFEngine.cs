@@ -205,7 +205,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 // IsFromPqdif flag is always added.
                 if (_writePQDIFInfoToRecord)
                     config.AddParamWithValue<string>(StandardConfigurationEnum.PQDIFInfoKey, xmlContent);
-                config.AddParamWithValue<bool>(StandardConfigurationEnum.IsFromPqdif, false);
+                config.AddParamWithValue<bool>(StandardConfigurationEnum.IsFromPqdif, true);
 
                 InstantConfigurationRecord configrec = new InstantConfigurationRecord(null, config);
 
@@ -281,6 +281,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                 }
                 catch (Exception ex)
                 {
+                    record = null;
                     log.Add(ex.Message);
                 }
             }

@@ -75,11 +75,11 @@ namespace FENROBEX.PQDif.Common.ID {
         private readonly Guid ID_QC_FLKR_PIROOT = new Guid("e065b621-ffdb-4598-9330-4d09353988b6");
         private readonly Guid ID_QC_FLKR_PIROOTLPF = new Guid("7d11f283-1ce7-4e58-8af0-79048793b8a7");
 
-        private readonly Guid ID_QC_IT = new Guid("A6B31ADE-B451-4E58-AE17-0060083A2628");
+        private readonly Guid ID_QC_IT = new Guid("A6B31ADE-B451-11D1-AE17-0060083A2628");
         private readonly Guid ID_QC_RMS_DEMAND = new Guid("07ef68a0-9ff5-11d2-b30b-006008b37183");
         private readonly Guid ID_QC_ANSI_TDF = new Guid("8786ca10-9113-11d3-b930-0050da2b1f4d");
         private readonly Guid ID_QC_K_FACTOR = new Guid("8786ca11-9113-11d3-b930-0050da2b1f4d");
-        private readonly Guid ID_QC_TDD = new Guid("f3d216e7-2aa5-11d5-b930-444553540000");
+        private readonly Guid ID_QC_TDD = new Guid("f3d216e7-2aa5-11d5-a4b3-444553540000");
         private readonly Guid ID_QC_RMS_PEAK_DEMAND = new Guid("72E82A44-336C-11d5-a4b3-444553540000");
 
         private readonly Guid ID_QC_P = new Guid("A6B31AE1-B451-11D1-AE17-0060083A2628");
@@ -388,6 +388,7 @@ namespace FENROBEX.PQDif.Common.ID {
         /// </summary>
         private void PopulateQuantityCharachtersValueCollection() {
 
+            QuantityCharactersGuidCollection.Add(ID_QC_NONE, PQDIFID.ID_QU_DB);
             QuantityCharactersGuidCollection.Add(ID_QC_INSTANTANEOUS, PQDIFID.ID_QU_PERCENT);
             QuantityCharactersGuidCollection.Add(ID_QC_SPECTRA, PQDIFID.ID_QU_PERUNIT);
             QuantityCharactersGuidCollection.Add(ID_QC_PEAK, PQDIFID.ID_QU_SAMPLES);

@@ -87,7 +87,7 @@ namespace FENROBEX.PQDif.Common.ID
         /// Primary GUID for ID_QC_TDD, and the one written on output. The two GUIDs below are
         /// read-only aliases of the same tag.
         /// </summary>
-        private readonly Guid ID_QC_TDD = new Guid("f3d216e7-2aa5-11d5-b930-444553540000");
+        private readonly Guid ID_QC_TDD = new Guid("f3d216e7-2aa5-11d5-a4b3-444553540000");
         /// <summary>
         /// Read-only alias of ID_QC_TDD.
         /// </summary>
@@ -95,7 +95,7 @@ namespace FENROBEX.PQDif.Common.ID
         /// <summary>
         /// Read-only alias of ID_QC_TDD.
         /// </summary>
-        private readonly Guid ID_QC_TDD_3 = new Guid("f3d216e7-2aa5-11d5-a4b3-444553540000");
+        private readonly Guid ID_QC_TDD_3 = new Guid("f3d216e7-2aa5-11d5-b930-444553540000");
         private readonly Guid ID_QC_RMS_PEAK_DEMAND = new Guid("72e82a44-336c-11d5-a4b3-444553540000");
         private readonly Guid ID_QC_P = new Guid("a6b31ae1-b451-11d1-ae17-0060083a2628");
         private readonly Guid ID_QC_Q = new Guid("a6b31ae4-b451-11d1-ae17-0060083a2628");

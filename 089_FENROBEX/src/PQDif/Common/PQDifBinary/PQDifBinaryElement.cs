@@ -264,7 +264,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
             // Embedded data adds no bytes outside the header to the caller's size total; linked
             // data reports its full size, including nested children.
             if (_IsEmbeded)
-                return DataSize;
+                return 0;
             else
                 return _Data.GetFullDataSize();
         }

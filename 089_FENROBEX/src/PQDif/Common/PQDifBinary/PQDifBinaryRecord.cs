@@ -65,14 +65,14 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
 
         /// <summary>
         /// Uncompressed sizing: the body is the sum of each item's DataSize, and the link is body +
-        /// 64 + ExternalOffset.
+        /// 64 + ExternalOffset, or 0 for the last record.
         /// </summary>
         public void SetOffsets()
         {
             _RecordHeader.DataSize = GetRecordBodySize();
             // For example a 200-byte body with ExternalOffset 1000 gives a link of 200 + 64 + 1000
             // = 1264.
-            _RecordHeader.LinkToNexRecord = (int)(_RecordHeader.DataSize + RECORD_BYTE_SIZE + _ExternalOffset);
+            _RecordHeader.LinkToNexRecord = SetLink();
         }
 
         public void WriteToBinary(System.IO.BinaryWriter bw)

@@ -90,7 +90,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Scalars
             }
             else if (_Value is ulong)
             {
-                return BitConverter.GetBytes(Convert.ToUInt64(_Value));
+                return BitConverter.GetBytes(Convert.ToDouble(_Value));
             }
             else if (_Value is float || _Value is float)
             {
@@ -161,8 +161,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Scalars
                     }
                     else if (_Value is ulong)
                     {
-                        // ulong is reported as REAL8 although its 8 bytes hold an unsigned
-                        // integer.
+                        // ulong is written as an 8-byte real.
                         return PhysicalDataType.ID_PHYS_TYPE_REAL8;
                     }
 

@@ -83,7 +83,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Scalars
 
             if (_Value is UInt64)
             {
-                return BitConverter.GetBytes(Convert.ToUInt64(_Value));
+                return BitConverter.GetBytes(Convert.ToDouble(_Value));
             }
 
             // Single is the framework name for float, so the second test never adds a case.

@@ -39,7 +39,12 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
         }
         public List<byte> ByteValue
         {
-            get { return (List<byte>)_values; }
+            get
+            {
+                if (!(_values is List<byte>))
+                    _values = new List<byte>(_values);
+                return (List<byte>)_values;
+            }
         }
 
         /// <summary>
@@ -47,9 +52,8 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
         /// </summary>
         public override int DataSize
         {
-            // Counts one byte per value plus one, which differs from the 4-byte count that Write
-            // puts first.
-            get { return _values.Count + 1; }
+            // Counts the 4-byte count that Write puts first plus one byte per value.
+            get { return sizeof(int) + _values.Count; }
         }
         /// <summary>
         /// Write to Biinary
@@ -62,8 +66,8 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             bw.Write(_values.Count);
             foreach (var item in this._values)
             {
-                // Only 0 and 255 take the else branch, and both are written as zero.
-                if (item < byte.MaxValue && item > byte.MinValue)
+                // Every byte value is written as is.
+                if (item <= byte.MaxValue && item >= byte.MinValue)
                 {
                     bw.Write(item);
                 }

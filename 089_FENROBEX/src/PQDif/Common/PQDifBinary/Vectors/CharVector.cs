@@ -71,17 +71,16 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
                 // ToByteArray keeps them as they are.
                 if (char.IsWhiteSpace(item))
                 {
-                    bw.Write('0');
+                    bw.Write((ushort)'0');
                 }
                 else if (item >= ushort.MaxValue || item <= 0)
                 {
-                    bw.Write('0');
+                    bw.Write((ushort)'0');
                 }
                 else
                 {
-                    // BinaryWriter writes a char in its UTF-8 form, so a non-ASCII character can
-                    // take more than the 2 bytes counted in DataSize.
-                    bw.Write(item);
+                    // Each character is written as 2 bytes, the size counted in DataSize.
+                    bw.Write((ushort)item);
                 }
              
             }

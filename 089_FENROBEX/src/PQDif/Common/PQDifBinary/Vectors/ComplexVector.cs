@@ -78,9 +78,9 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
         }
         public override int DataSize
         {
-            // Counts 4 bytes per element plus the 4-byte count, whatever the part size; 16 bytes
-            // per double value are read in Set.
-            get { return 4 * Elements.Count + 4; }
+            // Counts 16 bytes per double value or 8 per float value, plus the 4-byte count,
+            // matching what is read in Set.
+            get { return (typeof(T) == typeof(double) ? 16 : 8) * Elements.Count + 4; }
         }
 
         public override RecordType DataType

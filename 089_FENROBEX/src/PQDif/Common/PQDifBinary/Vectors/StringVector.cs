@@ -54,12 +54,11 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             }
             else
             {
-                // BinaryWriter.Write(string) emits a length prefix and the writer's own encoding,
-                // not the fixed 2-byte layout ToByteArray uses.
-                bw.Write(_value);
+                // Fixed 2-byte characters, the same layout ToByteArray uses.
+                bw.Write(Encoding.Unicode.GetBytes(_value));
             }
-            // Padding length is DataSize minus the character count minus the count prefix, so it
-            // always includes the null byte.
+            // Padding length is DataSize minus the encoded text length minus the count prefix, so it
+            // always includes the null character.
             bw.Write(new byte[DataSize - RealDataSize()-4]);
         }
 
@@ -78,13 +77,13 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
 
         protected int RealDataSize()
         {
-            // Counts characters, not encoded bytes.
-            return _value.ToCharArray().Length;
+            // Counts encoded bytes: 1 per character for ASCII, 2 otherwise.
+            return _value.ToCharArray().Length * (_toAscii ? 1 : 2);
         }
 
         protected int RealDataSizeIncludingNull()
         {
-            return _value.ToCharArray().Length + 1;
+            return (_value.ToCharArray().Length + 1) * (_toAscii ? 1 : 2);
         }
 
         public override string ToString()
@@ -102,8 +101,8 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Vectors
             }
             else
             {
-                // UTF-16 takes 2 bytes per character, but the padding below is still sized from
-                // the character count.
+                // UTF-16 takes 2 bytes per character; the padding below is sized from the
+                // encoded length.
                 Retval.AddRange(Encoding.Unicode.GetBytes(_value));
                 
             }

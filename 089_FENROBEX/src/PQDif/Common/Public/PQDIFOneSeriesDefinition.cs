@@ -98,14 +98,16 @@ namespace FENROBEX.PQDif.Common.Public
                         }
                         catch (Exception e)
                         {
-                            // Even with RECOVER_FAULTS set, the fallback method is assigned and
-                            // the exception is still thrown.
+                            // With RECOVER_FAULTS set, the fallback method is assigned and
+                            // no exception is thrown.
                             if (PQDifUtils.RECOVER_FAULTS == true)
                             {
                                 SeriesMethod = FENROBEX.PQDif.Common.ID.SeriesMethodID.ID_SERIES_METHOD_VALUES;
                             }
-
-                            throw new PQDIFException("Invalid Series Method type!", e);
+                            else
+                            {
+                                throw new PQDIFException("Invalid Series Method type!", e);
+                            }
                         }
                         break;
                     case PQDIFTag.tagQuantityCharacteristicID:

@@ -538,6 +538,13 @@ namespace FENROBEX.PQDif.Common.Tags {
 
             this._PQDIFEnumCollection.Add(PQDIFTag.tagQuantityMeasuredID, tagQuantityMeasuredID);
             this._PQDIFEnumCollection.Add(PQDIFTag.tagQuantityTypeID, tagQuantityTypeID);
+            this._PQDIFEnumCollection.Add(PQDIFTag.tagQuantitySignificantDigitsID, tagQuantitySignificantDigitsID);
+            this._PQDIFEnumCollection.Add(PQDIFTag.tagQuantityResolutionID, tagQuantityResolutionID);
+            this._PQDIFEnumCollection.Add(PQDIFTag.tagValueTypeName, tagValueTypeName);
+            this._PQDIFEnumCollection.Add(PQDIFTag.tagHintGreekPrefixID, tagHintGreekPrefixID);
+            this._PQDIFEnumCollection.Add(PQDIFTag.tagHintPreferredUnitsID, tagHintPreferredUnitsID);
+            this._PQDIFEnumCollection.Add(PQDIFTag.tagHintDefaultDisplayID, tagHintDefaultDisplayID);
+            this._PQDIFEnumCollection.Add(PQDIFTag.tagProbInterval, tagProbInterval);
             this._PQDIFEnumCollection.Add(PQDIFTag.ID_QT_VALUELOG, ID_QT_VALUELOG);
 
             this._PQDIFEnumCollection.Add(PQDIFTag.tagSeriesDefns, tagSeriesDefns);

@@ -212,6 +212,7 @@ namespace FENROBEX.PQDif
                 // this to null after writing.
                 if (_LastRecord != null)
                 {
+                    PQDIFObservationRecord LastObservation = FindLastObservation(_LastRecord);
                     // This writes nothing when a container was already written, either earlier in
                     // this session or found in an appended file.
                     WriteContainerRecord(_LastRecord.ContainerRecord);
@@ -238,10 +239,10 @@ namespace FENROBEX.PQDif
                             PQDIFObservationRecord Observation = CommonData as PQDIFObservationRecord;
                             if (Observation != null)
                             {
-                                // The observations of the final pending record are written with
+                                // The last observation of the final pending record is written with
                                 // IsLast = true. This ends the record chain with a zero link and
                                 // relinks an appended file.
-                                WriteObservationRecord(Observation, true);
+                                WriteObservationRecord(Observation, Observation == LastObservation);
                             }
                         }
                     }
@@ -320,6 +321,7 @@ namespace FENROBEX.PQDif
             // stream.
             if (_LastRecord != null)
             {
+                PQDIFObservationRecord LastObservation = FindLastObservation(_LastRecord);
                 WriteContainerRecord(_LastRecord.ContainerRecord);
 
                 //writing records
@@ -341,7 +343,7 @@ namespace FENROBEX.PQDif
                         {
                             // IsLast = true terminates the chain and, when appending, patches the
                             // link of the previously last record in the file.
-                            WriteObservationRecord(Observation, true);
+                            WriteObservationRecord(Observation, Observation == LastObservation);
                         }
                     }
                 }
@@ -364,6 +366,7 @@ namespace FENROBEX.PQDif
 
             if (_LastRecord != null)
             {
+                PQDIFObservationRecord LastObservation = FindLastObservation(_LastRecord);
                 WriteContainerRecord(_LastRecord.ContainerRecord);
 
                 //writing records
@@ -383,7 +386,7 @@ namespace FENROBEX.PQDif
                         PQDIFObservationRecord Observation = CommonData as PQDIFObservationRecord;
                         if (Observation != null)
                         {
-                            WriteObservationRecord(Observation, true);
+                            WriteObservationRecord(Observation, Observation == LastObservation);
                         }
                     }
                 }
@@ -1402,7 +1405,7 @@ namespace FENROBEX.PQDif
                     // Each header holds the absolute offset of the next record.
                     int nextRecordOffset = BitConverter.ToInt32(buffer, PQDifUtils.NEXT_RECORD_OFFSET);
                     //last record
-                    if (0 >= nextRecordOffset || nextRecordOffset >= int.MaxValue)
+                    if (0 >= nextRecordOffset || nextRecordOffset >= int.MaxValue || nextRecordOffset >= stream.Length)
                     {
                         // The total size of the last record is its data size plus the fixed header
                         // size.
@@ -1684,14 +1687,38 @@ namespace FENROBEX.PQDif
             // patched.
             if (_LastRecordOffset > 0 && _LastRecordSize > 0)
             {
+                long SavedPosition = BaseStream.Position;
                 // The link field sits 40 bytes into the record header.
                 Seek(_LastRecordOffset + NEXT_RECORD_OFFSET, SeekOrigin.Begin);
                 // The link is set to the end of the old last record, which is where the first
                 // record of this session starts. For example, a record at 1000 with size 500 gets
                 // a link of 1500. Write(int) is not overridden here, so it is allowed. The stream
-                // stays positioned just after this field.
+                // position is then restored.
                 Write(_LastRecordOffset + _LastRecordSize);//link to new record
+                BaseStream.Position = SavedPosition;
             }
+        }
+
+        /// <summary>
+        /// Finds the last observation of a record.
+        /// </summary>
+        /// <param name="Record">PQDIF Record</param>
+        /// <returns>The last observation, or null if there is none.</returns>
+        private static PQDIFObservationRecord FindLastObservation(PQDIFRecord Record)
+        {
+            PQDIFObservationRecord LastObservation = null;
+            foreach (PQDIFDataSourceRecord DataSource in Record.DataSourceRecords)
+            {
+                foreach (IInnerDataSourceDataAndInfo CommonData in DataSource.InnerDataSourceDataAndInfo)
+                {
+                    PQDIFObservationRecord Observation = CommonData as PQDIFObservationRecord;
+                    if (Observation != null)
+                    {
+                        LastObservation = Observation;
+                    }
+                }
+            }
+            return LastObservation;
         }
 
         /// <summary>

@@ -131,7 +131,7 @@ namespace FENROBEX.PQDif
                     bool hasMoreRecords;
 
                     int containerExtend = 0;
-                    int firstRecordOfsRelativeAfter = 0;
+                    int firstRecordOfsRelativeAfter = mainFileSize;
                     do
                     {
                         byte[] recordBuffer = ReadRecord(appendStream, ref fileToAppendReadOffset,

@@ -200,6 +200,11 @@ namespace FENROBEX.PQDif
                    }
 
                    _LinkToNextRecord = recordHeader.LinkToNexRecord;
+                   if (_LinkToNextRecord == 0)
+                   {
+                       // end of records encountered
+                       break;
+                   }
                }
                return dataSourceRecord;
            }

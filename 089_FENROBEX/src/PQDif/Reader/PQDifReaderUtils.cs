@@ -133,9 +133,8 @@ namespace FENROBEX.PQDif.Reader
 			switch (DataType)
 			{
 				case PhysicalDataType.ID_PHYS_TYPE_INTEGER1:
-					// BitConverter.ToChar reads 2 bytes, so the input needs at least two bytes
-					// even for this 1-byte type.
-					return new PQDifScalar<Char>(BitConverter.ToChar(BytesArrayValue, 0));
+					// A single signed byte is read for this 1-byte type.
+					return new PQDifScalar<sbyte>(unchecked((sbyte)BytesArrayValue[0]));
 				case PhysicalDataType.ID_PHYS_TYPE_INTEGER2:
 					return new PQDifScalar<short>(BitConverter.ToInt16(BytesArrayValue, 0));
 				case PhysicalDataType.ID_PHYS_TYPE_INTEGER4:
@@ -161,8 +160,7 @@ namespace FENROBEX.PQDif.Reader
 					double ii = BitConverter.ToDouble(BytesArrayValue, sizeof(double));
 					return new ComplexDoubleScalar(rr, ii);
 				case PhysicalDataType.ID_PHYS_TYPE_BOOLEAN4:
-					BytesArrayValue = new byte[8];
-					return new PQDifScalar<long>(BitConverter.ToInt64(BytesArrayValue, 0));
+					return new PQDifScalar<long>(BitConverter.ToInt32(BytesArrayValue, 0));
 				case PhysicalDataType.ID_PHYS_TYPE_CHAR1:
 					var scalarChar = new StringVector();
 					// The whole buffer is decoded as ASCII, including any padding or terminator

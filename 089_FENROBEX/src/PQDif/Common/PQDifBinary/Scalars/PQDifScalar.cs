@@ -60,7 +60,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Scalars
 
         /// <summary>
         /// BitConverter uses the machine's byte order, which is little-endian on the usual .NET
-        /// platforms. The widths are: byte 1, short/ushort/char 2, int/uint/float 4,
+        /// platforms. The widths are: byte/sbyte 1, short/ushort/char 2, int/uint/float 4,
         /// long/ulong/double 8. For example, Int32 1 gives 01 00 00 00, and double 1.0 gives 00 00
         /// 00 00 00 00 F0 3F.
         /// </summary>
@@ -119,6 +119,11 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Scalars
                 return new byte[] { Convert.ToByte(_Value) };
             }
 
+            if (_Value is sbyte)
+            {
+                return new byte[] { unchecked((byte)Convert.ToSByte(_Value)) };
+            }
+
             // Any other T, such as decimal, bool or string, ends here when written.
             throw new Exception("Unknown numeric type");
         }
@@ -137,7 +142,7 @@ namespace FENROBEX.PQDif.Common.PQDifBinary.Scalars
         {
             get
             {
-                if (_Value is char)
+                if (_Value is char || _Value is sbyte)
                     return PhysicalDataType.ID_PHYS_TYPE_INTEGER1;
 
                 if (_Value is Int32)

@@ -197,6 +197,8 @@ namespace FENROBEX.PQDif.Writer
 					// later link must be shifted back by this amount.
 					int containerSize = 0;
 					int newLinkToNextRecord = 0;
+					// Start of the last non-container record written to the main file.
+					int lastAppendedRecordStart = 0;
 
 					// Ends when a record's next-link is zero or non-positive, or when a record has
 					// an invalid size.
@@ -234,6 +236,7 @@ namespace FENROBEX.PQDif.Writer
 
 							// The stream was moved to its end before the loop, so records are
 							// appended back to back in read order.
+							lastAppendedRecordStart = Convert.ToInt32(streamMain.Position);
 							WriteRecord(streamMain, bufRecord);
 
 							bAtLeastOneRecordAppended = true;
@@ -250,10 +253,9 @@ namespace FENROBEX.PQDif.Writer
 						streamMain.Write(BitConverter.GetBytes(fileSizeMain), 0, SIZE_INT4);
 
 						// Returns the position of the last appended record's next-link field, so
-						// the next call can skip FindLastRecord. If no link was rebased, the value
-						// passed in is kept.
-						if (newLinkToNextRecord > 0)
-							lastRecordOffset = newLinkToNextRecord + NEXT_RECORD_OFFSET;
+						// the next call can skip FindLastRecord.
+						if (lastAppendedRecordStart > 0)
+							lastRecordOffset = lastAppendedRecordStart + NEXT_RECORD_OFFSET;
 					}
 				}
 			}
@@ -390,7 +392,7 @@ namespace FENROBEX.PQDif.Writer
 					hasMoreRecords = false;
 				}
 			}
-			while ((option & HeaderReadOption.FindLastRecordOffset) != 0 && next != 0);
+			while ((option & HeaderReadOption.FindLastRecordOffset) != 0 && next > 0);
 
 
 			if ((option & HeaderReadOption.ReadRecord) != 0)

@@ -9,7 +9,7 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.CustomControls.EventsSelection
     /// <summary>
     /// Interaction logic for ComtradeSelectItemsControl.xaml
     /// </summary>
-    public partial class ComtradeSelectItemsControl : UserControl
+    public partial class ComtradeSelectItemsControl : UserControl, INotifyPropertyChanged
     {
         #region Dependency Properties
 

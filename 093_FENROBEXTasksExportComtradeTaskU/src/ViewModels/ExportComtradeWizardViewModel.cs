@@ -602,10 +602,13 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
                 else
                     this.NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Failed to Add task", "Failed to Add task");
             }
-            // Both the success and the failure branch end here, so the flow always reaches
-            // NewTaskCreated and the next press of Next goes to OnWizardClose.
-            _wizardStateComtrade = ExportComtradeWizardState.NewTaskCreated;
-            _wizardStateFlowComtrade.Push(ExportComtradeWizardState.NewTaskCreated);
+            // Only a successful save reaches NewTaskCreated, so the next press of Next goes to
+            // OnWizardClose; after a failure Next sends the task again.
+            if (_wizardEndedSuccessfully)
+            {
+                _wizardStateComtrade = ExportComtradeWizardState.NewTaskCreated;
+                _wizardStateFlowComtrade.Push(ExportComtradeWizardState.NewTaskCreated);
+            }
 
 
             RaisePropertyChanged("NextButtonCaption");

@@ -461,8 +461,9 @@ namespace FENROBEX.Tasks.ExportComtradeTaskUI.ViewModels
             {
                 _comtradeSampleRate = value;
                 // Any change to the rate changes the total point count, so the limit check is
-                // rerun on every assignment. This setter raises no PropertyChanged for
+                // rerun on every assignment. This setter also raises PropertyChanged for
                 // ComtradeSampleRate itself.
+                RaisePropertyChanged("ComtradeSampleRate");
                 UpdateIfNumberOfRequestedPointsIsOK();
             }
         }

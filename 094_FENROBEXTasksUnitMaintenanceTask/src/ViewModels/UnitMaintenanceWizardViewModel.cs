@@ -571,8 +571,8 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
             _wizardState = ExportDataWizardState.SelectConnectionType;
             _wizardStateFlow.Push(ExportDataWizardState.SelectConnectionType);
 
-            VisualState = WizardVisualState.Normal;
-            NotificationMessage = "";
+            VisualState = confInitSuccessfully ? WizardVisualState.Normal : WizardVisualState.Error;
+            NotificationMessage = confInitSuccessfully ? "" : "Loading Task Error";
         }
 
         private void CreateSingleConfigurationPage()
@@ -765,7 +765,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                                 else
                                 {
                                     deviceConfigurations.DeviceIP =
-                                        (deviceIpStandardConfigurationValue.ConfigurationValue as FENROBEXValue<string>).Value;
+                                        (deviceIpStandardConfigurationValue?.ConfigurationValue as FENROBEXValue<string>)?.Value;
                                 }
 
                                 if (upgradeIpStandardConfigurationValue?.ConfigurationValue is NoValue)
@@ -775,7 +775,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                                 else
                                 {
                                     deviceConfigurations.UpgradeIP =
-                                        (upgradeIpStandardConfigurationValue.ConfigurationValue as FENROBEXValue<string>).Value;
+                                        (upgradeIpStandardConfigurationValue?.ConfigurationValue as FENROBEXValue<string>)?.Value;
                                 }
 
                                 if (updateConfigurationStandardConfigurationValue?.ConfigurationValue is NoValue)
@@ -785,8 +785,8 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                                 else
                                 {
                                     deviceConfigurations.UpdateConfigIP =
-                                        (updateConfigurationStandardConfigurationValue.ConfigurationValue as
-                                            FENROBEXValue<string>).Value;
+                                        (updateConfigurationStandardConfigurationValue?.ConfigurationValue as
+                                            FENROBEXValue<string>)?.Value;
                                 }
 
                                 // The map is only ever added to and never cleared. The guard
@@ -828,8 +828,9 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception exp)
             {
+                UILoggerUtils.LogException(exp);
             }
         }
         #endregion

@@ -211,6 +211,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
 
         protected override void FillDataSourceWithConfigurations(ConfigurationParameterAndValueContainer confContainer)
         {
+            _isConfigurationCorrectInEditMode = true;
 
             // Each failed read marks the edit configuration as incorrect. Reading still continues
             // so that whatever values can be read are loaded.
@@ -345,15 +346,15 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                         // check current localization offset utc type
                         if (dataSource.UTCOffsetTypeTask == UTCOffsetType.Manual)
                         {
-                            // With a manual UTC offset, the offset in hours is added on top of the
-                            // zone-converted time. On save, FillPriredorConfigurations subtracts
+                            // With a manual UTC offset, the offset in hours is added to the stored
+                            // time, with no zone conversion. On save, FillPriredorConfigurations subtracts
                             // the same offset. For example, an offset of 3 turns a saved 09:00
                             // into 12:00 here, and 12:00 back into 09:00 on save.
-                            dataSource.BeforeStartTime = startTimeConverted.AddHours(dataSource.ManualUTCOffset);
-                            dataSource.BeforeEndTime = endTimeConverted.AddHours(dataSource.ManualUTCOffset);
+                            dataSource.BeforeStartTime = startTimeBT.DateTime.AddHours(dataSource.ManualUTCOffset);
+                            dataSource.BeforeEndTime = endTimeBT.DateTime.AddHours(dataSource.ManualUTCOffset);
 
-                            dataSource.AfterStartTime = startTimeAfterConverted.AddHours(dataSource.ManualUTCOffset);
-                            dataSource.AfterEndTime = endTimeAfterConverted.AddHours(dataSource.ManualUTCOffset);
+                            dataSource.AfterStartTime = startTimeAT.DateTime.AddHours(dataSource.ManualUTCOffset);
+                            dataSource.AfterEndTime = endTimeAT.DateTime.AddHours(dataSource.ManualUTCOffset);
                         }
                         else
                         {
@@ -372,7 +373,6 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                 this.WriteToLog(e.ToString(), EventLogEntryType.Error);
 
             }
-            _isConfigurationCorrectInEditMode = true;
         }
 
         protected override void MoveToPrevoiusPage()
@@ -845,14 +845,13 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                     default:
                         {
                             // FindSystemTimeZoneById throws for an unknown zone id. The outer
-                            // catch reports that, and no time parameters are written.
+                            // catch reports and rethrows it, so the task is not saved.
                             TimeZoneInfo exportTimeZone = TimeZoneInfo.FindSystemTimeZoneById(_wizardDataSource.TimeZoneID);
                             try
                             {
                                 // ConvertTimeToUtc throws ArgumentException when the time does not
                                 // exist in the zone, such as during a daylight-saving jump. The
-                                // inner catch reports that, and any parameters already added stay
-                                // in the container.
+                                // inner catch reports and rethrows it, so the task is not saved.
                                 var startTimeBT = new PQZDateTime(TimeZoneInfo.ConvertTimeToUtc(dataSource.BeforeStartTime, exportTimeZone));
                                 var endTimeBT = new PQZDateTime(TimeZoneInfo.ConvertTimeToUtc(dataSource.BeforeEndTime, exportTimeZone));
 
@@ -880,6 +879,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
                             {
                                 this.NotificationMessage = exc.Message;
                                 this.WriteToLog(exc.ToString(), EventLogEntryType.Error);
+                                throw;
                             }
                         }
                         break;
@@ -890,6 +890,7 @@ namespace FENROBEX.Tasks.ExportPriredorTaskUI.ViewModel
 
                 this.NotificationMessage = e.Message;
                 this.WriteToLog(e.ToString(), EventLogEntryType.Error);
+                throw;
             }
         }
         #endregion

@@ -83,18 +83,40 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
         {
             base.ClearAllComponents();
             SourceCollection.Clear();
+            S_Source = null;
+            R_Source = null;
         }
 
         protected override void SelectUnselectComponentsHandler(object sender, ComponentsSelectionChangedEventArgs args)
         {
             base.SelectUnselectComponentsHandler(sender, args);
             // Rebuilt from the current selection on every change. A chosen S_Source or R_Source
-            // that has just been deselected is not cleared here.
+            // that has just been deselected is cleared here.
             SourceCollection.Clear();
             foreach (var c in SelectedComponents)
             {
                 SourceCollection.Add(c);
             }
+            if (S_Source != null && !IsSelected(S_Source))
+            {
+                S_Source = null;
+            }
+            if (R_Source != null && !IsSelected(R_Source))
+            {
+                R_Source = null;
+            }
+        }
+
+        private bool IsSelected(ComponentWithFeederViewModel source)
+        {
+            foreach (var c in SelectedComponents)
+            {
+                if (c.CompCompositeKey.SelectedCompID == source.CompCompositeKey.SelectedCompID && c.CompCompositeKey.FeederID == source.CompCompositeKey.FeederID)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public override bool HasValidSelection()

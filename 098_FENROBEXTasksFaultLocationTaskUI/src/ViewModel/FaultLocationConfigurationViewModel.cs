@@ -53,8 +53,8 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel {
             InitCommands(dataContainer, isNew);
             if (_isNew) {
                 SelectedAlgorithmType = AlgorithmType.X_To_Y;
-                // The container's fault type is set directly here because SelectedFaultType is an
-                // auto-property and does not write to the container.
+                // The container's fault type is set directly here as well as through
+                // SelectedFaultType, which also writes it to the container.
                 _dataContainer.FaultType = FaultType.AA0;
                 SelectedFaultType = FaultType.AA0;
                 LineLength = 100;
@@ -133,7 +133,7 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel {
 
             }, () =>
             {
-                return SelectedInputViewModel != null && InputViewModel.Count > 0
+                return SelectedInputViewModel != null && InputViewModel.Count > 1
                 && (SelectedAlgorithmType != AlgorithmType.X_To_Y &&
                        SelectedAlgorithmType != AlgorithmType.EquivalentLumpedModel &&
                        SelectedAlgorithmType != AlgorithmType.MinMagnitude &&
@@ -362,7 +362,14 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel {
             }
         }
 
-        public FaultType SelectedFaultType { get; set; }
+        private FaultType _selectedFaultType;
+        public FaultType SelectedFaultType {
+            get { return _selectedFaultType; }
+            set {
+                _selectedFaultType = value;
+                _dataContainer.FaultType = value;
+            }
+        }
         public IEnumerable<ValueAndDescription> FaultTypes { //With this we filter "Auto Detect" 
             get {
                 var tls = new List<FaultType>();

@@ -194,10 +194,13 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateCommon.Utils
             {
                 try
                 {
-                    // Read returning false at end of input is not checked. The loop then stops
-                    // only through an exception or the closing tag, which keeps EOF handling tied
-                    // to the reader's behaviour.
-                    reader.Read();
+                    // Read returning false (end of input, or a reader left in error state by a
+                    // nested parser) ends the loop, as do an exception and the closing tag.
+                    if (!reader.Read())
+                    {
+                        shouldContinue = false;
+                        break;
+                    }
                 }
                 catch
                 {
@@ -243,7 +246,11 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateCommon.Utils
             {
                 try
                 {
-                    reader.Read();
+                    if (!reader.Read())
+                    {
+                        shouldContinue = false;
+                        break;
+                    }
                 }
                 catch
                 {
@@ -286,7 +293,11 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateCommon.Utils
             {
                 try
                 {
-                    reader.Read();
+                    if (!reader.Read())
+                    {
+                        shouldContinue = false;
+                        break;
+                    }
                 }
                 catch
                 {
@@ -360,7 +371,11 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateCommon.Utils
             {
                 try
                 {
-                    reader.Read();
+                    if (!reader.Read())
+                    {
+                        shouldContinue = false;
+                        break;
+                    }
                 }
                 catch
                 {
@@ -403,7 +418,11 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateCommon.Utils
             {
                 try
                 {
-                    reader.Read();
+                    if (!reader.Read())
+                    {
+                        shouldContinue = false;
+                        break;
+                    }
                 }
                 catch
                 {
@@ -474,7 +493,11 @@ namespace FENROBEX.Tasks.ExportBasedOnTemplateCommon.Utils
             {
                 try
                 {
-                    reader.Read();
+                    if (!reader.Read())
+                    {
+                        shouldContinue = false;
+                        break;
+                    }
                 }
                 catch
                 {

@@ -94,6 +94,10 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
                         response = PQZxmlReader.ReadIdentifyMessage(resposeString) as IdentifyResponse;
                     }
                 }
+                else
+                {
+                    status = PQZStatus.GeneralException;
+                }
 
             }
             catch (TimeoutException ex)
@@ -153,6 +157,7 @@ namespace FENROBEX.Client.Communication.FENROBEX.Proxy
             }
             catch (Exception ex)
             {
+                status = PQZStatus.GeneralException;
                 UILoggerUtils.LogException(ex, true);
             }
 

@@ -439,8 +439,11 @@ namespace FENROBEX.Client.Communication.Services
                 {
                     // This runs even when a probe succeeded and returned early, so the first proxy
                     // is closed on every path. If CreateProxy threw, serverProxy is still null
-                    // here and this line throws out of the finally block.
-                    serverProxy.CloseConnection();
+                    // here and nothing is closed.
+                    if (serverProxy != null)
+                    {
+                        serverProxy.CloseConnection();
+                    }
                 }
             }
             return responseAndStatus;
@@ -552,7 +555,7 @@ namespace FENROBEX.Client.Communication.Services
             Guid, object, PQZStatus> responseCallback, object requestState,
             TimeSpan? timeout = null)
         {
-            var serverProxy = _proxyFactory.CreateProxy(serverURL, timeout);
+            IServerProxy serverProxy = null;
             FENROBEXResultStatusPair<FENROBEXResponse> responseAndStatus;
             lock (_requestIDsCollection)
             {
@@ -562,6 +565,7 @@ namespace FENROBEX.Client.Communication.Services
             }
             try
             {
+                serverProxy = _proxyFactory.CreateProxy(serverURL, timeout);
                 responseAndStatus = await serverProxy.RequestAsync(request);
             }
             catch (CommunicationObjectFaultedException ex)
@@ -576,7 +580,10 @@ namespace FENROBEX.Client.Communication.Services
             }
             finally
             {
-                serverProxy.CloseConnection();
+                if (serverProxy != null)
+                {
+                    serverProxy.CloseConnection();
+                }
             }
             var request_id_is_not_canceled = false;
             lock (_requestIDsCollection)
@@ -614,9 +621,9 @@ namespace FENROBEX.Client.Communication.Services
                     LogRequest(request, prefix, serverURL, request.ID.ToString());
                 }
                 responseAndStatus = await serverProxy.RequestAsync(request);
-                // The flag is cleared even when the status is a WCF exception, so the later check
-                // that excludes that status has no further effect.
-                if (serverURL == FENROBEXClientGlobals.FENROBEXInnerServerURL)
+                // The flag is cleared only when the status is not a WCF exception.
+                if (serverURL == FENROBEXClientGlobals.FENROBEXInnerServerURL
+                    && responseAndStatus.ResponseStatus != PQZStatus.Communication_ExceptionWCF)
                 {
                     _isLocalServerOnStartUp = false;
                 }

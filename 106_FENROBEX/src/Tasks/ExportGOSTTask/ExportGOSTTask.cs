@@ -174,11 +174,11 @@ namespace FENROBEX.Tasks.ExportGOSTTask
                         if (eventParamSummary.ChartSummaryList.Count > 0)
                         {
                             var chartSumm = eventParamSummary.ChartSummaryList[0];
-                            if (chartSumm is ChartSummaryInfo)
+                            if (chartSumm is ChartSummaryInfo || chartSumm is TxtFieldSummaryInfo)
                             {
                                 var inf = chartSumm as ChartSummaryInfo;
                                 //statistics: for ces we have 7: ces chart, statistcis value %<100, %= 100, table && two charts
-                                if (eventParamSummary.ChartSummaryList.Count > 1 || inf.ChartType != ChartTypeEnum.LocalizationEventsChart)
+                                if (inf == null || eventParamSummary.ChartSummaryList.Count > 1 || inf.ChartType != ChartTypeEnum.LocalizationEventsChart)
                                 {
                                     eventReport = BuildEventSubReport() as GOSTEventParamReport;
                                     string paramName = TranslateOrSetDefault(_preTranslationStr + "_" + eventParamSummary.ParamCode, eventParamSummary.ParamDisplayName);

@@ -14,8 +14,8 @@ namespace FENROBEX.Tasks.ExportGOSTTask
     /// <summary>
     /// Builds the compliance report as three parts on one base report: a title page with an
     /// approval block, a test protocol with client and instrument tables, and a results page. All
-    /// controls go into the Detail band, except the approval block, which goes into a group footer
-    /// band. Every cell value is static text or left blank for filling in by hand.
+    /// controls go into the Detail band, including the approval block. Every cell value is static
+    /// text or left blank for filling in by hand.
     /// </summary>
     public class GOSTMasterReport : MasterReportBase
     {        
@@ -187,12 +187,10 @@ namespace FENROBEX.Tasks.ExportGOSTTask
 
             labelY += signLabel4.HeightF;
 
-            // The approval block sits in a group footer band, so it prints after the Detail
-            // content. labelY is not reset, so these controls keep the offsets built up from the
-            // title labels plus the 400 gap.
-            GroupFooterBand infoFB = new GroupFooterBand();
-            infoFB.Band.Controls.AddRange(new XRControl[] { approveLabel, directorPosLabel, organizationLabel, signLabel, organizationLabel2, signLabel2, nameLabel, signLabel3, nameLabel2, signLabel4 });
-            Bands.AddRange(new Band[] { infoFB });
+            // The approval block sits in the Detail band with the title labels. labelY is not
+            // reset, so these controls keep the offsets built up from the title labels plus the
+            // 400 gap.
+            Detail.Controls.AddRange(new XRControl[] { approveLabel, directorPosLabel, organizationLabel, signLabel, organizationLabel2, signLabel2, nameLabel, signLabel3, nameLabel2, signLabel4 });
             
             // The title labels are added only now, after their positions have been worked out. The
             // first two were added earlier, and they are added again here.
@@ -596,8 +594,8 @@ namespace FENROBEX.Tasks.ExportGOSTTask
             CustomStyles.ControlStyleContainer.TryGetValue(StyleTypeEnum.TableHeaderStyle, out reportTableHeaderStyle);
             // Each parameter header cell is twice the width of a Min/Max cell. This places each of
             // the five parameters over its own Мин and Макс pair in the next row.
-            float firstColumnWidth = _pageWidth / 4;
-            float secondColumnWidth = _pageWidth / 8;
+            float firstColumnWidth = _pageWidth / 5.0f;
+            float secondColumnWidth = _pageWidth / 10.0f;
             conditionsTable.BeginInit();
 
             XRTableCell tableCell;

@@ -70,7 +70,7 @@ namespace FENROBEX.Client.Schedule.Data
             {
                 Stream.Close();
                 File.Delete(FilePath);
-                _status = DownloadStatus.Canceled;
+                Status = DownloadStatus.Canceled;
             }
         }
         public FileStream Stream

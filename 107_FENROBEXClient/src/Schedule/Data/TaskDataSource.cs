@@ -237,7 +237,10 @@ namespace FENROBEX.Client.Schedule.Data
 		public IEnumerable<TaskListData> GetTasks()
 		{
 			// Returns a copy so callers can enumerate while the map changes.
-			return new List<TaskListData>(_tasks.Values);
+			lock (_lock)
+			{
+				return new List<TaskListData>(_tasks.Values);
+			}
 		}
 
 		public void ClearAll()
@@ -251,8 +254,11 @@ namespace FENROBEX.Client.Schedule.Data
 
 		public void ClearLogged()
 		{
-			// Clears without taking _lock.
-			_tasksWithLoggedData.Clear();
+			// Clears under _lock.
+			lock (_lock)
+			{
+				_tasksWithLoggedData.Clear();
+			}
 		}
 
 		private IEnumerable<TaskLogData> GetTaskImpl(Dictionary<Guid, TaskLogData> tasksMap)

@@ -61,15 +61,20 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask.Pages
                 for (int i = 0; i < _taskGroupType.Count; ++i)
                 {
                     OptionViewModel<string> option = new OptionViewModel<string>(TranslationManager.Instance.TranslateOrSetDefault("Common_Schedule_AddTaskWizard_TaskType_" + _taskGroupType[i], _taskGroupType[i]), _taskGroupType[i]);
-                    // Every group containing "export", in any case, is marked selected. Only when
+                    // The first group containing "export", in any case, is marked selected. Only when
                     // none is marked is the first group selected and assigned to SelectedValue.
-                    if (_taskGroupType[i].ToLower().Contains(EXPORT_PATTERN))
+                    if (!setDefaultSelectionToAnExportType && _taskGroupType[i].ToLower().Contains(EXPORT_PATTERN))
                     {
                         setDefaultSelectionToAnExportType = true;
                         option.IsSelected = true;
                     }
 
                     AddValue(option);
+                }
+
+                if (setDefaultSelectionToAnExportType)
+                {
+                    SelectedValue = Values.First(v => v.IsSelected);
                 }
 
                 if (!setDefaultSelectionToAnExportType && Values.Count > 0)

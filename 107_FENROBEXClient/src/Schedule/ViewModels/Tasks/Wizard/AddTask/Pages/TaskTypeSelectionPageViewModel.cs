@@ -41,12 +41,13 @@ namespace FENROBEX.Client.Schedule.ViewModels.Tasks.Wizard.AddTask.Pages
             if (_addTaskWizardDataSource.SupportedTasksProperties != null && _addTaskWizardDataSource.SupportedTasksProperties.Count > 0)
             {
                 var suppTaskTypeList = _addTaskWizardDataSource.SupportedTasksProperties.OrderBy(o => o.TaskType).ToList();
-                // The preselected first item sets only TaskType. ComplianceProperties is set only
-                // by OnSelectionChanged, so a default choice carries no compliance code.
+                // The preselected first item sets TaskType and ComplianceProperties, as
+                // OnSelectionChanged does, so a default choice carries its compliance code.
                 OptionViewModel<TaskTypeProperties> option = new OptionViewModel<TaskTypeProperties>(suppTaskTypeList[0].TaskDisplayName, suppTaskTypeList[0]);
                 option.IsSelected = true;
                 AddValue(option);
                 _addTaskWizardDataSource.TaskType = suppTaskTypeList[0].TaskType;
+                _addTaskWizardDataSource.ComplianceProperties = suppTaskTypeList[0].Compliance;
                 for (int i = 1; i < suppTaskTypeList.Count; ++i)
                 {
                      option = new OptionViewModel<TaskTypeProperties>(suppTaskTypeList[i].TaskDisplayName, suppTaskTypeList[i]);

@@ -401,6 +401,7 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
             if (responseStatus == PQZStatus.OK)
             {
                 this.Tasks.Clear();
+                _taskMap.Clear();
                 FillTasks(response, serverKey);
                 RaisePropertyChanged("InLoadingState");
                 VisualState = MessageWindowVisualState.HideMessage;

@@ -54,10 +54,10 @@ namespace FENROBEX.Client.Schedule.ViewModels.TasksWorkspace
         }
         public string TaskStatusDescription { get { return EnumHelper.Description(TaskStatus); } set { } }
         /// <summary>
-        /// The change notification uses the name "IsButtonStopPressed", so bindings to
-        /// IsButtonStopEnabled are not refreshed by it.
+        /// The change notification uses the name "IsButtonStopEnabled", so bindings to
+        /// IsButtonStopEnabled are refreshed by it.
         /// </summary>
-        public bool IsButtonStopEnabled { get { return _isButtonStopPressed; } set { _isButtonStopPressed = value; RaisePropertyChanged("IsButtonStopPressed"); } }
+        public bool IsButtonStopEnabled { get { return _isButtonStopPressed; } set { _isButtonStopPressed = value; RaisePropertyChanged("IsButtonStopEnabled"); } }
 
         public ServerCompositeKey ServerKey { get; set; }
 

@@ -55,7 +55,7 @@ namespace FENROBEX.Client.Schedule.Views.Tasks
 
         /// <summary>
         /// Moves the visible range one unit of the current resolution and then refreshes the text
-        /// and DateRange. ResolutionObject is left unchanged here.
+        /// and DateRange, and publishes a new ResolutionObject.
         /// </summary>
         private void ShiftForward()
         {
@@ -89,10 +89,11 @@ namespace FENROBEX.Client.Schedule.Views.Tasks
             SetDateTimeRangeText();
 
             DateRange = new CalendarDateRange(StartTime, EndTime);
+            ResolutionObject = new TimeResolutionObject(StartTime, EndTime, _resolution);
         }
 
         /// <summary>
-        /// Mirror of ShiftForward, except that it also publishes a new ResolutionObject.
+        /// Mirror of ShiftForward.
         /// </summary>
         private void ShiftBack()
         {

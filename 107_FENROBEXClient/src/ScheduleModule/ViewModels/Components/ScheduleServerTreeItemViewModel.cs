@@ -65,8 +65,8 @@ namespace FENROBEX.Client.ScheduleModule.ViewModels.Components
                     {
                         try
                         {
-                            // Calls base to bypass this class's override.
-                            base.CreateContextMenuItems();
+                            // Rebuilds the context menu through this class's override.
+                            CreateContextMenuItems();
                             CreateTopPanelMenuItems();
                         }
                         catch (Exception e)

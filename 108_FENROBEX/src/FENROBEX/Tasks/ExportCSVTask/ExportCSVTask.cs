@@ -545,7 +545,13 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 
 
 		public void RunAsync(string xmlConfiguration) {
-			Task.Factory.StartNew(() => Run(xmlConfiguration), TaskCreationOptions.LongRunning);
+			Task.Factory.StartNew(() => {
+				try {
+					Run(xmlConfiguration);
+				} catch (Exception e) {
+					HandleException(e.Message);
+				}
+			}, TaskCreationOptions.LongRunning);
 		}
 
 		public void Run(string xmlConfiguration) {
@@ -1648,10 +1654,10 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 							if (!GetEventsToEventLogFromConfigurations(taskConfiguration, out requestedClasses, out requestedCustomClasses, out premargin, out postmargin)) {
 								throw new ArgumentNullException("Event-log configurations Not found");
 							}
-							// The event log window is moved back by both margins. The pre margin
-							// shifts the start earlier, and the post margin is subtracted from the
+							// The event log window is widened by both margins. The pre margin
+							// shifts the start earlier, and the post margin is added to the
 							// end.
-							HashSet<EventBase> returnedEvent = base.GetEventsFromComponent(compPoint.SelectedCompID, dataStartTimeStamp - premargin, dataEndTimeStamp - postmargin, requestedClasses, requestedCustomClasses);
+							HashSet<EventBase> returnedEvent = base.GetEventsFromComponent(compPoint.SelectedCompID, dataStartTimeStamp - premargin, dataEndTimeStamp + postmargin, requestedClasses, requestedCustomClasses);
 							#endregion
 							List<string> fileNames = CreateCSVFiles(new List<Guid>() { compPoint.SelectedCompID }, new List<string>() { compPointAndOutputName[compPoint] }, new List<uint>() { compPoint.FeederID }, dataStartTimeStamp, dataEndTimeStamp, GMTOffset,
 								waitForDataInHours, periodOnlyOutputRecordsTypeData.LowResolutionParameters,
@@ -1731,7 +1737,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 							if (!GetEventsToEventLogFromConfigurations(taskConfiguration, out requestedClasses, out requestedCustomClasses, out premargin, out postmargin)) {
 								throw new ArgumentNullException("Event-log configurations Not found");
 							}
-							HashSet<EventBase> returedEvent = base.GetEventsFromComponent(compPoint.SelectedCompID, dataStartTimeStamp - premargin, dataEndTimeStamp - postmargin, requestedClasses, requestedCustomClasses);
+							HashSet<EventBase> returedEvent = base.GetEventsFromComponent(compPoint.SelectedCompID, dataStartTimeStamp - premargin, dataEndTimeStamp + postmargin, requestedClasses, requestedCustomClasses);
 							#endregion
 							List<string> fileNames = CreateCSVFiles(new List<Guid>() { compPoint.SelectedCompID },
 								new List<string>() { compPointAndOutputName[compPoint] }, new List<uint>() { compPoint.FeederID },
@@ -1818,7 +1824,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 						//write events to the single report file as well
 						List<HashSet<EventBase>> eventsToLog = new List<HashSet<EventBase>>();
 						foreach (ComponentMeasurementPoint compId in compPointAndOutputName.Keys) {
-							var eventsToLogB = base.GetEventsFromComponent(compId.SelectedCompID, dataStartTimeStamp - premargin, dataEndTimeStamp - postmargin, requestedClasses, requestedCustomClasses);
+							var eventsToLogB = base.GetEventsFromComponent(compId.SelectedCompID, dataStartTimeStamp - premargin, dataEndTimeStamp + postmargin, requestedClasses, requestedCustomClasses);
 							eventsToLog.Add(eventsToLogB);
 						}
 						{
@@ -1850,9 +1856,9 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 									eventOnlyOutputRecordsTypeData.PostEventMarginPQZTicks = MIN_ALLOWED_PQZ_TIME_SPAN_TICKS_EVENT_MARGIN;
 								}
 								long tempDataStartTimeStamp = new PQZDateTime(events[j].StartTime.TicksTelroLor - eventOnlyOutputRecordsTypeData.PreEventMarginPQZTicks).TicksTelroLor;
-								// This branch uses EndTime directly, without the MinValue check
-								// made in the per-component path.
-								long tempDataEndTimeStamp = new PQZDateTime(events[j].EndTime.TicksTelroLor + eventOnlyOutputRecordsTypeData.PostEventMarginPQZTicks).TicksTelroLor;
+								// An event with no end time (MinValue) is measured from its start
+								// time, as in the per-component path.
+								long tempDataEndTimeStamp = new PQZDateTime((events[j].EndTime == PQZDateTime.MinValue ? events[j].StartTime : events[j].EndTime).TicksTelroLor + eventOnlyOutputRecordsTypeData.PostEventMarginPQZTicks).TicksTelroLor;
 								if (tempDataStartTimeStamp >= tempDataEndTimeStamp) {
 									tempDataEndTimeStamp = tempDataStartTimeStamp + eventOnlyOutputRecordsTypeData.PreEventMarginPQZTicks;
 								}
@@ -1885,7 +1891,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 						}
 						List<HashSet<EventBase>> eventsToLog = new List<HashSet<EventBase>>();
 						foreach (ComponentMeasurementPoint compId in compPointAndOutputName.Keys) {
-							var eventsToLogB = base.GetEventsFromComponent(compId.SelectedCompID, dataStartTimeStamp - premargin, dataEndTimeStamp - postmargin, requestedClasses, requestedCustomClasses);
+							var eventsToLogB = base.GetEventsFromComponent(compId.SelectedCompID, dataStartTimeStamp - premargin, dataEndTimeStamp + postmargin, requestedClasses, requestedCustomClasses);
 							eventsToLog.Add(eventsToLogB);
 						}
 						{
@@ -1911,7 +1917,7 @@ namespace FENROBEX.Tasks.ExportCSVTask {
 								periodicAndEventsOutputRecordsType.EventsPart.PostEventMarginPQZTicks = MIN_ALLOWED_PQZ_TIME_SPAN_TICKS_EVENT_MARGIN;
 							}
 							long tempDataStartTimeStamp = new PQZDateTime(recordsEvents[j].StartTime.TicksTelroLor - periodicAndEventsOutputRecordsType.EventsPart.PreEventMarginPQZTicks).TicksTelroLor;
-							long tempDataEndTimeStamp = new PQZDateTime(recordsEvents[j].EndTime.TicksTelroLor + periodicAndEventsOutputRecordsType.EventsPart.PostEventMarginPQZTicks).TicksTelroLor;
+							long tempDataEndTimeStamp = new PQZDateTime((recordsEvents[j].EndTime == PQZDateTime.MinValue ? recordsEvents[j].StartTime : recordsEvents[j].EndTime).TicksTelroLor + periodicAndEventsOutputRecordsType.EventsPart.PostEventMarginPQZTicks).TicksTelroLor;
 							if (tempDataStartTimeStamp >= tempDataEndTimeStamp) {
 								tempDataEndTimeStamp = tempDataStartTimeStamp + periodicAndEventsOutputRecordsType.EventsPart.PreEventMarginPQZTicks;
 							}

@@ -18,6 +18,6 @@ namespace FENROBEX.PDC.Extensions
         public static Ticks ToGsfTicks(this PQZDateTime dateTime) => new(dateTime.TicksDateTimeFormat);
 
         public static PQZDateTime ToPQZDateTime(this Time time) => ToPQZDateTime(time.ToTicks());
-        public static Time ToGsfTime(this PQZDateTime time) => new(time.TicksDateTimeFormat);
+        public static Time ToGsfTime(this PQZDateTime time) => new(ToGsfTicks(time) / (double)Ticks.PerSecond);
     }
 }

@@ -21,8 +21,8 @@ namespace FENROBEX.PDC.Extensions
                 fp.Stop();
                 var connString = fp.ConnectionString;
                 // Group 3 is the unnamed trailing part after the port, so the ":port" text is
-                // dropped from the result.
-                connString = Regex.Replace(connString, IP_ADDR_REGEX, m => m.Groups[1].Value + ip + m.Groups[3].Value);
+                // put back from the named port group.
+                connString = Regex.Replace(connString, IP_ADDR_REGEX, m => m.Groups[1].Value + ip + ":" + m.Groups["port"].Value + m.Groups[3].Value);
                 fp.Initialize(connString);
             }
         }

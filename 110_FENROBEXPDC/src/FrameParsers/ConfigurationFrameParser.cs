@@ -164,6 +164,7 @@ namespace FENROBEX.PDC.FrameParsers
             // The connection string is applied before the handlers are attached, so settings like
             // protocol and device id are in place when Start runs.
             _frameParser.MapConfigurationString(connectionString);
+            ConnectionString = connectionString;
 
             _frameParser.ConnectionAttempt += (o, e) =>
             {

@@ -279,7 +279,7 @@ namespace FENROBEX.PDC.FrameParsers
         public bool IsInitialized { get; private set; }
 
         /// <summary>
-        /// Not read by this class. Initialize takes its connection string as a parameter instead.
+        /// Stored by Initialize, so the IFrameParser extensions can rewrite it.
         /// </summary>
         public string ConnectionString { get; set; }
 
@@ -341,6 +341,7 @@ namespace FENROBEX.PDC.FrameParsers
             // Must run before Start so the wrapped parser knows its transport, protocol and
             // connection settings.
             _frameParser.MapConfigurationString(connectionString);
+            ConnectionString = connectionString;
             #region [ Attach to events ]
             // Each lambda re-raises the wrapped parser's event with the original sender, so
             // subscribers see the GSF parser as the source, not this wrapper.

@@ -209,6 +209,21 @@ namespace FENROBEX.PDC.FrameParsers
                 ReceivedFrameBufferImage?.Invoke(o, e);
             };
 
+            _frameParser.ReceivedFrameImage += (o, e) =>
+            {
+                ReceivedFrameImage?.Invoke(o, e);
+            };
+
+            _frameParser.ReceivedUndeterminedFrame += (o, e) =>
+            {
+                ReceivedUndeterminedFrame?.Invoke(o, e);
+            };
+
+            _frameParser.BufferParsed += (o, e) =>
+            {
+                BufferParsed?.Invoke(o, e);
+            };
+
             _frameParser.ParsingException += (o, e) =>
             {
                 ParsingException?.Invoke(o, e);

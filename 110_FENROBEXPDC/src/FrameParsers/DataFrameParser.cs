@@ -354,6 +354,9 @@ namespace FENROBEX.PDC.FrameParsers
             // Turns each data frame into named measurements and raises NewMeasurements.
             _frameParser.ReceivedDataFrame += MapAndPostMeasurements;
             _frameParser.ReceivedFrameBufferImage += (object o, EventArgs<FundamentalFrameType, byte[], int, int> e) => ReceivedFrameBufferImage?.Invoke(o, e);
+            _frameParser.ReceivedFrameImage += (object o, EventArgs<FundamentalFrameType, int> e) => ReceivedFrameImage?.Invoke(o, e);
+            _frameParser.ReceivedUndeterminedFrame += (object o, EventArgs<IChannelFrame> e) => ReceivedUndeterminedFrame?.Invoke(o, e);
+            _frameParser.BufferParsed += (object o, EventArgs e) => BufferParsed?.Invoke(o, e);
             _frameParser.ParsingException += (object o, EventArgs<Exception> e) => ParsingException?.Invoke(o, e);
 
             _frameParser.ConnectionTerminated += (object o, EventArgs e) => ConnectionTerminated?.Invoke(o, e);

@@ -37,6 +37,9 @@ namespace GSF.PhasorProtocols
         public event EventHandler<EventArgs<ICommandFrame>> ReceivedCommandFrame;
         public event EventHandler<EventArgs<IChannelFrame>> ReceivedUndeterminedFrame;
         public event EventHandler<EventArgs<FundamentalFrameType, byte[], int, int>> ReceivedFrameBufferImage;
+        // Declared for the PDC wrappers that forward them; this stand-in never raises them.
+        public event EventHandler<EventArgs<FundamentalFrameType, int>> ReceivedFrameImage;
+        public event EventHandler BufferParsed;
         public event EventHandler<EventArgs<Exception>> ParsingException;
         public event EventHandler ConnectionAttempt;
         public event EventHandler<EventArgs<Exception, int>> ConnectionException;

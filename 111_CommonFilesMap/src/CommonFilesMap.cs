@@ -94,16 +94,10 @@ namespace CommonFilesMap
 
     private static void MakeCommonFilesDir(Dictionary<Tuple<string, long>, HashSet<string>> commonFilesMap, string destPath)
     {
-      if (Directory.Exists(destPath))
-      {
-        // Any existing shared folder is wiped first, so a second run discards copies made by the
-        // first.
-        Directory.Delete(destPath, recursive: true);
-      }
-
+      // An existing shared folder is kept, since it may hold the only copies made by an earlier run.
       Directory.CreateDirectory(destPath);
 
-      foreach (var file in commonFilesMap)
+      foreach (var file in commonFilesMap.ToList())
       {
         var commonFileName = GetCommonFileName(file);
         var commonFilePath = Path.Combine(destPath, commonFileName);
@@ -117,13 +111,14 @@ namespace CommonFilesMap
           try
           {
             // A failed copy is retried once after deleting the target; if that also fails the
-            // entry is skipped silently, yet its files are still deleted later.
+            // entry is dropped from the map, so its files are neither listed nor deleted.
             File.Delete(commonFilePath); // Delete file if exist
             File.Copy(file.Value.First(), commonFilePath);
           }
           catch
           {
             // Well, probably source file was removed
+            commonFilesMap.Remove(file.Key);
           }
         }
       }

@@ -38,9 +38,8 @@ namespace UpdateServerConfFile
 
                         var version = session["ServiceUpdateNum"];
                         var oldVersion = fenrobexData.Substring(startIndex, endIndex - startIndex);
-                        // Replaces every "UpdateNumber>" + old value in the file, not only the
-                        // first match found above.
-                        fenrobexData = fenrobexData.Replace("UpdateNumber>" + oldVersion, "UpdateNumber>" + version);
+                        // Replaces only the value of the first match found above.
+                        fenrobexData = fenrobexData.Substring(0, startIndex) + version + fenrobexData.Substring(startIndex + oldVersion.Length);
                         File.WriteAllText(FENROBEXUpdateServerDataPath, fenrobexData);
                     }
                 }

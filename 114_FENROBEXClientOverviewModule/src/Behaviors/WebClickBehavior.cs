@@ -113,7 +113,7 @@ namespace FENROBEX.Client.OverviewModule.Behaviors
 						if (copmVM.UnitType == "G5")
 						{
 							string sessionIdFromRegistry;
-							if (!openG5Session && !cmp.TryGetConfigurationValue(StandardConfigurationEnum.PQZXMLRegistryData2, out sessionIdFromRegistry))
+							if (!openG5Session && (cmp == null || !cmp.TryGetConfigurationValue(StandardConfigurationEnum.PQZXMLRegistryData2, out sessionIdFromRegistry)))
 							{
 								var res2 = await SupportNewOpenSessionMethod(isEnableHttps, url);
 

@@ -19,10 +19,10 @@ namespace FENROBEX.Client.OverviewModule.Converters
         {
             System.Windows.Media.Imaging.BitmapImage selectedImage = null;
 
-            // Expects values[0] to be a bool and values[1] a string; other types make these casts
-            // throw.
-            bool isSelected = (bool)values[0];
-            string imageSource = (string)values[1];
+            // Expects values[0] to be a bool and values[1] a string; other types are treated as
+            // unselected and no image.
+            bool isSelected = values[0] is bool && (bool)values[0];
+            string imageSource = values[1] as string;
 
             if (!string.IsNullOrEmpty(imageSource))
             {

@@ -64,12 +64,13 @@ namespace FENROBEX.Client.OverviewModule.Data
                 if (componentToRemove != null)
                     componentLocations.Remove(componentToRemove);
 
-                KeyValuePair<ServerCompositeKey, List<Tuple<Guid, ComponentLocation>>>? serverData = GeoMapComponentLocations.FirstOrDefault(x => x.Value.Contains(componentToRemove));
+                KeyValuePair<ServerCompositeKey, List<Tuple<Guid, ComponentLocation>>>? serverData = GeoMapComponentLocations.Where(x => componentToRemove != null && x.Value.Contains(componentToRemove)).Select(x => (KeyValuePair<ServerCompositeKey, List<Tuple<Guid, ComponentLocation>>>?)x).FirstOrDefault();
                 if(serverData != null)
                 {
                     var serverKey = serverData.Value.Key;
-                    if (componentLocations.Count > 0)
-                        GeoMapComponentLocations[serverKey] = componentLocations;
+                    serverData.Value.Value.Remove(componentToRemove);
+                    if (serverData.Value.Value.Count > 0)
+                        GeoMapComponentLocations[serverKey] = serverData.Value.Value;
                     else
                         GeoMapComponentLocations.Remove(serverKey);
                 }
@@ -165,6 +166,9 @@ namespace FENROBEX.Client.OverviewModule.Data
                         if (d.Count == 0)
                         {
                             dic.Remove(componentID);
+                            foreach (var s in keys)
+                                if (s.ContainsKey(componentID) && s[componentID] == d)
+                                    s.Remove(componentID);
                             List<ServerCompositeKey> l = new List<ServerCompositeKey>();
                             foreach (var a in ComponentLocationsOnLineDiagrams)
                                 if (a.Value.Count == 0)

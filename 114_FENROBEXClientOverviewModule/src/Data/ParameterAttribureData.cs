@@ -151,8 +151,7 @@ namespace FENROBEX.Client.OverviewModule.Data
                     try
                     {
                         // Only parameter codes containing the identifier are built; otherwise
-                        // Parameter stays null and ToString would then fail on
-                        // Parameter.ToString().
+                        // Parameter stays null and is stored with a null parameter code.
                         if (splitted[1].Contains(ElectricalDiagramDefaults.PARAMETER_IDENTIFIER))
                         {
                             Parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(splitted[1], FENROBEXType.Event, null, true);
@@ -249,7 +248,7 @@ namespace FENROBEX.Client.OverviewModule.Data
             {
                 var obj = JsonConvert.DeserializeObject<ParameterAttribureJsonData>(attr.Prompt);
                 ComponentID = obj.ComponentID;
-                Parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(obj.ParameterCode, FENROBEXType.Event, null, true);
+                Parameter = obj.ParameterCode == null ? null : MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(obj.ParameterCode, FENROBEXType.Event, null, true);
                 DisplayName = obj.DisplayName;
                 ErrorColor = obj.ErrorColor;
                 ConnectedColor = obj.ConnectedColor;
@@ -275,7 +274,7 @@ namespace FENROBEX.Client.OverviewModule.Data
             var obj = new ParameterAttribureJsonData
             {
                 ComponentID = ComponentID,
-                ParameterCode = Parameter.ToString(),
+                ParameterCode = Parameter?.ToString(),
                 DisplayName = DisplayName,
                 ErrorColor = ErrorColor,
                 ConnectedColor = ConnectedColor,

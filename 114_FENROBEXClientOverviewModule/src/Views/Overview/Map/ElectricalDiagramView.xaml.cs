@@ -2805,7 +2805,7 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                         if (this.TryGetParamAttributeData(attribute, out ParameterAttribureData data) && this.TryGetBlockByEntity(attribute, out devDept.Eyeshot.Block block))
                         {
                             guid = data.ComponentID;
-                            text = data.Parameter.ToString();
+                            text = data.Parameter?.ToString();
                             if (!dict.ContainsKey(block))
                             {
                                 var compParamPair = new Dictionary<Guid, List<string>>();

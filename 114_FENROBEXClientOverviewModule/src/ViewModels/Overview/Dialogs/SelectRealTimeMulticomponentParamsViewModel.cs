@@ -1488,10 +1488,9 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                     string errorMessage;
                     IEnumerable<int> hParams = GetHarmonicHumbers(HarmonicRange, out errorMessage);
 
-                    // _selectedHarmonicSelectionType must be set whenever a harmonic parameter
-                    // reaches this point. SelectedBase adds harmonic groups only through the
-                    // harmonic selection command, which sets the type first.
-                    switch (_selectedHarmonicSelectionType.Value)
+                    // A custom parameter is added on base selection, before any harmonic option
+                    // may have been picked; with no option every harmonic in the range is kept.
+                    switch (_selectedHarmonicSelectionType ?? HarmonicSelectionType.All)
                     {
                         case HarmonicSelectionType.Odd:
                             hParams = hParams.Where(x => x % 2 != 0);
@@ -2157,8 +2156,8 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
         {
             get
             {
-                // The watermark text counts as no filter. _filter must be set before this is read.
-                if (_filter.Equals(FilterWatermark))
+                // The watermark text, or no text yet, counts as no filter.
+                if (String.IsNullOrEmpty(_filter) || _filter.Equals(FilterWatermark))
                 {
                     return AvailableParameters;
                 }

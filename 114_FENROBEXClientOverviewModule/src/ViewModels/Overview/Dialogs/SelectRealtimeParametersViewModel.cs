@@ -297,7 +297,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
             {
                 // When the box shows the watermark text, it counts as no filter and the full list
                 // is returned.
-                if (_filter.Equals(FilterWatermark))
+                if (String.IsNullOrEmpty(_filter) || _filter.Equals(FilterWatermark))
                 {
                     return AvailableParameters;
                 }
@@ -467,7 +467,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
         {
             get
             {
-                if (_filter.Equals(FilterWatermark))
+                if (String.IsNullOrEmpty(_customGroupsFilter) || _customGroupsFilter.Equals(FilterWatermark))
                 {
                     return AvailableCustomGroups;
                 }
@@ -1590,7 +1590,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Dialogs
                     IEnumerable<int> harmonicsList = GetHarmonicHumbers(HarmonicRange, out errorMessage);
                     // The parity filters run on the parsed numbers. Example: for 0-6, odd gives
                     // 1,3,5, even gives 0,2,4,6, and triple-N gives 0,3,6, since 0 % 3 == 0.
-                    switch (_selectedHarmonicSelectionType.Value)
+                    switch (_selectedHarmonicSelectionType ?? HarmonicSelectionType.AllHarmonics)
                     {
                         case HarmonicSelectionType.OddHarmonics:
                             harmonicsList = harmonicsList.Where(x => x % 2 != 0);

@@ -73,10 +73,13 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 			        // Uses MeasuredVoltage, which stays 0 when no voltage value was given, and
 			        // then this impedance is 0.
 			        GroupZcFromDFRMeasure = MeasuredVoltage*MeasuredVoltage/Value;
-			        // Rated impedance as a percentage of the measured one; 3.2 / 3.2 × 100 = 100.
-			        PerUnit = GroupZc/GroupZcFromDFRMeasure*100f;
-			        QRelativeToNominal = NetworkVoltageNominal*NetworkVoltageNominal/
-			                             GroupZcFromDFRMeasure;
+			        if (GroupZcFromDFRMeasure != 0)
+			        {
+			            // Rated impedance as a percentage of the measured one; 3.2 / 3.2 × 100 = 100.
+			            PerUnit = GroupZc/GroupZcFromDFRMeasure*100f;
+			            QRelativeToNominal = NetworkVoltageNominal*NetworkVoltageNominal/
+			                                 GroupZcFromDFRMeasure;
+			        }
 			    }
 
 			}

@@ -727,7 +727,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
         public IOverviewElement Clone()
         {
-            return this.Clone();
+            return (IOverviewElement)this.MemberwiseClone();
         }
 
         public void CopyDefinitions(IOverviewElement overviewElement, bool centerComponents = false, bool provideShadowCopyOfComponents = true)
@@ -744,9 +744,9 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
 
         public void TrySearch(string searchCriteria)
         {
-            // Search runs on a thread-pool task, so TrySearch returns at once. Collection changes
-            // go through AddComponents, which marshals them to the dispatcher.
-            Task.Run(() =>
+            // Search is queued on the dispatcher, so TrySearch returns at once. Collection changes
+            // go through AddComponents on the dispatcher thread.
+            Dispatcher.BeginInvoke(new Action(() =>
             {
                 try
                 {
@@ -809,7 +809,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
                 {
                     UILoggerUtils.LogException(ex);
                 }
-            });
+            }));
         }
 
         #endregion

@@ -448,10 +448,11 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Maps
             catch (Exception eMessage)
             {
                 UILoggerUtils.LogException(eMessage, false);
+                return false;
             }
 
-            // Only the checks above return false. An exception is logged and still ends here with
-            // true.
+            // Only a completed upload ends here with true. An exception is logged and returns
+            // false.
             return true;
         }
 

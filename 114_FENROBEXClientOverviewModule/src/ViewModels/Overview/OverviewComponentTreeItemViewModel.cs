@@ -94,12 +94,12 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
         {
             try
             {
-                // In the geographic case the ComponentID is not compared, so any drop sets this
-                // entry's flag from the dropped location. Only the line diagram case checks the
-                // component and the diagram.
+                // Both the geographic and the line diagram cases check the component. Only the
+                // line diagram case also checks the diagram.
                 switch (_elementType)
                 {
                     case OverviewElementType.Geographic:
+                        if (args.ComponentID != ComponentKey) { return; }
                         HasLocation = !args.Location.IsEmpty;
                         break;
 
@@ -309,6 +309,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
                                 try
                                 {
                                     var selectedComponentKeys = new List<Guid>();
+                                    Dictionary<ServerCompositeKey, IEnumerable<Guid>> d = new Dictionary<ServerCompositeKey, IEnumerable<Guid>>();
                                     if (_treeView == null)
                                     {
                                         selectedComponentKeys.Add(ComponentKey);
@@ -316,21 +317,33 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
                                     else
                                     {
                                         // The command applies to every selected component, not
-                                        // just this entry. All keys are sent under this entry's
-                                        // root server, including keys of selected items under
-                                        // other servers.
+                                        // just this entry. Keys are grouped under the root
+                                        // server of each selected item.
                                         foreach (var item in _treeView.GetSelectedTreeItems())
                                         {
                                             var selectedItemAsComponent = item as ComponentTreeItemViewModel;
                                             if (selectedItemAsComponent != null)
                                             {
-                                                selectedComponentKeys.Add(selectedItemAsComponent.ComponentKey);
+                                                if (selectedItemAsComponent.RootServerKey.Equals(RootServerKey))
+                                                {
+                                                    selectedComponentKeys.Add(selectedItemAsComponent.ComponentKey);
+                                                }
+                                                else
+                                                {
+                                                    IEnumerable<Guid> otherKeys;
+                                                    if (!d.TryGetValue(selectedItemAsComponent.RootServerKey, out otherKeys))
+                                                    {
+                                                        otherKeys = new List<Guid>();
+                                                        d[selectedItemAsComponent.RootServerKey] = otherKeys;
+                                                    }
+                                                    ((List<Guid>)otherKeys).Add(selectedItemAsComponent.ComponentKey);
+                                                }
                                             }
                                         }
                                     }
 
-                                    Dictionary<ServerCompositeKey, IEnumerable<Guid>> d = new Dictionary<ServerCompositeKey, IEnumerable<Guid>>();
-                                    d[RootServerKey] = selectedComponentKeys;
+                                    if (selectedComponentKeys.Count > 0 || d.Count == 0)
+                                        d[RootServerKey] = selectedComponentKeys;
                                     _overviewController.AddRemoveRTParameters(d);
                                 }
                                 catch (Exception exception)

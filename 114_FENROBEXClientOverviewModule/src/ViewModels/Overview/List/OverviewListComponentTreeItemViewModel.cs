@@ -370,6 +370,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.List
                             try
                             {
                                 List<Guid> componentsToModify = new List<Guid>();
+                                Dictionary<ServerCompositeKey, IEnumerable<Guid>> selection = new Dictionary<ServerCompositeKey, IEnumerable<Guid>>();
                                 // get all the components in the selection
                                 if (_treeView == null) // no tree so just add the current item
                                 {
@@ -381,7 +382,22 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.List
                                     {
                                         ComponentTreeItemViewModel comp = item as ComponentTreeItemViewModel;
                                         if (comp != null)
-                                            componentsToModify.Add(comp.ComponentKey);
+                                        {
+                                            if (comp.ParentServerKey.Equals(this.ParentServerKey))
+                                            {
+                                                componentsToModify.Add(comp.ComponentKey);
+                                            }
+                                            else
+                                            {
+                                                IEnumerable<Guid> otherKeys;
+                                                if (!selection.TryGetValue(comp.ParentServerKey, out otherKeys))
+                                                {
+                                                    otherKeys = new List<Guid>();
+                                                    selection[comp.ParentServerKey] = otherKeys;
+                                                }
+                                                ((List<Guid>)otherKeys).Add(comp.ComponentKey);
+                                            }
+                                        }
                                     }
 
                                     // With nothing selected, the command acts on this item alone.
@@ -389,10 +405,9 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.List
                                         componentsToModify.Add(this.ComponentKey);
                                 }
 
-                                Dictionary<ServerCompositeKey, IEnumerable<Guid>> selection = new Dictionary<ServerCompositeKey, IEnumerable<Guid>>();
-                                // All the selected components are filed under this item's parent
-                                // server, even when they belong to other servers.
-                                selection[this.ParentServerKey] = componentsToModify;
+                                // Each selected component is filed under its own parent server.
+                                if (componentsToModify.Count > 0 || selection.Count == 0)
+                                    selection[this.ParentServerKey] = componentsToModify;
 
                                 _overviewController.AddRemoveRTParameters(selection);
                             }

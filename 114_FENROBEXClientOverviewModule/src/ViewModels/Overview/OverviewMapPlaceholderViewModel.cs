@@ -103,7 +103,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
 
             InitCommands();
             _defaultImageDiagramID = defaultImageDiagram;
-            InitOverviewElements(geoMapLocation, defaultImageDiagram, addTableView, sService, null, zoom);
+            InitOverviewElements(geoMapLocation, defaultImageDiagram, addTableView, sService, selectedEl, zoom);
             _sService = sService;
             eventAggregator.GetEvent<ServerLicenseUpdatedEvent>().Subscribe(OnLicenseChanged);
             eventAggregator.GetEvent<ServerDataUpdatedEvent>().Subscribe(OnServerDataChanged);
@@ -633,7 +633,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
             });
             SplitHorizontallyCommand = new RelayCommand(() =>
             {
-                if (RowSpan == 0)
+                if (GridRow != 0)
                 {
                     Container.AddPlaceHolder(this, PlaceholderDirection.Top);
                 }

@@ -70,7 +70,10 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
          {
             // The list is cleared first so that repeated calls rebuild the menu rather than append
             // duplicate entries.
-            base.MenuItems.Clear();
+            if (_treeView.Dispatcher.CheckAccess())
+               base.MenuItems.Clear();
+            else
+               _treeView.Dispatcher.Invoke(() => base.MenuItems.Clear());
             // Selection is read on the root server key, while the command below reads it with no
             // key and files the result under this server's own key.
             IEnumerable<Guid> components = this.GetSelectedComponents(this.RootServerKey);
@@ -119,7 +122,12 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview
                   UnlinkServer();
                }), null);
                if (!this.IsInnerServer)
-                  base.MenuItems.Add(disconnectServer);
+               {
+                  if (_treeView.Dispatcher.CheckAccess())
+                     base.MenuItems.Add(disconnectServer);
+                  else
+                     _treeView.Dispatcher.Invoke(() => base.MenuItems.Add(disconnectServer));
+               }
             }
             
             // Raised on every path, because the menu may have been emptied even when nothing was

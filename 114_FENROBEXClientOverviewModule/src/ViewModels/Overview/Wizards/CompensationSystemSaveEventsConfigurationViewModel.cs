@@ -26,7 +26,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Wizards
 
     public CompensationSystemSaveEventsConfigurationViewModel()
     {
-      this.SelectedTimePeriod = FENROBEXClientWorkspace.Instance.SelectedTimePeriod;
+      this.SelectedTimePeriod = FENROBEXClientWorkspace.Instance.TimeToSearchForCompensationSystemEvents;
       this.ApplySettingsCommand = new DelegateCommand(new Action(this.ApplySettings));
       this.CancelSettingsCommand = new DelegateCommand(new Action(this.CloseSettings));
       List<EventClass> list = FENROBEXClientWorkspace.Instance.CompensationSystemsSelectedEvents.ToList<EventClass>();

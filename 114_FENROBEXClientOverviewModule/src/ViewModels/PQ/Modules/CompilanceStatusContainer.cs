@@ -82,13 +82,12 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
         }
 
         /// <summary>
-        /// The parts are joined with no separator, so different tuples can produce the same key.
-        /// For example, compliance "A1" with network 2 and compliance "A" with network 12 both give
-        /// "...A12" plus the feeder.
+        /// The parts are joined with a separator, and the last two parts are always numbers,
+        /// so different tuples give different keys.
         /// </summary>
         string CreateKey(Guid component, string compliance,uint network, uint feeder)
         {
-            return component.ToString() + compliance + network + feeder;
+            return component.ToString() + "|" + compliance + "|" + network + "|" + feeder;
         }
 
         public bool IsEmpty { get { return _statusesMap.Count == 0; } }

@@ -80,6 +80,11 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
 
         void OnServerUpdates(BaseDataUpdatedEventArgs args)
         {
+            if (!_dispatcher.CheckAccess())
+            {
+                _dispatcher.Invoke(new Action<BaseDataUpdatedEventArgs>(OnServerUpdates), args);
+                return;
+            }
             // The server's own entries are dropped when it has a container. Otherwise the removal
             // is treated as a child server and its rows are pruned from the parent's container.
             if (args is ServerRemovedEventArgs)
@@ -174,6 +179,11 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
 
         private   void OnComplianceStatusesUpdate(PQRealtimeEventArgs<ComplianceRealTimeStatus> args)
         {
+            if (!_dispatcher.CheckAccess())
+            {
+                _dispatcher.Invoke(new Action<PQRealtimeEventArgs<ComplianceRealTimeStatus>>(OnComplianceStatusesUpdate), args);
+                return;
+            }
             CompilanceStatusContainer container;
             try
             {
@@ -185,8 +195,8 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
                 }
                 else
                 {
-                    // The container is created off the UI thread but changed inside the UI-thread
-                    // delegate, so the map itself is touched from two threads.
+                    // The container is looked up again inside the UI-thread delegate, so rows are
+                    // added to the container that is registered when the delegate runs.
                     container = GetOrCreateContainer(args.ServerKey);
 
                     _dispatcher.BeginInvoke((Action<PQRealtimeEventArgs<ComplianceRealTimeStatus>, CompilanceStatusContainer>)((pa, c) =>
@@ -195,6 +205,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
                     {
                         // Deletions are applied before additions, so a status that is both deleted
                         // and re-added in one update ends up present.
+                        container = GetOrCreateContainer(pa.ServerKey);
                         var status = container.RemoveRange(args.DeletedStatuses);
                         foreach (var st in status)
                         {
@@ -214,8 +225,15 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
                                     EndDate = compStatus.UTCEndDateTime                                   
                                 };
 
-                            // When a key already exists, the container replaces the old row but
-                            // the list keeps both, so the old row stays visible.
+                            // When a key already exists, the container replaces the old row, so
+                            // the old row is taken out of the list as well.
+                            foreach (var old in container.GetAllStatuses())
+                            {
+                                if (Equals(old.ID, c1.ID) && Equals(old.ComplianceCode, c1.ComplianceCode) && Equals(old.Network, c1.Network) && Equals(old.Feeder, c1.Feeder))
+                                {
+                                    ComplianceList.Remove(old);
+                                }
+                            }
                             ComplianceList.Add(c1);
                             container.Add(c1);
                         }

@@ -129,7 +129,13 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
                 var serverRemovedArgs = (object)args as ServerRemovedEventArgs;
                 // A key in the map means a directly tracked server, so all of its rows go;
                 // otherwise a removed child server is handled by pruning its parent's rows.
-                if (_complianceMap.ContainsKey(serverRemovedArgs.ServerKey))
+                bool tracked;
+                lock (_complianceMap)
+                {
+                    tracked = _complianceMap.ContainsKey(serverRemovedArgs.ServerKey);
+                }
+
+                if (tracked)
                 {
                     RemoveAllComponents(new PQRealtimeEventArgs<FaultStatus>(args.ServerKey, false));
                 }
@@ -148,7 +154,14 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
         {
             try
             {
-                if (_complianceMap.TryGetValue(args.ParentServerKey.Value, out FaultsContainer cont))
+                FaultsContainer cont;
+                bool found;
+                lock (_complianceMap)
+                {
+                    found = _complianceMap.TryGetValue(args.ParentServerKey.Value, out cont);
+                }
+
+                if (found)
                 {
                     var s = _dataService.GetServer(args.ParentServerKey.Value);
 
@@ -338,7 +351,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
         {
             FaultsContainer container = null;
 
-            // Locked here only; other readers and writers of the map do not take this lock.
+            // Every read and write of the map takes this lock.
             lock (_complianceMap)
             {
                 if (!_complianceMap.TryGetValue(key, out container))
@@ -425,13 +438,23 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
 
         private void RemoveAllComponents(PQRealtimeEventArgs<FaultStatus> args)
         {
-            if (_complianceMap.TryGetValue(args.ServerKey, out FaultsContainer container))
+            FaultsContainer container;
+            bool found;
+            lock (_complianceMap)
+            {
+                found = _complianceMap.TryGetValue(args.ServerKey, out container);
+            }
+
+            if (found)
             {
                 try
                 {
                     // The key is removed before the UI update, so IsEmpty no longer counts this
                     // server even if the UI removal fails.
-                    _complianceMap.Remove(args.ServerKey);
+                    lock (_complianceMap)
+                    {
+                        _complianceMap.Remove(args.ServerKey);
+                    }
 
                     if (container.IsEmpty() == false)
                     {
@@ -479,20 +502,23 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.PQ.Modules
         /// </summary>
         private bool IsNoStatuses()
         {
-            if (this._complianceMap.Count == 0)
+            lock (_complianceMap)
             {
+                if (this._complianceMap.Count == 0)
+                {
+                    return true;
+                }
+
+                foreach (var faultContainer in this._complianceMap.Values)
+                {
+                    if (faultContainer.IsEmpty() == false)
+                    {
+                        return false;
+                    }
+                }
+
                 return true;
             }
-
-            foreach (var faultContainer in this._complianceMap.Values)
-            {
-                if (faultContainer.IsEmpty() == false)
-                {
-                    return false;
-                }
-            }
-
-            return true;
         }
 
 

@@ -1127,10 +1127,13 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                                         }
                                         break;
                                     case OverviewParameterConfigurationType.SetAsDefault:
-                                        // This may store -1 when no size was entered in this
+                                        // Nothing is stored when no size was entered in this
                                         // dialog pass.
-                                        ElectricalDiagramDefaults.FONT_SIZE = fontSize;
-                                        ElectricalDiagramDefaults.SaveDefaults();
+                                        if (fontSize > 0)
+                                        {
+                                            ElectricalDiagramDefaults.FONT_SIZE = fontSize;
+                                            ElectricalDiagramDefaults.SaveDefaults();
+                                        }
 
                                         break;
                                 }
@@ -1583,11 +1586,12 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                 // Every removal goes through here under the lock. It keeps the block, model,
                 // entity-to-block map, attribute data and per-component parameter map in step. A
                 // component whose last parameter goes is removed from the map.
+                var isParameterAttribute = item is devDept.Eyeshot.Entities.Attribute && this.IsEntityHasParameters(item);
                 item.Dispose();
                 block.Entities.Remove(item);
                 this.model.Entities.Remove(item);
                 this._entityToBlockMap.Remove(item);
-                if (this.IsEntityHasParameters(item))
+                if (isParameterAttribute)
                 {
                     var attribute = item as devDept.Eyeshot.Entities.Attribute;
                     if (this.TryGetParamAttributeData(attribute, out ParameterAttribureData addData) && this._compParamsDict.ContainsKey(addData.ComponentID))
@@ -2018,6 +2022,7 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
             {
                 UILoggerUtils.LogException(ex);
             }
+            connectingLine = null;
             return new devDept.Geometry.Point3D(lineStartPoint.X, lineStartPoint.Y);
 
         }

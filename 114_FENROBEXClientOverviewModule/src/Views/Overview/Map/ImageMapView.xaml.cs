@@ -258,6 +258,11 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
             {
                 // Without this the old collection would keep adding markers to this view.
                 obs1.CollectionChanged -= owner.OnComponentsCollectionChanged;
+                foreach (OverviewComponentViewModel oldVm in obs1)
+                {
+                    if (oldVm != null)
+                        oldVm.LocationRefreshed -= owner.Vm_LocationRefreshed;
+                }
             }
 
             var obs2 = e.NewValue as ObservableCollection<OverviewComponentViewModel>;
@@ -278,8 +283,8 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
 
         #region CollectionChange callback
         /// <summary>
-        /// Reset rebuilds from the current Components: markers for IDs no longer present are
-        /// removed, and only new IDs get markers.
+        /// Reset rebuilds from the current Components: every marker is removed, and markers are
+        /// built again for the current items.
         /// </summary>
         private void OnComponentsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -287,6 +292,7 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
                 this.RemoveComponents();
+                _componentsMap.Clear();
                 List<OverviewComponentViewModel> listComponents = new List<OverviewComponentViewModel>(this.Components);
                 IEnumerable<Guid> ids = listComponents.Select(comp => comp.ComponentID);
                 // Except is deferred, so it is evaluated after the removals and compares against
@@ -336,13 +342,8 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
             }
             else
             {
-                // Add, Replace and Move land here; new items are added before old ones are
-                // removed.
-                if (e.NewItems != null)
-                {
-                    AddComponents(e.NewItems);
-                }
-
+                // Add, Replace and Move land here; old items are removed before new ones are
+                // added.
                 if (e.OldItems != null)
                 {
                     foreach (object item in e.OldItems)
@@ -364,6 +365,11 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                             }
                         }
                     }
+                }
+
+                if (e.NewItems != null)
+                {
+                    AddComponents(e.NewItems);
                 }
             }
         }
@@ -421,9 +427,8 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                         LineDiagramLocation loc;
                         if (!compOvm.LineDiagramLocations.TryGetValue(SelectedLineDiagramID, out loc))
                         {
-                            // This return ends the whole loop, so items after the first one with
-                            // no location for this image are not added.
-                            return;
+                            // Items with no location for this image are skipped.
+                            continue;
                         }
 
                         var view = new OverviewComponentView();

@@ -46,8 +46,11 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             {
                 // Unsubscribing before subscribing keeps a single handler when Loaded fires more
                 // than once, for example after the chart is re-parented.
-                WidgetData.DataSourceChanged -= DataSourceChanged;
-                WidgetData.DataSourceChanged += DataSourceChanged;
+                if (WidgetData != null)
+                {
+                    WidgetData.DataSourceChanged -= DataSourceChanged;
+                    WidgetData.DataSourceChanged += DataSourceChanged;
+                }
 
                 iw.Behavior = this;
 
@@ -528,7 +531,10 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                         // Zero category values are skipped entirely, so they produce neither a bar
                         // nor a label.
                         if (tmpVal == 0)
+                        {
+                            idx++;
                             continue;
+                        }
 
                         if (lowestDataValue > tmpVal)
                             lowestDataValue = tmpVal;
@@ -536,8 +542,8 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                         //DOWNSAMPLING MAKE BARORBARSTACKED ALWAYS SHOW THE SAME
                         if ((series is BarStackedSeries2D))
                         {
-                            // idx counts only the points that were added, so after skipped zeros
-                            // the heights no longer line up with the category positions.
+                            // idx also advances for skipped zeros, so the heights line up with
+                            // the category positions.
                             BarsArgAxisGeometricAddition[idx] += tmpVal;
                         }
                         else
@@ -898,7 +904,10 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
                         //zero filtering interfers in correct compare with bars (resulttable, peak, coincident, cumulative)
                         if (value == 0 && compare_value == 0)
+                        {
+                            idx++;
                             continue;
+                        }
 
                         if (lowestDataValue > value || lowestDataValue > compare_value)
                             lowestDataValue = Math.Min(value, compare_value);

@@ -584,7 +584,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
             foreach (var w in _unitsToYAxisMap)
             {
-                SetAxisY2DMinMax(w.Value, division);
+                SetAxisY2DMinMax(w.Value, division, Math.Min(0, lowestDataValue));
                 w.Value.CustomLabels.Clear();
 
                 var customLabels = new List<CustomAxisLabel>();
@@ -959,7 +959,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
                 foreach (var w in _unitsToYAxisMap)
                 {
-                    SetAxisY2DMinMax(w.Value, division);
+                    SetAxisY2DMinMax(w.Value, division, Math.Min(0, lowestDataValue));
                     w.Value.CustomLabels.Clear();
 
                     var customLabels = new List<CustomAxisLabel>();

@@ -582,14 +582,14 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             }
 
             bool isScaleChanged = false;
-            // The range is left alone when both bounds are unset sentinels or NaN. Note that the
-            // callers' min default is Double.MaxValue, not Double.MinValue.
-            if ((maxP != Double.MaxValue && !Double.IsNaN(maxP) || min != Double.MinValue && !Double.IsNaN(min)))
+            // The range is left alone when both bounds are unset sentinels or NaN, or when min is
+            // still the callers' default of Double.MaxValue.
+            if ((maxP != Double.MaxValue && !Double.IsNaN(maxP) || min != Double.MinValue && !Double.IsNaN(min)) && min != Double.MaxValue)
             {
                 double max;
                 // The axis range only grows: it is reset when the new max is above the current max
-                // or the new min is below the current min. It is then set to exactly (min, maxP),
-                // so the range can also shrink on the side that did not trigger the reset.
+                // or the new min is below the current min. It is then set to the union of the
+                // current range and (min, maxP).
                 if (axisY2D.WholeRange.MaxValue != null)
                 {
                     max = (double)axisY2D.WholeRange.MaxValue;
@@ -602,6 +602,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                     {
                         isScaleChanged = true;
                     }
+                    min = Math.Min(min, (double)axisY2D.WholeRange.MinValue);
                 }
                 else
                 {
@@ -610,8 +611,8 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                 }
                 if (isScaleChanged)
                 {
-                    axisY2D.WholeRange.SetMinMaxValues(min, maxP);
-                    axisY2D.VisualRange.SetMinMaxValues(min, maxP);
+                    axisY2D.WholeRange.SetMinMaxValues(min, max);
+                    axisY2D.VisualRange.SetMinMaxValues(min, max);
                 }
 
                 // Fixed side margin of 1% of the largest magnitude seen, e.g. max 250 gives 2.5. A

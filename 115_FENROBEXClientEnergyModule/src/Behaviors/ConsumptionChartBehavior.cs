@@ -500,7 +500,10 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
                     var point = new SeriesPoint(i, currSerieValue);
                     var s1 = serie1 as SeriesDateTime;
-                    point.Tag = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(s1.TimeStamps[i]);
+                    if (s1.TimeStamps.Count > i)
+                    {
+                        point.Tag = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(s1.TimeStamps[i]);
+                    }
 
                     serie.Points.Add(point);
                     j++;

@@ -272,7 +272,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             rare1.Marker1Visible = rare1.Marker2Visible = false;
             rare1.DisplayName = series.SeriesName;
             double cost = 0;
-            double cons = 0;
+            double cons = 5.01;
 
             if (series.Cost != 0 && !Double.IsNaN(series.Cost) && series.MaxCost != 0)
             {
@@ -284,8 +284,8 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             if (series.Cons != 0 && !Double.IsNaN(series.Cons) && series.MaxConst != 0)
             {
                 // Consumption maps into (5, 9]: for example, Cons 300 with MaxConst 400 gives 5 +
-                // 3 = 8. If Cons is zero or NaN, cons stays 0, and the last point falls back to x
-                // = 0.
+                // 3 = 8. If Cons is zero or NaN, cons stays 5.01, and the last point falls back to
+                // the divider.
                 cons = 5 + ((series.Cons/series.MaxConst)*4);
             }
 

@@ -31,7 +31,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
         /// <summary>
         /// Yields null until iw is set on Loaded, or whenever the widget data is not pie data.
         /// </summary>
-        private WidgetPieData PieData => iw.WidgetData.Item2 as WidgetPieData;
+        private WidgetPieData PieData => iw?.WidgetData?.Item2 as WidgetPieData;
         private bool _isSubscribed = false;
 
         protected override void OnAttached()
@@ -51,10 +51,12 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             iw = AssociatedObject.Tag as CustomWidgetBaseViewModel;
             if (iw != null)
             {
-                // Dereferenced before the null check below, so iw must always carry WidgetPieData
-                // when this runs.
-                PieData.DataSourceChanged -= DataSourceChanged;
-                PieData.DataSourceChanged += DataSourceChanged;
+                // Subscribed only when iw carries WidgetPieData.
+                if (PieData != null)
+                {
+                    PieData.DataSourceChanged -= DataSourceChanged;
+                    PieData.DataSourceChanged += DataSourceChanged;
+                }
                 iw.Behavior = this;
                 // On soft load the data already exists and no change event will follow, so the pie
                 // is built immediately once.

@@ -154,8 +154,8 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             // values still starts at 0.
             double minP = 0; //min value of active diagram
             XYSeries2D series = new BarSideBySideSeries2D();
-            // With no values maxP stays at double.MinValue unless a limit raises it, which then
-            // yields a negative axis range.
+            // With no values maxP stays at double.MinValue unless a limit raises it, and the axis
+            // range is then left as it is.
             double maxP = double.MinValue;
             series.DisplayName = FENROBEX.Translator.EnumHelper.Description(dataSource.AggregateBy);
 
@@ -250,7 +250,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
             var changeRange = false;
 
-            if (maxP != double.MaxValue && !double.IsNaN(maxP))
+            if (maxP != double.MinValue && !double.IsNaN(maxP))
             {
                 double maximumXValue;
                 if (axisY2D.WholeRange.MaxValue != null)

@@ -16,6 +16,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
     public class SelectComponentsTreeFromVMBehaviorcs : Behavior<TreeListControl>
     {
         protected TreeViewModel TreeViewModel => AssociatedObject.Tag as TreeViewModel;
+        private TreeViewModel subscribedTree;
         protected override void OnAttached()
         {
             AssociatedObject.DataContextChanged += AssociatedObject_DataContextChanged;
@@ -41,7 +42,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
         {
             var tree = TreeViewModel;
             // When Tag has no tree, the tree comes from the new DataContext; handlers are then
-            // tied to that tree, yet the event handlers still require Tag to be non-null.
+            // tied to that tree, which is kept so the event handlers also work without Tag.
             if (tree == null)
             {
                 var vm = e.NewValue as ITreeBasedViewModule;
@@ -52,6 +53,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                     return;
             }
 
+            subscribedTree = tree;
             // Remove before add so repeated DataContext or Loaded events leave exactly one
             // subscription per tree.
             tree.SelectionChangedFromViewModel -= TreeViewModel_SelectionChangedFromViewModel;
@@ -64,7 +66,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
         {
             try
             {
-                if (TreeViewModel != null)
+                if (TreeViewModel != null || subscribedTree != null)
                 {
                     var rows = new List<int>();
                     foreach (TreeItemViewModel item in e.SelectedTreeItems)
@@ -118,7 +120,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
         {
             try
             {
-                if (TreeViewModel != null)
+                if (TreeViewModel != null || subscribedTree != null)
                 {
                     TreeListNode node = AssociatedObject.View.GetNodeByContent(e);
                     if (node != null)

@@ -329,8 +329,8 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             }
 
 
-            // Seeds the Y minimum from all primary values; each unit's loop below can only lower
-            // it, and the value carries over into the next unit.
+            // Seeds the Y minimum from all primary values; each unit's loop below reseeds it from
+            // that unit's own series before lowering it.
             double min = TrendsData.EnergySeries.Min(x => x.Values.Min());
 
             foreach (var item in _unitsToYAxisMap)
@@ -339,6 +339,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
                 var seriesRange = TrendsData.EnergySeries.ToList().FindAll(x => x.Units == item.Key);
                 var seriesToCompareRange = TrendsData.EnergyCompareToSeries.ToList().FindAll(x => x.Units == item.Key);
+                min = seriesRange.Concat(seriesToCompareRange).Min(x => x.Values.Min());
                 // Assumes each unit has as many primary as comparison series, matched in the same
                 // order.
                 for (int i = 0; i < seriesToCompareRange.Count(); i++)
@@ -392,6 +393,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             {
                 if (series.Values != null)
                 {
+                    verticalAxisUnitsTitle[series.Units] = series.Units;
                     AddTrendSeries(series, diagram, _maxValue[series.Units]);
 
                     if (diagram.AxisX == null)
@@ -438,6 +440,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                 double tempMax = 0;
 
                 var seriesRange = TrendsData.EnergySeries.ToList().FindAll(x => x.Units == item.Key);
+                min = seriesRange.Min(x => x.Values.Min());
                foreach(var series in seriesRange)
                 {
                     var seriesMax = series.Values.Max();

@@ -217,8 +217,8 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                 switch (SubResolution)
                 {
                     case Resolution.PreviousDay:
-                        // Hours component only; a full 24-hour span yields 0 here.
-                        length = (int)(maxValue - minValue).Hours;
+                        // Total hours of the span, so a full day gives about 24 hourly points.
+                        length = (int)(maxValue - minValue).TotalHours;
                         interval = EnergyIntervalEnum.Hour1;
                         minValue = minValue.AddDays(-1);
                         maxValue = maxValue.AddDays(-1);
@@ -249,8 +249,8 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                         break;
                     case Resolution.PreviousPeriod:
                         PQZTimeSpan dateDiff = new PQZTimeSpan();
-                        // PreviousPeriod shifts by the main Resolution: a week, a month (29 days
-                        // for Last30Days), a year (11 months for Last12Month), or otherwise the
+                        // PreviousPeriod shifts by the main Resolution: a week, a month (30 days
+                        // for Last30Days), a year (12 months for Last12Month), or otherwise the
                         // range length directly before the current start.
                         switch (Resolution)
                         {
@@ -262,8 +262,8 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                             case Resolution.Month:
                                 if (CompareToResolution == Resolution.Last30Days)
                                 {
-                                    minValue = minValue.AddDays(-29);
-                                    maxValue = maxValue.AddDays(-29);
+                                    minValue = minValue.AddDays(-30);
+                                    maxValue = maxValue.AddDays(-30);
                                 }
                                 else
                                 {
@@ -275,8 +275,8 @@ namespace FENROBEX.Client.EnergyModule.Data.Enums
                                 if (CompareToResolution == Resolution.Last12Month)
                                 {
 
-                                    minValue = minValue.AddMonths(-11);
-                                    maxValue = maxValue.AddMonths(-11);
+                                    minValue = minValue.AddMonths(-12);
+                                    maxValue = maxValue.AddMonths(-12);
                                 }
                                 else
                                 {

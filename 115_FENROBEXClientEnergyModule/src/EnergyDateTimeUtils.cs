@@ -258,7 +258,7 @@ namespace FENROBEX.Client.EnergyModule
             }
             else
             {
-                foreach (var utcTime in localtimeList.GroupBy(x => x.DateTime.Month).Select(x => x.FirstOrDefault()).ToList())
+                foreach (var utcTime in localtimeList.GroupBy(x => new { x.DateTime.Year, x.DateTime.Month }).Select(x => x.FirstOrDefault()).ToList())
                 {
                     PQZDateTime convertedUtcTime = LocalizationSettings.Instance.UtcOffset.ConvertToUTC(utcTime);
 

@@ -369,7 +369,7 @@ namespace FENROBEX.Client.EnergyModule
 
                     // Parameters are marked as loaded only when data came back, so an empty
                     // response lets a later call request them again.
-                    if (measurementsData.Response.Count > 0)
+                    if (measurementsData.ResponseStatus == PQZStatus.OK && measurementsData.Response != null && measurementsData.Response.Count > 0)
                     {
                         _energyPresent.AddParameters(measurementsData.Response);
                         _alreadyCalculatedParameters.AddRange(paramsNoPF);
@@ -413,10 +413,13 @@ namespace FENROBEX.Client.EnergyModule
                     }
 
                     var measurementsData = await _energyService.GetEnergyMeasurements(_selectedComponents, new List<MeasurementParameterBase> { pfParam }, newRequest, CancellationToken.None);
-                    _energyPresent.AddParameters(measurementsData.Response);
-                    // Marked as loaded whatever the service status, so it is not requested again
-                    // in this session.
-                    _alreadyCalculatedParameters.Add(pfParam);
+                    if (measurementsData.ResponseStatus == PQZStatus.OK && measurementsData.Response != null)
+                    {
+                        _energyPresent.AddParameters(measurementsData.Response);
+                        // Marked as loaded only when the service succeeded, so it is not requested
+                        // again in this session.
+                        _alreadyCalculatedParameters.Add(pfParam);
+                    }
                 }
             }
           }

@@ -1786,7 +1786,7 @@ namespace FENROBEX.Client.EnergyModule.Services
                                     var params_ = CreateFeederParameters(measureParameters, item.Item2);
 
                                     // The first feeder's list becomes the result. For later
-                                    // feeders, every group also present in their list is removed
+                                    // feeders, every group missing from their list is removed
                                     // from the result.
                                     if (feederParameters.Count == 0)
                                     {
@@ -1794,9 +1794,9 @@ namespace FENROBEX.Client.EnergyModule.Services
                                     }
                                     else
                                     {
-                                        foreach (var param in params_)
+                                        foreach (var param in feederParameters.ToList())
                                         {
-                                            if (feederParameters.Any((x) => x.Group == param.Group))
+                                            if (!params_.Any((x) => x.Group == param.Group))
                                             {
                                                 feederParameters.RemoveAll(((x) => x.Group == param.Group));
                                             }
@@ -2201,7 +2201,11 @@ namespace FENROBEX.Client.EnergyModule.Services
                     break;
 
                 case IntervalSynchronized.IS1MONTH:
-                    calcVal = difference.TotalDays / 12;
+                    calcVal = (settings.End.DateTime.Year - settings.Start.DateTime.Year) * 12 + settings.End.DateTime.Month - settings.Start.DateTime.Month;
+                    if (settings.Start.DateTime.AddMonths((int)calcVal) < settings.End.DateTime)
+                    {
+                        calcVal++;
+                    }
                     break;
 
                 // Weeks, none and seconds leave the count at zero, so no window is returned and

@@ -41,6 +41,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         private List<FENROBEX.Data.EnergyModule.SeriesBase> _measurementCacheSeries;
         private List<FENROBEX.Data.EnergyModule.SeriesBase> _costCacheSeries;
         private IEnergyCommunication _energyCommunication;
+        private readonly object _loadLock = new object();
+        private ConsumptionTableAggregationViewModel _loadAggregation;
 
         public ConsumptionByTimeOfDayViewModel(IEnergyCommunication energyCommunication, IEnergyDataSource ds) : base()
         {
@@ -82,6 +84,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
         public void LoadData(bool isQueried)
         {
+            lock (_loadLock)
+            {
             try
             {
                 VisualState = WizardVisualState.Loading;
@@ -119,7 +123,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     this._costCacheSeries = null;
                 }
 
-                switch (this._selectedAggregation.Aggregation)
+                this._loadAggregation = this._selectedAggregation;
+                switch (this._loadAggregation.Aggregation)
                 {
                     case ConsumptionTableAggregation.Consumption:
 
@@ -196,6 +201,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 VisualState = WizardVisualState.Error;
                 NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("EnergyModule_CalculationError_Message", "Calculation error!");
                 FENROBEX.CommonUI.Utils.UILoggerUtils.LogException(ex);
+            }
             }
         }
 
@@ -329,6 +335,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
         private void AggregateCosts(double[,] weghtsMatrix, ConsumptionRawData dataObjects, ref double minval, ref double maxval)
         {
+            bool[,] touched = new bool[24, 7];
             foreach (var series in this._costCacheSeries)
             {
                 var s = series as FENROBEX.Data.EnergyModule.SeriesDateTime;
@@ -343,19 +350,18 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         // The cell accumulates a sum across all feeders and all weeks in the
                         // range, not an average, despite the variable name below.
                         weghtsMatrix[hour, day] += v;
-                        // Min and max are updated from the running sum after each addition, so
-                        // they can record partial sums that are later exceeded. Cells never
-                        // touched stay 0 and are not counted in min/max.
-                        var avg = weghtsMatrix[hour, day];
-                        maxval = (maxval < avg) ? avg : maxval;
-                        minval = (minval > avg) ? avg : minval;
+                        // Min and max are taken from the final sums after all samples are
+                        // added. Cells never touched stay 0 and are not counted in min/max.
+                        touched[hour, day] = true;
                     }
                 }
             }
+            UpdateMinMax(weghtsMatrix, touched, ref minval, ref maxval);
         }
 
         private void AggregateValues(double[,] weghtsMatrix, ConsumptionRawData dataObjects, ref double minval, ref double maxval)
         {
+            bool[,] touched = new bool[24, 7];
             foreach (var series in this._measurementCacheSeries)
             {
                 var s = series as FENROBEX.Data.EnergyModule.SeriesDateTime;
@@ -370,7 +376,22 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                         // The returned value is discarded; v is added unscaled.
                         GetValueAccordingAggregation(s.TimeStamps[i], v);
                         weghtsMatrix[hour, day] += v;
-                        var avg = weghtsMatrix[hour, day];
+                        touched[hour, day] = true;
+                    }
+                }
+            }
+            UpdateMinMax(weghtsMatrix, touched, ref minval, ref maxval);
+        }
+
+        private static void UpdateMinMax(double[,] weghtsMatrix, bool[,] touched, ref double minval, ref double maxval)
+        {
+            for (int h = 0; h < 24; h++)
+            {
+                for (int d = 0; d < 7; d++)
+                {
+                    if (touched[h, d])
+                    {
+                        var avg = weghtsMatrix[h, d];
                         maxval = (maxval < avg) ? avg : maxval;
                         minval = (minval > avg) ? avg : minval;
                     }
@@ -381,7 +402,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         private void SetConsumption(double v, int hours, int days, double minval, double maxval)
         {
             string units = string.Empty;
-            switch (this._selectedAggregation.Aggregation)
+            switch (this._loadAggregation.Aggregation)
             {
                 case ConsumptionTableAggregation.Consumption:
                     // Units come from the first series only. For Consumption this assumes the

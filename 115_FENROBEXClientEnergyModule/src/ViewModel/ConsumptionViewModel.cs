@@ -49,6 +49,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
         private Dictionary<Tuple<ParameterType, AggregationType>, List<SeriesBase>> _compareBarSeriesCache = new Dictionary<Tuple<ParameterType, AggregationType>, List<SeriesBase>>();
 
+        private readonly object _cacheLock = new object();
+
         private Dispatcher _currentDispatcher;
         private IEventAggregator _eventAggregator;
 
@@ -159,7 +161,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
                 if (series != null)
                 {
-                    result = false;
+                    result = true;
                 }
             }
             catch (Exception ex)
@@ -289,7 +291,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 // Consumption.
                 if (EnergyUtils.CheckBillingOfSelectedFeedersAreOK(_rawDataSource, Parameters[3]))
                 {
-                    Parameters[3].Value = GetTotalCost();
+                    Parameters[3].Value = await Task.Run(() => GetTotalCost());
                 }
                 else
                 {
@@ -580,13 +582,22 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
                 // A miss builds bars and trend together and stores both under the same key, so the
                 // trend cache always has an entry when the bar cache does.
-                if (!_barSeriesCache.TryGetValue(seriesKey, out barSeries))
+                bool cached;
+                lock (_cacheLock)
+                {
+                    cached = _barSeriesCache.TryGetValue(seriesKey, out barSeries) && _seriesTrendCache.TryGetValue(seriesKey, out trend);
+                }
+                if (!cached)
                 {
                     var localBarseries = new List<SeriesBase>();
                     var localTrend = CreateSeries(ref localBarseries, prmType, aggregationType);
                     barSeries = localBarseries;
-                    _barSeriesCache[seriesKey] = barSeries;
-                    _seriesTrendCache[seriesKey] = localTrend;
+                    trend = localTrend;
+                    lock (_cacheLock)
+                    {
+                        _barSeriesCache[seriesKey] = barSeries;
+                        _seriesTrendCache[seriesKey] = localTrend;
+                    }
                 }
 
                 if (token.IsCancellationRequested)
@@ -594,9 +605,9 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     return;
                 }
 
-                ChartDataSource.Series = _barSeriesCache[seriesKey];
+                ChartDataSource.Series = barSeries;
                 ChartDataSource.ResolutionObject = _rawDataSource.SelectionResolution;
-                ChartDataSource.Trend = _seriesTrendCache[seriesKey];
+                ChartDataSource.Trend = trend;
 
                 // The compare series are built only when the selected resolution asks for
                 // comparison, and they are cached apart from the main series under the same key.
@@ -605,17 +616,25 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     SeriesBase localTrendCompare = null;
                     List<SeriesBase> localCompareBarSeries = null;
 
-                    if (!_compareBarSeriesCache.TryGetValue(seriesKey, out localCompareBarSeries))
+                    bool compareCached;
+                    lock (_cacheLock)
+                    {
+                        compareCached = _compareBarSeriesCache.TryGetValue(seriesKey, out localCompareBarSeries) && _seriesTrendCompareCache.TryGetValue(seriesKey, out localTrendCompare);
+                    }
+                    if (!compareCached)
                     {
                         var localCompareSeries = new List<SeriesBase>();
                         localTrendCompare = CreateSeries(ref localCompareSeries, prmType, aggregationType, true);
                         localCompareBarSeries = localCompareSeries;
-                        _compareBarSeriesCache[seriesKey] = localCompareSeries;
-                        _seriesTrendCompareCache[seriesKey] = localTrendCompare;
+                        lock (_cacheLock)
+                        {
+                            _compareBarSeriesCache[seriesKey] = localCompareSeries;
+                            _seriesTrendCompareCache[seriesKey] = localTrendCompare;
+                        }
                     }
 
-                    ChartDataSource.CompareToSeries = _compareBarSeriesCache[seriesKey];
-                    ChartDataSource.CompareToTrend = _seriesTrendCompareCache[seriesKey];
+                    ChartDataSource.CompareToSeries = localCompareBarSeries;
+                    ChartDataSource.CompareToTrend = localTrendCompare;
                 }
 
                 if (token.IsCancellationRequested)
@@ -638,10 +657,13 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
 
         private void ClearCache()
         {
-            _seriesTrendCompareCache.Clear();
-            _seriesTrendCache.Clear();
-            _barSeriesCache.Clear();
-            _compareBarSeriesCache.Clear();
+            lock (_cacheLock)
+            {
+                _seriesTrendCompareCache.Clear();
+                _seriesTrendCache.Clear();
+                _barSeriesCache.Clear();
+                _compareBarSeriesCache.Clear();
+            }
         }
 
         /// <summary>
@@ -866,8 +888,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 {
                     ss = task.Result.Response[i] as SeriesDateTime;
                     // The length of the first series sets how many points are summed; later series
-                    // are read up to that count.
-                    for (int j = 0; j < trend.Values.Count; j++)
+                    // are read up to that count or their own length, whichever is smaller.
+                    for (int j = 0; j < trend.Values.Count && j < ss.Values.Count; j++)
                     {
                         trend.Values[j] += ss.Values[j];
                     }
@@ -920,7 +942,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             // When there is one more value than timestamps, the first value is skipped. For
             // example, 24 timestamps and 25 values start at i = 1. A value whose index is past the
             // time vector is still appended, without a timestamp.
-            for (int i = data.ChartTimeVector.Count + 1 == item.Value.MeasurementValues.Count ? 1 : 0; i < (item.Value.MeasurementValues.Count); i++)
+            int offset = data.ChartTimeVector.Count + 1 == item.Value.MeasurementValues.Count ? 1 : 0;
+            for (int i = offset; i < (item.Value.MeasurementValues.Count); i++)
             {
                 double valueForTime = 0;
 
@@ -932,9 +955,9 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                     valueForTime = val.Value;
                 }
 
-                if (i < data.ChartTimeVector.Count)
+                if (i - offset < data.ChartTimeVector.Count)
                 {
-                    series.TimeStamps.Add(data.ChartTimeVector[i]);
+                    series.TimeStamps.Add(data.ChartTimeVector[i - offset]);
                 }
 
                 series.Values.Add(valueForTime);
@@ -962,13 +985,21 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             var key = new Tuple<ParameterType, AggregationType>(ParameterType.Cost, AggregationType.PerMeasurementPoint);
             List<SeriesBase> barSeries = null;
 
-            if (!_barSeriesCache.TryGetValue(key, out barSeries))
+            bool cached;
+            lock (_cacheLock)
+            {
+                cached = _barSeriesCache.TryGetValue(key, out barSeries);
+            }
+            if (!cached)
             {
                 var localBarseries = new List<SeriesBase>();
                 var localTrend = CreateSeries(ref localBarseries, ParameterType.Cost, AggregationType.PerMeasurementPoint);
-                _seriesTrendCache[key] = localTrend;
                 barSeries = localBarseries;
-                _barSeriesCache[key] = localBarseries;
+                lock (_cacheLock)
+                {
+                    _seriesTrendCache[key] = localTrend;
+                    _barSeriesCache[key] = localBarseries;
+                }
             }
 
             if (barSeries != null)
@@ -997,7 +1028,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 foreach (var value in kvp.Value.MeasurementValues)
                 {
                     var val = value as FENROBEXValue<float>;
-                    if (!double.IsNaN(val.Value))
+                    if (val != null && !double.IsNaN(val.Value))
                     {
                         pf += val.Value;
                         counter++;
@@ -1034,14 +1065,22 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             var key = new Tuple<ParameterType, AggregationType>(ParameterType.Consumption, AggregationType.PerMeasurementPoint);
             List<SeriesBase> barSeries;
 
+            bool cached;
+            lock (_cacheLock)
+            {
+                cached = _barSeriesCache.TryGetValue(key, out barSeries);
+            }
             //This data doesnt exist in cache
-            if (!_barSeriesCache.TryGetValue(key, out barSeries))
+            if (!cached)
             {
                 var localBarseries = new List<SeriesBase>();
                 var localTrend = CreateSeries(ref localBarseries, ParameterType.Consumption, AggregationType.PerMeasurementPoint);
-                _seriesTrendCache[key] = localTrend;
                 barSeries = localBarseries;
-                _barSeriesCache[key] = localBarseries;
+                lock (_cacheLock)
+                {
+                    _seriesTrendCache[key] = localTrend;
+                    _barSeriesCache[key] = localBarseries;
+                }
             }
 
             if (barSeries != null)
@@ -1066,14 +1105,22 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             var key = new Tuple<ParameterType, AggregationType>(ParameterType.PeakDemand, AggregationType.PerMeasurementPoint);
             List<SeriesBase> barSeries;
 
+            bool cached;
+            lock (_cacheLock)
+            {
+                cached = _barSeriesCache.TryGetValue(key, out barSeries);
+            }
             //This data doesnt exist in cache
-            if (!_barSeriesCache.TryGetValue(key, out barSeries))
+            if (!cached)
             {
                 var localBarseries = new List<SeriesBase>();
                 var localTrend = CreateSeries(ref localBarseries, ParameterType.PeakDemand, AggregationType.PerMeasurementPoint);
-                _seriesTrendCache[key] = localTrend;
                 barSeries = localBarseries;
-                _barSeriesCache[key] = localBarseries;
+                lock (_cacheLock)
+                {
+                    _seriesTrendCache[key] = localTrend;
+                    _barSeriesCache[key] = localBarseries;
+                }
             }
 
             if (barSeries != null)

@@ -62,7 +62,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 {
                     series = currentData.EnergySeries[seriesIndex];
                 }
-                else if (seriesIndex >= numSeries && seriesIndex < numSeries * 2)
+                else if (seriesIndex >= numSeries && seriesIndex < numSeries * 2 && seriesIndex - numSeries < currentData.EnergyCompareToSeries.Count)
                 {
                     series = currentData.EnergyCompareToSeries[seriesIndex - numSeries];
                 }
@@ -164,6 +164,10 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 if (resolution.CompareTo)
                 {
                     ChartData.EnergyCompareToSeries = await BuildSeries(true);                    
+                }
+                else
+                {
+                    ChartData.EnergyCompareToSeries = new List<SeriesBase>();
                 }
                 
                 // Change notification is raised on the dispatcher because chart bindings read

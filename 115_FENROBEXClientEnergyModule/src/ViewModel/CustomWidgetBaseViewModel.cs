@@ -318,18 +318,25 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
             if (!_energyController.AddWidgetToDashboardWizard(WidgetData.Item1, WidgetData.Item2.WidgetID))
                 return;
 
-            if (IsOnSoftLoad)
-                Parent.ApplyOnSoftLoad();
-
-            WidgetData = new Tuple<CustomDashboardDatasource, WidgetDataSource>(WidgetData.Item1, WidgetData.Item1.Widgets.Where(w => { return w.WidgetID == WidgetData.Item2.WidgetID; }).FirstOrDefault());
-
-            _dispatcher.Invoke(() =>
+            try
             {
-                VisualState = WizardVisualState.Busy;
-                NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_GettingChartData", "Getting chart data...");
-            });
+                if (IsOnSoftLoad)
+                    Parent.ApplyOnSoftLoad();
 
-            await RebuildChart(WidgetData.Item1.Resolution, TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_BuildingChart", "Building chart..."));
+                WidgetData = new Tuple<CustomDashboardDatasource, WidgetDataSource>(WidgetData.Item1, WidgetData.Item1.Widgets.Where(w => { return w.WidgetID == WidgetData.Item2.WidgetID; }).FirstOrDefault());
+
+                _dispatcher.Invoke(() =>
+                {
+                    VisualState = WizardVisualState.Busy;
+                    NotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_GettingChartData", "Getting chart data...");
+                });
+
+                await RebuildChart(WidgetData.Item1.Resolution, TranslationManager.Instance.TranslateOrSetDefault("Investigation_Chart_Msg_BuildingChart", "Building chart..."));
+            }
+            catch (Exception ex)
+            {
+                UILoggerUtils.LogException(ex);
+            }
 
             _dispatcher.Invoke(() =>
             {

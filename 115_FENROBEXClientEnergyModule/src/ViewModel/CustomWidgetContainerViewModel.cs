@@ -46,17 +46,17 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         }
 
         /// <summary>
-        /// When source is in this row, the whole row is cleared and holds only target afterwards,
-        /// so any other widget in the row is dropped too.
+        /// When source is in this row, it is swapped for target at the same position,
+        /// so any other widget in the row is kept.
         /// </summary>
         public void Replace(CustomWidgetBaseViewModel target, CustomWidgetBaseViewModel source)
         {
             try
             {
-                if (CurrentWidgets.IndexOf(source) >= 0)
+                int index = CurrentWidgets.IndexOf(source);
+                if (index >= 0)
                 {
-                    CurrentWidgets.Clear();
-                    CurrentWidgets.Add(target);
+                    CurrentWidgets[index] = target;
                 }
             }
             catch (Exception e)

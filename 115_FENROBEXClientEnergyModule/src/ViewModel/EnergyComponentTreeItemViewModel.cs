@@ -74,6 +74,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 XMLSystemElectricalMappingUtils.ReadFeedersNamesAndNetworks(sMap, out feederInfo);
 
                 Children.Clear();
+                IsOneNetworkFeederConfiguration = false;
 
 
                 // A single feeder is folded into this node: no child is made, and the node itself
@@ -82,8 +83,8 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 {
                     Network = 0;
                     Feeder = feederInfo.First().Key;
-                    // Never reset to false in the code shown, so a later map with several feeders
-                    // still counts as a one-feeder setup.
+                    // Reset to false above on every rebuild, so a later map with several feeders
+                    // no longer counts as a one-feeder setup.
                     IsOneNetworkFeederConfiguration = true;
                 }
                 else

@@ -132,6 +132,9 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         /// </summary>
         private void SaveDashboard(object obj)
         {
+            if (!_dashesLoaded)
+                return;
+
             try
             {
                 if (!Directory.Exists(Globals.EnergyPath))
@@ -192,10 +195,15 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
                 IEnumerable<CustomDashboardDatasource> investigationSources = await System.Threading.Tasks.Task.Factory.StartNew(() => ParseEnergyFiles());
 
                 if (investigationSources == null || investigationSources.Count() == 0)
+                {
+                    _dashesLoaded = true;
                     return;
+                }
 
                 foreach (CustomDashboardDatasource investigation in investigationSources)
                     AddEnergyDash(investigation, true);
+
+                _dashesLoaded = true;
              
             }
             catch (Exception ex)
@@ -425,5 +433,6 @@ namespace FENROBEX.Client.EnergyModule.ViewModel
         private readonly IDialogController _commonDialogController;
         private readonly IEnergyController _eController;
         private readonly ILoggerFacade _logger;
+        private bool _dashesLoaded;
     }
 }

@@ -42,6 +42,7 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
             else
             {
                 _widgetDataSource = widgetDataSource;
+                this._resolution = customDashboardDatasource.Resolution.Resolution;
                 this.SubResolutionOptions = this.CreateSubResolutionOptionsPerResolution(customDashboardDatasource.Resolution.Resolution);
 
                 // A stored None sub-resolution would fail IsValid, so the first option is used

@@ -181,9 +181,9 @@ namespace FENROBEX.Client.EnergyModule.ViewModel.Wizard
             {
                 var pieParamsData = param.GetSelectedParametersData() as PieSelectedParametersData;
 
-                // All entries that share the removed entry's grouping and parameter group are
-                // removed together.
-                _widgetParamData.SelectedParameters.RemoveAll(x => x.GroupedBy == pieParamsData.GroupedBy && x.ParameterGroup == pieParamsData.ParameterGroup);
+                // Only the entry with the removed entry's grouping, parameter group and phase or
+                // charge is removed.
+                _widgetParamData.SelectedParameters.RemoveAll(x => x.GroupedBy == pieParamsData.GroupedBy && x.ParameterGroup == pieParamsData.ParameterGroup && x.PhaseCharge == pieParamsData.PhaseCharge);
             }
             base.UnselectParameter(param);
         }

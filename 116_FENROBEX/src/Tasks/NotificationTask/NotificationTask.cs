@@ -1033,10 +1033,7 @@ namespace FENROBEX.Tasks.NotificationTask
                 }
                 catch (System.ArgumentException)
                 {
-                    // The catch block builds the same MailAddress that just failed. If that
-                    // constructor threw ArgumentException, this line throws again and the
-                    // exception leaves SendMail.
-                    incorrectMailAdress.Add(new MailAddress(mail));
+                    // An address that the MailAddress constructor rejects is skipped.
                 }
                 catch (System.FormatException)
                 {
@@ -1044,11 +1041,11 @@ namespace FENROBEX.Tasks.NotificationTask
             }
 
             // This check runs before the invalid entries are removed, so it only covers the case
-            // where no address could be parsed at all. It returns false without setting errorMsg.
-            // HandleTaskNotifications then sees an empty error string and the task can still
-            // report success.
+            // where no address could be parsed at all. It returns false with errorMsg set, so
+            // HandleTaskNotifications reports the failure.
             if (e.To.Count == 0)
             {
+                errorMsg = EnumHelper.Description(PQZStatus.InvalidConfigurationValue);
                 return false;
             }
 

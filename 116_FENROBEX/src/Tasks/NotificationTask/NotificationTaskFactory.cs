@@ -35,10 +35,9 @@ namespace FENROBEX.Tasks.NotificationTask
         public string TaskGroup => "Control";
 
         /// <summary>
-        /// Returns "Comtrade", while the TaskType qualification data says "Notification". Hosts
-        /// that read one source or the other will see different values.
+        /// Returns "Notification", matching the TaskType qualification data.
         /// </summary>
-        public string TaskType => "Comtrade";
+        public string TaskType => "Notification";
 
         /// <summary>
         /// Each new task receives the request delegates held at the time of the call. If this runs

@@ -701,13 +701,17 @@ namespace FENROBEX.Tasks.FaultLocationTasks
 
                         var events = GetEventsFromComponent(dataContainer.SourceMeasurementPoint.ID, dataContainer.ReportStartTime.TicksTelroLor, dataContainer.ReportEndTime.TicksTelroLor, eventsToRecordsList, customEvents);
 
+                        PQZDateTime periodEndTime = dataContainer.ReportEndTime;
                         foreach (var ev in events)
                         {
                             if (_stopTask) { HandleCancelled(); return; }
 
-                            FaultDataContainer dataContainer1 = new FaultDataContainer(dataContainer);
-                            dataContainer1.ReportStartTime = ev.StartTime;
-                            dataContainer1.ReportEndTime = ev.StartTime;
+                            // Each event is reported over its own window on the parsed container,
+                            // as the repeated scan below does; a copy would lose the parsed
+                            // settings (algorithm, output folder, nominals). A start event has no
+                            // end yet (its end time is MaxValue), so its window ends with the period.
+                            dataContainer.ReportStartTime = ev.StartTime;
+                            dataContainer.ReportEndTime = EventsDataUtility.IsStartEvent(ev) ? periodEndTime : ev.EndTime;
 
                             bool isFinishedWithError = false;
 
@@ -1139,6 +1143,12 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             }
 
             var outBase = CreateOutput(dataContainer, dataContainer.DetectedFaults.First());
+            if (outBase == null)
+            {
+                isFinishedWithError = true;
+                FinishWithError(eventIndex, eventSource, dataContainer, EnumHelper.Description(PQZStatus.GENERAL_ERROR));
+                return;
+            }
             _outputs.Add(outBase);
 
             if (eventIndex > 0 && !string.IsNullOrEmpty(eventSource))
@@ -1291,7 +1301,9 @@ namespace FENROBEX.Tasks.FaultLocationTasks
                     // imaginary parts 2 and 3, imX becomes [0, 2, 5].
                     imX.Insert(0, 0);
 
-                    for (int x = 0; x < dataContainer.LineImpedances.Count - 1; x++)
+                    i = 0;
+
+                    for (int x = 0; x < dataContainer.LineImpedances.Count; x++)
                     {
                         if (imXS >= imX[x] && imXS < imX[x + 1])
                         {
@@ -2392,7 +2404,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks
             faultSource1.DeltaPhaseICAtoIAB = SetDeltaPhase(stableIndex, sourceData.ICAVector[stableIndex], sourceData.IABVector[stableIndex]);
 
             faultSource1.DeltaPhaseVBCtoVB = SetDeltaPhase(stableIndex, sourceData.VBCVector[stableIndex], sourceData.VBVector[stableIndex]);
-            faultSource1.DeltaPhaseVCAtoVA = SetDeltaPhase(stableIndex, sourceData.VCAVector[stableIndex], sourceData.VCVector[stableIndex]);
+            faultSource1.DeltaPhaseVCAtoVA = SetDeltaPhase(stableIndex, sourceData.VCAVector[stableIndex], sourceData.VAVector[stableIndex]);
             faultSource1.DeltaPhaseVCAtoVC = SetDeltaPhase(stableIndex, sourceData.VCAVector[stableIndex], sourceData.VCVector[stableIndex]);
             faultSource1.DeltaPhaseVABtoVA = SetDeltaPhase(stableIndex, sourceData.VABVector[stableIndex], sourceData.VAVector[stableIndex]);
 

@@ -378,12 +378,15 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
             diagram.AxisY.VisualRange.SideMarginsValue = 5;
 
             // set axis y scale
-            diagram.AxisY.WholeRange.SetMinMaxValues(min, max);
-            diagram.AxisY.VisualRange.SetMinMaxValues(min, max);
+            if (min <= max)
+            {
+                diagram.AxisY.WholeRange.SetMinMaxValues(min, max);
+                diagram.AxisY.VisualRange.SetMinMaxValues(min, max);
 
-            // Min and max are narrowed to float for the label calculation.
-            yAxisCustomLabels = CalculateYXAxisLabels(units, (float)min, (float)max);
-            diagram.AxisY.CustomLabels.AddRange(yAxisCustomLabels.ToArray());
+                // Min and max are narrowed to float for the label calculation.
+                yAxisCustomLabels = CalculateYXAxisLabels(units, (float)min, (float)max);
+                diagram.AxisY.CustomLabels.AddRange(yAxisCustomLabels.ToArray());
+            }
 
             // set axis x scale
             diagram.AxisX.DateTimeScaleOptions.MeasureUnit = SetMeasurmentUnits(datacontainer.ReportStartTime.DateTime, datacontainer.ReportEndTime.DateTime);

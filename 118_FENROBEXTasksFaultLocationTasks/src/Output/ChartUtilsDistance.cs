@@ -56,7 +56,7 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
 
                                 // Item1 is a fraction of the line, shown as a percentage: 0.35
                                 // becomes 35. Results outside 0–100 become NaN.
-                                double val = resultItem.Item1 * 100;
+                                double val = i < series.ResultVector.Count ? series.ResultVector[i].Item1 * 100 : double.NaN;
                                 if (val < 0 || 100 < val)
                                 {
                                     val = double.NaN;

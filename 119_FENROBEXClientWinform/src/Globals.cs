@@ -302,8 +302,12 @@ namespace FENROBEX.Client.Winform
             string[] version_names = installed_versions.GetSubKeyNames();
 
             List<DotNetFramework> DotNet_List = new List<DotNetFramework>();
-            for (int i = 1; i < version_names.Length; i++)
+            for (int i = 0; i < version_names.Length; i++)
             {
+                if (!version_names[i].StartsWith("v", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
                 decimal Value = 0;
                 // Remove(0, 1) drops the leading character of a name such as "v3.5", leaving "3.5"
                 // to parse. This TryParse uses the current culture, so where the decimal separator

@@ -329,6 +329,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Containers
                     _IsSplitterCollapsing = true;
                     splitContainerControl1.SetPanelCollapsed(false);
                     splitContainerControl1.CollapsePanel = DevExpress.XtraEditors.SplitCollapsePanel.Panel2;
+                    _IsSplitterCollapsing = true;
                     splitContainerControl1.SetPanelCollapsed(true);
                 }
                 else if (splitContainerControl1.IsPanelCollapsed == false)

@@ -55,7 +55,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.DevExpressRepositoryItem
 
         #region constructor
 
-        public RepositoryItemTimeSpanEdit(IContainer container)
+        public RepositoryItemTimeSpanEdit(IContainer container) : this()
         {
             container.Add(this);
             InitializeComponent();
@@ -147,6 +147,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.DevExpressRepositoryItem
                 base.Assign(item);
                 RepositoryItemTimeSpanEdit source = item as RepositoryItemTimeSpanEdit;
                 if (source == null) return;                
+                _IsNegativeValue = source._IsNegativeValue;
+                eSignChanged = source.eSignChanged;
                 ButtonsStyle = BorderStyles.UltraFlat;                               
             }
             finally

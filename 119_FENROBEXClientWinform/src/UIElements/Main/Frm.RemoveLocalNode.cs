@@ -55,11 +55,12 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         #region Control events
 
         /// <summary>
-        /// The base OnLoad is not called, so anything the base form does on load is skipped for
-        /// this form.
+        /// The base OnLoad is called first, so the base form's load setup runs before the help
+        /// settings of this form.
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             hpRemoveNode.HelpNamespace = Globals.HelpNamespace;
             hpRemoveNode.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             // This keyword must match the one passed to Help.ShowHelp below, or F1 and the help

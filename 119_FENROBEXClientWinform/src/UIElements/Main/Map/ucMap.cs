@@ -65,8 +65,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Map
 				if ( Point1.X > Point2.X && Point1.Y < Point2.Y )
 					return -1;
 
-				//simply return x comparison
-				else return 1;
+				//otherwise order by y, then by x
+				else return Point1.Y != Point2.Y ? Point1.Y.CompareTo( Point2.Y ) : Point1.X.CompareTo( Point2.X );
 			}	
 			#endregion
 		}
@@ -546,7 +546,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Map
         // positions and the same image instance is returned, not a copy.
         return img;
       }
-      gr.ScaleTransform( newWidth, newHeight );
+      gr.ScaleTransform( xFactor, yFactor );
       gr.DrawImage( img, new Rectangle( 0, 0, bmp.Width, bmp.Height ), 0, 0, img.Width, img.Height, GraphicsUnit.Pixel );
       gr.Dispose();
 
@@ -555,8 +555,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Map
         foreach ( Control item in ( (PictureEdit)container ).Controls )
         {
           Point newPoint = new Point();
-          newPoint.X = (int)( item.Location.X * newWidth );
-          newPoint.Y = (int)( item.Location.Y * newHeight );
+          newPoint.X = (int)( item.Location.X * xFactor );
+          newPoint.Y = (int)( item.Location.Y * yFactor );
           item.Location = newPoint;
         }
       }
@@ -772,6 +772,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Map
                     MemoryStream ms = new MemoryStream( buff );
                     peMap.Image = Image.FromStream( ms );
                     SetImageDisplayed( comp.PhysicalName, peMap.Image );
+                    _MapTopLeftCoordinatesCache = null;
 
                     peMap.Image = SetImageOpacityLevel( pComp.PhysicalName, peMap.Image, 0, false );
 								    peMap.BackgroundImage = null;
@@ -1197,6 +1198,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Map
 
       // Get the picture from the dragEvent
       PictureEdit pItem = (PictureEdit)e.Data.GetData( typeof( PictureEdit ) );
+      if ( pItem == null )
+        return;
 
       this.SuspendLayout();
       try

@@ -103,6 +103,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.MonthView
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             if (_ReadOnly)
             {
                 for (int i = 0; i < _MonthDays.Length; i++)

@@ -168,7 +168,12 @@ namespace FENROBEX.Client.Winform.UIElements.Main.MultiItemTreeListSelector
         public bool DisplayCheckboxesInTreeLists
         {
             get { return _DisplayCheckboxInTreeLists; }
-            set { _DisplayCheckboxInTreeLists = value; }
+            set
+            {
+                _DisplayCheckboxInTreeLists = value;
+                leftTreeList.OptionsView.ShowCheckBoxes = value;
+                rightTreeList.OptionsView.ShowCheckBoxes = value;
+            }
         }
 
         /// <summary>
@@ -362,8 +367,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.MultiItemTreeListSelector
             leftTreeList.OptionsView.ShowIndicator = false;
 
             // _DisplayCheckboxInTreeLists is still false at this point, so this overrides the
-            // designer's ShowCheckBoxes = true. The DisplayCheckboxesInTreeLists setter only
-            // stores the flag, which switches the handlers between checkbox mode and list mode.
+            // designer's ShowCheckBoxes = true. The DisplayCheckboxesInTreeLists setter stores
+            // the flag, which switches the handlers between checkbox mode and list mode, and
+            // shows or hides the checkboxes to match.
             leftTreeList.OptionsView.ShowCheckBoxes = _DisplayCheckboxInTreeLists;
             rightTreeList.OptionsView.ShowCheckBoxes = _DisplayCheckboxInTreeLists;
 
@@ -399,7 +405,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.MultiItemTreeListSelector
 
             CreateColumns();
 
-
+            base.OnLoad(e);
         }
 
         public void LoadData()
@@ -549,7 +555,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.MultiItemTreeListSelector
                     // GetVisibleNodesOperation counts direct children only. Example: a group whose
                     // children "A" and "B" are both in _SelectedItems counts 0 on the left and is
                     // hidden. On the right the same group counts 2 and stays shown.
-                    if (ob.VisibleNodes.Count == 0)
+                    if (node.Nodes.Count > 0 && ob.VisibleNodes.Count == 0)
                     {
                         node.Visible = false;
                     }
@@ -563,7 +569,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.MultiItemTreeListSelector
                 {
                     var ob = new GetVisibleNodesOperation(node);
                     rightTreeList.NodesIterator.DoOperation(ob);
-                    if (ob.VisibleNodes.Count == 0)
+                    if (node.Nodes.Count > 0 && ob.VisibleNodes.Count == 0)
                     {
                         node.Visible = false;
                     }
@@ -576,7 +582,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.MultiItemTreeListSelector
                 leftTreeList.ResumeLayout();
                 rightTreeList.ResumeLayout();
             }
-            this.SuspendLayout();
+            this.ResumeLayout();
         }
 
 

@@ -760,7 +760,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                         {
                                             if (long.TryParse(retValueFileSize.ToString(), out longRetValueBinarySize) &&
                                                 double.TryParse(retValueUncompressSpeed.ToString(), out douRetValueUncompressSpeed) &&
-                                                !Double.IsNaN(douRetValueUncompressSpeed))
+                                                !Double.IsNaN(douRetValueUncompressSpeed) && douRetValueUncompressSpeed != 0)
                                             {
                                                 // The remaining time is the file's byte size divided
                                                 // by the bytes per second. For example, 50,000,000

@@ -609,8 +609,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
 
             // For an online database the service state takes precedence: statusValue is replaced
             // by ServiceStatus, which the paused/stopped check below reads. The status string
-            // itself still stays "DatabaseOnline", so that check only matches when DatabaseStatus
-            // itself held one of those values.
+            // itself still stays "DatabaseOnline"; that check reads the text of statusValue.
             if (status == "DatabaseOnline")
             {
                 if (record is Utils.SolsaVelNodeRecord)
@@ -629,13 +628,14 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
 
             // A paused or stopped service shows the database as disabled with error style, and the
             // raw status is returned. It reaches the menu's default case.
-            if (status == "Pausing" || status == "Paused" || status == "Stopping" || status == "Stopped")
+            string serviceStatus = statusValue != null ? statusValue.ToString() : string.Empty;
+            if (serviceStatus == "Pausing" || serviceStatus == "Paused" || serviceStatus == "Stopping" || serviceStatus == "Stopped")
             {
                 DisplayCell = LanguagePack.Instance.Translate("MAIN_Components_Database_Disabled");
                 DisplayTooltip = LanguagePack.Instance.Translate("MAIN_Components_ToolTip_Database_Disabled");
                 CellStyle = ucMainTreeList.CellStatusStyle.Error;
 
-                return status;
+                return serviceStatus;
             }
 
             // returnStatus is captured before the switch because status is reused below to hold
@@ -672,11 +672,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                     // Verificam daca exista parametrul TotalFreeSpaceOnDisk
                                     node.TryGetStatus(Node.NodeParameter.IsTotalFreeSpaceOnDisk, out statusValue);
                                     bool isTotalFreeSpaceOnDisk;
-                                    // The ToString call assumes the IsTotalFreeSpaceOnDisk
-                                    // parameter is always present; a null value throws here. If
-                                    // the text does not parse, the flag stays false and disk space
-                                    // is ignored.
-                                    bool.TryParse(statusValue.ToString(), out isTotalFreeSpaceOnDisk);
+                                    // A missing IsTotalFreeSpaceOnDisk parameter gives empty text.
+                                    // If the text does not parse, the flag stays false and disk
+                                    // space is ignored.
+                                    bool.TryParse(Convert.ToString(statusValue), out isTotalFreeSpaceOnDisk);
 
                                     double totalFreeSpace = double.NaN;
                                     double freeSpaceOnDisk = double.NaN;
@@ -768,7 +767,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                 // Verificam daca exista parametrul TotalFreeSpaceOnDisk
                                 site.TryGetStatus(Site.SiteParameter.IsTotalFreeSpaceOnDisk, out statusValue);
                                 bool isTotalFreeSpaceOnDisk;
-                                bool.TryParse(statusValue.ToString(), out isTotalFreeSpaceOnDisk);
+                                bool.TryParse(Convert.ToString(statusValue), out isTotalFreeSpaceOnDisk);
                                 double siteFreeSpaceOnDisk = double.NaN;
                                 if (isTotalFreeSpaceOnDisk)
                                 {
@@ -849,7 +848,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                 // Verificam daca exista parametrul TotalFreeSpaceOnDisk
                                 server.TryGetStatus(Server.ServerParameter.IsTotalFreeSpaceOnDisk, out statusValue);
                                 bool isTotalFreeSpaceOnDisk;
-                                bool.TryParse(statusValue.ToString(), out isTotalFreeSpaceOnDisk);
+                                bool.TryParse(Convert.ToString(statusValue), out isTotalFreeSpaceOnDisk);
                                 double serverFreeSpaceOnDisk = double.NaN;
                                 if (isTotalFreeSpaceOnDisk)
                                 {

@@ -1485,7 +1485,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                 // Progress is read on every downloading path, even when speed is missing. The
                 // percentage arrives as a fraction, so 0.42 becomes 42 on the 0..100 bar. If
                 // parsing fails, the bar stays at 0.
-                if (((SolsaVelNodeRecord)serviceComponent).TryGetStatus(NodeParameter.Component_StatusDownloadFile_Percentage, out percentage) && double.TryParse(percentage.ToString(), out tmpPercentage))
+                if (((SolsaVelNodeRecord)serviceComponent).TryGetStatus(NodeParameter.Component_StatusDownloadFile_Percentage, out percentage) && percentage != null && double.TryParse(percentage.ToString(), out tmpPercentage))
                 {
                     DisplayProgress = tmpPercentage * 100;
                 }

@@ -252,8 +252,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                     }
                                 }
                                 //递归生成远端和远端下挂的节点
-                                BuildTreeListBranch(remotingNode);
-                                this.treeList.DeleteNode(remotingNode);
+                                if (BuildTreeListBranch(remotingNode) != null)
+                                    remotingNode = node.Nodes[node.Nodes.Count - 1];
                             }
                             else
                             {

@@ -435,9 +435,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
             {
                 SolsaVelRecord server;
                 FENROBEXRepository.Instance.TryGetComponent(parentNodeName, physicalName, out server);
-                // Assumes the record found for a FENROBEXServer node is a SolsaVelServerRecord. If
-                // the lookup returns null or a record of another type, this line throws.
-                if (((SolsaVelServerRecord)server).IsLastConnectionSuccessful == true && ((SolsaVelServerRecord)server).IsUpgradeRequired == false && ((SolsaVelServerRecord)server).HasError == false)
+                // Assumes the record found for a FENROBEXServer node is a SolsaVelServerRecord. A
+                // null lookup result is skipped; a record of another type makes this line throw.
+                if (server != null && ((SolsaVelServerRecord)server).IsLastConnectionSuccessful == true && ((SolsaVelServerRecord)server).IsUpgradeRequired == false && ((SolsaVelServerRecord)server).HasError == false)
                 {
                     SetNodeStateIcon(node, CellStatusStyle.Normal);
                 }

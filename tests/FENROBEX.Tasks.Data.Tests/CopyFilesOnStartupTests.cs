@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using FENROBEX.CopyFilesOnStartup;
 using Xunit;
 
@@ -52,6 +54,37 @@ namespace FENROBEX.Tasks.Data.Tests
             UpdateFENROBEXLocalVersion.UpdateLocalServerVersion(file, new Version(1, 0, 5, 10));
             UpdateFENROBEXLocalVersion.UpdateLocalServerVersion(file, new Version(1, 0, 2, 0));
             Assert.Equal(new Version(1, 0, 5, 10), global::CopyFilesOnStartup.CopyFilesUtility.GetServerVersion(file));
+        }
+
+        [Fact]
+        public void UnitConfigurationsOfACurrentUserGetTheMissingDefaultsInAWellFormedFile()
+        {
+            string appData = MakeFolders(out string setupDir);
+            const string address = "<Item><Name>STD_DEVICE_IP</Name><Value>127.0.0.1</Value><Writeable>True</Writeable></Item>";
+            const string port = "<Item><Name>J_PORT</Name><Value>80</Value><Writeable>True</Writeable></Item>";
+            string defaults = Path.Combine(setupDir, "FENROBEX_Default_Files", UpgradeUnitConfigurations.CONFIGURATION_DIRECTORY_NAME);
+            Directory.CreateDirectory(defaults);
+            File.WriteAllText(Path.Combine(defaults, "G4_Fix.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Parameters>\n" + address + "\n" + port + "\n</Parameters>\n");
+            // The user's file is longer than the merged one that replaces it (a long note of the user's).
+            string user = Path.Combine(appData, UpgradeUnitConfigurations.CONFIGURATION_DIRECTORY_NAME);
+            Directory.CreateDirectory(user);
+            string userFile = Path.Combine(user, "G4_Fix.xml");
+            File.WriteAllText(userFile, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Parameters>\n<!-- " + new string('n', 4000) + " -->\n" + address + "\n</Parameters>\n");
+
+            Assert.True(UpgradeUnitConfigurations.UpgradeClientUnitConfigurations(setupDir, false, appData, new Version(1, 0, 5, 20)));
+            XDocument merged = XDocument.Load(userFile);
+            Assert.Equal(new[] { "STD_DEVICE_IP", "J_PORT" }, merged.Root.Elements("Item").Select(i => i.Element("Name").Value));
+        }
+
+        [Fact]
+        public void WorkspaceOfAnOldUserIsUpdatedInTheUsersDataFolder()
+        {
+            string appData = MakeFolders(out string setupDir);
+            string workspace = Path.Combine(appData, UpdateWorkspace.FENROBEX_CLIENT_WORKSPACE_NAME);
+            File.WriteAllText(workspace, "<Workspace><DebugLogLevel>Info</DebugLogLevel></Workspace>");
+
+            Assert.True(UpdateWorkspace.UpdateClientWorkspace(new Version(1, 0, 2, 0)));
+            Assert.Contains("<DebugLogLevel>Error</DebugLogLevel>", File.ReadAllText(workspace));
         }
     }
 }

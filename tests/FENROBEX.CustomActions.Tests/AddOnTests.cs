@@ -59,5 +59,15 @@ namespace FENROBEX.CustomActions.Tests
             Assert.Equal("user", Read(Path.Combine(UserData, mappings, "a.xml")));
             Assert.Equal("service", Read(Path.Combine(UserData, mappings, "b.xml")));
         }
+
+        [Fact]
+        public void CopyModbusMappingMakesTheUsersMappingFolderWhenItIsMissing()
+        {
+            string mappings = Path.Combine("AddOns", "Gateway", "Modbus", "Configurations", "Mappings");
+            Write(Path.Combine(ServiceData, mappings, "a.xml"), "service");
+
+            Assert.Equal(ActionResult.Success, CopyAddOnsCustomAction.CustomActions.CopyModbusMapping(Session));
+            Assert.Equal("service", Read(Path.Combine(UserData, mappings, "a.xml")));
+        }
     }
 }

@@ -51,5 +51,29 @@ namespace FENROBEX.IO.Tests
                 Assert.Equal(new[] { "Time", "Site", "V1" }, table.Descendants<TableColumn>().Select(c => c.Name.Value));
             }
         }
+
+        [Fact]
+        public void DateWithAZoneDesignatorZKeepsItsTime()
+        {
+            var block = new ExcelDataBlock();
+            block.ColumnsHeaders.Add("Time");
+            block.ColumnsCellValues.Add(CellValues.Date);
+            block.DataRows.Add(new List<string> { "2024-03-01 10:15:30Z" });
+            var sheet = new ExcelDataSheet { SheetName = "Voltage", SheetDirection = ExcelSheetDirectionType.LTR };
+            sheet.ExcelBlocks.Add(block);
+            var data = new ExcelData();
+            data.ExcelSheets.Add(sheet);
+
+            var stream = new MemoryStream();
+            ExcelEngine.ExportToExcel(stream, data);
+
+            stream.Position = 0;
+            using (var document = SpreadsheetDocument.Open(stream, false))
+            {
+                var stamp = document.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<Row>().Last().Elements<Cell>().First();
+                Assert.Equal(CellValues.Number, stamp.DataType.Value);
+                Assert.Equal(new System.DateTime(2024, 3, 1, 10, 15, 30).ToOADate().ToString(System.Globalization.CultureInfo.InvariantCulture), stamp.CellValue.Text);
+            }
+        }
     }
 }

@@ -67,5 +67,42 @@ namespace FENROBEX.Tasks.Data.Tests
                 Assert.Equal(new[] { "230.5", "231.25" }, data.Skip(1).Select(r => r[1]));
             }
         }
+
+        [Fact]
+        public void DataValuesAreWrittenWithAPointUnderACommaDecimalCulture()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "excel-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            Guid file = Guid.NewGuid(), comp = Guid.NewGuid();
+            var start = new PQZDateTime(2024, 1, 2, 3, 0, 0);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var engine = new FENROBEXExcelEngine();
+                engine.SetWritterForFileID(file, path);
+                var parameter = new ChannelMeasurementParameter(1, Group.RMS, new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.B200MS, QuantityEnum.QAVG, AvgCalculationType.RMS);
+                var values = new MeasurementParameterAndValuesContainer();
+                values.Add(parameter, new List<BaseValue> { new BaseDataValue<float>(230.5f, FENROBEXType.REAL4), new BaseDataValue<float>(231.25f, FENROBEXType.REAL4) });
+                var times = new List<PQZDateTime> { start, start + PQZTimeSpan.FromMinutes(10) };
+                var records = new FENROBEXRecordsContainer(new List<FENROBEXRecordBase>
+                {
+                    new InstantConfigurationRecord(comp),
+                    new BaseDataRecord(comp, PQZStatus.OK, start, times[1], start, times[1], times, values)
+                });
+                engine.WriteDataToWorksheet(file, records, new List<string> { "Feeder A" }, new List<SystemElectricalMappingByTime> { new SystemElectricalMappingByTime() }, true, "Data", false, out List<string> log);
+                engine.DisposeComponentWriter(file);
+                Assert.Empty(log);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            using (var doc = SpreadsheetDocument.Open(path, false))
+            {
+                var data = Rows(doc, "Data");
+                Assert.Equal(new[] { "230.5", "231.25" }, data.Skip(1).Select(r => r[1]));
+            }
+        }
     }
 }

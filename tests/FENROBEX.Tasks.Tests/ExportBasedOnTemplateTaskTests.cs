@@ -33,5 +33,18 @@ namespace FENROBEX.Tasks.Tests
             Assert.True(text.TryGetPropertyValue(WordElementPropertyType.Content, out string content));
             Assert.Equal("Report: [InvestigationName]", content);
         }
+
+        [Fact]
+        public void TaskXmlCutOffInsideTheLayoutTemplateIsReadToItsEnd()
+        {
+            const string layout = "<WordTemplate><Styles></Styles><Sturcture><Text><Content>Report</Content></Text></Sturcture></WordTemplate>";
+            string xml = new BasedOnTemplateDataContainer { LayoutTemplate = new LayoutTemplateData { Name = "Layout", Xml = layout } }.ToXmlStr();
+            string cut = xml.Substring(0, xml.IndexOf("<Template>", xml.IndexOf("<LayoutTemplate>")) + "<Temp".Length);
+
+            BasedOnTemplateDataContainer read = null;
+            var parse = System.Threading.Tasks.Task.Run(() => BasedOnTemplateXMLUtility.TryParseXML(cut, out read));
+
+            Assert.True(parse.Wait(TimeSpan.FromSeconds(10)), "the reader did not finish");
+        }
     }
 }

@@ -36,6 +36,23 @@ namespace FENROBEX.Tests
         }
 
         [Fact]
+        public void ASecondRunKeepsTheCopiesOfTheFirst()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(root, "a"));
+            Directory.CreateDirectory(Path.Combine(root, "b"));
+            File.WriteAllBytes(Path.Combine(root, "a", "big.bin"), new byte[61440]);
+            File.WriteAllBytes(Path.Combine(root, "b", "big.bin"), new byte[61440]);
+
+            Assert.Equal(0, CommonFilesMap.CommonFilesMap.Main(new[] { root }));
+            Assert.Equal(0, CommonFilesMap.CommonFilesMap.Main(new[] { root }));
+
+            // The originals went in the first run, so the shared copy is the only one left.
+            Assert.Equal(61440, new FileInfo(Path.Combine(root, "CommonFiles", "big_61440.bin")).Length);
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
         public void WithACommonFilesFolderTheMapGoesToTheMappedFoldersCommonFiles()
         {
             string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

@@ -45,6 +45,17 @@ namespace FENROBEX.CustomActions.Tests
         }
 
         [Fact]
+        public void UpdateServerConfFileFillsAnEmptyUpdateNumber()
+        {
+            string config = Path.Combine(ServiceData, "FENROBEX.config");
+            Write(config, "<Configuration><ServerVersion>1.0.5.0</ServerVersion><UpdateNumber></UpdateNumber></Configuration>");
+            Session["ServiceUpdateNum"] = "7";
+
+            Assert.Equal(ActionResult.Success, UpdateServerConfFile.CustomAction.ReplaceUpdateVersionInServiceConfFile(Session));
+            Assert.Equal("<Configuration><ServerVersion>1.0.5.0</ServerVersion><UpdateNumber>7</UpdateNumber></Configuration>", Read(config));
+        }
+
+        [Fact]
         public void AddCertificateTurnsHttpsOnWithTheThumbprintOfTheSapphireCertificate()
         {
             string config = Path.Combine(ServiceData, "FENROBEX.config");

@@ -194,6 +194,48 @@ namespace FENROBEX.ClientWinform.Tests
         }
 
         [Fact]
+        public void AParameterWithoutACategoryCanBeMovedToTheChosenSide()
+        {
+            using (Form form = new Form())
+            {
+                // Filled from its Load event as a wizard page fills it: one parameter under its category, one that
+                // matches no category (a top-level item).
+                var selector = new FENROBEX.Client.Winform.UIElements.Main.MultiItemTreeListSelector.ucMultiItemTreeListSelector { DisplayCheckboxesInTreeLists = false, Dock = DockStyle.Fill };
+                selector.Load += (s, e) =>
+                {
+                    selector.ItemsKeys.Add("RMS_V1", "RMS V1");
+                    selector.ItemsDictionary.Add("RMS_V1", "RMS V1");
+                    selector.ItemsParents.Add("RMS_V1", "Parameters_Category_RMS");
+                    selector.ItemsDictionary.Add("Parameters_Category_RMS", "RMS");
+                    selector.ItemsKeys.Add("KFACTOR", "K factor");
+                    selector.ItemsDictionary.Add("KFACTOR", "K factor");
+                    selector.LoadData();
+                };
+                form.Controls.Add(selector);
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    TreeList left = (TreeList)Field(selector, "leftTreeList");
+                    TreeListNode item = left.FindNodeByFieldValue("InvisibleParameters", "KFACTOR");
+                    Assert.NotNull(item);
+                    Assert.True(item.Visible);
+
+                    // Selected on the left and moved with ">>".
+                    left.Selection.Clear();
+                    left.Selection.Add(item);
+                    ((SimpleButton)Field(selector, "cmdAdd")).PerformClick();
+                    Assert.Contains("KFACTOR", selector.SelectedItems);
+                    Assert.True(((TreeList)Field(selector, "rightTreeList")).FindNodeByFieldValue("InvisibleParameters", "KFACTOR").Visible);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void PreferencesChangingTheLanguageTranslateTheMainWindow()
         {
             // As Program.Main loads them; the French file (English until translated) gets one French text.

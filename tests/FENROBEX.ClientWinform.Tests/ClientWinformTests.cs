@@ -236,6 +236,34 @@ namespace FENROBEX.ClientWinform.Tests
         }
 
         [Fact]
+        public void AFileDroppedOnTheMapIsIgnored()
+        {
+            using (Form form = new Form())
+            {
+                var map = new FENROBEX.Client.Winform.UIElements.Main.Map.ucMap { Dock = DockStyle.Fill };
+                form.Controls.Add(map);
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    // A file from the desktop dragged over the map (which allows Move) and dropped on it.
+                    PictureEdit picture = (PictureEdit)Field(map, "peMap");
+                    MethodInfo dragOver = typeof(Control).GetMethod("OnDragOver", BindingFlags.NonPublic | BindingFlags.Instance);
+                    MethodInfo dragDrop = typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance);
+                    DataObject file = new DataObject(DataFormats.FileDrop, new[] { Path.Combine(Path.GetTempPath(), "site.png") });
+                    DragEventArgs over = new DragEventArgs(file, 0, 10, 10, DragDropEffects.All, DragDropEffects.None);
+                    dragOver.Invoke(picture, new object[] { over });
+                    Assert.Equal(DragDropEffects.Move, over.Effect);
+                    dragDrop.Invoke(picture, new object[] { new DragEventArgs(file, 0, 10, 10, DragDropEffects.All, over.Effect) });
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void PreferencesChangingTheLanguageTranslateTheMainWindow()
         {
             // As Program.Main loads them; the French file (English until translated) gets one French text.

@@ -243,10 +243,12 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                         string fullName = comp.FullAccessPath;
                         // The path is cut so that it starts at the root name. For example, a full
                         // path "S\Site\Node" with root "Site" gives "Site\Node". If the root name
-                        // is absent, IndexOf returns -1 and Remove throws
-                        // ArgumentOutOfRangeException.
+                        // is absent, the full path is kept as it is.
                         int index = fullName.IndexOf(RootComponentName);
-                        fullName = fullName.Remove(0, index);
+                        if (index >= 0)
+                        {
+                            fullName = fullName.Remove(0, index);
+                        }
                         Nodes.Add(physicalName, fullName);
                     }
                 }
@@ -500,19 +502,25 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                 return;
             }
 
-            lock (_RefreshSync)
+            try
             {
-                _IsRefreshInProgress = true;
+                lock (_RefreshSync)
+                {
+                    _IsRefreshInProgress = true;
 
-                // The order matters. Selection and visible state are captured before the tree is
-                // rebuilt and reapplied afterwards, because the rebuild replaces the nodes the old
-                // selection pointed to.
-                SaveSelectedNodes();
-                SaveTreeListVisibleComponents();
-                RefreshTreeList();
-                SetSelectedNodes();
+                    // The order matters. Selection and visible state are captured before the tree is
+                    // rebuilt and reapplied afterwards, because the rebuild replaces the nodes the old
+                    // selection pointed to.
+                    SaveSelectedNodes();
+                    SaveTreeListVisibleComponents();
+                    RefreshTreeList();
+                    SetSelectedNodes();
+                }
             }
-            _IsRefreshInProgress = false;
+            finally
+            {
+                _IsRefreshInProgress = false;
+            }
         }
 
         /// <summary>
@@ -530,17 +538,23 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                 return;
             }
 
-            lock (_RefreshSync)
+            try
             {
-                _IsRefreshInProgress = true;
+                lock (_RefreshSync)
+                {
+                    _IsRefreshInProgress = true;
 
-                // Selection is saved here but not reapplied, because RefreshItem changes only one
-                // node rather than rebuilding the tree.
-                SaveSelectedNodes();
-                SaveTreeListVisibleComponents();
-                RefreshItem(physicalName, isDeleted);
+                    // Selection is saved here but not reapplied, because RefreshItem changes only one
+                    // node rather than rebuilding the tree.
+                    SaveSelectedNodes();
+                    SaveTreeListVisibleComponents();
+                    RefreshItem(physicalName, isDeleted);
+                }
             }
-            _IsRefreshInProgress = false;
+            finally
+            {
+                _IsRefreshInProgress = false;
+            }
         }
 
         /// <summary>
@@ -654,6 +668,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                 string RootName = (string)treeListNode.RootNode.GetValue(1);
                 int ProcessId = 0;
                 Object ComponentStatus = null;
+                if (Node == null)
+                {
+                    Node = treeListNode;
+                }
                 if (this._Columns[ColumnHeaders.ComponentPhysicalName].GetColumnData(treeListNode) is string && isMultiple)
                 {
                     SolsaVelRecord Component = null;

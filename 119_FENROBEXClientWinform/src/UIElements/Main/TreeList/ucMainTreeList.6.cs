@@ -57,7 +57,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
             {
                 parentSourcePhysicalName = (string)siteParent.GetValue(TreeListColumnMap.PhysicalName);
             }
-            else
+            else if (dragNode.ParentNode != null)
             {
                 parentSourcePhysicalName = (string)dragNode.ParentNode.GetValue(TreeListColumnMap.PhysicalName);
             }
@@ -176,6 +176,13 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                 }
             }
 
+            // A remote component row is no valid target, whatever record its name resolves to.
+            if (hitNode.Tag is TreeNodeType && (TreeNodeType)hitNode.Tag == TreeNodeType.FENROBEXRemoteComponent)
+            {
+                e.Effect = DragDropEffects.None;
+                return;
+            }
+
             // A node is only a valid target when it sits inside a site, because the site name is
             // passed on as the target parent.
             if (hitNodeRecord is SolsaVelNodeRecord)
@@ -214,6 +221,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                     e.Effect = DragDropEffects.None;
                     return;
                 }
+            }
+            else
+            {
+                e.Effect = DragDropEffects.None;
+                return;
             }
 
 

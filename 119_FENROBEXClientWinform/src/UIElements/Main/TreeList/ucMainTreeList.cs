@@ -334,7 +334,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
     public void RefreshData__thread() {
       IsErrorLoadingTree = false;
       // BeginUnboundLoad is paired with EndUnboundLoad in the finally block, so the tree leaves
-      // load mode even when loading throws. Errors in the steps are swallowed.
+      // load mode even when loading throws. Errors in the steps set the error flag.
       treeList.BeginUnboundLoad();
       try {
         // Order matters: nodes are rebuilt first, then filtered for the current view, then
@@ -343,6 +343,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
         ShowNodesForView();
         UpdateStatuses();
       } catch {
+        IsErrorLoadingTree = true;
       } finally {
         try {
           treeList.EndUnboundLoad();
@@ -373,6 +374,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
         ShowNodesForView();
         UpdateStatuses();
       } catch {
+        IsErrorLoadingTree = true;
       } finally {
         treeList.EndUnboundLoad();
         NotifyTreeLoadFinished();
@@ -399,12 +401,16 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
         treeList.BringToFront();
       }
       catch (ArgumentNullException) {
+        IsErrorLoadingTree = true;
       }
       catch (InvalidOperationException) {
+        IsErrorLoadingTree = true;
       }
       catch (NullReferenceException) {
+        IsErrorLoadingTree = true;
       }
       catch (Exception) {
+        IsErrorLoadingTree = true;
       }
       finally {
         treeList.ResumeLayout();
@@ -458,11 +464,16 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
         treeList.BringToFront();
         treeList.Show();
       } catch (InvalidOperationException) {
+        IsErrorLoadingTree = true;
       }
       catch (ArgumentNullException) {
+        IsErrorLoadingTree = true;
       } catch (NullReferenceException) {
+        IsErrorLoadingTree = true;
       } catch (Exception) {
+        IsErrorLoadingTree = true;
       } catch {
+        IsErrorLoadingTree = true;
       } finally {
         treeList.ResumeLayout();
       }
@@ -488,6 +499,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
       try {
         var servers = FENROBEXRepository.Instance.GetAllServers();
         foreach (SolsaVelServerRecord server in servers) {
+          try {
           // When the root component is a server, only that server is built and every other server
           // is skipped.
           if (_RootComponent is SolsaVelServerRecord && server.PhysicalName != _RootComponent.PhysicalName) {
@@ -563,9 +575,13 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
               treeList.DeleteNode(serverNode);
             }
           }
+          } catch {
+            IsErrorLoadingTree = true;
+          }
         }
       }
       catch {
+        IsErrorLoadingTree = true;
       }
       finally {
         treeList.ResumeLayout();
@@ -602,6 +618,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList {
       _RefreshTimer.Interval = (int)TimeSpan.FromMilliseconds(Settings.Default.RefreshScreenIntervalInMilliSeconds).TotalMilliseconds;
       _RefreshTimer.Tick += RefreshTimer_Tick;
       StartAutoRefresh();
+      base.OnLoad(e);
     }
 
     private void LoadImages () {

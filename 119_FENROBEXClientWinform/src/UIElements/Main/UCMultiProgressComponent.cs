@@ -78,7 +78,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             colRemDb.OptionsColumn.AllowSort = DevExpress.Utils.DefaultBoolean.True;
             colRemDb.OptionsFilter.AllowFilter = false;
             // FieldName ties this column to the DataTable column of the same name.
-            colRemDb.UnboundType = DevExpress.Data.UnboundColumnType.Boolean;
+            colRemDb.UnboundType = DevExpress.Data.UnboundColumnType.Bound;
             
             DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit textRemDb = new DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit();
             textRemDb.Name = "richkRemoveDB";
@@ -93,7 +93,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             colDelDir.OptionsColumn.AllowMove = false;
             colDelDir.OptionsColumn.AllowSort = DevExpress.Utils.DefaultBoolean.True;
             colDelDir.OptionsFilter.AllowFilter = false;
-            colDelDir.UnboundType = DevExpress.Data.UnboundColumnType.Boolean;
+            colDelDir.UnboundType = DevExpress.Data.UnboundColumnType.Bound;
             
             DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit textDelDir = new DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit();
             textDelDir.Name = "richkDeleteDir";

@@ -47,7 +47,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
 
         /// <summary>
         /// Group IDs from the server: lower means more rights, so 1 outranks 2 and a child's ID may
-        /// never be below its parent's.
+        /// never be above its parent's.
         /// </summary>
         private const int VIEW_GROUP_ID = 2;
         private const int ADMINISTRATOR_GROUP_ID = 1;
@@ -216,7 +216,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
                 node = componentTreeList.FindNodeByFieldValue(ColumnHeaders.ComponentPhysicalName.ToString(), node_item.Key);
                 if (node != null)
                 {
-                    node.SetValue(ColumnHeaders.UserGroup.ToString(), string.Empty);
+                    node.SetValue(ColumnHeaders.UserGroup.ToString(), null);
                 }
             }
             #endregion
@@ -339,6 +339,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
                     rootNode.Tag = TreeObject.TreeNodeType.FENROBEXServer;
                     rootNode.StateImageIndex = _StateImageList.Images.IndexOfKey(StateImage.Server.ToString());
                     
+                    BuildTreeListBranch(rootNode);
+                    // The branch builder replaces the root with a fresh copy appended last.
+                    rootNode = componentTreeList.Nodes[componentTreeList.Nodes.Count - 1];
+
                     #region REMOTE TREE LOADING
                     // A server root stays visible only while its manager runs and its server does
                     // not; hidden roots still get their branch built so their nodes can be found
@@ -354,8 +358,6 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
                     }
                    
                     #endregion
-
-                    BuildTreeListBranch(rootNode);
 
                     List<TreeListNode> selectedNodes = new List<TreeListNode>();
                     // The root itself is left out of the selection collected below.
@@ -816,7 +818,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.UserComponentAccessTreeList
 
         /// <summary>
         /// Before the list opens, a non-server node is offered only groups whose ID is not above
-        /// its parent's, so it can never be given more rights than the parent.
+        /// its parent's, so it can never be given fewer rights than the parent.
         /// </summary>
         private void look_Enter(object sender, EventArgs e)
         {

@@ -164,7 +164,6 @@ namespace FENROBEX.Client.Winform.UIElements.Main.WeekView
             this.chkSun.UseMnemonic = false;
             this.chkSun.UseVisualStyleBackColor = false;
             this.chkSun.Click += new System.EventHandler(this.chkSun_Click);
-            this.chkSun.MouseClick += new System.Windows.Forms.MouseEventHandler(this.chkSun_MouseClick);
             this.chkSun.MouseHover += new System.EventHandler(this.chkSun_MouseHover);
             //
             // chkSat
@@ -346,6 +345,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.WeekView
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             if (_ReadOnly)
             {
                 for (int x = 0; x < _WeekDays.Length; x++)

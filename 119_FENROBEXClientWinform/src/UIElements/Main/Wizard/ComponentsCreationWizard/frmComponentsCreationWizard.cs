@@ -28,13 +28,13 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.ComponentsCreationWizar
             }
             set
             {
-                // The setter is ignored until InitializePages has filled _Pages, so the value is
-                // kept only once the form has loaded. The casts rely on the page order set there:
+                // The value is always kept, but it is passed to the pages only once InitializePages
+                // has filled _Pages. The casts rely on the page order set there:
                 // index 1 is the engine page and index 2 is the details page.
+                _Server = value;
+
                 if (_Pages.Count == 0)
                     return;
-
-                _Server = value;
 
                 ucDefineDBEngine enginePage = (ucDefineDBEngine)_Pages[1];
                 ucDefineComponentsDetails componentsPage = (ucDefineComponentsDetails)_Pages[2];
@@ -117,6 +117,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.ComponentsCreationWizar
             _Pages.Add(compPage);
             _Pages.Add(progressPage);
 
+            enginePage.Server = _Server;
+            compPage.Server = _Server;
 
             introPage.Dock = System.Windows.Forms.DockStyle.Fill;
             enginePage.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -312,7 +314,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.ComponentsCreationWizar
             // The event may arrive off the UI thread, so the button is changed through
             // EnableButton, which marshals the call.
             EnableButton(cmdFinish, true);
-            this.Close();
+            if (this.InvokeRequired)
+                this.Invoke(new MethodInvoker(this.Close));
+            else
+                this.Close();
         }
         #endregion
 

@@ -397,9 +397,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.ComponentsCreationWizar
         private void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {            
             string msg = string.Empty;
-            // The cast assumes DoWork always set e.Result. If DoWork threw instead, e.Result
-            // rethrows that error here on the UI thread.
-            bool result = (bool)e.Result;
+            // The cast assumes DoWork set e.Result whenever it completed without an error. If
+            // DoWork threw, e.Result is not read and the run is reported as failed.
+            bool result = e.Error == null && (bool)e.Result;
             if (result)
             {
                  msg = LanguageManager.Translate("WizardComponentCreation_FinishedSuccessfullyMsg");

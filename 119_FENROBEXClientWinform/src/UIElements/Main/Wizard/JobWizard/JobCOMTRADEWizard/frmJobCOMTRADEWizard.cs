@@ -955,8 +955,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobCOMTRADEWi
                     Dictionary<string, object> _details = new Dictionary<string, object>();
                     _details.Add("JobID", _JobID);
                     _details.Add("JobDescription", _NewJobRecord.Job.JobName);
-                    // Stop, modify and restart are each sent with a timeout argument of 5. Only
-                    // the status of the last request sent is checked below.
+                    // Stop, modify and restart are each sent with a timeout argument of 5. The
+                    // modify status and the status of the last request sent are checked below.
                     object status = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(OperationRequestType.StopJob, _details, 5);
                     _details.Clear();
                     _details.Add("JobID", _JobID);
@@ -966,6 +966,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobCOMTRADEWi
                     _details.Add("JobData", null);
                     _details.Add("JobParameters", _NewJobRecord.Job.JobData);
                     status = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(OperationRequestType.ModifyEventJob, _details, 5);
+                    bool modifyFailed = (status as string) == "fail";
                     _details.Clear();
                     _details.Add("JobID", _JobID);
                     _NewJobRecord.Job.GetTriggerDetails(_details);
@@ -975,7 +976,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobCOMTRADEWi
 
                     // Only the exact string "fail" counts as failure; any other status, null
                     // included, shows the success message.
-                    if ((string)status == "fail")
+                    if (modifyFailed || (string)status == "fail")
                         MessageBox.Show(this, LanguageManager.Translate("WizardJob_Common_ModifyFailedMsg"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     else
                         MessageBox.Show(this, LanguageManager.Translate("WizardJob_Modification"), "", MessageBoxButtons.OK);

@@ -1179,6 +1179,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobReportWiza
 					pars.Add( "JobData", null );// currently we assume no more info in jobdata
 					pars.Add( "JobParameters", _NewJobRecord.Job.JobData );
 					rr = ( ( SolsaVelSiteRecord )_NewJobRecord.ParentComponent ).RequestOperation( OperationRequestType.ModifyEffectiveOccurrence, pars, 5 );
+					bool modifyFailed = ( rr as string ) == "fail";
 
 					// Set Trigger.
 					pars.Clear();
@@ -1193,9 +1194,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobReportWiza
 						rr = ( ( SolsaVelSiteRecord )_NewJobRecord.ParentComponent ).RequestOperation( OperationRequestType.ResumeJob, pars, 5 );
 					}
 
-					// Only the last request result is checked; a failed suspend is not reported on
-					// its own.
-					if(((string)rr)=="fail")
+					// The modify result and the last request result are checked; a failed suspend
+					// is not reported on its own.
+					if(modifyFailed || ((string)rr)=="fail")
 					{
 						MessageBox.Show(this, LanguageManager.Translate( "WizardJob_Common_ModifyFailedMsg" ), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					}

@@ -519,12 +519,14 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobDeviceFirm
                     // 5: description, then parameters, then trigger. Scheduling details are
                     // written into the parameters before they are sent.
                     retval = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(OperationRequestType.SetJobDescription, inParams, 5);
+                    bool anyFailed = "fail".Equals(retval);
                     inParams.Clear();
                     inParams.Add("JobID", _JobID);
                     _NewJobRecord.Job.GetEffectiveSchedulingDetails((JobParametersBase)_NewJobRecord.Job.JobData);
                     inParams.Add("JobData", null);
                     inParams.Add("JobParameters", _NewJobRecord.Job.JobData);
                     retval = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(OperationRequestType.SetJobParameters, inParams, 5);
+                    anyFailed |= "fail".Equals(retval);
                     inParams.Clear();
                     inParams.Add("JobID", _JobID);
                     _NewJobRecord.Job.GetTriggerDetails(inParams);
@@ -533,10 +535,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobDeviceFirm
                     if (((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).IsJobRunning(_JobID) == false)
                         retval = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(OperationRequestType.SetJobTrigger, inParams, 5);
 
-                    // Only the result of the last request sent is checked, and only against the
-                    // exact string "fail". A result that is not a string makes this cast throw,
+                    // The result of every request sent is checked, and only against the
+                    // exact string "fail". A last result that is not a string makes this cast throw,
                     // which ends in the catch block below.
-                    if ((string)retval == "fail")
+                    if (anyFailed || (string)retval == "fail")
                         MessageBox.Show(this, LanguageManager.Translate("WizardJob_Common_ModifyFailedMsg"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     else
                         MessageBox.Show(this, LanguageManager.Translate("WizardJob_Modification"), string.Empty, MessageBoxButtons.OK);

@@ -737,6 +737,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobNotificati
                     // description, then job data, then scheduling. An earlier request is not
                     // rolled back if a later one fails.
                     object retval = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.SetJobDescription, parameters, 5);
+                    bool anyFailed = "fail".Equals(retval);
                     parameters.Clear();
 
                     // Edit Job Data details
@@ -752,6 +753,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobNotificati
                     parameters.Add("JobParameters", _NewJobRecord.Job.JobData);
 
                     retval = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.SetJobData, parameters, 5);
+                    anyFailed |= "fail".Equals(retval);
 
                     parameters.Clear();
 
@@ -760,17 +762,16 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobNotificati
                     _NewJobRecord.Job.GetTriggerDetails(parameters);
 
                     // Scheduling is only resent when the job is not running at this moment. When
-                    // it is skipped, retval still holds the SetJobData result, and that result
-                    // decides which message is shown.
+                    // it is skipped, retval still holds the SetJobData result.
                     if (!((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).IsJobRunning(_JobID))
                     {
                         retval = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.SetScheduling, parameters, 5);
                     }
 
-                    // Only the single returned value from the last request sent is checked, and
-                    // only the exact string "fail" counts as failure. Any other value, including
-                    // null, shows the success message.
-                    if((string)retval == "fail")
+                    // The value returned by every request sent is checked, and only the exact
+                    // string "fail" counts as failure. Any other value, including null, shows the
+                    // success message.
+                    if(anyFailed || (string)retval == "fail")
                     {
                         MessageBox.Show(this, LanguageManager.Translate("WizardJob_Common_ModifyFailedMsg"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }

@@ -642,6 +642,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
                     prms.Add("JobDescription", _NewJobRecord.Job.JobName);
 
                     object result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.ModifyJobDetails, prms, 5);
+                    bool anyFailed = "fail".Equals(result);
                     prms.Clear();
 
                     //Update the Components first
@@ -654,6 +655,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
                     prms.Add("JobParameters", _NewJobRecord.Job.JobData);
 
                     result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.UpdateComponents, prms, 5);
+                    anyFailed |= "fail".Equals(result);
                     prms.Clear();
 
                     prms.Add("JobID", _JobID);
@@ -665,9 +667,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
                         result = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.UpdateTrigger, prms, 5);
                     }
 
-                    // Only the reply to the last request that was sent decides which message is
-                    // shown.
-                    if ((string)result == "fail")
+                    // The reply to every request that was sent decides which message is shown.
+                    if (anyFailed || (string)result == "fail")
                     {
                         MessageBox.Show(this, LanguageManager.Translate("WizardJob_Common_ModifyFailedMsg"),//"Encountered error trying to modify the schedule, please verify whether the changes have been done or not.",
                             string.Empty,

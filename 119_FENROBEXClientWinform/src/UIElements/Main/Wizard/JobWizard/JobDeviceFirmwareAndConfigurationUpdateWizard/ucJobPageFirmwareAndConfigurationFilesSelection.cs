@@ -473,9 +473,12 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobDeviceFirm
 
                 MessageBox.Show(this, strError, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                // Either file type resets the firmware name and data when it fails to read here.
-                this._FirmwareData = null;
-                this._FirmwareFileName = string.Empty;
+                // A firmware read failure drops the firmware data and keeps the typed path as the name.
+                if (fileType == FileType.Firmware)
+                {
+                    this._FirmwareData = null;
+                    this._FirmwareFileName = this.txtFirmwareFile.Text;
+                }
 
                 return false;
             }
@@ -556,14 +559,16 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobDeviceFirm
 
         private void cmdBrowse_Click(object sender, EventArgs e)
         {
-            // A cancelled dialog returns an empty string, so the stored name is emptied while the
-            // text box keeps its earlier path.
-            this._FirmwareFileName = this.ShowOpenFileDialog(true, false);
+            // A cancelled dialog returns an empty string, so the stored name and the text box
+            // keep their earlier path.
+            string selectedFirmware = this.ShowOpenFileDialog(true, false);
 
-            if (string.IsNullOrEmpty(this._FirmwareFileName))
+            if (string.IsNullOrEmpty(selectedFirmware))
             {
                 return;
             }
+
+            this._FirmwareFileName = selectedFirmware;
 
             // Setting the text raises txtFirmwareFile_EditValueChanged, which writes the same path
             // back into _FirmwareFileName.
@@ -572,12 +577,14 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobDeviceFirm
 
         private void cmdBrowseConfiguration_Click(object sender, EventArgs e)
         {
-            this._ConfigurationFileName = this.ShowOpenFileDialog(false, true);
+            string selectedConfiguration = this.ShowOpenFileDialog(false, true);
 
-            if (string.IsNullOrEmpty(this._ConfigurationFileName))
+            if (string.IsNullOrEmpty(selectedConfiguration))
             {
                 return;
             }
+
+            this._ConfigurationFileName = selectedConfiguration;
 
             this.txtConfigurationFile.Text = this._ConfigurationFileName;
         }

@@ -120,6 +120,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
 
             //Register a handler for changes made on each page
             pageTypeAndName.eNotifyChangeMade += new ucWizardPageBase.NotifyChangeMade__delegate(namePage_eNotifyChangeMade);
+            pageTrigger.eNotifyChangeMade += new ucWizardPageBase.NotifyChangeMade__delegate(pageTrigger_eNotifyChangeMade);
             pageEffectiveScheduler.eNotifyChangeMade += new ucWizardPageBase.NotifyChangeMade__delegate(pageEffectiveScheduler_eNotifyChangeMade);
             pageComponents.eNotifyChangeMade += new ucWizardPageBase.NotifyChangeMade__delegate(pageComponents_eNotifyChangeMade);
             pageFolder.eNotifyChangeMade += new ucWizardPageBase.NotifyChangeMade__delegate(pageLimitedData_eNotifyChangeMade);
@@ -176,7 +177,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
                 }
                 else if (_NewJobRecord.Job.TrigType == JobBase.TriggerType.Scheduled)
                 {
-                    _NewJobRecord.Job.TrigType = JobBase.TriggerType.Scheduled;
+                    _JobTriggerType = JobBase.TriggerType.Scheduled;
                     JobScheduleTrigger jScheduleTrig = _NewJobRecord.Job as JobScheduleTrigger;
                     pageEffectiveScheduler.InitializePage(jScheduleTrig.EffectiveOccurenceType, jScheduleTrig.EffectiveStartDateTime, jScheduleTrig.EffectiveEndDateTime,
                         jScheduleTrig.EffectSchedule, jScheduleTrig.EffectiveStartWeekDay, jScheduleTrig.EffectiveEndWeekDay, jScheduleTrig.EffectiveMonthStartingDay);
@@ -264,9 +265,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
                             cmdBottomBack.Enabled = true;
 
                             // The trigger type comes from _JobTriggerType, which only changes
-                            // through pageTrigger_eNotifyChangeMade; that handler is not
-                            // subscribed in InitializePages, so the value set at construction or
-                            // by the base class is what decides the branch below.
+                            // through pageTrigger_eNotifyChangeMade, subscribed in
+                            // InitializePages, or when an existing task is loaded; it decides the
+                            // branch below.
                             JobBase.TriggerType jobTrigType = _JobTriggerType;
 
                             //Initialize the job and begin filling it out.
@@ -734,6 +735,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
 
                     // Each call passes 5 as its last argument to RequestOperation.
                     object outParams2 = (_NewJobRecord.ParentComponent as SolsaVelSiteRecord).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.JobDeleteFromActiveJobs, inParams, 5);
+                    bool anyFailed = "fail".Equals(outParams2);
                     System.Collections.Generic.Dictionary<string, object> inParams1 = new System.Collections.Generic.Dictionary<string, object>();
                     inParams1.Add("JobID", _JobID);
                     // The scheduling details are written into the parameters before they are sent,
@@ -745,21 +747,22 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
                     inParams1.Add("JobParameters", _NewJobRecord.Job.JobData);
 
                     outParams2 = (_NewJobRecord.ParentComponent as SolsaVelSiteRecord).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.JobUpdate, inParams1, 5);
+                    anyFailed |= "fail".Equals(outParams2);
 
                     System.Collections.Generic.Dictionary<string, object> inParams3 = new System.Collections.Generic.Dictionary<string, object>();
                     inParams3.Add("JobID", _JobID);
                     _NewJobRecord.Job.GetTriggerDetails(inParams3);
 
                     // The task is added back only if it is not running now; if it is still
-                    // running, the result of the update call is what gets checked below.
+                    // running, the removal and update results are what get checked below.
                     if (!(_NewJobRecord.ParentComponent as SolsaVelSiteRecord).IsJobRunning(_JobID))
                     {
                         outParams2 = (_NewJobRecord.ParentComponent as SolsaVelSiteRecord).RequestOperation(FENROBEX.Server.Common.Site.OperationRequestType.JobReAddToActiveJobs, inParams3, 5);
                     }
 
-                    // Only the result of the last call made is checked, and only for the literal
-                    // "fail"; a failure in an earlier call is not reported.
-                    if ((string)outParams2 == "fail")
+                    // The result of every call made is checked, and only for the literal
+                    // "fail".
+                    if (anyFailed || (string)outParams2 == "fail")
                     {
                         System.Windows.Forms.MessageBox.Show(this, LanguageManager.Translate("WizardJob_Common_ModifyFailedMsg"), "", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                     }

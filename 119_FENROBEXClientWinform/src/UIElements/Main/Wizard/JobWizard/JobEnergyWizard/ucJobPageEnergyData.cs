@@ -44,7 +44,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
                 // sign, so "-05" and "00" give an offset of -5 hours.
                 TimeSpan tsGMTOffset = new TimeSpan(
                     Convert.ToInt32(cboGMTHours.EditValue),
-                    Convert.ToInt32(cboGMTMins.EditValue),
+                    (Convert.ToInt32(cboGMTHours.EditValue) < 0 ? -1 : 1) * Convert.ToInt32(cboGMTMins.EditValue),
                     0);
                 // The offset is returned as ticks, matching the unit that InitializePage reads
                 // back from the job parameters.
@@ -82,7 +82,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
             // Formatted with "D2" so the value equals a row string in the hour list, for example 2
             // becomes "02".
             cboGMTHours.EditValue = knownGMT.Hours.ToString("D2");
-            cboGMTMins.EditValue = knownGMT.Minutes.ToString("D2");
+            cboGMTMins.EditValue = Math.Abs(knownGMT.Minutes).ToString("D2");
 
             //fill the measure period list
             FillDurationList();
@@ -159,8 +159,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
             // leaves the controls as they were.
             try
             {
-                cboGMTHours.EditValue = h;
-                cboGMTMins.EditValue = m;
+                cboGMTHours.EditValue = h.ToString("D2");
+                cboGMTMins.EditValue = Math.Abs(m).ToString("D2");
             }
             catch
             {
@@ -171,7 +171,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWiza
             {
                 // The stored value is in ticks, the same unit the RecordDuration property returns.
                 TimeSpan measurementPeriod = new TimeSpan(jobInfo.EnergyRecordDuration);
-                cboRecordDuration.EditValue = measurementPeriod.Minutes;
+                cboRecordDuration.EditValue = (int)measurementPeriod.TotalMinutes;
             }
             catch
             {

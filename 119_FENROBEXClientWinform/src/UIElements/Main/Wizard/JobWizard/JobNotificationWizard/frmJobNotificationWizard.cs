@@ -265,7 +265,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobNotificati
 
                             // Update new Job scheduler.
 
-                            JobBase.TriggerType jobType = JobBase.TriggerType.EventTriggered;
+                            JobBase.TriggerType jobType = _JobTriggerType == JobBase.TriggerType.Scheduled ? JobBase.TriggerType.Scheduled : JobBase.TriggerType.EventTriggered;
                             _JobTriggerType = jobType;
 
                             // Initialize new Job type

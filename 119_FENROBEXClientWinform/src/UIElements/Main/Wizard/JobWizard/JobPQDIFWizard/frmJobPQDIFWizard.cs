@@ -49,9 +49,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQDIFWizar
         public frmJobPQDIFWizard(SolsaVelRecord siteRecord)
             : this()
         {
-            InitializeComponent();
             _WizardObject = siteRecord;
-            HelpButtonClicked += new CancelEventHandler(frmJobPQDIFWizard_HelpButtonClicked);
         }
         /// <summary>
         /// Starts a new job with a given name. It begins as event-triggered and gets a new trigger
@@ -811,6 +809,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQDIFWizar
                     inputParam.Add("JobDescription", _NewJobRecord.Job.JobName);
                     assignmentResults = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).
                         RequestOperation(OperationRequestType.UpdateJobDescription, inputParam, 5);
+                    bool earlierFailed = "fail".Equals(assignmentResults);
                    
                     inputParam.Clear();
                     inputParam.Add("JobID", _JobID);
@@ -821,6 +820,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQDIFWizar
                     inputParam.Add("JobParameters", _NewJobRecord.Job.JobData);
                     assignmentResults = ((SolsaVelSiteRecord)_NewJobRecord.ParentComponent).
                         RequestOperation(OperationRequestType.UpdateJobParams,inputParam , 5);
+                    earlierFailed |= "fail".Equals(assignmentResults);
                     inputParam.Clear();
                     inputParam.Add("JobID", _JobID);
                     // The trigger details are added to the same dictionary that is sent below.
@@ -833,11 +833,12 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQDIFWizar
                         RequestOperation(OperationRequestType.UpdateJobTrigger, inputParam, 5);
                     }
                     
-                    // assignmentResults holds the result of the last request that ran. Only the
-                    // string "fail" is shown as a failure, and any other value counts as success.
+                    // assignmentResults holds the result of the last request that ran, and
+                    // earlierFailed records a "fail" from the earlier requests. Only the string
+                    // "fail" is shown as a failure, and any other value counts as success.
                     // The cast throws if the result is not a string, and the catch below handles
                     // that.
-                    if ((string)assignmentResults == "fail")
+                    if (earlierFailed || (string)assignmentResults == "fail")
                     {
                         MessageBox.Show(this,
                                          LanguageManager.Translate("WizardJob_Common_ModifyFailedMsg"),

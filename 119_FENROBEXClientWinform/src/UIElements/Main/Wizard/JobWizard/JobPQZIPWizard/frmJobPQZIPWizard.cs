@@ -182,6 +182,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
                     // This assigns the value the condition already tested, so the trigger type
                     // stays unchanged.
                     _NewJobRecord.Job.TrigType = JobBase.TriggerType.Scheduled;
+                    _JobTriggerType = JobBase.TriggerType.Scheduled;
                     JobScheduleTrigger jst = (JobScheduleTrigger)_NewJobRecord.Job;//This is for populating data once we have modify the job
                     pageEffectiveScheduler.InitializePage(new object[] { jst.EffectiveOccurenceType, jst.EffectiveStartDateTime, jst.EffectiveEndDateTime, jst.EffectSchedule, jst.EffectiveStartWeekDay, jst.EffectiveEndWeekDay, jst.EffectiveMonthStartingDay });
                 }

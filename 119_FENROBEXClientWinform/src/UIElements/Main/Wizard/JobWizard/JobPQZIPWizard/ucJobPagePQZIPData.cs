@@ -161,7 +161,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         /// <summary>
         /// Each handler below maps one check box to a fixed key. The key is added or removed
-        /// according to chkParameterV1's state, which is the box each handler tests.
+        /// according to the state of the box each handler tests.
         /// </summary>
         private void chkParameterV1_CheckedChanged(object sender, EventArgs e)
         {
@@ -173,7 +173,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkParameterV2_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkParameterV2.Checked)
                 this.SetParameter("V2");
             else
                 this.RemoveParameter("V2");
@@ -181,7 +181,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkParameterV3_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkParameterV3.Checked)
                 this.SetParameter("V3");
             else
                 this.RemoveParameter("V3");
@@ -189,7 +189,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkParameterVN_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkParameterVN.Checked)
                 this.SetParameter("VN");
             else
                 this.RemoveParameter("VN");
@@ -197,7 +197,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkParameterI1_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkParameterI1.Checked)
                 this.SetParameter("I1");
             else
                 this.RemoveParameter("I1");
@@ -205,7 +205,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkParameterI2_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkParameterI2.Checked)
                 this.SetParameter("I2");
             else
                 this.RemoveParameter("I2");
@@ -213,7 +213,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkParameterI3_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkParameterI3.Checked)
                 this.SetParameter("I3");
             else
                 this.RemoveParameter("I3");
@@ -221,7 +221,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkParameterIN_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkParameterIN.Checked)
                 this.SetParameter("IN");
             else
                 this.RemoveParameter("IN");
@@ -232,7 +232,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
         /// </summary>
         private void chkParameterDigitalIO_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkParameterDigitalIO.Checked)
                 this.SetParameter("IO");
             else
                 this.RemoveParameter("IO");
@@ -240,7 +240,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkEnergy_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkEnergy.Checked)
                 this.SetParameter("Energy");
             else
                 this.RemoveParameter("Energy");
@@ -248,7 +248,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkFlickering_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkFlickering.Checked)
                 this.SetParameter("Flickering");
             else
                 this.RemoveParameter("Flickering");
@@ -256,7 +256,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkTemperature_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkTemperature.Checked)
                 this.SetParameter("Temperature");
             else
                 this.RemoveParameter("Temperature");
@@ -264,7 +264,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkCompliance_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkCompliance.Checked)
                 this.SetParameter("Compliance");
             else
                 this.RemoveParameter("Compliance");
@@ -275,7 +275,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
         /// </summary>
         private void chkSystemEvents_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkSystemEvents.Checked)
                 this.SetParameter("Events");
             else
                 this.RemoveParameter("Events");
@@ -283,7 +283,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobPQZIPWizar
 
         private void chkPQEvents_CheckedChanged(object sender, EventArgs e)
         {
-            if (this.chkParameterV1.Checked)
+            if (this.chkPQEvents.Checked)
                 this.SetParameter("PQEvents");
             else
                 this.RemoveParameter("PQEvents");

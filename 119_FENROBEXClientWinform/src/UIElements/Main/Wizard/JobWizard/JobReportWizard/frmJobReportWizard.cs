@@ -611,7 +611,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobReportWiza
 						SetPageVisible( _CurrentPageIndex );
 
 						//Load template values;
-						( ( ucJobPageTemplate )_Pages[ _CurrentPageIndex ] ).LoadData();
+						if( !IsModified )
+							( ( ucJobPageTemplate )_Pages[ _CurrentPageIndex ] ).LoadData();
 
 						lblSmallTitle.Text = TITLE_PREFIX + "\\" + LanguageManager.Translate( "WizardJob_CommonPages_JobTemplates" );
 						
@@ -852,7 +853,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobReportWiza
 						var reportParams = (ucJobPageReportParameters) _Pages[_CurrentPageIndex];
 						var reportParamsList = new List<ReportParamValue>();
 						// Time parameters may come back as text or DateTime from the editors and
-						// are normalized to TimeSpan; DateTime goes through its short time string,
+						// are normalized to TimeSpan; DateTime keeps only its hour and minute,
 						// which drops seconds.
 						foreach (var reportValue in reportParams.ReportValues)
 						{
@@ -863,7 +864,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobReportWiza
 								if( reportValue.Value is string )
 								    value = TimeSpan.Parse((string) reportValue.Value);
 							    else
-							        value = TimeSpan.Parse( ( ( DateTime )reportValue.Value ).ToShortTimeString() );
+							        value = new TimeSpan( ( ( DateTime )reportValue.Value ).Hour, ( ( DateTime )reportValue.Value ).Minute, 0 );
 							}
 							else value = reportValue.Value;
 							// DBNull marks an empty editor value, which is left out of the stored

@@ -142,15 +142,16 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobReportWiza
                 //這些參數不需要用戶填寫，等到任務觸發的時候再取
                 var strPName = paraValue.Name;
                 // These names are filled in when the job runs, so saved values for them are never
-                // put back into the grid. Unlike the filter in LoadReportParameters, this check
-                // does not look at the report code.
-                if (strPName == "PCC_NODE_PHYSICAL_NAME"
+                // put back into the grid. Like the filter in LoadReportParameters, this check
+                // applies only to that report code.
+                if (report.Code == "PriredorReport"
+                        && (strPName == "PCC_NODE_PHYSICAL_NAME"
                         || strPName == "MSC_NODE_PHYSICAL_NAME"
                         || strPName == "PCC_NODE_VIRTUAL_NAME"
                         || strPName == "MSC_NODE_VIRTUAL_NAME"
                         || strPName == "COMPONENT_PHYSICAL_NAMES_LIST"
                         || strPName == "COMPONENT_VIRTUAL_NAMES_LIST"
-                        || strPName == "SITE_NAME")
+                        || strPName == "SITE_NAME"))
                     continue;
                 // Dictionary.Add throws if the saved values hold the same name twice.
                 dicProperties.Add(paraValue.Name, paraValue.Value);

@@ -244,10 +244,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
             // Cleared first so the page shows only what the caller passes in, not ticks left from
             // an earlier visit.
             _SelectedNodes.Clear();
+            existingNodesTreelist.SelectedNodes.Clear();
 
             // parameters[0] must be a Dictionary<string, string> keyed by physical name; any other
-            // type throws on the cast. The tree's own SelectedNodes is not cleared here, so
-            // calling this twice with overlapping keys throws on Add.
+            // type throws on the cast. The tree's own SelectedNodes is cleared above as well, so
+            // calling this again with the same keys does not throw on Add.
             foreach (KeyValuePair<string, string> item in ((Dictionary<string, string>)parameters[0]))
             {
                 existingNodesTreelist.SelectedNodes.Add(item.Key, item.Value);

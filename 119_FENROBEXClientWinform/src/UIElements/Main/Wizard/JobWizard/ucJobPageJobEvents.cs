@@ -24,7 +24,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
         private List<string> _SelectedEvents; 
         /// <summary>
         /// Keyed and valued by the same physical name, so an entry only records that the name was
-        /// seen; adding a name twice throws.
+        /// seen; seeing a name again keeps a single entry.
         /// </summary>
         private Dictionary<string, string> _SelectedNodes;
         private SolsaVelRecord _Component;
@@ -358,7 +358,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard
             if (e.Node.Tag == null)
                 return;
 
-            _SelectedNodes.Add(((SolsaVelRecord)e.Node.Tag).PhysicalName, ((SolsaVelRecord)e.Node.Tag).PhysicalName);
+            _SelectedNodes[(string)e.Node.Tag] = (string)e.Node.Tag;
         }
 
         /// <summary>

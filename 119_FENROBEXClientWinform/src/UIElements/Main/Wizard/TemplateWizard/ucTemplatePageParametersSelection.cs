@@ -172,6 +172,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard.TemplateWizard
                 {
                     this.ucMultiItemTreeListSelector1.ItemsKeys.Add(parameter, translatedParameter);
                 }
+                else
+                {
+                    continue;
+                }
                 this.ucMultiItemTreeListSelector1.ItemsDictionary.Add(parameter, translatedParameter);
                 // The first matching prefix wins, so the order of these checks decides the
                 // category. For example, a name starting with "ACTIVE" goes to Active power and

@@ -286,6 +286,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.Wizard
             SetControlsUISkin(DevExpress.Skins.SkinManager.DefaultSkinName);
             LoadLanguage();
 
+            base.OnLoad(e);
         }
 
         protected void SetControlsUISkin(string skin)

@@ -36,6 +36,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 			// contents.
 			this.hpAddFactor.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
 			this.hpAddFactor.SetHelpKeyword(this, "Add Factor Parameters");
+			base.OnLoad(e);
 		}
 
 		#region Multi Language Support

@@ -52,6 +52,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
       hpAddNode.HelpNamespace = Globals.HelpNamespace;
       hpAddNode.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
       hpAddNode.SetHelpKeyword(this, "Add Node");
+      base.OnLoad(e);
     }
 
     protected override void OnUILoadLanguage()

@@ -44,6 +44,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             hlpAddServer.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             // The keyword "Add Server" must match the one used in both help handlers below.
             hlpAddServer.SetHelpKeyword(this, "Add Server");
+
+            base.OnLoad(e);
         }
         #endregion
 

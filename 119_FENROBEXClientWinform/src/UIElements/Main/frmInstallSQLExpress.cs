@@ -57,6 +57,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             this.Text = FENROBEX.Server.Common.LanguagePack.Instance.Translate("SQLExpress_Title");
 
             ucInstallSQLExpress.LoadLanguage();
+            base.OnLoad(e);
         }
 
         #endregion

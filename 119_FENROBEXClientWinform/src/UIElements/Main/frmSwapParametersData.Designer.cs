@@ -41,6 +41,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             hpSwapPhases.HelpNamespace = Globals.HelpNamespace;
             hpSwapPhases.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             hpSwapPhases.SetHelpKeyword(this, "Swap Phases");
+            base.OnLoad(e);
         }
 
         protected override void OnUILoadLanguage()

@@ -159,6 +159,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
             hpDeleteNodeData.HelpNamespace = Globals.HelpNamespace;
             hpDeleteNodeData.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             hpDeleteNodeData.SetHelpKeyword(this, "Delete Data");
+            base.OnLoad(e);
         }
 
         protected override void OnUILoadLanguage()

@@ -35,6 +35,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             this.hpAddServer.HelpNamespace = Globals.HelpNamespace;
             this.hpAddServer.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             this.hpAddServer.SetHelpKeyword(this, "Connect to Server");
+            base.OnLoad(e);
         }
 
         protected override void OnUILoadLanguage()

@@ -93,7 +93,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
 		private void cboAttachments_MouseDoubleClick(object sender, MouseEventArgs e)
 		{
-			// Once the edit value has become null, every later double-click shows only this
+			// While the edit value is null, a double-click shows only this
 			// warning and opens nothing.
 			if(_IsMsgDisplayed == true)
 			{
@@ -146,6 +146,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 				_IsMsgDisplayed = true;
 			
 				_IsDisplayed = false;
+			}
+			else
+			{
+				_IsMsgDisplayed = false;
 			}
 		}
 

@@ -22,6 +22,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             this.hpConnectToServer.HelpNamespace = Globals.HelpNamespace;
             this.hpConnectToServer.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             this.hpConnectToServer.SetHelpKeyword(this, "Connect to Server");
+            base.OnLoad(e);
         }
 
         protected override void OnUILoadLanguage()

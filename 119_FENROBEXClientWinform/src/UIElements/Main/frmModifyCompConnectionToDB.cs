@@ -56,6 +56,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             // Init. Help provider: 
             hpModifyConnection.HelpNamespace =Globals.HelpNamespace;
             hpModifyConnection.SetHelpNavigator(this, HelpNavigator.KeywordIndex);

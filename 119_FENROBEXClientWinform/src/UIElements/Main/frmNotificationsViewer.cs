@@ -174,6 +174,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             this.hpNotificationViewer.HelpNamespace = Globals.HelpNamespace;
             this.hpNotificationViewer.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             this.hpNotificationViewer.SetHelpKeyword(this, "Notification Viewer");

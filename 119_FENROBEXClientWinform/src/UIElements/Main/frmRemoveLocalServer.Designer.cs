@@ -27,6 +27,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             hpRemoveServer.HelpNamespace = Globals.HelpNamespace;
             hpRemoveServer.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             hpRemoveServer.SetHelpKeyword(this, "Remove Server");
+            base.OnLoad(e);
         }
 
         protected override void OnUILoadLanguage()

@@ -37,6 +37,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             hpTaskLog.HelpNamespace = Globals.HelpNamespace;
             hpTaskLog.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             hpTaskLog.SetHelpKeyword(this, "Task Log");
+            base.OnLoad(e);
         }
 
         /// <summary>

@@ -169,7 +169,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         // maps them back to the member with that value.
         BinaryParameter parameter = (BinaryParameter)Enum.Parse(typeof(BinaryParameter), dr["Parameter"].ToString());
         // The cast unboxes, so it succeeds only while the Factor column stays typed as float; an
-        // empty cell (DBNull) throws here.
+        // empty cell (DBNull) is left out of the dictionary.
+        if (dr.IsNull("Factor"))
+          continue;
         paramsFactors.Add(parameter, (float)dr["Factor"]);
       }
       return paramsFactors;

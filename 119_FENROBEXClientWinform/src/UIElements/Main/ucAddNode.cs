@@ -175,8 +175,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             args.VirtualName = txtVirtualName.Text;
             args.DeviceIP = string.Empty;
             // The device picker stores the real IP list in Tag, so Tag wins over the typed text
-            // when present.
-            if (txtDeviceIP.Tag != null)
+            // when present and the field is locked.
+            if (txtDeviceIP.Tag != null && !txtDeviceIP.Enabled)
                 args.DeviceIP = txtDeviceIP.Tag.ToString().Trim();
             else
                 args.DeviceIP = txtDeviceIP.Text.Trim();
@@ -214,6 +214,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         protected override void OnDoBackgroundWork(DoWorkEventArgs e)
         {
             _OneOrMoreNodesFailedCreation = false;
+            _OneOrMoreNodesAlreadyExist = false;
+            _OneOrMoreNodesNeedUpgrade = false;
 
             SolsaVelRecord RelatedComponent = ((AddNodeArgs)e.Argument).ParentComponent;
 
@@ -302,8 +304,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
                         for (int x = 0; x < DeviceNames.Length; x++)
                         {
-                            // With no name entered, the node is named after its device IP.
-                            if (string.IsNullOrEmpty(VirtualName))
+                            // With no name entered for this device, the node is named after its
+                            // device IP.
+                            if (string.IsNullOrEmpty(VirtualName) || x >= VirtualNames.Length)
                                 nodeCreationData.NodeName = DeviceNames[x];
                             else
                                 nodeCreationData.NodeName = VirtualNames[x];
@@ -434,9 +437,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             }
             else
             {
-                // This is reached only when no flag is set. In that case the worker assigned a
-                // bool, so the cast does not see null from the per-node paths.
-                bool opResult = (bool)result;
+                // This is reached only when no flag is set. A null result from an exception that
+                // escaped the loop counts as failure.
+                bool opResult = result is bool && (bool)result;
                 if (opResult)
                     return LanguagePack.Instance.Translate("Server_AddNode_NodeAdded");
                 else

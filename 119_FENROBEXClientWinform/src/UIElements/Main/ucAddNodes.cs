@@ -169,9 +169,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
             args.DatabasePassword           = this.txtDatabasePassword.Text;
             args.VirtualName                = this.txtVirtualName.Text;
             // A device picked from the dialog stores its address or addresses in the Tag, and that
-            // takes precedence over the text box.
+            // takes precedence over the text box while the field is locked.
             args.DeviceIP                   = string.Empty;
-            if( this.txtDeviceIP.Tag != null ) {
+            if( this.txtDeviceIP.Tag != null && !this.txtDeviceIP.Enabled ) {
                 args.DeviceIP               = this.txtDeviceIP.Tag.ToString();
             } else {
                 args.DeviceIP               = this.txtDeviceIP.Text;

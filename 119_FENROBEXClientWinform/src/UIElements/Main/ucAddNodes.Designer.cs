@@ -682,7 +682,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
             this.txtNumberOfCopies.Properties.Appearance.Font = new System.Drawing.Font( "Microsoft Sans Serif", 8.25F );
             this.txtNumberOfCopies.Properties.Appearance.Options.UseFont = true;
             this.txtNumberOfCopies.Properties.LookAndFeel.SkinName = "FENROBEXDefault";
-            this.txtNumberOfCopies.Properties.Mask.EditMask = "#####";
+            this.txtNumberOfCopies.Properties.Mask.EditMask = "\\d{0,5}";
             this.txtNumberOfCopies.Properties.Mask.MaskType = DevExpress.XtraEditors.Mask.MaskType.RegEx;
             this.txtNumberOfCopies.Size = new System.Drawing.Size( 59, 19 );
             this.txtNumberOfCopies.TabIndex = 18;

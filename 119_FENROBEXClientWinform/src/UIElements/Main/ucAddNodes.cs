@@ -291,11 +291,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                             if( string.IsNullOrEmpty(VirtualName) ) {
                                 nodeData.NodeName                       = devicesIP[n] + "_" + (i + 1).ToString("D5");
                             } else {
-                                // The name list is indexed with the device index, so it must have
-                                // at least as many entries as the device list. A single typed name
-                                // with several selected devices runs past its end, and the outer
-                                // catch then ends the whole run.
-                                nodeData.NodeName                       = namePostfixTemplate[n] + "_" + (i + 1).ToString("D5");
+                                // The name list is indexed with the device index. Devices beyond
+                                // the end of the name list are named after their address, as when
+                                // no name is typed.
+                                nodeData.NodeName                       = (n < namePostfixTemplate.Length ? namePostfixTemplate[n] : devicesIP[n]) + "_" + (i + 1).ToString("D5");
                             }
                             
                             nodeData.DeviceIP                           = devicesIP[n];
@@ -364,8 +363,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
             } catch( Exception exc ) {
                 Globals.Log.Report(FENROBEX.Logger.LogType.Error, "The following exception occurred while trying to create a node:", exc, "system");
                 // A null result marks an unexpected exception, as distinct from false, which means
-                // one or more creations failed. OnBackgroundWorkComplete casts the result to bool,
-                // so a null that reaches that cast throws.
+                // one or more creations failed. OnBackgroundWorkComplete reports a null result as
+                // a failed addition.
                 e.Result                                            = null;
             }
         }
@@ -383,7 +382,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 return LanguagePack.Instance.Translate("Server_AddNode_CouldNotCreateNode");
             } else if( _OneOrMoreNodesFailedCreation ) {
                 return LanguagePack.Instance.Translate("Server_AddNode_CouldNotCreateNode");
-            } else if( (bool)result ) {
+            } else if( result != null && (bool)result ) {
                 return LanguagePack.Instance.Translate("Server_AddNode_NodeAdded");
             } else {
                 return LanguagePack.Instance.Translate("Server_AddNode_NodeAddingFailed");

@@ -673,7 +673,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             {
                 retMessage = LanguagePack.Instance.Translate("Server_AddNode_CheckDBEngineConnection_BadConnection");
             }
-            NotifyOperationComplete(e.Result, e.Cancelled, e.Error, retMessage);
+            NotifyOperationComplete((e.Error != null) ? null : e.Result, e.Cancelled, e.Error, retMessage);
         }
 
         private void bgwTestDBEngine_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -817,7 +817,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             {
                 retMessage = LanguagePack.Instance.Translate("Server_AddNode_CheckDBConnection_BadConnection");
             }
-            NotifyOperationComplete(e.Result, e.Cancelled, e.Error, retMessage);
+            NotifyOperationComplete((e.Error != null) ? null : e.Result, e.Cancelled, e.Error, retMessage);
         }
         #endregion
 

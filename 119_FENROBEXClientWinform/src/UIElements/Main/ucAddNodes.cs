@@ -526,7 +526,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 }
             }
 
-            NotifyOperationComplete(e.Result, e.Cancelled, e.Error, message);
+            NotifyOperationComplete((e.Error != null) ? null : e.Result, e.Cancelled, e.Error, message);
         }
 
         private void bgwTestDBEngine_ProgressChanged(object sender, ProgressChangedEventArgs e) {
@@ -636,7 +636,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 }
             }
 
-            NotifyOperationComplete(e.Result, e.Cancelled, e.Error, message);
+            NotifyOperationComplete((e.Error != null) ? null : e.Result, e.Cancelled, e.Error, message);
         }
 
         private void txtDatabaseServerName_ValueChanged(object sender, EventArgs e) {

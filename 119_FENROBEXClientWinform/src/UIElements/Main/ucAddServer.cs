@@ -758,7 +758,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                     Msg = LanguagePack.Instance.Translate("Server_AddNode_CheckDBEngineConnection_BadConnection");
             }
 
-            NotifyOperationComplete(e.Result, e.Cancelled, e.Error, Msg);
+            NotifyOperationComplete((e.Error != null) ? null : e.Result, e.Cancelled, e.Error, Msg);
         }
 
         private void cmdSelectDatabase_Click(object sender, EventArgs e)

@@ -699,7 +699,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 }
             }
 
-            NotifyOperationComplete(e.Result, e.Cancelled, e.Error, Message);
+            NotifyOperationComplete((e.Error != null) ? null : e.Result, e.Cancelled, e.Error, Message);
         }
 
         private void bgwTestDBEngine_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -860,7 +860,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 }
             }
 
-            NotifyOperationComplete(e.Result, e.Cancelled, e.Error, Message);
+            NotifyOperationComplete((e.Error != null) ? null : e.Result, e.Cancelled, e.Error, Message);
         }
 
         /// <summary>

@@ -253,6 +253,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                     foreach (EventBase eventBase in kvp.Value)
                     {
                         int?     jobInstanceID = null;
+                        string   rowName = name;
                         int?     phases = null;
                         string   phasesText = string.Empty;
                         float?   deviation = null;
@@ -268,9 +269,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                             // A job event shows the job's name in place of the component's virtual
                             // name. This depends on the lookup above having returned a site
                             // record.
-                            if ((component as SolsaVelSiteRecord).Jobs.TryGetValue((eventBase as JobEvent).JobName, out job))
+                            if (component is SolsaVelSiteRecord && (component as SolsaVelSiteRecord).Jobs.TryGetValue((eventBase as JobEvent).JobName, out job))
                             {
-                                name = job.Job.JobName;
+                                rowName = job.Job.JobName;
                             }
 
                             jobInstanceID = (eventBase as JobEvent).JobInstanceID;
@@ -304,7 +305,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                         // Values are matched to columns by position. Null nullable values go into
                         // the table as DBNull, so non-job rows have no JobInstanceID and non-PQ
                         // rows have no phase data.
-                        table.Rows.Add(kvp.Key,  name, jobInstanceID, code, eventBase.ID,
+                        table.Rows.Add(kvp.Key,  rowName, jobInstanceID, code, eventBase.ID,
                         startTime,
                         endTime,
                         eventBase.EndTime - eventBase.StartTime,

@@ -71,6 +71,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             
             #region Check Additional Requirements
 
+            bool installed = false;
             try
             {
                 // The wait cursor is set inside the try so the finally block restores the default
@@ -121,6 +122,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                     {
                         // Prerequisites are OK. Proceed to install SQL Express.
                         SQLServerInstaller.InstallSQLInstance(account, txtPath.Text, "FENROBEX", "SA_PASSWORD_PLACEHOLDER");
+                        installed = true;
                         // The finished event is raised only after InstallSQLInstance returns
                         // without throwing. Any exception skips it.
                         NotifyInstallationFinished();
@@ -130,6 +132,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 {
                     // No Prerequisites are required. Proceed to install SQL Express.
                     SQLServerInstaller.InstallSQLInstance(account, txtPath.Text, "FENROBEX", "SA_PASSWORD_PLACEHOLDER");
+                    installed = true;
                     NotifyInstallationFinished();
                 }
                 #endregion
@@ -188,6 +191,12 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             finally
             {
                 Cursor.Current = Cursors.Default;
+                if (!installed)
+                {
+                    lblInstructions.Text = LanguagePack.Instance.Translate("SQLExpress_Instructions");
+                    txtPath.Visible = true;
+                    cmdSelectInstallation.Visible = true;
+                }
             }
 
             #endregion

@@ -1043,8 +1043,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         }
 
         /// <summary>
-        /// Checking the box saves the current engine fields. Unchecking resets every user setting,
-        /// not just these four, because Reset clears the whole Settings.Default store.
+        /// Checking the box saves the current engine fields. Unchecking returns these four to their
+        /// defaults and leaves other settings as they are.
         /// </summary>
         private void chkSaveSettings_CheckedChanged(object sender, EventArgs e)
         {
@@ -1062,7 +1062,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             }
             else
             {
-                Settings.Default.Reset();
+                Settings.Default["DatabaseEngine"] = Settings.Default.Properties["DatabaseEngine"].DefaultValue;
+                Settings.Default["DatabaseServerName"] = Settings.Default.Properties["DatabaseServerName"].DefaultValue;
+                Settings.Default["DatabaseUsername"] = Settings.Default.Properties["DatabaseUsername"].DefaultValue;
+                Settings.Default["DatabasePassword"] = Settings.Default.Properties["DatabasePassword"].DefaultValue;
+                Settings.Default.Save();
             }
         }
 

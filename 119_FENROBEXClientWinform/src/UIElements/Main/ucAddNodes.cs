@@ -813,8 +813,12 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 Settings.Default["DatabasePassword"]            = this.txtDatabasePassword.Text;
                 Settings.Default.Save();
             } else {
-                // Unchecking resets all the stored settings, not only the four database fields.
-                Settings.Default.Reset();
+                // Unchecking returns only the four database fields to their defaults.
+                Settings.Default["DatabaseEngine"]              = Settings.Default.Properties["DatabaseEngine"].DefaultValue;
+                Settings.Default["DatabaseServerName"]          = Settings.Default.Properties["DatabaseServerName"].DefaultValue;
+                Settings.Default["DatabaseUsername"]            = Settings.Default.Properties["DatabaseUsername"].DefaultValue;
+                Settings.Default["DatabasePassword"]            = Settings.Default.Properties["DatabasePassword"].DefaultValue;
+                Settings.Default.Save();
             }
         }
 

@@ -829,7 +829,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         }
 
         /// <summary>
-        /// Ticking saves the current field values, and unticking resets all settings to their
+        /// Ticking saves the current field values, and unticking resets those four settings to their
         /// defaults. cboDatabaseEngine.EditValue must be non-null when ticking, or ToString throws.
         /// </summary>
         private void chkSaveSettings_CheckedChanged(object sender, EventArgs e)
@@ -843,7 +843,13 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 Properties.Settings.Default.Save();
             }
             else
-                Properties.Settings.Default.Reset();
+            {
+                Properties.Settings.Default["DatabaseEngine"] = Properties.Settings.Default.Properties["DatabaseEngine"].DefaultValue;
+                Properties.Settings.Default["DatabaseServerName"] = Properties.Settings.Default.Properties["DatabaseServerName"].DefaultValue;
+                Properties.Settings.Default["DatabaseUsername"] = Properties.Settings.Default.Properties["DatabaseUsername"].DefaultValue;
+                Properties.Settings.Default["DatabasePassword"] = Properties.Settings.Default.Properties["DatabasePassword"].DefaultValue;
+                Properties.Settings.Default.Save();
+            }
         }
  
         private void cmdSelectDatabaseEngine_Click(object sender, EventArgs e)

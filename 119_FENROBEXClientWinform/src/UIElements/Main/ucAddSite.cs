@@ -932,9 +932,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         }
 
         /// <summary>
-        /// Checking the box saves the current values, and unchecking it resets all stored settings.
-        /// Because editing any credential field unchecks the box, the stored settings are reset
-        /// after every manual edit.
+        /// Checking the box saves the current values, and unchecking it returns the four stored
+        /// connection values to their defaults. Because editing any credential field unchecks the
+        /// box, they are reset after every manual edit.
         /// </summary>
         private void chkSaveSettings_CheckedChanged(object sender, EventArgs e)
         {
@@ -948,7 +948,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             }
             else
             {
-                Properties.Settings.Default.Reset();
+                Properties.Settings.Default["DatabaseEngine"] = Properties.Settings.Default.Properties["DatabaseEngine"].DefaultValue;
+                Properties.Settings.Default["DatabaseServerName"] = Properties.Settings.Default.Properties["DatabaseServerName"].DefaultValue;
+                Properties.Settings.Default["DatabaseUsername"] = Properties.Settings.Default.Properties["DatabaseUsername"].DefaultValue;
+                Properties.Settings.Default["DatabasePassword"] = Properties.Settings.Default.Properties["DatabasePassword"].DefaultValue;
+                Properties.Settings.Default.Save();
             }
         }
 

@@ -170,8 +170,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         }
         /// <summary>
         /// With the box checked, the four values are written to user settings. This is skipped when
-        /// the engine value is empty. With the box unchecked, Settings.Default.Reset() returns
-        /// every user setting to its default, including settings outside this form.
+        /// the engine value is empty. With the box unchecked, those four settings return to
+        /// their defaults and other settings are left as they are.
         /// </summary>
         private void SaveOrResetDatabaseDetails()
         {
@@ -192,7 +192,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             }
             else
             {
-                Settings.Default.Reset();
+                Settings.Default["DatabaseEngine"] = Settings.Default.Properties["DatabaseEngine"].DefaultValue;
+                Settings.Default["DatabaseServerName"] = Settings.Default.Properties["DatabaseServerName"].DefaultValue;
+                Settings.Default["DatabaseUsername"] = Settings.Default.Properties["DatabaseUsername"].DefaultValue;
+                Settings.Default["DatabasePassword"] = Settings.Default.Properties["DatabasePassword"].DefaultValue;
+                Settings.Default.Save();
             }
         }
         /// <summary>
@@ -421,7 +425,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
             // A worker still shutting down after a cancel cannot be started again. The operator
             // gets a warning instead of a second run.
-            if (!bgwTestDBEngine.CancellationPending)
+            if (!bgwTestDBEngine.IsBusy)
             {
                 bgwTestDBEngine.RunWorkerAsync(args);
 
@@ -615,8 +619,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         }
 
         /// <summary>
-        /// Each toggle acts at once. Checking saves the current values, and unchecking resets all
-        /// user settings.
+        /// Each toggle acts at once. Checking saves the current values, and unchecking resets the
+        /// saved connection values to their defaults.
         /// </summary>
         private void chkSaveSettings_CheckedChanged(object sender, EventArgs e)
         {

@@ -345,7 +345,11 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
             }
             else
             { 
-                FENROBEX.Client.Winform.Properties.Settings.Default.Reset();
+                FENROBEX.Client.Winform.Properties.Settings.Default["DatabaseEngine"] = FENROBEX.Client.Winform.Properties.Settings.Default.Properties["DatabaseEngine"].DefaultValue;
+                FENROBEX.Client.Winform.Properties.Settings.Default["DatabaseServerName"] = FENROBEX.Client.Winform.Properties.Settings.Default.Properties["DatabaseServerName"].DefaultValue;
+                FENROBEX.Client.Winform.Properties.Settings.Default["DatabaseUsername"] = FENROBEX.Client.Winform.Properties.Settings.Default.Properties["DatabaseUsername"].DefaultValue;
+                FENROBEX.Client.Winform.Properties.Settings.Default["DatabasePassword"] = FENROBEX.Client.Winform.Properties.Settings.Default.Properties["DatabasePassword"].DefaultValue;
+                FENROBEX.Client.Winform.Properties.Settings.Default.Save();
             }
         }
 

@@ -209,6 +209,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 for (int i = 0; i < gvProgress.RowCount; i++)
                 {
                     rowCount++;
+                    hasErrors = false;
 
                     DataRow dataRow = gvProgress.GetDataRow(i);
                     String key = (String)dataRow["ID"];
@@ -278,8 +279,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                                         // The comparison runs against the applied value itself,
                                         // not the requested one, and casting a Byte[] to Int32
                                         // throws InvalidCastException; the row then lands in the
-                                        // catch block below, gets the error icon and sets e.Result
-                                        // to false.
+                                        // catch block below and gets the error icon.
                                         if (((Byte[])appliedData[kPair.Key][par]).Length != (Int32)appliedData[kPair.Key][par])
                                         {
                                             wrongParamList.Add(par);
@@ -294,7 +294,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
                                 wrongParameters.Add(kPair.Key, wrongParamList);
 
-                                if (wrongParamList.Count > 0)
+                                if (wrongParamList.Count > 0 && kPair.Key == key)
                                 {
                                     hasErrors = true;
                                 }
@@ -329,11 +329,9 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                     {
                         DataRow dr = gridView.GetDataRow(i);
                         this.UpdateDataRowErrorText(dr, ex.Message);
-                        // Once any row fails, e.Result becomes false, but a later row that
-                        // succeeds sets it back to appliedData; OnBackgroundWorkComplete casts the
-                        // result to the dictionary type, which throws if the last processed row
-                        // failed.
-                        e.Result = false;
+                        // A failed row still hands over the components applied so far, so
+                        // OnBackgroundWorkComplete always receives the dictionary type.
+                        e.Result = appliedData;
                         UpdateGridView(((DataView)gridView.DataSource), "Status", i, Resources.error1);
                         Globals.Log.Report(LogType.Error, "Error while trying to update configuration of component " + key, "system");
                     }

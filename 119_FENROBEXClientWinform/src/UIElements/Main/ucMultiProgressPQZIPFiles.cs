@@ -259,17 +259,16 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 PQZIPFileCloseReason? closeReason = qzf.CloseReason;
                 DateTime? startTime = null;
                 if (qzf.StartBinaryTime != null) startTime = Globals.FromUTCToLocalTime(qzf.StartBinaryTime.Value);
-                // Start, end and last-modify times are formatted without a null check, so they
-                // must always be filled for every file.
-                string startTimeStr = startTime.Value.ToString("dd/MM/yyyy HH:mm:ss",
+                // A missing start, end or last-modify time is shown as an empty cell.
+                string startTimeStr = (startTime == null) ? null : startTime.Value.ToString("dd/MM/yyyy HH:mm:ss",
                                 System.Globalization.CultureInfo.InvariantCulture);
                 DateTime? endTime = null;
                 if (qzf.EndBinaryTime != null) endTime = Globals.FromUTCToLocalTime(qzf.EndBinaryTime.Value);
-                string endTimeStr = endTime.Value.ToString("dd/MM/yyyy HH:mm:ss",
+                string endTimeStr = (endTime == null) ? null : endTime.Value.ToString("dd/MM/yyyy HH:mm:ss",
                                 System.Globalization.CultureInfo.InvariantCulture);
                 DateTime? lastModifyDate = null;
                 if (qzf.LastModifyDate != null) lastModifyDate = Globals.FromUTCToLocalTime(qzf.LastModifyDate.Value);
-                string lastModifyDateStr = lastModifyDate.Value.ToString("dd/MM/yyyy HH:mm:ss",
+                string lastModifyDateStr = (lastModifyDate == null) ? null : lastModifyDate.Value.ToString("dd/MM/yyyy HH:mm:ss",
                                 System.Globalization.CultureInfo.InvariantCulture);
                 DateTime? insertDate = null;
                 if (qzf.InsertDate != null) insertDate = Globals.FromUTCToLocalTime(qzf.InsertDate.Value);

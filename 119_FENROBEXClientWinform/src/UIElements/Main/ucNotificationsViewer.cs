@@ -620,8 +620,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
         private void hyperlink_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
-            object url = e.EditValue;
-            if (url == null) 
+            object url = gvAttachments.GetRowCellValue(gvAttachments.FocusedRowHandle, ColumnHeaders.FilePath.ToString());
+            if (url == null || url == DBNull.Value) 
             {
                 return;
             }

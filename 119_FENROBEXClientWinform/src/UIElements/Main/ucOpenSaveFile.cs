@@ -79,7 +79,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
             }
             txtName.Text = _FileName;
             FileInfo fi = new FileInfo(_FileName);
-            txtType.Text = fi.Extension.Remove(0, 1);
+            txtType.Text = fi.Extension.Length > 0 ? fi.Extension.Remove(0, 1) : string.Empty;
             GetDownloadFileSize();
         }
 
@@ -178,7 +178,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
 
                 //SAVE FILE
                 else {
-                    if (offset == 0 && File.Exists(_FullFilePath)) {
+                    if (File.Exists(_FullFilePath)) {
                         File.Create(_FullFilePath).Close();
                     }
                 }
@@ -255,6 +255,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
         }
 
         protected override string OnBackgroundWorkComplete(object result, bool isCancelled, Exception exception) {
+            if (!(result is bool)) { result = false; }
             NotifyDownloadFinished((bool)result);
 
             string Message = string.Empty;
@@ -314,9 +315,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 }
                 if (fileData == null) { return null; }
             } catch {
-                MessageBox.Show(this, LanguageManager.Translate("OpenSaveFile_DownloadErrorMsg") + " " + _FileName,
-                    string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                NotifyDownloadFinished(false);
+                if (!InvokeRequired) {
+                    MessageBox.Show(this, LanguageManager.Translate("OpenSaveFile_DownloadErrorMsg") + " " + _FileName,
+                        string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    NotifyDownloadFinished(false);
+                }
                 return null;
             }
             return fileData;

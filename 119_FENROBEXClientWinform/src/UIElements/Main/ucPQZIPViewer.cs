@@ -39,6 +39,8 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
+
             this.lblTotalRecords.Visible = false;
             this.lblNumOfRecords.Visible = false;
 
@@ -109,9 +111,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         private void InitGridData()
         {
             this.grdPQZIPFiles.FENROBEXNodeComponent = this._FENROBEXNodeComponent;
-            // int.Parse throws if the spin box text is empty or not a whole number; the mask
+            // The default is used if the spin box text is empty or not a whole number; the mask
             // limits input to at most nine digits, which always fits in an int.
-            this.grdPQZIPFiles.TotalResults = int.Parse(this.txtTotalResults.Text);
+            int totalResults;
+            if (!int.TryParse(this.txtTotalResults.Text, out totalResults)) totalResults = DEFAULT_TOTAL_RESULTS;
+            this.grdPQZIPFiles.TotalResults = totalResults;
 
             if (this.cboStatus.EditValue == null)
             {

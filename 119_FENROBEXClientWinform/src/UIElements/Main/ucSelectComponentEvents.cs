@@ -48,7 +48,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
 
             List<FENROBEX.Server.Common.Data.Event.EventCode> evnts = ((SolsaVelSiteRecord)pComponent).GetJobAvailableEvents(5);
 
-            return evnts;
+            return evnts == null ? null : evnts.ConvertAll(e => e.ToString());
         }
 
         protected override void OnUILoadData(Progress Progress, object Data, params object[] Parameters)

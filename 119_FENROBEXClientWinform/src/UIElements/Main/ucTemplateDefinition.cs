@@ -58,16 +58,17 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         }
 
         /// <summary>
-        /// Data is read as a list of strings; each code serves as both the item key and its
+        /// Data is read as a list of event codes; each code serves as both the item key and its
         /// displayed text, and the lister reloads once after all are added.
         /// </summary>
         protected override void OnUILoadData(Progress Progress, object Data, params object[] Parameters)
         {
-            List<string> decendantList = Data as List<string>;
+            List<EventCode> decendantList = Data as List<EventCode>;
 
-            foreach (string code in decendantList)
+            if (decendantList != null)
+            foreach (EventCode code in decendantList)
             {
-                ucSelectedEvents.Items.Add(code, code);
+                ucSelectedEvents.Items.Add(code.ToString(), code.ToString());
             }
 
             ucSelectedEvents.LoadData();

@@ -48,6 +48,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
             hlpNodeRecalculateData.HelpNamespace = Globals.HelpNamespace;
             hlpNodeRecalculateData.SetHelpNavigator(this, HelpNavigator.KeywordIndex);
             hlpNodeRecalculateData.SetHelpKeyword(this, "Recalculate Node Data");
+            base.OnLoad(e);
         }
 
         protected override void OnUILoadLanguage()

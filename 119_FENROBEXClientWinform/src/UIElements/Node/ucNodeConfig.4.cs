@@ -136,9 +136,11 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                             }
 
                             // The offset goes out as ticks. For example hours "2" and mins "30"
-                            // give 2:30, which is 90,000,000,000 ticks. A negative hour with
-                            // positive minutes, such as -2 and 30, gives -1:30, not -2:30.
-                            var increment = new TimeSpan(Convert.ToInt32(hours), Convert.ToInt32(mins), 0);
+                            // give 2:30, which is 90,000,000,000 ticks. A negative hour takes
+                            // the minutes with the same sign, so -2 and 30 give -2:30.
+                            int hoursValue = Convert.ToInt32(hours);
+                            int minsValue = Convert.ToInt32(mins);
+                            var increment = new TimeSpan(hoursValue, hoursValue < 0 ? -minsValue : minsValue, 0);
 
                             changedParams.Add(NodeParameter.GMT_Offset, increment.Ticks);
                             break;
@@ -147,9 +149,9 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                         changedParams.Add(NodeParameter.EnableDebugParameters, chkEnableDebugParameters.Checked);
                         break;
                     case "PeriodicTimeGetFile":
-                        // Text on a text edit is normally not null, so an empty box reaches
-                        // Convert.ToInt32, which throws FormatException on empty text.
-                        if (txtPeriodicTimeGetFile.Text != null)
+                        // An empty or blank box is sent as the "#NULL#" marker instead of
+                        // being converted.
+                        if (!string.IsNullOrWhiteSpace(txtPeriodicTimeGetFile.Text))
                         {
                             changedParams.Add(NodeParameter.PeriodicTimeGetFile,
                                 Convert.ToInt32(txtPeriodicTimeGetFile.Text, System.Globalization.CultureInfo.InvariantCulture));

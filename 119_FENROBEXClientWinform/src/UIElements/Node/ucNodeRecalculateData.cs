@@ -42,10 +42,10 @@ namespace FENROBEX.Client.Winform.UIElements.Node
             {
                 // Until a start change event arrives, the child control is read on each access, so
                 // a value it holds after construction is still picked up; the child value is
-                // returned without UTC conversion.
+                // returned converted to UTC.
                 if (this._StartDateTime == this.DEFAULT_DATE)
                 {
-                    this._StartDateTime = this.ucStartEndDateTime1.StartDateTime;
+                    return Globals.FromLocalTimeToUTC(this.ucStartEndDateTime1.StartDateTime);
                 }
 
                 return this._StartDateTime;
@@ -63,7 +63,7 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                 // end change event is stored.
                 if (this._EndDateTime == this.DEFAULT_DATE)
                 {
-                    this._EndDateTime = this.ucStartEndDateTime1.EndDateTime;
+                    return Globals.FromLocalTimeToUTC(this.ucStartEndDateTime1.EndDateTime);
                 }
 
                 return this._EndDateTime;
@@ -88,9 +88,8 @@ namespace FENROBEX.Client.Winform.UIElements.Node
         {
             this._StartDateTime = StartDateTime;
 
-            // Only values that arrive through the change event are converted to UTC, so a chosen
-            // local time is returned in UTC while a value read straight from the child is not
-            // converted.
+            // Values that arrive through the change event are converted to UTC, so a chosen
+            // local time is returned in UTC, as is a value read straight from the child.
             this._StartDateTime = Globals.FromLocalTimeToUTC(this._StartDateTime);
         }
 

@@ -293,9 +293,9 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
             this.cmdTestEngine.Enabled = true;
             this.cmdSelectDatabaseEngine.Enabled = true;
 
-            NotifyDBengineIsTested(false);
+            NotifyDBengineIsTested(e.Error == null && !e.Cancelled && e.Result is Boolean && (Boolean)e.Result);
 
-            NotifyOperationComplete(e.Result, e.Cancelled, e.Error, msg);
+            NotifyOperationComplete((e.Error != null) ? null : e.Result, e.Cancelled, e.Error, msg);
         }
 
         private void bgwTestDBEngine_ProgressChanged(object sender, ProgressChangedEventArgs e)

@@ -167,8 +167,8 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
                 return null;
             }
 
-            // This list is what the dialog shows. Only the include pass adds entries to it.
-            List<DatabaseInfo> dbList = new List<DatabaseInfo>();
+            // This list is what the dialog shows. With include types set, only the include pass adds entries to it.
+            List<DatabaseInfo> dbList = (_IncludeComponentTypes != null && _IncludeComponentTypes.Count > 0) ? new List<DatabaseInfo>() : new List<DatabaseInfo>(dbs ?? new List<DatabaseInfo>());
 
             if ((_ExcludeComponentTypes != null && _ExcludeComponentTypes.Count > 0) ||
                 (_IncludeComponentTypes != null && _IncludeComponentTypes.Count > 0))
@@ -193,7 +193,7 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
                 }
 
                 // Exclusion works on the already filtered dbList, so an excluded type only removes
-                // entries the include pass kept.
+                // entries still in dbList.
                 if (_ExcludeComponentTypes != null && _ExcludeComponentTypes.Count > 0 && dbList != null)
                 {
                     // This walks a copy because removing from a List while enumerating it throws

@@ -99,7 +99,7 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
             this.pageLocalServers.Text = "Local Servers";
             this.lblLocalServersMessage.Appearance.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, (byte)0);
             this.lblLocalServersMessage.Appearance.Options.UseFont = true;
-            this.lblLocalServersMessage.Location = new System.Drawing.Point(10, -21);
+            this.lblLocalServersMessage.Location = new System.Drawing.Point(3, 3);
             this.lblLocalServersMessage.Name = "lblLocalServersMessage";
             this.lblLocalServersMessage.Size = new System.Drawing.Size(9, 13);
             this.lblLocalServersMessage.TabIndex = 23;

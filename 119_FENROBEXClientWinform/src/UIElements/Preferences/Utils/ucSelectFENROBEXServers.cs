@@ -91,7 +91,7 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
                     // Skips view rows with no data row behind them, so they are never read.
                     if (row != null)
                     {
-                        string url = (string)row["Server"];
+                        string url = row["Server"] as string;
                         // Rows left blank are dropped, so the result may be shorter than the grid.
                         if (!String.IsNullOrEmpty(url))
                         {

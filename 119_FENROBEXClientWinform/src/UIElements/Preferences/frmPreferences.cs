@@ -248,6 +248,7 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             this.hpPreferences.HelpNamespace = Globals.HelpNamespace;
             this.hpPreferences.SetHelpNavigator(this, System.Windows.Forms.HelpNavigator.KeywordIndex);
             this.hpPreferences.SetHelpKeyword(this, "Preferences");

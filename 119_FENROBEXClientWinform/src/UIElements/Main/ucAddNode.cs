@@ -138,7 +138,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             // rows so the lookups can match them.
             TimeSpan GMTOffset = Globals.GetGMTOffset();
             cboGMTHours.EditValue = GMTOffset.Hours.ToString("D2");
-            cboGMTMins.EditValue = GMTOffset.Minutes.ToString("D2");
+            cboGMTMins.EditValue = Math.Abs(GMTOffset.Minutes).ToString("D2");
         }
 
 
@@ -182,7 +182,10 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 args.DeviceIP = txtDeviceIP.Text.Trim();
 
             //---Get GMT
-            TimeSpan GMTOffset = new TimeSpan(Convert.ToInt32(cboGMTHours.EditValue), Convert.ToInt32(cboGMTMins.EditValue), 0);
+            int GMTMins = Convert.ToInt32(cboGMTMins.EditValue);
+            if (cboGMTHours.EditValue.ToString().StartsWith("-"))
+                GMTMins = -GMTMins;
+            TimeSpan GMTOffset = new TimeSpan(Convert.ToInt32(cboGMTHours.EditValue), GMTMins, 0);
             args.GMTOffset = GMTOffset.Ticks;
             //---
 

@@ -142,7 +142,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
             // list.
             TimeSpan GMTOffset = Globals.GetGMTOffset();
             this.cboGMTHours.EditValue = GMTOffset.Hours.ToString("D2");
-            this.cboGMTMins.EditValue = GMTOffset.Minutes.ToString("D2");
+            this.cboGMTMins.EditValue = Math.Abs(GMTOffset.Minutes).ToString("D2");
         }
 
         /// <summary>

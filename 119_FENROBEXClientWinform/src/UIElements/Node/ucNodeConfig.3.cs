@@ -80,14 +80,14 @@ namespace FENROBEX.Client.Winform.UIElements.Node
                         case NodeParameter.GMT_Offset:
                             // The offset is stored as a tick count. Only its hours and minutes
                             // reach the two combos, so seconds are dropped. Example: 2 h 30 min
-                            // gives "02" and "30". A negative offset gives "-02" and "-30",
-                            // because Hours and Minutes carry the sign.
+                            // gives "02" and "30". A negative offset gives "-02" and "30", since
+                            // the minutes list has no sign.
                             TimeSpan _timeSpanGmtOffset = new TimeSpan((long)parameterPair.Value[0]);
 
                             // "D2" pads to two digits so the text matches the combo items, for
                             // example 5 becomes "05".
                             this.cboGMTHours.EditValue = _timeSpanGmtOffset.Hours.ToString("D2");
-                            this.cboGMTMins.EditValue = _timeSpanGmtOffset.Minutes.ToString("D2");
+                            this.cboGMTMins.EditValue = Math.Abs(_timeSpanGmtOffset.Minutes).ToString("D2");
 
                             SetLabelStatus(this.lblGMTOffset, LabelStatus.Default);
                             break;

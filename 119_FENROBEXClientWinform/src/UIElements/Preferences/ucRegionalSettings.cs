@@ -47,7 +47,10 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences
                 return;
             // Hours and minutes come from the lookup strings. For example, "05" and "30" give
             // 5:30, which is 198,000,000,000 ticks.
-            TimeSpan ts = new TimeSpan(Convert.ToInt32(sGMTHours), Convert.ToInt32(sGMTMins), 0);
+            int iGMTMins = Convert.ToInt32(sGMTMins);
+            if (sGMTHours.StartsWith("-"))
+                iGMTMins = -iGMTMins;
+            TimeSpan ts = new TimeSpan(Convert.ToInt32(sGMTHours), iGMTMins, 0);
             _GMTTicks = ts.Ticks;
             txtTime.Text = Globals.CalculateCurrentTime(ts).TimeOfDay.ToString();
             // A negative hour string already carries its own "-", so only a positive offset gets a
@@ -263,7 +266,7 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences
             // becomes "05" and -5 becomes "-05", which lets the lookups find their rows.
             TimeSpan timeGMTTimespan = new TimeSpan(_GMTTicks);
             cmbGMTHours.EditValue = timeGMTTimespan.Hours.ToString("D2");
-            cmbGMTMins.EditValue = timeGMTTimespan.Minutes.ToString("D2");
+            cmbGMTMins.EditValue = Math.Abs(timeGMTTimespan.Minutes).ToString("D2");
             SetLabelStatus(lblCurrentGMT, LabelStatus.Default);
             ClearChangedFields();
             IsLocallyChanged = false;

@@ -461,10 +461,10 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                         {
 
                             object chkState;
+                            bool securityEnabled;
                             // The local/remote choice is applied only when the same dictionary
-                            // also holds EnableSecurity as a boxed bool that is true. If
-                            // EnableSecurity is present but not a bool, this cast throws.
-                            if (Params.TryGetValue(ServerParameter.EnableSecurity, out chkState) && (bool)chkState)
+                            // also holds EnableSecurity with a value that parses as true.
+                            if (Params.TryGetValue(ServerParameter.EnableSecurity, out chkState) && bool.TryParse(chkState.ToString(), out securityEnabled) && securityEnabled)
                             {
                                 if (localWebServerAdminSecurity)
                                 {

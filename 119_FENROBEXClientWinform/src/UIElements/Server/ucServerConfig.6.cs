@@ -202,7 +202,15 @@ namespace FENROBEX.Client.Winform.UIElements.Server
             }
             
             // Set the from mail address
-            mm.From = new MailAddress(txtDefaultServerEmail.Text);
+            try
+            {
+                mm.From = new MailAddress(txtDefaultServerEmail.Text);
+            }
+            catch
+            {
+                MessageBox.Show(this, LanguageManager.Translate("ServerEmail_Config_FailedSendEmailMsg"), null, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
 
             // MailMessage.To cannot be empty here: either the address was added or the method
             // already returned. This check is only a guard before building the body.

@@ -460,12 +460,13 @@ namespace FENROBEX.Client.Winform.UIElements.Server
                 if (server == null)
                     return serverConfigs;
 
-                // After the loop, _Server holds the last server record processed. OnUILoadData
-                // relies on it for the binding, machine and credential checks.
-                _Server = server;
+                // After the loop, _Server holds the first server record processed, the one that is
+                // displayed. OnUILoadData relies on it for the binding, machine and credential checks.
+                if (serverConfigs.Count == 0)
+                    _Server = server;
 
                 //Get all congurations for the server's record
-                var sc = _Server.GetServerConfig(parameters, TimeSpan.FromSeconds(30));
+                var sc = server.GetServerConfig(parameters, TimeSpan.FromSeconds(30));
 
                 //Add the dictionary from the server record to the dictionary used to store each server's file
                 serverConfigs.Add(serverRecord.PhysicalName, sc);

@@ -352,7 +352,10 @@ namespace FENROBEX.Client.Winform.Utils
                             }
                         case "LoginPassword":
                             {
-                                serverConfigDetails.Password = reader.ReadElementString();
+                                string loginPassword = reader.ReadElementString();
+                                if (!string.IsNullOrEmpty(loginPassword))
+                                    loginPassword = Encryption.DecryptDataWithDES(loginPassword);
+                                serverConfigDetails.Password = loginPassword;
                                 _ServersConfigurations.Add(serverConfigDetails.PhysicalName, serverConfigDetails);
                                 break;
                             }
@@ -403,8 +406,7 @@ namespace FENROBEX.Client.Winform.Utils
                     writer.WriteElementString("ServerPhysicalName", configDetails.PhysicalName);
                     writer.WriteElementString("LoginUserName", configDetails.UserName);
                     string passd = Encryption.EncryptDataWithDES(configDetails.Password);
-                    configDetails.Password = passd;
-                    writer.WriteElementString("LoginPassword", configDetails.Password);
+                    writer.WriteElementString("LoginPassword", passd);
 
                     writer.WriteEndElement();
                 }
@@ -449,8 +451,12 @@ namespace FENROBEX.Client.Winform.Utils
                 }
             }
 
+            List<KeyValuePair<ServerConfigDetails, string>> plainPasswords = new List<KeyValuePair<ServerConfigDetails, string>>();
             foreach (ServerConfigDetails configDetails in _ServersConfigurations.Values)
             {
+                plainPasswords.Add(new KeyValuePair<ServerConfigDetails, string>(configDetails, configDetails.Password));
+                if (!string.IsNullOrEmpty(configDetails.Password))
+                    configDetails.Password = Encryption.EncryptDataWithDES(configDetails.Password);
                 _ConfigurationWrapper.ServersConfigurations.Add(configDetails);
             }
 
@@ -480,6 +486,9 @@ namespace FENROBEX.Client.Winform.Utils
                 NotifyProblemSavingConfiguration(_LocalUserConfigurationFilePath.FullName);
                 Globals.Log.Report(LogType.Fatal, "There was a problem saving the servers' configuration file.", e, "system");
             }
+
+            foreach (KeyValuePair<ServerConfigDetails, string> plainPassword in plainPasswords)
+                plainPassword.Key.Password = plainPassword.Value;
 
             //delete baks
             try
@@ -562,7 +571,7 @@ namespace FENROBEX.Client.Winform.Utils
             ServerConfigDetails details = _ServersConfigurations[serverPhysicalName];
             details.UserName = username;
             string encCredentials = Encryption.EncryptDataWithDES(password);
-            details.Password = encCredentials;
+            details.Password = password;
 
             SaveServersConfigurations();
         }
@@ -688,10 +697,16 @@ namespace FENROBEX.Client.Winform.Utils
                 var key = map.Key;
                 var value = map.Value;
 
-                if (urlPhysicalNamePath[value] != 1)
+                if (urlPhysicalNamePath[value] > 1)
                 {
+                    urlPhysicalNamePath[value] = urlPhysicalNamePath[value] - 1;
                     lock (_RepositoryLock)
-                        rep_eRemoveRepository(key);
+                    {
+                        if (_ServersRepositories.ContainsKey(key))
+                            rep_eRemoveRepository(key);
+                        else
+                            _ServersConfigurations.Remove(key);
+                    }
                 }
             }
 
@@ -1573,7 +1588,7 @@ namespace FENROBEX.Client.Winform.Utils
                     }
                     
                     repo.ServerPhysicalName = Name;
-                    _ServersRepositories.Add(ServerPhysicalName, repo);
+                    _ServersRepositories.Add(Name, repo);
                 }
 
                 if (string.IsNullOrEmpty(Name))

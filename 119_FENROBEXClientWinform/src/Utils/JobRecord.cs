@@ -425,7 +425,7 @@ namespace FENROBEX.Client.Winform.Utils
                     // last instance's progress and state remain.
                     foreach (var executingDetail in job.ExecutingInstances)
                     {
-                        jobStatuses["Progress"] = executingDetail.Progress.ToString();
+                        jobStatuses["Progress"] = executingDetail.Progress.ToString(CultureInfo.InvariantCulture);
                         jobStatuses["JobExecutionStatus"] = executingDetail.JobExecutionStatus.ToString();
                     }
                 }

@@ -47,9 +47,8 @@ namespace FENROBEX.Client.Winform.Utils
 
 
 
-            // The worker starts before the progress form exists; the ProgressData is returned so
-            // the form can subscribe to its events.
-            _OperationWorker.RunWorkerAsync(ProgData);
+            // The worker is started by DoOperation once the progress form is shown; the
+            // ProgressData is returned so the form can subscribe to its events.
 
             return ProgData;
         }
@@ -59,6 +58,7 @@ namespace FENROBEX.Client.Winform.Utils
             ProgressData ProgData = this.OnDoOperation(obj);
             frmProgressStatus frm = new frmProgressStatus(ProgData, _InitialMessage, frmProgressStatus.StatusIcon.NoIcon);
             frm.StartPosition = FormStartPosition.CenterScreen;
+            frm.Shown += (s, e) => _OperationWorker.RunWorkerAsync(ProgData);
             // Blocks the caller until the progress form is closed.
             frm.ShowDialog();
         }
@@ -69,7 +69,7 @@ namespace FENROBEX.Client.Winform.Utils
             // a cancelled run ends here and eOperationFinished is not raised.
             try
             {
-                NotifyOperationFinished(e.Result, e.Cancelled, e.Error);
+                NotifyOperationFinished(e.Error != null ? null : e.Result, e.Cancelled, e.Error);
             }
             catch (InvalidOperationException)
             {

@@ -447,10 +447,10 @@ namespace FENROBEX.Client.Winform.Utils
                 return null;
             if ((!typeof(Server.Common.Manager.OperationRequestType).IsEnum))
                 throw new InvalidOperationException("The type specified for the OperationType is not an enum");
-            // The caller's Arguments are replaced here, so only the server physical name is sent
-            // with the operation.
-            Arguments = new Dictionary<string, object>();
-            Arguments.Add("ServerPhysicalName", RelatedServer.PhysicalName);
+            // The caller's Arguments are copied here and the server physical name is added to
+            // them for the operation.
+            Arguments = Arguments == null ? new Dictionary<string, object>() : new Dictionary<string, object>(Arguments);
+            Arguments["ServerPhysicalName"] = RelatedServer.PhysicalName;
             // Guid.Empty is passed as the request id, the same as in BuildStatusRequest.
             FENROBEX.Server.Common.RequestResponse.Manager.ManagerOperationRequest opRequest =
                 new Server.Common.RequestResponse.Manager.ManagerOperationRequest(Guid.Empty);
@@ -622,9 +622,13 @@ namespace FENROBEX.Client.Winform.Utils
             catch (Server.Common.CommunicationException)
             {
                 // After a communication failure the next refresh can use a changed binding. The
-                // cached status proxy is still the one built with the old binding, however.
+                // cached status proxy is dropped so the next refresh builds a new one.
                 _IsStatusValid = false;
                 _IsManagerRunning = false;
+                lock (_GeneralStatusProxySync)
+                {
+                    _GeneralStatusProxyCache = null;
+                }
                 // In the case of a communication faiure, 
                 // this is perfect opportunity to renew the binding type
                 if (RelatedServer.Binding != _Binding)
@@ -675,7 +679,7 @@ namespace FENROBEX.Client.Winform.Utils
         FENROBEXManagerProxy GetStatusProxy()
         {
             // The lock keeps concurrent refreshes from each building their own status proxy. Once
-            // created, it is never rebuilt here, even if ManagerURL or Binding changes.
+            // created, it is rebuilt only after a communication failure clears the cache.
             lock (_GeneralStatusProxySync)
             {
                 if (_GeneralStatusProxyCache == null)

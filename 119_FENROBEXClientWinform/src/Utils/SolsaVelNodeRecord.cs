@@ -356,6 +356,10 @@ namespace FENROBEX.Client.Winform.Utils
                 {
                     NodeGetParametersResponse Client_Res = FENROBEXResponse.ResponseItems[0].ResponseData 
                         as NodeGetParametersResponse;
+                    if (Client_Res == null)
+                    {
+                        return new Dictionary<NodeParameter, object>();
+                    }
 
                     Ret = Client_Res.Parameters;
                 }
@@ -564,6 +568,10 @@ namespace FENROBEX.Client.Winform.Utils
             {
                 // The first response item is expected to be a PQZIPGetFileResponse.
                 var Client_Res = FENROBEXResponse.ResponseItems[0].ResponseData as PQZIPGetFileResponse;
+                if (Client_Res == null)
+                {
+                    return new List<PQZIPFileInfo>();
+                }
                 List<PQZIPFileInfo> Files = Client_Res.PQZIPFilesInfo;
                 return Files;
             }

@@ -289,7 +289,8 @@ namespace FENROBEX.Client.Winform.Utils
         {
             #region "Common fields retrieval"
             // The check and the set are done under one lock so that two callers cannot both start
-            // a refresh. Note the flag is cleared only by the subclass's RefreshStatus.
+            // a refresh. Note the flag is cleared by the subclass's RefreshStatus, or below when
+            // no refresh is queued.
             lock (_RefreshLock)
             {
                 if (_IsDataBeingRefreshed)
@@ -299,11 +300,15 @@ namespace FENROBEX.Client.Winform.Utils
                 _IsDataBeingRefreshed = true;
             }
 
-            // If status updates are turned off, the flag is left set and later refreshes return
-            // early until it is cleared elsewhere.
+            // If status updates are turned off, no refresh is queued and the flag is cleared so
+            // later refreshes can run.
             if (Globals.ActivateStatusUpdate)
             {
                 ThreadPool.QueueUserWorkItem(new WaitCallback(RefreshStatus));
+            }
+            else
+            {
+                _IsDataBeingRefreshed = false;
             }
             #endregion
         }
@@ -635,8 +640,11 @@ namespace FENROBEX.Client.Winform.Utils
         private void RefreshComponentStatus(object obj)
         {
             // Naming a pool thread carries over to later work items on that thread; a second
-            // assignment to a thread's name throws, and the catch below hides that.
-            Thread.CurrentThread.Name = "RefreshComponentStatus";
+            // assignment to a thread's name throws, so the name is set only when none is set.
+            if (Thread.CurrentThread.Name == null)
+            {
+                Thread.CurrentThread.Name = "RefreshComponentStatus";
+            }
             SolsaVel.SolsaVelStatus ComponentStatus;
 
             try

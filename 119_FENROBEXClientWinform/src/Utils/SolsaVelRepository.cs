@@ -638,6 +638,8 @@ namespace FENROBEX.Client.Winform.Utils
                     // The manager's own name wins over the configured one when it is known.
                     if (string.IsNullOrEmpty(LocalPhysicalName))
                         descriptor.PhysicalName = this.ServerPhysicalName;
+                    else if (LocalPhysicalName == Globals.Default_Server)
+                        descriptor.PhysicalName = this._ServerURL;
                     else
                         descriptor.PhysicalName = LocalPhysicalName;
 

@@ -1692,7 +1692,8 @@ namespace FENROBEX.Client.Winform.Utils
                 if (res.ResponseItems.Count > 0)
                 {
                     ServerSetParametersResponse parameterResponse = res.ResponseItems[0].ResponseData as ServerSetParametersResponse;
-                    retDictionary = parameterResponse.Parameters;
+                    if (parameterResponse != null)
+                        retDictionary = parameterResponse.Parameters;
                 }
                 else
                     retDictionary = new Dictionary<ServerParameter, object>();

@@ -689,7 +689,10 @@ namespace FENROBEX.Client.Winform.Utils
                 if (Response.ResponseItems.Count > 0)
                 {
                     SiteSetParametersResponse SiteSetResponse = Response.ResponseItems[0].ResponseData as SiteSetParametersResponse;
-                    ret = SiteSetResponse.Parameters;
+                    if (SiteSetResponse != null)
+                        ret = SiteSetResponse.Parameters;
+                    else
+                        ret = new Dictionary<SiteParameter, object>();
                 }
                 else
                 {
@@ -1190,9 +1193,12 @@ namespace FENROBEX.Client.Winform.Utils
 
             Dictionary<string, object> jobToGetDetails = new Dictionary<string, object>();
             jobToGetDetails.Add("JobID",existingJob.Job.JobID);
-            // The reply is cast to JobInfo without a check, so a null or error reply fails on the
-            // TriggerType access below.
-            jobInfo = (JobInfo)this.RequestOperation(OperationRequestType.GetJobDetails, jobToGetDetails, 5);
+            // A null or non-JobInfo reply yields no job configuration.
+            jobInfo = this.RequestOperation(OperationRequestType.GetJobDetails, jobToGetDetails, 5) as JobInfo;
+            if (jobInfo == null)
+            {
+                return null;
+            }
 
             if (jobInfo.TriggerType == TriggerTypeEnum.Scheduled)
             {
@@ -1278,13 +1284,13 @@ namespace FENROBEX.Client.Winform.Utils
                                 monthlyDay += 1;
                             }
 
-                            // The shift above can push the day to 0 or 29; 0 wraps back to 27 and
+                            // The shift above can push the day to 0 or 29; 0 wraps back to 28 and
                             // 29 wraps forward to 1, so the stored day stays in 1..28. Example:
                             // day 1 at 01:00 UTC that lands at 23:00 the previous local day gives
-                            // day 0, which becomes 27.
+                            // day 0, which becomes 28.
                             if (monthlyDay == 0)
                             {
-                                monthlyDay = 27;
+                                monthlyDay = 28;
                             }
                             else if (monthlyDay == 29)
                             {
@@ -1342,7 +1348,7 @@ namespace FENROBEX.Client.Winform.Utils
                         }
                         else
                         {
-                            existingJob.Job.SelectedComponents.Add(jobCompPhysicalName, jobCompPhysicalName);
+                            existingJob.Job.SelectedComponents[jobCompPhysicalName] = jobCompPhysicalName;
                         }
                     }
                 }
@@ -1480,7 +1486,7 @@ namespace FENROBEX.Client.Winform.Utils
                         TimeSpan actualStartTimeUTC;
                         TimeSpan actualEndTimeUTC;
 
-                        ((JobScheduleTrigger)job).ConvertEffectiveScheduleToUTC(effectiveStartTimeLocal, effectiveStartDayOfWeek, 
+                        ((JobScheduleTrigger)job).ConvertEffectiveScheduleToUTC(effectiveStartTimeLocal, actualStartDayOfWeek, 
                                                                 out actualStartTimeUTC, out actualStartDayOfWeek);
 
                         ((JobScheduleTrigger)job).ConvertEffectiveScheduleToUTC(effectiveEndTimeLocal, actualEndDayOfWeek, 

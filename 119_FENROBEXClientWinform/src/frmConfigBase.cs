@@ -115,6 +115,8 @@ namespace FENROBEX.Client.Winform
                     this.hpConfiguration.SetHelpKeyword(this, "Site Configuration");
             } else
                 SetHelpTopic(_UserControl.SelectedTab);
+
+            base.OnLoad(e);
         }
 
         public void LoadData(List<SolsaVelRecord> Components)

@@ -589,10 +589,12 @@ namespace FENROBEX.Client.Winform
 
                 foreach (KeyValuePair<int, NotifyMessage> item in copyAlerts)
                 {
-                    // The loop ends at the first entry that is already displayed or snoozed, or
-                    // once the cap is reached. Entries after that point wait for a later tick.
-                    if ((_DisplayedAlerts.Contains(item.Key)) || (_SnoozedAlerts.ContainsKey(item.Key)) || (_DisplayedAlerts.Count > _MaxDisplayedPopups - 1))
+                    // Entries already displayed or snoozed are skipped, and the loop ends once
+                    // the cap is reached. Entries after that point wait for a later tick.
+                    if (_DisplayedAlerts.Count > _MaxDisplayedPopups - 1)
                         break;
+                    if ((_DisplayedAlerts.Contains(item.Key)) || (_SnoozedAlerts.ContainsKey(item.Key)))
+                        continue;
                     _DisplayedAlerts.Add(item.Key);
                     CreateAlertControl(_Alerts[item.Key]);
                 }

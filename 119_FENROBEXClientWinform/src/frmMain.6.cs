@@ -142,6 +142,11 @@ namespace FENROBEX.Client.Winform
                 return;
             }
 
+            if (!AuthenticateUserAndAuthrizeAction(serverRecord, siteRecord.PhysicalName, ServerOperation.AddNode))
+            {
+                return;
+            }
+
             treeContainer.SaveTreeListStatus(siteRecord.PhysicalName);
 
             UIElements.Main.frmAddNodes dialog = new UIElements.Main.frmAddNodes((SolsaVelSiteRecord)siteRecord);

@@ -67,7 +67,7 @@ namespace FENROBEX.Client.Winform
 					}
 					FENROBEXRepository.Instance.UpgradeDatabase(str, solsaVelRecord.PhysicalName);
 				}
-				else if (solsaVelRecord.IsUpgradeRequired)
+				else if (solsaVelRecord != null && solsaVelRecord.IsUpgradeRequired)
 				{
 					FENROBEXRepository.Instance.UpgradeDatabase(str, solsaVelRecord.PhysicalName);
 				}

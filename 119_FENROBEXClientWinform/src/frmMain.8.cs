@@ -684,10 +684,9 @@ namespace FENROBEX.Client.Winform {
           break;
 
         case ColumnOperations.DBRefresh:
-          // Authorization is checked only for a single selection. For multiple selections, the
-          // refresh below goes out with no authorization check.
-          if (SelectedComponents.Count == 1) {
-            string componentName = (string)entry.GetValue(1);
+          // Every selected entry is authorized before any refresh goes out.
+          foreach (TreeListNode n in SelectedComponents) {
+            string componentName = (string)n.GetValue(1);
 
             if(!AuthenticateUserAndAuthrizeAction(server, componentName, ServerOperation.DatabaseRefreshNode)) {
               return;
@@ -1218,7 +1217,7 @@ namespace FENROBEX.Client.Winform {
                   (fileFetcherRec as SolsaVelNodeRecord).TryGetStatus(NodeParameter.FTPServerPort, out port);
                   string portNumber = (string)port;
 
-                  url = "ftp://" + userName + ":" + pasword + "@" + serverIp + portNumber +"/";
+                  url = "ftp://" + userName + ":" + pasword + "@" + serverIp + (string.IsNullOrEmpty(portNumber) ? string.Empty : ":" + portNumber) +"/";
 
                   System.Diagnostics.Process ps = new System.Diagnostics.Process();
                   ProcessStartInfo startInfo = new ProcessStartInfo();

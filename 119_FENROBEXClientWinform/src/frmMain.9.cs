@@ -189,11 +189,14 @@ namespace FENROBEX.Client.Winform
 
                 object str2 = cell2.Cells.Value2;
 
-                int lastIndex = ((string)str1).LastIndexOf(".");
+                if (str1 is string)
+                {
+                    int lastIndex = ((string)str1).LastIndexOf(".");
 
-                string key = ((string)str1).Substring(lastIndex + 1);
+                    string key = ((string)str1).Substring(lastIndex + 1);
 
-                _CustomLanguage.Add(key, (string)str2);
+                    _CustomLanguage.Add(key, (string)str2);
+                }
                 progressValue += percentPerCycle;
                 progressData.Progress = (int)progressValue;
             }

@@ -202,6 +202,7 @@ namespace FENROBEX.Client.Winform
             lblStatus.Text = Title;
             if (_BaseControl.IsBackgroundWorkCancellationAllowed == true)
             {
+                _AllowCancellation = true;
                 SetCloseButton(true, "Cancel");
             }
             else
@@ -341,6 +342,7 @@ namespace FENROBEX.Client.Winform
 
             if (Progress.AllowCancel == true)
             {
+                _AllowCancellation = true;
                 SetCloseButton(true, "Cancel");
             }
             else
@@ -356,6 +358,7 @@ namespace FENROBEX.Client.Winform
             // form, so its result is shown at once.
             if (Progress.IsFinished == true)
             {
+                _AllowCancellation = true;
                 SetFinishedMsgDisplay(_Progress);
             }
         }
@@ -860,10 +863,9 @@ namespace FENROBEX.Client.Winform
         #region OnFormClosing / OnFormClosed
         /// <summary>
         /// Closing is refused while work is running and cannot be cancelled, and also whenever
-        /// _AllowCancellation is false. A form built with no Progress, ProgressData or control
-        /// never sets that flag, and a finish handler only sets it after work ends, so such a form
-        /// cannot be closed until then. A form built with no Progress and no control at all returns
-        /// early and always closes.
+        /// _AllowCancellation is false; it is set where cancelling is allowed or once the work has
+        /// ended. A form built with no Progress and no control (one built with a ProgressData
+        /// included) returns early and always closes.
         /// </summary>
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
@@ -902,6 +904,7 @@ namespace FENROBEX.Client.Winform
             {
                 _Progress.IsCancelled = true;
             }
+            base.OnFormClosed(e);
         }
 
         #endregion // OnFormClosing / OnFormClosed

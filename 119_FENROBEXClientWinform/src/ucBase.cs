@@ -152,14 +152,16 @@ namespace FENROBEX.Client.Winform
 
         private void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Reading e.Result throws when the work failed or was cancelled. That, or an exception
-            // from an override, is reported below as result false with an empty message.
+            // Reading e.Result throws when the work failed or was cancelled, so it is read only
+            // after a clean run. An exception from an override is reported below as result false
+            // with an empty message.
             try
             {
+                object result = (e.Error == null && !e.Cancelled) ? e.Result : null;
                 // Overrides receive IsOperationTerminated as the cancel flag, while subscribers
                 // receive e.Cancelled; the two can differ.
-                string message = OnBackgroundWorkComplete(e.Result, IsOperationTerminated, e.Error);
-                NotifyProgressComplete(e.Result, e.Cancelled, e.Error, message);
+                string message = OnBackgroundWorkComplete(result, IsOperationTerminated, e.Error);
+                NotifyProgressComplete(result, e.Cancelled, e.Error, message);
             }
             catch (Exception ex)
             {
@@ -441,6 +443,10 @@ namespace FENROBEX.Client.Winform
             catch (InvalidOperationException iex)
             {
                 Argument.Progress.SetIsError(iex);
+            }
+            catch (Exception ex)
+            {
+                Argument.Progress.SetIsError(ex);
             }
             
         }

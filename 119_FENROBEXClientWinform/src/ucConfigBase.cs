@@ -136,6 +136,7 @@ namespace FENROBEX.Client.Winform
                 if (_IsApplyingData && _ApplyingThread != null)
                 {
                     _ApplyingThread.Abort();
+                    _ApplyingThread = null;
                 }
 
                 // Set under the lock so LoadData, which checks this flag under the same lock,
@@ -351,14 +352,24 @@ namespace FENROBEX.Client.Winform
 
 
                 }
+                catch (Exception)
+                {
+                    // A failing override ends the run; the finally block still notifies completion.
+                }
                 finally
                 {
                     // notify
                     NotifyUIApplyCompleted();
 
-                    // Cleared outside _ApplyingDataFlagLock, after the completion notification, so
-                    // LoadData may briefly still see the flag set.
-                    _IsApplyingData = false;
+                    // Cleared under _ApplyingDataFlagLock, only by the current worker, after the
+                    // completion notification, so LoadData may briefly still see the flag set.
+                    lock (_ApplyingDataFlagLock)
+                    {
+                        if (_ApplyingThread == Thread.CurrentThread)
+                        {
+                            _IsApplyingData = false;
+                        }
+                    }
 
                     // notify data changed
                     this.NotifyDataChanged();

@@ -33,6 +33,7 @@ namespace FENROBEX.Client.Winform
             chkComponentsRefresh.Checked = Globals.AllowComponentsRefresh;
             chkRefreshServer.Checked = Globals.AllowServerRefresh;
             chkRefreshComponents.Checked = Globals.AllowComponentsRefresh;
+            base.OnLoad(e);
         }
 
         #region Repository Monitoring

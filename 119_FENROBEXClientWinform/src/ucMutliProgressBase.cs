@@ -109,6 +109,7 @@ namespace FENROBEX.Client.Winform
         }
 
         public ucMutliProgressBase(Operation operation, Dictionary<object, object> components)
+            : this()
         {
             this._Operation = operation;
             this._Components = components;
@@ -119,6 +120,7 @@ namespace FENROBEX.Client.Winform
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             MaximizeGrid();
         }
 

@@ -315,7 +315,10 @@ namespace FENROBEX.CommonDataStructures
             if (other == null) return;
             // Without this check an empty other map would fail, because its InternalValues is null
             // and Validate throws on a null array.
-            AddRange(other.InternalValues);
+            if (other.InternalValues != null)
+            {
+                AddRange(other.InternalValues);
+            }
         }
         /************************************************
          * 

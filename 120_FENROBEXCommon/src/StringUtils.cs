@@ -95,7 +95,7 @@ namespace FENROBEX.Common
                     }
                 }
             }
-            return sb.ToString(Separator.Length, sb.Length - Separator.Length);
+            return sb.Length == 0 ? string.Empty : sb.ToString(Separator.Length, sb.Length - Separator.Length);
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace FENROBEX.Common
                     }
                 }
             }
-            return sb.ToString(Separator.Length, sb.Length - Separator.Length);
+            return sb.Length == 0 ? string.Empty : sb.ToString(Separator.Length, sb.Length - Separator.Length);
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace FENROBEX.Common
                     }
                 }
             }
-            return sb.ToString(Separator.Length, sb.Length - Separator.Length);
+            return sb.Length == 0 ? string.Empty : sb.ToString(Separator.Length, sb.Length - Separator.Length);
         }
 
         public static string ObjectToString(object Obj, CultureInfo Culture)

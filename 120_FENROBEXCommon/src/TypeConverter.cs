@@ -38,11 +38,10 @@ namespace FENROBEX.Common
                 {
                     try
                     {
-                        // Non-string inputs are normalised to int, so an enum with a long
-                        // underlying type, or a value beyond Int32 range, fails here. For example,
-                        // 2.7 becomes 3, because Convert.ToInt32 rounds to the nearest even
-                        // integer.
-                        prmValue = System.Convert.ToInt32(prmValue, CultureInfo.InvariantCulture);
+                        // Non-string inputs are normalised to the enum's underlying type, so a
+                        // value beyond that type's range fails here. For example, 2.7 becomes 3,
+                        // because the conversion rounds to the nearest even integer.
+                        prmValue = System.Convert.ChangeType(prmValue, Enum.GetUnderlyingType(inputType), CultureInfo.InvariantCulture);
                     }
                     catch (System.OverflowException e)
                     {
@@ -72,10 +71,11 @@ namespace FENROBEX.Common
                         string.Format("The value {0} is not defined in the enum {1}", prmValue, inputType.ToString()));
 
 
-                // An int reaching this point is always the result of the normalisation above, so
-                // this test and the string test cover every input that passed IsDefined.
-                if (prmValue.GetType().Equals(typeof(int)))
-                    return (T)System.Enum.ToObject(inputType, (int)prmValue);
+                // A value of the underlying type reaching this point is always the result of the
+                // normalisation above, so this test and the string test cover every input that
+                // passed IsDefined.
+                if (prmValue.GetType().Equals(Enum.GetUnderlyingType(inputType)))
+                    return (T)System.Enum.ToObject(inputType, prmValue);
 
                 if (prmValue is string)
                     return (T)System.Enum.Parse(inputType, (string)prmValue);

@@ -39,9 +39,9 @@ namespace FENROBEX.DBFramework
                 {
                     try
                     {
-                        // Non-strings are normalised to Int32, e.g. 2L becomes 2 and 2.6 rounds to
-                        // 3.
-                        prmValue = System.Convert.ToInt32(prmValue, CultureInfo.InvariantCulture);
+                        // Non-strings are normalised to the enum's underlying type, e.g. 2L becomes
+                        // 2 for an int enum and 2.6 rounds to 3.
+                        prmValue = System.Convert.ChangeType(prmValue, Enum.GetUnderlyingType(lInferredType), CultureInfo.InvariantCulture);
                     }
                     catch (OverflowException oe)
                     {
@@ -62,8 +62,8 @@ namespace FENROBEX.DBFramework
                 if (!Enum.IsDefined(lInferredType, prmValue))
                     throw new InvalidCastException(string.Format("The value {0} is not defined in the enum {1}", prmValue, lInferredType.ToString()), null);
 
-                if (prmValue is int)
-                    return (T)Enum.ToObject(lInferredType, (int)prmValue);
+                if (prmValue.GetType().Equals(Enum.GetUnderlyingType(lInferredType)))
+                    return (T)Enum.ToObject(lInferredType, prmValue);
                 if (prmValue is string)
                     return (T)Enum.Parse(lInferredType, (string)prmValue);
                 throw new InvalidCastException(string.Format("The type {0} cannot be converted to the enum {1}", prmValue.GetType().ToString(), lInferredType.ToString()), null);

@@ -31,14 +31,14 @@ namespace FENROBEX.Server.DataBase.DBFramework
 
             if (returnType.IsEnum)
             {
-                // Non-string values go through Int32 first. Example: 2L becomes 2, which must be a
-                // defined member.
+                // Non-string values go through the enum's underlying type first. Example: 2L
+                // becomes 2 for an int enum, which must be a defined member.
                 if (!(prmValue is string))
                 {
                     try
                     {
                         // allow only convertion from int values and string to an enum type
-                        prmValue = System.Convert.ToInt32(prmValue, CultureInfo.InvariantCulture);
+                        prmValue = System.Convert.ChangeType(prmValue, Enum.GetUnderlyingType(returnType), CultureInfo.InvariantCulture);
                     }
                     catch (OverflowException ex)
                     {
@@ -58,9 +58,9 @@ namespace FENROBEX.Server.DataBase.DBFramework
                 if (!Enum.IsDefined(returnType, prmValue))
                     throw new InvalidCastException(string.Format("The value {0} is not defined in the enum {1}", prmValue, returnType.ToString()), null);
 
-                if (prmValue is int)
+                if (prmValue.GetType().Equals(Enum.GetUnderlyingType(returnType)))
                 {
-                    return (T)Enum.ToObject(returnType, (int)prmValue);
+                    return (T)Enum.ToObject(returnType, prmValue);
                 }
                 else if (prmValue is string)
                 {

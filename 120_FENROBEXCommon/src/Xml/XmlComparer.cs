@@ -40,9 +40,8 @@ namespace FENROBEX.Common.Xml
         public XmlDocument Compare()
         {
             _IsEqual = true;
-            // Skips the first top-level node, so the request must start with a node such as the
-            // XML declaration before its root element.
-            Dfs(_RequestXml.FirstChild.NextSibling);
+            // Starts at the root element, whatever top-level nodes come before it.
+            Dfs(_RequestXml.DocumentElement);
             return _ResultXml;
         }
 
@@ -74,7 +73,7 @@ namespace FENROBEX.Common.Xml
         {
             // Only leaf nodes are compared. For a text node the path is its parent element's, so
             // <a><b>1</b></a> compares "/a/b", and the attributes go on element b.
-            if (!node.HasChildNodes)
+            if (!node.HasChildNodes && node.NodeType != XmlNodeType.Comment)
             {
                 string xPath = "/" + GetNodeXPath(node);
                 Console.WriteLine(node.Value + " - " + xPath);
@@ -115,7 +114,7 @@ namespace FENROBEX.Common.Xml
         }
 
         /// <summary>
-        /// Builds the path from the root element down. Text nodes add no step of their own.
+        /// Builds the path from the root element down. Text and other non-element nodes add no step of their own.
         /// </summary>
         private string GetNodeXPath(XmlNode node)
         {
@@ -123,7 +122,7 @@ namespace FENROBEX.Common.Xml
             {
                 return node.Name;
             }
-            if (node.Name.Equals("#text"))
+            if (node.NodeType != XmlNodeType.Element)
             {
                 return GetNodeXPath(node.ParentNode);
             }

@@ -41,16 +41,15 @@ namespace FENROBEX.Server.Common.Xml
         public XmlDocument Compare()
         {
             _IsEqual = true;
-            // Skips the document's first child, taken to be the XML declaration; a request without
-            // one starts at the wrong node.
-            Dfs(_RequestXml.FirstChild.NextSibling);
+            // Starts at the root element, whatever top-level nodes come before it.
+            Dfs(_RequestXml.DocumentElement);
             return _ResultXml;
         }
 
         public XmlDocument CompareG4KConfigurationFile()
         {
             _IsEqual = true;
-            DfsG4KConfigurationFile(_RequestXml.FirstChild.NextSibling);
+            DfsG4KConfigurationFile(_RequestXml.DocumentElement);
             return _ResultXml;
         }
 

@@ -49,8 +49,9 @@ namespace FENROBEX.Common.Xml
 
 		public static XmlElement CreateElementValue( XmlNode XNode, string Name, string Value )
 		{
-			XmlElement XEle = XNode.OwnerDocument.CreateElement( Name );
-			XmlText XText = XNode.OwnerDocument.CreateTextNode( Value );
+			XmlDocument XDoc = XNode as XmlDocument ?? XNode.OwnerDocument;
+			XmlElement XEle = XDoc.CreateElement( Name );
+			XmlText XText = XDoc.CreateTextNode( Value );
 			XEle.AppendChild( XText );
 			return XEle;
 		}

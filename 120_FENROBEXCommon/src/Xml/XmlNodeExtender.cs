@@ -20,7 +20,7 @@ namespace FENROBEX.Common.Xml
 		public static XmlElement AddElement( this XmlNode XNode, string Name, string Value )
 		{
 			XmlElement Element = AddElement( XNode, Name );
-			Element.AppendChild( XNode.OwnerDocument.CreateTextNode( Value ) );
+			Element.AppendChild( Element.OwnerDocument.CreateTextNode( Value ) );
 			return Element;
 		}
 

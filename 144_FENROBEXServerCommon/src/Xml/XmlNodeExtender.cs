@@ -33,9 +33,9 @@ namespace FENROBEX.Server.Common.Xml
         public static XmlElement AddElement(this XmlNode XNode, string Name, string Value)
         {
             XmlElement GetOne = XNode.AddElement(Name);
-            // Uses OwnerDocument, so unlike the single-name overload this one throws when called
-            // on an XmlDocument.
-            GetOne.AppendChild(XNode.OwnerDocument.CreateTextNode(Value));
+            // Takes the document from the new element, so this also works when called on an
+            // XmlDocument.
+            GetOne.AppendChild(GetOne.OwnerDocument.CreateTextNode(Value));
             return GetOne;
         }
 

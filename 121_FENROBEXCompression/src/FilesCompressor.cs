@@ -18,6 +18,7 @@ namespace FENROBEX.Compression
         /// clears it.
         /// </summary>
         internal static readonly Dictionary<string, byte[]> _addonsuiDataMap = new Dictionary<string, byte[]>();
+        private static string _cachedFolderFullPath;
         private const string TEMP_DIRECTORY_FILE_NAME = "FENROBEX_TEMP_DIR";
         private const string TEMP_COMPRESS_DIRECTORY_FOLDER = "FENROBEX_COMPRESS_TEMP_DIR";
         private const string TEMP_COMPRESS_PLUGIN_UI_DIRECTORY_FOLDER = "FENROBEX_PLUGIN_UI_COMPRESS_TEMP_DIR";
@@ -26,9 +27,11 @@ namespace FENROBEX.Compression
         {
             DirectoryInfo dir = new DirectoryInfo(folderName);
 
-            // The temp zip path mirrors folderName under the temp folder, so two folders with the
-            // same last name reuse one zip path.
-            var tempDirectory = Path.Combine(Path.GetTempPath(), TEMP_COMPRESS_PLUGIN_UI_DIRECTORY_FOLDER, folderName);
+            // The temp zip path gets a unique name under the temp folder, which is created if
+            // missing.
+            var tempFolder = Path.Combine(Path.GetTempPath(), TEMP_COMPRESS_PLUGIN_UI_DIRECTORY_FOLDER);
+            Directory.CreateDirectory(tempFolder);
+            var tempDirectory = Path.Combine(tempFolder, Guid.NewGuid().ToString());
             tempDirectory = tempDirectory + ".zip";
 
             // ZipFile.CreateFromDirectory throws if the target file already exists, so any
@@ -40,14 +43,15 @@ namespace FENROBEX.Compression
 
             byte[] compressByteArray = null;
 
-            // Cache key ignores the parent path, so "a/ui" and "b/ui" share one entry and the
-            // second returns the first one's bytes.
+            // Cache key ignores the parent path, so the cached bytes are reused only when the
+            // cached full folder path also matches.
             var pureFileName = Path.GetFileNameWithoutExtension(folderName);
+            var fullFolderPath = Path.GetFullPath(folderName);
             // The lock covers the cache check, zipping and insert, so concurrent callers zip the
             // folder only once.
             lock (_lockObj)
             {
-                if (!_addonsuiDataMap.TryGetValue(pureFileName, out compressByteArray))
+                if (!(_addonsuiDataMap.TryGetValue(pureFileName, out compressByteArray) && fullFolderPath == _cachedFolderFullPath))
                 {
                     ZipFile.CreateFromDirectory(folderName, tempDirectory);
                     using (var fs = File.Open(tempDirectory, FileMode.Open))
@@ -60,6 +64,7 @@ namespace FENROBEX.Compression
                     // Clearing before adding keeps only the newest folder cached.
                     _addonsuiDataMap.Clear();
                     _addonsuiDataMap.Add(pureFileName, compressByteArray);
+                    _cachedFolderFullPath = fullFolderPath;
                     // Delete failures are ignored; the bytes are already in memory.
                     try
                     {
@@ -240,6 +245,10 @@ namespace FENROBEX.Compression
                         {
                             Directory.CreateDirectory(fi.DirectoryName);
                         }
+                        if (string.IsNullOrEmpty(entry.Name))
+                        {
+                            continue;
+                        }
                         File.WriteAllBytes(finalFileName, memTwo.ToArray());
                     }
                 }
@@ -267,6 +276,10 @@ namespace FENROBEX.Compression
                         if (!fi.Directory.Exists)
                         {
                             Directory.CreateDirectory(fi.DirectoryName);
+                        }
+                        if (string.IsNullOrEmpty(entry.Name))
+                        {
+                            continue;
                         }
                         File.WriteAllBytes(newFilePath, memTwo.ToArray());
                     }

@@ -61,7 +61,7 @@ namespace FENROBEX.Compression.LZO
         /// </summary>
         ~LZOWrapper()
         {
-            if (_LZO != null)
+            if (_LZO == this)
             {
                 ReleaseDLL();
                 _LZO = null;
@@ -143,8 +143,8 @@ namespace FENROBEX.Compression.LZO
                     {
                         _LZO = new LZOWrapper();
                     }
+                    return _LZO;
                 }
-                return _LZO;
             }
         }
 
@@ -153,11 +153,14 @@ namespace FENROBEX.Compression.LZO
         /// </summary>
         public static void KillInstance()
         {
-            if (_LZO != null)
+            lock (_InstanceSync)
             {
-                ReleaseDLL();
-                _LZO._WorkMemory.Dispose();
-                _LZO = null;
+                if (_LZO != null)
+                {
+                    ReleaseDLL();
+                    _LZO._WorkMemory.Dispose();
+                    _LZO = null;
+                }
             }
         }
 
@@ -208,10 +211,10 @@ namespace FENROBEX.Compression.LZO
         private delegate Int32 __lzo_init_v2(Int32 up, Int32 p1, Int32 p2, Int32 p3, Int32 p4, Int32 p5, Int32 p6, Int32 p7, Int32 p8, Int32 p9);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        private delegate string __lzo_version_string();
+        private delegate IntPtr __lzo_version_string();
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        private delegate string __lzo_version_date();
+        private delegate IntPtr __lzo_version_date();
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private delegate Int32 __lzo1z_1_compress(byte[] src, uint src_len, byte[] dst, ref uint dst_len, byte[] wrkmem);
@@ -249,7 +252,7 @@ namespace FENROBEX.Compression.LZO
         {
             get
             {
-                return version_string();
+                return Marshal.PtrToStringAnsi(version_string());
             }
         }
 
@@ -257,7 +260,7 @@ namespace FENROBEX.Compression.LZO
         {
             get
             {
-                return version_date();
+                return Marshal.PtrToStringAnsi(version_date());
             }
         }
 

@@ -35,13 +35,19 @@ namespace FENROBEX.Compression
                 if (double.IsNaN(Values[i]))
                 {
                     NanCounter++;
+                    // A marker holds at most 65536 NaNs, so a longer run is split over several markers.
+                    if (NanCounter == 65536)
+                    {
+                        Result.Add(GetDoubleNaNWithNumber(NanCounter - 1));
+                        NanCounter = 0;
+                    }
                 }
                 else
                 {
                     if (NanCounter != 0)
                     {
                         // Example: three NaNs become one NaN carrying 2. Only the low 16 bits are
-                        // stored, so a run over 65536 loses its length.
+                        // stored, so runs are flushed before they exceed 65536.
                         Result.Add(GetDoubleNaNWithNumber(NanCounter - 1));
                         NanCounter = 0;
                     }
@@ -71,8 +77,9 @@ namespace FENROBEX.Compression
             {
                 // Example: Previous -1, Index 3 leaves a gap of positions 0..2, stored as a NaN
                 // carrying 3-(-1)-2 = 1... wait, 3 - -1 - 2 = 2, meaning three NaNs.
-                if (Index[i] - Previous > 1)
-                    Result.Add(GetDoubleNaNWithNumber(Index[i] - Previous - 2));
+                // A marker holds at most 65536 NaNs, so a longer gap is split over several markers.
+                for (int Gap = Index[i] - Previous - 1; Gap > 0; Gap -= 65536)
+                    Result.Add(GetDoubleNaNWithNumber(Math.Min(Gap, 65536) - 1));
 
                 Result.Add(Values[i]);
                 Previous = Index[i];
@@ -119,11 +126,12 @@ namespace FENROBEX.Compression
             {
                 if (double.IsNaN(Values[i]))
                 {
-                    // Location at or past Index at a gap marker means Index lies in the gap.
-                    if (Location >= Index)
-                        return 0;
+                    // Index lies in the gap when it falls before the end of this run.
+                    int Run = GetNumberFromDoubleNaNWithNumber(Values[i]) + 1;
+                    if (Location + Run > Index)
+                        return double.NaN;
 
-                    Location += GetNumberFromDoubleNaNWithNumber(Values[i]) + 1;
+                    Location += Run;
                 }
                 else
                 {

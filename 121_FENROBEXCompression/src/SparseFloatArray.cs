@@ -119,10 +119,12 @@ namespace FENROBEX.Compression
             {
                 if (float.IsNaN(Values[i]))
                 {
-                    if (Location >= Index)
-                        return 0;
+                    // Index lies in the gap when it falls before the end of this run.
+                    int Run = GetNumberFromFloatNaNWithNumber(Values[i]) + 1;
+                    if (Location + Run > Index)
+                        return float.NaN;
 
-                    Location += GetNumberFromFloatNaNWithNumber(Values[i]) + 1;
+                    Location += Run;
                 }
                 else
                 {

@@ -33,13 +33,19 @@ namespace FENROBEX.Node.Common
 				if (double.IsNaN(Values[i]))
 				{
 					NaNCount++;
+					// A marker holds at most 65536 NaNs, so a longer run is split over several markers.
+					if (NaNCount == 65536)
+					{
+						R.Add(GetDoubleNaNWithNumber(NaNCount - 1));
+						NaNCount = 0;
+					}
 				}
 				else
 				{
 					if (NaNCount != 0)
 					{
 						// A run of n NaNs is written as n - 1, so one marker can cover 1 to 65536
-						// NaNs. Longer runs lose their upper bits.
+						// NaNs.
 						R.Add(GetDoubleNaNWithNumber(NaNCount - 1));
 						NaNCount = 0;
 					}
@@ -75,9 +81,10 @@ namespace FENROBEX.Node.Common
 
 			for (int i = StartDataIndex; i < Values.Count; i++)
 			{
-				if (Index[i] - PreviousIndex > 1)
+				// A gap over 65536 positions is split over several markers.
+				for (int Gap = Index[i] - PreviousIndex - 1; Gap > 0; Gap -= 65536)
 				{
-					R.Add(GetDoubleNaNWithNumber(Index[i] - PreviousIndex - 2));
+					R.Add(GetDoubleNaNWithNumber(Math.Min(Gap, 65536) - 1));
 				}
 				R.Add(Values[i]);
 
@@ -129,13 +136,13 @@ namespace FENROBEX.Node.Common
 			{
 				if (double.IsNaN(Values[i]))
 				{
-					// Returns 0.0 rather than NaN when the index falls inside a gap or past the
-					// end.
-					if (GlobalIndexPointer >= Index)
+					// Returns NaN when the index falls inside this gap.
+					int Run = GetNumberFromDoubleNaNWithNumber(Values[i]) + 1;
+					if (GlobalIndexPointer + Run > Index)
 					{
-						return 0.0;
+						return double.NaN;
 					}
-					GlobalIndexPointer += GetNumberFromDoubleNaNWithNumber(Values[i]) + 1;
+					GlobalIndexPointer += Run;
 				}
 				else
 				{
@@ -317,8 +324,8 @@ namespace FENROBEX.Node.Common
 					// If we've go an array, traw along the list of given indices we want
 					for (int j = 0; j < UserValueParameters.Count; j++)
 					{
-						// Positions that are missing come out as 0.0 from GetValue, while null
-						// records give NaN.
+						// Positions that are missing come out as NaN from GetValue, as null
+						// records do.
 						R[j].Add(GetValue(Data[i], UserValueParameters[j]));
 					}
 				}

@@ -108,8 +108,7 @@ namespace FENROBEX.Node.Common
         }
 
         /// <summary>
-        /// Returns 0 instead of NaN when the index falls inside a NaN run or past the end, so a
-        /// missing slot reads as zero here.
+        /// Returns NaN when the index falls inside a NaN run, and 0 past the end.
         /// </summary>
         public static float GetValue(float[] Values, int Index)
         {
@@ -124,11 +123,12 @@ namespace FENROBEX.Node.Common
             {
                 if (float.IsNaN(Values[i]))
                 {
-                    if(CurIdx >= Index)
+                    int Run = GetNumberFromFloatNaNWithNumber(Values[i]) + 1;
+                    if(CurIdx + Run > Index)
                     {
-                        return 0.0f;
+                        return float.NaN;
                     }
-                    CurIdx += GetNumberFromFloatNaNWithNumber(Values[i]) + 1;
+                    CurIdx += Run;
                 }
                 else
                 {

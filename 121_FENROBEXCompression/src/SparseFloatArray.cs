@@ -35,13 +35,18 @@ namespace FENROBEX.Compression
                 if (float.IsNaN(Values[i]))
                 {
                     NanCounter++;
+                    if (NanCounter == 0x10000)
+                    {
+                        Result.Add(GetFloatNaNWithNumber(NanCounter - 1));
+                        NanCounter = 0;
+                    }
                 }
                 else
                 {
                     if (NanCounter != 0)
                     {
                         // Example: three NaNs become one NaN carrying 2. Only the low 16 bits are
-                        // stored, so a run over 65536 loses its length.
+                        // stored, so a run over 65536 is written as several NaNs.
                         Result.Add(GetFloatNaNWithNumber(NanCounter - 1));
                         NanCounter = 0;
                     }
@@ -72,8 +77,9 @@ namespace FENROBEX.Compression
             {
                 // Example: Previous -1, Index 3 gives a gap of three positions, stored as a NaN
                 // carrying 2.
-                if (Index[i] - Previous > 1)
-                    Result.Add(GetFloatNaNWithNumber(Index[i] - Previous - 2));
+                // A marker holds at most 0x10000 NaNs, so a longer gap is split over several markers.
+                for (int Gap = Index[i] - Previous - 1; Gap > 0; Gap -= 0x10000)
+                    Result.Add(GetFloatNaNWithNumber(Math.Min(Gap, 0x10000) - 1));
 
                 Result.Add(Values[i]);
                 Previous = Index[i];

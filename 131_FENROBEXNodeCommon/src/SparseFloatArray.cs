@@ -30,13 +30,18 @@ namespace FENROBEX.Node.Common
                 if (float.IsNaN(Values[i]))
                 {
                     NA++;
+                    // A marker holds at most 0x10000 NaNs, so a longer run is split over several markers.
+                    if(NA == 0x10000)
+                    {
+                        CompData.Add(GetFloatNaNWithNumber(NA - 1));
+                        NA = 0;
+                    }
                 }
                 else
                 {
                     if(NA != 0)
                     {
-                        // A run is stored as its count minus one, so runs longer than 65536 slots
-                        // lose their upper bits.
+                        // A run is stored as its count minus one.
                         CompData.Add(GetFloatNaNWithNumber(NA - 1));
                         NA = 0;
                     }
@@ -68,11 +73,11 @@ namespace FENROBEX.Node.Common
 
             for(i = i; i < Values.Count; i++)
             {
-                if(Index[i] - PrevIdx > 1)
+                // The gap between indexes is the difference minus one, and the marker stores
+                // that minus one again; a gap over 0x10000 is split over several markers.
+                for(int Gap = Index[i] - PrevIdx - 1; Gap > 0; Gap -= 0x10000)
                 {
-                    // The gap between indexes is the difference minus one, and the marker stores
-                    // that minus one again, so the difference minus two is stored.
-                    CompData.Add(GetFloatNaNWithNumber((Index[i] - PrevIdx)- 2));
+                    CompData.Add(GetFloatNaNWithNumber(Math.Min(Gap, 0x10000) - 1));
                 }
                 CompData.Add(Values[i]);
                 PrevIdx = Index[i];

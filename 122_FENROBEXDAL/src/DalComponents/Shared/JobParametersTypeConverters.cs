@@ -451,8 +451,8 @@ namespace FENROBEX.DAL.DalComponents.Shared
                     break;
                 default:
                     // Every other type, including BOOLEAN, DOUBLE and STRING, uses the value's own
-                    // ToString in the current culture. A null value throws NullReferenceException.
-                    Parameter = new JobParametersDBFormat(ParameterName, ParameterType, ParameterValue.ToString());
+                    // ToString, with the invariant culture for formattable values. A null value throws NullReferenceException.
+                    Parameter = new JobParametersDBFormat(ParameterName, ParameterType, ParameterValue is IFormattable ? ((IFormattable)ParameterValue).ToString(null, CultureInfo.InvariantCulture) : ParameterValue.ToString());
                     newDictionary.Add(ParameterName, Parameter);
                     break;
             }

@@ -102,19 +102,25 @@ namespace FENROBEX.DAL.Database
                 throw new ArgumentNullException("Name");
             }
 
-            // This cache read is not under the lock that the writers take, so it can run at the
-            // same time as an AddToCache or ClearCache on another thread.
-            if (_ConfigurationCache.ContainsKey(Name))
+            // This cache read takes the same lock as the writers, so it cannot overlap an
+            // AddToCache or ClearCache on another thread.
+            string CachedEntry;
+            bool IsCached;
+            lock (_ConfigurationCache)
+            {
+                IsCached = _ConfigurationCache.TryGetValue(Name, out CachedEntry);
+            }
+            if (IsCached)
             {
                 try
                 {
                     // The cached entry is the invariant-culture string form, so a cached default
                     // goes through the same conversion as a value read from the database.
-                    return TypeConverter.Convert<T>(_ConfigurationCache[Name]);
+                    return TypeConverter.Convert<T>(CachedEntry);
                 }
                 catch (InvalidCastException ex)
                 {
-                    throw new ConfigValueInvalidCastException(Name, _ConfigurationCache[Name], typeof(T), ex);
+                    throw new ConfigValueInvalidCastException(Name, CachedEntry, typeof(T), ex);
                 }
             }
 
@@ -223,8 +229,13 @@ namespace FENROBEX.DAL.Database
             // Cached values use the invariant culture, but ToString uses the current culture, so a
             // number such as 1.5 can differ and cause a write. A null Value throws
             // NullReferenceException here, or at the ConfValue parameter when the name is not
-            // cached.
-            if (_ConfigurationCache.TryGetValue(Name, out CachedValue) && Value.ToString() == CachedValue)
+            // cached. The cache read takes the same lock as the writers.
+            bool IsCached;
+            lock (_ConfigurationCache)
+            {
+                IsCached = _ConfigurationCache.TryGetValue(Name, out CachedValue);
+            }
+            if (IsCached && Value.ToString() == CachedValue)
             {
                 return true;
             }
@@ -240,12 +251,10 @@ namespace FENROBEX.DAL.Database
                 // row. Otherwise the cache is left as it was, and no listener is told.
                 if (Agent.ExecuteNonQuery(CMD) > 0)
                 {//存储过程执行成功后，清缓存中原信息，并且将新的配置信息添加入缓存中
-                    if (_ConfigurationCache.ContainsKey(Name))
-                    {//如果存在则清除原信息
-                        // The old entry is removed first, so a new value of 1024 characters or
-                        // more leaves no stale cached value behind.
-                        RemoveFromChach(Name);
-                    }
+                    //如果存在则清除原信息
+                    // The old entry is removed first, under the cache lock, so a new value of 1024
+                    // characters or more leaves no stale cached value behind.
+                    RemoveFromChach(Name);
                     //将新的配置信息添加入缓存
                     AddToCache(Name, Value);
                     //通知配置修改

@@ -197,6 +197,10 @@ namespace FENROBEX.DAL.Database
                 // 12 are stored as "3,7,12".
                 Qry.AddParameter("EventsTemplates", 0, Common.StringUtils.CollectionToString(Trigger.EventsTemplates, ","));
             }
+            else
+            {
+                Qry.AddParameter("EventsTemplates", 0, String.Empty);
+            }
 
             return DataAgent.ExecuteNonQuery(Qry);
         }
@@ -441,6 +445,7 @@ namespace FENROBEX.DAL.Database
             {
                 DataAgent.RollbackTransaction();
                 DataAgent.CloseConnection();
+                throw;
             }
             finally
             {
@@ -1047,8 +1052,8 @@ namespace FENROBEX.DAL.Database
             DataAgent.BeginTransaction();
             try
             {
-                DeletePendingEvent(EventID, ComponentName);
-                DeleteTriggeredJobs(EventID, ComponentName);
+                DeletePendingEvent(EventID, ComponentName, DataAgent);
+                DeleteTriggeredJobs(EventID, ComponentName, DataAgent);
                 DataAgent.CommitTransaction();
             }
             catch

@@ -1800,6 +1800,7 @@ namespace FENROBEX.DAL.Database
                 {
                     ResumeTrigger(DataAgent, Triggers[j].Name, Triggers[j].Group);
                 }
+                DataAgent.CommitTransaction();
             }
             catch
             {
@@ -1839,6 +1840,7 @@ namespace FENROBEX.DAL.Database
                         ResumeTrigger(DataAgent, Triggers[j].Name, Triggers[j].Group);
                     }
                 }
+                DataAgent.CommitTransaction();
             }
             catch
             {
@@ -3968,12 +3970,12 @@ namespace FENROBEX.DAL.Database
                         rec.TriggerIsVolatile = DataAgent.GetDataReaderValue<bool>(DataReader, "IsVolatile");
                         rec.TriggerKey = new Key(DataAgent.GetDataReaderValue<string>(DataReader, "TriggerName"), DataAgent.GetDataReaderValue<string>(DataReader, "TriggerGroup"));
 
-                        // only select job info if the trigger is actually acquired
-                        // not needed, but maintained for legacy reasons
-                        if (rec.FireInstanceState == STATE_ACQUIRED)
+                        // only select job info once the trigger has fired; ACQUIRED records
+                        // carry no job info
+                        if (rec.FireInstanceState != STATE_ACQUIRED)
                         {
-                            // JobIsStateful, JobRequestsRecovery and JobKey are only filled for
-                            // ACQUIRED records and are left unset for any other state.
+                            // JobIsStateful, JobRequestsRecovery and JobKey are left unset for
+                            // ACQUIRED records and filled for any other state.
                             rec.JobIsStateful = DataAgent.GetDataReaderValue<bool>(DataReader, "IsStateful");
                             rec.JobRequestsRecovery = DataAgent.GetDataReaderValue<bool>(DataReader, "RequestsRecovery");
                             rec.JobKey = new Key(DataAgent.GetDataReaderValue<string>(DataReader, "JobName"), DataAgent.GetDataReaderValue<string>(DataReader, "JobGroup"));
@@ -4991,6 +4993,8 @@ namespace FENROBEX.DAL.Database
                 SelectQuery.AddParameter("InstanceName", _InstanceID);
                 SelectQuery.AddParameter("RequestsRecovery", true);
 
+                List<Key> origKeys = new List<Key>();
+
                 using (DbDataReader DataReader = DataAgent.ExecuteReader(SelectQuery))
                 {
                     // Seeded from the clock and incremented per row, so recovery triggers made in
@@ -5018,17 +5022,20 @@ namespace FENROBEX.DAL.Database
                         rcvryTrig.Priority = priority;
                         rcvryTrig.MisfireInstruction = 1;
 
+                        origKeys.Add(new Key(DataAgent.GetDataReaderValue<string>(DataReader, "TriggerName"), DataAgent.GetDataReaderValue<string>(DataReader, "TriggerGroup")));
                         trigList.Add((Trigger) rcvryTrig);
                     }
                 }
 
                 // Job data is read in a second loop, after the reader over Scd_FiredTriggers has
                 // been disposed.
+                int idx = 0;
                 foreach (SimpleTrigger trigger in trigList)
                 {
-                    JobDataMap JobDataMap = DB_SelectTriggerJobDataMap(DataAgent, trigger.Name, trigger.Group);
-                    JobDataMap.Put("QRTZ_FAILED_JOB_ORIG_TRIGGER_NAME", trigger.Name);
-                    JobDataMap.Put("QRTZ_FAILED_JOB_ORIG_TRIGGER_GROUP", trigger.Group);
+                    Key origKey = origKeys[idx++];
+                    JobDataMap JobDataMap = DB_SelectTriggerJobDataMap(DataAgent, origKey.Name, origKey.Group);
+                    JobDataMap.Put("QRTZ_FAILED_JOB_ORIG_TRIGGER_NAME", origKey.Name);
+                    JobDataMap.Put("QRTZ_FAILED_JOB_ORIG_TRIGGER_GROUP", origKey.Group);
                     // The fire time is written as the invariant-culture text of StartTimeUtc.
                     JobDataMap.Put("QRTZ_FAILED_JOB_ORIG_TRIGGER_FIRETIME_IN_MILLISECONDS_AS_STRING", Convert.ToString(trigger.StartTimeUtc, CultureInfo.InvariantCulture));
                     trigger.JobDataMap = JobDataMap;

@@ -203,9 +203,9 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels
         }
 
         /// <summary>
-        /// This counts neither the extension flag byte nor the two high-range values, so it can be
-        /// smaller than GetRawData().Length. Example: with MultFactor only, this gives 5 bytes,
-        /// while the header is 6 bytes.
+        /// This counts the type byte, the extension flag byte when present, every optional value
+        /// and Data, so it matches GetRawData().Length. Example: with MultFactor only, the header
+        /// is 6 bytes.
         /// </summary>
         public virtual long GetSizeInBytes()
         {
@@ -213,6 +213,10 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels
 
             //Type
             sizeInBytes += 1;
+
+            if (ToleranceAmp != null || TolerancePhase != null || SyncronizationChannelNummber != null || MultFactor != null || DcOffset != null
+                || MultFactorVI != null || MultFactorHighRange != null || DcOffsetHighRange != null)
+                sizeInBytes += 1;
 
             if (ToleranceAmp != null)
                 sizeInBytes += sizeof(float);
@@ -227,6 +231,12 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels
                 sizeInBytes += sizeof(float);
 
             if (MultFactorVI != null)
+                sizeInBytes += sizeof(float);
+
+            if (MultFactorHighRange != null)
+                sizeInBytes += sizeof(float);
+
+            if (DcOffsetHighRange != null)
                 sizeInBytes += sizeof(float);
 
             if (SyncronizationChannelNummber != null)

@@ -77,12 +77,12 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.Digital
             {
                 return false;
             }
-            return (Cycles.SequenceEqual(casted.Cycles) && Data.SequenceEqual(casted.Data) && base.Equals(obj));
+            return (Cycles.SequenceEqual(casted.Cycles) && Data.Count == casted.Data.Count && Data.Zip(casted.Data, (a, b) => a.SequenceEqual(b)).All(x => x));
         }
 
         public override int GetHashCode()
         {
-            return Cycles.GetHashCode() + Data.GetHashCode() + base.GetHashCode();
+            return Cycles.Count + Data.Count;
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.Digital
         /// Trim the digital data from the cycles received
         /// </summary>
         /// <param name="startCycle">flooring cycle, inclusive</param>
-        /// <param name="endCycle">ceiling cycle, exclusive</param>
+        /// <param name="endCycle">ceiling cycle, inclusive</param>
         public void TrimData(int startCycle, int endCycle)
         {
             List<ushort> resultCycles = new List<ushort>(this.Cycles);

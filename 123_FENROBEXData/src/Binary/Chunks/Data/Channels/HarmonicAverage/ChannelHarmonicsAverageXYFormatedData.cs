@@ -203,14 +203,14 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
                 }
             }
 
-            // The final result also depends on object.Equals, which is reference equality, so two
-            // distinct instances never compare equal here.
-            return base.Equals(obj);
+            // Every harmonic of this channel matched, so the channels are equal when they hold
+            // the same number of harmonics.
+            return channel != null && this._harmonics.Count == channel._harmonics.Count;
         }
 
         public override int GetHashCode()
         {
-            return this._harmonics.GetHashCode() + base.GetHashCode();
+            return this._harmonics.Count;
         }
 
         /// <summary>
@@ -242,12 +242,11 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
                 }
 
                 ushort lastHarmonicIndex = 0;
-                foreach (KeyValuePair<int, HarmonicData> harmonic in _harmonics)
+                foreach (KeyValuePair<int, HarmonicData> harmonic in _harmonics.OrderBy(h => h.Key))
                 {
                     #region Index Harmonic
-                    // Indexes are stored as deltas in dictionary enumeration order, e.g. keys 1,
-                    // 3, 5 are written as 1, 2, 2. This assumes keys were added in ascending
-                    // order.
+                    // Indexes are stored as deltas in ascending key order, e.g. keys 1,
+                    // 3, 5 are written as 1, 2, 2.
                     ushort harmonicIndex = (ushort)(harmonic.Key - lastHarmonicIndex);
                     byte[] harmonicIndexBytes = BitConverter.GetBytes(harmonicIndex);
                     if (harmonicIndex < 255)
@@ -333,9 +332,9 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
                     harm.XParamsShort.Add(0);
                     harm.YParamsShort.Add(0);
 
-                    // Passing 0 leaves the factor indexes unshifted, which relies on the leading
-                    // zero run having no factor entry of its own.
-                    UnionHarmonicData(0, harmonic, harm);
+                    // Passing numOfPrevCycles offsets the factor indexes past the leading zero
+                    // run, which has no factor entry of its own.
+                    UnionHarmonicData(numOfPrevCycles, harmonic, harm);
                     this.AddHarmonic(harmonic.Key, harm);
                 }
             }
@@ -353,7 +352,7 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
 
         /// <summary>
         /// Inserting at position 0 keeps Cycles, XParamsShort and YParamsShort aligned;
-        /// CyclleFactorIndex is not shifted by the inserted cycles.
+        /// CyclleFactorIndex is shifted by the inserted cycles.
         /// </summary>
         public void PadStartDataWithZero(uint numOfNewCycles)
         {
@@ -362,6 +361,10 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
                 existsData.Value.Cycles.Insert(0, (ushort)numOfNewCycles);
                 existsData.Value.XParamsShort.Insert(0, 0);
                 existsData.Value.YParamsShort.Insert(0, 0);
+                for (int i = 0; i < existsData.Value.CyclleFactorIndex.Count; i++)
+                {
+                    existsData.Value.CyclleFactorIndex[i] += (int)numOfNewCycles;
+                }
             }
         }
 
@@ -458,22 +461,25 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
                 switch (channelControlBitsType)
                 {
                     case ChannelControlBitsType.SameFactor:
-                        byte[] cycleLen = BitConverter.GetBytes((ushort)(0x0000 | harmonic.Cycles[curCycle]));
+                        byte[] cycleLen = BitConverter.GetBytes((ushort)(0x0000 | Math.Min((int)harmonic.Cycles[curCycle], LEAST_13_BITS)));
                         bufferQueueByte.Add(cycleLen[0]);
                         bufferQueueByte.Add(cycleLen[1]);
                         WritingData(currentX, currentY, bufferQueueByte, newFactor, curCycle, isNegativeX, isNegativeY);
+                        WriteSameFactorRemainder(harmonic.Cycles[curCycle] - LEAST_13_BITS, currentX, currentY, bufferQueueByte, newFactor, curCycle, isNegativeX, isNegativeY);
                         break;
                     case ChannelControlBitsType.FactorIncreased:
-                        cycleLen = BitConverter.GetBytes((ushort)(0x2000 | harmonic.Cycles[curCycle]));
+                        cycleLen = BitConverter.GetBytes((ushort)(0x2000 | Math.Min((int)harmonic.Cycles[curCycle], LEAST_13_BITS)));
                         bufferQueueByte.Add(cycleLen[0]);
                         bufferQueueByte.Add(cycleLen[1]);
                         WritingData(currentX, currentY, bufferQueueByte, newFactor, curCycle, isNegativeX, isNegativeY);
+                        WriteSameFactorRemainder(harmonic.Cycles[curCycle] - LEAST_13_BITS, currentX, currentY, bufferQueueByte, newFactor, curCycle, isNegativeX, isNegativeY);
                         break;
                     case ChannelControlBitsType.FactorDecreased:
-                        cycleLen = BitConverter.GetBytes((ushort)(0x4000 | harmonic.Cycles[curCycle]));
+                        cycleLen = BitConverter.GetBytes((ushort)(0x4000 | Math.Min((int)harmonic.Cycles[curCycle], LEAST_13_BITS)));
                         bufferQueueByte.Add(cycleLen[0]);
                         bufferQueueByte.Add(cycleLen[1]);
                         WritingData(currentX, currentY, bufferQueueByte, newFactor, curCycle, isNegativeX, isNegativeY);
+                        WriteSameFactorRemainder(harmonic.Cycles[curCycle] - LEAST_13_BITS, currentX, currentY, bufferQueueByte, newFactor, curCycle, isNegativeX, isNegativeY);
                         break;
                     case ChannelControlBitsType.NewFactorWithAmplitude:
                         // A run longer than 511 cycles is split into a 511-cycle header and a
@@ -499,10 +505,11 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
 
                             uint allZerosControlBits = 0x0000;
                             ushort curPartCycleLen = (ushort)(harmonic.Cycles[curCycle] - LEAST_9_BITS);
-                            cycleLen = BitConverter.GetBytes((ushort)(allZerosControlBits | curPartCycleLen));
+                            cycleLen = BitConverter.GetBytes((ushort)(allZerosControlBits | Math.Min((int)curPartCycleLen, LEAST_13_BITS)));
                             bufferQueueByte.Add(cycleLen[0]);
                             bufferQueueByte.Add(cycleLen[1]);
                             WritingData(currentX, currentY, bufferQueueByte, newFactor, curCycle, isNegativeX, isNegativeY);
+                            WriteSameFactorRemainder(curPartCycleLen - LEAST_13_BITS, currentX, currentY, bufferQueueByte, newFactor, curCycle, isNegativeX, isNegativeY);
                         }
                         break;
                     case ChannelControlBitsType.ZeroAmplitude:
@@ -522,6 +529,19 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
             // again.
             harmonic.initFactorIndex();
             return bufferQueueByte.ToArray();
+        }
+
+        private void WriteSameFactorRemainder(int remaining, int xData, int yData, List<byte> bufferQueueByte, ushort factor, int i, bool xSign, bool ySign)
+        {
+            while (remaining > 0)
+            {
+                int partLen = Math.Min(remaining, LEAST_13_BITS);
+                byte[] partBytes = BitConverter.GetBytes((ushort)partLen);
+                bufferQueueByte.Add(partBytes[0]);
+                bufferQueueByte.Add(partBytes[1]);
+                WritingData(xData, yData, bufferQueueByte, factor, i, xSign, ySign);
+                remaining -= partLen;
+            }
         }
 
         private void WritingData(int xData, int yData, List<byte> bufferQueueByte, ushort factor, int i, bool xSign, bool ySign)

@@ -219,8 +219,8 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
         }
 
         /// <summary>
-        /// Throws if obj is not a HarmonicData. Because of base.Equals, only the same instance
-        /// compares equal.
+        /// Throws if obj is not a HarmonicData. Two distinct instances with equal runs, values and
+        /// factors compare equal.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -229,15 +229,15 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
             return this.Cycles.SequenceEqual(harmonicData.Cycles)
                 && this.XParams.SequenceEqual(harmonicData.XParams)
                 && this.YParams.SequenceEqual(harmonicData.YParams)
-                && base.Equals(obj);
+                && this.XParamsShort.SequenceEqual(harmonicData.XParamsShort)
+                && this.YParamsShort.SequenceEqual(harmonicData.YParamsShort)
+                && this.CyclleFactorIndex.SequenceEqual(harmonicData.CyclleFactorIndex)
+                && this.CyclleFactor.SequenceEqual(harmonicData.CyclleFactor);
         }
 
         public override int GetHashCode()
         {
-            return Cycles.GetHashCode() +
-                   XParams.GetHashCode() +
-                   YParams.GetHashCode() +
-                   base.GetHashCode();
+            return Cycles.Count;
         }
 
         public long GetSize()

@@ -153,7 +153,14 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
                     // A NewFactorWithAmplitude word can hold at most 511 cycles in its 9 bits. A
                     // larger remainder is split into 511 cycles plus a SameFactor packet that
                     // reuses the same amplitude.
-                    if (LastPacket>511)
+                    if (_channelControlBitsType == ChannelControlBitsType.ZeroAmplitude)
+                    {
+                        Second = new byte[Data.Length - byteIndex + 2];
+                        System.Array.Copy(System.BitConverter.GetBytes((ushort)((ushort)ChannelControlBitsType.NewFactorWithOutAmplitude << 13 | index << 9)), Second, 2);
+                        System.Array.Copy(System.BitConverter.GetBytes((ushort)((ushort)ChannelControlBitsType.ZeroAmplitude << 13 | LastPacket)), 0, Second, 2, 2);
+                        System.Array.Copy(Data, byteIndex + 2, Second, 4, Data.Length - (byteIndex + 2));
+                    }
+                    else if (LastPacket>511)
                     {
                         Second = new byte[Data.Length-byteIndex+2+AddAmplitude];
 
@@ -294,12 +301,11 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
                         CurrentAmplitude = (Int16)0;
                         byteIndex = byteIndex + 2;                     
                         break;
-                    // Keeps the earlier cycles and amplitude, so this word adds another copy of
-                    // the previous pair to the lists.
+                    // Only changes the factor, so this word adds nothing to the lists.
                     case ChannelControlBitsType.NewFactorWithOutAmplitude:
                         index = (UInt16)((_16bit & 7680) >> 9);
                         byteIndex = byteIndex + 2;
-                        break;
+                        continue;
                     default:
                         throw new System.NotSupportedException("Unknown Channel Simple Analog Amplitude 16 Component Control Bits Type");
                 }   
@@ -312,13 +318,13 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
         }
 
         /// <summary>
-        /// Copies Data so the clone can be changed on its own. MultFactorVI is not passed to the
+        /// Copies Data so the clone can be changed on its own. MultFactorVI is passed to the
         /// new channel.
         /// </summary>
         public override ChannelDataBase Clone()
         {
             ChannelSimpleAnalogue16 TMPChannelDataBase = new ChannelSimpleAnalogue16(this.IsChannelSynchronizer, this.ToleranceAmp, this.TolerancePhase,
-            this.SyncronizationChannelNummber, this.MultFactor, this.DcOffset);
+            this.SyncronizationChannelNummber, this.MultFactor, this.DcOffset, this.MultFactorVI);
 
             if (this.Data != null)
                 TMPChannelDataBase.Data = (byte[])this.Data.Clone();            

@@ -346,9 +346,9 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
 
         public override ChannelDataBase Clone()
         {
-            // MultFactorVI is not carried into the copy. The byte array is copied so that edits to
+            // MultFactorVI is carried into the copy. The byte array is copied so that edits to
             // the clone leave the source untouched.
-            ChannelSimpleAnalogue32 newChannel = new ChannelSimpleAnalogue32(IsChannelSynchronizer, ToleranceAmp, TolerancePhase, SyncronizationChannelNummber, MultFactor, DcOffset, null);
+            ChannelSimpleAnalogue32 newChannel = new ChannelSimpleAnalogue32(IsChannelSynchronizer, ToleranceAmp, TolerancePhase, SyncronizationChannelNummber, MultFactor, DcOffset, MultFactorVI);
             if (this.Data != null)
             {
                 newChannel.Data = (byte[])this.Data.Clone();

@@ -231,11 +231,17 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.Digital
         }
 
         /// <summary>
-        /// Appends one run of 128 zero bytes covering the given count; values above 65535 are
-        /// truncated by the ushort cast.
+        /// Appends runs of 128 zero bytes covering the given count; counts above 16383 are split
+        /// into several runs.
         /// </summary>
         public void PadEndDataWithZero(uint numOfNewCycles)
         {
+            while (numOfNewCycles > MAX_NUM_OF_CYCLES_ALLOWED)
+            {
+                Cycles.Add(MAX_NUM_OF_CYCLES_ALLOWED);
+                Data.Add(new byte[128]);
+                numOfNewCycles -= MAX_NUM_OF_CYCLES_ALLOWED;
+            }
             Cycles.Add((ushort)numOfNewCycles);
             byte[] newData = new byte[128];
             Data.Add(newData);
@@ -246,9 +252,15 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.Digital
         /// </summary>
         public void PadStartDataWithZero(uint numOfNewCycles)
         {
+            List<byte[]> newChunks = new List<byte[]>();
+            while (numOfNewCycles > MAX_NUM_OF_CYCLES_ALLOWED)
+            {
+                Cycles.Insert(0, MAX_NUM_OF_CYCLES_ALLOWED);
+                newChunks.Add(new byte[128]);
+                numOfNewCycles -= MAX_NUM_OF_CYCLES_ALLOWED;
+            }
             Cycles.Insert(0, (ushort)numOfNewCycles);
             byte[] newData = new byte[128];
-            List<byte[]> newChunks = new List<byte[]>();
             newChunks.Add(newData);
             newChunks.AddRange(this.Data);
             this.Data = newChunks;

@@ -299,8 +299,8 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
         }
 
         /// <summary>
-        /// newData must be the same type. Harmonics missing from newData get one zero-valued run of
-        /// numOfNewCycles. Harmonics new in newData get a leading zero run of numOfPrevCycles, so
+        /// newData must be the same type. Harmonics missing from newData get zero-valued runs of
+        /// numOfNewCycles. Harmonics new in newData get leading zero runs of numOfPrevCycles, so
         /// every harmonic covers the same total cycle count.
         /// </summary>
         public void UnionData(IFormatedData newData, uint numOfPrevCycles, uint numOfNewCycles)
@@ -312,9 +312,7 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
             {
                 if (!existsIndexes.Contains(existsData.Key))
                 {
-                    existsData.Value.Cycles.Add((ushort)numOfNewCycles);
-                    existsData.Value.XParamsShort.Add(0);
-                    existsData.Value.YParamsShort.Add(0);
+                    InsertZeroRuns(existsData.Value, existsData.Value.Cycles.Count, numOfNewCycles);
                 }
             }
 
@@ -328,9 +326,7 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
                 else
                 {
                     HarmonicData harm = new HarmonicData();
-                    harm.Cycles.Add((ushort)numOfPrevCycles);
-                    harm.XParamsShort.Add(0);
-                    harm.YParamsShort.Add(0);
+                    InsertZeroRuns(harm, 0, numOfPrevCycles);
 
                     // Passing numOfPrevCycles offsets the factor indexes past the leading zero
                     // run, which has no factor entry of its own.
@@ -344,9 +340,7 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
         {
             foreach (KeyValuePair<int, HarmonicData> existsData in _harmonics)
             {
-                existsData.Value.Cycles.Add((ushort)numOfNewCycles);
-                existsData.Value.XParamsShort.Add(0);
-                existsData.Value.YParamsShort.Add(0);
+                InsertZeroRuns(existsData.Value, existsData.Value.Cycles.Count, numOfNewCycles);
             }
         }
 
@@ -358,14 +352,29 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage
         {
             foreach (KeyValuePair<int, HarmonicData> existsData in _harmonics)
             {
-                existsData.Value.Cycles.Insert(0, (ushort)numOfNewCycles);
-                existsData.Value.XParamsShort.Insert(0, 0);
-                existsData.Value.YParamsShort.Insert(0, 0);
+                InsertZeroRuns(existsData.Value, 0, numOfNewCycles);
                 for (int i = 0; i < existsData.Value.CyclleFactorIndex.Count; i++)
                 {
                     existsData.Value.CyclleFactorIndex[i] += (int)numOfNewCycles;
                 }
             }
+        }
+
+        /// <summary>
+        /// Inserts zero-valued runs covering numOfCycles at position index; counts above 65535
+        /// are split into several runs.
+        /// </summary>
+        private static void InsertZeroRuns(HarmonicData harmonic, int index, uint numOfCycles)
+        {
+            do
+            {
+                ushort part = (ushort)Math.Min(numOfCycles, ushort.MaxValue);
+                harmonic.Cycles.Insert(index, part);
+                harmonic.XParamsShort.Insert(index, 0);
+                harmonic.YParamsShort.Insert(index, 0);
+                numOfCycles -= part;
+            }
+            while (numOfCycles > 0);
         }
 
         /// <summary>

@@ -74,18 +74,16 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
             {
                 return false;
             }
-            // base.Equals is reference equality here, so two distinct instances with equal lists
-            // still compare unequal.
+            // Two distinct instances with equal tolerance and equal lists compare equal.
             return this.Tolerance == data.Tolerance &&
                 this.Cycles.SequenceEqual(data.Cycles) &&
-                this.Amplitude.SequenceEqual(data.Amplitude) &&
-                base.Equals(obj);
+                this.Amplitude.SequenceEqual(data.Amplitude);
         }
 
         public override int GetHashCode()
         {
-            // List.GetHashCode is per reference, so equal contents do not give equal hashes.
-            return Tolerance.GetHashCode() + Cycles.GetHashCode() + Amplitude.GetHashCode() + base.GetHashCode();
+            // Uses only the list lengths, so equal contents give equal hashes.
+            return Tolerance.GetHashCode() + Cycles.Count + Amplitude.Count;
         }
 
         /// <summary>
@@ -216,13 +214,25 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
 
         public void PadEndDataWithZero(UInt32 numOfNewCycles)
         {
-            // The cast keeps only the low 16 bits, so counts above 65535 wrap.
+            // Counts above 65535 are split into several zero runs.
+            while (numOfNewCycles > UInt16.MaxValue)
+            {
+                this.Cycles.Add(UInt16.MaxValue);
+                this.Amplitude.Add(0);
+                numOfNewCycles -= UInt16.MaxValue;
+            }
             this.Cycles.Add((UInt16)numOfNewCycles);
             this.Amplitude.Add(0);
         }
 
         public void PadStartDataWithZero(UInt32 numOfNewCycles)
         {
+            while (numOfNewCycles > UInt16.MaxValue)
+            {
+                this.Cycles.Insert(0, UInt16.MaxValue);
+                this.Amplitude.Insert(0, 0);
+                numOfNewCycles -= UInt16.MaxValue;
+            }
             this.Cycles.Insert(0, (UInt16)numOfNewCycles);
             this.Amplitude.Insert(0, 0);
         }

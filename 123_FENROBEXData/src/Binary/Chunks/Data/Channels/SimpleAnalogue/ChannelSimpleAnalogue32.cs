@@ -147,7 +147,16 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
 
                     //Second, crate data for the second channel
                     //adding max value if we overload the size of the cycle section
-                    if (d2 > 511)
+                    if (componentControlBitsType == ChannelControlBitsType.ZeroAmplitude)
+                    {
+                        // A zero-amplitude entry has no amplitude bytes, so the remainder opens with a
+                        // factor-only entry followed by a zero-amplitude entry holding d2 cycles.
+                        ch2Data = new byte[(this.Data.Length - i) + 2];
+                        Array.Copy(BitConverter.GetBytes((ushort)(((UInt16)ChannelControlBitsType.NewFactorWithOutAmplitude << 13) | (factor << 9))), 0, ch2Data, 0, 2);
+                        Array.Copy(BitConverter.GetBytes((ushort)(((UInt16)ChannelControlBitsType.ZeroAmplitude << 13) | d2)), 0, ch2Data, 2, 2);
+                        Array.Copy(this.Data, i + 2, ch2Data, 4, this.Data.Length - (i + 2));
+                    }
+                    else if (d2 > 511)
                     {
                         // The remainder opens with a factor-plus-amplitude entry, which is needed
                         // so the decoder has the running factor. That entry holds only 511 cycles,
@@ -322,19 +331,18 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
                         value = 0;
                         i = i + 2;
                         break;
-                    // No cycles or value are read here, so the run added below repeats the
-                    // previous entry's count and amplitude.
+                    // No cycles or value are read here, so this entry adds no run.
                     case ChannelControlBitsType.NewFactorWithOutAmplitude:
                         //100x-- ---- ---- ----
                         //000x--xx xxxx xxxx
                         factor = (UInt16)((componentControlBytes & 0x1E00) >> 9);
                         i = i + 2;
-                        break;
+                        continue;
                     default:
                         throw new NotSupportedException("Unknown Channel Simple Analog Amplitude 32 Component Control Bits Type");
                 }
 
-                // Every entry adds one run, so Cycles and Amplitude stay the same length.
+                // Every other entry adds one run, so Cycles and Amplitude stay the same length.
                 formatedData.Cycles.Add(numOfCycles);
                 formatedData.Amplitude.Add(value);
             }

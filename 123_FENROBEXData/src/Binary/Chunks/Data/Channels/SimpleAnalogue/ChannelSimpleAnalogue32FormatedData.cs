@@ -81,13 +81,12 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
             }
             return this.Tolerance == data.Tolerance &&
                 this.Cycles.SequenceEqual(data.Cycles) &&
-                this.Amplitude.SequenceEqual(data.Amplitude) &&
-                base.Equals(obj);
+                this.Amplitude.SequenceEqual(data.Amplitude);
         }
 
         public override int GetHashCode()
         {
-            return Tolerance.GetHashCode() + Cycles.GetHashCode() + Amplitude.GetHashCode() + base.GetHashCode();
+            return Tolerance.GetHashCode() + Cycles.Count + Amplitude.Count;
         }
 
         /// <summary>
@@ -201,12 +200,24 @@ namespace FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue
 
         public void PadEndDataWithZero(UInt32 numOfNewCycles)
         {
+            while (numOfNewCycles > UInt16.MaxValue)
+            {
+                this.Cycles.Add(UInt16.MaxValue);
+                this.Amplitude.Add(0);
+                numOfNewCycles -= UInt16.MaxValue;
+            }
             this.Cycles.Add((UInt16)numOfNewCycles);
             this.Amplitude.Add(0);
         }
 
         public void PadStartDataWithZero(UInt32 numOfNewCycles)
         {
+            while (numOfNewCycles > UInt16.MaxValue)
+            {
+                this.Cycles.Insert(0, UInt16.MaxValue);
+                this.Amplitude.Insert(0, 0);
+                numOfNewCycles -= UInt16.MaxValue;
+            }
             this.Cycles.Insert(0, (UInt16)numOfNewCycles);
             this.Amplitude.Insert(0, 0);
         }

@@ -162,8 +162,8 @@ namespace FENROBEX.Data.Binary.Chunks.Data
 
             foreach (var currentChannel in _channelBaseDataContainer.GetChannelsDataAndIndexes())
             {
-                currentChannel.Value.Clone();
-                result.ChannelBaseDataContainer.AddChannel(currentChannel.Key.Item1, currentChannel.Key.Item2, currentChannel.Value);
+                var clonedChannel = (ChannelDataBase)currentChannel.Value.Clone();
+                result.ChannelBaseDataContainer.AddChannel(currentChannel.Key.Item1, currentChannel.Key.Item2, clonedChannel);
             }
 
             // The formatted container is rebuilt only when this chunk had one filled, so an

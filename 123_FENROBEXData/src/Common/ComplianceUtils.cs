@@ -70,17 +70,19 @@ namespace FENROBEX.Data.Common
 
 							// Loops until the Compliance end tag; ReadElementContentAsString
 							// already moves past each element it reads.
-							while (reader.NodeType != XmlNodeType.EndElement && reader.Name == "Compliance")
+							while (!reader.EOF && !(reader.NodeType == XmlNodeType.EndElement && reader.Name == "Compliance"))
 							{
-								reader.Read();
 								if (reader.NodeType == XmlNodeType.Element && reader.Name == "Code")
 								{
 									code = reader.ReadElementContentAsString();
 								}
-
-								if (reader.NodeType == XmlNodeType.Element && reader.Name == "Name")
+								else if (reader.NodeType == XmlNodeType.Element && reader.Name == "Name")
 								{
 									name = reader.ReadElementContentAsString();
+								}
+								else
+								{
+									reader.Read();
 								}
 							}
 

@@ -23,8 +23,12 @@ namespace FENROBEX.Data.Common.Mapping
                 return false;
             }
 
-            // Only checks that the other set is contained in this one, so a larger set equals a
-            // smaller subset it contains.
+            // Sets of equal size where the other set is contained in this one are equal.
+            if (List.Count != bitMapOther.List.Count)
+            {
+                return false;
+            }
+
             foreach (var currBitRange in bitMapOther.List)
             {
                 if (!List.Contains(currBitRange))

@@ -229,7 +229,6 @@ namespace FENROBEX.Data.Common.Mapping
                         throw new Exception("Parameter not found");
                     }
                     AddValueOfSectionToBaseCode(ref code, feederValue, ref beginIndex);
-                    beginIndex += feederIndexStr.Length + 1;
                     nameTemp = nameTemp.Substring(nameTemp.IndexOf("_") + 1);
                 }
 
@@ -253,7 +252,6 @@ namespace FENROBEX.Data.Common.Mapping
                         throw new Exception("Parameter not found");
                     }
                     AddValueOfSectionToBaseCode(ref code, netValue, ref beginIndex);
-                    beginIndex += netIndexStr.Length + 1;
                     nameTemp = nameTemp.Substring(nameTemp.IndexOf("_") + 1);
 
                 }

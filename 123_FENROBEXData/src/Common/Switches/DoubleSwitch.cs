@@ -11,6 +11,8 @@ namespace FENROBEX.Data.Common.Switches
 
         private Action _callbackShutDown;
 
+        private readonly object _sync = new object();
+
         private SafeEntityLockerSlim<bool> _switch1;
 
         private SafeEntityLockerSlim<bool> _switch2;
@@ -58,15 +60,21 @@ namespace FENROBEX.Data.Common.Switches
 
         public bool TurnOffSwitch1()
         {
-            _switch1.Value = false;
-            // Returns true only when this call saw both switches off and ran the callback.
-            return RaiseShutDownCallback();
+            lock (_sync)
+            {
+                _switch1.Value = false;
+                // Returns true only when this call saw both switches off and ran the callback.
+                return RaiseShutDownCallback();
+            }
         }
 
         public bool TurnOffSwitch2()
         {
-            _switch2.Value = false;
-            return RaiseShutDownCallback();
+            lock (_sync)
+            {
+                _switch2.Value = false;
+                return RaiseShutDownCallback();
+            }
         }
 
         /// <summary>
@@ -74,10 +82,16 @@ namespace FENROBEX.Data.Common.Switches
         /// </summary>
         public bool ShutDown()
         {
-            // Turning off switch 1 alone may already run the callback, so a full ShutDown from
-            // both on runs it once, but from one-on it can run twice.
-            TurnOffSwitch1();
-            return TurnOffSwitch2();
+            lock (_sync)
+            {
+                // Turning off switch 1 alone may already run the callback; switch 2 is then
+                // already off, so it is only turned off when that did not happen.
+                if (TurnOffSwitch1())
+                {
+                    return true;
+                }
+                return TurnOffSwitch2();
+            }
         }
 
         #endregion Public

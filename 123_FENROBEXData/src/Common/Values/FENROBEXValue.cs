@@ -96,6 +96,15 @@ namespace FENROBEX.Data.Common.Values
                 case FENROBEXType.VREAL4:
                     return (_Value as ListValuesContainer<float>).Count;
 
+                case FENROBEXType.VREAL8:
+                    return (_Value as ListValuesContainer<double>).Count;
+
+                case FENROBEXType.VBOOLEAN:
+                    return (_Value as ListValuesContainer<bool>).Count;
+
+                case FENROBEXType.VBINARY:
+                    return (int)_Value.GetType().GetProperty("Count").GetValue(_Value, null);
+
                 default:
                     return base.GetNumOfValues();
             }
@@ -152,8 +161,8 @@ namespace FENROBEX.Data.Common.Values
 
         public override int GetHashCode()
         {
-            // Throws when the value is null.
-            return _Value.GetHashCode() ^ base.GetHashCode();
+            // A null value hashes as 0.
+            return (_Value == null ? 0 : _Value.GetHashCode()) ^ base.GetHashCode();
         }
 
         public override string ToStringOneWord()

@@ -191,9 +191,13 @@ namespace FENROBEX.Data.Common.Values
 
         public override int GetHashCode()
         {
-            // Mixes in the object's identity hash, so two containers that are Equal can still hash
-            // differently.
-            return _values.GetHashCode() ^ base.GetHashCode();
+            // Built from the items in order, so two containers that are Equal hash the same.
+            int hash = 17;
+            foreach (T value in _values)
+            {
+                hash = unchecked(hash * 31 + (value == null ? 0 : EqualityComparer<T>.Default.GetHashCode(value)));
+            }
+            return hash;
         }
 
         #endregion Override

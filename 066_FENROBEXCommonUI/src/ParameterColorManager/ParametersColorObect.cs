@@ -46,8 +46,8 @@ namespace FENROBEX.CommonUI.ParameterColorManager
         }
 
         /// <summary>
-        /// Flattens the map to per-phase keys; Min and Max both become MinMax, so the one written
-        /// later overwrites the earlier one.
+        /// Flattens the map to per-phase keys; Min becomes MinMax and Max becomes Max, so each
+        /// keeps its own entry.
         /// </summary>
         internal Dictionary<Tuple<Group,FENROBEX.Data.Measurements.Enums.PhaseMeasurementEnum, QuantityType>, Color> GetColorPerPhase()
         {
@@ -75,6 +75,7 @@ namespace FENROBEX.CommonUI.ParameterColorManager
             switch (key)
             {
                 case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMAX:
+                    return QuantityType.Max;
                 case FENROBEX.Data.Measurements.Enums.QuantityEnum.QMIN:
                     return QuantityType.MinMax;
                 case FENROBEX.Data.Measurements.Enums.QuantityEnum.QAVG:
@@ -142,7 +143,8 @@ namespace FENROBEX.CommonUI.ParameterColorManager
         }
 
         /// <summary>
-        /// MinMax maps back to Min, so a round trip through GetColorPerPhase turns Max into Min.
+        /// MinMax maps back to Min and Max to Max, so a round trip through GetColorPerPhase keeps
+        /// both.
         /// </summary>
         private QuantityEnum ConvertQuantity(QuantityType item3)
         {

@@ -55,8 +55,8 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
                 {
                     foreach(KeyValuePair<QuantityEnum, Color> qk in qm.Value.GetAllQuantities())
                     {
-                        // QMIN and QMAX both convert to MinMax, so when a map holds both, the one
-                        // enumerated last wins in the result.
+                        // QMIN converts to MinMax and QMAX converts to Max, so each keeps its own
+                        // entry in the result.
                         dr[new Tuple<Group, PhaseMeasurementEnum, FENROBEX.CommonUI.Enums.QuantityType>(kv.Key, qm.Key, ConvertQuantity(qk.Key))] = qk.Value;
                     }
                 }
@@ -149,8 +149,9 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
             switch (key)
             {
                 case QuantityEnum.QMIN: 
-                case QuantityEnum.QMAX:
                     return FENROBEX.CommonUI.Enums.QuantityType.MinMax;
+                case QuantityEnum.QMAX:
+                    return FENROBEX.CommonUI.Enums.QuantityType.Max;
                 case QuantityEnum.QAVG:
                     return FENROBEX.CommonUI.Enums.QuantityType.Avg;
                 case QuantityEnum.QSAMPLE:
@@ -208,8 +209,8 @@ namespace FENROBEX.Data.CommonUI.ColorDrawingManager
         }
 
         /// <summary>
-        /// Reverse conversion. MinMax is stored as QMIN, so a round trip turns a stored QMAX into
-        /// QMIN. Unknown values also become QMIN.
+        /// Reverse conversion. MinMax is stored as QMIN and Max as QMAX. Unknown values also
+        /// become QMIN.
         /// </summary>
         protected QuantityEnum ConvertQuantity(FENROBEX.CommonUI.Enums.QuantityType item3)
         {

@@ -40,6 +40,8 @@ namespace FENROBEX.Data.Configurations
             this.ParameterType = config.ParameterType;
             // Details are deep-copied; a null source gives an empty details object, not null.
             this.Details = new ConfigurationParameterDetails(config.Details);
+            this.Nominal = config.Nominal;
+            this.TimeStamp = config.TimeStamp;
         }
 
         public ConfigurationParameterBase(CustomConfiguration config)

@@ -156,6 +156,14 @@ namespace FENROBEX.Data.Configurations
                         return false;
                     }
                 }
+
+                foreach (var member in otherValues)
+                {
+                    if (!item.Value.Contains(member))
+                    {
+                        return false;
+                    }
+                }
             }
             return true;
         }

@@ -233,14 +233,19 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChann
         {
             ElectricalChannelDataListSortedByTime other = obj as ElectricalChannelDataListSortedByTime;
 
-            if (other == null)
+            if (other == null || other.Count != this.Count)
+            {
+                return false;
+            }
+
+            if (this._sortedData.Any(mine => !other._sortedData.Contains(mine)))
             {
                 return false;
             }
 
             foreach (var item in other.SortedDataCopy)
             {
-                // A one-way containment check, so Equals is not symmetric.
+                // Containment is checked in both directions, with equal counts.
                 if (!this._sortedData.Contains(item))
                 {
                     return false;

@@ -590,11 +590,11 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChann
                         netID = lst[i].ID;
                     }
 
-                    // The range starts in a gap. If it also ends by the end of the next period,
+                    // The range starts in a gap. If it also ends by the start of the next period,
                     // the result is false. Otherwise the answer moves on to that network.
                     if (startTime >= prevConfigEndTime && startTime < lst[i].StartTime)
                     {
-                        if (endTime <= lst[i].EndTime)
+                        if (endTime <= lst[i].StartTime)
                         {
                             return false;
                         }
@@ -1308,6 +1308,11 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChann
         /// </summary>
         public override bool Equals(object obj)
         {
+            if (ReferenceEquals(this, obj))
+            {
+                return true;
+            }
+
             _lock.EnterReadLock();
             try
             {
@@ -1385,9 +1390,8 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChann
                 //Is there even one setup?
                 if (!configurationCacheChannel.TryGetIDConfigurations(currChannelID, StandardConfigurationEnum.STD_ENABLED, out tmpConfig))
                 {
-                    finalConfigAndTimeList = neededConfig;
-                    isDisabled = false;
-                    return;
+                    finalConfigAndTimeList.Add(new IDAndStartEndTimes(currChannelID, channel.StartTime, channel.EndTime));
+                    continue;
                 }
 
                 IDConfigurationsSortedByTime<BaseValue> channelEnebledConfigrations;

@@ -1301,10 +1301,9 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChann
         }
 
         /// <summary>
-        /// Checks only that every line and tag in the other object also exists here with an equal
-        /// tag collection. Lines that exist only in this object are not looked at, so the check is
-        /// one-sided. The other object's getters take its own lock while this one's read lock is
-        /// held.
+        /// Checks that both objects hold the same number of lines and that every line and tag in
+        /// the other object also exists here with an equal tag collection. The other object's
+        /// getters take its own lock while this one's read lock is held.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -1324,6 +1323,11 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChann
                 ElectricalCollection currColFunc = obj as ElectricalCollection;
 
                 if (currColFunc == null)
+                {
+                    return false;
+                }
+
+                if (currColFunc.GetListOfElectricalID().Count != _configurationsData.Count)
                 {
                     return false;
                 }

@@ -588,13 +588,18 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByElectricalIDFromChann
 
 
 		/// <summary>
-		/// Checks only that every tag of obj exists here with equal entries. Tags found only in
-		/// this instance are not compared.
+		/// Checks that both hold the same number of tags and that every tag of obj exists here
+		/// with equal entries.
 		/// </summary>
 		public override bool Equals(object obj)
 		{ 
 			TagsCollection checkObj = obj as TagsCollection;
 			if (checkObj == null)
+			{
+				return false;
+			}
+
+			if (checkObj.GetListOfTags().Count != _tagMapping.Count)
 			{
 				return false;
 			}

@@ -9,8 +9,7 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
 {
     /// <summary>
     /// Per-channel store of time-stamped configuration values, keyed by channel id. Every public
-    /// member that touches the dictionary goes through one ReaderWriterLockSlim, except GetIDs and
-    /// IsIDExists, which read it without the lock.
+    /// member that touches the dictionary goes through one ReaderWriterLockSlim.
     /// </summary>
     public class IDConfigurationCollection<T>:IDisposable
     {
@@ -413,9 +412,8 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
                 {
                     throw new Exception("The channel id doesn't exists in the collection. channel id = " + id);
                 }
-                // The lookup's return value is not stored, so configurations keeps its initial
-                // null.
-                _configurations[id]
+                // A failed lookup leaves configurations null, which is thrown below.
+                configurations = _configurations[id]
                     .GetMostUpdatedData(configEnum, timeStamp, out isEnable);
                 if (configurations == null)
                 {
@@ -431,11 +429,19 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
         }
 
         /// <summary>
-        /// Reads the key set without taking the lock.
+        /// Reads the key set under the read lock.
         /// </summary>
         public List<uint> GetIDs()
         {
-            return _configurations.Keys.ToList<uint>();
+            _lock.EnterReadLock();
+            try
+            {
+                return _configurations.Keys.ToList<uint>();
+            }
+            finally
+            {
+                _lock.ExitReadLock();
+            }
         }
 
         /// <summary>
@@ -627,11 +633,19 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
         }
 
         /// <summary>
-        /// Reads the dictionary without taking the lock.
+        /// Reads the dictionary under the read lock.
         /// </summary>
         public bool IsIDExists(uint id)
         {
-            return _configurations.ContainsKey(id);
+            _lock.EnterReadLock();
+            try
+            {
+                return _configurations.ContainsKey(id);
+            }
+            finally
+            {
+                _lock.ExitReadLock();
+            }
         }
 
        
@@ -691,9 +705,7 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
         }
 
         /// <summary>
-        /// Only checks that every id in the other collection exists here with equal data; ids
-        /// present only in this collection do not make the result false, so a.Equals(b) and
-        /// b.Equals(a) can differ.
+        /// Checks that both collections hold the same ids and that every id has equal data.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -702,18 +714,34 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
             {
                 return false;
             }
-            // The other collection's locking getter runs per id while this collection's lock is
+            // The other collection's lock is taken per id while this collection's lock is
             // not taken here, so the two are read without a common snapshot.
-            foreach (uint id in o.GetIDs())
+            List<uint> ids = o.GetIDs();
+            if (ids.Count != this._configurations.Count)
+            {
+                return false;
+            }
+            foreach (uint id in ids)
             {
                 if (!this._configurations.ContainsKey(id))
                 {
                     return false;
                 }
-                // The full long range fetches all of the other channel's data; that call throws if
-                // the channel has none.
-                IDConfigurationCollectionByTime<T> config = o.GetIDConfigurations(id,
-                    long.MinValue, long.MaxValue);
+                // The full long range fetches all of the other channel's data, which may be empty.
+                IDConfigurationCollectionByTime<T> config;
+                o._lock.EnterReadLock();
+                try
+                {
+                    if (!o._configurations.ContainsKey(id))
+                    {
+                        return false;
+                    }
+                    config = o._configurations[id].GetInTimeRange(long.MinValue, long.MaxValue);
+                }
+                finally
+                {
+                    o._lock.ExitReadLock();
+                }
                 if (!this._configurations[id].Equals(config))
                 {
                     return false;

@@ -274,14 +274,13 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
                 for (int i = 0; i < neededBasicConfigs.Count; i++)
                 {
                     // Only the last STD_ENABLED entry that overlaps this value's range is used, so
-                    // the latest enable state wins. Every value's range must overlap at least one
-                    // STD_ENABLED entry, because Last on an empty list throws
-                    // InvalidOperationException.
-                    ConfigurationValueAndTimes<T> channelEnable = _configurations[StandardConfigurationEnum.STD_ENABLED].Get(neededBasicConfigs[i].StartTime, neededBasicConfigs[i].EndTime).ConfigurationsList.Last();
+                    // the latest enable state wins. A value whose range overlaps no STD_ENABLED
+                    // entry counts as disabled.
+                    ConfigurationValueAndTimes<T> channelEnable = _configurations[StandardConfigurationEnum.STD_ENABLED].Get(neededBasicConfigs[i].StartTime, neededBasicConfigs[i].EndTime).ConfigurationsList.LastOrDefault();
 
                     // STD_ENABLED values must be FENROBEXValue<bool>. With the as cast, any other
                     // type gives null and the Value read throws.
-                    if ((channelEnable.Value as FENROBEXValue<bool>).Value)
+                    if (channelEnable != null && (channelEnable.Value as FENROBEXValue<bool>).Value)
                     {
                         long startTime = channelEnable.StartTime;
                         if (startTime < neededBasicConfigs[i].StartTime)
@@ -767,16 +766,23 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
             var rez = obj as IDConfigurationCollectionByTime<T>;
             if (rez == null) return false;
 
-            // Only settings present in obj are compared, and each is read through obj's enabled
-            // filter over the full long range before comparison with the stored list here.
+            // Every setting with enabled data here must be in obj (obj may be a filtered copy that
+            // left out settings without enabled data), and each is read through its own
+            // collection's enabled filter over the full long range before comparison.
+            foreach (StandardConfigurationEnum configEnum in GetInTimeRange(long.MinValue, long.MaxValue).GetListOfStandardConfigurationNames())
+            {
+                if (!rez._configurations.ContainsKey(configEnum)) return false;
+            }
+
             foreach (StandardConfigurationEnum configEnum in rez.GetListOfStandardConfigurationNames())
             {
                 if (!_configurations.ContainsKey(configEnum)) return false;
 
                 bool disabledQ;
                 IDConfigurationsSortedByTime<T> t1 = rez.GetInTimeRange(configEnum, long.MinValue, long.MaxValue, out disabledQ);
+                IDConfigurationsSortedByTime<T> t0 = GetInTimeRange(configEnum, long.MinValue, long.MaxValue, out disabledQ);
 
-                if (!_configurations[configEnum].Equals(t1)) return false;
+                if (!t0.Equals(t1)) return false;
             }
 
             return true;

@@ -75,7 +75,10 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
                 RemoveFromListItemsWithLatestStartTime(newData.StartTime);
 
                 // update list: set the endtime of the item with the most recent starttime with starttime of new data item
-                UpdateEndTime(newData.StartTime);
+                if (_configurationsList.Count > 0 && _configurationsList[_configurationsList.Count - 1].EndTime > newData.StartTime)
+                {
+                    _configurationsList[_configurationsList.Count - 1].EndTime = newData.StartTime;
+                }
 
                 // Find the index to insert - O(n)
                 int index;
@@ -163,6 +166,7 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping.ByID
                     else
                     {
                         _configurationsList[(indexOfDataWithSameTimeStamp - 1)].EndTime = newData.StartTime;
+                        newData.EndTime = _configurationsList[indexOfDataWithSameTimeStamp].StartTime;
                         _configurationsList.Insert(indexOfDataWithSameTimeStamp, newData);
                     }
                 }

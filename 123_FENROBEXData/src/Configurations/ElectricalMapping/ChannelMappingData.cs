@@ -72,7 +72,11 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
         {
             ChannelMappingData other = obj as ChannelMappingData;
             // PhaseShift is not compared, so mappings that differ only in phase shift are equal. A
-            // null argument throws.
+            // null argument returns false.
+            if (other == null)
+            {
+                return false;
+            }
             if (!this._factor.Equals(other.Factor))
             {
                 return false;

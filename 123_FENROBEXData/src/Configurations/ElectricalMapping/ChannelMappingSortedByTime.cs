@@ -103,8 +103,8 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
             {
                 if (isValidPhChannel)
                 {
-                    // The entry is appended without sorting, so an insert in the middle leaves the
-                    // list out of StartTime order until a later Sort.
+                    // The entry is appended and the list is sorted afterwards, so an insert in the
+                    // middle keeps StartTime order.
                     this._channelsAndFactorsByTimeList.Add(phChWithUpdatedTimes);
                 }
                 else
@@ -117,6 +117,7 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
                         this._channelsAndFactorsByTimeList.Add(phChWithUpdatedTimes);
                     }
                 }
+                this._channelsAndFactorsByTimeList.Sort();
             }
         }
         /// <summary>
@@ -167,6 +168,7 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
                         this._channelsAndFactorsByTimeList.Add(phChWithUpdatedTimes);
                     }
                 }
+                this._channelsAndFactorsByTimeList.Sort();
             }
         }
 
@@ -213,6 +215,7 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
                         this._channelsAndFactorsByTimeList.Add(phChWithUpdatedTimes);
                     }
                 }
+                this._channelsAndFactorsByTimeList.Sort();
             }
         }
 
@@ -232,6 +235,11 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
                 // just before newData and not one after it.
                 RemoveFromListItemsWithLatestStartTime(newData.StartTime);
                 UpdateEndTime(newData.StartTime);
+                ChannelMappingStartEndTime last = GetLastItem();
+                if (last != null && last.EndTime > newData.StartTime)
+                {
+                    last.EndTime = newData.StartTime;
+                }
                 this._channelsAndFactorsByTimeList.Add(newData);
                 this._channelsAndFactorsByTimeList.Sort();
             }
@@ -304,6 +312,7 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
                     else
                     {
                         this._channelsAndFactorsByTimeList[i - 1].EndTime = newData.StartTime;
+                        newData.EndTime = this._channelsAndFactorsByTimeList[i].StartTime;
                         this._channelsAndFactorsByTimeList.Insert(i, newData);
                     }
 
@@ -598,9 +607,9 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
                 }
                 else if (value.StartTime > startTime)
                 {
-                    // Every later entry sets result.EndTime, so after a full scan it holds the
-                    // last later StartTime, not the nearest one.
-                    result.EndTime = value.StartTime;
+                    // Later entries can only lower result.EndTime, so after a full scan it holds
+                    // the nearest later StartTime.
+                    result.EndTime = Math.Min(result.EndTime, value.StartTime);
                     // Later entries gain the new entry's mappings only for phases they lack. Since
                     // result is still empty at this point, this only has an effect if an earlier
                     // merge filled it.
@@ -625,8 +634,12 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
                 return false;
             }
 
-            // Only checks that every item of obj is contained here, so a collection holding extra
-            // items still compares equal to a smaller one.
+            // Both collections must hold the same number of items, and every item of obj must be
+            // contained here.
+            if (objAsType.Count != this.Count)
+            {
+                return false;
+            }
             foreach(ChannelMappingStartEndTime item in objAsType.ChannelsAndFactorsByTimeList)
             {
                 if(!this._channelsAndFactorsByTimeList.Contains(item))

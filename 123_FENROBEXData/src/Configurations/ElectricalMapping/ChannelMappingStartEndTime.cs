@@ -387,9 +387,9 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
         }
         public override int GetHashCode()
         {
-            // Reference hash while Equals compares values, so equal instances can hash
-            // differently.
-            return base.GetHashCode();
+            // Hash uses only the times, which Equals also compares, so equal instances hash
+            // alike.
+            return this._startTime.GetHashCode() ^ (this._endTime.GetHashCode() * 31);
         }
         #endregion
 

@@ -139,14 +139,14 @@ namespace FENROBEX.Data.Configurations.ElectricalMapping
 
         #region Public Methods
         /// <summary>
-        /// Feeders without a network are already keys in _feederNetworkMap, so this sum counts each
-        /// of them twice: 3 networked plus 2 unassigned feeders give 7.
+        /// Feeders without a network are already keys in _feederNetworkMap, so the map alone counts
+        /// every feeder once: 3 networked plus 2 unassigned feeders give 5.
         /// </summary>
         public int FeedersCount
         {
             get
             {
-                return _feederNetworkMap.Count + _feedersWithoutNetwork.Count;
+                return _feederNetworkMap.Count;
             }
         }
         public string GetXML()

@@ -36,11 +36,15 @@ namespace FENROBEX.Data.Configurations.SystemElectricalMapping
 
         /// <summary>
         /// Equality is start time, end time and type. A null or non-matching argument becomes null
-        /// through "as" and then throws on the first field read.
+        /// through "as" and is not equal.
         /// </summary>
         public override bool Equals(object obj)
         {
             ChannelTypeAndTimes other = obj as ChannelTypeAndTimes;
+            if (other == null)
+            {
+                return false;
+            }
             if (!this.StartTime.Equals(other.StartTime))
             {
                 return false;

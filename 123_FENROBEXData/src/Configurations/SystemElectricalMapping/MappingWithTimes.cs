@@ -59,8 +59,12 @@ namespace FENROBEX.Data.Configurations.SystemElectricalMapping
         public override bool Equals(object obj)
         {
             MappingWithTimes other = obj as MappingWithTimes;
-            // A null or foreign argument throws here. Name is not compared, so mappings that
+            // A null or foreign argument is not equal. Name is not compared, so mappings that
             // differ only by name are equal.
+            if (other == null)
+            {
+                return false;
+            }
             if (!this.StartTime.Equals(other.StartTime))
             {
                 return false;

@@ -35,8 +35,11 @@ namespace FENROBEX.Data.Configurations.SystemElectricalMapping
         public override bool Equals(object obj)
         {
             NameAndTimes other = obj as NameAndTimes;
-            // A null or non-matching argument throws on the first field read. A null Name on this
-            // instance throws as well.
+            // A null or non-matching argument is not equal. A null Name on this instance throws.
+            if (other == null)
+            {
+                return false;
+            }
             if (!this.StartTime.Equals(other.StartTime))
             {
                 return false;

@@ -38,6 +38,10 @@ namespace FENROBEX.Data.Configurations.SystemElectricalMapping
         public override bool Equals(object obj)
         {
             PhaseAndTimes other = obj as PhaseAndTimes;
+            if (other == null)
+            {
+                return false;
+            }
             if (!this.StartTime.Equals(other.StartTime))
             {
                 return false;

@@ -72,10 +72,12 @@ namespace FENROBEX.Data.Configurations.SystemElectricalMapping
             foreach (var item in other.CurrentTagList)
             {
 
-                // This is ICollection Contains on the key/value pair, so the List<uint> values are
-                // compared by reference. Equal lists that are separate instances make this false,
-                // and each constructor copies the lists.
-                if (!this.CurrentTagList.Contains(item))
+                // The key is looked up and the List<uint> values are compared by content, since
+                // each constructor copies the lists into separate instances.
+                List<uint> channels;
+                if (!this.CurrentTagList.TryGetValue(item.Key, out channels)
+                    || !(channels == item.Value
+                         || (channels != null && item.Value != null && channels.SequenceEqual(item.Value))))
                 {
                     return false;
                 }

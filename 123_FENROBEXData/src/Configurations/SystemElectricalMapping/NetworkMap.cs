@@ -61,9 +61,12 @@ namespace FENROBEX.Data.Configurations.SystemElectricalMapping
             foreach (var item in other.VoltageTags)
             {
 
-                // Contains on a key/value pair compares the List<uint> values by reference, so
-                // copied lists with the same channels do not match.
-                if (!this.VoltageTags.Contains(item))
+                // Channel lists are compared element by element, so copied lists with the same
+                // channels match.
+                List<uint> channels;
+                if (!this.VoltageTags.TryGetValue(item.Key, out channels)
+                    || !(channels == item.Value
+                         || (channels != null && item.Value != null && channels.SequenceEqual(item.Value))))
                 {
                     return false;
                 }

@@ -45,10 +45,13 @@ namespace FENROBEX.Data.Configurations.Tag
             {
                 throw new ArgumentNullException(nameof(tag));
             }
-            // The order list takes the tag first, so the base call must succeed for the two to
-            // stay in step.
-            _tags.Add(tag);
+            // The order list takes the tag only after the base call succeeds, and only once, so
+            // the two stay in step.
             base.AddTagConfiguration(tag, valuesAndComponent);
+            if (!_tags.Contains(tag))
+            {
+                _tags.Add(tag);
+            }
         }
 
         public override void RemoveTag(ConfigurationParameterBase tag)
@@ -118,8 +121,13 @@ namespace FENROBEX.Data.Configurations.Tag
 
         public override int GetHashCode()
         {
-            // The list hash is reference based, so two equal maps can still give different hashes.
-            return _tags.GetHashCode() ^ base.GetHashCode();
+            // The hash follows the tags in order, so two equal maps give the same hash.
+            int hash = 17;
+            foreach (ConfigurationParameterBase t in _tags)
+            {
+                hash = unchecked(hash * 31 + (t?.GetHashCode() ?? 0));
+            }
+            return hash;
         }
     }
 }

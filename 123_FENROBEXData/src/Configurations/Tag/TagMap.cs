@@ -171,7 +171,7 @@ namespace FENROBEX.Data.Configurations.Tag
             _mapLock.EnterReadLock();
             try
             {
-                parameters = _map.Keys;
+                parameters = new List<ConfigurationParameterBase>(_map.Keys);
             }
             finally
             {
@@ -200,7 +200,7 @@ namespace FENROBEX.Data.Configurations.Tag
             _mapLock.EnterReadLock();
             try
             {
-                parameters = _map.Keys;
+                parameters = new List<ConfigurationParameterBase>(_map.Keys);
             }
             finally
             {

@@ -62,7 +62,10 @@ namespace FENROBEX.Data.Configurations.Utilities
         public override int GetHashCode()
         {
 
-            return base.GetHashCode();
+            unchecked
+            {
+                return ((From != null ? From.GetHashCode() : 0) * 397) ^ (To != null ? To.GetHashCode() : 0);
+            }
         }
         #endregion Overrides
 

@@ -96,6 +96,10 @@ namespace FENROBEX.Data.Configurations.Utilities
                 }
                 else if (reader.NodeType == XmlNodeType.Element)
                 {
+                    if (reader.Name == "Feeders" && reader.IsEmptyElement)
+                    {
+                        return;
+                    }
                     if (reader.Name == "Feeder")
                     {
                         // Moves onto the text node inside Feeder, because a Feeder element itself

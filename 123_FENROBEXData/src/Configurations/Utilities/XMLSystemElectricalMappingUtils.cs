@@ -189,6 +189,7 @@ namespace FENROBEX.Data.Configurations.Utilities
 
             // Channels are grouped by type, one ChannelTypeMap per type present in channelToType.
             var typeToChannels = new Dictionary<ChannelTypeEnum, ChannelsAndUnits>();
+            var typesWithUnits = new HashSet<ChannelTypeEnum>();
             foreach (var item in channelToType)
             {
                 if (!typeToChannels.ContainsKey(item.Value))
@@ -204,6 +205,11 @@ namespace FENROBEX.Data.Configurations.Utilities
                 if (channelToUnits.TryGetValue(item.Key, out var unit))
                 {
                     typeToChannels[item.Value].Units += unit + ",";
+                    typesWithUnits.Add(item.Value);
+                }
+                else
+                {
+                    typeToChannels[item.Value].Units += UnitsEnum.Default.ToString() + ",";
                 }
             }
 
@@ -233,12 +239,11 @@ namespace FENROBEX.Data.Configurations.Utilities
                     // An entry always has at least one channel, so the string is never empty here.
                     var text = item.Value.Channels.Remove(item.Value.Channels.Length - 1);
                     writer.WriteElementString(ElectricalXMLAttributes.Channels.ToString(), text);
-                    if (!string.IsNullOrEmpty(item.Value.Units))
+                    if (typesWithUnits.Contains(item.Key))
                     {
-                        // Units are only appended for channels that have an entry in
-                        // channelToUnits, so this list can be shorter than the channel list. The
-                        // reader pairs units with channels by position and gives the remaining
-                        // channels the default unit.
+                        // Channels without an entry in channelToUnits get the default unit name,
+                        // so this list has one unit per channel. The reader pairs units with
+                        // channels by position.
                         var units = item.Value.Units.Remove(item.Value.Units.Length - 1);
                         writer.WriteElementString(ElectricalXMLAttributes.Units.ToString(), units);
                     }
@@ -1525,6 +1530,8 @@ namespace FENROBEX.Data.Configurations.Utilities
 
         private static Dictionary<TagConfigEnum, List<uint>> ReadTagsAndChannels(XmlReader reader)
         {
+            reader.MoveToContent();
+            bool isListStartElement = !reader.IsEmptyElement;
             reader.ReadStartElement(ElectricalXMLAttributes.TagAndChannelsList.ToString());
             reader.MoveToContent();
 
@@ -1537,8 +1544,8 @@ namespace FENROBEX.Data.Configurations.Utilities
                 Enum.TryParse(reader.ReadElementString(ElectricalXMLAttributes.Tag.ToString()), out TagConfigEnum tag);
                 string channelsStr = reader.ReadElementString(ElectricalXMLAttributes.Channels.ToString());
                 var channels = new List<uint>();
-                // An empty Channels text splits into one empty entry, which parses to channel 0.
-                var splitStrings = channelsStr.Split(',');
+                // An empty Channels text splits into no entries, so no channel is added.
+                var splitStrings = channelsStr.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var item in splitStrings)
                 {
                     uint.TryParse(item, out uint chl);
@@ -1551,8 +1558,11 @@ namespace FENROBEX.Data.Configurations.Utilities
                 reader.ReadEndElement();    //end TagsAndChannels
                 reader.MoveToContent();
             }
-            reader.ReadEndElement();    //end list
-            reader.MoveToContent();
+            if (isListStartElement)
+            {
+                reader.ReadEndElement();    //end list
+                reader.MoveToContent();
+            }
 
             return result;
         }

@@ -41,6 +41,8 @@ namespace FENROBEX.Server.Common.Xml
         public XmlDocument Compare()
         {
             _IsEqual = true;
+            _ResultXml = new XmlDocument();
+            _ResultXml.LoadXml(_RequestXml.InnerXml);
             // Starts at the root element, whatever top-level nodes come before it.
             Dfs(_RequestXml.DocumentElement);
             return _ResultXml;
@@ -49,6 +51,8 @@ namespace FENROBEX.Server.Common.Xml
         public XmlDocument CompareG4KConfigurationFile()
         {
             _IsEqual = true;
+            _ResultXml = new XmlDocument();
+            _ResultXml.LoadXml(_RequestXml.InnerXml);
             DfsG4KConfigurationFile(_RequestXml.DocumentElement);
             return _ResultXml;
         }
@@ -192,8 +196,8 @@ namespace FENROBEX.Server.Common.Xml
         }
 
         /// <summary>
-        /// Order-insensitive attribute match. A matching attribute with an empty value still counts
-        /// as a mismatch.
+        /// Order-insensitive attribute match. An attribute whose name is missing counts as a
+        /// mismatch.
         /// </summary>
         private bool IsAtrributesEqual(XmlAttributeCollection FirstAttributes, XmlAttributeCollection SecondAttributes)
         {
@@ -215,9 +219,9 @@ namespace FENROBEX.Server.Common.Xml
             {
                 string Key = Attribute.Name;
                 string Val = string.Empty;
-                Atributes.TryGetValue(Key, out Val);
+                bool IsFound = Atributes.TryGetValue(Key, out Val);
 
-                if (string.IsNullOrEmpty(Val) || Val != Attribute.Value)
+                if (!IsFound || Val != Attribute.Value)
                 {
                     return false;
                 }

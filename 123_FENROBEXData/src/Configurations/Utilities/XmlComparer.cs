@@ -37,14 +37,18 @@ namespace FENROBEX.Data.Configurations.Utilities
         {
             // This is reset on every call, so IsEqual reflects only the latest comparison.
             _IsEqual = true; // Is Request XML equal to Response XML
-            DfsG4KConfigurationFile(_RequestXml.FirstChild);
+            _ResultXml = new XmlDocument();
+            _ResultXml.LoadXml(_RequestXml.InnerXml);
+            DfsG4KConfigurationFile(_RequestXml.DocumentElement);
             return _ResultXml;
         }
 
         public XmlDocument CompareG4KConfigurationFile()
         {
             _IsEqual = true; // Is Request XML equal to Response XML
-            DfsG4KConfigurationFile(_RequestXml.FirstChild);
+            _ResultXml = new XmlDocument();
+            _ResultXml.LoadXml(_RequestXml.InnerXml);
+            DfsG4KConfigurationFile(_RequestXml.DocumentElement);
             return _ResultXml;
         }
 
@@ -230,10 +234,9 @@ namespace FENROBEX.Data.Configurations.Utilities
             {
                 string FirstAttributeName = attr.Name;
                 string FirstAttributeValue = string.Empty; //Not Found return empty string
-                FirstAttributeDic.TryGetValue(FirstAttributeName, out FirstAttributeValue);
-                // An attribute with an empty value on both sides still counts as not equal,
-                // because an empty value and a missing name look the same here.
-                if (string.IsNullOrEmpty(FirstAttributeValue) || FirstAttributeValue != attr.Value)
+                bool IsFound = FirstAttributeDic.TryGetValue(FirstAttributeName, out FirstAttributeValue);
+                // An attribute whose name is missing from the first collection counts as not equal.
+                if (!IsFound || FirstAttributeValue != attr.Value)
                 {
                     return false;
                 }

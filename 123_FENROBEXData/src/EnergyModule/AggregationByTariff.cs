@@ -41,12 +41,12 @@ namespace FENROBEX.Data.EnergyModule
             return BillilngID == otherAsAggregationByTariff.BillilngID && TariffID == otherAsAggregationByTariff.TariffID && base.Equals(other);
         }
         /// <summary>
-        /// Price is in the hash but not in Equals, so two categories that are equal but were priced
-        /// at different times can get different hashes.
+        /// Price is left out of the hash, as it is out of Equals, so two equal categories priced
+        /// at different times get the same hash.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode() ^ BillilngID.GetHashCode() ^ TariffID.GetHashCode() ^ Price.GetHashCode();
+            return base.GetHashCode() ^ BillilngID.GetHashCode() ^ TariffID.GetHashCode();
         }
     }
 }

@@ -115,7 +115,7 @@ namespace FENROBEX.Data.EnergyModule.Charges
                 {
                     // Tariff pivot writes every value under its own tariff key and then continues
                     // straight to the next slot, so the shared write and colour step below is
-                    // never reached for it. Only the first group index is used here.
+                    // never reached for it. Each value uses the group index at its own position.
                     case GroupingType.Tariff:
                         {
                             if (!TryGetValues(timeStampUTC, out values))
@@ -123,8 +123,10 @@ namespace FENROBEX.Data.EnergyModule.Charges
                                 continue;
                             }
 
+                            int valuePosition = 0;
                             foreach (EnergyValue value in values)
                             {
+                                int valueGroupIndex = groupingIdexes[Math.Min(valuePosition++, groupingIdexes.Count - 1)];
                                 TariffData tariffData = value.Tariff;
                                 PQZDateTime? additionalData = null;
                                 // Adding the timestamp to the key keeps slots with different
@@ -138,13 +140,13 @@ namespace FENROBEX.Data.EnergyModule.Charges
                                 if (isCostAggregation)
                                 {
                                     aggregationValue = value.GetCost();
-                                    groupingObject.Groups[groupingIdexes.First()].SetValue(groupingObjectKey, aggregationValue, AggregationSetType.Sum);
+                                    groupingObject.Groups[valueGroupIndex].SetValue(groupingObjectKey, aggregationValue, AggregationSetType.Sum);
                                 }
                                 else
                                 {
                                     // Quantities go through a virtual hook so demand charges can
                                     // keep the maximum instead of a sum.
-                                    AggregateTariffMeasurement(ref groupingObject, groupingObjectKey, groupingIdexes, value);
+                                    AggregateTariffMeasurement(ref groupingObject, groupingObjectKey, new List<int> { valueGroupIndex }, value);
                                 }
                               
                                 groupingObject.AddColorToCategory(groupingObjectKey, tariffData.Color);
@@ -178,10 +180,9 @@ namespace FENROBEX.Data.EnergyModule.Charges
                     if ((values != null) && (values.Count > 0))
                     {
 
-                        // Iterates over group indexes, not values: value j goes to group j. With a
-                        // single group index only values[0] is written, so later step or tariff
-                        // values of that slot are left out.
-                        for (int j = 0; j < groupingIdexes.Count; j++)
+                        // Iterates over values: value j goes to group j. With a single group
+                        // index every step or tariff value of that slot goes to that group.
+                        for (int j = 0; j < values.Count; j++)
                         {
                             double value = values[j].WeightedValue;
                             if (isCostAggregation)
@@ -189,7 +190,7 @@ namespace FENROBEX.Data.EnergyModule.Charges
                                 value = values[j].GetCost();
                             }
 
-                            groupingObject.Groups[groupingIdexes[j]].SetValue(groupingObjectKey, value, AggregationSetType.Sum);
+                            groupingObject.Groups[groupingIdexes[Math.Min(j, groupingIdexes.Count - 1)]].SetValue(groupingObjectKey, value, AggregationSetType.Sum);
                         }
                     }
                 }

@@ -33,8 +33,8 @@ namespace FENROBEX.Data.EnergyModule.Charges
             EnergyChargeData.TimeObject.GetStartEndResolutionIndex(out int startIndex, out int endIndex);
             PQZDateTime billingStartTimeUTC = EnergyChargeData.TimeObject.BillingsStartPeriodTime;
 
-            // The counter advances only in the inner loop below, which runs to the index of the
-            // period end.
+            // The counter advances in the inner loop below, which runs to the index of the
+            // period end, or by one slot when no step list applies.
             for (int i = startIndex; i < endIndex;)
             {
                 PQZDateTime timeStampUTC = EnergyChargeData.TimeObject.GetTime(i);
@@ -97,6 +97,11 @@ namespace FENROBEX.Data.EnergyModule.Charges
                         PQZDateTime date = EnergyChargeData.TimeObject.GetTime(i);
                         _energyValuesMap.Add(new List<EnergyValue>() { demand });
                     }
+                }
+                else
+                {
+                    _energyValuesMap.Add(new List<EnergyValue>());
+                    i++;
                 }
             }
 

@@ -27,11 +27,11 @@ namespace FENROBEX.Data.EnergyModule.Charges.Penalties
 			if (this.Penalty != null)
 			{
 				// With no penalty data, _chargesToPenalize stays as it was, and if it was never
-				// set the Count check below throws.
+				// set the check below returns.
 				this._chargesToPenalize = this._billingCharges.Where (x => Penalty.SelecedChargesID.Contains (x.ID)).ToList ();
 			}
 
-			if (this._chargesToPenalize.Count == 0)
+			if (this._chargesToPenalize == null || this._chargesToPenalize.Count == 0)
 				return;
 
 			int endOfMonth = this.EnergyChargeData.Billing.ConfigurationCollection.BillingDay;

@@ -103,7 +103,7 @@ namespace FENROBEX.Data.EnergyModule.Charges.Penalties
 				this._chargesToPenalize = this._billingCharges.Where (x=> Penalty.SelecedChargesID.Contains (x.ID)).ToList () ;
 			}
 
-			if (this._chargesToPenalize.Count == 0)
+			if (this._chargesToPenalize == null || this._chargesToPenalize.Count == 0)
 				return;
 
 			int endOfMonth = this.EnergyChargeData.Billing.ConfigurationCollection.BillingDay;

@@ -35,8 +35,10 @@ namespace FENROBEX.Data.EnergyModule
             Boolean flag = BillingDate == other.BillingDate &&
                                Feeder.Equals(other.Feeder) &&
                                Charge.Equals(other.Charge) &&
-                               Tariff.Item1.Equals(other.Tariff.Item1) &&
-                               Tariff.Item2 == other.Tariff.Item2 &&
+                               (Tariff == null ? other.Tariff == null :
+                                   other.Tariff != null &&
+                                   Tariff.Item1.Equals(other.Tariff.Item1) &&
+                                   Tariff.Item2 == other.Tariff.Item2) &&
                                CostObj.Equals(other.CostObj);
 
             if (QuantityObj != null && other.QuantityObj != null)

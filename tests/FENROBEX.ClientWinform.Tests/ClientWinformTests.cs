@@ -264,6 +264,59 @@ namespace FENROBEX.ClientWinform.Tests
         }
 
         [Fact]
+        public void AUserDefinedNegativeOffsetWithMinutesKeepsItsSign()
+        {
+            using (ucRegionalSettings regional = new ucRegionalSettings())
+            {
+                // GMT -05:30 picked in the two lists, as a user in a half-hour zone west of UTC does.
+                ((LookUpEdit)Field(regional, "cmbGMTHours")).EditValue = "-05";
+                ((LookUpEdit)Field(regional, "cmbGMTMins")).EditValue = "30";
+                typeof(ucRegionalSettings).GetMethod("SetUserDefinedTime", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(regional, null);
+                Assert.Equal(new TimeSpan(-5, -30, 0).Ticks, (long)Field(regional, "_GMTTicks"));
+            }
+        }
+
+        [Fact]
+        public void ABlankRowInTheServersListIsLeftOut()
+        {
+            using (Form form = new Form())
+            {
+                var servers = new FENROBEX.Client.Winform.UIElements.Preferences.Utils.ucSelectFENROBEXServers { Dock = DockStyle.Fill };
+                form.Controls.Add(servers);
+                form.Show();
+                try
+                {
+                    servers.LoadData();
+                    // A row the user added to the grid and left empty.
+                    System.Data.DataTable table = (System.Data.DataTable)((DevExpress.XtraGrid.GridControl)Field(servers, "grdServersList")).DataSource;
+                    table.Rows.Clear();
+                    table.Rows.Add(table.NewRow());
+                    table.Rows.Add("http://127.0.0.1/FENROBEX");
+                    Assert.Equal(new[] { "http://127.0.0.1/FENROBEX" }, servers.ServersUrls);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void AComponentCreationThatFailsIsReportedToTheWizard()
+        {
+            using (var progress = new FENROBEX.Client.Winform.UIElements.Main.Wizard.ComponentsCreationWizard.ucComponentCreationProgress())
+            {
+                bool? finished = null;
+                progress.eCreationFinished += (result, msg) => finished = result;
+                // The worker ended with an error, e.g. the server read back nothing after a failed creation.
+                var completed = new System.ComponentModel.RunWorkerCompletedEventArgs(null, new NullReferenceException(), false);
+                typeof(FENROBEX.Client.Winform.UIElements.Main.Wizard.ComponentsCreationWizard.ucComponentCreationProgress)
+                    .GetMethod("bgWorker_RunWorkerCompleted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(progress, new object[] { null, completed });
+                Assert.Equal(false, finished);
+            }
+        }
+
+        [Fact]
         public void PreferencesChangingTheLanguageTranslateTheMainWindow()
         {
             // As Program.Main loads them; the French file (English until translated) gets one French text.

@@ -236,6 +236,31 @@ namespace FENROBEX.ClientWinform.Tests
         }
 
         [Fact]
+        public void AnEnergyTaskOpenedForEditingKeepsItsGmtOffsetAndRecordDuration()
+        {
+            using (Form form = new Form())
+            {
+                var page = new FENROBEX.Client.Winform.UIElements.Main.Wizard.JobWizard.JobEnergyWizard.ucJobPageEnergyData { Dock = DockStyle.Fill };
+                form.Controls.Add(page);
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    // A task saved at GMT-05:30 with one energy record an hour, opened for editing.
+                    page.InitializePage(new FENROBEX.Server.Common.Jobs.JobEnergyMeterParameters { GMTOffset = new TimeSpan(-5, -30, 0).Ticks, EnergyRecordDuration = TimeSpan.FromMinutes(60).Ticks });
+                    Assert.Equal("-05", ((LookUpEdit)Field(page, "cboGMTHours")).EditValue);
+                    Assert.Equal("30", ((LookUpEdit)Field(page, "cboGMTMins")).EditValue);
+                    Assert.Equal(new TimeSpan(-5, -30, 0).Ticks, page.GMTOffset);
+                    Assert.Equal(TimeSpan.FromMinutes(60).Ticks, page.RecordDuration);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void AFileDroppedOnTheMapIsIgnored()
         {
             using (Form form = new Form())

@@ -261,6 +261,34 @@ namespace FENROBEX.ClientWinform.Tests
         }
 
         [Fact]
+        public void TemplateParametersListedTwiceStillFillTheTree()
+        {
+            using (Form form = new Form())
+            {
+                var page = new FENROBEX.Client.Winform.UIElements.Main.Wizard.TemplateWizard.ucTemplatePageParametersSelection { Dock = DockStyle.Fill };
+                form.Controls.Add(page);
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    // The site's generated parameter list names RMS_V1 twice.
+                    var data = new System.Collections.Generic.Dictionary<FENROBEX.Server.Common.Site.SiteParameter, object>
+                    {
+                        { FENROBEX.Server.Common.Site.SiteParameter.GeneratedParameters, new System.Collections.Generic.List<string> { "RMS_V1", "THD_V1", "RMS_V1" } }
+                    };
+                    page.GetType().GetMethod("OnUILoadData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { null, data, new object[0] });
+                    TreeList left = (TreeList)Field(Field(page, "ucMultiItemTreeListSelector1"), "leftTreeList");
+                    Assert.NotNull(left.FindNodeByFieldValue("InvisibleParameters", "RMS_V1"));
+                    Assert.NotNull(left.FindNodeByFieldValue("InvisibleParameters", "THD_V1"));
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void AFileDroppedOnTheMapIsIgnored()
         {
             using (Form form = new Form())

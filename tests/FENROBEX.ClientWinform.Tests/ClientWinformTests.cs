@@ -370,6 +370,56 @@ namespace FENROBEX.ClientWinform.Tests
         }
 
         [Fact]
+        public void UncheckingSaveSettingsForADatabaseConnectionKeepsTheOtherPreferences()
+        {
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(frmMain).Assembly.GetType("FENROBEX.Client.Winform.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["Language"] = "French";
+            settings["DatabaseServerName"] = "DBHOST"; // saved before, so the box opens checked
+            using (Form form = new Form())
+            {
+                var connection = new ucModifyCompConnectionToDB { Dock = DockStyle.Fill };
+                form.Controls.Add(connection);
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    CheckEdit save = (CheckEdit)Field(connection, "chkSaveSettings");
+                    Assert.True(save.Checked);
+                    save.Checked = false;
+                    Assert.Equal("127.0.0.1", settings["DatabaseServerName"]);
+                    Assert.Equal("French", settings["Language"]);
+                }
+                finally
+                {
+                    settings["Language"] = "English";
+                    settings["DatabaseServerName"] = "127.0.0.1";
+                    settings.Save();
+                    form.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void AnAttachmentWithoutAnExtensionOpensItsSaveDialog()
+        {
+            using (Form form = new Form())
+            {
+                var file = new ucOpenSaveFile { FileName = "README", Dock = DockStyle.Fill };
+                form.Controls.Add(file);
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    Assert.Equal("README", ((Control)Field(file, "txtName")).Text);
+                    Assert.Equal(string.Empty, ((Control)Field(file, "txtType")).Text);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
+        }
+        [Fact]
         public void PreferencesChangingTheLanguageTranslateTheMainWindow()
         {
             // As Program.Main loads them; the French file (English until translated) gets one French text.

@@ -160,6 +160,32 @@ namespace FENROBEX.ClientWinform.Tests
             }
         }
 
+        [Fact]
+        public void AServerLoginIsKeptAsTypedInMemoryAndAcrossTheServersFile()
+        {
+            FENROBEXRepository repository = FENROBEXRepository.Instance;
+            repository.ServerConfigurations["LOGINSERVER"] = new ServerConfigDetails { PhysicalName = "LOGINSERVER", ServerURL = new Uri("http://127.0.0.1:1/FENROBEX") };
+            try
+            {
+                // As the login dialog stores them; then the servers file is read again, as a next start does.
+                repository.UpdateServerConfiguration("LOGINSERVER", "operator", "secret");
+                string user, password;
+                repository.GetUserCredentialsFromConfiguration("LOGINSERVER", out user, out password);
+                Assert.Equal("secret", password);
+                Assert.DoesNotContain("secret", File.ReadAllText(repository.ConfigurationFile));
+
+                repository.LoadServersConfigurations();
+                repository.GetUserCredentialsFromConfiguration("LOGINSERVER", out user, out password);
+                Assert.Equal("operator", user);
+                Assert.Equal("secret", password);
+            }
+            finally
+            {
+                repository.RemoveServerFromConfigurationAndRepository("LOGINSERVER");
+                repository.DeleteServersConfigurationFile();
+            }
+        }
+
         private static object Field(object o, string name)
         {
             return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -419,6 +445,19 @@ namespace FENROBEX.ClientWinform.Tests
                 }
             }
         }
+        [Fact]
+        public void CancelClosesTheProgressWindowOfAnOperationThatAllowsIt()
+        {
+            using (frmProgressStatus form = new frmProgressStatus(new Progress { AllowCancel = true }, "Working", frmProgressStatus.StatusIcon.NoIcon))
+            {
+                form.Show();
+                Application.DoEvents();
+                ((SimpleButton)Field(form, "cmdCancel")).PerformClick();
+                Application.DoEvents();
+                Assert.False(form.Visible);
+            }
+        }
+
         [Fact]
         public void PreferencesChangingTheLanguageTranslateTheMainWindow()
         {

@@ -459,6 +459,35 @@ namespace FENROBEX.ClientWinform.Tests
         }
 
         [Fact]
+        public void AnOperationFailingUnderAProgressWindowReportsItsError()
+        {
+            Exception error = null;
+            bool finished = false;
+            var operation = new OperationWithProgress("FailingOperation", "Working", o => { throw new InvalidOperationException("broken"); });
+            operation.eOperationFinished += (result, cancelled, e) => { error = e; finished = true; };
+
+            // The window is closed as a user does once the operation has ended (stuck: after 5 s).
+            int ticks = 0;
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+            closer.Tick += (s, e) =>
+            {
+                if (finished || ++ticks > 50)
+                    foreach (Form f in Application.OpenForms.OfType<frmProgressStatus>().ToList()) f.Close();
+            };
+            closer.Start();
+            try
+            {
+                operation.DoOperation(null);
+            }
+            finally
+            {
+                closer.Stop();
+            }
+            Assert.True(finished);
+            Assert.IsType<InvalidOperationException>(error);
+        }
+
+        [Fact]
         public void PreferencesChangingTheLanguageTranslateTheMainWindow()
         {
             // As Program.Main loads them; the French file (English until translated) gets one French text.

@@ -475,6 +475,7 @@ namespace FENROBEX.ClientWinform.Tests
                     foreach (Form f in Application.OpenForms.OfType<frmProgressStatus>().ToList()) f.Close();
             };
             closer.Start();
+            Application.DoEvents(); // messages left by windows closed before; queued, they can end the dialog's loop at once
             try
             {
                 operation.DoOperation(null);

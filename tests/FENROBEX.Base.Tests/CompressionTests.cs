@@ -61,6 +61,18 @@ namespace FENROBEX.Base.Tests
         }
 
         [Fact]
+        public void SparseArrayKeepsNaNRunsLongerThanOneMarker()
+        {
+            float[] values = new float[70002];
+            for (int i = 1; i < 70001; i++)
+                values[i] = float.NaN;
+            values[0] = 1f;
+            values[70001] = 2f;
+
+            Assert.Equal(values, SparseFloatArray.DeCompressArray(SparseFloatArray.CompressArray(values)));
+        }
+
+        [Fact]
         public void FilesRoundTripThroughZip()
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

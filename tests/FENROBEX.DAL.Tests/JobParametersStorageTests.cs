@@ -96,6 +96,26 @@ namespace FENROBEX.DAL.Tests
         }
 
         [Fact]
+        public void DoubleReportParameterReadsBackUnderACommaDecimalCulture()
+        {
+            JobReportParameters parameters = new JobReportParameters();
+            parameters.ReportInformation = new ReportInfo { ReportClassTypeFullName = "Reports.Daily", AssemblyPath = "Reports.dll", Code = "D1" };
+            parameters.ParameterValues.Add(new ReportParamValue("Limit", ParameterType.Double, 1.5));
+
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                JobReportParameters read = (JobReportParameters)FromRows(ToRows(parameters), JobTypeEnum.SiteReportGeneratorJob);
+                Assert.Equal(1.5, Assert.Single(read.ParameterValues).Value);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void JobClassNamesMapToTheirJobTypeAndNoRowsGiveNoParameters()
         {
             MethodInfo getClassType = Converters.GetMethod("GetClassType");

@@ -20,6 +20,22 @@ namespace FENROBEX.Tests
         }
 
         [Fact]
+        public void XmlComparerTakesARequestWithoutDeclarationAndWithComments()
+        {
+            var request = new System.Xml.XmlDocument();
+            request.LoadXml("<a><!-- limits --><b>1</b><c><![CDATA[x]]></c></a>");
+            var response = new System.Xml.XmlDocument();
+            response.LoadXml("<a><b>1</b><c>y</c></a>");
+
+            var comparer = new FENROBEX.Common.Xml.XmlComparer(request, response);
+            System.Xml.XmlDocument result = comparer.Compare();
+
+            Assert.False(comparer.IsEqual);
+            Assert.Equal("Equal", result.SelectSingleNode("/a/b/@Result").Value);
+            Assert.Equal("NotEqual", result.SelectSingleNode("/a/c/@Result").Value);
+        }
+
+        [Fact]
         public void FixedPointConvertersRoundTrip()
         {
             Assert.Equal(-1.0f, FENROBEXConverters.Convert511ToFloat(0x8800));

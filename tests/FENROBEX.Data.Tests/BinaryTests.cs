@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using FENROBEX.Data.Binary.Chunks.Data.Channels;
 using FENROBEX.Data.Binary.Chunks.Data.Channels.HarmonicAverage;
+using FENROBEX.Data.Binary.Chunks.Data.Channels.SimpleAnalogue;
 using FENROBEX.Data.MathProcessor.FFT;
 using Xunit;
 
@@ -39,6 +40,41 @@ namespace FENROBEX.Data.Tests
             Assert.True(rest.TryGetNumberOfCycles(out int restCycles));
             Assert.Equal(new[] { 3, 2 }, new[] { headCycles, restCycles });
             Assert.Equal(channel.GetRawData(), channel.Clone().GetRawData());
+        }
+
+        [Fact]
+        public void HarmonicRunLongerThan8191CyclesKeepsItsLength()
+        {
+            var encoded = new ChannelHarmonicsAverageXYFormatedData();
+            var first = new HarmonicData();
+            first.Cycles.Add(10000);
+            first.XParams.Add(100);
+            first.YParams.Add(-5);
+            encoded.AddHarmonic(1, first);
+            var channel = new ChannelHarmonicsAverage(false, 1.0f) { Data = encoded.GetRawData() };
+
+            Assert.True(channel.TryGetNumberOfCycles(out int cycles));
+            Assert.Equal(10000, cycles);
+        }
+
+        [Fact]
+        public void Analogue32SplitInsideZeroRunKeepsTheRest()
+        {
+            var encoded = new ChannelSimpleAnalogue32FormatedData();
+            encoded.Cycles.AddRange(new ushort[] { 3, 5 });
+            encoded.Amplitude.AddRange(new[] { 7, 9 });
+            byte[] data = encoded.GetRawData();
+            // A zero-amplitude run of 10 cycles (type bits 100, no amplitude) before both runs.
+            data = BitConverter.GetBytes((ushort)(0x8000 | 10)).Concat(data).ToArray();
+            var channel = new ChannelSimpleAnalogue32 { Data = data };
+
+            ChannelDataBase rest = channel.SplitChannel(4, out ChannelDataBase head);
+            Assert.True(head.TryGetNumberOfCycles(out int headCycles));
+            Assert.True(rest.TryGetNumberOfCycles(out int restCycles));
+            Assert.Equal(new[] { 4, 14 }, new[] { headCycles, restCycles });
+            var restData = (ChannelSimpleAnalogue32FormatedData)rest.GetFormatedData();
+            Assert.Equal(new ushort[] { 6, 3, 5 }, restData.Cycles.ToArray());
+            Assert.Equal(new[] { 0, 7, 9 }, restData.Amplitude.ToArray());
         }
 
         [Fact]

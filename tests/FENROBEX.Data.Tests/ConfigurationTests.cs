@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.ConfigurationValues;
+using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
 using Xunit;
@@ -22,6 +24,16 @@ namespace FENROBEX.Data.Tests
             Assert.True(container.TryGetConfigurationValue(new CustomConfiguration("GATEWAY_NAME", FENROBEXType.STRING), out string name));
             Assert.Equal("north", name);
             Assert.False(container.TryGetConfigurationValue(StandardConfigurationEnum.STD_RES_PT_PRI, out double _));
+        }
+
+        [Fact]
+        public void MostUpdatedChannelValueAtATimeIsReturned()
+        {
+            var collection = new IDConfigurationCollection<double>();
+            collection.AddIDData(3, StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, new ConfigurationValueAndTimes<double>(50.0, 100));
+            collection.AddIDData(3, StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, new ConfigurationValueAndTimes<double>(60.0, 200));
+
+            Assert.Equal(50.0, collection.GetMostUpdatedConfigurationData(3, StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, 150).Value);
         }
 
         [Fact]

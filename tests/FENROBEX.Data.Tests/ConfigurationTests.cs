@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
@@ -48,6 +49,49 @@ namespace FENROBEX.Data.Tests
             Assert.Equal(2, read.Count);
             Assert.Equal(Tuple.Create("Main", 1u), read[1]);
             Assert.Equal(Tuple.Create("Pump & fan", 3u), read[2]);
+        }
+        [Fact]
+        public void ChannelUnitsWrittenToXmlStayWithTheirChannels()
+        {
+            var channelToType = new Dictionary<uint, ChannelTypeEnum> { { 3, ChannelTypeEnum.ElectricalVoltage }, { 7, ChannelTypeEnum.ElectricalVoltage } };
+            var channelToUnits = new Dictionary<uint, string> { { 7, "STD_VOLT" } };
+
+            string xml = XMLSystemElectricalMappingUtils.WriteToXMLString(new Dictionary<uint, string>(), channelToType, new Dictionary<uint, TopologyEnum>(),
+                new Dictionary<uint, uint>(), new List<uint>(), new Dictionary<uint, TagConfigEnum>(), new Dictionary<uint, string>(), new Dictionary<uint, string>(),
+                channelToUnits, new HashSet<uint> { 3, 7 }, true);
+            XMLSystemElectricalMappingUtils.ReadNetworksWithFeedersMap(xml, out _, out _, out _, out _, out _, out _, out _, out _,
+                out Dictionary<uint, FENROBEX.Data.Common.Units.UnitBase> readUnits, out _);
+
+            Assert.Equal("Default", readUnits[3].Name);
+            Assert.Equal("STD_VOLT", readUnits[7].Name);
+        }
+
+        [Fact]
+        public void ComponentWithoutFeedersWrittenToXmlKeepsTheNextComponent()
+        {
+            Guid first = Guid.NewGuid();
+            Guid second = Guid.NewGuid();
+            var components = new Dictionary<Guid, List<uint>> { { first, new List<uint>() }, { second, new List<uint> { 4, 5 } } };
+
+            string xml = XMLComponentsAndFeedersListUtils.WriteToXMLString(components);
+            Dictionary<Guid, List<uint>> read = XMLComponentsAndFeedersListUtils.ReadComponentsAndFeedersFromString(xml);
+
+            Assert.Equal(2, read.Count);
+            Assert.Empty(read[first]);
+            Assert.Equal(new List<uint> { 4, 5 }, read[second]);
+        }
+
+        [Fact]
+        public void MostUpdatedValueWithEmptyEnableSettingCountsAsDisabled()
+        {
+            var collection = new IDConfigurationCollectionByTime<BaseValue>();
+            collection.Add(StandardConfigurationEnum.STD_ENABLED);
+            collection.Add(StandardConfigurationEnum.STD_TAG, new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<byte>(1, FENROBEXType.UINT1), 100));
+
+            IDConfigurationsSortedByTime<BaseValue> result = collection.GetMostUpdatedData(StandardConfigurationEnum.STD_TAG, out bool isDisabled);
+
+            Assert.Equal(0, result.Count);
+            Assert.True(isDisabled);
         }
     }
 }

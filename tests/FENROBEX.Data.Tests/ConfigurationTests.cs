@@ -93,5 +93,17 @@ namespace FENROBEX.Data.Tests
             Assert.Equal(0, result.Count);
             Assert.True(isDisabled);
         }
+        [Fact]
+        public void CollectionWithDisabledPeriodsEqualsItself()
+        {
+            var collection = new IDConfigurationCollection<BaseValue>();
+            collection.AddIDData(1, StandardConfigurationEnum.STD_ENABLED, new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<bool>(true, FENROBEXType.BOOL), 0));
+            collection.AddIDData(1, StandardConfigurationEnum.STD_ENABLED, new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<bool>(false, FENROBEXType.BOOL), 100));
+            collection.AddIDData(1, StandardConfigurationEnum.STD_TAG, new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<byte>(1, FENROBEXType.UINT1), 0));
+            collection.AddIDData(2, StandardConfigurationEnum.STD_ENABLED, new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<bool>(false, FENROBEXType.BOOL), 0));
+            collection.AddIDData(2, StandardConfigurationEnum.STD_TAG, new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<byte>(1, FENROBEXType.UINT1), 0));
+
+            Assert.True(collection.Equals(collection));
+        }
     }
 }

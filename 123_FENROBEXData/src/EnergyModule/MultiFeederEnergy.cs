@@ -105,12 +105,12 @@ namespace FENROBEX.Data.EnergyModule
             {
 
                 // GetGroups returns null when the requested type differs from the stored group
-                // list type.
-                List<object> groups = series1.GetGroups<object>();
-                groups.Add(series2.GetGroups<object>());
+                // list type, so the groups are copied into object lists.
+                List<object> groups = GetObjectGroups(series1);
+                groups.AddRange(GetObjectGroups(series2).Where(x => !groups.Contains(x)));
 
-                // Every rebuilt series shares this same values list.
-                List<double> values = new List<double>(groups.Count);
+                // Every rebuilt series starts from its own copy of this zero-filled values list.
+                List<double> values = Enumerable.Repeat(0.0, groups.Count).ToList();
 
                 result.AddRange(this.BuildSeriesList(series1List, groups, values));
                 result.AddRange(this.BuildSeriesList(series2List, groups, values));
@@ -124,20 +124,31 @@ namespace FENROBEX.Data.EnergyModule
             List<SeriesBase> result = new List<SeriesBase>();
             foreach(var series in seriesList)
             {
-                var tempSeries = SeriesBase.CreateSeries(groups, series.Name, series.Color, values);
-                foreach (var group in series.GetGroups<object>())
+                var tempSeries = groups.All(x => x is string)
+                    ? SeriesBase.CreateSeries(groups.Cast<string>().ToList(), series.Name, series.Color, new List<double>(values))
+                    : SeriesBase.CreateSeries(groups.Cast<TelroLor.PQZDateTime>().ToList(), series.Name, series.Color, new List<double>(values));
+                var seriesGroups = GetObjectGroups(series);
+                for (int i = 0; i < seriesGroups.Count; ++i)
                 {
-                    // Groups are matched by reference with ==, so equal boxed timestamps do not
-                    // match.
-                    var groupIndex = groups.FindIndex(x => x == group);
+                    var group = seriesGroups[i];
+                    // Groups are matched with object.Equals, so equal boxed timestamps match.
+                    var groupIndex = groups.FindIndex(x => object.Equals(x, group));
                     if (groupIndex >= 0)
                     {
-                        tempSeries.Values[groupIndex] += series.Values[groupIndex];
+                        tempSeries.Values[groupIndex] += series.Values[i];
                     }
                 }
                 result.Add(tempSeries);
             }
             return result;
+        }
+
+        private static List<object> GetObjectGroups(SeriesBase series)
+        {
+            var dateTimeSeries = series as SeriesDateTime;
+            if (dateTimeSeries != null)
+                return dateTimeSeries.TimeStamps.Cast<object>().ToList();
+            return ((SeriesCategory)series).Labels.Cast<object>().ToList();
         }
 
         public void AddParameters(Dictionary<FeederIdObject, List<EnergyMeasurementParameterAndValues>> energyParametersMap)

@@ -205,10 +205,15 @@ namespace FENROBEX.Data.EnergyModule.Utils
             List<EnergyStepObject> steps = new List<EnergyStepObject>();
             int initilalIndex = -1;
             int lastIndex = -1;
-            // With no accumulation, only the step holding the value alone is used.
+            // With no accumulation, the steps from zero up to the one holding the value are used.
             if (accumulatedTill == 0)
             {
                 initilalIndex = lastIndex = energySteps.FindIndex(x => x.InRange(val));
+                int zeroIndex = energySteps.FindIndex(x => x.InRange(0));
+                if (zeroIndex != -1)
+                {
+                    initilalIndex = zeroIndex;
+                }
             }
             else
             {

@@ -182,12 +182,11 @@ namespace FENROBEX.Data.EnergyModule.Utils
             var time = new List<TelroLor.PQZDateTime>();
             TelroLor.PQZDateTime currentTime = LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(startUTC);
             TelroLor.PQZDateTime endTime = LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(endUTC);
+            // The start is floored once, and each step then lands on the next boundary.
+            currentTime = FloorTime(currentTime, interval);
             do
             {
 
-                // Flooring on every pass pulls the month and year steps back to the start of their
-                // period.
-                currentTime = FloorTime(currentTime, interval);
                 time.Add(LocalizationSettings.LocalizationSettings.Instance.UtcOffset.ConvertToUTC(currentTime));
                 switch (interval)
                 {
@@ -202,6 +201,15 @@ namespace FENROBEX.Data.EnergyModule.Utils
                         break;
                     case IntervalSynchronized.IS1YEAR:
                         currentTime = currentTime.AddYears(1);
+                        break;
+                    case IntervalSynchronized.IS1WEEK:
+                        currentTime = currentTime.AddDays(7);
+                        break;
+                    case IntervalSynchronized.IS2HOUR:
+                        currentTime = currentTime.AddHours(2);
+                        break;
+                    case IntervalSynchronized.IS1MIN:
+                        currentTime = currentTime.AddSeconds(60);
                         break;
                     default:
                         break;

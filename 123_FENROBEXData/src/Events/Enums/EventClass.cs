@@ -1064,12 +1064,11 @@ namespace FENROBEX.Data.Events.Enums
         [LocalizedDescription("Common_EVENT_CLASSIFICATION_CUSTOM_SERVER_END_PROCESSING_DATA", "Finished file processing and component creation")]
         Common_EVENT_CLASSIFICATION_CUSTOM_SERVER_END_PROCESSING_DATA = 20619,
         /// <summary>
-        /// Uses the same message key as EVENT_COUNT_ABOVE_THRESHOLD (20611) but a different default
-        /// template, "{0} \n{1}  {2}". A translation stored under that key is therefore shared by
-        /// both codes. Value 20620 has no member.
+        /// Uses its own message key with the default template "{0} \n{1}  {2}". Value 20620 has no
+        /// member.
         /// </summary>
         [LocalizedDescription("Common_EVENT_CLASSIFICATION_CUSTOM_SERVER_WARNNING_DO_TRIGGERED", "Digital out was triggered from task")]
-        [CompositeMessageAttibute("Common_EVENT_CLASSIFICATION_CUSTOM_SERVER_INFO_EVENT_COUNT_ABOVE_THREASHOLD_MSG", "{0} \n{1}  {2}", "Digital out was triggered from task", true)]
+        [CompositeMessageAttibute("Common_EVENT_CLASSIFICATION_CUSTOM_SERVER_WARNNING_DO_TRIGGERED_MSG", "{0} \n{1}  {2}", "Digital out was triggered from task", true)]
         EVENT_CLASSIFICATION_CUSTOM_SERVER_WARNNING_DO_TRIGGERED = 20621,
         /// <summary>
         /// The value 27000 opens the connection block that the comment below describes.

@@ -805,7 +805,7 @@ namespace FENROBEX.Data.Events
                 {
                     minValue = paramReader.ReadElementString(PQZXMLAttributesEvents.MinValue.ToString());
                     paramReader.MoveToContent();
-                    if (string.IsNullOrEmpty(group))
+                    if (string.IsNullOrEmpty(minValue))
                         throw new Exception("missing value of 'MinValue'");
                 }
 
@@ -814,7 +814,7 @@ namespace FENROBEX.Data.Events
                 {
                     maxValue = paramReader.ReadElementString(PQZXMLAttributesEvents.MaxValue.ToString());
                     paramReader.MoveToContent();
-                    if (string.IsNullOrEmpty(group))
+                    if (string.IsNullOrEmpty(maxValue))
                         throw new Exception("missing value of 'MaxValue'");
                 }
 

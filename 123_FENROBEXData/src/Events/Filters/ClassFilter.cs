@@ -135,9 +135,9 @@ namespace FENROBEX.Data.Events.Filters
             //whole ranges are entered very often for the first time, need to be carefull here 1000>=40000U
             foreach (var range in _minMaxValuesList)
             {
-                // Both ends of the range are included. If MaxValue is 65535, i wraps to 0 after
-                // the last step and the loop never ends.
-                for (ushort i = range.MinValue; i <= range.MaxValue; i++)
+                // Both ends of the range are included. The counter is an int so that a MaxValue of
+                // 65535 still ends the loop.
+                for (int i = range.MinValue; i <= range.MaxValue; i++)
                 {
                     retSet.Add((EventClass)i);
                 }
@@ -209,9 +209,9 @@ namespace FENROBEX.Data.Events.Filters
         {
             foreach (MinMaxPair<ushort> item in _minMaxValuesList)
             {
-                // The upper end is exclusive here, unlike GetAllEventClassed. For example, the
-                // range 30000:30010 accepts class 30009 but not class 30010.
-                if ((ushort)ev.Class >= item.MinValue && (ushort)ev.Class < item.MaxValue)
+                // The upper end is inclusive here, as in GetAllEventClassed. For example, the
+                // range 30000:30010 accepts both class 30009 and class 30010.
+                if ((ushort)ev.Class >= item.MinValue && (ushort)ev.Class <= item.MaxValue)
                 {
                     return true;
                 }

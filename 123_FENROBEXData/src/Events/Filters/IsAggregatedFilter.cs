@@ -21,12 +21,12 @@ namespace FENROBEX.Data.Events.Filters
             set { _isAggregated = value; }
         }
         /// <summary>
-        /// The event is cast with "as" and dereferenced without a null check, so it must be a
-        /// PQEvent.
+        /// The event is cast with "as"; an event that is not a PQEvent does not pass.
         /// </summary>
         public override bool IsEventPassFilter(EventBase ev)
         {
-            if ((ev as PQEvent).IsAggregated == isAggregated)
+            PQEvent pqEvent = ev as PQEvent;
+            if (pqEvent != null && pqEvent.IsAggregated == isAggregated)
                 return true;
             return false;
         }

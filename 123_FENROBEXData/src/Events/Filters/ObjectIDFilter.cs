@@ -35,7 +35,7 @@ namespace FENROBEX.Data.Events.Filters
         }
         /// <summary>
         /// Removes the last character to drop the trailing comma; with no IDs the string is empty
-        /// and Remove(-1) throws.
+        /// and is returned as is.
         /// </summary>
         public override string ValuesToString()
         {
@@ -44,7 +44,7 @@ namespace FENROBEX.Data.Events.Filters
             {
                 str = str + objectID.ToString() + ",";
             }
-            return str.Remove(str.Count() - 1);
+            return str.Length == 0 ? str : str.Remove(str.Count() - 1);
         }
         public override bool Equals(object obj)
         {

@@ -32,14 +32,14 @@ namespace FENROBEX.Data.Events.Filters
             return false;
         }
         /// <summary>
-        /// Comma-joined phase names; an empty phase list makes Remove(-1) throw.
+        /// Comma-joined phase names; an empty phase list is returned as is.
         /// </summary>
         public override string ValuesToString()
         {
             string str = "";
             foreach (EventsPhasesEnum name in _phases.NamePhases)
                 str = str + name.ToString() + ",";
-            return str.Remove(str.Count() - 1);
+            return str.Length == 0 ? str : str.Remove(str.Count() - 1);
         }
         public override bool Equals(object obj)
         {

@@ -62,7 +62,7 @@ namespace FENROBEX.Data.Events.Filters
             return false;
         }
         /// <summary>
-        /// Ranges then values, comma-joined, e.g. "2:5,7". With no entries Remove(-1) throws.
+        /// Ranges then values, comma-joined, e.g. "2:5,7". With no entries the result is empty.
         /// </summary>
         public override string ValuesToString()
         {
@@ -72,7 +72,7 @@ namespace FENROBEX.Data.Events.Filters
             foreach (byte val in _valuesList)
                 str = str + val.ToString() + ",";
 
-            return str.Remove(str.Count() - 1);
+            return str.Length == 0 ? str : str.Remove(str.Count() - 1);
         }
         /// <summary>
         /// Count plus containment test: order is ignored, but a list holding a duplicate can equal

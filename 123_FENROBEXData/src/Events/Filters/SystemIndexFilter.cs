@@ -58,7 +58,7 @@ namespace FENROBEX.Data.Events.Filters
             return false;
         }
         /// <summary>
-        /// Ranges then values, comma-joined; with neither, Remove(-1) throws.
+        /// Ranges then values, comma-joined; with neither, the result is empty.
         /// </summary>
         public override string ValuesToString()
         {
@@ -68,7 +68,7 @@ namespace FENROBEX.Data.Events.Filters
             foreach (Int64 val in _valuesList)
                 str = str + val.ToString() + ",";
 
-            return str.Remove(str.Count() - 1);
+            return str.Length == 0 ? str : str.Remove(str.Count() - 1);
         }
         /// <summary>
         /// Order-insensitive comparison by count and containment, ranges first, then single values.

@@ -64,7 +64,7 @@ namespace FENROBEX.Data.Events.Filters
             return false;
         }
         /// <summary>
-        /// Ranges then values, comma-joined, e.g. "0:4,9". An empty filter makes Remove(-1) throw.
+        /// Ranges then values, comma-joined, e.g. "0:4,9". An empty filter gives an empty result.
         /// </summary>
         public override string ValuesToString()
         {
@@ -74,7 +74,7 @@ namespace FENROBEX.Data.Events.Filters
             foreach (byte val in _valuesList)
                 str = str + val.ToString() + ",";
 
-            return str.Remove(str.Count() - 1);
+            return str.Length == 0 ? str : str.Remove(str.Count() - 1);
         }
         /// <summary>
         /// Equality ignores order, comparing counts and then containment for ranges and values.

@@ -39,12 +39,14 @@ namespace FENROBEX.Data.Events.Filters
             return false;
         }
         /// <summary>
-        /// Returns true for any object, null included, so every StartEventFilter counts as equal to
-        /// anything.
+        /// Returns true only for another StartEventFilter with the same flag.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return true;
+            StartEventFilter other = obj as StartEventFilter;
+            if (other == null)
+                return false;
+            return _value == other._value;
         }
         public override int GetHashCode()
         {

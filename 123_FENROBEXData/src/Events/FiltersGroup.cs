@@ -220,9 +220,11 @@ namespace FENROBEX.Data.Events
             if (compare == null)
                 return false;
 
-            // Only this group's filter types are checked against the other group. A compared group
-            // with extra filter types still counts as equal, so a.Equals(b) and b.Equals(a) can
-            // differ.
+            // Both groups must hold the same number of filters, and each of this group's filter
+            // types must be present in the other group with an equal filter.
+            if (compare.FiltersCount != FiltersCount)
+                return false;
+
             foreach (FilterTypeEnum filterType in _filters.Keys)
             {
                 if (!compare.IsFilterTypeExists(filterType))

@@ -328,7 +328,7 @@ namespace FENROBEX.Data.Events
             }
 
             //Calculate severity
-            return (byte)(confBase + (confTf * eventDuration.TotalSeconds * confTMax) + confDf * deviation / 100 * confDMax
+            return (byte)Math.Min(255.0, confBase + (confTf * eventDuration.TotalSeconds * confTMax) + confDf * deviation / 100 * confDMax
                );
         }
         #endregion
@@ -447,8 +447,7 @@ namespace FENROBEX.Data.Events
             if (!Deviation.Equals(comp.Deviation))
                 return false;
 
-            // Channels must match as whole sets. For networks and feeders, only this event's
-            // members are looked up in the other event.
+            // Channels, networks and feeders must each match as whole sets.
             if (this._channels.Count != comp.Channels.Count)
                 return false;
 
@@ -456,6 +455,9 @@ namespace FENROBEX.Data.Events
             foreach (var chn in _channels)
                 if (!comp.Channels.Contains(chn))
                     return false;
+
+            if (this._networkSet.Count != comp.Networks.Count || this._feederSet.Count != comp.Feeders.Count)
+                return false;
 
             foreach (var nt in this._networkSet)
                 if (!comp.Networks.Contains(nt))
@@ -542,7 +544,7 @@ namespace FENROBEX.Data.Events
         {
             string str = "";
 
-            str = base.ToString() + " AdditionalData: " + _additionalData.ToString();
+            str = base.ToString() + " AdditionalData: " + _additionalData;
             var i = 1;
             foreach (var chnl in _channels )
             {
@@ -550,7 +552,7 @@ namespace FENROBEX.Data.Events
                 i++;
             }
 
-            str += " ConfigurationID: " + _configurationID.ToString() + " Deviation: " + _deviation.ToString() + " Phases: " + _voltagePhases.ToString() +
+            str += " ConfigurationID: " + _configurationID.ToString() + " Deviation: " + _deviation.ToString() + " Phases: " + _voltagePhases +
                    " UserTag: " + _userTag.ToString() + " Value: " + _value.ToString();
 
             return str;

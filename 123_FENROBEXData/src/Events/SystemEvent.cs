@@ -27,7 +27,7 @@ namespace FENROBEX.Data.Events
         /// <summary>
         /// Every constructor sets this container except the first constructor's overload, which
         /// takes it as a parameter, and the second constructor, which stores the given parameters
-        /// as they are and so may be null.
+        /// as they are, or keeps an empty container when they are null.
         /// </summary>
         private ConfigurationParameterAndValueContainer _configurationArgs;
 
@@ -102,12 +102,13 @@ namespace FENROBEX.Data.Events
             if (string.IsNullOrEmpty(generatedBy))
                 _generatedBy = GeneratedByEnum.PQServer.ToString();
 
-            // Overwritten below by the parameters argument, so a null argument leaves the
-            // configurations null and the AddConfiguration and Count calls will then throw.
+            // Overwritten below by the parameters argument when one is given, so a null argument
+            // leaves this empty container in place.
             _configurationArgs = new ConfigurationParameterAndValueContainer();
            
             _message = message;
-            _configurationArgs = parameters;
+            if (parameters != null)
+                _configurationArgs = parameters;
         }
 
         /// <summary>

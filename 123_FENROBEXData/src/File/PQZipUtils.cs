@@ -391,7 +391,8 @@ namespace FENROBEX.Data.File
 						year = int.Parse(wall[0]);
 						if (wall.Length > 1)
 						{
-							int monthOrDay = int.Parse(wall[1]);
+							int monthOrDay;
+							int.TryParse(wall[1], out monthOrDay);
 						}
 					}
 					if (parts2.Length > 1)
@@ -571,12 +572,16 @@ namespace FENROBEX.Data.File
 					PQZDateTime end = PQZDateTime.MinValue;
 					if (parts2.Length > 0)
 					{
-						year = int.Parse(parts2[0].Split('_')[0]);
+						string sYear = parts2[0].Split('_')[0];
+						if (sYear.StartsWith("y")) sYear = sYear.Remove(0, 1);
+						year = int.Parse(sYear);
 						end = new PQZDateTime(year + 1, 1, 1);
 					}
 					if (parts2.Length > 1)
 					{
-						month = int.Parse(parts2[1].Split('_')[0]);
+						string sMonth = parts2[1].Split('_')[0];
+						if (sMonth.StartsWith("m")) sMonth = sMonth.Remove(0, 1);
+						month = int.Parse(sMonth);
 						// December rolls over to January 1st of the next year.
 						if (month == 12)
 						{
@@ -589,7 +594,9 @@ namespace FENROBEX.Data.File
 					}
 					if (parts2.Length > 2)
 					{
-						day = int.Parse(parts2[2].Split('_')[0]);
+						string sDay = parts2[2].Split('_')[0];
+						if (sDay.StartsWith("d")) sDay = sDay.Remove(0, 1);
+						day = int.Parse(sDay);
 						end = new PQZDateTime(year, month, day);
 						end += PQZTimeSpan.FromDays(1);
 					}
@@ -598,6 +605,7 @@ namespace FENROBEX.Data.File
 						hour = int.Parse(parts2[3].Split('_')[0]);
 						// With an hour level the end is the day start plus hour+1, e.g. hour 9
 						// ends at 10:00, one hour after the start.
+						end = new PQZDateTime(year, month, day);
 						end += PQZTimeSpan.FromHours(hour + 1);
 					}
 					PQZDateTime start = new PQZDateTime(year, month, day, hour, 0, 0);

@@ -53,12 +53,12 @@ namespace FENROBEX.Data.FileProcess
                             int hour = int.Parse(parts[3].Substring(0, 2));
                             int minute = int.Parse(parts[3].Substring(2, 2));
                             int second = int.Parse(parts[3].Substring(4, 2));
-                            // F2 here keeps the fifth field as milliseconds and microseconds, plus
-                            // a further value from the sixth field.
+                            // F2 here keeps the fifth field as milliseconds and microseconds; the
+                            // sixth field holds the duration in seconds.
                             int milliSecond1 = int.Parse(parts[4].Substring(0, 3));
                             int milliSecond2 = int.Parse(parts[4].Substring(3, 3));
                             int milliSecond3 = int.Parse(parts[5]);
-                            return new PQZDateTime(year, month, day, hour, minute, second, milliSecond1, milliSecond2, milliSecond3);
+                            return new PQZDateTime(year, month, day, hour, minute, second, milliSecond1, milliSecond2, 0);
                         }
                     default:
                         // Unknown prefixes give MinValue, while parse failures fall back to the

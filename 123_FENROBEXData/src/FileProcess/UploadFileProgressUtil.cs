@@ -102,7 +102,7 @@ namespace FENROBEX.Data.FileProcess
             writer.WriteElementString(Attributes.Name.ToString(), file.FileName);
             // The "R" round-trip format lets the float parse back to the same value, for example
             // 33.333332.
-            writer.WriteElementString(Attributes.Progress.ToString(), file.Progress.ToString("R"));
+            writer.WriteElementString(Attributes.Progress.ToString(), file.Progress.ToString("R", CultureInfo.InvariantCulture));
             writer.WriteElementString(Attributes.Status.ToString(), file.Status.ToString());
             writer.WriteElementString(Attributes.ParseError.ToString(), file.Error.ToString());
 

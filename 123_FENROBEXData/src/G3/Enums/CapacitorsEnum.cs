@@ -14,7 +14,7 @@ namespace FENROBEX.Data.G3.Enums
         /// </summary>
         [LocalizedDescription("Common_G3_Capacitors_3PhaseDelta", "3 Phase DELTA")]
         CapacitorsDELTA = 0,
-        [LocalizedDescription("Common_G3_Capacitors_3PhaseDelta", "3 Phase DELTA")]
+        [LocalizedDescription("Common_G3_Capacitors_3PhaseWYE", "3 Phase WYE")]
         CapacitorsWYE = 1
     }
 }

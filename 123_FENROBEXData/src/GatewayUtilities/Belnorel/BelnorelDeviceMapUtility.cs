@@ -161,7 +161,12 @@ namespace FENROBEX.Data.GatewayUtilities.Belnorel
         private static List<BelnorelFeeder> ParseFeeder(XmlReader reader)
         {
             // Steps into the Feeders element; an empty Feeders element written as a self-closing
-            // tag is not handled by this step.
+            // tag yields an empty list and leaves the reader on that element.
+            reader.MoveToContent();
+            if (reader.IsEmptyElement)
+            {
+                return new List<BelnorelFeeder>();
+            }
             reader.ReadStartElement();
             List<BelnorelFeeder> feeders = new List<BelnorelFeeder>();
             while (reader.Read())

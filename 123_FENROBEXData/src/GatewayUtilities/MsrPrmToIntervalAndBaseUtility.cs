@@ -37,7 +37,7 @@ namespace FENROBEX.Data.GatewayUtilities
                 {
                     // UnicodeEncoding is UTF-16 little-endian, which Encoding.Unicode decodes
                     // below.
-                    writerSettings.Encoding = new System.Text.UnicodeEncoding();
+                    writerSettings.Encoding = new System.Text.UnicodeEncoding(false, false);
                 }
 
                 // The writer must be disposed before ToArray so all buffered output is flushed to
@@ -143,7 +143,7 @@ namespace FENROBEX.Data.GatewayUtilities
                     {
                         // The attribute is read before the reader moves into the children.
                         string uidString = reader.GetAttribute(Property.MsrPrm.ToString());
-                        BaseAndIntervalsMap = ParseBaseAndIntervalsMap(reader);
+                        BaseAndIntervalsMap = reader.IsEmptyElement ? new Dictionary<CalculationBase, HashSet<SyncInterval>>() : ParseBaseAndIntervalsMap(reader);
                         // Parameters are rebuilt from their code with type REAL4, whatever their
                         // type was when written.
                         var parameter = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(uidString, FENROBEXType.REAL4, null, true, "");
@@ -162,7 +162,8 @@ namespace FENROBEX.Data.GatewayUtilities
         private static Dictionary<CalculationBase, HashSet<SyncInterval>> ParseBaseAndIntervalsMap(XmlReader reader)
         {
             Dictionary<CalculationBase, HashSet<SyncInterval>> baseAndIntervalsMap = new Dictionary<CalculationBase, HashSet<SyncInterval>>();
-            while (reader.Read())
+            reader.Read();
+            while (!reader.EOF)
             {
                 switch (reader.NodeType)
                 {
@@ -192,11 +193,13 @@ namespace FENROBEX.Data.GatewayUtilities
                             var list = new HashSet<SyncInterval>() { interval };
                             // A repeated calculation base in one parameter throws on Add.
                             baseAndIntervalsMap.Add(calcBase, list);
+                            continue;
                         }
                         break;
                     case XmlNodeType.EndElement:
                         return baseAndIntervalsMap;
                 }
+                reader.Read();
             }
             return null;
         }

@@ -36,7 +36,7 @@ namespace FENROBEX.Data.GatewayUtilities
                 }
                 else
                 {
-                    writerSettings.Encoding = new System.Text.UnicodeEncoding();
+                    writerSettings.Encoding = new System.Text.UnicodeEncoding(false, false);
                 }
 
                 // Disposing the writer flushes it before the stream is copied out.
@@ -153,11 +153,16 @@ namespace FENROBEX.Data.GatewayUtilities
         /// </summary>
         private static List<SyncInterval> ParseSyncIntervals(XmlReader reader)
         {
-            // An empty SyncIntervals element has no end tag to stop at, so reading runs on into
-            // later siblings.
+            // An empty SyncIntervals element has no end tag to stop at, so it gives an empty list
+            // at once.
+            reader.MoveToContent();
+            if (reader.IsEmptyElement)
+            {
+                return new List<SyncInterval>();
+            }
             reader.ReadStartElement();
             List<SyncInterval> syncIntervals = new List<SyncInterval>();
-            while (reader.Read())
+            while (!reader.EOF)
             {
                 switch (reader.NodeType)
                 {
@@ -178,11 +183,13 @@ namespace FENROBEX.Data.GatewayUtilities
                                 interval = new SyncInterval(double.Parse(intervalString.Substring(3))); // this case is like "RES200"
                             }
                             syncIntervals.Add(interval);
+                            continue;
                         }
                         break;
                     case XmlNodeType.EndElement:
                         return syncIntervals;
                 }
+                reader.Read();
             }
             return null;
         }

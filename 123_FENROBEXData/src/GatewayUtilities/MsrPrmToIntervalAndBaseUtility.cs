@@ -183,7 +183,7 @@ namespace FENROBEX.Data.GatewayUtilities
                             {
                                 // Names that are not enum members are read as a prefix of three
                                 // letters then a number, as in "RES200" giving 200.
-                                interval = new SyncInterval(double.Parse(intervalString.Substring(3))); // this case is like "RES200"
+                                interval = new SyncInterval(double.Parse(intervalString.Substring(3), System.Globalization.CultureInfo.InvariantCulture)); // this case is like "RES200"
                             }
 
                             CalculationBase calcBase;

@@ -180,7 +180,7 @@ namespace FENROBEX.Data.GatewayUtilities
                             {
                                 // Non-enum names are taken as three letters then a number, as in
                                 // "RES200" giving 200.
-                                interval = new SyncInterval(double.Parse(intervalString.Substring(3))); // this case is like "RES200"
+                                interval = new SyncInterval(double.Parse(intervalString.Substring(3), System.Globalization.CultureInfo.InvariantCulture)); // this case is like "RES200"
                             }
                             syncIntervals.Add(interval);
                             continue;

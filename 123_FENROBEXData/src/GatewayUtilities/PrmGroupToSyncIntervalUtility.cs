@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using FENROBEX.Belnorel.Gateway;
@@ -79,9 +80,9 @@ namespace FENROBEX.Data.GatewayUtilities
             reader.MoveToContent();
             if (reader.Name.Equals(Property.MaxIntervalBetweenISNInSec.ToString()))
             {
-                // Parsed with the current culture, so a decimal separator in the file must match
-                // it.
-                maxIntervalBetweenISN = double.Parse(reader.ReadElementString(Property.MaxIntervalBetweenISNInSec.ToString()));
+                // Parsed with the invariant culture, so the file uses '.' as the decimal
+                // separator.
+                maxIntervalBetweenISN = double.Parse(reader.ReadElementString(Property.MaxIntervalBetweenISNInSec.ToString()), CultureInfo.InvariantCulture);
             }
 
             MsrPrmSyncIntervalDefinition msrPrmSyncIntervalDefinition = new MsrPrmSyncIntervalDefinition(configFileName, maxIntervalBetweenISN);
@@ -128,7 +129,7 @@ namespace FENROBEX.Data.GatewayUtilities
             {
                 // Any text not matching an IntervalSynchronized name has its first three
                 // characters dropped, e.g. "Fix2.5" gives 2.5; shorter or non-numeric text throws.
-                double syncIntervalDouble = double.Parse(syncIntervalString.Substring(3));
+                double syncIntervalDouble = double.Parse(syncIntervalString.Substring(3), CultureInfo.InvariantCulture);
                 syncIntervalOfGroup = new Data.Measurements.SyncInterval(syncIntervalDouble);
             }
         }

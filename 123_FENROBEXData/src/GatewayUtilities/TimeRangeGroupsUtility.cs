@@ -46,7 +46,7 @@ namespace FENROBEX.Data.GatewayUtilities
                 }
                 else
                 {
-                    settings.Encoding = new UnicodeEncoding(); //force UTF-16 encode
+                    settings.Encoding = new UnicodeEncoding(false, false); //force UTF-16 encode
                 }
                 using (XmlWriter writer = XmlWriter.Create(ms, settings))
                 {
@@ -138,7 +138,8 @@ namespace FENROBEX.Data.GatewayUtilities
             //read until the TimeRangeGroups element
             reader.ReadToFollowing(Property.TimeRangeGroups.ToString());
 
-            while (reader.Read())
+            reader.Read();
+            while (!reader.EOF)
             {
                 XmlNodeType nType = reader.NodeType;
                 switch (nType)
@@ -153,6 +154,9 @@ namespace FENROBEX.Data.GatewayUtilities
                         break;
                     case XmlNodeType.EndElement:
                         return;
+                    default:
+                        reader.Read();
+                        break;
                 }
 
             }

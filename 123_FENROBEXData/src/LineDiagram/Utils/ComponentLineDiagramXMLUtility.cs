@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -44,13 +45,15 @@ namespace FENROBEX.Data.LineDiagram.Utils
                             var componentPositionX = reader.ReadElementString(Attributes.LocationX.ToString());
                             reader.MoveToContent();
                             double compPosX;
-                            // Parsing uses the current culture, and an unparsable value becomes 0.
-                            double.TryParse(componentPositionX, out compPosX);
+                            // Parsing uses the invariant culture, then the current culture, and an unparsable value becomes 0.
+                            if (!double.TryParse(componentPositionX, NumberStyles.Float, CultureInfo.InvariantCulture, out compPosX))
+                                double.TryParse(componentPositionX, out compPosX);
 
                             var componentPositionY = reader.ReadElementString(Attributes.LocationY.ToString());
                             reader.MoveToContent();
                             Double compPosY;
-                            Double.TryParse(componentPositionY, out compPosY);
+                            if (!Double.TryParse(componentPositionY, NumberStyles.Float, CultureInfo.InvariantCulture, out compPosY))
+                                Double.TryParse(componentPositionY, out compPosY);
 
                             compLocations.Add(componentLineDiagramId, new Tuple<double, double>(compPosX, compPosY));//add the data to the dictionary
 
@@ -66,7 +69,7 @@ namespace FENROBEX.Data.LineDiagram.Utils
 
         /// <summary>
         /// Writes the map as ComponentLocations XML with UTF-8 or UTF-16 encoding. Coordinates are
-        /// written with the current culture, which matches how ReadComponentLocations parses them.
+        /// written with the invariant culture, which matches how ReadComponentLocations parses them.
         /// </summary>
         public static string WriteComponentLocations(Dictionary<Guid, Tuple<double, double>> compLocations, bool isUTF8)
         {
@@ -94,8 +97,8 @@ namespace FENROBEX.Data.LineDiagram.Utils
                     writer.WriteStartElement(Attributes.ComponentLocation.ToString());
 
                     writer.WriteElementString(Attributes.LineDiagramID.ToString(), compLocation.Key.ToString());
-                    writer.WriteElementString(Attributes.LocationX.ToString(), compLocation.Value.Item1.ToString());
-                    writer.WriteElementString(Attributes.LocationY.ToString(), compLocation.Value.Item2.ToString());
+                    writer.WriteElementString(Attributes.LocationX.ToString(), compLocation.Value.Item1.ToString("R", CultureInfo.InvariantCulture));
+                    writer.WriteElementString(Attributes.LocationY.ToString(), compLocation.Value.Item2.ToString("R", CultureInfo.InvariantCulture));
 
                     writer.WriteEndElement();
                 }

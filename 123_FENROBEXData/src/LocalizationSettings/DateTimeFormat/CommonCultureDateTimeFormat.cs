@@ -56,27 +56,27 @@ namespace FENROBEX.Data.LocalizationSettings.DateTimeFormat
                             // AM_PM uses "hh" (1 to 12) plus "tt"; any other value of the time
                             // format falls back to the 24-hour "HH" with no designator.
                             if (_timeFormat == TimeFormatEnum.AM_PM)
-                                dateTimeFormat = sb.Append("dd").Append(_dateSeparator).Append("MM").Append(_dateSeparator).Append("yyyy").Append(" hh").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffffff").Append(textForAmpm).Append("tt").ToString();
+                                dateTimeFormat = sb.Append("dd").Append(_dateSeparator).Append("MM").Append(_dateSeparator).Append("yyyy").Append(" hh").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffff").Append(textForAmpm).Append("tt").ToString();
                             else
-                                dateTimeFormat = sb.Append("dd").Append(_dateSeparator).Append("MM").Append(_dateSeparator).Append("yyyy").Append(" HH").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffffff").ToString();
+                                dateTimeFormat = sb.Append("dd").Append(_dateSeparator).Append("MM").Append(_dateSeparator).Append("yyyy").Append(" HH").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffff").ToString();
                             break;
                         case DateOrderEnum.MonthFirst:
                             if (_timeFormat == TimeFormatEnum.AM_PM)
-                                dateTimeFormat = sb.Append("MM").Append(_dateSeparator).Append("dd").Append(_dateSeparator).Append("yyyy").Append(" hh").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffffff").Append(textForAmpm).Append("tt").ToString();
+                                dateTimeFormat = sb.Append("MM").Append(_dateSeparator).Append("dd").Append(_dateSeparator).Append("yyyy").Append(" hh").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffff").Append(textForAmpm).Append("tt").ToString();
                             else
-                                dateTimeFormat = sb.Append("MM").Append(_dateSeparator).Append("dd").Append(_dateSeparator).Append("yyyy").Append(" HH").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffffff").ToString();
+                                dateTimeFormat = sb.Append("MM").Append(_dateSeparator).Append("dd").Append(_dateSeparator).Append("yyyy").Append(" HH").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffff").ToString();
                             break;
                         case DateOrderEnum.YearFirst:
                             if (_timeFormat == TimeFormatEnum.AM_PM)
-                                dateTimeFormat = sb.Append("yyyy").Append(_dateSeparator).Append("MM").Append(_dateSeparator).Append("dd").Append(" hh").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffffff").Append(textForAmpm).Append("tt").ToString();
+                                dateTimeFormat = sb.Append("yyyy").Append(_dateSeparator).Append("MM").Append(_dateSeparator).Append("dd").Append(" hh").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffff").Append(textForAmpm).Append("tt").ToString();
                             else
-                                dateTimeFormat = sb.Append("yyyy").Append(_dateSeparator).Append("MM").Append(_dateSeparator).Append("dd").Append(" HH").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffffff").ToString();
+                                dateTimeFormat = sb.Append("yyyy").Append(_dateSeparator).Append("MM").Append(_dateSeparator).Append("dd").Append(" HH").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("fffffff").ToString();
                             break;
                         default:
                             throw new NotSupportedException();
                     }
                     break;
-                // The same layout as FullDateTime, but with six fraction digits instead of nine.
+                // The same layout as FullDateTime, but with six fraction digits instead of seven.
                 case DateTimeFormatOptionEnum.FullDateTimeWithoutNano:
                     switch (_dateOrder)
                     {
@@ -115,7 +115,7 @@ namespace FENROBEX.Data.LocalizationSettings.DateTimeFormat
                             break;
                         case DateOrderEnum.MonthFirst:
                             if (_timeFormat == TimeFormatEnum.AM_PM)
-                                dateTimeFormat = sb.Append("MM").Append(_dateSeparator).Append("dd").Append(_dateSeparator).Append("yyyy").Append(" hh").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_milliscondsSeparator).Append("ffffff").Append(textForAmpm).Append("tt").ToString();
+                                dateTimeFormat = sb.Append("MM").Append(_dateSeparator).Append("dd").Append(_dateSeparator).Append("yyyy").Append(" hh").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_timeSeparator).Append("ffffff").Append(textForAmpm).Append("tt").ToString();
                             else
                                 dateTimeFormat = sb.Append("MM").Append(_dateSeparator).Append("dd").Append(_dateSeparator).Append("yyyy").Append(" HH").Append(_timeSeparator).Append("mm").Append(_timeSeparator).Append("ss").Append(_timeSeparator).Append("ffffff").ToString();
                             break;

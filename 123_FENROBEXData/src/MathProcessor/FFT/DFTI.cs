@@ -24,7 +24,7 @@ namespace FENROBEX.Data.MathProcessor.FFT.mkl
 
         public const int SINGLE = 35;
         public const int REAL = 33;
-        public const int NOT_INPLACE = 44;
+        public const int INPLACE = 43;
         public const int PACK_FORMAT = 56;
 
         private class Descriptor
@@ -58,7 +58,7 @@ namespace FENROBEX.Data.MathProcessor.FFT.mkl
         }
 
         /// <summary>
-        /// Placement and packed format take only the values MKL.cs sets (not in place, PACK), which
+        /// Placement and packed format take only the values MKL.cs sets (in place, PACK), which
         /// are how this stand-in always works.
         /// </summary>
         public static int DftiSetValue(nint desc, int param, int value)

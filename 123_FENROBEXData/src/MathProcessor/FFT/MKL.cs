@@ -27,7 +27,7 @@ namespace FENROBEX.Data.MathProcessor.FFT
             double backward_scale = 0;
             DFTI.DftiGetValue(Desc, DFTI.BACKWARD_SCALE, ref backward_scale);
 
-            DFTI.DftiSetValue(Desc, DFTI.PLACEMENT, DFTI.NOT_INPLACE);
+            DFTI.DftiSetValue(Desc, DFTI.PLACEMENT, DFTI.INPLACE);
             // Packed format stores the complex spectrum of length real samples in length floats.
             // This is why the forward result fits back into the input buffer.
             DFTI.DftiSetValue(Desc, DFTI.PACKED_FORMAT, DFTI.PACK_FORMAT);

@@ -357,7 +357,7 @@ namespace FENROBEX.Data.MathProcessor
                     double image;
 
                     int i = 0;
-                    // For DC the factor stays that of block 0 even if leading blocks are skipped.
+                    // For DC the factor follows the block that is used when leading blocks are skipped.
                     ulong factor = helper.GetFactor(i);
                     
                     // Leading blocks with zero or negative length are skipped, and the block
@@ -366,6 +366,7 @@ namespace FENROBEX.Data.MathProcessor
                     {
                         i++;
                         _indexInCyclesArray[_indexOfDC]++;
+                        factor = helper.GetFactor(i);
                     }
                     int realInt = helper.XParamsShort[i] << (Int32)factor;
                     int imageInt = helper.YParamsShort[i] << (Int32)factor;

@@ -330,7 +330,7 @@ namespace FENROBEX.Data.Measurements.Enums
         [LocalizedDescription("Common_Measurements_Group_ENERGYACTCOUNTER", "Active Energy Counter")]
         [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
         ENERGYACTCOUNTER = 84,
-        [LocalizedDescription("Common_Measurements_Group_ENERGYINREA", "Reactive Energy Counter")]
+        [LocalizedDescription("Common_Measurements_Group_ENERGYREACOUNTER", "Reactive Energy Counter")]
         [IsServerParameter(false), IsHarmonic(false), GroupChannelMode(GroupParameterMode.OnlyFeeders), IsPowerOrEnergy(true)]
         ENERGYREACOUNTER = 85,
         [LocalizedDescription("Common_Measurements_Group_ENERGYINACTCOUNTER", "Active Energy Counter (In)")]

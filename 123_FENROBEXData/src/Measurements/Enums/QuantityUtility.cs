@@ -104,9 +104,9 @@ namespace FENROBEX.Data.Measurements.Enums
                                 return CompositeQuantityEnum.QSAMPLE_QAVG;
                             case CompositeQuantityEnum.QMAX_QAVG:
                                 return CompositeQuantityEnum.QSAMPLE_QMIN_QMAX;
-                            // QMIN_QMAX_QAVG with a sample has no stored combination, so it
-                            // throws.
+                            // QMIN_QMAX_QAVG with a sample keeps all of its quantities.
                             case CompositeQuantityEnum.QMIN_QMAX_QAVG:
+                                return CompositeQuantityEnum.QSAMPLE_QMIN_QMAX_QAVG;
                             default:
                                 throw new NotSupportedException();
                         }

@@ -673,10 +673,10 @@ namespace FENROBEX.Data.Measurements
                 if (isMultiParam)
                 {
                     // A MULTI harmonic token counts only when it starts with "ACT", is one
-                    // character long, or holds a ':' range. Any other token stays in place, and
-                    // the sync interval goes in front of it. So "12" is not skipped here, while
-                    // "3" is.
-                    if (harmonicSTR.StartsWith("ACT") || 
+                    // character long, holds only digits, or holds a ':' range. Any other token
+                    // stays in place, and the sync interval goes in front of it. So "12" is
+                    // skipped here, as "3" is.
+                    if (harmonicSTR.StartsWith("ACT") || harmonicSTR.All(char.IsDigit) ||
                         harmonicSTR.Length == 1  || harmonicSTR.Contains(':'))
                     {
                         index += harmonicSTR.Length + 1;
@@ -818,7 +818,7 @@ namespace FENROBEX.Data.Measurements
                 //in multi description may be defined with harmonic num as '3' or as 'H'. Take the harmonic string only when harmonic defined
                 if (isMultiParam)
                 {
-                    if (harmonicSTR.StartsWith("ACT") ||
+                    if (harmonicSTR.StartsWith("ACT") || harmonicSTR.All(char.IsDigit) ||
                         harmonicSTR.Length == 1 || harmonicSTR.Contains(':'))
                     {
                         index += harmonicSTR.Length + 1;

@@ -140,8 +140,7 @@ namespace FENROBEX.Data.Measurements.ParameterOfUnit
             List<ParameterOfUnit> parameters = new List<ParameterOfUnit> { };
 
             // Only the first pass over the root checks for an empty element. A self-closing
-            // Parameters root gives an empty list here; the stream overload below has no such
-            // check.
+            // Parameters root gives an empty list here, as it does in the stream overload below.
             using (XmlReader reader = XmlReader.Create(new StringReader(parameterXML)))
             {
                 //read past xml starter elt 
@@ -174,7 +173,14 @@ namespace FENROBEX.Data.Measurements.ParameterOfUnit
                             parameters.Add(param); 
                         }
                         catch
-                        { } //just proceed to the next parameter
+                        {
+                            // An item that failed after all its fields were read leaves the reader on its end tag.
+                            if (reader.NodeType == XmlNodeType.EndElement && reader.Name == ParameterXMLAttributes.Item.ToString())
+                            {
+                                reader.ReadEndElement();
+                                reader.MoveToContent();
+                            }
+                        } //just proceed to the next parameter
 
                         
                     };
@@ -209,6 +215,7 @@ namespace FENROBEX.Data.Measurements.ParameterOfUnit
 
                 //read items
                 //<XmlSource> will not have any parameters at first
+                bool emptyRoot = reader.IsEmptyElement;
                 reader.ReadStartElement(ParameterXMLAttributes.Parameters.ToString());
 
                 reader.MoveToContent();
@@ -228,12 +235,20 @@ namespace FENROBEX.Data.Measurements.ParameterOfUnit
                         parameters.Add(param);
                     }
                     catch
-                    { } //just proceed to the next parameter
+                    {
+                        // An item that failed after all its fields were read leaves the reader on its end tag.
+                        if (reader.NodeType == XmlNodeType.EndElement && reader.Name == ParameterXMLAttributes.Item.ToString())
+                        {
+                            reader.ReadEndElement();
+                            reader.MoveToContent();
+                        }
+                    } //just proceed to the next parameter
 
 
                 };
                 reader.MoveToContent();
-                reader.ReadEndElement();
+                if (!emptyRoot)
+                    reader.ReadEndElement();
                 reader.MoveToContent();
             }
 

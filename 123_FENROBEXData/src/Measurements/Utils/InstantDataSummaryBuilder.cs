@@ -330,7 +330,11 @@ namespace FENROBEX.Data.Measurements.Utils
                     MeasurementParameterBase param2 = param.Clone() as MeasurementParameterBase;
                     param2.SyncInterval = new SyncInterval(IntervalSynchronized.IS3SEC);
                     param2.Quantity = QuantityEnum.QSAMPLE;
-                    _paramToSyncList.Remove(param2);
+                    HashSet<SyncInterval> remainingSyncSet;
+                    if (_paramToSyncList.TryGetValue(param2, out remainingSyncSet) && remainingSyncSet.Count == 0)
+                    {
+                        _paramToSyncList.Remove(param2);
+                    }
 
                     if (_syncToParamsAndSyncVal.ContainsKey(param.SyncInterval))
                     {

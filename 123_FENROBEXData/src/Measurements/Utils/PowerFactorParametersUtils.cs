@@ -37,6 +37,7 @@ namespace FENROBEX.Data.Measurements.Utils
                 case Group.PFFSOURCE:
                 case Group.PFHSOURCE:
                 case Group.PWRHRMSPFSOURCE:
+                case Group.PFTRUESOURCE:
                     result = true;
                     break;
             }
@@ -201,9 +202,9 @@ namespace FENROBEX.Data.Measurements.Utils
                     case QuantityEnum.QMAX:
                         if (maxPoint == null || maxPoint.Status == DataValueStatus.HOLE)
                         {
-                            // Unlike the QMIN branch, QMAX returns maxPoint here, which can be
-                            // null or a HOLE, instead of the normalised point.
-                            return maxPoint;
+                            // With no usable max point, QMAX falls back to the normalised point
+                            // itself.
+                            return retVal;
                         }
                         retVal = ((normlalizedQmax.Value > retVal.Value) ? normlalizedQmax : retVal);
                         break;

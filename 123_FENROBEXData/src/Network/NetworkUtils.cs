@@ -239,13 +239,13 @@ namespace FENROBEX.Data.Network
 			int pos = SCADA_SIGNATURE.Length + 4;
 
 			byte[] major = BitConverter.GetBytes((short)version.Major);
-			byte[] majorRevision = BitConverter.GetBytes((short)version.MajorRevision);
+			byte[] majorRevision = BitConverter.GetBytes((short)version.Minor);
 			byte[] build = BitConverter.GetBytes((short)version.Build);
 			byte[] minorRev = BitConverter.GetBytes((short)version.MinorRevision);
 
 			resp[pos] = major[0];
 			resp[pos + 1] = major[1];			
-			// Build is written at offset 2 and MajorRevision at 4; TryGetServerInfo reads offset 4
+			// Build is written at offset 2 and Minor at 4; TryGetServerInfo reads offset 4
 			// as minor, so this order is part of the wire format and must not change.
 			resp[pos + 2] = build[0];
 			resp[pos + 3] = build[1];
@@ -307,7 +307,7 @@ namespace FENROBEX.Data.Network
 		/// <param name="timeoutInMSec">Time to wait for responses.</param>
 		/// <returns>The servers that responded.</returns>
 		public static List<ServerBrodcastResponse> ScanNetworks(Action<string> errorLog,
-		                                                        int sendBroadCastPort = BROADCAST_SEND_PORT,
+		                                                        int sendBroadCastPort = BROADCAST_RECIVE_PORT,
 		                                                        int timeoutInMSec = DEFAULT_RESPONSE_TIMEOUT_MSC)
 		{
 			// A HashSet drops repeated replies only if ServerBrodcastResponse defines equality;

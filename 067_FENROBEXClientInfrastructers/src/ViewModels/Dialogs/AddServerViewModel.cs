@@ -158,7 +158,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Dialogs
 
                 List<ServerBrodcastResponse> res = await Task.Run(() =>
                 {
-                    return NetworkUtils.ScanNetworks((msg) => { UILoggerUtils.LogError(msg, false); }, 887, 3000);
+                    return NetworkUtils.ScanNetworks((msg) => { UILoggerUtils.LogError(msg, false); }, NetworkUtils.BROADCAST_RECIVE_PORT, 3000);
                 });
 
                 HashSet<string> usedHostNames;

@@ -65,7 +65,17 @@ namespace FENROBEX.Data.Network
 						stopWatch.Start();
 						done = false;
 						IPEndPoint ipep = new IPEndPoint(addr, PORT);
-						using (var udpClient = new UdpClient(ipep))
+						UdpClient udpClient;
+						try
+						{
+							udpClient = new UdpClient(ipep);
+						}
+						catch (SocketException ex)
+						{
+							Trace.WriteLine(ex.Message);
+							continue;
+						}
+						using (udpClient)
 						{
 							udpClient.EnableBroadcast = true;
 							udpClient.Client.SendTimeout = SEND_TIMEOUT;

@@ -30,18 +30,18 @@ namespace FENROBEX.Data.Permissions
                 if(strs.Length > 5)
                 {
                     Source = strs[2];
-                    URL = strs[3];
+                    URL = string.Join("#", strs, 3, strs.Length - 5);
                     bool IsMeValue = false;
-                    if(!string.IsNullOrEmpty(strs[4]))
+                    if(!string.IsNullOrEmpty(strs[strs.Length - 2]))
                     {
-                        bool.TryParse(strs[4], out IsMeValue);
+                        bool.TryParse(strs[strs.Length - 2], out IsMeValue);
                     }
                     IsMe = IsMeValue;
                     LoggedUserSourceType LoggedUserSourceTypeValue = LoggedUserSourceType.Unknown;
 
-                    if (!string.IsNullOrEmpty(strs[5]))
+                    if (!string.IsNullOrEmpty(strs[strs.Length - 1]))
                     {
-                        Enum.TryParse(strs[5], out LoggedUserSourceTypeValue);
+                        Enum.TryParse(strs[strs.Length - 1], out LoggedUserSourceTypeValue);
                     }
                     SourceType = LoggedUserSourceTypeValue;
 

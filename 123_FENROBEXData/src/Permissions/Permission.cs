@@ -412,7 +412,11 @@ namespace FENROBEX.Data.Permissions
                     }
                 }
                 PermissionRule rule = new PermissionRule(permission);
-                ReadRuleParts(permissionReader, rule);
+                permissionReader.MoveToElement();
+                if (!permissionReader.IsEmptyElement)
+                {
+                    ReadRuleParts(permissionReader, rule);
+                }
                 Rules.AddRule(rule);
             }
         }

@@ -39,7 +39,7 @@ namespace FENROBEX.Data.Permissions
                 {
                     return false;
                 }
-                if (!tagValue.Equals(valueToCheck))
+                if (!Equals(tagValue.ConfigurationValue, valueToCheck.ConfigurationValue))
                 {
                     return false;
                 }

@@ -58,10 +58,10 @@ namespace FENROBEX.Data.PowerQuality.Enums
         NoSummaryData,
 
         [LocalizedDescriptionAttribute("Common_COMPLIANCE_RES_EvaluationPeriodIsTooBigDBFailure", "Report Duration Is Too Long")]
-        EvaluationPeriodIsTooBigDBFailure,
+        EvaluationPeriodIsTooBigDBFailure = 15,
         /// <summary>
-        /// The members between 16 and this one reach 23, so 24 continues the sequence without a
-        /// gap.
+        /// The implicitly numbered members between 16 and this one reach 23, so 24 continues the
+        /// sequence without a gap.
         /// </summary>
         NotRelevant = 24,
                 

@@ -23,13 +23,13 @@ namespace FENROBEX.Data.PrivateLabel
                 {
                     return Path.Combine(TryGetSolutionDirectoryInfo().FullName, "bin");
                 }
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "FENROBEX");
+                return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             }
         }
 
         static FENROBEXPrivateLabel()
         {
-            _fenrobexPrivateLabelPath = Path.Combine(BaseDir, "\\FENROBEX\\Configurations\\Labels\\FENROBEXPrivateLabel.config");
+            _fenrobexPrivateLabelPath = Path.Combine(BaseDir, "FENROBEX\\Configurations\\Labels\\FENROBEXPrivateLabel.config");
             _instance = null;
             if (System.IO.File.Exists(_fenrobexPrivateLabelPath))
             {

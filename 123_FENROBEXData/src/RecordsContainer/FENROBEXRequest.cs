@@ -79,11 +79,11 @@ namespace FENROBEX.Data.RecordsContainer
         }
 
         /// <summary>
-        /// Hashes the list reference, not its contents, so equal requests can hash differently.
+        /// Hashes the request and session identifiers, which Equals compares, so equal requests hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return _records.GetHashCode();
+            return ID.GetHashCode() ^ SessionID.GetHashCode();
         }
     }
 }

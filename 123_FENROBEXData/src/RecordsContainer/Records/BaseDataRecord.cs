@@ -116,12 +116,17 @@ namespace FENROBEX.Data.RecordsContainer.Records
             if (this.Status != other.Status)
                 return false;
 
-            // One-way check: every stamp of other must be in this list, but extra stamps here are
-            // not rejected, and each Contains scans the list, so cost grows with the product of
-            // both counts.
+            // Two-way check: every stamp of each list must be in the other list, and each Contains
+            // scans the list, so cost grows with the product of both counts.
             foreach (PQZDateTime time in other.DataTimeStamps)
             {
                 if (!this.DataTimeStamps.Contains(time))
+                    return false;
+            }
+
+            foreach (PQZDateTime time in this.DataTimeStamps)
+            {
+                if (!other.DataTimeStamps.Contains(time))
                     return false;
             }
 

@@ -48,7 +48,9 @@ namespace FENROBEX.Data.RecordsContainer.Records
             if (other == null)
                 return false;
 
-            // Subset check only: extra parameters here still compare equal.
+            // Both sets must hold the same parameters.
+            if (this.RequestedParameters.Count != other.RequestedParameters.Count)
+                return false;
             foreach (ConfigurationParameterBase config in other.RequestedParameters)
             {
                 if (!this.RequestedParameters.Contains(config))

@@ -31,6 +31,9 @@ namespace FENROBEX.Data.RecordsContainer.Records
                     return false;
             }
 
+            if (Parameters.Any(param => !other.Parameters.Contains(param)))
+                return false;
+
             return base.Equals(obj);
         }
 

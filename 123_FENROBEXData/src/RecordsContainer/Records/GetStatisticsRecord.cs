@@ -140,7 +140,7 @@ namespace FENROBEX.Data.RecordsContainer.Records
         #region Methods
 
         /// <summary>
-        /// IncludeFlaggedData is not compared, so two requests that differ only in it are equal.
+        /// Compares all request fields, including IncludeFlaggedData and the parameter lists.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -169,6 +169,9 @@ namespace FENROBEX.Data.RecordsContainer.Records
             if (!this.AutoRoundRange.Equals(other.AutoRoundRange))
                 return false;
 
+            if (!this.IncludeFlaggedData.Equals(other.IncludeFlaggedData))
+                return false;
+
             // float Equals is exact, so a value that is only close, such as 0.1 from a different
             // calculation, counts as different.
             if (!this.PercentageLow.Equals(other.PercentageLow))
@@ -177,11 +180,16 @@ namespace FENROBEX.Data.RecordsContainer.Records
             if (!this.PercentageHigh.Equals(other.PercentageHigh))
                 return false;
 
-            // Parameter check is one-way: other's parameters must all be found here, but extras
-            // here are allowed.
+            // Parameter check is two-way: each side's parameters must all be found in the other.
             foreach (StatisticsMeasurementParameter param in other.Parameters)
             {
                 if (!Parameters.Contains(param))
+                    return false;
+            }
+
+            foreach (StatisticsMeasurementParameter param in Parameters)
+            {
+                if (!other.Parameters.Contains(param))
                     return false;
             }
 

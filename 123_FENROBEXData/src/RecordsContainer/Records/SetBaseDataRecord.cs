@@ -42,6 +42,10 @@ namespace FENROBEX.Data.RecordsContainer.Records
                 return false;
             }
 
+            if (DataTimeStamps.Count != setBaseDataRecord.DataTimeStamps.Count) {
+                return false;
+            }
+
             foreach (var timeStamp in setBaseDataRecord.DataTimeStamps) {
                 if (!DataTimeStamps.Contains (timeStamp)) {
                     return false;

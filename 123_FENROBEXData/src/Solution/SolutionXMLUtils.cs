@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -33,10 +34,9 @@ namespace FENROBEX.Data.Solution
                             xw.WriteStartElement(SolutionXMLAttributes.Solution.ToString());
                             xw.WriteElementString(SolutionXMLAttributes.SolutionName.ToString(), sol.SolutionName);
                             xw.WriteElementString(SolutionXMLAttributes.ID.ToString(), sol.ID.ToString());
-                            // Culture-sensitive ToString; float.TryParse on read uses the current
-                            // culture too, so text saved under one decimal separator can read back
-                            // wrong under another.
-                            xw.WriteElementString(SolutionXMLAttributes.NetworkVoltageNominal.ToString(), sol.NetworkVoltageNominal.ToString());
+                            // Written with the invariant culture; the reader tries the invariant
+                            // culture first and reads a comma as the decimal separator in older text.
+                            xw.WriteElementString(SolutionXMLAttributes.NetworkVoltageNominal.ToString(), sol.NetworkVoltageNominal.ToString(CultureInfo.InvariantCulture));
                             xw.WriteElementString(SolutionXMLAttributes.UID.ToString(), sol.UID.ToString());
                             // A null value writes an empty element.
                             xw.WriteElementString(SolutionXMLAttributes.SelectedLineDiagram.ToString(), sol.SelectedLineDiagram.ToString());
@@ -48,9 +48,9 @@ namespace FENROBEX.Data.Solution
                                     xw.WriteElementString(SolutionXMLAttributes.ID.ToString(), group.ID.ToString());
                                     xw.WriteElementString(SolutionXMLAttributes.UID.ToString(), group.UID.ToString());
                                     xw.WriteElementString(SolutionXMLAttributes.GroupName.ToString(), group.GroupName);
-                                    xw.WriteElementString(SolutionXMLAttributes.ReactivePowerNominal.ToString(), group.ReactivePowerNominal.ToString());
-                                    xw.WriteElementString(SolutionXMLAttributes.CapacitorNominal.ToString(), group.CapacitorNominal.ToString());
-                                    xw.WriteElementString(SolutionXMLAttributes.GroupWarningPercent.ToString(), group.GroupWarningPercent.ToString());
+                                    xw.WriteElementString(SolutionXMLAttributes.ReactivePowerNominal.ToString(), group.ReactivePowerNominal.ToString(CultureInfo.InvariantCulture));
+                                    xw.WriteElementString(SolutionXMLAttributes.CapacitorNominal.ToString(), group.CapacitorNominal.ToString(CultureInfo.InvariantCulture));
+                                    xw.WriteElementString(SolutionXMLAttributes.GroupWarningPercent.ToString(), group.GroupWarningPercent.ToString(CultureInfo.InvariantCulture));
                                     // Without a feeder link neither child is written, and the
                                     // reader then fills in Guid.Empty and feeder 1.
                                     if (group.ComponentAndFeederID != null)
@@ -149,7 +149,7 @@ namespace FENROBEX.Data.Solution
                                         if (currentElement == SolutionXMLAttributes.NetworkVoltageNominal.ToString())
                                         {
                                             float nvn = 0;
-                                            solutionConfs.NetworkVoltageNominal = float.TryParse(reader.Value, out nvn) ? nvn : 0;
+                                            solutionConfs.NetworkVoltageNominal = TryParseFloat(reader.Value, out nvn) ? nvn : 0;
                                         }
                                         else if (currentElement == SolutionXMLAttributes.ID.ToString())
                                         {
@@ -237,12 +237,12 @@ namespace FENROBEX.Data.Solution
                         if (currentElement == SolutionXMLAttributes.CapacitorNominal.ToString())
                         {
                             float val = 0;
-                            group.CapacitorNominal = float.TryParse(reader.Value, out val) ? val : 0;
+                            group.CapacitorNominal = TryParseFloat(reader.Value, out val) ? val : 0;
                         }
                         else if (currentElement == SolutionXMLAttributes.ReactivePowerNominal.ToString())
                         {
                             float sval = 0;
-                            group.ReactivePowerNominal = float.TryParse(reader.Value, out sval) ? sval : 0;
+                            group.ReactivePowerNominal = TryParseFloat(reader.Value, out sval) ? sval : 0;
 
                         }
                         else if (currentElement == SolutionXMLAttributes.GroupName.ToString())
@@ -274,7 +274,7 @@ namespace FENROBEX.Data.Solution
                         {
 
                             float groupWarningPercent = 0;
-                            group.GroupWarningPercent = float.TryParse(reader.Value, out groupWarningPercent) ? groupWarningPercent : 0;
+                            group.GroupWarningPercent = TryParseFloat(reader.Value, out groupWarningPercent) ? groupWarningPercent : 0;
 
 
                         }
@@ -301,6 +301,12 @@ namespace FENROBEX.Data.Solution
             // Guid.Empty and feeder 1.
             group.ComponentAndFeederID = new Tuple<Guid, uint>(groupId, feederID);
             return group;
+        }
+
+        private static bool TryParseFloat(string text, out float value)
+        {
+            return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)
+                || float.TryParse(text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         }
 
 

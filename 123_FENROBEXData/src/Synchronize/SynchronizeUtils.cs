@@ -203,7 +203,7 @@ namespace FENROBEX.Data.Synchronize
         /// <summary>
         /// Merge for energy data. Any sample intersecting an interval contributes, even one that
         /// starts before it and ends inside it. The initial and backtracked ends come from
-        /// finalEndTimeList. When advancing, the end is start plus syncDuration.
+        /// finalEndTimeList. When advancing, the end also comes from finalEndTimeList.
         /// </summary>
         public static void SyncDataOverlapCase(List<BaseValue> dataList, List<long> startTimeList, List<long> endTimeList, PQZTimeSpan syncDuration, List<long> finalStartTimeList, List<long> finalEndTimeList, ref List<SyncValue> syncDataList, out bool isAllNaNData)
         {
@@ -249,7 +249,7 @@ namespace FENROBEX.Data.Synchronize
                         break;
                     }
                     currTimeSyncIndex++;
-                    currsyncEndTime = finalStartTimeList[currTimeSyncIndex] + syncDuration.TicksTelroLor;
+                    currsyncEndTime = finalEndTimeList[currTimeSyncIndex];
                 }
                 HandleCaseInputDataIsNotSortedByTimeWithEndTimeCase(endTimeList, finalStartTimeList, finalEndTimeList, ref currTimeSyncIndex, index, ref currsyncEndTime, currNewDataEndTime);
             }
@@ -623,7 +623,7 @@ namespace FENROBEX.Data.Synchronize
                     {
                         // Moves the start forward in whole durations until it is within one
                         // duration of requestStartTime.
-                        while (tempStartTime < requestStartTime - syncDuration.TicksTelroLor)
+                        while (tempStartTime <= requestStartTime - syncDuration.TicksTelroLor)
                         {
                             tempStartTime += syncDuration.TicksTelroLor;
                         }
@@ -863,7 +863,7 @@ namespace FENROBEX.Data.Synchronize
 
         /// <summary>
         /// Week grid. The start is moved back to Sunday, or to Monday when isMondayStartOfWeek is
-        /// set. It keeps the time of day of the local start rather than midnight. Example for
+        /// set. It starts at local midnight of that day. Example for
         /// Monday start: Wednesday (3) gives (3 - 1 + 7) % 7 = 2 days back.
         /// </summary>
         private static void BuildTimeListFor1Week(long requestStartTime, long requestEndTime, bool isMondayStartOfWeek, ref List<long> finalStartTimeList, ref List<long> finalEndTimeList, TimeZoneInfo timeZoneInfo, bool isDayLightSavingChangeRelevant, long offset)
@@ -880,7 +880,7 @@ namespace FENROBEX.Data.Synchronize
                 lastSunday = (int)period - (int)DayOfWeek.Sunday;
             }
 
-            PQZDateTime startDate = utcDate.AddDays(-lastSunday);
+            PQZDateTime startDate = new PQZDateTime(utcDate.Year, utcDate.Month, utcDate.Day).AddDays(-lastSunday);
             long tempStartTime = startDate.TicksTelroLor - offset;
 
             if (isDayLightSavingChangeRelevant)

@@ -47,7 +47,7 @@ namespace FENROBEX.Data.TOU.Item
                 {
                     if (!special.TryGetSteps(localTimeStamp, out steps))
                     {
-                        return false;
+                        continue;
                     }
                     return true;
                 }
@@ -59,7 +59,7 @@ namespace FENROBEX.Data.TOU.Item
                 {
                     if (!season.TryGetSteps(localTimeStamp, out steps))
                     {
-                        return false;
+                        continue;
                     }
                     return true;
                 }

@@ -40,7 +40,7 @@ namespace FENROBEX.Data.TOU.Item
         }
 
         /// <summary>
-        /// This constructor does not set _weekStartsAt, so it keeps the enum's default value.
+        /// This constructor sets the group type and the start of the week from its parameters.
         /// </summary>
         public DailyGroupData(int id, string name, GroupType groupType,DayType weekStartsAt)
             : base(id, name)
@@ -49,6 +49,8 @@ namespace FENROBEX.Data.TOU.Item
             for (int i = 0; i < BaseGroupData.NUMBER_OF_DAYS_A_WEEK; i++)
                 _DaysCollection.Add(new DailyRecordData());
             DaysSetNumber = 2;
+            _GroupType = groupType;
+            _weekStartsAt = weekStartsAt;
         }
 
         public DailyGroupData(int daysSetNumber, DayType weekStartsAt)
@@ -77,7 +79,7 @@ namespace FENROBEX.Data.TOU.Item
 
         /// <summary>
         /// The same record instance is shared by every day it is assigned to. Weekdays are indexes
-        /// 0 to 5 and weekends are 5 to 6, so index 5 is written by both.
+        /// 0 to 4 and weekends are 5 to 6.
         /// </summary>
         internal void SetDaysAccordingWeekStructure(XMLStreamer.WeekStructureEnum weekStructure,
                                             XMLStreamer.WeekStructureEnum weekdaysWeekend, 
@@ -94,7 +96,7 @@ namespace FENROBEX.Data.TOU.Item
                     switch (weekdaysWeekend)
                     {
                         case XMLStreamer.WeekStructureEnum.Weekdays:
-                            for (int i = 0; i < NUMBER_OF_DAYS_A_WEEK -1; i++)
+                            for (int i = 0; i < NUMBER_OF_DAYS_A_WEEK -2; i++)
                                 _DaysCollection[i] = dayRec as DailyRecordData;
                             break;
 
@@ -144,10 +146,10 @@ namespace FENROBEX.Data.TOU.Item
                         TariffData tariff = null;
                         foreach(var part in currentDay.DayPartCollection)
                         {
-                            // Here End must be later than the time, so periods are half-open,
-                            // [Start, End).
+                            // Here End must not be earlier than the time, so both ends are
+                            // inclusive, [Start, End].
                             if(part.Start.CompareTo(hoursMinutes) <= 0 &&
-                                part.End.CompareTo(hoursMinutes) == 1)
+                                part.End.CompareTo(hoursMinutes) >= 0)
                             {
                                 tariff = part.Tariff;
                                 break;

@@ -141,9 +141,9 @@ namespace FENROBEX.Data.TOU.Utils.XMLStreamer
             this._XmlDoc.DocumentElement.AppendChild(configurationNode);
 
             XmlElement calendarNameNode = this._XmlDoc.CreateElement(XmlNodes.CalendarName.ToString());
-            // InnerXml parses the text it is given as markup, so the value ends up as child
-            // content of the node rather than as literal text.
-            calendarNameNode.InnerXml = this._Data.ConfigurationCollection.CalendarName.ToString();
+            // InnerText stores the value as literal text, so markup characters are escaped on
+            // save.
+            calendarNameNode.InnerText = this._Data.ConfigurationCollection.CalendarName.ToString();
             configurationNode.AppendChild(calendarNameNode);
 
             XmlElement billingDayNode = this._XmlDoc.CreateElement(XmlNodes.BillingDay.ToString());
@@ -158,7 +158,7 @@ namespace FENROBEX.Data.TOU.Utils.XMLStreamer
             // If Description is null, an empty Decription element is still written, so readers
             // always find the element.
             if (this._Data.ConfigurationCollection.Description != null)
-                decriptionNode.InnerXml = this._Data.ConfigurationCollection.Description.ToString();
+                decriptionNode.InnerText = this._Data.ConfigurationCollection.Description.ToString();
             configurationNode.AppendChild(decriptionNode);
 
             XmlElement currencyNode = this._XmlDoc.CreateElement(XmlNodes.Currency.ToString());
@@ -462,7 +462,8 @@ namespace FENROBEX.Data.TOU.Utils.XMLStreamer
                             break;
                     }
 
-                    chargeNode.AppendChild(chargeTypeNode);
+                    if (chargeTypeNode != null)
+                        chargeNode.AppendChild(chargeTypeNode);
                     chargesNode.AppendChild(chargeNode);
                 }
             }

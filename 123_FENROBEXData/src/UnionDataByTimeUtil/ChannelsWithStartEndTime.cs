@@ -192,13 +192,17 @@ namespace FENROBEX.Data.UnionDataByTimeUtil
         }
 
         /// <summary>
-        /// The check only confirms that every entry here exists in the other object, not the
-        /// reverse. The times are then compared by the base class.
+        /// The check confirms that both objects hold the same number of entries and that every
+        /// entry here exists in the other object. The times are then compared by the base class.
         /// </summary>
         public override bool Equals(object obj)
         {
             ChannelsWithStartEndTime channelsWithStartEndTime = obj as ChannelsWithStartEndTime;
             if (channelsWithStartEndTime == null)
+                return false;
+
+            if (this._channelsToParameters.Count != channelsWithStartEndTime.ChannelsToParameters.Count ||
+                this._componentToPhysicalChannels.Count != channelsWithStartEndTime.ComponentToPhysicalChannels.Count)
                 return false;
 
             foreach (KeyValuePair<Tuple<uint, Guid>, HashSet<StandardMeasurementParameter>> parameterList in this._channelsToParameters)

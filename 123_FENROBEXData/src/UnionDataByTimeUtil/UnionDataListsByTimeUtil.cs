@@ -35,7 +35,7 @@ namespace FENROBEX.Data.UnionDataByTimeUtil
                 {
                     index2++;
                     if (index2 >= itemList2.Count ||
-                        itemList1[index].EndTime < itemList2[index2].StartTime)// we finished the scan and we now need to create the last try for this itemList1[index]
+                        itemList1[index].EndTime <= itemList2[index2].StartTime)// we finished the scan and we now need to create the last try for this itemList1[index]
                     {
                         isSkip = true;
                         index2--;
@@ -138,14 +138,13 @@ namespace FENROBEX.Data.UnionDataByTimeUtil
                 start = finalList[currentParamIndex].StartTime;
             }
             // A final element that starts earlier is split in two at the new start: the head keeps
-            // only its own data, and the tail also gets the new element's data.
+            // only its own data, and the tail is merged with the new element below.
             if (newElement.StartTime > finalList[currentParamIndex].StartTime)
             {
                 ElementWithStartEndTime param1 = finalList[currentParamIndex].Clone() as ElementWithStartEndTime;
                 param1.EndTime = newElement.StartTime;
                 ElementWithStartEndTime param2 = finalList[currentParamIndex].Clone() as ElementWithStartEndTime;
                 param2.StartTime = start;
-                param2.AddOnlyDataList(newElement);
                 
                 finalList.RemoveAt(currentParamIndex);
                 finalList.Add(param1);

@@ -112,9 +112,9 @@ namespace FENROBEX.DBFramework.Queries {
                     // Drops the leading comma left by the loop.
                     parameterValues.Remove(0, 1);
 
-                    // The name is used as a regex pattern without word boundaries, so "@Id" also
-                    // matches inside "@Id2" or "@IdType".
-                    prmQuery = Regex.Replace(prmQuery, "@" + parameterName, parameterValues.ToString(), RegexOptions.IgnoreCase);
+                    // The name must not be followed by a word character, so "@Id" does not
+                    // match inside "@Id2" or "@IdType".
+                    prmQuery = Regex.Replace(prmQuery, "@" + Regex.Escape(parameterName) + @"(?!\w)", parameterValues.ToString(), RegexOptions.IgnoreCase);
                 }
 
                 return prmQuery;
@@ -172,7 +172,7 @@ namespace FENROBEX.DBFramework.Queries {
                         }
                     }
 
-                    // Same prefix matching as for multi-value names: a shorter parameter name can
+                    // Prefix matching: a shorter parameter name can
                     // overwrite part of a longer one.
                     query = Regex.Replace(query, "@" + prmParameter.ParameterName, value, RegexOptions.IgnoreCase);
                 }

@@ -118,7 +118,19 @@ namespace FENROBEX.DBFramework
                 info.CreateNoWindow = true;
 
                 installProcess.StartInfo = info;
+                StringBuilder errorOutput = new StringBuilder();
+                installProcess.ErrorDataReceived += (sender, e) =>
+                {
+                    if (e.Data != null)
+                    {
+                        lock (errorOutput)
+                        {
+                            errorOutput.AppendLine(e.Data);
+                        }
+                    }
+                };
                 installProcess.Start();
+                installProcess.BeginErrorReadLine();
                 
                 // Wait up to 45 min for the installation process to end
                 bool exited = installProcess.WaitForExit((int)TIMEOUT.TotalMilliseconds);
@@ -128,6 +140,8 @@ namespace FENROBEX.DBFramework
                 {
 					throw new InvalidOperationException("SQL Installer timeout expired");                    
                 }
+                // Let the asynchronous error reader finish before its text is used
+                installProcess.WaitForExit();
 
 
 				// Throw an exception in case of failed installation
@@ -138,7 +152,10 @@ namespace FENROBEX.DBFramework
 					string errorMessage = string.Empty;
 					// The text from standard error wins; the exit-code table below is used only
 					// when it is empty.
-					errorMessage = installProcess.StandardError.ReadToEnd();
+					lock (errorOutput)
+					{
+						errorMessage = errorOutput.ToString();
+					}
 					if (errorMessage.Length == 0)
 					{
 						switch (exitCode)

@@ -307,9 +307,8 @@ namespace FENROBEX.DBFramework
                 
                 string Parameters = prmQuery.GetParametersDefs();
                 // The output parameter is declared after the query's own definitions and joined
-                // with a comma. This assumes GetParametersDefs returns a list the extra entry can
-                // follow.
-                Parameters += ", @pIdentity INT OUTPUT";
+                // with a comma only when the query has definitions of its own.
+                Parameters += string.IsNullOrEmpty(Parameters) ? "@pIdentity INT OUTPUT" : ", @pIdentity INT OUTPUT";
                 
                 storedProcedure.Parameters.AddInputParam("params", DBDataType.String, Parameters);
                 foreach (QueryParameter queryParameter in prmQuery.Parameters)

@@ -565,9 +565,9 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                 StoredProcedure sp = new StoredProcedure("sp_executesql");
                 sp.Parameters.AddInputParam("stmt", DBDataType.String, str.ToString());
                 string queryParamDefs = prmQuery.GetParametersDefs();
-                // This definition starts with a comma because it is appended after the query's own
-                // parameter definitions.
-                queryParamDefs += ", @pIdentity INT OUTPUT";
+                // This definition is joined with a comma only when the query has definitions of its
+                // own.
+                queryParamDefs += string.IsNullOrEmpty(queryParamDefs) ? "@pIdentity INT OUTPUT" : ", @pIdentity INT OUTPUT";
                 sp.Parameters.AddInputParam("params", DBDataType.String, queryParamDefs);
                 foreach (QueryParameter p in prmQuery.Parameters)
                 {
@@ -1220,7 +1220,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                 StoredProcedure sp = new StoredProcedure("sp_executesql");
                 sp.Parameters.AddInputParam("stmt", DBDataType.String, str.ToString());
                 string queryParamDefs = prmQuery.GetParametersDefs();
-                queryParamDefs += ", @pIdentity INT OUTPUT";
+                queryParamDefs += string.IsNullOrEmpty(queryParamDefs) ? "@pIdentity INT OUTPUT" : ", @pIdentity INT OUTPUT";
                 sp.Parameters.AddInputParam("params", DBDataType.String, queryParamDefs);
                 foreach (QueryParameter p in prmQuery.Parameters)
                 {

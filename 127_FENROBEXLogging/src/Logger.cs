@@ -153,6 +153,7 @@ namespace FENROBEX.Logging
                 }
                 else
                 {
+                    CreateGeneralLogger(folderLogConfPath, folderFlogglerLogDataPath, isBuiltInCode, logLevelEnum);
                     if (File.Exists(folderDiagnosticLogConfPath))
                     {
                         _diagnosticSinkLogger = CreateLogger(folderDiagnosticLogConfPath, folderFlogglerLogDataPath, LogTypeEnum.Diagnostic, isBuiltInCode, logLevelEnum);
@@ -324,7 +325,7 @@ namespace FENROBEX.Logging
             var logEventLevel = GetSerilogLogLevel(logLevelEnum);
             // Removing the settings file name leaves the containing folder, for example
             // C:\x\logSettings.json becomes C:\x\.
-            logFilePath = logFilePath.Replace(GENERAL_LOG_CONF_FILE_NAME, "");
+            logFilePath = File.Exists(logFilePath) ? Path.GetDirectoryName(logFilePath) : logFilePath.Replace(GENERAL_LOG_CONF_FILE_NAME, "");
             return BuildDefaultLoggerInCode(Path.Combine(logFilePath, LOG_DATA_DIRECTORY_NAME, LOG_FILE_NAME), logEventLevel).logger;
         }
 

@@ -15,6 +15,10 @@ namespace FENROBEX.Logging.Sink
         public static List <SinkData> ParseSerilog(string filePath)
         {
             ReadOnlySpan<byte> jsonReadOnlySpan = File.ReadAllBytes(filePath);
+            if (jsonReadOnlySpan.StartsWith(new ReadOnlySpan<byte>(new byte[] { 0xEF, 0xBB, 0xBF })))
+            {
+                jsonReadOnlySpan = jsonReadOnlySpan.Slice(3);
+            }
             Utf8JsonReader jsonReader = new Utf8JsonReader(jsonReadOnlySpan, new JsonReaderOptions
             {
                 CommentHandling = JsonCommentHandling.Skip

@@ -19,7 +19,7 @@ namespace FENROBEX.Logging.SinksLoggers
             {
                 // Commas become spaces and CRLF becomes a literal \r\n so one entry stays on one
                 // CSV line.
-                exception = ReplaceComma((infoToLog.Exception).ToString().Replace("\r\n", @"\r\n"));
+                exception = ReplaceComma((infoToLog.Exception).ToString().Replace("\r\n", @"\r\n").Replace("\n", @"\n"));
             }
             else
             {
@@ -27,7 +27,7 @@ namespace FENROBEX.Logging.SinksLoggers
             }
             if (message != null)
             {
-                message = ReplaceComma((message).ToString().Replace("\r\n", @"\r\n"));
+                message = ReplaceComma((message).ToString().Replace("\r\n", @"\r\n").Replace("\n", @"\n"));
             }
             else
             {
@@ -41,8 +41,8 @@ namespace FENROBEX.Logging.SinksLoggers
                 var sb = new StringBuilder();
                 foreach (var kvPair in infoToLog.AdditionalInfo)
                 {
-                    // A null value in AdditionalInfo throws here on ToString.
-                    var value = ReplaceComma(kvPair.Value.ToString().Replace("\n", @"\r\n"));
+                    // A null value in AdditionalInfo becomes an empty string here.
+                    var value = ReplaceComma(Convert.ToString((object)kvPair.Value).Replace("\n", @"\r\n"));
                     // Undoes the doubling from the line above, for example CRLF gives \r\r\n and
                     // then collapses to \r\n.
                     value = value.Replace("\r\\r\\n", @"\r\n");

@@ -14,6 +14,8 @@ namespace FENROBEX.Logging.SinksLoggers
 {
     class MSSQLLogger : ISinkLogger
     {
+        private readonly ILogger _sqlLogger;
+
         public MSSQLLogger(ILogger logger, string connString, string tableName)
         {
             // With AutoCreateSqlTable set, the sink creates tableName from these column options if
@@ -28,10 +30,12 @@ namespace FENROBEX.Logging.SinksLoggers
                   },
                   columnOptions: GetSqlColumnOptions())
               .CreateLogger();
+            _sqlLogger = logger;
         }
 
         public void WriteToLog(ILogger logger, LogEntryBase infoToLog, LogEventLevel logEventLevel)
         {
+            logger = _sqlLogger;
             // Only LogEntryInfo carries Location, Product, host, user and correlation data. Other
             // entries get empty strings in those columns.
             if (infoToLog is LogEntryInfo myInfo)

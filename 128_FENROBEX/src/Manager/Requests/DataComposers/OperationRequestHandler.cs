@@ -58,10 +58,11 @@ namespace FENROBEX.Manager.Requests.DataComposers
                             if (isConfigured)
                             {
                                 // Once the server reports it is configured, the pending
-                                // ConfigurationRequested entry is removed. No result entry is
-                                // added for this operation.
+                                // ConfigurationRequested entry is removed. The configured state
+                                // is added as the result entry for this operation.
                                 Manager.Server.DeleteConfiguration(ConfigParams.ConfigurationRequested);
                             }
+                            Res.AddOperationResponse(Request.OperationType, isConfigured);
                             break;
                         default:
                             // There is no way to get here, the protocol messages contain the operation type

@@ -45,16 +45,15 @@ namespace FENROBEX.Manager.Requests
 
             foreach (RequestItem RI in Request.RequestItems)
             {//aca lo completo
-                // Items without targets are sent to this manager by its own name. This step
-                // changes the caller's request item.
-                if (RI.TargetComponents == null || RI.TargetComponents.Count == 0)//TargetComponents es una lista
+                // Items without targets are sent to this manager by its own name. For an empty
+                // list this step changes the caller's request item.
+                if (RI.TargetComponents != null && RI.TargetComponents.Count == 0)//TargetComponents es una lista
                 {
-                    // When TargetComponents is null, the null check above still lets it through,
-                    // and this Add then throws.
+                    // A null TargetComponents is handled by the loop below instead.
                     RI.TargetComponents.Add(MANAGER_NAME);//si no pusieron a quien va lo manejo yo
                 }
                 //creo un context para cada componente targeted
-                foreach (string strTargetComponentID in RI.TargetComponents)
+                foreach (string strTargetComponentID in (IEnumerable<string>)RI.TargetComponents ?? new[] { MANAGER_NAME })
                 {
                     REC = new RequestEvaluationContext(Request, RI, strTargetComponentID);
                     evaluationContext.Add(REC);//y lo agrego a la lista

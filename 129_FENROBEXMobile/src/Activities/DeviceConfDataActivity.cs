@@ -369,6 +369,8 @@ namespace FENROBEX.Mobile.Activities
 
                                 _viewPager.CurrentItem = _settingsFragmentNum;
                                 _adapter.Fragments[_settingsFragmentNum].UserVisibleHint = true;
+                                _updateConfFAB.Click -= settingF.OnFABClick;
+                                _updateConfFAB.Click += settingF.OnFABClick;
 
                                 // The FAB starts at scale 0 and grows to 1 so it pops in. Only a
                                 // tap animates it; a swipe shows it at once.

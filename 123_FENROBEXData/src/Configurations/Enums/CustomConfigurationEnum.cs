@@ -354,6 +354,7 @@ namespace FENROBEX.Data.Configurations.Enums
         CONF_Export_Based_OnTemplate_XML_PAYLOAD,
         CONF_ANGLE_MODE,
         CONF_FLAGGING_APPROACH,
-        CONF_RUN_ON_EVENT_ONLY_ON_TRIGGERED_COMPONENT
+        CONF_RUN_ON_EVENT_ONLY_ON_TRIGGERED_COMPONENT,
+        wan2Mask
     }
 }

@@ -228,7 +228,7 @@ namespace FENROBEX.Mobile.Activities.Devices
 
 
             //SUBNET2
-            ConfigurationParameterBase subnet2ConfParam = new CustomConfiguration(CustomConfigurationEnum.wan1Mask, FENROBEXType.PQTYPE_IPV4);
+            ConfigurationParameterBase subnet2ConfParam = new CustomConfiguration(CustomConfigurationEnum.wan2Mask, FENROBEXType.PQTYPE_IPV4);
             if (!_deviceConnectionGateway.NetConfigurationParametersVal.TryGetConfigurationValue(subnet2ConfParam, out string subnet2))
             {
                 subnet2 = "";

@@ -224,6 +224,8 @@ namespace FENROBEX.Mobile.Activities.Devices
                     fragmentTransaction.Commit();
                     isChanged = true;
                 }
+                else
+                    _currentPQZipSettingsFragment = (DeviceMainSettingsFragment)tmp;
             }
             else
             {
@@ -244,6 +246,8 @@ namespace FENROBEX.Mobile.Activities.Devices
                     fragmentTransaction.Commit();
                     isChanged = true;
                 }
+                else
+                    _currentPQZipSettingsFragment = (DeviceMainSettingsFragment)tmp;
             }
 
             return isChanged;

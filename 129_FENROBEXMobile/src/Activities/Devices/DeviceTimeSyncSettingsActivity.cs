@@ -516,10 +516,10 @@ namespace FENROBEX.Mobile.Activities.Devices
                             dateTime = dateTime.AddMinutes(-utcOffset.TotalMinutes);
                         }
 
-                        // The format "hh" is the 12-hour clock with no AM/PM marker, so 14:30:00
-                        // and 02:30:00 give the same text. Any change to this format must match
+                        // The format "HH" is the 24-hour clock, so 14:30:00 and 02:30:00 give
+                        // different text. Any change to this format must match
                         // what SetTimeSyncSettingsWindowConfs and the device expect.
-                        string timeToToUpdate = dateTime.ToString("dd/MM/yyyy hh:mm:ss");
+                        string timeToToUpdate = dateTime.ToString("dd/MM/yyyy HH:mm:ss");
                         confValueState.ConfVal = timeToToUpdate;
                         confValueState.IsUpdated = true;
                     }

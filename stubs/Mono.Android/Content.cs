@@ -110,6 +110,11 @@ namespace Android.Content
         public virtual Context BaseContext { get; protected set; }
     }
 
+    public interface IComponentCallbacks2 : IJavaObject
+    {
+        void OnTrimMemory([GeneratedEnum] Android.App.TrimMemory level);
+    }
+
     public interface IServiceConnection : IJavaObject
     {
         void OnServiceConnected(ComponentName name, IBinder service);

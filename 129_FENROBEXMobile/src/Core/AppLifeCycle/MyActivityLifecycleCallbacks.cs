@@ -9,7 +9,7 @@ namespace FENROBEX.Mobile.Core.AppLifeCycle
     /// Keeps one static flag telling whether the app is in the foreground. Only resume and
     /// trim-memory events change it here.
     /// </summary>
-    public class MyActivityLifecycleCallbacks : Java.Lang.Object, Application.IActivityLifecycleCallbacks
+    public class MyActivityLifecycleCallbacks : Java.Lang.Object, Application.IActivityLifecycleCallbacks, IComponentCallbacks2
     {
         public static bool IsAppInForground
         {

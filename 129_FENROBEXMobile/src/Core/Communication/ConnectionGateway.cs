@@ -153,10 +153,13 @@ namespace FENROBEX.Mobile.Core.Communication
             if (resWithStatus.Item2 == PQZStatus.OK)
             {
                 FENROBEXResponse res = resWithStatus.Item1;
-                // This is a direct cast of the first record. If the device answers with a
-                // different record type, such as an ErrorRecord, it throws InvalidCastException.
-                // GetDeviceNameAndSerial checks the record type instead.
-                InstantConfigurationRecord response = (InstantConfigurationRecord)res.GetRecord(0);
+                // The record type decides the status. An ErrorRecord passes on the device's own
+                // status, and any other type maps to UnexpectedError.
+                FENROBEXRecordBase record = res.GetRecord(0);
+                if (!(record is InstantConfigurationRecord response))
+                {
+                    return new Tuple<PQZStatus, string>(record is ErrorRecord errorRecord ? errorRecord.Status : PQZStatus.UnexpectedError, deviceDesc);
+                }
 
                 // The result of TryGetConfigurationValue is ignored, so Success is returned even
                 // when the description was not found in the record.
@@ -330,7 +333,11 @@ namespace FENROBEX.Mobile.Core.Communication
                 retMap = new Dictionary<PhaseMeasurementEnum, float>();
 
                 FENROBEXResponse response = resWithStatus.Item1;
-                InstantConfigurationRecord record = (InstantConfigurationRecord)response.GetRecord(0);
+                FENROBEXRecordBase recordBase = response.GetRecord(0);
+                if (!(recordBase is InstantConfigurationRecord record))
+                {
+                    return new Tuple<PQZStatus, Dictionary<PhaseMeasurementEnum, float>>(recordBase is ErrorRecord errorRecord ? errorRecord.Status : PQZStatus.UnexpectedError, null);
+                }
                 {
                     for (int i = 0; i < chConfList.Count; ++i)
                     {
@@ -465,11 +472,11 @@ namespace FENROBEX.Mobile.Core.Communication
                     break;
                 case FENROBEXType.PQZTIME:
                     // The invariant-culture parse is tried first. If it fails, the exact
-                    // "dd/MM/yyyy hh:mm:ss" form is tried. In that pattern, hh is the 12-hour
-                    // field, so an hour above 12 throws FormatException there.
+                    // "dd/MM/yyyy HH:mm:ss" form is tried. In that pattern, HH is the 24-hour
+                    // field, so hours 0 to 23 are accepted there.
                     if (!DateTime.TryParse(updatedValString, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime initDateTime))
                     {
-                        initDateTime = DateTime.ParseExact(updatedValString, "dd/MM/yyyy hh:mm:ss", CultureInfo.InvariantCulture);
+                        initDateTime = DateTime.ParseExact(updatedValString, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                     }
 
                     PQZDateTime dt = new PQZDateTime(initDateTime);

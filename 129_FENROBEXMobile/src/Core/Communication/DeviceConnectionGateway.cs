@@ -751,9 +751,9 @@ namespace FENROBEX.Mobile.Core.Communication
 
         /// <summary>
         /// Opens a new session with the stored regular credentials and, on success, resends the
-        /// original request with the new session ID. The state is set to NotConnected first, so it
-        /// stays NotConnected unless something else changes it. The later check therefore only
-        /// promotes it to Connected when the state was changed while this ran.
+        /// original request with the new session ID. The state is set to NotConnected first and
+        /// stays so until the new session opens. It is then promoted to Connected unless the
+        /// credentials were marked wrong meanwhile.
         /// </summary>
         protected async override Task<Tuple<FENROBEXResponse, PQZStatus>> HandleReconnection(FENROBEXRequest request, TimeSpan timeout, Tuple<FENROBEXResponse, PQZStatus> originalResToStatus,  
                                      GatewayConnectionTypeEnum gatewayConnectionTypeEnum, bool isFromRefresh = false)
@@ -806,7 +806,7 @@ namespace FENROBEX.Mobile.Core.Communication
                                        await ClosePreviousSession();
                                        ExtractSessionID(operationResponseRecord);
 
-                                       if (ConnectionState != FENROBEXConnectionState.NotConnected)
+                                       if (ConnectionState != FENROBEXConnectionState.FailedToConnectDueToWrongCradentials)
                                        {
                                               ConnectionState = FENROBEXConnectionState.Connected;
                                        }
@@ -1012,13 +1012,16 @@ namespace FENROBEX.Mobile.Core.Communication
 
         public static int FromConfPolarityValToSpinnerPos(float polarityVal)
         {
+            if (polarityVal == -1)
+            {
+                return 2;
+            }
             return (int)polarityVal;
         }
 
         /// <summary>
         /// Position 2 stands for polarity -1, and other positions pass through unchanged (0 gives
-        /// 0, 1 gives 1). The reverse conversion casts the float directly, so -1 becomes position
-        /// -1, not 2.
+        /// 0, 1 gives 1). The reverse conversion maps -1 back to position 2.
         /// </summary>
         public static float FromPolaritySpinnerPosToConfVal(int polarityPos)
         {

@@ -718,9 +718,11 @@ namespace FENROBEX.Mobile.Core.Communication
                     }
                 }
             }
-            catch (System.Net.WebException webExc)
+            catch (Exception exc) when (!req.Contains("resetParam")
+                && (null != FindWebException(exc) || exc.InnerException is TaskCanceledException))
             {
-                if (webExc.Status == System.Net.WebExceptionStatus.Timeout)
+                var webExc = FindWebException(exc);
+                if (null == webExc || webExc.Status == System.Net.WebExceptionStatus.Timeout)
                 {
                     return new Tuple<string, PQZStatus>(null, PQZStatus.DEVICE_CONNECTION_REQ_TIMEOUT);
                 }
@@ -752,6 +754,19 @@ namespace FENROBEX.Mobile.Core.Communication
             }
 
             return new Tuple<string, PQZStatus>(null, PQZStatus.UNABLE_TO_STORE_FILE);
+        }
+
+        private static System.Net.WebException FindWebException(Exception exc)
+        {
+            for (var e = exc; e != null; e = e.InnerException)
+            {
+                if (e is System.Net.WebException webExc)
+                {
+                    return webExc;
+                }
+            }
+
+            return null;
         }
 
         public override async Task CloseSession()
@@ -896,6 +911,10 @@ namespace FENROBEX.Mobile.Core.Communication
                     var feederAndNetChMap = await GetNetFeederChannelMap(null, null);
                     var feederToNet = await GetFeederNetMap(feederAndNetChMap.Item3, feederAndNetChMap.Item2);
                     var feederToTopology = await GetFeedersTopology(feederAndNetChMap.Item2, instRec);
+                    if (feederToTopology.Item1 != PQZStatus.OK)
+                    {
+                        return feederToTopology.Item1;
+                    }
                     var feedersTopo = feederToTopology.Item2.First().Value;
                     var chAndPhaseRes = GetChToPhaseMap(feedersTopo);
                     var feederToChPhaseMap = chAndPhaseRes.Item2;
@@ -938,6 +957,10 @@ namespace FENROBEX.Mobile.Core.Communication
             {
                 var instRec = resedAndStatus.Item1;
                 var feederToTopology = await GetFeedersTopology(FeederToChMap, instRec);
+                if (feederToTopology.Item1 != PQZStatus.OK)
+                {
+                    return feederToTopology.Item1;
+                }
  
                 var feedersTopo = feederToTopology.Item2.First().Value;
                 var chAndPhaseRes = GetChToPhaseMap(feedersTopo);

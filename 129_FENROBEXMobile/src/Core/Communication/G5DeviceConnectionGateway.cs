@@ -40,17 +40,30 @@ namespace FENROBEX.Mobile.Core.Communication
             }
             InstantConfigurationRecord instRec = tup.Item1;
 
-            // The statuses of the channel map, net map, topology and phase map steps are not
-            // checked. Only the enabled-channel, configuration and feeder-name steps can stop the
-            // load early.
+            // The status of every step is checked, and any failed step stops the load early.
             Tuple<PQZStatus, Dictionary<uint, List<uint>>, Dictionary<uint, List<uint>>> feederAndNetChMap =
                await GetNetFeederChannelMap(enabledChList.Item2, instRec);
+            status = feederAndNetChMap.Item1;
+            if (status != PQZStatus.OK)
+            {
+                return status;
+            }
 
             Tuple<PQZStatus, Dictionary<uint, uint>> feederToNet =
                 await GetFeederNetMap(feederAndNetChMap.Item3, feederAndNetChMap.Item2);
+            status = feederToNet.Item1;
+            if (status != PQZStatus.OK)
+            {
+                return status;
+            }
 
             Tuple<PQZStatus, Dictionary<uint, TopologyEnum>> feederToTopology =
                 await GetFeedersTopology(feederAndNetChMap.Item2, instRec);
+            status = feederToTopology.Item1;
+            if (status != PQZStatus.OK)
+            {
+                return status;
+            }
 
             // Here the keys of the feeder-to-net map are passed on as the IDs whose names are
             // requested.
@@ -64,6 +77,11 @@ namespace FENROBEX.Mobile.Core.Communication
 
             Tuple<PQZStatus, Dictionary<uint, Dictionary<uint, PhaseMeasurementEnum>>> chToPhases =
                 await GetChToPhaseMap(feederAndNetChMap.Item2, instRec);
+            status = chToPhases.Item1;
+            if (status != PQZStatus.OK)
+            {
+                return status;
+            }
 
             // The gateway state is assigned only after every step has finished and the name lookup
             // has succeeded. A failed load before this point leaves the previous maps untouched.
@@ -173,10 +191,17 @@ namespace FENROBEX.Mobile.Core.Communication
             if (status == PQZStatus.OK)
             {
                 FENROBEXResponse response = resTuple.Item1;
-                // This is a direct cast, unlike the "as" checks elsewhere. An ErrorRecord at index
-                // 0 throws here instead of being turned into a status.
+                // An ErrorRecord at index 0 is turned into its status; any other record type is
+                // reported as UnknownDeviceCommand.
+                FENROBEXRecordBase record = response.GetRecord(0);
                 InstantConfigurationRecord instRec =
-                    (InstantConfigurationRecord)response.GetRecord(0);
+                    record as InstantConfigurationRecord;
+                if (instRec == null)
+                {
+                    ErrorRecord errRecord = record as ErrorRecord;
+                    return new Tuple<PQZStatus, Dictionary<string, uint>>(
+                        errRecord != null ? errRecord.Status : PQZStatus.UnknownDeviceCommand, feederNameToFeederIDMap);
+                }
                 string feedName;
                 foreach (var conf in confList)
                 {
@@ -251,10 +276,11 @@ namespace FENROBEX.Mobile.Core.Communication
                             uint chId = conf.Channel;
                             PhaseMeasurementEnum phaseType;
                             chToPhaseMap.TryGetValue(chId, out phaseType);
-                            // Add throws if two channels of one feeder resolve to the same phase.
-                            // A channel missing from the phase map falls back to the default
-                            // PhaseMeasurementEnum value and can collide in the same way.
-                            phaseToNomMap.Add(phaseType, (float)nomVal);
+                            // If two channels of one feeder resolve to the same phase, the later
+                            // channel overwrites the earlier one. A channel missing from the phase
+                            // map falls back to the default PhaseMeasurementEnum value and can
+                            // collide in the same way.
+                            phaseToNomMap[phaseType] = (float)nomVal;
                         }
                         feederToPhaseNominalMap.Add(feederId, phaseToNomMap);
                     }

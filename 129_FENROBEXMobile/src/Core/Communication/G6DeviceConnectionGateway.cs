@@ -63,9 +63,17 @@ namespace FENROBEX.Mobile.Core.Communication
                     {
                         var instRec = confsRecord.Item1;
                         var feederAndNetChMap = await GetNetFeederChannelMap(enabledChListReqData.Item2, instRec);
+                        if (feederAndNetChMap.Item1 != PQZStatus.OK)
+                            return feederAndNetChMap.Item1;
                         var feederToNet = await GetFeederNetMap(feederAndNetChMap.Item3, feederAndNetChMap.Item2);
+                        if (feederToNet.Item1 != PQZStatus.OK)
+                            return feederToNet.Item1;
                         var feederToTopology = await GetFeedersTopology(feederAndNetChMap.Item2, instRec);
+                        if (feederToTopology.Item1 != PQZStatus.OK)
+                            return feederToTopology.Item1;
                         var feederChToPhaseMap = await GetChToPhaseMap(feederAndNetChMap.Item2, instRec);
+                        if (feederChToPhaseMap.Item1 != PQZStatus.OK)
+                            return feederChToPhaseMap.Item1;
                         // All maps are assigned together, only after every request has succeeded.
                         // Readers never see a mix of old and new maps.
                         EnabledChList = enabledChListReqData.Item2;

@@ -108,10 +108,10 @@ namespace FENROBEX.Mobile.Core.Communication
                     ServicePointManager.Expect100Continue = false;
                     tc.Timeout = timeout;
                     tc.DefaultRequestHeaders.Accept.Clear();  // Removing all headers that might interface with the GET request.
-                    // Blocks on .Result; network failures surface as AggregateException here, so
-                    // only the general catch below receives them unless a WebException is thrown
-                    // directly.
-                    using (HttpResponseMessage httpResponse = tc.GetAsync(string.Format(URL_TEMPLATE, url)).Result)
+                    // Blocks until the response arrives; the original exception is rethrown
+                    // without an AggregateException wrapper, so a WebException reaches its handler
+                    // below.
+                    using (HttpResponseMessage httpResponse = tc.GetAsync(string.Format(URL_TEMPLATE, url)).GetAwaiter().GetResult())
                     {
                         // A null response or non-2xx status is mapped to a PQZStatus instead of
                         // being parsed.

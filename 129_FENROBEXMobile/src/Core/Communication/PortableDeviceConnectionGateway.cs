@@ -455,6 +455,11 @@ namespace FENROBEX.Mobile.Core.Communication
                     PQZStatus loadClampConfStatus = await LoadClampData((int)chNum, clampConfValContainer);
 
 
+                    if (instRecord.Configuration == null)
+                    {
+                        return PQZStatus.ResponseRecordNotFound;
+                    }
+
                     //Here we get all the configuration from the PQ, not just the specified in current configuration.
                     PQCurrentConfigurationParametersVal = instRecord.Configuration;
 

@@ -50,7 +50,7 @@ namespace FENROBEX.Mobile.Core
         /// <summary>
         /// Each Raise method notifies listeners and then sets the matching wait handle unless a
         /// refresh of that kind is in progress, which lets the next update proceed. Exceptions
-        /// thrown by listeners are swallowed, and in that case the handle is not set.
+        /// thrown by listeners are swallowed, and the handle is still set in that case.
         /// </summary>
         internal void RaiseComponentArrivedEvent()
         {
@@ -64,7 +64,10 @@ namespace FENROBEX.Mobile.Core
             }
             catch (Exception ex)
             {
-
+                if (!IsRefreshingComps)
+                {
+                    UpdateCompsWaitHandle.Set();
+                }
             }
         }
 
@@ -80,7 +83,10 @@ namespace FENROBEX.Mobile.Core
             }
             catch (Exception ex)
             {
-
+                if (!IsRefreshingCompPQEvent)
+                {
+                    UpdateCompPQEventWaitHandle.Set();
+                }
             }
         }
 
@@ -96,7 +102,10 @@ namespace FENROBEX.Mobile.Core
             }
             catch (Exception ex)
             {
-
+                if (!IsRefreshingCompSystemEvent)
+                {
+                    UpdateCompSystemEventWaitHandle.Set();
+                }
             }
         }
 
@@ -112,7 +121,10 @@ namespace FENROBEX.Mobile.Core
             }
             catch (Exception ex)
             {
-
+                if (!IsRefreshingServicePQEvent)
+                {
+                    UpdateServerPQEventWaitHandle.Set();
+                }
             }
         }
 
@@ -128,7 +140,10 @@ namespace FENROBEX.Mobile.Core
             }
             catch (Exception ex)
             {
-
+                if (!IsRefreshingServiceSystemEvent)
+                {
+                    UpdateSerevrSystemEventWaitHandle.Set();
+                }
             }
         }
 
@@ -156,7 +171,10 @@ namespace FENROBEX.Mobile.Core
             }
             catch (Exception ex)
             {
-
+                if (!IsRefreshingDevices)
+                {
+                    UpdateDevicesWaitHandle.Set();
+                }
             }
         }
 
@@ -524,6 +542,10 @@ namespace FENROBEX.Mobile.Core
                     {
                         return PQZStatus._internalError254;
                     }
+                }
+                else
+                {
+                    return compRes.Item2;
                 }
 
             }

@@ -365,7 +365,7 @@ namespace FENROBEX.Mobile.Core
 								foreach (EventBase e in er)
 								{
 									MobilePQEvent newMobilePQEvent = new MobilePQEvent(e as PQEvent);
-									UpdatePQEventCollectionForPush(compsWithNoEvents, ServerMobilePQEventsToShow, newMobilePQEvent);
+									UpdatePQEventCollectionForPush(maxEventsToLoadForEveryComp, ServerMobilePQEventsToShow, newMobilePQEvent);
 								}
 
 							}
@@ -499,7 +499,7 @@ namespace FENROBEX.Mobile.Core
 								foreach (EventBase e in er)
 								{
 									MobileSystemEvent newMobilePQEvent = new MobileSystemEvent(e as SystemEvent);
-									UpdateSystemEventColletionForPush(compsWithNoEvents, ServerSystemEvents, newMobilePQEvent);
+									UpdateSystemEventColletionForPush(maxEventsToLoadForEveryComp, ServerSystemEvents, newMobilePQEvent);
 								}
 
 							}

@@ -497,10 +497,11 @@ namespace FENROBEX.Mobile.Core
                 if (instantConfRec != null)
                 {
                     ListValuesContainer<double> geographicPos;
-                    // The return value of the lookup is ignored. If the position is missing,
-                    // geographicPos stays null and the List constructor throws
-                    // ArgumentNullException.
-                    instantConfRec.Configuration.TryGetConfigurationValue(compGeographicPositionConf, out geographicPos);
+                    // If the position is missing, Fail_WrongType is returned with no list.
+                    if (!instantConfRec.Configuration.TryGetConfigurationValue(compGeographicPositionConf, out geographicPos) || geographicPos == null)
+                    {
+                        return new Tuple<List<double>, PQZStatus>(null, PQZStatus.Fail_WrongType);
+                    }
                     List<double> geographicList = new List<double>(geographicPos);
                     return new Tuple<List<double>, PQZStatus>(geographicList, PQZStatus.OK);
                 }

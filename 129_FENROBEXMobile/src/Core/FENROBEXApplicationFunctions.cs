@@ -65,7 +65,7 @@ namespace FENROBEX.Mobile.Core
                     return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.ERR_COMMUNICATION);
                 }
             }
-            else if (temp.Item2 != PQZStatus.OK)
+            else if (temp != null && temp.Item2 != PQZStatus.OK)
             {
                 // A transport-level failure status is returned as is, with no response.
                 return new Tuple<FENROBEXResponse, PQZStatus>(null, temp.Item2);
@@ -119,7 +119,7 @@ namespace FENROBEX.Mobile.Core
                     return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.ERR_COMMUNICATION);
                 }
             }
-            else if (temp.Item2 != PQZStatus.OK)
+            else if (temp != null && temp.Item2 != PQZStatus.OK)
             {
                 return new Tuple<FENROBEXResponse, PQZStatus>(null, temp.Item2);
             }
@@ -169,7 +169,7 @@ namespace FENROBEX.Mobile.Core
                     return new Tuple<FENROBEXResponse, PQZStatus>(null, PQZStatus.ERR_COMMUNICATION);
                 }
             }
-            else if (temp.Item2 != PQZStatus.OK)
+            else if (temp != null && temp.Item2 != PQZStatus.OK)
             {
                 return new Tuple<FENROBEXResponse, PQZStatus>(null, temp.Item2);
             }

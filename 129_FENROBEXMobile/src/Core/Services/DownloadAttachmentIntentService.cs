@@ -83,6 +83,10 @@ namespace FENROBEX.Mobile.Core.Services
                     {
                         // Chunks are appended in order, so a failed chunk must end the download
                         // rather than skip ahead.
+                        if (curByte == 0)
+                        {
+                            DeleteFile();
+                        }
                         result = SaveDataToFile(response.Item2);
                         if (result != PQZStatus.OK)
                         {
@@ -331,8 +335,8 @@ namespace FENROBEX.Mobile.Core.Services
                     Directory.CreateDirectory(myDocumentsDirectory);
                 }
 
-                // Append mode builds the file chunk by chunk, so an existing file with the same
-                // name is extended rather than replaced.
+                // Append mode builds the file chunk by chunk; an earlier file with the same
+                // name is removed before the first chunk is saved.
                 using (var stream = new FileStream(localFileFullPath, FileMode.Append))
                 {
                     stream.Write(byteArray, 0, byteArray.Length);

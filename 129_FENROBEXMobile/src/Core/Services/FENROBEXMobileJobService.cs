@@ -199,6 +199,7 @@ namespace FENROBEX.Mobile.Core.Services
                     }
                     catch (Exception)
                     {
+                        await Task.Delay(NOP_TIME_PERIOD);
                     }
                 }
                 // After the loop, the job ends without asking to be rescheduled.

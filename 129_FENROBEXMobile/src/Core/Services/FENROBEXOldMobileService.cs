@@ -540,11 +540,12 @@ namespace FENROBEX.Mobile.Core.Services
                         request.AddRecord(nopPush);
                         Tuple<FENROBEXResponse, PQZStatus> res = await FENROBEXCommunicationUtils.SendResponseAsync(URL, request, FENROBEXApplication.REGULAR_REQUEST_TIMEOUT, true);
                         // The reply is not checked; the loop waits the full period either way. If
-                        // sending throws, this delay is skipped and the loop retries at once.
+                        // sending throws, the same delay runs before the next try.
                         await Task.Delay(NOP_TIME_PERIOD);
                     }
                     catch (Exception)
                     {
+                        await Task.Delay(NOP_TIME_PERIOD);
                     }
                 }
             });

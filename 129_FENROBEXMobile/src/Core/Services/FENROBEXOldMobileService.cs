@@ -44,6 +44,7 @@ namespace FENROBEX.Mobile.Core.Services
         private bool _isEventsInitialized = false;
         private Dictionary<SolsaVel, List<FENROBEX.Data.Events.PQEvent>> _compToPQEventListMap;
         private bool _isThreadExisted = false;
+        private static readonly object _startUpdatesLock = new object();
         #endregion
         #region Override Methods
 
@@ -153,12 +154,20 @@ namespace FENROBEX.Mobile.Core.Services
         {
             // Every loop reads its token from this source, so this must come before the Start
             // calls; cancelling it later stops all five loops together.
-            FENROBEXApplication.Instance.TokenSource = new System.Threading.CancellationTokenSource();
-            StartComponentAndEventsRefresh(FENROBEXApplication.Instance.ServiceURL);
-            StartComponentPushRefresh(FENROBEXApplication.Instance.ServiceURL);
-            StartPQEventsRefresh(FENROBEXApplication.Instance.ServiceURL);
-            StartSystemEventsRefresh(FENROBEXApplication.Instance.ServiceURL);
-            StartNOPRefresh(FENROBEXApplication.Instance.ServiceURL);
+            lock (_startUpdatesLock)
+            {
+                var oldSource = FENROBEXApplication.Instance.TokenSource;
+                FENROBEXApplication.Instance.TokenSource = new System.Threading.CancellationTokenSource();
+                if (oldSource != null)
+                {
+                    oldSource.Cancel();
+                }
+                StartComponentAndEventsRefresh(FENROBEXApplication.Instance.ServiceURL);
+                StartComponentPushRefresh(FENROBEXApplication.Instance.ServiceURL);
+                StartPQEventsRefresh(FENROBEXApplication.Instance.ServiceURL);
+                StartSystemEventsRefresh(FENROBEXApplication.Instance.ServiceURL);
+                StartNOPRefresh(FENROBEXApplication.Instance.ServiceURL);
+            }
         }
         #endregion
         #region Private Methods
@@ -215,12 +224,11 @@ namespace FENROBEX.Mobile.Core.Services
         // stored, then repeatedly runs the push operation.
         private void StartComponentPushRefresh(string URL)
         {
+            // The token is read before the task starts, so a TokenSource replaced later is not
+            // picked up here.
+            var ct = FENROBEXApplication.Instance.TokenSource.Token;
             Task.Run(async () =>
             {
-
-                // The token is read inside the task, so a TokenSource replaced before the task
-                // begins would be picked up here.
-                var ct = FENROBEXApplication.Instance.TokenSource.Token;
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(Application.Context);
                 while (!ct.IsCancellationRequested)
                 {
@@ -313,9 +321,9 @@ namespace FENROBEX.Mobile.Core.Services
         // the component list is empty, because events need components.
         private void StartPQEventsRefresh(string URL)
         {
+            var ct = FENROBEXApplication.Instance.TokenSource.Token;
             Task.Run(async () =>
             {
-                var ct = FENROBEXApplication.Instance.TokenSource.Token;
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(Application.Context);
                 while (!ct.IsCancellationRequested)
                 {                   
@@ -413,9 +421,9 @@ namespace FENROBEX.Mobile.Core.Services
         // close type.
         private void StartSystemEventsRefresh(string URL)
         {
+            var ct = FENROBEXApplication.Instance.TokenSource.Token;
             Task.Run(async () =>
             {
-                var ct = FENROBEXApplication.Instance.TokenSource.Token;
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(Application.Context);
                 while (!ct.IsCancellationRequested)
                 {
@@ -508,9 +516,9 @@ namespace FENROBEX.Mobile.Core.Services
         // Sends a keep-alive NetworkOperationPush carrying the mobile session ID every 12 minutes.
         private void StartNOPRefresh(string URL)
         {
+            var ct = FENROBEXApplication.Instance.TokenSource.Token;
             Task.Run(async () =>
             {
-                var ct = FENROBEXApplication.Instance.TokenSource.Token;
                 ISharedPreferences prefs = PreferenceManager.GetDefaultSharedPreferences(Application.Context);
                 while (!ct.IsCancellationRequested)
                 {

@@ -313,6 +313,7 @@ namespace FENROBEX.Mobile.Core.Services
                         catch (Exception)
                         {
                         }
+                        await WaitIfNeededAfterPush(PQZStatus.Undefined, NOT_CONNECTED_APP_FORGROUND_WAIT_PERIOD);
                     }
                 }
             });
@@ -412,6 +413,7 @@ namespace FENROBEX.Mobile.Core.Services
                     catch (Exception)
                     {
                     }
+                    await WaitIfNeededAfterPush(PQZStatus.Undefined, NOT_CONNECTED_APP_FORGROUND_WAIT_PERIOD);
                 }
                 }
             });
@@ -508,6 +510,7 @@ namespace FENROBEX.Mobile.Core.Services
                         catch (Exception)
                         {
                         }
+                        await WaitIfNeededAfterPush(PQZStatus.Undefined, NOT_CONNECTED_APP_FORGROUND_WAIT_PERIOD);
                     }
                 }
             });

@@ -181,11 +181,12 @@ namespace FENROBEX.Mobile.Core.Services
                         try
                         {
                             // After an exception the session is closed, if one is stored, and the
-                            // next pass starts with no delay.
+                            // next pass starts after a wait.
                             if (FENROBEXApplication.Instance.PushDeleteOrNewCompsSessionID != null)
                                 await FENROBEXApplication.Instance.ClosePushSession(FENROBEXApplication.Instance.ServiceSessionID, PushSessionTypeEnum.AddOrDeleteCompPush);
                         }
                         catch (Exception) { }
+                        await WaitIfNeededAfterPush(PQZStatus.SESSION_NOT_EXIST, NOT_CONNECTED_APP_FORGROUND_WAIT_PERIOD);
                     }
                 }
             });
@@ -282,6 +283,7 @@ namespace FENROBEX.Mobile.Core.Services
                                 await FENROBEXApplication.Instance.ClosePushSession(FENROBEXApplication.Instance.ServiceSessionID, PushSessionTypeEnum.PQEventPush);
                         }
                         catch (Exception) { }
+                        await WaitIfNeededAfterPush(PQZStatus.SESSION_NOT_EXIST, NOT_CONNECTED_APP_FORGROUND_WAIT_PERIOD);
                     }
                 }
             });
@@ -375,6 +377,7 @@ namespace FENROBEX.Mobile.Core.Services
                                 await FENROBEXApplication.Instance.ClosePushSession(FENROBEXApplication.Instance.ServiceSessionID, PushSessionTypeEnum.SystemEventPush);
                         }
                         catch (Exception) { }
+                        await WaitIfNeededAfterPush(PQZStatus.SESSION_NOT_EXIST, NOT_CONNECTED_APP_FORGROUND_WAIT_PERIOD);
                     }
                 }
             });

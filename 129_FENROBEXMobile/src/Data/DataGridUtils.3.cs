@@ -62,6 +62,7 @@ namespace FENROBEX.Mobile.Data
                         break;
                     case TopologyEnum.NotApplicable:
                         row = new TableMsrPrmGridRow(EnumHelper.Description(PhaseMeasurementEnum.AbLineToLineVoltage), "", "", "");
+                        gridSelectionRows.Add(row);
 
                         // In this topology the differential and effective current rows are
                         // alternatives. Exactly one current row is added, depending on the flag.

@@ -491,7 +491,7 @@ namespace FENROBEX.Mobile.Data
             {
                 if (i % 2 == 0)
                 {
-                    NetworkFeederMeasurementParameter prm = (NetworkFeederMeasurementParameter)msrPrmList[i / 2];
+                    NetworkFeederMeasurementParameter prm = (NetworkFeederMeasurementParameter)msrPrmList[phasorMsrPrmList.Count == msrPrmList.Count ? i : i / 2];
                     switch (prm.Phase)
                     {
 

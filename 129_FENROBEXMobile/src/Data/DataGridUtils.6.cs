@@ -34,7 +34,7 @@ namespace FENROBEX.Mobile.Data
             List<ObservableCollection<LineDataPoint>> dataSourceList, int quantityNum, int maxHarmonicNum, bool isOnlyRefresh, SecondarySelectionType secondarySelectionType, HarmonicPrmSelectionType harmonicPrmSelectionType)
         {
             // These act as sentinels until a real value is seen. In the single-value path
-            // minDataValue is never updated from data.
+            // minDataValue is updated from every valid value.
             float maxDataValue = float.MinValue;
             float minDataValue = float.MaxValue;
             string valuePowerPrefixForChart = "";
@@ -106,6 +106,7 @@ namespace FENROBEX.Mobile.Data
                                     if (!float.IsNaN(value))
                                     {
                                         maxDataValue = maxDataValue > value ? maxDataValue : value;
+                                        minDataValue = minDataValue < value ? minDataValue : value;
                                     }
 
                                 }
@@ -218,7 +219,7 @@ namespace FENROBEX.Mobile.Data
                                         yVal = msrPrmValue.Value;
 
                                         msrPrmValue = msrPrmAndValList[i + 1].MeasurementValue as FENROBEXValue<float>;
-                                        xVal = msrPrmValue.Value;
+                                        xVal = msrPrmValue?.Value ?? float.NaN;
                                         xVal *= mulFactor;
                                         yVal *= mulFactor;
 

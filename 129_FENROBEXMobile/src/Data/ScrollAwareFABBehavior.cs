@@ -19,6 +19,27 @@ namespace FENROBEX.Mobile.Data {
         {
         }
 
+        public override bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout,
+                                                 Java.Lang.Object child,
+                                                 View directTargetChild,
+                                                 View target,
+                                                 int nestedScrollAxes)
+        {
+            return nestedScrollAxes == (int)ScrollAxis.Vertical
+                || base.OnStartNestedScroll(coordinatorLayout, child, directTargetChild, target, nestedScrollAxes);
+        }
+
+        public override void OnNestedScroll(CoordinatorLayout coordinatorLayout,
+                                            Java.Lang.Object child,
+                                            View target,
+                                            int dxConsumed,
+                                            int dyConsumed,
+                                            int dxUnconsumed,
+                                            int dyUnconsumed)
+        {
+            OnNestedScroll(coordinatorLayout, (FloatingActionButton)child, target, dxConsumed, dyConsumed, dxUnconsumed, dyUnconsumed);
+        }
+
         public void OnNestedScroll(CoordinatorLayout coordinatorLayout,
                                     FloatingActionButton child, 
                                     View target, 

@@ -156,8 +156,9 @@ namespace FENROBEX.Mobile.Data {
                     return false;
                 if (otherComponent.IP != null && IP != null && !otherComponent.IP.Equals(IP))
                     return false;
-                // A null SysElectricalMap on either side throws here. Both sides must have a
-                // mapping whenever their IDs match.
+                // A missing SysElectricalMap matches only another missing one.
+                if (SysElectricalMap == null || otherComponent.SysElectricalMap == null)
+                    return SysElectricalMap == otherComponent.SysElectricalMap;
                 var supFeders = SysElectricalMap.GetAvailableFeeders();
                 var supFeders2 = otherComponent.SysElectricalMap.GetAvailableFeeders();
                 // Every feeder here must exist in the other map with the same topology. The count

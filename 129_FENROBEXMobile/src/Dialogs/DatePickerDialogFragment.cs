@@ -68,9 +68,9 @@ namespace FENROBEX.Mobile.Dialogs
 
         public void OnDateSet(DatePicker view, int year, int month, int dayOfMonth)
         {
-            // The picker month is zero-based, so month 0 becomes January. This throws if nobody
-            // subscribed to DateInfoUpdate.
-            this.DateInfoUpdate(this, new DateInfoEventArgs(new DateTime(year, month + 1, dayOfMonth)));
+            // The picker month is zero-based, so month 0 becomes January. Nothing is raised if
+            // nobody subscribed to DateInfoUpdate.
+            this.DateInfoUpdate?.Invoke(this, new DateInfoEventArgs(new DateTime(year, month + 1, dayOfMonth)));
         }
     }
 
@@ -221,8 +221,8 @@ namespace FENROBEX.Mobile.Dialogs
         public void OnTimeSet(FENROBEX.Mobile.Core.TimePicker.TimePicker view, int hourOfDay, int minute,int seconds)
         {
             // The values are read back from the picker itself rather than taken from the callback
-            // arguments. This throws if nobody subscribed to TimeInfoUpdate.
-            this.TimeInfoUpdate(this, new TimeInfoEventArgs(new Core.TimePicker.TimeInfo(view.GetCurrentHour(), view.GetCurrentMinute(), view.GetCurrentSecond(), view.GetIs24HourView())));
+            // arguments. Nothing is raised if nobody subscribed to TimeInfoUpdate.
+            this.TimeInfoUpdate?.Invoke(this, new TimeInfoEventArgs(new Core.TimePicker.TimeInfo(view.GetCurrentHour(), view.GetCurrentMinute(), view.GetCurrentSecond(), view.GetIs24HourView())));
         }
     }
 }

@@ -121,6 +121,10 @@ namespace FENROBEX.Mobile.Fragments
             {
                 Task.Run(() => RefreshRealDataPrmsScreenPeriodically());
             }
+            else
+            {
+                BuildUITable();
+            }
         }
 
         public override void OnStop()

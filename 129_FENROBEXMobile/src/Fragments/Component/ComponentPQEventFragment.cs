@@ -207,6 +207,7 @@ namespace FENROBEX.Mobile.Fragments.Component
                 _recyclerView.SetItemClickListener(async (rv, position, view) =>
                 {
                     Android.Content.Context context = view.Context;
+                    ProgressDialog progressDialog = null;
                     try
                     {
                         int cnt = _simplePQEventRecyclerViewAdapter.EventsList.Count;
@@ -219,7 +220,7 @@ namespace FENROBEX.Mobile.Fragments.Component
                             // PQEventActivity reads the current event from there and receives no
                             // extras.
                             FENROBEXApplication.Instance.CurMobilePQEvent = selectedEvent;
-                            ProgressDialog progressDialog = ProgressDialog.Show(_myContext, "Please wait...", "Load Event Data", true, false);
+                            progressDialog = ProgressDialog.Show(_myContext, "Please wait...", "Load Event Data", true, false);
                             // Event data is loaded off the UI thread while the dialog blocks
                             // further taps; the dialog cannot be cancelled.
                             Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus> loadEventAndDataStatus = await Task.Run(() => { return FENROBEXApplication.Instance.GetDataOfEvent(selectedEvent); });
@@ -238,6 +239,7 @@ namespace FENROBEX.Mobile.Fragments.Component
                     catch (Exception ex)
                     {
 
+                        progressDialog?.Dismiss();
                         // Any exception during selection or loading is reported with the fixed
                         // status ClientMemory_Can_Not_Create_Event, whatever the cause was.
                         _snackbar = FENROBEXApplication.ShowSnackbarIfFragmentVisible(_userVisibleHint, FENROBEXApplication.Instance.GeneralConnectionGateway, BaseConstants.InvalidID, _myContext, _rootView, PQZStatus.ClientMemory_Can_Not_Create_Event, BaseConstants.InvalidID, Core.Communication.ConnectionEnum.ServiceConnected);

@@ -125,10 +125,11 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
             // and does not raise ChangeFragmentPage.
             _isOnCreate = true;
 
-            // Replays a click on the toggle that matches the saved quantity. The normalize box has
-            // just been inflated, so its saved state is not reapplied and the without-fundamental
-            // variant is chosen. If the selection is neither voltage nor current, nothing is
-            // clicked and _isOnCreate stays true.
+            // Replays a click on the toggle that matches the saved quantity. The normalize box is
+            // first set from the saved selection, so the replayed click keeps the saved variant.
+            // If the selection is neither voltage nor current, nothing is clicked and _isOnCreate
+            // stays true.
+            _chkBoxButtonNormalize.Checked = lastSelectionType == SecondarySelectionType.HarmonicVoltage || lastSelectionType == SecondarySelectionType.HarmonicCurrents;
             if (lastSelectionType == SecondarySelectionType.HarmonicVoltage || lastSelectionType == SecondarySelectionType.HarmonicVoltageWithoutFundamental)
                 this._toggleButtonVoltage.PerformClick();
             else if (lastSelectionType == SecondarySelectionType.HarmonicCurrents || lastSelectionType == SecondarySelectionType.HarmonicCurrentWithoutFundamental)
@@ -257,23 +258,23 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
             }
             else if (lastSelectionType == SecondarySelectionType.HarmonicVoltage)
             {
-                _buttonSelectionType = (int)SecondarySelectionType.HarmonicVoltage;
-                ChangeFragmentPage(this, new FragmentPageArgs((SecondarySelectionType)(short)SecondarySelectionType.HarmonicVoltage, this._harmonicPrmSelectionType));
+                _buttonSelectionType = (int)(_chkBoxButtonNormalize.Checked ? SecondarySelectionType.HarmonicVoltage : SecondarySelectionType.HarmonicVoltageWithoutFundamental);
+                ChangeFragmentPage(this, new FragmentPageArgs((SecondarySelectionType)(short)_buttonSelectionType, this._harmonicPrmSelectionType));
             }
             else if (lastSelectionType == SecondarySelectionType.HarmonicVoltageWithoutFundamental)
             {
-                _buttonSelectionType = (int)SecondarySelectionType.HarmonicVoltageWithoutFundamental;
-                ChangeFragmentPage(this, new FragmentPageArgs((SecondarySelectionType)(short)SecondarySelectionType.HarmonicVoltageWithoutFundamental, this._harmonicPrmSelectionType));
+                _buttonSelectionType = (int)(_chkBoxButtonNormalize.Checked ? SecondarySelectionType.HarmonicVoltage : SecondarySelectionType.HarmonicVoltageWithoutFundamental);
+                ChangeFragmentPage(this, new FragmentPageArgs((SecondarySelectionType)(short)_buttonSelectionType, this._harmonicPrmSelectionType));
             }
             else if (lastSelectionType == SecondarySelectionType.HarmonicCurrents)
             {
-                _buttonSelectionType = (int)SecondarySelectionType.HarmonicCurrents;
-                ChangeFragmentPage(this, new FragmentPageArgs((SecondarySelectionType)(short)SecondarySelectionType.HarmonicCurrents, this._harmonicPrmSelectionType));
+                _buttonSelectionType = (int)(_chkBoxButtonNormalize.Checked ? SecondarySelectionType.HarmonicCurrents : SecondarySelectionType.HarmonicCurrentWithoutFundamental);
+                ChangeFragmentPage(this, new FragmentPageArgs((SecondarySelectionType)(short)_buttonSelectionType, this._harmonicPrmSelectionType));
             }
             else
             {
-                _buttonSelectionType = (int)SecondarySelectionType.HarmonicCurrentWithoutFundamental;
-                ChangeFragmentPage(this, new FragmentPageArgs((SecondarySelectionType)(short)SecondarySelectionType.HarmonicCurrentWithoutFundamental, this._harmonicPrmSelectionType));
+                _buttonSelectionType = (int)(_chkBoxButtonNormalize.Checked ? SecondarySelectionType.HarmonicCurrents : SecondarySelectionType.HarmonicCurrentWithoutFundamental);
+                ChangeFragmentPage(this, new FragmentPageArgs((SecondarySelectionType)(short)_buttonSelectionType, this._harmonicPrmSelectionType));
             }
             // Cleared after every click, so only the first click after setup is treated as the
             // setup replay.

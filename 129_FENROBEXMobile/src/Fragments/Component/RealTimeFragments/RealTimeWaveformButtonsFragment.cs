@@ -77,6 +77,10 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
             {
                 secondarySelectionType = (SecondarySelectionType)_buttonSelectionType;
             }
+            else
+            {
+                _buttonSelectionType = (short)secondarySelectionType;
+            }
 
             ChangeFragmentPage(this, new FragmentPageArgs(secondarySelectionType));
         }

@@ -1047,6 +1047,12 @@ namespace FENROBEX.Mobile.Fragments.Component.RealTimeFragments
                 // samples with a factor of 16 leave 64 points, if the helper divides the count.
                 var filteredBaseDataRecord = FENROBEXApplication.Instance.BuildFilterBaseDataRecord(dataAndStatus, _dataDivisionFactor);
 
+                if (filteredBaseDataRecord.DataTimeStamps.Count == 0)
+                {
+                    UpdateWaveformChart.Set();
+                    return;
+                }
+
                 _lastBaseDataRecord = new Tuple<BaseDataRecord, PQZStatus>(filteredBaseDataRecord, dataAndStatus.Item2);
 
                 

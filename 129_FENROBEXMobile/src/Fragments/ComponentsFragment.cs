@@ -115,7 +115,7 @@ namespace FENROBEX.Mobile.Fragments
                 {
                     // The adapter copies this list, so the copy taken under the read lock is what
                     // the screen shows; later changes arrive only through ComponentsUpdated.
-                    _values = FENROBEXApplication.Instance.Components;
+                    _values = FENROBEXApplication.Instance.Components.ToList();
                 }
                 finally
                 {
@@ -224,9 +224,15 @@ namespace FENROBEX.Mobile.Fragments
             // finishes.
             ProgressDialog progressDialog = ProgressDialog.Show(Activity, "Please wait...", "Load Component Data", true, false);
 
-            var code = await Task.Run(() => FENROBEXApplication.Instance.GetLastEventsAsync(compID));
-
-            progressDialog.Dismiss();
+            PQZStatus code;
+            try
+            {
+                code = await Task.Run(() => FENROBEXApplication.Instance.GetLastEventsAsync(compID));
+            }
+            finally
+            {
+                progressDialog.Dismiss();
+            }
 
             // The detail activity starts only after its events have loaded; on failure the status
             // is shown instead.
@@ -324,11 +330,19 @@ namespace FENROBEX.Mobile.Fragments
                         // A count mismatch with the application's master list means the
                         // step-by-step update went out of step, so the whole list is replaced from
                         // a fresh copy.
-                        if (_componentRecyclerViewAdapter.UpdateComps.Count != FENROBEXApplication.Instance.Components.Count)
+                        FENROBEXApplication.Instance.CompRWLock.EnterReadLock();
+                        try
                         {
-                            _componentRecyclerViewAdapter.UpdateComps = FENROBEXApplication.Instance.Components.ToList();
+                            if (_componentRecyclerViewAdapter.UpdateComps.Count != FENROBEXApplication.Instance.Components.Count)
+                            {
+                                _componentRecyclerViewAdapter.UpdateComps = FENROBEXApplication.Instance.Components.ToList();
 
-                            _componentRecyclerViewAdapter.NotifyDataSetChanged();
+                                _componentRecyclerViewAdapter.NotifyDataSetChanged();
+                            }
+                        }
+                        finally
+                        {
+                            FENROBEXApplication.Instance.CompRWLock.ExitReadLock();
                         }
                     }
                     catch (Exception)
@@ -426,6 +440,8 @@ namespace FENROBEX.Mobile.Fragments
 
                 var item = mValues[backIndex];
                 simpleHolder.mVirtualName.Text = item.VirtualName;
+                var boundId = item.ID.ToString();
+                simpleHolder.mBoundString = boundId;
 
                 var imageResource = MainActivity.GetCompImageResourceID(item.ComponentUnitType);
 
@@ -447,10 +463,13 @@ namespace FENROBEX.Mobile.Fragments
                     mCalculatedSizes.Add(imageResource, options.InSampleSize);
                 }
 
-                // The decode is awaited, so a holder recycled in the meantime can receive the
-                // image of the item it was bound to before.
+                // The decode is awaited, so the image is set only if the holder is still bound to
+                // the same item.
                 var resizedImage = await BitmapFactory.DecodeResourceAsync(mResource, imageResource, options);
-                simpleHolder.mImageView.SetImageBitmap(resizedImage);
+                if (simpleHolder.mBoundString == boundId)
+                {
+                    simpleHolder.mImageView.SetImageBitmap(resizedImage);
+                }
             }
         }
 

@@ -67,8 +67,7 @@ namespace FENROBEX.Mobile.Fragments
         }
         public override void OnAttach(Context context)
         {
-            // The host must be a FragmentActivity, since the page adapter is built from it and
-            // both casts throw otherwise.
+            // The host must be a FragmentActivity, since both casts throw otherwise.
             _baseActivity = (Activity)context;
             _myContext = (FragmentActivity)context;
 
@@ -86,6 +85,7 @@ namespace FENROBEX.Mobile.Fragments
 
             // The adapter must exist before the page is selected, and the image fields must be
             // filled before click handlers are attached, or those calls hit null.
+            InitImageViews();
             SetUpViewPager(_viewPager);
             OnImageButtonClick();
             // With a smooth scroll requested, OnPageSelected fires and highlights the matching
@@ -243,8 +243,8 @@ namespace FENROBEX.Mobile.Fragments
         /// </summary>
         private void SetUpViewPager(ViewPager2 viewPager)
         {
-            // The adapter is built from the activity, not this fragment.
-            _adapter = new ViewPageAdapter(_myContext);
+            // The adapter is built from this fragment, so its pages live in the child manager.
+            _adapter = new ViewPageAdapter(this);
             SearchDevicesFragment searchDevicesFragment = new SearchDevicesFragment();
             _adapter.AddFragment(searchDevicesFragment, "Devices");
             _components = new ComponentsFragment();
@@ -307,6 +307,12 @@ namespace FENROBEX.Mobile.Fragments
             public List<string> FragmentNames { get; set; }
 
             public ViewPageAdapter(FragmentActivity sfm) : base(sfm)
+            {
+                Fragments = new List<PageFragment>();
+                FragmentNames = new List<string>();
+            }
+
+            internal ViewPageAdapter(Fragment fragment) : base(fragment)
             {
                 Fragments = new List<PageFragment>();
                 FragmentNames = new List<string>();

@@ -112,6 +112,10 @@ namespace FENROBEX.Mobile.Fragments.Device
             {
                 _feederSpinner.Enabled = false;
             }
+            else
+            {
+                _feederSpinner.Enabled = true;
+            }
 
             _feederSelectionListener = new G5PQOnItemSelectedListener(feedeIDList, _feederSelectionTxtView);
             

@@ -291,6 +291,8 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
         {
             // If the credentials fragment is already present, nothing happens. This stops a second
             // transaction from stacking another copy.
+            if (this.Activity == null)
+                return;
             var fragment = this.Activity.SupportFragmentManager.FindFragmentByTag(("DeviceConnectionFragment").ToString());
             if (fragment == null)
             {
@@ -306,7 +308,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                 // The tag must match the one looked up above for the duplicate check to work.
                 transaction.Replace(Resource.Id.device_conn_container, newFragment, "DeviceConnectionFragment");
 
-                transaction.Commit();
+                transaction.CommitAllowingStateLoss();
             }
         }
         /// <summary>

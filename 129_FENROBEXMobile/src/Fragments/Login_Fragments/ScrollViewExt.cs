@@ -5,6 +5,7 @@ using AndroidX.RecyclerView.Widget;
 using FENROBEX.Translator;
 using Google.Android.Material.AppBar;
 using AndroidX.AppCompat.Widget;
+using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
 namespace FENROBEX.Mobile.Fragments.Login_Fragments
 {

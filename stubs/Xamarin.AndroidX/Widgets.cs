@@ -25,6 +25,7 @@ namespace AndroidX.RecyclerView.Widget
         readonly List<OnScrollListener> _scrollListeners = new List<OnScrollListener>();
         readonly List<ItemDecoration> _decorations = new List<ItemDecoration>();
 
+        public const int NoPosition = -1;
         public RecyclerView(Context context) : base(context) { }
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }

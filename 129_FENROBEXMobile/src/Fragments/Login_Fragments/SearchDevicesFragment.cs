@@ -150,6 +150,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                 _deviceAddFAB.Enabled = true;
                 // Click is subscribed each time this continuation runs, and it runs once for each
                 // created view.
+                _deviceAddFAB.Click -= OnFABClick;
                 _deviceAddFAB.Click += OnFABClick;
             }, uiContext);
 
@@ -391,11 +392,13 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                 {
                     Context context                      = view.Context;
 
+                    ProgressDialog dialog                = null;
+
                     try
                     {
-                        // The dialog cannot be cancelled by the user. It is dismissed only on the
-                        // path that reaches the end of the try block.
-                        ProgressDialog dialog            = Android.App.ProgressDialog.Show(this.Activity, "Please wait...", "Connecting to device", true, false);
+                        // The dialog cannot be cancelled by the user. It is dismissed at the end of
+                        // the try block, or in the catch block when an error is thrown.
+                        dialog                           = Android.App.ProgressDialog.Show(this.Activity, "Please wait...", "Connecting to device", true, false);
 
                         DeviceInfo deviceInfo            = _devicesRecyclerViewAdapter.Devices[position];
                         FENROBEXApplication.Instance.CurDevice = deviceInfo;
@@ -462,6 +465,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                     }
                     catch (Exception e)
                     {
+                        dialog?.Dismiss();
                     }
                 });
             }
@@ -494,9 +498,11 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                 {
                     Context context                      = view.Context;
 
+                    ProgressDialog dialog                = null;
+
                     try
                     {
-                        ProgressDialog dialog            = Android.App.ProgressDialog.Show(this.Activity, "Please wait...", "Connecting to device", true, false);
+                        dialog                           = Android.App.ProgressDialog.Show(this.Activity, "Please wait...", "Connecting to device", true, false);
 
                         DeviceInfo deviceInfo             = _userDevicesRecyclerViewAdapter.Devices[position];
                         FENROBEXApplication.Instance.CurDevice = deviceInfo;
@@ -561,6 +567,7 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                     }
                     catch (Exception e)
                     {
+                        dialog?.Dismiss();
                     }
                 });
             }
@@ -722,7 +729,11 @@ namespace FENROBEX.Mobile.Fragments.Login_Fragments
                     {
                         simpleHolder.mSettings.Click     += delegate (object sender, EventArgs e)
                         {
-                            GetMenu(device, position, simpleHolder.mSettings);
+                            int currentPosition          = simpleHolder.AdapterPosition;
+                            if (currentPosition != RecyclerView.NoPosition)
+                            {
+                                GetMenu(mValues[currentPosition], currentPosition, simpleHolder.mSettings);
+                            }
                         };
 
                         simpleHolder.IsAlreadySubscribed = true;

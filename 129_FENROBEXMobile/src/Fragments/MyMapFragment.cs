@@ -317,23 +317,26 @@ namespace FENROBEX.Mobile.Fragments
 
                                     // Assumes a marker was already made for this component; the
                                     // lookup throws if the UI pass has not run yet.
-                                    LatLng pos = _compToMarkerMap[comp].Position;
+                                    Marker movedMarker = _compToMarkerMap[comp];
 
                                     double oldLatitude = compPosition[0];
                                     double oldLongitude = compPosition[1];
 
-                                    pos.Latitude = compPositionFromRepository[0];
-                                    pos.Longitude = compPositionFromRepository[1];
-                                    // The camera follows a moved pin only when it was centred on
-                                    // that pin's old position.
-                                    if (_cameraPos != null
-                                        && mMap != null
-                                        && _cameraPos.Latitude == oldLatitude
-                                        && _cameraPos.Longitude == oldLongitude)
+                                    LatLng pos = new LatLng(compPositionFromRepository[0], compPositionFromRepository[1]);
+                                    ((Activity)Activity).RunOnUiThread(() =>
                                     {
-                                        CameraUpdate cu = CameraUpdateFactory.NewLatLngZoom(pos, 3);
-                                        mMap.MoveCamera(cu);
-                                    }
+                                        movedMarker.Position = pos;
+                                        // The camera follows a moved pin only when it was centred on
+                                        // that pin's old position.
+                                        if (_cameraPos != null
+                                            && mMap != null
+                                            && _cameraPos.Latitude == oldLatitude
+                                            && _cameraPos.Longitude == oldLongitude)
+                                        {
+                                            CameraUpdate cu = CameraUpdateFactory.NewLatLngZoom(pos, 3);
+                                            mMap.MoveCamera(cu);
+                                        }
+                                    });
                                 }
                                 else
                                 {
@@ -359,16 +362,19 @@ namespace FENROBEX.Mobile.Fragments
                             _compToGeographicPositionChangeMap.Remove(comp);
                             _markerIdToCompMap.Remove(compMarker.Id);
 
-                            if (_cameraPos != null
-                                && _cameraPos.Latitude == compMarker.Position.Latitude
-                                && _cameraPos.Longitude == compMarker.Position.Longitude)
+                            ((Activity)Activity).RunOnUiThread(() =>
                             {
-                                // If the camera was on this pin, the same path as a marker tap
-                                // hides the data panel before removal.
-                                OnMarkerClick(compMarker);
-                            }
+                                if (_cameraPos != null
+                                    && _cameraPos.Latitude == compMarker.Position.Latitude
+                                    && _cameraPos.Longitude == compMarker.Position.Longitude)
+                                {
+                                    // If the camera was on this pin, the same path as a marker tap
+                                    // hides the data panel before removal.
+                                    OnMarkerClick(compMarker);
+                                }
 
-                            compMarker.Remove();
+                                compMarker.Remove();
+                            });
                         }
                     }
                 }
@@ -408,6 +414,7 @@ namespace FENROBEX.Mobile.Fragments
                             // most once before its marker is recorded.
                             _compToMarkerMap.Add(comp, myMarker);
                             _markerIdToCompMap.Add(myMarker.Id, comp);
+                            _compToGeographicPositionChangeMap[comp] = false;
                         }
                     }
 

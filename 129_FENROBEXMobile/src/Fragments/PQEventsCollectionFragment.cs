@@ -205,8 +205,15 @@ namespace FENROBEX.Mobile.Fragments
                             // the download ends; it is dismissed whether the download succeeds or
                             // fails.
                             ProgressDialog progressDialog = ProgressDialog.Show(_myContext, "Please wait...", "Load Event Data", true, false);
-                            var getEventDataResults = await Task<Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus>>.Run(() => FENROBEXApplication.Instance.GetDataOfEvent(selectedEvent));
-                            progressDialog.Dismiss();
+                            Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus> getEventDataResults;
+                            try
+                            {
+                                getEventDataResults = await Task<Tuple<MeasurementPrmsDataAndTimeStamps, PQZStatus>>.Run(() => FENROBEXApplication.Instance.GetDataOfEvent(selectedEvent));
+                            }
+                            finally
+                            {
+                                progressDialog.Dismiss();
+                            }
 
                             if (getEventDataResults.Item2 == PQZStatus.OK)
                             {

@@ -76,6 +76,14 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments {
         public override void OnCreate(Android.OS.Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            if (savedInstanceState != null)
+            {
+                _buttonSelectionType = (RealTimeMainSelectionType)savedInstanceState.GetShort("buttonSelectionType");
+                _secondaryButtonsSelectionType = (SecondarySelectionType)savedInstanceState.GetShort("secondaryButtonsSelectionType");
+                _harmonicPrmSelectionType = (HarmonicPrmSelectionType)savedInstanceState.GetShort("harmonicCheckBoxSelectionType");
+                _waveformVoltPrmSelectionType = (WaveformPrmSelectionType)savedInstanceState.GetShort("waveformVoltCheckBoxSelectionType");
+                _waveformCurrentPrmSelectionType = (WaveformPrmSelectionType)savedInstanceState.GetShort("waveformCurrentCheckBoxSelectionType");
+            }
         }
 
         /// <summary>
@@ -134,7 +142,8 @@ namespace FENROBEX.Mobile.Fragments.Real_Time_Fragments {
                     ((RealTimeHarmonicsButtonsFragment)_currentSecondaryButtonsFragment).ChangeFragmentPage -= ReplaceMainView;
                     break;
                 case RealTimeMainSelectionType.Waveform:
-                    ((RealTimeWaveformFragment)_currentSecondaryButtonsFragment).ChangeFragmentPage -= ReplaceMainView;
+                    if (_currentSecondaryButtonsFragment is RealTimeWaveformFragment currentWaveformFragment)
+                        currentWaveformFragment.ChangeFragmentPage -= ReplaceMainView;
                     break;
             }
         }

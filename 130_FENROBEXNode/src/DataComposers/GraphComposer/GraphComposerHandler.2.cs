@@ -500,12 +500,12 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                 FENROBEX.Server.Common.Data.Package dataPackage = _DAL.RequestData(dalPackage);
 
-                // An empty package for any split block ends the whole composition. Nothing is sent
-                // to the response for this call, including earlier blocks and the no-data fill.
+                // An empty package for a split block is skipped and the next block is read.
+                // Codes never found in any block still get the no-data fill.
                 if (dataPackage.Items.Count == 0)
                 {
                     // no data for this block
-                    return;
+                    continue;
                 }
 
 
@@ -1777,7 +1777,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                 {
                                     mainBinFrequency
                                         .GetTimeLineCycleStartEnd(
-                                                    binaryPacketStartTime,
+                                                    binaryData.StartTimeTicks,
                                                     out startVectorOfBinary,
                                                     out endVectorOfBinary);
                                 }

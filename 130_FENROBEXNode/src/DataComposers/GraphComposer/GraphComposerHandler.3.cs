@@ -394,7 +394,8 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                             int lastWaveformAttributeTimestempIndex = BinarySignal.WaveformAttributeTimeStamp.Count - 1;
                             oneWaveformTimestemp = BinarySignal.WaveformAttributeTimeStamp[lastWaveformAttributeTimestempIndex];
                             List<Int64> LastWaveformOneTimesVector = new List<Int64>(oneWaveformTimestemp.GetWaveformTimeVector());
-                            WaveformAttributeEndTime.Add(LastWaveformOneTimesVector[0]);
+                            if (lastWaveformAttributeTimestempIndex > 0)
+                                WaveformAttributeEndTime.Add(LastWaveformOneTimesVector[0]);
                             WaveformAttributeStartTime.Add(LastWaveformOneTimesVector[0]);
                             Int64 LastWaveformDuration = oneWaveformTimestemp.Duration;
                             Int64 LastWaveformEndTimeVector = LastWaveformOneTimesVector[LastWaveformOneTimesVector.Count - 1] + LastWaveformDuration;

@@ -208,9 +208,9 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             if (_SummaryData == null)
                 return;
 
-            // An empty result returns before the wave section, so codes without summary data get
-            // no NaN graphs either.
-            if (_SummaryData.Count == 0 && ParameterCodes.Count > 0)
+            // An empty result returns early only when no code needs a NaN graph from the wave
+            // section.
+            if (_SummaryData.Count == 0 && ParameterCodesWithoutSummary.Count == 0)
                 return;
 
             _Stopwatch.Stop();

@@ -48,9 +48,8 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             List<ParameterCode> processedNodeCodes = new List<ParameterCode>();
             Dictionary<ParameterCode, StatisticData> sData = new Dictionary<ParameterCode, StatisticData>();
 
-            // This value is overwritten rather than summed in several places below, so the
-            // coverage percentage comes from whichever summary vector or binary record was
-            // processed last.
+            // This value is set per code from the summary vectors below, and the binary
+            // record durations are added to it.
             double exsitingDurationInPercentFromRequestDrution = 0;
             // This runs before the stopwatch starts, so its cost is not included in the fetching
             // duration.
@@ -126,9 +125,8 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                 {
                     StatisticData result = vectors[0];
                     // The coverage starts with the first vector's duration. Each later step adds
-                    // the merged result's running SumDuration, not that vector's own duration. For
-                    // example, with three vectors of 10, 20 and 30 the total becomes 10 + 30 + 60
-                    // = 100.
+                    // that vector's own duration. For example, with three vectors of 10, 20 and
+                    // 30 the total becomes 60.
                     exsitingDurationInPercentFromRequestDrution = result.SumDuration;
 
                     for (int i = 1; i < vectors.Count; i++)
@@ -136,7 +134,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         // The vectors are folded into the first vector in place, so vectors[0]
                         // itself ends up holding the merged statistic.
                         result.Add(vectors[i]);
-                        exsitingDurationInPercentFromRequestDrution += result.SumDuration;
+                        exsitingDurationInPercentFromRequestDrution += vectors[i].SumDuration;
                     }
                     sData.Add(code, result);
                 }
@@ -367,10 +365,9 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         model.UnCompress(true);
                         long binRec_StartTime = model.StartTimeTicks;
                         long binRec_EndTime = model.EndTimeTicks;
-                        // The coverage is replaced by each record's duration in seconds. In
-                        // contrast, the summary loop above accumulated a sum of SumDuration
-                        // values.
-                        exsitingDurationInPercentFromRequestDrution = model.Duration.TotalSeconds;
+                        // Each record's duration in seconds is added to the coverage, as the
+                        // summary loop above added SumDuration values.
+                        exsitingDurationInPercentFromRequestDrution += model.Duration.TotalSeconds;
                         try
                         {
                             /**
@@ -443,14 +440,14 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
 
                     nextStartTime = endstarttime;
                     // When the window end reaches the span end, it is pushed past the end so the
-                    // loop terminates. Otherwise it advances by one window. That advance can
-                    // overshoot, and the else-if branch then clamps it on the next pass.
+                    // loop terminates. Otherwise it advances by one window. That advance is
+                    // clamped to the span end.
                     if (endstarttime == nextEndTime)
                         endstarttime += TIME_FOR_BINARY_RECORDE_TO_POOL_FROM_DB;
                     else if (endstarttime > nextEndTime)
                         endstarttime = nextEndTime;
                     else 
-                        endstarttime += TIME_FOR_BINARY_RECORDE_TO_POOL_FROM_DB;
+                        endstarttime = Math.Min(endstarttime + TIME_FOR_BINARY_RECORDE_TO_POOL_FROM_DB, nextEndTime);
                 }
 
                 // The trailing pass fetches raw data from the end of the last summary hour up to
@@ -523,7 +520,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                             model.UnCompress(true);
                             long binRec_StartTime = model.StartTimeTicks;
                             long binRec_EndTime = model.EndTimeTicks;
-                            exsitingDurationInPercentFromRequestDrution = model.Duration.TotalSeconds;
+                            exsitingDurationInPercentFromRequestDrution += model.Duration.TotalSeconds;
                             try
                             {
                                 /**
@@ -588,7 +585,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         else if (endstarttime > nextEndTime)
                             endstarttime = nextEndTime;
                         else
-                            endstarttime += TIME_FOR_BINARY_RECORDE_TO_POOL_FROM_DB;
+                            endstarttime = Math.Min(endstarttime + TIME_FOR_BINARY_RECORDE_TO_POOL_FROM_DB, nextEndTime);
                     }
                 }
 

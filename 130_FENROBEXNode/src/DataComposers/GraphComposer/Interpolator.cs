@@ -429,7 +429,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                     {
                                         continue;
                                     }
-                                    DestData[I] += Value;
+                                    DestData[I] = Value;
                                     break;
                                 }
                             case ReTimingType.AverageArithmetic:
@@ -515,7 +515,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     Result.Add(Data[j]);
                     i++;
                 }
-                else if (Time > To[j])
+                else if (Time >= To[j])
                 {
                     j++;
                 }
@@ -767,7 +767,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                                     {
                                         continue;
                                     }
-                                    DestData[I] += Value;
+                                    DestData[I] = Value;
                                     break;
                                 }
                             case ReTimingType.AverageArithmetic:
@@ -1064,7 +1064,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     Result.Add(Data[j]);
                     i++;
                 }
-                else if (TimeStamp[i] > FromTo[j + 1])
+                else if (TimeStamp[i] >= FromTo[j + 1])
                 {
                     j++;
                 }
@@ -1101,7 +1101,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
             int j = 0;
             // Skips source intervals that end before the first timestamp. TimeStamp must not be
             // empty.
-            while (TimeStamp[0] > To[j])
+            while (j < To.Length - 1 && TimeStamp[0] > To[j])
             {
                 j++;
             }
@@ -1273,7 +1273,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                         continue;
                     }
 
-                    if (double.IsNaN(Value) && _IsIgnoreNaN)
+                    if (double.IsNaN(Value) && (_IsIgnoreNaN || J == 0))
                     {
                         Value = 0;
                     }
@@ -1325,11 +1325,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     {
                         if (_IsIgnoreNaN)
                         {
+                            DataCount++;
                             if (float.IsNaN(Value) && !float.IsNaN(Data[DataCount]))
                             {
                                 Value = Data[DataCount];
                             }
-                            DataCount++;
                             if (!float.IsNaN(Data[DataCount]))
                             {
                                 Value = Math.Max(Value, Data[DataCount]);
@@ -1379,11 +1379,11 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     {
                         if (_IsIgnoreNaN)
                         {
+                            DataCount++;
                             if (float.IsNaN(Value) && !float.IsNaN(Data[DataCount]))
                             {
                                 Value = Data[DataCount];
                             }
-                            DataCount++;
                             if (!float.IsNaN(Data[DataCount]))
                             {
                                 Value = Math.Min(Value, Data[DataCount]);
@@ -1450,6 +1450,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     {
                         if (_IsIgnoreNaN)
                         {
+                            DataCount++;
                             if (float.IsNaN(ValueMax) && !float.IsNaN(Data[DataCount]))
                             {
                                 ValueMax = Data[DataCount];
@@ -1458,7 +1459,6 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                             {
                                 ValueMin = Data[DataCount];
                             }
-                            DataCount++;
                             if (!float.IsNaN(Data[DataCount]))
                             {
                                 ValueMin = Math.Min(ValueMin, Data[DataCount]);
@@ -1697,7 +1697,7 @@ namespace FENROBEX.Node.DataComposers.GraphComposer
                     }
                     else
                     {
-                        if (End[offset - 1] - Start[offset] < MAX_GAP_FOR_CONNECTING_POINTS)
+                        if (Start[offset] - End[offset - 1] < MAX_GAP_FOR_CONNECTING_POINTS)
                         {
                             // Contines data between n-1,n -> interpolate 
                             float interpolatedValue = SingleLinearInterpolateIgnoreNaN(ShiftedSampels[offset - 1], Data[offset - 1], ShiftedSampels[offset], Data[offset], time);

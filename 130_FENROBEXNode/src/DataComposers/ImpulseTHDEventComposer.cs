@@ -650,6 +650,9 @@ namespace FENROBEX.Node.DataComposers
 
                     // The end crossing is interpolated between endPoint and the sample after it,
                     // so endPoint + 1 has to be inside the wave.
+                    // An impulse still open at the end of the wave cannot be closed in this span.
+                    if (endPoint == -1 || endPoint + 1 >= PointsTime.Count || endPoint + 1 >= Wave.Count)
+                        break;
                     timeAfter = PointsTime[endPoint + 1];
                     timeBefore = PointsTime[endPoint];
                     thresholdAfter = WaveFundamental[endPoint + 1] + thresholdOffset;
@@ -842,7 +845,7 @@ namespace FENROBEX.Node.DataComposers
             // The empty body is intended: the loop only moves result forward.
             for (; result < Time.Count && Time[result] < maxTime; result++) ;
 
-            if (Time[result] < maxTime)
+            if (result >= Time.Count || Time[result] < maxTime)
             {
                 return -1;
             }

@@ -116,18 +116,21 @@ namespace FENROBEX.Node.DataComposers
         }
 
         /// <summary>
-        /// Unlike GetTreeXML, this rebuilds without taking the lock or catching exceptions, so a
+        /// Unlike GetTreeXML, this rebuilds without catching exceptions, so a
         /// failed rebuild throws to the caller here.
         /// </summary>
         public Guid TreeID
         {
             get
             {
-                if (_IsInvalid)
+                lock (_Lock)
                 {
-                    GenerateTree();
+                    if (_IsInvalid)
+                    {
+                        GenerateTree();
+                    }
+                    return _LastTreeID;
                 }
-                return _LastTreeID;
             }
         }
 

@@ -987,7 +987,7 @@ namespace FENROBEX.Node.DataComposers
                         case NodeParameter.FileFetcher_FileDownloadMode:
                             if (Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode), newValue.ToString()) is FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode)
                             {
-                                FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode fileDownloadModeValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode)newValue;
+                                FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode fileDownloadModeValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode)Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadMode), newValue.ToString());
                                 node._Comp_FTPAutoFileFetcher.FileDownloadMode = fileDownloadModeValue;
                             }
                             break;
@@ -995,7 +995,7 @@ namespace FENROBEX.Node.DataComposers
                         case NodeParameter.FileFetcher_FTPProtocol:
                             if (Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode), newValue.ToString()) is FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode)
                             {
-                                FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode fTPProtocolValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode)newValue;
+                                FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode fTPProtocolValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode)Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.FTPProtocolMode), newValue.ToString());
                                 node._Comp_FTPAutoFileFetcher.FTPProtocol = fTPProtocolValue;
                             }
                             break;
@@ -1049,7 +1049,7 @@ namespace FENROBEX.Node.DataComposers
                         case NodeParameter.FileFetcher_DownloadDirection:
                             if (Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType), newValue.ToString()) is FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType)
                             {
-                                FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType downloadDirectionValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType)newValue;
+                                FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType downloadDirectionValue = (FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType)Enum.Parse(typeof(FENROBEX.Server.Common.Node.FTPAutoFileFetcher.DownloadDirectionType), newValue.ToString());
                                 node._Comp_FTPAutoFileFetcher.DownloadDirection = downloadDirectionValue;
                             }
                             break;

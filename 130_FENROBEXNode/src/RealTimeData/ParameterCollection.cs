@@ -156,7 +156,7 @@ namespace FENROBEX.Node.RealTimeData
                 new ParameterInfo(RealTimeDataParameterCode.Ib2, 4, ValueType.Float,8455, 3415, ModbusFunctionCode.FunctionCode4, mpg2, 7));            
             //Start Address Is 3417
             _Parameters.Add(RealTimeDataParameterCode.Ic2,
-                new ParameterInfo(RealTimeDataParameterCode.Ic2, 4, ValueType.Float,8456, 3419, ModbusFunctionCode.FunctionCode4, mpg2, 9));
+                new ParameterInfo(RealTimeDataParameterCode.Ic2, 4, ValueType.Float,8456, 3417, ModbusFunctionCode.FunctionCode4, mpg2, 8));
             //Start Address Is 3421--3450                        
             _Parameters.Add(RealTimeDataParameterCode.Seq_V2,
                 new ParameterInfo(RealTimeDataParameterCode.Seq_V2, 4, ValueType.Float,8457, 3421, ModbusFunctionCode.FunctionCode4, mpg2, 10));

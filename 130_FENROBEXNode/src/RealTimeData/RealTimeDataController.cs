@@ -272,20 +272,19 @@ namespace FENROBEX.Node.RealTimeData
                         //REQ parameters
                         Dictionary<RealTimeDataParameterCode, object> response = _Proxy.GetValuesByGroup(_ParametersCache, ip, port, nSlave);
                         //RES parameters
-                        DateTime requestTime = DateTime.Now;
+                        DateTime requestTime = DateTime.UtcNow;
                         object value;
                         //Update response
                         foreach (RealTimeDataParameterCode code in _ParametersCache)
                         {
                             lock (_ParametersAndValues)
                             {
-                                // The lock only covers the response lookup. AddValue then reads
-                                // _ParametersAndValues outside the lock, so a parameter removed in
-                                // between is simply skipped by its TryGetValue.
+                                // The lock covers the response lookup and AddValue, so a parameter
+                                // removed since the request is simply skipped by its TryGetValue.
                                 if (!response.TryGetValue(code, out value))
                                     continue;
+                                AddValue(code, value, requestTime);
                             }
-                            AddValue(code, value, requestTime);
                         }
                     }
                 }

@@ -192,7 +192,7 @@ namespace FENROBEX.Node.Common.Data
             if (StartCycle < 0 || NumberOfCycles < 0)
                 throw new ArgumentOutOfRangeException("StartCycle & NumberOfCycles can't be negative.");
             // Note the -1: a range that ends exactly at the last cycle passes this check.
-            if (StartCycle + NumberOfCycles - 1 > this._NumberOfCycles)
+            if (StartCycle + NumberOfCycles - 1 > this.NumberOfCycles)
                 throw new ArgumentOutOfRangeException("StartCycle + NumberOfCycles > NumberOfCycles.");
             BinaryFrequencySignal sig = new BinaryFrequencySignal();
             double[] vectorValues;
@@ -268,7 +268,7 @@ namespace FENROBEX.Node.Common.Data
 
         public long[] GetTimeLineCycleStart(DateTime StartBais)
         {
-            List<long> durationVector = new List<long>(this._NumberOfCycles);
+            List<long> durationVector = new List<long>(this.NumberOfCycles);
             long periodInTicks = 0;
             long sampleTime = StartBais.Ticks;
             for (int i = 0; i < this._CycleVector.Length; i++)
@@ -289,8 +289,8 @@ namespace FENROBEX.Node.Common.Data
         {
             StartVector = null;
             EndVector = null;
-            List<long> startList = new List<long>(this._NumberOfCycles);
-            List<long> endList = new List<long>(this._NumberOfCycles);
+            List<long> startList = new List<long>(this.NumberOfCycles);
+            List<long> endList = new List<long>(this.NumberOfCycles);
             long periodInTicks = 0;
             long sampleTime = StartBais;
             for (int i = 0; i < this._CycleVector.Length; i++)
@@ -406,12 +406,12 @@ namespace FENROBEX.Node.Common.Data
         {
             if (this._IsDurationAdjusted)
                 return;
+            if (IsValues64Bit)
+                return;    
             if (this._OriginalData == null)
                 throw new System.NullReferenceException("Original Data is null");
             if (this._Nominal == 0)
                 throw new ArgumentOutOfRangeException("Nominal cant be zero");
-            if (IsValues64Bit)
-                return;    
             // This ratio is computed before the flag is set, so DurationInSeconds still reads the
             // raw pairs.
             double seconds_per_second =WantedDurationInSeconds/this.DurationInSeconds();
@@ -431,6 +431,7 @@ namespace FENROBEX.Node.Common.Data
                 this._Nominal = (float)(1d / this._Nominal) / 5f;
             if (ClearOriginalData)
                 this._OriginalData = null;
+            _DurationInSeconds = 0;
             _IsDurationAdjusted = true;
         }
 

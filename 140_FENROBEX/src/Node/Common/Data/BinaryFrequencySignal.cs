@@ -256,7 +256,7 @@ namespace FENROBEX.Node.Common.Data
 
 			// The check allows the last requested cycle to equal the total count, so cycle numbers
 			// are treated as one-based here.
-			if (StartCycle + NumberOfCycles - 1 > _NumberOfCycles)
+			if (StartCycle + NumberOfCycles - 1 > this.NumberOfCycles)
 				throw new ArgumentOutOfRangeException("StartCycle + NumberOfCycles > NumberOfCycles.");
 
 			BinaryFrequencySignal Sig = new BinaryFrequencySignal();
@@ -419,7 +419,7 @@ namespace FENROBEX.Node.Common.Data
 		{
 			// The capacity comes from the cached cycle count, which is -1 after CycleVector is
 			// replaced and throws unless NumberOfCycles is read first.
-			List<long> Lst = new List<long>(_NumberOfCycles);
+			List<long> Lst = new List<long>(this.NumberOfCycles);
 
 			long D = 0;
 			long CurTime = StartBais.Ticks;
@@ -452,8 +452,8 @@ namespace FENROBEX.Node.Common.Data
 			StartVector = null;
 			EndVector = null;
 
-			List<long> StrLst = new List<long>(_NumberOfCycles);
-			List<long> EndLst = new List<long>(_NumberOfCycles);
+			List<long> StrLst = new List<long>(this.NumberOfCycles);
+			List<long> EndLst = new List<long>(this.NumberOfCycles);
 
 
 			long D = 0;
@@ -561,7 +561,7 @@ namespace FENROBEX.Node.Common.Data
 		public long GetCycleDurationInTicks(int CycleNumber)
 		{
 			// Search for cycle on values
-			if (CycleNumber > _NumberOfCycles)
+			if (CycleNumber > this.NumberOfCycles)
 				throw new ArgumentException("Cycle number is higher than number of cycles");
 
 			int Index = 0;
@@ -608,16 +608,16 @@ namespace FENROBEX.Node.Common.Data
 		{
 			if (_IsDurationAdjusted) return;
 
+			// A signal built from 64-bit values already holds real frequencies and needs no
+			// scaling.
+			if (IsValues64Bit)
+				return; // already adjusted, duration is ok
+
 			if (_OriginalData == null)
 				throw new NullReferenceException("Original Data is null");
 
 			if (_Nominal == 0)
 				throw new ArgumentOutOfRangeException("Nominal cant be zero");
-
-			// A signal built from 64-bit values already holds real frequencies and needs no
-			// scaling.
-			if (IsValues64Bit)
-				return; // already adjusted, duration is ok
 
 			// W is the ratio of the wanted duration to the measured duration; dividing every
 			// frequency by W stretches the total duration to the wanted one.
@@ -645,6 +645,7 @@ namespace FENROBEX.Node.Common.Data
 				_Nominal = (float)(1.0 / _Nominal) / 5.0f;
 
 			if (ClearOriginalData) _OriginalData = null;
+			_DurationInSeconds = 0;
 			_IsDurationAdjusted = true;
 		}
 		public void AdjustDurationForPQZ(double WantedDurationInSeconds)

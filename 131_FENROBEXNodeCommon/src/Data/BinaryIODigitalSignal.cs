@@ -69,11 +69,11 @@ namespace FENROBEX.Node.Common.Data
                 // When this channel's last pattern equals the other channel's first pattern, the
                 // two runs are merged instead of adding a new pair. For example {3, A} joined with
                 // {2, A, 4, B} gives {5, A, 4, B}.
-                if (_Data[_Data.Length - 1] == Chan._Data[1])
+                if (_Data[_Data.Length - 1] == Chan._Data[1] && _Data[_Data.Length - 2] + Chan._Data[0] <= ushort.MaxValue)
                 {
                     NewData = new ushort[_Data.Length + Chan._Data.Length - 2];
                     Array.Copy(_Data, 0, NewData, 0, _Data.Length);
-                    // The ushort addition can wrap if the merged run goes past 65535 cycles.
+                    // Runs are merged only while the merged run fits in 65535 cycles.
                     NewData[_Data.Length - 2] += Chan._Data[0];
                     Array.Copy(Chan._Data, 2, NewData, _Data.Length, Chan._Data.Length - 2);
                 }
@@ -258,6 +258,10 @@ namespace FENROBEX.Node.Common.Data
             {
                 throw new ArgumentNullException("Channel");
             }
+            if (_CompressedData != null)
+            {
+                UnCompress(true);
+            }
             if (_Channels.ContainsKey(ChannelNumber))
             {
                 throw new ArgumentException("Channel " + ChannelNumber + "Already exists");
@@ -386,8 +390,8 @@ namespace FENROBEX.Node.Common.Data
                 }
             }
 
-            // The total cycle count is truncated to ushort.
-            NewSig.NumberOfCycles = (ushort)(ThisSig.NumberOfCycles + SigToJoin.NumberOfCycles);
+            // The total cycle count is the sum of both signals.
+            NewSig.NumberOfCycles = ThisSig.NumberOfCycles + SigToJoin.NumberOfCycles;
             NewSig.Paramater = ThisSig.Paramater;
             return NewSig;
         }

@@ -84,6 +84,10 @@ namespace FENROBEX.Node.Common.Data
             {
                 throw new ArgumentNullException("Channel");
             }
+            if (_CompressedData != null)
+            {
+                UnCompress(true);
+            }
             if (_Channels.ContainsKey(ChannelNumber))
             {
                 throw new ArgumentException("Channel " + ChannelNumber.ToString() + "Already exists");
@@ -213,8 +217,8 @@ namespace FENROBEX.Node.Common.Data
                     s._Channels.Add(sc2.Key, ch);
                 }
             }
-            // The sum is cast to UInt16, so combined cycle counts above 65535 wrap around.
-            s.NumberOfCycles = (UInt16)(sig1.NumberOfCycles + sig2.NumberOfCycles);
+            // The total cycle count is the sum of both signals.
+            s.NumberOfCycles = sig1.NumberOfCycles + sig2.NumberOfCycles;
             s.Paramater = sig1.Paramater;
             return s;
         }
@@ -533,8 +537,8 @@ namespace FENROBEX.Node.Common.Data
 
             /// <summary>
             /// When the last pattern of this channel equals the first pattern of Chan, the two runs
-            /// merge by adding cycle counts; otherwise the arrays are concatenated. The merged
-            /// count is a ushort and can wrap.
+            /// merge by adding cycle counts while the merged count fits in a ushort; otherwise the
+            /// arrays are concatenated.
             /// </summary>
             public BinaryIODigitalChannel Join(BinaryIODigitalChannel Chan)
             {
@@ -559,7 +563,7 @@ namespace FENROBEX.Node.Common.Data
                     }
                 }
 
-                if (Joinable)
+                if (Joinable && ca1._Data[ca1._Data.Length - (1 + inUSHortSampleNum)] + ca2._Data[0] <= UInt16.MaxValue)
                 {
                     // Chan's first run is dropped after its count was added, e.g. [5,A]+[3,A,2,B]
                     // gives [8,A,2,B].

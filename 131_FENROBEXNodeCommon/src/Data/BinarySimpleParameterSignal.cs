@@ -223,14 +223,11 @@ namespace FENROBEX.Node.Common.Data
             // count the number of channels, this includes 255 periods channels
             ushort numOfChannels = (ushort)_Channels.Keys.Count;
             int prevChannel = keys[0];
+            int channelsWithData = 0;
             for (int i = 0; i < keys.Count; i++)
             {
                 var times = _Channels[keys[i]].Cycles;
                 var parms = _Channels[keys[i]].Values;
-                // A two-run channel whose second value is zero is skipped outright, and it does
-                // not update wasirregular.
-                if (parms.Length == 2 && parms[1].Equals(0))
-                    continue;
                 bool ignore = true;
                 for (int j = 0; j < parms.Length; j++)
                     if (!parms[j].Equals(0))
@@ -238,14 +235,36 @@ namespace FENROBEX.Node.Common.Data
                         ignore = false;
                         break;
                     }
-                // Only the last channel that is examined decides whether the stream gets a count
-                // header or falls back to a single zero record.
-                wasirregular = ignore;
-                if (ignore) continue;
+                // A two-run channel whose second value is zero is skipped like an all-zero one,
+                // so it leaves wasirregular as it is.
+                ignore |= parms.Length == 2 && parms[1].Equals(0);
+                // Any examined channel with data makes the stream get a count header; otherwise it
+                // falls back to a single zero record.
+                wasirregular &= ignore;
+                if (ignore)
+                {
+                    // a skipped channel widens the gap to the next key
+                    if (i + 1 < keys.Count)
+                        prevChannel += keys[i + 1] - keys[i];
+                    continue;
+                }
+                while (prevChannel > 255)
+                {
+                    ret.Add(255);
+                    var bytes3 = BitConverter.GetBytes(10);
+                    ret.AddRange(bytes3);
+                    var bytes4 = BitConverter.GetBytes((ushort)_Channels[keys[i]].NumOfCycles);
+                    ret.AddRange(bytes4);
+                    byte[] zeroData = new byte[8];
+                    ret.AddRange(zeroData);
+                    prevChannel -= 255;
+                    numOfChannels++;
+                }
                 // write actual parameters
                 ushort channel = (ushort)prevChannel;
                 var bytes = BitConverter.GetBytes(channel);
                 ret.Add(bytes[0]);
+                channelsWithData++;
                 int length = times.Length* 10;
                 var bytes2 = BitConverter.GetBytes(length);
                 ret.AddRange(bytes2);
@@ -262,26 +281,14 @@ namespace FENROBEX.Node.Common.Data
                 // The next record stores the distance from this key minus one. Example: keys 3 and
                 // 600 give 596, which is written as two 255 fillers followed by a delta of 86.
                 prevChannel = keys[i + 1] - keys[i] - 1;
-                while (prevChannel > 255)
-                {
-                    ret.Add(255);
-                    var bytes3 = BitConverter.GetBytes(10);
-                    ret.AddRange(bytes3);
-                    var bytes4 = BitConverter.GetBytes(times[i]);
-                    ret.AddRange(bytes4);
-                    byte[] zeroData = new byte[8];
-                    ret.AddRange(zeroData);
-                    prevChannel -= 255;
-                    numOfChannels++;
-                }
             }
-            // A leading ushort channel count is written only when the final examined channel had
+            // A leading ushort channel count is written only when some examined channel had
             // data. Otherwise one zero record with a two-byte channel and the first cycle count of
             // the lowest key is appended.
             if (!wasirregular)
             {
                 var bytes = BitConverter.GetBytes(numOfChannels);
-                actualNumberOfChannelsWithData = numOfChannels;
+                actualNumberOfChannelsWithData = channelsWithData;
                 ret.InsertRange(0, bytes);
             }
             else

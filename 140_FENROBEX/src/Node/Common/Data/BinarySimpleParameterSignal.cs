@@ -189,17 +189,17 @@ namespace FENROBEX.Node.Common.Data
             actualNumberOfChannelsWithData = 0;
             List<byte> result = new List<byte>();
             bool definedData = true;
+            bool noChannelData = true;
             List<int> keys = _Channels.Keys.ToList();
             keys.Sort();
             UInt16 numberOfChannels = (UInt16)_Channels.Keys.Count;
-            // The first gap is the lowest channel number itself. Only its low byte is written.
+            // The first gap is the lowest channel number itself.
             Int32 numEmptyChannels = keys[0];
+            Int32 channelsWithData = 0;
             for(Int32 i = 0; i < keys.Count; i++)
             {
                 UInt16[] cycles = _Channels[keys[i]].Cycles;
                 Double[] values = _Channels[keys[i]].Values;
-                if (values.Length == 2 && values[1] == 0.0)
-                    continue;
                 definedData = true;
                 for (Int32 j = 0; j < values.Length; j++)
                 {
@@ -209,10 +209,30 @@ namespace FENROBEX.Node.Common.Data
                         break;
                     }
                 }
+                // A two-run channel with a zero second value is skipped like an all-zero one.
+                if (values.Length == 2 && values[1] == 0.0)
+                    definedData = true;
+                noChannelData &= definedData;
                 if(definedData == false)
                 {
+                    // A gap larger than one byte can hold is split into filler records of 255
+                    // skipped channels. Each filler adds one zero run spanning the channel's
+                    // cycles and raises the channel count.
+                    while(numEmptyChannels > 255)
+                    {
+                        result.Add(255);
+                        byte[] bEmpty = BitConverter.GetBytes(10);
+                        result.AddRange(bEmpty);
+                        bEmpty = BitConverter.GetBytes((UInt16)_Channels[keys[i]].NumOfCycles);
+                        result.AddRange(bEmpty);
+                        byte[] bZeros = new byte[8];
+                        result.AddRange(bZeros);
+                        numEmptyChannels -= 255;
+                        numberOfChannels++;
+                    }
                     byte[] bChannel = BitConverter.GetBytes((UInt16)numEmptyChannels);
                     result.Add(bChannel[0]);
+                    channelsWithData++;
                     // Size field in bytes, at 10 bytes per run.
                     byte[] bInt32 = BitConverter.GetBytes(cycles.Length * 10);
                     result.AddRange(bInt32);
@@ -227,29 +247,18 @@ namespace FENROBEX.Node.Common.Data
                         break;
                     // Gap to the next channel number. For keys 2 and 5 the gap is 2.
                     numEmptyChannels = keys[i + 1] - keys[i] - 1;
-                    // A gap larger than one byte can hold is split into filler records of 255
-                    // skipped channels. Each filler adds one run record and raises the channel
-                    // count.
-                    while(numEmptyChannels > 255)
-                    {
-                        result.Add(255);
-                        byte[] bEmpty = BitConverter.GetBytes(10);
-                        result.AddRange(bEmpty);
-                        bEmpty = BitConverter.GetBytes(cycles[i]);
-                        result.AddRange(bEmpty);
-                        byte[] bZeros = new byte[8];
-                        result.AddRange(bZeros);
-                        numEmptyChannels -= 255;
-                        numberOfChannels++;
-                    }
+                }
+                else if ((i + 1) < keys.Count)
+                {
+                    // A skipped channel widens the gap to the next channel number.
+                    numEmptyChannels += keys[i + 1] - keys[i];
                 }
             }
-            // definedData holds the state of the last channel examined, so this branch depends on
-            // the final channel that was not skipped.
-            if(!definedData)
+            // The count header is written when any channel had data.
+            if(!noChannelData)
             {
                 byte[] bCha = BitConverter.GetBytes(numberOfChannels);
-                actualNumberOfChannelsWithData = numberOfChannels;
+                actualNumberOfChannelsWithData = channelsWithData;
                 result.InsertRange(0, bCha);
             }
             else

@@ -67,11 +67,12 @@ namespace FENROBEX.Node.Common.Data
       Harmonic newHarmonic = new Harmonic();
 
       // check if can unify
-      if (A._Data[A._Data.Length - 2] == B._Data[1] && A._Data[A._Data.Length - 1] == B._Data[2])
+      if (A._Data[A._Data.Length - 2] == B._Data[1] && A._Data[A._Data.Length - 1] == B._Data[2]
+        && A._Data[A._Data.Length - 3] + B._Data[0] <= UInt16.MaxValue)
       {
         // When A's last values equal B's first values, the runs merge: B's first count is added to
         // A's last count, and one triple is dropped. For example, [5,1,2]+[3,1,2] gives [8,1,2].
-        // The count can wrap past 65535.
+        // Runs merge only when the summed count fits in a UInt16.
         newHarmonic._Data = new ushort[A._Data.Length + B._Data.Length - 3];
         // Both arrays are assumed to hold at least one triple.
         Array.Copy(A._Data, 0, newHarmonic._Data, 0, A._Data.Length);
@@ -130,7 +131,7 @@ namespace FENROBEX.Node.Common.Data
     private UInt16[] SubArray(int StartCyc, int CycNum)
     {
       UInt16 indx = 0;
-      UInt16 cycCurIndx = _Data[indx];
+      int cycCurIndx = _Data[indx];
       bool foundStart = false;
       while (!foundStart)
       {

@@ -64,7 +64,8 @@ namespace FENROBEX.Node.Common.Data
             Harmonic h = new Harmonic();
             // The second run can merge into the last run of A only when its two values match A's
             // last two values. Then B's first triple is folded in and three slots are saved.
-            if (A._Data[A._Data.Length - 2] == B._Data[1] && A._Data[A._Data.Length - 1] == B._Data[2])
+            if (A._Data[A._Data.Length - 2] == B._Data[1] && A._Data[A._Data.Length - 1] == B._Data[2]
+                && A._Data[A._Data.Length - 3] + B._Data[0] <= UInt16.MaxValue)
             {
                 // Example: A has 6 entries and B has 9, so the merged array has 12 entries.
                 h._Data = new ushort[A._Data.Length + B._Data.Length - 3];
@@ -130,7 +131,7 @@ namespace FENROBEX.Node.Common.Data
         {
             //Get the beginning of the array 
             ushort i = 0;
-            ushort CycleSum = _Data[i];
+            int CycleSum = _Data[i];
             bool Find = false;
             // Walks the runs until the running cycle total reaches StartCyc. If StartCyc is beyond
             // the total, it indexes past the end and throws.

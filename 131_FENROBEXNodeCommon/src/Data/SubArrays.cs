@@ -40,7 +40,7 @@ namespace FENROBEX.Node.Common.Data
             // We will start at Array Index 0
             int ArrayIndex = 0;
             // The Sum of all Cycles in the Celsius Array
-            ushort TotalCycles = Data[ArrayIndex];
+            int TotalCycles = Data[ArrayIndex];
             // Flag showing if we have filled the TotalCycles with the Cycles as the Start
             bool FoundStart = false;
 
@@ -145,9 +145,9 @@ namespace FENROBEX.Node.Common.Data
             }
 
             // We will start at Array Index 0
-            ushort ArrayIndex = 0;
+            int ArrayIndex = 0;
             // The Sum of all Cycles in the Celsius Array
-            ushort TotalCycles = Cycles[ArrayIndex];
+            int TotalCycles = Cycles[ArrayIndex];
             // Flag showing if we have filled the TotalCycles with the Cycles as the Start
             bool FoundStart = false;
 
@@ -227,7 +227,7 @@ namespace FENROBEX.Node.Common.Data
             // We will start at Array Index 0
             int i = 0;
             // The Sum of all Cycles in the Celsius Array
-            ushort TotalCycles = Data[i];
+            int TotalCycles = Data[i];
             // Flag showing if we have filled the TotalCycles with the Cycles as the Start
             bool FoundStart = false;
 

@@ -34,7 +34,7 @@ namespace FENROBEX.Node.Common.Data
             int i = NumberOfSamplesInCycle/16, j = 0;
             // Cycle numbers are 1-based; CurrentCycle is the running total of counts, which is the
             // last cycle covered by group j.
-            UInt16 CurrentCycle = Data[j];
+            int CurrentCycle = Data[j];
             bool found = false;
             // Scans forward until the group containing StartCycle is reached; the loop has no
             // bounds check, so a StartCycle beyond the total count runs past the end of Data.
@@ -113,8 +113,8 @@ namespace FENROBEX.Node.Common.Data
                 throw new System.ArgumentOutOfRangeException("CycNum must be greater than 0");
             }
             // The index is UInt16, so at most 65536 entries can be reached.
-            UInt16 j = 0;
-            UInt16 CurrentCycle = Cycles[j];
+            int j = 0;
+            int CurrentCycle = Cycles[j];
             bool found = false;
             while (!found)
             {
@@ -170,7 +170,7 @@ namespace FENROBEX.Node.Common.Data
         public static UInt16[] SubArrayPack3(UInt16[] Data, UInt16 StartCyc, UInt16 CycNum)
         {
             int i = 0;
-            UInt16 CurrentCycle = Data[i];
+            int CurrentCycle = Data[i];
             bool found = false;
             while (!found)
             {

@@ -130,8 +130,8 @@ namespace FENROBEX.Node.Common
                 double kvar_out = 0;
                 double period = 0;
 
-                // Adds every reading that starts before the bucket ends, then moves past it.
-                while (iStart < _StartTime.Count && NewEndValues[i] > _StartTime[iStart])
+                // Adds every reading that ends by the bucket's end, then moves past it.
+                while (iStart < _StartTime.Count && NewEndValues[i] >= _EndTime[iStart])
                 {
                     period = GetPartialValueRatio(_StartTime[iStart], _EndTime[iStart], NewStartValues[i], NewEndValues[i]);
 
@@ -144,8 +144,8 @@ namespace FENROBEX.Node.Common
                     iStart++;
                 }
 
-                // The reading at iStart starts at or after the bucket's end. Its ratio is
-                // therefore 0, and adding it here does not change the totals.
+                // The reading at iStart ends after the bucket's end. Only its share inside this
+                // bucket is added here; it stays at iStart so later buckets get the rest.
                 if (iStart < _StartTime.Count)
                 {
                     period = GetPartialValueRatio(_StartTime[iStart], _EndTime[iStart], NewStartValues[i], NewEndValues[i]);

@@ -483,6 +483,7 @@ namespace FENROBEX.Node.DAL.Database
                catch
                {
                     DataAgent.RollbackTransaction();
+                    throw;
                }
                finally
                {
@@ -1054,7 +1055,7 @@ namespace FENROBEX.Node.DAL.Database
                                    // ordinal, so the result set must contain all of them whenever
                                    // FetchDeviceInfo is set.
                                    info.Technology = FENROBEX.DBFramework.DataAgent.GetDataReaderValue<int>(reader, "Technology");
-                                   info.NetworkTopology = (NetworkTopology)FENROBEX.DBFramework.DataAgent.GetDataReaderValue<int>(reader, NetworkTopologyOrdinal);
+                                   info.NetworkTopology = (NetworkTopology)FENROBEX.DBFramework.DataAgent.GetDataReaderValue<int>(reader, "NetworkTopology");
                                    info.SiteName = FENROBEX.DBFramework.DataAgent.GetDataReaderValue<string>(reader, "SiteName");
                                    info.ConnectionPoint = FENROBEX.DBFramework.DataAgent.GetDataReaderValue<string>(reader, "ConnectionPoint");
                                    info.AnalyzerProductName = FENROBEX.DBFramework.DataAgent.GetDataReaderValue<string>(reader, "AnalyzerProductName");
@@ -1596,8 +1597,10 @@ namespace FENROBEX.Node.DAL.Database
 
                foreach (BinaryParameter Parameter in Request.Parameters)
                {
-                    ((IDALToleranceRecord)Record).SetToleranceValues(Parameter, tolerances[Parameter]);
-                    ((IDALToleranceRecord)Record).SetFactorValues(Parameter, factors[Parameter]);
+                    if (tolerances.ContainsKey(Parameter))
+                         ((IDALToleranceRecord)Record).SetToleranceValues(Parameter, tolerances[Parameter]);
+                    if (factors.ContainsKey(Parameter))
+                         ((IDALToleranceRecord)Record).SetFactorValues(Parameter, factors[Parameter]);
                }
                return Record;
 

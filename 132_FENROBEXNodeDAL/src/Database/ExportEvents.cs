@@ -457,8 +457,9 @@ namespace FENROBEX.Node.DAL.Database
                 catch
                 {
                     // Every failure, including a SetEventDefinitionException, is rolled back here
-                    // and is not rethrown, so the caller gets no exception.
+                    // and is then rethrown to the caller.
                     dataAgent.RollbackTransaction();
+                    throw;
                 }
                 finally
                 {

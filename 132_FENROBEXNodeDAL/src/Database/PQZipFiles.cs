@@ -108,7 +108,7 @@ namespace FENROBEX.Node.DAL.Database
             PQZIPFileInfo _FileInfo = new PQZIPFileInfo(FileName);
             _FileInfo.Status = Status;
 
-            UpdateFileInfo(_FileInfo);
+            UpdateFileInfo(_FileInfo, DataAgent);
 
         }
 

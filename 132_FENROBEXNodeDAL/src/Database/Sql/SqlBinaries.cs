@@ -214,6 +214,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
                             throw new Binaries.InsertBinaryRecordException(Record, e);
                         }
                     }
+                    throw new Binaries.InsertBinaryRecordException(Record, e);
                 }
             }
             // Cached binary statistics are dropped after the insert, so later reads count the new

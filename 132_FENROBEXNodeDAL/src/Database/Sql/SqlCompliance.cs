@@ -46,8 +46,11 @@ namespace FENROBEX.Node.DAL.Database.Sql
             }
             catch (FENROBEX.DBFramework.DataAgent.CouldNotRunStoredProcedureException ex)
             {
-                // Only failures whose inner exception is a SqlException are mapped here; any other
-                // inner exception is caught and not rethrown, so the method returns normally.
+                // Only failures whose inner exception is a SqlException are mapped by error code; any
+                // other inner exception becomes the general insert exception.
+                if (!(ex.InnerException is System.Data.SqlClient.SqlException))
+                    throw new Compliance.InsertComplianceRecordException (Record, ex);
+
                 if (ex.InnerException is System.Data.SqlClient.SqlException)
                 {
                     System.Data.SqlClient.SqlException se = ex.InnerException as System.Data.SqlClient.SqlException;

@@ -118,6 +118,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
                     else
                         throw new InsertEnergyRecordException(Record, Ex);
                 }
+                throw new InsertEnergyRecordException(Record, Ex);
             }
         }
 

@@ -110,6 +110,7 @@ namespace FENROBEX.Node.DAL.Database.Sql
                     if (se.Class == 16 && se.State == 2) throw new InsertFlickeringTimeOverlapException(Record, exp);
                     else throw new InsertFlickeringRecordException(Record, exp);
                 }
+                throw new InsertFlickeringRecordException(Record, exp);
             }
             #endregion
         }

@@ -116,6 +116,8 @@ namespace FENROBEX.Node.DAL.Database
 
                 }
 
+                throw new InsertTemperatureRecordException(Record, e);
+
             }
 
 

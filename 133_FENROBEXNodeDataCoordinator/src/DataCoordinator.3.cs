@@ -48,14 +48,13 @@ namespace FENROBEX.Node.DataCoordinator
         {
             List<PQBinaryRecord> newList = new List<PQBinaryRecord>(list);
 
-            // Reads come from the unmodified input while edits go to newList, so once a merge
-            // happens the indexes drift apart. With A,B,C,D and A+B merged at i=0, newList becomes
-            // AB,C,D, and a merge of C+D at i=2 then removes newList[2] (D) plus whatever follows.
-            for (int i = 0; i < list.Count - 1; i++ )
+            // Reads and edits both go to newList, so indexes stay aligned after a merge. With
+            // A,B,C,D and A+B merged at i=0, newList becomes AB,C,D and i=1 then compares C and D.
+            for (int i = 0; i < newList.Count - 1; i++ )
             {
-                PQBinaryRecord currentRecord = list[i];
+                PQBinaryRecord currentRecord = newList[i];
                 Double currentRecordDurationInSeconds = currentRecord.Duration.TotalSeconds;
-                PQBinaryRecord nextRecord = list[i + 1];
+                PQBinaryRecord nextRecord = newList[i + 1];
                 Double nextRecordDurationInSeconds = nextRecord.Duration.TotalSeconds;
 
                 // Merge only when the next record starts within 250 ticks of the current one's end

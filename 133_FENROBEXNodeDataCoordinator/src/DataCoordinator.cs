@@ -114,7 +114,7 @@ namespace FENROBEX.Node.DataCoordinator
 
         /// <summary>
         /// Interharmonics angle switch. It updates the voltage entry and, depending on the current
-        /// switch, the current entry. Aggregated angle entries are not touched here.
+        /// switch, the current entry and its aggregated angle entries.
         /// </summary>
         public bool ComputeClassAInterHarmonicsAngle
         {
@@ -128,6 +128,10 @@ namespace FENROBEX.Node.DataCoordinator
                 // On disable the current angle entry is cleared even while current computation
                 // stays on.
                 if (current || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_INTER_HARMONICS_ANGLE_CURRENT", status);
+                bool _3SecAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_AGGREGATION);
+                bool _10MinAgg = _DAL.Configuration.GetConfiguration<bool>(ConfigParams.DATACOORDINATOR_COMPUTE_CLASS_A_10_MINUTES_AGGREGATION);
+                if ((_3SecAgg && current) || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_3_SECONDS_INTER_HARMONICS_ANGLE_CURRENT", status);
+                if ((_10MinAgg && current) || !value) _DAL.UpdateSupportedParamsStatus("DATACOORDINATOR_COMPUTE_CLASS_A_10_MIN_INTER_HARMONICS_ANGLE_CURRENT", status);
             }
         }
 

@@ -163,8 +163,10 @@ namespace FENROBEX.Node.DataCoordinator {
         }
 
         /// <summary>
-        /// Only IsCycleBaseHarmonicNeeded affects the result here. When it is false the caller gets
-        /// an empty set, not null, so it can always UnionWith or enumerate the result.
+        /// The cycle-based set is added when IsCycleBaseHarmonicNeeded is set, and the class A 3-second
+        /// and 10-minute sets when IsClassANeeded and the matching aggregation flag are set. When
+        /// nothing is requested the caller gets an empty set, not null, so it can always UnionWith
+        /// or enumerate the result.
         /// </summary>
         private static HashSet<ParameterCode> GetHarmonicReactivePowerCodesAll(CodesAttribute Att, bool IsCycleBaseHarmonicNeeded, bool IsClassANeeded, bool Is3SecAggregationNeeded, bool Is10MinAggregationNeeded) {
             HashSet<ParameterCode> codes = new HashSet<ParameterCode>();
@@ -176,7 +178,16 @@ namespace FENROBEX.Node.DataCoordinator {
                 codes.UnionWith(GetHarmonicReactivePowerCodesCycleBase(Att))   ;
             }
 
-            // The set holds the cycle-based reactive power set, or nothing when that set is not
+            if (IsClassANeeded) {
+                if (Is3SecAggregationNeeded) {
+                    codes.UnionWith(GetHarmonicReactivePowerCodes3SecAggregationBase(Att));
+                }
+                if (Is10MinAggregationNeeded) {
+                    codes.UnionWith(GetHarmonicReactivePowerCodes10MinAggregationBase(Att));
+                }
+            }
+
+            // The set holds each requested reactive power set, or nothing when none is
             // requested.
             return codes;
         }

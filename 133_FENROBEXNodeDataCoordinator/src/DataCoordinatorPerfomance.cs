@@ -58,11 +58,12 @@ namespace FENROBEX.Node.DataCoordinator {
 
         public object Clone()
         {
-            // Duration and Size are not copied, so a clone keeps the constructor defaults for
-            // them.
+            // All fields, including Duration and Size, are copied into the clone.
             var obj = new SingleFileProcessingPerformance();
 
             obj.Name = this.Name;
+            obj.Size = this.Size;
+            obj.Duration = this.Duration;
             obj.ParsingDuration = this.ParsingDuration;
             obj.FirstPhaseCalculationsDuration = this.FirstPhaseCalculationsDuration;
             obj.DatabaseDuration = this.DatabaseDuration;
@@ -313,8 +314,7 @@ namespace FENROBEX.Node.DataCoordinator {
         #region ICloneable Members
 
         /// <summary>
-        /// The moving-average ratios and TotalFileDuration are not copied, so a clone reports its
-        /// ratios as NaN and has a zero total file duration.
+        /// The moving-average ratios and TotalFileDuration are copied along with the other totals.
         /// </summary>
         public object Clone()
         {
@@ -322,6 +322,12 @@ namespace FENROBEX.Node.DataCoordinator {
 
             // LastFile is cloned deeply so that the copy does not share it with the live object.
             obj.LastFile = this.LastFile == null ? null : (SingleFileProcessingPerformance)this.LastFile.Clone();
+            obj.TotalFileDuration = this.TotalFileDuration;
+            obj._FileProcessPerformanceRatio = this._FileProcessPerformanceRatio;
+            obj._FileProcessPerformanceRatioBySize = this._FileProcessPerformanceRatioBySize;
+            obj._RecalculateSummary1PerformanceRatio = this._RecalculateSummary1PerformanceRatio;
+            obj._RecalculateSummary2PerformanceRatio = this._RecalculateSummary2PerformanceRatio;
+            obj._RecalculateSummary3PerformanceRatio = this._RecalculateSummary3PerformanceRatio;
             obj.TotalNewFileProcessingParsingDuration = this.TotalNewFileProcessingParsingDuration;
             obj.TotalNewFileProcessingCalculationsDuration = this.TotalNewFileProcessingCalculationsDuration;
             obj.TotalNewFileProcessingDatabaseDuration = this.TotalNewFileProcessingDatabaseDuration;

@@ -1652,6 +1652,10 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                             {
                                 // When the partial file grew, the attempt made progress and the
                                 // counter restarts at 1.
+                                if (File.Exists(tempFile) == true)
+                                {
+                                    tempFileSize = new FileInfo(tempFile).Length;
+                                }
                                 if (tempFileSize > oldTempFileSize)
                                 {
                                     this._FilesDownloadAttempts[FileToDownload.Name] = 1;
@@ -1730,9 +1734,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
             file.CreationDate = FileToDownload.CreationDate;
             file.DownloadDate = DateTime.UtcNow;
 
-            // The database record is written before the rename. If the rename then fails, the file
-            // is still recorded as DOWNLOADED even though its data is deleted.
-            this._DAL.PQZipFiles.UpdateFileInfo(file);
+            // The database record is written after the rename. If the rename fails, the file is
+            // not recorded as DOWNLOADED and is fetched again.
 
             if (!string.IsNullOrEmpty(tempFileName))
             {
@@ -1770,6 +1773,8 @@ namespace FENROBEX.Node.FTPAutoFileFetcher
                 }
             }
 
+
+            this._DAL.PQZipFiles.UpdateFileInfo(file);
 
             // The timestamp and success result are set only when the whole sequence, including the
             // rename, completed.

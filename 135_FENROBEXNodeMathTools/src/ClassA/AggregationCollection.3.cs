@@ -661,6 +661,11 @@ namespace FENROBEX.Node.MathTools.ClassA
                 _HarmonicGroupRMS3SecAggregation10MinStart = new Dictionary<Int32, AggregationData>();
                 _SummaryDataHarmonicGroupRMS3SecAggregation = new Dictionary<Int32, SummaryDataAggregation>();
             }
+            if (_SummaryDataHarmonicGroupRMS3SecAggregation == null)
+            {
+                _IsSummUpHarmonicGroupRMS3SecAggregation = true;
+                _SummaryDataHarmonicGroupRMS3SecAggregation = new Dictionary<Int32, SummaryDataAggregation>();
+            }
 
             // When the harmonic is already known, its summary is cleared and any pending 10-minute
             // start copy is removed. This way the next 3-second window does not inherit samples
@@ -682,7 +687,8 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // The two dictionaries therefore always hold the same keys.
                 AggregationData harmAggr = new RMSThreeSecondsAggregation();
                 SummaryDataAggregation harmSummData = new SummaryDataAggregation(AvgType);
-                _HarmonicGroupRMS3SecAggregation.Add(HarmonicNumber, harmAggr);
+                if (!_HarmonicGroupRMS3SecAggregation.ContainsKey(HarmonicNumber))
+                    _HarmonicGroupRMS3SecAggregation.Add(HarmonicNumber, harmAggr);
                 _SummaryDataHarmonicGroupRMS3SecAggregation.Add(HarmonicNumber, harmSummData);
 
 

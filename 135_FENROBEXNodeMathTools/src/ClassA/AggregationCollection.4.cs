@@ -23,11 +23,14 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void InitializeSummaryHarmonicGroupRMS10MinAggregation(Int32 HarmonicNumber, CodesAttribute Attribute,
                                                                       AvgCalculationType AvgType)
         {
-            if (!_IsHarmonicGroupRMS10MinAggregationNeeded)
+            if (!_IsHarmonicGroupRMS10MinAggregationNeeded || _SummaryDataHarmonicGroupRMS10MinAggregation == null)
             {
+                if (!_IsHarmonicGroupRMS10MinAggregationNeeded)
+                {
+                    _HarmonicGroupRMS10MinAggregation = new Dictionary<Int32, AggregationData>();
+                }
                 _IsHarmonicGroupRMS10MinAggregationNeeded = true;
                 _IsSummUpHarmonicGroupRMS10MinAggregation = true;
-                _HarmonicGroupRMS10MinAggregation = new Dictionary<Int32, AggregationData>();
                 _SummaryDataHarmonicGroupRMS10MinAggregation = new Dictionary<Int32, SummaryDataAggregation>();
             }
 
@@ -45,7 +48,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 RMSAggregation = new RMSTenMinutesAggregation();
                 SummaryAggregation = new SummaryDataAggregation(AvgType);
 
-                _HarmonicGroupRMS10MinAggregation.Add(HarmonicNumber, RMSAggregation);
+                if (!_HarmonicGroupRMS10MinAggregation.ContainsKey(HarmonicNumber))
+                {
+                    _HarmonicGroupRMS10MinAggregation.Add(HarmonicNumber, RMSAggregation);
+                }
                 _SummaryDataHarmonicGroupRMS10MinAggregation.Add(HarmonicNumber, SummaryAggregation);
             }
             // The attribute is added on every call, including repeated calls for the same harmonic
@@ -105,10 +111,13 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void InitializeSummaryHarmonicGroupAllRMS10MinAggregation(CodesAttribute Attribute,
                                                                  AvgCalculationType AvgType)
         {
-            if (!_IsHarmonicGroupRMS10MinAggregationNeeded)
+            if (!_IsHarmonicGroupRMS10MinAggregationNeeded || _SummaryDataHarmonicGroupAllRMS10MinAggregation == null)
             {
+                if (!_IsHarmonicGroupRMS10MinAggregationNeeded)
+                {
+                    _HarmonicGroupRMS10MinAggregation = new Dictionary<Int32, AggregationData>();
+                }
                 _IsHarmonicGroupRMS10MinAggregationNeeded = true;
-                _HarmonicGroupRMS10MinAggregation = new Dictionary<Int32, AggregationData>();
                 _SummaryDataHarmonicGroupAllRMS10MinAggregation = new SummaryDataHarmonicAggregation(AvgType);
                 // Keys run from 1 to _MaxNumberOfHarmonics. A key that is already present keeps
                 // its existing group object.
@@ -179,12 +188,15 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void InitializeSummaryHarmonicSubGroupRMS3SecAggregation(Int32 HarmonicNumber, CodesAttribute Attribute,
                                                                         AvgCalculationType AvgType)
         {
-            if (!_IsHarmonicSubGroupRMS3SecAggregationNeeded)
+            if (!_IsHarmonicSubGroupRMS3SecAggregationNeeded || _SummaryDataHarmonicSubGroupRMS3SecAggregation == null)
             {
+                if (!_IsHarmonicSubGroupRMS3SecAggregationNeeded)
+                {
+                    _HarmonicSubGroupRMS3SecAggregation = new Dictionary<Int32, AggregationData>();
+                    _HarmonicSubGroupRMS3SecAggregation10MinStart = new Dictionary<Int32, AggregationData>();
+                }
                 _IsHarmonicSubGroupRMS3SecAggregationNeeded = true;
                 _IsSummUpHarmonicSubGroupRMS3SecAggregation = true;
-                _HarmonicSubGroupRMS3SecAggregation = new Dictionary<Int32, AggregationData>();
-                _HarmonicSubGroupRMS3SecAggregation10MinStart = new Dictionary<Int32, AggregationData>();
                 _SummaryDataHarmonicSubGroupRMS3SecAggregation = new Dictionary<int, SummaryDataAggregation>();
             }
 
@@ -206,7 +218,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 RMSAggregation = new RMSThreeSecondsAggregation();
                 SummaryAggregation = new SummaryDataAggregation(AvgType);
 
-                _HarmonicSubGroupRMS3SecAggregation.Add(HarmonicNumber, RMSAggregation);
+                if (!_HarmonicSubGroupRMS3SecAggregation.ContainsKey(HarmonicNumber))
+                {
+                    _HarmonicSubGroupRMS3SecAggregation.Add(HarmonicNumber, RMSAggregation);
+                }
                 _SummaryDataHarmonicSubGroupRMS3SecAggregation.Add(HarmonicNumber, SummaryAggregation);
             }
             _SummaryDataHarmonicSubGroupRMS3SecAggregation[HarmonicNumber].AddAttribute(Attribute);
@@ -354,11 +369,14 @@ namespace FENROBEX.Node.MathTools.ClassA
                                                                          CodesAttribute Attribute,
                                                                          AvgCalculationType AvgType)
         {
-            if (!_IsHarmonicSubGroupRMS10MinAggregationNeeded)
+            if (!_IsHarmonicSubGroupRMS10MinAggregationNeeded || _SummaryDataHarmonicSubGroupRMS10MinAggregation == null)
             {
+                if (!_IsHarmonicSubGroupRMS10MinAggregationNeeded)
+                {
+                    _HarmonicSubGroupRMS10MinAggregation = new Dictionary<Int32, AggregationData>();
+                }
                 _IsHarmonicSubGroupRMS10MinAggregationNeeded = true;
                 _IsSummUpHarmonicSubGroupRMS10MinAggregation = true;
-                _HarmonicSubGroupRMS10MinAggregation = new Dictionary<Int32, AggregationData>();
                 _SummaryDataHarmonicSubGroupRMS10MinAggregation = new Dictionary<Int32, SummaryDataAggregation>();
             }
 
@@ -374,7 +392,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 RMSAggregation = new RMSTenMinutesAggregation();
                 SummaryAggregation = new SummaryDataAggregation(AvgType);
 
-                _HarmonicSubGroupRMS10MinAggregation.Add(HarmonicNumber, RMSAggregation);
+                if (!_HarmonicSubGroupRMS10MinAggregation.ContainsKey(HarmonicNumber))
+                {
+                    _HarmonicSubGroupRMS10MinAggregation.Add(HarmonicNumber, RMSAggregation);
+                }
                 _SummaryDataHarmonicSubGroupRMS10MinAggregation.Add(HarmonicNumber, SummaryAggregation);
             }
             _SummaryDataHarmonicSubGroupRMS10MinAggregation[HarmonicNumber].AddAttribute(Attribute);
@@ -417,10 +438,13 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void InitializeSummaryHarmonicSubGroupAllRMS10MinAggregation(CodesAttribute Attribute,
                                                                             AvgCalculationType AvgType)
         {
-            if (!_IsHarmonicSubGroupRMS10MinAggregationNeeded)
+            if (!_IsHarmonicSubGroupRMS10MinAggregationNeeded || _SummaryDataHarmonicSubGroupAllRMS10MinAggregation == null)
             {
+                if (!_IsHarmonicSubGroupRMS10MinAggregationNeeded)
+                {
+                    _HarmonicSubGroupRMS10MinAggregation = new Dictionary<Int32, AggregationData>();
+                }
                 _IsHarmonicSubGroupRMS10MinAggregationNeeded = true;
-                _HarmonicSubGroupRMS10MinAggregation = new Dictionary<Int32, AggregationData>();
                 _SummaryDataHarmonicSubGroupAllRMS10MinAggregation = new SummaryDataHarmonicAggregation(AvgType);
                 for (Int32 Harmonic = 0; Harmonic < _MaxNumberOfHarmonics; Harmonic++)
                 {
@@ -483,12 +507,15 @@ namespace FENROBEX.Node.MathTools.ClassA
                                                                                CodesAttribute Attribute,
                                                                                AvgCalculationType AvgType)
         {
-            if (!_IsHarmonicGroupRMSPercentage3SecAggregationNeeded)
+            if (!_IsHarmonicGroupRMSPercentage3SecAggregationNeeded || _SummaryDataHarmonicGroupRMSPercentage3SecAggregation == null)
             {
+                if (!_IsHarmonicGroupRMSPercentage3SecAggregationNeeded)
+                {
+                    _HarmonicGroupRMSPercentage3SecAggregation = new Dictionary<Int32, AggregationData>();
+                    _HarmonicGroupRMSPercentage3SecAggregation10MinStart = new Dictionary<Int32, AggregationData>();
+                }
                 _IsHarmonicGroupRMSPercentage3SecAggregationNeeded = true;
                 _IsSummUpHarmonicGroupRMSPercentage3SecAggregation = true;
-                _HarmonicGroupRMSPercentage3SecAggregation = new Dictionary<Int32, AggregationData>();
-                _HarmonicGroupRMSPercentage3SecAggregation10MinStart = new Dictionary<Int32, AggregationData>();
                 _SummaryDataHarmonicGroupRMSPercentage3SecAggregation = new Dictionary<Int32, SummaryDataAggregation>();
             }
 
@@ -510,7 +537,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 RMSAggregation = new RMSThreeSecondsAggregation();
                 SummaryAggregation = new SummaryDataAggregation(AvgType);
 
-                _HarmonicGroupRMSPercentage3SecAggregation.Add(HarmonicNumber, RMSAggregation);
+                if (!_HarmonicGroupRMSPercentage3SecAggregation.ContainsKey(HarmonicNumber))
+                {
+                    _HarmonicGroupRMSPercentage3SecAggregation.Add(HarmonicNumber, RMSAggregation);
+                }
                 _SummaryDataHarmonicGroupRMSPercentage3SecAggregation.Add(HarmonicNumber, SummaryAggregation);
             }
             _SummaryDataHarmonicGroupRMSPercentage3SecAggregation[HarmonicNumber].AddAttribute(Attribute);
@@ -645,11 +675,14 @@ namespace FENROBEX.Node.MathTools.ClassA
                                                                                 CodesAttribute Attribute,
                                                                                 AvgCalculationType AvgType)
         {
-            if (!_IsHarmonicGroupRMSPercentage10MinAggregationNeeded)
+            if (!_IsHarmonicGroupRMSPercentage10MinAggregationNeeded || _SummaryDataHarmonicGroupRMSPercentage10MinAggregation == null)
             {
+                if (!_IsHarmonicGroupRMSPercentage10MinAggregationNeeded)
+                {
+                    _HarmonicGroupRMSPercentage10MinAggregation = new Dictionary<Int32, AggregationData>();
+                }
                 _IsHarmonicGroupRMSPercentage10MinAggregationNeeded = true;
                 _IsSummUpHarmonicGroupRMSPercentage10MinAggregation = true;
-                _HarmonicGroupRMSPercentage10MinAggregation = new Dictionary<Int32, AggregationData>();
                 _SummaryDataHarmonicGroupRMSPercentage10MinAggregation = new Dictionary<Int32, SummaryDataAggregation>();
             }
 
@@ -665,7 +698,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 RMSAggregation = new RMSTenMinutesAggregation();
                 SummaryAggregation = new SummaryDataAggregation(AvgType);
 
-                _HarmonicGroupRMSPercentage10MinAggregation.Add(HarmonicNumber, RMSAggregation);
+                if (!_HarmonicGroupRMSPercentage10MinAggregation.ContainsKey(HarmonicNumber))
+                {
+                    _HarmonicGroupRMSPercentage10MinAggregation.Add(HarmonicNumber, RMSAggregation);
+                }
                 _SummaryDataHarmonicGroupRMSPercentage10MinAggregation.Add(HarmonicNumber, SummaryAggregation);
             }
             _SummaryDataHarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].AddAttribute(Attribute);

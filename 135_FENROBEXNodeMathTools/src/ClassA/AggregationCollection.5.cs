@@ -25,11 +25,13 @@ namespace FENROBEX.Node.MathTools.ClassA
             // The dictionary, the summary and the delegate are set up only on the first call.
             // Later calls only clear and re-attribute the summary, so the delegate is never
             // registered twice.
-            if (!_IsHarmonicGroupRMSPercentage10MinAggregationNeeded)
+            if (!_IsHarmonicGroupRMSPercentage10MinAggregationNeeded || _SummaryDataHarmonicGroupAllRMSPercentage10MinAggregation == null)
             {
+                if (!_IsHarmonicGroupRMSPercentage10MinAggregationNeeded)
+                {
+                    _HarmonicGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 _IsHarmonicGroupRMSPercentage10MinAggregationNeeded = true;
-
-                _HarmonicGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
 
                 _SummaryDataHarmonicGroupAllRMSPercentage10MinAggregation = new SummaryDataHarmonicAggregation(AvgType);
 
@@ -148,13 +150,16 @@ namespace FENROBEX.Node.MathTools.ClassA
 
             // The dictionaries are created once. Later calls add numbers to them instead of
             // replacing them.
-            if (!_IsHarmonicSubGroupRMSPercentage3SecAggregationNeeded)
+            if (!_IsHarmonicSubGroupRMSPercentage3SecAggregationNeeded || _SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation == null)
             {
+                if (!_IsHarmonicSubGroupRMSPercentage3SecAggregationNeeded)
+                {
+                    _HarmonicSubGroupRMSPercentage3SecAggregation = new Dictionary<int, AggregationData>();
+                    _HarmonicSubGroupRMSPercentage3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
+                }
                 _IsHarmonicSubGroupRMSPercentage3SecAggregationNeeded = true;
 
                 _IsSummUpHarmonicSubGroupRMSPercentage3SecAggregation = true;
-                _HarmonicSubGroupRMSPercentage3SecAggregation = new Dictionary<int, AggregationData>();
-                _HarmonicSubGroupRMSPercentage3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
                 _SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation = new Dictionary<int, SummaryDataAggregation>();
 
             }
@@ -178,7 +183,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 AggregationData RMSTHS = new RMSThreeSecondsAggregation();
                 SummaryDataAggregation SDA = new SummaryDataAggregation(AvgType);
 
-                _HarmonicSubGroupRMSPercentage3SecAggregation.Add(HarmonicNumber, RMSTHS);
+                if (!_HarmonicSubGroupRMSPercentage3SecAggregation.ContainsKey(HarmonicNumber))
+                {
+                    _HarmonicSubGroupRMSPercentage3SecAggregation.Add(HarmonicNumber, RMSTHS);
+                }
                 _SummaryDataHarmonicSubGroupRMSPercentage3SecAggregation.Add(HarmonicNumber, SDA);
             }
 
@@ -345,12 +353,14 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void InitializeSummaryHarmonicSubGroupRMSPercentage10MinAggregation(int HarmonicNumber, CodesAttribute Attribute, AvgCalculationType AvgType)
         {
 
-            if (!_IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded)
+            if (!_IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded || _SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation == null)
             {
+                if (!_IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded)
+                {
+                    _HarmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 _IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded = true;
                 _IsSummUpHarmonicSubGroupRMSPercentage10MinAggregation = true;
-
-                _HarmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
 
                 _SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, SummaryDataAggregation>();
 
@@ -370,7 +380,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 AggregationData RMSTMI = new RMSTenMinutesAggregation();
                 SummaryDataAggregation SDA = new SummaryDataAggregation(AvgType);
 
-                _HarmonicSubGroupRMSPercentage10MinAggregation.Add(HarmonicNumber, RMSTMI);
+                if (!_HarmonicSubGroupRMSPercentage10MinAggregation.ContainsKey(HarmonicNumber))
+                {
+                    _HarmonicSubGroupRMSPercentage10MinAggregation.Add(HarmonicNumber, RMSTMI);
+                }
                 _SummaryDataHarmonicSubGroupRMSPercentage10MinAggregation.Add(HarmonicNumber, SDA);
             }
 
@@ -430,13 +443,15 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
 
             // This guard shares its flag with the single-number initialiser. If that initialiser
-            // ran first, this block is skipped, and the "all" summary and its delegate are not
-            // created here.
-            if (!_IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded)
+            // ran first, its dictionary is kept and only the "all" summary, the missing groups and
+            // the delegate are created here.
+            if (!_IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded || _SummaryDataHarmonicSubGroupAllRMSPercentage10MinAggregation == null)
             {
+                if (!_IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded)
+                {
+                    _HarmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 _IsHarmonicSubGroupRMSPercentage10MinAggregationNeeded = true;
-
-                _HarmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
 
                 _SummaryDataHarmonicSubGroupAllRMSPercentage10MinAggregation = new SummaryDataHarmonicAggregation(AvgType);
 
@@ -526,13 +541,16 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void InitializeSummaryInterHarmonic3SecAggregation(int InterNumber, CodesAttribute Attribute, AvgCalculationType AvgType)
         {
 
-            if (!_IsInterHarmonic3SecAggregationNeeded)
+            if (!_IsInterHarmonic3SecAggregationNeeded || _SummaryDataInterHarmonic3SecAggregation == null)
             {
+                if (!_IsInterHarmonic3SecAggregationNeeded)
+                {
+                    _InterHarmonic3SecAggregation = new Dictionary<int, AggregationData>();
+                    _InterHarmonic3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
+                }
                 _IsInterHarmonic3SecAggregationNeeded = true;
                 _IsSummUpInterHarmonic3SecAggregation = true;
 
-                _InterHarmonic3SecAggregation = new Dictionary<int, AggregationData>();
-                _InterHarmonic3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
                 _SummaryDataInterHarmonic3SecAggregation = new Dictionary<int, SummaryDataAggregation>();
 
             }
@@ -552,7 +570,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 AggregationData RMSTHS = new RMSThreeSecondsAggregation();
                 SummaryDataAggregation SDA = new SummaryDataAggregation(AvgType);
 
-                _InterHarmonic3SecAggregation.Add(InterNumber, RMSTHS);
+                if (!_InterHarmonic3SecAggregation.ContainsKey(InterNumber))
+                {
+                    _InterHarmonic3SecAggregation.Add(InterNumber, RMSTHS);
+                }
                 _SummaryDataInterHarmonic3SecAggregation.Add(InterNumber, SDA);
             }
 
@@ -721,7 +742,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void InitializeSummaryInterHarmonic10MinAggregation(int InterNumber, CodesAttribute Attribute, AvgCalculationType AvgType)
         {
 
-            if (!_IsInterHarmonic10MinAggregationNeeded)
+            if (!_IsInterHarmonic10MinAggregationNeeded || _SummaryDataInterHarmonic10MinAggregation == null)
             {
                 _IsInterHarmonic10MinAggregationNeeded = true;
                 _IsSummUpInterHarmonic10MinAggregation = true;
@@ -750,7 +771,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 AggregationData RMSTMI = new RMSTenMinutesAggregation();
                 SummaryDataAggregation SDA = new SummaryDataAggregation(AvgType);
 
-                _InterHarmonic10MinAggregation.Add(InterNumber, RMSTMI);
+                if (!_InterHarmonic10MinAggregation.ContainsKey(InterNumber))
+                {
+                    _InterHarmonic10MinAggregation.Add(InterNumber, RMSTMI);
+                }
                 _SummaryDataInterHarmonic10MinAggregation.Add(InterNumber, SDA);
             }
 

@@ -18,12 +18,15 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             // The first call for this kind creates fresh dictionaries and turns on the needed
             // flags. Later calls reuse them and only set up or reset one inter-harmonic number.
-            if (!_IsInterHarmonicGroupRMS3SecAggregationNeeded)
+            if (!_IsInterHarmonicGroupRMS3SecAggregationNeeded || _SummaryDataInterHarmonicGroupRMS3SecAggregation == null)
             {
+                if (!_IsInterHarmonicGroupRMS3SecAggregationNeeded)
+                {
+                    _InterHarmonicGroup3SecAggregation = new Dictionary<int, AggregationData>();
+                    _InterHarmonicGroup3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
+                }
                 _IsInterHarmonicGroupRMS3SecAggregationNeeded = true;
                 _IsSummUpInterHarmonicGroupRMS3SecAggregation = true;
-                _InterHarmonicGroup3SecAggregation = new Dictionary<int, AggregationData>();
-                _InterHarmonicGroup3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
                 _SummaryDataInterHarmonicGroupRMS3SecAggregation = new Dictionary<int, SummaryDataAggregation>();
             }
             // The summary dictionary decides whether the number is known. A known number keeps its
@@ -45,7 +48,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // both dictionaries hold the same key.
                 AggregationData _InterHarmonic3SecAggregate = new RMSThreeSecondsAggregation();
                 SummaryDataAggregation _SummaryDataInterHarmonicRMS3SecAggregation = new SummaryDataAggregation(AvgType);
-                _InterHarmonicGroup3SecAggregation.Add(InterHarmonicNumber, _InterHarmonic3SecAggregate);
+                if (!_InterHarmonicGroup3SecAggregation.ContainsKey(InterHarmonicNumber))
+                {
+                    _InterHarmonicGroup3SecAggregation.Add(InterHarmonicNumber, _InterHarmonic3SecAggregate);
+                }
                 _SummaryDataInterHarmonicGroupRMS3SecAggregation.Add(InterHarmonicNumber, _SummaryDataInterHarmonicRMS3SecAggregation);
             }
             // The attribute is added after either branch, so a re-initialized number collects one
@@ -208,11 +214,14 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             // The first call creates the 10-minute dictionaries. There is no snapshot dictionary
             // at this level.
-            if (!_IsInterHarmonicGroupRMS10MinAggregationNeeded)
+            if (!_IsInterHarmonicGroupRMS10MinAggregationNeeded || _SummaryDataInterHarmonicGroupRMS10MinAggregation == null)
             {
+                if (!_IsInterHarmonicGroupRMS10MinAggregationNeeded)
+                {
+                    _InterHarmonicGroup10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 _IsInterHarmonicGroupRMS10MinAggregationNeeded = true;
                 _IsSummUpInterHarmonicGroupRMS10MinAggregation = true;
-                _InterHarmonicGroup10MinAggregation = new Dictionary<int, AggregationData>();
                 _SummaryDataInterHarmonicGroupRMS10MinAggregation = new Dictionary<int, SummaryDataAggregation>();
             }
             // Re-initializing a known number clears only its summary. The aggregator keeps any
@@ -225,7 +234,10 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 AggregationData _InterHarmonic10MinAggregate = new RMSTenMinutesAggregation();
                 SummaryDataAggregation _SummaryDataInterHarmonicRMS10MinAggregation = new SummaryDataAggregation(AvgType);
-                _InterHarmonicGroup10MinAggregation.Add(InterHarmonicNumber, _InterHarmonic10MinAggregate);
+                if (!_InterHarmonicGroup10MinAggregation.ContainsKey(InterHarmonicNumber))
+                {
+                    _InterHarmonicGroup10MinAggregation.Add(InterHarmonicNumber, _InterHarmonic10MinAggregate);
+                }
                 _SummaryDataInterHarmonicGroupRMS10MinAggregation.Add(InterHarmonicNumber, _SummaryDataInterHarmonicRMS10MinAggregation);
             }
             _SummaryDataInterHarmonicGroupRMS10MinAggregation[InterHarmonicNumber].AddAttribute(Attribute);
@@ -354,12 +366,15 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             // This mirrors the group 3-second initializer for the sub-group dictionaries. The
             // first call creates them and sets both flags.
-            if (!_IsInterHarmonicSubGroupRMS3SecAggregationNeeded)
+            if (!_IsInterHarmonicSubGroupRMS3SecAggregationNeeded || _SummaryDataInterHarmonicSubGroupRMS3SecAggregation == null)
             {
+                if (!_IsInterHarmonicSubGroupRMS3SecAggregationNeeded)
+                {
+                    _InterHarmonicSubGroup3SecAggregation = new Dictionary<int, AggregationData>();
+                    _InterHarmonicSubGroup3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
+                }
                 _IsInterHarmonicSubGroupRMS3SecAggregationNeeded = true;
                 _IsSummUpInterHarmonicSubGroupRMS3SecAggregation = true;
-                _InterHarmonicSubGroup3SecAggregation = new Dictionary<int, AggregationData>();
-                _InterHarmonicSubGroup3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
                 _SummaryDataInterHarmonicSubGroupRMS3SecAggregation = new Dictionary<int, SummaryDataAggregation>();
             }
             // A known number has its summary cleared and its pending snapshot dropped. This keeps
@@ -377,7 +392,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 // The aggregator and summary are added as a pair under the same key.
                 AggregationData _InterHarmonic3SecAggregate = new RMSThreeSecondsAggregation();
                 SummaryDataAggregation _SummaryDataInterHarmonicRMS3SecAggregation = new SummaryDataAggregation(AvgType);
-                _InterHarmonicSubGroup3SecAggregation.Add(InterHarmonicNumber, _InterHarmonic3SecAggregate);
+                if (!_InterHarmonicSubGroup3SecAggregation.ContainsKey(InterHarmonicNumber))
+                {
+                    _InterHarmonicSubGroup3SecAggregation.Add(InterHarmonicNumber, _InterHarmonic3SecAggregate);
+                }
                 _SummaryDataInterHarmonicSubGroupRMS3SecAggregation.Add(InterHarmonicNumber, _SummaryDataInterHarmonicRMS3SecAggregation);
             }
             _SummaryDataInterHarmonicSubGroupRMS3SecAggregation[InterHarmonicNumber].AddAttribute(Attribute);
@@ -512,11 +530,14 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             // The first call creates the sub-group 10-minute dictionaries. No snapshot dictionary
             // exists at this level.
-            if (!_IsInterHarmonicSubGroupRMS10MinAggregationNeeded)
+            if (!_IsInterHarmonicSubGroupRMS10MinAggregationNeeded || _SummaryDataInterHarmonicSubGroupRMS10MinAggregation == null)
             {
+                if (!_IsInterHarmonicSubGroupRMS10MinAggregationNeeded)
+                {
+                    _InterHarmonicSubGroup10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 _IsInterHarmonicSubGroupRMS10MinAggregationNeeded = true;
                 _IsSummUpInterHarmonicSubGroupRMS10MinAggregation = true;
-                _InterHarmonicSubGroup10MinAggregation = new Dictionary<int, AggregationData>();
                 _SummaryDataInterHarmonicSubGroupRMS10MinAggregation = new Dictionary<int, SummaryDataAggregation>();
             }
             // Re-initializing clears the summary only. Samples already in the aggregator stay.
@@ -528,7 +549,10 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 AggregationData _InterHarmonic10MinAggregate = new RMSTenMinutesAggregation();
                 SummaryDataAggregation _SummaryDataInterHarmonicRMS10MinAggregation = new SummaryDataAggregation(AvgType);
-                _InterHarmonicSubGroup10MinAggregation.Add(InterHarmonicNumber, _InterHarmonic10MinAggregate);
+                if (!_InterHarmonicSubGroup10MinAggregation.ContainsKey(InterHarmonicNumber))
+                {
+                    _InterHarmonicSubGroup10MinAggregation.Add(InterHarmonicNumber, _InterHarmonic10MinAggregate);
+                }
                 _SummaryDataInterHarmonicSubGroupRMS10MinAggregation.Add(InterHarmonicNumber, _SummaryDataInterHarmonicRMS10MinAggregation);
             }
             _SummaryDataInterHarmonicSubGroupRMS10MinAggregation[InterHarmonicNumber].AddAttribute(Attribute);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using FENROBEX.Data.LocalizationSettings;
 using FENROBEX.Data.LocalizationSettings.Enums;
 using TelroLor;
@@ -26,6 +27,18 @@ namespace FENROBEX.Data.Tests
             var manual = new ManualDateTimeFormat(DateOrderEnum.YearFirst, TimeFormatEnum.TwentyFourHours, "-", ":");
             Assert.Equal("2024-04-01 13:05:00.000000",
                 new DateTime(2024, 4, 1, 13, 5, 0).ToString(manual.GetDateTimeFormat(DateTimeFormatOptionEnum.FullDateTimeWithoutNano)));
+        }
+
+        [Fact]
+        public void FullAndOnlyDotsPatternsFormatADate()
+        {
+            var date = new DateTime(2024, 4, 1, 13, 5, 0);
+            var dayFirst = new ManualDateTimeFormat(DateOrderEnum.DayFirst, TimeFormatEnum.TwentyFourHours, "/", ":");
+            Assert.Equal("01/04/2024 13:05:00.0000000",
+                date.ToString(dayFirst.GetDateTimeFormat(DateTimeFormatOptionEnum.FullDateTime), CultureInfo.InvariantCulture));
+            var monthFirst = new ManualDateTimeFormat(DateOrderEnum.MonthFirst, TimeFormatEnum.AM_PM, "/", ":");
+            Assert.Equal("04/01/2024 01:05:00:000000 PM",
+                date.ToString(monthFirst.GetDateTimeFormat(DateTimeFormatOptionEnum.FullDateTimeOnlyDots), CultureInfo.InvariantCulture));
         }
     }
 }

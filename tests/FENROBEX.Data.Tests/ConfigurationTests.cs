@@ -6,6 +6,7 @@ using FENROBEX.Data.Configurations.ConfigurationValues;
 using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
+using FENROBEX.Data.GatewayUtilities.Belnorel;
 using Xunit;
 
 namespace FENROBEX.Data.Tests
@@ -79,6 +80,20 @@ namespace FENROBEX.Data.Tests
             Assert.Equal(2, read.Count);
             Assert.Empty(read[first]);
             Assert.Equal(new List<uint> { 4, 5 }, read[second]);
+        }
+
+        [Fact]
+        public void BelnorelDeviceWithoutFeedersWrittenToXmlKeepsTheNextDevice()
+        {
+            var map = new BelnorelDevicesAndFeeders();
+            map.BelnorelDeviceToFeedersMap.Add(new BelnorelDevice("A", 1), new List<BelnorelFeeder>());
+            map.BelnorelDeviceToFeedersMap.Add(new BelnorelDevice("B", 2), new List<BelnorelFeeder> { new BelnorelFeeder("F", 9) });
+
+            var read = BelnorelDeviceMapUtility.ParseBelnorelDeviceMapString(BelnorelDeviceMapUtility.GetXMLBelnorelDeviceMapString(map)).BelnorelDeviceToFeedersMap;
+
+            Assert.Equal(2, read.Count);
+            Assert.Empty(read[new BelnorelDevice("A", 1)]);
+            Assert.Equal(9, Assert.Single(read[new BelnorelDevice("B", 2)]).FeederID);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.File;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
@@ -38,6 +39,14 @@ namespace FENROBEX.Data.Tests
             var merged = container.GetRecords().Cast<BaseDataRecord>().Single(r => r.StartTime == start);
             Assert.Equal(2, merged.MeasurementContainer.Count);
             Assert.Equal(2, container.RecordsCount);
+        }
+
+        [Fact]
+        public void DirectoryDurationCoversItsDeepestLevel()
+        {
+            Assert.Equal(PQZTimeSpan.FromHours(1), PQZipUtils.GetDirectoryDuration("2016/05/10/09", out PQZDateTime end));
+            Assert.Equal(new PQZDateTime(2016, 5, 10, 10, 0, 0), end);
+            Assert.Equal(PQZTimeSpan.FromDays(1), PQZipUtils.GetDirectoryDuration("y2016/m05/d10", out end));
         }
     }
 }

@@ -1,13 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using FENROBEX.Data.EnergyModule;
+using FENROBEX.Data.EnergyModule.Utils;
+using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.TOU;
 using FENROBEX.Data.TOU.Enums;
 using FENROBEX.Data.TOU.Item;
 using FENROBEX.Data.TOU.Item.PlanRecord;
 using FENROBEX.Data.TOU.Utils.XMLStreamer;
+using TelroLor;
 using Xunit;
 
 namespace FENROBEX.Data.Tests
@@ -95,6 +100,17 @@ namespace FENROBEX.Data.Tests
             Assert.True(night.IsTimeStampInShift(5, 59));
             Assert.False(night.IsTimeStampInShift(6, 0));
             Assert.False(night.IsTimeStampInShift(21, 59));
+        }
+
+        [Fact]
+        public void WeeklyVectorEndsAndFirstValueSplitsFromZero()
+        {
+            var start = new PQZDateTime(2024, 1, 1);
+            Assert.Equal(3, EnergyTimeUtils.GetGroupedByUTCTimeVector(start, start + PQZTimeSpan.FromDays(21), IntervalSynchronized.IS1WEEK).Count);
+
+            var low = new EnergyStepObject(0, 100, 1, null);
+            var high = new EnergyStepObject(100, null, 2, null);
+            Assert.Equal(new[] { low, high }, EnergyCommonUtils.GetValueSteps(150, 0, new List<EnergyStepObject> { low, high }));
         }
     }
 }

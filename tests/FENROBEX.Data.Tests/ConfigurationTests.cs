@@ -7,6 +7,11 @@ using FENROBEX.Data.Configurations.ElectricalMapping.ByID;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Utilities;
 using FENROBEX.Data.GatewayUtilities.Belnorel;
+using FENROBEX.Data.Permissions;
+using FENROBEX.Data.Common;
+using System.Globalization;
+using System.Threading;
+using FENROBEX.Data.Solution;
 using Xunit;
 
 namespace FENROBEX.Data.Tests
@@ -119,6 +124,37 @@ namespace FENROBEX.Data.Tests
             collection.AddIDData(2, StandardConfigurationEnum.STD_TAG, new ConfigurationValueAndTimes<BaseValue>(new FENROBEXValue<byte>(1, FENROBEXType.UINT1), 0));
 
             Assert.True(collection.Equals(collection));
+        }
+
+        [Fact]
+        public void PermissionRulesReadBackAndMatchTimestampedValues()
+        {
+            var part = new ConfigurationParameterAndValue(StandardConfigurationEnum.STD_TAG, new FENROBEXValue<byte>(1, FENROBEXType.UINT1));
+            var permission = new Permission();
+            permission.Rules.AddRule(new PermissionRule(PermissionLevel.Read));
+            permission.Rules.AddRule(new PermissionRule(PermissionLevel.Write, new[] { part }));
+            Assert.Equal(2, new Permission(permission.GetXMLString()).Rules.Count);
+
+            var values = new ConfigurationParameterAndValueContainer();
+            values.Add(new ConfigurationParameterAndValue(part.ConfigurationParameter, new FENROBEXValue<byte>(1, FENROBEXType.UINT1), PQZStatus.OK, 100));
+            Assert.True(new PermissionRule(PermissionLevel.Write, new[] { part }).DoObeyRull(values));
+        }
+
+        [Fact]
+        public void SolutionSavedUnderCommaCultureReadsBackUnderDotCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                string xml = SolutionXMLUtils.WriteXML(new List<SolutionConfigurations> { new SolutionConfigurations { NetworkVoltageNominal = 230.5f } });
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                Assert.Equal(230.5f, SolutionXMLUtils.ReadXML(xml)[0].NetworkVoltageNominal);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

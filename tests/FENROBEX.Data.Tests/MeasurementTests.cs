@@ -9,6 +9,9 @@ using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.ParameterOfUnit;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.Measurements.Utils;
+using FENROBEX.Data.Synchronize;
+using TelroLor;
+using FENROBEX.Data.PowerQuality.Enums;
 using Xunit;
 
 namespace FENROBEX.Data.Tests
@@ -66,6 +69,24 @@ namespace FENROBEX.Data.Tests
             Assert.Equal(0.5f, PowerFactorParametersUtils.NormalizedCapIndPoint(point, Group.PFSOURCE, QuantityEnum.QMAX).Value);
             string units;
             Assert.Equal(0.5, PowerFactorParametersUtils.GetPFDisplayValue(point, Group.PFTRUESOURCE, out units), 6);
+        }
+
+        [Fact]
+        public void WeekGridStartsAtMidnightOfTheWeekStart()
+        {
+            var wednesday = new PQZDateTime(2024, 5, 8, 10, 0, 0);
+            List<long> starts = SynchronizeUtils.BuildFinalTimeList(wednesday.TicksTelroLor, wednesday.AddDays(1).TicksTelroLor, PQZTimeSpan.FromDays(7),
+                new SyncInterval(IntervalSynchronized.IS1WEEK), 0, false, out List<long> ends, out long _);
+
+            Assert.Equal(new PQZDateTime(2024, 5, 5).TicksTelroLor, starts.Single());
+            Assert.Equal(new PQZDateTime(2024, 5, 12).TicksTelroLor, ends.Single());
+        }
+
+        [Fact]
+        public void ComplianceResultsEachHaveTheirOwnValue()
+        {
+            var values = System.Enum.GetValues(typeof(ComplianceResultEnum)).Cast<int>().ToList();
+            Assert.Equal(values.Count, values.Distinct().Count());
         }
     }
 }

@@ -13,6 +13,7 @@ using FENROBEX.Data.TOU.Item;
 using FENROBEX.Data.TOU.Item.PlanRecord;
 using FENROBEX.Data.TOU.Utils.XMLStreamer;
 using TelroLor;
+using System.Collections.Generic;
 using Xunit;
 
 namespace FENROBEX.Data.Tests
@@ -111,6 +112,17 @@ namespace FENROBEX.Data.Tests
             var low = new EnergyStepObject(0, 100, 1, null);
             var high = new EnergyStepObject(100, null, 2, null);
             Assert.Equal(new[] { low, high }, EnergyCommonUtils.GetValueSteps(150, 0, new List<EnergyStepObject> { low, high }));
+        }
+
+        [Fact]
+        public void StepsComeFromTheFirstSpecialDayOrSeasonThatHasThem()
+        {
+            var none = new ChargeSeasonAndSpecialDaysData { DayAndStepsGroupData = new RageGroupData { RangeCollection = new List<RageRecordData>() } };
+            var steps = new ChargeSeasonAndSpecialDaysData { DayAndStepsGroupData = new RageGroupData() };
+            var charge = new ChargeDemandData { SpecialDataList = new List<ChargeSeasonAndSpecialDaysData> { none }, SeasonDataList = new List<ChargeSeasonAndSpecialDaysData> { none, steps } };
+
+            Assert.True(charge.TryGetStepsList(new TelroLor.PQZDateTime(2024, 5, 5), out List<RangeData> found));
+            Assert.NotNull(found);
         }
     }
 }

@@ -21,5 +21,15 @@ namespace FENROBEX.Base.Tests
             SelectQuery select = new SelectQuery("SELECT * FROM [Units] WHERE [Time] > @From AND [Value] < @Max", parameters);
             Assert.Equal("@From DATETIME = NULL,@Max REAL = NULL", select.GetParametersDefs());
         }
+
+        [Fact]
+        public void AListParameterDoesNotRewriteALongerNameItPrefixes()
+        {
+            SelectQuery select = new SelectQuery("SELECT * FROM [Units] WHERE [Id] IN (@Id) AND [IdType] = @IdType");
+            select.AddMultiValueParameter("Id", FENROBEX.DBFramework.DBDataType.Integer, 0, new[] { 1, 2 });
+            select.AddParameter("IdType", (int?)3);
+
+            Assert.Equal("SELECT * FROM [Units] WHERE [Id] IN (@Id0,@Id1) AND [IdType] = @IdType", select.GetQuery());
+        }
     }
 }

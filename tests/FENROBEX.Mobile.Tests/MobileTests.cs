@@ -11,6 +11,7 @@ using AndroidX.ViewPager2.Widget;
 using FENROBEX.Data.Common;
 using FENROBEX.ClientCommunication.Tests;
 using FENROBEX.Data.Common.Statuses;
+using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.RecordsContainer;
@@ -25,6 +26,7 @@ using FENROBEX.PQZBinary;
 using FENROBEX.Security;
 using FENROBEX.Server.Managers.Security;
 using Google.Android.Material.TextField;
+using TelroLor;
 using Xunit;
 
 namespace FENROBEX.Mobile.Tests
@@ -184,6 +186,16 @@ namespace FENROBEX.Mobile.Tests
             Assert.True(DeviceTimeSettingsActivity.IsRunning);
             Assert.Equal("127.0.0.1", activity.FindViewById<EditText>(Resource.Id.mainSNTPField).Text);
             instrumentation.CallActivityOnStop(activity);
+        }
+
+        [Fact]
+        public void DeviceSettingValuesReadBackAsTheyWereSet()
+        {
+            // Polarity -1 is the spinner's third position (2), both ways.
+            Assert.Equal(2, DeviceConnectionGateway.FromConfPolarityValToSpinnerPos(DeviceConnectionGateway.FromPolaritySpinnerPosToConfVal(2)));
+            // The device clock as the time screen sends it, an afternoon hour (dd/MM/yyyy HH:mm:ss).
+            var clock = ConnectionGateway.GetConfAndVal(new CustomConfiguration(CustomConfigurationEnum.syncTimeMode, FENROBEXType.PQZTIME), "25/12/2024 14:30:00");
+            Assert.Equal(14, ((FENROBEXValue<PQZDateTime>)clock.ConfigurationValue).Value.Hour);
         }
 
         /// <summary>MainActivity started, logged out, on its server login page.</summary>

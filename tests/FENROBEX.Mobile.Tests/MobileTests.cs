@@ -21,10 +21,14 @@ using FENROBEX.LocalService.Tests;
 using FENROBEX.Mobile.Activities.Devices;
 using FENROBEX.Mobile.Core;
 using FENROBEX.Mobile.Core.Communication;
+using FENROBEX.Mobile.Data;
+using FENROBEX.Mobile.Data.DataGrid.Enums;
+using FENROBEX.Mobile.Dialogs;
 using FENROBEX.Mobile.Data.Enums;
 using FENROBEX.PQZBinary;
 using FENROBEX.Security;
 using FENROBEX.Server.Managers.Security;
+using Google.Android.Material.FloatingActionButton;
 using Google.Android.Material.TextField;
 using TelroLor;
 using Xunit;
@@ -196,6 +200,27 @@ namespace FENROBEX.Mobile.Tests
             // The device clock as the time screen sends it, an afternoon hour (dd/MM/yyyy HH:mm:ss).
             var clock = ConnectionGateway.GetConfAndVal(new CustomConfiguration(CustomConfigurationEnum.syncTimeMode, FENROBEXType.PQZTIME), "25/12/2024 14:30:00");
             Assert.Equal(14, ((FENROBEXValue<PQZDateTime>)clock.ConfigurationValue).Value.Hour);
+        }
+
+        [Fact]
+        public void PlainDevicesCompareAndTheNotApplicableTableKeepsItsVoltageRow()
+        {
+            var id = Guid.NewGuid();
+            Assert.True(new Data.SolsaVel(id, "Meter").Equals(new Data.SolsaVel(id, "Meter")));
+
+            var rows = DataGridUtils.AddGridRows(new TableLayout(Application.Context), 1, false, TopologyEnum.NotApplicable, SecondarySelectionType.None);
+            Assert.Equal(2, rows.Count);
+        }
+
+        [Fact]
+        public void TheFabHidesOnScrollAndAPickedDateNeedsNoListener()
+        {
+            var fab = new FloatingActionButton(Application.Context);
+            AndroidX.CoordinatorLayout.Widget.CoordinatorLayout.Behavior behavior = new ScrollAwareFABBehavior(Application.Context, null);
+            behavior.OnNestedScroll(new AndroidX.CoordinatorLayout.Widget.CoordinatorLayout(Application.Context), fab, fab, 0, 10, 0, 0);
+            Assert.Equal(Android.Views.ViewStates.Gone, fab.Visibility);
+
+            new DatePickerDialogFragment().OnDateSet(null, 2024, 0, 1);
         }
 
         /// <summary>MainActivity started, logged out, on its server login page.</summary>

@@ -78,6 +78,29 @@ namespace FENROBEX.Node.Tests
                 && ((SingleHarmonicCode)r.Key).SingleHarmonicNumber == 5).Value), 2);
         }
 
+        [Fact]
+        public void ARawFrequencySignalAdjustedToItsDurationClonesAndTimesAllItsCycles()
+        {
+            var signal = new BinaryFrequencySignal(new ushort[] { 100, FENROBEXConverters.ConvertDoubleTo115(1.0), 50, FENROBEXConverters.ConvertDoubleTo115(1.0) }) { Nominal = 50 };
+            signal.AdjustDuration(3.0, true);
+
+            Assert.Equal(3.0, signal.DurationInSeconds(), 6);
+            Assert.Equal(150, ((BinaryFrequencySignal)signal.Clone(1, 150)).NumberOfCycles);
+            Assert.Equal(150, signal.GetTimeLineCycleStart(new DateTime(2024, 1, 1)).Length);
+        }
+
+        [Fact]
+        public void HourlyGroupingSplitsReadingsThatCrossTheHourBetweenBothHours()
+        {
+            DateTime t = new DateTime(2024, 1, 1, 10, 30, 0);
+            var energy = new FENROBEX.Node.Common.EnergyParamaterArray(new[] {
+                new FENROBEX.Node.Common.EnergyParameter { StartTime = t, EndTime = t.AddHours(1), Kw_in = 10 },
+                new FENROBEX.Node.Common.EnergyParameter { StartTime = t.AddHours(1), EndTime = t.AddHours(2), Kw_in = 10 } });
+            energy.GroupBy(FENROBEX.Node.Common.EnergyGrouping.Hours);
+
+            Assert.Equal(new float[] { 5, 10, 5 }, energy.Kw_in);
+        }
+
         private static double Value(IComputedSignal signal)
         {
             return Convert.ToDouble(((SummaryComputedSignal)signal).Value);

@@ -90,6 +90,16 @@ namespace FENROBEX.Node.Tests
         }
 
         [Fact]
+        public void OneInterHarmonicCanBeSetUpAfterAllInterHarmonicsAndViceVersa()
+        {
+            var a = new FENROBEX.Node.MathTools.ClassA.AggregationCollection();
+            a.InitializeSummaryInterHarmonicAll3SecAggregation(CodesAttribute.Avg, AvgCalculationType.RMS);
+            a.InitializeSummaryInterHarmonic3SecAggregation(3, CodesAttribute.Avg, AvgCalculationType.RMS);
+            a.InitializeSummaryHarmonicSubGroupRMSPercentage10MinAggregation(3, CodesAttribute.Avg, AvgCalculationType.RMS);
+            a.InitializeSummaryHarmonicSubGroupAllRMSPercentage10MinAggregation(CodesAttribute.Avg, AvgCalculationType.RMS);
+        }
+
+        [Fact]
         public void HourlyGroupingSplitsReadingsThatCrossTheHourBetweenBothHours()
         {
             DateTime t = new DateTime(2024, 1, 1, 10, 30, 0);

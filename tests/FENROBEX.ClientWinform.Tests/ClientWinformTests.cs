@@ -543,7 +543,7 @@ namespace FENROBEX.ClientWinform.Tests
                     {
                         timer.Stop();
                         ((Button)dialog.Controls.Find("cmdApply", true)[0]).PerformClick();
-                        Pump(() => main.Text.StartsWith("Gestion PQSCADA"));
+                        Pump(() => main.Text.StartsWith("Gestion PQSCADA") && !regional.IsLocallyChanged); // the apply has ended
                         preferencesTitle = dialog.Text;
                         dialog.Close();
                     }

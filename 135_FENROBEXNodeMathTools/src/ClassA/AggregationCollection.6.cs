@@ -44,8 +44,8 @@ namespace FENROBEX.Node.MathTools.ClassA
             }
             else
             {
-                // The aggregator and summary for a number are always created together. Afterwards,
-                // both dictionaries hold the same key.
+                // The summary is created here, and the aggregator too unless the all-in-one path
+                // already added it. Afterwards, both dictionaries hold the same key.
                 AggregationData _InterHarmonic3SecAggregate = new RMSThreeSecondsAggregation();
                 SummaryDataAggregation _SummaryDataInterHarmonicRMS3SecAggregation = new SummaryDataAggregation(AvgType);
                 if (!_InterHarmonicGroup3SecAggregation.ContainsKey(InterHarmonicNumber))

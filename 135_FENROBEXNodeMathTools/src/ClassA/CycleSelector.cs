@@ -471,6 +471,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     if ((_Synchronize == false) && ((startTime.Minute % _SyncTime.Minutes) == 0) && (startTime.Second == 0) && (startTime.Millisecond == 0))
                     {
                         FirstSynchronizeCycle = 0;
+                        _StartTimeDifference = 0;
                     }
                 }
             }
@@ -514,6 +515,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     if ((_Synchronize == false) && ((startTime.Hour % _SyncTime.Hours) == 0) && (startTime.Minute == 0) && (startTime.Second == 0) && (startTime.Millisecond == 0))
                     {
                         FirstSynchronizeCycle = 0;
+                        _StartTimeDifference = 0;
                     }
                 }
             }
@@ -556,6 +558,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                         if ((_Synchronize == false) && ((startTime.Second % _SyncTime.Seconds) == 0) && (startTime.Millisecond == 0))
                         {
                             FirstSynchronizeCycle = 0;
+                            _StartTimeDifference = 0;
                         }
                     }
                 }
@@ -596,7 +599,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             _Synchronize = true;
             // When synchronisation starts partway through the group, the next queued cycle is
             // popped and becomes _LastCycle. Continuity is then checked from it.
-            if ((!_CycleQueue.IsEmpty) && (FirstSynchronizeCycle != 0))
+            if ((!_CycleQueue.IsEmpty) && (FirstSynchronizeCycle != 0) && (_CycleQueue.Top().StartTime == Group[Group.Count - 1].StartTime))
             {
                 _LastCycle = _CycleQueue.Top();
                 _CycleQueue.Pop();

@@ -93,12 +93,12 @@ namespace FENROBEX.Node.MathTools.ClassA {
          float[] sampleInterval = _CurrentData.SampleInterval;
          long[] timeInterval = _CurrentData.TimeInterval;
 
-         // Keeps a band of 10 indices either side of the fundamental; with index 10 this is 0 to
-         // 20. Indices step by 2 since real and imaginary parts are interleaved.
+         // Keeps a band of 10 bins either side of the fundamental; with bin 10 this is bins 0 to
+         // 20. Real and imaginary parts are interleaved, so bin i / 2 sits at indices i and i + 1.
          int lowBand = _IndexOfFundamental - 10;
          int highBand = _IndexOfFundamental + 10;
          for (int i = 0; i < sampleInterval.Length; i += 2) {
-            if ((i < lowBand) || (i > highBand)) {
+            if (((i / 2) < lowBand) || ((i / 2) > highBand)) {
                sampleInterval[i] = 0.0f;
                sampleInterval[i + 1] = 0.0f;
             }

@@ -195,14 +195,14 @@ namespace FENROBEX.Node.MathTools.ClassA {
         #region ISummaryData Members
 
         /// <summary>
-        /// Sets _Data to null, so the Data property throws until a Vector attribute is added again;
+        /// Empties _Data when a Vector attribute was added, and sets it to null otherwise;
         /// the attribute flags and the chosen delegate are kept.
         /// </summary>
         public void Reset() {
             _MaxValue = double.MinValue;
             _MinValue = double.MaxValue;
 
-            _Data = null;
+            _Data = _DoVctor ? new List<double>(300) : null;
 
             _SumTimesDuration = 0;
             _Counter = 0;
@@ -347,7 +347,7 @@ namespace FENROBEX.Node.MathTools.ClassA {
 
         public double[] Data {
             get {
-                return _Data.ToArray();
+                return _Data == null ? new double[0] : _Data.ToArray();
             }
         }
 

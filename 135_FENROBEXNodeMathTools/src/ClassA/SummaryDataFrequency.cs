@@ -133,8 +133,8 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             BinaryComputedSignal Ret = new BinaryComputedSignal();
 
-            // Needs the RawVector attribute; without it _Data is null.
-            Ret.AttributeVectors = _Data.ToArray();
+            // Without the RawVector attribute _Data is null and the vector is empty.
+            Ret.AttributeVectors = _Data == null ? new double[0] : _Data.ToArray();
             Ret.AttributeStartTime = this._StartFrequencyList;
             Ret.AttributeEndTime = this._EndFrequencyList;
 

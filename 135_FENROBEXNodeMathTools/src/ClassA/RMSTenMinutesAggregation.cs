@@ -74,7 +74,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             }
 
 			//ako je suma trajanja grupa veca od 10 minuta onda ce se grupa markirati kao da je pala
-			if (_Duration >= TEN_MINUTES_IN_TICKS)
+			if (_Duration > TEN_MINUTES_IN_TICKS)
 				_Flagd = CodesFlaged.MissingCycles;
         }
 

@@ -19,6 +19,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         private long _Duration;
         private double _SumValues;
         private int _Counter;
+        private int _ValidCounter;
         #endregion
 
         #region temp ten seconds group
@@ -29,6 +30,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         private long _TempDuration;
         private double _TempSumValues;
         private int _TempCounter;
+        private int _TempValidCounter;
         #endregion
         #endregion
         readonly long TEN_SECONDS_IN_TICKS = TimeSpan.FromSeconds(10).Ticks; 
@@ -71,6 +73,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                     _Duration = _TempDuration;
                     _SumValues = _TempSumValues;
                     _Counter = _TempCounter;
+                    _ValidCounter = _TempValidCounter;
                     _SumValues = _TempSumValues;
                     //clear temp variables for safety
                     ClearTemps();
@@ -116,6 +119,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 if (!Double.IsNaN(Value)) //Cycle With Nan should be ignored
                 {
                     _SumValues += Value;
+                    _ValidCounter += 1;
                 }
                 _Counter += 1;
                 _Duration += (CycleEndTime - CycleStartTime);
@@ -163,6 +167,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                             if (!Double.IsNaN(Value)) //Cycle With Nan should be ignored
                             {
                                 _TempSumValues += Value;
+                                _TempValidCounter += 1;
                             }
                             _TempCounter += 1;
                             _TempDuration += (CycleEndTime - CycleStartTime);
@@ -209,7 +214,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             get
             {
-                return _SumValues / _Counter;
+                return _SumValues / _ValidCounter;
             }
         }
 
@@ -243,6 +248,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             _SumValues = 0;
             _Counter = 0;
+            _ValidCounter = 0;
 
             _IsFullGroup = false;
 
@@ -255,6 +261,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             _TempSumValues = 0;
             _TempCounter = 0;
+            _TempValidCounter = 0;
             _TempIsFullGroup = false;
         }
         

@@ -82,10 +82,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 TimeInterval[iPoint] = IntervalTime;
 
                 //Chanage Cycle if Nedd
-                if (IntervalTime >= Group[Index].EndTime)
+                while (IntervalTime >= Group[Index].EndTime && Index + 1 < Group.Count)
                 {
-                    // Moves forward at most one cycle per sample. When samples are sparser than
-                    // the cycles, later samples can still be evaluated against an earlier cycle.
+                    // Moves forward until the cycle whose range the sample time has reached is
+                    // selected, even when samples are sparser than the cycles.
                     // After the last cycle the index stays put, so trailing samples reuse it.
                     if (Index + 1 < Group.Count)
                     {
@@ -234,7 +234,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 TimeInterval[iPoint] = IntervalTime;
 
                 //Chanage Cycle if Nedd
-                if (IntervalTime >= Group[Index].EndTime)
+                while (IntervalTime >= Group[Index].EndTime && Index + 1 < Group.Count)
                 {
                     if (Index + 1 < Group.Count)
                     {

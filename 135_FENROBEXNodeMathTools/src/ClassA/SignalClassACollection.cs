@@ -303,7 +303,7 @@ namespace FENROBEX.Node.MathTools.ClassA
             if (_IsNextGroupValid && _CodeSignals.Count > 0)
             {
                 //---------------------------------------
-                CodeSignals ExmampleCode = BinaryParameterToCodeSignals(_SelectorsDict.First().Key);
+                CodeSignals ExmampleCode = _CodeSignals[0];
                 int ExmampleCodeInt = (int)ExmampleCode;
                 _GroupsStartTime = _BaseSignals[ExmampleCodeInt].BaseData.StartTime;
                 _GroupsEndTime = _BaseSignals[ExmampleCodeInt].BaseData.EndTime;

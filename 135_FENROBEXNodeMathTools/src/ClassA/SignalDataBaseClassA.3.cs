@@ -818,7 +818,7 @@ namespace FENROBEX.Node.MathTools.ClassA
                 value = CheckPercentageFromNominal(value, _CurrentMinimumNominalPercentage);
                 InterHarmonics.Add(value);
             }
-            _SummaryDataInterHarmonicSubGroupAll.SummUp(InterHarmonics, CurrentGroupDuration);
+            _SummaryDataInterHarmonicSubGroupAll.SummUp(InterHarmonics, CurrentSubGroupDuration);
         }
         #endregion InterHarmonicSubGroup
     }

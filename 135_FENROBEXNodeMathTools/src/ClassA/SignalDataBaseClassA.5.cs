@@ -1164,9 +1164,9 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                             TempImaginaryNumber += Harmonics[i + 1] * Harmonics[i + 1];
 
-                            // TempHGSquare starts with half the power (re² + im²) of the first
-                            // edge line.
-                            TempHGSquare = (Harmonics[i] * Harmonics[i] + Harmonics[i + 1] * Harmonics[i + 1]) / 2;
+                            // TempHGSquare starts at zero, because the first edge line is
+                            // already carried in TempImaginaryNumber.
+                            TempHGSquare = 0;
 
                             i += 2;
 
@@ -1316,8 +1316,8 @@ namespace FENROBEX.Node.MathTools.ClassA
                     float[] Harmonics = _CurrentData.Harmonics;
 
                     // The number of slots is the array length divided by the fundamental index.
-                    // Because every slot is written, the last subgroup reads Harmonics up to about
-                    // index × count + 3.
+                    // A subgroup is only written when its upper neighbour still lies inside
+                    // Harmonics; otherwise the slot keeps its default 0.
                     int NumberOfHarmonicSubGroups = Harmonics.Length / _IndexOfFundamental;
                     _HarmonicsSubGroupWithSquare = new float[NumberOfHarmonicSubGroups];
 
@@ -1327,9 +1327,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                     int i = 0;
 
                     // This loop runs up to and including the slot count, unlike the other three,
-                    // so every slot of this array is filled. Slot 0 is the fundamental subgroup
-                    // that RMSFundamental returns.
-                    while (HarmonicNumber <= NumberOfHarmonicSubGroups)
+                    // as long as the subgroup lines fit in the array. Slot 0 is the fundamental
+                    // subgroup that RMSFundamental returns.
+                    while (HarmonicNumber <= NumberOfHarmonicSubGroups && NextFundamentalFrequency + 3 < Harmonics.Length)
                     {
                         // A subgroup is the harmonic line plus its direct neighbour on each side:
                         // indices next-2, next and next+2. For example, with a fundamental at 20,

@@ -515,13 +515,17 @@ namespace FENROBEX.Node.MathTools.ClassA
 
             if (_Found10MinDataForAggregation == true)
             {
-                // Harmonics totals and inter-harmonic angles are not computed in this mode, but
-                // the harmonics aggregations below still add the current field values, left over
-                // from the last group that computed them.
+                // Inter-harmonic angles are not computed in this mode. Harmonics totals are
+                // computed so the harmonics aggregations below add this group's values.
                 CalculatePower(_IsActivePowerNeeded,
                                _IsReactivePowerNeeded,
                                _IsApparentPowerNeeded,
                                _IsPowerFactorNeeded);
+
+                CalculatePowerHarmonics(_IsHarmonicsActivePowerNeeded,
+                                        _IsHarmonicsReactivePowerNeeded,
+                                        _IsHarmonicsApparentPowerNeeded,
+                                        _IsHarmonicsPowerFactorNeeded);
 
                 // The single-harmonic values are computed here, before the per-harmonic
                 // aggregations below read them.
@@ -2262,7 +2266,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             // The first registration allocates the value array and the summary map. Later
             // harmonics reuse them.
-            if (_IsActivePowerSingleHarmonicNeeded == false)
+            if (_IsActivePowerSingleHarmonicNeeded == false || _SummaryDataActivePowerSingleHarmonic == null)
             {
                 _IsActivePowerSingleHarmonicNeeded = true;
                 _IsSummUpActivePowerSingleHarmonic = true;
@@ -2335,7 +2339,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         public void InitializeSummaryReactivePowerSingleHarmonic(int HarmonicNumber, CodesAttribute Attribute, AvgCalculationType AvgType)
         {
 
-            if (_IsReactivePowerSingleHarmonicNeeded == false)
+            if (_IsReactivePowerSingleHarmonicNeeded == false || _SummaryDataReactivePowerSingleHarmonic == null)
             {
                 _IsReactivePowerSingleHarmonicNeeded = true;
                 _IsSummUpReactivePowerSingleHarmonic = true;
@@ -3733,16 +3737,18 @@ namespace FENROBEX.Node.MathTools.ClassA
         // 3 Seconds Aggregation
         public void InitializeSummaryHarmonicActivePower3SecAggregation(int HarmonicNumber, CodesAttribute Attribute, AvgCalculationType AvgType)
         {
-            // The first call creates the per-harmonic maps. An earlier
-            // InitializeSummaryAllHarmonicActivePower3SecAggregation call had already filled them
-            // with keys 1..MAX, which this replaces.
-            if (_IsHarmonicActivePower3SecAggregationNeeded == false)
+            // The first call creates the per-harmonic maps. Aggregator maps that an earlier
+            // InitializeSummaryAllHarmonicActivePower3SecAggregation call filled with keys 1..MAX
+            // are kept, so both paths share those aggregators.
+            if (_IsHarmonicActivePower3SecAggregationNeeded == false || _SummaryDataHarmonicActivePower3SecAggregation == null)
             {
+                if (_IsHarmonicActivePower3SecAggregationNeeded == false)
+                {
+                    _HarmonicActivePower3SecAggregation = new Dictionary<int, AggregationData>();
+                    _HarmonicActivePower3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
+                }
                 _IsHarmonicActivePower3SecAggregationNeeded = true;
                 _IsSummUpHarmonicActivePower3SecAggregation = true;
-                
-                _HarmonicActivePower3SecAggregation = new Dictionary<int, AggregationData>();
-                _HarmonicActivePower3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
 
                 _SummaryDataHarmonicActivePower3SecAggregation = new Dictionary<int, SummaryDataAggregation>();
 
@@ -3772,7 +3778,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 AggregationData aggregation = new ArithmeticThreeSecondsAggregation();
                 SummaryDataAggregation summaryData = new SummaryDataAggregation(AvgType);
 
-                _HarmonicActivePower3SecAggregation.Add(HarmonicNumber, aggregation);
+                if (_HarmonicActivePower3SecAggregation.ContainsKey(HarmonicNumber) == false)
+                {
+                    _HarmonicActivePower3SecAggregation.Add(HarmonicNumber, aggregation);
+                }
                 _SummaryDataHarmonicActivePower3SecAggregation.Add(HarmonicNumber, summaryData);
             }
 
@@ -3888,7 +3897,11 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                     double val = _HarmonicActivePower3SecAggregation[harmonicNumber].AggregationValue;
 
-                    if (_HarmonicActivePower3SecAggregation10MinStart.ContainsKey(harmonicNumber))
+                    if (_SummaryDataHarmonicActivePower3SecAggregation != null && _SummaryDataHarmonicActivePower3SecAggregation.ContainsKey(harmonicNumber))
+                    {
+                        // The harmonic's own summary reads this window next and then resets it.
+                    }
+                    else if (_HarmonicActivePower3SecAggregation10MinStart.ContainsKey(harmonicNumber))
                     {
                         // Each harmonic's boundary group is handed over on its own, mirroring the
                         // single-value 3-second close.
@@ -3911,12 +3924,14 @@ namespace FENROBEX.Node.MathTools.ClassA
         // 10 Min Aggregation
         public void InitializeSummaryHarmonicActivePower10MinAggregation(int HarmonicNumber, CodesAttribute Attribute, AvgCalculationType AvgType)
         {
-            if (_IsHarmonicActivePower10MinAggregationNeeded == false)
+            if (_IsHarmonicActivePower10MinAggregationNeeded == false || _SummaryDataHarmonicActivePower10MinAggregation == null)
             {
+                if (_IsHarmonicActivePower10MinAggregationNeeded == false)
+                {
+                    _HarmonicActivePower10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 _IsHarmonicActivePower10MinAggregationNeeded = true;
                 _IsSummUpHarmonicActivePower10MinAggregation = true;
-
-                _HarmonicActivePower10MinAggregation = new Dictionary<int, AggregationData>();
 
                 _SummaryDataHarmonicActivePower10MinAggregation = new Dictionary<int, SummaryDataAggregation>();
 
@@ -3937,7 +3952,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 AggregationData aggregation = new ArithmeticTenMinutesAggregation();
                 SummaryDataAggregation summaryData = new SummaryDataAggregation(AvgType);
 
-                _HarmonicActivePower10MinAggregation.Add(HarmonicNumber, aggregation);
+                if (_HarmonicActivePower10MinAggregation.ContainsKey(HarmonicNumber) == false)
+                {
+                    _HarmonicActivePower10MinAggregation.Add(HarmonicNumber, aggregation);
+                }
                 _SummaryDataHarmonicActivePower10MinAggregation.Add(HarmonicNumber, summaryData);
             }
 
@@ -4042,7 +4060,11 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                         double val = _HarmonicActivePower10MinAggregation[harmonicNumber].AggregationValue;
 
-                        _HarmonicActivePower10MinAggregation[harmonicNumber].Clear();
+                        // A harmonic with its own summary is reset there, after it reads this window.
+                        if (_SummaryDataHarmonicActivePower10MinAggregation == null || _SummaryDataHarmonicActivePower10MinAggregation.ContainsKey(harmonicNumber) == false)
+                        {
+                            _HarmonicActivePower10MinAggregation[harmonicNumber].Clear();
+                        }
 
                         valueCollection.Add(val);
                     }
@@ -4057,13 +4079,15 @@ namespace FENROBEX.Node.MathTools.ClassA
         // 3 Seconds Aggregation
         public void InitializeSummaryHarmonicReactivePower3SecAggregation(int HarmonicNumber, CodesAttribute Attribute, AvgCalculationType AvgType)
         {
-            if (_IsHarmonicReactivePower3SecAggregationNeeded == false)
+            if (_IsHarmonicReactivePower3SecAggregationNeeded == false || _SummaryDataHarmonicReactivePower3SecAggregation == null)
             {
+                if (_IsHarmonicReactivePower3SecAggregationNeeded == false)
+                {
+                    _HarmonicReactivePower3SecAggregation = new Dictionary<int, AggregationData>();
+                    _HarmonicReactivePower3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
+                }
                 _IsHarmonicReactivePower3SecAggregationNeeded = true;
                 _IsSummUpHarmonicReactivePower3SecAggregation = true;
-
-                _HarmonicReactivePower3SecAggregation = new Dictionary<int, AggregationData>();
-                _HarmonicReactivePower3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
 
                 _SummaryDataHarmonicReactivePower3SecAggregation = new Dictionary<int, SummaryDataAggregation>();
 
@@ -4089,7 +4113,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 AggregationData aggregation = new ArithmeticThreeSecondsAggregation();
                 SummaryDataAggregation summaryData = new SummaryDataAggregation(AvgType);
 
-                _HarmonicReactivePower3SecAggregation.Add(HarmonicNumber, aggregation);
+                if (_HarmonicReactivePower3SecAggregation.ContainsKey(HarmonicNumber) == false)
+                {
+                    _HarmonicReactivePower3SecAggregation.Add(HarmonicNumber, aggregation);
+                }
                 _SummaryDataHarmonicReactivePower3SecAggregation.Add(HarmonicNumber, summaryData);
             }
 
@@ -4196,7 +4223,11 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                     double val = _HarmonicReactivePower3SecAggregation[harmonicNumber].AggregationValue;
 
-                    if (_HarmonicReactivePower3SecAggregation10MinStart.ContainsKey(harmonicNumber))
+                    if (_SummaryDataHarmonicReactivePower3SecAggregation != null && _SummaryDataHarmonicReactivePower3SecAggregation.ContainsKey(harmonicNumber))
+                    {
+                        // The harmonic's own summary reads this window next and then resets it.
+                    }
+                    else if (_HarmonicReactivePower3SecAggregation10MinStart.ContainsKey(harmonicNumber))
                     {
                         _HarmonicReactivePower3SecAggregation[harmonicNumber] = _HarmonicReactivePower3SecAggregation10MinStart[harmonicNumber].Clone() as AggregationData;
                         _HarmonicReactivePower3SecAggregation10MinStart.Remove(harmonicNumber);
@@ -4217,12 +4248,14 @@ namespace FENROBEX.Node.MathTools.ClassA
         // 10 Min Aggregation
         public void InitializeSummaryHarmonicReactivePower10MinAggregation(int HarmonicNumber, CodesAttribute Attribute, AvgCalculationType AvgType)
         {
-            if (_IsHarmonicReactivePower10MinAggregationNeeded == false)
+            if (_IsHarmonicReactivePower10MinAggregationNeeded == false || _SummaryDataHarmonicReactivePower10MinAggregation == null)
             {
+                if (_IsHarmonicReactivePower10MinAggregationNeeded == false)
+                {
+                    _HarmonicReactivePower10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 _IsHarmonicReactivePower10MinAggregationNeeded = true;
                 _IsSummUpHarmonicReactivePower10MinAggregation = true;
-
-                _HarmonicReactivePower10MinAggregation = new Dictionary<int, AggregationData>();
 
                 _SummaryDataHarmonicReactivePower10MinAggregation = new Dictionary<int, SummaryDataAggregation>();
 
@@ -4243,7 +4276,10 @@ namespace FENROBEX.Node.MathTools.ClassA
                 AggregationData aggregation = new ArithmeticTenMinutesAggregation();
                 SummaryDataAggregation summaryData = new SummaryDataAggregation(AvgType);
 
-                _HarmonicReactivePower10MinAggregation.Add(HarmonicNumber, aggregation);
+                if (_HarmonicReactivePower10MinAggregation.ContainsKey(HarmonicNumber) == false)
+                {
+                    _HarmonicReactivePower10MinAggregation.Add(HarmonicNumber, aggregation);
+                }
                 _SummaryDataHarmonicReactivePower10MinAggregation.Add(HarmonicNumber, summaryData);
             }
 
@@ -4340,7 +4376,11 @@ namespace FENROBEX.Node.MathTools.ClassA
 
                         double val = _HarmonicReactivePower10MinAggregation[harmonicNumber].AggregationValue;
 
-                        _HarmonicReactivePower10MinAggregation[harmonicNumber].Clear();
+                        // A harmonic with its own summary is reset there, after it reads this window.
+                        if (_SummaryDataHarmonicReactivePower10MinAggregation == null || _SummaryDataHarmonicReactivePower10MinAggregation.ContainsKey(harmonicNumber) == false)
+                        {
+                            _HarmonicReactivePower10MinAggregation[harmonicNumber].Clear();
+                        }
 
                         valueCollection.Add(val);
                     }

@@ -1391,9 +1391,12 @@ namespace FENROBEX.Node.MathTools.ClassA
             get {
                 // Mixed group durations would make the per-phase phasors cover different windows,
                 // so this throws rather than combining them.
-                if (_L1.CurrentGroupDuration != _L2.CurrentGroupDuration || _L2.CurrentGroupDuration != _L3.CurrentGroupDuration)
+                if (!_IsNotRightTopology)
                 {
-                    throw new Exception("All three phases must have the same group duration");
+                    if (_L1.CurrentGroupDuration != _L2.CurrentGroupDuration || _L2.CurrentGroupDuration != _L3.CurrentGroupDuration)
+                    {
+                        throw new Exception("All three phases must have the same group duration");
+                    }
                 }
 
                 return _L1.CurrentGroupDuration;

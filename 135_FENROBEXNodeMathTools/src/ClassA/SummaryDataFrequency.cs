@@ -86,11 +86,11 @@ namespace FENROBEX.Node.MathTools.ClassA
             {
                 for (int i = 0; i < NewData.Count; i++)
                 {
-                    if (this._MinValue > NewData[i])
+                    if (this._MinValue > NewData[i] || double.IsNaN(this._MinValue))
                     {
                         this._MinValue = NewData[i];
                     }
-                    if (this._MaxValue < NewData[i])
+                    if (this._MaxValue < NewData[i] || double.IsNaN(this._MaxValue))
                     {
                         this._MaxValue = NewData[i];
                     }
@@ -113,9 +113,9 @@ namespace FENROBEX.Node.MathTools.ClassA
         {
             this._MaxValue = double.MinValue;
             this._MinValue = double.MaxValue;
-            // Drops the vector list, so a RawVector attribute has to be added again before vectors
-            // are collected.
-            this._Data = null;
+            // Gives a fresh vector list while vectors stay requested, as the min/max and average
+            // requests stay too.
+            this._Data = this._IsVectorNeeded ? new List<double>(3000) : null;
             this._StartFrequencyList.Clear();
             this._EndFrequencyList.Clear();
             this._SummFrequency = 0;

@@ -410,9 +410,16 @@ namespace FENROBEX.Node.MathTools.ClassA {
             signal.MaxValue = _MaxValue;
             signal.MinValue = _MinValue;
 
-            // Zero accumulated duration gives NaN here when the sum is also zero, and infinity
-            // otherwise.
-            signal.SetAvg(_SumTimesDuration / _Duration);
+            // With no accumulated duration the average is NaN. For RMS the square root of the
+            // mean square is taken, as in GetSummaryComputedSignal.
+            double avg = double.NaN;
+            if (_Duration != 0) {
+                avg = _SumTimesDuration / _Duration;
+                if (_AvgType == AvgCalculationType.RMS) {
+                    avg = Math.Sqrt(avg);
+                }
+            }
+            signal.SetAvg(avg);
 
             signal.AttributeStartTime = _StartTimeInterval;
             signal.AttributeEndTime = _EndTimeInterval;

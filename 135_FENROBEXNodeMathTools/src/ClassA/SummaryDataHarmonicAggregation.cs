@@ -60,9 +60,16 @@ namespace FENROBEX.Node.MathTools.ClassA
                 BinCompSignalVector.AttributeVectors = _Data[harmonic].ToArray();
                 BinCompSignalVector.MaxValue = _MaxValue[harmonic];
                 BinCompSignalVector.MinValue = _MinValue[harmonic];
-                // There is no zero check here. With no recorded duration, the division gives NaN
-                // or infinity. For RMS this is the mean square; no square root is taken.
-                BinCompSignalVector.SetAvg(_SumTimesDuration[harmonic] / _Duration);
+                // With no recorded duration the average is NaN. For RMS the square root of the
+                // mean square is taken, as in the summary methods.
+                double valueAvg = double.NaN;
+                if (_Duration != 0.0)
+                {
+                    valueAvg = _SumTimesDuration[harmonic] / _Duration;
+                    if (_AvgType == AvgCalculationType.RMS)
+                        valueAvg = Math.Sqrt(valueAvg);
+                }
+                BinCompSignalVector.SetAvg(valueAvg);
                 // The lists themselves are shared, so a later Clear also empties the timestamps of
                 // signals already returned.
                 BinCompSignalVector.AttributeStartTime = _StartTimeInterval;

@@ -310,9 +310,9 @@ namespace FENROBEX.Node.MathTools.ClassA
                     }
 
                     // A timestamp past the window end opens the pending next window with an empty
-                    // map. Each later call like this discards any data already collected in that
-                    // pending window.
-                    if (_TwoHoursFromStartTime < value)
+                    // map. Later calls like this keep the data already collected in that pending
+                    // window.
+                    if (_TwoHoursFromStartTime < value && !_IsStartedNewStatisticData)
                     {
                         _IsStartedNewStatisticData = true;
                         _NewTrueStartTime = value;

@@ -109,8 +109,8 @@ namespace FENROBEX.Node.MathTools.ClassA
                 }
             }
 
-            // When the durations add up to ten minutes or more, the group is flagged as an error.
-            if (_Duration >= TEN_MINUTES_IN_TICKS)
+            // When the durations add up to more than ten minutes, the group is flagged as an error.
+            if (_Duration > TEN_MINUTES_IN_TICKS)
             {
                 _Flagd = CodesFlaged.MissingCycles;
             }

@@ -156,7 +156,12 @@ namespace FENROBEX.Node.MathTools.ClassA
 
         public override object Clone()
         {
-            AggregationData aggregationData = new VectorTenMinutesAggregation();
+            VectorTenMinutesAggregation vectorData = new VectorTenMinutesAggregation();
+            vectorData._SumSin = _SumSin;
+            vectorData._SumCos = _SumCos;
+            vectorData._IsFullGroup = _IsFullGroup;
+            vectorData._Duration = _Duration;
+            AggregationData aggregationData = vectorData;
             BaseClone(ref aggregationData);
             return aggregationData;
         }

@@ -117,6 +117,8 @@ namespace FENROBEX.Node.MathTools.ClassA
          VectorThreeSecondsAggregation vectorData = new VectorThreeSecondsAggregation();
          vectorData._SumSin = _SumSin;
          vectorData._SumCos = _SumCos;
+         vectorData._IsFullGroup = _IsFullGroup;
+         vectorData._Duration = _Duration;
          AggregationData aggrData = vectorData;
          BaseClone(ref aggrData);
          return aggrData;

@@ -1047,7 +1047,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 
 				CycleBase cycle;
 				// A parameter that is not a single-phase voltage or current leaves signal null,
-				// and a parameter whose signal was never set up also gives null here.
+				// and a parameter whose signal was never set up also gives null here. It has no
+				// cycle, so it is taken out rather than handed on with a null cycle.
+				if (signal == null)
+				{
+					_CurrentCycles.Remove(key);
+					continue;
+				}
 				if (signal.IsCycleChanged)
 					cycle = new CycleBase
 						(newCycleStartTime, signal.Frequency, 

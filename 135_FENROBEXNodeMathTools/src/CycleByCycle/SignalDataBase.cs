@@ -1766,9 +1766,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             {
                 if (HarmonicNumber == this._HarmonicList[i])
                 {
-                    // The per-cycle dictionary is read by the position of the harmonic in the
-                    // list, not by the harmonic number.
-                    return this._RMSSingleHarmonics[i];
+                    // The RMS is taken from the current cycle's coefficients at the position of
+                    // the harmonic in the list.
+                    return Math.Sqrt((this._Real[i] * this._Real[i]) + (this._Image[i] * this._Image[i])) * this._NominalDouble;
                 }
             }
 
@@ -1812,9 +1812,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 
             if (this._HarmonicsIndexTranslationTable.TryGetValue(Harmonic, out HarmonicIndex))
             {
-                // Passing |real| to Atan2 keeps the result between −90 and +90 degrees. For
-                // example, real −1 and imaginary 1 give 45 degrees, not 135.
-                l_HarmonicAngle = 180.0 / Math.PI * Math.Atan2(this._Image[HarmonicIndex], Math.Abs(this._Real[HarmonicIndex]));
+                // Atan2 gives the full-range angle between −180 and +180 degrees. For
+                // example, real −1 and imaginary 1 give 135 degrees.
+                l_HarmonicAngle = 180.0 / Math.PI * Math.Atan2(this._Image[HarmonicIndex], this._Real[HarmonicIndex]);
             }
 
             return l_HarmonicAngle;

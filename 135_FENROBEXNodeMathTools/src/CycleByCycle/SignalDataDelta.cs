@@ -461,7 +461,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             if (!d1 && !d2)
                 return;
 
-            // Only the RMS dictionaries are cleared here.
+            // The RMS and percentage dictionaries are cleared here.
             InitializeHarmonicsValues();
 
             SignalDataFrequency f = _PlusLine.FrequencyData;
@@ -471,6 +471,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             _DurationVector = new double[NumberOfCycles];
             _ChunkDuration = 0.0;
             _DurationVector[0] = f.CurrentCycleDuration;
+            _ChunkDuration += f.CurrentCycleDuration;
             for (int k = 1; k < NumberOfCycles; k++)
             {
                 f.NextCycle();
@@ -795,7 +796,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 }
                                 Mr *= Mr;
                                 Mi *= Mi;
-                                double CV = -(Math.Sqrt(Mr + Mi) * _MinusLine.NominalDouble);
+                                double CV = Math.Sqrt(Mr + Mi) * _MinusLine.NominalDouble;
                                 _NumberOfHRMSSignalSamples.Add((int)Mh.Data[i]);
                                 lst2.Add(CV);
                                 int n = Mh.Data[i];
@@ -1747,7 +1748,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             }
                             Mr *= Mr;
                             Mi *= Mi;
-                            double CV = -(Math.Sqrt(Mr + Mi) * _MinusLine.NominalDouble);
+                            double CV = Math.Sqrt(Mr + Mi) * _MinusLine.NominalDouble;
                             NumberOfHRMSSignalSamples.Add((int)Mh.Data[i]);
                             lst2.Add(CV);
                             int n = Mh.Data[i];
@@ -2184,7 +2185,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         }
 
         /// <summary>
-        /// Empties the RMS result dictionaries so that the Add calls in CalculateHarmonics do not
+        /// Empties the RMS and percentage result dictionaries so that the Add calls in CalculateHarmonics do not
         /// hit keys from an earlier chunk.
         /// </summary>
         private void InitializeHarmonicsValues()
@@ -2193,6 +2194,10 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             _HarmonicsRMSSumTimeDuration.Clear();
             _HarmonicsRMSMinValue.Clear();
             _HarmonicsRMSMaxValue.Clear();
+            _HarmonicsRMSPerVecotr.Clear();
+            _HarmonicsRMSPerSumTimeDuration.Clear();
+            _HarmonicsRMSPerMinValue.Clear();
+            _HarmonicsRMSPerMaxValue.Clear();
         }
     }
 }

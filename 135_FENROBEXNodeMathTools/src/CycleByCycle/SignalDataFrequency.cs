@@ -111,11 +111,12 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 
         public void ResetValues()
         {
-            // Differs from construction: _Counter becomes 0 and the frequency NaN, so the first
-            // NextCycle after this spends one extra step before the first run is left.
-            this._Counter = 0;
+            // Restores the cycle state set at construction, with the first cycle already loaded.
+            this._Counter = 1;
             this._Index = 0;
-            this._CurrentCycleFrequency = double.NaN;
+            this._CurrentCycleFrequency = this._BaseSignal.Values[this._Index];
+            this._CurrentCycleDuration = 1.0 / this._CurrentCycleFrequency;
+            this._IsFrequencyChanged = false;
             this._IncrimentalDuration = 0;
             this._CurrentCycle = 0;
         }
@@ -293,6 +294,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             this._SummaryDataFrequency = null;
             this._IsFrequencyNeeded = false;
             this._isSummUpFrequency = false;
+            this._FrequencyStatistics = null;
+            this._IsFrequencyStatisticsNeeded = false;
+            this._IsSummUpFrequencyStatistics = false;
         }
 
         public virtual void Reset()

@@ -1451,7 +1451,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         }
         /// <summary>
         /// InitializeData rebuilds the same state as the constructor for a new voltage/current
-        /// pair. Summaries and the DC and harmonic indices are not cleared here.
+        /// pair. Summaries are not cleared here.
         /// </summary>
         public void InitializeData(SignalDataBase Voltage, SignalDataBase Current)
         {
@@ -1495,6 +1495,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             }
 
             // define where the DC is (if exists)
+            _IndexOfDC = -1;
+            _IndexOfFirstHarmonic = -1;
+            _IndexOfFirstHarmonicGreaterThanOne = -1;
             if (_HarmonicList.Length > 0)
             {
                 if (_HarmonicList[0] == 0)

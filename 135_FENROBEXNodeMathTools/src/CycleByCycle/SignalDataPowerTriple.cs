@@ -90,8 +90,8 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         private bool _IsPowerFactorStatisticsNeeded;
 
         /// <summary>
-        /// True when built from one phase only. _P2 and _P3 are then not set by the constructor or
-        /// by the single-phase InitializeData.
+        /// True when built from one phase only. _P2 and _P3 then refer to the same object as _P1
+        /// and are not stepped or summed separately.
         /// </summary>
         private bool _isNotRightTopology;
         private bool _IsInitialized;
@@ -118,6 +118,8 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         public SignalDataPowerTriple(SignalDataPower P1)
         {
             this._P1 = P1;
+            this._P2 = P1;
+            this._P3 = P1;
             this._CurrentCycle = 0;
             this._isNotRightTopology = true;
             this._Delegetas = new HashSet<delegate_SummUp>();
@@ -1209,6 +1211,8 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         public void InitializeData(SignalDataPower P1)
         {
             _P1 = P1;
+            _P2 = P1;
+            _P3 = P1;
             _CurrentCycle = 0;
             _isNotRightTopology = true;
             _Delegetas = new HashSet<delegate_SummUp>();

@@ -433,8 +433,8 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 			if (!doNonPrecRMS && !doPercInRMS)
 				return;
 
-			// Empties the RMS dictionaries so the Add calls below do not throw on keys left by an
-			// earlier chunk.
+			// Empties the RMS and percentage dictionaries so the Add calls below do not throw on
+			// keys left by an earlier chunk.
 			InitializeHarmonicsValues();
 			// Rewinds the frequency data so the walk below starts at cycle 0. Afterwards it is
 			// left on the last cycle.
@@ -446,6 +446,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 			_ChunkDuration = 0;
 
 			_DurationVector[0] = _FrequencyData.CurrentCycleDuration;
+			_ChunkDuration += _DurationVector[0];
 			for (int i = 1; i < NumberOfCycles; ++i)
 			{
 				_FrequencyData.NextCycle();
@@ -1204,7 +1205,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 				if (_HarmonicsRMSPercVecotr.ContainsKey(key))
 				{
 					_SummaryDataHarmonicsPrecentage[key].Data					= _HarmonicsRMSPercVecotr[key];
-					_SummaryDataHarmonicsPrecentage[key].SumTimesDuration		= _HarmonicsRMSPercSumTimeDuration[key] * 100;
+					_SummaryDataHarmonicsPrecentage[key].SumTimesDuration		= _HarmonicsRMSPercSumTimeDuration[key];
 					_SummaryDataHarmonicsPrecentage[key].Min					= _HarmonicsRMSPercMinValue[key];
 					_SummaryDataHarmonicsPrecentage[key].Max					= _HarmonicsRMSPercMaxValue[key];
 					_SummaryDataHarmonicsPrecentage[key].DurationInSeconds		= _ChunkDuration;
@@ -1271,6 +1272,11 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 			_HarmonicsRMSSumTimeDuration.Clear();
 			_HarmonicsRMSMinValue.Clear();
 			_HarmonicsRMSMaxValue.Clear();
+
+			_HarmonicsRMSPercVecotr.Clear();
+			_HarmonicsRMSPercSumTimeDuration.Clear();
+			_HarmonicsRMSPercMinValue.Clear();
+			_HarmonicsRMSPercMaxValue.Clear();
 		}
 
 		 

@@ -68,8 +68,8 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     _DoVctor = true;
                     if (_Data == null)
                     {
-                        // The vector is allocated only when vectors are requested. Reset sets it
-                        // back to null, so Vectors must be added again after a Reset.
+                        // The vector is allocated only when vectors are requested. Reset gives a
+                        // fresh vector while vectors stay requested.
                         _Data = new double[_NumberOfCycles];
                     }
                     break;
@@ -247,7 +247,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             // These sentinels let output detect that no value was seen and report NaN instead.
             _MaxValue = double.MinValue;
             _MinValue = double.MaxValue;
-            _Data = null;
+            _Data = _DoVctor ? new double[_NumberOfCycles] : null;
             _SumTimesDuration = 0;
             _Counter = 0;
             _Mode = SummaryMode.AllZeros;

@@ -157,7 +157,7 @@ namespace FENROBEX.Node.MathTools.ClassA
         public BinaryComputedSignal GetBinaryComputedSignal(ParameterCode Parameter)
         {
             BinaryComputedSignal bcs = new BinaryComputedSignal();
-            bcs.WaveformAttributeVectors = _WaveformList;
+            bcs.WaveformAttributeVectors = new List<float[]>(_WaveformList);
             bcs.AttributeStartTime = StartTime;
             bcs.AttributeEndTime = EndTime;
             return bcs;

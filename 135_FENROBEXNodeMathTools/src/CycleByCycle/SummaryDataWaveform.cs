@@ -62,9 +62,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 
         public BinaryComputedSignal GetBinaryComputedSignal(ParameterCode Parameter)
         {
-            // The signal gets the live list, not a copy, so a later Reset also empties what the
-            // signal holds.
-            BinaryComputedSignal sc = new BinaryComputedSignal() { WaveformAttributeVectors = _WaveformList };
+            // The signal gets a copy of the list, so a later Reset leaves what the signal holds
+            // untouched.
+            BinaryComputedSignal sc = new BinaryComputedSignal() { WaveformAttributeVectors = new List<float[]>(_WaveformList) };
             return sc;
         }
 

@@ -282,12 +282,12 @@ namespace FENROBEX.Node.MathTools
         private void SummUpFrequencyStatistics(double CurrentGroupDuration)
         {
             // Null means no group was full on this call, so there is nothing to add.
-            if (_FrequencyIntervalWithDigitalFilter == null)
+            if (_FrequencyIntervalWithDigitalFilter == null || _FrequencyIntervalWithDigitalFilter.Count == 0)
             {
                 return;
             }
             //Timespan of signal
-            long ltemp = _StartFrequencyIntervalWithDigitalFilter[_StartFrequencyIntervalWithDigitalFilter.Count - 1] - _EndFrequencyIntervalWithDigitalFilter[0];
+            long ltemp = _EndFrequencyIntervalWithDigitalFilter[_EndFrequencyIntervalWithDigitalFilter.Count - 1] - _StartFrequencyIntervalWithDigitalFilter[0];
             //convert ticks in seconds
             double dtempSpanSignal = TimeSpan.FromTicks(ltemp).TotalSeconds;
             //use only intervals of signal where freq is being calculated

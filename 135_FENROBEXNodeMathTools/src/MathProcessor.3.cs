@@ -237,7 +237,9 @@ namespace FENROBEX.Node.MathTools
          i = StatisticWaveformAttributeTimeStamp.Count - 1;
          tempWaveformStamp = StatisticWaveformAttributeTimeStamp[i];
          tempStamps = new List<long>(tempWaveformStamp.GetWaveformTimeVector());
-         StatisticWaveformEnd.Add(tempStamps[0]);
+         if (i > 0) {
+            StatisticWaveformEnd.Add(tempStamps[0]);
+         }
          StatisticWaveformStart.Add(tempStamps[0]);
 
          long onecycleDuration = tempWaveformStamp.Duration;

@@ -28,6 +28,24 @@ namespace FENROBEX.Node.MathTools
         private static uFourier _Fourier64;
         private static uFourier _Fourier32;
 
+        private static uFourier GetEngine(ref uFourier Field, Int32 Length)
+        {
+            uFourier Engine = Field;
+            if (Engine == null)
+            {
+                lock (_SyncLock)
+                {
+                    Engine = Field;
+                    if (Engine == null)
+                    {
+                        Engine = new uFourier(Length);
+                        Field = Engine;
+                    }
+                }
+            }
+            return Engine;
+        }
+
         /// <summary>
         /// Runs the inverse real transform in place on Size floats at Sig and then scales the
         /// result by 2 / Size. Sig must point to at least Size writable floats, since both the
@@ -56,7 +74,7 @@ namespace FENROBEX.Node.MathTools
                     }
                     // The engine's own size matches FFTLength here. Each case only passes its
                     // length to the engine built for that same length.
-                    _Fourier32.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier32, 32).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 64:
@@ -70,7 +88,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier64.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier64, 64).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 128:
@@ -84,7 +102,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier128.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier128, 128).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 256:
@@ -98,7 +116,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier256.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier256, 256).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 512:
@@ -112,7 +130,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier512.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier512, 512).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 1024:
@@ -126,7 +144,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier1024.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier1024, 1024).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 2048:
@@ -140,7 +158,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier2048.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier2048, 2048).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 4096:
@@ -154,7 +172,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier4096.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier4096, 4096).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 8192:
@@ -168,7 +186,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier8192.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                    GetEngine(ref _Fourier8192, 8192).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
 
                 case 16384:
@@ -182,7 +200,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                   _Fourier16384.RFFT(Sig, FFTLength, FourierDirection.Backward);
+                   GetEngine(ref _Fourier16384, 16384).RFFT(Sig, FFTLength, FourierDirection.Backward);
                     break;
                 default:
                     // An unsupported size throws before any engine is built or any sample is
@@ -227,7 +245,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier32.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                    GetEngine(ref _Fourier32, 32).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     // Each case returns directly from its branch, so nothing runs after the switch
                     // on the forward path.
                     return;
@@ -243,7 +261,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier64.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                    GetEngine(ref _Fourier64, 64).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
 
                 case 128:
@@ -257,7 +275,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier128.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                    GetEngine(ref _Fourier128, 128).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
 
                 case 256:
@@ -271,7 +289,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                   _Fourier256.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                   GetEngine(ref _Fourier256, 256).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
 
                 case 512:
@@ -285,7 +303,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                   _Fourier512.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                   GetEngine(ref _Fourier512, 512).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
 
                 case 1024:
@@ -299,7 +317,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier1024.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                    GetEngine(ref _Fourier1024, 1024).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
 
                 case 2048:
@@ -313,7 +331,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier2048.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                    GetEngine(ref _Fourier2048, 2048).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
 
                 case 4096:
@@ -327,7 +345,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                   _Fourier4096.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                   GetEngine(ref _Fourier4096, 4096).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
 
                 case 8192:
@@ -341,7 +359,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                    _Fourier8192.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                    GetEngine(ref _Fourier8192, 8192).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
 
                 case 16384:
@@ -355,7 +373,7 @@ namespace FENROBEX.Node.MathTools
                             }
                         }
                     }
-                   _Fourier16384.RFFT(Sig, FFTLength, FourierDirection.Forward);
+                   GetEngine(ref _Fourier16384, 16384).RFFT(Sig, FFTLength, FourierDirection.Forward);
                     return;
                 default:
                     // The same rule applies here: the buffer is left unchanged when the size is

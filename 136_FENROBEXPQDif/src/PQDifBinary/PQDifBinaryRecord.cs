@@ -106,7 +106,7 @@ namespace FENROBEX.PQDif.PQDifBinary
             // Precondition: RecordHeader must be assigned first. Example: items of 120 and 80
             // bytes with no external offset give DataSize 200 and a link of 200 + 64 + 0 = 264.
             _recordHeader.DataSize = GetRecordBodySize();
-            _recordHeader.LinkToNexRecord = _recordHeader.DataSize + RECORD_BYTE_SIZE + _externalOffset;
+            _recordHeader.LinkToNexRecord = SetLink();
         }
 
         /// <summary>

@@ -732,7 +732,7 @@ namespace FENROBEX.PQDif.PQDifBinary
 
         private void WriteObservation(DataParameterList parameterList, bool last)
         {
-            PQDifBinaryRecord pqdifObservationRecord = new PQDifBinaryRecord(_toCompress, true);
+            PQDifBinaryRecord pqdifObservationRecord = new PQDifBinaryRecord(_toCompress, last);
             pqdifObservationRecord.ExternalOffset = _nextIndex;
             //----HEADER FOR OBSERVATION----
             pqdifObservationRecord.RecordHeader = new PQDifBinaryRecordHeader("8973861a-f1c3-11cf-9d89-0080c72e70a3");

@@ -188,14 +188,18 @@ namespace FENROBEX.PQDif.PQDifBinary
                 stream.Position = 0;
                 while (stream.CanRead && stream.Length > 0)
                 {
-                    stream.Read(br, 0, HEADER_RECORD_BYTE_SIZE);
+                    if (stream.Read(br, 0, HEADER_RECORD_BYTE_SIZE) < HEADER_RECORD_BYTE_SIZE)
+                    {
+                        break;
+                    }
                     // The read moves the stream forward by one header, so this steps back to the
                     // start of the current record.
                     stream.Position -= HEADER_RECORD_BYTE_SIZE;
                     int nextIndex = BitConverter.ToInt32(br, NEXT_RECORD_OFFSET);
-                    // A next-record link of zero or less marks the last record in the chain, so
-                    // its size is read instead of following the link.
-                    if (nextIndex <= 0 || nextIndex >= Int32.MaxValue)
+                    // A next-record link of zero or less, or one whose header lies past the end of
+                    // the stream, marks the last record in the chain, so its size is read instead
+                    // of following the link.
+                    if (nextIndex <= 0 || nextIndex >= Int32.MaxValue || nextIndex > stream.Length - HEADER_RECORD_BYTE_SIZE)
                     {
                         // Record size is the 64-byte header plus the data size stored at 0x24. For
                         // example, a data size of 200 gives 264 bytes.
@@ -527,9 +531,9 @@ namespace FENROBEX.PQDif.PQDifBinary
             #endregion
             #region Subject
 
-            StringVector vSubject = new StringVector(Application, true);
+            StringVector vSubject = new StringVector(_subject, true);
             PQDifBinaryElement subjectElement = new PQDifBinaryElement("89738623-f1c3-11cf-9d89-0080c72e70a3", RecordType.Vector, PhysicalDataType.ID_PHYS_TYPE_CHAR1, false);
-            subjectElement.Data = vAuthor;
+            subjectElement.Data = vSubject;
             #endregion
             #region класс компрессии и алгоритм
 
@@ -664,7 +668,7 @@ namespace FENROBEX.PQDif.PQDifBinary
             #endregion
             #region дата удаления устройства с объекта
 
-            DateTimeScalar vRemoveTime = new DateTimeScalar(DateTime.UtcNow);
+            DateTimeScalar vRemoveTime = new DateTimeScalar(TimeRemoved == default(DateTime) ? DateTime.UtcNow : TimeRemoved);
             pqdifElement = new PQDifBinaryElement("3d786f86-f76e-11cf-9d89-0080c72e70a3", RecordType.Scalar, PhysicalDataType.ID_PHYS_TYPE_TIMESTAMPPQDIF, false);
             pqdifElement.Data = vRemoveTime;
             pqdifCollection.Add(pqdifElement);

@@ -73,9 +73,9 @@ namespace FENROBEX.PQDif.PQDifBinary
             // At the end write the unsigned int elements one by one as INT values.
             foreach (uint value in _values)
             {
-                // UInt32.MaxValue and zero are both written as 0, so a value of UInt32.MaxValue
-                // does not round-trip.
-                if ((value >= UInt32.MaxValue) || (value <= 0))
+                // Zero is written through the int overload; every other value, UInt32.MaxValue
+                // included, is written as is.
+                if (value <= 0)
                 {
                     // The int overload keeps the slot at four bytes, so DataSize stays correct.
                     bw.Write((int)0);

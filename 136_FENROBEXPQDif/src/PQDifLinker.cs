@@ -123,6 +123,7 @@ namespace FENROBEX.PQDif
                     int nextRecordOffset = 0;
                     int appendedDataSize = 0;
                     int newDataSize = 0;
+                    int lastWrittenRecordPosition = 0;
                     do
                     {
                         byte[] recordBuff = ReadRecord
@@ -164,6 +165,7 @@ namespace FENROBEX.PQDif
                                 }
                             }
 
+                            lastWrittenRecordPosition = Convert.ToInt32(mainFileStream.Position);
                             WriteRecord(mainFileStream, recordBuff);
 
                             somethingWasWritenToMainFile = true;
@@ -178,11 +180,10 @@ namespace FENROBEX.PQDif
                         // copied, which begins at the old end of file.
                         mainFileStream.Write(BitConverter.GetBytes(mainFileDataSize), 0, SIZE_INT4); // it points to the 1st record of fileToAppend
 
-                        if (newDataSize > 0)
                         {
-                            // This becomes the link field of the last copied record that had a
-                            // positive link. It is used by the next append.
-                            lastRecordOffset = newDataSize + NEXT_RECORD_OFFSET;
+                            // This becomes the link field of the last copied record. It is used
+                            // by the next append.
+                            lastRecordOffset = lastWrittenRecordPosition + NEXT_RECORD_OFFSET;
                         }
                     }
                 }

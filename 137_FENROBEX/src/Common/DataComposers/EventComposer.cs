@@ -71,7 +71,7 @@ namespace FENROBEX.Common.DataComposers {
             get { return _Result; }
         }
         /// <summary>
-        /// Only read here, never assigned, so this returns null.
+        /// Set from the storage reply by CompileResponse; null until then or when none is returned.
         /// </summary>
         public NominalRecord Nominals {
             get {
@@ -154,11 +154,12 @@ namespace FENROBEX.Common.DataComposers {
             FENROBEX.DAL.Request.EventRequest EvReq = EventRequestToDalRequest(_Request);                                              
             // Build nominal request
             NominalRequest NomReq = new NominalRequest();
-            // The nominal request is built for the end of the range but never added to the
+            // The nominal request is built for the end of the range and added to the
             // package.
             NomReq.Time = _Request.EndTime.Ticks;
             NomReq.AllNominals = true;
             DALPackage.AddRequest(EvReq);
+            DALPackage.AddRequest(NomReq);
      
             
             // Times only the storage round trip, not the impulse derivation or copying.
@@ -177,7 +178,11 @@ namespace FENROBEX.Common.DataComposers {
                 }
                 
                 for (int j = 0; j < DataPackage.Items.Count; j++) {
-                    // The package may hold other item types; only event records are copied.
+                    // The package may hold other item types; event records are copied and the
+                    // nominal record is kept.
+                    if (DataPackage.Items[j] is NominalRecord) {
+                        _Nominals = DataPackage.Items[j] as NominalRecord;
+                    }
                     if (DataPackage.Items[j] is EventRecord) {
                         EventRecord Events = DataPackage.Items[j] as EventRecord;
                         foreach (EventBase ev in Events) {

@@ -280,7 +280,8 @@ namespace FENROBEX.PQZxml
 
             taskConfigXML = taskConfigXML.Remove(indexOfSTR, indexOfNum - indexOfSTR);
             taskConfigXML = taskConfigXML.Insert(indexOfSTR, numOfParser.ToString());
-            configContainerXML = configContainerXML.Remove(0, indexOfNum + 17);
+            string numOfParamsEndTag = "</" + PQZXMLAttributes.NumOfParameters.ToString() + ">";
+            configContainerXML = configContainerXML.Remove(0, configContainerXML.IndexOf(numOfParamsEndTag) + numOfParamsEndTag.Length);
             taskConfigXML = taskConfigXML + configContainerXML;
 
             return taskConfigXML;

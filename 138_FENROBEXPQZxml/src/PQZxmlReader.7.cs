@@ -61,7 +61,7 @@ namespace FENROBEX.PQZxml
             reader.MoveToContent();
 
             // This loops until the closing tag of this Closure. An element other than Operator,
-            // Closure or Condition is never consumed, so the loop would not advance past it.
+            // Closure or Condition is skipped.
             while (reader.NodeType != XmlNodeType.EndElement)
             {
                 if(reader.Name == PQZXMLAttributes.Operator.ToString())
@@ -89,6 +89,11 @@ namespace FENROBEX.PQZxml
                         parent.AppendElement(paramCondition);
                     }
                 }               
+                else
+                {
+                    reader.Skip();
+                    reader.MoveToContent();
+                }
             }
 
             reader.ReadEndElement();
@@ -111,8 +116,7 @@ namespace FENROBEX.PQZxml
             try
             {
                 // A failure to read the name and type is recorded in errorMsg instead of thrown.
-                // conifgParam then stays null, and the ParameterType accesses below throw
-                // NullReferenceException.
+                // conifgParam then stays null, and no value is assigned to the condition.
                 conifgParam = ReadConfigurationNameAndType(reader, null);
                 paramCondition.Parameter = conifgParam;
             }
@@ -128,11 +132,14 @@ namespace FENROBEX.PQZxml
                 // The condition value is converted according to the parameter's configuration
                 // type. A missing Value element yields a NoValue of that type rather than a
                 // default.
-                paramCondition.Value = ConfigurationParametersUtils.GetConfigurationValue(conifgParam.ParameterType, value);
+                if (conifgParam != null)
+                {
+                    paramCondition.Value = ConfigurationParametersUtils.GetConfigurationValue(conifgParam.ParameterType, value);
+                }
                 reader.MoveToContent();
             }
 
-            else
+            else if (conifgParam != null)
             {
                 paramCondition.Value = new NoValue(conifgParam.ParameterType);
             }
@@ -839,6 +846,7 @@ namespace FENROBEX.PQZxml
             }
 
             string description = dataReader.ReadElementString(PQZXMLAttributes.Description.ToString());
+            dataReader.MoveToContent();
 
 
             string friendlyName = string.Empty;

@@ -957,6 +957,7 @@ namespace FENROBEX.PQZxml
                         toReturn.Add(eventConfigurationStruct);
 
                         reader.ReadEndElement();
+                        reader.MoveToContent();
 
 
                     }

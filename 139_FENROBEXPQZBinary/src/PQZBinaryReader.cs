@@ -428,7 +428,7 @@ namespace FENROBEX.PQZBinary
                     // strings are padded up to the declared length
                     if (paramDataType == FENROBEXType.STRING)
                     {
-                        uint lengthOfExtraBytes = (uint)(((FENROBEXValue<String>)value).Value.Length);
+                        uint lengthOfExtraBytes = (uint)Encoding.UTF8.GetByteCount(((FENROBEXValue<String>)value).Value);
                         this.ReadBytes((int)(expectedLength - lengthOfExtraBytes) - 1); // bytes we start to count after 0xff, --> just
 
                     }
@@ -892,7 +892,7 @@ namespace FENROBEX.PQZBinary
 
                         valueLength = this.GetExpectedLength(parameter.ParameterType, expectedLength);
 
-                        parsedValue = this.ReadBaseValue(expectedLength, parameter.ParameterType, null); // expectedLength
+                        parsedValue = this.ReadBaseValue(Math.Min(valueLength, expectedLength), parameter.ParameterType, null); // expectedLength
 
                         var parameterAndValue = new ConfigurationParameterAndValue(parameter, parsedValue, PQZStatus.OK, 0L);
                         dataType = parameter.ParameterType;
@@ -925,7 +925,7 @@ namespace FENROBEX.PQZBinary
 
                     if (dataType == FENROBEXType.STRING)
                     {
-                        uint lengthOfExtraBytes = (uint)((FENROBEXValue<String>)parsedValue).Value.Length;
+                        uint lengthOfExtraBytes = (uint)Encoding.UTF8.GetByteCount(((FENROBEXValue<String>)parsedValue).Value);
                         this.ReadBytes((int)(expectedLength - lengthOfExtraBytes) - 1); // bytes we start to count after 0xff, --> just
 
                     }
@@ -3775,13 +3775,13 @@ namespace FENROBEX.PQZBinary
             byte temp = headerExtesnionFields;
             if (IsBitSet(temp, 0))
             {
-                retVal.ToleranceAmp = BitConverter.ToUInt32(data, index);
+                retVal.ToleranceAmp = BitConverter.ToSingle(data, index);
                 index += 4;
             }
 
             if (IsBitSet(temp, 1))
             {
-                retVal.TolerancePhase = BitConverter.ToUInt32(data, index);
+                retVal.TolerancePhase = BitConverter.ToSingle(data, index);
                 index += 4;
             }
 
@@ -4566,7 +4566,11 @@ namespace FENROBEX.PQZBinary
             for (long i = 0; i < numOfParams; i++)
             {
                 var paramAndValue = this.ReadMeasurementParameterAndValue();
-                container.Add(paramAndValue);
+                // A parameter that could not be resolved is left out, as in base data records.
+                if (paramAndValue.MeasurementParameter != null)
+                {
+                    container.Add(paramAndValue);
+                }
             }
 
             return container;
@@ -4592,9 +4596,14 @@ namespace FENROBEX.PQZBinary
             {
                 valueType = MeasurementParameterFactory.GetTypeFromGroup(standardParam.Group);
             }
-            else
+            else if (parameter != null)
             {
                 valueType = ((CustomMeasurementParameter)parameter).Type;
+            }
+            else
+            {
+                this.ReadBytes((int)valueLength);
+                return new MeasurementParameterAndValue(parameter, PQZStatus.ProcessingError);
             }
 
             var paramValue = this.ReadBaseValue(valueLength, valueType, null);

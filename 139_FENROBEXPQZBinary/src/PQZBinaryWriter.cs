@@ -1045,12 +1045,12 @@ namespace FENROBEX.PQZBinary
             // flush filter data:
             int flags;
             // The filter is written as a type byte, a length, the flags and then the field bytes.
-            // The length is the field byte count plus 1, or plus 4 when the flags exceed 255. So
-            // 10 field bytes with flags 3 give 11, written as one byte.
+            // The length is the field byte count plus 1, or plus 5 when the flags are 255 or more.
+            // So 10 field bytes with flags 3 give 11, written as one byte.
             List<byte> bytes = filter.GetFilterFieldsBytes(out flags);
 
             //flush length: flush uint if flags equal - 255, otherwise flush as byte.
-            uint bytesCountPlus1 = (uint)(flags > 255 ? bytes.Count + 4 : bytes.Count + 1);
+            uint bytesCountPlus1 = (uint)(flags >= 255 ? bytes.Count + 5 : bytes.Count + 1);
             this.WriteByteOrUint(bytesCountPlus1);
 
             //flush flags:
@@ -1366,7 +1366,7 @@ namespace FENROBEX.PQZBinary
                 // The description is null-terminated only when it is non-empty. This matches the
                 // inner structure type chosen earlier, where an empty description selects a type
                 // without a description field.
-                byte[] description = new System.Text.UTF8Encoding().GetBytes(pqevent.Description = pqevent.Description + "\0");
+                byte[] description = new System.Text.UTF8Encoding().GetBytes(pqevent.Description + "\0");
                 eventData.AddRange(description);
             }
 

@@ -501,8 +501,8 @@ namespace FENROBEX.Node.Common.Data
             private int _NumberOfSamplesPerCycle;
 
             /// <summary>
-            /// Creates a single run of Cycles cycles with an all-zero pattern, always one pattern
-            /// word regardless of the samples per cycle given.
+            /// Creates a single run of Cycles cycles with an all-zero pattern, one pattern word per
+            /// 16 samples per cycle and at least one.
             /// </summary>
             public BinaryIODigitalChannel(int Cycles, int NumberOfSamplesInUShort = 16)
             {
@@ -511,7 +511,7 @@ namespace FENROBEX.Node.Common.Data
                     throw new ArgumentOutOfRangeException();
                 }
                 _NumberOfSamplesPerCycle = NumberOfSamplesInUShort;
-                _Data = new ushort[2];
+                _Data = new ushort[1 + Math.Max(1, NumberOfSamplesInUShort / 16)];
                 _Data[0] = (UInt16)Cycles;
                 _Data[1] = (UInt16)0;
             }

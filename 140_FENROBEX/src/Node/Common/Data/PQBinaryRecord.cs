@@ -170,8 +170,8 @@ namespace FENROBEX.Node.Common.Data
             #endregion
             PQBinaryRecord Ret = new PQBinaryRecord();
             Ret._StartTimeTicks = _StartTimeTicks; ;
-            // The end time is taken from this record, not from Record.
-            Ret._EndTimeTicks = _EndTimeTicks; ;
+            // The end time is taken from Record, the later of the two.
+            Ret._EndTimeTicks = Record._EndTimeTicks; ;
             Ret._NumberOfCycles = _NumberOfCycles + Record._NumberOfCycles;
             //aggregate IO - in case were missing one of the records -avoid joining such signals 
             //find a common IO 
@@ -464,15 +464,6 @@ namespace FENROBEX.Node.Common.Data
             }
 
 
-            // These lines shift this record's own start and end times before the signals are
-            // cloned.
-            long sec1 = (long)(frequencySignal.PartDurationInSeconds(1, startCycle - 1) * 10000000);
-            long sec2 = (long)(frequencySignal.PartDurationInSeconds(endCycle + 1, frequencySignal.NumberOfCycles - endCycle - 1) * 10000000);
-            if (startCycle > 0)
-                _StartTimeTicks += sec1;
-            if (endCycle < frequencySignal.NumberOfCycles - 1)
-                _EndTimeTicks -= sec2;
-
             Dictionary<BinaryParameter, BinarySignal> clonedSignals = new Dictionary<BinaryParameter, BinarySignal>();
 
             foreach (KeyValuePair<BinaryParameter, BinarySignal> signal in _Signals)
@@ -596,13 +587,6 @@ namespace FENROBEX.Node.Common.Data
             }
 
 
-
-            long sec1 = (long)(frequencySignal.PartDurationInSeconds(1, startCycle - 1) * 10000000);
-            long sec2 = (long)(frequencySignal.PartDurationInSeconds(endCycle + 1, frequencySignal.NumberOfCycles - endCycle - 1) * 10000000);
-            if (startCycle > 0)
-                _StartTimeTicks += sec1;
-            if (endCycle < frequencySignal.NumberOfCycles - 1)
-                _EndTimeTicks -= sec2;
 
             Dictionary<BinaryParameter, BinarySignal> clonedSignals = new Dictionary<BinaryParameter, BinarySignal>();
 

@@ -33,8 +33,8 @@ namespace FENROBEX.PQZIP
 		{
 			byte[] dataArr = new byte[16]; // 128 bits = 16 bytes 
 			// With at least 128 samples the 8 input words are first copied little-endian into the
-			// 16 bytes. The shifting loop below then pushes those copied bits out of every byte it
-			// touches.
+			// 16 bytes. With more than 128 samples the copy is returned as is; with exactly 128 the
+			// shifting loop below then pushes those copied bits out of every byte it touches.
 			if (numOfSamplesInInput >= PQZIPReader.BITS_ALLOWED_IN_PQZ_DIGITAL_DATA)
 			{
 				for (int i = 0; i < 8; i++)
@@ -49,6 +49,10 @@ namespace FENROBEX.PQZIP
 			// samples spread over the 128 output bits, and the remainder is filled afterwards.
 			// With 35 samples and 128 bits: 128 / 35 = 3 copies each (105 bits) and 128 % 35 = 23
 			// bits left over. A zero sample count throws here.
+			if (numOfSamplesInInput > PQZIPReader.BITS_ALLOWED_IN_PQZ_DIGITAL_DATA)
+			{
+				return dataArr;
+			}
 			int CountOfByteRepeat = PQZIPReader.BITS_ALLOWED_IN_PQZ_DIGITAL_DATA / numOfSamplesInInput;
 			int notAligned = PQZIPReader.BITS_ALLOWED_IN_PQZ_DIGITAL_DATA % numOfSamplesInInput;
 
@@ -74,15 +78,14 @@ namespace FENROBEX.PQZIP
 				}
 			}
 
-			// The leftover bits are filled with the bit just after the last sample, read from
-			// index numOfSamplesInInput rather than numOfSamplesInInput - 1. The input must
-			// therefore hold at least numOfSamplesInInput / 16 + 1 words.
+			// The leftover bits are filled with the last sample, read from index
+			// numOfSamplesInInput - 1.
 			if (notAligned > 0)
 			{
-				// With 35 samples this reads word 2, bit 3 counted from the top, and writes it
+				// With 35 samples this reads word 2, bit 2 counted from the top, and writes it
 				// into bits 105 to 127.
-				int uShortNumber = numOfSamplesInInput / 16; //biut35 -> (35/16) = 2 
-				int bitToCheck = numOfSamplesInInput % 16; //bit35 ->  35%16 = 3
+				int uShortNumber = (numOfSamplesInInput - 1) / 16; //biut35 -> (34/16) = 2 
+				int bitToCheck = (numOfSamplesInInput - 1) % 16; //bit35 ->  34%16 = 2
 				byte sampleData = (byte)((inputData[uShortNumber] >> (16 - bitToCheck - 1)) & 1);//we need to calc in short sicne on input of CNVData will be in shorts so yes 35 samples = 35 shorts
 				for (int i = bitNumber; i < BITS_ALLOWED_IN_PQZ_DIGITAL_DATA; i++)
 				{

@@ -223,6 +223,7 @@ namespace FENROBEX.PQZIP
                 while ((returnRecord == false) && (this.IsEof == false))
                 {
                     this._RecordCount++;
+                    rec = null;
 
                     try
                     {
@@ -589,13 +590,14 @@ namespace FENROBEX.PQZIP
 
                 if (this._ReadHeaderAndInfoRecordsOnly == true)
                 {
-                    this.ReadPQZIPRAWdata(nSize);
                     if (b == (int)PQZIPRecordType.Info)
                     {
-                        bDoIteration = true;
+                        rec = this.ReadInfoRecord(nSize);
+                        bDoIteration = false;
                     }
                     else
                     {
+                        this.ReadPQZIPRAWdata(nSize);
                         bDoIteration = false;
                     }
                 }

@@ -649,13 +649,13 @@ namespace FENROBEX.PQZIP
 							case FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.SimpleParameterType.Ushort : 
 								byte[] Temp = new byte[2]; 
 								// Each value is copied out and reversed instead of going through
-								// EndianConverters. The Ushort type is read as signed Int16.
+								// EndianConverters. The Ushort type is read as unsigned UInt16.
 								System.Array.Copy( RawData , StartPointer + _Index + 2 , Temp , 0 , 2 ) ; 
 								if( _Endian == FENROBEX.Server.Common.Data.Enums.PQZIPEnumerations.Endian.Big ) 
 								{
 									System.Array.Reverse( Temp ) ; 
 								}
-								RawDataFromRecord = System.BitConverter.ToInt16( Temp , 0 ); 
+								RawDataFromRecord = System.BitConverter.ToUInt16( Temp , 0 ); 
 								IncrementCounter = 2; 
 								break; 
 

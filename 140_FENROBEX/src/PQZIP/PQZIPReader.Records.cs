@@ -288,8 +288,8 @@ namespace FENROBEX.PQZIP
                     temperature.SetExternalTemperature511(this.ReadPQZIPushort());
                     return temperature;
                 case ComplianceEventRecord.EVENT_CODE:
-                    // The codes are counted by their own count byte; the record length does not
-                    // include them.
+                    // The codes are counted by their own count byte, and the record length
+                    // includes them.
                     ComplianceEventRecord compliance = new ComplianceEventRecord();
                     compliance.EndTime = EndTime;
                     compliance.Version = this.ReadPQZIPbyte();

@@ -83,7 +83,7 @@ namespace FENROBEX.PQZIP
             {
                 InfoRecord infoRecord = record as InfoRecord;
                 // if configuration of info record is new
-                if (!infoRecord.Equals(_LastInfoRecord) && !_IsInfoRecordCreated)
+                if (!infoRecord.Equals(_LastInfoRecord))
                 {
                     WriteInfoRecord(infoRecord);
                     _TotalNumberOfInfoRecords++;
@@ -105,7 +105,7 @@ namespace FENROBEX.PQZIP
                 dataRecord.SetSignalDescriptors();
 
                 // if configuration of info record is new
-                if (!dataRecord.InfoRecord.Equals(_LastInfoRecord) && !_IsInfoRecordCreated)
+                if (!dataRecord.InfoRecord.Equals(_LastInfoRecord))
                 {
                     WriteInfoRecord(dataRecord.InfoRecord);
 
@@ -119,8 +119,8 @@ namespace FENROBEX.PQZIP
                     _IsInfoRecordCreated = true;
                 }
 
-                // Every DataRecord is written even when its configuration differs from the one
-                // already in the file.
+                // Every DataRecord is written after its configuration has been written to the
+                // file.
                 WriteDataRecord(dataRecord, PQZIPEnumerations.PQZIPRecordType.Data2);
             }
             else if (record is EventRecord)
@@ -184,12 +184,12 @@ namespace FENROBEX.PQZIP
                 // An empty stream means no header was ever written, so the RTC offset is still 0
                 // and patching would write into nothing meaningful; only a non-empty stream is
                 // patched.
-                if (BaseStream.Length > 0)
+                if (BaseStream.Length > 0 && _GlobalStartTime != long.MaxValue && _GlobalEndTime != long.MinValue)
                 {
                     // If no signal record was written, _GlobalStartTime is still long.MaxValue and
                     // _GlobalEndTime long.MinValue; new DateTime throws
-                    // ArgumentOutOfRangeException for ticks outside DateTime's range, so Close
-                    // fails in that case.
+                    // ArgumentOutOfRangeException for ticks outside DateTime's range, so the
+                    // placeholders are left as written in that case.
                     WritePQZIPDateTimetoFILETIME(_GlobalStartTime);
                     // Start and end FILETIME fields are 17 bytes apart: the 8-byte start
                     // placeholder, the 0xFF byte and the 8-byte long between them, so the end time
@@ -331,12 +331,12 @@ namespace FENROBEX.PQZIP
 
             // compute RecordLength (32BIT LONG)
             int stringLengths = 0;
-            // Technology is counted via ToString().Length but written as a ushort, and the product
-            // name is written but not counted; recordLength and the string-length field follow
-            // this sum as computed, e.g. site "AB" adds 2 + 2 = 4.
+            // Each string written below adds its ushort length prefix and one byte per char;
+            // recordLength and the string-length field follow this sum as computed, e.g. site
+            // "AB" adds 2 + 2 = 4.
             stringLengths += 2 + infoRecord.SiteName.Length;
             stringLengths += 2 + infoRecord.ConnectionPoint.Length;
-            stringLengths += 2 + infoRecord.Technology.ToString().Length;
+            stringLengths += 2 + infoRecord.AnalyzerProductName.Length;
             stringLengths += 2 + infoRecord.AnalyzerHWVersion.Length;
             stringLengths += 2 + infoRecord.AnalyzerSWVersion.Length;
             stringLengths += 2 + infoRecord.AnalyzerDeviceSerialNumber.Length;
@@ -707,7 +707,13 @@ namespace FENROBEX.PQZIP
             }
             else if (record is ComplianceEventRecord)
             {
-                record.RecordLength = 16;
+                ComplianceEventRecord compliance = (ComplianceEventRecord)record;
+                int last = compliance.ComplianceCodes.Length - 1;
+                while (last >= 0 && !(compliance.ComplianceCodes[last] > 0))
+                {
+                    --last;
+                }
+                record.RecordLength = 16 + (last + 1) * 4;
             }
 
             WritePQZIPbyte((byte)record.RecordType);
@@ -813,9 +819,6 @@ namespace FENROBEX.PQZIP
                 {
                     WritePQZIPbyte(tmp[i]);
                 }
-                // The length is adjusted only after it has already been written, so the stored
-                // field stays 16.
-                record.RecordLength += complianceRecord.ComplianceCodeByteArray.Length;
             }
             return;
         }

@@ -27,8 +27,8 @@ namespace FENROBEX.PQZIP.Records
         public const int TYPE2_TOTAL_HEADER_LENGTH = 39;
 
         /// <summary>
-        /// 300000 ticks is 30 ms, since one tick is 100 ns. Join rejects a pair only when this
-        /// record's end is more than this far past the start of the other record.
+        /// 300000 ticks is 30 ms, since one tick is 100 ns. Join rejects a pair only when the
+        /// other record's start is more than this far past the end of this record.
         /// </summary>
         private const long   MAX_TICKS_GAP_FOR_JOINING = 300000L;
 
@@ -338,9 +338,9 @@ namespace FENROBEX.PQZIP.Records
                 throw new ArgumentNullException("Record");
             }
 
-            // The difference is end of this record minus start of the other. A later start gives a
-            // negative value, which passes. Only an overlap of more than 30 ms throws.
-            if (_EndTimeTicks - Record._StartTimeTicks > MAX_TICKS_GAP_FOR_JOINING)
+            // The difference is start of the other record minus end of this one. An overlap gives a
+            // negative value, which passes. Only a gap of more than 30 ms throws.
+            if (Record._StartTimeTicks - _EndTimeTicks > MAX_TICKS_GAP_FOR_JOINING)
             {
                 throw new PQBinaryRecord.BinaryRecordsNotSequentialException(new DateTime(_EndTimeTicks), new DateTime(Record._StartTimeTicks));
             }

@@ -100,8 +100,14 @@ namespace FENROBEX.PQZIP.Records
             _StartTime = record.StartTime[index];
             _EndTime = record.EndTime[index];
 
-            // A type missing from the record leaves its field at the default zero, not NaN,
-            // because this constructor does not set NaN first.
+            _Kw_in = float.NaN;
+            _Kw_out = float.NaN;
+            _KVA = float.NaN;
+            _KVAr_in = float.NaN;
+            _KVAr_out = float.NaN;
+
+            // A type missing from the record leaves its field NaN, not zero,
+            // because this constructor sets NaN first.
             if (record.ValueExists(EnergyType.kw_in))
                 _Kw_in = record.GetValues(EnergyType.kw_in)[index];
 

@@ -431,9 +431,11 @@ namespace FENROBEX.PQZIP.Records
                    return false;
 
                // Same reference or both null skips the set check; if only one side is null, the
-               // Count call throws.
+               // records differ.
                if (other._DescriptorTypes != this._DescriptorTypes)
                {
+                   if (other._DescriptorTypes == null || this._DescriptorTypes == null)
+                       return false;
                    if (other._DescriptorTypes.Count != this._DescriptorTypes.Count)
                        return false;
                    foreach (BinaryParameter type in other._DescriptorTypes)

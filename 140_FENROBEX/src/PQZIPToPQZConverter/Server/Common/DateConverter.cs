@@ -90,7 +90,7 @@ namespace FENROBEX.PQZIPToPQZConverter.Server.Common
 			if (Time.TotalSeconds < 60)
 			{
 				Text = Time.Seconds.ToString("F0");
-				if (Time.Milliseconds > 0) Text = Text + "." + Time.Milliseconds.ToString("F000");
+				if (Time.Milliseconds > 0) Text = Text + "." + Time.Milliseconds.ToString("D3");
 				Group = DateTimeGroup.Seconds;
 				return;
 			}
@@ -98,14 +98,14 @@ namespace FENROBEX.PQZIPToPQZConverter.Server.Common
 			if (Time.TotalMinutes < 60)
 			{
 				Text = Time.Minutes.ToString("F0");
-				if (Time.Seconds > 0) Text = Text + ":" + Time.Seconds.ToString("F00");
+				if (Time.Seconds > 0) Text = Text + ":" + Time.Seconds.ToString("D2");
 				Group = DateTimeGroup.Minutes;
 				return;
 			}
 			if (Time.TotalHours < 24)
 			{
 				Text = Time.Hours.ToString("F0");
-				if (Time.Minutes > 0) Text = Text + ":" + Time.Minutes.ToString("F00");
+				if (Time.Minutes > 0) Text = Text + ":" + Time.Minutes.ToString("D2");
 				Group = DateTimeGroup.Hours;
 				return;
 			}

@@ -388,7 +388,7 @@ namespace FENROBEX.PQZIP.Viewer
                 UpdateValue(node9, ColumnHeaders.Value, binaryIODigitalSignal.NumberOfCycles);
 
                 node9 = signalTreeList.AppendNode(new object[] { "Number of Channels", "NumberOfChannels" }, node8);
-                UpdateValue(node9, ColumnHeaders.Value, binaryIODigitalSignal.Channels.Count);
+                UpdateValue(node9, ColumnHeaders.Value, (binaryIODigitalSignal.Channels != null) ? binaryIODigitalSignal.Channels.Count : 0);
 
                 if ((binaryIODigitalSignal.Channels != null) && (binaryIODigitalSignal.Channels.Count > 0))
                 {
@@ -438,7 +438,7 @@ namespace FENROBEX.PQZIP.Viewer
                 UpdateValue(node13, ColumnHeaders.Value, binarySimpleParameterSignal.NumberOfCycles);
 
                 node13 = signalTreeList.AppendNode(new object[] { "Number of Channels", "NumberOfChannels" }, node12);
-                UpdateValue(node13, ColumnHeaders.Value, binarySimpleParameterSignal.Channels.Count);
+                UpdateValue(node13, ColumnHeaders.Value, (binarySimpleParameterSignal.Channels != null) ? binarySimpleParameterSignal.Channels.Count : 0);
 
                 if ((binarySimpleParameterSignal.Channels != null) && (binarySimpleParameterSignal.Channels.Count > 0))
                 {

@@ -73,7 +73,7 @@ namespace FENROBEX.PQZIP.Viewer
             // 
             // chkRecursiveScan
             // 
-            this.chkRecursiveScan.Enabled = false;
+            this.chkRecursiveScan.Enabled = true;
             this.chkRecursiveScan.Location = new System.Drawing.Point(157, 25);
             this.chkRecursiveScan.Name = "chkRecursiveScan";
             this.chkRecursiveScan.Properties.Caption = "Perform a recursive scan";

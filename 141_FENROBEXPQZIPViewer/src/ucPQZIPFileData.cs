@@ -276,8 +276,12 @@ namespace FENROBEX.PQZIP.Viewer
       // When reached through UseSaveFileDialog this runs on the UI thread, reading and writing one
       // byte at a time.
       UpdateStatusText("Exporting corrupt file to a text file...");
-      FileStream inFile;
-      StreamWriter outFile ;
+      FileStream inFile = null;
+      StreamWriter outFile = null;
+      try
+      {
+      try
+      {
      
          inFile = File.OpenRead(sourceFile);
          outFile = File.CreateText(destFilename);
@@ -301,9 +305,20 @@ namespace FENROBEX.PQZIP.Viewer
           UpdateProgressBar(aux);
         }
 
-        inFile.Close();
-        outFile.Close();
+      }
+      finally
+      {
+        if (inFile != null)
+          inFile.Close();
+        if (outFile != null)
+          outFile.Close();
+      }
         MessageBox.Show("Export complete.");
+      }
+      catch (IOException)
+      {
+        MessageBox.Show("Export could not be completed.");
+      }
         initializeProgressBar();
         UpdateStatusText("Idle");
     }
@@ -414,8 +429,8 @@ namespace FENROBEX.PQZIP.Viewer
         if (result == DialogResult.No)
           return;
 
-        // The flag is raised before the worker starts and is cleared inside bgWorker_DoWork, not
-        // in RunWorkerCompleted.
+        // The flag is raised before the worker starts and is cleared inside bgWorker_DoWork, or
+        // in RunWorkerCompleted when the search fails.
         this._IsOperationInProgress = true;
         UpdateStatusText("Searching for duplicate records...");
         initializeProgressBar();
@@ -3357,9 +3372,8 @@ namespace FENROBEX.PQZIP.Viewer
               {
                 if ((currentNode.Tag == null) || (nextNode.Tag == null) || (currentNode.Tag.GetType() == nextNode.Tag.GetType()))
                 {
-                  // Both operands are object, so == compares references rather than text. Labels
-                  // set from the same string literal are interned and therefore compare equal.
-                  if (currentNode.GetValue("PQZIP Items") == nextNode.GetValue("PQZIP Items"))
+                  // The labels are compared by their text.
+                  if (object.Equals(currentNode.GetValue("PQZIP Items"), nextNode.GetValue("PQZIP Items")))
                   {
                     #region Verify if both nodes contain the same information
                     
@@ -3434,7 +3448,7 @@ namespace FENROBEX.PQZIP.Viewer
       this.UpdateStatusText("Idle");
       this.InitProgressBar();
       // The busy flag set in FindDuplicateRecords is cleared only at the end of this method or in
-      // the binary-only early return; an exception in between leaves it set.
+      // the binary-only early return; after an exception RunWorkerCompleted clears it.
       this._IsOperationInProgress = false;
     }
     #endregion
@@ -3459,6 +3473,17 @@ namespace FENROBEX.PQZIP.Viewer
     /// <param name="e">arguments</param>
     private void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
+      if (e.Error != null)
+      {
+        this.InitProgressBar();
+        this.UpdateStatusText("Idle");
+        this._IsOperationInProgress = false;
+        MessageBox.Show(this,
+          "The duplicate records search could not be completed.",
+          string.Empty,
+          MessageBoxButtons.OK,
+          MessageBoxIcon.Warning);
+      }
     }
     #endregion
     #endregion

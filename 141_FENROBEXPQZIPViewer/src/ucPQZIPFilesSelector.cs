@@ -165,6 +165,7 @@ namespace FENROBEX.PQZIP.Viewer
         void linkEdit_OpenLink(object sender, OpenLinkEventArgs e)
         {
             // The path comes from the focused row, and a negative handle (no data row) is ignored.
+            e.Handled = true;
             int pFocusedRowHandle = gvFiles.FocusedRowHandle;
             if (pFocusedRowHandle < 0)
                 return;

@@ -196,10 +196,11 @@ namespace FENROBEX.Scheduler
     public void Start()
     {
       // A shut-down scheduler cannot be restarted, so a fresh one is built and registered with the
-      // factory instead. Note that this branch does not call Start on it.
+      // factory instead, and then started.
       if (_Scheduler.IsShutdown)
       {
         InitScheduler();
+        _Scheduler.Start();
       }
       else
       {

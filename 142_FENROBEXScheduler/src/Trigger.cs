@@ -100,7 +100,7 @@ namespace FENROBEX.Scheduler
         /// <returns></returns>
         public static Trigger MakeWeeklyTrigger(DayOfWeek DayOfWeek, int Hour, int Minute)
         {
-            return new Trigger(Quartz.TriggerUtils.MakeWeeklyTrigger(DayOfWeek, Hour, Minute));
+            return new Trigger(MakeWeeklyQuartzTrigger(new DayOfWeek[] { DayOfWeek }, Hour, Minute));
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace FENROBEX.Scheduler
         /// <returns></returns>
         public static Trigger MakeMonthlyTrigger(int DayOfMonth, int Hour, int Minute)
         {
-            return new Trigger(Quartz.TriggerUtils.MakeMonthlyTrigger(DayOfMonth, Hour, Minute));
+            return new Trigger(MakeMonthlyQuartzTrigger(new int[] { DayOfMonth }, Hour, Minute));
         }
 
         /// <summary>
@@ -713,6 +713,8 @@ namespace FENROBEX.Scheduler
         /// </summary>
         public int CompareTo(object obj)
         {
+            if (obj is Trigger)
+                return _Trigger.CompareTo(((Trigger)obj).InnerObject);
             return _Trigger.CompareTo(obj);
         }
 

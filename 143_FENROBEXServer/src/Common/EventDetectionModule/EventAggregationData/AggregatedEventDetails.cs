@@ -548,11 +548,11 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventAggregationData
                 case EventAggStateEnum.UpdateNeeded:
                 case EventAggStateEnum.DeleteNeeded:
                 case EventAggStateEnum.CanceledAndDelete:
-                    CombineEventsForAggregation(aggEventB, aggEventA, aggEventA.EventAggStateType, exploreAggregationConfiguration);
+                    CombineEventsForAggregation(aggEventA, aggEventB, aggEventA.EventAggStateType, exploreAggregationConfiguration);
                     aggEventB.EventAggStateType = EventAggStateEnum.CanceledAndDelete;
                     break;
                 default:
-                    CombineEventsForAggregation(aggEventB, aggEventA, aggEventA.EventAggStateType, exploreAggregationConfiguration);
+                    CombineEventsForAggregation(aggEventA, aggEventB, aggEventA.EventAggStateType, exploreAggregationConfiguration);
                     aggEventB.EventAggStateType = EventAggStateEnum.Canceled;
                     break;
             }

@@ -530,9 +530,10 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventAggregationData
                     var tagArr = eventTags.Split(new char[] { ',' });
 
                     // The first comma-separated entry decides the kind. If it parses as
-                    // TagConfigEnum, every entry is read as a tag; otherwise every entry is read
-                    // as a channel number.
-                    if (Enum.TryParse(tagArr[0], out t))
+                    // TagConfigEnum and is not a number, every entry is read as a tag; otherwise
+                    // every entry is read as a channel number.
+                    int firstCh;
+                    if (!int.TryParse(tagArr[0], out firstCh) && Enum.TryParse(tagArr[0], out t))
                     {
                         var tags = new System.Collections.Generic.List<FENROBEX.Data.Configurations.Enums.TagConfigEnum>();
                         foreach (var tagStr in tagArr)

@@ -142,6 +142,8 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
             IsNeededSendEndNotify = isNeededSendEndNotify;
             IsNeededStartWaveformCapture = isNeededStartWaveformCapture;
             IsNeededEndWaveformCapture = isNeededEndWaveformCapture;
+            IsNeededStartEvent = isNeededStartEvent;
+            IsNeededEndEvent = isNeededEndEvent;
             EventClassType = eventClassType;
             StartEventDetection = startEventDetection;
             EndEventDetection = endEventDetection;
@@ -1061,7 +1063,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
                     StartEventPreDetection = new EventDetection(x58160STDEVPREDSTARTXCODE, prestartReferenceType,
                             prestartMeasurementParameter, x58159STDEVPREDSTARTVAL,
                             x58165STDEVPREDSTARTPERSISTENCEDURATION, true,
-                            x58165STDEVPREDSTARTMAXOFVAL, x58165STDEVPREDSTARTMAXOFVAL, 
+                            x58165STDEVPREDSTARTMAXOFVAL, x58167STDEVPREDSTARTMINOFVAL, 
                             DeviationEqualityEnum.Above, DeviationEqualityEnum.Above, prestartConfigurationParameter,
                             LogicBetweenOperatorsEnum.BOrA, 1, false);
 
@@ -1221,7 +1223,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
             // NominalToThresholdsIEEE519 and EventConditionConfiguration are passed as they are,
             // so the copy shares those objects with this instance; only the detection rules are
             // cloned.
-            return new ExploreEventConfiguration(ConfigID, EventsStatusType, UserTagClassification, EventDesc,
+            ExploreEventConfiguration clone = new ExploreEventConfiguration(ConfigID, EventsStatusType, UserTagClassification, EventDesc,
                 IsEventIsAggregated,
                 IsNeededSendStartNotify, IsNeededSendEndNotify, IsNeededStartWaveformCapture, IsNeededEndWaveformCapture,
                 IsNeededStartEvent, IsNeededEndEvent, SubEngineType, IsClassDynamic, startConfig, endConfig,
@@ -1231,6 +1233,9 @@ namespace FENROBEX.Server.Common.EventDetectionModule.EventConfigData
                 IsMagnitudeIsPeak, IsDeviationIsPercent, EventClassType, DuplicationTypeFlag, LowDuplicationRange, HighDuplicationRange,
                 IsEventConditionedEnabled, EventConditionConfiguration, LowConditionVal, HighConditionVal,
                 EventCountPerMinuteThreshold, IsCanBeStartEvent, NominalToThresholdsIEEE519);
+            clone.IsSharedEvent = IsSharedEvent;
+            clone.TimeFormatEnum = TimeFormatEnum;
+            return clone;
         }
 
         /// <summary>

@@ -55,14 +55,26 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 else if (float.IsNaN(curVal))
                 {
                     // A NaN still takes a slot in the window, so the window keeps its time span.
-                    // Once full, the oldest slot is dropped first. Only the non-NaN count changes
-                    // here; MinValInWindow and MaxValInWindow are left as they are.
+                    // Once full, the oldest slot is dropped first. The non-NaN count is updated, and
+                    // MinValInWindow and MaxValInWindow are recalculated if the dropped value was one of them.
                     if (oscillationDetails.SamplesInWindowList.Count >= oscillationDetails.NumOfSamplesDefinedInWindow)
                     {
+                        var droppedVal = oscillationDetails.SamplesInWindowList[0];
                         if (!float.IsNaN(oscillationDetails.SamplesInWindowList[0]))
                             oscillationDetails.NumOfSamplesWithoutNan--;
                         oscillationDetails.SamplesInWindowList.RemoveAt(0);
                         oscillationDetails.SamplesTimeInWindowList.RemoveAt(0);
+                        if (droppedVal == oscillationDetails.MinValInWindow || droppedVal == oscillationDetails.MaxValInWindow)
+                        {
+                            oscillationDetails.MaxValInWindow = float.MinValue;
+                            oscillationDetails.MinValInWindow = float.MaxValue;
+                            for (var j = 0; j < oscillationDetails.SamplesInWindowList.Count; j++)
+                            {
+                                if (oscillationDetails.MaxValInWindow < oscillationDetails.SamplesInWindowList[j])
+                                    oscillationDetails.MaxValInWindow = oscillationDetails.SamplesInWindowList[j];
+                                SetMinValInWindow(oscillationDetails, oscillationDetails.SamplesInWindowList[j]);
+                            }
+                        }
                     }
                     oscillationDetails.SamplesInWindowList.Add(float.NaN);
                     oscillationDetails.SamplesTimeInWindowList.Add(parameterDataAndTimeRangeSample.StartTimeList[i]);

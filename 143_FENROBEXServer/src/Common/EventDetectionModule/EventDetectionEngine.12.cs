@@ -544,16 +544,33 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                     }
                     else if (dataAndTimeRange.EndTimeList.Last() > tempStartTimeTicks && dataAndTimeRange.EndTimeList.Last() < tempEndTimeTicks)
                     {
-                        quantityToDataMap = new ParameterDataContainer<float>();
                         startTimeToGetDataFrom = dataAndTimeRange.EndTimeList.Last();
                         endTimeToGetDataUntil = tempEndTimeTicks;
+                        GetDataAndTimeRange(comp, startTimeToGetDataFrom, endTimeToGetDataUntil, msrPrm, quantityTypeSet, out quantityToDataMap);
                         // Only DC_Plus, DC_Minus and DC are trimmed here. Other quantities in the
                         // map keep their samples from before the window.
                         UpdateOldMsrPrmDataAndTimeRange(tempStartTimeTicks, oldQuantityToPrmDataMap, QuantityEnum.DC_Plus);
                         UpdateOldMsrPrmDataAndTimeRange(tempStartTimeTicks, oldQuantityToPrmDataMap, QuantityEnum.DC_Minus);
                         UpdateOldMsrPrmDataAndTimeRange(tempStartTimeTicks, oldQuantityToPrmDataMap, QuantityEnum.DC);
-                        // The trimmed old data goes in at index 0 so the event detection iteration
-                        // sees it first.
+                        // The loaded tail is appended to the trimmed old data (time lists shared by
+                        // several quantities only once), which then goes in at index 0.
+                        Dictionary<QuantityEnum, ParameterDataAndTimeRange<float>> tailQuantityToPrmDataMap;
+                        if (quantityToDataMap.TryGetDictionaryIndex(0, out tailQuantityToPrmDataMap))
+                        {
+                            HashSet<object> extendedLists = new HashSet<object>();
+                            foreach (KeyValuePair<QuantityEnum, ParameterDataAndTimeRange<float>> quantityAndData in oldQuantityToPrmDataMap)
+                            {
+                                ParameterDataAndTimeRange<float> tailData;
+                                if (!tailQuantityToPrmDataMap.TryGetValue(quantityAndData.Key, out tailData))
+                                    continue;
+                                if (extendedLists.Add(quantityAndData.Value.StartTimeList))
+                                    quantityAndData.Value.StartTimeList.AddRange(tailData.StartTimeList);
+                                if (extendedLists.Add(quantityAndData.Value.EndTimeList))
+                                    quantityAndData.Value.EndTimeList.AddRange(tailData.EndTimeList);
+                                quantityAndData.Value.HistoricalDataList.AddRange(tailData.HistoricalDataList);
+                                quantityAndData.Value.StatusList.AddRange(tailData.StatusList);
+                            }
+                        }
                         quantityToDataMap.AddDictionaryInIndex(0, oldQuantityToPrmDataMap); //we need to add the 'old' data for the event detection iteration
                     }
                     else

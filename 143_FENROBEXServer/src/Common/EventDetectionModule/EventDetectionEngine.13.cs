@@ -660,13 +660,13 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                     switch (deviationEqualityForB)
                     {
                         case DeviationEqualityEnum.BiggerThan:
-                            ruleBRes = newMinVal > newLimitBVal;
+                            ruleBRes = newMaxVal > newLimitBVal;
                             break;
                         case DeviationEqualityEnum.LessThan:
                             ruleBRes = newMinVal < newLimitBVal;
                             break;
                         case DeviationEqualityEnum.BiggerEqualThan:
-                            ruleBRes = newMinVal >= newLimitBVal;
+                            ruleBRes = newMaxVal >= newLimitBVal;
                             break;
                         case DeviationEqualityEnum.LessEqualThan:
                             ruleBRes = newMinVal <= newLimitBVal;

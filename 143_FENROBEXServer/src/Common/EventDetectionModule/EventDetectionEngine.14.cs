@@ -202,9 +202,9 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
         private static long CalcEvaluationPeriodForNumOfIntervals(MeasurementParameterBase msrPrm, long tempEvaluationPeriodInTicks, double numOfIntervalsInFullDataCase, EventConfigData.EventDetectionDetails eventDetectionDetails, float maxMultBy = 1f)
         {
-            // maxMultBy is cast to int before the multiply. A factor of 1.5 gives 1 × 40000, and
-            // any factor below 1 gives 0.
-            int maxNumberOfMsrIntervalToLoad = (int)maxMultBy * MAX_NUMBER_OF_MSR_INTERVAL_TO_LOAD;
+            // maxMultBy scales the cap and the product is cast to int after the multiply. A factor
+            // of 1.5 gives 60000, and 0.5 gives 20000.
+            int maxNumberOfMsrIntervalToLoad = (int)(maxMultBy * MAX_NUMBER_OF_MSR_INTERVAL_TO_LOAD);
 
             // Only periods longer than the cap are cut. The cut period is cap ×
             // IntervalBetweenSamplesDuration ticks, so it covers exactly the cap's number of

@@ -1103,7 +1103,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 UpdateAvgPrms(eventConfiguration, calculationEventDetails, isNeedToHandleCancelEvent, eventConfig, startEventConfig,
                     tempDetails, startEventDetectionDetails);
 
-                double numberOfIntervalsInFullData = NumOfIntervalsInFullData(calculationEventDetails.PreMsrSyncIntervalInTicks,
+                double numberOfIntervalsInFullData = NumOfIntervalsInFullData(evaluatePeriodInTicksTelroLor,
                     endEventDetectionDetails);
 
 

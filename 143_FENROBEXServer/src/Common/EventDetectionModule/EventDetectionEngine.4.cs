@@ -102,7 +102,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                             }
                             else
                             {
-                                finalLimit = CalcLimitForDiffDeviation(eventDetectionDetails.UserDefinedVal, eventDetectionDetails.DeviationARatio);
+                                finalLimit = CalcLimitForDiffDeviation(eventDetectionDetails.UserDefinedVal, eventPreDetection.DeviationValA);
                             }
                         // FinalLimitList is not created here if it is null, unlike in the
                         // reference-type path. This branch therefore relies on the list already

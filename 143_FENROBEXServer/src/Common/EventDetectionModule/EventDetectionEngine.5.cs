@@ -536,11 +536,11 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
                         if (eventDetection.IsDeviationInPercent)
                         {
-                            limitValue = CalcLimitForPercentDeviation(conf, preStartEventDetectionDetails.DeviationARatio, HandleMinusRefEnum.MirrorLimit);
+                            limitValue = CalcLimitForPercentDeviation(conf, !isDeviationAExists && isDeviationBExists ? preStartEventDetectionDetails.DeviationBRatio : preStartEventDetectionDetails.DeviationARatio, HandleMinusRefEnum.MirrorLimit);
                         }
                         else
                         {
-                            limitValue = CalcLimitForDiffDeviation(conf, eventDetection.DeviationValA);
+                            limitValue = CalcLimitForDiffDeviation(conf, !isDeviationAExists && isDeviationBExists ? eventDetection.DeviationValB : eventDetection.DeviationValA);
                         }
                     }
                     else

@@ -82,6 +82,17 @@ namespace FENROBEX.Server.Common.EventDetectionModule
             {
                 calculationEventDetails.ParameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.RmsU, 0, out endEventParamUDataParameterRange);
                 calculationEventDetails.ParameterDataContainer.GetQuantityPrmDataInPosition(QuantityEnum.Deviation, 0, out endEventDeviationDataParameter);
+
+                if (endEventDeviationDataParameter == null)
+                {
+                    if (endEventParamUDataParameterRange.EndTimeList.Count < countHistoricalsDataList)
+                        countHistoricalsDataList = endEventParamUDataParameterRange.EndTimeList.Count;
+                }
+                else
+                {
+                    if (endEventDeviationDataParameter.EndTimeList.Count < countHistoricalsDataList)
+                        countHistoricalsDataList = endEventDeviationDataParameter.EndTimeList.Count;
+                }
             }
 
             #endregion

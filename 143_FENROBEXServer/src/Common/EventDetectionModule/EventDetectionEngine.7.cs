@@ -375,6 +375,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 // While the start is not yet confirmed, each cancel condition is checked on its
                 // own. The j index must line up with cancelDetectionDetailsList and with
                 // NumOfIntervalsOfSuccessCancelEventList.
+                bool isAnyConditionCanceled = false;
                 for (int j = 0; j < cancelEventDetectionList.Count; j++)
                 {
                     if (calculationEventDetails.IsWaitingForStabilizationMode || 
@@ -389,11 +390,12 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                         CancelDetection(exploreEventConfiguration, cancelEventDetectionList[j], avgOfLastNSamples, i, cancelDetectionDetailsList[j],
                         isNumOfSuccessBigEnough, false, ref calcNumOfSuccessIntervals, ref calculationEventDetails, out isEventCanceled);
                         calculationEventDetails.NumOfIntervalsOfSuccessCancelEventList[j] = calcNumOfSuccessIntervals;
+                        isEventCanceled |= isAnyConditionCanceled;
                         if (isEventCanceled)
                         {
                             // A cancel throws away the run of intervals counted so far. Later
-                            // conditions still run, and they can set isEventCanceled back to
-                            // false.
+                            // conditions still run, but the cancel is kept.
+                            isAnyConditionCanceled = true;
                             numOfSucceedingSuccessIntervals = 0;
                         }
                     }                        

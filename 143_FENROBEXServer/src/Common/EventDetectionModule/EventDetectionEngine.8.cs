@@ -611,7 +611,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                     int channelNum0 = 0;
                     int channelNum1 = 0;
                     int channelNum2 = 0;
-                    int[] channelNumsOfPhases_ = new int[3];
+                    int[] channelNumsOfPhases_ = relevantChannels.ToArray();
                     for (int i = 0; i < relevantChannels.Count; i++)
                     {
                         if (0 == i)

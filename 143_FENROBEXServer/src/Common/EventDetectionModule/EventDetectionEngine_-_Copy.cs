@@ -380,9 +380,11 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                         // prv carries the start time of the last sample in the previous chunk so
                         // that chunks join without overlap. It is written back after the merge.
                         long prv = cancelDetectionDetails.StartTimeOfLastSampleInLastChunk;
+                        bool isCancelDataNotLoaded;
                         GetMergedDataAndTimeRange(comp, cancelEventDetection.SpecificMsrPrm, tempStartTimeTicks,
                             tempEndTimeTicks, cancelDetectionDetails.IntervalBetweenSamplesDuration, cancelDetectionDetails.ParameterDataAndTimeRange,
-                            null, ref prv, out prmDataAndTimeRangeCancel, out isDataNotLoaded);
+                            null, ref prv, out prmDataAndTimeRangeCancel, out isCancelDataNotLoaded);
+                        isDataNotLoaded |= isCancelDataNotLoaded;
                         cancelDetectionDetails.StartTimeOfLastSampleInLastChunk = prv;
                     }
                     else
@@ -401,10 +403,12 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                         // The sync interval is taken from start pre-detection so the low-res
                         // cancel data lines up with the low-res event data.
                         cancelEventSpecificMsrPrmCalc.SyncInterval = eventConfiguration.StartEventPreDetection.SpecificMsrPrm.SyncInterval;
-                        bool isFound = cancelDetectionDetails.ParameterDataContainerInCancelLowRes.TryGetDictionaryIndex(0, out dictCancelEventDefCalc);
-                        GetMergedDataLowResolution(comp, tempStartTimeTicks, tempEndTimeTicks, cancelEventSpecificMsrPrmCalc,
+                        // The container is unset before the first low-res chunk; the merged data
+                        // that comes back is kept for the cancel evaluation.
+                        bool isFound = cancelDetectionDetails.ParameterDataContainerInCancelLowRes != null
+                            && cancelDetectionDetails.ParameterDataContainerInCancelLowRes.TryGetDictionaryIndex(0, out dictCancelEventDefCalc);
+                        cancelDetectionDetails.ParameterDataContainerInCancelLowRes = GetMergedDataLowResolution(comp, tempStartTimeTicks, tempEndTimeTicks, cancelEventSpecificMsrPrmCalc,
                             cancelDetectionDetails.QuantitySetLowRes, isFound, dictCancelEventDefCalc);
-                        cancelDetectionDetails.ParameterDataContainerInCancelLowRes = paramDataContainerTemp;
                     }
                     else
                     {
@@ -469,8 +473,10 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 }
                 else
                 {
+                    bool isGenericDataNotLoaded;
                     PrepareCancelDetectionDefInGenericEngine(comp, eventConfiguration, eventDetection, otherEventDetection, eventDetectionDetails, cancelEventDetection, tempStartTimeTicks,
-                        tempEndTimeTicks, cancelDetectionDetails, out isDataNotLoaded);
+                        tempEndTimeTicks, cancelDetectionDetails, out isGenericDataNotLoaded);
+                    isDataNotLoaded |= isGenericDataNotLoaded;
                 }
             }
         }

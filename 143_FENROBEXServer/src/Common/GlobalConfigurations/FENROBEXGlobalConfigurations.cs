@@ -800,6 +800,10 @@ namespace FENROBEX.Server.Common.GlobalConfigurations
                 // ParseUpdateVersion accepting that form.
                 xmlWriter.WriteElementString("UpdateNumber", UpdateNumber.ToString());
 
+                xmlWriter.WriteElementString("UseIntelMKL", _useIntelMKL.ToString());
+
+                xmlWriter.WriteElementString("G5FetchVersion", _G5FetchVersion.ToString());
+
                 xmlWriter.WriteElementString("AnalyticsEnabled", _isAnalyticsEnabled.ToString());
 
                 xmlWriter.WriteElementString("MaxNumberOfPoints", MaxNumberOfPoints.ToString());
@@ -1074,6 +1078,10 @@ namespace FENROBEX.Server.Common.GlobalConfigurations
 
 
                 xmlWriter.WriteElementString("UpdateNumber", FENROBEX.Data.Common.Utils.ConvertUpdateVersionToString(UpdateNumber));
+
+                xmlWriter.WriteElementString("UseIntelMKL", _useIntelMKL.ToString());
+
+                xmlWriter.WriteElementString("G5FetchVersion", _G5FetchVersion.ToString());
 
                 try
                 {

@@ -188,7 +188,7 @@ namespace FENROBEX.Server.Common.PowerQuality.Data
 				for (int i = 0; i < complianceResultTypeListNew.Count; i++ )
 				{
 					// The stored result is the one merged into; the new result at the same index
-					// only enters through UpdateComplianceRuleOrParamResult.
+					// enters through UpdateComplianceRuleOrParamResult or replaces a stored no-data or error result.
 					ComplianceResultEnum tmpRes = tmpComplianceResultTypeListNew[i];
 
 					//no need to sum, no more tests. invalid
@@ -201,13 +201,19 @@ namespace FENROBEX.Server.Common.PowerQuality.Data
 							continue;
 					}
 
-					switch (tmpRes)
+					switch (complianceResultTypeListNew[i])
 					{
 						//no need to sum, current is no data available, prev value is already available
 						case ComplianceResultEnum.NoDataAvailable:
 						case ComplianceResultEnum.Error:
 							continue;
 
+					}
+
+					if (tmpRes == ComplianceResultEnum.NoDataAvailable || tmpRes == ComplianceResultEnum.Error)
+					{
+						tmpComplianceResultTypeListNew[i] = complianceResultTypeListNew[i];
+						continue;
 					}
 
 					UpdateRes.UpdateComplianceRuleOrParamResult(complianceResultTypeListNew[i], ref tmpRes, resultCodeToCustomResultInfo);

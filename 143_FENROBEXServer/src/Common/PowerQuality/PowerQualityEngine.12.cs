@@ -574,9 +574,8 @@ namespace FENROBEX.Server.Common.PowerQuality
             // Check if there are user selected flagged range or events has been found and can applayed
             if ((0 < newEventCount) || (null != userSelectedFlaggedTimeRangeInTicksList))
             {                                
-                // The output lists are filled first by the flag pass and then, after being reused
-                // as the backing of the new ranges, appended to again by the event pass. Kept
-                // intervals are then added twice, and the reading loop sees its own growing lists.
+                // The output lists are filled first by the flag pass and then become the backing
+                // of the new ranges; fresh lists then take the event pass output.
                 historicalMaxDataListNotFlaged = new List<float>();
                 historicalMinDataListNotFlaged = new List<float>();
                 startTimeList = new List<long>();
@@ -613,6 +612,11 @@ namespace FENROBEX.Server.Common.PowerQuality
                     historicalDataCount = startTimeList.Count;
                     parameterMaxDataAndTimeRange = new ParameterDataAndTimeRange<float>(startTimeList, endTimeList, historicalMaxDataListNotFlaged);
                     parameterMinDataAndTimeRange = new ParameterDataAndTimeRange<float>(startTimeList, endTimeList, historicalMinDataListNotFlaged);
+
+                    historicalMaxDataListNotFlaged = new List<float>();
+                    historicalMinDataListNotFlaged = new List<float>();
+                    startTimeList = new List<long>();
+                    endTimeList = new List<long>();
                 }
 
                 var i0 = 0;

@@ -372,11 +372,11 @@ namespace FENROBEX.Server.Common.PowerQuality
                             quantity = networkFeederMsr.Quantity;
                         }
                         var avgType = networkFeederMsr.AvgType;
-                        // Non-harmonic parameters keep their own sync interval. Harmonic ones are
-                        // rebuilt with the requested interval.
+                        // Non-harmonic and harmonic parameters are both rebuilt with the
+                        // requested interval.
                         if (networkFeederMsr.HarmonicNum == null)
                         {
-                            networkFeederMsr = new NetworkFeederMeasurementParameter(networkNum, feederNum, sourceNum, phase, group, networkFeederMsr.SyncInterval, calcBase, quantity, avgType);
+                            networkFeederMsr = new NetworkFeederMeasurementParameter(networkNum, feederNum, sourceNum, phase, group, syncInterval, calcBase, quantity, avgType);
                         }
                         else
                         {
@@ -518,7 +518,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     var avgType = networkFeederMsr.AvgType;
                     if (networkFeederMsr.HarmonicNum == null)
                     {
-                        // Unlike the list overload, this one applies the requested sync interval
+                        // Like the list overload, this one applies the requested sync interval
                         // to both harmonic and non-harmonic parameters.
                         updatedMsrPrm = new NetworkFeederMeasurementParameter(networkNum, feederNum, sourceNum, phase, group, syncInterval,
                             calcBase, quantityEnum, avgType);

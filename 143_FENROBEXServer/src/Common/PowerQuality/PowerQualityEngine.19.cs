@@ -533,8 +533,8 @@ public partial class PowerQualityEngine
                                         maxVal, minVal, ref nominalOrAvg, ref paramToStatisticResList, ref ruleResList);
                                     // NaN means no nominal configuration was found. The error
                                     // results are already set by CalculateLimitForNominal, so the
-                                    // summary is written and the loop left without checking
-                                    // limits.
+                                    // summary is written and the next parameter is taken
+                                    // without checking limits.
                                     if (float.IsNaN(nominalOrAvg))
                                     {
                                         PrepareProbRuleSummary(statisticRule, ruleLimitForStatPresentaionType, ruleLimitForStatChartType, ruleList,
@@ -546,7 +546,7 @@ public partial class PowerQualityEngine
                                             calcHighPercentileList,
                                             maxVal, minVal, ref paramToStatisticResList, ref ruleResList);
 
-                                        break;
+                                        continue;
                                     }
 
                                     calcedNominal = nominalOrAvg;
@@ -587,7 +587,7 @@ public partial class PowerQualityEngine
                                             flagedAvailableDataPercent, limitsValidDataNumList, percentileStatus, calcLowPercentileList,
                                             calcHighPercentileList,
                                             maxVal, minVal, ref paramToStatisticResList, ref ruleResList);
-                                        break;
+                                        continue;
                                     }
                                 }
 
@@ -658,9 +658,10 @@ public partial class PowerQualityEngine
                                 calcHighPercentileList,
                                 maxVal, minVal, ref paramToStatisticResList, ref ruleResList);
 
-                            // The break ends the time-window loop. Because startTime was advanced
-                            // to endTimeTicks, this is the last pass anyway.
-                            break;
+                            // The continue moves on to the next parameter of this group. The
+                            // time-window loop has already ended, since startTime was advanced
+                            // to endTimeTicks.
+                            continue;
                         }
                     }
                     else
@@ -686,7 +687,7 @@ public partial class PowerQualityEngine
                             flagedAvailableDataPercent, limitsValidDataNumList, percentileStatus, calcLowPercentileList,
                             calcHighPercentileList, maxVal, minVal, ref paramToStatisticResList, ref ruleResList);
 
-                        break;
+                        continue;
                     }
                 }
                 else
@@ -706,7 +707,7 @@ public partial class PowerQualityEngine
                         flagedAvailableDataPercent, limitsValidDataNumList, percentileStatus, calcLowPercentileList, calcHighPercentileList,
                         maxVal, minVal,
                         ref paramToStatisticResList, ref ruleResList);
-                    break;
+                    continue;
                 }
             }
         }

@@ -404,8 +404,13 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 // last-iteration block.
                                 if (statisticRule.ComplianceLimitType != ComplianceLimitTypeEnum.Nominal)
                                 {
-                                    continue;
+                                    if (!isLastIterationGlobalRes)
+                                    {
+                                        continue;
+                                    }
                                 }
+                                else
+                                {
                                 // The nominal-based limit is computed once. A NaN result means no
                                 // limit could be derived, so evaluation of this parameter stops.
                                 if (BestHighLowByTarget == float.MinValue)
@@ -430,6 +435,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                     continue;
                                 }
                                 break;
+                                }
                             }
                             if (isLastIterationGlobalRes)
                             {
@@ -464,6 +470,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     }
                     else
                     {
+                        msrPrm = msrPrmListForCurrIteration[i];
                         for (int index = 0; index < ruleIntervalsByTargetList.Count; index++)
                         {
                             ruleResList[index] = ComplianceResultEnum.CalculatePowerQualityError;

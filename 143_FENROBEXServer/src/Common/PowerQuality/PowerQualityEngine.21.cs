@@ -220,7 +220,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         {
                             ruleResList[i] = ComplianceResultEnum.NoDataForDefinedNominalNetwork;
                         }
-                        if (ruleResList[0] == ComplianceResultEnum.NoDataForDefinedNominalNetwork)
+                        if (count == 0 || ruleResList[0] == ComplianceResultEnum.NoDataForDefinedNominalNetwork)
                             return;
                     }
                     paramNumOfDataIntervalsInAllTimeRange = preProdMsrPrmCurRuleList.Count;
@@ -416,11 +416,15 @@ namespace FENROBEX.Server.Common.PowerQuality
 
                     }
                     else
+                    {
+                        preProdCurMsrPrm = preProdMsrPrmCurRuleList[loopTimes];
+                        prodCurMsrPrm = prodMsrPrmCurRuleList[loopTimes];
                         for (var i = 0; i < ruleProbList.Count; i++)
                         {
                             ruleResList[i] = ComplianceResultEnum.DefinitionFailure;
                             measurePrmResultListOfRule[i] = preProdGetRes == ComplianceResultEnum.Success ? prodGetRes : preProdGetRes;
                         }
+                    }
                     PreparePriredorProbRuleSummary(statisticRule, ruleLimitForStatPresentaionType, ruleLimitForStatChartType, ruleProbList, numOfIntervalsInFullDataCase, preProdCurMsrPrm, prodCurMsrPrm, measurePrmResultListOfRule, rulesHighAndLowLimitList,
                          numOfPreProdDataIntervalsInAllTimeRange,
                          numOfProdDataIntervalsInAllTimeRange, farmContributionList, notFlagedAvailableDataPreProdPercent, notFlagedAvailableDataProdPercent, validDataNum, percentileStatus, calculatedPreProdPercentileList, calculatedProdPercentileList, valMax, valMin, ref paramToStatisticResList, ref ruleResList);

@@ -619,6 +619,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     }
                     else
                     {
+                        msrPrm = msrPrmsForFullData[i2];
                         for (int i3 = 0; i3 < rulesChar.Count; i3++)
                         {
                             ruleResList[i3] = ComplianceResultEnum.Error;

@@ -236,7 +236,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                         }
                         else
                         {
-                            for (int i = startIndex; i < historicalDataListNonFlaggedMAX.Count && dataRowsCount < valMAXRes.Count; dataRowsCount++, i++)
+                            for (int i = startIndex; dataRowsCount < valMAXRes.Count; dataRowsCount++, i++)
                             {
                                 float curValMAX = valMAXRes[dataRowsCount];
                                 float curValMIN = valMINRes[dataRowsCount];

@@ -474,17 +474,16 @@ namespace FENROBEX.Server.Common.PowerQuality
                                                 PQZDateTime dtTmp1 = new PQZDateTime(intervalStartTimeTicks);
                                                 PQZDateTime dtTmp2 = new PQZDateTime(intervalEndTimeTicks);
 
-                                                // This call overwrites measurePrmList with the
-                                                // statistical limit parameter. The batch index math
-                                                // above has already read from that list for this
-                                                // pass.
-                                                GetMeasureParam(statisticRule.LimitByMeasurePrmMap, complianceTopologyEnum, out measurePrmList, out retVal);
+                                                // This call reads the statistical limit parameter into
+                                                // its own list, so measurePrmList keeps the measured
+                                                // parameters for later intervals and batches.
+                                                GetMeasureParam(statisticRule.LimitByMeasurePrmMap, complianceTopologyEnum, out List<MeasurementParameterBase> limitPrmList, out retVal);
                                                 if (retVal != ComplianceResultEnum.Success)
                                                 {
                                                     ruleResList.Add(ComplianceResultEnum.OperationFailed);
                                                     break;
                                                 }
-                                                MeasurementParameterBase msrPrm2 = measurePrmList.First();
+                                                MeasurementParameterBase msrPrm2 = limitPrmList.First();
                                                 ComplianceResultEnum dataRetVal = GetDataAndTimeRangeOfRefMsrPrm(
                                                     comp, dtTmp1.TicksTelroLor, dtTmp2.TicksTelroLor, mPrm, msrPrm2,
                                                     mPrm.SyncInterval, msrPrm2.SyncInterval, msrPrm2.Quantity, networkNum, feederNum, source,
@@ -642,7 +641,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                                                     break;
                                                 }
                                                 numOfRefValues = refDataValueList.Count;
-                                                for (int valIdx = 0; valIdx < numOfIntervalsWithoutFlagging; valIdx++)
+                                                for (int valIdx = 0; valIdx < nonFlaggedValues.Count; valIdx++)
                                                 {
                                                     long valTime = nonFlaggedValuesTimes[valIdx];
                                                     bool isRefFound = false;

@@ -385,6 +385,9 @@ namespace FENROBEX.Server.Common.PowerQuality
 
                 #endregion
 
+                // The event part's result, kept for a parameter whose statistic part has no data.
+                var eventParamRes = complianceParamRes;
+
                 #region For Statistic Rules
 
                 if (compParam.ListOfStatisticRuleAndParams != null &&
@@ -860,12 +863,16 @@ namespace FENROBEX.Server.Common.PowerQuality
                     }
 
 
-                    // A parameter with no data anywhere is dropped entirely. It adds no summary
-                    // and does not affect the overall result.
+                    // A parameter with no statistic data anywhere adds no statistic summary. Without
+                    // event rules it is dropped entirely; with them it is reported with its event
+                    // summaries and the event part's result alone.
                     if (isNoDataForEntireTopology)
                     {
                         isStatisticResultExist = false;
-                        continue;
+                        if (compParam.ListOfEventRuleAndEvent == null || compParam.ListOfEventRuleAndEvent.Count == 0)
+                            continue;
+                        statisticRuleSummaryList.Clear();
+                        complianceParamRes = eventParamRes;
                     }
 
                     // Merges each rule's per-range summaries into one entry per measurement

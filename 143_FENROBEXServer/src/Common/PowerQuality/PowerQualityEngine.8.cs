@@ -427,6 +427,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             }
                             else
                             {
+                                tempList = null;
                                 switch (complianceTopologyEnum)
                                 {
                                     case TopologyEnum.Unsupported:
@@ -449,7 +450,7 @@ namespace FENROBEX.Server.Common.PowerQuality
 
                             // Each A parameter is re-pointed to the requested feeder, network and
                             // source before it is added.
-                            for (int j = 0; j < tempList.Count; j++)
+                            for (int j = 0; tempList != null && j < tempList.Count; j++)
                             {
                                 PrmSet.Add(UpdateMsrPrmPoint(feeder, network, source, tempList[j]));
                             }
@@ -521,7 +522,7 @@ namespace FENROBEX.Server.Common.PowerQuality
 
             // Statistic charts take their ranges and bounds from StatisticsChart. All other chart
             // types get a parameter list, an optional B parameter, limits and polynomials.
-            if (chartInfo.ChartType == ChartTypeEnum.StatisticChart)
+            if (chartInfo.ChartType == ChartTypeEnum.StatisticChart && chartInfo.StatisticsChart != null)
             {
                 {
                     StatisticsChartInfo staticticsChartInfo = null;

@@ -428,6 +428,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                     }
                     else
                     {
+                        parameter = measureParameterListForDynamicCalculation[prmResCount];
                         for (int rules = 0; rules < ruleCategoryList.Count; rules++)
                         {
                             ruleResList[rules] = ComplianceResultEnum.FAILED_RULE;
@@ -449,7 +450,7 @@ namespace FENROBEX.Server.Common.PowerQuality
                             CustomResultInfo customResultInfo = FindRuleForValRange(categoryLevelToCodeMap, maxValAllFullData);
                             // Only categories still undecided are set; a status already written is
                             // kept.
-                            if (currentParamCategoryResList[rules] >= ComplianceResultEnum.MAX_ENUM_VAL)
+                            if (customResultInfo != null && currentParamCategoryResList[rules] >= ComplianceResultEnum.MAX_ENUM_VAL)
                             {
                                 int code;
                                 // An unknown tag leaves code at 0, which is cast to the enum as

@@ -291,15 +291,24 @@ namespace FENROBEX.Server.Common.PowerQuality
                             RuleStatistic ruleStatistic = rule.StatisticRuleDictionary.First().Value.First().Value.First();
                             PowerQualityEngine.GetMeasureParamList(rule, preProdComplianceTopologyEnum, out mObs, out pre);
                             PowerQualityEngine.GetMeasureParamList(rule, prodComplianceTopologyEnum, out prodMeasureParams, out prod);
-                            // A rule joins the fetch set when at least one side has parameters for
-                            // its topology. If neither side has any, it gets
+                            // A rule joins the fetch set when both sides have parameters for their
+                            // topologies. With one side only it cannot be paired and is marked
+                            // UnconfiguredCompliance. If neither side has any, it gets
                             // ZeroDataLenInTimeRange, and that result is dropped later when the
                             // summaries are folded.
-                            if (pre == ComplianceResultEnum.Pass || prod == ComplianceResultEnum.Pass)
+                            if (pre == ComplianceResultEnum.Pass && prod == ComplianceResultEnum.Pass)
                             {
                                 preUnion.UnionWith(mObs);
                                 prodUnion.UnionWith(prodMeasureParams);
                                 statisticRuleEnumHashSet.Add((StatisticRuleEnum)(ruleStatistic.RuleType));
+                            }
+                            else if (pre == ComplianceResultEnum.Pass || prod == ComplianceResultEnum.Pass)
+                            {
+                                ruleSummaryDetail.UpdateComplianceRuleResultAndPercentage(0,
+                                                                new List<ComplianceResultEnum>() { ComplianceResultEnum.UnconfiguredCompliance },
+                                                                0, resultsTag);
+
+                                continue;
                             }
                             else
                             {
@@ -311,9 +320,9 @@ namespace FENROBEX.Server.Common.PowerQuality
                             }
                         }
 
-                        // hm counts only pre-side parameters. It bounds both the pre and prod
-                        // batch lists.
-                        int hm = preUnion.Count;
+                        // hm is the smaller of the pre-side and prod-side parameter counts. It
+                        // bounds both the pre and prod batch lists.
+                        int hm = Math.Min(preUnion.Count, prodUnion.Count);
 
                         mObs = preUnion.ToList<MeasurementParameterBase>();
                         prodMeasureParams = prodUnion.ToList<MeasurementParameterBase>();
@@ -337,9 +346,9 @@ namespace FENROBEX.Server.Common.PowerQuality
                             for (index = 0; index < numOfMeasurementsParamToFetch && paramsIndex < hm; paramsIndex++, index++)
                             {
                                 msrSideRootPrms.Add(mObs[paramsIndex]);
-                                // The pre and prod lists are paired by position. This relies on
-                                // prodUnion having at least as many entries as preUnion, and on
-                                // both HashSet-to-List conversions giving matching order.
+                                // The pre and prod lists are paired by position, within the
+                                // shorter of the two. This relies on both HashSet-to-List
+                                // conversions giving matching order.
                                 otherSideRootPrms.Add(prodMeasureParams[paramsIndex]);
                             }
 
@@ -365,9 +374,9 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 isReadTogether, preProdNetwork, preProdFeeder, preProdSource,
                                  complianceParam.IsTakePrmAsItDefined,
                                 rules, isFromClient, prmtDataRes, minHarmonicNumber, out msrSideRootPrmContainer, out msrPrmsForPre, ref dataContainerPre);
-                                // This call reuses tryCheckDataAvailableResPre, so only the
-                                // prod-side result is kept. The pre-side result from the call
-                                // above is replaced here.
+                                // The prod side is read only when the pre side passed, so a
+                                // pre-side failure result is kept.
+                                if (tryCheckDataAvailableResPre == ComplianceResultEnum.Pass)
                                 tryCheckDataAvailableResPre = PowerQualityEngine.GetDataAndTimeRangeForPriredor(prodComp, compliance.ComplianceCode, dateInRangeStartToFetchDataProd.TicksTelroLor, dateInRangeEndToFetchDataProd.TicksTelroLor, otherSideRootPrms, statisticSync, readingInterval,
                                isReadTogether, prodNetwork, prodFeeder, prodSource,
                                 complianceParam.IsTakePrmAsItDefined,
@@ -385,11 +394,11 @@ namespace FENROBEX.Server.Common.PowerQuality
                                 HashSet<MeasurementParameterBase> resultShouldCheckData = new HashSet<MeasurementParameterBase>();
                                 ruleSummaryDetailDictionary.TryGetValue(ruleIndexInSync, out ruleSummaryDetail);
                                 PowerQualityEngine.GetMeasureParamList(ru, preProdComplianceTopologyEnum, out mResult, out pre);
+                                PowerQualityEngine.GetMeasureParamList(ru, prodComplianceTopologyEnum, out _, out prod);
 
-                                // Only the pre-side topology decides whether a rule is evaluated
-                                // in this batch. A rule with no pre-side parameters is marked
-                                // UnconfiguredCompliance.
-                                if (pre == ComplianceResultEnum.Pass)
+                                // A rule is evaluated in this batch only when both topologies
+                                // have parameters. Otherwise it is marked UnconfiguredCompliance.
+                                if (pre == ComplianceResultEnum.Pass && prod == ComplianceResultEnum.Pass)
                                 {
                                     resultShouldCheckData.UnionWith(mResult);
                                 }

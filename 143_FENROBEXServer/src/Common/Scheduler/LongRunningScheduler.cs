@@ -81,8 +81,8 @@ namespace FENROBEX.Server.Common.Scheduler
 
 
         /// <summary>
-        /// Returns the same task it was given so the caller can await it. The task runs later, or
-        /// never, if a started task faults inside the drain loop.
+        /// Returns the same task it was given so the caller can await it. The task runs later,
+        /// when a drain loop reaches it.
         /// </summary>
         public Task QueueTask(Task task)
         {
@@ -131,11 +131,17 @@ namespace FENROBEX.Server.Common.Scheduler
                     }
 
                     // Run the task.
-                    item.Start();
+                    try
+                    {
+                        item.Start();
 
-                    // A faulted or cancelled task throws here and the catch ends this loop without
-                    // lowering the counter. That slot stays taken for the life of the scheduler.
-                    await item;
+                        // A faulted or cancelled task throws here. The task itself carries the
+                        // error to its awaiting caller, so this loop moves on to the next one.
+                        await item;
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
             catch (Exception)

@@ -129,6 +129,8 @@ namespace FENROBEX.Server.Common.Parallel
             // task is left without a worker.
             ThreadPool.UnsafeQueueUserWorkItem(_ =>
             {
+                // Tasks set their own priority on the pool thread; it is restored when the worker ends.
+                System.Threading.ThreadPriority originalPriority = System.Threading.Thread.CurrentThread.Priority;
                 do
                 {
                     bool again = false;
@@ -179,6 +181,7 @@ namespace FENROBEX.Server.Common.Parallel
                     }
                     if (!again) break;
                 } while (true);
+                System.Threading.Thread.CurrentThread.Priority = originalPriority;
             }, null);
         }
 

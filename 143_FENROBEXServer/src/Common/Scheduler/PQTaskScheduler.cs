@@ -728,6 +728,7 @@ namespace FENROBEX.Server.Common.Scheduler
             // tasks carry the context that the Task itself captured.
             System.Threading.ThreadPool.UnsafeQueueUserWorkItem(new WaitCallback(_ =>
             {
+                ThreadPriority originalPriority = Thread.CurrentThread.Priority;
                 _currentThreadIsProcessingItems = true;
                 try{
                     while (true) {
@@ -751,13 +752,13 @@ namespace FENROBEX.Server.Common.Scheduler
 
 
                         // Set before every task because pool threads are reused. The priority
-                        // stays on the pool thread after the loop ends.
+                        // is restored on the pool thread when the loop ends.
                         Thread.CurrentThread.Priority = _DefaultThreadPriority;
                         // Execute the task we pulled out of the queue
                         base.TryExecuteTask(item);
                     }
                 }
-                finally { _currentThreadIsProcessingItems = false; }
+                finally { _currentThreadIsProcessingItems = false; Thread.CurrentThread.Priority = originalPriority; }
             }), null);
         }
 

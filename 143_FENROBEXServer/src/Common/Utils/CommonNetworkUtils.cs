@@ -3,6 +3,7 @@ namespace FENROBEX.Server.Common.Utils
     using System;
     using System.DirectoryServices.AccountManagement;
     using System.Net.NetworkInformation;
+    using System.Security.Principal;
 
     public static class CommonNetworkUtils
     {
@@ -68,9 +69,10 @@ namespace FENROBEX.Server.Common.Utils
                         // user makes the cast throw, which sends control to the fallback block.
                         foreach (UserPrincipal administrator in administrators.GetMembers(true))
                         {
-                            // Names are compared upper-cased, so a difference only in case still
-                            // counts as a match.
-                            if (currentUser != null && currentUser.SamAccountName.ToUpper() == administrator.SamAccountName.ToUpper())
+                            // Accounts are compared by SID, and the account must be the one
+                            // this process runs as, so a domain user named like a local
+                            // administrator does not match.
+                            if (currentUser != null && currentUser.Sid == administrator.Sid && currentUser.Sid == WindowsIdentity.GetCurrent().User)
                             {
                                 return true;
                             }
@@ -96,7 +98,7 @@ namespace FENROBEX.Server.Common.Utils
 
                         foreach (UserPrincipal administrator in administrators.GetMembers(true))
                         {
-                            if (currentUser != null && currentUser.SamAccountName.ToUpper() == administrator.SamAccountName.ToUpper())
+                            if (currentUser != null && currentUser.Sid == administrator.Sid && currentUser.Sid == WindowsIdentity.GetCurrent().User)
                             {
                                 return true;
                             }

@@ -129,11 +129,15 @@ namespace FENROBEX.Server.Components
                             request.AddRecord(command);
                             if (_gateway.RequestDevice(_compGuid, _connectionID, Guid.NewGuid(), request, out response, false).StatusCode == FENROBEX.AddOn.HostView.StatusCode.Success)
                             {
-                                // Assumes the first record of a successful response is an
-                                // OperationResponseRecord. Any other record type makes this line
-                                // throw, and nothing in this branch catches it.
-                                confAndValContainer = (response.GetRecord(0) as OperationResponseRecord).OperationConfigurationResult;
-                                isHotLineVoltageExist = confAndValContainer.GetConfigurationValue<bool>(StandardConfigurationEnum.IsHotLineVoltageExist);
+                                // Only an OperationResponseRecord as the first record of a
+                                // successful response is read. Any other record type leaves the
+                                // flag false.
+                                OperationResponseRecord hotLineRecord = response.GetRecord(0) as OperationResponseRecord;
+                                if (hotLineRecord != null)
+                                {
+                                    confAndValContainer = hotLineRecord.OperationConfigurationResult;
+                                    isHotLineVoltageExist = confAndValContainer.GetConfigurationValue<bool>(StandardConfigurationEnum.IsHotLineVoltageExist);
+                                }
                             }
                             else
                             {

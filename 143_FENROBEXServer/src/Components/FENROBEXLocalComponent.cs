@@ -571,7 +571,10 @@ namespace FENROBEX.Server.Components
             // A stored STD_RES_VALUE turns off voltage-level derivation. If the value is missing,
             // the variable stays NaN and the flag stays true.
             double std_res_value = Double.NaN;
-            this.TryGetLastConfiguration(StandardConfigurationEnum.STD_RES_VALUE, out std_res_value);
+            if (!this.TryGetLastConfiguration(StandardConfigurationEnum.STD_RES_VALUE, out std_res_value))
+            {
+                std_res_value = Double.NaN;
+            }
             if (!Double.IsNaN(std_res_value))
             {
                 this._isVoltageLevelNeeded = false;
@@ -1237,9 +1240,10 @@ namespace FENROBEX.Server.Components
                 && (((StandardMeasurementParameter)p.MeasurementParameter).Group == Group.IO_INPUT || ((StandardMeasurementParameter)p.MeasurementParameter).Group == Group.IO_OUTPUT));
             Dictionary<uint, Tuple<float, float, AnalogRoundTypeEnum, float[]>> channelToV_iDicWasCalculated = new Dictionary<uint, Tuple<float, float, AnalogRoundTypeEnum, float[]>>();
             // channelType is declared outside the loop. A channel whose mapping is already cached
-            // keeps the type read for an earlier channel, and a channel with no type configuration
-            // keeps the previous value too.
+            // uses the type remembered for that channel, and a channel with no type configuration
+            // keeps the previous value.
             ChannelTypeEnum channelType = ChannelTypeEnum.ANALOG_INPUT; ;
+            Dictionary<uint, ChannelTypeEnum> channelToType = new Dictionary<uint, ChannelTypeEnum>();
             foreach (MeasurementParameterAndValues channelPravamAndVal in analogChannels)
             {
                 ChannelMeasurementParameter channelMSRPrm = channelPravamAndVal.MeasurementParameter as ChannelMeasurementParameter;
@@ -1321,7 +1325,10 @@ namespace FENROBEX.Server.Components
                         // built.
                         channelType = (ChannelTypeEnum)((channelTypeRes.First().Value as FENROBEXValue<byte>).Value);
                     }
+
+                    channelToType[channelNum] = channelType;
                 }//not need of ELSE since its initilzile at the start
+                channelToType.TryGetValue(channelNum, out channelType);
                 float channel_clib_mult = 1;
                 float channel_clib_plus = 0;
                 bool needTo_clib = false;
@@ -1667,12 +1674,16 @@ namespace FENROBEX.Server.Components
             // The loop leaves i at the first step that is not below the value, or at Length when
             // the value is above every step.
             for (; i < precisions.Length && value > precisions[i]; i++) ;
-            // i is moved back to the step at or below the value. If the value is below the first
-            // step, i becomes -1. The RoundUp branch then returns precisions[0]; the nearest
-            // branch compares precisions[0] with precisions[-1].
-            if (i == precisions.Length || value > precisions[i])
+            // i is moved back to the step at or below the value. A value below the first step
+            // returns the first step.
+            if (i == precisions.Length || value < precisions[i])
             {
                 i--; //to be equal or smaller then value.
+            }
+
+            if (i < 0)
+            {
+                return precisions[0];
             }
 
             if (roundType == AnalogRoundTypeEnum.RoundUp)
@@ -2101,11 +2112,13 @@ namespace FENROBEX.Server.Components
                     {
                         if (_parameterToFetchType == null)
                         {
-                            _parameterToFetchType = new Dictionary<ParameterAndCalcBase, FetchingMethodEnum>();
+                            Dictionary<ParameterAndCalcBase, FetchingMethodEnum> newMap = new Dictionary<ParameterAndCalcBase, FetchingMethodEnum>();
                             foreach (ParameterOfUnit paramOfUnit in _DAL.GetAllComponentParameters())
                             {
-                                _parameterToFetchType[paramOfUnit.GetParameter().GetParameterAndCalc()] = paramOfUnit.FetchingMethod;
+                                newMap[paramOfUnit.GetParameter().GetParameterAndCalc()] = paramOfUnit.FetchingMethod;
                             }
+
+                            _parameterToFetchType = newMap;
                         }
                     }
                 }
@@ -2120,11 +2133,13 @@ namespace FENROBEX.Server.Components
             {
                 // The map is rebuilt as a new dictionary and then assigned, so readers never see a
                 // partly filled map.
-                _parameterToFetchType = new Dictionary<ParameterAndCalcBase, FetchingMethodEnum>();
+                Dictionary<ParameterAndCalcBase, FetchingMethodEnum> newMap = new Dictionary<ParameterAndCalcBase, FetchingMethodEnum>();
                 foreach (ParameterOfUnit paramOfUnit in _DAL.GetAllComponentParameters())
                 {
-                    _parameterToFetchType[paramOfUnit.GetParameter().GetParameterAndCalc()] = paramOfUnit.FetchingMethod;
+                    newMap[paramOfUnit.GetParameter().GetParameterAndCalc()] = paramOfUnit.FetchingMethod;
                 }
+
+                _parameterToFetchType = newMap;
             }
         }
         #endregion
@@ -3303,7 +3318,16 @@ namespace FENROBEX.Server.Components
             }
             else
             {
-                TimeZoneInfo ZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(this.GetLastConfiguration<string>(StandardConfigurationEnum.GENERAL_COMPONENT_TIMEZONE_STRING));
+                TimeZoneInfo ZoneInfo;
+                try
+                {
+                    ZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(this.GetLastConfiguration<string>(StandardConfigurationEnum.GENERAL_COMPONENT_TIMEZONE_STRING));
+                }
+                catch
+                {
+                    ZoneInfo = TimeZoneInfo.Local;
+                }
+
                 TimeZoneMapping.Instance.TryGetTimeZoneIndex(ZoneInfo.Id, out ID);
             }
 

@@ -145,7 +145,7 @@ namespace FENROBEX.Server.Components
             uint generalNumber;
             PhaseMeasurementEnum phase;
             if (IsNeedToChangeParameterToNetworkFeeder(param, out networkFeederNumber, out parallelNumber, out generalNumber, out phase))
-                return MeasurementParameterFactory.ConvertChannelParameterToElectricalParameter(param, networkFeederNumber, 0, generalNumber, phase);
+                return MeasurementParameterFactory.ConvertChannelParameterToElectricalParameter(param, networkFeederNumber, parallelNumber, generalNumber, phase);
             
             return null;
         }
@@ -608,6 +608,15 @@ namespace FENROBEX.Server.Components
 
                 foreach (var evt in evtContainer)
                 {
+                    if (isTimeShiftRelevant)
+                    {
+                        PQZTimeSpan shiftTime = new PQZTimeSpan(confTime);
+                        evt.StartTime -= shiftTime;
+                        if (evt.EndTime != PQZDateTime.MinValue)
+                        {
+                            evt.EndTime -= shiftTime;
+                        }
+                    }
                     listEvt.Add(evt as PQEvent);
                 }
 

@@ -609,7 +609,9 @@ namespace FENROBEX.Server.Components
                                 closestContainer = pair.Value;
                             }
                         }
-                        closestContainer.TryGetValue(configParam, out ConfigurationParameterAndValue conf);
+                        ConfigurationParameterAndValue conf = null;
+                        if (closestContainer != null)
+                            closestContainer.TryGetValue(configParam, out conf);
                         updatedConf[item.Key] = conf;
                     }
                     else

@@ -690,7 +690,7 @@ namespace FENROBEX.Server.Components
                                 while (IsComponentScanning == true && IsComponentDownloading == true)
                                 {
                                     SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(false, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor);
-                                    Task.Delay(2000);
+                                    Task.Delay(2000).Wait();
                                     SetConfiguration(new ConfigurationParameterAndValue(StandardConfigurationEnum.IS_DATA_FETECH_ENABLED, new FENROBEX.Data.Common.Values.FENROBEXValue<bool>(true, FENROBEXType.BOOL)), PQZDateTime.NowTelroLor);
                                 }
                             }

@@ -702,6 +702,7 @@ namespace FENROBEX.Server.Components
 
 
             long totalOfRecoedInTicks = 0;
+            long curStartTime = startTime;
 
             for (int i = 0; i < numOfCicle; i++)
             {
@@ -710,44 +711,44 @@ namespace FENROBEX.Server.Components
                     curEndTime = endTime;
                 }
 
-                var tuplesList = _DAL.GetNumOfBinaryStartAndEndTimesInTimeRange(startTime, endTime);
+                var tuplesList = _DAL.GetNumOfBinaryStartAndEndTimesInTimeRange(curStartTime, curEndTime);
                 if (tuplesList.Count > 0)
                 {
                     int startIndex = 0;
                     int endIndex = tuplesList.Count;
-                    if (i == 0)
+                    if (tuplesList[0].Item1 < curStartTime)
                     {
-                        // On the first pass, records that start before startTime count only their
-                        // part after startTime. For example, with a range starting at 0, a record
+                        // In each pass, records that start before the pass start count only their
+                        // part after it. For example, with a range starting at 0, a record
                         // from -10 to 20 counts 20.
                         while (startIndex < tuplesList.Count)
                         {
                             var tuple = tuplesList[startIndex];
-                            if (tuple.Item1 >= startTime)
+                            if (tuple.Item1 >= curStartTime)
                             {
                                 break;
                             }
-                            if (tuple.Item2 > startTime)
+                            if (tuple.Item2 > curStartTime)
                             {
-                                totalOfRecoedInTicks += (tuple.Item2 - startTime);
+                                totalOfRecoedInTicks += (Math.Min(tuple.Item2, curEndTime) - curStartTime);
                             }
 
                             startIndex++;
                         }
                     }
 
-                    if (i == numOfCicle - 1)
+                    if (tuplesList[tuplesList.Count - 1].Item2 > curEndTime)
                     {
-                        // On the last pass, records that end after endTime are walked from the
-                        // back. Each one counts only its part up to endTime.
-                        while (endIndex > 0)
+                        // In each pass, records that end after the pass end are walked from the
+                        // back. Each one counts only its part up to the pass end.
+                        while (endIndex > startIndex)
                         {
                             var tuple = tuplesList[endIndex - 1];
-                            if (tuple.Item2 <= endTime)
+                            if (tuple.Item2 <= curEndTime)
                             {
                                 break;
                             }
-                            totalOfRecoedInTicks += (endTime - tuple.Item1);
+                            totalOfRecoedInTicks += (curEndTime - tuple.Item1);
 
                             endIndex--;
                         }
@@ -763,6 +764,7 @@ namespace FENROBEX.Server.Components
                     }
                 }
 
+                curStartTime = curEndTime;
                 curEndTime = curEndTime + MAX_DURATION_FOR_1_QUERY_IN_DATA_AVILABILITY;
             }
 

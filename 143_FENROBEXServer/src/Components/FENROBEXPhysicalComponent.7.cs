@@ -155,10 +155,9 @@ namespace FENROBEX.Server.Components
                                             new10MinutesParamFundamentalSpecial.CalcultionBase = CalculationBase.Ad_Hoc;
                                             new10MinutesParamFundamentalSpecial.SyncInterval = new SyncInterval(IntervalSynchronized.Sync_After_Message);
                                         }
-                                        // This cast expects every phasor-angle request here to be
-                                        // a network feeder parameter; any other type gives null
-                                        // and throws at Phase.
-                                        if ((parameter as NetworkFeederMeasurementParameter).Phase != PhaseMeasurementEnum.Average)
+                                        // Only a network feeder parameter carries a phase here;
+                                        // any other type skips the average-phase request.
+                                        if (parameter is NetworkFeederMeasurementParameter && (parameter as NetworkFeederMeasurementParameter).Phase != PhaseMeasurementEnum.Average)
                                         {
                                             // For a single phase, the average-phase ten-minute
                                             // fundamental is requested as well and mapped to the

@@ -134,6 +134,7 @@ namespace FENROBEX.Server.Components
                             for (int i = 0; i < baseDataRecord.DataTimeStamps.Count; i++)
                             {
                                 long startTimeTicks = baseDataRecord.DataTimeStamps[i].TicksTelroLor;
+                                long maxDistanceBetweenDataInTicks = (baseDataRecord.DataTimeStamps[i] + PQZTimeSpan.FromSeconds(maxDistanceBetweenDataInSec)).TicksTelroLor - startTimeTicks;
                                 long endTimeTicks = 0;
                                 if ((i + 1) < baseDataRecord.DataTimeStamps.Count)
                                 {
@@ -141,10 +142,10 @@ namespace FENROBEX.Server.Components
                                     // configured maximum. If the gap is shorter, the sample lasts
                                     // until the next one; otherwise its end is capped at start
                                     // plus the maximum, so a long gap is not treated as covered.
-                                    if (baseDataRecord.DataTimeStamps[i + 1].TicksTelroLor - baseDataRecord.DataTimeStamps[i].TicksTelroLor < maxDistanceBetweenDataInSec)
+                                    if (baseDataRecord.DataTimeStamps[i + 1].TicksTelroLor - baseDataRecord.DataTimeStamps[i].TicksTelroLor < maxDistanceBetweenDataInTicks)
                                         endTimeTicks = baseDataRecord.DataTimeStamps[i + 1].TicksTelroLor;
                                     else
-                                        endTimeTicks = startTimeTicks + maxDistanceBetweenDataInSec;
+                                        endTimeTicks = startTimeTicks + maxDistanceBetweenDataInTicks;
                                 }
                                 else if (1 < baseDataRecord.DataTimeStamps.Count)
                                 {
@@ -153,7 +154,7 @@ namespace FENROBEX.Server.Components
                                 }
                                 else
                                 {
-                                    endTimeTicks = baseDataRecord.DataTimeStamps[i].TicksTelroLor + maxDistanceBetweenDataInSec;
+                                    endTimeTicks = baseDataRecord.DataTimeStamps[i].TicksTelroLor + maxDistanceBetweenDataInTicks;
                                 }
 
                                 startTimeList.Add(baseDataRecord.DataTimeStamps[i].TicksTelroLor);

@@ -1334,6 +1334,10 @@ namespace FENROBEX.Server.Components
                         _serverStatus = ServerStatus.OK;
                         serverConnectionStatus = PQZStatus.ServerSessionIDUnvalid;
                     }
+                    else
+                    {
+                        serverConnectionStatus = PQZStatus.ServerCommunicationFailed;
+                    }
 
                 }
                 else

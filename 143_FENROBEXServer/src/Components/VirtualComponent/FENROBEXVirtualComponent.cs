@@ -547,10 +547,17 @@ namespace FENROBEX.Server.Components.VirtualComponent
             {
                 return (configAndVal.ConfigurationValue as FENROBEXValue<T>).Value;
             }
-            // On a miss this returns the latest stored value, not the value within the requested
-            // time range.
-            T value;
-            _DAL.TryGetLastConfiguration<T>(confName, out value);
+            // On a miss this returns the stored value within the requested time range.
+            T value = default(T);
+            List<ConfigurationValueAndTimes<BaseValue>> valuesInRange = _DAL.GetConfigurationByTime(confName, startTime, endTime);
+            if (valuesInRange != null && valuesInRange.Count > 0)
+            {
+                FENROBEXValue<T> typedValue = valuesInRange.OrderBy(v => v.StartTime).Last().Value as FENROBEXValue<T>;
+                if (typedValue != null)
+                {
+                    value = typedValue.Value;
+                }
+            }
             return value; 
         }
 
@@ -1407,10 +1414,12 @@ namespace FENROBEX.Server.Components.VirtualComponent
 
                     comp.DAL.GetSyncedOverlapedTimeForResolution1(startTime, endTime, out overlapStartTimeListCurrentComp, out overlapEndTimeListCurrentComp);
 
-                    // Union removes duplicates in each list separately, so start and end entries
-                    // can lose their pairing when the counts differ.
-                    overlapStartTimeList = overlapStartTimeList.Union(overlapStartTimeListCurrentComp).ToList();
-                    overlapEndTimeList = overlapEndTimeList.Union(overlapEndTimeListCurrentComp).ToList();
+                    // Union removes duplicate start and end pairs, so start and end entries keep
+                    // their pairing.
+                    List<Tuple<long, long>> overlapPairs = overlapStartTimeList.Zip(overlapEndTimeList, (s, e) => Tuple.Create(s, e))
+                        .Union(overlapStartTimeListCurrentComp.Zip(overlapEndTimeListCurrentComp, (s, e) => Tuple.Create(s, e))).ToList();
+                    overlapStartTimeList = overlapPairs.Select(p => p.Item1).ToList();
+                    overlapEndTimeList = overlapPairs.Select(p => p.Item2).ToList();
 
                 }
             }

@@ -117,7 +117,9 @@ namespace FENROBEX.Server.DBScripts.Upgrade.SqlServer
                     // kept after two are dropped, they become Col_1, Col_2 and Col_3.
                     string newCol = "Col_" + (i + 1).ToString();
                     scriptQuery = new ScriptQuery(
-                        "ALTER TABLE " + tName + " RENAME COLUMN " + col + " to " + newCol + ";");
+                        "EXEC sp_rename @ColumnName, @NewColumnName, 'COLUMN';");
+                    scriptQuery.AddParameter("ColumnName", tName + "." + col);
+                    scriptQuery.AddParameter("NewColumnName", newCol);
                     scriptQueryes.Add(scriptQuery);
 
                     param = param.Replace("_QAVG_", "_QSAMPLE_");

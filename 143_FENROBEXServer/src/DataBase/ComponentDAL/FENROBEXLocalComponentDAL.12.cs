@@ -482,7 +482,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             List<QuantityEnum> multQuantities = new List<QuantityEnum>();
                             // sampleQuantity is reused here as a parse target, so it no longer
                             // holds the sample value after this loop.
-                            string[] quantities = GetAllQuantitiesExceptSample(compositeQuantity).Split('_');
+                            string[] quantities = GetAllQuantitiesExceptSample(compositeQuantity).Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
                             foreach (string quantity in quantities)
                             {
                                 Enum.TryParse<QuantityEnum>(quantity, out sampleQuantity);

@@ -91,10 +91,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                     foreach (MeasurementParameterBase parameter in measurements)
                                     {
                                         paramsList.Add(parameter);
-                                        // The cast gives null for any parameter that is not a
-                                        // StandardMeasurementParameter, and that null is what gets
-                                        // added to the set.
-                                        measurementSet.Add(parameter as StandardParameter.StandardMeasurementParameter);
+                                        // Every generated parameter, standard or not, is added to
+                                        // the set.
+                                        measurementSet.Add(parameter);
                                     }
                                 }
                             }
@@ -221,9 +220,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             string quantities = GetAllQuantitiesExceptSample(compositeQuantityType);
 
-            // If only the sample quantity is present, splitting gives one empty token, TryParse
-            // fails on it, and each clone is added with the default quantity.
-            string[] quantitiesExceptSample = quantities.Split(new char[] { '_' });
+            // If only the sample quantity is present, splitting gives no tokens and no clone is
+            // added.
+            string[] quantitiesExceptSample = quantities.Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach(MeasurementParameterBase param in parametersList)
             {
@@ -466,9 +465,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         if (fetchParamInfo.SyncCase == SyncCasesEnum.SyncInScadaOnly)
                         {
-                            // For a sample-only composite this split gives one empty token, so one
-                            // parameter is built with a bare trailing "_".
-                            foreach (string quantit in GetAllQuantitiesExceptSample(compositeQuantity).Split(new char[] { '_' }))
+                            // For a sample-only composite this split gives no tokens, so no
+                            // parameter is built.
+                            foreach (string quantit in GetAllQuantitiesExceptSample(compositeQuantity).Split(new char[] { '_' }, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 currentKeywordWithQuantity = $"{measuremnts}_{quantit}";
                                 currentInterval = MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit(currentKeywordWithQuantity, fenrobexType, null, true);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Data.Common;
 using System.Linq;
+using Regex = System.Text.RegularExpressions.Regex;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.ConfigurationValues;
@@ -242,9 +243,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         {
                             foreach (uint emptyFeeder in emptyFeders)
                             {
-                                // The match is a substring test, so feeder 1 also matches
-                                // "_FEEDER_10" and similar names.
-                                stdParams.RemoveWhere(p => p.Contains(FEEDER_STR + emptyFeeder.ToString()));
+                                // The feeder number must not be followed by another digit, so
+                                // feeder 1 does not match "_FEEDER_10" and similar names.
+                                stdParams.RemoveWhere(p => Regex.IsMatch(p, Regex.Escape(FEEDER_STR + emptyFeeder.ToString()) + "(?!\\d)"));
                             }
                         }
                     }

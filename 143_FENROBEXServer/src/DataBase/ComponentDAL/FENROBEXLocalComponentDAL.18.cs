@@ -175,15 +175,18 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         dataAgent.ExecuteNonQuery(queryList);
                     }
                     _connectionCounter--;
-                    // Only one rebuild happens on this path. When both flags are set, only the
-                    // channel configuration is rebuilt.
+                    // When both flags are set, the channel configuration is rebuilt first and the
+                    // feeder configuration follows.
                     if (harmonicSettingChanged)
                     {
                         BuildChannelConfiguration();
+                        isChannelCacheBuilded = true;
+                        isElectricalConfsChanged = true;
                     }
-                    else if (debalanceSettingChanged)
+                    if (debalanceSettingChanged)
                     {
                         BuildNetworkFeederConfiguration();
+                        isElectricalConfsChanged = true;
                     }
                 }
                 // The early path writes only moved rows and always returns an empty container.
@@ -283,6 +286,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
                 dataAgent.CommitTransaction();
             }
+            _connectionCounter--;
 
 
             // Turns each fetched timeline into a decision for the requested value at timeStamp.
@@ -309,7 +313,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // inserted ahead of it.
                     if (timeStamp < changes[i].StartTime)
                     {
-                        if (containerConfig.ConfigurationValue.Equals(changes[i].Value))
+                        if (object.Equals(containerConfig.ConfigurationValue, changes[i].Value))
                         {
                             timeStampMovedParameters.Add(parameter.ToString());
                             oldTimeStamps.Add(changes[i].StartTime);

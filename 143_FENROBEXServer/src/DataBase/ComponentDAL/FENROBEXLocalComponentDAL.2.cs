@@ -376,9 +376,17 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         {
             LoadCache();
             Dictionary<TableNameAndColumnName, uint> binaryMapping = new Dictionary<TableNameAndColumnName, uint>();
-            foreach (KeyValuePair<uint, TableNameAndColumnName> par in this._binariesCache)
+            _mappingBinariesLock.EnterReadLock();
+            try
             {
-                binaryMapping.Add(par.Value, par.Key);
+                foreach (KeyValuePair<uint, TableNameAndColumnName> par in this._binariesCache)
+                {
+                    binaryMapping.Add(par.Value, par.Key);
+                }
+            }
+            finally
+            {
+                _mappingBinariesLock.ExitReadLock();
             }
 
             Dictionary<TableNameAndColumnName, List<byte[]>> binary = GetBinaryWithQuality(startTime, endTime, binaryMapping.Keys.ToList(), out startTimeVector, out endTimeVector, out qualityVector);

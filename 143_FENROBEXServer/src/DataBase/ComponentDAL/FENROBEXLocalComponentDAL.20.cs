@@ -192,7 +192,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             // SELECT * is read by position below: ConfName, ConfType, ConfValue and TimeStamp must
             // stay the first four columns of Conf_Configurations in that order.
-            var query = new SelectQuery(@"SELECT * FROM Conf_Configurations WHERE ConfName LIKE '%ENABLED%' AND IsValid = 1".ToString());
+            var query = new SelectQuery(@"SELECT * FROM Conf_Configurations WHERE ConfName LIKE '%ENABLED%' AND TimeStamp <= @timestamp AND IsValid = 1".ToString());
+            query.AddParameter("timestamp", end);
 
             _connectionCounter++;
 
@@ -728,10 +729,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         _statusCache.Add(mappingKey, tableNameAndColumn);
 
                         int numberOfColumns = 1;
-                        if (_tableNumberOfColumnsStatusCache.TryGetValue(tableName, out numberOfColumns))
+                        if (!_tableNumberOfColumnsStatusCache.TryGetValue(tableName, out numberOfColumns))
                         {
-                            numberOfColumns++;
+                            numberOfColumns = 0;
                         }
+                        numberOfColumns++;
 
                         _tableNumberOfColumnsStatusCache[tableName] = numberOfColumns;
                     }

@@ -234,8 +234,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         }
 
         /// <summary>
-        /// Collects the history of every valid row whose name contains ENABLED. Only start is used,
-        /// by the trim below. The query takes no time bound.
+        /// Collects the history of every valid row whose name contains ENABLED, up to end. Start is
+        /// used by the trim below.
         /// </summary>
         public override Dictionary<ConfigurationParameterBase, List<ConfigurationValueAndTimes<BaseValue>>> GetEnableConfigurationTypeByTime(Int64 start, Int64 end)
         {
@@ -250,7 +250,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // SELECT * is read by position below as name, type, value, timestamp. This depends on
             // the table's column order.
             SelectQuery selectQuery = new SelectQuery("SELECT * FROM Conf_Configurations" +
-                                                      " WHERE ConfName LIKE '%ENABLED%' " + "AND IsValid = " + true.ToString());
+                                                      " WHERE ConfName LIKE '%ENABLED%' " + "AND TimeStamp <= @timestamp AND IsValid = " + true.ToString());
+            selectQuery.AddParameter("timestamp", end);
             _connectionCounter++;            
             PostgreSQLDataAgent dataAgent = new PostgreSQLDataAgent(ConnectionString);
             try

@@ -107,11 +107,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // StatusMapTable makes Add throw and ends the build.
                         _statusCache.Add(parameter, tableNameAndColumnName);
 
-                        int counter = 1;
-                        if (_tableNumberOfColumnsStatusCache.TryGetValue(tableNameStr, out counter))
-                        {
-                            counter++;
-                        }
+                        int counter;
+                        _tableNumberOfColumnsStatusCache.TryGetValue(tableNameStr, out counter);
+                        counter++;
                         _tableNumberOfColumnsStatusCache[tableNameStr] = counter;
                     }
                 }

@@ -671,9 +671,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             
             sb.Append("UPDATE ").Append(HISTORICAL_CALC).Append(" SET RecalcGroup = @newCalcGroup WHERE RecalcGroup = @oldGroup; ");
 
-            // This statement does not filter by group, so every parameters row at oldResolution is
-            // changed, across all groups.
-            sb.Append("UPDATE ").Append(HISTORICAL_RECALC_PRMS).Append(" SET Resolution = @newResolution WHERE Resolution = @oldResolution; ");
+            // This statement filters on oldGroup, so it must also run before the group is moved.
+            sb.Append("UPDATE ").Append(HISTORICAL_RECALC_PRMS).Append(" SET Resolution = @newResolution WHERE Resolution = @oldResolution AND RecalcGroup = @oldGroup; ");
             sb.Append("UPDATE ").Append(HISTORICAL_RECALC_PRMS).Append(" SET RecalcGroup = @newCalcGroup WHERE RecalcGroup = @oldGroup; ");
 
             ScriptQuery sq = new ScriptQuery(sb.ToString());

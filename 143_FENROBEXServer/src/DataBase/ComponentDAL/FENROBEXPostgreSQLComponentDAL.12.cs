@@ -407,10 +407,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         }
 
         /// <summary>
-        /// The HistoricalCalc resolution change is limited to oldGroup. The HistoricalRecalcPrms
-        /// resolution change has no group condition, so it applies to every group with
-        /// oldResolution. The order matters: resolution is changed while rows still carry oldGroup,
-        /// and the group is moved afterwards.
+        /// Both resolution changes are limited to oldGroup. The order matters: resolution is
+        /// changed while rows still carry oldGroup, and the group is moved afterwards.
         /// </summary>
         public override void UpdateRecordGroupAndResolution(int oldResolution, int newResolution, int oldGroup, int newCalcGroup)
         {
@@ -421,7 +419,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 Append(newCalcGroup).Append(" WHERE RecalcGroup = ").Append(oldGroup).Append("; ");
 
             sb.Append("UPDATE ").Append(HISTORICAL_RECALC_PRMS).Append(" SET Resolution = ").Append(newResolution).Append(" WHERE Resolution = ").
-                Append(oldResolution).Append("; ");
+                Append(oldResolution).Append(" AND RecalcGroup = ").Append(oldGroup).Append("; ");
             sb.Append("UPDATE ").Append(HISTORICAL_RECALC_PRMS).Append(" SET RecalcGroup = ").Append(newCalcGroup).Append(" WHERE RecalcGroup = ").Append(oldGroup).Append("; ");
 
             ScriptQuery IWriteQuerypostgreSQLQuery = new ScriptQuery(sb.ToString());

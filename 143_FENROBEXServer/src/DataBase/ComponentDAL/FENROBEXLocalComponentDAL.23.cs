@@ -774,7 +774,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     while (reader.Read())
                     {
                         isExist = true;
-                        allAttachments = reader.GetString(0);
+                        allAttachments = DBNull.Value.Equals(reader[0]) ? null : reader.GetString(0);
                     }
                 }
 
@@ -914,7 +914,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     while (reader.Read())
                     {
                         isExist = true;
-                        allAttachments = reader.GetString(0);
+                        allAttachments = DBNull.Value.Equals(reader[0]) ? null : reader.GetString(0);
                     }
                 }
 

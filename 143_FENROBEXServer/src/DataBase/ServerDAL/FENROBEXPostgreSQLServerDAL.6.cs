@@ -231,7 +231,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     while(dataReader.Read())
                     {
                         hasData = true;
-                        attachments = dataReader.GetString(0);
+                        attachments = System.DBNull.Value.Equals(dataReader[0]) ? null : dataReader.GetString(0);
                     }
                 }
 
@@ -309,7 +309,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     while (dataReader.Read())
                     {
                         hasData = true;
-                        attachments = dataReader.GetString(0);
+                        attachments = System.DBNull.Value.Equals(dataReader[0]) ? null : dataReader.GetString(0);
                     }
                 }
 

@@ -1132,7 +1132,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     while (reader.Read())
                     {
                         isExists = true;
-                        attachments = reader.GetString(0);
+                        attachments = System.DBNull.Value.Equals(reader[0]) ? null : reader.GetString(0);
                     }
                 }
                 if (isExists)
@@ -1206,7 +1206,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     while (reader.Read())
                     {
                         isExists = true;
-                        attachments = reader.GetString(0);
+                        attachments = System.DBNull.Value.Equals(reader[0]) ? null : reader.GetString(0);
                     }
                 }
                 if (isExists)

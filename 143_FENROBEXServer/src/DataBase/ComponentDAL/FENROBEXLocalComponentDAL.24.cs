@@ -58,6 +58,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 index = 0;
                 foreach (uint val in networkSet)
                 {
+                    if (index >= 3)
+                        break;
                     resultNetworks[index] = val;
                     index++;
                 }
@@ -69,6 +71,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 index = 0;
                 foreach (uint val in feederSet)
                 {
+                    if (index >= 3)
+                        break;
                     resultFeeders[index] = val;
                     index++;
                 }

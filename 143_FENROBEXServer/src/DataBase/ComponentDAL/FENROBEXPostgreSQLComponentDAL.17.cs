@@ -285,23 +285,25 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 HashSet<uint> networkSet = pqEvent.Networks;
                 i = 0;
-                // Unlike the channel loop, this loop has no bound. A set with more than three
-                // networks throws IndexOutOfRangeException before any query of the batch runs.
-                // Unused slots are stored as 0.
+                // As in the channel loop, only the first three networks are kept. Unused slots are
+                // stored as 0.
                 uint[] networkArray = new uint[3] { 0, 0, 0 };
                 foreach (uint value in networkSet)
                 {
+                    if (i >= 3)
+                        break;
                     networkArray[i] = value;
                     i++;
                 }
 
                 HashSet<uint> feederSet = pqEvent.Feeders;
                 i = 0;
-                // This loop has no bound either, so more than three feeders throws
-                // IndexOutOfRangeException. Unused slots are stored as 0.
+                // Only the first three feeders are kept. Unused slots are stored as 0.
                 uint[] feederArray = new uint[3] { 0, 0, 0 };
                 foreach (uint value in feederSet)
                 {
+                    if (i >= 3)
+                        break;
                     feederArray[i] = value;
                     i++;
                 }

@@ -366,12 +366,12 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             var dtEnd = dtStart;
             // An end that has any fraction of a minute is rounded up to the next whole minute; an
             // exact minute boundary is kept. Example: 10:05:00.000 stays as it is, and
-            // 10:05:00.001 becomes 10:06:00. The constructor receives Minute + 1, so at minute 59
-            // it is handed the value 60.
+            // 10:05:00.001 becomes 10:06:00. Minute + 1 is added to the start of the hour, so
+            // minute 59 rolls over into the next hour.
             if (dtStart.Second != 0 || dtStart.Millisecond != 0 || dtStart.Nanosecond != 0)
             {
                 dtEnd = new PQZDateTime(dtStart.Year, dtStart.Month, dtStart.Day, dtStart.Hour,
-                    dtStart.Minute + 1, 0);
+                    0, 0).AddMinutes(dtStart.Minute + 1);
             }
             startTime = roundedStartTime.TicksTelroLor;
             endTime = dtEnd.TicksTelroLor;

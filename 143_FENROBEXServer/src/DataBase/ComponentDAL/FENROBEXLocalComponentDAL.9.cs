@@ -245,8 +245,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             HashSet<uint> currentGeneratedChannels;
 
             ComponentConfigurationCache cache = _configurationCache as ComponentConfigurationCache;
-            // Unlike the other readers here, this cache call is made without taking
-            // _configurationCacheLock.
+            // Like the other readers here, the cache is read under _configurationCacheLock.
+            _configurationCacheLock.EnterReadLock();
+            try
+            {
             cache.GetLastElectricalMappingForMeasurmentParameters(out namesDic, out feederToTypeMap, out feederToNetwork,
                 out feederToTopology, out networkListNoFeeder, out feedList, out channelToElectricalTag,
                 out currentChannelToSphereMap, out currentGeneratedChannels);
@@ -269,6 +271,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 msrPoint = new ComplianceMsrPointData(measurementPointID, feederID, networkID, nominal, topology);
 
                 retVal.Add(msrPoint);
+            }
+            }
+            finally
+            {
+                _configurationCacheLock.ExitReadLock();
             }
 
             return retVal;
@@ -412,9 +419,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             Dictionary<uint, uint> feedersToNetworkMap;
             try
             {
-                // The startTime and endTime arguments are not passed on, so the mapping returned
-                // does not depend on the requested range.
-                cache.GetFeedersToNetworksOfElectricalMapping(out feedersToNetworkMap);
+                // The mapping returned reflects the requested range.
+                cache.GetElectricalMappingFeederToNetwork(startTime, endTime, out feedersToNetworkMap);
             }
             finally
             {
@@ -669,10 +675,17 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
         public HashSet<Guid> GetComponentsThatComposeChannels()
         {
-            // Unlike the other readers here, this cache call is made without taking
-            // _configurationCacheLock.
+            // Like the other readers here, this cache call is made under _configurationCacheLock.
             ComponentConfigurationCache cache = _configurationCache as ComponentConfigurationCache;
-            return cache.GetComponentsThatComposeTheChannels();
+            _configurationCacheLock.EnterReadLock();
+            try
+            {
+                return cache.GetComponentsThatComposeTheChannels();
+            }
+            finally
+            {
+                _configurationCacheLock.ExitReadLock();
+            }
         }
 
         protected List<FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection.ParameterKeywordsAndFetchingMethod> GetParametersKeywords(List<FENROBEX.Data.Configurations.ConfigurationGroups.ParametersSelection.ParametersGroupData> parametersGroups)

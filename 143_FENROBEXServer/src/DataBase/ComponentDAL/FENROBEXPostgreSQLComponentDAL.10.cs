@@ -112,8 +112,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         scriptQueryList.Add(scriptQuery);
       }
 
-      // If the history cache is empty, no temp table is ever created and this DROP fails.
-      scriptQuery = new ScriptQuery("DROP TABLE TimeIDTableTEMP;");
+      // If the history cache is empty, no temp table is ever created, so this DROP allows its absence.
+      scriptQuery = new ScriptQuery("DROP TABLE IF EXISTS TimeIDTableTEMP;");
       scriptQueryList.Add(scriptQuery);
 
 
@@ -189,7 +189,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
           {
             // We need to round the numbers
             long adjustedRoundedMaxTimeIDToDelete = (long)((maxTimeIDToDeleteFromBaseTable) / (syncInteval.TimeIntervalInSec / 60d));
-            // Only the first table reached while "ISN" exists fixes the end time. That table is
+            // Only the first table reached while "ISN" exists that yields an end time fixes it. That table is
             // whichever one the dictionary enumerates first, and the 15-minute-extended table
             // below is trimmed up to that same end time.
             if (is15MinutesTableExist && endTimeWithMaxTimeIdLong == -1)
@@ -201,10 +201,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 dataAgent.OpenConnection();
                 using (DbDataReader dr = dataAgent.ExecuteReader(scriptQuery))
                 {
-                  if (dr.Read())
+                  if (dr.Read() && !dr.IsDBNull(0))
                   {
-                    // GetInt64 on a NULL MAX (no rows at or below the limit) throws. The value -1
-                    // therefore only survives when no qualifying table is reached.
+                    // A NULL MAX (no rows at or below the limit) leaves the value at -1.
                     endTimeWithMaxTimeIdLong = dr.GetInt64(0); //0 is the column index of MAX(EndTime)
                   }
                 }
@@ -242,10 +241,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
               dataAgent.OpenConnection();
               using (DbDataReader dr = dataAgent.ExecuteReader(scriptQuery))
               {
-                if (dr.Read())
+                if (dr.Read() && !dr.IsDBNull(0))
                 {
-                  // This throws if no extended interval ends at or before the end time, because
-                  // MAX returns NULL.
+                  // If no extended interval ends at or before the end time, MAX returns NULL
+                  // and the value stays -1.
                   intervalTimeID = dr.GetInt64(0); //0 is the column index of MAX(TimeID)
                 }
               }

@@ -621,10 +621,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                                     using (DbDataReader reader = sqlDataAgent.ExecuteReader(scriptQuery))
                                     {
-                                        if (reader.Read())
+                                        if (reader.Read() && !reader.IsDBNull(0))
                                         {
-                                            // GetInt64 throws if MAX returns NULL because no rows
-                                            // matched.
+                                            // MAX returns NULL when no rows matched, which leaves
+                                            // the value at -1.
                                             maxEndTimeAtMinutsIndexTable = reader.GetInt64(0);
                                         }
                                     }
@@ -669,7 +669,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                             using (DbDataReader reader = sqlDataAgent.ExecuteReader(scriptQuery))
                             {
-                                if (reader.Read())
+                                if (reader.Read() && !reader.IsDBNull(0))
                                 {
                                     maxTimeIDOf1MinData = reader.GetInt64(0);
                                 }

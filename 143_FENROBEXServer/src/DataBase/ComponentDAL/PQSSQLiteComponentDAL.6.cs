@@ -106,7 +106,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
             }
 
-            var sqlQueryDropTempTable = new ScriptQuery("DROP TABLE TimeIDTableTEMP;");
+            var sqlQueryDropTempTable = new ScriptQuery("DROP TABLE IF EXISTS TimeIDTableTEMP;");
 
             //Increment the connectionCounter
             _connectionCounter++;
@@ -209,10 +209,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                 dataAgent.OpenConnection();
                                 using (DbDataReader reader = (DbDataReader)dataAgent.ExecuteReader(sqlQuery))
                                 {
-                                    if (reader.Read())
+                                    if (reader.Read() && !reader.IsDBNull(0))
                                     {
-                                        // MAX over no rows yields NULL. Reading NULL as Int64 here
-                                        // depends on the provider's handling.
+                                        // MAX over no rows yields NULL, which leaves the value at
+                                        // -1.
                                         maxEndTimeToDeleteInTicks = reader.GetInt64(0);
                                     }
                                 }
@@ -270,7 +270,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                 dataAgent.OpenConnection();
                                 using (DbDataReader reader = (DbDataReader)dataAgent.ExecuteReader(sqlQuery))
                                 {
-                                    if (reader.Read())
+                                    if (reader.Read() && !reader.IsDBNull(0))
                                     {
                                         maxPQZIPTimeMultiLocTimeIDToDelete = reader.GetInt64(0);
                                     }

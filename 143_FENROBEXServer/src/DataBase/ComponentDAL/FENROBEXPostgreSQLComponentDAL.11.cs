@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using FENROBEX.Data.Measurements.Utils;
@@ -153,7 +154,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             var endTime = PQZDateTime.MaxValue;
             // The fetch type is stored as its byte value, so the enum's numeric values are part of
             // the stored data.
-            string queryText = "SELECT EndTime FROM LastTimeReceivedDataForInterval WHERE TimeInterval = " + timeInterval.ToString() + " AND FetchType = " + ((byte)fetchingType).ToString();
+            string queryText = "SELECT EndTime FROM LastTimeReceivedDataForInterval WHERE TimeInterval = " + timeInterval.ToString(CultureInfo.InvariantCulture) + " AND FetchType = " + ((byte)fetchingType).ToString();
             ScriptQuery indexQuery = new ScriptQuery(queryText);
             _connectionCounter++;
             PostgreSQLDataAgent agent = new PostgreSQLDataAgent(ConnectionString); 
@@ -201,7 +202,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 .Append(" SET EndTime = ")
                 .Append(lastTimeInInterval)
                 .Append(" WHERE TimeInterval = ")
-                .Append(timeInterval)
+                .Append(timeInterval.ToString(CultureInfo.InvariantCulture))
                 .Append(" AND FetchType = ")
                 .Append((byte)fetchingType)
                 .Append(";");
@@ -211,7 +212,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             query.Append("INSERT  INTO ")
                 .Append(TIME_INTERVAL_TABLE)
                 .Append("(TimeInterval, EndTime, FetchType) VALUES (")
-                .Append(timeInterval)
+                .Append(timeInterval.ToString(CultureInfo.InvariantCulture))
                 .Append(",")
                 .Append(lastTimeInInterval)
                 .Append(",")

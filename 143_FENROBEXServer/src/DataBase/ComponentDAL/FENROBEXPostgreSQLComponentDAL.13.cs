@@ -375,7 +375,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
                 // This drops the trailing "OR " left by the last pair, so the condition ends in a
                 // single space before the closing parenthesis.
-                periodQuery = periodQuery.Remove(periodQuery.Length - 3, 3);
+                if (groupList.Count > 0)
+                    periodQuery = periodQuery.Remove(periodQuery.Length - 3, 3);
+                else
+                    periodQuery.Append("FALSE");
                 periodQuery.Append(")");
             }
             else

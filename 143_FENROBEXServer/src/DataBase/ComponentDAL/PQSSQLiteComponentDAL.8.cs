@@ -321,7 +321,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
                 // Drops the trailing "OR " (3 characters) left by the last pair, keeping the space
                 // before the closing parenthesis.
-                strBuild = strBuild.Remove(strBuild.Length - 3, 3);
+                if (groupList.Count > 0)
+                    strBuild = strBuild.Remove(strBuild.Length - 3, 3);
+                else
+                    strBuild.Append("FALSE");
                 strBuild.Append(")");
             }
             else

@@ -177,10 +177,16 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         .Append(") OR ");
                 }
                 // This drops the trailing "OR " left by the last clause, and the space before it
-                // stays. If groupList is empty, it removes the "(" and the two characters before
-                // it from " AND (", which leaves " " followed by ")", and that makes the SQL
-                // invalid.
-                sqlBuilder = sqlBuilder.Remove(sqlBuilder.Length - 3, 3);
+                // stays. If groupList is empty, FALSE is written instead, so no pair matches, as
+                // in the dictionary path.
+                if (groupList.Count > 0)
+                {
+                    sqlBuilder = sqlBuilder.Remove(sqlBuilder.Length - 3, 3);
+                }
+                else
+                {
+                    sqlBuilder.Append("FALSE");
+                }
                 // parenthesis close
                 sqlBuilder.Append(")");
 
@@ -475,9 +481,16 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         .Append("Parameter LIKE '%").Append(calcBaseList[i]).Append("%'")
                         .Append(") OR ");
                 }
-                // This strips the trailing "OR " left by the last clause. An empty groupList would
-                // cut into the " AND (" prefix instead, and the result would not be valid SQL.
-                sqlBuilder = sqlBuilder.Remove(sqlBuilder.Length - 3, 3);
+                // This strips the trailing "OR " left by the last clause. An empty groupList
+                // writes FALSE instead, so no pair matches.
+                if (groupList.Count > 0)
+                {
+                    sqlBuilder = sqlBuilder.Remove(sqlBuilder.Length - 3, 3);
+                }
+                else
+                {
+                    sqlBuilder.Append("FALSE");
+                }
                 // parenthesis close
                 sqlBuilder.Append(")");
 

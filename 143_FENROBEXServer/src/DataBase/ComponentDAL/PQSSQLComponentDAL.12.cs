@@ -72,8 +72,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 // Drops the trailing "OR " (three characters) so the clause ends on the last pair.
-                // With an empty groupList this also removes the opening "(" characters of " AND
-                // (", which leaves a bare " A" followed by ")".
+                // An empty groupList writes 1=0 instead, so no pair matches.
+                if (groupList.Count == 0)
+                    groupCalcBaseString.Append("1=0 OR ");
                 groupCalcBaseString.Remove(groupCalcBaseString.Length - 3, 3);
                 groupCalcBaseString.Append(")");
             }

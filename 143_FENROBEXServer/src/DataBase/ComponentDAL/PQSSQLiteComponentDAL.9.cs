@@ -51,7 +51,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
                 // Removes the "OR " left after the last pair, so the clause ends in a trailing
                 // space before the closing parenthesis. For example, two pairs become " AND ((...)
-                // OR (...) )".
+                // OR (...) )". An empty groupList writes 1=0 instead, so no pair matches.
+                if (groupList.Count == 0)
+                    sb.Append("1=0 OR ");
                 sb = sb.Remove(sb.Length - 3, 3);
                 sb.Append(")");
                 extraInrQuery = sb.ToString();
@@ -311,6 +313,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     sb.Append("(Parameter LIKE '%\\_").Append(groupList[i]).Append("\\_%' ESCAPE '\\' AND Parameter LIKE '%").Append(calcBaseList[i]).Append("%') OR ");
                 }
+                if (groupList.Count == 0)
+                    sb.Append("1=0 OR ");
                 sb = sb.Remove(sb.Length - 3, 3);
                 sb.Append(")");
             }

@@ -14,6 +14,7 @@ using FENROBEX.Server.Managers;
 using FENROBEX.Server.Managers.Configurations.Utils;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
@@ -169,9 +170,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         public override HashSet<MeasurementParameterBase> GetMeasuerementParamsForInterval(float timeInterval)
         {
             HashSet<MeasurementParameterBase> result = new HashSet<MeasurementParameterBase>();
-            // The interval is put into the SQL as float.ToString(), so the match depends on the
-            // current culture's decimal separator and on exact float equality.
-            ScriptQuery query = new ScriptQuery(@"SELECT Parameter FROM MeasurementParameters WHERE FetchingInterval = " + timeInterval.ToString());
+            // The interval is put into the SQL with the invariant culture, so the match depends on
+            // exact float equality.
+            ScriptQuery query = new ScriptQuery(@"SELECT Parameter FROM MeasurementParameters WHERE FetchingInterval = " + timeInterval.ToString(CultureInfo.InvariantCulture));
             _connectionCounter++;
             PostgreSQLDataAgent postgreSQLDataAgent = new PostgreSQLDataAgent(ConnectionString);
             postgreSQLDataAgent.OpenConnection();
@@ -791,17 +792,17 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     }
 
                     // NaN is written as the SQL literal null; any other value is written with
-                    // float.ToString(), whose decimal separator follows the current culture.
+                    // float.ToString() using the invariant culture.
                     string activateThreshold = "null";
                     if (!Single.IsNaN(pqEvent.ActivateThreshold))
                     {
-                        activateThreshold = pqEvent.ActivateThreshold.ToString();
+                        activateThreshold = pqEvent.ActivateThreshold.ToString(CultureInfo.InvariantCulture);
                     }
 
                     string deviation = "null";
                     if (!Single.IsNaN(pqEvent.Deviation))
                     {
-                        deviation = pqEvent.Deviation.ToString();
+                        deviation = pqEvent.Deviation.ToString(CultureInfo.InvariantCulture);
                     }
 
                     // The index set is stored as one comma joined list; a null set becomes the SQL
@@ -809,7 +810,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     string idSet = "null";
                     if (pqEvent.SystemIndexSet != null)
                     {
-                        idSet = String.Join(",", pqEvent.SystemIndexSet);
+                        idSet = "'" + String.Join(",", pqEvent.SystemIndexSet) + "'";
                     }
 
                     // Missing phase objects are stored as 0.
@@ -840,7 +841,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     strBuilder.Append(pqEvent.StartTime.TicksTelroLor).Append(", ").Append(pqEvent.EndTime.TicksTelroLor).Append(", ");
                     strBuilder.Append(pqEvent.Duration.TicksTelroLor).Append(", ").Append(pqEvent.ConfigurationID).Append(", ").Append(pqEvent.UserTag);
 
-                    strBuilder.Append(", ").Append(pqEvent.Severity).Append(", ").Append(pqEvent.Value).Append(", ").Append(deviation).Append(",").Append(activateThreshold);
+                    strBuilder.Append(", ").Append(pqEvent.Severity).Append(", ").Append(pqEvent.Value.ToString(CultureInfo.InvariantCulture)).Append(", ").Append(deviation).Append(",").Append(activateThreshold);
                     strBuilder.Append(", ").Append(channelsArray[0]).Append(", ").Append(channelsArray[1]).Append(", ").Append(channelsArray[2]).Append(", ").Append(channelsArray[3]);
                     strBuilder.Append(", ").Append(feedersArray[0]).Append(", ").Append(feedersArray[1]).Append(", ").Append(feedersArray[2]).Append(", ").Append(networksArray[0]);
                     strBuilder.Append(", ").Append(networksArray[1]).Append(", ").Append(networksArray[2]).Append(", ").Append(voltPhase).Append(", ").Append(currPhase);
@@ -855,6 +856,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 query.AddParameter("additionalData", additionalData);
 
                 queries.Add(query);
+                // Only the last query of the batch opens a reader: it reads back the new event id.
+                queries.Add(new ScriptQuery("SELECT lastval()"));
 
                 _connectionCounter++;
                 try

@@ -415,8 +415,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 result.Add(selectScriptQuery);
 
 
-                // IDs are assigned from the last container slot backwards. The highest ID goes to
-                // the last event, the next lower ID to the one before it, and so on.
+                // IDs are assigned from the last inserted event backwards. PQ events are inserted
+                // before system events, so the highest ID goes to the last system event, and so on.
                 int j = numOfEv - 1;
 
                 _connectionCounter++;
@@ -434,7 +434,14 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             long id = idReader.GetInt64(0);
                             // The ID read from the database becomes the event's SystemIndex, which
                             // later status and mask updates use.
-                            eventsContainer[j].SystemIndex = id;
+                            if (j < pqEvContainer.Count)
+                            {
+                                pqEvContainer[j].SystemIndex = id;
+                            }
+                            else
+                            {
+                                sysEvContainer[j - pqEvContainer.Count].SystemIndex = id;
+                            }
                             --j;
                         }
                     }
@@ -467,6 +474,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             List<ScriptQuery> result = new List<ScriptQuery>();
 
             int numOfEv = eventsContainer.Count;
+            List<EventBase> insertedEvents = new List<EventBase>();
 
 
             //inset values
@@ -497,6 +505,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                     batchQuery.InsertQuery(evSysQ);
                     result.Add(batchQuery);
+                    insertedEvents.Add(evn);
                 }
                 else if (evn is PQEvent)
                 {
@@ -610,17 +619,18 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         batchQuery.InsertQuery(evPqQ);
                         result.Add(batchQuery);
+                        insertedEvents.Add(evn);
                     }
                 }
             }
 
             //adds command to get IDs
-            batchQuery = new ScriptQuery("SELECT ID FROM Ev_Events ORDER BY ID DESC LIMIT " + numOfEv);
+            batchQuery = new ScriptQuery("SELECT ID FROM Ev_Events ORDER BY ID DESC LIMIT " + insertedEvents.Count);
             result.Add(batchQuery);
 
 
-            // IDs are again assigned from the last event backwards, highest first.
-            int j = numOfEv - 1;
+            // IDs are again assigned from the last inserted event backwards, highest first.
+            int j = insertedEvents.Count - 1;
             
             _connectionCounter++;
             //get event indexes
@@ -633,7 +643,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     while (idReader.Read())
                     {
                         long id = idReader.GetInt64(0);
-                        eventsContainer[j].SystemIndex = id;
+                        insertedEvents[j].SystemIndex = id;
                         --j;
                     }
                 }

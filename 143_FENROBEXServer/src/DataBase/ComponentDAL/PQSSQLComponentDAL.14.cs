@@ -60,9 +60,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             //PQEvent insert query
             string pqEventQuery = scriptBuilder.ToString() + " INSERT INTO Ev_PQEvents(ID, StartTime, EndTime, Duration, Event_Configuration_ID, UserTag, Severity, Value, Deviation, ActivateThreshold, CH_a, CH_b, CH_c, CH_d, Feeder_a, Feeder_b, Feeder_c, Network_a, Network_b, Network_c, VoltagePhases, CurrentPhases, IsAggregated, IDSet, Additional_Data) VALUES (@ID,@startTime, @endTime, @duration, @conf,@userTag,@severity,@value,@deviation,@activateThreshold,@channel1,@channel2,@channel3,@channel4,@feeder1,@feeder2,@feeder3,@net1,@net2,@net3,@voltPhases,@currentPhases,@isAgg,@idSet,@additionalData);";
 
-            // eventInd is the container size, not the number of scripts built. It later sets how
-            // many IDs are read back.
+            // eventInd is the container size, not the number of scripts built. insertedEvents
+            // holds the events that got a script; it sets how many IDs are read back.
             int eventInd = eventsContainer.Count;
+            List<EventBase> insertedEvents = new List<EventBase>();
             ScriptQuery currentScript;
             List<ScriptQuery> allScripts = new List<ScriptQuery>();
             for (int i = 0; i < eventInd; i++)
@@ -87,6 +88,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     currentScript.AddParameter("additionalData", additionalData);
                     currentScript.InsertQuery(sysEventQuery);
                     allScripts.Add(currentScript);
+                    insertedEvents.Add(current);
                 }
                 else if (current is PQEvent)
                 {
@@ -205,16 +207,17 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                         currentScript.InsertQuery(pqEventQuery);
                         allScripts.Add(currentScript);
+                        insertedEvents.Add(current);
                     }
                 }
             }
 
             //Get inserted event's SystemIndex
             StringBuilder idQuery = new StringBuilder();
-            // Fetches the newest eventInd IDs in descending order, so the first row read is the
-            // highest ID.
+            // Fetches one newest ID per inserted event in descending order, so the first row read
+            // is the highest ID.
             ScriptQuery selectSystemIndex = new ScriptQuery(idQuery.Append("SELECT TOP (")
-                .Append(eventInd)
+                .Append(insertedEvents.Count)
                 .Append(") ID FROM ")
                 .Append(EVENTS_TABLE)
                 .Append(" ORDER BY ID DESC;")
@@ -222,10 +225,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 .ToString());
             allScripts.Add(selectSystemIndex);
 
-            // IDs are assigned from the last container entry backwards: the highest ID goes to the
-            // last entry. This pairing holds only while every entry produced exactly one Ev_Events
-            // row, in container order, and no other writer inserted rows in between.
-            int eventIndex = eventInd - 1;
+            // IDs are assigned from the last inserted event backwards: the highest ID goes to the
+            // last one. This pairing holds only while no other writer inserted rows in between.
+            int eventIndex = insertedEvents.Count - 1;
             using (SqlDataAgent dataAgent = new SqlDataAgent(ConnectionString))
             {
                 dataAgent.OpenConnection();
@@ -237,7 +239,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     while (dataReader.Read())
                     {
                         long sysIndex = dataReader.GetInt64(0);
-                        eventsContainer[eventIndex].SystemIndex = sysIndex;
+                        insertedEvents[eventIndex].SystemIndex = sysIndex;
                         eventIndex--;
                     }
                 }

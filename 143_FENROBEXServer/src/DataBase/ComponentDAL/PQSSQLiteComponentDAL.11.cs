@@ -218,8 +218,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
 
         
         // All PQ event rows are queued before all system event rows. Mixed containers therefore
-        // get Ev_Events IDs grouped by kind rather than in container order, which matters to the
-        // ID read-back that follows.
+        // get Ev_Events IDs grouped by kind rather than in container order, which the ID
+        // read-back that follows takes into account.
         if (pqEventContainer.Count > 0) {
           builder = new StringBuilder();
           builder.Append("INSERT INTO ").Append(EVENTS_TABLE).Append(" (DeviceID,Class,EventStatus,GeneratedBy,Note,Attachments,IsMasked) VALUES (@deviceIndex,@eventClass,@status,@generateBy,@note,@attachment,@isMasked);");
@@ -283,9 +283,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
         }
 
         // IDs are read back by taking the newest `lenght` rows of Ev_Events, highest first, and
-        // assigning them from the last event in the container backwards. This relies on every
-        // event in the container producing exactly one Ev_Events row in container order, inside
-        // this transaction, with no other writer adding rows in between.
+        // assigning them from the last inserted event backwards: all PQ events, then all system
+        // events. This relies on every event producing exactly one Ev_Events row, inside this
+        // transaction, with no other writer adding rows in between.
         queryRetrieveID = new ScriptQuery($"SELECT ID FROM Ev_Events ORDER BY ID DESC LIMIT {lenght}");
         queries.Add(queryRetrieveID);
         int index = lenght - 1;
@@ -301,8 +301,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
             while (reader.Read()) {
               long temp = reader.GetInt64(0);
               // The reader yields IDs in descending order, so the first ID read belongs to the
-              // last event in the container; index counts down to keep that pairing.
-              eventsContainer[index].SystemIndex = temp;
+              // last inserted event; index counts down to keep that pairing.
+              EventBase target = index < pqEventContainer.Count ? pqEventContainer[index] : systemEventContainer[index - pqEventContainer.Count];
+              target.SystemIndex = temp;
               index--;
             }
           }
@@ -330,6 +331,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
       List<ScriptQuery> queries = new List<ScriptQuery>();
 
       int length = eventsContainer.Count;
+      List<EventBase> insertedEvents = new List<EventBase>();
       for (int i = 0; i < length; i++) {
         EventBase e = eventsContainer[i];
         insertSysEventQuery = new ScriptQuery();
@@ -349,6 +351,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
           insertSysEventQuery.AddParameter("additionalData", additionalData);
           insertSysEventQuery.InsertQuery(querySys);
           queries.Add(insertSysEventQuery);
+          insertedEvents.Add(e);
         }
         else if (e is PQEvent) {
           pqEventClone = e as PQEvent;
@@ -405,8 +408,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
               }
             }
           }
-          // A skipped event still counts in length, so the ID read-back would take one more recent
-          // row than this batch wrote and shift IDs onto the wrong events.
+          // A skipped event writes no row, so it gets no ID from the read-back.
           if (!hasError) {
             byte volts = 0;
             if (pqEventClone.VoltagePhases != null) {
@@ -444,14 +446,15 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
             insertSysEventQuery.AddParameter("additionalData", additionalData);
             insertSysEventQuery.InsertQuery(queryPQ);
             queries.Add(insertSysEventQuery);
+            insertedEvents.Add(e);
           }
         }
       }
-      // Reads back `length` newest IDs, in descending order, to pair them from the last event in
-      // the container backwards, as in the bulk path.
-      queryRetrieveID = new ScriptQuery("SELECT ID FROM Ev_Events ORDER BY ID DESC LIMIT " + length.ToString());
+      // Reads back one newest ID per inserted event, in descending order, to pair them from the
+      // last inserted event backwards, as in the bulk path.
+      queryRetrieveID = new ScriptQuery("SELECT ID FROM Ev_Events ORDER BY ID DESC LIMIT " + insertedEvents.Count.ToString());
       queries.Add(queryRetrieveID);
-      int index = length - 1;
+      int index = insertedEvents.Count - 1;
       _connectionCounter++;
       using (SQLiteDataAgent da = new SQLiteDataAgent(ConnectionString)) {
         da.OpenConnection();
@@ -459,7 +462,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
         using (DbDataReader reader = da.ExecuteReader(queries)) {
           while (reader.Read()) {
             long temp = reader.GetInt64(0);
-            eventsContainer[index].SystemIndex = temp;
+            insertedEvents[index].SystemIndex = temp;
             index--;
           }
         }

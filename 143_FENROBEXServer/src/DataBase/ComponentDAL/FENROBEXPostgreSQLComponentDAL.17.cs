@@ -81,9 +81,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     while (reader.Read())
                     {
                         isEventFound = true;
-                        // GetString is called without a DBNull check, so a NULL Attachments column
-                        // throws here rather than being treated as empty.
-                        attachments = reader.GetString(0);
+                        // A NULL Attachments column is treated as empty.
+                        attachments = reader[0].Equals(DBNull.Value) ? null : reader.GetString(0);
                     }
                 }
 
@@ -201,9 +200,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     while (reader.Read())
                     {
                         isEventFound = true;
-                        // As in UpdateEventAttachment, a NULL Attachments column throws on
-                        // GetString.
-                        attachments = reader.GetString(0);
+                        // As in UpdateEventAttachment, a NULL Attachments column is treated as
+                        // empty.
+                        attachments = reader[0].Equals(DBNull.Value) ? null : reader.GetString(0);
                     }
                 }
 

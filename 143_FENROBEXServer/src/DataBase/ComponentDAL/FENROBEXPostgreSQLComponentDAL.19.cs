@@ -57,6 +57,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 aggregationCondition = " AND (IDSet IS NULL OR IDSet > '0') ";
             }
 
+            int filtersLength = filtersQuery.Length;
             filtersQuery.Append(" GROUP BY StartTime, Ev_Events.ID, Ev_PQEvents.ID");
             switch (limitType)
             {
@@ -80,10 +81,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             string conditions = timeCondition + canceledEventCondition + aggregationCondition + filtersQuery.ToString();
 
             SelectQuery selectQuery = new SelectQuery(PQEventColumns + conditions);
-            // The count reuses the same conditions, including GROUP BY and LIMIT, so each group
-            // yields its own row and the loop below sums them; the total is therefore capped by
-            // maxAllowedEvents as well.
-            SelectQuery countQuery = new SelectQuery("SELECT COUNT(Ev_Events.ID) FROM Ev_PQEvents INNER JOIN Ev_Events ON Ev_PQEvents.ID = Ev_Events.ID WHERE " + conditions);
+            // The count reuses the same filter conditions but without GROUP BY, ORDER BY and LIMIT,
+            // so it reports the total number of matching events regardless of maxAllowedEvents.
+            SelectQuery countQuery = new SelectQuery("SELECT COUNT(Ev_Events.ID) FROM Ev_PQEvents INNER JOIN Ev_Events ON Ev_PQEvents.ID = Ev_Events.ID WHERE " + timeCondition + canceledEventCondition + aggregationCondition + filtersQuery.ToString(0, filtersLength));
 
             _connectionCounter++;
             PostgreSQLDataAgent dataAgent = new PostgreSQLDataAgent(ConnectionString);

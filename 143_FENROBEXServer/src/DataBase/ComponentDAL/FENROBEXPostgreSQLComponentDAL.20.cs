@@ -87,10 +87,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 selectClause = "SELECT Ev_Events.ID, DeviceID, Class,EventStatus,GeneratedBy,Note,Attachments, StartTime, Severity, Additional_Data, IsMasked FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID " +
                     "WHERE Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + sqlFilters + groupBy + orderByClause;
 
-                // The count query ends with the same ORDER BY and LIMIT as the data query. So
-                // numberOfEntireEvents can be no larger than maxAllowedEvents.
+                // The count query has no ORDER BY or LIMIT. So numberOfEntireEvents holds every
+                // matching event, even when more than maxAllowedEvents exist.
                 selectClause4Count = "SELECT COUNT(Ev_Events.ID) FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID " +
-                    "WHERE Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + sqlFilters + groupBy4Count + orderByClause;
+                    "WHERE Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + sqlFilters + groupBy4Count;
             }
             else
             {
@@ -103,7 +103,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     $"WHERE {generatedBy}Ev_SystemEvents.StartTime BETWEEN {startTime} AND {endTime}{sqlFilters}{groupBy}{orderByClause}";
 
                 selectClause4Count = "SELECT COUNT(Ev_Events.ID) FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID " +
-                    $"WHERE {generatedBy}Ev_SystemEvents.StartTime BETWEEN {startTime} AND {endTime}{sqlFilters}{groupBy4Count}{orderByClause}";
+                    $"WHERE {generatedBy}Ev_SystemEvents.StartTime BETWEEN {startTime} AND {endTime}{sqlFilters}{groupBy4Count}";
             }
 
             SelectQuery selectSystemEventQuery = new SelectQuery(selectClause);

@@ -465,9 +465,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 			// size, and its first three characters give the drive root.
 			string path = npgsqlConnectionStringBuilder.Host;
 
-			// FileInfo.Length throws if the path does not exist as a file, and Substring throws if
+			// A path that does not exist as a file leaves both values at -1, and Substring throws if
 			// the host is shorter than three characters.
 			FileInfo fileInfo = new FileInfo(path);
+			if (!fileInfo.Exists)
+			{
+				return;
+			}
 			DBSizeInMegaByte = fileInfo.Length/(1024.0*1024.0);
 
 			string drivePath = path.Substring (0,3);

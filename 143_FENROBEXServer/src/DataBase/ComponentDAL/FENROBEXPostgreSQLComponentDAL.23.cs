@@ -245,8 +245,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             currentList = new List<PQEvent>();
                             classToPQEventsList.Add(pqEventClass, currentList);
 
-                            // The class is written by its enum name as a quoted string literal.
-                            queryInnerParams.Append("Ev_Events.Class = '" + pqEventClass.ToString() + "' OR ");
+                            // The class is written by its numeric value, matching the stored column.
+                            queryInnerParams.Append("Ev_Events.Class = " + ((int)pqEventClass).ToString() + " OR ");
                         }
 
                         currentList.Add(pqEvent);

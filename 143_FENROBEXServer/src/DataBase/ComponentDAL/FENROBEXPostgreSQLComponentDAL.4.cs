@@ -363,9 +363,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         confName1 = reader.GetString(0);
                         confType = reader.GetString(1);
-                        // GetString is used here without a NULL check, unlike the time-range
-                        // lookups.
-                        confValue = reader.GetString(2);
+                        // A NULL value is passed on as null, as in the full-table reads.
+                        confValue = System.DBNull.Value.Equals(reader[2]) ? null : reader.GetString(2);
                         long timeStamp = reader.GetInt64(3);
 
                         StandardConfigurationEnum stdConfEnum;
@@ -445,7 +444,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             {
 
                                 confType = reader.GetString(1);
-                                confValue = reader.GetString(2);
+                                confValue = System.DBNull.Value.Equals(reader[2]) ? null : reader.GetString(2);
                                 long timeStamp = reader.GetInt64(3);
 
                                 StandardConfigurationEnum stdConfEnum;
@@ -483,7 +482,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             {
                                 
                                 confType = reader.GetString(1);
-                                confValue = reader.GetString(2);
+                                confValue = System.DBNull.Value.Equals(reader[2]) ? null : reader.GetString(2);
                                 long timeStamp = reader.GetInt64(3);
 
                                 StandardConfigurationEnum stdConfEnum;

@@ -162,7 +162,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         confName = dataReader.GetString(0);
                         confType = dataReader.GetString(1);
-                        confValue = dataReader.GetString(2);
+                        confValue = dataReader.IsDBNull(2) ? null : dataReader.GetString(2);
                         long timeStamp = dataReader.GetInt64(3);
 
                         StandardConfigurationEnum standardConf;
@@ -248,7 +248,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             if (confName.Contains("_CH_"))
                                 continue;
                             confType = dataReader.GetString(1);
-                            confValue = dataReader.GetString(2);
+                            confValue = dataReader.IsDBNull(2) ? null : dataReader.GetString(2);
                             long timeStamp = dataReader.GetInt64(3);
 
                             StandardConfigurationEnum standardConf;
@@ -282,7 +282,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             if (confName.Contains("_CH_"))
                                 continue;
                             confType = dataReader.GetString(1);
-                            confValue = dataReader.GetString(2);
+                            confValue = dataReader.IsDBNull(2) ? null : dataReader.GetString(2);
                             long timeStamp = dataReader.GetInt64(3);
 
                             StandardConfigurationEnum standardConf;

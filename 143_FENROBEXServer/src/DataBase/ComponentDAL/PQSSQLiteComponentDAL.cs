@@ -127,7 +127,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     {
                         string confName = reader.GetString(0);
                         string confType = reader.GetString(1);
-                        string confValue = reader.GetString(2);
+                        string confValue = reader.IsDBNull(2) ? null : reader.GetString(2);
                         long timeStamp = reader.GetInt64(3);
 
                         // Splits the name at "_CH_". For example, "STDX_CH_12" gives standardName
@@ -203,7 +203,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
 
                         string confType = reader.GetString(1);
-                        string confValue = reader.GetString(2);
+                        string confValue = reader.IsDBNull(2) ? null : reader.GetString(2);
                         long timeStamp = reader.GetInt64(3);
 
                         int separatorIndex = confName.IndexOf(separator);

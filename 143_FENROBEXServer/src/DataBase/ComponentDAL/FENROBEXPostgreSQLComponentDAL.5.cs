@@ -136,7 +136,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 // parameter a no-op. It relies on a unique constraint on ParameterName in
                 // StatusMapTable.
                 scriptQuery = new ScriptQuery("INSERT INTO StatusMapTable(ParameterName, TableType, TableName) VALUES ('" +
-                    statusParameter.TableName + "','" + statusParameter.TableType.ToString() + "','" + tableNameAndColumnName.TableName + "')" +
+                    EscapeSqlLiteral(statusParameter.TableName) + "','" + statusParameter.TableType.ToString() + "','" + EscapeSqlLiteral(tableNameAndColumnName.TableName) + "')" +
                     " ON CONFLICT (ParameterName) DO NOTHING");
                 queries.Add(scriptQuery);
 
@@ -723,11 +723,15 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         //Keep track of number of tables mapped to specific column. This is required when deleting a table.
                         int numberOfColumns = 1;
                         // This counts how many parameters share one table name. Two parameters
-                        // mapped to table T give T the value 2. The first occurrence keeps the
-                        // initial value 1, because TryGetValue finds nothing.
+                        // mapped to table T give T the value 2. The first occurrence is set to
+                        // 1, because TryGetValue finds nothing.
                         if (_tableNumberOfColumnsStatusCache.TryGetValue(tableName, out numberOfColumns))
                         {
                             numberOfColumns++;
+                        }
+                        else
+                        {
+                            numberOfColumns = 1;
                         }
                         _tableNumberOfColumnsStatusCache[tableName] = numberOfColumns;
                     }

@@ -519,7 +519,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         //Handle insert
                         queryExist =
                             new ScriptQuery("INSERT INTO " + kv.Key + " (TimeID" + insertColumnNames +
-                                           ") VALUES (" + timeIDInfo.TimeID.ToString() + strValues + ")");
+                                           ") VALUES (" + timeIDInfo.TimeID.ToString() + strValues + ") ON CONFLICT DO NOTHING");
 
                         //set parameters
                         for (int iter = 0; iter < numOfColumns; iter++)
@@ -547,11 +547,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         /// <summary>
         /// Writes harmonic byte arrays for many intervals. harmonicByteArrayData[c][i] is the array
         /// for column c in interval i. It follows the same steps as the regular
-        /// InsertHistoricalData overload, but does not take _insertHistoricalDataLock.
+        /// InsertHistoricalData overload, and also runs under _insertHistoricalDataLock.
         /// </summary>
         protected override void InsertHarmonicHistoricalData(List<long> startTimeList, List<long> endTimeList,
             List<List<byte[]>> harmonicByteArrayData, List<TableNameAndColumnNameAndIndex> mapList)
         {
+            lock (_insertHistoricalDataLock)
+            {
             if (startTimeList.Count != endTimeList.Count)
             {
                 throw new Exception("Start time list size must be equal to end time list size");
@@ -844,6 +846,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 da.ExecuteNonQuery(scriptList);
             }
             _connectionCounter--;
+            }
         }
 
         #endregion Methods

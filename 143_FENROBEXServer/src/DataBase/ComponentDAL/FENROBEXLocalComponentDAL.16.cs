@@ -679,6 +679,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 // new row share the same timestamp.
                 dataAgent.ExecuteNonQuery(queries);
             }
+            _connectionCounter--;
 
             // Channel configuration affects derived channel structures, so the channel set is
             // rebuilt rather than changed one value at a time.
@@ -698,7 +699,17 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     BuildChannelConfiguration();
 
             }
-            else
+            else if (confName is NetworkFeederConfiguration)
+            {
+                BuildNetworkFeederConfiguration();
+            }
+            // Otherwise the cache takes the value in force after the last row: the previous value
+            // restarted at the end, or the new value, unless a later row stays the last one.
+            else if (toAdd.Count > 0 && allRelevantValues[allRelevantValues.Count - 1].StartTime < endTimeStamp)
+            {
+                _configurationCache.SetConfiguration(confName, toAdd[0].Value, toAdd[0].StartTime);
+            }
+            else if (allRelevantValues.Count == 0 || allRelevantValues[allRelevantValues.Count - 1].StartTime < endTimeStamp)
             {//otherwise we just need to update the _configurationCache 
                 _configurationCache.SetConfiguration(confName, value, startTimeStamp);
             }

@@ -89,7 +89,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             // time is skipped and leaves isConfigurationChanged false.
             if (!this._configurationCache.TryGetConfiguration(confName, out cachedValue, out ts)
                 || timeStamp < ts
-                || !cachedValue.Equals(value))
+                || !object.Equals(cachedValue, value))
             {
                 // a null value is written only for types that accept it
                 if (!((value == null) && (confName.ParameterType.ToString() != FENROBEXType.UNKNOWN.ToString()) && (confName.ParameterType.ToString() != FENROBEXType.STRING.ToString())))
@@ -471,6 +471,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 da.ExecuteNonQuery(queries);
             }
 
+            this._connectionCounter--;
+
             // A channel's layout is rebuilt only for analog output, analog input and virtual
             // channel types, or when its type is not found; other channel settings do not touch
             // the layout or the cache.
@@ -491,7 +493,17 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     this.BuildChannelConfiguration();
                 }
             }
-            else
+            else if (confName is NetworkFeederConfiguration)
+            {
+                this.BuildNetworkFeederConfiguration();
+            }
+            // The cache takes the value in force after the last row: the previous value restarted
+            // at the end, or the new value, unless a later row stays the last one.
+            else if (configurationsBetweenTimes.Count > 0 && configurationsAndTimes[configurationsAndTimes.Count - 1].StartTime < endTimeStamp)
+            {
+                this._configurationCache.SetConfiguration(confName, configurationsBetweenTimes[0].Value, configurationsBetweenTimes[0].StartTime);
+            }
+            else if (configurationsAndTimes.Count == 0 || configurationsAndTimes[configurationsAndTimes.Count - 1].StartTime < endTimeStamp)
             {
                 this._configurationCache.SetConfiguration(confName, value, startTimeStamp);
             }

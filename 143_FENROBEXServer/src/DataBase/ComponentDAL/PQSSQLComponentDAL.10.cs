@@ -136,11 +136,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 for (int i = 0; i < startTimeList.Count; i++)
                 {
                     DataRow row = dt.NewRow(); row[0] = startTimeList[i]; row[1] = endTimeList[i];
-                    // In the bulk path every row's Status is hard-coded to 1 instead of
-                    // (int)calcType, and the MERGE below also sets matched rows to 1, so a
-                    // caller's calcType only takes effect when the batch is below
-                    // MINIMUM_INSERTS_FOR_BULK.
-                    row[2] = 1; row[3] = resolution; row[4] = recalcGroupNum;
+                    // In the bulk path every row's Status is (int)calcType, and the MERGE below
+                    // sets matched rows to the same value, as in the small-batch path.
+                    row[2] = (int)calcType; row[3] = resolution; row[4] = recalcGroupNum;
                     dt.Rows.Add(row);
                 }
 
@@ -171,7 +169,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 mergeBuilder.Append(" USING (SELECT * FROM #tmpTable) AS Source");
                 mergeBuilder.Append(" ON (Target.StartTime = Source.StartTime AND Target.EndTime = Source.EndTime AND Target.Resolution = Source.Resolution AND Target.RecalcGroup = Source.RecalcGroup)");
                 mergeBuilder.Append(" WHEN MATCHED THEN");
-                mergeBuilder.Append(" UPDATE SET Target.Status = " + 1.ToString());
+                mergeBuilder.Append(" UPDATE SET Target.Status = Source.Status");
                 mergeBuilder.Append(" WHEN NOT MATCHED BY TARGET THEN");
                 mergeBuilder.Append(" INSERT (StartTime, EndTime, Status, Resolution, RecalcGroup)");
                 mergeBuilder.Append(" VALUES (Source.StartTime, Source.EndTime, Source.Status, Source.Resolution, Source.RecalcGroup);");

@@ -65,6 +65,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
                 // This drops the trailing "OR " (3 characters) of the last pair and keeps its
                 // leading space, so the clause closes as "... (g2 AND c2) )".
+                if (groupList.Count == 0)
+                    intParamTimesInnerQuery.Append("1=0 OR ");
                 intParamTimesInnerQuery = intParamTimesInnerQuery.Remove(intParamTimesInnerQuery.Length - 3, 3);
                 intParamTimesInnerQuery.Append(")");
             }
@@ -300,6 +302,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 {
                     sb.Append("(Parameter LIKE '%[_]").Append(groupList[i]).Append("[_]%' AND Parameter LIKE '%").Append(calcBaseList[i]).Append("%') OR ");
                 }
+                if (groupList.Count == 0)
+                    sb.Append("1=0 OR ");
                 sb = sb.Remove(sb.Length - 3, 3);
                 sb.Append(")");
                 // gcCondition stays null when the group count is 40 or more. It then interpolates

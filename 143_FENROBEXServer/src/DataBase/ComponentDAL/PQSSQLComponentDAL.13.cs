@@ -210,15 +210,16 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
                     }
 
-                    // NaN values are passed on as the text "null". Otherwise the value uses
-                    // ToString() in the current culture.
-                    string activateThreshold = "null";
+                    // NaN values are passed on as a database NULL (a null double reaches the
+                    // agent as NaN, which it sends as DBNull). Otherwise the float value itself
+                    // is passed.
+                    double? activateThreshold = null;
                     if (!float.IsNaN(pqEvent.ActivateThreshold))
-                        activateThreshold = pqEvent.ActivateThreshold.ToString();
+                        activateThreshold = pqEvent.ActivateThreshold;
 
-                    string deviation = "null";
+                    double? deviation = null;
                     if (!float.IsNaN(pqEvent.Deviation))
-                        deviation = pqEvent.Deviation.ToString();
+                        deviation = pqEvent.Deviation;
 
                     // A null set is sent as the text "null". Otherwise the IDs are joined with
                     // commas, for example {3, 7} becomes "3,7".
@@ -355,7 +356,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 List<byte> userTag = new List<byte>();
                 List<byte> severity = new List<byte>();
                 List<float> val = new List<float>();
-                List<float> deviation = new List<float>();
+                List<object> deviation = new List<object>();
                 List<object> activateThreshold = new List<object>();
                 List<int> ch1 = new List<int>();
                 List<int> ch2 = new List<int>();
@@ -478,7 +479,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         userTag.Add(pqEvent.UserTag);
                         severity.Add(eve.Severity);
                         val.Add(pqEvent.Value);
-                        deviation.Add(pqEvent.Deviation);
+                        if (!float.IsNaN(pqEvent.Deviation))
+                            deviation.Add(pqEvent.Deviation);
+                        else
+                            deviation.Add(DBNull.Value);
                         ch1.Add(ch[0]);
                         ch2.Add(ch[1]);
                         ch3.Add(ch[2]);
@@ -611,17 +615,16 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 // Fetches the IDs of the newest rows in Ev_Events, one per event in the container,
-                // newest first. The loop below writes them back from the end of the container, so
-                // the last event gets the highest ID. This only matches when the rows go in
-                // container order, with all PQ events first and then all system events, and no
-                // other writer adds rows in between. Rows from another connection would shift
-                // every ID.
+                // newest first. The loop below writes them back in insertion order, all PQ events
+                // first and then all system events, starting from the last inserted event. This
+                // only matches when no other writer adds rows in between. Rows from another
+                // connection would shift every ID.
                 var eventIndexQuery = new ScriptQuery("SELECT TOP (" + eventIndex + ") ID FROM Ev_Events ORDER BY ID DESC");
                 scriptQueries.Add(eventIndexQuery);
 
-                // Turns the count into the index of the last event. Example: with 1500 events, the
-                // first ID read is written to eventsContainer[1499] and the last to
-                // eventsContainer[0].
+                // Turns the count into the index of the last inserted event. Example: with 1500
+                // events, the first ID read goes to the last inserted event and the last ID read to
+                // the first inserted event.
                 eventIndex = eventIndex - 1;
                 #endregion
 
@@ -635,8 +638,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         {
                             long eventIdx = reader.GetInt64(0);
                             // The reader returns IDs in descending order, so filling runs from the
-                            // back of the container to the front.
-                            eventsContainer[eventIndex].SystemIndex = eventIdx;
+                            // last inserted event to the first.
+                            EventBase target = eventIndex < pqEventContainer.Count
+                                ? pqEventContainer[eventIndex]
+                                : systemEventContainer[eventIndex - pqEventContainer.Count];
+                            target.SystemIndex = eventIdx;
                             eventIndex--;
                         }
                     }

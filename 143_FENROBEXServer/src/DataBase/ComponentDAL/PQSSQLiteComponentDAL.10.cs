@@ -454,16 +454,16 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
                     }
 
-                    // A NaN deviation is bound as the text "null", not as a database NULL; any
-                    // other value is bound as its culture-dependent ToString() text.
-                    string _deviation = "null";
+                    // A NaN deviation is bound as a database NULL (a null double is bound as NaN,
+                    // which SQLite stores as NULL); any other value is bound as a number.
+                    double? _deviation = null;
                     if (!float.IsNaN(_pqEvent.Deviation))
-                        _deviation = _pqEvent.Deviation.ToString();
+                        _deviation = _pqEvent.Deviation;
 
                     // A NaN activate threshold follows the same rule as the deviation.
-                    string _activatethreshold = "null";
+                    double? _activatethreshold = null;
                     if (!float.IsNaN(_pqEvent.ActivateThreshold))
-                        _activatethreshold = _pqEvent.ActivateThreshold.ToString();
+                        _activatethreshold = _pqEvent.ActivateThreshold;
 
                     // With no system index set, the text "null" is stored; otherwise the IDs are
                     // stored comma-joined, so {1, 2, 7} becomes "1,2,7".

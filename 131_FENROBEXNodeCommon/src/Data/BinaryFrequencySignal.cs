@@ -407,7 +407,10 @@ namespace FENROBEX.Node.Common.Data
             if (this._IsDurationAdjusted)
                 return;
             if (IsValues64Bit)
-                return;    
+            {
+                this._IsDurationAdjusted = true;
+                return;
+            }
             if (this._OriginalData == null)
                 throw new System.NullReferenceException("Original Data is null");
             if (this._Nominal == 0)

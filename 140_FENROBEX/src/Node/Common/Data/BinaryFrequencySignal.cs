@@ -352,10 +352,8 @@ namespace FENROBEX.Node.Common.Data
 			if (NumberOfCycles <= 0)
 				return 0;
 
-			// The run index and running total are ushort, so signals with more than 65535 runs or
-			// cycles wrap around.
-			ushort i = 0;
-			ushort L = _CycleVector[i];
+			int i = 0;
+			int L = _CycleVector[i];
 
 			bool Found = false;
 
@@ -611,7 +609,10 @@ namespace FENROBEX.Node.Common.Data
 			// A signal built from 64-bit values already holds real frequencies and needs no
 			// scaling.
 			if (IsValues64Bit)
+			{
+				_IsDurationAdjusted = true;
 				return; // already adjusted, duration is ok
+			}
 
 			if (_OriginalData == null)
 				throw new NullReferenceException("Original Data is null");
@@ -663,6 +664,7 @@ namespace FENROBEX.Node.Common.Data
 			{
 				_Values[i] = _Values[i] / W;
 			}
+			_DurationInSeconds = 0;
 		}
 
 		public override void Compress(bool DiscardData)

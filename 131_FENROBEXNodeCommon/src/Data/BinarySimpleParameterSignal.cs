@@ -221,7 +221,7 @@ namespace FENROBEX.Node.Common.Data
             keys.Sort();
             
             // count the number of channels, this includes 255 periods channels
-            ushort numOfChannels = (ushort)_Channels.Keys.Count;
+            ushort numOfChannels = 0;
             int prevChannel = keys[0];
             int channelsWithData = 0;
             for (int i = 0; i < keys.Count; i++)
@@ -257,13 +257,14 @@ namespace FENROBEX.Node.Common.Data
                     ret.AddRange(bytes4);
                     byte[] zeroData = new byte[8];
                     ret.AddRange(zeroData);
-                    prevChannel -= 255;
+                    prevChannel -= 256;
                     numOfChannels++;
                 }
                 // write actual parameters
                 ushort channel = (ushort)prevChannel;
                 var bytes = BitConverter.GetBytes(channel);
                 ret.Add(bytes[0]);
+                numOfChannels++;
                 channelsWithData++;
                 int length = times.Length* 10;
                 var bytes2 = BitConverter.GetBytes(length);
@@ -279,7 +280,7 @@ namespace FENROBEX.Node.Common.Data
                 if (i + 1 == keys.Count)
                     break;
                 // The next record stores the distance from this key minus one. Example: keys 3 and
-                // 600 give 596, which is written as two 255 fillers followed by a delta of 86.
+                // 600 give 596, which is written as two 255 fillers (each 256 on) and a delta of 84.
                 prevChannel = keys[i + 1] - keys[i] - 1;
             }
             // A leading ushort channel count is written only when some examined channel had

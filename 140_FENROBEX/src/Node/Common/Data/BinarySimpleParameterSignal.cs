@@ -192,7 +192,7 @@ namespace FENROBEX.Node.Common.Data
             bool noChannelData = true;
             List<int> keys = _Channels.Keys.ToList();
             keys.Sort();
-            UInt16 numberOfChannels = (UInt16)_Channels.Keys.Count;
+            UInt16 numberOfChannels = 0;
             // The first gap is the lowest channel number itself.
             Int32 numEmptyChannels = keys[0];
             Int32 channelsWithData = 0;
@@ -215,9 +215,9 @@ namespace FENROBEX.Node.Common.Data
                 noChannelData &= definedData;
                 if(definedData == false)
                 {
-                    // A gap larger than one byte can hold is split into filler records of 255
-                    // skipped channels. Each filler adds one zero run spanning the channel's
-                    // cycles and raises the channel count.
+                    // A gap larger than one byte can hold is split into filler records with a gap
+                    // of 255, each one taking the channel 256 numbers on. Each filler adds one zero
+                    // run spanning the channel's cycles and raises the channel count.
                     while(numEmptyChannels > 255)
                     {
                         result.Add(255);
@@ -227,11 +227,12 @@ namespace FENROBEX.Node.Common.Data
                         result.AddRange(bEmpty);
                         byte[] bZeros = new byte[8];
                         result.AddRange(bZeros);
-                        numEmptyChannels -= 255;
+                        numEmptyChannels -= 256;
                         numberOfChannels++;
                     }
                     byte[] bChannel = BitConverter.GetBytes((UInt16)numEmptyChannels);
                     result.Add(bChannel[0]);
+                    numberOfChannels++;
                     channelsWithData++;
                     // Size field in bytes, at 10 bytes per run.
                     byte[] bInt32 = BitConverter.GetBytes(cycles.Length * 10);

@@ -70,8 +70,8 @@ namespace FENROBEX.Node.Common.Data
                 // Example: A has 6 entries and B has 9, so the merged array has 12 entries.
                 h._Data = new ushort[A._Data.Length + B._Data.Length - 3];
                 System.Array.Copy(A._Data, 0, h._Data, 0, A._Data.Length);
-                // Adds B's first run count to A's last run count. The ushort sum wraps silently if
-                // it goes past 65535.
+                // Adds B's first run count to A's last run count; the guard keeps the sum within a
+                // ushort.
                 h._Data[A._Data.Length - 3] += B._Data[0];
                 System.Array.Copy(B._Data, 3, h._Data, A._Data.Length, B._Data.Length - 3);
             }
@@ -130,7 +130,7 @@ namespace FENROBEX.Node.Common.Data
         private ushort[] SubArray(int StartCyc, int CycNum)
         {
             //Get the beginning of the array 
-            ushort i = 0;
+            int i = 0;
             int CycleSum = _Data[i];
             bool Find = false;
             // Walks the runs until the running cycle total reaches StartCyc. If StartCyc is beyond

@@ -176,5 +176,26 @@ namespace FENROBEX.ServerCommon.Tests
             Assert.Equal(new DateTime(Start).AddMinutes(15), energy.EndTime.DateTime);
             Assert.Equal(new[] { 12.5f, 0.5f, 2f, 1f, 13f }, energy.MeasurementContainer.GetAllMeasurementsParameterAndValues().Select(m => m.GetBaseDataValue<float>().Single().Value));
         }
+
+        [Fact]
+        public void SimpleParameterDataCountsOnlyTheWrittenRecordsAndAFarChannelKeepsItsNumber()
+        {
+            var type = PQZIPEnumerations.SimpleParameterType.Double;
+            var signal = new BinarySimpleParameterSignal(new Dictionary<int, BinarySimpleParameterSignal.BinarySimpleParameterChannel>
+            {
+                { 1, new BinarySimpleParameterSignal.BinarySimpleParameterChannel(new ushort[] { 10 }, new[] { 2.5 }, type) },
+                { 2, new BinarySimpleParameterSignal.BinarySimpleParameterChannel(new ushort[] { 10 }, new[] { 0.0 }, type) },
+                { 300, new BinarySimpleParameterSignal.BinarySimpleParameterChannel(new ushort[] { 10 }, new[] { 4.0 }, type) },
+            });
+
+            int withData;
+            byte[] data = signal.GenerateOriginalData(out withData);
+
+            // Channel 1, a filler at 257 (1 + 255 + 1), then channel 300 (257 + 42 + 1); 15 bytes a record.
+            Assert.Equal(3, BitConverter.ToUInt16(data, 0));
+            Assert.Equal(new byte[] { 1, 255, 42 }, new[] { data[2], data[17], data[32] });
+            Assert.Equal(47, data.Length);
+            Assert.Equal(2, withData);
+        }
     }
 }

@@ -5,11 +5,13 @@ using FENROBEX.Logger;
 using FENROBEX.Node.Common.Data;
 using FENROBEX.Node.DataCoordinator;
 using FENROBEX.Node.MathTools;
+using FENROBEX.Node.MathTools.ClassA;
 using FENROBEX.Server.Common;
 using FENROBEX.Server.Common.Data.Codes;
 using FENROBEX.Server.Common.Data.Enums;
 using FENROBEX.Server.Common.Parallel;
 using Xunit;
+using BaseFrequency = FENROBEX.Node.Common.Data.Enums.BaseFrequency;
 
 namespace FENROBEX.Node.Tests
 {
@@ -109,6 +111,64 @@ namespace FENROBEX.Node.Tests
             energy.GroupBy(FENROBEX.Node.Common.EnergyGrouping.Hours);
 
             Assert.Equal(new float[] { 5, 10, 5 }, energy.Kw_in);
+        }
+
+        [Fact]
+        public void TheGroupAfterTheTenMinuteMarkKeepsEveryCycle()
+        {
+            var selector = new CycleSelector(BaseFrequency.Freq50Hz);
+            long start = new DateTime(2024, 1, 1, 12, 9, 59, 910).Ticks, cycle = TimeSpan.TicksPerSecond / 50;
+            for (int i = 0; i < 30; i++)
+                selector.AddCycle(new CycleBase(start + i * cycle, 50, new int[0], new double[0], new double[0], 230, BaseFrequency.Freq50Hz));
+
+            selector.GetNextFullGroup();
+            var synchronized = selector.GetNextFullGroup();
+
+            // 12:10:00 plus ten whole cycles: no cycle after the mark is dropped.
+            Assert.Equal(new DateTime(2024, 1, 1, 12, 10, 0, 200).Ticks, synchronized.EndTime);
+        }
+
+        [Fact]
+        public void TenSecondFrequencyIgnoresNaNCycles()
+        {
+            var average = new RMSTenSecondsAggregation();
+            long start = new DateTime(2024, 1, 1, 12, 0, 0).Ticks, cycle = TimeSpan.TicksPerSecond / 50;
+            average.AddValue(50.0, start, start + cycle);
+            average.AddValue(double.NaN, start + cycle, start + 2 * cycle);
+            average.AddValue(49.0, start + 2 * cycle, start + 3 * cycle);
+
+            Assert.Equal(49.5, average.AvgValue, 6);
+        }
+
+        [Fact]
+        public void AClassAFrequencyVectorSurvivesASecondAttribute()
+        {
+            var frequency = new SummaryDataFrequency();
+            frequency.AddAttribute(CodesAttribute.Base);
+            frequency.Reset(); // as InitializeSummaryFrequency does before each attribute
+            frequency.AddAttribute(CodesAttribute.Avg);
+            frequency.SummUp(new List<double> { 50.0 }, new List<long> { 0 }, new List<long> { TimeSpan.TicksPerSecond / 50 });
+
+            Assert.Equal(new[] { 50.0 }, frequency.GetBinaryComputedSignal(null).AttributeVectors);
+        }
+
+        [Fact]
+        public void OneHarmonicsThreeSecondPowerCanBeAskedAfterAllHarmonics()
+        {
+            PQBinaryRecord record = Record();
+            var v1 = (BinaryCurrentVoltageSignal)record[BinaryParameter.V1];
+            record.AddBinarySignal(BinaryParameter.I1, new BinaryCurrentSignal(new Dictionary<int, Harmonic> { { 1, v1.GetHarmonic(1) }, { 5, v1.GetHarmonic(5) } }) { NumberOfCycles = CYCLES, NominalDouble = 10 });
+            var codes = new HashSet<ParameterCode>(); // all harmonics first, then harmonic 5
+            foreach (int h in new[] { -1, 5 })
+                codes.Add(new SingleHarmonicCode("P1_H" + h, CodesGroup.ActivePowerHarmonic, BinaryBasedBasicCodesType.V1I1, CodesAttribute.Avg, CodesQuantityUnit.Watt, CodesPhase.L1,
+                    CodesComputationType.BinaryClassABasedHarmonic, CodesVoltageCurrentType.VoltageAndCurrent, CodesAggregationType.ThreeSeconds, h, AvgCalculationType.Arithmetic));
+            var processor = new MathProcessor(new SolsaVelLog("MathToolsTests"), new PQTaskScheduler());
+
+            processor.Write(new MathProcessorDataObject(codes, record, false, false, null));
+            var result = processor.Read(true).ComputedSignals;
+
+            foreach (string name in new[] { "P1_H-1", "P1_H5" })
+                Assert.Equal(2300 * (102 / 2048.0) * (102 / 2048.0), Value(result.Single(r => r.Key.CodeName == name && ((SingleHarmonicCode)r.Key).SingleHarmonicNumber == 5).Value), 2);
         }
 
         private static double Value(IComputedSignal signal)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using FENROBEX.Compression.Zlib;
 using FENROBEX.PQDif;
 using FENROBEX.PQDif.Data;
@@ -92,6 +93,26 @@ namespace FENROBEX.Base.Tests
             // No second container; the first observation now links to the appended records.
             Assert.Equal(new[] { Container, DataSource, MonitorSettings, Observation, DataSource, MonitorSettings, Observation }, records.Select(r => r.Key));
             Assert.True(new FileInfo(path).Length > firstLength);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void AppendingToAFileCutAfterAWholeRecordGoesOnFromIt()
+        {
+            string path = Path.GetTempFileName();
+            using (FileStream stream = File.Open(path, FileMode.Create))
+                Write(stream);
+            using (FileStream stream = File.Open(path, FileMode.Open))
+            {
+                int size;
+                // Without its observation, the monitor settings record links to the end of the file.
+                stream.SetLength(PQDifWriter.FindLastRecordOffset(stream, out size));
+            }
+            using (FileStream stream = File.Open(path, FileMode.Open))
+                Assert.True(Task.Run(() => Write(stream)).Wait(TimeSpan.FromSeconds(30)));
+
+            Assert.Equal(new[] { Container, DataSource, MonitorSettings, DataSource, MonitorSettings, Observation },
+                ReadRecords(File.ReadAllBytes(path)).Select(r => r.Key));
             File.Delete(path);
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENROBEX.Data.Common;
+using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
@@ -80,6 +81,23 @@ namespace FENROBEX.Formats.Tests
         public void StatisticsResponseKeepsRegularAndWaveCycleValuesAndOnlyTheStatusOfAFailedOne()
         {
             AssertStatisticsResponse(PQZxmlReader.ReadMessage(PQZxmlWriter.WriteMessage(StatisticsResponse(), true)));
+        }
+
+        [Fact]
+        public void TaskConfigurationUpdatedWithMoreParametersReadsBackWhole()
+        {
+            var task = new ConfigurationParameterAndValueContainer();
+            task.AddParamWithValue(StandardConfigurationEnum.STD_NAME, "Export");
+            var added = new ConfigurationParameterAndValueContainer();
+            added.AddParamWithValue(StandardConfigurationEnum.TASK_TEMP_FOLDER_590, "/tmp/reports");
+
+            string xml = PQZxmlWriter.UpdateTaskConfigurations(PQZxmlWriter.WriteParameterAndValueContainer(task), added, false, false);
+
+            var read = PQZxmlReader.ReadConfigurationAndValueContainer(xml);
+            Assert.Equal(2, read.Count);
+            string folder;
+            Assert.True(read.TryGetConfigurationValue(StandardConfigurationEnum.TASK_TEMP_FOLDER_590, out folder));
+            Assert.Equal("/tmp/reports", folder);
         }
     }
 }

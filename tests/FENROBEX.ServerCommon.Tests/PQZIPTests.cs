@@ -118,6 +118,47 @@ namespace FENROBEX.ServerCommon.Tests
         }
 
         [Fact]
+        public void AConfigurationThatChangesIsWrittenAgainBeforeTheDataRecordedUnderIt()
+        {
+            var stream = new MemoryStream();
+            var writer = new PQZIPStreamWriter(stream);
+            foreach (var topology in new[] { NetworkTopology.Wye, NetworkTopology.Delta })
+            {
+                var info = NewInfoRecord();
+                info.Topology = topology;
+                var data = new DataRecord(Start, Start + TimeSpan.FromSeconds(1).Ticks, info);
+                data.AddBinarySignal(BinaryParameter.Frequency, new BinaryFrequencySignal(new[] { 50.0 }, new ushort[] { 50 }));
+                info.DescriptorTypes = data.Parameters;
+                writer.Write(data);
+            }
+            writer.Close();
+
+            Assert.Equal(new[] { NetworkTopology.Wye, NetworkTopology.Delta }, ReadAll(stream).OfType<InfoRecord>().Select(i => i.Topology).ToArray());
+        }
+
+        [Fact]
+        public void AFileOfEventsOnlyClosesAndReadsBack()
+        {
+            var stream = new MemoryStream();
+            var writer = new PQZIPStreamWriter(stream);
+            writer.Write(new SystemEventRecord(Events(new SystemEvent { Code = EventCode.G4K_POWER_UP, StartTime = new DateTime(Start), EndTime = new DateTime(Start) }), 0));
+            writer.Close();
+
+            Assert.Equal(EventCode.G4K_POWER_UP, Assert.IsType<SystemEventRecord>(ReadAll(stream).Single()).EventCode);
+        }
+
+        static List<Record> ReadAll(MemoryStream written)
+        {
+            var reader = new PQZIPStreamReader(new MemoryStream(written.ToArray()));
+            reader.Open();
+            var records = new List<Record>();
+            Record record;
+            while ((record = reader.Read()) != null)
+                records.Add(record);
+            return records;
+        }
+
+        [Fact]
         public void APQZIPFileIsConvertedToFENROBEXDataRecordsWithItsValues()
         {
             var info = NewInfoRecord();

@@ -320,11 +320,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     strBuild.Append("(Parameter LIKE '%\\_" + groupList[i] + "\\_%' ESCAPE '\\' AND Parameter LIKE '%" + calcBaseList[i] + "%') OR ");
                 }
                 // Drops the trailing "OR " (3 characters) left by the last pair, keeping the space
-                // before the closing parenthesis.
-                if (groupList.Count > 0)
-                    strBuild = strBuild.Remove(strBuild.Length - 3, 3);
-                else
-                    strBuild.Append("FALSE");
+                // before the closing parenthesis. An empty groupList writes 1=0 instead, so no
+                // pair matches.
+                if (groupList.Count == 0)
+                    strBuild.Append("1=0 OR ");
+                strBuild = strBuild.Remove(strBuild.Length - 3, 3);
                 strBuild.Append(")");
             }
             else

@@ -51,8 +51,8 @@ namespace FENROBEX.Data.Events.Log
             this._levelType = levelType;
             this._message = message;
             this._keywordTag = keywordTag;
-            // Stamped once when the record is built. The time has no setter, so it always records
-            // creation time, not the time of writing.
+            // Stamped when the record is built. A record read back from the database is given its
+            // stored time through LogEventRecordTime.
             this._logTime = PQZDateTime.UtcNowTelroLor.TicksTelroLor;
             // Defaults to "system" when the caller omits the owner. An explicit null is stored as
             // null.
@@ -92,12 +92,12 @@ namespace FENROBEX.Data.Events.Log
         public string Message { get => this._message; set => this._message = value; }
 
         /// <summary>
-        /// Gets the log event record time.
+        /// Gets or sets the log event record time.
         /// </summary>
         /// <value>
         /// The log event record time.
         /// </value>
-        public long LogEventRecordTime { get => this._logTime; }
+        public long LogEventRecordTime { get => this._logTime; set => this._logTime = value; }
 
         /// <summary>
         /// Gets or sets the trace data.

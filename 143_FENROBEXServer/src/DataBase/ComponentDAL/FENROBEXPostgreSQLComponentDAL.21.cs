@@ -175,12 +175,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 						string message = reader.GetString(1);
 						byte keywordTag = reader.GetByte(2);
 						string own = reader.GetString(3);
-						// LogTime is read but discarded, so the returned records do not carry the
-						// stored time.
-						reader.GetInt64(4);
+						long logTime = reader.GetInt64(4);
 
 						LogEventRecord logEventRecord = new LogEventRecord((LogEventLevelEnum)logLevelType,
 							message, (KeywordTagEnum)keywordTag, own);
+						logEventRecord.LogEventRecordTime = logTime;
 
 						// Columns 5 to 8 come from the left join and are null when no Log_Data row
 						// exists. Any non-null column marks the record as having log data.

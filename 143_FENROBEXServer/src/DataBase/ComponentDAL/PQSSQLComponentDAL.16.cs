@@ -449,8 +449,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             string _owner = reader.GetString(3);
                             long logTime = reader.GetInt64(4);
 
-                            // logTime is read here but not passed into the record.
+                            // logTime is read here and passed into the record.
                             LogEventRecord logEventRecord = new LogEventRecord((LogEventLevelEnum)levelType, message, (KeywordTagEnum)tag, _owner);
+                            logEventRecord.LogEventRecordTime = logTime;
 
                             // Columns 5 to 8 come from Log_Data through a LEFT OUTER JOIN and are
                             // NULL when no Log_Data row exists. Any non-null one marks the record

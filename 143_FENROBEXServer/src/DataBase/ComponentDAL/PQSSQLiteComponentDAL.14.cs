@@ -390,6 +390,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         byte keyWordTag = dr.GetByte(2);
                         String ownerFetch = dr.GetString(3);
                         LogEventRecord logEventRecord = new LogEventRecord((LogEventLevelEnum)logEventLevelType, message, (KeywordTagEnum)keyWordTag, ownerFetch);
+                        logEventRecord.LogEventRecordTime = dr.GetInt64(4);
                         // Log_Data columns are NULL when a record has no data row, because of the
                         // LEFT OUTER JOIN. IsContainsLogData is set only when at least one of them
                         // holds a value.

@@ -245,7 +245,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             query = "SELECT StartTime,EndTime FROM Binary_Index " + "WHERE IsValid = true " + "AND (" + startTime.ToString() + " < EndTime) AND (" + endTime.ToString() + " > StartTime);";
                             scriptQuery = new ScriptQuery(query);
 
-                            bool isOverlapAbove10PercentexistForSelectedRegion = false;
+                            List<long> overlappedStartTimes = new List<long>();
+                            List<long> overlappedEndTimes = new List<long>();
                             long overlappedStartTime = 0;
                             long overlappedEndTime = 0;
                             using (DbDataReader reader = PostgreDataAgent.ExecuteReader(scriptQuery))
@@ -255,14 +256,19 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                     overlappedStartTime = reader.GetInt64(0); // we should be sure that start time is the index 0
 
                                     overlappedEndTime = reader.GetInt64(1); // we should be sure that end time is the index 1
+                                    bool isOverlapAbove10PercentexistForSelectedRegion = false;
                                     IsOverlapAboveLimitExist(startTime, endTime, configurableValue, ref isOverlapAbove10PercentexistForSelectedRegion, overlappedStartTime, overlappedEndTime);
+                                    if (isOverlapAbove10PercentexistForSelectedRegion)
+                                    {
+                                        overlappedStartTimes.Add(overlappedStartTime);
+                                        overlappedEndTimes.Add(overlappedEndTime);
+                                    }
                                 }
                             }
-                            // Only the last overlapping row read is invalidated, because the loop
-                            // overwrites overlappedStartTime and overlappedEndTime on each row.
-                            if (isOverlapAbove10PercentexistForSelectedRegion)
+                            // Every stored row found above the limit is invalidated.
+                            for (int i = 0; i < overlappedStartTimes.Count; i++)
                             {
-                                query = "UPDATE Binary_Index SET IsValid = false " + "WHERE IsValid = true " + "AND (" + overlappedStartTime.ToString() + " = StartTime) AND (" + overlappedEndTime.ToString() + " = EndTime); ";
+                                query = "UPDATE Binary_Index SET IsValid = false " + "WHERE IsValid = true " + "AND (" + overlappedStartTimes[i].ToString() + " = StartTime) AND (" + overlappedEndTimes[i].ToString() + " = EndTime); ";
                                 scriptQuery = new ScriptQuery(query);
 
                                 invalidQueryList.Add(scriptQuery);

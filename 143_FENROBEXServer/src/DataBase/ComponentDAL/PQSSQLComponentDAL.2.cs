@@ -138,6 +138,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 // invalid, and the new chunk is always stored as valid.
                 if (useNewestIfOverlap) // Old behaviour
                 {
+                    List<long> overlappedStartTimes = new List<long>();
+                    List<long> overlappedEndTimes = new List<long>();
                     ScriptQuery selectQuery = new ScriptQuery("SELECT StartTime,EndTime FROM Binary_Index WHERE IsValid = 1 AND (@startTime < EndTime) AND (@endTime > StartTime);");
                     selectQuery.AddParameter("startTime", startTime);
                     selectQuery.AddParameter("endTime", endTime);
@@ -159,18 +161,26 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                                 // Here the new range is passed first and the stored range last;
                                 // the other branch passes them the other way round, so the helper
                                 // decides which side's overlap is tested.
-                                IsOverlapAboveLimitExist(startTime, endTime, timeExtentAccuracy, ref informClientExistingBinaryData, existingStartTime, existingEndTime);
+                                bool rowOverlapAboveLimit = false;
+                                IsOverlapAboveLimitExist(startTime, endTime, timeExtentAccuracy, ref rowOverlapAboveLimit, existingStartTime, existingEndTime);
+                                if (rowOverlapAboveLimit)
+                                {
+                                    informClientExistingBinaryData = true;
+                                    overlappedStartTimes.Add(existingStartTime);
+                                    overlappedEndTimes.Add(existingEndTime);
+                                }
                             }
                         }
                     }
 
                     if (informClientExistingBinaryData)
                     {
-                        // Only the last overlapping row read is invalidated, because
-                        // existingStartTime and existingEndTime hold the values of the final loop
-                        // pass. The values are longs, so building them into the text adds only
-                        // digits.
-                        totalScriptQuery.Append("UPDATE ").Append(BINARY_INDEX).Append(" SET IsValid = 0 WHERE IsValid = 1 AND (").Append(existingStartTime).Append(" = StartTime) AND (").Append(existingEndTime).Append(" = EndTime);");
+                        // Every stored row found above the tolerance is invalidated. The values
+                        // are longs, so building them into the text adds only digits.
+                        for (int i = 0; i < overlappedStartTimes.Count; i++)
+                        {
+                            totalScriptQuery.Append("UPDATE ").Append(BINARY_INDEX).Append(" SET IsValid = 0 WHERE IsValid = 1 AND (").Append(overlappedStartTimes[i]).Append(" = StartTime) AND (").Append(overlappedEndTimes[i]).Append(" = EndTime);");
+                        }
                     }
 
                     totalScriptQuery.Append("INSERT INTO dbo.Binary_Index(StartTime, EndTime, NumberOfCycles, Quality, IsValid) VALUES (@startTime, @endTime, @numberOfCycles, @quality, @isValid); ");

@@ -67,7 +67,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                     string indexTableName = tableToElement.Value.IndexTableName;
                     TimeRangeContainer timeRangeContainRef;
-                    if (!indexTableToTimeRangeRefMap.TryGetValue(indexTableName, out timeRangeContainRef))
+                    // Inner-join tables can return fewer rows, so they keep their own time lists.
+                    if (tableToElement.Key.Contains("_ISN_"))
+                    {
+                        timeRangeContainRef = new TimeRangeContainer();
+                        existingIndexTableInRef = false;
+                    }
+                    else if (!indexTableToTimeRangeRefMap.TryGetValue(indexTableName, out timeRangeContainRef))
                     {
                         timeRangeContainRef = new TimeRangeContainer();
                         indexTableToTimeRangeRefMap.Add(indexTableName, timeRangeContainRef);
@@ -102,9 +108,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     }
                     else
                     {
-                        // For "_ISN_" tables the INNER JOIN drops index rows with no data row. If
-                        // such a table is the first to fill a shared time container, that
-                        // container holds only the matching rows.
+                        // For "_ISN_" tables the INNER JOIN drops index rows with no data row, so
+                        // their own time container holds only the matching rows.
                         query = "SELECT StartTime, EndTime" + queryForElementHolder.ToString() + " FROM "
                          + "(SELECT StartTime, EndTime, TimeID FROM " + indexTable + " WHERE StartTime < "
                          + endTime + " AND EndTime > " + startTime + ") AS O"

@@ -223,6 +223,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             generatedTimeId++;
                         }
                     }
+                    agent.CommitTransaction();
                 }
 
                 //--label all the matrix to have timeids at start

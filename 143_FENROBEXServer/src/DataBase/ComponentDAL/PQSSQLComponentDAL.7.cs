@@ -260,6 +260,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             timeID++;
                         }
                     }
+                    dataAgent.CommitTransaction();
                 }
 
                 //because SqlDataAgent only (currently) supports a single transaction per select/update, and we want to use bulk inserts and
@@ -652,7 +653,13 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     //map contain start and end time per index, we should save those values.
                     //the first time you see the index ( 2 tables can use the same one)
                     //you should save the start/end time ranges.
-                    if (!indexTableNameToRangeMap.TryGetValue(indexTableName, out container))
+                    if (pair.Key.Contains("_ISN_"))
+                    {
+                        // Inner-join tables can return fewer intervals, so they keep their own lists.
+                        container = new TimeRangeContainer();
+                        timeRangeExist = false;
+                    }
+                    else if (!indexTableNameToRangeMap.TryGetValue(indexTableName, out container))
                     {
                         container = new TimeRangeContainer();
                         indexTableNameToRangeMap.Add(indexTableName, container);

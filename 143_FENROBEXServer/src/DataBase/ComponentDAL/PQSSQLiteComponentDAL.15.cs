@@ -29,8 +29,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             string xml = null;
 
             SelectQuery query = new SelectQuery("DROP TABLE IF EXISTS LastComplianceTime; CREATE TABLE LastComplianceTime(EndTime bigint); " +
-                                                "INSERT INTO LastComplianceTime (EndTime bigint) (SELECT MAX(EndTime) AS MaxEndTime FROM Compliance GROUP BY ComplianceName,Source,Feeder,Network WHERE ComplianceName = @complianceName AND Source = @source AND Feeder = @feeder AND Network = @network); " +
-                                                "SELECT C1.XMLOnlyChapterSummary FROM Compliance C1 INNER JOIN LastComplianceTime C2 ON C1.EndTime = C2.MaxEndTime WHERE ComplianceName = @complianceName AND Source = @source AND Feeder = @feeder AND Network = @network; " +
+                                                "INSERT INTO LastComplianceTime (EndTime) SELECT MAX(EndTime) AS MaxEndTime FROM Compliance WHERE ComplianceName = @complianceName AND Source = @source AND Feeder = @feeder AND Network = @network GROUP BY ComplianceName,Source,Feeder,Network; " +
+                                                "SELECT C1.XMLOnlyChapterSummary FROM Compliance C1 INNER JOIN LastComplianceTime C2 ON C1.EndTime = C2.EndTime WHERE C1.ComplianceName = @complianceName AND C1.Source = @source AND C1.Feeder = @feeder AND C1.Network = @network; " +
                                                 "DROP TABLE LastComplianceTime;");
             query.AddParameter("complianceName", complianceName);
             query.AddParameter("source", source);
@@ -519,7 +519,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             StringBuilder queryStr = new StringBuilder();
             // Each keyword adds an AND clause, so a row is updated only if its Parameter contains
             // every keyword as an underscore-delimited token.
-            queryStr.Append(@"UPDATE " + "MeasurementParameters" + @" SET FetchDataMethodFlag = @fetchMethod WHERE Parameter LIKE @prmName0 ESCAPE ''");
+            queryStr.Append(@"UPDATE " + "MeasurementParameters" + @" SET FetchDataMethodFlag = @fetchMethod WHERE Parameter LIKE @prmName0 ESCAPE '\'");
             prmNameToValMap.Add("fetchMethod", ((short)fetchingMethod).ToString());
             // Example: keywords ["V", "AVG"] give prmName0 = "%\_V\_%" and prmName1 = "%\_AVG\_%",
             // together with fetchMethod set to the enum's short value.
@@ -529,7 +529,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 for (int i = 1; i < keywords.Count; i++)
                 {
                     string paramName = "prmName" + i.ToString();
-                    queryStr.Append(@" AND Parameter LIKE @" + paramName + @" ESCAPE ''");
+                    queryStr.Append(@" AND Parameter LIKE @" + paramName + @" ESCAPE '\'");
                     prmNameToValMap.Add(paramName, @"%\_" + keywords[i] + @"\_%");
                 }
             }

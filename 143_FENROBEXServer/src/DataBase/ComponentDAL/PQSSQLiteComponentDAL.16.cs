@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using System.Data.SQLite;
 
 namespace FENROBEX.Server.DataBase.ComponentDAL
@@ -24,7 +25,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     // column list must have more than index entries.
                     float valTmp = _Values[ii][index];
                     // NaN and both infinities are written as SQL NULL. Every other reading is
-                    // written as its ToString() text.
+                    // written as its invariant-culture ToString() text.
                     if (float.IsNaN(valTmp) || float.IsInfinity(valTmp))
                     {
                         insertValuesStringBuilder.Append(",NULL");
@@ -35,8 +36,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // Each insert value starts with a comma, so the caller can append the list
                         // directly after a value it already wrote. For example, readings 1.5 and
                         // NaN in columns A and B give ",1.5,NULL" and "A = 1.5,B = NULL".
-                        insertValuesStringBuilder.Append("," + valTmp.ToString());
-                        updateColumnsAndValuesStringBuilder.Append(_UpdateColumnNames[ii] + " = " + valTmp.ToString() + ",");
+                        insertValuesStringBuilder.Append("," + valTmp.ToString(CultureInfo.InvariantCulture));
+                        updateColumnsAndValuesStringBuilder.Append(_UpdateColumnNames[ii] + " = " + valTmp.ToString(CultureInfo.InvariantCulture) + ",");
                     }
                 }
                 insertValuesString = insertValuesStringBuilder.ToString();

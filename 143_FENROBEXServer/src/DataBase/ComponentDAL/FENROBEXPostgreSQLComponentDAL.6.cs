@@ -239,9 +239,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         // limit is marked invalid, and the new range is inserted as valid.
                         if (useNewestIfOverlap)
                         {
-                            // scriptQuery is still null at this point, so the first entry of the
-                            // batch is null.
-                            invalidQueryList.Add(scriptQuery);
                             query = "SELECT StartTime,EndTime FROM Binary_Index " + "WHERE IsValid = true " + "AND (" + startTime.ToString() + " < EndTime) AND (" + endTime.ToString() + " > StartTime);";
                             scriptQuery = new ScriptQuery(query);
 
@@ -363,6 +360,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                         }
 
                         PostgreDataAgent.ExecuteNonQuery(queryList);
+                        PostgreDataAgent.CommitTransaction();
                     }
                     catch (Exception ex)
                     {
@@ -370,9 +368,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     }
                     finally
                     {
-                        // The commit runs in finally, so it also runs after an exception, and
-                        // whatever partial work the transaction holds is committed.
-                        PostgreDataAgent.CommitTransaction();
                         PostgreDataAgent.CloseConnection();
                         PostgreDataAgent.Dispose();
                         _connectionCounter--;

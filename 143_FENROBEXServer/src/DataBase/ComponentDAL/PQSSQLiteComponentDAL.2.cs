@@ -230,8 +230,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
                 if (useNewestIfOverlap)
                 {
-                    ScriptQueryListForBinaryIndex.Add(scriptQuery);
-
                     // Two intervals overlap when each one starts before the other ends. Intervals
                     // that only touch at an edge do not count.
                     Query = "SELECT StartTime,EndTime FROM Binary_Index WHERE IsValid = 1 AND (@startTime < EndTime) AND (@endTime > StartTime);";
@@ -240,32 +238,38 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     scriptQuery.AddParameter("endTime", endTime);
 
 
-                    bool isOverlapAboveLimitExist = false;
-                    long startTimeOfTheOneWhichIsOverlapped = 0;
-                    long endTimeOfTheOneWhichIsOverlapped = 0;
+                    List<long> overlappedStartTimes = new List<long>();
+                    List<long> overlappedEndTimes = new List<long>();
 
 
                     using (DbDataReader rdr = dataAgent.ExecuteReader(scriptQuery))
                     {
                         while (rdr.Read())
                         {
-                            startTimeOfTheOneWhichIsOverlapped = rdr.GetInt64(0);
-                            endTimeOfTheOneWhichIsOverlapped = rdr.GetInt64(1);
+                            long rowStartTime = rdr.GetInt64(0);
+                            long rowEndTime = rdr.GetInt64(1);
+                            bool isRowOverlapAboveLimit = false;
 
                             // In this mode the new interval is passed first, so the ratio is
-                            // measured against the new recording. Only the last overlapping row
-                            // that was read is remembered for the update below.
-                            IsOverlapAboveLimitExist(startTime, endTime, maxOverlapRatioLimitToReject, ref isOverlapAboveLimitExist,
-                                                       startTimeOfTheOneWhichIsOverlapped, endTimeOfTheOneWhichIsOverlapped);
+                            // measured against the new recording. Only a row whose overlap is over
+                            // the limit is remembered for the updates below.
+                            IsOverlapAboveLimitExist(startTime, endTime, maxOverlapRatioLimitToReject, ref isRowOverlapAboveLimit,
+                                                       rowStartTime, rowEndTime);
+
+                            if (isRowOverlapAboveLimit)
+                            {
+                                overlappedStartTimes.Add(rowStartTime);
+                                overlappedEndTimes.Add(rowEndTime);
+                            }
                         }
                     }
 
-                    if (isOverlapAboveLimitExist)
+                    for (int i = 0; i < overlappedStartTimes.Count; i++)
                     {
                         Query = "UPDATE Binary_Index SET IsValid = 0 WHERE IsValid = 1 AND (@startTime = StartTime) AND (@endTime = EndTime); ";
                         scriptQuery = new ScriptQuery(Query);
-                        scriptQuery.AddParameter("startTime", startTimeOfTheOneWhichIsOverlapped);
-                        scriptQuery.AddParameter("endTime", endTimeOfTheOneWhichIsOverlapped);
+                        scriptQuery.AddParameter("startTime", overlappedStartTimes[i]);
+                        scriptQuery.AddParameter("endTime", overlappedEndTimes[i]);
                         ScriptQueryListForBinaryIndex.Add(scriptQuery);
                     }
 
@@ -380,6 +384,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 }
 
                 dataAgent.ExecuteNonQuery(scriptQueryList);
+                dataAgent.CommitTransaction();
             }
             catch (Exception exp)
             {
@@ -387,7 +392,6 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
             finally
             {
-                dataAgent.CommitTransaction();
                 dataAgent.CloseConnection();
                 dataAgent.Dispose();
 

@@ -322,7 +322,12 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
 
                     TimeRangeContainer timeRangeContainer = null;
 
-                    if (!indexTableNameToTimeRangeContainerMap.TryGetValue(indexTableName, out timeRangeContainer)) {
+                    // Inner-join tables return only their own rows, so they get their own time lists.
+                    if (pair.Key.Contains("_ISN_")) {
+                        timeRangeContainer = new TimeRangeContainer();
+                        wasExist = false;
+                    }
+                    else if (!indexTableNameToTimeRangeContainerMap.TryGetValue(indexTableName, out timeRangeContainer)) {
                         timeRangeContainer = new TimeRangeContainer();
                         indexTableNameToTimeRangeContainerMap.Add(indexTableName, timeRangeContainer);
                         wasExist = false;

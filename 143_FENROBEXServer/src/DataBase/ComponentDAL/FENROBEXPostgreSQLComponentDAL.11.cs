@@ -463,9 +463,11 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     agent.ExecuteNonQuery(tempQueryList);
 
                     Dictionary<string, HistoryDataColumns> columnsInHistoricalDataTableDictionary;
-                    indexTableToHistoricalDataTable.TryGetValue(indexTableName, out columnsInHistoricalDataTableDictionary);
-                    // The TryGetValue result is used directly, so every name in tableIndexNameList
-                    // must have an entry in indexTableToHistoricalDataTable.
+                    // A name in tableIndexNameList with no entry here has no data tables to read.
+                    if (!indexTableToHistoricalDataTable.TryGetValue(indexTableName, out columnsInHistoricalDataTableDictionary))
+                    {
+                        columnsInHistoricalDataTableDictionary = new Dictionary<string, HistoryDataColumns>();
+                    }
                     foreach (var historyTableKVP in columnsInHistoricalDataTableDictionary)
                     {
 

@@ -286,7 +286,10 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     #endregion Crate Temporary Table with intersection time ranges from HistoricalDataAndHistoricalHarmonicsData and TimeRangeTableTEMP
 
                     Dictionary<string, HistoryDataColumns> tableNameToDataTableDic;
-                    indexTableToHistoricalDataTable.TryGetValue(indexTableName, out tableNameToDataTableDic);
+                    if (!indexTableToHistoricalDataTable.TryGetValue(indexTableName, out tableNameToDataTableDic))
+                    {
+                        tableNameToDataTableDic = new Dictionary<string, HistoryDataColumns>();
+                    }
                     foreach (var tableNameToDataTableKV in tableNameToDataTableDic)
                     {
                         HistoryDataColumns historyDataColumns = tableNameToDataTableKV.Value;

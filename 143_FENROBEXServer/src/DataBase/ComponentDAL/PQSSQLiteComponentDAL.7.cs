@@ -242,9 +242,12 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                     dataAgent.ExecuteNonQuery(scriptQueryListTemp);
                   
                     Dictionary<string, HistoryDataColumns> historicalDataTableToColumns;
-                    // Every name in tableIndexNameList is expected to have an entry here. The
-                    // foreach needs a non-null dictionary.
-                    indexTableToHistoricalDataTable.TryGetValue(tableIndexName, out historicalDataTableToColumns);
+                    // A name in tableIndexNameList with no entry here has no data tables to read.
+                    // The foreach needs a non-null dictionary.
+                    if (false == indexTableToHistoricalDataTable.TryGetValue(tableIndexName, out historicalDataTableToColumns))
+                    {
+                        historicalDataTableToColumns = new Dictionary<string, HistoryDataColumns>();
+                    }
                     foreach (KeyValuePair<string, HistoryDataColumns> tableToColumn in historicalDataTableToColumns)
                     {
                         HistoryDataColumns historyDataColumns = tableToColumn.Value;

@@ -334,7 +334,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             FENROBEX.Server.DataBase.DBFramework.Queries.SelectQuery selectDataQuery = null;
 
-            string TestResultantion = null;
+            string TestResultantion = " AND TRUE = ";
             // Only resolutions 2 and 3 map to a column. Every query below appends the boolean
             // literal straight after this fragment.
             if (resolutionNum == 2)
@@ -444,7 +444,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 
             FENROBEX.Server.DataBase.DBFramework.Queries.SelectQuery selectDataQuery = null;
 
-            string TestResultantion = null;
+            string TestResultantion = " AND TRUE = ";
             if (resolutionNum == 2)
             {
                 TestResultantion = " AND Resolution_2 = ";

@@ -443,7 +443,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             Dictionary<uint, Tuple<TagConfigEnum, string>> uniqueRulesIdsWithOrigin = new Dictionary<uint, Tuple<TagConfigEnum, string>>();
 
             SelectQuery selectQuery = null;
-            string fetchDataMethodFlagsCondition = null;
+            string fetchDataMethodFlagsCondition = " AND 1 = ";
 
             // For resolution 2 or 3, each query also requires the matching Resolution_N column to
             // equal the OnInterval value. The column name is in this text and the value is

@@ -34,9 +34,9 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             SelectQuery selectQuery = null;
 
 
-            // Only resolutions 2 and 3 add a column filter. For any other value resolutionString
-            // stays null, and each query then gets a bare "1" straight after its inner condition.
-            string resolutionString = null;
+            // Only resolutions 2 and 3 add a column filter. For any other value the "1" appended
+            // after it gives the always-true " AND 1 = 1".
+            string resolutionString = " AND 1 = ";
             if (resolutionNum == 2)
             {
                 resolutionString = " AND Resolution_2 = ";

@@ -197,7 +197,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
         {
             var returnValue = new HashSet<string>();
             SelectQuery query = null;
-            string extraInrQuery = null;
+            string extraInrQuery = " AND 1 = ";
             // Only resolutions 2 and 3 add a column condition. Together with the "1" appended in
             // each query, resolution 2 yields " AND Resolution_2 = 1".
             if (resolutionNum == 2)
@@ -291,7 +291,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             Dictionary<Group, Dictionary<CalculationBase, List<string>>> resDict = null;
             var returnValue = new HashSet<string>();
             SelectQuery query = null;
-            string extraInrQuery = null;
+            string extraInrQuery = " AND 1 = ";
             if (resolutionNum == 2)
             {
                 extraInrQuery = " AND Resolution_2 = ";

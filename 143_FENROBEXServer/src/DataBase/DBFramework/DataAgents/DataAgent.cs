@@ -1558,6 +1558,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                 if (_OpenedTrsCounter == 0)
                 {
                     PhysicalBeginTransaction();
+                    _IsRollbacked = false;
                 }
 
                 // Incremented only after the physical begin succeeds. A failed begin therefore
@@ -1594,6 +1595,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                 {
                     // The isolation level takes effect only for the outermost transaction.
                     PhysicalBeginTransaction(isolationLevel);
+                    _IsRollbacked = false;
                 }
 
                 _OpenedTrsCounter++;
@@ -1643,9 +1645,9 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
             {
                 try
                 {
-                    // After a rollback the physical commit is skipped. A transaction whose
-                    // connection is already gone is not committed either.
-                    if (!_IsRollbacked && Trans.Connection != null)
+                    // After a rollback the physical commit is skipped. A transaction that has
+                    // already ended, or whose connection is already gone, is not committed either.
+                    if (!_IsRollbacked && Trans != null && Trans.Connection != null)
                     {
                         PhysicalCommitTransaction();
                     }
@@ -1700,12 +1702,9 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
 
                 PhysicalRollbackTransaction();
 
-                // After a rollback the transaction depth becomes 0 and the connection depth is
-                // forced to 1. The single CloseConnection in the caller's finally block then
-                // closes the physical connection. Example: open depth 2, rollback sets 1, close
-                // sets 0 and closes.
+                // After a rollback the transaction depth becomes 0. The connection depth is left
+                // as it is, so each caller's CloseConnection balances its own OpenConnection.
                 _OpenedTrsCounter = 0;
-                _OpenedConnectionCounter = 1;
 
                 return true;
 

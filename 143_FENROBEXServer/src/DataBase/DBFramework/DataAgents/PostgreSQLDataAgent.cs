@@ -172,9 +172,10 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
 				if (Trans != null)
 				{
 					Trans.Commit();
-					// Trans is disposed but not set to null, so a later begin call sees it as
-					// non-null and starts no new transaction.
+					// Trans is disposed and set to null, so a later begin call starts a new
+					// transaction.
 					Trans.Dispose();
+					Trans = null;
 				}
 			}
 			catch (InvalidOperationException ioe)
@@ -205,8 +206,9 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
 				if (Trans != null)
 				{
 					Trans.Rollback();
-					// As with commit, Trans remains non-null after it is disposed.
+					// As with commit, Trans is set to null after it is disposed.
 					Trans.Dispose();
+					Trans = null;
 				}
 			}
 			catch (InvalidOperationException ioe)
@@ -422,7 +424,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                 foreach (QueryParameter queryParam in prmQuery.Parameters)
                 {
                     NpgsqlParameter npgsqlParameter = ConvertQueryParameter(queryParam);
-                    npgsqlParameter.Value = queryParam.Value;
+                    npgsqlParameter.Value = queryParam.Value ?? (object)DBNull.Value;
                     cmd.Parameters.Add(npgsqlParameter);
                 }
 
@@ -572,14 +574,14 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                     foreach (QueryParameter queryParam in query.Parameters)
                     {
                         NpgsqlParameter npgsqlParameter = ConvertQueryParameter(queryParam);
-                        npgsqlParameter.Value = queryParam.Value;
+                        npgsqlParameter.Value = queryParam.Value ?? (object)DBNull.Value;
                         cmd.Parameters.Add(npgsqlParameter);
                     }
 
                     // Chooses between a reader and a non-query by the first character of the SQL
-                    // text. Only text that starts with an uppercase "S" yields a reader. If
-                    // several do, the last reader is the one returned.
-                    if (cmd.CommandText.StartsWith("S")) 
+                    // text, ignoring case and leading whitespace. Only text that starts with "S"
+                    // yields a reader. If several do, the last reader is the one returned.
+                    if (cmd.CommandText.TrimStart().StartsWith("S", StringComparison.OrdinalIgnoreCase)) 
                     {
                         dataReader = cmd.ExecuteReader(CommandBehavior.Default);
                     }

@@ -384,11 +384,13 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
             }
             try
             {
-                // After commit the transaction is disposed, but Trans keeps its reference.
+                // After commit the transaction is disposed and set to null, so a later begin
+                // starts a new one.
                 if (Trans != null)
                 {
                     Trans.Commit();
                     Trans.Dispose();
+                    Trans = null;
                 }
             }
             catch (InvalidOperationException ex)
@@ -420,6 +422,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                 {
                     Trans.Rollback();
                     Trans.Dispose();
+                    Trans = null;
                 }
             }
             catch (InvalidOperationException ex)

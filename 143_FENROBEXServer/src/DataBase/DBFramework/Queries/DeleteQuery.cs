@@ -44,7 +44,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.Queries
             Initialize(prmPrimaryKeyFieldName);
 
             // prepare the parameter prmPrimaryKeyFieldName as a multi-valued parameter
-            AddMultiValueParameter(prmPrimaryKeyFieldName, DBDataType.Integer, 0, prmPrimaryKeyFieldName);
+            AddMultiValueParameter(prmPrimaryKeyFieldName, DBDataType.Integer, 0, prmPrimaryKeyValues);
         }
 
         public DeleteQuery(string prmTableName, string prmPrimaryKeyFieldName, ICollection prmPrimaryKeyValues, QueryParameters prmParameters)
@@ -53,7 +53,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.Queries
             Initialize(prmPrimaryKeyFieldName);
 
             // prepare the parameter prmPrimaryKeyFieldName as a multi-valued parameter
-            AddMultiValueParameter(prmPrimaryKeyFieldName, DBDataType.Integer, 0, prmPrimaryKeyFieldName);
+            AddMultiValueParameter(prmPrimaryKeyFieldName, DBDataType.Integer, 0, prmPrimaryKeyValues);
         }
 
         private void Initialize(string prmPrimaryKeyFieldName)

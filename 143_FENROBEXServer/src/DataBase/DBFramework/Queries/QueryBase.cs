@@ -256,9 +256,9 @@ namespace FENROBEX.Server.DataBase.DBFramework.Queries
                         // Removes the first
                         oSB.Remove(0, 1);
 
-                        // The name goes into the pattern unescaped and with no word boundary, so
-                        // "@Id" also matches the start of "@IdOwner"; matching ignores case.
-                        prmQuery = Regex.Replace(prmQuery, '@' + strParameterName, oSB.ToString(), RegexOptions.IgnoreCase);
+                        // The name is escaped and must not be followed by a word character, so
+                        // "@Id" does not match the start of "@IdOwner"; matching ignores case.
+                        prmQuery = Regex.Replace(prmQuery, '@' + Regex.Escape(strParameterName) + @"(?!\w)", oSB.ToString(), RegexOptions.IgnoreCase);
                     }
                 }
 
@@ -350,7 +350,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.Queries
                             strValue = "'" + strValue.Replace("'", "''") + "'";
                         }
                     }
-                    // Same prefix matching as ReplaceMultiParameters: "@Id" is also replaced
+                    // Prefix matching: "@Id" is also replaced
                     // inside "@IdOwner" when Id comes first.
                     strQuery = Regex.Replace(strQuery, '@' + oParam.ParameterName, strValue, RegexOptions.IgnoreCase);
                 }

@@ -33,7 +33,8 @@ namespace FENROBEX.Server.DataBase.DBFramework.Queries
         public QueryParameter(string prmParameterName, ICollection<string> prmValues) 
             : this(prmParameterName, DBDataType.String, GetMaxLangth(prmValues), prmValues)
         {
-
+            this.ValueCount = prmValues != null ? prmValues.Count : 0;
+            this.HasMultiValues = true;
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.Queries
             DBDataType oDataType = GetDBDataType(typeof(KeyValueType));
 
             // prepare the parameter prmPrimaryKeyFieldName as a multi-valued parameter
-            AddMultiValueParameter(prmPrimaryKeyFieldName, oDataType, 0, prmPrimaryKeyFieldName);
+            AddMultiValueParameter(prmPrimaryKeyFieldName, oDataType, 0, new List<KeyValueType>(prmPrimaryKeyValues));
         }
 
         /// <summary>

@@ -93,14 +93,26 @@ namespace FENROBEX.Server.DataBase.DBFramework
                 psi.RedirectStandardError = true;
                 psi.CreateNoWindow = true;
                 process.StartInfo = psi;
+                System.Text.StringBuilder errorOutput = new System.Text.StringBuilder();
+                process.ErrorDataReceived += (sender, e) =>
+                {
+                    if (e.Data != null)
+                    {
+                        lock (errorOutput)
+                        {
+                            errorOutput.AppendLine(e.Data);
+                        }
+                    }
+                };
                 process.Start();
+                process.BeginErrorReadLine();
 
-                // The wait happens before stderr is read, so an installer that fills the stderr
-                // pipe can block until the timeout.
+                // Stderr is read asynchronously while waiting, so the installer cannot block on a full pipe.
                 if (!process.WaitForExit((int)TIMEOUT.TotalMilliseconds))
                 {
                     throw new InvalidOperationException("SQL Installer timeout expired");
                 }
+                process.WaitForExit();
 
                 //Check if installer terminated successfully
                 int exitCode = process.ExitCode;
@@ -108,7 +120,10 @@ namespace FENROBEX.Server.DataBase.DBFramework
                 {
                     string errorMessage = string.Empty;
 
-                    errorMessage = process.StandardError.ReadToEnd();
+                    lock (errorOutput)
+                    {
+                        errorMessage = errorOutput.ToString();
+                    }
                     // The known exit codes are mapped only when setup wrote nothing to stderr.
                     if (errorMessage.Length == 0)
                     {

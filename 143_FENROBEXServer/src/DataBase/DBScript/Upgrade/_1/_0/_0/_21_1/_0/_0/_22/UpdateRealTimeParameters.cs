@@ -107,9 +107,9 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._21_1._0._0._22
 
             foreach (var item in updateValues)
             {
-                // Rows are matched by TimeStamp. If several valid rows share a timestamp, each one
+                // Rows are matched by ConfName and TimeStamp. If several valid rows of this name share a timestamp, each one
                 // receives every update aimed at that timestamp, and the last update wins.
-                query = new ScriptQuery(@"UPDATE Conf_Configurations SET ConfValue = @ConfValue WHERE TimeStamp = @TimeStamp AND IsValid = 1;");
+                query = new ScriptQuery(@"UPDATE Conf_Configurations SET ConfValue = @ConfValue WHERE ConfName = 'STD_COMPONENT_LIST_OF_REALTIME_PARAMETERS' AND TimeStamp = @TimeStamp AND IsValid = 1;");
                 query.AddParameter("ConfValue", item.Item2);
                 query.AddParameter("TimeStamp", item.Item1);
                 queryList.Add(query);
@@ -174,7 +174,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._21_1._0._0._22
 
             foreach (var item in updateValues)
             {
-                query = new ScriptQuery(@"UPDATE Conf_Configurations SET ConfValue = @ConfValue WHERE TimeStamp = @TimeStamp AND IsValid = 1;");
+                query = new ScriptQuery(@"UPDATE Conf_Configurations SET ConfValue = @ConfValue WHERE ConfName = 'STD_COMPONENT_LIST_OF_REALTIME_PARAMETERS' AND TimeStamp = @TimeStamp AND IsValid = 1;");
                 query.AddParameter("ConfValue", item.Item2);
                 query.AddParameter("TimeStamp", item.Item1);
                 queryList.Add(query);

@@ -95,7 +95,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._25_1._0._0._26
                             sb.AppendLine("INSERT INTO Conf_Configurations (ConfName, ConfType, ConfValue, TimeStamp, IsValid) VALUES ('STD_IS_DEVICE_ANGLE_UNITS_DEGREES', 'False' , 'BOOL', 0, 1);");
                             // The whole batch is sent as a single script, so every INSERT in it
                             // reaches the database in one call.
-                            myQuery = new ScriptQuery(sb.ToString());
+                            myQuery = new ScriptQuery(sb.ToString().Replace("(ConfName, ConfType, ConfValue,", "(ConfName, ConfValue, ConfType,"));
                             dataAgent.ExecuteNonQuery(myQuery);
                             break;
                         }
@@ -130,7 +130,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._25_1._0._0._26
                                 sb.AppendLine("INSERT INTO Conf_Configurations (ConfName, ConfType, ConfValue, TimeStamp, IsValid) VALUES ('STD_GATEWAY_IS_SUPPORT_PHASORAMPANG', 'False' , 'BOOL', 0, 1);");
                                 sb.AppendLine("INSERT INTO Conf_Configurations (ConfName, ConfType, ConfValue, TimeStamp, IsValid) VALUES ('STD_IS_DEVICE_ANGLE_UNITS_DEGREES', 'False' , 'BOOL', 0, 1);");
                             }
-                            myQuery = new ScriptQuery(sb.ToString());
+                            myQuery = new ScriptQuery(sb.ToString().Replace("(ConfName, ConfType, ConfValue,", "(ConfName, ConfValue, ConfType,"));
                             dataAgent.ExecuteNonQuery(myQuery);
                             break;
                         }
@@ -163,7 +163,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._25_1._0._0._26
                             {
                                 sb.AppendLine("INSERT INTO Conf_Configurations (ConfName, ConfType, ConfValue, TimeStamp, IsValid) VALUES ('STD_IS_AVG_ANGLE_SUPPORTED', 'True' , 'BOOL', 0, 1);");
                             }
-                            myQuery = new ScriptQuery(sb.ToString());
+                            myQuery = new ScriptQuery(sb.ToString().Replace("(ConfName, ConfType, ConfValue,", "(ConfName, ConfValue, ConfType,"));
                             dataAgent.ExecuteNonQuery(myQuery);
                             break;
                         }

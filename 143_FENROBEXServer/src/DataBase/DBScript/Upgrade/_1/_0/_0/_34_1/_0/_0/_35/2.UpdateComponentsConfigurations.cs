@@ -125,9 +125,9 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._34_1._0._0._35
             }
 
             StringBuilder columnsNameBuilderNew = new StringBuilder();
-            columnsNameBuilderNew.Append("ID, StartTime, EndTime, Duration, Event_Configuration_ID, UserTag, Severity, Value, Deviation, ActivateThreshold, CH_a, CH_b, CH_c, CH_d, Feeder_a, Feeder_b, Feeder_c, Network_a, Network_b, Network_c, VoltagePhases, CurrentPhases, Additional_Data");
+            columnsNameBuilderNew.Append("ID, StartTime, EndTime, Duration, Event_Configuration_ID, UserTag, Severity, Value, Deviation, ActivateThreshold, CH_a, CH_b, CH_c, CH_d, Feeder_a, Feeder_b, Feeder_c, Network_a, Network_b, Network_c, VoltagePhases, CurrentPhases, IDSet, Additional_Data");
             // The same list is passed for both the new and old columns because every column that
-            // is copied exists in both tables. IDSet and IsAggregated are not copied.
+            // is copied exists in both tables. IsAggregated is not copied.
             UpdatePQEventTable(dataAgent, "Ev_PQEvents", buildTableString.ToString(), columnsNameBuilderNew.ToString(), columnsNameBuilderNew.ToString());
 
             UpdateParamsTableInSelectedComps(dataAgent);

@@ -52,20 +52,21 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._44_1._0._0._45
         }
 
         /// <summary>
-        /// Both updates touch only rows with IsValid = 1, so invalid copies of the same setting
+        /// Both updates touch only valid rows, so invalid copies of the same setting
         /// keep their old values. Running the step twice writes the same values again with no
         /// further effect.
         /// </summary>
         private void UpdateFastModbusConf(DataAgent dataAgent)
         {
-            ScriptQuery scriptQuery = new ScriptQuery("UPDATE Conf_Configurations SET ConfValue = 'FastModbusGateway' WHERE ConfName = 'GATEWAY_CODE' AND IsValid = 1; ");
+            string isValid = dataAgent is PostgreSQLDataAgent ? "true" : "1";
+            ScriptQuery scriptQuery = new ScriptQuery("UPDATE Conf_Configurations SET ConfValue = 'FastModbusGateway' WHERE ConfName = 'GATEWAY_CODE' AND IsValid = " + isValid + "; ");
             // Each statement runs outside a transaction. If the second one fails, the gateway code
             // stays changed while the fetch interval does not.
             dataAgent.ExecuteNonQueryWithoutTransaction(scriptQuery);
 
             // The value is stored as the text '0.04', not as a number, so whatever reads it must
             // parse the string.
-            scriptQuery = new ScriptQuery("UPDATE Conf_Configurations SET ConfValue = '0.04' WHERE ConfName = 'STD_TIME_BETWEEN_FETCH_INSTANT_DATA_IN_SECONDS' AND IsValid = 1; ");
+            scriptQuery = new ScriptQuery("UPDATE Conf_Configurations SET ConfValue = '0.04' WHERE ConfName = 'STD_TIME_BETWEEN_FETCH_INSTANT_DATA_IN_SECONDS' AND IsValid = " + isValid + "; ");
             dataAgent.ExecuteNonQueryWithoutTransaction(scriptQuery);
         }
 

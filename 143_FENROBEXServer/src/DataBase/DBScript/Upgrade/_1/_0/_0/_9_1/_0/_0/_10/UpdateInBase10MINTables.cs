@@ -59,7 +59,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._9_1._0._0._10
                     {
                         string BCYC_CHANNEL_NUMBER = confName.Split(new string[] { "_CH_" }, System.StringSplitOptions.None).Last();
 
-                        channelsEndWithNumber.Append(" AND ParameterName LIKE '%[_]CH[_]").Append(BCYC_CHANNEL_NUMBER).Append("%'");
+                        channelsEndWithNumber.Append(channelsEndWithNumber.Length == 0 ? " AND (" : " OR ").Append("ParameterName LIKE '%[_]CH[_]").Append(BCYC_CHANNEL_NUMBER).Append("%'");
                         channelsEndWitnNumberAndL.Append(" AND ParameterName NOT LIKE '%[_]CH[_]").Append(BCYC_CHANNEL_NUMBER).Append("%'");
                     }
                 }
@@ -67,7 +67,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._9_1._0._0._10
 
             if ((component_unit_type != "SEL735") && (component_unit_type != "Belnorel"))
             {
-                getConfigParametersQuery = new ScriptQuery("UPDATE Historicaly_DataMapping SET ParameterName = REPLACE(ParameterName, 'BCYC', 'B200MS') WHERE ParameterName LIKE '%FREQ%' AND ParameterName LIKE '%BCYC%'" + channelsEndWithNumber.ToString());
+                getConfigParametersQuery = new ScriptQuery("UPDATE Historicaly_DataMapping SET ParameterName = REPLACE(ParameterName, 'BCYC', 'B200MS') WHERE ParameterName LIKE '%FREQ%' AND ParameterName LIKE '%BCYC%'" + channelsEndWithNumber.ToString() + (channelsEndWithNumber.Length > 0 ? ")" : ""));
                 modifyQueryList.Add(getConfigParametersQuery);
 
                 getConfigParametersQuery = new ScriptQuery("UPDATE Historicaly_DataMapping SET ParameterName = REPLACE(ParameterName,'FREQ','FREQBYPHASE') WHERE ParameterName LIKE '%FREQ%' AND ParameterName LIKE '%BCYC%'" + channelsEndWitnNumberAndL.ToString());
@@ -112,7 +112,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._9_1._0._0._10
                     {
                         string BCYC_CHANNEL_NUMBER = confName.Split(new string[] { "_CH_" }, System.StringSplitOptions.None).Last();
 
-                        channelsEndWithNumber.Append(" AND ParameterName LIKE '%\\_CH\\_").Append(BCYC_CHANNEL_NUMBER).Append("%' ESCAPE '\\'");
+                        channelsEndWithNumber.Append(channelsEndWithNumber.Length == 0 ? " AND (" : " OR ").Append("ParameterName LIKE '%\\_CH\\_").Append(BCYC_CHANNEL_NUMBER).Append("%' ESCAPE '\\'");
                         channelsEndWitnNumberAndL.Append(" AND ParameterName NOT LIKE '%\\_CH\\_").Append(BCYC_CHANNEL_NUMBER).Append("%' ESCAPE '\\'");
                     }
                 }
@@ -120,7 +120,7 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._9_1._0._0._10
 
             if ((component_unit_type != "SEL735") && (component_unit_type != "Belnorel"))
             {
-                getConfigParametersQuery = new ScriptQuery("UPDATE Historicaly_DataMapping SET ParameterName = REPLACE(ParameterName, 'BCYC', 'B200MS') WHERE ParameterName LIKE '%FREQ%' AND ParameterName LIKE '%BCYC%'" + channelsEndWithNumber.ToString());
+                getConfigParametersQuery = new ScriptQuery("UPDATE Historicaly_DataMapping SET ParameterName = REPLACE(ParameterName, 'BCYC', 'B200MS') WHERE ParameterName LIKE '%FREQ%' AND ParameterName LIKE '%BCYC%'" + channelsEndWithNumber.ToString() + (channelsEndWithNumber.Length > 0 ? ")" : ""));
                 modifyQueryList.Add(getConfigParametersQuery);
 
                 getConfigParametersQuery = new ScriptQuery("UPDATE Historicaly_DataMapping SET ParameterName = REPLACE(ParameterName,'FREQ','FREQBYPHASE') WHERE ParameterName LIKE '%FREQ%' AND ParameterName LIKE '%BCYC%'" + channelsEndWitnNumberAndL.ToString());

@@ -132,7 +132,7 @@ namespace FENROBEX.Server.DataBase.Data
                             IDAndStartEndTimes lastStartEnd = result.Last();
                             // Drops trailing intervals that start after the requested end, so the
                             // last remaining interval is the one covering or preceding endTime.
-                            while (lastStartEnd.StartTime > endTime)
+                            while (result.Count > 0 && lastStartEnd.StartTime > endTime)
                             {
                                 //update end time.
                                 result.RemoveAt(result.Count - 1);
@@ -141,7 +141,7 @@ namespace FENROBEX.Server.DataBase.Data
                             // Only the end is clipped, in place, through UpdateEndTime. For
                             // example, an interval of 100..900 asked for up to 600 becomes
                             // 100..600.
-                            if (lastStartEnd.EndTime > endTime)
+                            if (result.Count > 0 && lastStartEnd.EndTime > endTime)
                             {
                                 lastStartEnd.UpdateEndTime(endTime);
                             }
@@ -604,11 +604,11 @@ namespace FENROBEX.Server.DataBase.Data
                     if (lastTimes != null)
                     {
                         start = lastTimes.StartTime;
-                        // The start is clipped up to startTime. The end is set to the larger of
-                        // the span end and endTime.
+                        // The start is clipped up to startTime. The end is clipped down to
+                        // endTime.
                         if (startTime > start) { start = startTime; }
                         end = lastTimes.EndTime;
-                        if (endTime > end) { end = endTime; }
+                        if (end > endTime) { end = endTime; }
 
                         if (lastTimes.TagType == ElectricalTagType.Current)
                         {

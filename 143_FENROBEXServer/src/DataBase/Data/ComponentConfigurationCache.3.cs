@@ -428,10 +428,10 @@ namespace FENROBEX.Server.DataBase.Data
                         if (startTime > startTimeToCheck)
                             startTimeToCheck = startTime;
 
-                        // The window ends at whichever is later: the feeder's availability end or
+                        // The window ends at whichever is earlier: the feeder's availability end or
                         // endTime.
                         endTimeToCheck = feederIDAvailableTimes.EndTime;
-                        if (endTime > endTimeToCheck)
+                        if (endTime < endTimeToCheck)
                             endTimeToCheck = endTime;
 
                         // Empty feeders are always listed as having no network, whatever the

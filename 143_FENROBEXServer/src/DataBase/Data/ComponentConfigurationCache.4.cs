@@ -137,12 +137,15 @@ namespace FENROBEX.Server.DataBase.Data
                         case ChannelTypeEnum.DigitalOutput:
                             (digitalOutput as HashSet<uint>).Add(kvp.Key);
                             break;
-                        // This overload maps only AnalogInput and AnalogInputNegStep to analog
-                        // input. AnalogInputPosStep, VirtualITimeAvg and NotExists fall to default
-                        // and throw, while the ranged overload accepts them.
+                        // Analog input kinds map as in the ranged overload. NotExists channels
+                        // are left out of every set.
                         case ChannelTypeEnum.AnalogInput:
+                        case ChannelTypeEnum.AnalogInputPosStep:
                         case ChannelTypeEnum.AnalogInputNegStep:
+                        case ChannelTypeEnum.VirtualITimeAvg:
                             (analogInput as HashSet<uint>).Add(kvp.Key);
+                            break;
+                        case ChannelTypeEnum.NotExists:
                             break;
                         case ChannelTypeEnum.AnalogOutput:
                         case ChannelTypeEnum.AnalogOutputBack:
@@ -475,12 +478,15 @@ namespace FENROBEX.Server.DataBase.Data
 
         /// <summary>
         /// Keeps Voltage and Current channels whose tag is a line-to-neutral or phase tag. Type is
-        /// judged by the first entry in range, and the tag is read at startTime. This method takes
-        /// no lock on _channelToType. A non-byte type value gives null and throws on .Value.
+        /// judged by the first entry in range, and the tag is read at startTime. This method holds
+        /// the read lock on _channelToType while scanning. A non-byte type value gives null and throws on .Value.
         /// </summary>
         public virtual HashSet<uint> GetVoltageCurrentChannelsForStage1(long startTime, long endTime)
         {
             HashSet <uint>channels = new HashSet<uint>();
+            _channelToTypeLock.EnterReadLock();
+            try
+            {
 
             foreach (KeyValuePair<uint, IDConfigurationsSortedByTime<BaseValue>> kvp in _channelToType)
             {
@@ -504,6 +510,11 @@ namespace FENROBEX.Server.DataBase.Data
                         }
                     }
                 }
+            }
+            }
+            finally
+            {
+                _channelToTypeLock.ExitReadLock();
             }
             return channels;
         }

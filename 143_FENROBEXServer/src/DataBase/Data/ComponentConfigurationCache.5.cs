@@ -633,9 +633,10 @@ namespace FENROBEX.Server.DataBase.Data
                                 topologyEnd = endTime;
                             }
 
-                            // The topology passed here stays at its initial value for every
+                            // The topology passed here is the one in force for each
                             // interval. A topology whose lookup fails is skipped rather than
                             // failing the whole call.
+                            topology = topologies[topologyIdx].Topology;
                             if (FindPowerNominalByTime(topologyStart, topologyEnd, electricalParam, topology, out List<long> unitStartTimeList, out List<long> unitEndTimeList, out List<float> unitValueList))
                             {
                                 nominalValueList.AddRange(unitValueList);

@@ -270,7 +270,7 @@ namespace FENROBEX.Server.DataBase.Data
                 while (channelIndex < channelTimes.Count && channelEndTime < allChannelsNetworksTimes[networkIndex].StartTime)
                 {
                     List<IDAndStartEndTimes> channelNetworkList = FindNetworkListForOneChannelTime(channelTimes[channelIndex].ID, channelStartTime, channelEndTime);
-                    if (networkIndex > 0 && channelNetworkList[0].StartTime == allChannelsNetworksTimes[networkIndex - 1].EndTime && channelNetworkList[0].ID == allChannelsNetworksTimes[networkIndex - 1].ID)
+                    if (networkIndex > 0 && channelNetworkList.Count > 0 && channelNetworkList[0].StartTime == allChannelsNetworksTimes[networkIndex - 1].EndTime && channelNetworkList[0].ID == allChannelsNetworksTimes[networkIndex - 1].ID)
                     {
                         allChannelsNetworksTimes[networkIndex - 1].UpdateEndTime(channelNetworkList[0].EndTime);
                         channelNetworkList.RemoveAt(0);
@@ -291,7 +291,7 @@ namespace FENROBEX.Server.DataBase.Data
                     {
                         //first part is diffrent
                         List<IDAndStartEndTimes> channelNetworkList = FindNetworkListForOneChannelTime(channelTimes[channelIndex].ID, channelStartTime, allChannelsNetworksTimes[networkIndex].StartTime);
-                        if (networkIndex > 0 && channelNetworkList[0].StartTime == allChannelsNetworksTimes[networkIndex - 1].EndTime && channelNetworkList[0].ID == allChannelsNetworksTimes[networkIndex - 1].ID)
+                        if (networkIndex > 0 && channelNetworkList.Count > 0 && channelNetworkList[0].StartTime == allChannelsNetworksTimes[networkIndex - 1].EndTime && channelNetworkList[0].ID == allChannelsNetworksTimes[networkIndex - 1].ID)
                         {
                             allChannelsNetworksTimes[networkIndex - 1].UpdateEndTime(channelNetworkList[0].EndTime);
                             channelNetworkList.RemoveAt(0);

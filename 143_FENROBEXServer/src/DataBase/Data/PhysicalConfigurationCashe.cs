@@ -342,9 +342,10 @@ namespace FENROBEX.Server.DataBase.Data
                 }
 
                 // Once a channel has any IO entry, every parameter for it is read from the IO
-                // store. This branch runs before the physical factor branch, so a physical channel
-                // with IO entries never reaches its factors here.
-                if (this._configurationCacheChannelIO.IsIDExists(channelConfiguration.Channel))
+                // store, except the physical units factor of a physical channel, which is read
+                // from its factors below.
+                if (this._configurationCacheChannelIO.IsIDExists(channelConfiguration.Channel)
+                    && !(this._physicalChannels.Contains(channelConfiguration.Channel) && channelConfiguration.ParameterEnum == StandardConfigurationEnum.ChannelConfiguration_ChannelValueInPhysicalUnits))
                 {
                     return _configurationCacheChannelIO.GetIDConfigurations(channelConfiguration.Channel, channelConfiguration.ParameterEnum, startTime, endTime);
                 }
@@ -450,14 +451,14 @@ namespace FENROBEX.Server.DataBase.Data
         /// <summary>
         /// A result equal to default(T) means not found, so a stored value equal to default (0,
         /// false) also triggers the fallbacks. For reference types, a null result from the base
-        /// throws on res.Equals.
+        /// also triggers the fallbacks.
         /// </summary>
         public override T GetChannelConfigurationByTime<T>(uint channel, StandardConfigurationEnum configEnum, long timeStamp)
         {
             try
             {
                 T res = base.GetChannelConfigurationByTime<T>(channel, configEnum, timeStamp);
-                if (res.Equals(default(T)))
+                if (EqualityComparer<T>.Default.Equals(res, default(T)))
                 {
                     ConfigurationValueAndTimes<BaseValue> valueAndTime;
                     if (this._configurationCacheChannelIO.TryGetIDConfiugration(channel, configEnum, timeStamp, out valueAndTime))

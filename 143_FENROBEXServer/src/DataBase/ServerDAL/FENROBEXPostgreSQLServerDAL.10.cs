@@ -531,8 +531,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 // second command while a reader is still open on it.
                 using (DbDataReader reader = dataAgent.ExecuteReader(selectResult))
                 {
-                    // Only the last ResultID read is kept, and only that id's rows are deleted
-                    // below.
+                    // Any ResultID read shows the task has results. All of the task's results
+                    // and their attachments are deleted below.
                     while (reader.Read())
                     {
                         ResultID = reader.GetInt64(0);
@@ -543,10 +543,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 // -1 means the task had no results. The script then holds only the task delete.
                 if (ResultID != -1)
                 {
-                    attachmentResult = attachmentResult + "DELETE FROM Tasks_Results_Attach WHERE ResultID = " +
-                                       ResultID.ToString() + "; ";
-                    attachmentResult = attachmentResult + "DELETE FROM Tasks_Results WHERE ResultID = " +
-                                       ResultID.ToString() + "; ";
+                    attachmentResult = attachmentResult + "DELETE FROM Tasks_Results_Attach WHERE ResultID IN (SELECT ResultID FROM Tasks_Results WHERE TaskID = @taskID); ";
+                    attachmentResult = attachmentResult + "DELETE FROM Tasks_Results WHERE TaskID = @taskID; ";
                 }
 
                 // The leading semicolon adds an empty statement, which PostgreSQL accepts.
@@ -554,6 +552,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
 
                 selectResult = new ScriptQuery(attachmentResult);
+                selectResult.AddParameter("taskID", taskID.ToString());
                 dataAgent.ExecuteNonQuery(selectResult);
                 dataAgent.CommitTransaction();
             }

@@ -18,6 +18,7 @@ using Npgsql;
 using System.Data.SQLite;
 using System.Data.Common;
 using System.Text;
+using System.Globalization;
 
 namespace FENROBEX.Server.DataBase.ServerDAL
 {
@@ -461,7 +462,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             {
                 // Values are appended through their ToString with no quoting, so T is expected to
                 // be a numeric type. BETWEEN includes both ends.
-                filterQuery.Append(filterName + " BETWEEN " + item.MinValue + " AND " + item.MaxValue);
+                filterQuery.Append(filterName + " BETWEEN " + Convert.ToString(item.MinValue, CultureInfo.InvariantCulture) + " AND " + Convert.ToString(item.MaxValue, CultureInfo.InvariantCulture));
                 counter++;
                 if (counter < filterValuesCounter)
                     filterQuery.Append(" OR ");
@@ -475,7 +476,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 filterQuery.Append(filterName + " IN (");
             foreach (T item in valueList)
             {
-                filterQuery.Append(item);
+                filterQuery.Append(Convert.ToString(item, CultureInfo.InvariantCulture));
                 counter++;
                 if (counter < filterValuesCounter)
                     filterQuery.Append(",");

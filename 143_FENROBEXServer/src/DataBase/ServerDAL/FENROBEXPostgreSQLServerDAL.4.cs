@@ -513,8 +513,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                         properties.String3 = reader.GetString(string3);
                         properties.Int1 = reader.GetInt32(int1);
                         properties.Int2 = reader.GetInt32(int2);
-                        properties.Long1 = reader.GetInt32(long1);
-                        properties.Long2 = reader.GetInt32(long2);
+                        properties.Long1 = Convert.ToInt64(reader[long1]);
+                        properties.Long2 = Convert.ToInt64(reader[long2]);
                         properties.Decimal1 = reader.GetDecimal(decimal1);
                         properties.Decimal2 = reader.GetDecimal(decimal2);
                         // Boolean columns go through GetBooleanFromDbValue with the raw column
@@ -543,9 +543,9 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
         public override int DeleteExtendedTriggerProperties(TriggerKey triggerKey, string query)
         {
-            // The statement is the simple-trigger delete for this key, whatever text is passed in
-            // query.
-            ScriptQuery scriptQuery = new ScriptQuery(ReplaceTablePrefix(StdAdoConstants.SqlDeleteSimpleTrigger));
+            // The caller's statement goes through table-prefix replacement and is bound by the
+            // trigger key.
+            ScriptQuery scriptQuery = new ScriptQuery(ReplaceTablePrefix(query));
             scriptQuery.AddParameter("triggerName", triggerKey.Name);
             scriptQuery.AddParameter("triggerGroup", triggerKey.Group);
             using (PostgreSQLDataAgent agent = new PostgreSQLDataAgent(ConnectionString))

@@ -60,6 +60,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             // Get number of entire events
             numberOfEntireEvents = 0;
 
+            string pqFiltersScript = eventsBuilder.ToString();
+
             // Get pq events
             switch (limitType)
             {
@@ -87,7 +89,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             string getPQEventsScript = "SELECT Ev_Events.ID, DeviceID, Class,EventStatus,GeneratedBy,Note,Attachments, StartTime, EndTime, Duration, Event_Configuration_ID, UserTag, Severity, Value, Deviation, CH_a, CH_b, CH_c, CH_d, Feeder_a, Feeder_b, Feeder_c, Network_a, Network_b, Network_c, Phases, Additional_Data, IsMasked FROM Ev_PQEvents INNER JOIN Ev_Events ON Ev_PQEvents.ID = Ev_Events.ID WHERE Ev_PQEvents.StartTime <= " + endTime + " AND Ev_PQEvents.EndTime >= " + startTime + eventsBuilder;
 
             // Get number of entire events
-            string getNumberOfEntireEventsScript = "SELECT COUNT(Ev_Events.ID) FROM Ev_PQEvents INNER JOIN Ev_Events ON Ev_PQEvents.ID = Ev_Events.ID WHERE Ev_PQEvents.StartTime <= " + endTime + " AND Ev_PQEvents.EndTime >= " + startTime + eventsBuilder;
+            string getNumberOfEntireEventsScript = "SELECT COUNT(Ev_Events.ID) FROM Ev_PQEvents INNER JOIN Ev_Events ON Ev_PQEvents.ID = Ev_Events.ID WHERE Ev_PQEvents.StartTime <= " + endTime + " AND Ev_PQEvents.EndTime >= " + startTime + pqFiltersScript;
 
             SelectQuery readPQEventsQuery = new SelectQuery(getPQEventsScript);
             SelectQuery readCountQuery = new SelectQuery(getNumberOfEntireEventsScript);
@@ -209,6 +211,10 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             catch (Exception ex)
             {
             }
+            finally
+            {
+                readPQEventsDA.Dispose();
+            }
 
             // Sort in specific way
             switch (limitType)
@@ -287,7 +293,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 // BETWEEN is inclusive at both ends and tests StartTime only. System events are
                 // matched as points in time, not as spans like PQ events.
                 getSystemEventsScript = "SELECT Ev_Events.ID, DeviceID, Class,EventStatus,GeneratedBy,Note,Attachments, StartTime, Severity, Additional_Data, IsMasked FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID WHERE Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + systemEventsBuilder;
-                getNumberOfEntireEvents = "SELECT COUNT(Ev_Events.ID) FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID WHERE Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + systemEventsBuilder;
+                getNumberOfEntireEvents = "SELECT COUNT(Ev_Events.ID) FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID WHERE Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + systemBuilder;
             }
             else
             {
@@ -296,7 +302,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 string generatedBy = "(GeneratedBy = 'PQServer' OR GeneratedBy = '" + userName.Replace("'", "''") +"') AND ";
 
                 getSystemEventsScript = "SELECT Ev_Events.ID, DeviceID, Class,EventStatus,GeneratedBy,Note,Attachments, StartTime, Severity, Additional_Data, IsMasked FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID WHERE " + generatedBy + "Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + systemEventsBuilder;
-                getNumberOfEntireEvents = "SELECT COUNT(Ev_Events.ID) FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID WHERE " + generatedBy + "Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + systemEventsBuilder;
+                getNumberOfEntireEvents = "SELECT COUNT(Ev_Events.ID) FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID WHERE " + generatedBy + "Ev_SystemEvents.StartTime BETWEEN " + startTime + " AND " + endTime + systemBuilder;
             }            
 
             // Initialize query
@@ -320,6 +326,15 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             try
             {
                 readSystemEventsDA.OpenConnection();
+
+                // Get number of entire events
+                using (DbDataReader eventCountReader = readSystemEventsDA.ExecuteReader(readSystemEventsCount))
+                {
+                    while (eventCountReader.Read())
+                    {
+                        numberOfEntireEvents += (uint)eventCountReader.GetInt64(0);
+                    }
+                }
 
                 using (DbDataReader eventReader = readSystemEventsDA.ExecuteReader(readSystemEventsQuery))
                 {
@@ -359,6 +374,11 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             }
             catch (Exception ex)
             {
+                throw;
+            }
+            finally
+            {
+                readSystemEventsDA.Dispose();
             }
 
             // Sort in specific way

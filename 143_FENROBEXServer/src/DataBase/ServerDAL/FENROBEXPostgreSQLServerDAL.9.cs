@@ -689,7 +689,10 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
                             requiredNotificationsString = reader.GetString(6);
 
-                            taskConfiguration = reader.GetString(7);
+                            if (!reader.IsDBNull(7))
+                                taskConfiguration = reader.GetString(7);
+                            else
+                                taskConfiguration = "";
 
                             taskType = reader.GetString(8);
 
@@ -734,7 +737,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                             // UpdateTask.
                             Enum.TryParse<TaskStatus>(taskLastTaskResult, out lastStatusTypeEnum);
 
-                            task.LastStatus = lastStatusTypeEnum;
+                            if (task != null)
+                                task.LastStatus = lastStatusTypeEnum;
                         }
                     }
                     #endregion
@@ -836,6 +840,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
                                 Version taskVersionObj = new Version(taskVersion);
 
+                                task = null;
                                 switch (taskTriggerTypeEnum)
                                 {
                                     case TaskTriggerType.Event:
@@ -854,6 +859,9 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
                                 TaskStatus lastStatusTypeEnum;
                                 Enum.TryParse<TaskStatus>(taskLastTaskResult, out lastStatusTypeEnum);
+
+                                if (task == null)
+                                    continue;
 
                                 task.LastStatus = lastStatusTypeEnum;
                                 resultListTasks.Add(task);

@@ -3414,6 +3414,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                                 TaskSelectedComponentsAndTags taskSelectedComponentsAndTags = TaskXMLUtility.ReadTaskComponentsAndTags(componentConf);
                                 TaskRequiredNotifications taskRequiredNotifications = TaskXMLUtility.ReadTaskRequiredNotifications(requiredNotificationsXML);
                                 Version taskVer = new Version(taskVersion);
+                                task = null;
                                 // create the correct query 
                                 switch (trigType)
                                 {
@@ -3441,6 +3442,10 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
                                 TaskStatus taskStatus;
                                 Enum.TryParse(lastStatus, out taskStatus);
+                                if (task == null)
+                                {
+                                    continue;
+                                }
                                 task.LastStatus = taskStatus;
                                 resultList.Add(task);
                             }

@@ -3309,9 +3309,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 // With no result rows, resultID stays -1 and only the task row is deleted.
                 if (resultID != -1)
                 {
-                    query = "DELETE FROM Tasks_Results_Attach WHERE ResultID = @resultID; ";
-                    query += "DELETE FROM Tasks_Results WHERE ResultID = @resultID;";
-                    deleteQuery.AddParameter("resultID", resultID);
+                    query = "DELETE FROM Tasks_Results_Attach WHERE ResultID IN (SELECT ResultID FROM Tasks_Results WHERE TaskID = @taskID); ";
+                    query += "DELETE FROM Tasks_Results WHERE TaskID = @taskID;";
                 }
 
                 query += "DELETE FROM Tasks WHERE ID = @taskID;";

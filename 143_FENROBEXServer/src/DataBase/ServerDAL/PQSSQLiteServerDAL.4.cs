@@ -399,8 +399,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                         simpleProps.String3 = reader.GetString(string3);
                         simpleProps.Int1 = reader.GetInt32(int1);
                         simpleProps.Int2 = reader.GetInt32(int2);
-                        simpleProps.Long1 = reader.GetInt32(long1);
-                        simpleProps.Long2 = reader.GetInt32(long2);
+                        simpleProps.Long1 = reader.GetInt64(reader.GetOrdinal(long1));
+                        simpleProps.Long2 = reader.GetInt64(reader.GetOrdinal(long2));
                         simpleProps.Decimal1 = reader.GetDecimal(dec1);
                         simpleProps.Decimal2 = reader.GetDecimal(dec2);
                         simpleProps.Boolean1 = GetBooleanFromDbValue(reader[bool1]);
@@ -424,7 +424,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
         public override int DeleteExtendedTriggerProperties(TriggerKey triggerKey, string query)
         {
-            ScriptQuery sqliteQuery = new ScriptQuery(ReplaceTablePrefix(StdAdoConstants.SqlDeleteSimpleTrigger));
+            ScriptQuery sqliteQuery = new ScriptQuery(ReplaceTablePrefix(query));
             sqliteQuery.AddParameter("triggerName", triggerKey.Name);
             sqliteQuery.AddParameter("triggerGroup", triggerKey.Group);
             using (SQLiteDataAgent dataAgent = new SQLiteDataAgent(ConnectionString))

@@ -396,7 +396,6 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 {
                     while (dataReader.Read())
                     {                 
-                        numberOfEntireEvents++;
                         long pkID = DataAgent.GetDataReaderValue<long>(dataReader, "ID");
                         long devId = DataAgent.GetDataReaderValue<long>(dataReader, "DeviceID");
                         int uw = DataAgent.GetDataReaderValue<int>(dataReader, "Class");

@@ -166,6 +166,10 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 }
             }
             catch { }
+            finally
+            {
+                sqda.Dispose();
+            }
             //Sort result
             switch (limitType)
             {
@@ -254,6 +258,18 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             try
             {
                 sqda.OpenConnection();
+                //Count query
+                try
+                {
+                    using (DbDataReader dr = sqda.ExecuteReader(sqQueryCount))
+                    {
+                        while (dr.Read())
+                        {
+                            numberOfEntireEvents += (uint)dr.GetInt64(0);
+                        }
+                    }
+                }
+                catch { }
 
                 using (DbDataReader dr = sqda.ExecuteReader(sqQuery))
                 {
@@ -300,6 +316,10 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 }
             }
             catch { }
+            finally
+            {
+                sqda.Dispose();
+            }
             //Sort result
             switch (limitType)
             {

@@ -637,7 +637,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 filterQuery.Append(" AND (");
             foreach (Filters.MinMaxPair<T> range in minMaxValueList)
             {
-                filterQuery.Append(filterName).Append(" BETWEEN ").Append(range.MinValue.ToString()).Append(" AND ").Append(range.MaxValue.ToString());
+                filterQuery.Append(filterName).Append(" BETWEEN ").Append(System.Convert.ToString(range.MinValue, System.Globalization.CultureInfo.InvariantCulture)).Append(" AND ").Append(System.Convert.ToString(range.MaxValue, System.Globalization.CultureInfo.InvariantCulture));
                 queryCounter++;
                 if (queryCounter < filterValuesCounter)
                     filterQuery.Append(" OR ");
@@ -650,7 +650,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             foreach (T value in valueList)
             {
                 // Values are written as text with no quoting. T is expected to be numeric.
-                filterQuery.Append(value);
+                filterQuery.Append(System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
                 queryCounter++;
                 if (queryCounter < filterValuesCounter)
                     filterQuery.Append(",");

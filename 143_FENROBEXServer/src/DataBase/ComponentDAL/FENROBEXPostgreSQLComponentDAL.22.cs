@@ -662,7 +662,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
             foreach (var minValueObj in minMaxValueList)
             {
-                filterQuery.Append(filterName).Append(" BETWEEN ").Append(minValueObj.MinValue.ToString()).Append(" AND ").Append(minValueObj.MaxValue.ToString());
+                filterQuery.Append(filterName).Append(" BETWEEN ").Append(System.Convert.ToString(minValueObj.MinValue, System.Globalization.CultureInfo.InvariantCulture)).Append(" AND ").Append(System.Convert.ToString(minValueObj.MaxValue, System.Globalization.CultureInfo.InvariantCulture));
                 valuesCounter++;
                 // The final range closes the outer group only when no single values follow.
                 if (valuesCounter < filterValuesCounter)
@@ -682,7 +682,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
             }
             foreach (var valueObj in valueList)
             {
-                filterQuery.Append(valueObj);
+                filterQuery.Append(System.Convert.ToString(valueObj, System.Globalization.CultureInfo.InvariantCulture));
                 valuesCounter++;
                 if (valuesCounter < filterValuesCounter)
                 {

@@ -1689,7 +1689,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
             foreach (var minMax in minMaxValueList)
             {
-                filterQuery.Append(filterName + " BETWEEN " + minMax.MinValue + " AND " + minMax.MaxValue);
+                filterQuery.Append(filterName + " BETWEEN " + Convert.ToString(minMax.MinValue, CultureInfo.InvariantCulture) + " AND " + Convert.ToString(minMax.MaxValue, CultureInfo.InvariantCulture));
                 currentIndexOfValuesInFilter++;
                 if (currentIndexOfValuesInFilter < filterValuesCounter)
                 {
@@ -1710,7 +1710,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
             foreach (var value in valueList)
             {
-                filterQuery.Append(value);
+                filterQuery.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
                 currentIndexOfValuesInFilter++;
                 if (currentIndexOfValuesInFilter < filterValuesCounter)
                 {

@@ -791,7 +791,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     string feederBcolumnName = "Feeder_b";
                     string feederCcolumnName = "Feeder_c";
 
-                    AddFeederOrNetworkFilter<uint>(filterQuery, feederMinMaxRanges, feederSet, feederAcolumnName, feederBcolumnName, feederCcolumnName, filterValuesCounter);
+                    AddFeederOrNetworkFilter<uint>(specificFilterQuery, feederMinMaxRanges, feederSet, feederAcolumnName, feederBcolumnName, feederCcolumnName, filterValuesCounter);
                 }
 
                 var networkFilter = filterGroup.GetFilter(FilterTypeEnum.NETWORK) as FENROBEX.Data.Events.Filters.NetworkFilter;
@@ -807,7 +807,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     string networkBcolumnName = "Network_b";
                     string networkCcolumnName = "Network_c";
 
-                    AddFeederOrNetworkFilter<uint>(filterQuery, networkMinMaxRanges, networkSet, networkAcolumnName, networkBcolumnName, networkCcolumnName, filterValuesCounter);
+                    AddFeederOrNetworkFilter<uint>(specificFilterQuery, networkMinMaxRanges, networkSet, networkAcolumnName, networkBcolumnName, networkCcolumnName, filterValuesCounter);
                 }
                 AddCommonFiltersQuery(specificFilterQuery, filterGroup);
                 if (specificFilterQuery.Length > 0)
@@ -999,7 +999,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
             foreach (var item in minMaxValueList)
             {
-                _ = filterQuery.Append(filterName + " BETWEEN " + item.MinValue + " AND " + item.MaxValue);
+                _ = filterQuery.Append(filterName + " BETWEEN " + System.Convert.ToString(item.MinValue, System.Globalization.CultureInfo.InvariantCulture) + " AND " + System.Convert.ToString(item.MaxValue, System.Globalization.CultureInfo.InvariantCulture));
                 stopper++;
 
                 if (stopper < filterValuesCounter)
@@ -1021,7 +1021,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
 
             foreach (var item in valueList)
             {
-                _ = filterQuery.Append(item);
+                _ = filterQuery.Append(System.Convert.ToString(item, System.Globalization.CultureInfo.InvariantCulture));
                 stopper++;
 
                 if (stopper < filterValuesCounter)

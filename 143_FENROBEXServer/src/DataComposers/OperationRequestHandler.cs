@@ -300,17 +300,17 @@ namespace FENROBEX.Server.DataComposers
                                     SetAsPrimarySecurityServer,
                                     PrimarySecurityServerURL);
 
-                                // The log text includes the URL, so it needs
-                                // PrimarySecurityServerURL to be set.
+                                // The log text includes the URL. A missing URL shows as empty
+                                // text.
                                 if (SetAsPrimarySecurityServer)
                                     Server.Logger.Report(LogType.Informational,
-                                        "Set server at " + PrimarySecurityServerURL.ToString() +
+                                        "Set server at " + PrimarySecurityServerURL +
                                             " as a Primary Security Server.",
                                         SolsaVelLog.TagList(LogTag.Security),
                                         OperationRequest.UserName);
                                 else
                                     Server.Logger.Report(LogType.Informational,
-                                        "Disabled server at " + PrimarySecurityServerURL.ToString() +
+                                        "Disabled server at " + PrimarySecurityServerURL +
                                             " from acting as a Primary Security Server.",
                                         SolsaVelLog.TagList(LogTag.Security),
                                         OperationRequest.UserName);
@@ -321,13 +321,13 @@ namespace FENROBEX.Server.DataComposers
 
                                 if (SetAsPrimarySecurityServer)
                                     Server.Logger.Report(LogType.Informational,
-                                        "Failed to set server at " + PrimarySecurityServerURL.ToString() +
+                                        "Failed to set server at " + PrimarySecurityServerURL +
                                             " as a Primary Security Server.",
                                         SolsaVelLog.TagList(LogTag.Security),
                                         OperationRequest.UserName);
                                 else
                                     Server.Logger.Report(LogType.Informational,
-                                        "Failed to disable server at " + PrimarySecurityServerURL.ToString() +
+                                        "Failed to disable server at " + PrimarySecurityServerURL +
                                             " from acting as a Primary Security Server.",
                                         SolsaVelLog.TagList(LogTag.Security),
                                         OperationRequest.UserName);
@@ -345,14 +345,22 @@ namespace FENROBEX.Server.DataComposers
                             // either one turns into a fault and ends the batch.
                             Server.CloseServiceHost();
                             Server.InitServiceHost();
-                            // A failure to reopen the host is swallowed. The reset is then logged
-                            // as done, and no entry is added to the response.
+                            // A failure to reopen the host is logged as an error and then ends
+                            // the batch. No entry is added to the response.
                             try
                             {
                                 Server.OpenServiceHost();
                             }
-                            catch
-                            {}
+                            catch(System.Exception ex)
+                            {
+                                Server.Logger.Report(
+                                    LogType.Error,
+                                    "Failed to reopen service host during reset.",
+                                    SolsaVelLog.TagList(LogTag.General),
+                                    ex,
+                                    OperationRequest.UserName);
+                                throw;
+                            }
 
                             Server.Logger.Report(LogType.Informational,
                                 "Reset of service host.",

@@ -456,7 +456,7 @@ namespace FENROBEX.Server.DataComposers
                         #region DatabaseMonitorEnableNotifications
                         case ServerParameter.DatabaseMonitorEnableNotifications:
                             {
-                                Response.SetParameter(p, Server.DAL.Configuration.GetConfiguration<double>(ConfigParams.DBMonitoringMinDiskFreeSpace));
+                                Response.SetParameter(p, Server.DAL.Configuration.GetConfiguration<bool>(ConfigParams.DBMonitoringEnableNotifications));
                                 break;
                             }
                         #endregion DatabaseMonitorEnableNotifications

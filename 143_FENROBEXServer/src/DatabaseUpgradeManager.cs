@@ -90,6 +90,14 @@ namespace FENROBEX.Server
             }
         }
 
+        private void RemovePending(string PhysicalName)
+        {
+            lock (_ComponentsPendingToUpgrade)
+            {
+                _ComponentsPendingToUpgrade.Remove(PhysicalName);
+            }
+        }
+
         public string ComponentBeingUpgraded { get { return _ComponentBeingUpgraded; } }
 
         public List<string> GetDatabaseToBeUpgradedQueue()
@@ -153,9 +161,8 @@ namespace FENROBEX.Server
 
             if (!_Components.Target.Contains(PhysicalName))
             {
-                // This removal and several below run outside the queue lock, unlike other queue
-                // access.
-                _ComponentsPendingToUpgrade.RemoveFirst();
+                // This removal and several below take the queue lock and remove only this name.
+                RemovePending(PhysicalName);
                 Run((int)Handler.HandleUpgrade);
                 throw new Exception("Component was not found");
             }
@@ -171,7 +178,7 @@ namespace FENROBEX.Server
             // stays stopped.
             if (CurDalnovikVer == null)
             {
-                _ComponentsPendingToUpgrade.RemoveFirst();
+                RemovePending(PhysicalName);
                 _Logger.Report(LogType.Error, "Could not get component " + PhysicalName + " database version.",
                     SolsaVelLog.TagList(LogTag.Database), "system");
                 return;
@@ -181,7 +188,7 @@ namespace FENROBEX.Server
             // untouched.
             if (CurDalnovikVer == FENROBEXGlobal.Version)
             {
-                _ComponentsPendingToUpgrade.RemoveFirst();
+                RemovePending(PhysicalName);
                 _Logger.Report(LogType.Assert, "Component " + PhysicalName + " is already in current version",
                     SolsaVelLog.TagList(LogTag.Database), "system");
 
@@ -190,7 +197,7 @@ namespace FENROBEX.Server
 
             if (CurDalnovikVer > FENROBEXGlobal.Version)
             {
-                _ComponentsPendingToUpgrade.RemoveFirst();
+                RemovePending(PhysicalName);
                 _Logger.Report(LogType.Warning, "Component " + PhysicalName + " is of higher version and cannot be upgraded",
                     SolsaVelLog.TagList(LogTag.Database), "system");
                 return;
@@ -202,7 +209,7 @@ namespace FENROBEX.Server
             // upgraded.
             if (!Component.StopSync(COMPONENT_STOP_TIMEOUT))
             {
-                _ComponentsPendingToUpgrade.RemoveFirst();
+                RemovePending(PhysicalName);
                 _Logger.Report(LogType.Warning, "Component " + PhysicalName + " did not stop and was not upgraded",
                     SolsaVelLog.TagList(LogTag.Database), "system");
                 return;

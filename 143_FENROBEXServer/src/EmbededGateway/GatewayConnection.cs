@@ -389,7 +389,7 @@ namespace FENROBEX.Server.EmbededGateway
                                             return null;
                                         }).Result;
 
-                if (policyResult.Outcome == OutcomeType.Successful)
+                if (policyResult.Outcome == OutcomeType.Successful && policyResult.Result != null)
                 {
                     response = policyResult.Result;
                 }
@@ -465,8 +465,16 @@ namespace FENROBEX.Server.EmbededGateway
                             return null;
                         }).Result;
 
-                response = result.Result;
-                status = OperationStatus.SuccessfullStatus;
+                if (result.Outcome == OutcomeType.Successful && result.Result != null)
+                {
+                    response = result.Result;
+                    status = OperationStatus.SuccessfullStatus;
+                }
+                else
+                {
+                    status = new OperationStatus(StatusCode.Error, result.FinalException != null ? result.FinalException.Message : @"Response failed.");
+                    LogDebug(result.FinalException != null ? result.FinalException.ToString() : @"The response was empty");
+                }
             }
             catch (Exception e)
             {

@@ -1752,6 +1752,8 @@ namespace FENROBEX.Server.EmbededGateway
 					try
 					{
 						originalIdentify = GetIdentifyResponse(deviceIP, false);
+						if (string.IsNullOrEmpty(originalIdentify))
+							originalIdentify = GetIdentifyResponse(deviceIP, true);
 					}
 					catch (Exception)
 					{
@@ -1832,6 +1834,8 @@ namespace FENROBEX.Server.EmbededGateway
 				try
 				{
 					compareResult = GetIdentifyResponse(newIP, false);
+					if (string.IsNullOrEmpty(compareResult))
+						compareResult = GetIdentifyResponse(newIP, true);
 				}
 				catch
 				{

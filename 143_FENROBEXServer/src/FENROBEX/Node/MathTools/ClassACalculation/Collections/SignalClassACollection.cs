@@ -137,7 +137,7 @@ namespace FENROBEX.Node.MathTools.ClassACalculation.Collections
 
         public bool IsPhasorNeeded
         {
-            set { _isPhasorNeeded = true; }
+            set { _isPhasorNeeded = value; }
             get { return _isPhasorNeeded; }
         }
 
@@ -487,6 +487,7 @@ namespace FENROBEX.Node.MathTools.ClassACalculation.Collections
 
                 _groupsStartTime = cycleGroup.StartTime;
                 _groupsEndTime = cycleGroup.EndTime;
+                _groupDurationInSeconds = cycleGroup.DurationInSeconds;
                 _isGroupValid = true;
                 // Readiness comes from the group collection after the add, not from this group
                 // alone.
@@ -521,6 +522,7 @@ namespace FENROBEX.Node.MathTools.ClassACalculation.Collections
                 _groupCollection.Add(signalsGroup);
                 _groupsStartTime = cycleGroup.StartTime;
                 _groupsEndTime = cycleGroup.EndTime;
+                _groupDurationInSeconds = cycleGroup.DurationInSeconds;
                 _isGroupValid = true;
             }
         }

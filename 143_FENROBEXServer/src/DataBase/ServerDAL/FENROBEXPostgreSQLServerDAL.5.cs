@@ -688,8 +688,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                             @", " + pqEvent.ConfigurationID + 
                             @", " + pqEvent.UserTag +
                             @", " + pqEvent.Severity +
-                            @", " + pqEvent.Value +
-                            @", " + pqEvent.Deviation +
+                            @", " + pqEvent.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+                            @", " + (float.IsNaN(pqEvent.Deviation) ? "null" : pqEvent.Deviation.ToString(System.Globalization.CultureInfo.InvariantCulture)) +
                             @", " + channelArr[0] + 
                             @", " + channelArr[1] + 
                             @", " + channelArr[2] + 

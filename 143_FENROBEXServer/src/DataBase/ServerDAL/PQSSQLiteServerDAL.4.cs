@@ -567,7 +567,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                               "Feeder_a, Feeder_b, Feeder_c, Network_a, Network_b, Network_c, Phases, Additional_Data) " +
                               "VALUES (last_insert_rowid(), " + pqEvent.StartTime.TicksTelroLor + ", " + pqEvent.EndTime.TicksTelroLor + ", " + pqEvent.Duration.TicksTelroLor + ", " +
                               "" + pqEvent.ConfigurationID + ", " + pqEvent.UserTag + ", " + pqEvent.Severity + ", " +
-                              "" + pqEvent.Value + ", " + pqEvent.Deviation + ", " + channels[0] + ", " + channels[1] + ", " + channels[2] + ", " + channels[3] + ", " +
+                              "" + pqEvent.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + (float.IsNaN(pqEvent.Deviation) ? "null" : pqEvent.Deviation.ToString(System.Globalization.CultureInfo.InvariantCulture)) + ", " + channels[0] + ", " + channels[1] + ", " + channels[2] + ", " + channels[3] + ", " +
                               "" + feeders[0] + ", " + feeders[1] + ", " + feeders[2] + ", " + networks[0] + ", " + networks[1] + ", " + networks[2] + ", " +
                               "" + pqEvent.VoltagePhases.BytePhases + ", " +
                               "@additionalData); ";

@@ -344,8 +344,8 @@ namespace FENROBEX.ServerDAL
                         retValue.String3 = dr.GetString(str3);
                         retValue.Int1 = dr.GetInt32(int1);
                         retValue.Int2 = dr.GetInt32(int2);
-                        retValue.Long1 = dr.GetInt32(long1);
-                        retValue.Long2 = (System.Int64)dr.GetInt32(long2);
+                        retValue.Long1 = dr.GetInt64(dr.GetOrdinal(long1));
+                        retValue.Long2 = dr.GetInt64(dr.GetOrdinal(long2));
                         retValue.Decimal1 = dr.GetDecimal(dec1);
                         retValue.Decimal2 = dr.GetDecimal(dec2);
                         retValue.Boolean1 = GetBooleanFromDbValue(dr[bool1]);
@@ -536,9 +536,9 @@ namespace FENROBEX.ServerDAL
                     }
                 }
 
-                string deviation = "null";
+                double? deviation = null;
                 if (float.IsNaN(PQ_Event.Deviation) == false)
-                    deviation = PQ_Event.Deviation.ToString();
+                    deviation = (double)PQ_Event.Deviation;
 
                 // Stored as 0 when the event has no voltage phases.
                 byte phases = 0;

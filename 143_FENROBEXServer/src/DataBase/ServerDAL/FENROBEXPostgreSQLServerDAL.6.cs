@@ -117,7 +117,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                             pqEvent.Duration.TicksTelroLor.ToString() + ", " +
                             pqEvent.ConfigurationID.ToString() + ", " +
                             pqEvent.UserTag.ToString() + ", " + pqEvent.Severity.ToString() + ", " +
-                            pqEvent.Value.ToString() + ", " + pqEvent.Deviation.ToString() + ", " +
+                            pqEvent.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + (float.IsNaN(pqEvent.Deviation) ? "null" : pqEvent.Deviation.ToString(System.Globalization.CultureInfo.InvariantCulture)) + ", " +
                             channels[0].ToString() + ", " + channels[1].ToString() + ", " +
                             channels[2].ToString() + ", " + channels[3].ToString() + ", " +
                             feeders[0].ToString() + ", " + feeders[1].ToString() + ", " +

@@ -111,8 +111,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                                       "" + currentPQEvent.ConfigurationID + ", " +
                                       "" + currentPQEvent.UserTag + ", " +
                                       "" + currentPQEvent.Severity + ", " +
-                                      "" + currentPQEvent.Value + ", " +
-                                      "" + currentPQEvent.Deviation + ", " +
+                                      "" + currentPQEvent.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " +
+                                      "" + (float.IsNaN(currentPQEvent.Deviation) ? "null" : currentPQEvent.Deviation.ToString(System.Globalization.CultureInfo.InvariantCulture)) + ", " +
                                       "" + channels[0] + ", " +
                                       "" + channels[1] + ", " +
                                       "" + channels[2] + ", " +

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 using System.Text;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
@@ -37,7 +38,7 @@ namespace FENROBEX.ServerDAL
             string additionalDataAsString = null;
             // One @ID is reused for every event in the batch. Each child insert must come right
             // after its SET @ID so it points at the Ev_Events row inserted just before it.
-            insertQuery.Append("DECLARE @ID bigint;");
+            insertQuery.Append("DECLARE @ID bigint; DECLARE @IDs TABLE (Seq int IDENTITY(1,1), ID bigint);");
             // Holds one entry per event, in container order, so entry i feeds @additionalData{i}.
             // This relies on every event being either a SystemEvent or a PQEvent.
             List<string> additionalDataAsStringList = new List<string>();
@@ -53,7 +54,7 @@ namespace FENROBEX.ServerDAL
                 insertQuery.Append("INSERT INTO Ev_Events VALUES (" + eventObj.DeviceIndex + "," + (int)eventObj.Class + ",@status" + i + ",@generateBy" + i + ",@note" + i + ",@attachment" + i + ");");
                 // SCOPE_IDENTITY returns the identity of the Ev_Events row from the previous
                 // statement, not of any row a trigger might insert.
-                insertQuery.Append("SET @ID = SCOPE_IDENTITY();");
+                insertQuery.Append("SET @ID = SCOPE_IDENTITY(); INSERT INTO @IDs (ID) VALUES (@ID);");
                 if (eventObj is SystemEvent)
                 {
                     systemEvent = eventObj as SystemEvent;
@@ -108,14 +109,13 @@ namespace FENROBEX.ServerDAL
                     insertQuery.Append(
                         "INSERT INTO Ev_PQEvents(ID, StartTime, EndTime, Duration, Event_Configuration_ID, UserTag, Severity, Value, Deviation, CH_a, CH_b, CH_c, CH_d, Feeder_a, Feeder_b, Feeder_c, Network_a, Network_b, Network_c, Phases, Additional_Data) " +
                         "VALUES (@ID, " + eventPQ.StartTime.TicksTelroLor + ", " + eventPQ.EndTime.TicksTelroLor + ", " + eventPQ.Duration.TicksTelroLor + ", " +
-                        eventPQ.ConfigurationID + ", " + eventPQ.UserTag + ", " + eventPQ.Severity + ", " + eventPQ.Value + ", " + eventPQ.Deviation + ", " + channels[0] + ", " + channels[1] + ", " + channels[2] + ", " + channels[3] + ", " + feeders[0] + ", " + feeders[1] + ", " + feeders[2] +
+                        eventPQ.ConfigurationID + ", " + eventPQ.UserTag + ", " + eventPQ.Severity + ", " + eventPQ.Value.ToString(CultureInfo.InvariantCulture) + ", " + (float.IsNaN(eventPQ.Deviation) ? "null" : eventPQ.Deviation.ToString(CultureInfo.InvariantCulture)) + ", " + channels[0] + ", " + channels[1] + ", " + channels[2] + ", " + channels[3] + ", " + feeders[0] + ", " + feeders[1] + ", " + feeders[2] +
                         ", " + networks[0] + ", " + networks[1] + ", " + networks[2] + ", " + (eventPQ as PQEvent).VoltagePhases.BytePhases + ", @additionalData" + i + "); ");
                 }
             }
-            // This returns the highest ids in Ev_Events, largest first. The mapping to events
-            // assumes the rows this batch just inserted are the newest rows in the table. Example:
+            // This returns the ids this batch inserted into Ev_Events, last inserted first. Example:
             // for three events that got ids 50, 51 and 52, the reader yields 52, 51, 50.
-            insertQuery.Append("SELECT TOP (" + eventCountInsert + ") ID FROM Ev_Events ORDER BY ID DESC");
+            insertQuery.Append("SELECT TOP (" + eventCountInsert + ") ID FROM @IDs ORDER BY Seq DESC");
             ScriptQuery insertCommand = new ScriptQuery(insertQuery.ToString());
             for (int i = 0; i < eventCountInsert; i++)
             {

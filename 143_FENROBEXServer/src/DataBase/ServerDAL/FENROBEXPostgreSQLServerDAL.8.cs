@@ -96,6 +96,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                         string levelOwner = dr.GetString(3);
                         long levelTime = dr.GetInt64(4);
                         LogEventRecord logEvent = new LogEventRecord(levelType, levelMassage, keywordTag, levelOwner);
+                        logEvent.LogEventRecordTime = levelTime;
 
                         // Log_Data comes in through a LEFT OUTER JOIN, so columns 5 to 8 are NULL
                         // for records without details. IsContainsLogData becomes true as soon as

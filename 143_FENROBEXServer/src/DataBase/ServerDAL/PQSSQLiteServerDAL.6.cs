@@ -606,9 +606,10 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                         var message = dr.GetString(1);
                         var keyword = dr.GetByte(2);
                         var owner2 = dr.GetString(3);
-                        dr.GetInt64(4);
+                        var logTime = dr.GetInt64(4);
 
                         var logEventRecord = new LogEventRecord((LogEventLevelEnum)levelType, message, (KeywordTagEnum)keyword, owner2);
+                        logEventRecord.LogEventRecordTime = logTime;
                         // IsContainsLogData is set when any Log_Data column is non-null. This
                         // matches the insert side, which writes a Log_Data row only when that flag
                         // is set.

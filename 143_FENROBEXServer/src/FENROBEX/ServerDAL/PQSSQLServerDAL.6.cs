@@ -187,6 +187,10 @@ namespace FENROBEX.ServerDAL
             catch
             {
             }
+            finally
+            {
+                sqlDataAgent.Dispose();
+            }
 
 
 
@@ -344,6 +348,10 @@ namespace FENROBEX.ServerDAL
             }
             catch
             {
+            }
+            finally
+            {
+                sqlDataAgent.Dispose();
             }
 
 
@@ -562,11 +570,12 @@ namespace FENROBEX.ServerDAL
                         var message = dataReader.GetString(1);
                         var keywordTagByte = dataReader.GetByte(2);
                         var owner_ = dataReader.GetString(3);
-                        // LogTime is read but never passed to the record.
+                        // LogTime is read and set on the record below.
                         var logEventRecordTime = dataReader.GetInt64(4);
 
                         var logEventRecord = new LogEventRecord((LogEventLevelEnum)levelTypeByte, message,
                             (KeywordTagEnum)keywordTagByte, owner_);
+                        logEventRecord.LogEventRecordTime = logEventRecordTime;
 
                         // The LEFT OUTER JOIN yields NULL in columns 5–8 when a record has no
                         // Log_Data row. Any one non-NULL column marks the record as carrying log

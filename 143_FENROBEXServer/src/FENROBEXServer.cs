@@ -504,7 +504,11 @@ namespace FENROBEX.Server
             {
                 FENROBEX.Security.Authenticator.Instance.UpdateAdminPassword(username, password);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                base.Logger.Report(LogType.Error, "Failed to update admin password", SolsaVelLog.TagList(LogTag.Security), ex, "system");
+                throw;
+            }
         }
 
         public bool CheckPasswordSecurity(string password)
@@ -821,8 +825,7 @@ namespace FENROBEX.Server
                                 {
                                     if (((FENROBEX.Server.Common.RequestResponse.Server.ServerGetParametersRequest)Item.RequestData).Parameters.Contains(FENROBEX.Server.Common.Server.ServerParameter.ServerStable))
                                     {
-                                        retVal = true;
-                                        return retVal;
+                                        continue;
                                     }
                                 }
                             }
@@ -2444,6 +2447,16 @@ namespace FENROBEX.Server
 
                     DAL.Components.UpdateComponentConnectionString(PhysicalName, ConnectionString);
 
+                    // re-attach the component with the new connection string
+                    SolsaVelBase newComponent;
+                    if (component is FENROBEXNode)
+                        newComponent = AttachNodeToDB(PhysicalName, FullComponentsDirectory, DataSourceType, ConnectionString);
+                    else
+                        newComponent = AttachSiteToDB(PhysicalName, FullComponentsDirectory, DataSourceType, ConnectionString);
+                    newComponent.Start();
+                    newComponentDesc = newComponent.GetComponentDescriptor();
+                    Instance_eComponentsCollectionAndTreeNotSynchronized();
+
                     base.Logger.Report(LogType.Information, "The Component's " + PhysicalName + " connection string was updated successfully", SolsaVelLog.TagList(LogTag.Database), "system");
                 }
             }
@@ -3184,7 +3197,7 @@ namespace FENROBEX.Server
                     throw new AuthenticationException("Action " + ServerOperation.CreateNode.ToString() + " [" + ServerOperation.CreateNode.ToString() + "] failed authentication.");
             }
 
-            string connectionString = BuildConnectionString(PhysicalName, DatabaseInstanceName, DataSourceType, UserName, Password);
+            string connectionString = BuildConnectionString(DatabaseName, DatabaseInstanceName, DataSourceType, UserName, Password);
             DAL.Components.InsertComponent(PhysicalName, FullComponentsDirectory, DataSourceType, SolsaVelType.Node, connectionString);
 
             FENROBEXNode node = AttachNodeToDB(PhysicalName, FullComponentsDirectory, DataSourceType, DatabaseInstanceName, DatabaseName, UserName, Password);
@@ -3231,7 +3244,7 @@ namespace FENROBEX.Server
                     throw new AuthenticationException("Action " + ServerOperation.CreateSite.ToString() + " [" + ServerOperation.CreateSite.ToString() + "] failed authentication.");
             }
 
-            string connectionString = BuildConnectionString(PhysicalName, DatabaseInstanceName, DataSourceType, UserName, Password);
+            string connectionString = BuildConnectionString(DatabaseName, DatabaseInstanceName, DataSourceType, UserName, Password);
             DAL.Components.InsertComponent(PhysicalName, FullComponentsDirectory, DataSourceType, SolsaVelType.Site, connectionString);
 
             FENROBEXSite site = AttachSiteToDB(PhysicalName, FullComponentsDirectory, DataSourceType, DatabaseInstanceName, DatabaseName, UserName, Password);

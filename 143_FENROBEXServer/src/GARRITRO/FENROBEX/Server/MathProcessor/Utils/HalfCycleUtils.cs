@@ -55,7 +55,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             // Both a relative difference of at least 10% and an absolute difference above 1.0 are
             // needed, so small signals with large percentage changes do not trigger.
             var isBuild = differenceInPercentage >= HALF_CYCLE_DIFFRENCE_THRESHOLD_IN_PERCENTAGE && Math.Abs(signal.RMSValueWithDC - followSignal.RMSValueWithDC) > MINIMUM_DIFFERENCE_VALUE_FOR_RMS;
-            return isBuild;
+            return isForceHalfCycleWaveformCalc || isBuild;
         }
         
         /// <summary>
@@ -284,7 +284,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 uFourierWrapper.FFTReal(cycleSumSampleValuesArray, fourierTransformSampleCounter);
 
                 // a0 = 0, ak - ibk --> ak + ibk
-                for (int i = 0; i < halfSampleCounter; i += 2)
+                for (int i = 0; i < fourierTransformSampleCounter; i += 2)
                 {
                     *(cycleSumSampleValuesArray + i + 1) *= -1f;
                 }

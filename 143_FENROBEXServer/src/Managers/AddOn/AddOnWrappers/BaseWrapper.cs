@@ -260,7 +260,7 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers
                         // Teardown depends on where the add-on was activated. A domain is
                         // unloaded; an external process is shut down and waited on. An add-on in
                         // the current domain is only disposed.
-                        if (controller.AppDomain != null)
+                        if (controller.AppDomain != null && controller.AppDomain != AppDomain.CurrentDomain)
                         {
                             AppDomain.Unload(controller.AppDomain);
                         }

@@ -65,17 +65,16 @@ namespace FENROBEX.Server.Managers.AddOn.AddOnWrappers.RealTimePQZ
             // now empty is stopped and dropped from the task map.
             CheckIfNeedToStopRealTimeType();
 
-            // Tasks start only when nothing is running; a later call while running just updates
-            // parameters on the active engines and starts no task for a newly filled type.
-            if (!_isRunRealTimeData)
+            // A task starts for every type that has parameters and no running task; a later call
+            // while running updates parameters on the active engines and starts newly filled types.
+            lock (_lock)
             {
-                lock (_lock)
                 {
                     _isRunRealTimeData= true;
                     TaskFactory taskFactory = new TaskFactory();
                     foreach(var typeToRealTimeType in _realTimeByTypes)
                     {
-                        if (typeToRealTimeType.Value.IsExistsParameters)
+                        if (typeToRealTimeType.Value.IsExistsParameters && !_taskCollection.ContainsKey(typeToRealTimeType.Key))
                         {
                             // Each task runs ActiveRealTime on the pool; the task is recorded so a
                             // type can later be found running and stopped.

@@ -365,7 +365,7 @@ namespace FENROBEX.Server.Managers.Compliance
                     complianceParam = complianceClass.ComplianceParamList.Where(prm => prm.ComplianceParamCode == complianceBaseParamSummary.ParamCode).First();
                 }
                 List<UIElementSummaryInfo> chartList;
-                // Any summary that is not a statistic summary is treated as an event summary.
+                // Statistic and event summaries get their charts; any other summary gets none.
                 if (complianceBaseParamSummary is ComplianceStatisticParamSummary)
                 {
                     ComplianceStatisticParamSummary complianceStatisticParamSummary = complianceBaseParamSummary as ComplianceStatisticParamSummary;
@@ -374,7 +374,7 @@ namespace FENROBEX.Server.Managers.Compliance
 
                     complianceStatisticParamSummary.InfoForChartList = chartList;
                 }
-                else
+                else if (complianceBaseParamSummary is ComplianceEventParamSummary)
                 {
                     ComplianceEventParamSummary complianceEventParamSummary = complianceBaseParamSummary as ComplianceEventParamSummary;
                     PowerQualityEngine.BuildChartSummary(complianceParam, out chartList);

@@ -246,7 +246,7 @@ namespace FENROBEX.Server.Managers.Components
             string userName = FENROBEXSecurityManager.Instance.GetUserNameFromSessionID(session);
 
             long tzTicks = PQZTimeSpan.FromDateTimeTicks(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.UtcNow).Ticks).TicksTelroLor;
-            if (!compConfigurations.TryGetConfigurationValue<long>(StandardConfigurationEnum.CompServerUTCOffset, out tzTicks))
+            if (!compConfigurations.TryGetConfigurationValue<long>(StandardConfigurationEnum.CompServerUTCOffset, out long configuredTzTicks))
                 compConfigurations.AddParamWithValue(StandardConfigurationEnum.CompServerUTCOffset, tzTicks);
 
             bool isComplianceAutoLimitValues;
@@ -543,7 +543,7 @@ namespace FENROBEX.Server.Managers.Components
                 eventToIgnore = new ListValuesContainer<uint>();
             }
 
-            if (copmRunnintEvents == null)
+            if (copmRunnintEvents == null || copmRunnintEvents.Count == 0)
             {
                 copmRunnintEvents = new ListValuesContainer<uint>(eventIDToDo);
             }

@@ -402,6 +402,10 @@ namespace FENROBEX.Server.Managers.Components
                         WriteMessageLog("AddComponentFromExistingDB: Finished creating component. Need to upgrade component", System.Diagnostics.EventLogEntryType.Information);
 
                         UpgradeComponentDB(newSolsaVel.CompGuid, session);
+                        lock (_componentDBNameToComponentGuidLock)
+                        {
+                            _componentDBNameToComponentGuid.Remove(fileName);
+                        }
                     }
                     else
                     {
@@ -475,7 +479,10 @@ namespace FENROBEX.Server.Managers.Components
             {
                 lock (_componentDBNameToComponentGuidLock)
                 {
-                    _componentDBNameToComponentGuid.Remove(fileName);
+                    if (Offset != 0 || (_componentDBNameToComponentGuid.TryGetValue(fileName, out Guid ownedGuid) && ownedGuid == compGuid))
+                    {
+                        _componentDBNameToComponentGuid.Remove(fileName);
+                    }
                 }
                 return PQZStatus.OperationFailed;
             }

@@ -514,9 +514,8 @@ namespace FENROBEX.Server.Managers.Components
 
         public List<SolsaVel> GetPhysicalComponentsAsSolsaVel(Guid sessionID)
         {
-            // Despite its name, this includes virtual components as well, because it takes all
-            // local components.
-            List<SolsaVel> physicalComponents = GetVirtualAndPhysicalComponents(true).Cast<SolsaVel>().ToList();
+            // Takes only the physical local components, including those directed to the device.
+            List<SolsaVel> physicalComponents = GetPhysicalComponents(true).Cast<SolsaVel>().ToList();
             return GetComponentsOfUser(sessionID, physicalComponents);
         }
 

@@ -351,10 +351,18 @@ namespace FENROBEX.Server.Managers.Components
             // Each tick counts one attempt before trying. With N =
             // NUM_OF_TIMES_TRY_RECONNECT_NO_DB_COMPS, OnStart runs on tick N+1 at the latest.
             InitializeServer(false, false);
+            if (_serverDAL != null)
+            {
+                IsPhysicalAndVirtualComponentsLoaded = false;
+                IsRemoteServersLoaded = false;
+                OnStart();
+            }
         }
 
         private void InitializeLocalComponents()
         {
+            if (IsPhysicalAndVirtualComponentsLoaded)
+                return;
             // Any earlier retry and watcher loops are cancelled before the list is rebuilt, so two
             // sets of background tasks do not run at once.
             if (_refreshNonConnectedCts != null)
@@ -367,9 +375,6 @@ namespace FENROBEX.Server.Managers.Components
                 IsPhysicalAndVirtualComponentsLoaded = true;
                 return;
             }
-
-            if (IsPhysicalAndVirtualComponentsLoaded)
-                return;
 
             try
             {
@@ -768,9 +773,11 @@ namespace FENROBEX.Server.Managers.Components
         {
             if (!_doRefreshRemoteComponentsDataNow)
             {
-                // There is no try/finally here. If GetConfigurationToRefresh or a server refresh
-                // throws, the flag stays true and every later call to this method does nothing.
+                // The flag is cleared in the finally below, so a throwing refresh does not block
+                // later calls to this method.
                 _doRefreshRemoteComponentsDataNow = true;
+                try
+                {
                 if (_serverDAL == null)
                 {
                     _doRefreshRemoteComponentsDataNow = false;
@@ -794,7 +801,11 @@ namespace FENROBEX.Server.Managers.Components
                         server.RefreshRemoteComponentsConfiguration(configurationsToRefresh);
                 });
                 UpdateRemoteComponentsList();
-                _doRefreshRemoteComponentsDataNow = false;
+                }
+                finally
+                {
+                    _doRefreshRemoteComponentsDataNow = false;
+                }
             }
         }
         private void UpdateRemoteComponentsList()

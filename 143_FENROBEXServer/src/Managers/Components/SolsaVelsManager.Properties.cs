@@ -674,6 +674,10 @@ namespace FENROBEX.Server.Managers.Components
             var mac = $"{data[25]:X2}.{data[26]:X2}.{data[27]:X2}.{data[28]:X2}.{data[29]:X2}.{data[30]:X2}";
             var ip = data[13] + "." + data[14] + "." + data[15] + "." + data[16];
             var split = Encoding.UTF8.GetString(data, 31, data.Length - 31).Split('\0');
+            if (split.Length < 2)
+            {
+                return false;
+            }
 
             var id = split[0];
             var ticket = split[1];

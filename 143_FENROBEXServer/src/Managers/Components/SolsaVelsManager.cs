@@ -578,7 +578,8 @@ namespace FENROBEX.Server.Managers.Components
 			var pqzStartTimeTicks = PQZTimeSpan.FromDateTimeTicks(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.UtcNow).Ticks).TicksTelroLor;
 			// PQZStartTimeTicks is added only when the caller did not supply one. A supplied value
 			// is left as it is.
-			if (compConfigurations.TryGetConfigurationValue<long>(StandardConfigurationEnum.PQZStartTimeTicks, out pqzStartTimeTicks) == false)
+			long suppliedStartTimeTicks;
+			if (compConfigurations.TryGetConfigurationValue<long>(StandardConfigurationEnum.PQZStartTimeTicks, out suppliedStartTimeTicks) == false)
 			{
 				compConfigurations.AddParamWithValue(StandardConfigurationEnum.PQZStartTimeTicks, pqzStartTimeTicks);
 			}

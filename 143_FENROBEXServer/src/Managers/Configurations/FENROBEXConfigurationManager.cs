@@ -958,8 +958,11 @@ namespace FENROBEX.Server.Managers.Configurations
                 {
                     realConfigKey = realConfigKey + splittedConfigKey[i] + "_";
                 }
-                realConfigKey = realConfigKey.Remove(realConfigKey.Length - 1);
-                config = ConfigurationParametersUtils.GetConfigurationBase(config.ParameterType, realConfigKey);
+                if (realConfigKey.Length > 0)
+                {
+                    realConfigKey = realConfigKey.Remove(realConfigKey.Length - 1);
+                    config = ConfigurationParametersUtils.GetConfigurationBase(config.ParameterType, realConfigKey);
+                }
             }
 
             if (FENROBEXTagManager.Instance.IsConfigurationIsTag(config))

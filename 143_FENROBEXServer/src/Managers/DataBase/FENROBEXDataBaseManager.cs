@@ -1259,14 +1259,14 @@ namespace FENROBEX.Server.Managers.DataBase {
                                 {
                                     PQZTimeSpan removeHistoricalDurationFromDB = PQZTimeSpan.FromMinutes(removeHistoricalDataNum);
                                     Tuple<long, string> lowestHistoricalTimeRecord = comp.GetLowestTimeIDInBaseHistoryIndexTable();
-                                    phComp.GetTimeInTicks(lowestHistoricalTimeRecord.Item1, lowestHistoricalTimeRecord.Item2, out deleteDataFromStartTimeInTicks);
+                                    comp.GetTimeInTicks(lowestHistoricalTimeRecord.Item1, lowestHistoricalTimeRecord.Item2, out deleteDataFromStartTimeInTicks);
                                     deleteDataFromEndTimeInTicks = deleteDataFromStartTimeInTicks + removeHistoricalDurationFromDB.TicksTelroLor;
 
                                     comp.RemoveHistoricalData(deleteDataFromStartTimeInTicks, deleteDataFromEndTimeInTicks, true);
-                                    phComp.ShrinkLogFile();
+                                    phComp?.ShrinkLogFile();
                                     comp.CalculateHistoryTimes();
 
-                                    SystemEvent historicalDataRemovedDueToTimeConditionEvent = new SystemEvent(phComp.CompGuid, EventClass.HistoricalDataRemovedDueToPrunning, PQZDateTime.UtcNowTelroLor,
+                                    SystemEvent historicalDataRemovedDueToTimeConditionEvent = new SystemEvent(comp.CompGuid, EventClass.HistoricalDataRemovedDueToPrunning, PQZDateTime.UtcNowTelroLor,
                                                                                 new List<string>(),
                                                                                 30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatus.Unacknowledged);
 
@@ -1513,14 +1513,14 @@ namespace FENROBEX.Server.Managers.DataBase {
                                     Tuple<long, string> lowestHistoricalTimeRecord = comp.GetLowestTimeIDInBaseHistoryIndexTable();
                                     lowestBinaryIdToDelete = lowestHistoricalTimeRecord.Item1;
                                     deleteBinaryIdsUntil = lowestBinaryIdToDelete + removeHistoricalDataNum - 1;
-                                    phComp.GetTimeInTicks(lowestHistoricalTimeRecord.Item1, lowestHistoricalTimeRecord.Item2, out deleteDataFromStartTimeInTicks);
+                                    comp.GetTimeInTicks(lowestHistoricalTimeRecord.Item1, lowestHistoricalTimeRecord.Item2, out deleteDataFromStartTimeInTicks);
                                     deleteDataFromEndTimeInTicks = deleteDataFromStartTimeInTicks + removeHistoricalDurationFromDB.TicksTelroLor;
 
                                     comp.RemoveHistoricalData(deleteDataFromStartTimeInTicks, deleteDataFromEndTimeInTicks, true);
                                     comp.CalculateHistoryTimes();
-                                    phComp.ShrinkLogFile();
+                                    phComp?.ShrinkLogFile();
 
-                                    SystemEvent historicalDataRemovedDueToPrunningEvent = new SystemEvent(phComp.CompGuid, EventClass.HistoricalDataRemovedDueToPrunning, PQZDateTime.UtcNowTelroLor,
+                                    SystemEvent historicalDataRemovedDueToPrunningEvent = new SystemEvent(comp.CompGuid, EventClass.HistoricalDataRemovedDueToPrunning, PQZDateTime.UtcNowTelroLor,
                                                                                 new List<string>(),
                                                                                 30, string.Empty, string.Empty, string.Empty, string.Empty, EventStatus.Unacknowledged);
 

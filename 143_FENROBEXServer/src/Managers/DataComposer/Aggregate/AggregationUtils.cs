@@ -113,6 +113,7 @@ namespace FENROBEX.Server.Managers.DataComposer.Aggregate
                         partialAggregatedNumInGroupFromPrevSyncTime = 0;
                         isPartialAggregatedDataFromPrevSyncTimeExists = false;
                         partialAggregation.IsFirstAggregatedData = true;
+                        partialAggregation.PartialDataFromPrevSyncTime.Clear();
                     }
                 }
 
@@ -297,6 +298,7 @@ namespace FENROBEX.Server.Managers.DataComposer.Aggregate
                 isPartialAggregatedDataFromPrevSyncTimeExists = false;
                 partialAggregation.IsFirstAggregatedData = false;
                 partialAggregatedNumInGroupFromPrevSyncTime = 0;
+                partialAggregation.PartialDataFromPrevSyncTime.Clear();
             }
 
             // The current interval is closed if its last sample already reaches the boundary.

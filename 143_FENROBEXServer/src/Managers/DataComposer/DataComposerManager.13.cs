@@ -134,7 +134,7 @@ namespace FENROBEX.Server.Managers.DataComposer
 							dbComposer.localComp = localComp;
 							dbComposer.IsIgnoreCycleTypeSync = false;
 							dbComposer.PrameterTosSyncOptionsInfo = syncOptionsInfo;
-							dbComposer.InitGeneralMembers(localComp, wantedParameters, localStartTime, localEndTime, startTime, endTime, timeShift, requestRecord.WhishedPoints,
+							dbComposer.InitGeneralMembers(localComp, parametersToCompose, localStartTime, localEndTime, startTime, endTime, timeShift, requestRecord.WhishedPoints,
 								requestRecord.UTCOffset, requestRecord.IsMaxNumOfPoints, requestRecord.IsMondayStartOfWeek, timeZone, false);
 							// Cycle-type intervals take their timeline from the scheduler instead
 							// of from the composer, and that timeline replaces the composer's
@@ -159,11 +159,11 @@ namespace FENROBEX.Server.Managers.DataComposer
 								noSyncNeeded = dbComposer.NoSyncNeeded;
 							}
 
-							dbComposer.InitMapping(wantedParameters, requestRecord.WhishedPoints, false, null);
+							dbComposer.InitMapping(parametersToCompose, requestRecord.WhishedPoints, false, null);
 							HandleParametersToBuildFromDBData(dbComposer, localComp, startTime, endTime, ref parametersContainer);
 							// The parameters the DB could not serve become the input to the binary
 							// stage.
-							wantedParameters = dbComposer.NotValidParameters;
+							wantedParameters = wantedParameters.Except(parametersToCompose).Union(dbComposer.NotValidParameters).ToList();
 							dbFinalTimeList = dbComposer.FinalTimeList;
 							lastEndTime = dbComposer.FinalEndTime;
 							syncOptionsInfo = dbComposer.PrameterTosSyncOptionsInfo;
@@ -358,11 +358,11 @@ namespace FENROBEX.Server.Managers.DataComposer
 					}
 				}
 
-				// Skipped when the DB-first path already ran, so the DB is not queried twice for
-				// the same parameters.
-				if ((unhandledParameters.Count > 0 || hasAngleAndImpAmpParameters || hasDigitalIOParameters) && !isHandledFromDBFirst)
+				// The DB pass for unhandled parameters is skipped when the DB-first path already
+				// ran, so the DB is not queried twice for the same parameters.
+				if (unhandledParameters.Count > 0 || hasAngleAndImpAmpParameters || hasDigitalIOParameters)
 				{
-					if (unhandledParameters.Count > 0)
+					if (unhandledParameters.Count > 0 && !isHandledFromDBFirst)
 					{
 						List<MeasurementParameterBase> parametersToCompose = unhandledParameters;
 						List<long> dbFinalTimeList = new List<long>();

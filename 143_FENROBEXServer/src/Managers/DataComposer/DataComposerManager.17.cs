@@ -150,10 +150,10 @@ namespace FENROBEX.Server.Managers.DataComposer
                         {
                             #region find orginal TDD parameter for this 'X' period
                             long startTimeOfTDD = finalStartTimeList[k];
-                            // Interval lookup runs only when this reading starts after the end of
+                            // Interval lookup runs only when this reading starts at or after the end of
                             // the interval last matched, so finalStartTimeList must be ascending
                             // and aligned index for index with realIL.MeasurementValues.
-                            if (startTimeOfTDD > ILTDDSequalEndTime)
+                            if (startTimeOfTDD >= ILTDDSequalEndTime)
                             {
                                 int cuurIndex = t;
                                 if (cuurIndex < TDDTimesAndValues.Count)

@@ -153,7 +153,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     isOutOfFrameEvent = true;
                     isFirstEvent = true;
                     isLastEvent = false;
-                    ls = localComp.GetPQEvents(0, requestRecord.EndTime, filterGroupContainer, 1, FENROBEX.Data.Events.Enums.LimitTypeEnum.OldestEvents, true, false, false);
+                    ls = localComp.GetPQEvents(0, requestRecord.EndTime, filterGroupContainer, 1000000u, FENROBEX.Data.Events.Enums.LimitTypeEnum.NewestEvents, true, false, false).OrderByDescending(e => e.StartTime.TicksTelroLor).Take(1).ToList();
                 }
 
                 // Still nothing: take a single event from the request start onward, flagged as the
@@ -163,7 +163,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                     isOutOfFrameEvent = true;
                     isLastEvent = true;
                     isFirstEvent = false;
-                    ls = localComp.GetPQEvents(requestRecord.StartTime, long.MaxValue, filterGroupContainer, 1, FENROBEX.Data.Events.Enums.LimitTypeEnum.NewestEvents, true, false, false);
+                    ls = localComp.GetPQEvents(requestRecord.StartTime, long.MaxValue, filterGroupContainer, 1000000u, FENROBEX.Data.Events.Enums.LimitTypeEnum.OldestEvents, true, false, false).OrderBy(e => e.StartTime.TicksTelroLor).Take(1).ToList();
                 }
 
                 List<long> tmpFinalTimeList = new List<long>();

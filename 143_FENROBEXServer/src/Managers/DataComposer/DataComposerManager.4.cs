@@ -295,7 +295,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                 case EnergyIntervalEnum.Minute5:
                     return PQZTimeSpan.FromMinutes(5).TicksTelroLor;
                 case EnergyIntervalEnum.Minute10:
-                    return PQZTimeSpan.FromMinutes(PERCENT_OF_ROW_DATA_THRESHOLD).TicksTelroLor;
+                    return PQZTimeSpan.FromMinutes(10).TicksTelroLor;
                 case EnergyIntervalEnum.Minute15:
                     return PQZTimeSpan.FromMinutes(15).TicksTelroLor;
                 case EnergyIntervalEnum.Minute30:

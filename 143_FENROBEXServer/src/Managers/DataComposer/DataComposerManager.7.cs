@@ -333,10 +333,10 @@ namespace FENROBEX.Server.Managers.DataComposer
                 else
                 {
                     var startTimeValue = finalStartTimeList[i];
-                    // A new load current value is looked up only once the sample start passes the
+                    // A new load current value is looked up only once the sample start reaches the
                     // end of the current one. The forward scan then picks the first entry whose
                     // end time is still after the sample start.
-                    if (startTimeValue > timeOfCurrILValue)
+                    if (startTimeValue >= timeOfCurrILValue)
                     {
                         if (iLindex < neededTimesForIL.Count)
                         {

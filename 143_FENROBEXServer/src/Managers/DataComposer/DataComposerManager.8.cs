@@ -277,10 +277,10 @@ namespace FENROBEX.Server.Managers.DataComposer
                 {
 
                     int harmNumPlus = measurement.MeasurementParameter.HarmonicNum.Value;
-                    // Only harmonic orders from 1 up to one below the table limit are weighted:
-                    // 1..24 for 50 Hz and 1..82 for 60 Hz. Order h reads table entry h-1, so a
+                    // Only harmonic orders from 1 up to the table limit are weighted:
+                    // 1..25 for 50 Hz and 1..83 for 60 Hz. Order h reads table entry h-1, so a
                     // non-positive order would index out of range.
-                    if (harmNumPlus >= MaxHarmonicWeightingTable || harmNumPlus <= 0)
+                    if (harmNumPlus > MaxHarmonicWeightingTable || harmNumPlus <= 0)
                     {
                         continue;
                     }

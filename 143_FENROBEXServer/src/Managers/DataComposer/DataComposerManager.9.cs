@@ -144,6 +144,12 @@ namespace FENROBEX.Server.Managers.DataComposer
                                     parmatersContainer.TryGetValue(param5, out param5Values);
                                 }
 
+                                if (param1Values == null || param2Values == null || param3Values == null ||
+                                    param4Values == null || param5Values == null)
+                                {
+                                    continue;
+                                }
+
                                 //// Fill all envelop values list (that represents the feeder DF parameter).
                                 for (int i = 0; i < valuesPair.MeasurementValues.Count; i++)
                                 {
@@ -165,7 +171,7 @@ namespace FENROBEX.Server.Managers.DataComposer
                                         float f0 = (float) Math.Sqrt((f3Value.Value * f3Value.Value + f4Value.Value * f4Value.Value + f5Value.Value *
                                                                            f5Value.Value) / 3);
 
-                                        float f0divf = (float)(Math.Sqrt(f - f0) / f);
+                                        float f0divf = (float)(f0 / f);
                                         // This uses the same 1/sqrt(1 + x²) envelope as the
                                         // network case, applied to the f0divf ratio.
                                         float env = (float) (1.0 / Math.Sqrt(1 + (f0divf * f0divf)));

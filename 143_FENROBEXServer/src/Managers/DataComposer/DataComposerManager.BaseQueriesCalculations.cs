@@ -44,9 +44,8 @@ namespace FENROBEX.Server.Managers.DataComposer
                                                 out Dictionary<MeasurementParameterBase, MeasurementParameterBase> powerTriplePhaseParametersToPowerSinglePhase, out HashSet<MeasurementParameterBase> powerTriplePhaseParametersList)
         {
 
-            // The feeder topology is looked up at most once per request. After the first
-            // successful lookup, every later Total power or energy parameter reuses that topology,
-            // even one on a different feeder.
+            // The feeder topology is looked up for each Total power or energy parameter, on that
+            // parameter's own feeder.
             bool checkTopologyForPowerTriplePhase = false;
             TopologyEnum topologyForPowerTriplePhaseAcooringToTimestamp = TopologyEnum.ThreePh4w;
 
@@ -84,14 +83,10 @@ namespace FENROBEX.Server.Managers.DataComposer
                         {
                             if (netFeederParam.Phase == PhaseMeasurementEnum.UP123)
                             {
-                                // The lookup is retried on each Total power parameter until one
-                                // succeeds. While none has succeeded, the ThreePh4w default is
-                                // never used, because the check below also needs
-                                // checkTopologyForPowerTriplePhase.
-                                if (!checkTopologyForPowerTriplePhase && localComponent.TryGetTopologyForFeederInTimeStamp(netFeederParam.FeederNumber, requestRecord.StartTime, requestRecord.EndTime, out topologyForPowerTriplePhaseAcooringToTimestamp))
-                                {
-                                    checkTopologyForPowerTriplePhase = true;
-                                }
+                                // The lookup is made on each Total power parameter. When it
+                                // fails, the ThreePh4w default is never used, because the check
+                                // below also needs checkTopologyForPowerTriplePhase.
+                                checkTopologyForPowerTriplePhase = localComponent.TryGetTopologyForFeederInTimeStamp(netFeederParam.FeederNumber, requestRecord.StartTime, requestRecord.EndTime, out topologyForPowerTriplePhaseAcooringToTimestamp);
 
                                 // On single-phase topologies a Total power value is read as
                                 // UP1. The request object itself is changed in place, so a

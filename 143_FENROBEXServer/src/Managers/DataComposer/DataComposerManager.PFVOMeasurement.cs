@@ -149,6 +149,10 @@ namespace FENROBEX.Server.Managers.DataComposer
                                     dataStatusArrayResult = new List<Tuple<DataValueStatus, double>>();
                                 }
                             }
+                            else
+                            {
+                                dataStatusArrayResult = new List<Tuple<DataValueStatus, double>>();
+                            }
                         }
 
                         // The status list is indexed by the same position as the values, so it
@@ -707,12 +711,15 @@ namespace FENROBEX.Server.Managers.DataComposer
                             }
 
                             // Non-harmonic PFs pass an empty status list. Harmonic ones read it
-                            // with the indexer, which throws KeyNotFoundException if the
+                            // for their calculation base, and pass an empty list if the
                             // calculation base has no entry.
                             List<Tuple<DataValueStatus, double>> dataStatusTuple = new List<Tuple<DataValueStatus, double>>();
                             if (missingParam.IsHarmonicParameter)
                             {
-                                dataStatusTuple = dataStatusArray[missingParam.CalcultionBase];
+                                if (!dataStatusArray.TryGetValue(missingParam.CalcultionBase, out dataStatusTuple))
+                                {
+                                    dataStatusTuple = new List<Tuple<DataValueStatus, double>>();
+                                }
                             }
 
                             // The synced slots are converted into one value per slot on the final

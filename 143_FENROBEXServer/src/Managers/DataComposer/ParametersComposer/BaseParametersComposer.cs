@@ -2237,6 +2237,8 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
             //update (in the decrement way) all the sync data history time stamps, according to the shift created because in the "minute" sync of psr request.
             if (_timeShift != 0)
             {
+                startTimeList = new List<long>(startTimeList);
+                endTimeList = new List<long>(endTimeList);
                 for (int i = 0; i < startTimeList.Count; i++)
                 {
                     startTimeList[i] -= _timeShift;
@@ -2593,7 +2595,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 
                 // If the scan reaches index 0, the values are emitted as they are without
                 // interpolation.
-                if (j == 0)
+                if (j <= 0)
                 {
                     for (int k = 0; k < syncValues.Count; k++)
                     {
@@ -2641,7 +2643,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                             dataList.Add(new BaseDataValue<float>((float)d.Value, FENROBEXType.REAL4, d.Status));
                         }
 
-                        if (i == syncValues.Count)
+                        if (d.Status == DataValueStatus.Invalid)
                             return dataList;
                     }
 

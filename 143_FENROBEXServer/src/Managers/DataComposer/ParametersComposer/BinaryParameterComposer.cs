@@ -466,10 +466,9 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
                 else
                 {
                     // A batch is appended only if its last start differs from the stored last
-                    // start, which skips repeats of the same batch. The stored value is shifted
-                    // while newStartTime is not. So when _timeShift is non-zero the two values
-                    // differ and every batch is appended.
-                    if (_finalStartTimeListNoSyncCase.Last() != newStartTime.Last())
+                    // start, which skips repeats of the same batch. The stored value is shifted,
+                    // so newStartTime is shifted the same way before the two are compared.
+                    if (_finalStartTimeListNoSyncCase.Last() != newStartTime.Last() - _timeShift)
                     {
                         for (int i = 0; i < newStartTime.Count; i++)
                         {
@@ -1015,11 +1014,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 
             // When database reads are allowed and every needed arrangement already exists, the
             // request is left to the database path and is not calculated.
-            if (isAllowToTakeFromDBInBinaryCase)
+            if (isAllowToTakeFromDBInBinaryCase && isRelevantParameterAfterUpdateCalcBase)
             {
                 MeasurementParameterBase clonedParamToCheck = parameter.Clone() as MeasurementParameterBase;
-                // If the Auto request was unhandled above, currCalcBaseList is empty and First()
-                // throws.
+                // An Auto request that was unhandled above is not checked here, so
+                // currCalcBaseList is never empty at this point.
                 clonedParamToCheck.CalcultionBase = currCalcBaseList.First();
                 clonedParamToCheck.SyncInterval = GetEqualSyncAndCalcBase.GetSync(clonedParamToCheck.CalcultionBase);
                 clonedParamToCheck.Quantity = QuantityEnum.CalcGetFromDB; //Only previous calculations, not from DSP and not from GIF.

@@ -342,13 +342,14 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 		
 		/// <summary>
 		/// Maps each final DB parameter, one per harmonic, back to the set of original requests it
-		/// answers. A pending invalid parameter is recorded first, and it is never cleared here.
+		/// answers. A pending invalid parameter is recorded first, and then cleared.
 		/// </summary>
 		protected override void UpdateCollectionsWithFinalChoise(MeasurementParameterBase originalParam, MeasurementParameterBase updatedParam, MeasurementParameterBase updatedParamWithOriginalSync)
 		{
 			if (this._posibleNotValidParameter != null)
 			{
 				this._notValidParmaters.Add(this._posibleNotValidParameter);
+				this._posibleNotValidParameter = null;
 			}
 			
 			//update convertedParametrsToOriginal from update param to original
@@ -762,7 +763,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 		protected override bool TryGetRootParam(MeasurementParameterBase parameter, out Root rootOfParam)
 		{
 			// A -1 harmonic is found when its harmonic list is known. A range takes its root from
-			// the range parameter itself, checked on every step.
+			// the per-harmonic clone, checked on every step.
 			if (parameter.HarmonicNum != null && parameter.HarmonicNum == -1)
 			{
 				HashSet<int> harmonicsList;
@@ -785,7 +786,7 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 				for (int currHarmonicNum = parameter.MinimumHarmonicNum.Value; currHarmonicNum <= parameter.MaximumHarmonicNum; currHarmonicNum++)
 				{
 					updatedParam.HarmonicNum = currHarmonicNum;
-					if (!this._paramToRoot.TryGetValue(parameter, out rootOfParam))
+					if (!this._paramToRoot.TryGetValue(updatedParam, out rootOfParam))
 					{
 						return false;
 					}
@@ -2040,13 +2041,11 @@ namespace FENROBEX.Server.Managers.DataComposer.ParametersComposer
 						// For the first percent group the components are dropped only if the
 						// percent was written, so a failed attempt can be retried on the next
 						// entry; for the second group they are always dropped after one attempt.
-						if (!isRequestedParameterFound && parameter.GroupCode.Equals(Group.PercentOfTotal1.ToString()) && ratioComponents != null)
+						if (!isRequestedParameterFound && parameter.GroupCode.Equals(Group.PercentOfTotal1.ToString()) && ratioComponents != null
+						    && AddPercentOfTotalValues(values, ratioComponents, Group.PartOfTotal1))
 						{
 							resultParameters.Add(parameter);
-							if (AddPercentOfTotalValues(values, ratioComponents, Group.PartOfTotal1))
-							{
-								ratioComponents = null;
-							}
+							ratioComponents = null;
 						}
 						else if (!isRequestedParameterFound && parameter.GroupCode.Equals(Group.PercentOfTotal2.ToString()) && ratioComponents != null)
 						{

@@ -328,6 +328,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                 // The new request keeps the original ID and session ID, so the device response
                 // still matches the entry in _sentRequests.
                 newRequest = new FENROBEXRequest(request.ID, request.SessionID);
+                bool isAnyRecordSplit = false;
                 foreach (var rec in records)
                 {
                     configReq = rec as GetBaseConfigurationRecord;
@@ -342,6 +343,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         int middleIndex = configReq.Parameters.Count / 2;
                         if (0 < middleIndex)
                         {
+                            isAnyRecordSplit = true;
                             for (int i = 0; i < middleIndex; i++)
                             {
                                 firstConfig.Add(configReq.Parameters[i]);
@@ -368,9 +370,9 @@ namespace FENROBEX.Server.Managers.DataFetcher
                     }
                 }
 
-                // This returns true for every matching status, even when no record could be split.
-                // The caller then resets the attempt count anyway.
-                return true;
+                // This returns true only when at least one record was split, so the caller resets
+                // the attempt count only then.
+                return isAnyRecordSplit;
             }
 
             return false;

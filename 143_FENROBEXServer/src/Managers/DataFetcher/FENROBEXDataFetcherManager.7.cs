@@ -534,16 +534,19 @@ namespace FENROBEX.Server.Managers.DataFetcher
             long loadConfStartTimeInTicks, long loadConfEndTimeInTicks, float prmInterval, IntervalSynchronized syncEnum, bool isRecalc, List<Group> groupList, List<CalculationBase> calcBaseList)
         {
             // Waits for up to five sleeps while another initialization is running; if it is still
-            // busy afterwards, this call does nothing. The flag check and set are not atomic.
+            // busy afterwards, this call does nothing. The flag check and set are done under a lock.
             for (int i = 0; i < 5 && comp.IsInsertingHistoricalPrmsToInit; i++)
             {
                 Thread.Sleep(MAX_NUM_EVENTS_IN_RESPONSE);
             }
-            if (comp.IsInsertingHistoricalPrmsToInit == true)
+            lock (comp)
             {
-                return;
+                if (comp.IsInsertingHistoricalPrmsToInit == true)
+                {
+                    return;
+                }
+                comp.IsInsertingHistoricalPrmsToInit = true;
             }
-            comp.IsInsertingHistoricalPrmsToInit = true;
             try
             {
                 Dictionary<FetchParametersInfo, List<MeasurementParameterBase>> measuerementParams = null;
@@ -622,7 +625,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         startCalcTimeInTicks = endBinaryDataTime;
                         localComp.LastDataTimeUpdateFetchToStartHistoricalCalc = startCalcTimeInTicks;
                     }
-                    else if (isConsiderAlsoFetchDuration)
+                    else if (isConsiderAlsoFetchDuration && fetchInfoToDataEndTime.Count > 0)
                     {
                         long minTimeToCalcAccorinToSyncs = fetchInfoToDataEndTime.Values.Min();
                         long diffInTicksFromLastCalc = minTimeToCalcAccorinToSyncs - localComp.LastDataTimeUpdateFetchToStartHistoricalCalc;
@@ -688,7 +691,8 @@ namespace FENROBEX.Server.Managers.DataFetcher
             }
 
             // long.MaxValue is the result both when some fetch is behind the given time and when
-            // no fetch qualifies. Callers then take Min over the map, which throws if it is empty.
+            // no fetch qualifies. Callers then take Min over the map, which throws if it is empty,
+            // unless the caller skips an empty map.
             long maxTime = long.MaxValue;
             foreach (KeyValuePair<FetchParametersInfo, long> fetchTimePair in fetchInfoToDataEndTime)
             {
@@ -736,7 +740,7 @@ namespace FENROBEX.Server.Managers.DataFetcher
                         startCalcTimeInTicks = endCalcTime;
                         localComp.LastDataTimeUpdateFetchToStartHistoricalCalc = startCalcTimeInTicks;
                     }
-                    else
+                    else if (fetchInfoToDataEndTime.Count > 0)
                     {
                         long minTimeToCalcAccorinToSyncs = fetchInfoToDataEndTime.Values.Min();
                         long diffInTicksFromLastCalc = minTimeToCalcAccorinToSyncs - localComp.LastDataTimeUpdateFetchToStartHistoricalCalc;

@@ -608,9 +608,10 @@ namespace FENROBEX.Server.Managers.DataFetcher
             try
             {
                 _sentRequests.Remove(requestID);
-                // Removes from _reqIDToTimeInterval, not from _reqIDToTimePeriod, where
-                // FetchInstanceDataTask added the mapping.
+                // Removes the mapping from _reqIDToTimePeriod, where FetchInstanceDataTask added
+                // it, and from _reqIDToTimeInterval.
                 _reqIDToTimeInterval.Remove(requestID);
+                _reqIDToTimePeriod.Remove(requestID);
             }
             finally
             {

@@ -367,7 +367,19 @@ namespace FENROBEX.Server.Managers.DataFetcher
             // Runs on the ConfFetch scheduler, so configuration fetches are queued separately from
             // the caller's thread.
             TaskFactory prioChangesFactory = new TaskFactory(PQTaskScheduler.ConfFetch);
-            prioChangesFactory.StartNew(() => FetchConfigurationTask(comp));
+            prioChangesFactory.StartNew(() =>
+            {
+                try
+                {
+                    FetchConfigurationTask(comp);
+                }
+                catch (Exception exe)
+                {
+                    SystemEvent systemEvent = new SystemEvent(comp.CompGuid, EventClass.DataFetchingIssue, PQZDateTime.UtcNowTelroLor, new List<string>() { exe.Message }, (byte)EventSeverity.Error);
+                    FENROBEXEventManager.Instance.RaiseAndStoreEvent(systemEvent);
+                    comp.IsComponentFetchingConfiguration = false;
+                }
+            });
         }
 
         private void FetchConfigurationTask(FENROBEXPhysicalComponent localComp)

@@ -246,7 +246,7 @@ namespace FENROBEX.Server.Managers.Events
             this._PQeventsHandlersLock.EnterWriteLock();
             try
             {
-                if (handlers == null)
+                if (handlers == null && !this._PQEventHandlers.TryGetValue(compID, out handlers))
                 {
                     handlers = new HashSet<OnPQEventSend_delegate>();
                     this._PQEventHandlers.Add(compID, handlers);
@@ -311,7 +311,7 @@ namespace FENROBEX.Server.Managers.Events
             this._sysEventsHandlersLock.EnterWriteLock();
             try
             {
-                if (handlers == null)
+                if (handlers == null && !this._SystemEventHandlers.TryGetValue(compID, out handlers))
                 {
                     handlers = new HashSet<OnSystemEventSend_delegate>();
                     this._SystemEventHandlers.Add(compID, handlers);
@@ -427,7 +427,7 @@ namespace FENROBEX.Server.Managers.Events
             this._eventClassHandlersLock.EnterWriteLock();
             try
             {
-                if (handlers == null)
+                if (handlers == null && !this._eventClassHandlers.TryGetValue(evetClass, out handlers))
                 {
                     handlers = new HashSet<OnEventClassSend_delegate>();
                     this._eventClassHandlers.Add(evetClass, handlers);
@@ -566,7 +566,7 @@ namespace FENROBEX.Server.Managers.Events
                 this._componentBaseEventHandlersLock.ExitWriteLock();
             }
 
-            this._componentBaseEventHandlersLock.EnterWriteLock();
+            this._componentAndEventClassHandlersLock.EnterWriteLock();
             try
             {
                 // Key equality here comes from ComponentAndClass.Equals, so every class registered
@@ -583,7 +583,15 @@ namespace FENROBEX.Server.Managers.Events
                 {
                     this._componentAndEventClassHandlers.Remove(pair);
                 }
+            }
+            finally
+            {
+                this._componentAndEventClassHandlersLock.ExitWriteLock();
+            }
 
+            this._componentAndEventConfigIDHandlersLock.EnterWriteLock();
+            try
+            {
                 HashSet<ComponentAndConifgID> deleteTheseIDs = new HashSet<ComponentAndConifgID>();
                 foreach (var pair in this._componentAndEventConfigIDHandlers)
                 {
@@ -599,7 +607,7 @@ namespace FENROBEX.Server.Managers.Events
             }
             finally
             {
-                this._componentBaseEventHandlersLock.ExitWriteLock();
+                this._componentAndEventConfigIDHandlersLock.ExitWriteLock();
             }
         }
 
@@ -667,7 +675,13 @@ namespace FENROBEX.Server.Managers.Events
                     // reach handlers with whatever SystemIndex they already carried.
                     if (eventBase.StoreEventToDB)
                     {
-                        this.StoreEvent(eventBase);
+                        try
+                        {
+                            this.StoreEvent(eventBase);
+                        }
+                        catch
+                        {
+                        }
                     }
                     if (eventBase is PQEvent)
                     {

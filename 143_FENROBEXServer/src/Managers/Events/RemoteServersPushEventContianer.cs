@@ -58,6 +58,8 @@ namespace FENROBEX.Server.Managers.Events
         public void TerminateSessionInRemoteServer()
         {
             _status = PushEventSessionStatus.Terminate;
+            if (_refreshRemoteServerTimer != null)
+                _refreshRemoteServerTimer.Dispose();
 
             // Only servers with a recorded remote session ID get a terminate request. Per-server
             // failures are ignored so the other servers are still reached.
@@ -132,14 +134,13 @@ namespace FENROBEX.Server.Managers.Events
 
         private void CreateSessionInRemoteServers(List<FENROBEXRemoteServer> remoteServers)
         {
-            FENROBEXRequest req = BuildCreateSessionRequest();
-
-            // One request object is shared by all parallel calls, and each call overwrites its
-            // SessionID before sending.
+            // Each parallel call builds its own request object and sets its SessionID before
+            // sending.
             Parallel.ForEach(remoteServers, remoteserver =>
             {
                 try
                 {
+                    FENROBEXRequest req = BuildCreateSessionRequest();
                     req.SessionID = remoteserver.SessionID;
                     FENROBEXResponse response = remoteserver.Request(req);
                     InsertSessionIDToRemoteServer(remoteserver.ServerGuid, response);
@@ -174,7 +175,16 @@ namespace FENROBEX.Server.Managers.Events
         /// </summary>
         private void RefreshRemoteServersOnTimer(object state)
         {
-            _refreshRemoteServerTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            if (_status != PushEventSessionStatus.Running)
+                return;
+            try
+            {
+                _refreshRemoteServerTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
 
             //get active and closed remote servers
             List<FENROBEXRemoteServer> remoteServers = SolsaVelsManager.Instance.GetDirectlyConnectedRemoteServers();
@@ -192,7 +202,14 @@ namespace FENROBEX.Server.Managers.Events
 
             CreateSessionInRemoteServers(remoteServers);
 
-            _refreshRemoteServerTimer.Change((int)TIME_TO_REFRESH_REMOTE_SERVER, Timeout.Infinite);
+            if (_status == PushEventSessionStatus.Running)
+            {
+                try
+                {
+                    _refreshRemoteServerTimer.Change((int)TIME_TO_REFRESH_REMOTE_SERVER, Timeout.Infinite);
+                }
+                catch (ObjectDisposedException) { }
+            }
         }
 
         #endregion Private

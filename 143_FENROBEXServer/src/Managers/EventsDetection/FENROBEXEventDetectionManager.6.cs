@@ -362,7 +362,7 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                 // The map is looked up again here because that lookup overwrites
                                 // the local variable, and the retry then works on the stored
                                 // per-point state.
-                                if (msrPointToCalculationEventDetailsMap.TryGetValue(msrPoint, out msrPointCalculationEventDetails)) //für der Kanal oder der QE
+                                if ((calcType == 0 || calcType == CalcHistoricalSourceTypeEnum.Fetch) && msrPointToCalculationEventDetailsMap.TryGetValue(msrPoint, out msrPointCalculationEventDetails)) //für der Kanal oder der QE
                                 {
                                     EventDetectionEngine.SearchEvent(comp, exploreEventConfiguration, startTimeDate,
                                                                   endTimeDate, isNeedToIgnoreSummary, isNewInTimeCalcRecordExist, ref msrPointCalculationEventDetails);
@@ -374,7 +374,10 @@ namespace FENROBEX.Server.Managers.EventsDetection
                                     EventDetectionEngine.SearchEvent(comp, exploreEventConfiguration, startTimeDate,
                                                                   endTimeDate, isNeedToIgnoreSummary, isNewInTimeCalcRecordExist, ref msrPointCalculationEventDetails);
 
-                                    msrPointToCalculationEventDetailsMap.Add(msrPoint, msrPointCalculationEventDetails);
+                                    if (calcType == 0 || calcType == CalcHistoricalSourceTypeEnum.Fetch)
+                                    {
+                                        msrPointToCalculationEventDetailsMap.Add(msrPoint, msrPointCalculationEventDetails);
+                                    }
                                 }
 
                                 exploreEventConfiguration.IsEventPreDetectionAvailable = true;
@@ -400,6 +403,12 @@ namespace FENROBEX.Server.Managers.EventsDetection
                         // Nothing reaches this break. Every path above it either returns normally
                         // after a successful retry or throws.
                         break;
+                    default:
+                        Instance.WriteMessageLog(string.Format(
+                            "SearchEvent, CompID: {0}, event confID: {1}, MsrPoint Ch: {2}, MsrPoint Feeder: {3}, startTimeDate: {4}, endTimeDate: {5}, Ex: {6}",
+                            comp.CompGuid, exploreEventConfiguration.ConfigID, msrPoint.ChannelID, msrPoint.FeederID, startTimeDate, endTimeDate, ex), EventLogEntryType.Warning);
+                        msrPointCalculationEventDetails.ClearFieldsBetweenNotSequenceCalc();
+                        throw ex;
                 }
 
             }

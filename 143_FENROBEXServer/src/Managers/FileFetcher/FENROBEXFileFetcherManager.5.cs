@@ -234,7 +234,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                             files = GetFilesAndFolders(localComponent, type, null, extensionsFilter, ipAddress, th, useGateway, communicationFtpUser, communicationFtpPass, isDisplayFilesLog, ScanFilesOnly, port, configIPAddress, scanOrder, ref sessionSFTP);
                         }
                         catch (Exception)
-                        { }
+                        { continue; }
 
                         if (files.Item1) return;
                         filesList = files.Item3;
@@ -312,8 +312,8 @@ namespace FENROBEX.Server.Managers.FileFetcher
                             else
                             {
                                 // When the listing holds no folders, the slash check uses the
-                                // current folder instead. This relies on _FolderToFetch being set.
-                                if (!devicePathWithForwardSlack.EndsWith("/") && !_FolderToFetch.FullName.StartsWith("/"))
+                                // current folder instead, when one is set.
+                                if (_FolderToFetch != null && !devicePathWithForwardSlack.EndsWith("/") && !_FolderToFetch.FullName.StartsWith("/"))
                                 {
                                     devicePathWithForwardSlack = customDirectory + "/";
                                 }
@@ -636,12 +636,12 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
                                                             switch (fe.ErrorStatus)
                                                             {
-                                                                // Connection failures and invalid paths are ignored
-                                                                // here. The last lists stay as they were, and the
-                                                                // FTP error is still recorded on the component.
+                                                                // Connection failures and invalid paths end the
+                                                                // scan, and the FTP error is still recorded on the
+                                                                // component.
                                                                 case FTPErrorEnum.E_CONNECTION_FAILED:
                                                                 case FTPErrorEnum.INVALID_PATH:
-                                                                    break;
+                                                                    throw fe;
                                                                 case FTPErrorEnum.E_UNKNOWN:
                                                                 case FTPErrorEnum.E_LOGIN_FAILED:
                                                                 case FTPErrorEnum.DOWNLOAD_FAILED:
@@ -814,12 +814,12 @@ namespace FENROBEX.Server.Managers.FileFetcher
                                                                 if (localComponent.FileFetcherStatus != FileFetcherStatusEnum.Disabled)
                                                                 {
                                                                     localComponent.FileFetcherStatus = FileFetcherStatusEnum.FileTransferError;
+                                                                    throw;
                                                                 }
                                                                 else
                                                                 {
                                                                     // Returns when the fetcher is Disabled. Any other
-                                                                    // failure leaves fetchSucceeded false and retries,
-                                                                    // with no limit on the attempts.
+                                                                    // failure is rethrown and ends the scan.
                                                                     return;
                                                                 }
                                                             }

@@ -30,9 +30,9 @@ namespace FENROBEX.Server.Managers.FileFetcher
                 localComponent.IsComponentDownloading = true;
                 var type = GetComponentScanningType(localComponent);
                 var orderString = localComponent.GetLastConfiguration<string>(StandardConfigurationEnum.IntervalTypeOrder);
-                // An unparsable order stops the method before anything is queued, leaving
-                // IsComponentDownloading true with nothing to clear it.
-                if (!Enum.TryParse(orderString, out ScanOrder Order)) { throw new Exception($"Not Valud Order : {orderString}"); };
+                // An unparsable order stops the method before anything is queued, so
+                // IsComponentDownloading is cleared here before throwing.
+                if (!Enum.TryParse(orderString, out ScanOrder Order)) { localComponent.IsComponentDownloading = false; throw new Exception($"Not Valud Order : {orderString}"); };
                 // The lambda is async, so the queued task completes at its first await; the
                 // scheduler does not hold a thread for the whole download.
                 new TaskFactory(PQTaskScheduler.FileFetcherInstance).StartNew(async LocalCompObj =>

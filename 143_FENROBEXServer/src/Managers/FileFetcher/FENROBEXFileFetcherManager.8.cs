@@ -105,8 +105,8 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         bool isDownloadSuccess = false;
                         int counter = 0;
                         string msg = String.Empty;
-                        // A message containing "timed out" does not use up an attempt. Timeouts
-                        // alone keep retrying, and only four other failures end the loop.
+                        // Every failure, a timeout included, uses up an attempt, and four failures
+                        // end the loop.
                         do
                         {
                             try
@@ -116,8 +116,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                             }
                             catch (Exception ex)
                             {
-                                if (!ex.Message.ToLower().Contains("timed out"))
-                                    counter++;
+                                counter++;
 
                                 msg = ex.ToString();
                             }
@@ -165,7 +164,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
 
             // Sends the group left over after the loop. It gets a single attempt with no retry
             // loop.
-            if (countOfFilesToDownload > 0)
+            if (groupFiles.Count > 0)
             {
                 try
                 {
@@ -362,7 +361,7 @@ namespace FENROBEX.Server.Managers.FileFetcher
                         var fileItemStatus = FileFetcherUtility.FromFileRecordToStatusItem(fileToDownload, FileItemStatus.Error.ToString());
                         localComponent.UpdateItemStatus(fileItemStatus, _FileParam);
                     }
-                    else
+                    else if (isDownloadSuccess)
                     {
                         // Marked Transferred, as distinct from Downloaded in the batch path.
                         StatusItem fileStatus = new StatusItem(fileToDownload.FullName, FileItemStatus.Transferred.ToString(), null);

@@ -630,7 +630,7 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                                 int length = cfg16.Cycles[i];
 
                                 double newValue = sampleValue;
-                                newValue /= (Math.Pow(2, 31) - 1);
+                                newValue /= (Math.Pow(2, 15) - 1);
                                 newValue *= valueA;
                                 newValue += offset;
 

@@ -498,7 +498,14 @@ namespace FENROBEX.Server.Managers.HistoryCalc
                             if (comp is FENROBEXPhysicalComponent physicalComponent)
                                 CalculateSummariesIO(physicalComponent, ref dicHistoricalSynchDataForInsert, orlginalGroup1MinFinalStartTimeList, orlginalGroup1MinFinalEndTimeList, triggerTimes, analogTriggerTimes, analogTimes, analogDataUnitIds, analogParamDividesAndSummesIds, statuses, dataObjectList, iDataObjectIndex, mathProcessorDataObj, isCalcDigitalIO);
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            WriteMessageLog(ex.ToString(), EventLogEntryType.Error);
+                            var messageFormat = "Fail to calculate historical data for the time period : start time : {0} end time : {1}";
+                            var message = string.Format(messageFormat, new PQZDateTime(currTimeRange.StartTime).ToString(), new PQZDateTime(currTimeRange.EndTime).ToString());
+                            FENROBEXEventManager.Instance.RaiseAndStoreEvent(new SystemEvent(comp.CompGuid, EventClass.HistoricalCalculation, PQZDateTime.UtcNowTelroLor, 120, message, "", "", "", EventStatusEnum.New));
+                            continue;
+                        }
 
 
                         totalGroupDurationInSec += mathProcessorDataObj.Duration.TotalSeconds;

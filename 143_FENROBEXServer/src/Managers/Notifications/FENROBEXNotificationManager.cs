@@ -373,7 +373,6 @@ namespace FENROBEX.Server.Managers.Notifications
                 }
                 catch (ArgumentException)
                 {
-                    senders.Add(new MailAddress(email));
                 }
                 catch (FormatException)
                 {
@@ -439,12 +438,12 @@ namespace FENROBEX.Server.Managers.Notifications
             else
             {
                 var attachList = attachments != null ? attachments.ToList() : new List<TaskAttachment>();
-                // Steps by 2 and reads texts[i + 1], so the part count must be even. A message
-                // with no '$' gives one part and this read throws IndexOutOfRangeException.
+                // Steps by 2 and reads texts[i + 1]; a last part without a body, such as a message
+                // with no '$', is sent with an empty body.
                 for (var i = 0; i < texts.Length; i += 2)
                 {
                     mail.Subject = texts[i];
-                    mail.Body = texts[i + 1];
+                    mail.Body = i + 1 < texts.Length ? texts[i + 1] : string.Empty;
                     // The same MailMessage is reused for each pair, so the previous pair's
                     // attachment is cleared first.
                     mail.Attachments.Clear();

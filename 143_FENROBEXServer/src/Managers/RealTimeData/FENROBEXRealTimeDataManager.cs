@@ -206,8 +206,11 @@ namespace FENROBEX.Server.Managers.RealTimeData
 
         public bool IsComponentFetchRealTimeData(Guid compID)
         {
-            // This read is not taken under _componentRealTimeDataLock.
-            return _componentRealTimeData.ContainsKey(compID);
+            // This read is taken under _componentRealTimeDataLock.
+            lock (_componentRealTimeDataLock)
+            {
+                return _componentRealTimeData.ContainsKey(compID);
+            }
         } 
     }
 }

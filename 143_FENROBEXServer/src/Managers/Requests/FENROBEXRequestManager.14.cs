@@ -374,18 +374,12 @@ namespace FENROBEX.Server.Managers.Requests
             var eventFilePath = operationConfiguration.GetConfigurationValue<String>(StandardConfigurationEnum.STD_FILE_NAME);
             var eventId = operationConfiguration.GetConfigurationValue<uint>(StandardConfigurationEnum.EVENT_ID);
             EventBase eventBase = fenrobexPhysicalComponent.GetPqEventByID(eventId);
-            if (eventBase != null)
+            if (eventBase == null || !eventBase.Attachments.Contains(eventFilePath) || !File.Exists(eventFilePath))
             {
-              if (eventBase.Attachments.Contains(eventFilePath))
-              {
-                if (!File.Exists(eventFilePath))
-                {
-                  result = new OperationResponseRecord(objectGuid, operationType,
-                            PQZStatus.CHECK_FILE_SIZE_FAIL_NOT_EXSIT_ATTACHED_FILE,
-                            null);
-                  return result;
-                }
-              }
+              result = new OperationResponseRecord(objectGuid, operationType,
+                        PQZStatus.CHECK_FILE_SIZE_FAIL_NOT_EXSIT_ATTACHED_FILE,
+                        null);
+              return result;
             }
 
             FileInfo fileInfo = new FileInfo(eventFilePath);

@@ -224,7 +224,7 @@ namespace FENROBEX.Server.Managers.Requests
                     this._requestCounter--;
                 }
             }
-            await Task.WhenAll(handleAllRequestTasks).ConfigureAwait(false);
+            await Task.WhenAll(handleAllRequestTasks.Where(t => t != null)).ConfigureAwait(false);
             return response;
         }
         

@@ -27,6 +27,9 @@ namespace FENROBEX.Server.Managers.Requests
         #region Functions
 
         #region Private
+        private readonly object componentConditionalValsLock = new object();
+        private readonly Dictionary<Guid, ConfigurationParameterAndValueContainer> componentConditionalVals = new Dictionary<Guid, ConfigurationParameterAndValueContainer>();
+
         /// <summary>
         /// Builds the settings of one group (the main tab header) for a component, together with
         /// the device's current values. Settings still marked Disabled in the definitions stay
@@ -228,9 +231,14 @@ namespace FENROBEX.Server.Managers.Requests
                         {
                             // This is shared state on the singleton, and it holds the values of
                             // whichever component stored them last.
-                            // GetComponentConfigurationsParametersByGroupAndHeader reads it
-                            // without a component check.
-                            FENROBEXConfigurationManager.Instance.DeviceConditionalConfigurationsAndVals = solsaVel.GetLastConfiguration(getAllconfigs, null, deviceType);
+                            // GetComponentConfigurationsParametersByGroupAndHeader reads the copy
+                            // kept for each component.
+                            ConfigurationParameterAndValueContainer conditionalVals = solsaVel.GetLastConfiguration(getAllconfigs, null, deviceType);
+                            FENROBEXConfigurationManager.Instance.DeviceConditionalConfigurationsAndVals = conditionalVals;
+                            lock (componentConditionalValsLock)
+                            {
+                                componentConditionalVals[componentGuid.Value] = conditionalVals;
+                            }
                         }
                     }
 
@@ -437,9 +445,15 @@ namespace FENROBEX.Server.Managers.Requests
                     }
 
                     string[] allDeviceTypes = deviceType.Split('$');
-                    // If nothing has been stored on the manager yet, whatever that property holds
-                    // is passed on as is to the condition checks.
-                    toBeRemovedConfigurations = CheckConfigurationsToRemove(allConditionalConfigurations, FENROBEXConfigurationManager.Instance.DeviceConditionalConfigurationsAndVals, allDeviceTypes);
+                    // If nothing has been stored for this component yet, an empty container is
+                    // passed on, and any ParameterCondition then counts as false.
+                    ConfigurationParameterAndValueContainer storedVals;
+                    lock (componentConditionalValsLock)
+                    {
+                        if (!componentConditionalVals.TryGetValue(componentGuid.Value, out storedVals))
+                            storedVals = new ConfigurationParameterAndValueContainer();
+                    }
+                    toBeRemovedConfigurations = CheckConfigurationsToRemove(allConditionalConfigurations, storedVals, allDeviceTypes);
                     if (toBeRemovedConfigurations != null)
                     {
                         foreach (var toBeRemoved in toBeRemovedConfigurations)

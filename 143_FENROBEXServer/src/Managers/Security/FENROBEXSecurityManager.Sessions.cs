@@ -142,6 +142,16 @@ namespace FENROBEX.Server.Managers.Security
         private void RefreshSessionUsers()
         {
             var userIDToSessionIDs = new Dictionary<Guid, List<Guid>>();
+            HashSet<Guid> knownUserIDs;
+            _sessionsUsersLock.EnterReadLock();
+            try
+            {
+                knownUserIDs = new HashSet<Guid>(_userIDToUsers.Keys);
+            }
+            finally
+            {
+                _sessionsUsersLock.ExitReadLock();
+            }
             _sessionsLock.EnterReadLock();
             try
             {
@@ -205,7 +215,20 @@ namespace FENROBEX.Server.Managers.Security
                 }
             }
 
-            _userIDToUsers = refreshedUsers;
+            _sessionsUsersLock.EnterWriteLock();
+            try
+            {
+                foreach (var pair in _userIDToUsers)
+                {
+                    if (!knownUserIDs.Contains(pair.Key) && !userIDToSessionIDs.ContainsKey(pair.Key) && !refreshedUsers.ContainsKey(pair.Key))
+                        refreshedUsers.Add(pair.Key, pair.Value);
+                }
+                _userIDToUsers = refreshedUsers;
+            }
+            finally
+            {
+                _sessionsUsersLock.ExitWriteLock();
+            }
         }
 
         private void RemoveSessionsOfUser(Guid userID)
@@ -243,7 +266,7 @@ namespace FENROBEX.Server.Managers.Security
                 _sessionsUsersLock.EnterReadLock();
                 try
                 {
-                    users = _userIDToUsers.Values;
+                    users = new List<User>(_userIDToUsers.Values);
                 }
                 finally
                 {

@@ -2267,7 +2267,7 @@ namespace FENROBEX.Server.Managers.Security
             _sessionsUsersLock.EnterReadLock();
             try
             {
-                users = _userIDToUsers.Values;
+                users = new List<User>(_userIDToUsers.Values);
             }
             finally
             {

@@ -76,8 +76,11 @@ namespace FENROBEX.Server.Managers.Tag
 
             List<SolsaVel> components = SolsaVelsManager.Instance.GetAllComponents();
 
-            // Storing the tag configuration is a side effect of this query.
-            SolsaVelsManager.Instance.ServerDAL.AddTagConfiguration(configVals);
+            // The tag configuration is stored again only for a parameter that is already a tag.
+            if (_tagsMap.IsTagExist(configurationParameter))
+            {
+                SolsaVelsManager.Instance.ServerDAL.AddTagConfiguration(configVals);
+            }
             var tagValueAndComponents = GetConfigurationFromAllComponents(components, configVals);
 
             List<BaseValue> OrderdBaseValues;

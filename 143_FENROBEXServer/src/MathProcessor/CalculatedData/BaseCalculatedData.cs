@@ -154,8 +154,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                     }
                     break;
                 case AvgCalculationType.Arithmetic:
-                // Linear is summed like Arithmetic, but GetSummaryComputedSignal only accepts
-                // Arithmetic and RMS for Avg.
+                // Linear is summed and averaged like Arithmetic.
                 case AvgCalculationType.Linear:
                     //---AVG
                     if (_doVctor == false && _doMinMax == false && _doAvg == true)
@@ -545,6 +544,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                             switch (_avgType)
                             {
                                 case AvgCalculationType.Arithmetic:
+                                case AvgCalculationType.Linear:
                                     value = _sumTimesDurationList[i] / _durationInSecondsList[i];
                                     break;
                                 case AvgCalculationType.RMS:

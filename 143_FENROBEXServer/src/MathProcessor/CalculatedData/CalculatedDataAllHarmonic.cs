@@ -255,6 +255,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         {
             _harmonicsData = new Dictionary<int, HarmonicData>();
             _status = CalculatedStatus.Ok;
+            _durationInSeconds = 0;
             _harmonicsDataList = new List<Dictionary<int, HarmonicData>>();
             _durationInSecondsList = new List<double>();
             _statusList = new List<CalculatedStatus>();

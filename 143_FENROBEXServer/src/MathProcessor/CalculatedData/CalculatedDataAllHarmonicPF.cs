@@ -168,8 +168,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         }
 
         /// <summary>
-        /// Creates a harmonic's record the first time that harmonic number is seen. Min, max and
-        /// sum start at 0 and the mode starts as AllZeros.
+        /// Creates a harmonic's record the first time that harmonic number is seen. Sum starts at
+        /// 0, min and max start at NaN, and the mode starts as AllZeros.
         /// </summary>
         public override void SummUp(int harmonicNumber, double value, double duration)
         {
@@ -182,8 +182,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                     harmonicData.InitiateVector(_numberOfCycles);
                 }
                 harmonicData.SumValue = 0;
-                harmonicData.MaxValue = 0;
-                harmonicData.MinValue = 0;
+                harmonicData.MaxValue = double.NaN;
+                harmonicData.MinValue = double.NaN;
                 harmonicData.Mode = DataMode.AllZeros;
                 _harmonicsData.Add(harmonicNumber, harmonicData);
             }
@@ -204,8 +204,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         /// </summary>
         protected void SummUpMinMaxLoad(HarmonicData harmonicData, double value, double duration)
         {
-            // While _durationInSeconds is 0, each value overwrites both fields. This is how the
-            // initial 0 values are replaced by the first real sample.
+            // While _durationInSeconds is 0, each value overwrites both fields. The initial NaN
+            // values are replaced by the first sample.
             if (double.IsNaN(harmonicData.MaxValue) || harmonicData.MaxValue > value || _durationInSeconds == 0)
             {
                 harmonicData.MaxValue = value;

@@ -119,9 +119,9 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 DelgateSummUpForZeroHarmonic = new delegate_SummUp(SummUpVectorsAndMinMax);
             }
             // With the RMS average type, the zero-harmonic delegate still sums arithmetically
-            // while normal harmonics sum squares. GetSummaryComputedSignal still takes the square
-            // root of both, so a zero-harmonic average under RMS is sqrt(sum(v*d)/duration), e.g.
-            // v=4 for 1 s gives 2.
+            // while normal harmonics sum squares. GetSummaryComputedSignal takes no square root
+            // for harmonic 0, so its average under RMS is sum(v*d)/duration, e.g. v=-4 for 1 s
+            // gives -4.
             switch (_avgType)
             {
                 case AvgCalculationType.Arithmetic:
@@ -567,7 +567,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                                     break;
                                 case AvgCalculationType.RMS:
                                     value = _sumTimesDurationList[i] / _durationInSecondsList[i];
-                                    value = Math.Sqrt(value);
+                                    if (parameter.HarmonicNum != 0)
+                                        value = Math.Sqrt(value);
                                     break;
                                 default:
                                     throw new NotSupportedException();

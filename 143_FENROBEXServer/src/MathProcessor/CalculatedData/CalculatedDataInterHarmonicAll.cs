@@ -309,11 +309,13 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 }
 
                 // _angleSumSin and the other sums are only allocated when Avg was requested. If
-                // StandardData is set without them, for example with Vector or MinMax alone, this
-                // block throws on a null array.
+                // StandardData is set without them, for example with Vector or MinMax alone, the
+                // averages are left at 0.
                 if (_mode[i] == DataMode.StandardData)
                 {
                     isAllZeros = false;
+                    if (_sumAmplitudeValues == null)
+                        continue;
                     double amplitudeEffectiveValue = (double)0;
                     // With no time accumulated, the RMS stays 0 here. CloseSummaryAmplitude uses
                     // NaN in the same case.
@@ -892,8 +894,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         }
 
         /// <summary>
-        /// Clears everything, including the closed-summary lists. _durationInSeconds is not cleared
-        /// here, unlike in ResetValues.
+        /// Clears everything, including the closed-summary lists and _durationInSeconds.
         /// </summary>
         public void Reset()
         {
@@ -935,6 +936,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
             _modeList = new List<DataMode[]>();
             _statusList = new List<CalculatedStatus>();
             _isAllZeroesList = new List<bool>();
+
+            _durationInSeconds = 0;
 
             _counter = 0;
             _mode = null;

@@ -527,19 +527,19 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
             //Aplitude
             _amplitudeMaxValue = 0;
             _amplitudeMinValue = 0;
-            _amplitudeData = null;
+            _amplitudeData = _doVctor ? new List<double>(300) : null;
             _amplitudeSumTimesDuration = 0;
 
             //Angle
             _angleMaxValue = double.MinValue;
             _angleMinValue = double.MaxValue;
-            _angleData = null;
+            _angleData = _doVctor ? new List<double>(300) : null;
             _angleSinSum = 0;
             _angleCosSum = 0;
 
             _phasorAngleMaxValue = double.MinValue;
             _phasorAngleMinValue = double.MaxValue;
-            _phasorAngleData = null;
+            _phasorAngleData = _doVctor ? new List<double>(300) : null;
             _phasorAngleSinSum = 0;
             _phasorAngleCosSum = 0;
 

@@ -61,7 +61,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
 
 
         /// <summary>
-        /// Reset leaves the vectors null and no summing delegate set, so AddQuantity must be called
+        /// At construction the vectors are null and no summing delegate is set, so AddQuantity must be called
         /// before SummUp.
         /// </summary>
         public CalculatedDataPeak(int numberOfCycles)
@@ -241,8 +241,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
         public void Reset()
         {
 
-            _maxVectorFloat = null;
-            _minVectorFloat = null;
+            _maxVectorFloat = _doVctor ? new float[_numberOfCycles] : null;
+            _minVectorFloat = _doVctor ? new float[_numberOfCycles] : null;
 
             // These sentinels mark "no sample yet" and are turned into NaN when summaries are
             // built.

@@ -251,6 +251,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
                 _calculatedDataSingleInterHarmonic = new Dictionary<int, CalculatedDataInterHarmonicBase>();
                 delegate_SummUpParameters delegateSummUp = SingleInterHarmonicsSummUp;
                 _summUpParameterList.Add(delegateSummUp);
+                delegate_UpdateNumOfCycles delegateSummUpNumOfCycles = SingleInterHarmonicsUpdateNumOfCycles;
+                _updateNumOfCyclesList.Add(delegateSummUpNumOfCycles);
             }
 
             _calculatedDataSingleInterHarmonic.TryGetValue(interHarmonicNumber, out calculatedDataInterHarmonic);
@@ -275,6 +277,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
                 _calculatedDataSingleInterHarmonic = new Dictionary<int, CalculatedDataInterHarmonicBase>();
                 delegate_SummUpParameters delegateSummUp = SingleInterHarmonicsSummUp;
                 _summUpParameterList.Add(delegateSummUp);
+                delegate_UpdateNumOfCycles delegateSummUpNumOfCycles = SingleInterHarmonicsUpdateNumOfCycles;
+                _updateNumOfCyclesList.Add(delegateSummUpNumOfCycles);
             }
 
             _calculatedDataSingleInterHarmonic.TryGetValue(interHarmonicNumber, out calculatedDataInterHarmonic);
@@ -364,6 +368,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
                 _calculatedDataAllInterHarmonics = new CalculatedDataInterHarmonicAll(avgType, freqEnum);
                 delegate_SummUpParameters delegateSummUp = AllInterHarmonicsSummUp;
                 _summUpParameterList.Add(delegateSummUp);
+                delegate_UpdateNumOfCycles delegateNumOfCycles = AllInterHarmonicsUpdateNumOfCycles;
+                _updateNumOfCyclesList.Add(delegateNumOfCycles);
             }
             _calculatedDataAllInterHarmonics.AddQuantity(quantity);
             // Once set, AllInterHarmonicsSummUp passes angles as well as amplitudes for every

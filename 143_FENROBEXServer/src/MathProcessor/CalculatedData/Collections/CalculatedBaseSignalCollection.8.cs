@@ -362,7 +362,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
                 if (isEqualSignals)
                 {
                   item.Value.SummUp(activePowerPerHarmonicValueArray[indexInMeasurementArray][0], duration, false, binaryIndex);
-                  item.Value.SummUp(activePowerPerHarmonicValueArray[indexInMeasurementArray][0], duration, doCloseSummUP, binaryIndex);
+                  item.Value.SummUp(activePowerPerHarmonicValueArray[indexInMeasurementArray][0], duration, false, binaryIndex);
 
                 }
                 else
@@ -726,7 +726,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
                 if (isEqualSignals)
                 {
                   item.Value.SummUp(reactivePowerPerHarmonicValueArray[indexInMeasurementArray][0], duration, false, binaryIndex);
-                  item.Value.SummUp(reactivePowerPerHarmonicValueArray[indexInMeasurementArray][0], duration, doCloseSummUP, binaryIndex);
+                  item.Value.SummUp(reactivePowerPerHarmonicValueArray[indexInMeasurementArray][0], duration, false, binaryIndex);
 
                 }
                 else

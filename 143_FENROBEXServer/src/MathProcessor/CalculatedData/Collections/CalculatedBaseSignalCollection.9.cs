@@ -114,11 +114,8 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
                                     // For example, [4.0] is added as 4.0 and then 4.0.
                                     pair.Value.SummUp(signalHarmonicsPowerValues[index][0],
                                                         duration, false, binaryIndex);
-                                    // doCloseSummUP is true in this branch and is passed through
-                                    // as it is. CloseCalculatedData is still called after the
-                                    // loop.
                                     pair.Value.SummUp(signalHarmonicsPowerValues[index][0],
-                                                       duration, doCloseSummUP, binaryIndex);
+                                                       duration, false, binaryIndex);
                                 }
                                 else
                                 {
@@ -474,7 +471,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
                                     pair.Value.SummUp(signalHarmonicsPowerValues[index][0],
                                                         duration, false, binaryIndex);
                                     pair.Value.SummUp(signalHarmonicsPowerValues[index][0],
-                                                        duration, doCloseSummUP, binaryIndex);
+                                                        duration, false, binaryIndex);
                                 }
                                 else
                                 {
@@ -811,7 +808,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData.Collections
                                     pair.Value.SummUp(signalHarmonicsPowerValues[index][0],
                                                         duration, false, binaryIndex);
                                     pair.Value.SummUp(signalHarmonicsPowerValues[index][0],
-                                                        duration, doCloseSummUP, binaryIndex);
+                                                        duration, false, binaryIndex);
                                 }
                                 else
                                 {

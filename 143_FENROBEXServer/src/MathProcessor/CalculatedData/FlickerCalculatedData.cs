@@ -285,6 +285,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                     // Counted before CalcFlicker, so the histogram's sample total includes this
                     // block.
                     _totalCounterPoints += _currWaveSampleCounterPoints;
+                    _currWaveSampleCounterPoints = 0;
                     CalcFlicker(_calcInfo, endTime);
                     _currWaveSampleCounterPoints = 0;
                 }
@@ -327,7 +328,7 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 calcInfo.ResultPinstMax = _lastPinstResult.Max();
                 // The new interval starts with that one re-added block already counted, so the
                 // sample total matches the histogram.
-                _totalCounterPoints = _sampleRateFor1Sec;
+                _totalCounterPoints = _lastPinstResult.Length;
             }
             else
             {
@@ -399,13 +400,19 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                 calcInfo.PinstInfo3SecAVG.UpdateNewValues(DCSEC, newPeakFromRMS, dc2Sec);
             }
 
-            pinstMaxList.Add(new Tuple<double, PQZDateTime>(_pinstData.Max(), new PQZDateTime(endTime)));
-            calcInfo.UpdatePinstMax(_pinstData);
-            // Holds a reference to the shared buffer, not a copy. It stays valid only until the
-            // next block overwrites _pinstData.
-            _lastPinstResult = _pinstData;
+            double[] pinstBlock = _waveOneSec.Length == _pinstData.Length ? _pinstData : _pinstData.Take(_waveOneSec.Length).ToArray();
+            if (pinstBlock.Length == 0)
+            {
+                return;
+            }
 
-            calcInfo.PSTHistograms.UpdateValueInHistogram(_pinstData);
+            pinstMaxList.Add(new Tuple<double, PQZDateTime>(pinstBlock.Max(), new PQZDateTime(endTime)));
+            calcInfo.UpdatePinstMax(pinstBlock);
+            // For a full block this holds a reference to the shared buffer, not a copy. It stays
+            // valid only until the next block overwrites _pinstData.
+            _lastPinstResult = pinstBlock;
+
+            calcInfo.PSTHistograms.UpdateValueInHistogram(pinstBlock);
 
         }
 
@@ -961,10 +968,10 @@ namespace FENROBEX.Server.MathProcessor.CalculatedData
                             finalVal = (item.Value.Index + 0.5) * _stepLowVal;
                             break;
                         case 2:
-                            finalVal = (item.Value.Index + 0.5) * _stepHighVal;
+                            finalVal = HISTOGRAM_LOW_VAL_MAX + (item.Value.Index + 0.5) * _stepHighVal;
                             break;
                         case 3:
-                            finalVal = (item.Value.Index + 0.5) * _stepHugeVal;
+                            finalVal = HISTOGRAM_HIGH_VAL_MAX + (item.Value.Index + 0.5) * _stepHugeVal;
                             break;
                     }
                     item.Value.FinalValue = finalVal;

@@ -93,6 +93,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                 else if (current is PQEvent)
                 {
                     pqEve = current as PQEvent;
+                    additionalData = pqEve.AdditionalData;
 
                     //sort channels and remove invalid and duplicate
                     HashSet<int> channels = pqEve.Channels;

@@ -671,7 +671,7 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
                             {
                                 if (reader.Read() && !reader.IsDBNull(0))
                                 {
-                                    maxTimeIDOf1MinData = reader.GetInt64(0);
+                                    maxTimeIDOf1MinData = Convert.ToInt64(reader[0]);
                                 }
                             }
                         }

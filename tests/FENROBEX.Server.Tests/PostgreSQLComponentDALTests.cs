@@ -7,6 +7,7 @@ using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
+using FENROBEX.Data.Events.Log;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Server.DataBase.ComponentDAL;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
@@ -47,6 +48,18 @@ namespace FENROBEX.Server.Tests
         {
             WithComponentDAL(dal => Assert.Empty(dal.GetParametersForRecalcRes1(new Dictionary<uint, ChannelTypeEnum>(), new List<uint>(),
                 new Dictionary<uint, TopologyEnum> { { 1, TopologyEnum.ThreePhaseWYE } }, new Dictionary<uint, uint>(), new List<Group>(), new List<CalculationBase>())));
+        }
+
+        [Fact]
+        public void AStoredLogRecordIsReadBackWithItsOwnTime()
+        {
+            WithComponentDAL(dal =>
+            {
+                long logTime = new PQZDateTime(2024, 3, 1, 12, 0, 0).TicksTelroLor;
+                dal.InsertLogEventRecord(new LogEventRecord(LogEventLevelEnum.Error, "disk full", KeywordTagEnum.FTPFetcher) { LogEventRecordTime = logTime });
+
+                Assert.Equal(logTime, dal.GetLogEventRecords(null, LogEventLevelEnum.Debug, logTime, logTime, 10).Single().LogEventRecordTime);
+            });
         }
 
         private static void WithComponentDAL(Action<FENROBEXPostgreSQLComponentDAL> use)

@@ -757,7 +757,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                             foreach (QueryParameter p in currentPrmQuery.Parameters)
                             {
                                 SqlParameter param = ConvertQueryParameter(p.DataType, p.ParameterName, p.Size, ParameterDirection.Input);
-                                param.Value = p.Value;
+                                param.Value = p.Value ?? DBNull.Value;
                                 cmd.Parameters.Add(param);
                             }
                             cmd.ExecuteNonQuery();
@@ -1354,7 +1354,6 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                                 else
                                 {
                                     param = ConvertQueryParameter(p.DataType, p.ParameterName, p.Size, ParameterDirection.Input, p.Value);
-                                    param.Value = p.Value;
 
                                     singleValues.Add(param);
                                 }
@@ -1386,7 +1385,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                             {
                                 SqlParameter param = ConvertQueryParameter(p.DataType, p.ParameterName, p.Size, ParameterDirection.Input);
 
-                                param.Value = p.Value;
+                                param.Value = p.Value ?? DBNull.Value;
 
                                 cmd.Parameters.Add(param);
                             }
@@ -1690,7 +1689,7 @@ namespace FENROBEX.Server.DataBase.DBFramework.DataAgents
                             foreach (QueryParameter p in currentPrmQuery.Parameters)
                             {
                                 SqlParameter param = ConvertQueryParameter(p.DataType, p.ParameterName, p.Size, ParameterDirection.Input);
-                                param.Value = p.Value;
+                                param.Value = p.Value ?? DBNull.Value;
                                 cmd.Parameters.Add(param);
                             }
 

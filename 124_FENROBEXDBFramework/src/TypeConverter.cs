@@ -29,6 +29,8 @@ namespace FENROBEX.DBFramework
             Type lUnderlyingType = Nullable.GetUnderlyingType(lInferredType);
             if (lUnderlyingType != null)
             {
+                if (prmValue is DBNull)
+                    return default(T);
                 //The inferred type is of the form Nullable<someValueType>
                 lInferredType = lUnderlyingType;
             }

@@ -27,7 +27,11 @@ namespace FENROBEX.Server.DataBase.DBFramework
             // For Nullable<T> the underlying type is used, so a non-null value goes to the inner
             // type.
             if (underlyingReturnType != null)
+            {
+                if (prmValue is DBNull)
+                    return default(T);
                 returnType = underlyingReturnType;
+            }
 
             if (returnType.IsEnum)
             {
@@ -37,7 +41,7 @@ namespace FENROBEX.Server.DataBase.DBFramework
                 {
                     try
                     {
-                        // allow only convertion from int values and string to an enum type
+                        // allow only convertion from numeric values and string to an enum type
                         prmValue = System.Convert.ChangeType(prmValue, Enum.GetUnderlyingType(returnType), CultureInfo.InvariantCulture);
                     }
                     catch (OverflowException ex)

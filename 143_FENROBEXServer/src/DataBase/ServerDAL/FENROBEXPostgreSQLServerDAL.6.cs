@@ -39,6 +39,8 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             string additionalData = null;
             List<ScriptQuery> queries = new List<ScriptQuery>();
             int numberOfEvents = eventsContainer.Count;
+            // Blocks other inserts into Ev_Events until commit, so this batch's rows stay the newest.
+            queries.Add(new ScriptQuery("LOCK TABLE Ev_Events IN EXCLUSIVE MODE"));
 
             for (int i = 0; i < numberOfEvents; i++)
             {
@@ -342,7 +344,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
         /// <summary>
         /// Returns PQ and system events in the time window that pass the filters. Each of the two
         /// queries is limited to maxAllowedEvents, and the merged list is cut to that size again.
-        /// numberOfEntireEvents reports the totals gathered by the count queries and the reads.
+        /// numberOfEntireEvents reports the totals gathered by the count queries.
         /// </summary>
         public override EventsContainer GetEvents(long startTime,
             long endTime,
@@ -400,7 +402,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
             string counterString = "SELECT COUNT(Ev_Events.ID) FROM Ev_PQEvents INNER JOIN Ev_Events ON Ev_PQEvents.ID = Ev_Events.ID" + 
                             " WHERE Ev_PQEvents.StartTime <= " +
                             endTime.ToString() + " AND Ev_PQEvents.EndTime >= " +
-                            startTime.ToString() + (criteria != null ? criteria.ToString() : "");
+                            startTime.ToString() + (alotOfSQLP != null ? alotOfSQLP.ToString() : "");
 
             SelectQuery selectQuery = new SelectQuery(query);
             SelectQuery countQuery = new SelectQuery(counterString);
@@ -530,8 +532,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     counterString = "SELECT COUNT(Ev_Events.ID) FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID" +
                        " WHERE Ev_SystemEvents.StartTime BETWEEN " +
                        startTime.ToString() + " AND " +
-                       endTime.ToString() + (criteria2 != null ? criteria2.ToString() : "")
-                       + " GROUP BY StartTime, Ev_Events.ID " + SecondeQueryEnd;
+                       endTime.ToString() + (criteria2 != null ? criteria2.ToString() : "");
                 }
                 else
                 {
@@ -549,8 +550,7 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                     counterString = "SELECT COUNT(Ev_Events.ID) FROM Ev_SystemEvents INNER JOIN Ev_Events ON Ev_SystemEvents.ID = Ev_Events.ID" +
                        " WHERE " + where + "Ev_SystemEvents.StartTime BETWEEN " +
                        startTime.ToString() + " AND " +
-                       endTime.ToString() + (criteria2 != null ? criteria2.ToString() : "")
-                       + " GROUP BY StartTime, Ev_Events.ID " + SecondeQueryEnd;
+                       endTime.ToString() + (criteria2 != null ? criteria2.ToString() : "");
                 }
                 selectQuery = new SelectQuery(query);
                 countQuery = new SelectQuery(counterString);
@@ -574,7 +574,6 @@ namespace FENROBEX.Server.DataBase.ServerDAL
                 {
                     while (dataReader.Read())
                     {
-                        numberOfEntireEvents += 1;
                         long systemIndex = DataAgent.GetDataReaderValue<long>(dataReader, "ID");
                         long deviceIndex = DataAgent.GetDataReaderValue<long>(dataReader, "DeviceID");
                         ushort eventType = (ushort)DataAgent.GetDataReaderValue<int>(dataReader, "Class");

@@ -5,6 +5,8 @@ using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
 using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Server.DataBase.DBFramework.DataAgents;
+using FENROBEX.Server.DataBase.DBFramework.Queries;
 using FENROBEX.Server.DataBase.ServerDAL;
 using FENROBEX.Server.Managers.DataBase;
 using FENROBEX.Server.Managers.DataBase.Utilities;
@@ -40,6 +42,33 @@ namespace FENROBEX.Server.Tests
             Assert.Equal(120, stored.Severity);
             Assert.Equal("checked", stored.Note);
             Assert.Empty(dal.GetSystemEvents(start.TicksTelroLor + 1, start.TicksTelroLor + 2, new FiltersGroupContainer(), 10, LimitTypeEnum.After, out count));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void RemovingATaskRemovesAllItsResultsAndTheirAttachments()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "FENROBEXServerDB" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string connection = FENROBEXDataBaseManager.BuildConnectionString("Server", folder, DataBaseType.SQLite);
+            new SQLiteDatabaseUtilities().CreateServerDB(connection, new Version(5, 0, 0, 0));
+            Guid taskID = Guid.NewGuid();
+            using (var agent = new SQLiteDataAgent(connection))
+            {
+                ScriptQuery results = new ScriptQuery("INSERT INTO Tasks_Results (ResultID, TaskID) VALUES (1, @taskID), (2, @taskID)");
+                results.AddParameter("taskID", taskID.ToString());
+                agent.ExecuteNonQuery(results);
+                agent.ExecuteNonQuery(new ScriptQuery("INSERT INTO Tasks_Results_Attach (ResultID, AttachFullName) VALUES (1, 'first.pdf'), (2, 'second.pdf')"));
+            }
+
+            new PQSSQLiteServerDAL(connection, Guid.NewGuid()).RemoveTask(taskID);
+
+            using (var agent = new SQLiteDataAgent(connection))
+            {
+                agent.OpenConnection();
+                using (var reader = agent.ExecuteReader(new SelectQuery("SELECT (SELECT COUNT(*) FROM Tasks_Results) + (SELECT COUNT(*) FROM Tasks_Results_Attach)")))
+                    Assert.Equal(0L, reader.Read() ? reader.GetInt64(0) : -1);
+            }
             Directory.Delete(folder, true);
         }
     }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Events.Filters;
+using FENROBEX.Data.Events.Log;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Server.DataBase.DBFramework.DataAgents;
 using FENROBEX.Server.DataBase.DBFramework.Queries;
@@ -105,6 +107,30 @@ namespace FENROBEX.Server.Tests
                     using (var reader = agent.ExecuteReader(new SelectQuery("SELECT (SELECT COUNT(*) FROM Tasks_Results) + (SELECT COUNT(*) FROM Tasks_Results_Attach)")))
                         Assert.Equal(0L, reader.Read() ? reader.GetInt64(0) : -1);
                 }
+            }
+            finally
+            {
+                using (DataAgent master = new PostgreSQLDataAgent(connection).GetMasterDataAgent())
+                    master.ExecuteNonQueryWithoutTransaction(new ScriptQuery("DROP DATABASE " + name + " WITH (FORCE)"));
+            }
+        }
+
+        [Fact]
+        public void ALogRecordIsReadBackWithItsStoredTime()
+        {
+            string name = "server_" + Guid.NewGuid().ToString("N");
+            string connection = FENROBEXDataBaseManager.BuildConnectionString(name, "127.0.0.1", DataBaseType.PostgreSQL, "fenrobex", "fenrobex");
+            new PostgreSQLDatabaseUtilities().CreateServerDB(connection, new Version(5, 0, 0, 0));
+            try
+            {
+                FENROBEXPostgreSQLServerDAL dal = new FENROBEXPostgreSQLServerDAL(connection, Guid.NewGuid());
+                LogEventRecord written = new LogEventRecord(LogEventLevelEnum.Warning, "disk nearly full", KeywordTagEnum.Downloading);
+                dal.InsertLogEventRecord(written);
+                Thread.Sleep(50);
+
+                LogEventRecord read = Assert.Single(dal.GetLogEventRecords("system", LogEventLevelEnum.Debug, PQZDateTime.MinValue.TicksTelroLor, PQZDateTime.MaxValue.TicksTelroLor, 10));
+                Assert.Equal("disk nearly full", read.Message);
+                Assert.Equal(written.LogEventRecordTime, read.LogEventRecordTime);
             }
             finally
             {

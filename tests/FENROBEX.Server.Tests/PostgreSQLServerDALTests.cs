@@ -48,7 +48,6 @@ namespace FENROBEX.Server.Tests
             }
             finally
             {
-                // GetSystemEvents leaves its connection open (its agent is never closed): the drop forces it.
                 using (DataAgent master = new PostgreSQLDataAgent(connection).GetMasterDataAgent())
                     master.ExecuteNonQueryWithoutTransaction(new ScriptQuery("DROP DATABASE " + name + " WITH (FORCE)"));
             }

@@ -110,7 +110,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
                 };
 
             // 0/0 gives NaN when nothing was accumulated.
-            s.SetAvg(_sumTimesDuration / _duration);
+            s.SetAvg(_avgType == AvgCalculationType.RMS ? Math.Sqrt(_sumTimesDuration / _duration) : _sumTimesDuration / _duration);
             s.AttributeStartTime = _startTimeInterval;
             s.AttributeEndTime = _endTimeInterval;                                                        
             return s;

@@ -83,8 +83,9 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
                 cs.MaxValue = hd.MaxValue;
                 cs.MinValue = hd.MinValue;
                 // Division by _durationInSeconds gives Infinity or NaN when nothing was summed.
-                // For RMS type, no square root is taken here.
-                cs.SetAvg(hd.SumValue / _durationInSeconds);
+                // For RMS type, the square root of the mean square is taken here.
+                double avg = hd.SumValue / _durationInSeconds;
+                cs.SetAvg(_avgType == AvgCalculationType.RMS ? Math.Sqrt(avg) : avg);
 
                 cs.AttributeStartTime = _startTimeInterval;
                 cs.AttributeEndTime = _endTimeInterval;

@@ -119,7 +119,9 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Aggregation
 
             // If no duration was summed, 0/0 gives NaN; a non-zero sum over zero duration gives
             // infinity.
-            s.SetAvg(_sumTimesDuration / _duration);
+            double avg = _sumTimesDuration / _duration;
+            if (_avgType == AvgCalculationType.RMS) avg = Math.Sqrt(avg);
+            s.SetAvg(avg);
             s.AttributeStartTime = _startTimeInterval;
             s.AttributeEndTime = _endTimeInterval;                                                        
             return s;

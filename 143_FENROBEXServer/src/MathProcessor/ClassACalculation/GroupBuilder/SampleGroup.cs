@@ -282,6 +282,8 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
 
                 while (currentCycleSample < numOfPoints)
                 {
+                    if (isTimeVectorNeeded)
+                        timeInterval[samplesInArrayCounter] = (long)(cycleGroup[i].StartTime + currentCycleSample * (double)cycleGroup[i].Duration / numOfPoints);
                     float currentSampleValue = sampledVector[currentCycleSample];
                     arr[samplesInArrayCounter] = currentSampleValue;
 
@@ -305,6 +307,8 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
             // numOfPoints here, or the read goes past sampledVector.
             while (samplesInArrayCounter < numOfPoints)
             {
+                if (isTimeVectorNeeded)
+                    timeInterval[samplesInArrayCounter] = (long)(cycleGroup[cycleGroup.Count - 1].StartTime + currentCycleSample * (double)cycleGroup[cycleGroup.Count - 1].Duration / numOfPoints);
                 float currentSampleValue = sampledVector[currentCycleSample];
                 arr[samplesInArrayCounter] = currentSampleValue;
 
@@ -409,6 +413,8 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
 
                 while (currentCycleSample < numOfPoints)
                 {
+                    if (isTimeVectorNeeded)
+                        timeInterval[samplesInArrayCounter] = (long)(cycleGroup[i].StartTime + currentCycleSample * (double)cycleGroup[i].Duration / numOfPoints);
                     float currentSampleValue = sampledVector[currentCycleSample];
                     arr[samplesInArrayCounter] = currentSampleValue;
 
@@ -428,6 +434,8 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
 
             while (samplesInArrayCounter < numOfPoints)
             {
+                if (isTimeVectorNeeded)
+                    timeInterval[samplesInArrayCounter] = (long)(cycleGroup[cycleGroup.Count - 1].StartTime + currentCycleSample * (double)cycleGroup[cycleGroup.Count - 1].Duration / numOfPoints);
                 float currentSampleValue = sampledVector[currentCycleSample];
                 arr[samplesInArrayCounter] = currentSampleValue;
 
@@ -550,6 +558,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
                     dcVal /= SQRT_2;
                 }
 
+                numberOfSamplesInCycle = Math.Min(numberOfSamplesInCycle, numOfPoints - cyclesInGroup);
                 cycleInGroupData[i].NumOfSamplesInCycle = numberOfSamplesInCycle;
                 // total counts one vector slot per (sample, harmonic) pair. It sizes all the
                 // vector buffers below and can only go negative through a negative harmonic count
@@ -674,7 +683,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.GroupBuilder
                 int sizeHarmAdd = 0;
                 if (cycleInGroupData[i].IndexOfFirstHarmonicGraterThanDC == -1 && cycleInGroupData[i].IndexOfDC != -1)
                 {
-                    sizeHarmAdd = 1;
+                    sizeHarmAdd = 0;
                 }
                 else
                 {

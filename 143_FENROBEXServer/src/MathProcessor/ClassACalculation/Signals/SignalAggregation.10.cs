@@ -269,6 +269,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
         public void InitializeTimeVectors()
         {
             lastTimeIntervalIndexBeforeClose = -1;
+            _lastTenSecondsIndexBeforeClose = -1;
 
             _threeSecondsStartTimeInterval = new List<long>();
             _threeSecondsEndTimeInterval = new List<long>();

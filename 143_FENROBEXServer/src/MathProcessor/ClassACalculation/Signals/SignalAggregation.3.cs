@@ -6,6 +6,8 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 {
     public partial class SignalAggregation
     {
+        // Last 10-second interval index already used by a close while 10-second intervals are saved.
+        private int _lastTenSecondsIndexBeforeClose = -1;
         /// <summary>
         /// aggregate data - method is called on every tick so check needs to be made if end of aggregation interval reached
         /// </summary>
@@ -168,23 +170,27 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                     _tenMinDurationInSec = 0;
                 }
                 // intervals for 10 sec frequency 
-                if (_tenSecondsStartTimeInterval.Count > 0)
+                int tenSecondsStartIndex = IsSave10SecTimeIntervals ? _lastTenSecondsIndexBeforeClose + 1 : 0;
+                if (_tenSecondsStartTimeInterval.Count > tenSecondsStartIndex)
                 {
-                    // The 10-second span runs from the first start to the newest end of the
-                    // pending intervals.
-                    _tenSecondsStartTimeList.Add(_tenSecondsStartTimeInterval[0]);
+                    // The 10-second span runs from the first start not yet used by a close to the
+                    // newest end of the pending intervals.
+                    _tenSecondsStartTimeList.Add(_tenSecondsStartTimeInterval[tenSecondsStartIndex]);
 
                     _tenSecondsEndTimeList.Add(_tenSecondsEndTimeInterval[(int)_tenSecondsEndTimeInterval.Count - 1]);
 
-                    // When 10-second intervals are saved, the lists and the duration are kept. A
-                    // later close then reads index 0 again, so it records the same start time as
-                    // before.
+                    // When 10-second intervals are saved, the lists are kept and the marker moves
+                    // to the newest entry, so a later close starts after it.
                     if (!IsSave10SecTimeIntervals)
                     {
                         _tenSecondsStartTimeInterval.Clear();
                         _tenSecondsEndTimeInterval.Clear();
-                        _tenSecondsDurationInSeconds = 0;
                     }
+                    else
+                    {
+                        _lastTenSecondsIndexBeforeClose = _tenSecondsStartTimeInterval.Count - 1;
+                    }
+                    _tenSecondsDurationInSeconds = 0;
                 }
                 else
                 {

@@ -89,9 +89,10 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                 _calculatedDataUnderDeviation3SecAggregation.Status = _threeSecondsStatus;
                 _underDeviation3SecAggregation.Aggregate(_threeSecondsCounter);
                 double tempValues = _underDeviation3SecAggregation.AggregationValue;
-                // The absolute distance from nominal is used, so the sign is lost here. For
-                // example, nominal 230 and aggregated 207 give |230 - 207| / 230 * 100 = 10.
-                tempValues = Math.Abs(_nominalValue - tempValues) / _nominalValue * 100.0;
+                // The signed distance below nominal is used, so a voltage above nominal gives a
+                // negative value here. For example, nominal 230 and aggregated 207 give
+                // (230 - 207) / 230 * 100 = 10.
+                tempValues = (_nominalValue - tempValues) / _nominalValue * 100.0;
                 // Values below the threshold are replaced by the minimum value, and values above
                 // the maximum are capped. The stored result therefore always stays between
                 // MIN_PERCENT_VALUE and MAX_PERCENT_VALUE.
@@ -160,10 +161,10 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                 _overDeviation3SecAggregation.Aggregate(_threeSecondsCounter);
 
                 double tempValues = _overDeviation3SecAggregation.AggregationValue;
-                // The value is the absolute deviation, with its operands written the other way
-                // round. Because of the absolute value it gives the same number as the
-                // under-deviation formula. For example, nominal 230 and aggregated 253 give 10.
-                tempValues = Math.Abs(tempValues - _nominalValue) / _nominalValue * 100.0;
+                // The value is the signed deviation, with its operands written the other way
+                // round, so a voltage below nominal gives a negative value here. For example,
+                // nominal 230 and aggregated 253 give 10.
+                tempValues = (tempValues - _nominalValue) / _nominalValue * 100.0;
                 // The value is clamped to the same percent range as the 3-second under-deviation.
                 if (tempValues < MIN_THRESHOLD_PERCENT_VALUE)
                     tempValues = MIN_PERCENT_VALUE;

@@ -299,16 +299,18 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
         }
         /// <summary>
         /// A null result object marks the first call. The shared harmonic-group dictionaries are
-        /// recreated here, which discards any per-harmonic states created earlier by the
-        /// single-harmonic initialiser.
+        /// created here only if the single-harmonic initialiser has not already created them.
         /// </summary>
         public void InitializeCalculatedDataHarmonicGroupAllRMS3SecAggregation(QuantityEnum quantity, int numberOfGroups, AvgCalculationType avgType)
         {
             if (_calculatedDataGroupAllHRMS3SecAggregation == null)
             {
+                if (!_isHarmonicGroupRMS3SecAggregationNeeded)
+                {
+                    _harmonicGroupRMS3SecAggregation = new Dictionary<int, AggregationData>();
+                    _harmonicGroupRMS3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
+                }
                 _isHarmonicGroupRMS3SecAggregationNeeded = true;
-                _harmonicGroupRMS3SecAggregation = new Dictionary<int, AggregationData>();
-                _harmonicGroupRMS3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
 
                 // The all-harmonic result is created with a fixed capacity of 50 entries.
                 _calculatedDataGroupAllHRMS3SecAggregation = new CalculatedDataAggregationAllHarmonic(50, numberOfGroups, avgType);
@@ -446,16 +448,19 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
             }
         }
         /// <summary>
-        /// Same as the all-harmonic-group initialiser, but it recreates the subgroup dictionaries
-        /// on first use.
+        /// Same as the all-harmonic-group initialiser, but it creates the subgroup dictionaries
+        /// on first use if they do not exist yet.
         /// </summary>
         public void InitializeCalculatedDataSubGroupAllHRMS3SecAggregation(QuantityEnum quantity, int numberOfGroups, AvgCalculationType avgType)
         {
             if (_calculatedDataSubGroupAllHRMS3SecAggregation == null)
             {
+                if (!_isSubGroupHRMS3SecAggregationNeeded)
+                {
+                    _subGroupHRMS3SecAggregation = new Dictionary<int, AggregationData>();
+                    _subGroupHRMS3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
+                }
                 _isSubGroupHRMS3SecAggregationNeeded = true;
-                _subGroupHRMS3SecAggregation = new Dictionary<int, AggregationData>();
-                _subGroupHRMS3SecAggregation10MinStart = new Dictionary<int, AggregationData>();
 
                 _calculatedDataSubGroupAllHRMS3SecAggregation = new CalculatedDataAggregationAllHarmonic(50, numberOfGroups, avgType);
                 delegate_SummUpAggregationParameters holderForSummUpAggregationParameters =

@@ -476,6 +476,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                     _calculatedDataHarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].Status = _tenMinStatus;
                     _harmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].Aggregate(_tenMinCounter);
                     double currentValue = _harmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].AggregationValue;
+                    currentValue = CheckPercentageFromNominal(currentValue, _currentMinimumNominalPercentage);
                     _calculatedDataHarmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].SummUp(currentValue, _tenMinDurationInSec, true,0);
                 }
                 _harmonicGroupRMSPercentage10MinAggregation[HarmonicNumber].Clear();

@@ -20,14 +20,17 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
         /// </summary>
         public void InitializeCalculatedDataSubGroupHRMSPercentage10MinAggregation(int harmonicNumber, QuantityEnum quantity, int numberOfGroups, AvgCalculationType svgType)
         {
-            // This flag guards the one-time creation. Without it, each call would replace the
+            // A null dictionary marks the one-time creation. Without this check, each call would replace the
             // dictionaries and drop the harmonics registered earlier.
-            if (_isHarmonicSubGroupRMSPercentage10MinAggregationNeeded == false)
+            if (_calculatedDataSubGroupHRMSPercentage10MinAggregation == null)
             {
                 _isHarmonicSubGroupRMSPercentage10MinAggregationNeeded = true;
                 _isSummUpHarmonicSubGroupRMSPercentage10MinAggregation = true;
 
-                _harmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
+                if (_harmonicSubGroupRMSPercentage10MinAggregation == null)
+                {
+                    _harmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 _calculatedDataSubGroupHRMSPercentage10MinAggregation = new Dictionary<int, CalculatedDataAggregationHarmonic>();
             }
 
@@ -45,7 +48,10 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                     numberOfGroups, svgType);
 
 
-                _harmonicSubGroupRMSPercentage10MinAggregation.Add(harmonicNumber, aggegationData);
+                if (_harmonicSubGroupRMSPercentage10MinAggregation.ContainsKey(harmonicNumber) == false)
+                {
+                    _harmonicSubGroupRMSPercentage10MinAggregation.Add(harmonicNumber, aggegationData);
+                }
                 _calculatedDataSubGroupHRMSPercentage10MinAggregation.Add(harmonicNumber, calculatedDataAggregationHarmonic);
             }
 
@@ -99,11 +105,14 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
         /// </summary>
         public void InitializeCalculatedDataSubGroupAllHRMSPercentage10MinAggregation( QuantityEnum quantity, int numberOfGroups, AvgCalculationType avgType)
         {
-            if (_isHarmonicSubGroupRMSPercentage10MinAggregationNeeded == false)
+            if (_calculatedDataHarmonicSubGroupAllRMSPercentage10MinAggregation == null)
             {
                 _isHarmonicSubGroupRMSPercentage10MinAggregationNeeded = true;
                 
-                _harmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
+                if (_harmonicSubGroupRMSPercentage10MinAggregation == null)
+                {
+                    _harmonicSubGroupRMSPercentage10MinAggregation = new Dictionary<int, AggregationData>();
+                }
                 // The combined record is sized for 50 orders.
                 _calculatedDataHarmonicSubGroupAllRMSPercentage10MinAggregation = new CalculatedDataAggregationAllHarmonic(50, numberOfGroups, avgType);
 

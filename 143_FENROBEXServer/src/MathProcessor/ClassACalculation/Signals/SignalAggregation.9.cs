@@ -234,9 +234,8 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
             {
                 if (!_isSuppressMode)
                 {
-                    // This path sets the status from _threeSecondsStatus, while the interharmonic
-                    // path uses _tenMinStatus.
-                    _calculatedDataInterHarmonicGroupRMS10MinAggregation[interHarmonicNumber].Status = _threeSecondsStatus;
+                    // This path sets the status from _tenMinStatus, like the interharmonic path.
+                    _calculatedDataInterHarmonicGroupRMS10MinAggregation[interHarmonicNumber].Status = _tenMinStatus;
                     _interHarmonicGroup10MinAggregation[interHarmonicNumber].Aggregate(_tenMinCounter);
                     double val = _interHarmonicGroup10MinAggregation[interHarmonicNumber].AggregationValue;
                     val = CheckPercentageFromNominal(val, _currentMinimumNominalPercentage);
@@ -290,7 +289,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
             {
                 if (!_isSuppressMode)
                 {
-                    _calculatedDataInterHarmonicGroupAllRMS10MinAggregation.Status = _threeSecondsStatus;
+                    _calculatedDataInterHarmonicGroupAllRMS10MinAggregation.Status = _tenMinStatus;
                     foreach (KeyValuePair<int, AggregationData> pair in _interHarmonicGroup10MinAggregation)
                     {
                         // Aggregate, read, then clear: the value must be taken before the

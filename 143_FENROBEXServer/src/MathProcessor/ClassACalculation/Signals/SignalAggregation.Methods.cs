@@ -437,10 +437,11 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
 
             #region Calculate 10m aggregation
 
-            // The RMS fundamental flag is not part of this condition, although it is passed to
+            // The RMS fundamental flag is part of this condition, as it is passed to
             // Calculate10MinAggregation below.
             if (_isRMS10MinAggregationNeeded ||
                 _isRMSNonFundamental10MinAggregationNeeded ||
+                _isRMSFundamental10MinAggregationNeeded ||
                 _isTHD10MinAggregationNeeded ||
                 _isTHDOdd10MinAggregationNeeded ||
                 _isTHDEven10MinAggregationNeeded ||
@@ -623,7 +624,9 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                 _isTenMinFull = false;
             }
 
-            else if ((_endTime >= _tenMinSyncTimeEnd) || (_doFlush))
+            _tenMinCounter++;
+
+            if ((_endTime >= _tenMinSyncTimeEnd) || (_doFlush))
             {
                 _tenMinSyncTimeEnd = _endTime;
 
@@ -843,10 +846,8 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                                                   bool DoUnderDeviation,
                                                   bool DoOverDeviation)
         {
-            // If none of RMS, non-fundamental RMS or THD is selected, the method returns here.
-            // K-factor, crest factor and deviations are then not fed either, even when they are
-            // selected.
-            if (!DoRMS && !DoTHD && !DoHRMS)
+            // If none of the quantities is selected, the method returns here.
+            if (!DoRMS && !DoTHD && !DoHRMS && !DoKFactor && !DoCrestFactor && !DoUnderDeviation && !DoOverDeviation)
                 return;
 
             if (DoRMS)

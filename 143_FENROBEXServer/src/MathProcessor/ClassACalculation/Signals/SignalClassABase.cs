@@ -1570,10 +1570,10 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                     {
                         float sumHarmonic = 0;
 
-                        float firstPoint = signalData[iSignalData] * signalData[iSignalData] + signalData[iSignalData + 1] * signalData[iSignalData + 1];
-                        // Half of the lower edge bin goes into the sum here. firstPoint also keeps
-                        // its full value, and half of that full value is added again at line 1403.
-                        // The lower edge therefore counts once in total.
+                        float firstPoint = 0;
+                        // Half of the lower edge bin goes into the sum here. firstPoint starts at 0
+                        // and later collects only the upper edge bin.
+                        // The lower edge therefore counts at half weight.
                         sumHarmonic += (signalData[iSignalData] * signalData[iSignalData] + signalData[iSignalData + 1] * signalData[iSignalData + 1]) / 2f;
 
                         iSignalData += 2;
@@ -1590,8 +1590,8 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                             iSignalData += 2;
                         }
 
-                        // firstPoint now holds the lower edge plus the upper edge at full value.
-                        // Halving it adds each edge at half weight on top of the earlier half.
+                        // firstPoint now holds the upper edge at full value.
+                        // Halving it adds the upper edge at half weight.
                         firstPoint += signalData[iSignalData] * signalData[iSignalData] + signalData[iSignalData + 1] * signalData[iSignalData + 1];
                         firstPoint /= 2;
 
@@ -1817,7 +1817,7 @@ namespace FENROBEX.Server.MathProcessor.ClassACalculation.Signals
                         {
                             float sumHarmonic = 0;
 
-                            float firstPoint = signalData[iSignalData] * signalData[iSignalData] + signalData[iSignalData + 1] * signalData[iSignalData + 1];
+                            float firstPoint = 0;
                             sumHarmonic += (signalData[iSignalData] * signalData[iSignalData] + signalData[iSignalData + 1] * signalData[iSignalData + 1]) / 2f;
                            
                             iSignalData += 2;

@@ -312,12 +312,15 @@ namespace FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.BaseSi
         }
 
         /// <summary>
-        /// Clears only the vectors; the stamp object keeps the times and count it was built with.
+        /// Clears the vectors and drops the stamp object, so the next build uses the current times and count.
         /// </summary>
         public void RemoveWaveformTimes()
         {
             if (_waveformTimeStamp != null)
+            {
                 _waveformTimeStamp.ClearTimeStampCache();
+                _waveformTimeStamp = null;
+            }
         }
     }
 }

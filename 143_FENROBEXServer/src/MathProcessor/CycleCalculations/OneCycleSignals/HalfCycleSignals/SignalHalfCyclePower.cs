@@ -198,9 +198,9 @@ namespace FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.HalfCy
         private bool CheckIfNeedToCalculateHalfCycleWaveform()
         {
             var voltHalfWaveform = HalfCycleUtils.CheckIfNeedToBuildHalfCycleWaveForm(_signal.VoltageSignal,
-                _nextSignal.VoltageSignal, _isForceHalfCycleWaveformCalc, _params.IncludeDCInRMS);
+                _nextSignal.VoltageSignal, _forceHalfCycleWaveformCalc, _params.IncludeDCInRMS);
             var currHalfWaveform = HalfCycleUtils.CheckIfNeedToBuildHalfCycleWaveForm(_signal.CurrentSignal,
-                _nextSignal.CurrentSignal, _isForceHalfCycleWaveformCalc, _params.IncludeDCInRMS);
+                _nextSignal.CurrentSignal, _forceHalfCycleWaveformCalc, _params.IncludeDCInRMS);
             // If the two cycles carry different harmonic structures, their per-harmonic values
             // cannot be blended position by position. In that case the waveform is always rebuilt.
             var harmHalfWaveform = !HarmonicsStruct.Equals(_nextHarmonicsStruct);
@@ -484,6 +484,13 @@ namespace FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.HalfCy
                 }
                 _isCalcPwrFactor = false;
             }
+
+            if (_isCalcPwrFactorTrue)
+            {
+                PowerFactorTrueValue = new[]
+                    {_signal.PowerFactorTrueValue, _halfCycleSignal.PowerFactorTrueValue};
+                _isCalcPwrFactorTrue = false;
+            }
         }
 
         /// <summary>
@@ -563,6 +570,12 @@ namespace FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.HalfCy
                 }
 
                 _isCalcPwrFactor = false;
+            }
+
+            if (_isCalcPwrFactorTrue)
+            {
+                PowerFactorTrueValue = new[] {_signal.PowerFactorTrueValue};
+                _isCalcPwrFactorTrue = false;
             }
         }
 

@@ -184,6 +184,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCalculations.OneCycleSignals.HalfCy
         public void ResetClaculationsOfFollowSignal()
         {
             this.CheckParameters(_params);
+            this._isCalculating = false;
         }
 
         private static Double[] ZipValues(IEnumerable<Double> firstList, params Double[][] lists)

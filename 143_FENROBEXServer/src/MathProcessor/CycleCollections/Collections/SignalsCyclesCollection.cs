@@ -813,9 +813,10 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.Collections
                 CalculatedBaseSignalCollection collection;
                 if (_calculatedSignals.TryGetValue(item.Key, out collection))
                 {
-                    // A collection found here must have had flicker initiated, since FlickerData
-                    // is used directly.
-                    collection.FlickerData.InitPrevData(item.Value);
+                    // A collection found here may hold only other statistics, so flicker state is
+                    // restored only where flicker was initiated.
+                    if (collection.FlickerData != null)
+                        collection.FlickerData.InitPrevData(item.Value);
                 }
             }
             _prevCalculatedSignalsForFlicker.Clear();

@@ -600,7 +600,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
 
                         CalculateTHDOddEven(_params.DoTHDOdd, _params.DoTHDEven);
 
-                        CalculateWaveform(_params.DoWaveform, _params.NumberOfSamplesInWaveform);
+                        CalculateWaveform(_params.DoWaveform, -1);
                         CalculatePeak(_params.DoPeak, -1);
 
                         CalculateWaveformFundamental(_params.DoWaveformFundamental, -1);
@@ -1288,7 +1288,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                             return;
                         }
                         #region doWaveform
-                        if (doWaveform && !_isWaveformValid)
+                        if (doWaveform && (!_isWaveformValid || (numberOfSamples != -1 && _currentCycleWaveform.Length != numberOfSamples)))
                         {
                             // The two transform paths use different buffer layouts and scales, and
                             // each must stay matched to its own transform. Here harmonic h goes to
@@ -1438,6 +1438,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                                 // Example: with 1024 samples the inverse output is multiplied by
                                 // √2·512 ≈ 724.1.
                                 float rrrr = (float)((SQRT_2_DOUBLE) * (allSamplesInCycle.Length / 2.0));
+                                _maxPeak = double.MinValue;
+                                _minPeak = double.MaxValue;
 
                                 for (int i = 0; i < allSamplesInCycle.Length; i++)
                                 {
@@ -1447,9 +1449,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                                     // being multiplied by the transform scale.
                                     allSamplesInCycle[i] += dcValue;
                                     float val = allSamplesInCycle[i];
-                                    // The peaks are not reset before this loop. They keep values
-                                    // from earlier runs, such as 0 from construction or values
-                                    // from InitCycleWaveform.
+                                    // The peaks are reset before this loop, so values from
+                                    // earlier runs do not carry over.
                                     if (val > _maxPeak)
                                     {
                                         this._maxPeak = val;
@@ -1829,6 +1830,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                 uFourierWrapper.IFFTReal(waveformArray, numberOfSamples);
 
                 float rrrr = (float)((SQRT_2_DOUBLE) * (numberOfSamples / 2.0));
+                _maxPeak = double.MinValue;
+                _minPeak = double.MaxValue;
 
                 for (int i = 0; i < numberOfSamples; i++)
                 {
@@ -1981,7 +1984,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                         // Keeping this waveform lets CalculatePeakHarmonics subtract the
                         // fundamental from it. Its length is tableSize, which may differ from the
                         // configured sample count.
-                        if (_params.DoPeakHarmonics)
+                        if (_params != null && _params.DoPeakHarmonics)
                         {
                             float harmonicsRatio = (float)((SQRT_2_FLOAT) / 2.0);
                             _currentCycleWaveform = new float[tableSize];
@@ -2178,8 +2181,14 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
                 float* allSamplesInCycle = stackalloc float[samples];
 
 
-                allSamplesInCycle[(_cycleData.HarmonicIndex[indexOfFundemntal] * 2 - 1)] = (float)_cycleData.Real[indexOfFundemntal];
-                allSamplesInCycle[(_cycleData.HarmonicIndex[indexOfFundemntal] * 2)] = (float)_cycleData.Image[indexOfFundemntal];
+                int harmonic = _cycleData.HarmonicIndex[indexOfFundemntal];
+                if (_cycleData.FreqNomianl == BaseFrequencyEnum.Base400Ferq)
+                {
+                    harmonic = (_cycleData as SignalCycleData400Hz).HarmonicIndexForWaveform[indexOfFundemntal];
+                }
+
+                allSamplesInCycle[(harmonic * 2 - 1)] = (float)_cycleData.Real[indexOfFundemntal];
+                allSamplesInCycle[(harmonic * 2)] = (float)_cycleData.Image[indexOfFundemntal];
 
 
                 allSamplesInCycle = IntelFFT.Instance.IFFT(allSamplesInCycle, samples);
@@ -2616,12 +2625,11 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.BaseSig
 
                 int halfSampleInCycle = samples / 2;
 
-                // In this path DC is also placed into slot 0 before the transform. The loop below
-                // then adds dcValue to every sample again.
+                // In this path slot 0 (DC) stays empty before the transform. The loop below adds
+                // dcValue to every sample instead.
                 if (indexOfDc != -1)
                 {
-                    allSamplesInCycle[0] = (float)realArr[indexOfDc];
-                    allSamplesInCycle[0] /= SQRT_2_FLOAT;
+                    allSamplesInCycle[0] = 0;
                 }
 
                 if (firstHarmonicGreaterThanDC != -1)

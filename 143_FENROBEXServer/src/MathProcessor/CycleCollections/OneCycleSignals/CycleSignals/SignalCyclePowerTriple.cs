@@ -347,10 +347,10 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.CycleSi
             }
             else
             {
-                // Uses fundamental powers only. When the fundamental apparent power is zero the
+                // Uses fundamental powers scaled by the distortion factor. When the fundamental apparent power is zero the
                 // result is NaN or infinity. _isPowerFactorTrueValid is never set here, so this
                 // block runs again on each CalculatePower call.
-                _powerFactorTrueValue = (_activePowerFundamentalValue/_apparentPowerFundamentalValue*sign - 1)*sign;
+                _powerFactorTrueValue = (_activePowerFundamentalValue/_apparentPowerFundamentalValue*alpha_Rm - 1)*sign;
             }
 
             }

@@ -428,7 +428,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCyc
                                                                        _params.IncludeDCInRMS)
                     && !isOnlyCalcRMSRW)
                 {
-                    // The stitched signal is built once and reused until FreeData clears it.
+                    // The stitched signal is built once and reused until FreeData or ResetClaculationsOfFollowSignal clears it.
                     if (_halfCycleSignal == null)
                         _halfCycleSignal = HalfCycleUtils.BuildHalfCycleSignal(_signal.SignalCycleWithFreq.SignalCycleVirtualChannel, _followSignal.SignalCycleWithFreq.SignalCycleVirtualChannel);
                     CalculateWithWaveForm();
@@ -519,6 +519,10 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCyc
 
             _isFreqByPhaseValid = false;
             _isHalfCycleRMSRWValid = false;
+
+            _isHalfCycleWaveSyncValid = false;
+            _halfCycleWaveSyncValue = null;
+            _halfCycleSignal = null;
         }
 
         #region private
@@ -758,8 +762,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCyc
             {
                 currSUM -= (signalWaveForm[eachRwWindow - 1] * signalWaveForm[eachRwWindow - 1]);
                 // halfCycleNumPoint comes from the first waveform. If this array is shorter than
-                // twice that value, the read runs past its end.
-                currSUM += (signalWaveForm[eachRwWindow + halfCycleNumPoint] * signalWaveForm[eachRwWindow + halfCycleNumPoint]);
+                // twice that value minus one, the read runs past its end.
+                currSUM += (signalWaveForm[eachRwWindow + halfCycleNumPoint - 1] * signalWaveForm[eachRwWindow + halfCycleNumPoint - 1]);
                 double RMS = Math.Sqrt(currSUM / halfCycleNumPoint);
                 RMSRWResults.Add(RMS);
                 rmsRWDurationList.Add(oneWindowDuraiton);
@@ -925,6 +929,23 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCyc
                 _isHalfCycleHRMSPrecentageValid = true;
                 _calcHRMSPercentage = false;
             }
+            if (_calcHarmonicsAngle)
+            {
+                _halfCycleHarmonicsAngleValue = new List<double[]>();
+                _harmonicsIndexesHarmonicsAngle = new List<int[]>();
+                double[][] valuesFirst;
+                int[] indexesFirst;
+                _signal.SignalCycleWithFreq.GetAllHarmonicsAngleValue(out indexesFirst, out valuesFirst);
+                _halfCycleHarmonicsAngleValue.Add(valuesFirst[1]);
+                _harmonicsIndexesHarmonicsAngle.Add(indexesFirst);
+                double[][] valuesSec;
+                int[] indexesSec;
+                _followSignal.SignalCycleWithFreq.GetAllHarmonicsAngleValue(out indexesSec, out valuesSec);
+                _halfCycleHarmonicsAngleValue.Add(valuesSec[1]);
+                _harmonicsIndexesHarmonicsAngle.Add(indexesSec);
+                _isHalfCycleHarmonicsAngleValid = true;
+                _calcHarmonicsAngle = false;
+            }
             if (_calcPhasor)
             {
                 firstValue = _signal.SignalCycleWithFreq.PhasorValue;
@@ -1072,6 +1093,19 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCyc
             }
 
 
+            if (_calcHarmonicsAngle)
+            {
+                _halfCycleHarmonicsAngleValue = new List<double[]>();
+                _harmonicsIndexesHarmonicsAngle = new List<int[]>();
+                double[][] values;
+                int[] indexes;
+                _signal.SignalCycleWithFreq.GetAllHarmonicsAngleValue(out indexes, out values);
+                _halfCycleHarmonicsAngleValue.Add(values[1]);
+                _harmonicsIndexesHarmonicsAngle.Add(indexes);
+
+                _isHalfCycleHarmonicsAngleValid = true;
+                _calcHarmonicsAngle = false;
+            }
             if (_calcPhasor)
             {
                 double value = _signal.SignalCycleWithFreq.PhasorValue;

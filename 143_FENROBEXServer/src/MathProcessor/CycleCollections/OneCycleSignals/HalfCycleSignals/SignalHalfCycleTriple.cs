@@ -241,6 +241,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCyc
 
             _halfCycleUnbalanceValue = null;
             _halfCycleZeroUnbalanceValue = null;
+            _halfCycleSignal = null;
         }
 
         /// <summary>
@@ -277,8 +278,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals.HalfCyc
 
         void BuildHalfCycleSignal()
         {
-            // The built signal is cached. After ResetClaculationsOfFollowSignal the first built
-            // waveform is reused, even when a different follow signal has been set.
+            // The built signal is cached. After ResetClaculationsOfFollowSignal the waveform is
+            // built again from the current follow signal.
             if (_halfCycleSignal == null)
             {
                

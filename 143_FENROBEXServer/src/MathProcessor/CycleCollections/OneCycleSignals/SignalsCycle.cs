@@ -338,7 +338,7 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals
 
         /// <summary>
         /// Non-throwing counterpart of GetSignal. Unlike GetSignal, the half-cycle branch never
-        /// checks the frequency channel or the two half-cycle power maps. A half-cycle channel
+        /// checks the frequency channel. A half-cycle channel
         /// identifier that is missing from the single map returns false without trying the triple
         /// map.
         /// </summary>
@@ -362,6 +362,18 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections.OneCycleSignals
                     {
                         return false;
                     }
+                }
+                SignalHalfCyclePower halfCyclePowerChannel;
+                if (_halfCyclePowerSignals.TryGetValue(signalIdentifier, out halfCyclePowerChannel))
+                {
+                    signal = halfCyclePowerChannel;
+                    return true;
+                }
+                SignalHalfCyclePowerTriple halfCyclePowerTripleChannel;
+                if (_halfCyclePowerTripleSignals.TryGetValue(signalIdentifier, out halfCyclePowerTripleChannel))
+                {
+                    signal = halfCyclePowerTripleChannel;
+                    return true;
                 }
                 SignalHalfCycleTriple halfCycleTripleSignal;
                 if (_halfCycleTripleVoltageCurrentSignals.TryGetValue(signalIdentifier, out halfCycleTripleSignal))

@@ -142,8 +142,8 @@ namespace FENROBEX.Server.MathProcessor.CycleCollections
             if (numberOfCycles <= 0)
                 return 0;
 
-            ushort i = 0;
-            ushort a = _cycles[i];
+            int i = 0;
+            int a = _cycles[i];
 
             bool flag = false;
 

@@ -941,6 +941,7 @@ namespace FENROBEX.Server.MathProcessor
             {
                 this._cycleStartTime = new List<long>();
                 this._cycleEndTime = new List<long>();
+                this._RMSCyclesDuration = 0;
             }
             if (this._isHalfCycleParametersTimeIntervalNeeded)
             {
@@ -980,6 +981,7 @@ namespace FENROBEX.Server.MathProcessor
             {
                 this._groupStartTime = new List<long>();
                 this._groupEndTime = new List<long>();
+                this._groupDuration = 0;
             }
             if (this._isGroupWaveformTimeIntervalNeeded)
             {

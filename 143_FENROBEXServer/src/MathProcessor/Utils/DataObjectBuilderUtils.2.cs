@@ -48,10 +48,10 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             for (int i = 0; i < parametersList.Count; i++)
             {
-                // At a nominal 400 Hz these 400 Hz calculation bases are skipped completely. They
+                // Unless the nominal frequency is 400 Hz, these 400 Hz calculation bases are skipped completely. They
                 // are not added to finalParametersList, and they can neither clear needToTrimData
                 // nor register a reference channel.
-                if ((freqNominal == 400) &&
+                if ((freqNominal != 400) &&
                     ((parametersList[i].CalcultionBase == CalculationBase.Rms10NoRegister_400Hz) ||
                     (parametersList[i].CalcultionBase == CalculationBase.Rms10_400Hz) ||
                     (parametersList[i].CalcultionBase == CalculationBase.Rms12_400Hz) ||

@@ -200,7 +200,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
             long startTime = pluseItem.StartTime >= minusPhaseItems[minusStartIndex].StartTime ? pluseItem.StartTime : minusPhaseItems[minusStartIndex].StartTime;
             long tempStartTime = startTime;
             int index = 0;
-            for (; index <= minusEndIndex && minusStartIndex + index < minusPhaseItems.Count; index++)
+            for (; minusStartIndex + index <= minusEndIndex && minusStartIndex + index < minusPhaseItems.Count; index++)
             {
                 // A gap between consecutive minus items closes the current slice at the previous
                 // item's end. The next slice begins at the new item's start.
@@ -216,10 +216,10 @@ namespace FENROBEX.Server.MathProcessor.Utils
                 // end of the slice.
                 tempStartTime = minusPhaseItems[minusStartIndex + index].EndTime;
             }
-            long endTime = pluseItem.EndTime <= minusPhaseItems[minusEndIndex].EndTime ? pluseItem.EndTime : minusPhaseItems[minusStartIndex].EndTime;
-            // The last slice ends at the end of the last minus item visited, not at the plus
-            // item's end.
-            ChannelsWithStartEndTime di = new ChannelsWithStartEndTime(startTime, tempStartTime);
+            long endTime = pluseItem.EndTime <= minusPhaseItems[minusEndIndex].EndTime ? pluseItem.EndTime : minusPhaseItems[minusEndIndex].EndTime;
+            // The last slice ends at the earlier of the plus item's end and the end of the last
+            // minus item visited.
+            ChannelsWithStartEndTime di = new ChannelsWithStartEndTime(startTime, endTime);
 
             di.AddChannels(pluseItem.ChannelsToParameters);
             di.AddChannels(minusPhaseItems[minusEndIndex].ChannelsToParameters);

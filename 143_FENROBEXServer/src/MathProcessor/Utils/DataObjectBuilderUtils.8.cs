@@ -342,13 +342,14 @@ namespace FENROBEX.Server.MathProcessor.Utils
 			{
 				StandardMeasurementParameter _parameter = parameter.Clone() as StandardMeasurementParameter;
 
-				// The lookup uses the original parameter as the key. A missing key, or an
-				// exception from AddRequestedParameter, is swallowed, and that parameter is
-				// skipped while the loop continues.
+				// The lookup uses the original parameter as the key; a missing key leaves the
+				// parameter to be calculated. An exception from AddRequestedParameter is
+				// swallowed, and that parameter is skipped while the loop continues.
 				try
 				{
 					bool notToCalculateItIsEvent = false;
-					if (needToNotCalculateSomeParameters && posibleNotToCalculateParameters[parameter])
+					bool isNotToCalculate;
+					if (needToNotCalculateSomeParameters && posibleNotToCalculateParameters.TryGetValue(parameter, out isNotToCalculate) && isNotToCalculate)
 					{
 						notToCalculateItIsEvent = true;
 					}

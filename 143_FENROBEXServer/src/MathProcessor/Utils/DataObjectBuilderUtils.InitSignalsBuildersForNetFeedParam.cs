@@ -68,6 +68,10 @@ namespace FENROBEX.Server.MathProcessor.Utils
                             // below comes only from isHalfCycle, not from this identifier.
                             netFeederIdentifier = new Data.NetFeedSignalIdentifier(GetNetworkID(netFeederIdentifier, feederToNetwork), 0, parameter.Phase, false);
                         }
+                        else
+                        {
+                            netFeederIdentifier = new Data.NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, 0, parameter.Phase, false);
+                        }
 
                         Tuple<uint, Guid> channelInfo;
                         // When no channel is mapped for this key, nothing is registered and no
@@ -442,10 +446,9 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                     calculatedParametersCollections.TripleSignalParameters[netFeederIdentifier] = new CalculateParameters();
                                 }
 
-                                // The half-cycle triple key has network 0 and keeps the feeder ID,
-                                // phase and half-cycle flag. This is a different key from the
-                                // stage 4 identifier.
-                                var halfVolatageBuilder = new NetFeedSignalIdentifier(0, netFeederIdentifier.FeederID, netFeederIdentifier.Phase, isHalfCycle);
+                                // The half-cycle triple key keeps the network ID, feeder ID,
+                                // phase and half-cycle flag.
+                                var halfVolatageBuilder = new NetFeedSignalIdentifier(netFeederIdentifier.NetworkID, netFeederIdentifier.FeederID, netFeederIdentifier.Phase, isHalfCycle);
 
                                 if (!(buildersCollections.Stage6HalfCycleBuilders.ContainsKey(halfVolatageBuilder)))
                                 {
@@ -606,8 +609,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                                     calculatedParametersCollections.TripleSignalParameters[netFeederIdentifier] = new CalculateParameters();
                                 }
 
-                                // The key uses network 0 and the feeder ID, the same form as the
-                                // half-cycle voltage key.
+                                // The key uses network 0 and the feeder ID.
                                 var halfCurrentIdentifier = new NetFeedSignalIdentifier(0, netFeederIdentifier.FeederID, netFeederIdentifier.Phase, isHalfCycle);
 
                                 if (!(buildersCollections.Stage6HalfCycleBuilders.ContainsKey(halfCurrentIdentifier)))

@@ -301,7 +301,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
 
             if (standardParameter.CalcultionBase == CalculationBase.BCYC)
             {
-                calculateParametersCollections.PowerSingleParameters[signalID].DoImpedanceRealAndImage = true;
+                calculateParametersCollections.PowerSingleParameters[signalID].DoAdmittanceRealAndImage = true;
                 calculateParametersCollections.PowerSingleParameters[signalID].IncludeDCInRMS =
                     functionParametersContainer.IsIncludeDCInCalc;
                 var calcDataCollection = signalCollection.SignalsCycle.InitiateCalcAdmittanceImaginary(signalID,

@@ -167,7 +167,7 @@ namespace FENROBEX.Server.MathProcessor.Utils
                         var calculationDataCollection = signalCollection.SignalsCycle.InitiateCalcHalfCyclePowerFactorTrue(signalID, sumNumberHalfCycles,
                                                                                                                         Parameter.Quantity, Parameter.AvgType);
 
-                        tempCalculatedParameters.Add(Parameter, calculationDataCollection.PowerFactorCalculation);
+                        tempCalculatedParameters.Add(Parameter, calculationDataCollection.PowerFactorTrueCalculation);
                     }
 
 

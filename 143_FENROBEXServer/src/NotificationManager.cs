@@ -489,8 +489,9 @@ namespace FENROBEX.Server
             }
             
             // Both flags are set to true at the start of their blocks in
-            // LoadNotificationConfiguration. They are false here only if this method runs before
-            // any successful load, because later failures leave the earlier values in place.
+            // LoadNotificationConfiguration, and the SMS flag is set back to false when the modem
+            // settings cannot be read. The e-mail flag is false here only if this method runs
+            // before any successful load, because later failures leave the earlier values in place.
             if (!_EnableEmail && !_EnableSMS)
             {
                 return;
@@ -499,6 +500,12 @@ namespace FENROBEX.Server
             // Fills the queues from the DAL. It returns a dictionary that this method does not
             // use.
             GetAllNotification();
+
+            //-Hand over the queued popup messages.
+            while (_PopupQueue.Count > 0)
+            {
+                ActivatePopup(_PopupQueue.Dequeue());
+            }
 
             // The store is copied first because the loop removes entries from
             // _NotificationReattemptStore, and removing from a List during foreach would throw.
@@ -708,7 +715,7 @@ namespace FENROBEX.Server
                         throw new NotSupportedException(type + " is not supported");
                 }
 
-                // Both flags are always true after LoadNotificationConfiguration, so this check
+                // The e-mail flag is always true after LoadNotificationConfiguration, so this check
                 // passes unless loading the configuration failed partway through.
                 if (_EnableEmail || _EnableSMS)
                 {
@@ -881,8 +888,7 @@ namespace FENROBEX.Server
         }
 
         /// <summary>
-        /// Reads active notifications of one type. Only PopUp messages are returned. For Email and
-        /// SMS the messages are added to their queues and the returned list stays empty.
+        /// Reads active notifications of one type and returns them.
         /// </summary>
         private List<NotifyMessage> GetActiveNotifications(NotifyMessage.MessageType type)
         {
@@ -922,7 +928,7 @@ namespace FENROBEX.Server
                             notify.Attachments.Add(attach);
                         }
 
-                        _EmailQueue.Enqueue(notify);
+                        newMessages.Add(notify);
                     }
 
                     break;
@@ -1013,7 +1019,7 @@ namespace FENROBEX.Server
                             notify.Attachments.Add(attach);
                         }
              
-                        _SMSQueue.Enqueue(notify);
+                        newMessages.Add(notify);
                     }
                     break;
             }
@@ -1022,25 +1028,36 @@ namespace FENROBEX.Server
         }
 
         /// <summary>
-        /// Reads the modem and SMTP settings from the DAL. A bad value stops the load at that line
-        /// and leaves the fields after it with their earlier values.
+        /// Reads the modem and SMTP settings from the DAL. A bad modem value turns SMS off. A bad
+        /// e-mail value stops the load at that line and leaves the fields after it with their
+        /// earlier values.
         /// </summary>
         private void LoadNotificationConfiguration()
         {
             _EnableSMS = true;
-            string flowControl = _DAL.Configuration.GetConfiguration<string>(ConfigParams.ModemFlowControl);
-            string parity = _DAL.Configuration.GetConfiguration<string>(ConfigParams.ModemParity);
+            try
+            {
+                string flowControl = _DAL.Configuration.GetConfiguration<string>(ConfigParams.ModemFlowControl);
+                string parity = _DAL.Configuration.GetConfiguration<string>(ConfigParams.ModemParity);
 
-            _SMSPort = _DAL.Configuration.GetConfiguration<string>(ConfigParams.ModemPort);
-            _SMSBaudRate = (BaudRate)_DAL.Configuration.GetConfiguration<int>(ConfigParams.ModemBaudRate);
-            _SMSDataBits = (DataBits)_DAL.Configuration.GetConfiguration<int>(ConfigParams.ModemDataBits);
-            // Enum.Parse throws when the stored text does not name a member of the enum.
-            _SMSFlowControl = (FlowControl)Enum.Parse(typeof(FlowControl), flowControl);
-            _SMSParity = (Parity)Enum.Parse(typeof(Parity), parity);
-            // The double is cast straight to the enum, so the stored value must match one of the
-            // StopBits values.
-            _SMSStopBits = (StopBits)_DAL.Configuration.GetConfiguration<double>(ConfigParams.ModemStopBits);
-            _SMSReattempts = _DAL.Configuration.GetConfiguration<int>(ConfigParams.ModemMaxReattempts);
+                _SMSPort = _DAL.Configuration.GetConfiguration<string>(ConfigParams.ModemPort);
+                _SMSBaudRate = (BaudRate)_DAL.Configuration.GetConfiguration<int>(ConfigParams.ModemBaudRate);
+                _SMSDataBits = (DataBits)_DAL.Configuration.GetConfiguration<int>(ConfigParams.ModemDataBits);
+                // Enum.Parse throws when the stored text does not name a member of the enum.
+                _SMSFlowControl = (FlowControl)Enum.Parse(typeof(FlowControl), flowControl);
+                _SMSParity = (Parity)Enum.Parse(typeof(Parity), parity);
+                // The double is cast straight to the enum, so the stored value must match one of the
+                // StopBits values.
+                _SMSStopBits = (StopBits)_DAL.Configuration.GetConfiguration<double>(ConfigParams.ModemStopBits);
+                _SMSReattempts = _DAL.Configuration.GetConfiguration<int>(ConfigParams.ModemMaxReattempts);
+            }
+            catch (Exception ex)
+            {
+                _EnableSMS = false;
+                _Logger.Report(LogType.Error,
+                               "Notification Service could not load the modem configuration",
+                               SolsaVelLog.TagList(LogTag.ServerDisplay), ex, "system");
+            }
 
             // Email
             _EnableEmail = true;
@@ -1071,9 +1088,7 @@ namespace FENROBEX.Server
                 }
                 catch (ArgumentException)
                 {
-                    // Building a MailAddress from the same text throws again here, so this line
-                    // does not catch the original exception.
-                    invalidAddresses.Add(new MailAddress(r.EmailAddress));
+                    // A missing or empty address is skipped.
                 }
                 catch (FormatException)
                 {
@@ -1127,20 +1142,20 @@ namespace FENROBEX.Server
 
             SmtpClient smtpClient = null;
 
-            // A gateway given as host:port is passed through as is only when the part after the
-            // colon is longer than 2 characters. Otherwise port 25 is used, so "mail:25" becomes
-            // SmtpClient("mail:25", 25).
+            // A gateway given as host:port is split into the host and the port. A port that is
+            // not a number falls back to port 25.
             if (_EmailSTMPGateway.Contains(":"))
             {
                 int sepLoc = _EmailSTMPGateway.IndexOf(":");
                 string s = _EmailSTMPGateway.Substring(sepLoc + 1);
-                if (s.Length > 2)
+                int port;
+                if (int.TryParse(s, out port))
                 {
-                    smtpClient = new SmtpClient(_EmailSTMPGateway);
+                    smtpClient = new SmtpClient(_EmailSTMPGateway.Substring(0, sepLoc), port);
                 }
                 else
                 {
-                    smtpClient = new SmtpClient(_EmailSTMPGateway, DEFAULT_EMAIL_PORT);
+                    smtpClient = new SmtpClient(_EmailSTMPGateway.Substring(0, sepLoc), DEFAULT_EMAIL_PORT);
                 }
             }
             else

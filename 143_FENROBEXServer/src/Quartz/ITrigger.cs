@@ -140,7 +140,7 @@ namespace Quartz
         Seconds = 1,
         Minutes = 2,
         Hours = 3,
-        Days = 3
+        Days = 4
     }
 
     /// <summary>

@@ -99,7 +99,7 @@ namespace FENROBEX.Server
                    
                     // The reply goes to the address of the request's sender. ReceiveFrom stored
                     // that address in _ListenerEndPoint.
-                    sender.Connect(((IPEndPoint)_ListenerEndPoint).Address, DEFAULT_SEND_PORT);
+                    sender.Connect(((IPEndPoint)_ListenerEndPoint).Address, _SendPort);
                     byte[] source = ServerToByteArray();
                     byte[] fullBuffer = new byte[source.Length + headerSource.Length];
                     Array.Copy(headerSource, 0, fullBuffer, 0, headerSource.Length);

@@ -1006,17 +1006,18 @@ namespace FENROBEX.Server.Service
 	                OperationResponseRecord respOper = response.GetRecord(0) as OperationResponseRecord;
 	                if (respOper != null && respOper.Status == PQZStatus.OK)
 			        {
-				        res = PQZStatus.OK;
                         _mgr.WriteLog("Finished notify local server  ", EventLogEntryType.Information);
                     }
 			        else if(respOper != null)
 			        {
                         _mgr.WriteLog("On notify server: failed with status  " + respOper.Status.ToString(), EventLogEntryType.Error);
+                        res = respOper.Status;
                     }
 					else if (response.GetRecord(0) is FENROBEX.Data.RecordsContainer.Records.ErrorRecord)
 					{
 						var errorRecord = response.GetRecord(0) as FENROBEX.Data.RecordsContainer.Records.ErrorRecord;
 						_mgr.WriteLog("On notify server: failed with status  " + errorRecord.Status.ToString(), EventLogEntryType.Error);
+						res = errorRecord.Status;
 					}
                 }
                 catch (Exception e)

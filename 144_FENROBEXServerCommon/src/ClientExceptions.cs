@@ -10,7 +10,7 @@ namespace FENROBEX.Server.Common
         /// </summary>
         public static Exception TranslateException(Exception ex)
         { 
-            if (ex is System.ServiceModel.CommunicationException)
+            if (ex is System.ServiceModel.CommunicationException && !(ex is FaultException))
                 return new CommunicationException(ex);
             else if (ex is TimeoutException)
                 return new CommunicationException((TimeoutException)ex);
@@ -23,6 +23,7 @@ namespace FENROBEX.Server.Common
     public class DataException : System.Exception
     {
         public DataException(Exception prmInnerException) 
+            : base(prmInnerException != null ? prmInnerException.Message : null, prmInnerException)
         { }
     }
 

@@ -94,9 +94,7 @@ namespace FENROBEX.Server.Common.Data.Codes
 
 		public override int GetHashCode()
 		{
-			string AttribString = ParameterAttribute.ToString();			
-			string CodeAttrib = _CodeName + "_" + AttribString;			
-			return CodeAttrib.GetHashCode();
+			return Group.GetHashCode() ^ QuantityUnit.GetHashCode();
 		}
 
 		public override bool Equals(object obj)

@@ -73,7 +73,10 @@ namespace FENROBEX.Server.Common.DataStructures
       TreeNode<T> myParent = node.ParentNode;
       // Only this node leaves the node set; its descendants stay findable by value although
       // detached.
-      myParent.Children.Remove(node);
+      if(node == _Root)
+        _Root = null;
+      else
+        myParent.Children.Remove(node);
       _AllNodes.Remove(node);
     }
 
@@ -102,8 +105,8 @@ namespace FENROBEX.Server.Common.DataStructures
         return null;
 
       // Stops at the node whose parent is the root, so the result is a direct child of the root;
-      // the root itself would walk to a null parent and throw.
-      while(node.ParentNode != _Root)
+      // a node without a parent, such as the root itself, is returned as is.
+      while(node.ParentNode != null && node.ParentNode != _Root)
       {
         node = node.ParentNode;
       }

@@ -532,9 +532,6 @@ namespace FENROBEX.Scheduler
                 return false;
             }
 
-            // Only InvalidCastException becomes a false result. A FormatException or
-            // OverflowException from the conversion propagates to the caller. For example, a
-            // stored "abc" read as int throws rather than returning false.
             try
             {
                 // Invariant culture keeps string parsing independent of the server's culture. A
@@ -544,6 +541,16 @@ namespace FENROBEX.Scheduler
                 return true;
             }
             catch (InvalidCastException)
+            {
+                Value = default(T);
+                return false;
+            }
+            catch (FormatException)
+            {
+                Value = default(T);
+                return false;
+            }
+            catch (OverflowException)
             {
                 Value = default(T);
                 return false;

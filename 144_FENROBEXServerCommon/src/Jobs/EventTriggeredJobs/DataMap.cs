@@ -67,6 +67,16 @@ namespace FENROBEX.Server.Common.Jobs.EventTriggeredJobs
                 Value = default(T);
                 return false;
             }
+            catch (FormatException)
+            {
+                Value = default(T);
+                return false;
+            }
+            catch (OverflowException)
+            {
+                Value = default(T);
+                return false;
+            }
         }
 
 

@@ -11,7 +11,7 @@ namespace FENROBEX.Server.Common
         /// </summary>
         public static Exception TranslateException(Exception ex)
         {
-            if (ex is System.ServiceModel.CommunicationException)
+            if (ex is System.ServiceModel.CommunicationException && !(ex is FaultException))
             {
                 return new CommunicationException(ex);
             }

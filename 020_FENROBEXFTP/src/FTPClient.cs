@@ -663,7 +663,7 @@ namespace FENROBEX.FTP
             }
 
             var MainurlProperFile = string.Empty;
-            int size = int.Parse(FileData[4], CultureInfo.InvariantCulture);
+            long size = long.Parse(FileData[4], CultureInfo.InvariantCulture);
 
             char dir = FileData[0][0];
             if (dir == 'd')
@@ -861,7 +861,7 @@ namespace FENROBEX.FTP
                             }
 
                             var MainurlProperFile = string.Empty;
-                            int size = int.Parse(FileData[4], CultureInfo.InvariantCulture);
+                            long size = long.Parse(FileData[4], CultureInfo.InvariantCulture);
 
                             char dir = FileData[0][0];
                             FileRecord fr = null;

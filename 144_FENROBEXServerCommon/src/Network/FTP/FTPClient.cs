@@ -832,7 +832,7 @@ namespace FENROBEX.Server.Common.Network.FTP
                             string FileName = "/" + directoryData[8];
 
                             // Sizes are parsed with the invariant culture into an int.
-                            int FileSize = int.Parse(directoryData[4], System.Globalization.CultureInfo.InvariantCulture);
+                            int FileSize = (int)Math.Min(long.Parse(directoryData[4], System.Globalization.CultureInfo.InvariantCulture), int.MaxValue);
                             char FileAccessRights = directoryData[0][0];
                             PQZIPFileRecord Record = null;
                             if (FileAccessRights == 'd')
@@ -957,7 +957,7 @@ namespace FENROBEX.Server.Common.Network.FTP
                             {
                                 string FileName = directoryData[8];
 
-                                int FileSize = int.Parse(directoryData[4], System.Globalization.CultureInfo.InvariantCulture);
+                                int FileSize = (int)Math.Min(long.Parse(directoryData[4], System.Globalization.CultureInfo.InvariantCulture), int.MaxValue);
                                 char FileAccessRights = directoryData[0][0];
 
                                 FileType FileType;

@@ -29,10 +29,10 @@ namespace FENROBEX.Server.Common.Network.FTP
         public int dwReserved0;
         public int dwReserved1;
         /// <summary>
-        /// This is a fixed inline buffer of 256 characters, so longer names are truncated.
+        /// This is a fixed inline buffer of 260 characters, so longer names are truncated.
         /// CharSet.Auto decides whether those characters are ANSI or Unicode.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
         public string fileName;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
         public string alternateFileName;

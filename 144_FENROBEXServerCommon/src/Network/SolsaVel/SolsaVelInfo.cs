@@ -125,7 +125,6 @@ namespace FENROBEX.Server.Common.Network.SolsaVel
                 byte ctrlByte = data[0];
 
                 int type_val = data[1];
-                // Only 1 and 2 are mapped. Any other value, including 3 (Server), stays Unknown.
                 switch (type_val)
                 {
                     case 1:
@@ -133,6 +132,9 @@ namespace FENROBEX.Server.Common.Network.SolsaVel
                         break;
                     case 2:
                         type = ComponentType.Site;
+                        break;
+                    case 3:
+                        type = ComponentType.Server;
                         break;
                 }
 
@@ -198,6 +200,9 @@ namespace FENROBEX.Server.Common.Network.SolsaVel
                         break;
                     case 2:
                         type = ComponentType.Site;
+                        break;
+                    case 3:
+                        type = ComponentType.Server;
                         break;
                 }
 

@@ -132,6 +132,7 @@ namespace FENROBEX.Server.Common.Network.Device
 				/// connection request (rather than the request itself).
 				/// </summary>
 				broadcastSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+				broadcastSocket.EnableBroadcast = true;
 				broadcastSocket.Connect(new IPEndPoint(IPAddress.Broadcast, _Port));
 				broadcastSocket.Send(signature);
 

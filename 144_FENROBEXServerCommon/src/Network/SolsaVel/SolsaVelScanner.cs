@@ -101,6 +101,7 @@ namespace FENROBEX.Server.Common.Network.SolsaVel
 
                         // Connect on a UDP socket only sets the default destination, here the
                         // broadcast address.
+                        sender.EnableBroadcast = true;
                         sender.Connect(new IPEndPoint(IPAddress.Broadcast, _SendPort));
 
                         sender.Send(send);

@@ -103,6 +103,7 @@ namespace FENROBEX.Server.Common.PQZIP
                     else
                     {
                         RefreshFileInfo();
+                        _EndDateCache = _CreationDateCache + _DataDurationCache;
                     }
                     #endregion Lazy Data Load
                 }

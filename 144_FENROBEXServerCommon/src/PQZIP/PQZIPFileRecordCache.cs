@@ -150,9 +150,9 @@ namespace FENROBEX.Server.Common.PQZIP
                         }
                     }
 
-                    // Only the data entry is removed here; its Stopwatch stays in _CreationTime
-                    // until the key is added again.
+                    // The data entry and its Stopwatch in _CreationTime are removed together.
                     _DirectoryListCache.Remove(KeyToDelete);
+                    _CreationTime.Remove(KeyToDelete);
                 }
             }
 
@@ -198,10 +198,10 @@ namespace FENROBEX.Server.Common.PQZIP
         {
             lock (_DirectoryListCache)
             {
-                // _CreationTime is not cleared, so old stopwatches remain until their keys are
-                // added again.
+                // _CreationTime is cleared along with the cached data.
                 _DirectoryListCache.Clear();
                 _FIFOCounter.Clear();
+                _CreationTime.Clear();
             }
         }
     }

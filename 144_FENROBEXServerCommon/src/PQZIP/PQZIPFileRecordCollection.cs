@@ -432,10 +432,11 @@ namespace FENROBEX.Server.Common.PQZIP
             if (RecordsToKeep == null)
                 throw new ArgumentNullException("RecordsToKeep");
 
-            // An empty keep set removes every file. This early return skips setting
-            // ChangedSinceCreation.
+            // An empty keep set removes every file and returns early.
             if (RecordsToKeep.Count == 0)
             {
+                if (this._FileCollection.Count != 0)
+                    ChangedSinceCreation = true;
                 this._FileCollection.Clear();
                 _FileNameHashSetCache = null;
                 return;
@@ -475,6 +476,8 @@ namespace FENROBEX.Server.Common.PQZIP
 
             if (RecordsToKeep.Count == 0)
             {
+                if (this._DirectoryCollection.Count != 0)
+                    ChangedSinceCreation = true;
                 this._DirectoryCollection.Clear();
                 _DirectoryHashSetCache = null;
                 // Clearing with an empty keep set also drops the extracted folder. The removal
@@ -618,8 +621,6 @@ namespace FENROBEX.Server.Common.PQZIP
             HashSet<string> files_to_exclude = new HashSet<string>();
             foreach (PQZIPFileRecord file in this._FileCollection.Values)
             {
-                // Directory entries are also checked with File.Exists, which is true only for
-                // files.
                 if (File.Exists(Path.Combine(FolderFullPath, file.Name)))
                     files_to_exclude.Add(file.Name);
             }
@@ -635,7 +636,7 @@ namespace FENROBEX.Server.Common.PQZIP
             HashSet<string> files_to_exclude = new HashSet<string>();
             foreach (PQZIPFileRecord file in this._DirectoryCollection.Values)
             {
-                if (File.Exists(Path.Combine(FolderFullParh, file.Name)))
+                if (Directory.Exists(Path.Combine(FolderFullParh, file.Name.TrimStart('/'))))
                     files_to_exclude.Add(file.Name);
             }
 
@@ -785,12 +786,14 @@ namespace FENROBEX.Server.Common.PQZIP
                 int y_index;
                 bool y_success = PQZipUtils.TryGetInfoFromFileName(File2, out yCreationDate, out yDuration, out y_index);
 
-                // If we can't parse either of the names as PQZIP files, treat the first as smaller
+                // If a name can't be parsed as a PQZIP file, it sorts before one that can
                 if (!x_success || !y_success)
                 {
-                    // Returning -1 when parsing fails makes the order depend on which argument
-                    // comes first, so the comparer is not symmetric for these names.
-                    return -1;
+                    // Names that both fail to parse are ordered by ordinal comparison, so the
+                    // order does not depend on which argument comes first.
+                    if (x_success != y_success)
+                        return x_success ? 1 : -1;
+                    return string.CompareOrdinal(File1, File2);
                 }
 
                 if (xCreationDate == yCreationDate)

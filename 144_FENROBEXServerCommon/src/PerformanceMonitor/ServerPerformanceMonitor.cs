@@ -83,6 +83,11 @@ namespace FENROBEX.Server.Common.PerformanceMonitor
         Trace.TraceError("Performance Counter {0} has not been initialized.", counter.ToString());
         CreateCounter(counter);
       }
+      catch (InvalidOperationException)
+      {
+        CreatePCategories();
+        CreatePCounters();
+      }
     }
 
     /// <summary>

@@ -20,31 +20,38 @@ namespace FENROBEX.Server.Common.Proxy
     private static NetNamedPipeBinding _DefaultNetNamedPipeBinding = null;
     private static WSHttpBinding _DefaultHttpsBinding = null;
     private static object BindingSync = new object();
-    private static SecurityMode _SecurityMode;
-    private static Uri _ServerUri;
-    private static bool _IgnoreSSLErrors;
+    private SecurityMode _SecurityMode;
+    private Uri _ServerUri;
+    private bool _IgnoreSSLErrors;
+    private static List<FENROBEXManagerProxy> _Proxies = new List<FENROBEXManagerProxy>();
+    private static RemoteCertificateValidationCallback _ValidationCallback = null;
 
     public FENROBEXManagerProxy(Uri Address, FENROBEXProxyFactory.Bindings Binding, SecurityMode SecurityMode, bool IgnoreSSLErrors = false) : base(GetDefaultBinding(Binding), new EndpointAddress(Address))
     {
       _SecurityMode = SecurityMode;
       _ServerUri = Address;
       _IgnoreSSLErrors = IgnoreSSLErrors;
-      bool AlreadyAdded = false;
-      if (ServicePointManager.ServerCertificateValidationCallback != null)
+      lock (_Proxies)
       {
-        foreach (Delegate Handler in ServicePointManager.ServerCertificateValidationCallback.GetInvocationList())
+        _Proxies.Add(this);
+        bool AlreadyAdded = false;
+        if (ServicePointManager.ServerCertificateValidationCallback != null)
         {
-          if (Handler.Target is FENROBEXManagerProxy)
+          foreach (Delegate Handler in ServicePointManager.ServerCertificateValidationCallback.GetInvocationList())
           {
-            AlreadyAdded = true;
-            break;
+            if (Handler.Target is FENROBEXManagerProxy)
+            {
+              AlreadyAdded = true;
+              break;
+            }
           }
         }
-      }
-      if (!AlreadyAdded)
-      {
-        //Validate server certificate
-        ServicePointManager.ServerCertificateValidationCallback += ValidateRemoteCertificate;
+        if (!AlreadyAdded)
+        {
+          //Validate server certificate
+          _ValidationCallback = ValidateRemoteCertificate;
+          ServicePointManager.ServerCertificateValidationCallback += _ValidationCallback;
+        }
       }
     }
 
@@ -601,23 +608,24 @@ namespace FENROBEX.Server.Common.Proxy
       {
         return false;
       }
-      switch (_SecurityMode)
+      FENROBEXManagerProxy Proxy = FindProxy(request.RequestUri);
+      switch (Proxy._SecurityMode)
       {
         case SecurityMode.Low:
           return true;
         case SecurityMode.Medium:
-          NotifySslPolicyErrors(_ServerUri, policyErrors);
+          Proxy.NotifySslPolicyErrors(Proxy._ServerUri, policyErrors);
           if (policyErrors == SslPolicyErrors.None)
           {
             return true;
           }
-          if (_IgnoreSSLErrors)
+          if (Proxy._IgnoreSSLErrors)
           {
             return true;
           }
           return false;
         case SecurityMode.High:
-          NotifySslPolicyErrors(_ServerUri, policyErrors);
+          Proxy.NotifySslPolicyErrors(Proxy._ServerUri, policyErrors);
           if (policyErrors != SslPolicyErrors.None)
           {
             return false;
@@ -626,6 +634,22 @@ namespace FENROBEX.Server.Common.Proxy
         default:
           return false;
       }
+    }
+
+    private FENROBEXManagerProxy FindProxy(Uri RequestUri)
+    {
+      FENROBEXManagerProxy Found = this;
+      lock (_Proxies)
+      {
+        foreach (FENROBEXManagerProxy Item in _Proxies)
+        {
+          if (Item._ServerUri != null && RequestUri != null && Uri.Compare(Item._ServerUri, RequestUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
+          {
+            Found = Item;
+          }
+        }
+      }
+      return Found;
     }
 
     #endregion
@@ -653,7 +677,14 @@ namespace FENROBEX.Server.Common.Proxy
 
     public void Dispose()
     {
-      ServicePointManager.ServerCertificateValidationCallback -= ValidateRemoteCertificate;
+      lock (_Proxies)
+      {
+        if (_Proxies.Remove(this) && _Proxies.Count == 0 && _ValidationCallback != null)
+        {
+          ServicePointManager.ServerCertificateValidationCallback -= _ValidationCallback;
+          _ValidationCallback = null;
+        }
+      }
       if (this.State == System.ServiceModel.CommunicationState.Opened)
       {
         this.Close();

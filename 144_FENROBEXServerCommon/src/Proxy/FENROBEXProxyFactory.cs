@@ -60,7 +60,7 @@ namespace FENROBEX.Server.Common.Proxy
 
                 System.Version ver = new System.Version(_ProxyVersion.Major, _ProxyVersion.Minor, _ProxyVersion.MajorRevision);
                 IPQSProxyBase proxy = new FENROBEXManagerProxy(url, binding, FENROBEX.Server.Common.Security.SecurityMode.Low, false);
-                if (!(ver > new Version(4, 0, 0)) && !(ver < new Version(5, 0, 0))) return (IPQSManager)proxy;
+                if (ver > new Version(4, 0, 0) && ver < new Version(5, 0, 0)) return (IPQSManager)proxy;
                     
             }
             return null;

@@ -32,9 +32,9 @@ namespace FENROBEX.Server.Common.Proxy
 		private static NetNamedPipeBinding _DefaultNetNamedPipeBinding;
 		private static Object BindingSync = new Object();
 
-        private static SecurityMode _SecurityMode;
-        private static Uri _ServerUri;
-        private static bool _IgnoreSSLErrors;
+        private SecurityMode _SecurityMode;
+        private Uri _ServerUri;
+        private bool _IgnoreSSLErrors;
 
         public FENROBEXProxyVersion(Uri ManagerURL, FENROBEXProxyFactory.Bindings binding, SecurityMode SecurityMode, bool IgnoreSSLErrors = false)
             : base(GetDefaultBinding(binding), new EndpointAddress(ManagerURL))
@@ -212,6 +212,11 @@ namespace FENROBEX.Server.Common.Proxy
                 case SecurityMode.Medium:
 
                     NotifySslPolicyErrors(_ServerUri, policyErrors);
+
+                    if (policyErrors == SslPolicyErrors.None)
+                    {
+                        return true;
+                    }
 
                     if (_IgnoreSSLErrors == true)
                     {

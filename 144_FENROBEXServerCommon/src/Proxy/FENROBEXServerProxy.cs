@@ -39,10 +39,11 @@ namespace FENROBEX.Server.Common.Proxy
         private static BasicHttpBinding _DefaultHttpBinding;
         private static WSHttpBinding _SecureHttpBinding;
         private static NetNamedPipeBinding _DefaultNetNamedPipeBinding;
-        private static SecurityMode _SecurityMode;
-        private static Uri _ServerUri;
-        private static bool _IgnoreSSLErrors;
+        private SecurityMode _SecurityMode;
+        private Uri _ServerUri;
+        private bool _IgnoreSSLErrors;
         private static object BindingSync = new object(); // Used to avoid mt problems in GetDefaultBinding
+        private static List<FENROBEXServerProxy> _ActiveProxies = new List<FENROBEXServerProxy>();
 
         public FENROBEXServerProxy(Uri Address,
                               FENROBEXProxyFactory.Bindings Binding,
@@ -54,20 +55,24 @@ namespace FENROBEX.Server.Common.Proxy
             _ServerUri = Address;
             _IgnoreSSLErrors = IgnoreSSLErrors;
             bool thereIsAPQSProxyMethod = false;
-            if (ServicePointManager.ServerCertificateValidationCallback != null)
+            lock (_ActiveProxies)
             {
-                foreach (Delegate d in ServicePointManager.ServerCertificateValidationCallback.GetInvocationList())
+                _ActiveProxies.Add(this);
+                if (ServicePointManager.ServerCertificateValidationCallback != null)
                 {
-                    if (d.Target is FENROBEXServerProxy)
+                    foreach (Delegate d in ServicePointManager.ServerCertificateValidationCallback.GetInvocationList())
                     {
-                        thereIsAPQSProxyMethod = true;
-                        break;
+                        if (d.Method.DeclaringType == typeof(FENROBEXServerProxy))
+                        {
+                            thereIsAPQSProxyMethod = true;
+                            break;
+                        }
                     }
                 }
-            }
-            if (!thereIsAPQSProxyMethod)
-            {
-                ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(ValidateRemoteCertificate);
+                if (!thereIsAPQSProxyMethod)
+                {
+                    ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(DispatchRemoteCertificate);
+                }
             }
 
             foreach (System.ServiceModel.Description.OperationDescription op in Endpoint.Contract.Operations)
@@ -1236,6 +1241,23 @@ namespace FENROBEX.Server.Common.Proxy
             }
         }
 
+        private static bool DispatchRemoteCertificate(Object sender, X509Certificate certificate,
+                                                      X509Chain chain, SslPolicyErrors policyErrors)
+        {
+            HttpWebRequest request = sender as HttpWebRequest;
+            if (request == null)
+                return false;
+            FENROBEXServerProxy owner;
+            lock (_ActiveProxies)
+            {
+                owner = _ActiveProxies.FindLast(p => Uri.Compare(p._ServerUri, request.RequestUri, UriComponents.SchemeAndServer,
+                                                                 UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0);
+            }
+            if (owner == null)
+                return policyErrors == SslPolicyErrors.None;
+            return owner.ValidateRemoteCertificate(sender, certificate, chain, policyErrors);
+        }
+
         private static System.ServiceModel.Channels.Binding GetDefaultBinding(FENROBEXProxyFactory.Bindings Bind)
         {
             System.ServiceModel.Channels.Binding b = null;
@@ -1363,8 +1385,13 @@ namespace FENROBEX.Server.Common.Proxy
 
         public void Dispose()
         {
-            // Remove this proxy's SSL handler
-            ServicePointManager.ServerCertificateValidationCallback -= new RemoteCertificateValidationCallback(ValidateRemoteCertificate);
+            // Remove the shared SSL handler once no proxy remains
+            lock (_ActiveProxies)
+            {
+                _ActiveProxies.Remove(this);
+                if (_ActiveProxies.Count == 0)
+                    ServicePointManager.ServerCertificateValidationCallback -= new RemoteCertificateValidationCallback(DispatchRemoteCertificate);
+            }
             if (this.State == CommunicationState.Opened)
                 this.Close();
         }

@@ -126,9 +126,8 @@ namespace FENROBEX.Server.Common.Reports
                     return typeof(int);
 
                 case ParameterType.List:
-                    // An open generic type; MakeGenericMethod with it yields a method that cannot
-                    // be invoked.
-                    return typeof(List<>);
+                    // The non-generic list interface, so any list or array value can be passed.
+                    return typeof(IList);
 
                 case ParameterType.String:
                     return typeof(string);

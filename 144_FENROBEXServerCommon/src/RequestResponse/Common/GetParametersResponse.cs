@@ -158,7 +158,7 @@ namespace FENROBEX.Server.Common.RequestResponse.Common
                             }
                             else
                             {
-                                Writer.WriteRaw(Convert.ToString(SingleEntry.Value, System.Globalization.CultureInfo.InvariantCulture));
+                                Writer.WriteString(Convert.ToString(SingleEntry.Value, System.Globalization.CultureInfo.InvariantCulture));
                             }
                         }
                     }

@@ -204,13 +204,14 @@ namespace FENROBEX.Server.Common.RequestResponse.FENROBEXRequestGroup
             string strPriority = xmlHeaderNode.GetElementValue("Priority");
             // The value must be an exact, case-sensitive enum name. "High" passes; "high" or the
             // number "0" is rejected.
-            if (!Enum.IsDefined(typeof(RequestPriority), strPriority))
+            if (!String.IsNullOrEmpty(strPriority) && !Enum.IsDefined(typeof(RequestPriority), strPriority))
             {
                 throw new InvalidXmlFormatException("Invalid value for Priority tag");
             }
 
             // Parse cannot fail here, because IsDefined has already matched the name.
-            retFENROBEXRequest.Priority = (RequestPriority)Enum.Parse(typeof(RequestPriority), strPriority);
+            if (!String.IsNullOrEmpty(strPriority))
+                retFENROBEXRequest.Priority = (RequestPriority)Enum.Parse(typeof(RequestPriority), strPriority);
             //-------------
 
             XmlNode xmlRequestItemsNode = xmlRootNode.GetFirstNode("RequestItems");

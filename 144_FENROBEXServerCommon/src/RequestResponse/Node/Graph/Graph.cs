@@ -72,12 +72,12 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
         public string PQSCADAParameterCode
         {
             get { return _ParameterCode.PQSCADACode; }
+            private set { List<ParameterCode> Codes = CodeFactory.GenerateNewCodeItem(value); _ParameterCode = Codes.Count > 0 ? Codes[0] : null; }
         }
 
         /// <summary>
         /// Returns parameter code of graph vector values
         /// </summary>
-        [DataMember]
         public ParameterCode ParameterCode
         {
             get { return _ParameterCode; }
@@ -142,11 +142,17 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
         /// <summary>
         /// returns graph vector values type
         /// </summary>
-        [DataMember]
         public Type VectorValuesType
         {
             get { return _VectorValuesType; }
             set { _VectorValuesType = value; }
+        }
+
+        [DataMember(Name = "VectorValuesType")]
+        private string VectorValuesTypeName
+        {
+            get { return _VectorValuesType == null ? null : _VectorValuesType.AssemblyQualifiedName; }
+            set { _VectorValuesType = value == null ? null : Type.GetType(value); }
         }
 
         #endregion

@@ -395,8 +395,8 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
 
                 string str = current.PQSCADAParameterCode;
                 // The code string may parse to several codes or to none. Only the first is used.
-                // With none, parameterCode stays null, and the mapping helpers below then read
-                // members on null for any graph that reaches them.
+                // With none, parameterCode stays null, and the channel is labelled as having no
+                // quantity, units or characteristic.
                 List<ParameterCode> list = CodeFactory.GenerateNewCodeItem(str);
                 ParameterCode parameterCode = null;
                 if (list.Count > 0)
@@ -408,7 +408,7 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
 
                 // Data-existence channels carry no physical quantity, so they are labelled as
                 // none, and the same applies to their series units below.
-                if (parameterCode is DataExistenceCode)
+                if (parameterCode == null || parameterCode is DataExistenceCode)
                 {
                     quantityMeasured = "ID_QM_NONE";
                 }
@@ -473,16 +473,14 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
                         }
                         else
                         {
-                            while (nextIndex < complianceGraph.Standards.Count && complianceWindow == complianceGraph.Standards[j] && complianceGraph.EndTime[j] - complianceGraph.StartTime[nextIndex] <= this.ONE_MINUTE_IN_TICKS)
+                            while (nextIndex < complianceGraph.Standards.Count && complianceWindow == complianceGraph.Standards[nextIndex] && complianceGraph.StartTime[nextIndex] - complianceGraph.EndTime[j] <= this.ONE_MINUTE_IN_TICKS)
                             {
                                 j++;
                                 nextIndex++;
                             }
-                            // Leave i on the last merged index rather than past it. The outer loop
-                            // then starts its next entry from that index unless nothing merged, so
-                            // i only moves forward when nextIndex moved. If the first comparison
-                            // fails, i stays put and the outer loop re-reads the same index.
-                            i = j;
+                            // Move i past the last merged index so the outer loop starts its next
+                            // entry at the first index outside the run.
+                            i = nextIndex;
                         }
                         Writer.WriteElementString("EndTimeTicks", complianceGraph.EndTime[j].ToString(CultureInfo.InvariantCulture));
                         Writer.WriteElementString("StandardName", standardName);
@@ -505,11 +503,9 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
                                 int nextWindowIndex = windowIndex + 1;
                                 Writer.WriteStartElement("TimeWindowEntry");
                                 Writer.WriteElementString("StartTimeTicks", complianceGraph.StartTime[k].ToString(CultureInfo.InvariantCulture));
-                                // The bound is Standards.Count, not nextIndex. A window sub-run
-                                // can therefore extend past the end of the enclosing standard run,
-                                // and windowIndex can jump beyond nextIndex, which ends the outer
-                                // while.
-                                while (nextWindowIndex < complianceGraph.Standards.Count && complianceWindowTimeCode == complianceGraph.WindowTime[k] && complianceGraph.EndTime[k] - complianceGraph.StartTime[nextWindowIndex] <= this.ONE_MINUTE_IN_TICKS)
+                                // The bound is nextIndex, so a window sub-run stays within the
+                                // enclosing standard run.
+                                while (nextWindowIndex < nextIndex && complianceWindowTimeCode == complianceGraph.WindowTime[nextWindowIndex] && complianceGraph.StartTime[nextWindowIndex] - complianceGraph.EndTime[k] <= this.ONE_MINUTE_IN_TICKS)
                                 {
                                     k++;
                                     nextWindowIndex++;
@@ -552,7 +548,7 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
                 {
                     Writer.WriteStartElement("OneSeriesDefn");
 
-                    if (parameterCode is DataExistenceCode)
+                    if (parameterCode == null || parameterCode is DataExistenceCode)
                     {
                         Writer.WriteElementString("QuantityUnitsID", "ID_QU_NONE");
                     }
@@ -577,7 +573,7 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
                             Writer.WriteElementString("ValueTypeID", "ID_SERIES_VALUE_TYPE_VAL");
                             break;
                     }
-                    string param = this.ParameterCodeToPQDIFGroup(parameterCode);
+                    string param = parameterCode == null ? "NONE" : this.ParameterCodeToPQDIFGroup(parameterCode);
                     Writer.WriteElementString("QuantityCharacteristicID", param);
                     Writer.WriteElementString("PQSCADACodeID", str);
                     Writer.WriteElementString("StorageMethodID", "ID_SERIES_METHOD_VALUES");
@@ -631,6 +627,9 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
             // Sort again so that instances come out in the same order as the definitions. It
             // relies on the sort being stable against the list it already produced.
             this._Graphs.Sort();
+
+            int channelIdx = 0;
+            int timeVectorChannelIdx = 0;
 
             foreach (Graph current in this._Graphs)
             {
@@ -716,6 +715,7 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
                         if (includeValues == IncludeTimeVector.IncludeFullTimeVector)
                         {
                             List<long> timeVector = this._TimeVector;
+                            timeVectorChannelIdx = channelIdx;
 
                             // Only uncompressed output is produced; both compressed options throw.
                             switch (this._FormatParameters.CompressionType)
@@ -735,7 +735,7 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
                         }
                         else
                         {
-                            Writer.WriteElementString("SeriesShareChannelIdx", "0");
+                            Writer.WriteElementString("SeriesShareChannelIdx", timeVectorChannelIdx.ToString(CultureInfo.InvariantCulture));
                             Writer.WriteElementString("SeriesShareSeriesIdx", "0");
                         }
                         Writer.WriteEndElement();//"OneSeriesInstance"
@@ -769,14 +769,16 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
 
                 Writer.WriteEndElement();
 
-                // Only the first channel instance carries the full time vector. Every later
-                // instance switches to an index pointing back at channel 0, series 0. This depends
+                // Only the first channel instance that writes series instances carries the full
+                // time vector. Every later instance switches to an index pointing back at that
+                // channel, series 0. This depends
                 // on the Graphs order being identical in both passes, which is why the list is
                 // sorted before each pass.
-                if (includeValues == IncludeTimeVector.IncludeFullTimeVector)
+                if (includeValues == IncludeTimeVector.IncludeFullTimeVector && !(graphParameterCode is StatisticsCode))
                 {
                     includeValues = IncludeTimeVector.IncludeTimeVectorIndex;
                 }
+                channelIdx++;
             }
             Writer.WriteEndElement(); //"ChannelInstances"
 
@@ -795,12 +797,12 @@ namespace FENROBEX.Server.Common.RequestResponse.Node.Graph
         /// <summary>
         /// Maps a voltage/current code and its phase to the matching nominal. Any other code, or an
         /// unknown phase or type, yields NaN, which makes the caller omit ChannelNominal.
-        /// NominalValues is dereferenced without a null check on the paths that reach it.
+        /// A missing NominalValues record also yields NaN.
         /// </summary>
         private static float GetChannelNominalValue(ParameterCode CodeItem, NominalRecord NominalValues)
         {
             float result;
-            if (CodeItem is VoltageCurrentCode)
+            if (CodeItem is VoltageCurrentCode && NominalValues != null)
             {
                 VoltageCurrentCode voltageCurrentCode = CodeItem as VoltageCurrentCode;
                 // Wave channels report the nominal frequency rather than a voltage or current.

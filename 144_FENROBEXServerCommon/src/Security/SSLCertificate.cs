@@ -429,11 +429,11 @@ namespace FENROBEX.Server.Common.Security
 		public static void InstallCertificate(string cerFileName, System.Security.Cryptography.X509Certificates.StoreName store, System.Security.Cryptography.X509Certificates.StoreLocation location, string password)
 		{
 			//load certificate
-			var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(cerFileName, password);
+			var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(cerFileName, password, System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.PersistKeySet | (location == System.Security.Cryptography.X509Certificates.StoreLocation.LocalMachine ? System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.MachineKeySet : System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.UserKeySet));
 			//open store
 			var certificateStore = new System.Security.Cryptography.X509Certificates.X509Store(store, location);
-			// Loading the file uses default key storage flags, so where the imported private key
-			// ends up depends on the X509Certificate2 defaults.
+			// Loading the file persists the imported private key in the machine or user key set
+			// that matches the store location.
 			certificateStore.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
 			//add to store
 			certificateStore.Add(certificate);

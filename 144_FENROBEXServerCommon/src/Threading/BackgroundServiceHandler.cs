@@ -179,6 +179,8 @@ namespace FENROBEX.Server.Common.Threading
                 {
                     _PeriodicOperations = new PeriodicOperationCollection();
                     _Stopwatch = new Stopwatch();
+                    if (_Thread != null)
+                        _Stopwatch.Start();
                 }
 
                 // Replacing an entry creates a fresh PeriodicOperation whose LastExecute is zero,
@@ -226,6 +228,7 @@ namespace FENROBEX.Server.Common.Threading
             ServiceStatus = BackgroundServiceStatus.Stopped;
             _PeriodicOperations = null;
             _Stopwatch = null;
+            GC.SuppressFinalize(this);
         }
 
         #endregion
@@ -454,13 +457,27 @@ namespace FENROBEX.Server.Common.Threading
 
         public void Abort()
         {
+            Thread AbortedThread = null;
             lock (_GeneralLock)
             {
                 if (_Thread != null)
                 {
+                    AbortedThread = _Thread;
                     _Thread.Abort();
                     _Thread = null;
                 }
+            }
+
+            // Joined outside the lock: the worker's abort handler reports Stopping, and a status
+            // handler that calls Run takes the lock.
+            if (AbortedThread != null)
+                AbortedThread.Join();
+
+            lock (_GeneralLock)
+            {
+                if (AbortedThread != null)
+                    foreach (ManualResetEvent CurrEvent in _WaitVector)
+                        CurrEvent.Reset();
 
                 ServiceStatus = BackgroundServiceStatus.Stopped;
             }

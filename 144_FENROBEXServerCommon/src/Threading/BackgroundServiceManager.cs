@@ -73,8 +73,8 @@ namespace FENROBEX.Server.Common.Threading
                 // child does not keep the rest from starting.
                 try
                 {
-                    bool WasStartCommandSent = false;
-                    // With no predicate given, no child is started.
+                    bool WasStartCommandSent = _CheckIfServiceShouldBeRunningMethod == null;
+                    // With no predicate given, every child is started.
                     if (_CheckIfServiceShouldBeRunningMethod != null)
                     {
                         if (_CheckIfServiceShouldBeRunningMethod.Invoke(item.Service))

@@ -45,6 +45,8 @@ namespace FENROBEX.Server.DBScripts.Upgrade.SqlServer
                 return null;
             // Expects a NameValueCollection blob; any other payload makes the cast throw.
             NameValueCollection nvc = (NameValueCollection)DeserializeObject(data);
+            if (nvc == null)
+                return null;
             IDictionary ret = new Hashtable();
             foreach (string item in nvc.AllKeys)
             {

@@ -50,8 +50,9 @@ namespace FENROBEX.Server.DBScripts.Upgrade.SqlServer
             catch
             {
                 // Any exception from either table undoes all inserts and blob updates; the
-                // exception is not passed on to the caller.
+                // exception is then passed on to the caller.
                 dataAgent.RollbackTransaction();
+                throw;
             }
             finally
             {
@@ -62,8 +63,8 @@ namespace FENROBEX.Server.DBScripts.Upgrade.SqlServer
 
         private static JobDataMap DeserializeJobData(byte[] data)
         {
-            // A NULL blob column yields null instead of a map; the conversion step then reads keys
-            // from that null map.
+            // A NULL blob column yields null instead of a map; the conversion step then treats it
+            // as a map with no keys.
             if (data == null)
                 return null;
 
@@ -140,7 +141,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade.SqlServer
                 JobParametersBase jobParameter = new JobParametersBase();
 
                 // Go through JobDataMap, put to JobParameter
-                string[] keys = jobData.GetKeys();
+                string[] keys = jobData == null ? new string[0] : jobData.GetKeys();
                 foreach (string key in keys)
                 {
                     // A key with no matching property, or a value that fails to convert, throws

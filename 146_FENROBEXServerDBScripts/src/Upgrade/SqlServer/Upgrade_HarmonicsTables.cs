@@ -32,9 +32,8 @@ namespace FENROBEX.Server.DBScripts.Upgrade.SqlServer
         }
 
         /// <summary>
-        /// Any exception from a table is logged and swallowed. Tables already converted stay
-        /// converted and later tables are not processed, so a rerun would meet tables in mixed
-        /// states.
+        /// Any exception from a table is logged and rethrown, so the caller rolls back its
+        /// transaction, tables already converted included, and later tables are not processed.
         /// </summary>
         public void DoUpgrade(DataAgent DataAgent)
         {
@@ -71,6 +70,7 @@ namespace FENROBEX.Server.DBScripts.Upgrade.SqlServer
             catch (Exception)
             {
                 Trace.WriteLine("FENROBEX Upgrade - Fail to upgrade parameters configuration");
+                throw;
             }
             finally
             {

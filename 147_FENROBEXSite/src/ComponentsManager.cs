@@ -219,9 +219,12 @@ namespace FENROBEX.Site
         /// </returns>
         public bool ComponentExists(string PhysicalName)
         {
-            // This lookup does not take the lock, so it can run while another thread is changing
+            // This lookup takes the lock, so it cannot run while another thread is changing
             // the dictionary.
-            return _ComponentsData.ContainsKey(PhysicalName);
+            lock (_ChangeComponentListLock)
+            {
+                return _ComponentsData.ContainsKey(PhysicalName);
+            }
         }
 
         /// <summary>
@@ -245,7 +248,7 @@ namespace FENROBEX.Site
             {
                 LocalComp = comp;
             }
-            else if (_ComponentsData.TryGetValue(PhysicalName, out FENROBEXSiteComponentData componentData))
+            else if (GetComponentData(PhysicalName) is FENROBEXSiteComponentData componentData)
             {
                 // A stored entry without a URL cannot be reached remotely, so it reports false
                 // even though the name is known.
@@ -280,8 +283,8 @@ namespace FENROBEX.Site
         public SolsaVelDescriptor GetComponentDescriptor(string PhysicalName)
         {
             // A descriptor is built on every call, so changes to it are not stored back.
-            if (_ComponentsData.TryGetValue(PhysicalName, out FENROBEXSiteComponentData state)) return BuildDescriptor(state);
-            return null;
+            FENROBEXSiteComponentData state = GetComponentData(PhysicalName);
+            return state == null ? null : BuildDescriptor(state);
         }
 
         /// <summary>
@@ -295,7 +298,10 @@ namespace FENROBEX.Site
         {
             // The live entry is returned, not a copy; changing it changes the managed data without
             // saving it.
-            if (_ComponentsData.TryGetValue(PhysicalName, out FENROBEXSiteComponentData state)) return state;
+            lock (_ChangeComponentListLock)
+            {
+                if (_ComponentsData.TryGetValue(PhysicalName, out FENROBEXSiteComponentData state)) return state;
+            }
             return null;
         }
 
@@ -538,8 +544,8 @@ namespace FENROBEX.Site
 
         public event NotifyLocalComponentsChanged__delegate eLocalComponentsChanged;
         /// <summary>
-        /// This one lock covers every change to the component list and the name snapshots; the
-        /// single-entry lookups do not use it.
+        /// This one lock covers every change to the component list, the name snapshots and the
+        /// single-entry lookups.
         /// </summary>
         private readonly object _ChangeComponentListLock = new object();
 

@@ -417,9 +417,9 @@ namespace FENROBEX.Site.Jobs
                 double nSamplesPerSecond = nPoints.Value / nSecondsInCapture;
                 configStreamWriter.Write(nSamplesPerSecond.ToString(CurrentCulture));
                 configStreamWriter.Write(",");
-                // This is the index of the last sample, not the sample count; 1000 samples write
-                // 999.
-                int nLastSample = Data.TimeVector.Length - 1;
+                // This is the number of the last sample, which equals the sample count; 1000
+                // samples write 1000.
+                int nLastSample = Data.TimeVector.Length;
                 configStreamWriter.Write(nLastSample.ToString(CurrentCulture));
                 configStreamWriter.WriteLine();
                 // COMTRADE date format = DD/MM/YYYY,HH:MM:SS.ffffff

@@ -748,9 +748,8 @@ namespace FENROBEX.Site.Jobs
             }
 
             // wavesParameters was counted before the fallback above. When the template had no wave
-            // parameters, the default waves are appended, and if the fallback already ran they
-            // appear twice in the request.
-            if (wavesParameters.Count == 0)
+            // parameters and the fallback did not run, the default waves are appended.
+            else if (wavesParameters.Count == 0)
             {
                 requestedParameters.AddRange(BuildComtradeDefaultWaveParameters());
             }
@@ -1072,13 +1071,14 @@ namespace FENROBEX.Site.Jobs
             string tmpFullName = fileFullNamePath;
 
             // The .CFG_ file is written with CreateNew so an existing file is never overwritten.
-            // On an IOException the base name gets "(1)", "(2)" and so on until the create
-            // succeeds. An access-denied error leaves the loop without a file, and the rename
+            // When the name is already taken the base name gets "(1)", "(2)" and so on until the
+            // create succeeds. An access-denied error leaves the loop without a file, and the rename
             // further down then fails.
             while (true)
             {
 
                 #region write data to CFG_ file
+                bool opened = false;
                 try
                 {
                     // The trailing underscore marks a file still being written. Both files are
@@ -1086,6 +1086,7 @@ namespace FENROBEX.Site.Jobs
                     // up a half-written pair.
                     using (FileStream configFileStream = new FileStream(fileFullNamePath + ".CFG_", FileMode.CreateNew, FileAccess.Write))
                     {
+                        opened = true;
                         byte[] array1 = configFileMemoryStream.ToArray();
                         configFileStream.Write(array1, 0, array1.Length);
                         configFileStream.Close();
@@ -1093,6 +1094,10 @@ namespace FENROBEX.Site.Jobs
                 }
                 catch (IOException)
                 {
+                    if (opened || !System.IO.File.Exists(fileFullNamePath + ".CFG_"))
+                    {
+                        throw;
+                    }
                     fileFullNamePath = tmpFullName + "(" + counter + ")";
                     counter++;
                     continue;

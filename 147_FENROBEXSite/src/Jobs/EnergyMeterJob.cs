@@ -523,10 +523,10 @@ namespace FENROBEX.Site.Jobs
             bool FullFill = false;
             for (int i = 0; i < GraphStartTime.Count; i++)
             {
-                // Overlap test includes the edges, so a record touching a bin boundary counts as
-                // matching.
-                if (EndRecordTime >= GraphStartTime[i] &&
-                    StartRecordTime <= GraphEndTime[i])
+                // Overlap test excludes the edges, so a record only touching a bin boundary does
+                // not match.
+                if (EndRecordTime > GraphStartTime[i] &&
+                    StartRecordTime < GraphEndTime[i])
                 {
                     if(!FullFill)
                     {

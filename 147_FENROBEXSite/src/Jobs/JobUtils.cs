@@ -188,10 +188,10 @@ namespace FENROBEX.Site.Jobs
                         case 0:
                             definedDate = definedDate.AddDays(-1);
                             break;
-                            // StartDay 29 lands on the 2nd of the month, the same day as StartDay
-                            // 3 would.
+                            // StartDay 29 lands on the last day of the month, whatever its
+                            // length.
                             case 29:
-                            definedDate = definedDate.AddDays(1);
+                            definedDate = definedDate.AddMonths(1).AddDays(-1);
                             break;
                         default:
                             // StartDay 1 to 28 is counted from the 1st, so 1 keeps the 1st and 28
@@ -209,6 +209,14 @@ namespace FENROBEX.Site.Jobs
                     else
                         StartTime = definedDate.AddMonths(-2);
                     EndTime = StartTime.AddMonths(1);
+                    // AddMonths cuts the day to a shorter month and keeps it after (30 April less two
+                    // months is 28 February, plus one is 28 March), so for StartDay 29 both bounds
+                    // are moved on to the last day of their month.
+                    if (monthlyDetails.StartDay == 29)
+                    {
+                        StartTime = StartTime.AddDays(DateTime.DaysInMonth(StartTime.Year, StartTime.Month) - StartTime.Day);
+                        EndTime = EndTime.AddDays(DateTime.DaysInMonth(EndTime.Year, EndTime.Month) - EndTime.Day);
+                    }
                     break;
 
                 default:

@@ -449,6 +449,7 @@ namespace FENROBEX.Site.Jobs
         private void BuildFiles(BuildFilesArgs Args)
         {
             List<String> componentsList = Args.ComponentsList;
+            bool includeDefaultInfoRecord = Args.IncludeDefaultInfoRecord;
 
             if (Args.WaitUntillNodesHaveData)
             {
@@ -488,6 +489,7 @@ namespace FENROBEX.Site.Jobs
                 // header. The header flag from the caller is ignored on entry. Only later chunks
                 // of the same component clear it.
                 Args.IncludeFileHeader = true;
+                Args.IncludeDefaultInfoRecord = includeDefaultInfoRecord;
                 // Takes characters 8 to 11 of the physical name as the device number. This assumes
                 // the name has at least 12 characters; a shorter one throws
                 // ArgumentOutOfRangeException, which the catch below does not handle, so the whole
@@ -562,6 +564,10 @@ namespace FENROBEX.Site.Jobs
                                     if (errorGettingNextData)
                                     {
                                         // Don't flush data and move forward to the next chunk.
+                                        if (ChunkEndTime >= Args.TimePeriod.EndTime)
+                                        {
+                                            break;
+                                        }
                                         ChunkStartTime = ChunkEndTime.AddTicks(1);
                                         ChunkEndTime   = ChunkStartTime.Add(DATA_CHUNK_SIZE);
                                         if (ChunkEndTime > Args.TimePeriod.EndTime)

@@ -999,7 +999,7 @@ namespace FENROBEX.Site.Jobs
                         }
                         FlagMax = true;
                     }
-                    else if(MinValues[PointCounter] >= _ButtomLimitValue * (1 + _HYSTERESIS /100) || MaxValues[PointCounter] <= _ToplimitValue * (1 - _HYSTERESIS / 100)) 
+                    else if(MinValues[PointCounter] >= _ButtomLimitValue * (1 + _HYSTERESIS /100) && MaxValues[PointCounter] <= _ToplimitValue * (1 - _HYSTERESIS / 100)) 
                     {
                         if (FlagMax || FlagMin) //Check if start find point
                         {

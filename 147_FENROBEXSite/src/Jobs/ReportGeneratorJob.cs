@@ -157,6 +157,7 @@ namespace FENROBEX.Site.Jobs
             // Each iteration adds this ratio four times, so the loop moves progress from 0.3 to
             // 0.9 in total. With 3 components the ratio is 0.05 and each component adds 0.2.
             double ratio = (0.15 / RepetitionCount);
+            int jobParameterCount = _reportParameterValues.Count;
 
             for (int i = 0; i < RepetitionCount; ++i)
             {
@@ -175,7 +176,8 @@ namespace FENROBEX.Site.Jobs
                 else
                     TempComponentList.Add(_components[i]);
                 // Automatic parameter values are appended after the values copied from the job
-                // parameters in Configure. The list is not cleared between iterations.
+                // parameters in Configure. Values from the previous iteration are removed first.
+                _reportParameterValues.RemoveRange(jobParameterCount, _reportParameterValues.Count - jobParameterCount);
                 _reportParameterValues.AddRange(ReportDefinedParameters(reportParameters));    //Fill auto parameters
 
                 // If report output file format not defined, take the default out of report instance.
@@ -208,7 +210,8 @@ namespace FENROBEX.Site.Jobs
                 completeFileName = FENROBEX.Server.Common.IO.File.MakeValidFileName(completeFileName);
 
                 //Create temporary file and stream for report result
-                var tempFileName = Path.GetTempFileName() + reportExtension;
+                var tempBaseName = Path.GetTempFileName();
+                var tempFileName = tempBaseName + reportExtension;
 
                 //Pass ReportParameters to report
                 _reportProxy.SetParametersToReport(_reportInstance, _reportParameterValues);
@@ -338,6 +341,11 @@ namespace FENROBEX.Site.Jobs
                     Logger.Report(LogType.Error, errorMessage, SolsaVelLog.TagList(LogTag.JobExecution), ex, "system");
                     System.Diagnostics.Trace.WriteLine("[PQSTASK] : Fail to create report :" + ex.Message);
                     HasError = true;
+                }
+                finally
+                {
+                    System.IO.File.Delete(tempBaseName);
+                    System.IO.File.Delete(tempFileName);
                 }
 
                 // Find the mail attachment type, or use other, if not known
@@ -478,10 +486,12 @@ namespace FENROBEX.Site.Jobs
 
             BaseEvent = _event;
 
-            // _StartTimeWithOffset is not set in this overload, so file names use the default
-            // DateTime, formatted as "00010101000000".
+            // The offset is used only to build the file name, as in the scheduled overload.
             _startTime = _event.StartTime;
             _endTime = _event.EndTime;
+            TimeSpan offset = GetOffsetParameter(jobParameters.ParameterValues);
+            _StartTimeWithOffset = _startTime + offset;
+            _EndTimeWithOffset = _endTime + offset;
 
             // Add 0.15 after retriving the attributes from the job context  and calculating the dates
             Progress = 0.15;

@@ -718,19 +718,29 @@ namespace FENROBEX.Site.Jobs
             bool saved = false;
             while (!saved)
             {
+                bool opened = false;
                 try
                 {
                     // CreateNew throws IOException when the file already exists. That exception
                     // drives the retry with a numbered suffix below.
                     FileStream outStream = new FileStream(Path0 + ".pdf", FileMode.CreateNew, FileAccess.Write);
+                    opened = true;
                     byte[] outData;
                     outData = MemStream.ToArray();
                     outStream.Write(outData, 0, outData.Length);
                     outStream.Close();
                     saved = true;
                 }
-                catch (IOException)
+                catch (IOException ioEx)
                 {
+                    if (opened || !File.Exists(Path0 + ".pdf"))
+                    {
+                        string sMsg = "Could not write report file '" + Path0 + ".pdf'.";
+                        Logger.Report(LogType.Error, sMsg, SolsaVelLog.TagList(LogTag.SOLSAVEL), ioEx, "system");
+                        JobUtils.AddJobErrorEvent(this.JobName, this.JobInstanceID, this.JobDescription, sMsg + " " + ioEx.Message, this.DAL);
+                        HasError = true;
+                        throw new GeneralJobExecutionException(this.ExecutionContext, sMsg, ioEx);
+                    }
                     // The suffix is always built from the original base path. The sequence is
                     // name(1), name(2), and so on, never name(1)(2).
                     Path0 = existing_path + "(" + i + ")";

@@ -108,7 +108,7 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
             if (_ExcelWorkbook != null)
             {
                 CloseWorkbook(_ExcelWorkbook);
-                Marshal.ReleaseComObject(_ExcelWorkbook);
+                _ExcelWorkbook = null;
             }
 
             if (_ExcelApp != null)
@@ -129,7 +129,7 @@ namespace FENROBEX.Site.Common.Report.EnergyReport
             _ExcelWorkbook = _ExcelApp.Workbooks.Open(_TemplateFilePath, 1, true, 5, "", "", true, Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t", false, false, 0, true, 1, 0);
             foreach (string NodeName in _SiteTariffEnergyMeter.Keys)
             {
-                CreateDataSheet(NodeName, @"Data", _ExcelWorkbook);
+                CreateDataSheet(NodeName, @"Data_" + NodeName, _ExcelWorkbook);
                 CreateReportTemplate(NodeName, _ExcelWorkbook);
             }
 

@@ -165,7 +165,7 @@ namespace FENROBEX.Site.Common.Report
 
             ExcelWorksheet.Cells[CurrentNodeRow, _TariffColumn] = "Set tariffs prices for total energy price calculation";
             Range currentRange = (Range)ExcelWorksheet.get_Range(excelRange, excelRange);
-            currentRange.Font.Color = Color.Red;
+            currentRange.Font.Color = ColorTranslator.ToOle(Color.Red);
 
             CurrentNodeRow++;
             _PriceFirstRowValue = CurrentNodeRow + 1;

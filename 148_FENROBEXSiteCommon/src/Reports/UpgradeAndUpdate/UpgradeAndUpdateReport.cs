@@ -30,8 +30,8 @@ namespace FENROBEX.Site.Common.Reports.UpgradeAndUpdate
                     = new ChangesInConfigurationXMLReport();
                     chReport.NodeNameedit.Text = String.Format("Node Name = {0} Node IP = {1}", item.VirtualName, item.IP);
 
-                    string rtfstr = str;
-                    rtfstr = rtfstr.Replace("\r\n", "\\line");
+                    string rtfstr = str.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}");
+                    rtfstr = rtfstr.Replace("\r\n", "\\line ");
                     rtfstr = @"{\rtf1\ansi\deff0{\colortbl;\red0\green0\blue0;\red255\green0\blue0;\red0\green255\blue0;}\line\cf1" + rtfstr + "}";
                     rtfstr = rtfstr.Replace("\"Equal\"", "\\cf3 \"Equal\" \\cf1");
                     rtfstr = rtfstr.Replace("\"NotFound\"", "\\cf2 \"NotFound\" \\cf1");

@@ -50,7 +50,7 @@ namespace FENROBEX.Site.Common.TOU_Data.Security
         /// </summary>
         public ushort ComputeChecksum(byte[] bytes)
         {
-            ushort crc = 0;
+            ushort crc = 0xFFFF;
             for (int i = 0; i < bytes.Length; ++i)
             {
                 byte index = (byte)(crc ^ bytes[i]);

@@ -100,10 +100,11 @@ namespace FENROBEX.Site.Common.TOU_Data {
             }
             reader.BaseStream.Position = pos;
 
-            // Only Minor is tested; for Minor 2 or more nothing after the header is read, and the
-            // info fields and collections keep their earlier values.
-            if (_Version.Minor < 2) {
+            // Only the version 1.0 and 1.1 layouts are read; any other version is rejected.
+            if (_Version.Major == 1 && _Version.Minor < 2) {
                 ReadFileDataV1(reader);
+            } else {
+                throw new System.FormatException("Binary file not valid!! Unsupported version.");
             }
         }
         /// <summary>

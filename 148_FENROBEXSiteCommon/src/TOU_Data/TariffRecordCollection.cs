@@ -94,25 +94,25 @@ namespace FENROBEX.Site.Common.TOU_Data
             }
 
             // Each pass books the seconds from startTime to the next switch to the current tariff,
-            // then moves startTime to that switch. Dictionary.Add throws ArgumentException if a
-            // key already added comes up again within the period.
-            while (startTime < endTime && index < (_TariffRecordCollection.Count - 1))
+            // then moves startTime to that switch. Seconds for a tariff that comes up again
+            // within the period are summed.
+            while (startTime < endTime && index < _TariffRecordCollection.Count)
             {
                 // The next switch is at or after end, so the rest of the period goes to the
                 // current tariff.
-                if ((_TariffRecordCollection[index + 1].Start >= endTime.Ticks) && (_TariffRecordCollection[index].Start <= startTime.Ticks))
+                if ((_TariffRecordCollection.Count > (index + 1)) && (_TariffRecordCollection[index + 1].Start >= endTime.Ticks) && (_TariffRecordCollection[index].Start <= startTime.Ticks))
                 {
-                    curCol.Add(_TariffRecordCollection[index].Tariff, (endTime - startTime).TotalSeconds);
+                    AddSeconds(curCol, _TariffRecordCollection[index].Tariff, (endTime - startTime).TotalSeconds);
                     break;
                 }
                 if (_TariffRecordCollection.Count > (index + 1))
                 {
-                    curCol.Add(_TariffRecordCollection[index].Tariff, new System.TimeSpan(_TariffRecordCollection[index + 1].Start - startTime.Ticks).TotalSeconds);
+                    AddSeconds(curCol, _TariffRecordCollection[index].Tariff, new System.TimeSpan(_TariffRecordCollection[index + 1].Start - startTime.Ticks).TotalSeconds);
                     startTime = new System.DateTime(_TariffRecordCollection[index + 1].Start);
                 }
                 else
                 {
-                    curCol.Add(_TariffRecordCollection[index].Tariff, (end - startTime).TotalSeconds);
+                    AddSeconds(curCol, _TariffRecordCollection[index].Tariff, (end - startTime).TotalSeconds);
                     break;
                 }
                 index++;
@@ -166,6 +166,13 @@ namespace FENROBEX.Site.Common.TOU_Data
             int index = FindTariffRecordIndex(timeTicks, startSearchIndex);
 
             return _TariffRecordCollection[index].Tariff;
+        }
+
+        private static void AddSeconds(System.Collections.Generic.Dictionary<Tariff, double> col, Tariff tariff, double seconds)
+        {
+            double existing;
+            col.TryGetValue(tariff, out existing);
+            col[tariff] = existing + seconds;
         }
     }
 }

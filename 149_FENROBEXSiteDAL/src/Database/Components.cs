@@ -517,6 +517,8 @@ namespace FENROBEX.Site.DAL.Database
 							ComponentRecord.LastSync = DataAgent.GetDataReaderValue<DateTime>(DataReader, iLastSync);
 						}
 
+						ComponentRecord.Status = (ComponentRecord.ComponentStatus)DataAgent.GetDataReaderValue<int>(DataReader, iStatus);
+
 						// Duplicate IDs from the procedure would throw here.
 						ComponentsDic.Add(ComponentRecord.ID, ComponentRecord);
 						ComponentIDs.Add(ComponentRecord.ID);
@@ -525,9 +527,26 @@ namespace FENROBEX.Site.DAL.Database
 
 				}//using (DbDataReader DataReader = DataAgent.ExecuteReader(ComponentsSP))
 
+				// IDs are sent in comma-separated batches, each limited to 4000 chars.
+				int BatchStart = 0;
+				while (BatchStart < ComponentIDs.Count)
+				{
+				List<int> BatchIDs = new List<int>();
+				int BatchLength = 0;
+				while (BatchStart < ComponentIDs.Count)
+				{
+					int IDLength = ComponentIDs[BatchStart].ToString().Length + (BatchIDs.Count > 0 ? 1 : 0);
+					if (BatchIDs.Count > 0 && BatchLength + IDLength > 4000)
+					{
+						break;
+					}
+					BatchIDs.Add(ComponentIDs[BatchStart]);
+					BatchLength += IDLength;
+					BatchStart++;
+				}
+
 				StoredProcedure ComponentParamsSP = new StoredProcedure("dbo.Comp_ComponentParams_GET");
-				// IDs are sent as one comma-separated string limited to 4000 chars.
-				ComponentParamsSP.Parameters.AddInputParam("ComponentIDs", 4000, StringUtils.CollectionToString(ComponentIDs, ","));
+				ComponentParamsSP.Parameters.AddInputParam("ComponentIDs", 4000, StringUtils.CollectionToString(BatchIDs, ","));
 				
 				using (DbDataReader DataReader = DataAgent.ExecuteReader(ComponentParamsSP))
 				{
@@ -554,6 +573,7 @@ namespace FENROBEX.Site.DAL.Database
 						}//while (DataReader.Read())
 					}//if (DataReader.HasRows)
 				}//using (DbDataReader DataReader = DataAgent.ExecuteReader(ComponentParamsSP))
+				}//while (BatchStart < ComponentIDs.Count)
 
 				// Order follows dictionary enumeration, not necessarily the reader's order.
 				return ComponentsDic.Values;

@@ -23,12 +23,12 @@ namespace FENROBEX.Site.Tests
         /// A version 1.0 TOU file with CRC-32 authentication: tariffs 1 OffPeak and 2 Peak, switching
         /// to Peak at 08:30 and back to OffPeak at 20:00.
         /// </summary>
-        static byte[] TouFile()
+        static byte[] TouFile(byte minor = 0)
         {
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream);
             writer.Write(Encoding.ASCII.GetBytes("TOUE"));
-            writer.Write(new byte[] { 1, 0, 0, 0, 2 });
+            writer.Write(new byte[] { 1, minor, 0, 0, 2 });
             writer.Write(Day.Ticks);
             foreach (string text in new[] { "Author", "Test calendar" }) { writer.Write(text.Length); writer.Write(Encoding.UTF8.GetBytes(text)); }
             writer.Write(0);
@@ -109,6 +109,30 @@ namespace FENROBEX.Site.Tests
 
             FormatException error = Assert.Throws<FormatException>(() => ReadTou(file));
             Assert.Contains("Authentication failed", error.Message);
+        }
+
+        [Fact]
+        public void ATouFileOfAnUnreadVersionIsRejected()
+        {
+            FormatException error = Assert.Throws<FormatException>(() => ReadTou(TouFile(2)));
+            Assert.Contains("Unsupported version", error.Message);
+        }
+
+        [Fact]
+        public void APeriodOverSeveralSwitchesSharesAllItsTimeAndSumsARecurringTariff()
+        {
+            Tariff offPeak = new Tariff(1, "OffPeak"), peak = new Tariff(2, "Peak");
+            TariffRecordCollection calendar = new TariffRecordCollection();
+            foreach (var change in new[] { Tuple.Create(0.0, offPeak), Tuple.Create(8.5, peak), Tuple.Create(20.0, offPeak), Tuple.Create(32.5, peak), Tuple.Create(44.0, offPeak) })
+                calendar.Add(new TariffRecord(Day.AddHours(change.Item1).Ticks, DateTime.MinValue.Ticks, change.Item2));
+
+            // Each whole day: 8.5 + 4 hours OffPeak, 11.5 hours Peak; the second day ends after the last switch.
+            foreach (DateTime start in new[] { Day, Day.AddDays(1) })
+            {
+                Dictionary<Tariff, double> shares = calendar.GetTariffCollection(start, start.AddDays(1));
+                Assert.Equal(12.5 / 24 * 100, shares[offPeak], 6);
+                Assert.Equal(11.5 / 24 * 100, shares[peak], 6);
+            }
         }
 
         [Fact]

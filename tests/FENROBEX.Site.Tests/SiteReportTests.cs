@@ -37,6 +37,20 @@ namespace FENROBEX.Site.Tests
         }
 
         [Fact]
+        public void ChangeTextWithPathsAndBracesKeepsThemInTheReport()
+        {
+            XmlDocument changes = new XmlDocument();
+            changes.LoadXml("<Changes><Parameter Name=\"c:\\data\\site{1}\" Result=\"NotEqual\" /></Changes>");
+            var nodes = new List<UpgradeAndUpdateReportObject> { new UpgradeAndUpdateReportObject { VirtualName = "NodeNorth", IP = "127.0.0.1", ChangesXml = changes } };
+
+            MemoryStream pdf = new MemoryStream();
+            new UpgradeAndUpdateReport(nodes, "Site1").ExportToPdf(pdf);
+
+            // The PDF writes each backslash of the text as two.
+            Assert.Contains(@"c:\\data\\site{1}", Encoding.GetEncoding("ISO-8859-1").GetString(pdf.ToArray()));
+        }
+
+        [Fact]
         public void AFailedComponentLookupNamesTheFiltersThatWereSet()
         {
             var request = new ComponentRequest { PhysicalName = "Node1", ComponentType = (SolsaVelType)1 };

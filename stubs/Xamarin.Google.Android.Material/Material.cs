@@ -1,5 +1,5 @@
 // Stand-in for Xamarin's binding of Google's Material Components (Xamarin.Google.Android.Material): the
-// widgets 129_FENROBEXMobile finds in its layouts and sets. They keep their state (error text, expanded,
+// widgets FENROBEX.Mobile finds in its layouts and sets. They keep their state (error text, expanded,
 // shown); a Snackbar is a small view tree with the message TextView and is kept as the last one shown.
 using System;
 using System.Linq;

@@ -697,10 +697,10 @@ namespace DravoTec.WebForms
 			bool skipOdd = this.useCompactView && !this.isVertical;
 			int num = this.verticalScroll.scrollPosition + this.verticalScroll.markCount;
 			num = Math.Min( num, this.verticalScroll.totalCount );
-			int num2 = this.ResolveScrollIndex( this.verticalScroll.scrollPosition, true );
+			int firstItem = this.ResolveScrollIndex( this.verticalScroll.scrollPosition, true );
 			if ( skipOdd )
 			{
-				num2 = (num2 + 1) / 2;
+				firstItem = (firstItem + 1) / 2;
 			}
 			bool value = false;
 			this.verticalScroll.legendItems.BeforeLoop( painter, false, false, ref value );
@@ -720,11 +720,11 @@ namespace DravoTec.WebForms
 			{
 				// The painter's current series or point is moved to the first visible item so that
 				// marker colours match what is shown after scrolling.
-				painter.m_currentSeries += painter.m_seriesSign * num2;
+				painter.m_currentSeries += painter.m_seriesSign * firstItem;
 			}
 			else
 			{
-				painter.m_currentPoint += painter.m_pointSign * num2;
+				painter.m_currentPoint += painter.m_pointSign * firstItem;
 			}
 			int rowIndex = this.verticalScroll.scrollPosition;
 			Rectangle r = new Rectangle( this.gridBounds.X, this.dataBounds.Y, this.verticalScroll.labelWidth, this.cellHeight );
@@ -734,17 +734,17 @@ namespace DravoTec.WebForms
 				if ( !skipOdd || (rowIndex & 1) == 0 )
 				{
 					string text;
-					string text2;
+					string legendText;
 					ILegendBoxItem item;
 					int index;
 					// Hidden items are skipped here unless hidden series are shown; in vertical
 					// orientation these are points, which are never hidden. Running out of items
 					// ends the loop early.
-					if ( !this.verticalScroll.legendItems.NextItem( painter, this.showHiddenSeries || this.isVertical, out text, out text2, out item, out index ) )
+					if ( !this.verticalScroll.legendItems.NextItem( painter, this.showHiddenSeries || this.isVertical, out text, out legendText, out item, out index ) )
 					{
 						break;
 					}
-					string displayText = ( this.hasTextExtent && this.isVertical ) ? text : text2;
+					string displayText = ( this.hasTextExtent && this.isVertical ) ? text : legendText;
 					bool alternate = this.interlaced == Interlaced.Horizontal && rowIndex % 2 == 1;
 					gridPainter.PaintItem( true, index, index, rowIndex, -1, ref r, displayText, ref this.verticalScroll, alternate, drawLine );
 				}
@@ -759,10 +759,10 @@ namespace DravoTec.WebForms
 			bool skipOdd = this.useCompactView && this.isVertical;
 			int num = this.horizontalScroll.scrollPosition + this.horizontalScroll.markCount;
 			num = Math.Min( num, this.horizontalScroll.totalCount );
-			int num2 = this.ResolveScrollIndex( this.horizontalScroll.scrollPosition, false );
+			int firstItem = this.ResolveScrollIndex( this.horizontalScroll.scrollPosition, false );
 			if ( skipOdd )
 			{
-				num2 = (num2 + 1) / 2;
+				firstItem = (firstItem + 1) / 2;
 			}
 			bool value = false;
 			this.horizontalScroll.legendItems.BeforeLoop( painter, false, false, ref value );
@@ -771,11 +771,11 @@ namespace DravoTec.WebForms
 			gridPainter.a( (DravoTec.WebForms.Internal.Highlight.HighlightType)(this.isVertical ? 0 : 1), this.TextColorHeader, Color.Empty, StringAlignment.Center );
 			if ( !this.isVertical )
 			{
-				painter.m_currentPoint += painter.m_pointSign * num2;
+				painter.m_currentPoint += painter.m_pointSign * firstItem;
 			}
 			else
 			{
-				painter.m_currentSeries += painter.m_seriesSign * num2;
+				painter.m_currentSeries += painter.m_seriesSign * firstItem;
 			}
 			Rectangle r = new Rectangle( this.dataBounds.X, this.gridBounds.Y, this.cellWidth, this.cellHeight );
 			while ( columnIndex < num )
@@ -784,14 +784,14 @@ namespace DravoTec.WebForms
 				if ( !skipOdd || (columnIndex & 1) == 0 )
 				{
 					string text;
-					string text2;
+					string legendText;
 					ILegendBoxItem item;
 					int index;
-					if ( !this.horizontalScroll.legendItems.NextItem( painter, this.showHiddenSeries || !this.isVertical, out text, out text2, out item, out index ) )
+					if ( !this.horizontalScroll.legendItems.NextItem( painter, this.showHiddenSeries || !this.isVertical, out text, out legendText, out item, out index ) )
 					{
 						break;
 					}
-					string displayText = ( this.hasTextExtent && !this.isVertical ) ? text : text2;
+					string displayText = ( this.hasTextExtent && !this.isVertical ) ? text : legendText;
 					gridPainter.PaintItem( true, index, index, -1, columnIndex, ref r, displayText, ref this.horizontalScroll, false, drawLine );
 				}
 				columnIndex++;
@@ -1066,8 +1066,8 @@ namespace DravoTec.WebForms
 		double GetAxisValue(int series, int point, out Axis axis, bool resolve)
 		{
 			int num;
-			int num2;
-			return this.GetAxisValue( series, point, out axis, out num, out num2, resolve );
+			int pointIndex;
+			return this.GetAxisValue( series, point, out axis, out num, out pointIndex, resolve );
 		}
 
 		double GetAxisValue( int series, int point, out Axis axis, out int seriesIndex, out int pointIndex, bool resolve )
@@ -1136,38 +1136,38 @@ namespace DravoTec.WebForms
 				value = true;
 			}
 			this.isVertical = this.IsVertical;
-			bool flag3;
+			bool showXValues;
 			if (!this.data.X.HasData)
 			{
-				flag3 = false;
+				showXValues = false;
 			}
 			else
 			{
-				flag3 = !this.hideXValues;
+				showXValues = !this.hideXValues;
 			}
 			// X values become column headers only when they are shared by all series. Otherwise
 			// they have to be shown per series, in compact view.
-			this.sharedDataSource = this.xValuesAsHeaders && flag3 && this.data.X.Shared;
-			this.useCompactView = (flag3 && !this.sharedDataSource);
-			int num2;
+			this.sharedDataSource = this.xValuesAsHeaders && showXValues && this.data.X.Shared;
+			this.useCompactView = (showXValues && !this.sharedDataSource);
+			int seriesCount;
 			if (!this.showHiddenSeries)
 			{
-				num2 = scaleInfo.m_visibleSeriesCount;
+				seriesCount = scaleInfo.m_visibleSeriesCount;
 			}
 			else
 			{
-				num2 = this.data.Series;
+				seriesCount = this.data.Series;
 			}
-			int num3 = this.data.Points;
-			this.verticalScroll.totalCount = num2;
+			int pointCount = this.data.Points;
+			this.verticalScroll.totalCount = seriesCount;
 			// Compact view shows an X row and a Y row for each series, so the row count is
 			// doubled.
 			if (this.useCompactView)
 			{
 				this.verticalScroll.totalCount = this.verticalScroll.totalCount * 2;
 			}
-			this.horizontalScroll.totalCount = num3;
-			this.MeasureCells(gx, font, scaleInfo, num2);
+			this.horizontalScroll.totalCount = pointCount;
+			this.MeasureCells(gx, font, scaleInfo, seriesCount);
 			this.verticalScroll.legendItems = this.GetLegendItems(true);
 			this.horizontalScroll.legendItems = this.GetLegendItems(false);
 			// The measurements above assume series run down the rows. Vertical orientation swaps
@@ -1190,7 +1190,7 @@ namespace DravoTec.WebForms
 		{
 			Size size = new Size(0, 0);
 			int num = 0;
-			for (int num2 = 0; num2 < seriesCount; num2++)
+			for (int shownIndex = 0; shownIndex < seriesCount; shownIndex++)
 			{
 				// Skips hidden series so that every shown series' axis labels are measured.
 				// seriesCount already counts only shown series, so the inner loop does not run
@@ -1211,13 +1211,13 @@ namespace DravoTec.WebForms
 				}
 				num++;
 			}
-			int num3 = scaleInfo.LogicalToPhysical(2);
-			int num4 = scaleInfo.LogicalToPhysical(1);
-			int num5 = (int)gx.GetFontHeight(font);
+			int verticalPadding = scaleInfo.LogicalToPhysical(2);
+			int padding = scaleInfo.LogicalToPhysical(1);
+			int fontHeight = (int)gx.GetFontHeight(font);
 			// One logical unit of padding on each side plus 1 pixel for the grid line. Two units
 			// of padding are used vertically.
-			this.cellWidth = size.Width + num4 * 2 + 1;
-			this.cellHeight = num5 + num3 * 2 + 1;
+			this.cellWidth = size.Width + padding * 2 + 1;
+			this.cellHeight = fontHeight + verticalPadding * 2 + 1;
 			if (!this.showMarkers)
 			{
 				this.verticalScroll.offset = this.horizontalScroll.offset = 0;
@@ -1234,11 +1234,11 @@ namespace DravoTec.WebForms
 			}
 			// Room for the marker: a cell height, a margin and the marker size, which is a third
 			// of the cell height, the same size DrawMarker uses.
-			int num9 = this.cellHeight + num4 + this.cellHeight / 3;
+			int markerOffset = this.cellHeight + padding + this.cellHeight / 3;
 			// The marker goes on whichever axis lists the items that carry distinct colours: the
 			// point headers when the gallery colours each point, otherwise the series rows.
-			this.verticalScroll.offset = !flag ? num9 : 0;
-			this.horizontalScroll.offset = flag ? num9 : 0;
+			this.verticalScroll.offset = !flag ? markerOffset : 0;
+			this.horizontalScroll.offset = flag ? markerOffset : 0;
 		}
 
 		void MeasureLabels(IGraphicsEx gx, ScaleInfoBase scaleInfo, Font font)
@@ -1332,16 +1332,16 @@ namespace DravoTec.WebForms
 				// Columns that do not fit, rounded up below. Example: 10 points, cellWidth 40,
 				// labelWidth 60, width 300 gives (400+60-300)/40 = 4, so 4 columns scroll and 6
 				// stay visible.
-				double num3 = ((double)(this.horizontalScroll.totalCount * this.cellWidth + this.verticalScroll.labelWidth) - (double)width) / this.cellWidth;
-				double num4 = ((double)(rowCount * this.cellHeight) - (double)height) / this.cellHeight;
-				num3 = Math.Max(num3, 0.0);
-				num4 = Math.Max(num4, 0.0);
-				int num5 = (int)Math.Ceiling(num3);
-				this.horizontalScroll.scrollPosition = Math.Min(num5, this.horizontalScroll.scrollPosition);
-				this.horizontalScroll.markCount = this.horizontalScroll.totalCount - num5;
-				int num6 = (int)Math.Ceiling(num4);
-				this.verticalScroll.scrollPosition = Math.Min(num6, this.verticalScroll.scrollPosition);
-				this.verticalScroll.markCount = this.verticalScroll.totalCount - num6;
+				double columnOverflow = ((double)(this.horizontalScroll.totalCount * this.cellWidth + this.verticalScroll.labelWidth) - (double)width) / this.cellWidth;
+				double rowOverflow = ((double)(rowCount * this.cellHeight) - (double)height) / this.cellHeight;
+				columnOverflow = Math.Max(columnOverflow, 0.0);
+				rowOverflow = Math.Max(rowOverflow, 0.0);
+				int scrollColumns = (int)Math.Ceiling(columnOverflow);
+				this.horizontalScroll.scrollPosition = Math.Min(scrollColumns, this.horizontalScroll.scrollPosition);
+				this.horizontalScroll.markCount = this.horizontalScroll.totalCount - scrollColumns;
+				int scrollRows = (int)Math.Ceiling(rowOverflow);
+				this.verticalScroll.scrollPosition = Math.Min(scrollRows, this.verticalScroll.scrollPosition);
+				this.verticalScroll.markCount = this.verticalScroll.totalCount - scrollRows;
 				if ( this.chartSizeMode )
 				{
 					if ( !this.isVertical )

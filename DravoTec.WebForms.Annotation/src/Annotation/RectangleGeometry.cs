@@ -164,32 +164,32 @@ namespace DravoTec.WebForms.Annotation
         internal static void SerializeBounds(bool A_0, IPersistBase A_1, string A_2, ref Rectangle A_3)
         {
             int num = 0;
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
+            int top = 0;
+            int width = 0;
+            int height = 0;
             if (!A_0)
             {
                 A_1.Serialize(A_2 + "Left", ref num, 0);
-                A_1.Serialize(A_2 + "Top", ref num2, 0);
-                A_1.Serialize(A_2 + "Width", ref num3, 0);
-                A_1.Serialize(A_2 + "Height", ref num4, 0);
+                A_1.Serialize(A_2 + "Top", ref top, 0);
+                A_1.Serialize(A_2 + "Width", ref width, 0);
+                A_1.Serialize(A_2 + "Height", ref height, 0);
                 // Fields are assigned only after all four reads, so the rectangle is replaced as a
                 // whole.
                 A_3.X = num;
-                A_3.Y = num2;
-                A_3.Width = num3;
-                A_3.Height = num4;
+                A_3.Y = top;
+                A_3.Width = width;
+                A_3.Height = height;
             }
             else
             {
                 num = A_3.X;
-                num2 = A_3.Y;
-                num3 = A_3.Width;
-                num4 = A_3.Height;
+                top = A_3.Y;
+                width = A_3.Width;
+                height = A_3.Height;
                 A_1.Serialize(A_2 + "Left", ref num, 0);
-                A_1.Serialize(A_2 + "Top", ref num2, 0);
-                A_1.Serialize(A_2 + "Width", ref num3, 0);
-                A_1.Serialize(A_2 + "Height", ref num4, 0);
+                A_1.Serialize(A_2 + "Top", ref top, 0);
+                A_1.Serialize(A_2 + "Width", ref width, 0);
+                A_1.Serialize(A_2 + "Height", ref height, 0);
             }
         }
 

@@ -83,27 +83,27 @@ namespace DravoTec.WebForms.Internal
 			icommandcollection.IgnoreDirty = true;
 			// The returned index is for the first image. Each new command takes the next image
 			// index in order.
-			int num2 = commandcollection.AppendImage( bitmap );
+			int imageIndex = commandcollection.AppendImage( bitmap );
 			bitmap.Dispose();
 			Command command = icommandcollection.GetCommandFromIndex( 27 );
-			// Command ids are reserved as one consecutive block of num ids starting at num3.
-			int num3 = icommandcollection.ReserveCommands( num );
-			int[] array2 = new int[ num ];
-			for( int num4 = 0; num4 < num; num4++ )
+			// Command ids are reserved as one consecutive block of num ids starting at commandId.
+			int commandId = icommandcollection.ReserveCommands( num );
+			int[] commandIds = new int[ num ];
+			for( int typeIndex = 0; typeIndex < num; typeIndex++ )
 			{
-				Command command2 = new Command( num3 );
+				Command command2 = new Command( commandId );
 				commandcollection.Add( command2 );
-				command2.ImageIndex = num2++;
-				command2.Text = array[ num4 ];
+				command2.ImageIndex = imageIndex++;
+				command2.Text = array[ typeIndex ];
 				ICommand icommand = command2;
 				icommand.DhtmlResourcesType = galleryType.GetType();
 				icommand.ImageName = ( string )bitmap.Tag;
-				chart.Extensions.RegisterGallery( num3, galleryType, num4 );
-				array2[ num4 ] = num3;
-				num3++;
+				chart.Extensions.RegisterGallery( commandId, galleryType, typeIndex );
+				commandIds[ typeIndex ] = commandId;
+				commandId++;
 			}
 			// The new ids are appended after any sub-commands already listed.
-			command.SubCommands.AddRange( array2 );
+			command.SubCommands.AddRange( commandIds );
 			icommandcollection.IgnoreDirty = flag;
 		}
 		internal static void RemoveSubCommand( Chart chart, int id )

@@ -167,7 +167,7 @@ namespace DravoTec.Designer
 				newName = name;
 			}
 			PropertyInfo property = type.GetProperty(newName);
-			Attribute[] array2;
+			Attribute[] newAttributes;
 			if ((flags & PropertyFilterFlags.c) != 0)
 			{
 				int extraCount;
@@ -185,29 +185,29 @@ namespace DravoTec.Designer
 				// follow, so a later duplicate of the same attribute type takes effect; without c
 				// only the attributes declared on the property are kept and the attributes
 				// argument is dropped.
-				array2 = new Attribute[checked(count + extraCount)];
-				existingAttributes.CopyTo(array2, 0);
+				newAttributes = new Attribute[checked(count + extraCount)];
+				existingAttributes.CopyTo(newAttributes, 0);
 				if (extraCount != 0)
 				{
-					attributes.CopyTo(array2, count);
+					attributes.CopyTo(newAttributes, count);
 				}
 			}
 			else
 			{
 				object[] customAttributes = property.GetCustomAttributes(false);
-				array2 = new Attribute[customAttributes.Length];
-				customAttributes.CopyTo(array2, 0);
+				newAttributes = new Attribute[customAttributes.Length];
+				customAttributes.CopyTo(newAttributes, 0);
 			}
 			if ((flags & PropertyFilterFlags.b) != 0)
 			{
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < newAttributes.Length; i++)
 				{
-					BrowsableAttribute browsable = array2[i] as BrowsableAttribute;
+					BrowsableAttribute browsable = newAttributes[i] as BrowsableAttribute;
 					if (browsable != null)
 					{
 						// Only the first BrowsableAttribute is replaced; if none is present,
 						// nothing is added.
-						array2[i] = new BrowsableAttribute(true);
+						newAttributes[i] = new BrowsableAttribute(true);
 						break;
 					}
 				}
@@ -215,7 +215,7 @@ namespace DravoTec.Designer
 			// The descriptor is rebuilt on the component's own type under newName, so a property
 			// named newName must exist there, or property is null and the lookup of PropertyType
 			// throws.
-			propertyDescriptor = TypeDescriptor.CreateProperty(component.GetType(), newName, property.PropertyType, array2);
+			propertyDescriptor = TypeDescriptor.CreateProperty(component.GetType(), newName, property.PropertyType, newAttributes);
 			if (newName != name)
 			{
 				// Only with flag a is the old entry removed, so a renamed property can appear

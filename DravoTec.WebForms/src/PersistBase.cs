@@ -62,9 +62,9 @@ namespace DravoTec.WebForms
 
     public virtual void CloseAllElements()
     {
-      foreach (object obj2 in this.elementStack)
+      foreach (object element in this.elementStack)
       {
-        this.EndObject(obj2);
+        this.EndObject(element);
       }
     }
 
@@ -365,24 +365,23 @@ namespace DravoTec.WebForms
 
     public bool OpenElement(string name)
     {
-      object obj2 = this.FindObject(name);
-      if (obj2 == null)
+      object item = this.FindObject(name);
+      if (item == null)
       {
         return false;
       }
-      object obj3 = this.LoadObject(obj2);
-      if (obj3 == null)
+      object element = this.LoadObject(item);
+      if (element == null)
       {
         return false;
       }
-      this.elementStack.Push(obj3);
+      this.elementStack.Push(element);
       return true;
     }
 
     public void CloseElement()
     {
-      object obj2 = this.elementStack.Pop();
-      this.ReleaseElement(obj2);
+      this.ReleaseElement(this.elementStack.Pop());
     }
 
     private object ReadCollection(object collection, Type type, ObjFlags objFlags)

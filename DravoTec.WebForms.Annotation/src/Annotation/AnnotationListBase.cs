@@ -35,9 +35,9 @@ namespace DravoTec.WebForms.Annotation
         /// </summary>
         void IDisposable.Dispose()
         {
-            foreach (object obj2 in base.List)
+            foreach (object item in base.List)
             {
-                IDisposable disposable = obj2 as IDisposable;
+                IDisposable disposable = item as IDisposable;
                 if (disposable != null)
                 {
                     disposable.Dispose();
@@ -55,10 +55,10 @@ namespace DravoTec.WebForms.Annotation
         protected override void OnInsert(int index, object value)
         {
             base.OnInsert(index, value);
-            AnnotationObject obj2 = value as AnnotationObject;
-            if (obj2 != null)
+            AnnotationObject annotation = value as AnnotationObject;
+            if (annotation != null)
             {
-                obj2.SetOwner(this.annotations);
+                annotation.SetOwner(this.annotations);
             }
             this.isDirty = true;
         }
@@ -115,10 +115,10 @@ namespace DravoTec.WebForms.Annotation
         {
             for (int i = base.Count - 1; i >= 0; i--)
             {
-                AnnotationObject obj2 = this[i];
-                if ((lpwHitState = obj2.HitTestPixel(ptMouse)) > HitFlag.hfNone)
+                AnnotationObject annotation = this[i];
+                if ((lpwHitState = annotation.HitTestPixel(ptMouse)) > HitFlag.hfNone)
                 {
-                    return obj2;
+                    return annotation;
                 }
             }
             return null;

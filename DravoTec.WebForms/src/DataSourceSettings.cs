@@ -480,20 +480,20 @@ namespace DravoTec.WebForms
 						case FieldUsage.Label:
 							if(!isDBNull && labelsX != null)
 							{
-								string val1 = VariantToString(obj_type, val, aXRef);
+								string labelText = VariantToString(obj_type, val, aXRef);
 								// One label field that is not transposed is written straight to
 								// the label slot. Several fields are joined with LabelSeparator,
 								// for example "Jan - 2024" from two fields, and stored after the
 								// row in the block below.
 								if(info.LabelCount == 1 && !transpose)
 								{
-									labelsX[labelIndex] = val1;
+									labelsX[labelIndex] = labelText;
 								}
 								else
 								{
 									if(sbLabX.Length != 0)
 										sbLabX.Append(LabelSeparator);
-									sbLabX.Append(val1);
+									sbLabX.Append(labelText);
 								}
 							}
 							break;
@@ -501,16 +501,16 @@ namespace DravoTec.WebForms
 						case FieldUsage.KeyLabel:
 							if(!isDBNull && labelsYFrom != null)
 							{
-								string val1 = VariantToString(obj_type, val, aXRef);
+								string keyLabelText = VariantToString(obj_type, val, aXRef);
 								if(info.KeyLabelCount == 1 && !transpose)
 								{
-									labelsYFrom[labelIndex] = val1;
+									labelsYFrom[labelIndex] = keyLabelText;
 								}
 								else
 								{
 									if(sbLabValuesFrom.Length != 0)
 										sbLabValuesFrom.Append(LabelSeparator);
-									sbLabValuesFrom.Append(val1);
+									sbLabValuesFrom.Append(keyLabelText);
 								}
 							}
 							break;

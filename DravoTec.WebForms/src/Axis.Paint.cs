@@ -35,20 +35,20 @@ namespace DravoTec.WebForms
                 }
                 return null;
             }
-            int num2 = y;
+            int pixel = y;
             // Horizontal axes map the x coordinate to a value and vertical axes the y coordinate;
             // the bounds test is inclusive at both ends, so a value on a shared boundary matches
             // the later section.
             if (this.IsHorizontal(painter.m_scaleInfo))
             {
-                num2 = x;
+                pixel = x;
             }
-            double num3 = this.PixelToValue(num2);
+            double value = this.PixelToValue(pixel);
             AxisSection axisSection2;
             while (num >= 0)
             {
                 axisSection2 = this.sections[num];
-                if (num3 >= axisSection2.From && num3 <= axisSection2.To)
+                if (value >= axisSection2.From && value <= axisSection2.To)
                 {
                     return axisSection2;
                 }

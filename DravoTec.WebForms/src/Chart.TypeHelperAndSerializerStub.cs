@@ -232,10 +232,10 @@ namespace DravoTec.WebForms
             if (num >= 0)
             {
                 num += prefix.Length;
-                int num2 = typeName.IndexOf('.', num);
-                if (num2 >= 0)
+                int segmentEnd = typeName.IndexOf('.', num);
+                if (segmentEnd >= 0)
                 {
-                    typeName = typeName.Remove(num, num2 - num);
+                    typeName = typeName.Remove(num, segmentEnd - num);
                     typeName = typeName.Insert(num, TypeHelper.GetNamespaceName());
                 }
             }

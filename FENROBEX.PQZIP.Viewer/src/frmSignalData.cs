@@ -131,42 +131,42 @@ namespace FENROBEX.PQZIP.Viewer
             // element of every node array lands here and is never shown; Value and Translation
             // stay empty until UpdateValue sets them by field name. Adding or reordering columns
             // shifts where those array elements go.
-            TreeListColumn treeListColumn3 = signalTreeList.Columns.Add();
-            treeListColumn3.OptionsColumn.ReadOnly = true;
-            treeListColumn3.OptionsColumn.AllowEdit = false;
-            treeListColumn3.Name = "blank";
-            treeListColumn3.Width = 5;
-            treeListColumn3.Caption = "blank";
-            treeListColumn3.FieldName = "blank";
-            treeListColumn3.Visible = false;
+            TreeListColumn blankColumn = signalTreeList.Columns.Add();
+            blankColumn.OptionsColumn.ReadOnly = true;
+            blankColumn.OptionsColumn.AllowEdit = false;
+            blankColumn.Name = "blank";
+            blankColumn.Width = 5;
+            blankColumn.Caption = "blank";
+            blankColumn.FieldName = "blank";
+            blankColumn.Visible = false;
             treeListColumn.OptionsColumn.AllowMove = false;
 
-            TreeListColumn treeListColumn2 = signalTreeList.Columns.Add();
-            treeListColumn2.OptionsColumn.ReadOnly = true;
-            treeListColumn2.OptionsColumn.AllowEdit = false;
-            treeListColumn2.Name = ColumnHeaders.Value.ToString();
-            treeListColumn2.Caption = "Value";
-            treeListColumn2.FieldName = ColumnHeaders.Value.ToString();
-            treeListColumn2.Visible = true;
-            treeListColumn2.VisibleIndex = signalTreeList.Columns.Count;
-            treeListColumn2.OptionsColumn.AllowSize = true;
-            treeListColumn2.Width = 70;
-            treeListColumn2.OptionsColumn.AllowMove = false;
-            treeListColumn2.OptionsColumn.AllowSort = false;
+            TreeListColumn valueColumn = signalTreeList.Columns.Add();
+            valueColumn.OptionsColumn.ReadOnly = true;
+            valueColumn.OptionsColumn.AllowEdit = false;
+            valueColumn.Name = ColumnHeaders.Value.ToString();
+            valueColumn.Caption = "Value";
+            valueColumn.FieldName = ColumnHeaders.Value.ToString();
+            valueColumn.Visible = true;
+            valueColumn.VisibleIndex = signalTreeList.Columns.Count;
+            valueColumn.OptionsColumn.AllowSize = true;
+            valueColumn.Width = 70;
+            valueColumn.OptionsColumn.AllowMove = false;
+            valueColumn.OptionsColumn.AllowSort = false;
 
 
-            TreeListColumn treeListColumn1 = signalTreeList.Columns.Add();
-            treeListColumn1.OptionsColumn.ReadOnly = true;
-            treeListColumn1.OptionsColumn.AllowEdit = false;
-            treeListColumn1.Name = ColumnHeaders.Translation.ToString();
-            treeListColumn1.Caption = "Translation";
-            treeListColumn1.FieldName = ColumnHeaders.Translation.ToString();
-            treeListColumn1.Visible = true;
-            treeListColumn1.VisibleIndex = signalTreeList.Columns.Count;
-            treeListColumn1.OptionsColumn.AllowSize = true;
-            treeListColumn1.Width = 70;
-            treeListColumn1.OptionsColumn.AllowMove = false;
-            treeListColumn1.OptionsColumn.AllowSort = false;
+            TreeListColumn translationColumn = signalTreeList.Columns.Add();
+            translationColumn.OptionsColumn.ReadOnly = true;
+            translationColumn.OptionsColumn.AllowEdit = false;
+            translationColumn.Name = ColumnHeaders.Translation.ToString();
+            translationColumn.Caption = "Translation";
+            translationColumn.FieldName = ColumnHeaders.Translation.ToString();
+            translationColumn.Visible = true;
+            translationColumn.VisibleIndex = signalTreeList.Columns.Count;
+            translationColumn.OptionsColumn.AllowSize = true;
+            translationColumn.Width = 70;
+            translationColumn.OptionsColumn.AllowMove = false;
+            translationColumn.OptionsColumn.AllowSort = false;
         }
 
         /// <summary>
@@ -221,26 +221,26 @@ namespace FENROBEX.PQZIP.Viewer
                 TreeListNode node = signalTreeList.AppendNode(new object[] { "Signal", "Signal" }, null);
                 BinaryCurrentVoltageSignal signal = _Signal as BinaryCurrentVoltageSignal;
 
-                TreeListNode node2 = signalTreeList.AppendNode(new object[] { "Compression", "Compression" }, node);
-                UpdateValue(node2, ColumnHeaders.Value, signal.CompressionType);
+                TreeListNode rowNode = signalTreeList.AppendNode(new object[] { "Compression", "Compression" }, node);
+                UpdateValue(rowNode, ColumnHeaders.Value, signal.CompressionType);
 
-                node2 = signalTreeList.AppendNode(new object[] { "Maximum Harmony", "Maximum Harmony" }, node);
-                UpdateValue(node2, ColumnHeaders.Value, signal.MaxHarmonic);
+                rowNode = signalTreeList.AppendNode(new object[] { "Maximum Harmony", "Maximum Harmony" }, node);
+                UpdateValue(rowNode, ColumnHeaders.Value, signal.MaxHarmonic);
 
-                node2 = signalTreeList.AppendNode(new object[] { "Multiplier", "Multiplier" }, node);
-                UpdateValue(node2, ColumnHeaders.Value, signal.Multiplier);
+                rowNode = signalTreeList.AppendNode(new object[] { "Multiplier", "Multiplier" }, node);
+                UpdateValue(rowNode, ColumnHeaders.Value, signal.Multiplier);
 
-                node2 = signalTreeList.AppendNode(new object[] { "Nominal", "Nominal" }, node);
-                UpdateValue(node2, ColumnHeaders.Value, signal.Nominal);
+                rowNode = signalTreeList.AppendNode(new object[] { "Nominal", "Nominal" }, node);
+                UpdateValue(rowNode, ColumnHeaders.Value, signal.Nominal);
 
-                node2 = signalTreeList.AppendNode(new object[] { "Number of Cycles", "Number of Cycles" }, node);
-                UpdateValue(node2, ColumnHeaders.Value, _Signal.NumberOfCycles);
+                rowNode = signalTreeList.AppendNode(new object[] { "Number of Cycles", "Number of Cycles" }, node);
+                UpdateValue(rowNode, ColumnHeaders.Value, _Signal.NumberOfCycles);
 
-                node2 = signalTreeList.AppendNode(new object[] { "Phase", "Phase" }, node);
-                UpdateValue(node2, ColumnHeaders.Value, signal.Phase);
+                rowNode = signalTreeList.AppendNode(new object[] { "Phase", "Phase" }, node);
+                UpdateValue(rowNode, ColumnHeaders.Value, signal.Phase);
 
-                node2 = signalTreeList.AppendNode(new object[] { "Tolerance", "Tolerance" }, node);
-                UpdateValue(node2, ColumnHeaders.Value, signal.Tolerance);
+                rowNode = signalTreeList.AppendNode(new object[] { "Tolerance", "Tolerance" }, node);
+                UpdateValue(rowNode, ColumnHeaders.Value, signal.Tolerance);
 
                 if (signal.HarmonicsList.Length > 0)
                 {
@@ -249,12 +249,12 @@ namespace FENROBEX.PQZIP.Viewer
                     Dictionary<int, Harmonic>.Enumerator enumerator = signal.GetHarmonicEnumarator();
                     bool flag = true;
                     int num = 0;
-                    int num2 = signal.Harmonics.Count;
+                    int harmonicCount = signal.Harmonics.Count;
                     // Percent per harmonic. For example, 4 harmonics give 25 and reports of 25,
                     // 50, 75, 100. With 3, the truncated sums can stop at 99, which the final
                     // report below covers.
-                    double num3 = (1.0 / ((double)num2)) * 100.0;
-                    double num4 = 0.0;
+                    double percentPerHarmonic = (1.0 / ((double)harmonicCount)) * 100.0;
+                    double progress = 0.0;
                     while (enumerator.MoveNext())
                     {
                         if (flag)
@@ -262,53 +262,53 @@ namespace FENROBEX.PQZIP.Viewer
                             num = enumerator.Current.Value.Cycles;
                             flag = false;
                         }
-                        TreeListNode node3 = signalTreeList.AppendNode(new object[] { "Harmony " + enumerator.Current.Key.ToString(), "Harmony" }, node);
+                        TreeListNode harmonicNode = signalTreeList.AppendNode(new object[] { "Harmony " + enumerator.Current.Key.ToString(), "Harmony" }, node);
                         // Data holds triples of cycles, real and image words. The two ++i plus the
                         // loop's i++ advance by three per pass, so the length must be a multiple
                         // of three to stay in range.
                         for (int i = 0; i < enumerator.Current.Value.Data.Length; i++)
                         {
-                            node2 = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, node3);
-                            UpdateValue(node2, ColumnHeaders.Value, enumerator.Current.Value.Data[i]);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, harmonicNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, enumerator.Current.Value.Data[i]);
 
-                            node2 = signalTreeList.AppendNode(new object[] { "Real", "Real" }, node3);
-                            UpdateValue(node2, ColumnHeaders.Value, enumerator.Current.Value.Data[++i]);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Real", "Real" }, harmonicNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, enumerator.Current.Value.Data[++i]);
                             ushort value = enumerator.Current.Value.Data[i];
                             // Translation shows the converted float next to the raw word in Value.
-                            float num7 = FENROBEXConverters.Convert511ToFloat(value);
-                            UpdateValue(node2, ColumnHeaders.Translation, num7);
+                            float convertedValue = FENROBEXConverters.Convert511ToFloat(value);
+                            UpdateValue(rowNode, ColumnHeaders.Translation, convertedValue);
 
-                            node2 = signalTreeList.AppendNode(new object[] { "Image", "Image" }, node3);
-                            UpdateValue(node2, ColumnHeaders.Value, enumerator.Current.Value.Data[++i]);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Image", "Image" }, harmonicNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, enumerator.Current.Value.Data[++i]);
                             value = enumerator.Current.Value.Data[i];
-                            num7 = FENROBEXConverters.Convert511ToFloat(value);
-                            UpdateValue(node2, ColumnHeaders.Translation, num7);
+                            convertedValue = FENROBEXConverters.Convert511ToFloat(value);
+                            UpdateValue(rowNode, ColumnHeaders.Translation, convertedValue);
                         }
-                        int num5 = 0;
+                        int harmonicGap = 0;
                         if ((enumerator.Current.Key - 1) <= 0)
                         {
-                            num5 = 1;
+                            harmonicGap = 1;
                         }
                         else
                         {
-                            num5 = enumerator.Current.Key - (enumerator.Current.Key - 1) - 1;
+                            harmonicGap = enumerator.Current.Key - (enumerator.Current.Key - 1) - 1;
                         }
-                        while (num5 > 255)
+                        while (harmonicGap > 255)
                         {
-                            node3 = signalTreeList.AppendNode(new object[] { "Harmony 255", "Harmony" }, node);
-                            node2 = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, node3);
-                            UpdateValue(node2, ColumnHeaders.Value, num);
+                            harmonicNode = signalTreeList.AppendNode(new object[] { "Harmony 255", "Harmony" }, node);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, harmonicNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, num);
 
-                            node2 = signalTreeList.AppendNode(new object[] { "Real", "Real" }, node3);
-                            UpdateValue(node2, ColumnHeaders.Value, 0);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Real", "Real" }, harmonicNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, 0);
 
-                            node2 = signalTreeList.AppendNode(new object[] { "Image", "Image" }, node3);
-                            UpdateValue(node2, ColumnHeaders.Value, 0);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Image", "Image" }, harmonicNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, 0);
 
-                            num5 -= 255;
+                            harmonicGap -= 255;
                         }
-                        num4 += num3;
-                        NotifyProgressChanged((int)num4);
+                        progress += percentPerHarmonic;
+                        NotifyProgressChanged((int)progress);
                         // Pumps pending window messages between harmonics so the tree and any
                         // progress display repaint during a long fill.
                         Application.DoEvents();
@@ -318,91 +318,90 @@ namespace FENROBEX.PQZIP.Viewer
             }
             else if (_Signal is BinaryFrequencySignal)
             {
-                TreeListNode node4 = signalTreeList.AppendNode(new object[] { "Signal", "Signal" }, null);
+                TreeListNode signalNode = signalTreeList.AppendNode(new object[] { "Signal", "Signal" }, null);
                 BinaryFrequencySignal binaryFrequencySignal = _Signal as BinaryFrequencySignal;
 
-                TreeListNode node5 = signalTreeList.AppendNode(new object[] { "Nominal", "Nominal" }, node4);
-                UpdateValue(node5, ColumnHeaders.Value, binaryFrequencySignal.Nominal);
+                TreeListNode rowNode = signalTreeList.AppendNode(new object[] { "Nominal", "Nominal" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binaryFrequencySignal.Nominal);
 
-                node5 = signalTreeList.AppendNode(new object[] { "Tolerance", "Tolerance" }, node4);
-                UpdateValue(node5, ColumnHeaders.Value, binaryFrequencySignal.Tolerance);
+                rowNode = signalTreeList.AppendNode(new object[] { "Tolerance", "Tolerance" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binaryFrequencySignal.Tolerance);
 
-                node5 = signalTreeList.AppendNode(new object[] { "Is 64Bit", "Is 64bit" }, node4);
-                UpdateValue(node5, ColumnHeaders.Value, binaryFrequencySignal.IsValues64Bit);
+                rowNode = signalTreeList.AppendNode(new object[] { "Is 64Bit", "Is 64bit" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binaryFrequencySignal.IsValues64Bit);
 
                 if ((binaryFrequencySignal.CycleVector != null) && (binaryFrequencySignal.CycleVector.Length > 0))
                 {
                     int length = binaryFrequencySignal.CycleVector.Length;
-                    double num10 = (1.0 / ((double)length)) * 100.0;
-                    double num11 = 0.0;
-                    TreeListNode node6 = signalTreeList.AppendNode(new object[] { "FrequencyValues", "Frequency Values" }, node4);
+                    double percentPerValue = (1.0 / ((double)length)) * 100.0;
+                    double progress = 0.0;
+                    TreeListNode valuesNode = signalTreeList.AppendNode(new object[] { "FrequencyValues", "Frequency Values" }, signalNode);
                     for (int j = 0; j < binaryFrequencySignal.CycleVector.Length; j++)
                     {
-                        node5 = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, node6);
-                        UpdateValue(node5, ColumnHeaders.Value, binaryFrequencySignal.CycleVector[j]);
+                        rowNode = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, valuesNode);
+                        UpdateValue(rowNode, ColumnHeaders.Value, binaryFrequencySignal.CycleVector[j]);
 
-                        node5 = signalTreeList.AppendNode(new object[] { "Value", "Value" }, node6);
+                        rowNode = signalTreeList.AppendNode(new object[] { "Value", "Value" }, valuesNode);
                         // Values are scaled by Nominal. For example, 1.002 with a nominal of 50
                         // shows 50.1. Values must be at least as long as CycleVector.
-                        double num13 = binaryFrequencySignal.Values[j] * binaryFrequencySignal.Nominal;
-                        UpdateValue(node5, ColumnHeaders.Value, num13);
+                        UpdateValue(rowNode, ColumnHeaders.Value, binaryFrequencySignal.Values[j] * binaryFrequencySignal.Nominal);
 
-                        num11 += num10;
-                        NotifyProgressChanged((int)num11);
+                        progress += percentPerValue;
+                        NotifyProgressChanged((int)progress);
                     }
                 }
                 else
                 {
-                    int num14 = binaryFrequencySignal.OriginalData.Length;
-                    double num15 = (1.0 / ((double)num14)) * 100.0;
-                    double num16 = 0.0;
-                    TreeListNode node7 = signalTreeList.AppendNode(new object[] { "FrequencyValues", "Frequency Values" }, node4);
+                    int dataLength = binaryFrequencySignal.OriginalData.Length;
+                    double percentPerValue = (1.0 / ((double)dataLength)) * 100.0;
+                    double progress = 0.0;
+                    TreeListNode valuesNode = signalTreeList.AppendNode(new object[] { "FrequencyValues", "Frequency Values" }, signalNode);
                     // OriginalData alternates cycle and value entries. Each pass reads two, one
                     // through k++ and one through the loop's own increment.
                     for (int k = 0; k < binaryFrequencySignal.OriginalData.Length; k++)
                     {
-                        node5 = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, node7);
-                        UpdateValue(node5, ColumnHeaders.Value, binaryFrequencySignal.OriginalData[k++]);
+                        rowNode = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, valuesNode);
+                        UpdateValue(rowNode, ColumnHeaders.Value, binaryFrequencySignal.OriginalData[k++]);
 
-                        node5 = signalTreeList.AppendNode(new object[] { "Value", "Value" }, node7);
-                        UpdateValue(node5, ColumnHeaders.Value, binaryFrequencySignal.OriginalData[k]);
+                        rowNode = signalTreeList.AppendNode(new object[] { "Value", "Value" }, valuesNode);
+                        UpdateValue(rowNode, ColumnHeaders.Value, binaryFrequencySignal.OriginalData[k]);
 
-                        num16 += num15;
-                        NotifyProgressChanged((int)num16);
+                        progress += percentPerValue;
+                        NotifyProgressChanged((int)progress);
                     }
                 }
-                node4.Expanded = true;
+                signalNode.Expanded = true;
             }
             else if (_Signal is BinaryIODigitalSignal)
             {
-                TreeListNode node8 = signalTreeList.AppendNode(new object[] { "Signal", "Signal" }, null);
+                TreeListNode signalNode = signalTreeList.AppendNode(new object[] { "Signal", "Signal" }, null);
                 BinaryIODigitalSignal binaryIODigitalSignal = _Signal as BinaryIODigitalSignal;
 
-                TreeListNode node9 = signalTreeList.AppendNode(new object[] { "Paramater", "Paramater" }, node8);
-                UpdateValue(node9, ColumnHeaders.Value, binaryIODigitalSignal.Paramater);
+                TreeListNode rowNode = signalTreeList.AppendNode(new object[] { "Paramater", "Paramater" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binaryIODigitalSignal.Paramater);
 
-                node9 = signalTreeList.AppendNode(new object[] { "SignalType", "SignalType" }, node8);
-                UpdateValue(node9, ColumnHeaders.Value, binaryIODigitalSignal.SignalType);
+                rowNode = signalTreeList.AppendNode(new object[] { "SignalType", "SignalType" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binaryIODigitalSignal.SignalType);
 
-                node9 = signalTreeList.AppendNode(new object[] { "Number of Cycles", "Number of Cycles" }, node8);
-                UpdateValue(node9, ColumnHeaders.Value, binaryIODigitalSignal.NumberOfCycles);
+                rowNode = signalTreeList.AppendNode(new object[] { "Number of Cycles", "Number of Cycles" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binaryIODigitalSignal.NumberOfCycles);
 
-                node9 = signalTreeList.AppendNode(new object[] { "Number of Channels", "NumberOfChannels" }, node8);
-                UpdateValue(node9, ColumnHeaders.Value, (binaryIODigitalSignal.Channels != null) ? binaryIODigitalSignal.Channels.Count : 0);
+                rowNode = signalTreeList.AppendNode(new object[] { "Number of Channels", "NumberOfChannels" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, (binaryIODigitalSignal.Channels != null) ? binaryIODigitalSignal.Channels.Count : 0);
 
                 if ((binaryIODigitalSignal.Channels != null) && (binaryIODigitalSignal.Channels.Count > 0))
                 {
-                    int num17 = binaryIODigitalSignal.Channels.Count;
-                    double num18 = (1.0 / ((double)num17)) * 100.0;
-                    double num19 = 0.0;
-                    TreeListNode node10 = signalTreeList.AppendNode(new object[] { "DigitalValues", "Digital Values" }, node8);
+                    int channelCount = binaryIODigitalSignal.Channels.Count;
+                    double percentPerChannel = (1.0 / ((double)channelCount)) * 100.0;
+                    double progress = 0.0;
+                    TreeListNode valuesNode = signalTreeList.AppendNode(new object[] { "DigitalValues", "Digital Values" }, signalNode);
                     List<int> list = binaryIODigitalSignal.Channels.ToList<int>();
                     for (int m = 0; m < list.Count; m++)
                     {
                         BinaryIODigitalSignal.BinaryIODigitalChannel channel = binaryIODigitalSignal.GetChannel(list[m]);
                         // Channel keys are shown one-based here, so key 0 appears as "Channel 1",
                         // and in the set's own order.
-                        TreeListNode node11 = signalTreeList.AppendNode(new object[] { "Channel " + (list[m] + 1).ToString(), "Channel" }, node10);
+                        TreeListNode channelNode = signalTreeList.AppendNode(new object[] { "Channel " + (list[m] + 1).ToString(), "Channel" }, valuesNode);
                         for (int n = 0; n < channel.Data.Length; n++)
                         {
                             // Reads (cycles, value) pairs. An odd trailing entry is dropped: with
@@ -411,121 +410,121 @@ namespace FENROBEX.PQZIP.Viewer
                             {
                                 break;
                             }
-                            node9 = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, node11);
-                            UpdateValue(node9, ColumnHeaders.Value, channel.Data[n++]);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, channelNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, channel.Data[n++]);
 
-                            node9 = signalTreeList.AppendNode(new object[] { "Value", "Value" }, node11);
-                            UpdateValue(node9, ColumnHeaders.Value, channel.Data[n]);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Value", "Value" }, channelNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, channel.Data[n]);
                         }
                     }
-                    num19 += num18;
-                    NotifyProgressChanged((int)num19);
+                    progress += percentPerChannel;
+                    NotifyProgressChanged((int)progress);
                 }
-                node8.Expanded = true;
+                signalNode.Expanded = true;
             }
             else if (_Signal is BinarySimpleParameterSignal)
             {
-                TreeListNode node12 = signalTreeList.AppendNode(new object[] { "Signal", "Signal" }, null);
+                TreeListNode signalNode = signalTreeList.AppendNode(new object[] { "Signal", "Signal" }, null);
                 BinarySimpleParameterSignal binarySimpleParameterSignal = _Signal as BinarySimpleParameterSignal;
 
-                TreeListNode node13 = signalTreeList.AppendNode(new object[] { "Paramater", "Paramater" }, node12);
-                UpdateValue(node13, ColumnHeaders.Value, binarySimpleParameterSignal.Paramater);
+                TreeListNode rowNode = signalTreeList.AppendNode(new object[] { "Paramater", "Paramater" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binarySimpleParameterSignal.Paramater);
 
-                node13 = signalTreeList.AppendNode(new object[] { "SignalType", "SignalType" }, node12);
-                UpdateValue(node13, ColumnHeaders.Value, binarySimpleParameterSignal.SignalType);
+                rowNode = signalTreeList.AppendNode(new object[] { "SignalType", "SignalType" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binarySimpleParameterSignal.SignalType);
 
-                node13 = signalTreeList.AppendNode(new object[] { "Number of Cycles", "Number of Cycles" }, node12);
-                UpdateValue(node13, ColumnHeaders.Value, binarySimpleParameterSignal.NumberOfCycles);
+                rowNode = signalTreeList.AppendNode(new object[] { "Number of Cycles", "Number of Cycles" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, binarySimpleParameterSignal.NumberOfCycles);
 
-                node13 = signalTreeList.AppendNode(new object[] { "Number of Channels", "NumberOfChannels" }, node12);
-                UpdateValue(node13, ColumnHeaders.Value, (binarySimpleParameterSignal.Channels != null) ? binarySimpleParameterSignal.Channels.Count : 0);
+                rowNode = signalTreeList.AppendNode(new object[] { "Number of Channels", "NumberOfChannels" }, signalNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, (binarySimpleParameterSignal.Channels != null) ? binarySimpleParameterSignal.Channels.Count : 0);
 
                 if ((binarySimpleParameterSignal.Channels != null) && (binarySimpleParameterSignal.Channels.Count > 0))
                 {
-                    int num22 = binarySimpleParameterSignal.Channels.Count;
-                    double num23 = (1.0 / ((double)num22)) * 100.0;
-                    double num24 = 0.0;
-                    TreeListNode node14 = signalTreeList.AppendNode(new object[] { "AnalogValues", "Analog Values" }, node12);
-                    List<int> list2 = binarySimpleParameterSignal.Channels.ToList<int>();
+                    int channelCount = binarySimpleParameterSignal.Channels.Count;
+                    double percentPerChannel = (1.0 / ((double)channelCount)) * 100.0;
+                    double progress = 0.0;
+                    TreeListNode valuesNode = signalTreeList.AppendNode(new object[] { "AnalogValues", "Analog Values" }, signalNode);
+                    List<int> channelKeys = binarySimpleParameterSignal.Channels.ToList<int>();
                     // Channels are listed in ascending key order and labelled with the key as-is,
                     // unlike the digital branch.
-                    list2.Sort();
-                    for (int num25 = 0; num25 < list2.Count; num25++)
+                    channelKeys.Sort();
+                    for (int channelIndex = 0; channelIndex < channelKeys.Count; channelIndex++)
                     {
-                        TreeListNode node15 = signalTreeList.AppendNode(new object[] { "Channel " + list2[num25].ToString(), "Channel" }, node14);
+                        TreeListNode channelNode = signalTreeList.AppendNode(new object[] { "Channel " + channelKeys[channelIndex].ToString(), "Channel" }, valuesNode);
 
-                        TreeListNode node16 = signalTreeList.AppendNode(new object[] { "Parameter Type", "ParameterType" }, node15);
-                        UpdateValue(node16, ColumnHeaders.Value, binarySimpleParameterSignal[list2[num25]].ParameterType);
+                        TreeListNode parameterTypeNode = signalTreeList.AppendNode(new object[] { "Parameter Type", "ParameterType" }, channelNode);
+                        UpdateValue(parameterTypeNode, ColumnHeaders.Value, binarySimpleParameterSignal[channelKeys[channelIndex]].ParameterType);
 
-                        ushort[] cycles = binarySimpleParameterSignal[list2[num25]].Cycles;
-                        double[] values = binarySimpleParameterSignal[list2[num25]].Values;
+                        ushort[] cycles = binarySimpleParameterSignal[channelKeys[channelIndex]].Cycles;
+                        double[] values = binarySimpleParameterSignal[channelKeys[channelIndex]].Values;
                         // cycles and values are parallel arrays; values must be at least as long
                         // as cycles.
-                        for (int num26 = 0; num26 < cycles.Length; num26++)
+                        for (int cycleIndex = 0; cycleIndex < cycles.Length; cycleIndex++)
                         {
-                            node13 = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, node15);
-                            UpdateValue(node13, ColumnHeaders.Value, cycles[num26]);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Cycles", "Cycles" }, channelNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, cycles[cycleIndex]);
 
-                            node13 = signalTreeList.AppendNode(new object[] { "Value", "Value" }, node15);
-                            UpdateValue(node13, ColumnHeaders.Value, values[num26]);
+                            rowNode = signalTreeList.AppendNode(new object[] { "Value", "Value" }, channelNode);
+                            UpdateValue(rowNode, ColumnHeaders.Value, values[cycleIndex]);
                         }
                     }
-                    num24 += num23;
-                    NotifyProgressChanged((int)num24);
+                    progress += percentPerChannel;
+                    NotifyProgressChanged((int)progress);
                 }
-                node12.Expanded = true;
+                signalNode.Expanded = true;
             }
             else if (_Event is SystemEvent)
             {
-                TreeListNode node17 = signalTreeList.AppendNode(new object[] { "Event", "Event" }, null);
-                SystemEvent event2 = _Event as SystemEvent;
+                TreeListNode eventNode = signalTreeList.AppendNode(new object[] { "Event", "Event" }, null);
+                SystemEvent systemEvent = _Event as SystemEvent;
 
-                TreeListNode node18 = signalTreeList.AppendNode(new object[] { "Code", "Code" }, node17);
-                UpdateValue(node18, ColumnHeaders.Value, event2.Code);
+                TreeListNode rowNode = signalTreeList.AppendNode(new object[] { "Code", "Code" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, systemEvent.Code);
 
-                node18 = signalTreeList.AppendNode(new object[] { "ID", "ID" }, node17);
-                UpdateValue(node18, ColumnHeaders.Value, event2.ID);
+                rowNode = signalTreeList.AppendNode(new object[] { "ID", "ID" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, systemEvent.ID);
 
-                node18 = signalTreeList.AppendNode(new object[] { "Severity", "Severity" }, node17);
-                UpdateValue(node18, ColumnHeaders.Value, event2.Severity);
+                rowNode = signalTreeList.AppendNode(new object[] { "Severity", "Severity" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, systemEvent.Severity);
 
-                node18 = signalTreeList.AppendNode(new object[] { "Start Time", "StartTime" }, node17);
-                UpdateValue(node18, ColumnHeaders.Value, event2.StartTime);
+                rowNode = signalTreeList.AppendNode(new object[] { "Start Time", "StartTime" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, systemEvent.StartTime);
 
-                node18 = signalTreeList.AppendNode(new object[] { "End Time", "EndTime" }, node17);
-                UpdateValue(node18, ColumnHeaders.Value, event2.EndTime);
+                rowNode = signalTreeList.AppendNode(new object[] { "End Time", "EndTime" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, systemEvent.EndTime);
 
-                node18 = signalTreeList.AppendNode(new object[] { "Duration", "Duration" }, node17);
-                UpdateValue(node18, ColumnHeaders.Value, event2.Duration);
+                rowNode = signalTreeList.AppendNode(new object[] { "Duration", "Duration" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, systemEvent.Duration);
 
-                node18 = signalTreeList.AppendNode(new object[] { "Device MAC Address", "DeviceMACAddress" }, node17);
-                UpdateValue(node18, ColumnHeaders.Value, event2.DeviceMACAdress);
+                rowNode = signalTreeList.AppendNode(new object[] { "Device MAC Address", "DeviceMACAddress" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, systemEvent.DeviceMACAdress);
 
-                node17.Expanded = true;
+                eventNode.Expanded = true;
             }
             else if (_Event is PQEvent)
             {
-                TreeListNode node19 = signalTreeList.AppendNode(new object[] { "Event", "Event" }, null);
-                PQEvent event3 = _Event as PQEvent;
-                TreeListNode node20 = signalTreeList.AppendNode(new object[] { "Code", "Code" }, node19);
-                UpdateValue(node20, ColumnHeaders.Value, event3.Code);
+                TreeListNode eventNode = signalTreeList.AppendNode(new object[] { "Event", "Event" }, null);
+                PQEvent pqEvent = _Event as PQEvent;
+                TreeListNode rowNode = signalTreeList.AppendNode(new object[] { "Code", "Code" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, pqEvent.Code);
 
-                node20 = signalTreeList.AppendNode(new object[] { "Severity", "Severity" }, node19);
-                UpdateValue(node20, ColumnHeaders.Value, event3.Severity);
+                rowNode = signalTreeList.AppendNode(new object[] { "Severity", "Severity" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, pqEvent.Severity);
 
-                node20 = signalTreeList.AppendNode(new object[] { "Start Time", "StartTime" }, node19);
-                UpdateValue(node20, ColumnHeaders.Value, event3.StartTime);
+                rowNode = signalTreeList.AppendNode(new object[] { "Start Time", "StartTime" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, pqEvent.StartTime);
 
-                node20 = signalTreeList.AppendNode(new object[] { "End Time", "EndTime" }, node19);
-                UpdateValue(node20, ColumnHeaders.Value, event3.EndTime);
+                rowNode = signalTreeList.AppendNode(new object[] { "End Time", "EndTime" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, pqEvent.EndTime);
 
-                node20 = signalTreeList.AppendNode(new object[] { "Duration", "Duration" }, node19);
-                UpdateValue(node20, ColumnHeaders.Value, event3.Duration);
+                rowNode = signalTreeList.AppendNode(new object[] { "Duration", "Duration" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, pqEvent.Duration);
 
-                node20 = signalTreeList.AppendNode(new object[] { "Device MAC Address", "DeviceMACAddress" }, node19);
-                UpdateValue(node20, ColumnHeaders.Value, event3.DeviceMACAdress);
+                rowNode = signalTreeList.AppendNode(new object[] { "Device MAC Address", "DeviceMACAddress" }, eventNode);
+                UpdateValue(rowNode, ColumnHeaders.Value, pqEvent.DeviceMACAdress);
 
-                node19.Expanded = true;
+                eventNode.Expanded = true;
             }
             // Always reports completion, including when no branch matched or the truncated running
             // sums stopped short of 100.

@@ -35,7 +35,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
         private void Calculate()
         {
             double num;
-            double num2;
+            double samplesPerSecond;
             // An empty box or no selected unit leaves the previous result shown and raises no
             // event.
             if (!string.IsNullOrEmpty(this.txtValue.Text) && (this.cboUnit.EditValue != null))
@@ -44,42 +44,42 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 // value.
                 if (double.TryParse(this.txtValue.Text, out num))
                 {
-                    double num3 = 1.0;
+                    double secondsPerUnit = 1.0;
                     // The switch compares against the Key column strings added in OnLoad; renaming
                     // a key there without changing it here makes that unit fall to the default.
                     string text = this.cboUnit.EditValue.ToString();
                     switch (text)
                     {
                         case "millisecond":
-                            num3 = 0.001;
+                            secondsPerUnit = 0.001;
                             break;
                         case "second":
-                            num3 = 1.0;
+                            secondsPerUnit = 1.0;
                             break;
                         case "minute":
-                            num3 = 60.0;
+                            secondsPerUnit = 60.0;
                             break;
                         case "hour":
-                            num3 = 3600.0;
+                            secondsPerUnit = 3600.0;
                             break;
                         case "day":
-                            num3 = 86400.0;
+                            secondsPerUnit = 86400.0;
                             break;
                         // An unknown key is treated as one second, so the entered number passes
                         // through unchanged.
                         default:
-                            num3 = 1.0;
+                            secondsPerUnit = 1.0;
                             break;
                     }
                     // Converts samples over the chosen span to samples per second: 500 samples
                     // over "minute" gives 500 / 60 = 8.333... per second, and over "millisecond"
                     // gives 500 / 0.001 = 500000. The divisor is never zero because every branch
                     // sets a nonzero length.
-                    num2 = num / num3;
+                    samplesPerSecond = num / secondsPerUnit;
                     // Formatted with the invariant culture, so the result always uses a dot as
                     // decimal separator whatever the user's locale.
-                    this.txtResult.Text = num2.ToString(CultureInfo.InvariantCulture);
-                    this.NotifyCalculateDone(num2);
+                    this.txtResult.Text = samplesPerSecond.ToString(CultureInfo.InvariantCulture);
+                    this.NotifyCalculateDone(samplesPerSecond);
                 }
             }
         }

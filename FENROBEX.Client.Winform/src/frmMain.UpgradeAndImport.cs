@@ -105,15 +105,15 @@ namespace FENROBEX.Client.Winform
 			// Non-node components are upgraded first, and node components are held back and
 			// upgraded in a second pass, so every node upgrade runs after all other components of
 			// the server.
-			foreach (SolsaVelRecord solsaVelRecord1 in solsaVelRecords)
+			foreach (SolsaVelRecord solsaVelRecord in solsaVelRecords)
 			{
-				if (!(solsaVelRecord1 is SolsaVelNodeRecord))
+				if (!(solsaVelRecord is SolsaVelNodeRecord))
 				{
-					FENROBEXRepository.Instance.UpgradeDatabase(server.PhysicalName, solsaVelRecord1.PhysicalName);
+					FENROBEXRepository.Instance.UpgradeDatabase(server.PhysicalName, solsaVelRecord.PhysicalName);
 				}
 				else
 				{
-					solsaVelNodeRecords.Add((SolsaVelNodeRecord)solsaVelRecord1);
+					solsaVelNodeRecords.Add((SolsaVelNodeRecord)solsaVelRecord);
 				}
 			}
 			foreach (SolsaVelNodeRecord solsaVelNodeRecord in solsaVelNodeRecords)
@@ -179,8 +179,8 @@ namespace FENROBEX.Client.Winform
 			{
 				// A result that is not a boolean throws an invalid cast that the
 				// ThreadAbortException handler does not catch.
-				object obj1 = objectData.RequestOperation(FENROBEX.Server.Common.Server.OperationRequestType.ImportFromOlderVersion, null, 60);
-				if ((bool)obj1)
+				object importResult = objectData.RequestOperation(FENROBEX.Server.Common.Server.OperationRequestType.ImportFromOlderVersion, null, 60);
+				if ((bool)importResult)
 				{
 					progressDatum.Result = true;
 					progressDatum.Progress = 100;
@@ -250,9 +250,9 @@ namespace FENROBEX.Client.Winform
 			}
 			try
 			{
-				bool flag1 = false;
-				object obj1;
-				Monitor.Enter(obj1 = this._AlertsLock, ref flag1);
+				bool lockTaken = false;
+				object alertsLock;
+				Monitor.Enter(alertsLock = this._AlertsLock, ref lockTaken);
 				try
 				{
 					// Only the pending queue is cleared; snoozed and displayed alerts stay,
@@ -261,9 +261,9 @@ namespace FENROBEX.Client.Winform
 				}
 				finally
 				{
-					if (flag1)
+					if (lockTaken)
 					{
-						Monitor.Exit(obj1);
+						Monitor.Exit(alertsLock);
 					}
 				}
 				MessageBox.Show(this, LanguagePack.Instance.Translate("MainForm_Popups_ClearPopupsMsg"), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);

@@ -181,21 +181,21 @@ namespace FENROBEX.Client.Winform
             double progressValue = 0d;
             for (int i = 1; i < (range.Rows.Count); i++)
             {
-                Microsoft.Office.Interop.Excel.Range cell1 = (Microsoft.Office.Interop.Excel.Range)worksheet.Cells[i + 1, firstColumn + 1];
+                Microsoft.Office.Interop.Excel.Range keyCell = (Microsoft.Office.Interop.Excel.Range)worksheet.Cells[i + 1, firstColumn + 1];
 
-                Microsoft.Office.Interop.Excel.Range cell2 = (Microsoft.Office.Interop.Excel.Range)worksheet.Cells[i + 1, secondColumn + 1];
+                Microsoft.Office.Interop.Excel.Range translationCell = (Microsoft.Office.Interop.Excel.Range)worksheet.Cells[i + 1, secondColumn + 1];
 
-                object str1 = cell1.Cells.Value2;
+                object keyCellValue = keyCell.Cells.Value2;
 
-                object str2 = cell2.Cells.Value2;
+                object translationCellValue = translationCell.Cells.Value2;
 
-                if (str1 is string)
+                if (keyCellValue is string)
                 {
-                    int lastIndex = ((string)str1).LastIndexOf(".");
+                    int lastIndex = ((string)keyCellValue).LastIndexOf(".");
 
-                    string key = ((string)str1).Substring(lastIndex + 1);
+                    string key = ((string)keyCellValue).Substring(lastIndex + 1);
 
-                    _CustomLanguage.Add(key, (string)str2);
+                    _CustomLanguage.Add(key, (string)translationCellValue);
                 }
                 progressValue += percentPerCycle;
                 progressData.Progress = (int)progressValue;
@@ -706,7 +706,7 @@ operationArgs.TimeInterval);
                 ToolTip = ToolTip.Substring(0, endBar);
             }
 
-            string node1 = treeContainer.GetNodeName(node);
+            string nodeName = treeContainer.GetNodeName(node);
         }
 
 

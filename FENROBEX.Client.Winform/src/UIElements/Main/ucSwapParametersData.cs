@@ -105,11 +105,11 @@ namespace FENROBEX.Client.Winform.UIElements.Main
             if (cboSourceParam.EditValue == null || cboDestParameter.EditValue == null)
                 return false;
 
-            Int32 val1, val2;
+            Int32 sourceParamNumber, destParamNumber;
             // The designer sets the dest EditValue to an empty string. That is not null, so
             // TryParse is what rejects it before Enum.Parse runs.
-            if (!Int32.TryParse(cboSourceParam.EditValue.ToString(), out val1) ||
-                !Int32.TryParse(cboDestParameter.EditValue.ToString(), out val2))
+            if (!Int32.TryParse(cboSourceParam.EditValue.ToString(), out sourceParamNumber) ||
+                !Int32.TryParse(cboDestParameter.EditValue.ToString(), out destParamNumber))
             {
                 return false;
             }

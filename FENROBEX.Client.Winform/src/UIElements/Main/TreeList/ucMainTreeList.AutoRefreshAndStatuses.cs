@@ -580,8 +580,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main.TreeList
                                                     if (string.IsNullOrEmpty(username))
                                                         username = "admin";
                                                     string usernameText = string.Format(LanguagePack.Instance.Translate("MAIN_ComponentsPhysicaTree_UserLoggedIn"), username);
-                                                    string text1 = text + " [" + usernameText + "]";
-                                                    UpdateTreeListColumnValue(winNode, columnKey, realValue, text1);
+                                                    UpdateTreeListColumnValue(winNode, columnKey, realValue, text + " [" + usernameText + "]");
                                                     // continue is used here because the text for this
                                                     // cell has already been written. It skips the URL
                                                     // suffix added below.

@@ -123,58 +123,57 @@ namespace FENROBEX.Telbetec.Gateway
                             {
                                 case "G3_FAULT_STATUS":
                                     var valByteFault = valByte as FENROBEXValue<ushort>;
-                                    FENROBEXValue<ushort> val1 = null;
+                                    FENROBEXValue<ushort> valFaultStatus = null;
                                     // Only an exact single code is mapped; a word with several
                                     // fault bits set, such as 8 | 32 = 40, is not a listed case
                                     // and is reported as 0, no fault.
                                     switch (valByteFault.Value)
                                     {
                                         case 8://fuse
-                                            val1 = new FENROBEXValue<ushort>(3, FENROBEXType.UINT2);
+                                            valFaultStatus = new FENROBEXValue<ushort>(3, FENROBEXType.UINT2);
                                             break;
                                         case 32://Phase Fault
-                                            val1 = new FENROBEXValue<ushort>(5, FENROBEXType.UINT2);
+                                            valFaultStatus = new FENROBEXValue<ushort>(5, FENROBEXType.UINT2);
                                             break;
                                         case 64://switch fault
-                                            val1 = new FENROBEXValue<ushort>(6, FENROBEXType.UINT2);
+                                            valFaultStatus = new FENROBEXValue<ushort>(6, FENROBEXType.UINT2);
                                             break;
                                         case 128://Overvoltage
-                                            val1 = new FENROBEXValue<ushort>(7, FENROBEXType.UINT2);
+                                            valFaultStatus = new FENROBEXValue<ushort>(7, FENROBEXType.UINT2);
                                             break;
                                         case 1024://other
-                                            val1 = new FENROBEXValue<ushort>(10, FENROBEXType.UINT2);
+                                            valFaultStatus = new FENROBEXValue<ushort>(10, FENROBEXType.UINT2);
                                             break;
                                         case 0://no fault
                                         default:
-                                            val1 = new FENROBEXValue<ushort>(0, FENROBEXType.UINT2);
+                                            valFaultStatus = new FENROBEXValue<ushort>(0, FENROBEXType.UINT2);
                                             break;
                                     }
-                                    paramsWithValues.Add(currentConfig, val1);
+                                    paramsWithValues.Add(currentConfig, valFaultStatus);
                                     break;
                                 case "G3_COMPENSATION_FACTOR":
                                     var valKcBf = valByte as FENROBEXValue<ushort>;
                                     // The word holds hundredths, so a raw value of 85 becomes
                                     // 0.85; the parameter type is switched to float so it matches
                                     // the value stored.
-                                    FENROBEXValue<float> val2 = new FENROBEXValue<float>((float)(valKcBf.Value / 100f), FENROBEXType.REAL4);
+                                    FENROBEXValue<float> valCompensationFactor = new FENROBEXValue<float>(valKcBf.Value / 100f, FENROBEXType.REAL4);
                                     currentConfig.ParameterType = FENROBEXType.REAL4;
-                                    paramsWithValues.Add(currentConfig, val2);
+                                    paramsWithValues.Add(currentConfig, valCompensationFactor);
                                     break;
                                 case "G3_TargetUpdateFaultAction":
                                     var valByteTargetUpdateFaultAction = valByte as FENROBEXValue<ushort>;
-                                    ushort val4 = 0;
+                                    ushort targetUpdateFaultActionFlag = 0;
                                     // Any nonzero raw value is stored as 1, giving the user a
                                     // plain off/on flag.
                                     if (valByteTargetUpdateFaultAction.Value == 0)
                                     {
-                                        val4 = 0;
+                                        targetUpdateFaultActionFlag = 0;
                                     }
                                     else
                                     {
-                                        val4 = 1;
+                                        targetUpdateFaultActionFlag = 1;
                                     }
-                                    FENROBEXValue<ushort> val3 = new FENROBEXValue<ushort>(val4, FENROBEXType.UINT2);
-                                    paramsWithValues.Add(currentConfig, val3);
+                                    paramsWithValues.Add(currentConfig, new FENROBEXValue<ushort>(targetUpdateFaultActionFlag, FENROBEXType.UINT2));
                                     break;
                                 case "G3_SYSTEM_STATUS":
                                     // Only bit 2 is kept, and it is not shifted, so the stored
@@ -186,8 +185,7 @@ namespace FENROBEX.Telbetec.Gateway
                                     var bStatus = valByte as FENROBEXValue<ushort>;
                                     // The flag is 1 only when the word is exactly 64; any other
                                     // bit combination gives 0.
-                                    var val5 = new FENROBEXValue<ushort>((bStatus.Value == 64 ? (ushort)1 : (ushort)0), FENROBEXType.UINT2);
-                                    paramsWithValues.Add(currentConfig, val5);
+                                    paramsWithValues.Add(currentConfig, new FENROBEXValue<ushort>((bStatus.Value == 64 ? (ushort)1 : (ushort)0), FENROBEXType.UINT2));
                                     break;
                                 case "G3_NetworkNominalVoltage":
                                     // The word holds tenths of a volt, so a raw value of 2300

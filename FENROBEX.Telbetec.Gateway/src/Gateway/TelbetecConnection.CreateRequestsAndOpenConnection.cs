@@ -176,9 +176,9 @@ namespace FENROBEX.Telbetec.Gateway
                     requestByteList[i + 1]
                 };
                 
-                var num4 = (ushort)arrByte[0];
-                num4 <<= 8;
-                num4 |= arrByte[1];
+                var word = (ushort)arrByte[0];
+                word <<= 8;
+                word |= arrByte[1];
 
                 bool flag;
                 for (var index = 15; index >= 0; --index)
@@ -190,7 +190,7 @@ namespace FENROBEX.Telbetec.Gateway
                     else
                         flag = false;
                     CRC = (ushort)((CRC << 1) & 65535);
-                    CRC += (ushort)((num4 >> index) & 1);
+                    CRC += (ushort)((word >> index) & 1);
                     if (flag)
                         CRC ^= 32773;
                 }
@@ -639,13 +639,13 @@ namespace FENROBEX.Telbetec.Gateway
         /// </summary>
         private static double GetValueDSPFloat(byte[] paramValueByte, byte[] exponentInByte)
         {
-            var byte1 = (ushort)paramValueByte[0];
-            byte1 <<= 8;
-            byte1 += paramValueByte[1];
+            var mantissa = (ushort)paramValueByte[0];
+            mantissa <<= 8;
+            mantissa += paramValueByte[1];
 
             var exp = (ushort)(exponentInByte[0] << 8) + exponentInByte[1];
 
-            double power10x = (float)byte1;
+            double power10x = (float)mantissa;
             double power2x = (float)exp;
 
             // A zero or out-of-range exponent zeroes both parts, so the result is 0 rather than a

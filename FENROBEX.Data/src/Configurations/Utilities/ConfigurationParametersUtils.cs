@@ -414,8 +414,7 @@ namespace FENROBEX.Data.Configurations.Utilities
                         List<byte> listValues = new List<byte>(valuesVINT.Length);
                         foreach (var confval in valuesVINT)
                         {
-                            var val1 = System.Byte.Parse(confval, CultureInfo.InvariantCulture);
-                            listValues.Add(val1);
+                            listValues.Add(System.Byte.Parse(confval, CultureInfo.InvariantCulture));
                         }
                         return new FENROBEXValue<ListValuesContainer<byte>>(new ListValuesContainer<byte>(listValues), conftype);
                     }
@@ -425,8 +424,7 @@ namespace FENROBEX.Data.Configurations.Utilities
                         List<int> listValues = new List<int>(valuesVINT.Length);
                         foreach (var confval in valuesVINT)
                         {
-                            var val1 = int.Parse(confval, CultureInfo.InvariantCulture);
-                            listValues.Add(val1);
+                            listValues.Add(int.Parse(confval, CultureInfo.InvariantCulture));
                         }
                         return new FENROBEXValue<ListValuesContainer<int>>(new ListValuesContainer<int>(listValues), conftype);
                     }
@@ -436,8 +434,7 @@ namespace FENROBEX.Data.Configurations.Utilities
                         List<ushort> listValues = new List<ushort>(valuesVINT.Length);
                         foreach (var confval in valuesVINT)
                         {
-                            var val1 = ushort.Parse(confval, CultureInfo.InvariantCulture);
-                            listValues.Add(val1);
+                            listValues.Add(ushort.Parse(confval, CultureInfo.InvariantCulture));
                         }
                         return new FENROBEXValue<ListValuesContainer<ushort>>(new ListValuesContainer<ushort>(listValues), conftype);
                     }
@@ -447,8 +444,7 @@ namespace FENROBEX.Data.Configurations.Utilities
                         List<uint> listValues = new List<uint>(valuesVUINT.Length);
                         foreach (var confval in valuesVUINT)
                         {
-                            var val1 = uint.Parse(confval, CultureInfo.InvariantCulture);
-                            listValues.Add(val1);
+                            listValues.Add(uint.Parse(confval, CultureInfo.InvariantCulture));
                         }
                         return new FENROBEXValue<ListValuesContainer<uint>>(new ListValuesContainer<uint>(listValues), conftype);
                     }
@@ -458,8 +454,7 @@ namespace FENROBEX.Data.Configurations.Utilities
                         List<float> listValues = new List<float>(valuesVREAL.Length);
                         foreach (var confval in valuesVREAL)
                         {
-                            var val1 = float.Parse(confval, CultureInfo.InvariantCulture);
-                            listValues.Add(val1);
+                            listValues.Add(float.Parse(confval, CultureInfo.InvariantCulture));
                         }
                         return new FENROBEXValue<ListValuesContainer<float>>(new ListValuesContainer<float>(listValues), conftype);
                     }
@@ -469,8 +464,7 @@ namespace FENROBEX.Data.Configurations.Utilities
                         List<double> listValues = new List<double>(valuesVREAL.Length);
                         foreach (var confval in valuesVREAL)
                         {
-                            var val1 = double.Parse(confval, CultureInfo.InvariantCulture);
-                            listValues.Add(val1);
+                            listValues.Add(double.Parse(confval, CultureInfo.InvariantCulture));
                         }
                         return new FENROBEXValue<ListValuesContainer<double>>(new ListValuesContainer<double>(listValues), conftype);
                     }
@@ -480,8 +474,7 @@ namespace FENROBEX.Data.Configurations.Utilities
                         List<long> listValues = new List<long>(valuesVINT8.Length);
                         foreach (var confval in valuesVINT8)
                         {
-                            var val1 = long.Parse(confval, CultureInfo.InvariantCulture);
-                            listValues.Add(val1);
+                            listValues.Add(long.Parse(confval, CultureInfo.InvariantCulture));
                         }
                         return new FENROBEXValue<ListValuesContainer<long>>(new ListValuesContainer<long>(listValues), conftype);
                     }

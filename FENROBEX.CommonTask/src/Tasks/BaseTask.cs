@@ -974,24 +974,24 @@ namespace FENROBEX.Data.Tasks
 
             foreach (string rawStr in pathDirectoryTokens)
             {
-                var str2 = rawStr;
-                while (str2.Contains(PATH_CODE_SEPERATOR_CHARACTER))
+                var remainingToken = rawStr;
+                while (remainingToken.Contains(PATH_CODE_SEPERATOR_CHARACTER))
                 {
-                    int separatorCharPlace = str2.IndexOf(PATH_CODE_SEPERATOR_CHARACTER);
+                    int separatorCharPlace = remainingToken.IndexOf(PATH_CODE_SEPERATOR_CHARACTER);
 
-                    if (separatorCharPlace == str2.Length - 1)
+                    if (separatorCharPlace == remainingToken.Length - 1)
                         throw new ArgumentException();
 
                     string type = string.Empty;
 
                     // For a token of two characters or fewer, such as "?V", the prefix stays
                     // empty.
-                    if (str2.Length > 2)
-                        type = str2.Substring(0, separatorCharPlace);
+                    if (remainingToken.Length > 2)
+                        type = remainingToken.Substring(0, separatorCharPlace);
 
-                    string keyWord = str2.Substring(separatorCharPlace + 1, 1);
+                    string keyWord = remainingToken.Substring(separatorCharPlace + 1, 1);
 
-                    str2 = str2.Substring(separatorCharPlace + 2, str2.Length - separatorCharPlace - 2);
+                    remainingToken = remainingToken.Substring(separatorCharPlace + 2, remainingToken.Length - separatorCharPlace - 2);
 
                     FENROBEX.Data.File.FilePathCodeEnum tag;
 
@@ -1033,13 +1033,13 @@ namespace FENROBEX.Data.Tasks
                 if (string.IsNullOrEmpty(target))
                 {
                     if (isSeparatorHeaderIsNeeded)
-                        target = target + pathSeparator + str2;
+                        target = target + pathSeparator + remainingToken;
                     else
-                        target += str2;
+                        target += remainingToken;
                 }
-                else if (!string.IsNullOrEmpty(str2))
+                else if (!string.IsNullOrEmpty(remainingToken))
                 {
-                    target = target + pathSeparator + str2;
+                    target = target + pathSeparator + remainingToken;
                 }
             }
             return target;

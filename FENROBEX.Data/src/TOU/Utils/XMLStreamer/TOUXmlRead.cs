@@ -1055,11 +1055,11 @@ namespace FENROBEX.Data.TOU.Utils.XMLStreamer
                                             statement.Tariff = _Data.TariffCollection.Find(ID);
                                             break;
                                         case XmlAttributes.ArithmeticOperatorBetweenStatements:
-                                            ArithmeticOperatorsEnum aOp2 = ArithmeticOperatorsEnum.Plus;
-                                            if (!Enum.TryParse(atr.Value.ToString(), out aOp2))
+                                            ArithmeticOperatorsEnum operatorBetweenStatements = ArithmeticOperatorsEnum.Plus;
+                                            if (!Enum.TryParse(atr.Value.ToString(), out operatorBetweenStatements))
                                                 statement.ArithmeticOperatorBetweenStatements = ArithmeticOperatorsEnum.Plus;
                                             else
-                                                statement.ArithmeticOperatorBetweenStatements = aOp2;
+                                                statement.ArithmeticOperatorBetweenStatements = operatorBetweenStatements;
                                             break;
                                         default:
                                             break;

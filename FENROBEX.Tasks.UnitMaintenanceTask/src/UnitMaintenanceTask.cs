@@ -303,12 +303,12 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 List<System.Threading.Tasks.Task> tasks = new List<System.Threading.Tasks.Task>();
 
                 #region Fingerprints
-                List<ConfigurationParameterBase> list0 = new List<ConfigurationParameterBase>
+                List<ConfigurationParameterBase> fingerprintsParameters = new List<ConfigurationParameterBase>
                 {
                     StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.FingerPrints)
                 };
 
-                FENROBEX.Data.RecordsContainer.Records.GetInstantConfigurationRecord confRecord0 = new FENROBEX.Data.RecordsContainer.Records.GetInstantConfigurationRecord(null, list0);
+                FENROBEX.Data.RecordsContainer.Records.GetInstantConfigurationRecord confRecord0 = new FENROBEX.Data.RecordsContainer.Records.GetInstantConfigurationRecord(null, fingerprintsParameters);
                 FENROBEXRequest pqzRequest0 = new FENROBEXRequest();
                 pqzRequest0.AddRecord(confRecord0);
 
@@ -368,7 +368,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                         #region Get Component meta data
 
-                        List<ConfigurationParameterBase> list1 = new List<ConfigurationParameterBase>
+                        List<ConfigurationParameterBase> componentMetadataParameters = new List<ConfigurationParameterBase>
                         {
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_CONNECTION_TYPE),
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UPGRADE_IP),
@@ -397,7 +397,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                             StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_COMPONENT_UNIT_TYPE)
                         };
 
-                        GetInstantConfigurationRecord confRecord1 = new GetInstantConfigurationRecord(comp.SelectedCompID, list1);
+                        GetInstantConfigurationRecord confRecord1 = new GetInstantConfigurationRecord(comp.SelectedCompID, componentMetadataParameters);
                         FENROBEXRequest pqzRequest1 = new FENROBEXRequest();
                         pqzRequest1.AddRecord(confRecord1);
 
@@ -526,7 +526,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                 Version newFirmwareVersion = GetNewFirmwareVersion(unitTypeEnum, firmwaredata, upgradeFileName);
                                 if (unitTypeEnum == ComponentUnitTypeEnum.NCU || unitTypeEnum == ComponentUnitTypeEnum.DECU)
                                 {
-                                    string ip1 = upgradeIp;
+                                    string upgradeAddress = upgradeIp;
 
                                     if (string.IsNullOrEmpty(upgradePortNumber) && !string.IsNullOrEmpty(upgradePureNumber))
                                     {
@@ -535,7 +535,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                                     if (!string.IsNullOrEmpty(upgradePortNumber))
                                     {
-                                        ip1 = ip1 + ":" + upgradePortNumber;
+                                        upgradeAddress = upgradeAddress + ":" + upgradePortNumber;
                                     }
 
                                     if (upgradeFileName.ToLower().EndsWith(".bin"))
@@ -546,7 +546,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                                     lock (_reultLock)
                                     {
-                                        _deviceConfigurationResult[comp.SelectedCompID].PreviousVersion = GetComponentVersion(ip1, upgradeUserName, upgradePassword, upgradeFetchType);
+                                        _deviceConfigurationResult[comp.SelectedCompID].PreviousVersion = GetComponentVersion(upgradeAddress, upgradeUserName, upgradePassword, upgradeFetchType);
                                     }
                                 }
 
@@ -608,7 +608,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                     {
                                         case FetchTypeEnum.FTP:
                                         case FetchTypeEnum.FTPS:
-                                            string ip1 = upgradeIp;
+                                            string upgradeAddress = upgradeIp;
                                             if (string.IsNullOrEmpty(upgradePortNumber) && !string.IsNullOrEmpty(upgradePureNumber))
                                             {
                                                 upgradePortNumber = upgradePureNumber;
@@ -617,9 +617,9 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                             MemoryStream memoryStream = new MemoryStream(firmwaredata);
                                             if (!string.IsNullOrEmpty(upgradePortNumber))
                                             {
-                                                ip1 = ip1 + ":" + upgradePortNumber;
+                                                upgradeAddress = upgradeAddress + ":" + upgradePortNumber;
                                             }
-                                            FTPClient.Upload(upgradeUserName, upgradePassword, (FTP_PREFIX + ip1), upgradeFileDir, upgradeFileName, memoryStream, true, true, upgradeFetchType == FetchTypeEnum.FTPS, 30);
+                                            FTPClient.Upload(upgradeUserName, upgradePassword, (FTP_PREFIX + upgradeAddress), upgradeFileDir, upgradeFileName, memoryStream, true, true, upgradeFetchType == FetchTypeEnum.FTPS, 30);
                                             break;
 
                                         case FetchTypeEnum.SFTP:
@@ -664,7 +664,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                                             if (unitTypeEnum == ComponentUnitTypeEnum.NCU || unitTypeEnum == ComponentUnitTypeEnum.DECU)
                                             {
-                                                string ip2 = upgradeIp;
+                                                string upgradeAddress = upgradeIp;
                                                 if (string.IsNullOrEmpty(upgradePortNumber) && !string.IsNullOrEmpty(upgradePureNumber))
                                                 {
                                                     upgradePortNumber = upgradePureNumber;
@@ -672,9 +672,9 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                                                 if (!string.IsNullOrEmpty(upgradePortNumber))
                                                 {
-                                                    ip2 = ip2 + ":" + upgradePortNumber;
+                                                    upgradeAddress = upgradeAddress + ":" + upgradePortNumber;
                                                 }
-                                                currFirmwareVersion = GetComponentVersion(ip2, upgradeUserName, upgradePassword, upgradeFetchType);
+                                                currFirmwareVersion = GetComponentVersion(upgradeAddress, upgradeUserName, upgradePassword, upgradeFetchType);
                                             }
                                             else
                                             {
@@ -684,7 +684,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                                     case ComponentUnitTypeEnum.ESNIFFER:
                                                     case ComponentUnitTypeEnum.EFlorence92:
                                                     case ComponentUnitTypeEnum.EFlorence92LV:
-                                                        string ip2 = currentIp;
+                                                        string componentAddress = currentIp;
 
                                                         if (string.IsNullOrEmpty(upgradePortNumber))
                                                         {
@@ -700,15 +700,15 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                                                         if (!string.IsNullOrEmpty(upgradePortNumber))
                                                         {
-                                                            ip2 = ip2 + ":" + upgradePortNumber;
+                                                            componentAddress = componentAddress + ":" + upgradePortNumber;
                                                         }
 
                                                         bool isSecureCommunication = secureCommunication == FetchTypeEnum.Https.ToString();
 
-                                                        sessionID = GetSessionID(ip2, componentUserName, componentPassword, isSecureCommunication);
+                                                        sessionID = GetSessionID(componentAddress, componentUserName, componentPassword, isSecureCommunication);
 
                                                         bool isNeedToEnableSecureCommunication;
-                                                        currFirmwareVersion = GetConfigurationVersionPQZ(ip2, componentUserName, componentPassword, isSecureCommunication, ref sessionID, out isNeedToEnableSecureCommunication);
+                                                        currFirmwareVersion = GetConfigurationVersionPQZ(componentAddress, componentUserName, componentPassword, isSecureCommunication, ref sessionID, out isNeedToEnableSecureCommunication);
                                                         if (isNeedToEnableSecureCommunication)
                                                         {
                                                             isSecureCommunication = true;
@@ -852,7 +852,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                                 case FetchTypeEnum.FTP:
                                                 case FetchTypeEnum.FTPS:
 
-                                                    string ip1 = configurationIp;
+                                                    string configurationAddress = configurationIp;
                                                     if (string.IsNullOrEmpty(configurationPortNumber) && !string.IsNullOrEmpty(upgradePureNumber))
                                                     {
                                                         configurationPortNumber = upgradePureNumber;
@@ -860,9 +860,9 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                                                     if (!string.IsNullOrEmpty(configurationPortNumber))
                                                     {
-                                                        ip1 = ip1 + ":" + configurationPortNumber;
+                                                        configurationAddress = configurationAddress + ":" + configurationPortNumber;
                                                     }
-                                                    FTPClient.Upload(configurationUserName, configurationPassword, (FTP_PREFIX + ip1), configurationFileDir, configurationFileName, localFileStream, true, true, upgradeFetchType == FetchTypeEnum.FTPS, 30);
+                                                    FTPClient.Upload(configurationUserName, configurationPassword, (FTP_PREFIX + configurationAddress), configurationFileDir, configurationFileName, localFileStream, true, true, upgradeFetchType == FetchTypeEnum.FTPS, 30);
 
                                                     break;
 
@@ -912,7 +912,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                                             return;
                                         }
 
-                                        string ip1 = configurationIp;
+                                        string configurationAddress = configurationIp;
                                         if (string.IsNullOrEmpty(configurationPortNumber) && !string.IsNullOrEmpty(upgradePureNumber))
                                         {
                                             configurationPortNumber = upgradePureNumber;
@@ -920,10 +920,10 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
 
                                         if (!string.IsNullOrEmpty(configurationPortNumber))
                                         {
-                                            ip1 = ip1 + ":" + configurationPortNumber;
+                                            configurationAddress = configurationAddress + ":" + configurationPortNumber;
                                         }
 
-                                        XmlDocument xmlDocument = GetLastConfiguration(configurationUserName, configurationPassword, ip1, upgradeFetchType == FetchTypeEnum.FTPS);
+                                        XmlDocument xmlDocument = GetLastConfiguration(configurationUserName, configurationPassword, configurationAddress, upgradeFetchType == FetchTypeEnum.FTPS);
 
                                         XmlDocument g5FileContent = new XmlDocument();
                                         g5FileContent.LoadXml(Encoding.UTF8.GetString(configurationData));

@@ -804,7 +804,7 @@ namespace FENROBEX.Site.Jobs
                 else
                 {
                     //merge analog graphs
-                    foreach (COMTRADEBuilder.AnalogGraphData graphData1 in graphData.AnalogGraphs)
+                    foreach (COMTRADEBuilder.AnalogGraphData analogGraph in graphData.AnalogGraphs)
                     {
                         #region Validate was not canceled
                         if (IsCanceled)
@@ -816,7 +816,7 @@ namespace FENROBEX.Site.Jobs
                         string ChannelPhase = null;
                         string ChannelUnits = null;
 
-                        switch (graphData1.ChannelName)
+                        switch (analogGraph.ChannelName)
                         {
                             case "WAVE_V1":
                                 ChannelPhase = "VOLTAGE_V1";
@@ -891,7 +891,7 @@ namespace FENROBEX.Site.Jobs
                             // Only the listed wave channels map to COMTRADE phase names; any other
                             // analog channel is dropped with a warning.
                             default:
-                                string Message = "Parameter skipped, Does not appear in COMTRADE:" + graphData1.ChannelName;
+                                string Message = "Parameter skipped, Does not appear in COMTRADE:" + analogGraph.ChannelName;
                                 Logger.Report(LogType.Warning, 
 												Message,
                                                 SolsaVelLog.TagList(LogTag.Configuration), 
@@ -906,25 +906,25 @@ namespace FENROBEX.Site.Jobs
                         if (componentsList.Count > 1)
                             ChannelPhase = responseItem.Component.Substring(8, 4) + " " + ChannelPhase;
 
-                        graphData1.ChannelName = ChannelPhase;
+                        analogGraph.ChannelName = ChannelPhase;
 
                         if (ChannelUnits != null)
-                            graphData1.ChannelUnits = ChannelUnits;
+                            analogGraph.ChannelUnits = ChannelUnits;
 
-                        COMTRADEData.AnalogGraphs.Add(graphData1);
+                        COMTRADEData.AnalogGraphs.Add(analogGraph);
                     }
 
                     //merge IO graphs
                     if (graphData.IOGraphs != null && graphData.IOGraphs.Count > 0)
                     {
 
-                        foreach (COMTRADEBuilder.IOGraphData graphData1 in graphData.IOGraphs)
+                        foreach (COMTRADEBuilder.IOGraphData ioGraph in graphData.IOGraphs)
                         {
                             // IO channels get the same node tag as the analog channels, so names
                             // stay unique across nodes.
                             if (componentsList.Count > 1)
-                                graphData1.ChannelName = responseItem.Component.Substring(8, 4) + " " + graphData1.ChannelName;
-                            COMTRADEData.IOGraphs.Add(graphData1);
+                                ioGraph.ChannelName = responseItem.Component.Substring(8, 4) + " " + ioGraph.ChannelName;
+                            COMTRADEData.IOGraphs.Add(ioGraph);
                         }
                     }
                     
@@ -1087,8 +1087,8 @@ namespace FENROBEX.Site.Jobs
                     using (FileStream configFileStream = new FileStream(fileFullNamePath + ".CFG_", FileMode.CreateNew, FileAccess.Write))
                     {
                         opened = true;
-                        byte[] array1 = configFileMemoryStream.ToArray();
-                        configFileStream.Write(array1, 0, array1.Length);
+                        byte[] configFileBytes = configFileMemoryStream.ToArray();
+                        configFileStream.Write(configFileBytes, 0, configFileBytes.Length);
                         configFileStream.Close();
                     }
                 }
@@ -1130,8 +1130,8 @@ namespace FENROBEX.Site.Jobs
             using (FileStream dataFileStream = new FileStream(fileFullNamePath + ".DAT_", FileMode.Create, FileAccess.Write))
             {
 
-                byte[] array2 = dataFileMemoryStream.ToArray();
-                dataFileStream.Write(array2, 0, array2.Length);
+                byte[] dataFileBytes = dataFileMemoryStream.ToArray();
+                dataFileStream.Write(dataFileBytes, 0, dataFileBytes.Length);
                 dataFileStream.Close();
 
                 string cfgFileName = "";

@@ -43,12 +43,12 @@ namespace FENROBEX.Data.Protocols.PQDIF
             // A null or empty event set writes nothing.
             if (eventsToWrite == null || eventsToWrite.Count <= 0)
                 return;
-            uint num1 = 0;
-            foreach (EventBase eventBase1 in eventsToWrite)
+            uint channelIndex = 0;
+            foreach (EventBase eventBase in eventsToWrite)
             {
-                if (eventBase1 is FENROBEX.Data.Events.PQEvent)
+                if (eventBase is FENROBEX.Data.Events.PQEvent)
                 {
-                    FENROBEX.Data.Events.PQEvent pqEvent = eventBase1 as FENROBEX.Data.Events.PQEvent;
+                    FENROBEX.Data.Events.PQEvent pqEvent = eventBase as FENROBEX.Data.Events.PQEvent;
                     // Only events whose class is in the export set are written.
                     if (eventsClassToExport.Contains(pqEvent.Class))
                     {
@@ -56,21 +56,21 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         // An event whose end time is MinValue has no recorded end. It is given a
                         // one-second length, so the duration series below always holds a value: a
                         // start of 10:00:05 with no end gives a duration of 1.0 s.
-                        PQZDateTime pqzDateTime3 = pqEvent.EndTime == PQZDateTime.MinValue ? ((PQZDateTime)pqEvent.StartTime).AddSeconds(1.0) : (PQZDateTime)pqEvent.EndTime;
+                        PQZDateTime endTime = pqEvent.EndTime == PQZDateTime.MinValue ? ((PQZDateTime)pqEvent.StartTime).AddSeconds(1.0) : (PQZDateTime)pqEvent.EndTime;
                         PQZDateTime timeStart = ObservationRecord.TimeStart;
                         HashSet<PhaseID> phaseIdSet = null;
                         // This defaults to a single no-phase entry. An event without voltage or
                         // current phases still produces exactly one channel.
-                        HashSet<PhaseID> phaseIdSet1 = new HashSet<PhaseID>() { PhaseID.ID_PHASE_NONE };
+                        HashSet<PhaseID> eventPhaseIds = new HashSet<PhaseID>() { PhaseID.ID_PHASE_NONE };
                         if (pqEvent != null)
                         {
                             // Voltage phases take precedence. Current phases are used only when no
                             // voltage phases are listed.
                             if (pqEvent.VoltagePhases != null && pqEvent.VoltagePhases.NamePhases != null && pqEvent.VoltagePhases.NamePhases.Count > 0)
-                                phaseIdSet1 = ConvertNamePhasesToPhaseID(pqEvent.VoltagePhases.NamePhases);
+                                eventPhaseIds = ConvertNamePhasesToPhaseID(pqEvent.VoltagePhases.NamePhases);
                             else if (pqEvent.CurrentPhases != null && pqEvent.CurrentPhases.NamePhases != null && pqEvent.CurrentPhases.NamePhases.Count > 0)
-                                phaseIdSet1 = ConvertNamePhasesToPhaseID(pqEvent.CurrentPhases.NamePhases);
-                            phaseIdSet = phaseIdSet1;
+                                eventPhaseIds = ConvertNamePhasesToPhaseID(pqEvent.CurrentPhases.NamePhases);
+                            phaseIdSet = eventPhaseIds;
                         }
                         
                         List<PQDIFOneChannelDefinition> oneChannelDefinitionList = new List<PQDIFOneChannelDefinition>();
@@ -86,21 +86,21 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         }
                         try
                         {
-                            for (int index1 = 0; index1 < phaseIdSet.Count; ++index1)
+                            for (int phaseIndex = 0; phaseIndex < phaseIdSet.Count; ++phaseIndex)
                             {
                                 PQDIFSeriesInstaces seriesInstacesForWrite = new PQDIFSeriesInstaces();
-                                // The channel index comes from num1, which counts the channels
+                                // The channel index comes from channelIndex, which counts the channels
                                 // added to the records in this call. Each new channel instance
                                 // therefore gets the next position, in the same order as the
                                 // definitions appended at line 142.
-                                PQDIFOneChannelInstance pqdifOneChannelInstance = new PQDIFOneChannelInstance(num1, seriesInstacesForWrite, double.NaN, -1, double.NaN);
+                                PQDIFOneChannelInstance pqdifOneChannelInstance = new PQDIFOneChannelInstance(channelIndex, seriesInstacesForWrite, double.NaN, -1, double.NaN);
                                 PQDIFOneSeriesDefinition OneSeriesDef = new PQDIFOneSeriesDefinition();
                                 // Series are added in a fixed order: time, then magnitude, then
                                 // duration. Each definition is followed by its matching instance,
                                 // so series definition k on the channel describes series instance
                                 // k.
                                 SetTimeSeriesDefinition(ref OneSeriesDef);
-                                oneChannelDefinitionList[index1].AddOneSeriesDefinition(OneSeriesDef);
+                                oneChannelDefinitionList[phaseIndex].AddOneSeriesDefinition(OneSeriesDef);
                                 PQDIFOneSeriesInstance OneSeriesInst = new PQDIFOneSeriesInstance();
                                 List<BaseValue> timeVector = new List<BaseValue>();
                                 // The time series holds the event start as seconds after the
@@ -132,7 +132,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 // deviation in percent of nominal. For example, Value 207 with
                                 // Deviation 90 gives 207 / 0.90 = 230.
                                 OneSeriesDef1.SeriesNominalQuantity = pqEvent.Value / (pqEvent.Deviation / 100f);
-                                oneChannelDefinitionList[index1].AddOneSeriesDefinition(OneSeriesDef1);
+                                oneChannelDefinitionList[phaseIndex].AddOneSeriesDefinition(OneSeriesDef1);
                                 PQDIFOneSeriesInstance OneSeriesInst1 = new PQDIFOneSeriesInstance();
                                 OneSeriesInst1.SeriesValues = new List<BaseValue>()
                                 {
@@ -150,10 +150,10 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 OneSeriesDef2.QuantityUnits = new QuantityUnitsID?(QuantityUnitsID.ID_QU_SECONDS);
                                 OneSeriesDef2.SeriesMethod = new SeriesMethodID?(SeriesMethodID.ID_SERIES_METHOD_VALUES);
                                 OneSeriesDef2.ValueTypeID = new SeriesValueTypeID?(SeriesValueTypeID.ID_SERIES_VALUE_TYPE_DURATION);
-                                oneChannelDefinitionList[index1].AddOneSeriesDefinition(OneSeriesDef2);
+                                oneChannelDefinitionList[phaseIndex].AddOneSeriesDefinition(OneSeriesDef2);
                                 PQDIFOneSeriesInstance OneSeriesInst2 = new PQDIFOneSeriesInstance();
                                 OneSeriesInst2.SeriesValues = new List<BaseValue>();
-                                OneSeriesInst2.SeriesValues.Add((BaseValue)new FENROBEXValue<double>((pqzDateTime3 - startTime).TotalSeconds, FENROBEXType.REAL8));
+                                OneSeriesInst2.SeriesValues.Add((BaseValue)new FENROBEXValue<double>((endTime - startTime).TotalSeconds, FENROBEXType.REAL8));
                                 OneSeriesInst2.SeriesValuesType = PhysicalDataType.ID_PHYS_TYPE_REAL8;
                                 OneSeriesInst2.SeriesBaseQuantity = double.NaN;
                                 OneSeriesInst2.SeriesScale = double.NaN;
@@ -163,15 +163,15 @@ namespace FENROBEX.Data.Protocols.PQDIF
                                 seriesInstacesForWrite.Add(OneSeriesInst2);
                                 // Only sag, swell and the two surge classes reach the records. For
                                 // any other class the channel is built here but not added.
-                                switch (eventBase1.Class)
+                                switch (eventBase.Class)
                                 {
                                     case EventClass.EVENT_CLASSIFICATION_DIP:
                                     case EventClass.EVENT_CLASSIFICATION_SWELL:
                                     case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_UMAX:
                                     case EventClass.EVENT_CLASSIFICATION_RAPID_VOLTAGE_CHANGES_USS:
                                         ObservationRecord.AddChannelInstance(pqdifOneChannelInstance);
-                                        DatasourceRecord.ChannelDefinitions.Add(oneChannelDefinitionList[index1]);
-                                        ++num1;
+                                        DatasourceRecord.ChannelDefinitions.Add(oneChannelDefinitionList[phaseIndex]);
+                                        ++channelIndex;
                                         break;
                                 }
                             }
@@ -201,11 +201,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
             if (measurementParameter == (StandardMeasurementParameter)null)
                 return param.GetGroupName();
             string pqdifName = EnumHelper.Description((Enum)measurementParameter.Group) + " ";
-            NetworkFeederMeasurementParameter measurementParameter1 = param as NetworkFeederMeasurementParameter;
-            if (measurementParameter1 != (NetworkFeederMeasurementParameter)null)
-                pqdifName += EnumHelper.Description((Enum)measurementParameter1.Phase);
-            else if (param is ChannelMeasurementParameter measurementParameter2)
-                pqdifName = pqdifName + string.Format("{0}", (object)measurementParameter2.ChannelNumber);
+            NetworkFeederMeasurementParameter feederParameter = param as NetworkFeederMeasurementParameter;
+            if (feederParameter != (NetworkFeederMeasurementParameter)null)
+                pqdifName += EnumHelper.Description((Enum)feederParameter.Phase);
+            else if (param is ChannelMeasurementParameter channelParameter)
+                pqdifName = pqdifName + string.Format("{0}", (object)channelParameter.ChannelNumber);
             if (((MeasurementParameterBase)measurementParameter).IsHarmonicParameter)
                 pqdifName = pqdifName + string.Format(" H{0}", (object)((MeasurementParameterBase)measurementParameter).HarmonicNum.Value);
             return pqdifName;
@@ -228,9 +228,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
             // int.MaxValue marks "no channel found", so it cannot be used as a real channel number
             // here.
             uint key = (uint)int.MaxValue;
-            if (parameter is NetworkFeederMeasurementParameter measurementParameter1)
+            if (parameter is NetworkFeederMeasurementParameter feederParameter)
             {
-                PhaseMeasurementEnum phase = this.GetPhase(( measurementParameter1.Phase));
+                PhaseMeasurementEnum phase = this.GetPhase(( feederParameter.Phase));
                 if (this._phaseToChannelNumber.ContainsKey(phase))
                 {
                     key = this._phaseToChannelNumber[phase];
@@ -243,8 +243,8 @@ namespace FENROBEX.Data.Protocols.PQDIF
             }
             // For a parameter that is also a channel parameter, its own channel number replaces
             // the one found from the phase.
-            if (parameter is ChannelMeasurementParameter measurementParameter2)
-                key = measurementParameter2.ChannelNumber;
+            if (parameter is ChannelMeasurementParameter channelParameter)
+                key = channelParameter.ChannelNumber;
             if (key != (uint)int.MaxValue)
             {
                 return (double)this._configurationRecord.Configuration.GetConfigurationValue<double>((ConfigurationParameterBase)new ChannelConfiguration(StandardConfigurationEnum.CHN_Nominal, FENROBEXType.REAL8, key));
@@ -422,18 +422,18 @@ namespace FENROBEX.Data.Protocols.PQDIF
           MeasurementParameterBase parameter)
         {
             PhaseMeasurementEnum phaseMeasurementEnum = PhaseMeasurementEnum.No_Phase;
-            if (parameter is NetworkFeederMeasurementParameter measurementParameter1)
-                phaseMeasurementEnum = measurementParameter1.Phase;
-            if (parameter is ChannelMeasurementParameter measurementParameter2)
+            if (parameter is NetworkFeederMeasurementParameter feederParameter)
+                phaseMeasurementEnum = feederParameter.Phase;
+            if (parameter is ChannelMeasurementParameter channelParameter)
             {
                 // Channel parameters cannot be resolved without the electrical mapping, so its
                 // absence is an error rather than No_Phase.
                 if (this._electricalMapping == null)
                     throw new ArgumentNullException("Electrical mapping not found in configurations");
                 // An unmapped channel, or a mapping with no entries, gives No_Phase.
-                if (!this._electricalMapping.ChannelToPhaseMapping.ContainsKey(measurementParameter2.ChannelNumber))
+                if (!this._electricalMapping.ChannelToPhaseMapping.ContainsKey(channelParameter.ChannelNumber))
                     return PhaseMeasurementEnum.No_Phase;
-                PhaseSortedByTimes phaseSortedByTimes = this._electricalMapping.ChannelToPhaseMapping[measurementParameter2.ChannelNumber];
+                PhaseSortedByTimes phaseSortedByTimes = this._electricalMapping.ChannelToPhaseMapping[channelParameter.ChannelNumber];
                 if (phaseSortedByTimes.SortedList.Count <= 0)
                     return PhaseMeasurementEnum.No_Phase;
                 // The list is sorted by time, so the last entry is the most recent phase assigned

@@ -721,7 +721,7 @@ namespace FENROBEX.Manager
             // Databases whose names match a physical name of a component on the current server are
             // filtered out, because that server already uses them.
             List<DatabaseInfo> list = DatabaseUtilities.GetDatabaseList(ServerName, UserName, Password);
-            List<DatabaseInfo> list1 = new List<DatabaseInfo>();
+            List<DatabaseInfo> availableDatabases = new List<DatabaseInfo>();
             if (Server != null)
             {
                 List<SolsaVelDescriptor> comps = Server.GetLocalComponents();
@@ -737,16 +737,16 @@ namespace FENROBEX.Manager
                 {
                     if (!set.Contains(inf.DatabaseName))
                     {
-                        list1.Add(inf);
+                        availableDatabases.Add(inf);
                     }
                 }
             }
             else
             {
                 // With no server there is nothing to exclude, so the list is returned as it is.
-                list1 = list;
+                availableDatabases = list;
             }
-            return list1;
+            return availableDatabases;
 
         }
 

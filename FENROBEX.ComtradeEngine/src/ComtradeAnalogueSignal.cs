@@ -519,8 +519,8 @@ namespace FENROBEX.ComtradeEngine
                 min = this.Data.Min();
                 max = this.Data.Max();
             }
-            float val1 = Math.Max(Math.Abs(min), Math.Abs(max)) / MAX_VALUE_FOR_DATA;
-            if (val1 > FACTOR_VALUE || val1 == 0)
+            float ratio = Math.Max(Math.Abs(min), Math.Abs(max)) / MAX_VALUE_FOR_DATA;
+            if (ratio > FACTOR_VALUE || ratio == 0)
             {
                 return FACTOR_VALUE;
             }
@@ -529,10 +529,10 @@ namespace FENROBEX.ComtradeEngine
                 double factor = FACTOR_VALUE;
                 // Each pass divides the factor by 10 and multiplies the ratio by 10. For example,
                 // a ratio of 0.05 takes two passes and gives 0.01.
-                while (val1 < FACTOR_VALUE)
+                while (ratio < FACTOR_VALUE)
                 {
                     factor = factor / 10;
-                    val1 = val1 * 10;
+                    ratio = ratio * 10;
                 }
                 return (float)factor;
             }
@@ -881,8 +881,8 @@ namespace FENROBEX.ComtradeEngine
                 configurationContianer.Add(tagConf, tagValue);
 
                 ChannelConfiguration names = new ChannelConfiguration(StandardConfigurationEnum.STD_NAME, FENROBEXType.STRING, VirtualChannelNumber);
-                FENROBEXValue<string> value1 = new FENROBEXValue<string>(channelTag.ToString(), FENROBEXType.STRING);
-                configurationContianer.Add(names, value1);
+                FENROBEXValue<string> nameValue = new FENROBEXValue<string>(channelTag.ToString(), FENROBEXType.STRING);
+                configurationContianer.Add(names, nameValue);
 
                 // Without a NetworkFeeder, the calculated channel goes to network 1 and feeder 1.
                 uint network = 1;

@@ -732,10 +732,10 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
 
 
                         //filter not estimated faults
-                        var list2 = list.Where(x => x.GetDistance() > 0).ToList();
-                        if (list2.Count > 0)
+                        var estimatedFaults = list.Where(x => x.GetDistance() > 0).ToList();
+                        if (estimatedFaults.Count > 0)
                         {
-                            datacontainer.DetectedFaults = list2;
+                            datacontainer.DetectedFaults = estimatedFaults;
                         }
 
                     }

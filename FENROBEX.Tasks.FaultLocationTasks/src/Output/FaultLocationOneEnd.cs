@@ -42,10 +42,10 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
                     List<FaultEvent> list = datacontainer.DetectedFaults;
                     if (list != null && list.Count > 1)
                     {
-                        List<FaultEvent> list1 = list.Where<FaultEvent>((FaultEvent x) => x.GetDistance() > 0).ToList<FaultEvent>();
-                        if (list1.Count > 0)
+                        List<FaultEvent> estimatedFaults = list.Where<FaultEvent>((FaultEvent x) => x.GetDistance() > 0).ToList<FaultEvent>();
+                        if (estimatedFaults.Count > 0)
                         {
-                            datacontainer.DetectedFaults = list1;
+                            datacontainer.DetectedFaults = estimatedFaults;
                         }
                     }
                 }
@@ -84,16 +84,16 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
 
                 string valueKey = "Value" + "_" + i;
 
-                Series series1 = new Series(legendName, DevExpress.XtraCharts.ViewType.Line);
+                Series series = new Series(legendName, DevExpress.XtraCharts.ViewType.Line);
 
-                series1.DataSource = data;
-                xrResistanceChart.Series.Add(series1);
+                series.DataSource = data;
+                xrResistanceChart.Series.Add(series);
 
-                series1.LabelsVisibility = DefaultBoolean.True;
-                series1.ArgumentScaleType = DevExpress.XtraCharts.ScaleType.DateTime;
-                series1.ArgumentDataMember = data.Columns[0].ColumnName;
-                series1.ValueDataMembers.AddRange(new string[] { valueKey });
-                (series1.View as LineSeriesView).MarkerVisibility = DefaultBoolean.True;
+                series.LabelsVisibility = DefaultBoolean.True;
+                series.ArgumentScaleType = DevExpress.XtraCharts.ScaleType.DateTime;
+                series.ArgumentDataMember = data.Columns[0].ColumnName;
+                series.ValueDataMembers.AddRange(new string[] { valueKey });
+                (series.View as LineSeriesView).MarkerVisibility = DefaultBoolean.True;
             }
 
             xrResistanceChart.Legend.AlignmentHorizontal = LegendAlignmentHorizontal.Center;
@@ -453,20 +453,20 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
                 // the fault part and 762 for the remainder.
                 float fullWidth = xrLineFaultDistance.WidthF + xrLineValidDistance.WidthF;
 
-                float width1 = fullWidth * (float)(dist / lineLength);
+                float faultWidth = fullWidth * (float)(dist / lineLength);
 
-                float width2 = (float)(fullWidth - width1);
+                float validWidth = fullWidth - faultWidth;
 
                 // Widths change only when the fault lies before the line end. The remainder's left
                 // edge is always moved, even when both bars are then hidden below.
                 if (dist < lineLength)
                 {
-                    xrLineFaultDistance.WidthF = width1;
+                    xrLineFaultDistance.WidthF = faultWidth;
                 }
-                xrLineValidDistance.LeftF = xrLineFaultDistance.LeftF + width1;
+                xrLineValidDistance.LeftF = xrLineFaultDistance.LeftF + faultWidth;
                 if (dist < lineLength)
                 {
-                    xrLineValidDistance.WidthF = width2;
+                    xrLineValidDistance.WidthF = validWidth;
                 }
                 // A distance past the line end or below zero hides the whole bar and prints the
                 // error text. A distance equal to the line length is still drawn.
@@ -485,10 +485,10 @@ namespace FENROBEX.Tasks.FaultLocationTasks.Output
 
                 // This repeats the positive-distance filter on the container list. If nothing
                 // passes, the unfiltered list is used.
-                List<FaultEvent> multipleFaults1 = multipleFaults.Where<FaultEvent>((FaultEvent x) => x.GetDistance() > 0).ToList<FaultEvent>();
-                if (multipleFaults1.Count > 0)
+                List<FaultEvent> estimatedFaults = multipleFaults.Where<FaultEvent>((FaultEvent x) => x.GetDistance() > 0).ToList<FaultEvent>();
+                if (estimatedFaults.Count > 0)
                 {
-                    multipleFaults = multipleFaults1;
+                    multipleFaults = estimatedFaults;
                 }
 
                 // The table is shown only for two or more faults. The single fault type label is

@@ -50,26 +50,24 @@ namespace FENROBEX.Data.TOU.ItemCollection
 		{
 			Dictionary<TariffData, double> tariffDatum = new Dictionary<TariffData, double>();
 			int num = this.FindTariffRecordIndex(start, 0);
-			double num1 = 0;
+			double sampleCount = 0;
 			for (long i = this._TariffRecordCollection[num].Start; i < end; i += TIME_RESOLUTION)
 			{
-				TariffData tariffDatum1 = this.FindTariff(i, num);
-				num1++;
-				if (tariffDatum.ContainsKey(tariffDatum1))
+				TariffData tariff = this.FindTariff(i, num);
+				sampleCount++;
+				if (tariffDatum.ContainsKey(tariff))
 				{
-					Dictionary<TariffData, double> tariffDatum2 = tariffDatum;
-					TariffData tariffDatum3 = tariffDatum1;
-					tariffDatum2[tariffDatum3] = tariffDatum2[tariffDatum3] + 1;
+					tariffDatum[tariff] = tariffDatum[tariff] + 1;
 				}
 				else
 				{
-					tariffDatum.Add(tariffDatum1, 1);
+					tariffDatum.Add(tariff, 1);
 				}
 			}
-			foreach (TariffData tariffDatum4 in tariffDatum.Keys.ToList<TariffData>())
+			foreach (TariffData tariff in tariffDatum.Keys.ToList<TariffData>())
 			{
 				// Each count is scaled by 100 over the sample total: 45 of 60 samples gives 75.
-				tariffDatum[tariffDatum4] = tariffDatum[tariffDatum4] * (100 / num1);
+				tariffDatum[tariff] = tariffDatum[tariff] * (100 / sampleCount);
 			}
 			return tariffDatum;
 		}

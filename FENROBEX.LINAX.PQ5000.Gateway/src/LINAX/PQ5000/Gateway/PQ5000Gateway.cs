@@ -852,9 +852,9 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                                     return new OperationStatus(statusOut.StatusCode, statusOut.StatusCode.ToString());
                                 }
 
-                                var list1 = FileRecordUtility.GetFileRecordString(files, true);
+                                var fileRecordString = FileRecordUtility.GetFileRecordString(files, true);
                                 ConfigurationParameterAndValueContainer conf = new ConfigurationParameterAndValueContainer();
-                                conf.AddParamWithValue(StandardConfigurationEnum.FilesArray, list1);
+                                conf.AddParamWithValue(StandardConfigurationEnum.FilesArray, fileRecordString);
                                 OperationResponseRecord response = new OperationResponseRecord(opRecord.ObjectID, opRecord.OperationType, conf);
                                 res.AddRecord(response);
                                 break;
@@ -1110,9 +1110,9 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                     // get all params with values of this time window
                     IEnumerable<ConfigurationParameterAndValue> configurationsParameterAndValues = container.GetAllConfigurationsParameterAndValues();
-                    foreach (ConfigurationParameterAndValue item2 in configurationsParameterAndValues)
+                    foreach (ConfigurationParameterAndValue parameterAndValue in configurationsParameterAndValues)
                     {
-                        var configurationParameter = item2.ConfigurationParameter;
+                        var configurationParameter = parameterAndValue.ConfigurationParameter;
                         uint channel;
                         // Replies with a channel parameter use their own channel index. All other
                         // replies are attributed to the remembered non-standard channel, which is
@@ -1137,7 +1137,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
 
                                 // Every value is expected to be a double. A reply of another type
                                 // makes the cast yield null, and reading Value then throws.
-                                FENROBEXValue<double> fenrobexValue = item2.ConfigurationValue as FENROBEXValue<double>;
+                                FENROBEXValue<double> fenrobexValue = parameterAndValue.ConfigurationValue as FENROBEXValue<double>;
 
                                 // For each phase, a later reply for the same time overwrites an
                                 // earlier one.

@@ -456,9 +456,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         /// </summary>
         public override void CalculateHarmonics(bool IsBinaryState)
         {
-            bool d1 = _DoHarmonicRMS || _DoHarmonicRMSAll;
-            bool d2 = _DoHarmonicPrecentageRMS || _DoHarmonicPrecentageRMSAll;
-            if (!d1 && !d2)
+            bool doRMS = _DoHarmonicRMS || _DoHarmonicRMSAll;
+            bool doPercentage = _DoHarmonicPrecentageRMS || _DoHarmonicPrecentageRMSAll;
+            if (!doRMS && !doPercentage)
                 return;
 
             // The RMS and percentage dictionaries are cleared here.
@@ -482,9 +482,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             // RMS and percentage together, where at least one line has a fundamental. The
             // fundamental run list is built first, because every harmonic percentage divides by
             // it.
-            if (d1)
+            if (doRMS)
             {
-                if (d2)
+                if (doPercentage)
                 {
 
                     if ((_PlusLine.IndexOfFirstHarmonic != -1) || (_MinusLine.IndexOfFirstHarmonic != -1))
@@ -505,13 +505,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             int Cp = Ph.Data[0];
                             int Cm = Mh.Data[0];
                             int Pp = 0, Mp = 0;
-                            double[] val1 = null;
-                            if (IsBinaryState) val1 = new double[NumberOfCycles];
-                            int ival1 = 0;
-                            double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                            double[] rmsVector = null;
+                            if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                            int cycleIndex = 0;
+                            double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                             while (Ci < NumberOfCycles)
                             {
-                                double val1cur = 0.0;
+                                double currDuration = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
@@ -538,20 +538,20 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 {
                                     if (IsBinaryState)
                                     {
-                                        val1[ival1] = CV;
+                                        rmsVector[cycleIndex] = CV;
                                     }
                                     // Accumulates the real time the segment lasts, so the sum
                                     // below is weighted by duration and not by cycle count.
-                                    val1cur += _DurationVector[ival1];
-                                    ival1++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
                                 // Min and max are seeded with the opposite extremes. If no segment
                                 // is processed they keep double.MinValue and double.MaxValue.
-                                if (CV < val1min) val1min = CV;
-                                if (CV > val1max) val1max = CV;
+                                if (CV < rmsMin) rmsMin = CV;
+                                if (CV > rmsMax) rmsMax = CV;
                                 // Stores Σ(value² × seconds). Dividing by the chunk duration and
                                 // taking the root gives the time-averaged RMS.
-                                val1sum += CV * CV * val1cur;
+                                durationTimesRMSSquare += CV * CV * currDuration;
                                 Ci += mc;
                                 Cp -= mc;
                                 Cm -= mc;
@@ -571,25 +571,25 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                         Cm = Mh.Data[Mp];
                                 }
                             }
-                            _HarmonicsRMSVecotr.Add(0, val1);
-                            _HarmonicsRMSSumTimeDuration.Add(0, val1sum);
-                            _HarmonicsRMSMinValue.Add(0, val1min);
-                            _HarmonicsRMSMaxValue.Add(0, val1max);
+                            _HarmonicsRMSVecotr.Add(0, rmsVector);
+                            _HarmonicsRMSSumTimeDuration.Add(0, durationTimesRMSSquare);
+                            _HarmonicsRMSMinValue.Add(0, rmsMin);
+                            _HarmonicsRMSMaxValue.Add(0, rmsMax);
                         }
                         else if ((_PlusLine.IndexOfDC != -1) && (_MinusLine.IndexOfDC == -1))
                         {
                             int Pip = _PlusActiveHarmonicListPlace[_PlusLine.IndexOfDC];
                             int Pii = _PlusActiveHarmonicList[_PlusLine.IndexOfDC];
                             Harmonic Ph = _PlusLine.ActiveHarmonicHelper[Pii];
-                            double[] val1 = null;
+                            double[] rmsVector = null;
                             // A one-sided signal follows its own run stream directly, so the array
                             // is sized by that harmonic's cycle count.
-                            if (IsBinaryState) val1 = new double[Ph.Cycles];
-                            int ival1 = 0;
-                            double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                            if (IsBinaryState) rmsVector = new double[Ph.Cycles];
+                            int cycleIndex = 0;
+                            double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                             for (int pl = Ph.Data.Length, i = 0; i < pl; i += 3)
                             {
-                                double val1cur = 0.0;
+                                double currDuration = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 2]);
                                 if (VoltageCurrent == VoltageCurrent.Current)
@@ -605,32 +605,32 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 {
                                     if (IsBinaryState)
                                     {
-                                        val1[ival1] = CV;
+                                        rmsVector[cycleIndex] = CV;
                                     }
-                                    val1cur += _DurationVector[ival1];
-                                    ival1++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
-                                if (CV < val1min) val1min = CV;
-                                if (CV > val1max) val1max = CV;
-                                val1sum += CV * CV * val1cur;
+                                if (CV < rmsMin) rmsMin = CV;
+                                if (CV > rmsMax) rmsMax = CV;
+                                durationTimesRMSSquare += CV * CV * currDuration;
                             }
-                            _HarmonicsRMSVecotr.Add(0, val1);
-                            _HarmonicsRMSSumTimeDuration.Add(0, val1sum);
-                            _HarmonicsRMSMinValue.Add(0, val1min);
-                            _HarmonicsRMSMaxValue.Add(0, val1max);
+                            _HarmonicsRMSVecotr.Add(0, rmsVector);
+                            _HarmonicsRMSSumTimeDuration.Add(0, durationTimesRMSSquare);
+                            _HarmonicsRMSMinValue.Add(0, rmsMin);
+                            _HarmonicsRMSMaxValue.Add(0, rmsMax);
                         }
                         else if ((_PlusLine.IndexOfDC == -1) && (_MinusLine.IndexOfDC != -1))
                         {
                             int Mip = _MinusActiveHarmonicListPlace[_MinusLine.IndexOfDC];
                             int Mii = _MinusActiveHarmonicList[_MinusLine.IndexOfDC];
                             Harmonic Mh = _MinusLine.ActiveHarmonicHelper[Mii];
-                            double[] val1 = null;
-                            if (IsBinaryState) val1 = new double[Mh.Cycles];
-                            int ival1 = 0;
-                            double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                            double[] rmsVector = null;
+                            if (IsBinaryState) rmsVector = new double[Mh.Cycles];
+                            int cycleIndex = 0;
+                            double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                             for (int pl = Mh.Data.Length, i = 0; i < pl; i += 3)
                             {
-                                double val1cur = 0.0;
+                                double currDuration = 0.0;
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 1]);
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 2]);
                                 if (VoltageCurrent == VoltageCurrent.Current)
@@ -648,25 +648,25 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 {
                                     if (IsBinaryState)
                                     {
-                                        val1[ival1] = CV;
+                                        rmsVector[cycleIndex] = CV;
                                     }
-                                    val1cur += _DurationVector[ival1];
-                                    ival1++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
-                                if (CV < val1min) val1min = CV;
-                                if (CV > val1max) val1max = CV;
-                                val1sum += CV * CV * val1cur;
+                                if (CV < rmsMin) rmsMin = CV;
+                                if (CV > rmsMax) rmsMax = CV;
+                                durationTimesRMSSquare += CV * CV * currDuration;
                             }
-                            _HarmonicsRMSVecotr.Add(0, val1);
-                            _HarmonicsRMSSumTimeDuration.Add(0, val1sum);
-                            _HarmonicsRMSMinValue.Add(0, val1min);
-                            _HarmonicsRMSMaxValue.Add(0, val1max);
+                            _HarmonicsRMSVecotr.Add(0, rmsVector);
+                            _HarmonicsRMSSumTimeDuration.Add(0, durationTimesRMSSquare);
+                            _HarmonicsRMSMinValue.Add(0, rmsMin);
+                            _HarmonicsRMSMaxValue.Add(0, rmsMax);
                         }
-                        // lst2 holds the fundamental magnitude for each segment, and the sample
+                        // fundamentalRMS holds the fundamental magnitude for each segment, and the sample
                         // list holds how many cycles that segment lasts. The harmonic loops walk
                         // this run list in step with their own, so each percentage divides by the
                         // fundamental valid for the same cycles.
-                        List<double> lst2 = new List<double>();
+                        List<double> fundamentalRMS = new List<double>();
                         List<int> _NumberOfHRMSSignalSamples = new List<int>();
                         if ((_PlusLine.IndexOfFirstHarmonic != -1) && (_MinusLine.IndexOfFirstHarmonic != -1))
                         {
@@ -676,13 +676,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             int Cp = Ph.Data[0];
                             int Cm = Mh.Data[0];
                             int Pp = 0, Mp = 0;
-                            double[] val2 = null;
-                            if (IsBinaryState) val2 = new double[NumberOfCycles];
-                            int ival2 = 0;
-                            double val2max = double.MinValue, val2min = double.MaxValue, val2sum = 0.0;
+                            double[] rmsVector = null;
+                            if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                            int cycleIndex = 0;
+                            double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                             while (Ci < NumberOfCycles)
                             {
-                                double val2cur = 0.0;
+                                double currDuration = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
@@ -698,21 +698,21 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 Ci1 *= Ci1;
                                 // Magnitude without the /2 used for DC.
                                 double CV = Math.Sqrt(Cr + Ci1);
-                                lst2.Add(CV);
+                                fundamentalRMS.Add(CV);
                                 int mc = Math.Min(Cp, Cm);
                                 _NumberOfHRMSSignalSamples.Add(mc);
                                 for (int i = 0; i < mc; i++)
                                 {
                                     if (IsBinaryState)
                                     {
-                                        val2[ival2] = CV;
+                                        rmsVector[cycleIndex] = CV;
                                     }
-                                    val2cur += _DurationVector[ival2];
-                                    ival2++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
-                                if (CV < val2min) val2min = CV;
-                                if (CV > val2max) val2max = CV;
-                                val2sum += CV * CV * val2cur;
+                                if (CV < rmsMin) rmsMin = CV;
+                                if (CV > rmsMax) rmsMax = CV;
+                                durationTimesRMSSquare += CV * CV * currDuration;
                                 Ci += mc;
                                 Cp -= mc;
                                 Cm -= mc;
@@ -729,22 +729,22 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                         Cm = Mh.Data[Mp];
                                 }
                             }
-                            _HarmonicsRMSVecotr.Add(1, val2);
-                            _HarmonicsRMSSumTimeDuration.Add(1, val2sum);
-                            _HarmonicsRMSMinValue.Add(1, val2min);
-                            _HarmonicsRMSMaxValue.Add(1, val2max);
+                            _HarmonicsRMSVecotr.Add(1, rmsVector);
+                            _HarmonicsRMSSumTimeDuration.Add(1, durationTimesRMSSquare);
+                            _HarmonicsRMSMinValue.Add(1, rmsMin);
+                            _HarmonicsRMSMaxValue.Add(1, rmsMax);
                         }
                         else if ((_PlusLine.IndexOfFirstHarmonic != -1) && (_MinusLine.IndexOfFirstHarmonic == -1))
                         {
                             int Pii = _PlusLine.IndexOfFirstHarmonic;
                             Harmonic Ph = _PlusLine.ActiveHarmonicHelper[Pii];
-                            double[] val2 = null;
-                            if (IsBinaryState) val2 = new double[Ph.Cycles];
-                            int ival2 = 0;
-                            double val2max = double.MinValue, val2min = double.MaxValue, val2sum = 0.0;
+                            double[] rmsVector = null;
+                            if (IsBinaryState) rmsVector = new double[Ph.Cycles];
+                            int cycleIndex = 0;
+                            double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                             for (int i = 0; i < Ph.Data.Length; i += 3)
                             {
-                                double val2cur = 0.0;
+                                double currDuration = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 2]);
                                 if (VoltageCurrent == VoltageCurrent.Current)
@@ -756,37 +756,37 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 Pi *= Pi;
                                 double CV = Math.Sqrt(Pr + Pi) * _PlusLine.NominalDouble;
                                 _NumberOfHRMSSignalSamples.Add((int)Ph.Data[i]);
-                                lst2.Add(CV);
+                                fundamentalRMS.Add(CV);
                                 int n = Ph.Data[i];
                                 for (int k = 0; k < n; k++)
                                 {
                                     if (IsBinaryState)
                                     {
-                                        val2[ival2] = CV;
+                                        rmsVector[cycleIndex] = CV;
                                     }
-                                    val2cur += _DurationVector[ival2];
-                                    ival2++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
-                                if (CV < val2min) val2min = CV;
-                                if (CV > val2max) val2max = CV;
-                                val2sum += CV * CV * val2cur;
+                                if (CV < rmsMin) rmsMin = CV;
+                                if (CV > rmsMax) rmsMax = CV;
+                                durationTimesRMSSquare += CV * CV * currDuration;
                             }
-                            _HarmonicsRMSVecotr.Add(1, val2);
-                            _HarmonicsRMSSumTimeDuration.Add(1, val2sum);
-                            _HarmonicsRMSMinValue.Add(1, val2min);
-                            _HarmonicsRMSMaxValue.Add(1, val2max);
+                            _HarmonicsRMSVecotr.Add(1, rmsVector);
+                            _HarmonicsRMSSumTimeDuration.Add(1, durationTimesRMSSquare);
+                            _HarmonicsRMSMinValue.Add(1, rmsMin);
+                            _HarmonicsRMSMaxValue.Add(1, rmsMax);
                         }
                         else if ((_PlusLine.IndexOfFirstHarmonic == -1) && (_MinusLine.IndexOfFirstHarmonic != -1))
                         {
                             int Mii = _MinusLine.IndexOfFirstHarmonic;
                             Harmonic Mh = _MinusLine.ActiveHarmonicHelper[Mii];
-                            double[] val2 = null;
-                            if (IsBinaryState) val2 = new double[Mh.Cycles];
-                            int ival2 = 0;
-                            double val2max = double.MinValue, val2min = double.MaxValue, val2sum = 0.0;
+                            double[] rmsVector = null;
+                            if (IsBinaryState) rmsVector = new double[Mh.Cycles];
+                            int cycleIndex = 0;
+                            double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                             for (int i = 0; i < Mh.Data.Length; i += 3)
                             {
-                                double val2cur = 0.0;
+                                double currDuration = 0.0;
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 1]);
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 2]);
                                 if (VoltageCurrent == VoltageCurrent.Current)
@@ -798,25 +798,25 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 Mi *= Mi;
                                 double CV = Math.Sqrt(Mr + Mi) * _MinusLine.NominalDouble;
                                 _NumberOfHRMSSignalSamples.Add((int)Mh.Data[i]);
-                                lst2.Add(CV);
+                                fundamentalRMS.Add(CV);
                                 int n = Mh.Data[i];
                                 for (int k = 0; k < n; k++)
                                 {
                                     if (IsBinaryState)
                                     {
-                                        val2[ival2] = CV;
+                                        rmsVector[cycleIndex] = CV;
                                     }
-                                    val2cur += _DurationVector[ival2];
-                                    ival2++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
-                                if (CV < val2min) val2min = CV;
-                                if (CV > val2max) val2max = CV;
-                                val2sum += CV * CV * val2cur;
+                                if (CV < rmsMin) rmsMin = CV;
+                                if (CV > rmsMax) rmsMax = CV;
+                                durationTimesRMSSquare += CV * CV * currDuration;
                             }
-                            _HarmonicsRMSVecotr.Add(1, val2);
-                            _HarmonicsRMSSumTimeDuration.Add(1, val2sum);
-                            _HarmonicsRMSMinValue.Add(1, val2min);
-                            _HarmonicsRMSMaxValue.Add(1, val2max);
+                            _HarmonicsRMSVecotr.Add(1, rmsVector);
+                            _HarmonicsRMSSumTimeDuration.Add(1, durationTimesRMSSquare);
+                            _HarmonicsRMSMinValue.Add(1, rmsMin);
+                            _HarmonicsRMSMaxValue.Add(1, rmsMax);
                         }
 
 
@@ -838,14 +838,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 int Cm = Mh.Data[Mp];
                                 int Rp = _NumberOfHRMSSignalSamples[p];
                                 int z = 0;
-                                double[] val3 = null; double[] val4 = null;
-                                if (IsBinaryState) val3 = new double[NumberOfCycles];
-                                double val3max = double.MinValue, val3min = double.MaxValue, val3sum = 0.0;
-                                if (IsBinaryState) val4 = new double[NumberOfCycles];
-                                double val4max = double.MinValue, val4min = double.MaxValue, val4sum = 0.0;
+                                double[] rmsVector = null; double[] percentVector = null;
+                                if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                                double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
+                                if (IsBinaryState) percentVector = new double[NumberOfCycles];
+                                double percentMax = double.MinValue, percentMin = double.MaxValue, durationTimesPercent = 0.0;
                                 while (Ci < NumberOfCycles)
                                 {
-                                    double val3cur = 0.0;
+                                    double currDuration = 0.0;
                                     double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                                     double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                                     double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
@@ -864,9 +864,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     // If the fundamental is zero for this segment, the percentage
                                     // stays NaN instead of dividing by zero. Example: harmonic
                                     // 11.5 over fundamental 230 gives 5.
-                                    if (lst2[p] != 0)
+                                    if (fundamentalRMS[p] != 0)
                                     {
-                                        PV = CV / lst2[p] * 100.0;
+                                        PV = CV / fundamentalRMS[p] * 100.0;
                                     }
                                     int mc = Math.Min(Cp, Cm);
                                     mc = Math.Min(mc, Rp);
@@ -874,23 +874,23 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     {
                                         if (IsBinaryState)
                                         {
-                                            val3[z] = CV;
-                                            val4[z] = PV;
+                                            rmsVector[z] = CV;
+                                            percentVector[z] = PV;
                                         }
-                                        val3cur += _DurationVector[z];
+                                        currDuration += _DurationVector[z];
                                         z++;
                                     }
 
-                                    if (CV < val3min) val3min = CV;
-                                    if (CV > val3max) val3max = CV;
-                                    val3sum += CV * CV * val3cur;
+                                    if (CV < rmsMin) rmsMin = CV;
+                                    if (CV > rmsMax) rmsMax = CV;
+                                    durationTimesRMSSquare += CV * CV * currDuration;
                                     // NaN compares false with everything, so NaN segments never
                                     // change min or max.
-                                    if (PV < val4min) val4min = PV;
-                                    if (PV > val4max) val4max = PV;
+                                    if (PV < percentMin) percentMin = PV;
+                                    if (PV > percentMax) percentMax = PV;
                                     // The percentage sum is linear, Σ(percent × seconds), unlike
                                     // the squared RMS sum.
-                                    val4sum += PV * val3cur;
+                                    durationTimesPercent += PV * currDuration;
                                     Ci += mc;
                                     Cp -= mc;
                                     Cm -= mc;
@@ -914,14 +914,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                             Rp = _NumberOfHRMSSignalSamples[p];
                                     }
                                 }
-                                _HarmonicsRMSVecotr.Add(_PlusLine.HarmonicList[pi], val3);
-                                _HarmonicsRMSSumTimeDuration.Add(_PlusLine.HarmonicList[pi], val3sum);
-                                _HarmonicsRMSMinValue.Add(_PlusLine.HarmonicList[pi], val3min);
-                                _HarmonicsRMSMaxValue.Add(_PlusLine.HarmonicList[pi], val3max);
-                                _HarmonicsRMSPerVecotr.Add(_PlusLine.HarmonicList[pi], val4);
-                                _HarmonicsRMSPerSumTimeDuration.Add(_PlusLine.HarmonicList[pi], val4sum);
-                                _HarmonicsRMSPerMinValue.Add(_PlusLine.HarmonicList[pi], val4min);
-                                _HarmonicsRMSPerMaxValue.Add(_PlusLine.HarmonicList[pi], val4max);
+                                _HarmonicsRMSVecotr.Add(_PlusLine.HarmonicList[pi], rmsVector);
+                                _HarmonicsRMSSumTimeDuration.Add(_PlusLine.HarmonicList[pi], durationTimesRMSSquare);
+                                _HarmonicsRMSMinValue.Add(_PlusLine.HarmonicList[pi], rmsMin);
+                                _HarmonicsRMSMaxValue.Add(_PlusLine.HarmonicList[pi], rmsMax);
+                                _HarmonicsRMSPerVecotr.Add(_PlusLine.HarmonicList[pi], percentVector);
+                                _HarmonicsRMSPerSumTimeDuration.Add(_PlusLine.HarmonicList[pi], durationTimesPercent);
+                                _HarmonicsRMSPerMinValue.Add(_PlusLine.HarmonicList[pi], percentMin);
+                                _HarmonicsRMSPerMaxValue.Add(_PlusLine.HarmonicList[pi], percentMax);
                             }
                         }
 
@@ -938,15 +938,15 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 int Pp = 0, Ri = 0, z = 0;
                                 int Cp = Ph.Data[Pp];
                                 int Rp = _NumberOfHRMSSignalSamples[Ri];
-                                double[] val3 = null; double[] val4 = null;
-                                if (IsBinaryState) val3 = new double[Ph.Cycles];
-                                double val3max = double.MinValue, val3min = double.MaxValue, val3sum = 0.0;
-                                if (IsBinaryState) val4 = new double[Ph.Cycles];
-                                double val4max = double.MinValue, val4min = double.MaxValue, val4sum = 0.0;
+                                double[] rmsVector = null; double[] percentVector = null;
+                                if (IsBinaryState) rmsVector = new double[Ph.Cycles];
+                                double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
+                                if (IsBinaryState) percentVector = new double[Ph.Cycles];
+                                double percentMax = double.MinValue, percentMin = double.MaxValue, durationTimesPercent = 0.0;
 
                                 while (Ci < NumberOfCycles)
                                 {
-                                    double val3cur = 0.0;
+                                    double currDuration = 0.0;
                                     double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                                     double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
 
@@ -959,27 +959,27 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     Pi *= Pi;
                                     double CV = Math.Sqrt(Pr + Pi) * _PlusLine.NominalDouble;
                                     double PV = double.NaN;
-                                    if (lst2[Ri] != 0)
+                                    if (fundamentalRMS[Ri] != 0)
                                     {
-                                        PV = CV / lst2[Ri] * 100.0;
+                                        PV = CV / fundamentalRMS[Ri] * 100.0;
                                     }
                                     int mc = Math.Min(Cp, Rp);
                                     for (int k = 0; k < mc; k++)
                                     {
                                         if (IsBinaryState)
                                         {
-                                            val3[z] = CV;
-                                            val4[z] = PV;
+                                            rmsVector[z] = CV;
+                                            percentVector[z] = PV;
                                         }
-                                        val3cur += _DurationVector[z];
+                                        currDuration += _DurationVector[z];
                                         z++;
                                     }
-                                    if (CV < val3min) val3min = CV;
-                                    if (CV > val3max) val3max = CV;
-                                    val3sum += CV * CV * val3cur;
-                                    if (PV < val4min) val4min = PV;
-                                    if (PV > val4max) val4max = PV;
-                                    val4sum += PV * val3cur;
+                                    if (CV < rmsMin) rmsMin = CV;
+                                    if (CV > rmsMax) rmsMax = CV;
+                                    durationTimesRMSSquare += CV * CV * currDuration;
+                                    if (PV < percentMin) percentMin = PV;
+                                    if (PV > percentMax) percentMax = PV;
+                                    durationTimesPercent += PV * currDuration;
                                     Ci += mc;
                                     Cp -= mc;
                                     Rp -= mc;
@@ -996,14 +996,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                             Rp = _NumberOfHRMSSignalSamples[Ri];
                                     }
                                 }
-                                _HarmonicsRMSVecotr.Add(_HarmonicList[pi], val3);
-                                _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[pi], val3sum);
-                                _HarmonicsRMSMinValue.Add(_HarmonicList[pi], val3min);
-                                _HarmonicsRMSMaxValue.Add(_HarmonicList[pi], val3max);
-                                _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], val4);
-                                _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], val4sum);
-                                _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], val4min);
-                                _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], val4max);
+                                _HarmonicsRMSVecotr.Add(_HarmonicList[pi], rmsVector);
+                                _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[pi], durationTimesRMSSquare);
+                                _HarmonicsRMSMinValue.Add(_HarmonicList[pi], rmsMin);
+                                _HarmonicsRMSMaxValue.Add(_HarmonicList[pi], rmsMax);
+                                _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], percentVector);
+                                _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], durationTimesPercent);
+                                _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], percentMin);
+                                _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], percentMax);
                             }
                         }
 
@@ -1020,14 +1020,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 int Mp = 0, Ri = 0, z = 0;
                                 int Cm = Mh.Data[Mp];
                                 int Rp = _NumberOfHRMSSignalSamples[Ri];
-                                double[] val3 = null; double[] val4 = null;
-                                if (IsBinaryState) val3 = new double[Mh.Cycles];
-                                double val3max = double.MinValue, val3min = double.MaxValue, val3sum = 0.0;
-                                if (IsBinaryState) val4 = new double[Mh.Cycles];
-                                double val4max = double.MinValue, val4min = double.MaxValue, val4sum = 0.0;
+                                double[] rmsVector = null; double[] percentVector = null;
+                                if (IsBinaryState) rmsVector = new double[Mh.Cycles];
+                                double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
+                                if (IsBinaryState) percentVector = new double[Mh.Cycles];
+                                double percentMax = double.MinValue, percentMin = double.MaxValue, durationTimesPercent = 0.0;
                                 while (Ci < NumberOfCycles)
                                 {
-                                    double val3cur = 0.0;
+                                    double currDuration = 0.0;
 
                                     double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
                                     double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
@@ -1043,27 +1043,27 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 
                                     double CV = Math.Sqrt(Mr + Mi) * _MinusLine.NominalDouble;
                                     double PV = double.NaN;
-                                    if (lst2[Ri] != 0)
+                                    if (fundamentalRMS[Ri] != 0)
                                     {
-                                        PV = CV / lst2[Ri] * 100.0;
+                                        PV = CV / fundamentalRMS[Ri] * 100.0;
                                     }
                                     int mc = Math.Min(Cm, Rp);
                                     for (int k = 0; k < mc; k++)
                                     {
                                         if (IsBinaryState)
                                         {
-                                            val3[z] = CV;
-                                            val4[z] = PV;
+                                            rmsVector[z] = CV;
+                                            percentVector[z] = PV;
                                         }
-                                        val3cur += _DurationVector[z];
+                                        currDuration += _DurationVector[z];
                                         z++;
                                     }
-                                    if (CV < val3min) val3min = CV;
-                                    if (CV > val3max) val3max = CV;
-                                    val3sum += CV * CV * val3cur;
-                                    if (PV < val4min) val4min = PV;
-                                    if (PV > val4max) val4max = PV;
-                                    val4sum += PV * val3cur;
+                                    if (CV < rmsMin) rmsMin = CV;
+                                    if (CV > rmsMax) rmsMax = CV;
+                                    durationTimesRMSSquare += CV * CV * currDuration;
+                                    if (PV < percentMin) percentMin = PV;
+                                    if (PV > percentMax) percentMax = PV;
+                                    durationTimesPercent += PV * currDuration;
                                     Ci += mc;
                                     Cm -= mc;
                                     Rp -= mc;
@@ -1080,14 +1080,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                             Rp = _NumberOfHRMSSignalSamples[Ri];
                                     }
                                 }
-                                _HarmonicsRMSVecotr.Add(_HarmonicList[pi], val3);
-                                _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[pi], val3sum);
-                                _HarmonicsRMSMinValue.Add(_HarmonicList[pi], val3min);
-                                _HarmonicsRMSMaxValue.Add(_HarmonicList[pi], val3max);
-                                _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], val4);
-                                _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], val4sum);
-                                _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], val4min);
-                                _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], val4max);
+                                _HarmonicsRMSVecotr.Add(_HarmonicList[pi], rmsVector);
+                                _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[pi], durationTimesRMSSquare);
+                                _HarmonicsRMSMinValue.Add(_HarmonicList[pi], rmsMin);
+                                _HarmonicsRMSMaxValue.Add(_HarmonicList[pi], rmsMax);
+                                _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], percentVector);
+                                _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], durationTimesPercent);
+                                _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], percentMin);
+                                _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], percentMax);
                             }
                         }
 
@@ -1097,7 +1097,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
             }
             // RMS and percentage were both requested but neither line has a fundamental. RMS is
             // still computed, and every percentage output is NaN.
-            if ((d1 == true) && (d2 == true) && (_PlusLine.IndexOfFirstHarmonic == -1) && (_MinusLine.IndexOfFirstHarmonic == -1))
+            if ((doRMS == true) && (doPercentage == true) && (_PlusLine.IndexOfFirstHarmonic == -1) && (_MinusLine.IndexOfFirstHarmonic == -1))
             {
                 if ((_PlusLine.IndexOfDC != -1) && (_MinusLine.IndexOfDC != -1))
                 {
@@ -1109,13 +1109,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     int Cp = Ph.Data[0];
                     int Cm = Mh.Data[0];
                     int Pp = 0, Mp = 0;
-                    double[] val1 = null;
-                    if (IsBinaryState) val1 = new double[NumberOfCycles];
-                    int ival1 = 0;
-                    double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                    double[] rmsVector = null;
+                    if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                    int cycleIndex = 0;
+                    double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                     while (Ci < NumberOfCycles)
                     {
-                        double val1cur = 0.0;
+                        double currDuration = 0.0;
                         double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                         double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                         double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
@@ -1136,14 +1136,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         {
                             if (IsBinaryState)
                             {
-                                val1[ival1] = CV;
+                                rmsVector[cycleIndex] = CV;
                             }
-                            val1cur += _DurationVector[ival1];
-                            ival1++;
+                            currDuration += _DurationVector[cycleIndex];
+                            cycleIndex++;
                         }
-                        if (CV < val1min) val1min = CV;
-                        if (CV > val1max) val1max = CV;
-                        val1sum += CV * CV * val1cur;
+                        if (CV < rmsMin) rmsMin = CV;
+                        if (CV > rmsMax) rmsMax = CV;
+                        durationTimesRMSSquare += CV * CV * currDuration;
                         Ci += mc;
                         Cp -= mc;
                         Cm -= mc;
@@ -1160,23 +1160,23 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 Cm = Mh.Data[Mp];
                         }
                     }
-                    _HarmonicsRMSVecotr.Add(0, val1);
-                    _HarmonicsRMSSumTimeDuration.Add(0, val1sum);
-                    _HarmonicsRMSMinValue.Add(0, val1min);
-                    _HarmonicsRMSMaxValue.Add(0, val1max);
+                    _HarmonicsRMSVecotr.Add(0, rmsVector);
+                    _HarmonicsRMSSumTimeDuration.Add(0, durationTimesRMSSquare);
+                    _HarmonicsRMSMinValue.Add(0, rmsMin);
+                    _HarmonicsRMSMaxValue.Add(0, rmsMax);
                 }
                 else if ((_PlusLine.IndexOfDC != -1) && (_MinusLine.IndexOfDC == -1))
                 {
                     int Pip = _PlusActiveHarmonicListPlace[_PlusLine.IndexOfDC];
                     int Pii = _PlusActiveHarmonicList[_PlusLine.IndexOfDC];
                     Harmonic Ph = _PlusLine.ActiveHarmonicHelper[Pii];
-                    double[] val1 = null;
-                    if (IsBinaryState) val1 = new double[NumberOfCycles];
-                    int ival1 = 0;
-                    double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                    double[] rmsVector = null;
+                    if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                    int cycleIndex = 0;
+                    double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                     for (int pl = Ph.Data.Length, i = 0; i < pl; i += 3)
                     {
-                        double val1cur = 0.0;
+                        double currDuration = 0.0;
                         double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 1]);
                         double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 2]);
                         if (VoltageCurrent == VoltageCurrent.Current)
@@ -1192,32 +1192,32 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         {
                             if (IsBinaryState)
                             {
-                                val1[ival1] = CV;
+                                rmsVector[cycleIndex] = CV;
                             }
-                            val1cur += _DurationVector[ival1];
-                            ival1++;
+                            currDuration += _DurationVector[cycleIndex];
+                            cycleIndex++;
                         }
-                        if (CV < val1min) val1min = CV;
-                        if (CV > val1max) val1max = CV;
-                        val1sum += CV * CV * val1cur;
+                        if (CV < rmsMin) rmsMin = CV;
+                        if (CV > rmsMax) rmsMax = CV;
+                        durationTimesRMSSquare += CV * CV * currDuration;
                     }
-                    _HarmonicsRMSVecotr.Add(0, val1);
-                    _HarmonicsRMSSumTimeDuration.Add(0, val1sum);
-                    _HarmonicsRMSMinValue.Add(0, val1min);
-                    _HarmonicsRMSMaxValue.Add(0, val1max);
+                    _HarmonicsRMSVecotr.Add(0, rmsVector);
+                    _HarmonicsRMSSumTimeDuration.Add(0, durationTimesRMSSquare);
+                    _HarmonicsRMSMinValue.Add(0, rmsMin);
+                    _HarmonicsRMSMaxValue.Add(0, rmsMax);
                 }
                 else if ((_PlusLine.IndexOfDC == -1) && (_MinusLine.IndexOfDC != -1))
                 {
                     int Mip = _MinusActiveHarmonicListPlace[_MinusLine.IndexOfDC];
                     int Mii = _MinusActiveHarmonicList[_MinusLine.IndexOfDC];
                     Harmonic Mh = _MinusLine.ActiveHarmonicHelper[Mii];
-                    double[] val1 = null;
-                    if (IsBinaryState) val1 = new double[NumberOfCycles];
-                    int ival1 = 0;
-                    double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                    double[] rmsVector = null;
+                    if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                    int cycleIndex = 0;
+                    double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                     for (int pl = Mh.Data.Length, i = 0; i < pl; i += 3)
                     {
-                        double val1cur = 0.0;
+                        double currDuration = 0.0;
                         double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 1]);
                         double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 2]);
                         if (VoltageCurrent == VoltageCurrent.Current)
@@ -1233,19 +1233,19 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         {
                             if (IsBinaryState)
                             {
-                                val1[ival1] = CV;
+                                rmsVector[cycleIndex] = CV;
                             }
-                            val1cur += _DurationVector[ival1];
-                            ival1++;
+                            currDuration += _DurationVector[cycleIndex];
+                            cycleIndex++;
                         }
-                        if (CV < val1min) val1min = CV;
-                        if (CV > val1max) val1max = CV;
-                        val1sum += CV * CV * val1cur;
+                        if (CV < rmsMin) rmsMin = CV;
+                        if (CV > rmsMax) rmsMax = CV;
+                        durationTimesRMSSquare += CV * CV * currDuration;
                     }
-                    _HarmonicsRMSVecotr.Add(0, val1);
-                    _HarmonicsRMSSumTimeDuration.Add(0, val1sum);
-                    _HarmonicsRMSMinValue.Add(0, val1min);
-                    _HarmonicsRMSMaxValue.Add(0, val1max);
+                    _HarmonicsRMSVecotr.Add(0, rmsVector);
+                    _HarmonicsRMSSumTimeDuration.Add(0, durationTimesRMSSquare);
+                    _HarmonicsRMSMinValue.Add(0, rmsMin);
+                    _HarmonicsRMSMaxValue.Add(0, rmsMax);
                 }
 
                 for (int i = 0; i < _PlusIntersectHarmonicList.Length; i++)
@@ -1262,14 +1262,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         int Pp = 0, Mp = 0;
                         int Cp = Ph.Data[Pp];
                         int Cm = Mh.Data[Mp];
-                        double[] val1 = null;
-                        if (IsBinaryState) val1 = new double[NumberOfCycles];
-                        double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[NumberOfCycles];
+                        double[] rmsVector = null;
+                        if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                        double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
+                        double[] percentVector = null;
+                        if (IsBinaryState) percentVector = new double[NumberOfCycles];
                         while (Ci < NumberOfCycles)
                         {
-                            double val1cur = 0.0;
+                            double currDuration = 0.0;
                             double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                             double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                             double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
@@ -1294,14 +1294,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 {
                                     // Indexed by the absolute cycle Ci + i1, which matches the
                                     // running index used elsewhere.
-                                    val1[Ci + i1] = CV;
-                                    val2[Ci + i1] = PV;
+                                    rmsVector[Ci + i1] = CV;
+                                    percentVector[Ci + i1] = PV;
                                 }
-                                val1cur += _DurationVector[Ci + i1];
+                                currDuration += _DurationVector[Ci + i1];
                             }
-                            if (CV < val1min) val1min = CV;
-                            if (CV > val1max) val1max = CV;
-                            val1sum += CV * CV * val1cur;
+                            if (CV < rmsMin) rmsMin = CV;
+                            if (CV > rmsMax) rmsMax = CV;
+                            durationTimesRMSSquare += CV * CV * currDuration;
                             Ci += mc;
                             Cp -= mc;
                             Cm -= mc;
@@ -1318,11 +1318,11 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     Cm = Mh.Data[Mp];
                             }
                         }
-                        _HarmonicsRMSVecotr.Add(_PlusLine.HarmonicList[pi], val1);
-                        _HarmonicsRMSSumTimeDuration.Add(_PlusLine.HarmonicList[pi], val1sum);
-                        _HarmonicsRMSMinValue.Add(_PlusLine.HarmonicList[pi], val1min);
-                        _HarmonicsRMSMaxValue.Add(_PlusLine.HarmonicList[pi], val1max);
-                        _HarmonicsRMSPerVecotr.Add(_PlusLine.HarmonicList[pi], val2);
+                        _HarmonicsRMSVecotr.Add(_PlusLine.HarmonicList[pi], rmsVector);
+                        _HarmonicsRMSSumTimeDuration.Add(_PlusLine.HarmonicList[pi], durationTimesRMSSquare);
+                        _HarmonicsRMSMinValue.Add(_PlusLine.HarmonicList[pi], rmsMin);
+                        _HarmonicsRMSMaxValue.Add(_PlusLine.HarmonicList[pi], rmsMax);
+                        _HarmonicsRMSPerVecotr.Add(_PlusLine.HarmonicList[pi], percentVector);
                         // The percentage aggregates are NaN because no fundamental exists.
                         _HarmonicsRMSPerSumTimeDuration.Add(_PlusLine.HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMinValue.Add(_PlusLine.HarmonicList[pi], double.NaN);
@@ -1337,15 +1337,15 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     if (_HarmonicList[pi] != 0)
                     {
                         Harmonic Ph = _PlusLine.ActiveHarmonicHelper[ii];
-                        int ival1 = 0;
-                        double[] val1 = null;
-                        if (IsBinaryState) val1 = new double[Ph.Cycles];
-                        double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[Ph.Cycles];
+                        int cycleIndex = 0;
+                        double[] rmsVector = null;
+                        if (IsBinaryState) rmsVector = new double[Ph.Cycles];
+                        double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
+                        double[] percentVector = null;
+                        if (IsBinaryState) percentVector = new double[Ph.Cycles];
                         for (int pl = Ph.Data.Length, i1 = 0; i1 < pl; i1 += 3)
                         {
-                            double val1cur = 0.0;
+                            double currDuration = 0.0;
                             double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i1 + 1]);
                             double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i1 + 2]);
                             if (VoltageCurrent == VoltageCurrent.Current)
@@ -1362,21 +1362,21 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             {
                                 if (IsBinaryState)
                                 {
-                                    val1[ival1] = CV;
-                                    val2[ival1] = PV;
+                                    rmsVector[cycleIndex] = CV;
+                                    percentVector[cycleIndex] = PV;
                                 }
-                                val1cur += _DurationVector[ival1];
-                                ival1++;
+                                currDuration += _DurationVector[cycleIndex];
+                                cycleIndex++;
                             }
-                            if (CV < val1min) val1min = CV;
-                            if (CV > val1max) val1max = CV;
-                            val1sum += CV * CV * val1cur;
+                            if (CV < rmsMin) rmsMin = CV;
+                            if (CV > rmsMax) rmsMax = CV;
+                            durationTimesRMSSquare += CV * CV * currDuration;
                         }
-                        _HarmonicsRMSVecotr.Add(_HarmonicList[pi], val1);
-                        _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[pi], val1sum);
-                        _HarmonicsRMSMinValue.Add(_HarmonicList[pi], val1min);
-                        _HarmonicsRMSMaxValue.Add(_HarmonicList[pi], val1max);
-                        _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], val2);
+                        _HarmonicsRMSVecotr.Add(_HarmonicList[pi], rmsVector);
+                        _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[pi], durationTimesRMSSquare);
+                        _HarmonicsRMSMinValue.Add(_HarmonicList[pi], rmsMin);
+                        _HarmonicsRMSMaxValue.Add(_HarmonicList[pi], rmsMax);
+                        _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], percentVector);
                         _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], double.NaN);
@@ -1390,15 +1390,15 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     if (_HarmonicList[mi] != 0)
                     {
                         Harmonic Mh = _MinusLine.ActiveHarmonicHelper[ii];
-                        int ival1 = 0;
-                        double[] val1 = null;
-                        if (IsBinaryState) val1 = new double[Mh.Cycles];
-                        double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[Mh.Cycles];
+                        int cycleIndex = 0;
+                        double[] rmsVector = null;
+                        if (IsBinaryState) rmsVector = new double[Mh.Cycles];
+                        double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
+                        double[] percentVector = null;
+                        if (IsBinaryState) percentVector = new double[Mh.Cycles];
                         for (int pl = Mh.Data.Length, i1 = 0; i1 < pl; i1 += 3)
                         {
-                            double val1cur = 0.0;
+                            double currDuration = 0.0;
                             double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i1 + 1]);
                             double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i1 + 2]);
                             if (VoltageCurrent == VoltageCurrent.Current)
@@ -1415,21 +1415,21 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             {
                                 if (IsBinaryState)
                                 {
-                                    val1[ival1] = CV;
-                                    val2[ival1] = PV;
+                                    rmsVector[cycleIndex] = CV;
+                                    percentVector[cycleIndex] = PV;
                                 }
-                                val1cur += _DurationVector[ival1];
-                                ival1++;
+                                currDuration += _DurationVector[cycleIndex];
+                                cycleIndex++;
                             }
-                            if (CV < val1min) val1min = CV;
-                            if (CV > val1max) val1max = CV;
-                            val1sum += CV * CV * val1cur;
+                            if (CV < rmsMin) rmsMin = CV;
+                            if (CV > rmsMax) rmsMax = CV;
+                            durationTimesRMSSquare += CV * CV * currDuration;
                         }
-                        _HarmonicsRMSVecotr.Add(_HarmonicList[mi], val1);
-                        _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[mi], val1sum);
-                        _HarmonicsRMSMinValue.Add(_HarmonicList[mi], val1min);
-                        _HarmonicsRMSMaxValue.Add(_HarmonicList[mi], val1max);
-                        _HarmonicsRMSPerVecotr.Add(_HarmonicList[mi], val2);
+                        _HarmonicsRMSVecotr.Add(_HarmonicList[mi], rmsVector);
+                        _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[mi], durationTimesRMSSquare);
+                        _HarmonicsRMSMinValue.Add(_HarmonicList[mi], rmsMin);
+                        _HarmonicsRMSMaxValue.Add(_HarmonicList[mi], rmsMax);
+                        _HarmonicsRMSPerVecotr.Add(_HarmonicList[mi], percentVector);
                         _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[mi], double.NaN);
                         _HarmonicsRMSPerMinValue.Add(_HarmonicList[mi], double.NaN);
                         _HarmonicsRMSPerMaxValue.Add(_HarmonicList[mi], double.NaN);
@@ -1439,7 +1439,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 
 
             }
-            else if ((d1 == true) && (d2 == false))
+            else if ((doRMS == true) && (doPercentage == false))
             {
                 //RMS TRUE PRECENTAGE FALSE
 
@@ -1453,13 +1453,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     int Pp = 0, Mp = 0;
                     int Cp = Ph.Data[Pp];
                     int Cm = Mh.Data[Mp];
-                    double[] val1 = null;
-                    if (IsBinaryState) val1 = new double[NumberOfCycles];
-                    int ival1 = 0;
-                    double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                    double[] rmsVector = null;
+                    if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                    int cycleIndex = 0;
+                    double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                     while (Ci < NumberOfCycles)
                     {
-                        double val1cur = 0.0;
+                        double currDuration = 0.0;
                         double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                         double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                         double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
@@ -1485,14 +1485,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         {
                             if (IsBinaryState)
                             {
-                                val1[ival1] = CV;
+                                rmsVector[cycleIndex] = CV;
                             }
-                            val1cur += _DurationVector[ival1];
-                            ival1++;
+                            currDuration += _DurationVector[cycleIndex];
+                            cycleIndex++;
                         }
-                        if (CV < val1min) val1min = CV;
-                        if (CV > val1max) val1max = CV;
-                        val1sum += CV * CV * val1cur;
+                        if (CV < rmsMin) rmsMin = CV;
+                        if (CV > rmsMax) rmsMax = CV;
+                        durationTimesRMSSquare += CV * CV * currDuration;
                         Ci += mc;
                         Cp -= mc;
                         Cm -= mc;
@@ -1509,10 +1509,10 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 Cm = Mh.Data[Mp];
                         }
                     }
-                    _HarmonicsRMSVecotr.Add(_PlusLine.HarmonicList[pi], val1);
-                    _HarmonicsRMSSumTimeDuration.Add(_PlusLine.HarmonicList[pi], val1sum);
-                    _HarmonicsRMSMinValue.Add(_PlusLine.HarmonicList[pi], val1min);
-                    _HarmonicsRMSMaxValue.Add(_PlusLine.HarmonicList[pi], val1max);
+                    _HarmonicsRMSVecotr.Add(_PlusLine.HarmonicList[pi], rmsVector);
+                    _HarmonicsRMSSumTimeDuration.Add(_PlusLine.HarmonicList[pi], durationTimesRMSSquare);
+                    _HarmonicsRMSMinValue.Add(_PlusLine.HarmonicList[pi], rmsMin);
+                    _HarmonicsRMSMaxValue.Add(_PlusLine.HarmonicList[pi], rmsMax);
                 }
 
                 for (int i = 0; i < _PlusActiveHarmonicList.Length; i++)
@@ -1521,14 +1521,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     int p = _PlusActiveHarmonicList[i];
                     Harmonic temp;
                     temp = _PlusLine.ActiveHarmonicHelper[p];
-                    double[] val1 = null;
-                    if (IsBinaryState) val1 = new double[temp.Cycles];
-                    int ival1 = 0;
-                    double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                    double[] rmsVector = null;
+                    if (IsBinaryState) rmsVector = new double[temp.Cycles];
+                    int cycleIndex = 0;
+                    double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
 
                     for (int pl = temp.Data.Length, i1 = 0; i1 < pl; i1 += 3)
                     {
-                        double val1cur = 0.0;
+                        double currDuration = 0.0;
                         double Pr = FENROBEXConverters.Convert511ToDouble(temp.Data[i1 + 1]);
                         double Pi = FENROBEXConverters.Convert511ToDouble(temp.Data[i1 + 2]);
                         if (VoltageCurrent == VoltageCurrent.Current)
@@ -1549,19 +1549,19 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         {
                             if (IsBinaryState)
                             {
-                                val1[ival1] = CV;
+                                rmsVector[cycleIndex] = CV;
                             }
-                            val1cur += _DurationVector[ival1];
-                            ival1++;
+                            currDuration += _DurationVector[cycleIndex];
+                            cycleIndex++;
                         }
-                        if (CV < val1min) val1min = CV;
-                        if (CV > val1max) val1max = CV;
-                        val1sum += CV * CV * val1cur;
+                        if (CV < rmsMin) rmsMin = CV;
+                        if (CV > rmsMax) rmsMax = CV;
+                        durationTimesRMSSquare += CV * CV * currDuration;
                     }
-                    _HarmonicsRMSVecotr.Add(_HarmonicList[pi], val1);
-                    _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[pi], val1sum);
-                    _HarmonicsRMSMinValue.Add(_HarmonicList[pi], val1min);
-                    _HarmonicsRMSMaxValue.Add(_HarmonicList[pi], val1max);
+                    _HarmonicsRMSVecotr.Add(_HarmonicList[pi], rmsVector);
+                    _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[pi], durationTimesRMSSquare);
+                    _HarmonicsRMSMinValue.Add(_HarmonicList[pi], rmsMin);
+                    _HarmonicsRMSMaxValue.Add(_HarmonicList[pi], rmsMax);
                 }
 
                 for (int i = 0; i < _MinusActiveHarmonicList.Length; i++)
@@ -1570,13 +1570,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     int m = _MinusActiveHarmonicList[i];
                     Harmonic Mh = _MinusLine.ActiveHarmonicHelper[m];
 
-                    double[] val1 = null;
-                    if (IsBinaryState) val1 = new double[Mh.Cycles];
-                    int ival1 = 0;
-                    double val1max = double.MinValue, val1min = double.MaxValue, val1sum = 0.0;
+                    double[] rmsVector = null;
+                    if (IsBinaryState) rmsVector = new double[Mh.Cycles];
+                    int cycleIndex = 0;
+                    double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                     for (int pl = Mh.Data.Length, i1 = 0; i1 < pl; i1 += 3)
                     {
-                        double val1cur = 0.0;
+                        double currDuration = 0.0;
                         double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i1 + 1]);
                         double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i1 + 2]);
                         if (VoltageCurrent == VoltageCurrent.Current)
@@ -1596,28 +1596,28 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         {
                             if (IsBinaryState)
                             {
-                                val1[ival1] = CV;
+                                rmsVector[cycleIndex] = CV;
                             }
-                            val1cur += _DurationVector[ival1];
-                            ival1++;
+                            currDuration += _DurationVector[cycleIndex];
+                            cycleIndex++;
                         }
-                        if (CV < val1min) val1min = CV;
-                        if (CV > val1max) val1max = CV;
-                        val1sum += CV * CV * val1cur;
+                        if (CV < rmsMin) rmsMin = CV;
+                        if (CV > rmsMax) rmsMax = CV;
+                        durationTimesRMSSquare += CV * CV * currDuration;
                     }
-                    _HarmonicsRMSVecotr.Add(_HarmonicList[mi], val1);
-                    _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[mi], val1sum);
-                    _HarmonicsRMSMinValue.Add(_HarmonicList[mi], val1min);
-                    _HarmonicsRMSMaxValue.Add(_HarmonicList[mi], val1max);
+                    _HarmonicsRMSVecotr.Add(_HarmonicList[mi], rmsVector);
+                    _HarmonicsRMSSumTimeDuration.Add(_HarmonicList[mi], durationTimesRMSSquare);
+                    _HarmonicsRMSMinValue.Add(_HarmonicList[mi], rmsMin);
+                    _HarmonicsRMSMaxValue.Add(_HarmonicList[mi], rmsMax);
                 }
             }
             // Percentage only. The fundamental runs are still computed to serve as the divisor,
             // and they are also stored under key 1 in the RMS dictionaries.
-            if ((d1 == false) && (d2 == true))
+            if ((doRMS == false) && (doPercentage == true))
             {
                 if ((_PlusLine.IndexOfFirstHarmonic != -1) || (_MinusLine.IndexOfFirstHarmonic != -1))
                 {
-                    List<double> lst2 = new List<double>();
+                    List<double> fundamentalRMS = new List<double>();
                     List<int> NumberOfHRMSSignalSamples = new List<int>();
 
                     if ((_PlusLine.IndexOfFirstHarmonic != -1) && (_MinusLine.IndexOfFirstHarmonic != -1))
@@ -1629,13 +1629,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                         int Cm = Mh.Data[0];
                         int Pp = 0, Mp = 0;
 
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[NumberOfCycles];
-                        int ival2 = 0;
-                        double val2max = double.MinValue, val2min = double.MaxValue, val2sum = 0.0;
+                        double[] rmsVector = null;
+                        if (IsBinaryState) rmsVector = new double[NumberOfCycles];
+                        int cycleIndex = 0;
+                        double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                         while (Ci < NumberOfCycles)
                         {
-                            double val2cur = 0.0;
+                            double currDuration = 0.0;
                             double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                             double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                             double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
@@ -1650,21 +1650,21 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             Cr *= Cr;
                             Ci1 *= Ci1;
                             double CV = Math.Sqrt(Cr + Ci1);
-                            lst2.Add(CV);
+                            fundamentalRMS.Add(CV);
                             int mc = Math.Min(Cp, Cm);
                             NumberOfHRMSSignalSamples.Add(mc);
                             for (int i = 0; i < mc; i++)
                             {
                                 if (IsBinaryState)
                                 {
-                                    val2[ival2] = CV;
+                                    rmsVector[cycleIndex] = CV;
                                 }
-                                val2cur += _DurationVector[ival2];
-                                ival2++;
+                                currDuration += _DurationVector[cycleIndex];
+                                cycleIndex++;
                             }
-                            if (CV < val2min) val2min = CV;
-                            if (CV > val2max) val2max = CV;
-                            val2sum += CV * CV * val2cur;
+                            if (CV < rmsMin) rmsMin = CV;
+                            if (CV > rmsMax) rmsMax = CV;
+                            durationTimesRMSSquare += CV * CV * currDuration;
                             Ci += mc;
                             Cp -= mc;
                             Cm -= mc;
@@ -1681,22 +1681,22 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     Cm = Mh.Data[Mp];
                             }
                         }
-                        _HarmonicsRMSVecotr.Add(1, val2);
-                        _HarmonicsRMSSumTimeDuration.Add(1, val2sum);
-                        _HarmonicsRMSMinValue.Add(1, val2min);
-                        _HarmonicsRMSMaxValue.Add(1, val2max);
+                        _HarmonicsRMSVecotr.Add(1, rmsVector);
+                        _HarmonicsRMSSumTimeDuration.Add(1, durationTimesRMSSquare);
+                        _HarmonicsRMSMinValue.Add(1, rmsMin);
+                        _HarmonicsRMSMaxValue.Add(1, rmsMax);
                     }
                     else if ((_PlusLine.IndexOfFirstHarmonic != -1) && (_MinusLine.IndexOfFirstHarmonic == -1))
                     {
                         int Pii = _PlusLine.IndexOfFirstHarmonic;
                         Harmonic Ph = _PlusLine.ActiveHarmonicHelper[Pii];
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[Ph.Cycles];
-                        int ival2 = 0;
-                        double val2max = double.MinValue, val2min = double.MaxValue, val2sum = 0.0;
+                        double[] rmsVector = null;
+                        if (IsBinaryState) rmsVector = new double[Ph.Cycles];
+                        int cycleIndex = 0;
+                        double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                         for (int i = 0; i < Ph.Data.Length; i += 3)
                         {
-                            double val2cur = 0.0;
+                            double currDuration = 0.0;
                             double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 1]);
                             double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[i + 2]);
                             if (VoltageCurrent == VoltageCurrent.Current)
@@ -1708,37 +1708,37 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             Pi *= Pi;
                             double CV = Math.Sqrt(Pr + Pi) * _PlusLine.NominalDouble;
                             NumberOfHRMSSignalSamples.Add((int)Ph.Data[i]);
-                            lst2.Add(CV);
+                            fundamentalRMS.Add(CV);
                             int n = Ph.Data[i];
                             for (int k = 0; k < n; k++)
                             {
                                 if (IsBinaryState)
                                 {
-                                    val2[ival2] = CV;
+                                    rmsVector[cycleIndex] = CV;
                                 }
-                                val2cur += _DurationVector[ival2];
-                                ival2++;
+                                currDuration += _DurationVector[cycleIndex];
+                                cycleIndex++;
                             }
-                            if (CV < val2min) val2min = CV;
-                            if (CV > val2max) val2max = CV;
-                            val2sum += CV * CV * val2cur;
+                            if (CV < rmsMin) rmsMin = CV;
+                            if (CV > rmsMax) rmsMax = CV;
+                            durationTimesRMSSquare += CV * CV * currDuration;
                         }
-                        _HarmonicsRMSVecotr.Add(1, val2);
-                        _HarmonicsRMSSumTimeDuration.Add(1, val2sum);
-                        _HarmonicsRMSMinValue.Add(1, val2min);
-                        _HarmonicsRMSMaxValue.Add(1, val2max);
+                        _HarmonicsRMSVecotr.Add(1, rmsVector);
+                        _HarmonicsRMSSumTimeDuration.Add(1, durationTimesRMSSquare);
+                        _HarmonicsRMSMinValue.Add(1, rmsMin);
+                        _HarmonicsRMSMaxValue.Add(1, rmsMax);
                     }
                     else if ((_PlusLine.IndexOfFirstHarmonic == -1) && (_MinusLine.IndexOfFirstHarmonic != -1))
                     {
                         int Mii = _MinusLine.IndexOfFirstHarmonic;
                         Harmonic Mh = _MinusLine.ActiveHarmonicHelper[Mii];
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[Mh.Cycles];
-                        int ival2 = 0;
-                        double val2max = double.MinValue, val2min = double.MaxValue, val2sum = 0.0;
+                        double[] rmsVector = null;
+                        if (IsBinaryState) rmsVector = new double[Mh.Cycles];
+                        int cycleIndex = 0;
+                        double rmsMax = double.MinValue, rmsMin = double.MaxValue, durationTimesRMSSquare = 0.0;
                         for (int i = 0; i < Mh.Data.Length; i += 3)
                         {
-                            double val2cur = 0.0;
+                            double currDuration = 0.0;
                             double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 1]);
                             double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[i + 2]);
                             if (VoltageCurrent == VoltageCurrent.Current)
@@ -1750,25 +1750,25 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             Mi *= Mi;
                             double CV = Math.Sqrt(Mr + Mi) * _MinusLine.NominalDouble;
                             NumberOfHRMSSignalSamples.Add((int)Mh.Data[i]);
-                            lst2.Add(CV);
+                            fundamentalRMS.Add(CV);
                             int n = Mh.Data[i];
                             for (int k = 0; k < n; k++)
                             {
                                 if (IsBinaryState)
                                 {
-                                    val2[ival2] = CV;
+                                    rmsVector[cycleIndex] = CV;
                                 }
-                                val2cur += _DurationVector[ival2];
-                                ival2++;
+                                currDuration += _DurationVector[cycleIndex];
+                                cycleIndex++;
                             }
-                            if (CV < val2min) val2min = CV;
-                            if (CV > val2max) val2max = CV;
-                            val2sum += CV * CV * val2cur;
+                            if (CV < rmsMin) rmsMin = CV;
+                            if (CV > rmsMax) rmsMax = CV;
+                            durationTimesRMSSquare += CV * CV * currDuration;
                         }
-                        _HarmonicsRMSVecotr.Add(1, val2);
-                        _HarmonicsRMSSumTimeDuration.Add(1, val2sum);
-                        _HarmonicsRMSMinValue.Add(1, val2min);
-                        _HarmonicsRMSMaxValue.Add(1, val2max);
+                        _HarmonicsRMSVecotr.Add(1, rmsVector);
+                        _HarmonicsRMSSumTimeDuration.Add(1, durationTimesRMSSquare);
+                        _HarmonicsRMSMinValue.Add(1, rmsMin);
+                        _HarmonicsRMSMaxValue.Add(1, rmsMax);
                     }
 
                     for (int i = 0; i < _PlusIntersectHarmonicList.Length; i++)
@@ -1784,13 +1784,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             int Cp = Ph.Data[Pp];
                             int Cm = Mh.Data[Mp];
                             int Rp = NumberOfHRMSSignalSamples[p];
-                            double[] val3 = null;
-                            if (IsBinaryState) val3 = new double[NumberOfCycles];
-                            int ival3 = 0;
-                            double val3max = double.MinValue, val3min = double.MaxValue, val3sum = 0.0;
+                            double[] percentVector = null;
+                            if (IsBinaryState) percentVector = new double[NumberOfCycles];
+                            int cycleIndex = 0;
+                            double percentMax = double.MinValue, percentMin = double.MaxValue, durationTimesPercent = 0.0;
                             while (Ci < NumberOfCycles)
                             {
-                                double val3cur = 0.0;
+                                double currDuration = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
@@ -1806,9 +1806,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 Ci1 *= Ci1;
                                 double CV = Math.Sqrt(Cr + Ci1);
                                 double PV = double.NaN;
-                                if (lst2[p] != 0)
+                                if (fundamentalRMS[p] != 0)
                                 {
-                                    PV = CV / lst2[p] * 100.0;
+                                    PV = CV / fundamentalRMS[p] * 100.0;
                                 }
                                 int mc = Math.Min(Cp, Cm);
                                 mc = Math.Min(mc, Rp);
@@ -1818,14 +1818,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                     {
                                         // Only the percentage is kept in this branch. Min, max and
                                         // sum follow PV, not CV.
-                                        val3[ival3] = PV;
+                                        percentVector[cycleIndex] = PV;
                                     }
-                                    val3cur += _DurationVector[ival3];
-                                    ival3++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
-                                if (PV < val3min) val3min = PV;
-                                if (PV > val3max) val3max = PV;
-                                val3sum += PV * val3cur;
+                                if (PV < percentMin) percentMin = PV;
+                                if (PV > percentMax) percentMax = PV;
+                                durationTimesPercent += PV * currDuration;
                                 Ci += mc;
                                 Cp -= mc;
                                 Cm -= mc;
@@ -1849,10 +1849,10 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                         Rp = NumberOfHRMSSignalSamples[p];
                                 }
                             }
-                            _HarmonicsRMSPerVecotr.Add(_PlusLine.HarmonicList[pi], val3);
-                            _HarmonicsRMSPerSumTimeDuration.Add(_PlusLine.HarmonicList[pi], val3sum);
-                            _HarmonicsRMSPerMinValue.Add(_PlusLine.HarmonicList[pi], val3min);
-                            _HarmonicsRMSPerMaxValue.Add(_PlusLine.HarmonicList[pi], val3max);
+                            _HarmonicsRMSPerVecotr.Add(_PlusLine.HarmonicList[pi], percentVector);
+                            _HarmonicsRMSPerSumTimeDuration.Add(_PlusLine.HarmonicList[pi], durationTimesPercent);
+                            _HarmonicsRMSPerMinValue.Add(_PlusLine.HarmonicList[pi], percentMin);
+                            _HarmonicsRMSPerMaxValue.Add(_PlusLine.HarmonicList[pi], percentMax);
                         }
                     }
 
@@ -1867,13 +1867,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             int Pp = 0, z = 0;
                             int Cp = Ph.Data[Pp];
                             int Rp = NumberOfHRMSSignalSamples[z];
-                            double[] val3 = null;
-                            if (IsBinaryState) val3 = new double[NumberOfCycles];
-                            int ival3 = 0;
-                            double val3max = double.MinValue, val3min = double.MaxValue, val3sum = 0.0;
+                            double[] percentVector = null;
+                            if (IsBinaryState) percentVector = new double[NumberOfCycles];
+                            int cycleIndex = 0;
+                            double percentMax = double.MinValue, percentMin = double.MaxValue, durationTimesPercent = 0.0;
                             while (Ci < NumberOfCycles)
                             {
-                                double val3cur = 0.0;
+                                double currDuration = 0.0;
                                 double Pr = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 1]);
                                 double Pi = FENROBEXConverters.Convert511ToDouble(Ph.Data[Pp + 2]);
                                 if (VoltageCurrent == VoltageCurrent.Current)
@@ -1885,23 +1885,23 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                 Pi *= Pi;
                                 double CV = Math.Sqrt(Pr + Pi) * _PlusLine.NominalDouble;
                                 double PV = double.NaN;
-                                if (lst2[z] != 0)
+                                if (fundamentalRMS[z] != 0)
                                 {
-                                    PV = CV / lst2[z] * 100.0;
+                                    PV = CV / fundamentalRMS[z] * 100.0;
                                 }
                                 int mc = Math.Min(Cp, Rp);
                                 for (int k = 0; k < mc; k++)
                                 {
                                     if (IsBinaryState)
                                     {
-                                        val3[ival3] = PV;
+                                        percentVector[cycleIndex] = PV;
                                     }
-                                    val3cur += _DurationVector[ival3];
-                                    ival3++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
-                                if (PV < val3min) val3min = PV;
-                                if (PV > val3max) val3max = PV;
-                                val3sum += PV * val3cur;
+                                if (PV < percentMin) percentMin = PV;
+                                if (PV > percentMax) percentMax = PV;
+                                durationTimesPercent += PV * currDuration;
                                 Ci += mc;
                                 Cp -= mc;
                                 Rp -= mc;
@@ -1918,10 +1918,10 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                         Rp = NumberOfHRMSSignalSamples[z];
                                 }
                             }
-                            _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], val3);
-                            _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], val3sum);
-                            _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], val3min);
-                            _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], val3max);
+                            _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], percentVector);
+                            _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], durationTimesPercent);
+                            _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], percentMin);
+                            _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], percentMax);
                         }
                     }
 
@@ -1937,13 +1937,13 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                             int Mp = 0, z = 0;
                             int Cm = Mh.Data[Mp];
                             int Rp = NumberOfHRMSSignalSamples[z];
-                            double[] val3 = null;
-                            if (IsBinaryState) val3 = new double[NumberOfCycles];
-                            int ival3 = 0;
-                            double val3max = double.MinValue, val3min = double.MaxValue, val3sum = 0.0;
+                            double[] percentVector = null;
+                            if (IsBinaryState) percentVector = new double[NumberOfCycles];
+                            int cycleIndex = 0;
+                            double percentMax = double.MinValue, percentMin = double.MaxValue, durationTimesPercent = 0.0;
                             while (Ci < NumberOfCycles)
                             {
-                                double val3cur = 0.0;
+                                double currDuration = 0.0;
 
                                 double Mr = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 1]);
                                 double Mi = FENROBEXConverters.Convert511ToDouble(Mh.Data[Mp + 2]);
@@ -1959,23 +1959,23 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
 
                                 double CV = Math.Sqrt(Mr + Mi) * _MinusLine.NominalDouble;
                                 double PV = double.NaN;
-                                if (lst2[z] != 0)
+                                if (fundamentalRMS[z] != 0)
                                 {
-                                    PV = CV / lst2[z] * 100.0;
+                                    PV = CV / fundamentalRMS[z] * 100.0;
                                 }
                                 int mc = Math.Min(Cm, Rp);
                                 for (int k = 0; k < mc; k++)
                                 {
                                     if (IsBinaryState)
                                     {
-                                        val3[ival3] = PV;
+                                        percentVector[cycleIndex] = PV;
                                     }
-                                    val3cur += _DurationVector[ival3];
-                                    ival3++;
+                                    currDuration += _DurationVector[cycleIndex];
+                                    cycleIndex++;
                                 }
-                                if (PV < val3min) val3min = PV;
-                                if (PV > val3max) val3max = PV;
-                                val3sum += PV * val3cur;
+                                if (PV < percentMin) percentMin = PV;
+                                if (PV > percentMax) percentMax = PV;
+                                durationTimesPercent += PV * currDuration;
                                 Ci += mc;
                                 Cm -= mc;
                                 Rp -= mc;
@@ -1992,17 +1992,17 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                                         Rp = NumberOfHRMSSignalSamples[z];
                                 }
                             }
-                            _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], val3);
-                            _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], val3sum);
-                            _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], val3min);
-                            _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], val3max);
+                            _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], percentVector);
+                            _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], durationTimesPercent);
+                            _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], percentMin);
+                            _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], percentMax);
                         }
                     }
                 }
             }
             // Percentage only with no fundamental on either line. Every order except DC and the
             // fundamental gets NaN arrays and NaN aggregates.
-            if ((d1 == false) && (d2 == true) && (_PlusLine.IndexOfFirstHarmonic == -1) && (_MinusLine.IndexOfFirstHarmonic == -1))
+            if ((doRMS == false) && (doPercentage == true) && (_PlusLine.IndexOfFirstHarmonic == -1) && (_MinusLine.IndexOfFirstHarmonic == -1))
             {
                 for (int i = 0; i < _PlusIntersectHarmonicList.Length; i++)
                 {
@@ -2010,12 +2010,12 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     int mi = _MinusIntersectHarmonicList[i];
                     if ((_PlusLine.HarmonicList[pi] != 0) && (_PlusLine.HarmonicList[pi] != 1))
                     {
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[NumberOfCycles];
-                        if (val2 != null)
+                        double[] percentVector = null;
+                        if (IsBinaryState) percentVector = new double[NumberOfCycles];
+                        if (percentVector != null)
                             for (int z = 0; z < NumberOfCycles; z++)
-                            { val2[z] = double.NaN; }
-                        _HarmonicsRMSPerVecotr.Add(_PlusLine.HarmonicList[pi], val2);
+                            { percentVector[z] = double.NaN; }
+                        _HarmonicsRMSPerVecotr.Add(_PlusLine.HarmonicList[pi], percentVector);
                         _HarmonicsRMSPerSumTimeDuration.Add(_PlusLine.HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMinValue.Add(_PlusLine.HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMaxValue.Add(_PlusLine.HarmonicList[pi], double.NaN);
@@ -2028,12 +2028,12 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     int p = _PlusActiveHarmonicList[i];
                     if ((_HarmonicList[pi] != 0) && (_HarmonicList[pi] != 1))
                     {
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[NumberOfCycles];
-                        if (val2 != null)
+                        double[] percentVector = null;
+                        if (IsBinaryState) percentVector = new double[NumberOfCycles];
+                        if (percentVector != null)
                             for (int z = 0; z < NumberOfCycles; z++)
-                            { val2[z] = double.NaN; }
-                        _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], val2);
+                            { percentVector[z] = double.NaN; }
+                        _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], percentVector);
                         _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], double.NaN);
@@ -2046,14 +2046,14 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                     int m = _MinusActiveHarmonicList[i];
                     if ((_HarmonicList[pi] != 0) && (_HarmonicList[pi] != 1))
                     {
-                        double[] val2 = null;
-                        if (IsBinaryState) val2 = new double[NumberOfCycles];
-                        if (val2 != null)
+                        double[] percentVector = null;
+                        if (IsBinaryState) percentVector = new double[NumberOfCycles];
+                        if (percentVector != null)
                             for (int z = 0; z < NumberOfCycles; z++)
                             {
-                                val2[z] = double.NaN;
+                                percentVector[z] = double.NaN;
                             }
-                        _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], val2);
+                        _HarmonicsRMSPerVecotr.Add(_HarmonicList[pi], percentVector);
                         _HarmonicsRMSPerSumTimeDuration.Add(_HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMinValue.Add(_HarmonicList[pi], double.NaN);
                         _HarmonicsRMSPerMaxValue.Add(_HarmonicList[pi], double.NaN);
@@ -2116,9 +2116,9 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
         {
             // One array is shared by every missing key. It is NaN-filled only when neither line
             // has a fundamental; otherwise it stays at the default zeros.
-            double[] val1 = new double[NumberOfCycles];
+            double[] missingKeyData = new double[NumberOfCycles];
             if (_PlusLine.IndexOfFirstHarmonic == -1 && _MinusLine.IndexOfFirstHarmonic == -1)
-            { for (int i = 0; i < NumberOfCycles; i++) { val1[i] = double.NaN; } }
+            { for (int i = 0; i < NumberOfCycles; i++) { missingKeyData[i] = double.NaN; } }
 
             foreach (int key in _SummaryDataHarmonicsPrecentage.Keys)
             {
@@ -2133,7 +2133,7 @@ namespace FENROBEX.Node.MathTools.CycleByCycle
                 }
                 else
                 {
-                    _SummaryDataHarmonicsPrecentage[key].Data = val1;
+                    _SummaryDataHarmonicsPrecentage[key].Data = missingKeyData;
                     // With no fundamental, missing percentages are reported as NaN. With a
                     // fundamental, missing percentages are reported as zero.
                     if (_PlusLine.IndexOfFirstHarmonic == -1 && _MinusLine.IndexOfFirstHarmonic == -1)

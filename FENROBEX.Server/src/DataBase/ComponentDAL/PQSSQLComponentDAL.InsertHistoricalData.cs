@@ -89,12 +89,12 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 					List<ScriptQuery> list = new List<ScriptQuery>();
 					foreach (KeyValuePair<string, PQSSQLComponentDAL.HistoryRegularDataTableColumnsAndValue> keyValuePair in dictionary)
 					{
-						string text;
-						string text2;
-						List<string> list2;
-						List<float> list3;
-						string text3 = keyValuePair.Value.InsertColumnNames.ToString();
-						keyValuePair.Value.GetInsertValuesStringAndUpdateStringForRow(out text, out text2, out list2, out list3);
+						string insertValues;
+						string updateColumnsAndValues;
+						List<string> paramNames;
+						List<float> paramValues;
+						string insertColumnNames = keyValuePair.Value.InsertColumnNames.ToString();
+						keyValuePair.Value.GetInsertValuesStringAndUpdateStringForRow(out insertValues, out updateColumnsAndValues, out paramNames, out paramValues);
 						// A freshly created TimeID cannot have data rows yet, so a plain INSERT is
 						// enough. An existing TimeID may or may not have a row in this table,
 						// which is why the branch below updates and then falls back to an insert.
@@ -105,15 +105,15 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 								"INSERT INTO ",
 								keyValuePair.Key,
 								" (TimeID",
-								text3,
+								insertColumnNames,
 								") VALUES (@timeID",
-								text,
+								insertValues,
 								")"
 							}));
 							scriptQuery.AddParameter("timeID", new int?(timeIDInfo.TimeID));
-							for (int j = 0; j < list2.Count; j++)
+							for (int j = 0; j < paramNames.Count; j++)
 							{
-								scriptQuery.AddParameter(list2[j], new double?((double)list3[j]));
+								scriptQuery.AddParameter(paramNames[j], new double?((double)paramValues[j]));
 							}
 							list.Add(scriptQuery);
 						}
@@ -121,21 +121,21 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 						{
 							StringBuilder stringBuilder = new StringBuilder();
 							stringBuilder.Append("UPDATE ").Append(keyValuePair.Key).Append(" SET ")
-								.Append(text2)
+								.Append(updateColumnsAndValues)
 								.Append(" WHERE TimeID = @timeID;");
 							// @@ROWCOUNT here refers to the UPDATE just before it. Zero means this
 							// table has no row for the TimeID yet.
 							stringBuilder.Append("IF @@ROWCOUNT=0 ");
 							stringBuilder.Append("INSERT INTO ").Append(keyValuePair.Key).Append(" (TimeID")
-								.Append(text3)
+								.Append(insertColumnNames)
 								.Append(") VALUES (@timeID")
-								.Append(text)
+								.Append(insertValues)
 								.Append(") ");
 							ScriptQuery scriptQuery = new ScriptQuery(stringBuilder.ToString());
 							scriptQuery.AddParameter("timeID", new int?(timeIDInfo.TimeID));
-							for (int k = 0; k < list2.Count; k++)
+							for (int k = 0; k < paramNames.Count; k++)
 							{
-								scriptQuery.AddParameter(list2[k], new double?((double)list3[k]));
+								scriptQuery.AddParameter(paramNames[k], new double?((double)paramValues[k]));
 							}
 							list.Add(scriptQuery);
 						}
@@ -161,12 +161,12 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 			{
 				StringBuilder stringBuilder = new StringBuilder();
 				stringBuilder.Append("DECLARE @ID int ");
-				string text;
-				string text2;
-				string text3 = keyValuePair.Value.InsertColumnNames.ToString();
-				List<string> list;
-				List<float> list2;
-				keyValuePair.Value.GetInsertValuesStringAndUpdateStringForRow(out text, out text2, out list, out list2);
+				string insertValues;
+				string updateColumnsAndValues;
+				string insertColumnNames = keyValuePair.Value.InsertColumnNames.ToString();
+				List<string> paramNames;
+				List<float> paramValues;
+				keyValuePair.Value.GetInsertValuesStringAndUpdateStringForRow(out insertValues, out updateColumnsAndValues, out paramNames, out paramValues);
 				stringBuilder.Append("SELECT @ID = TimeID FROM ").Append(keyValuePair.Value.IndexTableName)
 					.Append(" WHERE StartTime = @startTime AND EndTime = @endTime;");
 				stringBuilder.Append(" IF @ID IS NULL ");
@@ -177,32 +177,32 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 				stringBuilder.Append("SET @ID = SCOPE_IDENTITY() ");
 				stringBuilder.Append("INSERT INTO ").Append(keyValuePair.Key)
 					.Append(" (TimeID")
-					.Append(text3)
+					.Append(insertColumnNames)
 					.Append(") VALUES (@ID")
-					.Append(text)
+					.Append(insertValues)
 					.Append(") ");
 				stringBuilder.Append(" END ELSE BEGIN ");
 				// The index row can exist while this table still has no row for it, so the script
 				// checks before choosing UPDATE or INSERT.
 				stringBuilder.Append("IF EXISTS (SELECT TimeID FROM ").Append(keyValuePair.Key).Append(" WHERE TimeID = @ID) ");
 				stringBuilder.Append("UPDATE ").Append(keyValuePair.Key).Append(" SET ")
-					.Append(text2)
+					.Append(updateColumnsAndValues)
 					.Append(" WHERE TimeID = @ID ");
 				stringBuilder.Append(" ELSE ");
 				stringBuilder.Append("INSERT INTO ").Append(keyValuePair.Key)
 					.Append(" (TimeID")
-					.Append(text3)
+					.Append(insertColumnNames)
 					.Append(") VALUES (@ID")
-					.Append(text)
+					.Append(insertValues)
 					.Append(") ");
 				stringBuilder.Append("END ");
 				stringBuilder.Append("SET @ID = NULL ");
 				ScriptQuery scriptQuery = new ScriptQuery(stringBuilder.ToString());
 				scriptQuery.AddParameter("startTime", new long?(startTime));
 				scriptQuery.AddParameter("endTime", new long?(endTime));
-				for (int i = 0; i < list.Count; i++)
+				for (int i = 0; i < paramNames.Count; i++)
 				{
-					scriptQuery.AddParameter(list[i], new double?((double)list2[i]));
+					scriptQuery.AddParameter(paramNames[i], new double?((double)paramValues[i]));
 				}
 				using (SqlDataAgent sqlDataAgent = new SqlDataAgent(this.ConnectionString))
 				{
@@ -280,47 +280,47 @@ namespace FENROBEX.Server.DataBase.ComponentDAL
 			int count = startTimeList.Count;
 			// The index table is taken from the first table group. An empty mapList makes First
 			// throw InvalidOperationException.
-			string text = dictionary.First<KeyValuePair<string, PQSSQLComponentDAL.HistoryRegularDataTableColumnsAndValues>>().Value.IndexTableName;
+			string indexTableName = dictionary.First<KeyValuePair<string, PQSSQLComponentDAL.HistoryRegularDataTableColumnsAndValues>>().Value.IndexTableName;
 			for (int j = 0; j < count; j++)
 			{
 				// Parameter names carry the interval position. For example, interval 2 uses
 				// @startTime2 and @endTime2, so all intervals can share one parameter set.
-				string text2 = "startTime" + j.ToString();
-				string text3 = "endTime" + j.ToString();
+				string startTimeParamName = "startTime" + j.ToString();
+				string endTimeParamName = "endTime" + j.ToString();
 				// The flag is reset for every interval. Once it is set to 1, table writes use
 				// update-or-insert instead of a plain insert.
 				stringBuilder.Append("SET @IDExists = 0 ");
 				// A SELECT that matches no row leaves @ID unchanged. The SET @ID = NULL at the end
 				// of each interval is what lets the IS NULL test detect a missing index row for
 				// the next interval.
-				stringBuilder.Append(string.Concat(new string[] { "SELECT @ID = TimeID FROM ", text, " WHERE StartTime = @", text2, " AND EndTime = @", text3 }));
+				stringBuilder.Append(string.Concat(new string[] { "SELECT @ID = TimeID FROM ", indexTableName, " WHERE StartTime = @", startTimeParamName, " AND EndTime = @", endTimeParamName }));
 				stringBuilder.Append(" IF @ID IS NULL ");
 				stringBuilder.Append("BEGIN ");
-				stringBuilder.Append(string.Concat(new string[] { "INSERT INTO ", text, " VALUES (@", text2, ",@", text3, ") " }));
+				stringBuilder.Append(string.Concat(new string[] { "INSERT INTO ", indexTableName, " VALUES (@", startTimeParamName, ",@", endTimeParamName, ") " }));
 				stringBuilder.Append("SET @ID = SCOPE_IDENTITY() ");
 				stringBuilder.Append("END ");
 				stringBuilder.Append("ELSE ");
 				stringBuilder.Append("BEGIN ");
 				stringBuilder.Append("SET @IDExists = 1 ");
 				stringBuilder.Append("END ");
-				timeStringMap.Add(text2, startTimeList[j]);
-				timeStringMap.Add(text3, endTimeList[j]);
+				timeStringMap.Add(startTimeParamName, startTimeList[j]);
+				timeStringMap.Add(endTimeParamName, endTimeList[j]);
 				foreach (KeyValuePair<string, PQSSQLComponentDAL.HistoryRegularDataTableColumnsAndValues> keyValuePair in dictionary)
 				{
-					string text4;
-					string text5;
-					string text6 = keyValuePair.Value.InsertColumnNames.ToString();
+					string insertValues;
+					string updateColumnsAndValues;
+					string insertColumnNames = keyValuePair.Value.InsertColumnNames.ToString();
 					// Produces the value placeholders and the SET clause for row j only, so each
 					// interval writes its own values.
-					keyValuePair.Value.GetInsertValuesStringAndUpdateStringForRow(j, out text4, out text5);
+					keyValuePair.Value.GetInsertValuesStringAndUpdateStringForRow(j, out insertValues, out updateColumnsAndValues);
 					stringBuilder.Append(" IF @IDExists = 0 ");
 					stringBuilder.Append("BEGIN ");
-					stringBuilder.Append(string.Concat(new string[] { "INSERT INTO ", keyValuePair.Key, " (TimeID", text6, ") VALUES (@ID", text4, ") " }));
+					stringBuilder.Append(string.Concat(new string[] { "INSERT INTO ", keyValuePair.Key, " (TimeID", insertColumnNames, ") VALUES (@ID", insertValues, ") " }));
 					stringBuilder.Append(" END ELSE BEGIN ");
 					stringBuilder.Append(string.Concat(new string[] { "IF EXISTS (SELECT TimeID FROM ", keyValuePair.Key, " WHERE TimeID = @ID) " }));
-					stringBuilder.Append(string.Concat(new string[] { "UPDATE ", keyValuePair.Key, " SET ", text5, " WHERE TimeID = @ID " }));
+					stringBuilder.Append(string.Concat(new string[] { "UPDATE ", keyValuePair.Key, " SET ", updateColumnsAndValues, " WHERE TimeID = @ID " }));
 					stringBuilder.Append(" ELSE ");
-					stringBuilder.Append(string.Concat(new string[] { "INSERT INTO ", keyValuePair.Key, " (TimeID", text6, ") VALUES (@ID", text4, ") " }));
+					stringBuilder.Append(string.Concat(new string[] { "INSERT INTO ", keyValuePair.Key, " (TimeID", insertColumnNames, ") VALUES (@ID", insertValues, ") " }));
 					stringBuilder.Append("END ");
 				}
 				// Clears @ID so the next interval's lookup does not reuse this interval's TimeID

@@ -89,17 +89,17 @@ namespace FENROBEX.Server.DBScripts.Upgrade
             foreach (KeyValuePair<string, string> valuePair in result)
             {
                 var config = PQZxmlReader.ReadConfigurationAndValueContainer(valuePair.Value);
-                string val = string.Empty;
-                config.TryGetConfigurationValue(StandardConfigurationEnum.CsvSignalParameters, out val);
+                string csvSignalParameters = string.Empty;
+                config.TryGetConfigurationValue(StandardConfigurationEnum.CsvSignalParameters, out csvSignalParameters);
                 byte resolutionEvent;
                 // If EventResolution is absent the out value stays 0, which the switch below maps
                 // to OneCycle.
                 config.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.EventResolution, out resolutionEvent);
                 // The CSV signal list is converted only when present and non-empty; otherwise it
                 // is left in its old format.
-                if (!string.IsNullOrEmpty(val))
+                if (!string.IsNullOrEmpty(csvSignalParameters))
                 {
-                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(val);
+                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(csvSignalParameters);
 
                     if (setParameters.Count > 0)
                     {
@@ -136,15 +136,15 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                         config.AddParamWithValue(StandardConfigurationEnum.CsvSignalParameters, xmlparam);
                     }
                 }
-                string val3 = string.Empty;
-                config.TryGetConfigurationValue(StandardConfigurationEnum.CometradeSignalParameters, out val3);
+                string comtradeSignalParameters = string.Empty;
+                config.TryGetConfigurationValue(StandardConfigurationEnum.CometradeSignalParameters, out comtradeSignalParameters);
                 byte resolutionComtrade;
                 // If ComtradeResolution is absent the cast below yields enum value 0.
                 config.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.ComtradeResolution, out resolutionComtrade);
 
-                if (!string.IsNullOrEmpty(val3))
+                if (!string.IsNullOrEmpty(comtradeSignalParameters))
                 {
-                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(val3);
+                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(comtradeSignalParameters);
 
                     if (setParameters.Count > 0)
                     {
@@ -164,10 +164,10 @@ namespace FENROBEX.Server.DBScripts.Upgrade
 
                 // Old PQDIF codes 0, 1, 2 become 7, 8, 9; any other code also becomes 7, e.g. 4
                 // becomes 7.
-                if (config.TryGetConfigurationValue(StandardConfigurationEnum.PQDIFResolution, out byte val4))
+                if (config.TryGetConfigurationValue(StandardConfigurationEnum.PQDIFResolution, out byte oldPQDIFResolution))
                 {
                     byte res = 7;
-                    switch (val4)
+                    switch (oldPQDIFResolution)
                     {
                         case 0:
                             res = 7;
@@ -183,15 +183,15 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                     config.AddParamWithValue(StandardConfigurationEnum.PQDIFResolution, res);
                 }
 
-                string val5 = string.Empty;
-                config.TryGetConfigurationValue(StandardConfigurationEnum.ExcelSignalParameters, out val5);
+                string excelSignalParameters = string.Empty;
+                config.TryGetConfigurationValue(StandardConfigurationEnum.ExcelSignalParameters, out excelSignalParameters);
                 byte resolutionExcel;
                 // Read before ExcelResolution is renumbered below, so the signal list is keyed by
                 // the old code; swapping these two steps would cast the new 7 to 9 instead.
                 config.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.ExcelResolution, out resolutionExcel);
-                if (!string.IsNullOrEmpty(val5))
+                if (!string.IsNullOrEmpty(excelSignalParameters))
                 {
-                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(val5);
+                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(excelSignalParameters);
 
                     if (setParameters.Count > 0)
                     {
@@ -209,10 +209,10 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                 }
 
                 // Same renumbering as PQDIF: 0, 1, 2 become 7, 8, 9 and anything else becomes 7.
-                if (config.TryGetConfigurationValue(StandardConfigurationEnum.ExcelResolution, out byte val8))
+                if (config.TryGetConfigurationValue(StandardConfigurationEnum.ExcelResolution, out byte oldExcelResolution))
                 {
                     byte res = 7;
-                    switch (val8)
+                    switch (oldExcelResolution)
                     {
                         case 0:
                             res = 7;
@@ -274,13 +274,13 @@ namespace FENROBEX.Server.DBScripts.Upgrade
             foreach (KeyValuePair<string, string> valuePair in result)
             {
                 var config = PQZxmlReader.ReadConfigurationAndValueContainer(valuePair.Value);
-                string val = string.Empty;
-                config.TryGetConfigurationValue(StandardConfigurationEnum.CsvSignalParameters, out val);
+                string csvSignalParameters = string.Empty;
+                config.TryGetConfigurationValue(StandardConfigurationEnum.CsvSignalParameters, out csvSignalParameters);
                 byte resolutionEvent;
                 config.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.EventResolution, out resolutionEvent);
-                if (!string.IsNullOrEmpty(val))
+                if (!string.IsNullOrEmpty(csvSignalParameters))
                 {
-                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(val);
+                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(csvSignalParameters);
 
                     if (setParameters.Count > 0)
                     {
@@ -312,14 +312,14 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                         config.AddParamWithValue(StandardConfigurationEnum.CsvSignalParameters, xmlparam);
                     }
                 }
-                string val3 = string.Empty;
-                config.TryGetConfigurationValue(StandardConfigurationEnum.CometradeSignalParameters, out val3);
+                string comtradeSignalParameters = string.Empty;
+                config.TryGetConfigurationValue(StandardConfigurationEnum.CometradeSignalParameters, out comtradeSignalParameters);
                 byte resolutionComtrade;
                 config.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.ComtradeResolution, out resolutionComtrade);
 
-                if (!string.IsNullOrEmpty(val3))
+                if (!string.IsNullOrEmpty(comtradeSignalParameters))
                 {
-                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(val3);
+                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(comtradeSignalParameters);
 
                     if (setParameters.Count > 0)
                     {
@@ -338,10 +338,10 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                 }
 
                 // 0, 1, 2 become 7, 8, 9; any other code becomes 7.
-                if (config.TryGetConfigurationValue(StandardConfigurationEnum.PQDIFResolution, out byte val4))
+                if (config.TryGetConfigurationValue(StandardConfigurationEnum.PQDIFResolution, out byte oldPQDIFResolution))
                 {
                     byte res = 7;
-                    switch (val4)
+                    switch (oldPQDIFResolution)
                     {
                         case 0:
                             res = 7;
@@ -357,15 +357,15 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                     config.AddParamWithValue(StandardConfigurationEnum.PQDIFResolution, res);
                 }
 
-                string val5 = string.Empty;
-                config.TryGetConfigurationValue(StandardConfigurationEnum.ExcelSignalParameters, out val5);
+                string excelSignalParameters = string.Empty;
+                config.TryGetConfigurationValue(StandardConfigurationEnum.ExcelSignalParameters, out excelSignalParameters);
                 byte resolutionExcel;
                 // Read before the ExcelResolution renumbering below, so the cast uses the old
                 // code.
                 config.TryGetConfigurationValue<Byte>(StandardConfigurationEnum.ExcelResolution, out resolutionExcel);
-                if (!string.IsNullOrEmpty(val5))
+                if (!string.IsNullOrEmpty(excelSignalParameters))
                 {
-                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(val5);
+                    HashSet<MeasurementParameterBase> setParameters = TaskXMLUtility.ReadTaskParameters(excelSignalParameters);
 
                     if (setParameters.Count > 0)
                     {
@@ -382,10 +382,10 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                 }
 
                 // 0, 1, 2 become 7, 8, 9; any other code becomes 7.
-                if (config.TryGetConfigurationValue(StandardConfigurationEnum.ExcelResolution, out byte val8))
+                if (config.TryGetConfigurationValue(StandardConfigurationEnum.ExcelResolution, out byte oldExcelResolution))
                 {
                     byte res = 7;
-                    switch (val8)
+                    switch (oldExcelResolution)
                     {
                         case 0:
                             res = 7;

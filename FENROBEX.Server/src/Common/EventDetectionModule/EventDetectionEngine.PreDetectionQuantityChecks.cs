@@ -92,8 +92,8 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 ratioVal = preStartEventDetectionDetails.DeviationBRatio;
             }
 
-            float val1 = float.NaN;
-            float val2 = float.NaN;
+            float phase1Value = float.NaN;
+            float phase0Value = float.NaN;
             float limit = float.NaN;
 
             for (int j = 0; j < numOfSamples; j++)
@@ -146,15 +146,15 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 }
                 else
                 {
-                    // Only one of val1 and val2 is filled for the whole call, and which one
+                    // Only one of phase1Value and phase0Value is filled for the whole call, and which one
                     // depends on whether Urms exists. The other stays NaN.
                     if (phase1Data != null)
                     {
-                        val1 = phase1Data.HistoricalDataList[j];
+                        phase1Value = phase1Data.HistoricalDataList[j];
                     }
                     else
                     {
-                        val2 = phase0Data.HistoricalDataList[j];
+                        phase0Value = phase0Data.HistoricalDataList[j];
                     }
 
                     // In percent mode the limit is the reference scaled by the pre-computed ratio,
@@ -174,7 +174,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                     if (calculationEventDetails.CalculationEventStateType == CalculationEventEnum.None)
                     {
 
-                        EvaluateOperatorResult(deviationEqualityType, val2, val1, limit, ref operatorDeviationResult);
+                        EvaluateOperatorResult(deviationEqualityType, phase0Value, phase1Value, limit, ref operatorDeviationResult);
                         logResult = EvaluateLogicBetweenOperators(eventDetection, operatorDeviationResult);
 
                         bool isCountSuccessfullyInThresold = IsNumOfSuccessBigEnough(calculationEventDetails.PreStartEventDetectionDetails, logResult, ref numOfIntervalsOfEvent);
@@ -208,7 +208,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                         // the low-resolution stage, even the one that ends the event.
                         calculationEventDetails.NumOfValidSamplesInLowRes++;
 
-                        EvaluateOperatorResult(deviationEqualityType, val1, val2, limit, ref operatorDeviationResult);
+                        EvaluateOperatorResult(deviationEqualityType, phase1Value, phase0Value, limit, ref operatorDeviationResult);
 
                         // The logic result is negated here, so true means the deviation condition
                         // no longer holds. That marks the sample where the event ends.
@@ -487,8 +487,8 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                 deviationEqualityType = eventDetection.DevaitionEqualityB;
             }
 
-            float val1 = float.NaN;
-            float val2 = float.NaN;
+            float phase1Value = float.NaN;
+            float phase0Value = float.NaN;
 
             for (int j = 0; j < numOfSamples; j++)
             {
@@ -518,12 +518,12 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
                     if (phase1Data != null)
                     {
-                        val1 = phase1Data.HistoricalDataList[j];
+                        phase1Value = phase1Data.HistoricalDataList[j];
                         endTimeCurSample = phase1Data.EndTimeList[j];
                     }
                     else
                     {
-                        val2 = phase0Data.HistoricalDataList[j];
+                        phase0Value = phase0Data.HistoricalDataList[j];
                         endTimeCurSample = phase0Data.EndTimeList[j];
                     }
 
@@ -553,7 +553,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
 
                     if ((calculationEventDetails.CalculationEventStateType == CalculationEventEnum.None))
                     {
-                        EvaluateOperatorResult(deviationEqualityType, val2, val1, limitValue, ref operatorDeviationResult);
+                        EvaluateOperatorResult(deviationEqualityType, phase0Value, phase1Value, limitValue, ref operatorDeviationResult);
                         logResult = EvaluateLogicBetweenOperators(eventDetection, operatorDeviationResult);
 
                         bool isCountSuccessfullyInThresold = IsNumOfSuccessBigEnough(calculationEventDetails.PreStartEventDetectionDetails, logResult, ref numOfIntervalsOfEvent);
@@ -582,7 +582,7 @@ namespace FENROBEX.Server.Common.EventDetectionModule
                     {
                         calculationEventDetails.NumOfValidSamplesInLowRes++;
 
-                        EvaluateOperatorResult(deviationEqualityType, val1, val2, limitValue, ref operatorDeviationResult);
+                        EvaluateOperatorResult(deviationEqualityType, phase1Value, phase0Value, limitValue, ref operatorDeviationResult);
 
                         // True here means the deviation condition stopped holding, which is
                         // treated as the event end at low resolution.

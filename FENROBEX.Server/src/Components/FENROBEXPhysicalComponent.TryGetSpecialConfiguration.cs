@@ -67,14 +67,14 @@ namespace FENROBEX.Server.Components
 
                 case StandardConfigurationEnum.MINUTES_SINCE_LAST_DOWNLOAD:
                     {
-                        double num2;
+                        double minutesSinceLastDownload;
                         PQZTimeSpan span = (PQZDateTime.UtcNowTelroLor - this.LastDownloadingTime);
-                        num2 = span.TotalMinutes;
-                        if (num2 < 0)
+                        minutesSinceLastDownload = span.TotalMinutes;
+                        if (minutesSinceLastDownload < 0)
                         {
-                            num2 = 0;
+                            minutesSinceLastDownload = 0;
                         }
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(num2, config.ParameterType), PQZStatus.OK, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(minutesSinceLastDownload, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -86,9 +86,9 @@ namespace FENROBEX.Server.Components
 
                 case StandardConfigurationEnum.DB_DEFINED_SIZE_LIMIT_MB:
                     {
-                        double num3;
-                        this._DAL.GetDBDefinedSizeLimit(out num3);
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(num3, config.ParameterType), PQZStatus.OK, null);
+                        double dbSizeLimitInMegaByte;
+                        this._DAL.GetDBDefinedSizeLimit(out dbSizeLimitInMegaByte);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<double>(dbSizeLimitInMegaByte, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 
@@ -324,16 +324,16 @@ namespace FENROBEX.Server.Components
 
                 case StandardConfigurationEnum.FEEDERS_NAMES_AND_NETWORKS:
                     {
-                        string str5;
+                        string feedersNamesAndNetworks;
                         if (startTime == 0)
                         {
-                            this._DAL.GetFeedersNamesAndNetworks(out str5);
+                            this._DAL.GetFeedersNamesAndNetworks(out feedersNamesAndNetworks);
                         }
                         else
                         {
-                            this._DAL.GetFeedersToNetworksOfElectricalMappingByTime(startTime, endTime, out str5);
+                            this._DAL.GetFeedersToNetworksOfElectricalMappingByTime(startTime, endTime, out feedersNamesAndNetworks);
                         }
-                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(str5, config.ParameterType), PQZStatus.OK, null);
+                        value = new ConfigurationParameterAndValue(config, new FENROBEXValue<string>(feedersNamesAndNetworks, config.ParameterType), PQZStatus.OK, null);
                         return true;
                     }
 

@@ -20,13 +20,13 @@ namespace FENROBEX.Server.DataBase.DBScript.Upgrade._1._0._0._37_1._0._0._38
         {
             // replace changes only the part of the name that matches, so parameter names already
             // using 0:1023 are left as they are, and a second run does nothing.
-            string text1 = $@"UPDATE MeasurementParameters SET Parameter = replace( Parameter, 'MULTI_STD_IHRMSPA_0:511_', 'MULTI_STD_IHRMSPA_0:1023_');";
-            string text2 = $@"UPDATE MeasurementParameters SET Parameter = replace( Parameter, 'MULTI_STD_IHRMSA_0:511_', 'MULTI_STD_IHRMSA_0:1023_');";
+            string renameIHRMSPAQuery = $@"UPDATE MeasurementParameters SET Parameter = replace( Parameter, 'MULTI_STD_IHRMSPA_0:511_', 'MULTI_STD_IHRMSPA_0:1023_');";
+            string renameIHRMSAQuery = $@"UPDATE MeasurementParameters SET Parameter = replace( Parameter, 'MULTI_STD_IHRMSA_0:511_', 'MULTI_STD_IHRMSA_0:1023_');";
 
-            var query = new ScriptQuery(text1);
+            var query = new ScriptQuery(renameIHRMSPAQuery);
             dataAgent.ExecuteNonQueryWithoutTransaction(query);
 
-            query = new ScriptQuery(text2);
+            query = new ScriptQuery(renameIHRMSAQuery);
             dataAgent.ExecuteNonQueryWithoutTransaction(query);
         }
 

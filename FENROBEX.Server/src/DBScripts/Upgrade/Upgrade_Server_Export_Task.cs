@@ -73,13 +73,13 @@ namespace FENROBEX.Server.DBScripts.Upgrade
             foreach (KeyValuePair<string, string> valuePair in result)
             {
                 var configContainer = PQZxmlReader.ReadConfigurationAndValueContainer(valuePair.Value);
-                string val = string.Empty;
-                configContainer.TryGetConfigurationValue(StandardConfigurationEnum.EventSignalParameters, out val);
+                string eventSignalParameters = string.Empty;
+                configContainer.TryGetConfigurationValue(StandardConfigurationEnum.EventSignalParameters, out eventSignalParameters);
 
                 // Converted only when the event list is present and non-empty.
-                if (!string.IsNullOrEmpty(val))
+                if (!string.IsNullOrEmpty(eventSignalParameters))
                 {
-                    var setParameters = TaskXMLUtility.ReadTaskResolutionParameters(val);
+                    var setParameters = TaskXMLUtility.ReadTaskResolutionParameters(eventSignalParameters);
                     var resultParams = new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>();
                     if (setParameters.Count > 0)
                     {
@@ -138,13 +138,13 @@ namespace FENROBEX.Server.DBScripts.Upgrade
                 }
 
 
-                string val3 = string.Empty;
-                configContainer.TryGetConfigurationValue(StandardConfigurationEnum.CometradeSignalParameters, out val3);
+                string comtradeSignalParameters = string.Empty;
+                configContainer.TryGetConfigurationValue(StandardConfigurationEnum.CometradeSignalParameters, out comtradeSignalParameters);
  
-                if (!string.IsNullOrEmpty(val3))
+                if (!string.IsNullOrEmpty(comtradeSignalParameters))
                 {
                     // Same conversion as the event list; both blocks must be changed together.
-                    var setParameters = TaskXMLUtility.ReadTaskResolutionParameters(val3);
+                    var setParameters = TaskXMLUtility.ReadTaskResolutionParameters(comtradeSignalParameters);
                     var resultParams = new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>();
                     if (setParameters.Count > 0)
                     {

@@ -771,9 +771,8 @@ namespace FENROBEX.Server.DataBase.ComponentDAL {
                         ParameterDataAndTimeRange<float> result = ret.Value;
                         // StartTimeList is shared with the index table's TimeRangeContainer, so
                         // after reading it holds every row returned for that index table.
-                        int val = result.StartTimeList.Count;
-                        int val2 = result.HistoricalDataList.Count;
-                        for (int i = val2; i < val; i++) {
+                        int timeSlotCount = result.StartTimeList.Count;
+                        for (int i = result.HistoricalDataList.Count; i < timeSlotCount; i++) {
                             float defVal = defaultList[i];
                             result.HistoricalDataList.Add(defVal);
                         }

@@ -213,33 +213,33 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			// value are from 0 to 1. For example, (120, 1, 1) gives sector 2 and pure green. A
 			// negative hue gives a negative sector and falls through to the last case.
 			int num = Convert.ToInt32(Math.Floor(hue / 60.0)) % 6;
-			double num2 = hue / 60.0 - Math.Floor(hue / 60.0);
+			double sectorFraction = hue / 60.0 - Math.Floor(hue / 60.0);
 			value *= 255.0;
-			int num3 = Convert.ToInt32(value);
-			int num4 = Convert.ToInt32(value * (1.0 - saturation));
-			int num5 = Convert.ToInt32(value * (1.0 - num2 * saturation));
-			int num6 = Convert.ToInt32(value * (1.0 - (1.0 - num2) * saturation));
+			int maxLevel = Convert.ToInt32(value);
+			int minLevel = Convert.ToInt32(value * (1.0 - saturation));
+			int fallingLevel = Convert.ToInt32(value * (1.0 - sectorFraction * saturation));
+			int risingLevel = Convert.ToInt32(value * (1.0 - (1.0 - sectorFraction) * saturation));
 			if (num == 0)
 			{
-				return Color.FromArgb(byte.MaxValue, (byte)num3, (byte)num6, (byte)num4);
+				return Color.FromArgb(byte.MaxValue, (byte)maxLevel, (byte)risingLevel, (byte)minLevel);
 			}
 			if (num == 1)
 			{
-				return Color.FromArgb(byte.MaxValue, (byte)num5, (byte)num3, (byte)num4);
+				return Color.FromArgb(byte.MaxValue, (byte)fallingLevel, (byte)maxLevel, (byte)minLevel);
 			}
 			if (num == 2)
 			{
-				return Color.FromArgb(byte.MaxValue, (byte)num4, (byte)num3, (byte)num6);
+				return Color.FromArgb(byte.MaxValue, (byte)minLevel, (byte)maxLevel, (byte)risingLevel);
 			}
 			if (num == 3)
 			{
-				return Color.FromArgb(byte.MaxValue, (byte)num4, (byte)num5, (byte)num3);
+				return Color.FromArgb(byte.MaxValue, (byte)minLevel, (byte)fallingLevel, (byte)maxLevel);
 			}
 			if (num == 4)
 			{
-				return Color.FromArgb(byte.MaxValue, (byte)num6, (byte)num4, (byte)num3);
+				return Color.FromArgb(byte.MaxValue, (byte)risingLevel, (byte)minLevel, (byte)maxLevel);
 			}
-			return Color.FromArgb(byte.MaxValue, (byte)num3, (byte)num4, (byte)num5);
+			return Color.FromArgb(byte.MaxValue, (byte)maxLevel, (byte)minLevel, (byte)fallingLevel);
 		}
 
 		/// <summary>
@@ -388,13 +388,13 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			}
 			if (dateTimeVal != null)
 			{
-				List<Tuple<DateTime, double>> list2 = new List<Tuple<DateTime, double>>();
-				foreach (Tuple<DateTime, double> tuple2 in dateTimeVal)
+				List<Tuple<DateTime, double>> scaledSeries = new List<Tuple<DateTime, double>>();
+				foreach (Tuple<DateTime, double> point in dateTimeVal)
 				{
-					double item2 = tuple2.Item2 / 1000.0;
-					list2.Add(new Tuple<DateTime, double>(tuple2.Item1, item2));
+					double scaledValue = point.Item2 / 1000.0;
+					scaledSeries.Add(new Tuple<DateTime, double>(point.Item1, scaledValue));
 				}
-				return list2;
+				return scaledSeries;
 			}
 			return null;
 		}
@@ -440,10 +440,10 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					if (charge.ChargeData is ChargeDemandData)
 					{
 						ChargeDemandData chargeDemandData = charge.ChargeData as ChargeDemandData;
-						Group? group2 = new Group?(EnergyCommonUtils.ConvertEnergyUnitToMeasurementGroupParam(chargeDemandData.Unit));
-						if (group2 != null)
+						Group? demandGroup = new Group?(EnergyCommonUtils.ConvertEnergyUnitToMeasurementGroupParam(chargeDemandData.Unit));
+						if (demandGroup != null)
 						{
-							return EnergyUtils.CreateDemandParameter(interval, feeder, group2.Value);
+							return EnergyUtils.CreateDemandParameter(interval, feeder, demandGroup.Value);
 						}
 					}
 					break;
@@ -504,7 +504,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				num += EnergyUtils.SumValues(measurementParameterAndValues.MeasurementValues);
 			}
 
-			double num2 = 0.0;
+			double runningSum = 0.0;
 			// timeVector must line up index by index with every parameter's MeasurementValues.
 			// This loop indexes MeasurementValues[j] without a bounds check, so a shorter value
 			// list throws.
@@ -517,22 +517,22 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				{
 					// Clears the running sum at the start of each billing period, so step limits
 					// count from the billing date and not from the start of the query.
-					num2 = 0.0;
+					runningSum = 0.0;
 				}
 				foreach (MeasurementParameterAndValues measurementParameterAndValues2 in measurementParams)
 				{
 					if (measurementParameterAndValues2.Status == PQZStatus.OK && EnergyUtils.IsValueValid(measurementParameterAndValues2.MeasurementValues[j]))
 					{
 						FENROBEXValue<float> pqsvalue = measurementParameterAndValues2.MeasurementValues[j] as FENROBEXValue<float>;
-						num2 += (double)pqsvalue.Value;
+						runningSum += (double)pqsvalue.Value;
 						foreach (TariffData tariffData in tariffs)
 						{
 							EnergyCalcType energyCalcType = EnergyUtils.GetEnergyCalcType(measurementParameterAndValues2.MeasurementParameter);
 							if (energyCalcType != EnergyCalcType.None)
 							{
-								if ((charge == null && billing.IsTariffUsedForTime(dateInSitePreference.DateTime, tariffData, num, num2, energyCalcType)) || (charge != null && charge.ChargeData.HasValidTariff(dateInSitePreference.DateTime, tariffData, num, num2, energyCalcType)))
+								if ((charge == null && billing.IsTariffUsedForTime(dateInSitePreference.DateTime, tariffData, num, runningSum, energyCalcType)) || (charge != null && charge.ChargeData.HasValidTariff(dateInSitePreference.DateTime, tariffData, num, runningSum, energyCalcType)))
 								{
-									double num3 = (double)pqsvalue.Value;
+									double creditedValue = (double)pqsvalue.Value;
 									// This branch handles a sample that crosses into a new step.
 									// If the tariff did not hold at the previous sample's running
 									// total but holds now, only the part above the step's lower
@@ -543,32 +543,32 @@ namespace FENROBEX.Client.EnergyModule.Utils
 									if (charge != null && j > 1)
 									{
 										PQZDateTime pqzdateTime = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(timeVector[j - 1]);
-										if (!charge.ChargeData.HasValidTariff(pqzdateTime.DateTime, tariffData, num2 - (double)pqsvalue.Value, num2 - (double)pqsvalue.Value, energyCalcType))
+										if (!charge.ChargeData.HasValidTariff(pqzdateTime.DateTime, tariffData, runningSum - (double)pqsvalue.Value, runningSum - (double)pqsvalue.Value, energyCalcType))
 										{
-											RangeData stepsList = (charge.ChargeData as ChargeMeasurementData).GetStepsList(dateInSitePreference.DateTime, tariffData, num2, energyCalcType);
+											RangeData stepsList = (charge.ChargeData as ChargeMeasurementData).GetStepsList(dateInSitePreference.DateTime, tariffData, runningSum, energyCalcType);
 											if (stepsList != null)
 											{
 												// stepsList.From is decimal, and the ×1000 brings it
 												// into the raw unit of the running sum.
-												num3 = num2 - (double)(stepsList.From * 1000m);
+												creditedValue = runningSum - (double)(stepsList.From * 1000m);
 											}
 										}
 									}
 									if (dictionary.ContainsKey(tariffData))
 									{
-										dictionary[tariffData] += num3;
+										dictionary[tariffData] += creditedValue;
 									}
 									else
 									{
-										dictionary[tariffData] = num3;
+										dictionary[tariffData] = creditedValue;
 									}
 								}
 								else if (charge != null && j > 1)
 								{
-									PQZDateTime pqzdateTime2 = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(timeVector[j - 1]);
-									if (charge.ChargeData.IsSampleBelongs(pqzdateTime2.DateTime, num2 - (double)pqsvalue.Value, num2 - (double)pqsvalue.Value, energyCalcType))
+									PQZDateTime previousSampleTime = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(timeVector[j - 1]);
+									if (charge.ChargeData.IsSampleBelongs(previousSampleTime.DateTime, runningSum - (double)pqsvalue.Value, runningSum - (double)pqsvalue.Value, energyCalcType))
 									{
-										RangeData stepsList2 = (charge.ChargeData as ChargeMeasurementData).GetStepsList(pqzdateTime2.DateTime, tariffData, num2 - (double)pqsvalue.Value, energyCalcType);
+										RangeData stepsList2 = (charge.ChargeData as ChargeMeasurementData).GetStepsList(previousSampleTime.DateTime, tariffData, runningSum - (double)pqsvalue.Value, energyCalcType);
 										if (stepsList2 != null)
 										{
 											dictionary[tariffData] = (double)stepsList2.To.Value * 1000.0;
@@ -601,10 +601,10 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			{
 				return 1.0;
 			}
-			DateTime dateTime2 = seriesTimeVector.First<DateTime>();
-			DateTime dateTime3 = seriesTimeVector.Last<DateTime>();
-			DateTime closestBillingDate2 = TOUCostUtils.GetClosestBillingDate(seriesTimeVector.Last<DateTime>(), billingDay);
-			if (TOUCostUtils.GetClosestBillingDate(dateTime2, billingDay) == TOUCostUtils.GetClosestBillingDate(dateTime3, billingDay))
+			DateTime seriesStart = seriesTimeVector.First<DateTime>();
+			DateTime seriesEnd = seriesTimeVector.Last<DateTime>();
+			DateTime seriesEndBillingDate = TOUCostUtils.GetClosestBillingDate(seriesTimeVector.Last<DateTime>(), billingDay);
+			if (TOUCostUtils.GetClosestBillingDate(seriesStart, billingDay) == TOUCostUtils.GetClosestBillingDate(seriesEnd, billingDay))
 			{
 				// When the whole series falls in one period, the point count is divided by the
 				// period's hours, which assumes one point per hour. For example, 24 points in a
@@ -616,7 +616,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				// Days is an integer, so partial days are dropped before the division by hours.
 				return (closestBillingDate - seriesTimeVector.First<DateTime>()).Days / totalHours;
 			}
-			if (closestBillingDate2 == closestBillingDate)
+			if (seriesEndBillingDate == closestBillingDate)
 			{
 				return (seriesTimeVector.Last<DateTime>() - dateTime).Days / totalHours;
 			}
@@ -667,10 +667,10 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				FENROBEXValue<float> pqsvalue = values.MeasurementValues[i] as FENROBEXValue<float>;
 				if (pqsvalue != null && !float.IsNaN(pqsvalue.Value))
 				{
-					double num2 = (double)pqsvalue.Value;
-					if (num2 > num)
+					double sampleValue = (double)pqsvalue.Value;
+					if (sampleValue > num)
 					{
-						num = num2;
+						num = sampleValue;
 						pqzminValue = demandTimeVector[i];
 					}
 				}
@@ -695,9 +695,9 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			{
 				list.Add(new Tuple<PQZDateTime, double>(demandTimeVector[i], 0.0));
 			}
-			foreach (List<MeasurementParameterAndValues> list2 in feederParameterBillingToDateMap.Values)
+			foreach (List<MeasurementParameterAndValues> feederParameters in feederParameterBillingToDateMap.Values)
 			{
-				foreach (MeasurementParameterAndValues measurementParameterAndValues in list2)
+				foreach (MeasurementParameterAndValues measurementParameterAndValues in feederParameters)
 				{
 					if (measurementParameterAndValues.MeasurementParameter == param)
 					{
@@ -723,18 +723,18 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					}
 				}
 			}
-			double num2 = 0.0;
+			double peakValue = 0.0;
 			PQZDateTime pqzminValue = PQZDateTime.MinValue;
 			for (int k = 0; k < list.Count; k++)
 			{
 				double item = list[k].Item2;
-				if (item > num2)
+				if (item > peakValue)
 				{
-					num2 = item;
+					peakValue = item;
 					pqzminValue = demandTimeVector[k];
 				}
 			}
-			return new Tuple<DateTime, double>(pqzminValue.DateTime, num2);
+			return new Tuple<DateTime, double>(pqzminValue.DateTime, peakValue);
 		}
 
 		internal static Dictionary<DateTime, double> CalculateCunsumptionPerBillingDay(List<Tuple<DateTime, double>> mesurementValues, int billingDay)
@@ -808,19 +808,19 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			{
 				pqztimeSpan = pqzdateTime - chartTimeResolutionVector[i];
 			}
-			PQZDateTime pqzdateTime2 = timeStamp.Add(pqztimeSpan);
-			PQZDateTime pqzdateTime3 = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(timeStamp);
-			PQZDateTime pqzdateTime4 = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(pqzdateTime2);
+			PQZDateTime bucketEnd = timeStamp.Add(pqztimeSpan);
+			PQZDateTime localStart = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(timeStamp);
+			PQZDateTime localEnd = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(bucketEnd);
 			PQZTimeSpan pqztimeSpan2 = pqztimeSpan;
 			PQZTimeSpan pqztimeSpan3 = default(PQZTimeSpan);
 			// A zero span, or a start and end that are the same after local conversion, would give
 			// an empty bucket. The end is pushed one more span forward so the interval has length.
-			if (pqztimeSpan2 == pqztimeSpan3 || pqzdateTime3 == pqzdateTime4)
+			if (pqztimeSpan2 == pqztimeSpan3 || localStart == localEnd)
 			{
-				pqzdateTime4 = pqzdateTime4.Add(pqztimeSpan);
+				localEnd = localEnd.Add(pqztimeSpan);
 			}
-			costEnergyObject.StartTime = pqzdateTime3.DateTime;
-			costEnergyObject.EndTime = pqzdateTime4.DateTime;
+			costEnergyObject.StartTime = localStart.DateTime;
+			costEnergyObject.EndTime = localEnd.DateTime;
 			costEnergyObject.IsCustom = true;
 			foreach (MeasurementParameterAndValues measurementParameterAndValues in feederParams.Value)
 			{
@@ -838,74 +838,74 @@ namespace FENROBEX.Client.EnergyModule.Utils
 						// GetValues is called with false so the UTC bucket bounds are compared
 						// against the UTC chart times. The result is converted to local time only
 						// afterwards.
-						List<Tuple<DateTime, double>> list2 = EnergyUtils.ConvertValueswithUTCTimeToLocalTime(EnergyUtils.GetValues(timeStamp, pqzdateTime2, measurementParameterAndValues, chartTimeVector, false));
-						List<DemandBillingCostPerPeriod> list3 = new List<DemandBillingCostPerPeriod>();
+						List<Tuple<DateTime, double>> bucketValues = EnergyUtils.ConvertValueswithUTCTimeToLocalTime(EnergyUtils.GetValues(timeStamp, bucketEnd, measurementParameterAndValues, chartTimeVector, false));
+						List<DemandBillingCostPerPeriod> demandPeriods = new List<DemandBillingCostPerPeriod>();
 						Group group = netParam.Group;
 						switch (group)
 						{
 							case Group.ENERGYINACT:
-								costEnergyObject.ConsumptionAct = list2;
+								costEnergyObject.ConsumptionAct = bucketValues;
 								break;
 							case Group.ENERGYINREA:
-								costEnergyObject.ConsumptionReact = list2;
+								costEnergyObject.ConsumptionReact = bucketValues;
 								break;
 							case Group.ENERGYAPP:
-								costEnergyObject.ConsumptionApp = list2;
+								costEnergyObject.ConsumptionApp = bucketValues;
 								break;
 							case Group.DEMANDINACT:
-								list3 = demandCostObject.ActiveDemandMaxValueAccordingBillingDate;
+								demandPeriods = demandCostObject.ActiveDemandMaxValueAccordingBillingDate;
 								break;
 							case Group.DEMANDINREA:
-								list3 = demandCostObject.ReactiveDemandMaxValueAccordingBillingDate;
+								demandPeriods = demandCostObject.ReactiveDemandMaxValueAccordingBillingDate;
 								break;
 							case Group.DEMANDAPP:
-								list3 = demandCostObject.AppDemandMaxValueAccordingBillingDate;
+								demandPeriods = demandCostObject.AppDemandMaxValueAccordingBillingDate;
 								break;
 						}
 						// Demand rows are matched to their billing period by BillingEnd. In
 						// compare mode the date is moved back by the compare offset first, so it
 						// finds the period of the compared range.
-						DateTime nextBillingDate = TOUCostUtils.GetClosestBillingDate(pqzdateTime3.DateTime, billing.ConfigurationCollection.BillingDay);
+						DateTime nextBillingDate = TOUCostUtils.GetClosestBillingDate(localStart.DateTime, billing.ConfigurationCollection.BillingDay);
 						if (isCompare)
 						{
-							long ticks = pqzdateTime3.DateTime.Ticks;
+							long ticks = localStart.DateTime.Ticks;
 							pqztimeSpan3 = data.Item2.CompareOffset;
 							nextBillingDate = TOUCostUtils.GetClosestBillingDate(new DateTime(ticks - pqztimeSpan3.TicksDateTimeFormat), billing.ConfigurationCollection.BillingDay);
 						}
-						if (list3.Count > 0)
+						if (demandPeriods.Count > 0)
 						{
-							DemandBillingCostPerPeriod demandBillingCostPerPeriod = list3.FirstOrDefault((DemandBillingCostPerPeriod x) => x.BillingEnd == nextBillingDate);
+							DemandBillingCostPerPeriod demandBillingCostPerPeriod = demandPeriods.FirstOrDefault((DemandBillingCostPerPeriod x) => x.BillingEnd == nextBillingDate);
 							if (demandBillingCostPerPeriod != null)
 							{
-								PQZTimeSpan pqztimeSpan4 = pqzdateTime4 - pqzdateTime3;
-								PQZDateTime pqzdateTime5 = pqzdateTime3;
-								PQZDateTime pqzdateTime6 = pqzdateTime4;
+								PQZTimeSpan localSpan = localEnd - localStart;
+								PQZDateTime widenedStart = localStart;
+								PQZDateTime widenedEnd = localEnd;
 								// The bucket is widened to a whole hour, day or month around its
 								// end time, and its share of the billing period is that span
 								// divided by the period's hours. For example, a one-hour bucket in
 								// a 720-hour period gives a share of about 0.00139. Day + 1 and
 								// Month + 1 are built directly, so they depend on how PQZDateTime
 								// treats values past the end of a month or year.
-								if (pqztimeSpan4.TotalHours < 1.0)
+								if (localSpan.TotalHours < 1.0)
 								{
-									pqzdateTime6 = new PQZDateTime(pqzdateTime4.Year, pqzdateTime4.Month, pqzdateTime4.Day, pqzdateTime4.Hour + 1, 0, 0);
-									pqzdateTime5 = new PQZDateTime(pqzdateTime4.Year, pqzdateTime4.Month, pqzdateTime4.Day, pqzdateTime4.Hour, 0, 0);
+									widenedEnd = new PQZDateTime(localEnd.Year, localEnd.Month, localEnd.Day, localEnd.Hour + 1, 0, 0);
+									widenedStart = new PQZDateTime(localEnd.Year, localEnd.Month, localEnd.Day, localEnd.Hour, 0, 0);
 								}
-								else if (pqztimeSpan4.TotalDays < 1.0 && pqztimeSpan4.TotalHours > 1.0)
+								else if (localSpan.TotalDays < 1.0 && localSpan.TotalHours > 1.0)
 								{
-									pqzdateTime6 = new PQZDateTime(pqzdateTime4.Year, pqzdateTime4.Month, pqzdateTime4.Day + 1, 0, 0, 0);
-									pqzdateTime5 = new PQZDateTime(pqzdateTime4.Year, pqzdateTime4.Month, pqzdateTime4.Day, 0, 0, 0);
+									widenedEnd = new PQZDateTime(localEnd.Year, localEnd.Month, localEnd.Day + 1, 0, 0, 0);
+									widenedStart = new PQZDateTime(localEnd.Year, localEnd.Month, localEnd.Day, 0, 0, 0);
 								}
-								else if (pqztimeSpan4.TotalDays > 1.0 && pqztimeSpan4.TotalDays < 31.0)
+								else if (localSpan.TotalDays > 1.0 && localSpan.TotalDays < 31.0)
 								{
-									pqzdateTime6 = new PQZDateTime(pqzdateTime4.Year, pqzdateTime4.Month + 1, 1, 0, 0, 0);
-									pqzdateTime5 = new PQZDateTime(pqzdateTime4.Year, pqzdateTime4.Month, pqzdateTime4.Day, 0, 0, 0);
+									widenedEnd = new PQZDateTime(localEnd.Year, localEnd.Month + 1, 1, 0, 0, 0);
+									widenedStart = new PQZDateTime(localEnd.Year, localEnd.Month, localEnd.Day, 0, 0, 0);
 								}
-								pqztimeSpan4 = pqzdateTime6 - pqzdateTime5;
+								localSpan = widenedEnd - widenedStart;
 								// This writes Percentage into the shared
 								// DemandBillingCostPerPeriod from demandCostObject, so later calls
 								// overwrite it.
-								demandBillingCostPerPeriod.Percentage = pqztimeSpan4.TotalHours / demandBillingCostPerPeriod.Duration.TotalHours;
+								demandBillingCostPerPeriod.Percentage = localSpan.TotalHours / demandBillingCostPerPeriod.Duration.TotalHours;
 								group = netParam.Group;
 								switch (group)
 								{
@@ -939,11 +939,11 @@ namespace FENROBEX.Client.EnergyModule.Utils
 		internal static Tuple<DateTime, double> FindPeakValue(List<Tuple<DateTime, double>> l, Tuple<DateTime, double> billPeakVal)
 		{
 			Tuple<DateTime, double> tuple = billPeakVal;
-			foreach (Tuple<DateTime, double> tuple2 in l)
+			foreach (Tuple<DateTime, double> point in l)
 			{
-				if (tuple2.Item2 / 1000.0 > tuple.Item2)
+				if (point.Item2 / 1000.0 > tuple.Item2)
 				{
-					tuple = new Tuple<DateTime, double>(tuple2.Item1, tuple2.Item2 / 1000.0);
+					tuple = new Tuple<DateTime, double>(point.Item1, point.Item2 / 1000.0);
 				}
 			}
 			return tuple;
@@ -1196,9 +1196,9 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				long ticks = startTime.Ticks;
 				PQZTimeSpan compareOffset = WidgetData.Item2.CompareOffset;
 				startTime = new DateTime(ticks - compareOffset.TicksDateTimeFormat);
-				long ticks2 = endTime.Ticks;
+				long endTicks = endTime.Ticks;
 				compareOffset = WidgetData.Item2.CompareOffset;
-				endTime = new DateTime(ticks2 - compareOffset.TicksDateTimeFormat);
+				endTime = new DateTime(endTicks - compareOffset.TicksDateTimeFormat);
 			}
 			// Every feeder must share one billing plan, because per-billing-day grouping uses a
 			// single billing day.
@@ -1225,14 +1225,14 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					{
 						if (netParam.Group == Group.DEMANDAPP || netParam.Group == Group.DEMANDINACT || netParam.Group == Group.DEMANDINREA)
 						{
-							List<Tuple<DateTime, double>> list2 = new List<Tuple<DateTime, double>>();
+							List<Tuple<DateTime, double>> demandValues = new List<Tuple<DateTime, double>>();
 							int num = 1;
 							// Billing-to-date values and the values of the shown range are joined,
 							// so each period's peak also counts the days before the range begins.
 							// The feeder count comes from the second call only.
-							list2.AddRange(EnergyUtils.GetValuesByParamenter(measurementParameterAndValues.MeasurementParameter, feederParameterBillingToDateMap, chartTimeVectorByBillingDate, out num));
-							list2.AddRange(EnergyUtils.GetValuesByParamenter(measurementParameterAndValues.MeasurementParameter, feedeParameterMap, WidgetData.Item2.ChartTimeVector, out numOfeederWithParam));
-							perBillingDate = EnergyUtils.CalculateDemandPerBillingDay(list2, touconfigurationData.ConfigurationCollection.BillingDay);
+							demandValues.AddRange(EnergyUtils.GetValuesByParamenter(measurementParameterAndValues.MeasurementParameter, feederParameterBillingToDateMap, chartTimeVectorByBillingDate, out num));
+							demandValues.AddRange(EnergyUtils.GetValuesByParamenter(measurementParameterAndValues.MeasurementParameter, feedeParameterMap, WidgetData.Item2.ChartTimeVector, out numOfeederWithParam));
+							perBillingDate = EnergyUtils.CalculateDemandPerBillingDay(demandValues, touconfigurationData.ConfigurationCollection.BillingDay);
 						}
 						if (netParam.Group == Group.DEMANDINACT)
 						{
@@ -1315,25 +1315,25 @@ namespace FENROBEX.Client.EnergyModule.Utils
 				{
 					break;
 				}
-				double num2 = points[i];
+				double pointValue = points[i];
 				PQZDateTime pqzdateTime = widgetData.ChartTimeVector[i];
-				PQZDateTime pqzdateTime2 = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(widgetData.ChartTimeVector[i]);
-				PQZDateTime pqzdateTime3 = default(PQZDateTime);
+				PQZDateTime localTime = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(widgetData.ChartTimeVector[i]);
+				PQZDateTime bucketTime = default(PQZDateTime);
 				// For demand charges, only the first point of each local hour is kept and the
 				// other points in that hour are dropped. Every other charge type keeps all points.
-				if (num != pqzdateTime2.Hour || charge == null || charge.ChargeType != ChargeTypeEnum.Demand)
+				if (num != localTime.Hour || charge == null || charge.ChargeType != ChargeTypeEnum.Demand)
 				{
-					num = pqzdateTime2.Hour;
+					num = localTime.Hour;
 					if (hourRes)
 					{
 						if (dictionary.ContainsKey(pqzdateTime))
 						{
-							double num3 = dictionary[pqzdateTime];
-							dictionary[pqzdateTime] = num3 + num2;
+							double bucketSum = dictionary[pqzdateTime];
+							dictionary[pqzdateTime] = bucketSum + pointValue;
 						}
 						else
 						{
-							dictionary[pqzdateTime] = num2;
+							dictionary[pqzdateTime] = pointValue;
 						}
 					}
 					else
@@ -1347,7 +1347,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 							case Resolution.SameDayLastWeek:
 							case Resolution.SameDayLastYear:
 							case Resolution.SameDayOfWeekLastYear:
-								pqzdateTime3 = pqzdateTime2;
+								bucketTime = localTime;
 								break;
 							case Resolution.Week:
 							case Resolution.Month:
@@ -1357,13 +1357,13 @@ namespace FENROBEX.Client.EnergyModule.Utils
 							case Resolution.Last30Days:
 							case Resolution.ThisMonth:
 							case Resolution.LastMonth:
-								pqzdateTime3 = list.FirstOrDefault((PQZDateTime x) => x.Day == pqzdateTime2.Day && x.Month == pqzdateTime2.Month && x.Year == pqzdateTime2.Year);
+								bucketTime = list.FirstOrDefault((PQZDateTime x) => x.Day == localTime.Day && x.Month == localTime.Month && x.Year == localTime.Year);
 								break;
 							case Resolution.Year:
 							case Resolution.Last12Month:
 							case Resolution.ThisYear:
 							case Resolution.LastYear:
-								pqzdateTime3 = list.FirstOrDefault((PQZDateTime x) => x.Month == pqzdateTime2.Month && x.Year == pqzdateTime2.Year);
+								bucketTime = list.FirstOrDefault((PQZDateTime x) => x.Month == localTime.Month && x.Year == localTime.Year);
 								break;
 							case Resolution.Custom:
 							case Resolution.CustomPeriod:
@@ -1372,45 +1372,45 @@ namespace FENROBEX.Client.EnergyModule.Utils
 									timeSpan = list.Last<PQZDateTime>() - list.First<PQZDateTime>();
 									if (timeSpan.Days < 2)
 									{
-										pqzdateTime3 = pqzdateTime2;
+										bucketTime = localTime;
 									}
 									else if (timeSpan.Days < 98)
 									{
-										pqzdateTime3 = list.FirstOrDefault((PQZDateTime x) => x.Day == pqzdateTime2.Day && x.Month == pqzdateTime2.Month && x.Year == pqzdateTime2.Year);
+										bucketTime = list.FirstOrDefault((PQZDateTime x) => x.Day == localTime.Day && x.Month == localTime.Month && x.Year == localTime.Year);
 									}
 									else
 									{
-										pqzdateTime3 = list.FirstOrDefault((PQZDateTime x) => x.Month == pqzdateTime2.Month && x.Year == pqzdateTime2.Year);
+										bucketTime = list.FirstOrDefault((PQZDateTime x) => x.Month == localTime.Month && x.Year == localTime.Year);
 									}
 									break;
 								}
 							default:
-								pqzdateTime3 = pqzdateTime2;
+								bucketTime = localTime;
 								break;
 						}
 						// A point with no matching bucket comes back as the default PQZDateTime
 						// and is dropped.
-						if (!pqzdateTime3.Equals(new PQZDateTime()))
+						if (!bucketTime.Equals(new PQZDateTime()))
 						{
-							if (dictionary.ContainsKey(pqzdateTime3))
+							if (dictionary.ContainsKey(bucketTime))
 							{
-								double num3 = dictionary[pqzdateTime3];
-								dictionary[pqzdateTime3] = num3 + num2;
+								double bucketSum = dictionary[bucketTime];
+								dictionary[bucketTime] = bucketSum + pointValue;
 							}
 							else
 							{
-								dictionary[pqzdateTime3] = num2;
+								dictionary[bucketTime] = pointValue;
 							}
 						}
 					}
 				}
 			}
-			List<Tuple<PQZDateTime, double>> list2 = new List<Tuple<PQZDateTime, double>>();
+			List<Tuple<PQZDateTime, double>> groupedValues = new List<Tuple<PQZDateTime, double>>();
 			foreach (KeyValuePair<PQZDateTime, double> keyValuePair in dictionary)
 			{
-				list2.Add(new Tuple<PQZDateTime, double>(keyValuePair.Key, keyValuePair.Value));
+				groupedValues.Add(new Tuple<PQZDateTime, double>(keyValuePair.Key, keyValuePair.Value));
 			}
-			return list2;
+			return groupedValues;
 		}
 
 		/// <summary>
@@ -1481,7 +1481,7 @@ namespace FENROBEX.Client.EnergyModule.Utils
 			}
 			for (int i = 0; i < chartTimeVector.Count; i++)
 			{
-				double num2 = 0.0;
+				double bucketPeak = 0.0;
 				// num is not reset between chart points. demandTimeVector must be ascending, and
 				// values before the first chart point fall into the first bucket.
 				for (; num < demandTimeVector.Count; num++)
@@ -1493,14 +1493,14 @@ namespace FENROBEX.Client.EnergyModule.Utils
 					FENROBEXValue<float> pqsvalue2 = keyAndVal.Value.MeasurementValues[num] as FENROBEXValue<float>;
 					if (pqsvalue2 != null && !float.IsNaN(pqsvalue2.Value))
 					{
-						num2 = Math.Max(num2, (double)pqsvalue2.Value);
+						bucketPeak = Math.Max(bucketPeak, (double)pqsvalue2.Value);
 					}
 					else
 					{
-						num2 = Math.Max(num2, 0.0);
+						bucketPeak = Math.Max(bucketPeak, 0.0);
 					}
 				}
-				list.Add(num2);
+				list.Add(bucketPeak);
 			}
 			return list;
 		}

@@ -84,39 +84,39 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Wizards
       List<DiagramParameterConfigurationData> parameterConfiguration)
     {
       this.Configurations.Clear();
-      foreach (DiagramParameterConfigurationData parameterConfiguration1 in parameterConfiguration)
+      foreach (DiagramParameterConfigurationData configurationData in parameterConfiguration)
       {
         // The Color case adds its own three rows and skips the shared Init and subscription below
         // through continue.
         LineDiagramParameterConfiguraion diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) null;
-        ParameterAttribureData parameterData = parameterConfiguration1.ParameterData;
-        switch (parameterConfiguration1.Type)
+        ParameterAttribureData parameterData = configurationData.ParameterData;
+        switch (configurationData.Type)
         {
           case OverviewParameterConfigurationType.Font:
-            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new NumericParameterConfiguraion(parameterConfiguration1.Type);
+            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new NumericParameterConfiguraion(configurationData.Type);
             diagramParameterConfiguraion.DisplayName = TranslationManager.Instance.TranslateOrSetDefault("Overview_Parameter_Size", "Font size");
             break;
           case OverviewParameterConfigurationType.Color:
             this.SetColorConfiguration(parameterData);
             continue;
           case OverviewParameterConfigurationType.Name:
-            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new TextParameterConfiguration(parameterConfiguration1.Type);
+            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new TextParameterConfiguration(configurationData.Type);
             break;
           case OverviewParameterConfigurationType.Threshold:
-            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new ThresholdParameterConfiguration(parameterConfiguration1.Type);
+            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new ThresholdParameterConfiguration(configurationData.Type);
             break;
           case OverviewParameterConfigurationType.ApplyAllParametersInTable:
-            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new CheckBoxParameterConfiguration(parameterConfiguration1.Type);
-            string str1 = TranslationManager.Instance.TranslateOrSetDefault("Overview_LineDiagram_InTable", "in table");
-            diagramParameterConfiguraion.DisplayName = TranslationManager.Instance.TranslateWithArgs("Overview_LineDiagram_ApplyAll", "Apply all parameters", str1);
+            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new CheckBoxParameterConfiguration(configurationData.Type);
+            string inTableText = TranslationManager.Instance.TranslateOrSetDefault("Overview_LineDiagram_InTable", "in table");
+            diagramParameterConfiguraion.DisplayName = TranslationManager.Instance.TranslateWithArgs("Overview_LineDiagram_ApplyAll", "Apply all parameters", inTableText);
             break;
           case OverviewParameterConfigurationType.ApplyAllParametersInDiagram:
-            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new CheckBoxParameterConfiguration(parameterConfiguration1.Type);
-            string str2 = TranslationManager.Instance.TranslateOrSetDefault("Overview_LineDiagram_InSpecificDiagram", "in specific diagram");
-            diagramParameterConfiguraion.DisplayName = TranslationManager.Instance.TranslateWithArgs("Overview_LineDiagram_ApplyAll", "Apply all parameters", str2);
+            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new CheckBoxParameterConfiguration(configurationData.Type);
+            string inDiagramText = TranslationManager.Instance.TranslateOrSetDefault("Overview_LineDiagram_InSpecificDiagram", "in specific diagram");
+            diagramParameterConfiguraion.DisplayName = TranslationManager.Instance.TranslateWithArgs("Overview_LineDiagram_ApplyAll", "Apply all parameters", inDiagramText);
             break;
           case OverviewParameterConfigurationType.SetAsDefault:
-            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new CheckBoxParameterConfiguration(parameterConfiguration1.Type);
+            diagramParameterConfiguraion = (LineDiagramParameterConfiguraion) new CheckBoxParameterConfiguration(configurationData.Type);
             diagramParameterConfiguraion.DisplayName = TranslationManager.Instance.TranslateOrSetDefault("Overview_LineDiagram_SetAsDefalut", "Set as default for all diagrams");
             break;
           default:
@@ -154,8 +154,8 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Wizards
     {
       // Minimum size is 250x150; each row type can only enlarge it, and the largest requirement
       // wins. For example, Font and Name together give 450x350.
-      double num1 = 250.0;
-      double num2 = 150.0;
+      double width = 250.0;
+      double height = 150.0;
       // The result of this Count call is discarded, and it throws on a null list before the null
       // check below.
       parameterConfiguration.Count<DiagramParameterConfigurationData>();
@@ -164,32 +164,32 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.Wizards
         foreach (OverviewParameterConfigurationType parameterConfigurationType in parameterConfiguration.Select<DiagramParameterConfigurationData, OverviewParameterConfigurationType>((Func<DiagramParameterConfigurationData, OverviewParameterConfigurationType>) (x => x.Type)))
         {
           // Types without a size entry keep MinValue and never affect the maximum.
-          double val1 = double.MinValue;
-          double val2 = double.MinValue;
+          double requiredWidth = double.MinValue;
+          double requiredHeight = double.MinValue;
           switch (parameterConfigurationType)
           {
             case OverviewParameterConfigurationType.Font:
-              val1 = 330.0;
-              val2 = 220.0;
+              requiredWidth = 330.0;
+              requiredHeight = 220.0;
               break;
             case OverviewParameterConfigurationType.Color:
-              val1 = 330.0;
-              val2 = 220.0;
+              requiredWidth = 330.0;
+              requiredHeight = 220.0;
               break;
             case OverviewParameterConfigurationType.Name:
-              val1 = 450.0;
-              val2 = 350.0;
+              requiredWidth = 450.0;
+              requiredHeight = 350.0;
               break;
             case OverviewParameterConfigurationType.Threshold:
-              val1 = val2 = 350.0;
+              requiredWidth = requiredHeight = 350.0;
               break;
           }
-          num1 = Math.Max(num1, val1);
-          num2 = Math.Max(num2, val2);
+          width = Math.Max(width, requiredWidth);
+          height = Math.Max(height, requiredHeight);
         }
       }
-      this.WindowWidth = num1;
-      this.WindowHeight = num2;
+      this.WindowWidth = width;
+      this.WindowHeight = height;
     }
 
     public bool CanApply()

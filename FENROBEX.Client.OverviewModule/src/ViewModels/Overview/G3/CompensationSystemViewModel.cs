@@ -634,7 +634,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 				if (startTask)
 				{
 					Guid compID = compensationGroupVM.GroupCompID;
-					CancellationToken token2 = token.Token;
+					CancellationToken cancellationToken = token.Token;
 					// The server and the view model captured here belong to the first group
 					// registered for the ID. All requests for this ID go to that server.
 					Server server = _dataService.GetServer(compensationGroupVM.ServerKey);
@@ -644,7 +644,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 						{
 							while (true)
 							{
-								if (token2.IsCancellationRequested)
+								if (cancellationToken.IsCancellationRequested)
 								{
 									break;
 								}
@@ -678,14 +678,14 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 										FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 										req.AddRecord(new GetInstantDataRecord(compID, prmToReq));
 										var reqTask = _communicationService.RequestAsync(req, compensationGroupVM.ServerKey.RootURL);
-										FENROBEXResultStatusPair<FENROBEXResponse> task1Res = await reqTask;
+										FENROBEXResultStatusPair<FENROBEXResponse> reqResult = await reqTask;
 
-										if (task1Res.ResponseStatus == PQZStatus.OK)
+										if (reqResult.ResponseStatus == PQZStatus.OK)
 										{
-											if (task1Res.Response.RecordsCount > 0)
+											if (reqResult.Response.RecordsCount > 0)
 											{
 												// Only the first record of the response is read.
-												FENROBEXRecordBase itemRecord = task1Res.Response.GetRecord(0);
+												FENROBEXRecordBase itemRecord = reqResult.Response.GetRecord(0);
 												InstantDataRecord instantDR = itemRecord as InstantDataRecord;
 
 												if (instantDR != null)
@@ -694,7 +694,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 													{
 														// Checked again after the await, so a group removed
 														// during the request does not get a late update.
-														if (!token2.IsCancellationRequested)
+														if (!cancellationToken.IsCancellationRequested)
 														{
 															_dispatcher.Invoke(() =>
 															{
@@ -721,7 +721,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 								}
 								// The token-aware delay makes cancellation end the loop at once.
 								// The exception this raises is logged by the outer catch.
-								await Task.Delay(2000, token2);
+								await Task.Delay(2000, cancellationToken);
 							}
 						}
 						catch (Exception ex)
@@ -729,7 +729,7 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 							UILoggerUtils.LogException(ex);
 						}
 
-                    }, token2);
+                    }, cancellationToken);
 				}
 			}
 		}
@@ -742,13 +742,13 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 		private static void AddParameters(PhaseMeasurementEnum phase1, PhaseMeasurementEnum phase2, PhaseMeasurementEnum phase3, uint feeder,
 			SyncInterval si, CalculationBase prmBase, AvgCalculationType ct, HashSet<NetworkFeederMeasurementParameter> prmToReq)
 		{
-			NetworkFeederMeasurementParameter val1Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_1_Calculation,
+			NetworkFeederMeasurementParameter q1Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_1_Calculation,
 				Group.Fundemental_Q, si, prmBase, QuantityEnum.QAVG, ct);
-            NetworkFeederMeasurementParameter val2Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_2_Calculation,
+            NetworkFeederMeasurementParameter q2Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_2_Calculation,
 				Group.Fundemental_Q, si, prmBase, QuantityEnum.QAVG, ct);
-            NetworkFeederMeasurementParameter val3Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_3_Calculation,
+            NetworkFeederMeasurementParameter q3Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_3_Calculation,
 				Group.Fundemental_Q, si, prmBase, QuantityEnum.QAVG, ct);
-			NetworkFeederMeasurementParameter val4Prm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_Total_Calculaton,
+			NetworkFeederMeasurementParameter qTotalPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, PhaseMeasurementEnum.Q_Total_Calculaton,
 				Group.Fundemental_Q, si, prmBase, QuantityEnum.QAVG, ct);
 
 
@@ -761,10 +761,10 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 			NetworkFeederMeasurementParameter voltageBPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, phase2, Group.NotDefine, si, prmBase, QuantityEnum.QAVG, ct);
 			NetworkFeederMeasurementParameter voltageCPrm = new NetworkFeederMeasurementParameter(0, 0, feeder, phase3, Group.NotDefine, si, prmBase, QuantityEnum.QAVG, ct);
 
-			prmToReq.Add(val1Prm);
-			prmToReq.Add(val2Prm);
-			prmToReq.Add(val3Prm);
-			prmToReq.Add(val4Prm);
+			prmToReq.Add(q1Prm);
+			prmToReq.Add(q2Prm);
+			prmToReq.Add(q3Prm);
+			prmToReq.Add(qTotalPrm);
 
 			prmToReq.Add(voltageAPrm);
 			prmToReq.Add(voltageBPrm);
@@ -838,9 +838,9 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 														}
 														else
 														{
-															MeasurementParameterAndValue val2 = TryGetMeasuredVoltageValue(instantDR, compSysVM, prm, si, prmBase, prm.Phase);
-															v1Val = val2;
-															compSysVM.Q1Val = new GroupValueViewModel(value, compSysVM.GroupNominal, compSysVM.GroupWarning, solutionConf, group, val2, true);
+															MeasurementParameterAndValue measuredVoltage = TryGetMeasuredVoltageValue(instantDR, compSysVM, prm, si, prmBase, prm.Phase);
+															v1Val = measuredVoltage;
+															compSysVM.Q1Val = new GroupValueViewModel(value, compSysVM.GroupNominal, compSysVM.GroupWarning, solutionConf, group, measuredVoltage, true);
 														}
 													}
 												}
@@ -859,9 +859,9 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 														}
 														else
 														{
-															MeasurementParameterAndValue val2 = TryGetMeasuredVoltageValue(instantDR, compSysVM, prm, si, prmBase, prm.Phase);
-															v2Val = val2;
-															compSysVM.Q2Val = new GroupValueViewModel(value, compSysVM.GroupNominal, compSysVM.GroupWarning, solutionConf, group, val2, true);
+															MeasurementParameterAndValue measuredVoltage = TryGetMeasuredVoltageValue(instantDR, compSysVM, prm, si, prmBase, prm.Phase);
+															v2Val = measuredVoltage;
+															compSysVM.Q2Val = new GroupValueViewModel(value, compSysVM.GroupNominal, compSysVM.GroupWarning, solutionConf, group, measuredVoltage, true);
 														}
 
 													}
@@ -881,9 +881,9 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 														}
 														else
 														{
-															MeasurementParameterAndValue val2 = TryGetMeasuredVoltageValue(instantDR, compSysVM, prm, si, prmBase, prm.Phase);
-															v3Val = val2;
-															compSysVM.Q3Val = new GroupValueViewModel(value, compSysVM.GroupNominal, compSysVM.GroupWarning, solutionConf, group, val2, true);
+															MeasurementParameterAndValue measuredVoltage = TryGetMeasuredVoltageValue(instantDR, compSysVM, prm, si, prmBase, prm.Phase);
+															v3Val = measuredVoltage;
+															compSysVM.Q3Val = new GroupValueViewModel(value, compSysVM.GroupNominal, compSysVM.GroupWarning, solutionConf, group, measuredVoltage, true);
 														}
 
 													}
@@ -903,8 +903,8 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 														}
 														else
 														{
-															MeasurementParameterAndValue val2 = TryGetMeasuredVoltageValue(instantDR, compSysVM, prm, si, prmBase, prm.Phase);
-															compSysVM.QTotalVal = new GroupValueViewModel(value, compSysVM.GroupNominal, compSysVM.GroupWarning, solutionConf, group, val2, true, true);
+															MeasurementParameterAndValue measuredVoltage = TryGetMeasuredVoltageValue(instantDR, compSysVM, prm, si, prmBase, prm.Phase);
+															compSysVM.QTotalVal = new GroupValueViewModel(value, compSysVM.GroupNominal, compSysVM.GroupWarning, solutionConf, group, measuredVoltage, true, true);
 														}
 
 													}
@@ -1011,12 +1011,12 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
 			}
 			NetworkFeederMeasurementParameter networkMeasuredPrm = new NetworkFeederMeasurementParameter(0, 0, prm.FeederNumber, networkPhaseFromCompensation, Group.NotDefine, si, prmBase, QuantityEnum.QAVG,
 				AvgCalculationType.Min);
-            MeasurementParameterAndValue val2;
+            MeasurementParameterAndValue measuredVoltage;
             // The key must match the voltage parameters AddParameters built: feeder, phase,
             // Group.NotDefine, Avg and Min, with the given sync and base. Otherwise the result is
             // null.
-            instantDR.MeasurementContainer.TryGetValue(networkMeasuredPrm, out val2);
-            return val2;
+            instantDR.MeasurementContainer.TryGetValue(networkMeasuredPrm, out measuredVoltage);
+            return measuredVoltage;
 		}
 		
 		private static string UpdateValue(OverviewCompensationGroupViewModel compSysVM, float flVal, bool inPercent = false)
@@ -1371,14 +1371,14 @@ namespace FENROBEX.Client.OverviewModule.ViewModels.Overview.G3
                 Task.Run(async () =>
                 {
                     var reqTask = _communicationService.RequestAsync(req, server.RootServer.URL);
-                    FENROBEXResultStatusPair<FENROBEXResponse> task1Res = await reqTask;
+                    FENROBEXResultStatusPair<FENROBEXResponse> reqResult = await reqTask;
 
-                    if (task1Res.ResponseStatus == PQZStatus.OK)
+                    if (reqResult.ResponseStatus == PQZStatus.OK)
                     {
-                        if (task1Res.Response.RecordsCount > 0)
+                        if (reqResult.Response.RecordsCount > 0)
                         {
                             string configuration = null;
-                            foreach (FENROBEXRecordBase rec in task1Res.Response.GetRecords())
+                            foreach (FENROBEXRecordBase rec in reqResult.Response.GetRecords())
                             {
                                 InstantConfigurationRecord confRec = rec as InstantConfigurationRecord;
                                 if (confRec != null && confRec.Configuration != null)

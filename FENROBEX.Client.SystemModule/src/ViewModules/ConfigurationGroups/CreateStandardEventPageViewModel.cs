@@ -945,8 +945,8 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         /// </summary>
         private float Get_Deactivate_D_B()
         {
-            float val1 = 0;
-            Single.TryParse(Hysteresis, NumberStyles.Any, CultureInfo.InvariantCulture, out val1);
+            float hysteresisValue = 0;
+            Single.TryParse(Hysteresis, NumberStyles.Any, CultureInfo.InvariantCulture, out hysteresisValue);
             switch (EventType)
             {
                 case EventClassEventConfigEnum.Sag:
@@ -959,7 +959,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     }
                 case EventClassEventConfigEnum.DIP:
                     {
-                        return val1;
+                        return hysteresisValue;
                     }
                 case EventClassEventConfigEnum.Overvoltage:
                 case EventClassEventConfigEnum.Undervoltage:
@@ -987,27 +987,27 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         /// </summary>
         private float Get_Deactivate_D_A()
         {
-            float val1 = 0;
-            float val2 = 0;
-            Single.TryParse(Threshold, NumberStyles.Any, CultureInfo.InvariantCulture, out val1);
-            Single.TryParse(Hysteresis, NumberStyles.Any, CultureInfo.InvariantCulture, out val2);
+            float thresholdValue = 0;
+            float hysteresisValue = 0;
+            Single.TryParse(Threshold, NumberStyles.Any, CultureInfo.InvariantCulture, out thresholdValue);
+            Single.TryParse(Hysteresis, NumberStyles.Any, CultureInfo.InvariantCulture, out hysteresisValue);
             switch (EventType)
             {
                 case EventClassEventConfigEnum.Sag:
                     {
-                        return val1 + val2;
+                        return thresholdValue + hysteresisValue;
                     }
                 case EventClassEventConfigEnum.Swell:
                     {
-                        return val1 - val2;
+                        return thresholdValue - hysteresisValue;
                     }
                 case EventClassEventConfigEnum.Interruption:
                     {
-                        return val1 + val2;
+                        return thresholdValue + hysteresisValue;
                     }
                 case EventClassEventConfigEnum.DIP:
                     {
-                        return val2;
+                        return hysteresisValue;
                     }
                 case EventClassEventConfigEnum.UndefinedEvent:
                 case EventClassEventConfigEnum.Overvoltage:
@@ -1019,7 +1019,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                 case EventClassEventConfigEnum.Interharmonic:
                 default:
                     {
-                        return val1 + val2;
+                        return thresholdValue + hysteresisValue;
                     }
             }
         }

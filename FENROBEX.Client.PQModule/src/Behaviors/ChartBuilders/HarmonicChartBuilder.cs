@@ -84,8 +84,8 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
 
                     if (!double.IsNaN(value) && value != 0)
                     {
-                        string text2 = FormatValue(ce, value);
-                        ce.LabelElement.Text += " " + text2;
+                        string secondValueText = FormatValue(ce, value);
+                        ce.LabelElement.Text += " " + secondValueText;
                     }
                 }
 
@@ -109,8 +109,8 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
 
                             if (!double.IsNaN(value) && value != 0)
                             {
-                                string text2 = FormatValue(ce, value);
-                                ce.LabelElement.Text += " " + text2;
+                                string secondValueText = FormatValue(ce, value);
+                                ce.LabelElement.Text += " " + secondValueText;
                             }
                         }
                         else
@@ -162,8 +162,8 @@ namespace FENROBEX.Client.PQModule.Behaviors.ChartBuilders
 
                                 if (!double.IsNaN(value) && value != 0)
                                 {
-                                    string text2 = FormatValue(ce, value);
-                                    ce.LabelElement.Text += " " + text2;
+                                    string secondValueText = FormatValue(ce, value);
+                                    ce.LabelElement.Text += " " + secondValueText;
                                 }
                             }
                             else

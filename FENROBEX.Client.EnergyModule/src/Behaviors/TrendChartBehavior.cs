@@ -215,7 +215,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                         BuildTrendSeries(diagram, TrendsData.EnergySeries, TrendsData.EnergyCompareToSeries);
                         foreach (SeriesBase series in TrendsData.EnergyCompareToSeries)
                         {
-                            SeriesDateTime s1 = series as SeriesDateTime;
+                            SeriesDateTime dateTimeSeries = series as SeriesDateTime;
                             SeriesData seriesData = new SeriesData()
                             {
                                 SeriesName = series.Name,
@@ -229,7 +229,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                                 {
                                     Status = FENROBEX.Data.Common.Values.DataValueStatus.Good,
                                     Y = (float)series.Values[i],
-                                    UtcTimeStamp = new PQZDateTime(s1.TimeStamps[i].TicksTelroLor - TrendsData.CompareOffset.TicksDateTimeFormat),
+                                    UtcTimeStamp = new PQZDateTime(dateTimeSeries.TimeStamps[i].TicksTelroLor - TrendsData.CompareOffset.TicksDateTimeFormat),
                                 };
 
                                 seriesData.Points.Add(point);
@@ -263,21 +263,21 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
         {
             Dictionary<string, string> verticalAxisUnitsTitle = new Dictionary<string, string>();
             var list = new List<SeriesBase>(trendSeries);
-            var list1 = new List<SeriesBase>(compareToTrendSeries);
+            var compareList = new List<SeriesBase>(compareToTrendSeries);
             Dictionary<string, double> _maxValue = MakeUnitsToMinMap(trendSeries);
-            Dictionary<string, double> _maxValue1 = MakeUnitsToMinMap(compareToTrendSeries);
+            Dictionary<string, double> _compareMaxValue = MakeUnitsToMinMap(compareToTrendSeries);
             // Pairs primary and comparison series by index; the method does nothing if the counts
             // differ or no series are given.
-            if (list.Count() != list1.Count() || list.Count() == 0)
+            if (list.Count() != compareList.Count() || list.Count() == 0)
             {
                 return;
             }
 
             // A pair is skipped when either side has no values, so neither series of that pair is
             // drawn.
-            for (int i = 0; i < list1.Count(); i++)
+            for (int i = 0; i < compareList.Count(); i++)
             {
-                if (list[i].Values == null || list1[i].Values == null)
+                if (list[i].Values == null || compareList[i].Values == null)
                 {
                     continue;
                 }
@@ -291,13 +291,13 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                 {
                     verticalAxisUnitsTitle[list[i].Units] = list[i].Units;
                     list[i].Units = list[i].Units;
-                    list1[i].Units = list1[i].Units;
+                    compareList[i].Units = compareList[i].Units;
                 }
 
                 AddTrendSeries(list[i], diagram, _maxValue[list[i].Units]);
                 // The comparison series uses the primary series' axis, looked up by the comparison
                 // series' unit.
-                AddEnergyCompareToTrendSeries(list1[i], list[i], diagram, _maxValue[list1[i].Units]);
+                AddEnergyCompareToTrendSeries(compareList[i], list[i], diagram, _maxValue[compareList[i].Units]);
             }
 
             if (diagram.AxisX == null)

@@ -330,20 +330,20 @@ namespace FENROBEX.CommonUI.Utils
 
         public static int GetLog10(double number)
         {
-            int num1;
+            int exponent;
 
             // Below 1, Floor is needed because the int cast rounds toward zero. For example,
             // Log10(0.05) is about -1.3; Floor gives -2, while the cast would give -1.
             if (number < 1)
             {
-                num1 = (int)Math.Floor(Math.Log10(number));
+                exponent = (int)Math.Floor(Math.Log10(number));
 
             }
             else
             {
-                num1 = (int)Math.Log10(number);
+                exponent = (int)Math.Log10(number);
             }
-            return num1;
+            return exponent;
         }
 
         public static float FindFirstRoundedPoint(float min, float step)

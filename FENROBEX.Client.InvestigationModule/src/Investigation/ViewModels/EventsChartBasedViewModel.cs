@@ -213,9 +213,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
 				}
 				// Every component ID is tried against each server, and only names GetComponentName
 				// resolves are kept, so a component found on two servers can appear twice.
-				foreach (Guid item2 in allComponentsIDs)
+				foreach (Guid componentID in allComponentsIDs)
 				{
-					string componentName = GetComponentName(item, item2);
+					string componentName = GetComponentName(item, componentID);
 					if (!string.IsNullOrEmpty(componentName))
 					{
 						list.Add(componentName);
@@ -227,9 +227,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
 				text += ":";
 			}
 			bool flag = list.Count > 1;
-			foreach (string item3 in list)
+			foreach (string foundName in list)
 			{
-				text = text + " " + item3;
+				text = text + " " + foundName;
 				if (flag)
 				{
 					text += ";";
@@ -244,7 +244,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 		{
 			IEnumerable<Guid> allComponentsIDs = ((ChartDataSourceBase)EventsChartDataSource).GetAllComponentsIDs();
 			bool flag = false;
-			bool flag2 = false;
+			bool hasEvents = false;
 			string text = string.Empty;
 			List<Tuple<string, PQZStatus>> list = new List<Tuple<string, PQZStatus>>();
 			foreach (Guid item in allComponentsIDs)
@@ -260,14 +260,14 @@ namespace FENROBEX.Client.Investigation.ViewModels
 					}
 					if (num != 0)
 					{
-						flag2 = true;
+						hasEvents = true;
 					}
 				}
 			}
 			// No component error: OK, with the message depending on whether any events arrived.
 			if (!flag)
 			{
-				if (!flag2)
+				if (!hasEvents)
 				{
 					StatusMessage = NO_DATA_MSG;
 				}
@@ -284,9 +284,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
 			text = text + " " + TranslationManager.Instance.TranslateOrSetDefault("Investigation_Msg_From", "from") + ":";
 			if (list.Count > 1)
 			{
-				foreach (Tuple<string, PQZStatus> item2 in list)
+				foreach (Tuple<string, PQZStatus> failedComponent in list)
 				{
-					text = text + " " + item2.Item1 + " " + EnumHelper.Description(item2.Item2) + ";";
+					text = text + " " + failedComponent.Item1 + " " + EnumHelper.Description(failedComponent.Item2) + ";";
 				}
 			}
 			else if (list.Count == 1)
@@ -295,7 +295,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
 			}
 			StatusMessage = text;
 			StatusMessageTooltip = text;
-			if (!flag2)
+			if (!hasEvents)
 			{
 				Status = ChartDataStatus.Fail;
 			}

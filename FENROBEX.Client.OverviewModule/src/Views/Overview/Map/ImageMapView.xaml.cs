@@ -253,29 +253,29 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                 return;
             }
 
-            var obs1 = e.OldValue as ObservableCollection<OverviewComponentViewModel>;
-            if (obs1 != null)
+            var oldComponents = e.OldValue as ObservableCollection<OverviewComponentViewModel>;
+            if (oldComponents != null)
             {
                 // Without this the old collection would keep adding markers to this view.
-                obs1.CollectionChanged -= owner.OnComponentsCollectionChanged;
-                foreach (OverviewComponentViewModel oldVm in obs1)
+                oldComponents.CollectionChanged -= owner.OnComponentsCollectionChanged;
+                foreach (OverviewComponentViewModel oldVm in oldComponents)
                 {
                     if (oldVm != null)
                         oldVm.LocationRefreshed -= owner.Vm_LocationRefreshed;
                 }
             }
 
-            var obs2 = e.NewValue as ObservableCollection<OverviewComponentViewModel>;
+            var newComponents = e.NewValue as ObservableCollection<OverviewComponentViewModel>;
 
             if (owner._componentsMap.Count > 0)
             {
                 owner.ClearComponents();
             }
 
-            if (obs2 != null)
+            if (newComponents != null)
             {
-                obs2.CollectionChanged += owner.OnComponentsCollectionChanged;
-                owner.AddComponents(obs2);
+                newComponents.CollectionChanged += owner.OnComponentsCollectionChanged;
+                owner.AddComponents(newComponents);
             }
         }
 
@@ -348,19 +348,19 @@ namespace FENROBEX.Client.OverviewModule.Views.Overview.Map
                 {
                     foreach (object item in e.OldItems)
                     {
-                        OverviewComponentViewModel vm1 = item as OverviewComponentViewModel;
-                        if (vm1 != null)
+                        OverviewComponentViewModel removedVm = item as OverviewComponentViewModel;
+                        if (removedVm != null)
                         {
-                            RemoveComponent(vm1);
+                            RemoveComponent(removedVm);
                         }
                         else if (item is IEnumerable)
                         {
-                            foreach (object obj2 in item as IEnumerable)
+                            foreach (object nestedItem in item as IEnumerable)
                             {
-                                OverviewComponentViewModel vm2 = obj2 as OverviewComponentViewModel;
-                                if (vm2 != null)
+                                OverviewComponentViewModel nestedVm = nestedItem as OverviewComponentViewModel;
+                                if (nestedVm != null)
                                 {
-                                    RemoveComponent(vm2);
+                                    RemoveComponent(nestedVm);
                                 }
                             }
                         }

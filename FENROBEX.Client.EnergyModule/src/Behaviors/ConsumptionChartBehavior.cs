@@ -148,9 +148,9 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                     if (element.Series is RangeAreaSeries2D)
                     {
                         var y2 = RangeAreaSeries2D.GetValue2(element.SeriesPoint);
-                        var text2 = FormatEnergyValue(element, y2);
-                        var tooltip2element = element.LabelElement;
-                        tooltip2element.Text = tooltip2element.Text + " " + text2;
+                        var secondValueText = FormatEnergyValue(element, y2);
+                        var labelElement = element.LabelElement;
+                        labelElement.Text = labelElement.Text + " " + secondValueText;
                     }
                 }
             }
@@ -414,7 +414,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
         private void BuildBarSeries(IEnumerable<SeriesBase> barSeries, IEnumerable<SeriesBase> compareToBarSeries, SeriesBase trendSeries, SeriesBase compareToTrendSeries, XYDiagram2D diagram)
         {
             List<double> yValues = new List<double>();
-            List<double> yValues2 = new List<double>();
+            List<double> compareYValues = new List<double>();
             double minValue = 0;
             var isXunit = false;
             var converter = new BrushConverter();
@@ -431,13 +431,13 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                     if (isXunit == true)
                     {
                         yValues.Add(double.MinValue);
-                        yValues2.Add(double.MinValue);
+                        compareYValues.Add(double.MinValue);
 
                     }
                     else
                     {
                         yValues.Add(0);
-                        yValues2.Add(0);
+                        compareYValues.Add(0);
                     }
                 }
             }
@@ -449,15 +449,15 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             minValue = barSeriesList.Min(x => x.Values.Min());
             for (var s = 0; s < barSeriesList.Count; s++)
             {
-                var serie1 = barSeriesList[s];
+                var series = barSeriesList[s];
                 XYSeries2D serie = null;
-                if (serie1.Units == EnumHelper.Description(UnitsEnum.Hz))
+                if (series.Units == EnumHelper.Description(UnitsEnum.Hz))
                 {
                     serie = new BarSideBySideSeries2D();
                     isXunit = true;
-                    yAxisLabelMap[serie1.Units] = serie1.Units;
+                    yAxisLabelMap[series.Units] = series.Units;
                 }
-                else if (serie1.Units == EnumHelper.Description(UnitsEnum.wh))
+                else if (series.Units == EnumHelper.Description(UnitsEnum.wh))
                 {
                     if (barSeries.All(x => x.Units == barSeries.First().Units))
                     {
@@ -469,20 +469,20 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                         serie = new BarSideBySideSeries2D();
                     }
 
-                    yAxisLabelMap[serie1.Units] = serie1.Units;
+                    yAxisLabelMap[series.Units] = series.Units;
                 }
                 else
                 {
                     serie = new BarSideBySideStackedSeries2D();
                     (((serie as BarSideBySideStackedSeries2D))).StackedGroup = 1;
-                    yAxisLabelMap[serie1.Units] = serie1.Units;
+                    yAxisLabelMap[series.Units] = series.Units;
                 }
 
-                serie.DisplayName = serie1.Name;
+                serie.DisplayName = series.Name;
                 int j = 0;
-                for (int i = 0; i < serie1.Values.Count; i++)
+                for (int i = 0; i < series.Values.Count; i++)
                 {
-                    var currSerieValue = serie1.Values[i];
+                    var currSerieValue = series.Values[i];
 
                     minValue = Math.Min(currSerieValue, minValue);
 
@@ -499,21 +499,21 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                     }
 
                     var point = new SeriesPoint(i, currSerieValue);
-                    var s1 = serie1 as SeriesDateTime;
-                    if (s1.TimeStamps.Count > i)
+                    var serDateTime = series as SeriesDateTime;
+                    if (serDateTime.TimeStamps.Count > i)
                     {
-                        point.Tag = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(s1.TimeStamps[i]);
+                        point.Tag = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(serDateTime.TimeStamps[i]);
                     }
 
                     serie.Points.Add(point);
                     j++;
                 }
 
-                serie.Tag = serie1;
+                serie.Tag = series;
                 SolidColorBrush brush = null;
-                if (!string.IsNullOrEmpty(serie1.Color))
+                if (!string.IsNullOrEmpty(series.Color))
                 {
-                    brush = converter.ConvertFromString(serie1.Color) as SolidColorBrush;
+                    brush = converter.ConvertFromString(series.Color) as SolidColorBrush;
                     serie.Brush = brush;
                 }
 
@@ -527,7 +527,7 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                 }
                 colors[serie.DisplayName] = brush;
 
-                FindOrCreateSeries(diagram, serie1, serie);
+                FindOrCreateSeries(diagram, series, serie);
             }
 
             // The comparison list is walked by the current list's count and lengths, so it must
@@ -535,16 +535,16 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
             // data.
             for (var s = 0; s < barSeriesList.Count(); s++)
             {
-                var serie1 = compareToBarseriesList[s];
+                var series = compareToBarseriesList[s];
                 XYSeries2D serie = null;
-                if (serie1.Units == EnumHelper.Description(UnitsEnum.Hz))
+                if (series.Units == EnumHelper.Description(UnitsEnum.Hz))
                 {
                     serie = new BarSideBySideSeries2D();
                     (((serie as BarSideBySideSeries2D))).Model = new TransparentBar2DModel();
                     isXunit = true;
-                    yAxisLabelMap[serie1.Units] = serie1.Units;
+                    yAxisLabelMap[series.Units] = series.Units;
                 }
-                else if (serie1.Units == EnumHelper.Description(UnitsEnum.wh))
+                else if (series.Units == EnumHelper.Description(UnitsEnum.wh))
                 {
                     if (barSeries.All(x => x.Units == barSeries.First().Units))
                     {
@@ -558,21 +558,21 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                         (((serie as BarSideBySideSeries2D))).Model = new TransparentBar2DModel();
                     }
 
-                    yAxisLabelMap[serie1.Units] = serie1.Units;
+                    yAxisLabelMap[series.Units] = series.Units;
                 }
                 else
                 {
                     serie = new BarSideBySideStackedSeries2D();
                     (((serie as BarSideBySideStackedSeries2D))).StackedGroup = 2;
                     (((serie as BarSideBySideStackedSeries2D))).Model = new TransparentBar2DModel();
-                    yAxisLabelMap[serie1.Units] = serie1.Units;
+                    yAxisLabelMap[series.Units] = series.Units;
                 }
 
-                serie.DisplayName = serie1.Name;
+                serie.DisplayName = series.Name;
                 int j = 0;
                 for (int i = 0; i < barSeriesList[s].Values.Count; i++)
                 {
-                    var currSerieValue = serie1.Values[i];
+                    var currSerieValue = series.Values[i];
                     if (minValue > currSerieValue)
                     {
                         minValue = Math.Min(minValue, currSerieValue);
@@ -585,9 +585,9 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                             yValues[j] = currSerieValue;
                         }
                     }
-                    else if(yValues2.Count>j)
+                    else if(compareYValues.Count>j)
                     {
-                        yValues2[j] += currSerieValue;
+                        compareYValues[j] += currSerieValue;
                     }
 
                     // Comparison points carry no date tag, so the crosshair shows their value
@@ -597,11 +597,11 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                     j++;
                 }
 
-                serie.Tag = serie1;
+                serie.Tag = series;
                 SolidColorBrush brush = null;
-                if (!string.IsNullOrEmpty(serie1.Color))
+                if (!string.IsNullOrEmpty(series.Color))
                 {
-                    brush = converter.ConvertFromString(serie1.Color) as SolidColorBrush;
+                    brush = converter.ConvertFromString(series.Color) as SolidColorBrush;
                 }
                 else
                 {
@@ -612,13 +612,13 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
                 serie.Brush = brush;
                 diagram.Series.Add(serie);
 
-                FindOrCreateSeries(diagram, serie1, serie);
+                FindOrCreateSeries(diagram, series, serie);
             }
 
             foreach (var axisYKeyValuePair in _unitsToYAxisMap)
             {
                 // The axis must fit whichever period is taller.
-                var max = Math.Max(yValues.Max(), yValues2.Max());
+                var max = Math.Max(yValues.Max(), compareYValues.Max());
                 SetAxisY2DMinMax(axisYKeyValuePair.Value, max, minValue);
                 axisYKeyValuePair.Value.CustomLabels.Clear();
                 var customLabels = new List<CustomAxisLabel>();
@@ -681,20 +681,20 @@ namespace FENROBEX.Client.EnergyModule.Behaviors
 
             // The X axis grid and measure unit follow the selected resolution; for a custom range
             // the resolution derived from that range is used.
-            DevExpress.Xpf.Charts.ManualDateTimeScaleOptions manualOpts1 = new DevExpress.Xpf.Charts.ManualDateTimeScaleOptions();
+            DevExpress.Xpf.Charts.ManualDateTimeScaleOptions manualOpts = new DevExpress.Xpf.Charts.ManualDateTimeScaleOptions();
            
              if (_dataSource.ResolutionObject.Resolution == Data.Enums.Resolution.Custom)
              {
-                manualOpts1.GridAlignment = SetGridAlignmant(_dataSource.ResolutionObject.GetCustomRangeResolution());
-                manualOpts1.MeasureUnit = SetMeasurementUnits(_dataSource.ResolutionObject.GetCustomRangeResolution());
+                manualOpts.GridAlignment = SetGridAlignmant(_dataSource.ResolutionObject.GetCustomRangeResolution());
+                manualOpts.MeasureUnit = SetMeasurementUnits(_dataSource.ResolutionObject.GetCustomRangeResolution());
             }
             else
             {
-                manualOpts1.GridAlignment = SetGridAlignmant(_dataSource.ResolutionObject.Resolution);
-                manualOpts1.MeasureUnit = SetMeasurementUnits(_dataSource.ResolutionObject.Resolution);
+                manualOpts.GridAlignment = SetGridAlignmant(_dataSource.ResolutionObject.Resolution);
+                manualOpts.MeasureUnit = SetMeasurementUnits(_dataSource.ResolutionObject.Resolution);
             }
             
-            diagram.AxisX.DateTimeScaleOptions = manualOpts1;
+            diagram.AxisX.DateTimeScaleOptions = manualOpts;
 
               
            

@@ -20,8 +20,9 @@ using Xunit;
 namespace FENROBEX.AddIn.Tests
 {
     /// <summary>
-    /// The server's add-on manager (143) set up as FENROBEXManager does (global configurations, then the manager's
-    /// Init) over the development data folder (with 112's FENROBEX.config), whose AddOns folder the build fills.
+    /// The server's add-on manager (FENROBEX.Server) set up as FENROBEXManager does (global configurations, then the
+    /// manager's Init) over the development data folder (with FENROBEX.LocalService's FENROBEX.config), whose AddOns
+    /// folder the build fills.
     /// </summary>
     public sealed class InitialisedAddOnManager
     {
@@ -50,12 +51,12 @@ namespace FENROBEX.AddIn.Tests
         [Fact]
         public void ServerFindsAndActivatesTheBuiltConvertersAndTasks()
         {
-            // Converter 012 (activated in its own application domain): its answer, not the wrapper's NaN.
+            // Converter FENROBEX.PQDIFToPQZConverter (activated in its own application domain): its answer, not the wrapper's NaN.
             ConverterWrapper pqdif = (ConverterWrapper)_manager.GetConverterByName("PQDIF");
             Assert.Contains("PQDIF", _manager.GetConvertersCodes());
             Assert.Equal(0.0, pqdif.GetReadingPercentage(Guid.NewGuid()));
 
-            // Task 108 (activated in an add-in process): listed in its group and creating its task.
+            // Task FENROBEX.Tasks.ExportCSVTask (activated in an add-in process): listed in its group and creating its task.
             Assert.True(_manager.IsTasksLoaded);
             Assert.Contains(_manager.GetTasksByGroup("Export"), t => t.Contains("<Code>ExportCSV</Code>"));
             ITaskFactory csv = _manager.GetTaskFactory("ExportCSV");
@@ -104,8 +105,9 @@ namespace FENROBEX.AddIn.Tests
         [Fact]
         public void ServerActivatesTheBuiltGatewaysThatNeedNoLicence()
         {
-            // The server's own PQZ gateway and 035 are initialised and opened; 065 needs a licence that is not
-            // installed, so it is found but neither activated nor offered.
+            // The server's own PQZ gateway and FENROBEX.Jalrino.Gateway are initialised and opened;
+            // FENROBEX.ModbusGateway needs a licence that is not installed, so it is found but neither activated nor
+            // offered.
             GatewayWrapper jalrino = _manager.GetGatewayByName("Jalrino UF2");
             Assert.True(jalrino.IsInitialized);
             Assert.Equal(string.Empty, jalrino.Status);

@@ -6,7 +6,8 @@ namespace FENROBEX.ClientSetup.Tests
 {
     /// <summary>
     /// An interface whose calls are answered by a handler (method name, arguments): the client's ICommunicationService
-    /// (102 in the client) handing requests to the server in the test, and the client's logger.
+    /// (FENROBEX.Client.Communication in the client) handing requests to the server in the test, and the client's
+    /// logger.
     /// </summary>
     internal class Answering<T> : RealProxy
     {

@@ -10,8 +10,8 @@ using Xunit;
 namespace FENROBEX.Gateways.Tests
 {
     /// <summary>
-    /// The G4 JSON gateway (075) against a G4 meter's web pages: it signs in, then asks getConfData for the codes its
-    /// map (a file of the add-in's Configurations/Mappings) gives the reading and the setting.
+    /// The G4 JSON gateway (FENROBEX.Json.G4) against a G4 meter's web pages: it signs in, then asks getConfData for
+    /// the codes its map (a file of the add-in's Configurations/Mappings) gives the reading and the setting.
     /// </summary>
     public class G4GatewayTests
     {

@@ -9,8 +9,9 @@ using Xunit;
 namespace FENROBEX.Gateways.Tests
 {
     /// <summary>
-    /// The LINAX PQ5000 gateway (057) against the device's web pages: it logs in with the admin password, reads the
-    /// device's status (security, clock) and hands the server the device's event log as events.
+    /// The LINAX PQ5000 gateway (FENROBEX.LINAX.PQ5000.Gateway) against the device's web pages: it logs in with the
+    /// admin password, reads the device's status (security, clock) and hands the server the device's event log as
+    /// events.
     /// </summary>
     public class PQ5000GatewayTests
     {

@@ -9,9 +9,9 @@ using Xunit;
 namespace FENROBEX.Gateways.Tests
 {
     /// <summary>
-    /// The Telbetec G3 gateway (077) on its serial port: opening the component's connection asks the controller for
-    /// its identity (registers 0-5), then live readings are read from the registers of the add-in's map
-    /// (Configurations/Mappings, here one DSP float: a mantissa word over 2^15 and a power of two).
+    /// The Telbetec G3 gateway (FENROBEX.Telbetec.Gateway) on its serial port: opening the component's connection asks
+    /// the controller for its identity (registers 0-5), then live readings are read from the registers of the add-in's
+    /// map (Configurations/Mappings, here one DSP float: a mantissa word over 2^15 and a power of two).
     /// </summary>
     public class TelbetecGatewayTests
     {
@@ -27,8 +27,8 @@ namespace FENROBEX.Gateways.Tests
                 // 231.5 = 29632 / 2^15 * 2^8.
                 device.Registers[40] = 29632;
                 device.Registers[41] = 8;
-                // The box code keeps its default (0): in the host's XML answer 123 gives SerialNumber, which 077 reads
-                // as the box code (UINT2), the type STRING.
+                // The box code keeps its default (0): in the host's XML answer FENROBEX.Data gives SerialNumber, which
+                // FENROBEX.Telbetec.Gateway reads as the box code (UINT2), the type STRING.
                 host.Set(StandardConfigurationEnum.PortName, FENROBEXType.STRING, device.PortName);
                 host.Set(StandardConfigurationEnum.BaudRate, FENROBEXType.INT4, 9600);
                 Assert.Equal(AddOn.HostView.StatusCode.Success, host.OpenConnection().StatusCode);

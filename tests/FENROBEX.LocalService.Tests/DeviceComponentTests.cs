@@ -15,10 +15,11 @@ using Xunit;
 namespace FENROBEX.LocalService.Tests
 {
     // A G4 meter (the default unit type G4_Fix, read through the G4 JSON gateway) added to the started local server with
-    // the settings 051's add-component wizard sends: the unit type's mandatory groups and their settings as the server
-    // gives them, the meter's address on this machine and its password. A client's instant data request for the new
-    // component is answered with the meter's reading. The meter's map goes into the gateway's folder before the server
-    // starts (the gateway reads its maps when it opens, beside the empty map it ships) and is removed afterwards.
+    // the settings FENROBEX.Client.SetupModule's add-component wizard sends: the unit type's mandatory groups and their
+    // settings as the server gives them, the meter's address on this machine and its password. A client's instant data
+    // request for the new component is answered with the meter's reading. The meter's map goes into the gateway's
+    // folder before the server starts (the gateway reads its maps when it opens, beside the empty map it ships) and is
+    // removed afterwards.
     public partial class LocalServerTests
     {
         [Fact]

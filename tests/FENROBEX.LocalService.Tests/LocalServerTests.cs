@@ -11,8 +11,8 @@ using Xunit;
 namespace FENROBEX.LocalService.Tests
 {
     /// <summary>
-    /// The started local server called over the BasicHttp endpoint of 112's App.config (Mono's WCF client can't open
-    /// named pipes), on SQLite and on PostgreSQL.
+    /// The started local server called over the BasicHttp endpoint of FENROBEX.LocalService's App.config (Mono's WCF
+    /// client can't open named pipes), on SQLite and on PostgreSQL.
     /// </summary>
     public partial class LocalServerTests
     {

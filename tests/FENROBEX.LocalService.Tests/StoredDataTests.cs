@@ -22,7 +22,8 @@ namespace FENROBEX.LocalService.Tests
     // The server's own periodic fetch of a G4 meter added as in DeviceComponentTests (the default unit type G4_Fix enables
     // data acquisition and instant fetching, types channel 1 as voltage and lists its voltage as an instant parameter): with no client request for
     // it, the value is read from the meter and stored in the component's database, and a client's historical request
-    // (GetBaseDataRecord, as 031's investigation service sends it) for a time range answers it.
+    // (GetBaseDataRecord, as FENROBEX.Client.InvestigationModule's investigation service sends it) for a time range
+    // answers it.
     public partial class LocalServerTests
     {
         [Fact]

@@ -8,8 +8,8 @@ namespace FENROBEX.Manager.Tests
 {
     /// <summary>
     /// The manager's own WCF host (CreateServiceHost, OpenServiceHost: basic HTTP at Manager.config's address, with
-    /// the binding and switches of this project's App.config) answering 144's FENROBEXManagerProxy as the WinForms
-    /// client (119) calls it when a server is added.
+    /// the binding and switches of this project's App.config) answering FENROBEX.Server.Common's FENROBEXManagerProxy
+    /// as the WinForms client (FENROBEX.Client.Winform) calls it when a server is added.
     /// </summary>
     public class ManagerHostTests
     {

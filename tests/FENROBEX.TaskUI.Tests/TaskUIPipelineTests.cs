@@ -9,16 +9,18 @@ using Xunit;
 namespace FENROBEX.TaskUI.Tests
 {
     /// <summary>
-    /// The task UI add-ins as 107's TaskService takes them from a local server: the server's AddOnsUI/Pipeline and
-    /// AddOnsUI/Tasks/&lt;task code&gt; (what the build lays in &lt;repo&gt;/bin/FENROBEX), copied to the client's folders
-    /// (Pipeline, Tasks/&lt;code&gt;_&lt;version&gt;), then AddInStore.Update/UpdateAddIns/FindAddIns for TaskUIFactory_HostView,
-    /// Activate and Init through the real adapters (157, 155, 156) and add-in views (154).
+    /// The task UI add-ins as FENROBEX.Client.ScheduleModule's TaskService takes them from a local server: the server's
+    /// AddOnsUI/Pipeline and AddOnsUI/Tasks/&lt;task code&gt; (what the build lays in &lt;repo&gt;/bin/FENROBEX),
+    /// copied to the client's folders (Pipeline, Tasks/&lt;code&gt;_&lt;version&gt;), then
+    /// AddInStore.Update/UpdateAddIns/FindAddIns for TaskUIFactory_HostView, Activate and Init through the real
+    /// adapters (FENROBEX.AddOn.TaskUI.HostSideAdapters, FENROBEX.AddOn.TaskUI.Contracts,
+    /// FENROBEX.AddOn.TaskUI.AddInSideAdapters) and add-in views (FENROBEX.AddOn.TaskUI.AddOnView).
     /// </summary>
     public class TaskUIPipelineTests
     {
         private static readonly string ServerFolder = Path.Combine(RepositoryFolder(), "bin", "FENROBEX");
 
-        // The wizards whose add-in class compiles (094's UnitMaintenance wizard is left out of its build).
+        // The wizards whose add-in class compiles (FENROBEX.Tasks.UnitMaintenanceTaskUI's UnitMaintenance wizard is left out of its build).
         private static readonly string[] Wizards =
         {
             "DataAvailabilityNotification", "ExportBasedOnTemplate", "ExportCSV", "ExportComtrade", "ExportExcel", "ExportPQDIF",

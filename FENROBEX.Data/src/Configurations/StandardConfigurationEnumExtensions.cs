@@ -3,7 +3,8 @@ namespace FENROBEX.Data.Configurations
     using FENROBEX.Data.Configurations.Enums;
 
     /// <summary>
-    /// The standard configuration parameter of an enum value, as the mapping holds it (051 builds its requests with it).
+    /// The standard configuration parameter of an enum value, as the mapping holds it (FENROBEX.Client.SetupModule
+    /// builds its requests with it).
     /// </summary>
     public static class StandardConfigurationEnumExtensions
     {

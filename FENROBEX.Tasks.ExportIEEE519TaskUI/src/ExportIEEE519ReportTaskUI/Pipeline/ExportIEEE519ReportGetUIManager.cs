@@ -7,8 +7,9 @@ using System;
 namespace FENROBEX.Tasks.ExportIEEE519ReportTaskUI.Pipeline
 {
     /// <summary>
-    /// The IEEE 519 report wizard's add-in (missing from the sources; written like 047's ExportNRSReportGetUIManager).
-    /// The add-in name and version are the server-side ReportIEEE519 task's, as TaskService looks the wizard up by them.
+    /// The IEEE 519 report wizard's add-in (missing from the sources; written like FENROBEX.Tasks.ExportNRSTaskUI's
+    /// ExportNRSReportGetUIManager). The add-in name and version are the server-side ReportIEEE519 task's, as
+    /// TaskService looks the wizard up by them.
     /// </summary>
     [AddIn("ReportIEEE519", Version = "1.0.0.21")]
     [QualificationData("Isolation", "ReportIEEE519AppDomain")]

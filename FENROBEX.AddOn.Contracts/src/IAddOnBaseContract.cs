@@ -4,8 +4,8 @@ using System.AddIn.Contract;
 namespace FENROBEX.AddOn.Contracts
 {
     /// <summary>
-    /// The members every add-on contract carries: those of IAddOnBase in the host view (022) and the add-in
-    /// view (104).
+    /// The members every add-on contract carries: those of IAddOnBase in the host view (FENROBEX.AddOn.HostView) and
+    /// the add-in view (FENROBEX.AddOn.Views).
     /// </summary>
     public interface IAddOnBaseContract : IContract
     {

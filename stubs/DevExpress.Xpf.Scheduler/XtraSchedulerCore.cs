@@ -1,6 +1,6 @@
 // Stand-in for DevExpress scheduler core types (DevExpress.XtraScheduler, DevExpress.Services), which no registry
 // serves here: appointments with their custom fields, time intervals, view types, and the mouse handler service the
-// task log wraps. Only 107's WPF scheduler uses them.
+// task log wraps. Only FENROBEX.Client.ScheduleModule's WPF scheduler uses them.
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -6,7 +6,7 @@ using Xunit;
 namespace DravoTec.Tests
 {
 	/// <summary>
-	/// Data handling of the chart core (002): value storage, X values and the text data provider.
+	/// Data handling of the chart core (DravoTec.WebForms): value storage, X values and the text data provider.
 	/// </summary>
 	public class ChartDataTests
 	{

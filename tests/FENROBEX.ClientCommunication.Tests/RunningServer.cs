@@ -8,9 +8,10 @@ using FENROBEX.Server.Service;
 namespace FENROBEX.ClientCommunication.Tests
 {
     /// <summary>
-    /// The server (143) started as its service host starts it, over plain http: 112's FENROBEX.config in the
-    /// development data folder (SCADA_ENV=development: &lt;repo&gt;/bin/FENROBEX), the binding of this folder's App.config,
-    /// then OpenServiceHost, Init, Start. Only the port is changed, to a free one, through the server's own setting.
+    /// The server (FENROBEX.Server) started as its service host starts it, over plain http: FENROBEX.LocalService's
+    /// FENROBEX.config in the development data folder (SCADA_ENV=development: &lt;repo&gt;/bin/FENROBEX), the binding
+    /// of this folder's App.config, then OpenServiceHost, Init, Start. Only the port is changed, to a free one, through
+    /// the server's own setting.
     /// </summary>
     public sealed class RunningServer : IDisposable
     {

@@ -23,7 +23,7 @@ namespace FENROBEX.ClientCoreModule.Tests
 {
     /// <summary>
     /// The core module's services as the client joins them: requests go to the server through ICommunicationService
-    /// (102 in the client), the servers come from IDataService.
+    /// (FENROBEX.Client.Communication in the client), the servers come from IDataService.
     /// </summary>
     public class CoreServicesTests
     {

@@ -13,8 +13,8 @@ using TaskStatus = FENROBEX.Data.Tasks.Enums.TaskStatus;
 namespace FENROBEX.ClientModules.Tests
 {
     /// <summary>
-    /// The schedule module's task list (107's TaskDataSource), as TaskService fills it from the server's answers. Its
-    /// task UI add-ins through the pipeline: tests/FENROBEX.TaskUI.Tests.
+    /// The schedule module's task list (FENROBEX.Client.ScheduleModule's TaskDataSource), as TaskService fills it from
+    /// the server's answers. Its task UI add-ins through the pipeline: tests/FENROBEX.TaskUI.Tests.
     /// </summary>
     public class ScheduleTaskServiceTests
     {

@@ -30,8 +30,9 @@ using Xunit;
 namespace FENROBEX.ClientSetup.Tests
 {
     /// <summary>
-    /// The client (025's DataService) logged in to the started local server as the master admin, as its log-in page does; the
-    /// server's answers are kept. Disposing stops the client's refreshes as the application's exit does.
+    /// The client (FENROBEX.Client.CoreModule's DataService) logged in to the started local server as the master admin,
+    /// as its log-in page does; the server's answers are kept. Disposing stops the client's refreshes as the
+    /// application's exit does.
     /// </summary>
     internal sealed class LoggedInClient : IDisposable
     {
@@ -70,8 +71,9 @@ namespace FENROBEX.ClientSetup.Tests
     }
 
     /// <summary>
-    /// Requests of the core (025) and schedule (107) modules, built by their services and answered by the server's routes;
-    /// a request on no route at all gets no answer (the server throws).
+    /// Requests of the core (FENROBEX.Client.CoreModule) and schedule (FENROBEX.Client.ScheduleModule) modules, built by
+    /// their services and answered by the server's routes; a request on no route at all gets no answer (the server
+    /// throws).
     /// </summary>
     public class ClientRequestsTests
     {
@@ -101,7 +103,8 @@ namespace FENROBEX.ClientSetup.Tests
             Dictionary<string, ConfigurationParameterAndValueContainer> groups = null;
             PQZStatus? status = null;
 
-            // The add-component wizard's groups of the default unit type and their settings, as 025 reads them.
+            // The add-component wizard's groups of the default unit type and their settings, as
+            // FENROBEX.Client.CoreModule reads them.
             configuration.GetUnitMandatoryConfigurationOnCreationComponentAsync(server, "G4_Fix", (found, answer) => { groups = found; status = answer; });
             Assert.Equal(PQZStatus.OK, status);
             Assert.True(groups["DataAcquisitionAndProcessing"].TryGetConfigurationValue(new CustomConfiguration("GATEWAY_CODE", FENROBEXType.STRING), out string gateway));
@@ -151,7 +154,7 @@ namespace FENROBEX.ClientSetup.Tests
             using var client = new LoggedInClient(local => meters = new[] { local.AddG4Meter(local.LogIn(), "Feeder 1", 80), local.AddG4Meter(local.LogIn(), "Feeder 2", 80) });
             // The components the log-in asked the server for.
             Assert.Equal(meters.OrderBy(m => m), client.Server.GetDirectComponentsIDs().OrderBy(m => m));
-            // Their names, from the refresh list the log-in asks (123's GetComponentRefreshConfigurations).
+            // Their names, from the refresh list the log-in asks (FENROBEX.Data's GetComponentRefreshConfigurations).
             Assert.Equal(new[] { "Feeder 1", "Feeder 2" }, meters.Select(m => client.Server.GetDirectComponent(m).GetVirtualName()));
 
             var name = new ConfigurationParameterAndValueContainer();

@@ -10,8 +10,9 @@ using Xunit;
 namespace FENROBEX.Gateways.Tests
 {
     /// <summary>
-    /// The Jalrino UF2 gateway (035): live readings and settings come over Modbus TCP by the add-in's map
-    /// (Configurations/Mappings/JalrinoUF2.xml); the archive protocol (JalrinoService) is used only for stored data.
+    /// The Jalrino UF2 gateway (FENROBEX.Jalrino.Gateway): live readings and settings come over Modbus TCP by the
+    /// add-in's map (Configurations/Mappings/JalrinoUF2.xml); the archive protocol (JalrinoService) is used only for
+    /// stored data.
     /// </summary>
     public class JalrinoGatewayTests
     {

@@ -19,8 +19,9 @@ using Xunit;
 namespace FENROBEX.Gateways.Tests
 {
     /// <summary>
-    /// The PDC gateway (054 with 110) against a PMU speaking IEEE C37.118 over TCP: it reads the PMU's configuration
-    /// frame, turns the PMU's real-time data on and answers the server's instant data request with the last values.
+    /// The PDC gateway (FENROBEX.PDC.Gateway with FENROBEX.PDC) against a PMU speaking IEEE C37.118 over TCP: it reads
+    /// the PMU's configuration frame, turns the PMU's real-time data on and answers the server's instant data request
+    /// with the last values.
     /// </summary>
     public class PdcGatewayTests
     {

@@ -38,13 +38,14 @@ namespace FENROBEX.LocalService.Tests
                 configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_OUTPUT_PATH, Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N")));
                 var (status, id) = RunImmediatePQZExport(local, session, configuration, 0, 0);
                 Assert.Equal("Fail to parse configuration : Error while creating files.", status.LastInstance.StatusMessage);
-                // The schedule module's compliances of the task (TaskGuid a string, as 123 types it): answered OK.
+                // The schedule module's compliances of the task (TaskGuid a string, as FENROBEX.Data types it):
+                // answered OK.
                 local.Send(session, OperationType.GetWorkOrderCompliances, id);
             }
         }
 
         // The last hour's periodic records of a meter added by name: the file the export writes carries the meter's name
-        // (071 asks the component's name as STD_NAME, what the server stores).
+        // (FENROBEX.CommonTask asks the component's name as STD_NAME, what the server stores).
         [Fact]
         public void AnImmediateExportOfAMeterWritesAFileNamedAfterTheMeter()
         {

@@ -23,10 +23,11 @@ using Xunit;
 namespace FENROBEX.Tasks.Tests
 {
     /// <summary>
-    /// The fault location algorithms (049) the Fault Location task (118, CreateFaultEngine) runs on a fault's phasors:
-    /// a fault at 40% of a line (Z1 = 0.5 + 5j, Z0 = 1.5 + 15j ohm) through a 2 ohm fault resistance while load flowed,
-    /// the voltage at the measuring end being d·Z1·I + Rf·If. The distance is a share of the line. The task itself
-    /// (ReportFaultLocation) through the pipeline, on a fault's stored waveforms, and a configuration without a method.
+    /// The fault location algorithms (FENROBEX.Tasks.ExportFaultLocationCommon) the Fault Location task
+    /// (FENROBEX.Tasks.FaultLocationTasks, CreateFaultEngine) runs on a fault's phasors: a fault at 40% of a line
+    /// (Z1 = 0.5 + 5j, Z0 = 1.5 + 15j ohm) through a 2 ohm fault resistance while load flowed, the voltage at the
+    /// measuring end being d·Z1·I + Rf·If. The distance is a share of the line. The task itself (ReportFaultLocation)
+    /// through the pipeline, on a fault's stored waveforms, and a configuration without a method.
     /// </summary>
     public class FaultLocationTests
     {

@@ -36,7 +36,8 @@ namespace FENROBEX.Data.Measurements.StandardParameter
         }
 
         /// <summary>
-        /// With the arithmetic average: the form the energy module (115) creates its feeder parameters in.
+        /// With the arithmetic average: the form the energy module (FENROBEX.Client.EnergyModule) creates its feeder
+        /// parameters in.
         /// </summary>
         public NetworkFeederMeasurementParameter(uint srcNumber, uint networkNumber, uint feederNumber, PhaseMeasurementEnum phase,
             Group group, SyncInterval syncInterval, CalculationBase calcBase, QuantityEnum quantity)

@@ -1,4 +1,4 @@
-// Stand-in for LomontFFT (Chris Lomont's FFT class), which 123's LomontFFTWraper calls and which no
+// Stand-in for LomontFFT (Chris Lomont's FFT class), which FENROBEX.Data's LomontFFTWraper calls and which no
 // registry serves. Only the call the wrapper makes: an in-place FFT of interleaved complex data
 // (real, imaginary, real, ...), computed with MathNet.Numerics. Neither direction is scaled; the
 // inverse only turns the exponent's sign, as the wrapper's comments describe.

@@ -1,5 +1,5 @@
 // Stand-in for Quartz.NET 2.x (see AdoJobStore.cs): the reader helpers of its ADO job store, which read
-// the QRTZ_ columns by name. The FENROBEX server DALs (143) read their job store rows with them.
+// the QRTZ_ columns by name. The FENROBEX server DALs (FENROBEX.Server) read their job store rows with them.
 using System;
 using System.Data;
 using System.Globalization;

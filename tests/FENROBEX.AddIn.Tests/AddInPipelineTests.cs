@@ -12,7 +12,7 @@ namespace FENROBEX.AddIn.Tests
 {
     /// <summary>
     /// The add-in pipeline as FENROBEXAddOnManager drives it: AddInStore over the folders the build fills,
-    /// the task add-in 108 (Export CSV) activated through the real adapters and contracts.
+    /// the task add-in FENROBEX.Tasks.ExportCSVTask (Export CSV) activated through the real adapters and contracts.
     /// </summary>
     public class AddInPipelineTests
     {

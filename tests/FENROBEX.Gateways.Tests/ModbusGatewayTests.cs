@@ -11,8 +11,9 @@ using Xunit;
 namespace FENROBEX.Gateways.Tests
 {
     /// <summary>
-    /// The Modbus gateways (065 Modbus, 045 FastModbusGateway) against a Modbus TCP device: the component's map (a
-    /// file of the add-in's Configurations/Mappings) tells which registers hold a reading and a setting.
+    /// The Modbus gateways (FENROBEX.ModbusGateway, FENROBEX.FastModbusGateway) against a Modbus TCP device: the
+    /// component's map (a file of the add-in's Configurations/Mappings) tells which registers hold a reading and a
+    /// setting.
     /// </summary>
     public class ModbusGatewayTests
     {

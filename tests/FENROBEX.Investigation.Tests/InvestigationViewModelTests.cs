@@ -13,8 +13,8 @@ using Xunit;
 namespace FENROBEX.Investigation.Tests
 {
     /// <summary>
-    /// The investigation module's (031) view models that load without WPF: the axis settings dialog and the chart
-    /// tree's check boxes, as the chart and the tree drive them.
+    /// The investigation module's (FENROBEX.Client.InvestigationModule) view models that load without WPF: the axis
+    /// settings dialog and the chart tree's check boxes, as the chart and the tree drive them.
     /// </summary>
     public class InvestigationViewModelTests
     {

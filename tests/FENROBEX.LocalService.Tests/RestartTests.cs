@@ -13,11 +13,11 @@ using Xunit;
 
 namespace FENROBEX.LocalService.Tests
 {
-    // A G4 meter added on SQLite, then the server stopped and started on the same data folder as 112 does it. The start
-    // keeps a stored device only if the licence allows it, and Express (no licence, as here) allows none: a client's
-    // instant data request for the meter is answered No_Such_Object. Behind that check, the start's own loading of the
-    // stored components (GetPhysicalAndVirtualComponentsFromServerDAL) gives back the meter: its unit type, the
-    // configuration it was added with, its gateway, and not among those whose database needs an upgrade.
+    // A G4 meter added on SQLite, then the server stopped and started on the same data folder as FENROBEX.LocalService
+    // does it. The start keeps a stored device only if the licence allows it, and Express (no licence, as here) allows
+    // none: a client's instant data request for the meter is answered No_Such_Object. Behind that check, the start's
+    // own loading of the stored components (GetPhysicalAndVirtualComponentsFromServerDAL) gives back the meter: its
+    // unit type, the configuration it was added with, its gateway, and not among those whose database needs an upgrade.
     public partial class LocalServerTests
     {
         [Fact]

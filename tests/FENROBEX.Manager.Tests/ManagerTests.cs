@@ -8,8 +8,9 @@ using Xunit;
 namespace FENROBEX.Manager.Tests
 {
     /// <summary>
-    /// The legacy manager (128) started as its host starts it: Manager.config in the data folder, then the legacy
-    /// FENROBEXServer (143) it builds from that file, up to the server's SQL Server database (none runs here).
+    /// The legacy manager (FENROBEX.Manager) started as its host starts it: Manager.config in the data folder, then the
+    /// legacy FENROBEXServer (FENROBEX.Server) it builds from that file, up to the server's SQL Server database (none
+    /// runs here).
     /// </summary>
     public class ManagerTests
     {

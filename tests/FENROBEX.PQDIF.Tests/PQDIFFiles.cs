@@ -9,7 +9,7 @@ namespace FENROBEX.PQDIF.Tests
     internal static class PQDIFFiles
     {
         /// <summary>
-        /// A PQDIF file with one day of a V1N channel, as 136's writer makes it.
+        /// A PQDIF file with one day of a V1N channel, as FENROBEX.PQDif's writer makes it.
         /// </summary>
         public static byte[] OneDayOfV1N()
         {

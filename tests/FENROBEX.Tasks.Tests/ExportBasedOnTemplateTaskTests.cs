@@ -9,9 +9,10 @@ using Xunit;
 namespace FENROBEX.Tasks.Tests
 {
     /// <summary>
-    /// The Export Based On Template task's templates (101): the wizard writes them into the task's configuration as
-    /// BasedOnTemplateDataContainer XML and the task reads them back before it fills the layout (a Word template) with
-    /// each component's data. The fill itself (066's ExportToWord) needs WPF types, which Mono lacks.
+    /// The Export Based On Template task's templates (FENROBEX.Tasks.ExportBasedOnTemplateCommon): the wizard writes
+    /// them into the task's configuration as BasedOnTemplateDataContainer XML and the task reads them back before it
+    /// fills the layout (a Word template) with each component's data. The fill itself (FENROBEX.CommonUI's
+    /// ExportToWord) needs WPF types, which Mono lacks.
     /// </summary>
     public class ExportBasedOnTemplateTaskTests
     {

@@ -867,7 +867,8 @@ namespace FENROBEX.Tasks.UnitMaintenanceTaskUI.ViewModels
         }
 
         // A unit maintenance task exports no measurement records: the record pages and parameters of the export
-        // wizard base are not used (written as 033's DataAvailabilityNotificationWizardViewModel does for its unused ones).
+        // wizard base are not used (written as FENROBEX.Tasks.DataAvailabilityNotificationTaskUI's
+        // DataAvailabilityNotificationWizardViewModel does for its unused ones).
         protected override bool ReadPeriodicOnlyParameters(ConfigurationParameterAndValueContainer taskConfigurations)
         {
             return true;

@@ -2076,7 +2076,7 @@ namespace FENROBEX.Data.Configurations.Enums
         [Type("UINT1")]
         XMLTaskWavePeriodResType,
         /// <summary>
-        /// Configuration names the client infrastructure (067) uses.
+        /// Configuration names the client infrastructure (FENROBEX.Client.Infrastructers) uses.
         /// </summary>
         [Type("BOOL")]
         IsRealtimeParametersSupport,
@@ -2585,7 +2585,7 @@ namespace FENROBEX.Data.Configurations.Enums
         VIRTUAL_CHANNEL_FACTOR_4_CONFIG,
         VIRTUAL_CHANNEL_PHYSICAL_CHANNEL_4_CONFIG,
         /// <summary>
-        /// Configuration names the client infrastructure (067) uses.
+        /// Configuration names the client infrastructure (FENROBEX.Client.Infrastructers) uses.
         /// </summary>
         Callback_DeliveredPercent,
         Callback_ReportAlarmHV,

@@ -1,5 +1,5 @@
 // Stand-in for SharpFFTW (the .NET wrapper of the native FFTW library), which no registry serves
-// and Mono lacks. Only what 123's FFTW.cs calls: a real-to-complex 1-D plan over a real input
+// and Mono lacks. Only what FENROBEX.Data's FFTW.cs calls: a real-to-complex 1-D plan over a real input
 // array and a complex output array, computed with MathNet.Numerics under FFTW's conventions
 // (unscaled forward transform with a negative exponent, n / 2 + 1 output bins).
 using System;

@@ -36,8 +36,9 @@ namespace FENROBEX.ClientSetup.Tests
     public class AddUserTests
     {
         /// <summary>
-        /// 102's ICommunicationService: each request to the local server's RequestXML (a notice to its PushChanges), a request
-        /// the server fails on reported as 102 reports it; the answers are kept in order when a list is given.
+        /// FENROBEX.Client.Communication's ICommunicationService: each request to the local server's RequestXML (a
+        /// notice to its PushChanges), a request the server fails on reported as FENROBEX.Client.Communication reports
+        /// it; the answers are kept in order when a list is given.
         /// </summary>
         internal static ICommunicationService InProcess(FENROBEXServiceServer localServer, List<Tuple<FENROBEXRequest, FENROBEXResponse>> answers = null)
         {

@@ -27,15 +27,17 @@ namespace FENROBEX.ClientSystem.Tests
 {
     /// <summary>
     /// The billing save as the save dialog (SaveConfigurationViewModel.SaveTouConfiguration) sends it: each changed calendar
-    /// through SystemService.SaveOrUpdateTOUConfiguration and the core module's configuration service (025), the PQZ XML
-    /// request handed to the local server's RequestXML (the named pipe's method).
+    /// through SystemService.SaveOrUpdateTOUConfiguration and the core module's configuration service
+    /// (FENROBEX.Client.CoreModule), the PQZ XML request handed to the local server's RequestXML (the named pipe's
+    /// method).
     /// </summary>
     public class SystemServiceTests
     {
         private static FENROBEXServiceServer Server;
         private static readonly List<FENROBEXRequest> Sent = new List<FENROBEXRequest>();
 
-        /// <summary>102's ICommunicationService in the client, handing each request to the local server.</summary>
+        /// <summary>FENROBEX.Client.Communication's ICommunicationService in the client, handing each request to the
+        /// local server.</summary>
         private static ICommunicationService InProcess()
         {
             return new Answering<ICommunicationService>((name, args) =>

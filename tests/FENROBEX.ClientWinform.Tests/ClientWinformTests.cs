@@ -23,7 +23,8 @@ using Xunit;
 
 namespace FENROBEX.ClientWinform.Tests
 {
-    // The Windows Forms client (119) under Xvfb: its main window, adding a server, the preferences' language.
+    // The Windows Forms client (FENROBEX.Client.Winform) under Xvfb: its main window, adding a server, the preferences'
+    // language.
     public class ClientWinformTests
     {
         private static void LoadLanguage(string lang, LanguagePack.Language language)
@@ -33,9 +34,9 @@ namespace FENROBEX.ClientWinform.Tests
                 LanguagePack.Instance.InitializeLanguage(reader.ReadToEnd(), language);
         }
 
-        // Answers as 128's manager does the two calls adding a server makes (Ping, GetServerDescriptor), over
-        // the SOAP of 144's FENROBEXManagerProxy (BasicHttp), and any other call with a SOAP fault, as a WCF host
-        // does an operation it can't serve (128's own host can't open under Mono).
+        // Answers as FENROBEX.Manager's manager does the two calls adding a server makes (Ping, GetServerDescriptor),
+        // over the SOAP of FENROBEX.Server.Common's FENROBEXManagerProxy (BasicHttp), and any other call with a SOAP
+        // fault, as a WCF host does an operation it can't serve (FENROBEX.Manager's own host can't open under Mono).
         private static HttpListener StartManager(string prefix)
         {
             HttpListener listener = new HttpListener();

@@ -4,7 +4,7 @@ using Xunit;
 namespace FENROBEX.Investigation.Tests
 {
     /// <summary>
-    /// The new-investigation wizard's template page (031), as the view reads it.
+    /// The new-investigation wizard's template page (FENROBEX.Client.InvestigationModule), as the view reads it.
     /// </summary>
     public class WizardViewModelTests
     {

@@ -19,10 +19,10 @@ using FENROBEX.Server.Service;
 namespace FENROBEX.LocalService.Tests
 {
     /// <summary>
-    /// The local server as 112 starts it (OpenServiceHost, Init, Start) in the development data folder, on a server
-    /// database made by the server's own CreateServer. The sources hold placeholders for the default master-admin
-    /// password and salt, so the database is given the master-admin password "secret" the way the server stores a
-    /// changed one.
+    /// The local server as FENROBEX.LocalService starts it (OpenServiceHost, Init, Start) in the development data
+    /// folder, on a server database made by the server's own CreateServer. The sources hold placeholders for the
+    /// default master-admin password and salt, so the database is given the master-admin password "secret" the way the
+    /// server stores a changed one.
     /// </summary>
     public sealed class LocalServer : IDisposable
     {
@@ -63,7 +63,8 @@ namespace FENROBEX.LocalService.Tests
             Server.Start();
         }
 
-        /// <summary>Stops the server and starts a new one on the same data folder, as 112 stops and starts it.</summary>
+        /// <summary>Stops the server and starts a new one on the same data folder, as FENROBEX.LocalService stops and
+        /// starts it.</summary>
         public void Restart()
         {
             Server.Stop();
@@ -94,8 +95,8 @@ namespace FENROBEX.LocalService.Tests
 
         /// <summary>
         /// Adds a G4 meter named <paramref name="name"/> on 127.0.0.1:<paramref name="port"/> (the default unit type G4_Fix) with
-        /// the settings 051's add-component wizard sends: the unit type's mandatory groups and their settings as the server
-        /// gives them, the meter's port and password. Returns the component's id.
+        /// the settings FENROBEX.Client.SetupModule's add-component wizard sends: the unit type's mandatory groups and
+        /// their settings as the server gives them, the meter's port and password. Returns the component's id.
         /// </summary>
         public Guid AddG4Meter(Guid session, string name, int port)
         {

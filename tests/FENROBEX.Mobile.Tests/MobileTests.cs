@@ -35,7 +35,8 @@ using Xunit;
 
 namespace FENROBEX.Mobile.Tests
 {
-    /// <summary>The app on the Android stand-in: identifying the server (143), the login screen, logging in, the component list, the device clock screen.</summary>
+    /// <summary>The app on the Android stand-in: identifying the server (FENROBEX.Server), the login screen, logging
+    /// in, the component list, the device clock screen.</summary>
     public class MobileTests
     {
         static MobileTests()
@@ -47,8 +48,8 @@ namespace FENROBEX.Mobile.Tests
         [Fact]
         public void IdentifyReadsTheServersAnswer()
         {
-            // The server started as its service host starts it (112's FENROBEX.config in the development data
-            // folder, plain http), on a free port given through its own setting.
+            // The server started as its service host starts it (FENROBEX.LocalService's FENROBEX.config in the
+            // development data folder, plain http), on a free port given through its own setting.
             using (var running = new RunningServer())
             {
                 int port = running.Port;

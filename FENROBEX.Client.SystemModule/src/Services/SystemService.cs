@@ -462,8 +462,8 @@ namespace FENROBEX.Client.SystemModule.Services
             return serverFilePath;
         }
         /// <summary>
-        /// The unit-maintenance add-in (048) that upgrades the devices: its add-on code and the
-        /// version its AddIn attribute declares.
+        /// The unit-maintenance add-in (FENROBEX.Tasks.UnitMaintenanceTask) that upgrades the devices: its add-on code
+        /// and the version its AddIn attribute declares.
         /// </summary>
         private const string UNIT_MAINTENANCE_TASK_CODE = "UnitMaintenance";
         private const string UNIT_MAINTENANCE_TASK_VERSION = "1.0.0.25";

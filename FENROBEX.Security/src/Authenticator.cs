@@ -466,13 +466,19 @@ namespace FENROBEX.Security
                                         if (!_Components.TryGetComponent(currentComponentPhysicalName, out n_CurrentComponent))
                                         {
                                             code = AuthenticationCode.AuthorizationError;
-                                            break;
+                                            return code;
                                         }
                                         //child must also be included in authorized components
                                         else if (!_ActiveUsersCache[UserID.Value].AuthorizedComponents.Keys.Contains<string>(currentComponentPhysicalName))
                                         {
                                             code = AuthenticationCode.AuthorizationError;
-                                            continue;
+                                            return code;
+                                        }
+                                        //and the action must be allowed on it
+                                        else if (!_ActiveUsersCache[UserID.Value].AuthorizedActions[currentComponentPhysicalName].Contains(ActionID))
+                                        {
+                                            code = AuthenticationCode.AuthorizationError;
+                                            return code;
                                         }
                                         else //AUTHORIZED
                                         {

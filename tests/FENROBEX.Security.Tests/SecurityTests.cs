@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.ServiceModel;
 using FENROBEX.Logger;
 using FENROBEX.Security.License;
 using FENROBEX.Server.Common.Configuration;
 using FENROBEX.Server.Common.Security;
+using FENROBEX.Server.Common.Server;
 using FENROBEX.Server.DAL;
+using FENROBEX.SolsaVel;
 using Xunit;
 
 namespace FENROBEX.Security.Tests
@@ -56,6 +59,34 @@ namespace FENROBEX.Security.Tests
             Assert.Equal(AuthenticationCode.OK, authenticator.ValidateUser(new Credentials(null, "admin", "Pq-Scada7"), out userID));
             Assert.Equal(1, userID);
             Assert.Throws<FaultException>(() => authenticator.ValidateUser(new Credentials(null, "admin", "Pq-Scada"), out userID));
+        }
+
+        [Fact]
+        public void ABatchActionIsGrantedOnlyWhenEveryComponentAndTheActionAreAuthorized()
+        {
+            Authenticator authenticator = Authenticator.Instance;
+            authenticator.Logger = SolsaVelLog.GetDummyLogInstance();
+            var user = new UserData { UserID = 7, UserName = "bob", Password = "pw" };
+            user.AuthorizedComponents["A"] = 1;
+            user.AuthorizedComponents["B"] = 2;
+            user.AuthorizedActions["A"] = new List<ServerOperation> { ServerOperation.GetStatus };
+            user.AuthorizedActions["B"] = new List<ServerOperation> { ServerOperation.GetStatus };
+            authenticator.DAL = StoreStandIn.Of<IServerDAL>(new Dictionary<string, Func<object[], object>>
+            {
+                { "GetConfiguration", args => Equals(args[0], ConfigParams.SECURITY_IS_SECURITY_ENABLED) || Equals(args[0], ConfigParams.SECURITY_IS_PRIMARY_SECURITY_SERVER) ? (object)true : null },
+                { "GetUserData", args => user }
+            });
+            authenticator.ClearActiveUsersCache();
+            var components = new SolsaVelCollection();
+            var byName = (Dictionary<string, SolsaVelBase>)typeof(SolsaVelCollection).GetField("_Components", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(components);
+            byName["A"] = byName["B"] = byName["C"] = null;
+            authenticator.SetComponentsCollection(ref components);
+            var bob = new Credentials(null, "bob", "pw");
+            UserData userData;
+
+            Assert.Equal(AuthenticationCode.OK, authenticator.AuthorizeAction(bob, "A\\B", ServerOperation.GetStatus, out userData));
+            Assert.Equal(AuthenticationCode.AuthorizationError, authenticator.AuthorizeAction(bob, "C\\B", ServerOperation.GetStatus, out userData));
+            Assert.Equal(AuthenticationCode.AuthorizationError, authenticator.AuthorizeAction(bob, "A\\B", ServerOperation.SetStatus, out userData));
         }
     }
 }

@@ -372,12 +372,24 @@ namespace FENROBEX.Security
         }
 
         /// <summary>
+        /// Generate a secure hash using SHA256 with a new random salt
+        /// </summary>
+        /// <param name="plainText">Text to be hashed</param>
+        /// <returns>Hashed string</returns>
+        public static string ComputeSHA256Hash(string plainText)
+        {
+            byte[] randomSalt = new byte[16];
+            new RNGCryptoServiceProvider().GetBytes(randomSalt);
+            return ComputeSHA256Hash(plainText, Convert.ToBase64String(randomSalt));
+        }
+
+        /// <summary>
         /// Generate a secure hash using SHA256
         /// </summary>
         /// <param name="plainText">Text to be hashed</param>
-        /// <param name="salt">Optional: Salt to be added. By default, it is username (according to the design documentation).</param>
+        /// <param name="salt">Salt to be added (according to the design documentation, the username).</param>
         /// <returns>Hashed string</returns>
-        public static string ComputeSHA256Hash(string plainText, string salt = "username")
+        public static string ComputeSHA256Hash(string plainText, string salt)
         {
             if (plainText == null)
             {

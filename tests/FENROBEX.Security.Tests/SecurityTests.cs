@@ -40,6 +40,15 @@ namespace FENROBEX.Security.Tests
         }
 
         [Fact]
+        public void TwoHashesOfOnePasswordDifferAndBothVerify()
+        {
+            string first = Encryption.ComputeSHA256Hash("Pq-Scada7"), second = Encryption.ComputeSHA256Hash("Pq-Scada7");
+
+            Assert.NotEqual(first, second);
+            Assert.True(Encryption.VerifySHA256Hash("Pq-Scada7", first) && Encryption.VerifySHA256Hash("Pq-Scada7", second));
+        }
+
+        [Fact]
         public void TheAdministratorIsRefusedAWrongPasswordAndLetInWithTheStoredOne()
         {
             Authenticator authenticator = Authenticator.Instance;

@@ -2294,7 +2294,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                         ServicePointManager.Expect100Continue = false;
                         ServicePointManager.DefaultConnectionLimit = 100;
                         ServicePointManager.MaxServicePointIdleTime = 5000;
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                         webCl.Headers["Content-Type"] = "text/plain";
                         webCl.Encoding = Encoding.UTF8;
 
@@ -2320,7 +2320,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                             ServicePointManager.Expect100Continue = false;
                             ServicePointManager.DefaultConnectionLimit = 100;
                             ServicePointManager.MaxServicePointIdleTime = 5000;
-                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                             webCl.Headers["Content-Type"] = "text/plain";
                             webCl.Encoding = Encoding.UTF8;
 
@@ -2346,7 +2346,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                             ServicePointManager.Expect100Continue = false;
                             ServicePointManager.DefaultConnectionLimit = 100;
                             ServicePointManager.MaxServicePointIdleTime = 5000;
-                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                             webCl.Headers["Content-Type"] = "text/plain";
                             webCl.Encoding = Encoding.UTF8;
 
@@ -2406,7 +2406,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                         ServicePointManager.Expect100Continue = false;
                         ServicePointManager.DefaultConnectionLimit = 100;
                         ServicePointManager.MaxServicePointIdleTime = 5000;
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                         webCl.Headers["Content-Type"] = "text/plain";
                         webCl.Encoding = Encoding.UTF8;
 
@@ -2432,7 +2432,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                             ServicePointManager.Expect100Continue = false;
                             ServicePointManager.DefaultConnectionLimit = 100;
                             ServicePointManager.MaxServicePointIdleTime = 5000;
-                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                             webCl.Headers["Content-Type"] = "text/plain";
                             webCl.Encoding = Encoding.UTF8;
 
@@ -2459,7 +2459,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                             ServicePointManager.Expect100Continue = false;
                             ServicePointManager.DefaultConnectionLimit = 100;
                             ServicePointManager.MaxServicePointIdleTime = 5000;
-                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                             webCl.Headers["Content-Type"] = "text/plain";
                             webCl.Encoding = Encoding.UTF8;
 
@@ -2534,7 +2534,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                 using (TimeoutSupportedWebClient webCl = new TimeoutSupportedWebClient())
                 {
                     ServicePointManager.Expect100Continue = false;
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                     string urlPattern = string.Empty;
                     if (isSecureCommunication)
                     {
@@ -2555,7 +2555,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                     using (TimeoutSupportedWebClient webCl = new TimeoutSupportedWebClient())
                     {
                         ServicePointManager.Expect100Continue = false;
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                         string urlPattern = string.Empty;
                         urlPattern = string.Format(XML_URL_PATTERN_HTTPS, IP);
                         Uri uri = new Uri(urlPattern);
@@ -2576,7 +2576,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
                     using (TimeoutSupportedWebClient webCl = new TimeoutSupportedWebClient())
                     {
                         ServicePointManager.Expect100Continue = false;
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                         string urlPattern = string.Empty;
                         if (!isSecureCommunication)
                         {
@@ -2666,7 +2666,7 @@ namespace FENROBEX.Tasks.UnitMaintenanceTask
             using (HttpClient client = new HttpClient())
             {
                 ServicePointManager.Expect100Continue = false;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 if (timeout != null)
                 {
                     client.Timeout = timeout.Value;

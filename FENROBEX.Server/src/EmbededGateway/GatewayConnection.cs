@@ -203,7 +203,7 @@ namespace FENROBEX.Server.EmbededGateway
             Uri uri = SetupKeepAliveURI();
 
             ServicePointManager.Expect100Continue = false;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls |
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls |
                                                    SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             Task.Run(async () =>
@@ -287,7 +287,7 @@ namespace FENROBEX.Server.EmbededGateway
                 }
 
                 ServicePointManager.Expect100Continue = false;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls |
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls |
                                                        SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                 var response = PQZGateway.HttpClient.GetAsync(URI).Result;
@@ -371,7 +371,7 @@ namespace FENROBEX.Server.EmbededGateway
                 
                 ServicePointManager.DefaultConnectionLimit = 100;
                 ServicePointManager.MaxServicePointIdleTime = 5000;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls| 
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls| 
                                                        SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                 var policyResult = Policy.Handle<HttpRequestException>().OrInner<WebException>(we => we.Status != WebExceptionStatus.TrustFailure)
@@ -446,7 +446,7 @@ namespace FENROBEX.Server.EmbededGateway
 
                 ServicePointManager.DefaultConnectionLimit = 100;
                 ServicePointManager.MaxServicePointIdleTime = 5000;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls |
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls |
                                                        SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                 var result =
@@ -507,7 +507,7 @@ namespace FENROBEX.Server.EmbededGateway
                 ServicePointManager.DefaultConnectionLimit = 100;
                 ServicePointManager.MaxServicePointIdleTime = 5000;
 
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls |
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls |
                                                        SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                 var result =

@@ -2043,7 +2043,7 @@ namespace FENROBEX.Server.EmbededGateway
 
 			var httpRetryPolicy = Policy.Handle<HttpRequestException>().OrResult<string>(r => string.IsNullOrEmpty(r)).WaitAndRetryAsync(2, rc => TimeSpan.FromSeconds(2 * rc));
 
-			var res = Policy.HandleResult<string>(s => string.IsNullOrEmpty(s)).Or<Exception>()
+			var res = Policy.HandleResult<string>(s => string.IsNullOrEmpty(s)).Or<Exception>(e => !(e.InnerException is WebException && ((WebException)e.InnerException).Status == WebExceptionStatus.TrustFailure))
 				.FallbackAsync(async t => await MakeHttpRequest(new Uri(httpUriStr), requestXMl)).WrapAsync(httpRetryPolicy)
 				.ExecuteAndCaptureAsync(async () =>
 						await MakeHttpRequest(new Uri(httpsUriStr), requestXMl)).Result;

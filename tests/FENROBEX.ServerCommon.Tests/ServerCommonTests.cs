@@ -93,5 +93,24 @@ namespace FENROBEX.ServerCommon.Tests
             var file = new PQZIPFileRecord("FF_1_20210304_100000_0_600_1.pqz", 1, DateTime.MinValue, false);
             Assert.Equal(new DateTime(2021, 3, 4, 10, 10, 0), file.EndDate);
         }
+
+        [Fact]
+        public void ALowSecurityManagerProxyLeavesOtherHostsCertificatesToTheUsualCheck()
+        {
+            var proxy = new FENROBEX.Server.Common.Proxy.FENROBEXManagerProxy(new Uri("https://localhost/FENROBEXManager"),
+                FENROBEX.Server.Common.Proxy.FENROBEXProxyFactory.Bindings.BasicHttp, FENROBEX.Server.Common.Security.SecurityMode.Low);
+            try
+            {
+                var check = System.Net.ServicePointManager.ServerCertificateValidationCallback;
+                Assert.True(check(System.Net.WebRequest.Create("https://localhost/FENROBEXManager"), null, null,
+                    System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors));
+                Assert.False(check(System.Net.WebRequest.Create("https://example.com/"), null, null,
+                    System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors));
+            }
+            finally
+            {
+                proxy.Dispose();
+            }
+        }
     }
 }

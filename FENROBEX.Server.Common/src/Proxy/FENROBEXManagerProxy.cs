@@ -609,6 +609,10 @@ namespace FENROBEX.Server.Common.Proxy
         return false;
       }
       FENROBEXManagerProxy Proxy = FindProxy(request.RequestUri);
+      if (Proxy == null)
+      {
+        return policyErrors == SslPolicyErrors.None;
+      }
       switch (Proxy._SecurityMode)
       {
         case SecurityMode.Low:
@@ -638,7 +642,7 @@ namespace FENROBEX.Server.Common.Proxy
 
     private FENROBEXManagerProxy FindProxy(Uri RequestUri)
     {
-      FENROBEXManagerProxy Found = this;
+      FENROBEXManagerProxy Found = null;
       lock (_Proxies)
       {
         foreach (FENROBEXManagerProxy Item in _Proxies)

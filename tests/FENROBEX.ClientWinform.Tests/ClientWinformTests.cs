@@ -546,14 +546,13 @@ namespace FENROBEX.ClientWinform.Tests
                         ((Button)dialog.Controls.Find("cmdApply", true)[0]).PerformClick();
                         Pump(() => main.Text.StartsWith("Gestion PQSCADA") && !regional.IsLocallyChanged); // the apply has ended
                         preferencesTitle = dialog.Text;
-                        dialog.Close();
+                        dialog.DialogResult = DialogResult.Cancel; // ends its modal loop, where Close() disposes it if that loop hasn't begun
                     }
                 };
                 timer.Start();
                 try
                 {
                     typeof(frmMain).GetMethod("barButtonItemPreferences_ItemClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { null, null });
-                    timer.Stop();
 
                     Assert.Empty(messages);
                     Assert.StartsWith("Gestion PQSCADA", main.Text);
@@ -566,6 +565,7 @@ namespace FENROBEX.ClientWinform.Tests
                     LanguagePack.Instance.SetDefaultLanguage(LanguagePack.Language.English);
                     settings["Language"] = "English";
                     settings.Save();
+                    timer.Stop();
                     closer.Stop();
                     main.Close();
                 }

@@ -546,7 +546,7 @@ namespace FENROBEX.ClientWinform.Tests
                         ((Button)dialog.Controls.Find("cmdApply", true)[0]).PerformClick();
                         Pump(() => main.Text.StartsWith("Gestion PQSCADA") && !regional.IsLocallyChanged); // the apply has ended
                         preferencesTitle = dialog.Text;
-                        dialog.DialogResult = DialogResult.Cancel; // ends its modal loop, where Close() disposes it if that loop hasn't begun
+                        dialog.DialogResult = DialogResult.Cancel; // ends its modal loop
                     }
                 };
                 timer.Start();

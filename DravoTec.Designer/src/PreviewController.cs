@@ -104,7 +104,8 @@ namespace DravoTec.Designer
             {
                 // Closes any open preview before reporting, so a failure does not leave the wizard
                 // window behind.
-                m_eldevexDesignerStub.CloseComponentPreview();
+                if( m_eldevexDesignerStub != null )
+                    m_eldevexDesignerStub.CloseComponentPreview();
                 m_designerAdapter.ShowError( ex );
                 return false;
             }

@@ -172,6 +172,11 @@ namespace DravoTec.WebForms
 		internal void DrawLabels(IGraphicsEx graphics, bool presetSlots)
 		{
 			MeasureLabels(graphics);
+			// A kept layout with more labels than this render holds entries of removed points.
+			if (m_SavedLabels != null && m_SavedLabels.Count != m_Labels.Count)
+			{
+				Invalidate();
+			}
 			// Positioning runs only when no arranged layout is kept and AutoArrange is on;
 			// otherwise labels draw from the saved list or in their home slots.
 			if (m_SavedLabels == null && m_AutoArrange)

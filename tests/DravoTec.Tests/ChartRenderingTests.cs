@@ -1,9 +1,11 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using System.Web.UI.WebControls;
 using DravoTec.WebForms;
 using DravoTec.WebForms.Annotation;
+using DravoTec.WebForms.Internal;
 using Xunit;
 
 namespace DravoTec.Tests
@@ -77,6 +79,50 @@ namespace DravoTec.Tests
 				// background.
 				Assert.Equal(chart.BackColor.ToArgb(), image.GetPixel(200, 150).ToArgb());
 			}
+		}
+
+		/// <summary>
+		/// Unlicensed the chart adds no point labels, so the organizer is driven the way the marker
+		/// painter drives it (Reset, AddLabel per point, DrawLabels, DisposeLabels): an arranged
+		/// render of two labels, then a render where only the first point is left.
+		/// </summary>
+		[Fact]
+		public void PointLabelOrganizer_AfterPointsAreRemoved_DrawsNoLabelOfARemovedPoint()
+		{
+			PointLabelOrganizer organizer = new PointLabelOrganizer();
+			organizer.AutoArrange = true;
+			using (Font font = new Font(FontFamily.GenericSansSerif, 10))
+			{
+				RenderLabels(organizer, font, "First", "Second");
+				using (Bitmap image = RenderLabels(organizer, font, "First"))
+				{
+					// The second label sat around (200, 100); nothing may be drawn there now.
+					for (int x = 160; x < 260; x++)
+						for (int y = 70; y < 130; y++)
+							Assert.Equal(Color.White.ToArgb(), image.GetPixel(x, y).ToArgb());
+				}
+			}
+		}
+
+		static Bitmap RenderLabels(PointLabelOrganizer organizer, Font font, params string[] labels)
+		{
+			BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+			Bitmap image = new Bitmap(320, 200);
+			using (Graphics g = Graphics.FromImage(image))
+			using (GraphicsEx gx = new GraphicsEx(g, false))
+			{
+				g.Clear(Color.White);
+				typeof(PointLabelOrganizer).GetMethod("Reset", flags).Invoke(organizer, null);
+				for (int i = 0; i < labels.Length; i++)
+				{
+					DrawText text = new DrawText(Color.Black, StringAlignment.Center, StringAlignment.Far);
+					typeof(PointLabelOrganizer).GetMethod("AddLabel", flags).Invoke(organizer,
+						new object[] { text, labels[i], new Point(40 + 160 * i, 50 * (i + 1)), 0, font, null, null });
+				}
+				typeof(PointLabelOrganizer).GetMethod("DrawLabels", flags).Invoke(organizer, new object[] { gx, false });
+				typeof(PointLabelOrganizer).GetMethod("DisposeLabels", flags).Invoke(organizer, null);
+			}
+			return image;
 		}
 	}
 }

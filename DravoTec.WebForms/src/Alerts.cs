@@ -136,7 +136,7 @@ namespace DravoTec.WebForms
 		}
 
 		/// <summary>
-		/// Returns the first title docked to dock that has none of the given flag bits set, or null
+		/// Returns the last title docked to dock that has none of the given flag bits set, or null
 		/// if there is none.
 		/// </summary>
 		internal TitleDockable FindLastTitle(DockArea dock, TitleFlags flags)
@@ -149,7 +149,6 @@ namespace DravoTec.WebForms
 				if ((title.Flags & flags) != 0)
 					continue;
 				result = title;
-				break;
 			}
 			return result;
 		}

@@ -124,5 +124,32 @@ namespace DravoTec.Tests
 			}
 			return image;
 		}
+
+		/// <summary>
+		/// A border that shows a title on its left side asks the chart for it: it gets the last
+		/// title docked to the left.
+		/// </summary>
+		[Fact]
+		public void BorderTitle_IsTheLastTitleDockedLeft()
+		{
+			Chart chart = CreateChart();
+			TitleDockable first = new TitleDockable("First");
+			first.Dock = DockArea.Left;
+			first.BackColor = Color.Red;
+			TitleDockable last = new TitleDockable("Last");
+			last.Dock = DockArea.Left;
+			last.BackColor = Color.Blue;
+			chart.Titles.Add(first);
+			chart.Titles.Add(last);
+
+			using (Bitmap image = new Bitmap(60, 100))
+			using (Graphics graphics = Graphics.FromImage(image))
+			{
+				Rectangle bounds = new Rectangle(0, 0, 60, 100);
+				((IAdornmentHost)chart).DrawElement(new GraphicsEx(graphics), AdornmentElement.BackObjectLeft, ref bounds);
+
+				Assert.Equal(Color.Blue.ToArgb(), image.GetPixel(30, 2).ToArgb());
+			}
+		}
 	}
 }

@@ -718,7 +718,10 @@ namespace DravoTec.WebForms.Galleries
 			}
 
 			if(xStart > xEnd)
+			{
 				DrawingHelper.SwapInts(ref xStart, ref xEnd);
+				DrawingHelper.SwapInts(ref yStart, ref yEnd);
+			}
 
 			xStart = Math.Max(pmb.m_minXPix, xStart);
 			xEnd = Math.Min(pmb.m_maxXPix, xEnd);

@@ -397,9 +397,6 @@ namespace DravoTec.WebForms.Galleries
 				if (Clockwise)
 					DrawingHelper.SwapPoints(ref ap[1], ref ap[2]);
 
-				x1 = x2;
-				y1 = y2;
-
 				if (!pm.m_bDetecting)
 				{
 					if (bShadows)
@@ -422,6 +419,9 @@ namespace DravoTec.WebForms.Galleries
 					if (bLabel && (i == 0 || bGridlines))
 						pm.m_gx.DrawLine(i == 0 ? penY : penGrid, iCenterX, iCenterY, x1, y1);
 				}
+
+				x1 = x2;
+				y1 = y2;
 
 				if (bShadows)
 				{

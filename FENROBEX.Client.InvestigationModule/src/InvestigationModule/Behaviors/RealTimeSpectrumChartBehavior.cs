@@ -834,8 +834,7 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                                 SeriesPoint seriesPoint;
                                 // When the fundamental is disabled, index 1 is always drawn as
                                 // NaN, whatever the stored value. Angle, Power and normalized
-                                // series are not refilled here, although Points is still cleared
-                                // for them.
+                                // series are refilled below.
                                 if (Single.IsNaN(seriesData.Points[i].Y) || (_isFundamentalEnabled == false && i == 1))
                                 {
                                     seriesPoint = new SeriesPoint(i, Double.NaN);
@@ -855,6 +854,14 @@ namespace FENROBEX.Client.InvestigationModule.Behaviors
                             }
                         }
                     }
+                }
+                // Angle, Power and normalized series get the points CreateBarSeries builds for them.
+                if (isNeedNormalize || parameterDataSource.GetUnitsCode() == UnitsEnum.Angle.ToString() || parameterDataSource.GetUnitsCode() == UnitsEnum.Power.ToString())
+                {
+                    var rebuiltPoints = CreateBarSeries(parameterDataSource, isNeedNormalize).Points;
+                    var points = rebuiltPoints.ToList();
+                    rebuiltPoints.Clear();
+                    points.ForEach(seriesesXY2D.Points.Add);
                 }
             }
             

@@ -335,9 +335,10 @@ namespace FENROBEX.Client.Investigation.ViewModels
     #region Private methods
 
     /// <summary>
-    /// Sets the status on the data source and returns the wave cycle statistic, or null when the
-    /// first statistics value is not a WaveCycleStatisticParameterValue. Only the first container,
-    /// segment and statistics value are examined.
+    /// Sets the status on the data source and returns the wave cycle statistic, or null when there
+    /// is no data, the first container or segment is not OK, or the first statistics value is not a
+    /// WaveCycleStatisticParameterValue. Only the first container, segment and statistics value are
+    /// examined.
     /// </summary>
     private static WaveCycleStatisticParameterValue ValidateData(IEnumerable<ObjectConfigurationContainer<string, IEnumerable<ObjectConfigurationContainer<Guid, IComponentData>>>> data, MeasurementParameterDataSource paramDataSource)
     {
@@ -345,6 +346,7 @@ namespace FENROBEX.Client.Investigation.ViewModels
       {
         paramDataSource.Status = PQZStatus.No_Data_Available;
         paramDataSource.Data.Clear();
+        return null;
       }
 
       var dataContainer = data.First();
@@ -352,13 +354,15 @@ namespace FENROBEX.Client.Investigation.ViewModels
       {
         paramDataSource.Status = dataContainer.Status;
         paramDataSource.Data.Clear();
+        return null;
       }
 
       var dataSegment = dataContainer.Configuration.First();
-      if (dataContainer.Status != PQZStatus.OK)
+      if (dataSegment.Status != PQZStatus.OK)
       {
-        paramDataSource.Status = dataContainer.Status;
+        paramDataSource.Status = dataSegment.Status;
         paramDataSource.Data.Clear();
+        return null;
       }
 
       var paramValues = dataSegment.Configuration as ComponentStatisticsData;

@@ -131,8 +131,9 @@ namespace FENROBEX.Client.Investigation.ViewModels
 
                     BaseDataValue<float> min = null;
 
-                    // MAX quantities keep the largest good value and MIN quantities the smallest.
-                    // Other quantities such as AVG get no value here, so they fall back to 0.
+                    // MAX quantities keep the largest good value, MIN quantities the smallest and
+                    // AVG and VAL quantities their mean. Other quantities get no value here, so they
+                    // fall back to 0.
                     if (param.Quantity == QuantityEnum.QMAX)
                     {
                         // Max throws on an empty list, and the catch below skips that parameter.
@@ -142,6 +143,11 @@ namespace FENROBEX.Client.Investigation.ViewModels
                     if (param.Quantity == QuantityEnum.QMIN)
                     {
                         min = values.Min() as BaseDataValue<float>;
+                    }
+                    if (param.Quantity == QuantityEnum.QAVG || param.Quantity == QuantityEnum.VAL)
+                    {
+                        // Average throws on an empty list, and the catch below skips that parameter.
+                        min = new BaseDataValue<float>(values.Average(x => ((BaseDataValue<float>)x).Value), FENROBEXType.REAL4, DataValueStatus.Good);
                     }
 
                     // When min is null, a Good 0 is stored instead, so the point is drawn at zero

@@ -130,7 +130,12 @@ namespace FENROBEX.Client.Investigation.Services
                     double nominalvalue = 0;
                     for (int i = 0; i < pair.Value.Count; i++)
                     {
-                        responseResult.Response.TryGetConfigurationValue(configValueList[i], out nominalvalue);
+                        // A mapping ID the response has no value for gets NaN, as in
+                        // GetCustomerServedParameter, and not 0.
+                        if (!responseResult.Response.TryGetConfigurationValue(configValueList[i], out nominalvalue))
+                        {
+                            nominalvalue = double.NaN;
+                        }
                         // Each result keeps the URL, component and mapping ID it was asked for.
                         // Callers can match a nominal voltage back to its feeder without relying
                         // on list order.

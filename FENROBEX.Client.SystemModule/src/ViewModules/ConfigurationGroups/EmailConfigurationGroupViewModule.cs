@@ -52,9 +52,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         private async void TestMail()
         {
             ConfigurationParameterAndValueContainer cont = new ConfigurationParameterAndValueContainer();
-            // This sets the page VisualState, while the command check reads TestVisualState, which
-            // stays at its previous value until the result arrives.
-            base.VisualState = WizardVisualState.Busy;
+            // The command check reads TestVisualState, so no second test starts until the result
+            // arrives.
+            TestVisualState = WizardVisualState.Busy;
             TestNotificationMessage = TranslationManager.Instance.TranslateOrSetDefault("System_Configuration_TestingEmailConfiguration", "Validating...");
             var res = PQZStatus.OK;
             try

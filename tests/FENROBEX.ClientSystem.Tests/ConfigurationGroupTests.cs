@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using FENROBEX.Client.Infrastructers.Data.Configurations;
+using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
+using FENROBEX.Client.SystemModule.Services;
+using FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups;
+using FENROBEX.ClientSetup.Tests;
+using FENROBEX.CommonUI.Commands;
+using FENROBEX.Data.Common;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.ServiceLocation;
+using Xunit;
+
+namespace FENROBEX.ClientSystem.Tests
+{
+    /// <summary>
+    /// Configuration groups of the System workspace with the services the shell's container gives them answered in the
+    /// test.
+    /// </summary>
+    public class ConfigurationGroupTests : IDisposable
+    {
+        private readonly Dictionary<Type, object> _services = new Dictionary<Type, object> { { typeof(IEventAggregator), new EventAggregator() } };
+        private readonly IServiceLocator _previous;
+
+        /// <summary>The shell's MEF container as the groups ask it for their services.</summary>
+        private class Shell : ServiceLocatorImplBase
+        {
+            private readonly Dictionary<Type, object> _services;
+            public Shell(Dictionary<Type, object> services) { _services = services; }
+            protected override object DoGetInstance(Type serviceType, string key) => _services.TryGetValue(serviceType, out object service) ? service : null;
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => new object[0];
+        }
+
+        public ConfigurationGroupTests()
+        {
+            try { _previous = ServiceLocator.Current; } catch (InvalidOperationException) { }
+            var shell = new Shell(_services);
+            ServiceLocator.SetLocatorProvider(() => shell);
+        }
+
+        public void Dispose()
+        {
+            if (_previous != null) ServiceLocator.SetLocatorProvider(() => _previous);
+        }
+
+        [Fact]
+        public void AnEmailTestCannotStartAgainWhileItRunsAndLeavesThePageIdle()
+        {
+            var reply = new TaskCompletionSource<PQZStatus>();
+            _services[typeof(ISystemService)] = new Answering<ISystemService>((name, args) => reply.Task).Object;
+            var type = typeof(SMSConfigurationViewModel).Assembly.GetType("FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.EmailConfigurationGroupViewModule");
+            var email = (ListConfigurationViewModel)Activator.CreateInstance(type, new BaseDataSourceConfiguration(), Dispatcher.CurrentDispatcher);
+            type.GetProperty("TestMailAddress").SetValue(email, "operator@example.com");
+            var test = (RelayCommand)type.GetProperty("TestEmailCommand").GetValue(email);
+            var page = email.VisualState;
+
+            test.Execute();
+
+            Assert.False(test.CanExecute(null));
+            reply.SetResult(PQZStatus.OK);
+            Assert.True(test.CanExecute(null));
+            Assert.Equal(page, email.VisualState);
+        }
+    }
+}

@@ -1230,6 +1230,11 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
                     if (IsOperatorBetween())
                     {
+                        if (DeviationMode == DeviationModeEnum.IndependentDeviation)
+                        {
+                            Params.AddParamWithValue(StandardConfigurationEnum.Cancel_RVThreshold_A, 0f);
+                            Params.AddParamWithValue(StandardConfigurationEnum.Cancel_RVThreshold_A_Percent, float.Parse(DeviationA, NumberStyles.Any, CultureInfo.InvariantCulture));
+                        }
                         Params.AddParamWithValue(StandardConfigurationEnum.STD_EV_CANCEL_D_OPB, Get_D_OPB());
                         Params.AddParamWithValue(StandardConfigurationEnum.Cancel_RVThreshold_B_Percent, float.Parse(DeviationB, NumberStyles.Any, CultureInfo.InvariantCulture));
                     }

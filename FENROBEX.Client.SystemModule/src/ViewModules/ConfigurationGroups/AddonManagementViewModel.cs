@@ -175,8 +175,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
             {
                 await Task.Delay(1000 * 60);//wait one minute
                 var response = await ConfigurationService.GetConfiguration(Configuration);
-                if (response.ResponseStatus == PQZStatus.OK)
+                if (!ct.IsCancellationRequested && response.ResponseStatus == PQZStatus.OK)
                 {
+                    this.Dispatcher.Invoke(() => { Addons.Clear(); });
                     ParseResponse(response);
                    
                 }

@@ -427,6 +427,34 @@ namespace FENROBEX.ClientWinform.Tests
         }
 
         [Fact]
+        public void SavingTheDatabaseSettingsOfANewSiteKeepsThePasswordEncrypted()
+        {
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(frmMain).Assembly.GetType("FENROBEX.Client.Winform.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["DatabasePassword"] = "secret"; // saved in clear by an earlier client
+            using (Form form = new Form())
+            {
+                var site = new ucAddSite { Dock = DockStyle.Fill };
+                form.Controls.Add(site);
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    Assert.Equal("secret", ((TextEdit)Field(site, "txtDatabasePassword")).Text);
+                    ((TextEdit)Field(site, "txtDatabasePassword")).Text = "other";
+                    ((CheckEdit)Field(site, "chkSaveSettings")).Checked = true;
+                    Assert.NotEqual("other", settings["DatabasePassword"]);
+                    Assert.Equal("other", settings.GetType().GetProperty("DatabasePassword").GetValue(settings));
+                }
+                finally
+                {
+                    settings["DatabasePassword"] = "";
+                    settings.Save();
+                    form.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void AnAttachmentWithoutAnExtensionOpensItsSaveDialog()
         {
             using (Form form = new Form())

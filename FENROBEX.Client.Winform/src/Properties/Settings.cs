@@ -1,8 +1,11 @@
 // The client's user settings (Settings.settings and its generated class are not in the sources): the settings
 // the client reads and writes, typed from its callers, saved per user by the framework's LocalFileSettingsProvider.
+using System;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.Drawing;
+using System.Security.Cryptography;
+using FENROBEX.Server.Common.Security;
 
 namespace FENROBEX.Client.Winform.Properties
 {
@@ -79,12 +82,20 @@ namespace FENROBEX.Client.Winform.Properties
             set { this["DatabaseUsername"] = value; }
         }
 
+        /// <summary>Saved encrypted with Encryption's DES, as the servers file keeps its login passwords. A saved
+        /// value that does not decrypt was saved in clear by an earlier client and is read as it stands.</summary>
         [UserScopedSetting]
         [DefaultSettingValue("")]
         public string DatabasePassword
         {
-            get { return (string)this["DatabasePassword"]; }
-            set { this["DatabasePassword"] = value; }
+            get
+            {
+                string saved = (string)this["DatabasePassword"];
+                try { return Encryption.DecryptDataWithDES(saved); }
+                catch (FormatException) { return saved; }
+                catch (CryptographicException) { return saved; }
+            }
+            set { this["DatabasePassword"] = Encryption.EncryptDataWithDES(value); }
         }
 
         /// <summary>0 low, 1 medium, else high.</summary>

@@ -1060,7 +1060,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main
                 Settings.Default["DatabaseEngine"] = cboDatabaseEngine.EditValue.ToString();
                 Settings.Default["DatabaseServerName"] = txtDatabaseServerName.Text;
                 Settings.Default["DatabaseUsername"] = txtDatabaseUserName.Text;
-                Settings.Default["DatabasePassword"] = txtDatabasePassword.Text;
+                Settings.Default.DatabasePassword = txtDatabasePassword.Text;
                 Settings.Default.Save();
             }
             else

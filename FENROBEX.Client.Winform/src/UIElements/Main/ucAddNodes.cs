@@ -810,7 +810,7 @@ namespace FENROBEX.Client.Winform.UIElements.Main {
                 Settings.Default["DatabaseEngine"]              = value.ToString();
                 Settings.Default["DatabaseServerName"]          = this.txtDatabaseServerName.Text;
                 Settings.Default["DatabaseUsername"]            = this.txtDatabaseUserName.Text;
-                Settings.Default["DatabasePassword"]            = this.txtDatabasePassword.Text;
+                Settings.Default.DatabasePassword               = this.txtDatabasePassword.Text;
                 Settings.Default.Save();
             } else {
                 // Unchecking returns only the four database fields to their defaults.

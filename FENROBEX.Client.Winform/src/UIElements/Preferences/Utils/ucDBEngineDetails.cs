@@ -338,7 +338,7 @@ namespace FENROBEX.Client.Winform.UIElements.Preferences.Utils
                 FENROBEX.Client.Winform.Properties.Settings.Default["DatabaseEngine"] = _db_engine;
                 FENROBEX.Client.Winform.Properties.Settings.Default["DatabaseServerName"] = this.txtDatabaseServerName.Text;
                 FENROBEX.Client.Winform.Properties.Settings.Default["DatabaseUsername"] = this.txtDatabaseUserName.Text;
-                FENROBEX.Client.Winform.Properties.Settings.Default["DatabasePassword"] = this.txtDatabasePassword.Text;
+                FENROBEX.Client.Winform.Properties.Settings.Default.DatabasePassword = this.txtDatabasePassword.Text;
                 
                 FENROBEX.Client.Winform.Properties.Settings.Default.Save();
 

@@ -4,6 +4,7 @@ using FENROBEX.Data.Measurements;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
+using FENROBEX.PowerQuality.Rules;
 using TelroLor;
 using Xunit;
 
@@ -30,6 +31,26 @@ namespace FENROBEX.ClientPQEnergy.Tests
             Assert.Equal("Measured Max", table.MeasuredMaxCaption);
             Assert.Equal("Harmonic", table.HarmonicCaption);
             Assert.Equal(new[] { "1", "2", "3" }, new[] { table.Phase1Caption, table.Phase2Caption, table.Phase3Caption });
+        }
+
+        [Fact]
+        public void IntervalTableOfARuleWithoutLowLimitIsScaledAndGetsItsUnits()
+        {
+            // A voltage rule with a high limit of 110% of nominal and no low limit at all.
+            var highLimit = new RuleLimit(110f, 253f, ComplianceLimitTypeEnum.NominalPercentLimit,
+                RuleLimitForPresentaionEnum.DefinedLimit, RuleLimitForPresentaionEnum.DefinedLimit);
+            var voltage = new ProbSummary(ComplianceResultEnum.Pass, 100f, 100f, 225f, 250f, ComplianceResultEnum.Pass, 226f, 249f,
+                1008, 1008, 1008, 1008, 100f, 230f, null, highLimit);
+            var rule = new ComplianceStatisticRuleSummary(ComplianceResultEnum.Pass, 100f, 95f, null,
+                new Dictionary<MeasurementParameterBase, StatisticSummary>
+                {
+                    { MeasurementParameterFactory.GenerateNewMesurmentParameterWithoutSplit("STD_RMS_IS1SEC_QAVG_CH_1"), voltage }
+                });
+
+            var table = new OnlyMaxLimitsIntervalRulesViewModel(new[] { rule });
+
+            Assert.Equal("Regulation Max [%]", table.RegulationMaxCaption);
+            Assert.Equal("Measured Max [%]", table.MeasuredMaxCaption);
         }
     }
 }

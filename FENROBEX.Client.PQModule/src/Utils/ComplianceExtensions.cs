@@ -195,7 +195,7 @@ namespace FENROBEX.Client.PQModule.Utils
 
             // The limit type passed by ref is overwritten by each call and its result is not used.
             var tmpLimitType = new RuleLimitTypeEnum();
-            float lowLimit = summary.LowLimit.GetLimitForPresentation(out tmpLimitType);
+            float lowLimit = summary.LowLimit != null ? summary.LowLimit.GetLimitForPresentation(out tmpLimitType) : float.NaN;
             float highLimit = summary.HighLimit.GetLimitForPresentation(out tmpLimitType);
 
             maxVal = GetMaxValue(lowLimit,highLimit);

@@ -119,7 +119,8 @@ namespace FENROBEX.Client.PQModule.ViewModels
       }
 
       RuleLimitTypeEnum limitType;
-      rule.ParamToStatisticRes.Values.First().LowLimit.GetLimitForPresentation(out limitType);
+      StatisticSummary first = rule.ParamToStatisticRes.Values.First();
+      (first.LowLimit ?? first.HighLimit).GetLimitForPresentation(out limitType);
       if (limitType == RuleLimitTypeEnum.Absolute)
       {
         return rule.ParamToStatisticRes.Keys.First().GetUnits();

@@ -280,10 +280,11 @@ namespace FENROBEX.Client.PQModule.ViewModels
             }
 
             RuleLimitTypeEnum limitType;
-            // Only the limit type of the first parameter's low limit is used, and it is assumed to
-            // hold for the whole rule. Absolute limits take the parameter's own units, Percentage
-            // limits take "%", and any other type gives no units.
-            rule.ParamToStatisticRes.Values.First().LowLimit.GetLimitForPresentation(out limitType);
+            // Only the limit type of the first parameter's low limit (its high limit when it has
+            // none) is used, and it is assumed to hold for the whole rule. Absolute limits take the
+            // parameter's own units, Percentage limits take "%", and any other type gives no units.
+            StatisticSummary first = rule.ParamToStatisticRes.Values.First();
+            (first.LowLimit ?? first.HighLimit).GetLimitForPresentation(out limitType);
             if (limitType == RuleLimitTypeEnum.Absolute)
             {
                 units = rule.ParamToStatisticRes.Keys.First().GetUnits();

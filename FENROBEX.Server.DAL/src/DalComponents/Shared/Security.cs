@@ -838,18 +838,16 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
             if (userData == null)
                 return;
 
+            lock (_ActiveUsersLock)
+            {
+                _ActiveUsersCache.Clear();
+            }
+
             using (DataAgent agent = NewDataAgent())
             {
-                StoredProcedure SP = new StoredProcedure("Security_UserData_INSERT");
+                StoredProcedure SP = new StoredProcedure("Security_UserData_DELETE");
                 SPParameters SPParams = SP.Parameters;
-                userData.Password = Encryption.EncryptDataWithDES(userData.Password);
                 SPParams.AddInputParam("UserID", userData.UserID);
-                SPParams.AddInputParam("UserName", 100, userData.UserName);
-                SPParams.AddInputParam("Password", userData.Password);
-                SPParams.AddInputParam("FirstName", userData.FirstName);
-                SPParams.AddInputParam("LastName", userData.LastName);
-                SPParams.AddInputParam("Email", userData.Email);
-                SPParams.AddInputParam("Phone", 50, userData.Phone);
                 agent.OpenConnection();
                 agent.BeginTransaction();
 
@@ -859,12 +857,10 @@ namespace FENROBEX.Server.DAL.DalComponents.Shared
 
                     foreach (KeyValuePair<string, int> pair in userData.AuthorizedComponents)
                     {
-                        SP = new StoredProcedure("Security_ComponentsOfUsers_INSERT");
+                        SP = new StoredProcedure("Security_ComponentsOfUsers_DELETE");
                         SPParams = SP.Parameters;
                         SPParams.AddInputParam("UserID", userData.UserID);
-                        SPParams.AddInputParam("Component", pair.Key);
-                        SPParams.AddInputParam("UserGroupID", pair.Value);
-                        SPParams.AddReturnParam();
+                        SPParams.AddInputParam("Component", 255, pair.Key);
                         agent.OpenConnection();
                         try
                         {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using FENROBEX.Client.CoreModule.Services;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
+using FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguation;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Enums.Upload;
 using FENROBEX.Client.Infrastructers.Services;
@@ -177,6 +178,26 @@ namespace FENROBEX.ClientCoreModule.Tests
 
             Assert.Equal(PQZStatus.OK, result.ResponseStatus);
             Assert.Single(result.Response);
+            Assert.Equal(URL, communication.Calls.Single().Item2[1]);
+        }
+
+        [Fact]
+        public async Task MeasurementSettingsOfAServerBehindARootServerAreSentInTheRootSession()
+        {
+            Server root = LoggedInServer();
+            root.SessionID = Guid.NewGuid();
+            Server child = new Server(Guid.NewGuid(), "net.tcp://127.0.0.1:8002/FENROBEX", default(Credentials), root, ConnectionState.LoggedIn);
+            var communication = new Recorded<ICommunicationService>((name, args) => Reply(new OperationResponseRecord(null, OperationType.RAID_ChangeMeasurementSettings, PQZStatus.OK, null)));
+            var service = new ConfigurationService(null, communication.Object, null, Servers(child).Object, null);
+            var configurations = new PQComponentConfigurations { ServerKey = child.GetServerCompositeKey(), Components = new[] { Guid.NewGuid() } };
+            // The PQ settings page fills it with the changed measurement parameters.
+            typeof(PQComponentConfigurations).GetProperty(nameof(PQComponentConfigurations.ChangedMeasurmentParametersXml)).SetValue(configurations, "<Parameters />");
+
+            await service.UpdateComponentPQConfigurations(configurations);
+
+            var request = (FENROBEXRequest)communication.Calls.Single().Item2[0];
+            Assert.Equal(OperationType.RAID_ChangeMeasurementSettings, ((OperationRequestRecord)request.GetRecord(0)).OperationType);
+            Assert.Equal(root.SessionID, request.SessionID);
             Assert.Equal(URL, communication.Calls.Single().Item2[1]);
         }
 

@@ -392,9 +392,8 @@ namespace FENROBEX.Client.CoreModule.Services
 
                 if (!string.IsNullOrEmpty(configurations.ChangedMeasurmentParametersXml))
                 {
-                    // This request takes its session from the server itself, not from the root
-                    // server, although it is sent to the root server's URL.
-                    FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
+                    // Sent to the root server's URL, so it carries the root server's session.
+                    FENROBEXRequest req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                     foreach (Guid currComponentId in configurations.Components)
                     {
                         ConfigurationParameterAndValueContainer container = new ConfigurationParameterAndValueContainer();

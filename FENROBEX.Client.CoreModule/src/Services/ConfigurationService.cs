@@ -108,8 +108,7 @@ namespace FENROBEX.Client.CoreModule.Services
             configurations.AddParamWithValue(StandardConfigurationEnum.UnitIndicator, unitType);
             var taskGetConf = new OperationRequestRecord(server.ID, OperationType.GetUnitMandatoryOnCreationGroups, configurations);
 
-            // This request uses the root server's session ID, while the recalculation requests use
-            // server.SessionID.
+            // This request uses the root server's session ID, as the recalculation requests do.
             var req = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
             req.AddRecord(taskGetConf);
 
@@ -228,7 +227,7 @@ namespace FENROBEX.Client.CoreModule.Services
             var retStatus = PQZStatus.CommunicationError;
             try
             {
-                var request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
+                var request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
                 var instConfigurations = new ConfigurationParameterAndValueContainer();
                 instConfigurations.AddParamWithValue(StandardConfigurationEnum.PQZ_RECALCULATE_INST_PARAMS, true);
@@ -260,8 +259,8 @@ namespace FENROBEX.Client.CoreModule.Services
                     var recalcInstantTask = new SetInstantConfigurationRecord(cid, instConfigurations);
                     request.AddRecord(recalcInstantTask);
                 }
-                // The session comes from this server, but the URL comes from its root server,
-                // because requests are routed through the root.
+                // The session and the URL come from the root server, because requests are routed
+                // through the root.
                 var response = await _communicationService.RequestAsync(request, server.RootServer.URL, null, null, true, "Unit configuration Recalc params");
                 if (response.ResponseStatus != PQZStatus.OK)
                 {
@@ -339,7 +338,7 @@ namespace FENROBEX.Client.CoreModule.Services
         }
         private async Task<FENROBEXRequest> BuildRecalculateRequest(PQComponentConfigurations dataSource, Server server)
         {
-            var request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
+            var request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
 
             var configurations = new ConfigurationParameterAndValueContainer();
 
@@ -502,7 +501,7 @@ namespace FENROBEX.Client.CoreModule.Services
             var overallStatus = PQZStatus.OK;
             try
             {
-                var request = new FENROBEXRequest(Guid.NewGuid(), server.SessionID);
+                var request = new FENROBEXRequest(Guid.NewGuid(), server.RootServer.SessionID);
                 foreach (var compId in components)
                 {
                     var recalcTask = new OperationRequestRecord(compId, OperationType.ClearRecalculateData, new ConfigurationParameterAndValueContainer());

@@ -321,18 +321,16 @@ namespace FENROBEX.Client.CoreModule.Services
         {
             foreach (var record in response.Response.GetRecords())
             {
-                // Each record's ObjectID is paired with the status read from the first record of
-                // the response.
-                var record0 = response.Response.GetRecord(0);
-                if (record0 is ErrorRecord)
+                // Each record's ObjectID is paired with the status of that record.
+                if (record is ErrorRecord)
                 {
-                    var error = record0 as ErrorRecord;
+                    var error = record as ErrorRecord;
                     result.Add(new Tuple<Guid, PQZStatus>(record.ObjectID.Value, error.Status));
                 }
-                else if (record0 is OperationResponseRecord)
+                else if (record is OperationResponseRecord)
                 {
-                    var opResponse0 = record0 as OperationResponseRecord;
-                    result.Add(new Tuple<Guid, PQZStatus>(record.ObjectID.Value, opResponse0.Status));
+                    var opResponse = record as OperationResponseRecord;
+                    result.Add(new Tuple<Guid, PQZStatus>(record.ObjectID.Value, opResponse.Status));
                 }
             }
         }

@@ -202,6 +202,35 @@ namespace FENROBEX.ClientCoreModule.Tests
         }
 
         [Fact]
+        public async Task ServerThatTakesItsNewAddressButRefusesItsNewNameIsReachedAtTheNewAddress()
+        {
+            Server server = LoggedInServer();
+            server.HostName = "127.0.0.1";
+            var change = new ServerCommunicationChangedConfiguration
+            {
+                ServerKey = server.GetServerCompositeKey(), Group = ServerConfigurationGroup.ServerCommunication, ConnectionChanged = true,
+                UpdatedValues = Values(StandardConfigurationEnum.NameOfServer, "Substation A"),
+                OldConfigurations = Values(StandardConfigurationEnum.STD_SERVER_IS_ENABLE_HTTPS, false),
+            };
+            change.UpdatedValues.AddParamWithValue(StandardConfigurationEnum.STD_SERVER_IS_ENABLE_HTTPS, true);
+            change.UpdatedValues.AddParamWithValue(StandardConfigurationEnum.STD_SERVER_HTTPS_PORT, 8443);
+            // The server switches to HTTPS but refuses the name.
+            var answer = Values(StandardConfigurationEnum.STD_SERVER_IS_ENABLE_HTTPS, true);
+            answer.AddParamWithValue(StandardConfigurationEnum.STD_SERVER_HTTPS_PORT, 8443);
+            answer.Add(new ConfigurationParameterAndValue(StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.NameOfServer), PQZStatus.Failed));
+            var communication = new Recorded<ICommunicationService>((name, args) => Reply(new InstantConfigurationRecord(server.ID, answer)));
+            var data = new Recorded<IDataService>((name, args) =>
+                name == "GetServer" ? server : name == "UpdateServerURL" ? Task.FromResult(PQZStatus.OK) : (object)null);
+            var service = new ConfigurationService(null, communication.Object, null, data.Object, null);
+
+            var result = await service.UpdateServerConfigurationAsync(change);
+
+            Assert.Equal(PQZStatus.OK, result.ResponseStatus);
+            Assert.True(result.Response.Contains(StandardConfigurationEnum.NameOfServer));
+            Assert.Equal("https://127.0.0.1:8443/FENROBEX5", data.Calls.Single(c => c.Item1 == "UpdateServerURL").Item2[1]);
+        }
+
+        [Fact]
         public async Task ImageWhoseDownloadBreaksAfterTheFirstChunkIsNotGivenAsWhole()
         {
             // A 6 byte image comes in chunks; the connection is lost after the first 3 bytes.

@@ -155,9 +155,12 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                 }
 
-                // The client moves to the new address only when every parameter was accepted.
-                // Otherwise it keeps using the old URL, which still matches the server's state.
-                if (errorConfigurations.Count == 0 && connectionChanged)
+                // The client moves to the new address when the server accepted the settings the
+                // address is built from (see IsURLChanged), even if it rejected another parameter
+                // such as the server name. Otherwise it keeps using the old URL, which still
+                // matches the server's state.
+                if (connectionChanged && !errorConfigurations.Contains(StandardConfigurationEnum.STD_SERVER_IS_ENABLE_HTTPS)
+                    && !errorConfigurations.Contains(StandardConfigurationEnum.STD_SERVER_HTTPS_PORT) && !errorConfigurations.Contains(StandardConfigurationEnum.STD_SERVER_HTTP_PORT))
                 {
                     await _dataService.UpdateServerURL(server, newURL, credentials, sessionID);
                 }

@@ -1,13 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using FENROBEX.Client.CoreModule.Services;
+using FENROBEX.Client.CoreModule.Services.DataService;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguation;
 using FENROBEX.Client.Infrastructers.Enums;
 using FENROBEX.Client.Infrastructers.Enums.Upload;
+using FENROBEX.Client.Infrastructers.Events;
+using FENROBEX.Client.Infrastructers.Events.DataUpdatedEvent;
+using FENROBEX.Client.Infrastructers.Globals;
 using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.CommonUI.Data;
 using FENROBEX.Data.Common;
@@ -18,6 +24,7 @@ using FENROBEX.Data.Permissions.Enums;
 using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.Logging;
 using Xunit;
 
 namespace FENROBEX.ClientCoreModule.Tests
@@ -228,6 +235,33 @@ namespace FENROBEX.ClientCoreModule.Tests
             Assert.Equal(PQZStatus.OK, result.ResponseStatus);
             Assert.True(result.Response.Contains(StandardConfigurationEnum.NameOfServer));
             Assert.Equal("https://127.0.0.1:8443/FENROBEX5", data.Calls.Single(c => c.Item1 == "UpdateServerURL").Item2[1]);
+        }
+
+        [Fact]
+        public async Task ServerFromTheConfigurationFileThatIsOfflineIsAddedAndAnnounced()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml"), saved = FENROBEXClientGlobals.FENROBEXClientConfigFilePath;
+            var events = new EventAggregator();
+            var communication = new Recorded<ICommunicationService>((name, args) => name == "IdentifyRequestAsync"
+                ? Task.FromResult(FENROBEXResultStatusPair<IdentifyResponseObject>.GetErrorResult(PQZStatus.FAILED_TO_CONNECT)) : null);
+            var data = new DataService(events, communication.Object, new Recorded<ILoggerFacade>((name, args) => null).Object);
+            var announced = new List<BaseDataUpdatedEventArgs>();
+            events.GetEvent<ServerDataUpdatedEvent>().Subscribe(announced.Add);
+            FENROBEXClientGlobals.FENROBEXClientConfigFilePath = file;
+            try
+            {
+                var added = await data.AddRootServer(new ServerSettings(Guid.NewGuid(), URL, default(Credentials)), CancellationToken.None, true);
+
+                Assert.Equal(PQZStatus.SERVER_OFFLINE, added.ResponseStatus);
+                Assert.Equal(ConnectionState.ServerNotFound, data.GetAllRootServers().Single().ConnectionState);
+                Assert.Single(announced);
+            }
+            finally
+            {
+                events.GetEvent<ApplicationExitEvent>().Publish(null);
+                FENROBEXClientGlobals.FENROBEXClientConfigFilePath = saved;
+                File.Delete(file);
+            }
         }
 
         [Fact]

@@ -327,9 +327,10 @@ namespace FENROBEX.Client.CoreModule.Services.DataService
 
             ConfigurationParameterAndValueContainer resultData =new ConfigurationParameterAndValueContainer();
             resultData.AddParamWithValue(StandardConfigurationEnum.STD_SERVER_GUID, newServerSettings.ID.ToString());
-            // This reads the identify response even when identification failed for a server loaded
-            // from file.
-            resultData.AddParamWithValue(StandardConfigurationEnum.STD_PRODUCT_VERSION, identifyResp.Response.Response.ProductVersion.ToString());
+            // The product version is known only when identification succeeded; a server loaded
+            // from file may have been added without it.
+            if (identifyResp.ResponseStatus == PQZStatus.OK)
+                resultData.AddParamWithValue(StandardConfigurationEnum.STD_PRODUCT_VERSION, identifyResp.Response.Response.ProductVersion.ToString());
 
             if (newServer.ConnectionState == ConnectionState.LoggedIn)
             {

@@ -285,6 +285,30 @@ namespace FENROBEX.ClientCoreModule.Tests
         }
 
         [Fact]
+        public async Task EventAttachmentDownloadEndsWhenTheServerRefusesAChunk()
+        {
+            Server server = LoggedInServer();
+            var settings = new DownloadFileFromEventSettings(URL, Guid.NewGuid(), 7, "event7.cfg") { Stream = new MemoryStream() };
+            var reported = new List<Tuple<DownloadFileFromEventState, PQZStatus>>();
+            settings.Callback = (state, status, progress) => reported.Add(Tuple.Create(state, status));
+            var communication = new Recorded<ICommunicationService>((name, args) =>
+            {
+                if (((OperationRequestRecord)((FENROBEXRequest)args[0]).GetRecord(0)).OperationType == OperationType.GetFileSizeFromEvent)
+                    return Reply(new OperationResponseRecord(settings.CompID, OperationType.GetFileSizeFromEvent, PQZStatus.OK, Values(StandardConfigurationEnum.FILE_FRAGMENT_SIZE, 6L)));
+                // Ends a download that would ask for the refused chunk again and again.
+                if (reported.Count > 3)
+                    settings.CancellationTokenSource.Cancel();
+                return Reply(new ErrorRecord(settings.CompID, PQZStatus.RecordNotFound));
+            });
+            var download = new DownloadService(null, communication.Object, null, new Recorded<IDataService>((name, args) => server).Object);
+
+            await download.DownloadFileFromEvent(settings);
+
+            Assert.Equal(2, communication.Calls.Count);
+            Assert.Equal(new[] { Tuple.Create(DownloadFileFromEventState.Error, PQZStatus.RecordNotFound) }, reported);
+        }
+
+        [Fact]
         public void PQNZFilesListedBeforeTheirPQZFilesAreAValidUpload()
         {
             var upload = new UploadService(new EventAggregator(), null, null, Servers().Object);

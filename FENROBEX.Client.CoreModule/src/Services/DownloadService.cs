@@ -252,13 +252,13 @@ namespace FENROBEX.Client.CoreModule.Services
                     }
                     var fileResponse2 = await _communicationService.RequestAsync(request, downloadFileFromEventSettings.ServerUrl, downloadFileFromEventSettings.CancellationTokenSource.Token);
                     // fileOffset is passed by ref so the parse step advances the loop. When
-                    // ParseFileResponse reports an error it returns without moving the offset, so
-                    // the loop goes on and asks for the same chunk again.
-                    ParseFileResponse(fileResponse2, downloadFileFromEventSettings, fileSize, ref fileOffset);
+                    // ParseFileResponse has reported an error, the download ends here.
+                    if (!ParseFileResponse(fileResponse2, downloadFileFromEventSettings, fileSize, ref fileOffset))
+                        return;
 
                 } while (fileOffset < fileSize);
-                // Completed is sent after the loop even when an error or cancellation was reported
-                // for the last chunk, so callers may get an Error callback followed by Completed.
+                // Completed is sent after the loop even when cancellation was reported after the
+                // last chunk was written, so callers may get an Error callback followed by Completed.
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Completed, PQZStatus.OK, 100f);
             }
             catch (Exception ex)
@@ -271,20 +271,20 @@ namespace FENROBEX.Client.CoreModule.Services
         /// <summary>
         /// Handles one event-attachment chunk: checks cancellation and response status, writes the
         /// blob to the settings stream and advances fileOffset. Every failure is signalled by
-        /// callback, not by exception or return value.
+        /// callback and returns false.
         /// </summary>
-        private void ParseFileResponse(FENROBEXResultStatusPair<FENROBEXResponse> fileResponse, DownloadFileFromEventSettings downloadFileFromEventSettings, long fileSize, ref long fileOffset)
+        private bool ParseFileResponse(FENROBEXResultStatusPair<FENROBEXResponse> fileResponse, DownloadFileFromEventSettings downloadFileFromEventSettings, long fileSize, ref long fileOffset)
         {
             if (downloadFileFromEventSettings.CancellationTokenSource.IsCancellationRequested)
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, PQZStatus.CancelationRequested, double.NaN);
-                return;
+                return false;
             }
 
             if (fileResponse.ResponseStatus != PQZStatus.OK)
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, fileResponse.ResponseStatus, double.NaN);
-                return;
+                return false;
             }
 
             var responseRecord = fileResponse.Response.GetRecord(0);
@@ -293,14 +293,14 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 var errorRecord = responseRecord as FENROBEX.Data.RecordsContainer.Records.ErrorRecord;
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, errorRecord.Status, double.NaN);
-                return;
+                return false;
             }
 
             var operationResponseRecord = responseRecord as OperationResponseRecord;
             if ((operationResponseRecord == null) || (operationResponseRecord.OperationConfigurationResult == null))
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, PQZStatus.RecordNotFound, double.NaN);
-                return;
+                return false;
             }
 
             var resultConfigurationResult = operationResponseRecord.OperationConfigurationResult;
@@ -309,7 +309,7 @@ namespace FENROBEX.Client.CoreModule.Services
             if (dataContainer == null)
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, PQZStatus.RecordNotFound, double.NaN);
-                return;
+                return false;
             }
 
             var buff = new byte[dataContainer.Count];
@@ -338,6 +338,7 @@ namespace FENROBEX.Client.CoreModule.Services
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, PQZStatus.CancelationRequested, double.NaN);
             }
+            return true;
         }
 
         public async Task<Tuple<Stream, PQZStatus>> DownloadTaskAttachment(ServerCompositeKey serverKey, string filePath, long fileSize, long resultID, Guid taskID, CancellationToken ct, Action<double, PQZStatus> progressCallback)

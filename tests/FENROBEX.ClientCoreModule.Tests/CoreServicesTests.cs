@@ -309,6 +309,22 @@ namespace FENROBEX.ClientCoreModule.Tests
         }
 
         [Fact]
+        public async Task EventAttachmentWhoseSizeTheServerRefusesIsReportedAsNotFound()
+        {
+            Server server = LoggedInServer();
+            var settings = new DownloadFileFromEventSettings(URL, Guid.NewGuid(), 7, "event7.cfg") { Stream = new MemoryStream() };
+            var reported = new List<Tuple<DownloadFileFromEventState, PQZStatus>>();
+            settings.Callback = (state, status, progress) => reported.Add(Tuple.Create(state, status));
+            var communication = new Recorded<ICommunicationService>((name, args) => Reply(new ErrorRecord(settings.CompID, PQZStatus.RecordNotFound)));
+            var logger = new Recorded<ILoggerFacade>((name, args) => null).Object;
+            var download = new DownloadService(null, communication.Object, logger, new Recorded<IDataService>((name, args) => server).Object);
+
+            await download.DownloadFileFromEvent(settings);
+
+            Assert.Equal(new[] { Tuple.Create(DownloadFileFromEventState.Error, PQZStatus.RecordNotFound) }, reported);
+        }
+
+        [Fact]
         public void PQNZFilesListedBeforeTheirPQZFilesAreAValidUpload()
         {
             var upload = new UploadService(new EventAggregator(), null, null, Servers().Object);

@@ -220,10 +220,9 @@ namespace FENROBEX.Client.CoreModule.Services
                 _logger.Log($"DownloadService.DownloadFileFromEvent: failed to get file size from the server", Category.Debug, Priority.Medium);
                 return;
             }
-            // Assumes the first record is an OperationResponseRecord; an error record here yields
-            // a null reference that is not caught, because the try block starts below.
+            // An error record instead of an OperationResponseRecord is reported like a missing size.
             var sizeRequestResult = (fileResponse.Response.GetRecord(0) as OperationResponseRecord);
-            if (!sizeRequestResult.OperationConfigurationResult.TryGetConfigurationValue<long>(StandardConfigurationEnum.FILE_FRAGMENT_SIZE, out fileSize))
+            if (sizeRequestResult == null || !sizeRequestResult.OperationConfigurationResult.TryGetConfigurationValue<long>(StandardConfigurationEnum.FILE_FRAGMENT_SIZE, out fileSize))
             {
                 downloadFileFromEventSettings.Callback(DownloadFileFromEventState.Error, PQZStatus.RecordNotFound, double.NaN);
                 _logger.Log($"DownloadService.DownloadFileFromEvent: FILE_FRAGMENT_SIZE does not exist", Category.Debug, Priority.Medium);

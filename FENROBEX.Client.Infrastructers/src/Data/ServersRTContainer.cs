@@ -24,8 +24,8 @@ namespace FENROBEX.Client.Infrastructers.Data
             try
             {
                 ServerRTContainer server = null;
-                // Only the map lookup and insert are locked; the per-server container is used
-                // outside the lock.
+                // The add is made under the lock, so a remover cannot drop the server entry
+                // between the lookup and the add.
                 lock (_lock)
                 {
                     if (_serversMap.TryGetValue(url, out server) == false)
@@ -33,10 +33,10 @@ namespace FENROBEX.Client.Infrastructers.Data
                         server = new ServerRTContainer(url);
                         _serversMap[url] = server;
                     }
+                    // Any exception from adding is swallowed, so a failed add leaves the caller
+                    // unaware.
+                    server.AddParameter(component, param);
                 }
-                // Any exception from adding is swallowed, so a failed add leaves the caller
-                // unaware.
-                server.AddParameter(component, param);
             }
             catch (Exception) { }
         }
@@ -52,14 +52,14 @@ namespace FENROBEX.Client.Infrastructers.Data
                     {
                         return;
                     }
-                }
-                server.RemoveComponent(component);
+                    server.RemoveComponent(component);
 
-                // A server left with no components is dropped so it no longer shows up in the
-                // per-server list.
-                if (server.IsEmpty())
-                {
-                    _serversMap.Remove(url);
+                    // A server left with no components is dropped so it no longer shows up in the
+                    // per-server list.
+                    if (server.IsEmpty())
+                    {
+                        _serversMap.Remove(url);
+                    }
                 }
             }
             catch (Exception) { }
@@ -75,12 +75,12 @@ namespace FENROBEX.Client.Infrastructers.Data
                     {
                         return;
                     }
-                }
-                server.RemoveParameter(component, param);
+                    server.RemoveParameter(component, param);
 
-                if (server.IsEmpty())
-                {
-                    _serversMap.Remove(url);
+                    if (server.IsEmpty())
+                    {
+                        _serversMap.Remove(url);
+                    }
                 }
             }
             catch (Exception) { }
@@ -132,20 +132,20 @@ namespace FENROBEX.Client.Infrastructers.Data
                     server = new ServerRTContainer(rootURL);
                     _serversMap[rootURL] = server;
                 }
+                HashSet<MeasurementParameterBase> parameterToRequestContainer = null;
+                // An empty or null request list is passed on as null rather than as an empty set.
+                if ((parameterToRequest != null) && (parameterToRequest.Count() > 0))
+                {
+                    parameterToRequestContainer = new HashSet<MeasurementParameterBase>(parameterToRequest);
+                }
+                var returnRequest = server.ResetParameters(componentID, parameterToRequestContainer);
+                // A reset that leaves the server empty removes its entry, as the remove methods do.
+                if (server.IsEmpty())
+                {
+                    _serversMap.Remove(rootURL);
+                }
+                return returnRequest;
             }
-            HashSet<MeasurementParameterBase> parameterToRequestContainer = null;
-            // An empty or null request list is passed on as null rather than as an empty set.
-            if ((parameterToRequest != null) && (parameterToRequest.Count() > 0))
-            {
-                parameterToRequestContainer = new HashSet<MeasurementParameterBase>(parameterToRequest);
-            }
-            var returnRequest = server.ResetParameters(componentID, parameterToRequestContainer);
-            // A reset that leaves the server empty removes its entry, as the remove methods do.
-            if (server.IsEmpty())
-            {
-                _serversMap.Remove(rootURL);
-            }
-            return returnRequest;
         }
     }
 }

@@ -263,7 +263,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
             switch (_quantityFilter)
             {
                 case AvailableParameterQuantityFilter.MinMaxAvg:
-                    if (parameter.Quantity == QuantityEnum.QMIN || parameter.Quantity == QuantityEnum.QAVG)
+                    if (parameter.Quantity == QuantityEnum.QMIN || parameter.Quantity == QuantityEnum.QMAX || parameter.Quantity == QuantityEnum.QAVG)
                     {
                         return true;
                     }
@@ -289,7 +289,7 @@ namespace FENROBEX.Client.Infrastructers.Data.Parameters
                     }
                     break;
                 case AvailableParameterQuantityFilter.MinMaxAvgSum:
-                    if (parameter.Quantity == QuantityEnum.QMIN || parameter.Quantity == QuantityEnum.QAVG || parameter.Quantity == QuantityEnum.QSUM)
+                    if (parameter.Quantity == QuantityEnum.QMIN || parameter.Quantity == QuantityEnum.QMAX || parameter.Quantity == QuantityEnum.QAVG || parameter.Quantity == QuantityEnum.QSUM)
                     {
                         return true;
                     }

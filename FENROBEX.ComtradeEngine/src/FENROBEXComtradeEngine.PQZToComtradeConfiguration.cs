@@ -634,9 +634,8 @@ namespace FENROBEX.ComtradeEngine
                     }
 
                     configurationAndData.DigitalSignals.Add(digitalChannel);
-                    // NumberOfChannels is not recomputed after digital channels are added, so it
-                    // still holds the analogue-only count set above.
                     configurationAndData.NumberOfDigitalChannels++;
+                    configurationAndData.NumberOfChannels = configurationAndData.AnalogueSignals.Count + configurationAndData.DigitalSignals.Count;
 
                     counter++;
                 }

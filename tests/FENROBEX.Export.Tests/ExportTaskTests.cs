@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using FENROBEX.AddOn.HostView.Tasks;
 using FENROBEX.ComtradeEngine;
+using FENROBEX.ComtradeEngine.Emuns;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
@@ -182,6 +184,28 @@ namespace FENROBEX.Export.Tests
                 Assert.InRange(channels[channel][8] - original[channel][8], -0.1f, 0.1f);
             }
             Assert.InRange(channels[0][8], 324.9f, 325.1f);
+        }
+
+        [Fact]
+        public void ComtradeChannelCountTakesInTheRequestedDigitalChannels()
+        {
+            // A configuration of one voltage channel and a map with digital input 9; the export asks for both.
+            var conf = new ConfigurationParameterAndValueContainer();
+            conf.Add(new ChannelConfiguration(StandardConfigurationEnum.STD_TAG, FENROBEXType.INT1, 1), new FENROBEXValue<byte>((byte)TagConfigEnum.V1N, FENROBEXType.INT1));
+            var record = new BaseConfigurationRecord(Component, Start, Start + PQZTimeSpan.FromHours(1), new Dictionary<PQZDateTime, ConfigurationParameterAndValueContainer> { { Start, conf } });
+            var mapping = new SystemElectricalMappingByTime();
+            mapping.ChannelTypeMapping[9] = new ChannelTypesSortedByTime();
+            mapping.ChannelTypeMapping[9].Add(new ChannelTypeAndTimes(ChannelTypeEnum.DigitalInput, PQZDateTime.MinValue.TicksTelroLor, PQZDateTime.MaxValue.TicksTelroLor));
+            Type type = typeof(FENROBEXComtradeEngine).Assembly.GetType("FENROBEX.ComtradeEngine.COMTRADEParsedConfAndData");
+            object data = Activator.CreateInstance(type);
+            ((List<ComtradeSignalsTags>)type.GetProperty("RequestedSignalsTags").GetValue(data)).Add(ComtradeSignalsTags.UL1E);
+            ((List<uint>)type.GetProperty("RequestedDigitalChannels").GetValue(data)).Add(9);
+
+            var args = new object[] { record, mapping, data };
+            typeof(FENROBEXComtradeEngine).GetMethod("ConvertPQZConfRecToComtradeConf", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new FENROBEXComtradeEngine(), args);
+            Assert.Equal(1, type.GetProperty("NumberOfAnalogueChannels").GetValue(args[2]));
+            Assert.Equal(1, type.GetProperty("NumberOfDigitalChannels").GetValue(args[2]));
+            Assert.Equal(2, type.GetProperty("NumberOfChannels").GetValue(args[2]));
         }
 
         private static List<string> RunTask(string addOnCode, ConfigurationParameterAndValueContainer configuration, Func<FENROBEXRecordBase, FENROBEXRecordBase> answer = null)

@@ -50,9 +50,9 @@ namespace FENROBEX.Client.Infrastructers.Converters
                 case FENROBEXType.INT4:
                     return (baseValue as FENROBEXValue<int>).Value;
 
-                // uint_ is read here as FENROBEXValue<long>, so the value must be stored as long
-                // for this cast to succeed.
                 case FENROBEXType.UINT4:
+                    return (baseValue as FENROBEXValue<uint>).Value;
+
                 case FENROBEXType.INT8:
                     return (baseValue as FENROBEXValue<long>).Value;
 

@@ -1,14 +1,27 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
+using FENROBEX.Client.Infrastructers.Data.Configurations.DataSourceConfiguation;
+using FENROBEX.Client.Infrastructers.Enums;
+using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.Client.SystemModule.Services;
 using FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups;
+using FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save;
+using FENROBEX.Client.SystemModule.ViewModules.TOUViewModels;
 using FENROBEX.ClientSetup.Tests;
 using FENROBEX.CommonUI.Commands;
+using FENROBEX.CommonUI.Data;
+using FENROBEX.CommonUI.Enums;
 using FENROBEX.Data.Common;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Network.Certificate;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
@@ -62,6 +75,35 @@ namespace FENROBEX.ClientSystem.Tests
             reply.SetResult(PQZStatus.OK);
             Assert.True(test.CanExecute(null));
             Assert.Equal(page, email.VisualState);
+        }
+
+        /// <summary>The save dialog on the configuration the server (or its billing handler) answered with
+        /// <paramref name="answer"/>.</summary>
+        private SaveConfigurationViewModel Save(ChangedConfigurationsBase changes, object answer)
+        {
+            _services[typeof(IConfigurationService)] = new Answering<IConfigurationService>((name, args) => name == "UpdateServerConfigurationAsync" ? answer : null).Object;
+            _services[typeof(ISystemService)] = new Answering<ISystemService>((name, args) => name == "SaveOrUpdateTOUConfiguration" ? answer : null).Object;
+            var save = new SaveConfigurationViewModel(changes, false, false);
+            save.OKCommand.Execute();
+            return save;
+        }
+
+        private static void AssertTheDialogOffersTryAgainAndClose(SaveConfigurationViewModel save)
+        {
+            Assert.Equal(WizardVisualState.TryAgain, save.VisualState);
+            Assert.True(save.CancelCommand.CanExecute());
+            Assert.True(save.OKCommand.CanExecute());
+        }
+
+        [Fact]
+        public void AServerConfigurationTheServerRefusesCanBeSavedAgainOrClosed()
+        {
+            var changes = new ServerChangedConfiguration { ServerKey = new ServerCompositeKey("net.pipe://localhost/FENROBEX5Local", Guid.NewGuid()), Group = ServerConfigurationGroup.General };
+            var rejected = new ConfigurationParameterAndValueContainer();
+            rejected.AddParamWithValue(StandardConfigurationEnum.NameOfServer, "Substation 1");
+
+            AssertTheDialogOffersTryAgainAndClose(Save(changes, Task.FromResult(FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(PQZStatus.Failed))));
+            AssertTheDialogOffersTryAgainAndClose(Save(changes, Task.FromResult(new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(rejected, PQZStatus.OK))));
         }
     }
 }

@@ -706,14 +706,23 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
         {
           if (res.Response != null && res.Response.Count > 0)
           {
-            // Returned errors set ProblemOccured but leave the dialog open.
+            // Returned errors set ProblemOccured but leave the dialog open for another try.
             Result = SaveConfigurationResultState.ProblemOccured;
+            this.VisualState = WizardVisualState.TryAgain;
+            this.NotificationMessage = PQZStatus.ErrorInSomeConfigurations.Description();
+            this.InvalidateCommands();
           }
           else
           {
             Result = SaveConfigurationResultState.OK;
             Close();
           }
+        }
+        else
+        {
+          this.VisualState = WizardVisualState.TryAgain;
+          this.NotificationMessage = res.ResponseStatus.Description();
+          this.InvalidateCommands();
         }
       }
       catch (Exception ex)

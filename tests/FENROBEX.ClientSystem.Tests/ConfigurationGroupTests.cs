@@ -36,6 +36,7 @@ namespace FENROBEX.ClientSystem.Tests
     {
         private readonly Dictionary<Type, object> _services = new Dictionary<Type, object> { { typeof(IEventAggregator), new EventAggregator() } };
         private readonly IServiceLocator _previous;
+        private readonly Shell _shell;
 
         /// <summary>The shell's MEF container as the groups ask it for their services.</summary>
         private class Shell : ServiceLocatorImplBase
@@ -49,8 +50,8 @@ namespace FENROBEX.ClientSystem.Tests
         public ConfigurationGroupTests()
         {
             try { _previous = ServiceLocator.Current; } catch (InvalidOperationException) { }
-            var shell = new Shell(_services);
-            ServiceLocator.SetLocatorProvider(() => shell);
+            _shell = new Shell(_services);
+            ServiceLocator.SetLocatorProvider(() => _shell);
         }
 
         public void Dispose()
@@ -104,6 +105,18 @@ namespace FENROBEX.ClientSystem.Tests
 
             AssertTheDialogOffersTryAgainAndClose(Save(changes, Task.FromResult(FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>.GetErrorResult(PQZStatus.Failed))));
             AssertTheDialogOffersTryAgainAndClose(Save(changes, Task.FromResult(new FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>(rejected, PQZStatus.OK))));
+        }
+
+        [Fact]
+        public void ABillingCalendarTheServerRefusesCanBeSavedAgainOrClosed()
+        {
+            var billing = TOUTests.Billing(out TOUMainViewModel tou);
+            TOUTests.AddSeason(tou, "Summer", 6, 9);
+            // TOUTests' first use puts its own container in place.
+            ServiceLocator.SetLocatorProvider(() => _shell);
+
+            // The answer of a server without the energy module's licence (see SystemServiceTests).
+            AssertTheDialogOffersTryAgainAndClose(Save(billing.GetUpdatedValues(), Task.FromResult(PQZStatus.PQZERR_Commands_LicenseNotSupportControl)));
         }
     }
 }

@@ -667,6 +667,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups.Save
           if (resp != PQZStatus.OK)
           {
             res = SaveConfigurationResultState.ProblemOccured;
+            this.VisualState = WizardVisualState.TryAgain;
+            this.NotificationMessage = resp.Description();
+            this.InvalidateCommands();
             break;
           }
           else

@@ -118,5 +118,21 @@ namespace FENROBEX.ClientSystem.Tests
             // The answer of a server without the energy module's licence (see SystemServiceTests).
             AssertTheDialogOffersTryAgainAndClose(Save(billing.GetUpdatedValues(), Task.FromResult(PQZStatus.PQZERR_Commands_LicenseNotSupportControl)));
         }
+
+        [Fact]
+        public void UnlinkingServersTheServerRefusesIsShownAsAFailure()
+        {
+            Tuple<PQZStatus, string> shown = null;
+            Action<object[], Func<object, CancellationToken, Action<string, double>, Tuple<PQZStatus, string>>, string, string, bool> dialog =
+                (data, unlink, message, title, closeOnSuccess) => shown = unlink(data, CancellationToken.None, (text, progress) => { });
+            _services[typeof(IDialogController)] = new Answering<IDialogController>((name, args) => name == "get_OpendDialogCommand" ? dialog : null).Object;
+            _services[typeof(IConfigurationService)] = new Answering<IConfigurationService>((name, args) => name == "DeleteSecondaryServer" ? (object)PQZStatus.Failed : null).Object;
+            var secondary = new SecondaryServersConfigurationViewModel(new BaseDataSourceConfiguration(), Dispatcher.CurrentDispatcher);
+            secondary.DependencyServers.Add(new SecondaryServerViewModel(new ServerCompositeKey("net.pipe://localhost/FENROBEX5Local", Guid.NewGuid()), "Substation 2") { IsSelected = true });
+
+            ((RelayCommand)secondary.Commands.Last()).Execute();
+
+            Assert.Equal(PQZStatus.Failed, shown.Item1);
+        }
     }
 }

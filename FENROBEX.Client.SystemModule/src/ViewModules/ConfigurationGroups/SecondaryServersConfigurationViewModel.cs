@@ -175,17 +175,23 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
 
             try
             {
+                var status = PQZStatus.OK;
                 foreach (var server in servers)
                 {
                     // Each successful delete starts its own reload, so deleting three servers can
-                    // start up to three reloads.
-                    if (_service.DeleteSecondaryServer(server.ServerKey) == PQZStatus.OK)
+                    // start up to three reloads. A refused delete is reported once all are tried.
+                    var deleted = _service.DeleteSecondaryServer(server.ServerKey);
+                    if (deleted == PQZStatus.OK)
                     {
                         Task.Run(async () => { await LoadConfigurations(); });
                     }
+                    else
+                    {
+                        status = deleted;
+                    }
                 }
 
-                return new Tuple<PQZStatus, string>(PQZStatus.OK, TranslationManager.Instance.TranslateOrSetDefault("Setup_ServerConfigurations_DeleteSecondaryServers", "Servers are deleted"));
+                return new Tuple<PQZStatus, string>(status, status == PQZStatus.OK ? TranslationManager.Instance.TranslateOrSetDefault("Setup_ServerConfigurations_DeleteSecondaryServers", "Servers are deleted") : status.Description());
             }
             catch (Exception ex)
             {

@@ -134,5 +134,22 @@ namespace FENROBEX.ClientSystem.Tests
 
             Assert.Equal(PQZStatus.Failed, shown.Item1);
         }
+
+        [Fact]
+        public void ClearingTheCertificateWhitelistSendsItsCertificatesForDeletion()
+        {
+            var server = new Client.Infrastructers.Data.Server(Guid.NewGuid(), "net.pipe://localhost/FENROBEX5Local", new Credentials());
+            _services[typeof(IConfigurationService)] = new Answering<IConfigurationService>((name, args) => name == "GetServer" ? server : null).Object;
+            var communication = new ServerCommunicationViewModule(new BaseDataSourceConfiguration { ServerKey = server.GetServerCompositeKey() }, Dispatcher.CurrentDispatcher);
+            communication.ServerCertificates.Add(new CertificateObj("Client A", "A1B2"));
+            communication.ServerCertificates.Add(new CertificateObj("Client B", "C3D4"));
+            communication.ApplyNewValues(new ConfigurationParameterBase[0]);
+
+            communication.ClearWhiteListCommand.Execute(null);
+
+            var sent = (ServerCommunicationChangedConfiguration)communication.GetUpdatedValues();
+            Assert.Equal(2, sent.DeletedCertificates.Count);
+            Assert.Empty(sent.NewCertificates);
+        }
     }
 }

@@ -132,8 +132,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                     try
                     {
                         // Clear raises a Reset action, which the collection handler does not
-                        // record, so the flag is set here; cleared items are not added to the
-                        // deleted set.
+                        // record, so the cleared items are added to the deleted set and the flag
+                        // is set here.
+                        _deletedCertificates.UnionWith(ServerCertificates);
                         ServerCertificates.Clear();
                         _certificatesChanged = true;
                     }

@@ -351,6 +351,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
                             VisualState = WizardVisualState.Error;
                             NotificationMessage = errorRecord.Status.ToString();
                             Result = errorRecord.Status;
+                            break;
                         }
                         else if (record is OperationResponseRecord)
                         {

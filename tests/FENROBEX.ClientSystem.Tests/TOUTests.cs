@@ -7,9 +7,12 @@ using System.Windows.Threading;
 using FENROBEX.Client.Infrastructers.Data;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
 using FENROBEX.Client.SystemModule.Controllers;
+using FENROBEX.Client.SystemModule.Data.TOU;
 using FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups;
 using FENROBEX.Client.SystemModule.ViewModules.TOUViewModels;
 using FENROBEX.Data.TOU;
+using FENROBEX.Data.TOU.Enums;
+using FENROBEX.Data.TOU.Item;
 using FENROBEX.Data.TOU.Utils.XMLStreamer;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
@@ -112,6 +115,20 @@ namespace FENROBEX.ClientSystem.Tests
             AddSeason(tou, "Autumn", 9, 11);
 
             Assert.True(billing.HasInvalidValues());
+        }
+
+        [Fact]
+        public void AWorkDayOrWeekendDaySetShowsThePartsStoredForItsOwnDays()
+        {
+            var dataModel = new DataModel(new TOUConfigurationData("Tariff A"));
+            var template = new DailyGroupData(DayType.Monday);
+            var peak = new DayPartData(new HoursAndMinutesData(8, 0), new HoursAndMinutesData(20, 0), TariffData.Empty);
+            var offPeak = new DayPartData(new HoursAndMinutesData(0, 0), new HoursAndMinutesData(8, 0), TariffData.Empty);
+            new DaySetViewModel(dataModel, template, WeekDays.WorkDay, true, null).DayParts = new List<DayPartData> { peak };
+            new DaySetViewModel(dataModel, template, WeekDays.Weekend, true, null).DayParts = new List<DayPartData> { offPeak };
+
+            Assert.Equal(new[] { peak }, new DaySetViewModel(dataModel, template, WeekDays.WorkDay, true, null).DayParts);
+            Assert.Equal(new[] { offPeak }, new DaySetViewModel(dataModel, template, WeekDays.Weekend, true, null).DayParts);
         }
     }
 }

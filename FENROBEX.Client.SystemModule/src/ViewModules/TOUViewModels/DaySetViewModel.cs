@@ -119,13 +119,13 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                     }
                     break;
                 case WeekDays.WeekDay:
-                case WeekDays.Weekend:
+                case WeekDays.WorkDay:
                     foreach (var dayPart in templateData.DayCollection[0].DayPartCollection)
                     {
                         retVal.Add(dayPart);
                     }
                     break;
-                case WeekDays.WorkDay:
+                case WeekDays.Weekend:
                     foreach (var dayPart in templateData.DayCollection[5].DayPartCollection)
                     {
                         retVal.Add(dayPart);

@@ -35,8 +35,9 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels.Overview
             // Tariff.Color must be a string that ColorConverter can parse, otherwise this throws.
             Fill = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_DayPartData.Tariff.Color));
 
-            // Time labels are only built for the day preview; in other views they stay null.
-            if (calendarPreviewType == CalendarPreviewType.Day)
+            // Time labels are only built for the day preview's large items; in other views they
+            // stay null.
+            if (calendarPreviewType == CalendarPreviewType.LargeDayItem)
             {
                 StartTime = BuildTimingString(start.Hours, start.Minutes);
                 EndTime = BuildTimingString(end.Hours, end.Minutes);

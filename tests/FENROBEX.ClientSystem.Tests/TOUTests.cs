@@ -130,5 +130,25 @@ namespace FENROBEX.ClientSystem.Tests
             Assert.Equal(new[] { peak }, new DaySetViewModel(dataModel, template, WeekDays.WorkDay, true, null).DayParts);
             Assert.Equal(new[] { offPeak }, new DaySetViewModel(dataModel, template, WeekDays.Weekend, true, null).DayParts);
         }
+
+        [Fact]
+        public void ATariffStaysInvalidWhileAnyOfItsPricesHasAnInvalidDate()
+        {
+            var data = new TOUConfigurationData("Tariff A") { TouConfigurationID = Guid.NewGuid() };
+            data.TariffCollection.Add(new TariffData(1, "Peak", "#FF00008B") { PriceList = new List<PriceData> { new PriceData(), new PriceData() } });
+            var tou = new TOUMainViewModel(data, null, null, true);
+            var tariff = tou.TariffsVM.TariffList.Single();
+            var prices = tariff.PriceList.ToList();
+            prices[0].StartDate = new DateTime(1900, 1, 1);
+            prices[1].StartDate = new DateTime(1900, 2, 1);
+
+            prices[0].StartDate = new DateTime(2024, 1, 1);
+
+            Assert.False(tariff.IsValid);
+            Assert.Single(tou.TarrifErrorList);
+            prices[1].StartDate = new DateTime(2024, 2, 1);
+            Assert.True(tariff.IsValid);
+            Assert.Empty(tou.TarrifErrorList);
+        }
     }
 }

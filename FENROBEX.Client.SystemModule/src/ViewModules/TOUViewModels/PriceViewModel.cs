@@ -2,6 +2,7 @@ using Microsoft.Practices.Prism.ViewModel;
 using FENROBEX.Data.TOU.Item;
 using FENROBEX.Translator;
 using System;
+using System.Linq;
 
 namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
 {
@@ -74,14 +75,15 @@ namespace FENROBEX.Client.SystemModule.ViewModules.TOUViewModels
                 }
                 else
                 {
-                    // The tariff only becomes valid again when it has a name, so an empty name
-                    // stays invalid.
-                    if (!string.IsNullOrEmpty(_parent.Name))
+                    // The tariff only becomes valid again when it has a name and no other row
+                    // holds an out-of-range date; until then it keeps the shared error entry.
+                    bool otherRowInvalid = _parent.PriceList.Any(p => p != this && (p.StartDate < new DateTime(1970, 1, 1) || p.StartDate > new DateTime(2100, 1, 1)));
+                    if (!otherRowInvalid && !string.IsNullOrEmpty(_parent.Name))
                     {
                         this._parent.IsValid = true;
                     }
                     _touMainVM.IsConfigurationChanged = true;
-                    if (_touMainVM.TarrifErrorList.Contains($"{_parent.Name}: " + TranslationManager.Instance.TranslateOrSetDefault("System_DateInvalid", "Invalid Start Date")))
+                    if (!otherRowInvalid && _touMainVM.TarrifErrorList.Contains($"{_parent.Name}: " + TranslationManager.Instance.TranslateOrSetDefault("System_DateInvalid", "Invalid Start Date")))
                         _touMainVM.TarrifErrorList.Remove($"{_parent.Name}: " + TranslationManager.Instance.TranslateOrSetDefault("System_DateInvalid", "Invalid Start Date"));
                 }
                 this._priceData.EffectiveStartDate = value;

@@ -32,6 +32,7 @@ namespace FENROBEX.CommonReport
             };
             failData.Formatting.BackColor = Color.White;
             failData.Formatting.ForeColor = Color.IndianRed;
+            this.RuleTypeToRuleFormatMap.Add(FormatRuleType.ResultRule, failData);
         }
     }
 }

@@ -52,6 +52,19 @@ namespace FENROBEX.Reports.Tests
         }
 
         [Fact]
+        public void FailRowRuleIsKeptUnderTheResultRule()
+        {
+            Type type = typeof(FENROBEX.CommonReport.StyleTypeEnum).Assembly.GetType("FENROBEX.CommonReport.FormatRuleCollection");
+            object rules = Activator.CreateInstance(type);
+            type.GetMethod("AddRuleType").Invoke(rules, null);
+
+            var map = (System.Collections.IDictionary)type.GetProperty("RuleTypeToRuleFormatMap").GetValue(rules);
+            Assert.Equal("ResultRule", map.Keys.Cast<object>().Single().ToString());
+            object rule = map.Values.Cast<object>().Single();
+            Assert.Equal("[Pass(100%)] = 0", rule.GetType().GetProperty("Condition").GetValue(rule));
+        }
+
+        [Fact]
         public void PeriodWithoutDataGivesTheNoDataReport()
         {
             var server = new ComplianceServer { Measurements = new float[0] };

@@ -42,8 +42,9 @@ namespace FENROBEX.Client.Infrastructers.Converters
         }
 
         /// <summary>
-        /// A true value chooses the type named by the parameter. False, a non-bool or an unknown
-        /// parameter gives ByPhase, so unchecking the Total box selects ByPhase.
+        /// A true value chooses the type named by the parameter. A non-bool or an unknown parameter
+        /// gives ByPhase. False leaves the source unchanged, so the button unchecked by the user's
+        /// new choice does not overwrite it.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -65,6 +66,10 @@ namespace FENROBEX.Client.Infrastructers.Converters
                     {
                         calcMode = ILCalcTypeEnum.ByPhase;
                     }
+                }
+                else
+                {
+                    return Binding.DoNothing;
                 }
             }
 

@@ -22,6 +22,8 @@ using FENROBEX.Data.Common;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Network.Certificate;
+using FENROBEX.Data.RecordsContainer;
+using FENROBEX.Data.RecordsContainer.Records;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
@@ -144,12 +146,24 @@ namespace FENROBEX.ClientSystem.Tests
             communication.ServerCertificates.Add(new CertificateObj("Client A", "A1B2"));
             communication.ServerCertificates.Add(new CertificateObj("Client B", "C3D4"));
             communication.ApplyNewValues(new ConfigurationParameterBase[0]);
+            communication.CleanSSHFingerprints = true;
 
             communication.ClearWhiteListCommand.Execute(null);
 
             var sent = (ServerCommunicationChangedConfiguration)communication.GetUpdatedValues();
             Assert.Equal(2, sent.DeletedCertificates.Count);
             Assert.Empty(sent.NewCertificates);
+            // The client's configuration service sends both the fingerprint clear and the deletion to the server.
+            FENROBEXRequest request = null;
+            var communicationService = new Answering<ICommunicationService>((name, args) =>
+            {
+                request = (FENROBEXRequest)args[0];
+                return Task.FromResult(new FENROBEXResultStatusPair<FENROBEXResponse>(new FENROBEXResponse(), PQZStatus.OK));
+            });
+            var data = new Answering<IDataService>((name, args) => name == "GetServer" ? server : (object)Task.CompletedTask);
+            new Client.CoreModule.Services.ConfigurationService(null, communicationService.Object, null, data.Object, null).UpdateServerConfigurationAsync(sent).Wait();
+            Assert.Contains(request.GetRecords(), r => r is SetInstantConfigurationRecord s && s.ConfigurationParameters.Contains(StandardConfigurationEnum.STD_SSH_FINGERPRINTS));
+            Assert.Contains(request.GetRecords(), r => r is OperationRequestRecord o && o.OperationType == OperationType.DeleteCertificateAvailableToClients);
         }
     }
 }

@@ -82,6 +82,12 @@ namespace FENROBEX.Client.CoreModule.Services
                                 SetInstantConfigurationRecord communcationSettingRecord = new SetInstantConfigurationRecord(server.ID, serverConfiguration.UpdatedValues);
                                 request.AddRecord(communcationSettingRecord);
                             }
+                            // Settings changed without a connection change, such as clearing the
+                            // stored SSH fingerprints, are sent as they are.
+                            else if (comConfiguration.UpdatedValues != null && !comConfiguration.UpdatedValues.Contains(StandardConfigurationEnum.NameOfServer))
+                            {
+                                request.AddRecord(new SetInstantConfigurationRecord(server.ID, serverConfiguration.UpdatedValues));
+                            }
 
                             if (comConfiguration.NewCertificates != null)
                             {

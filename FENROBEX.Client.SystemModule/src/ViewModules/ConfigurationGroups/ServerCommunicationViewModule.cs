@@ -721,7 +721,7 @@ namespace FENROBEX.Client.SystemModule.ViewModules.ConfigurationGroups
         /// </summary>
         public override ChangedConfigurationsBase GetUpdatedValues()
         {
-            var res = new ServerCommunicationChangedConfiguration() { ServerKey = base.Configuration.ServerKey, Group = ServerConfigurationGroup.REMOTE_CONNECTION };
+            var res = new ServerCommunicationChangedConfiguration() { ServerKey = base.Configuration.ServerKey, Group = ServerConfigurationGroup.ServerCommunication };
             ConfigurationParameterAndValueContainer generalCont = new ConfigurationParameterAndValueContainer();
             if (_cleanSSHFingerprints)
             {

@@ -258,8 +258,8 @@ namespace FENROBEX.CommonUI.ExportWizard.Behaviors
             if (originalTotalHours < NUM_OF_POINTS_ALLOWED_IN_THE_CHART)
             {
                 // Short spans grow in steps of 0.5 while they still fit in 8: 4 hours gives factor
-                // 2 (4 × 2.5 = 10 > 8).
-                while ((originalTotalHours * (fator + 0.5)) <= NUM_OF_POINTS_ALLOWED_IN_THE_CHART)
+                // 2 (4 × 2.5 = 10 > 8). An empty span keeps factor 1.
+                while (originalTotalHours > 0 && (originalTotalHours * (fator + 0.5)) <= NUM_OF_POINTS_ALLOWED_IN_THE_CHART)
                 {
                     fator += 0.5;
                 }

@@ -2136,12 +2136,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
 
             if (addedComponents.Count() > 0)
             {
+                List<SelectedComponent> selectedComponents = new List<SelectedComponent>();
                 foreach (TreeItemViewModelCUI server in _wizardDataSource.ComponentsTree.RootServers)
                 {
                     ServerTreeItemViewModelCUI serverTreeItem = server as ServerTreeItemViewModelCUI;
                     if (serverTreeItem != null)
                     {
-                        List<SelectedComponent> selectedComponents = new List<SelectedComponent>();
                         foreach (ComponentMeasurementPoint task in addedComponents)
                         {
                             ComponentTreeItemViewModelCUI foundComponent = serverTreeItem.FindComponent(serverTreeItem.ServerKey, task.SelectedCompID);
@@ -2176,10 +2176,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                                 }
                             }
                         }
-
-                        _wizardDataSource.SelectComponentsSelectedItemsDataSource.SetData(selectedComponents);
                     }
                 }
+
+                _wizardDataSource.SelectComponentsSelectedItemsDataSource.SetData(selectedComponents);
             }
         }
 

@@ -596,13 +596,13 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
             // null and Count() throws here.
             if (editSelectedComponentMeasurementPoints.Count() > 0)
             {
+                // select the active tags within the tag panel
+                var groupForReturnComponentSelection = new List<SelectedComponent>();
                 foreach (var item in ComponentsTree.RootServers)
                 {
                     var rootServer = item as ServerTreeItemViewModelCUI;
                     if (rootServer != null)
                     {
-                        // select the active tags within the tag panel
-                        var groupForReturnComponentSelection = new List<SelectedComponent>();
                         foreach (var cmp in editSelectedComponentMeasurementPoints)
                         {
                             //get feeder component
@@ -640,13 +640,12 @@ namespace FENROBEX.CommonUI.ExportWizard.ViewModels
                                 }
                             }
                         }
-
-                        // This is called once per root server. Each call replaces the mediator's
-                        // data, so the last root server's group is the one that counts.
-                        SelectComponentsSelectedItemsDataSource.SetData(groupForReturnComponentSelection);
                     }
                 }
 
+                // The matches of every root server are handed over at once, since each call
+                // replaces the mediator's data.
+                SelectComponentsSelectedItemsDataSource.SetData(groupForReturnComponentSelection);
 
 
             }

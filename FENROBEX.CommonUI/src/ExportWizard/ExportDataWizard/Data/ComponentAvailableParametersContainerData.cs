@@ -682,7 +682,10 @@ namespace FENROBEX.CommonUI.ExportWizard.ExportDataWizard.Data
             NetworkFeederMeasurementParameter selectedParam;
             foreach (var qType in GetSupportedParametersQuantities(group, ePhase))
             {
-                selectedParam = GetSelectedNetworkFeederParameter(group, ePhase, ConvertQuantityEnumFromQuantityType(qType));
+                // MinMax stands for Mean95 too, so a group and phase offering only Mean95 is
+                // looked up by that quantity.
+                selectedParam = GetSelectedNetworkFeederParameter(group, ePhase, ConvertQuantityEnumFromQuantityType(qType))
+                    ?? GetSelectedNetworkFeederParameter(group, ePhase, QuantityEnum.Mean95);
 
                 if (selectedParam.MinimumHarmonicNum != null)
                 {

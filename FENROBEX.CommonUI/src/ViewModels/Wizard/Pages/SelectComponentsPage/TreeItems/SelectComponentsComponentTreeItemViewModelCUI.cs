@@ -74,10 +74,9 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
             {
                 foreach (var configParameter in configurations)
                 {
-                    // The cast yields null for a parameter that is not a StandardConfiguration,
-                    // and reading ParameterEnum then throws. If UnitType appears more than once,
-                    // the last string value wins.
-                    if ((configParameter.ConfigurationParameter as StandardConfiguration).ParameterEnum == StandardConfigurationEnum.STD_UNIT_TYPE)
+                    // A parameter that is not a StandardConfiguration, such as a tag, is skipped.
+                    // If UnitType appears more than once, the last string value wins.
+                    if ((configParameter.ConfigurationParameter as StandardConfiguration)?.ParameterEnum == StandardConfigurationEnum.STD_UNIT_TYPE)
                     {
                         FENROBEXValue<string> unitType = configParameter.ConfigurationValue as FENROBEXValue<string>;
                         if (unitType != null)

@@ -141,7 +141,7 @@ namespace FENROBEX.CommonUI.ViewModels.Wizard.Pages.SelectComponentsPage.TreeIte
                         if (feed != null && !_selectedComponentsDataSource.IsComponentInSelection(feed.ComponentCompositeKey))
                         {
                             //we dont want disabled comps
-                            compChilMfe.SetIsSelectedWithoutRaiseTagIsCheckedChangedEventAndDisableIt(_isSelected);
+                            feed.SetIsSelectedWithoutRaiseTagIsCheckedChangedEventAndDisableIt(_isSelected);
                         }
                     }
                 }

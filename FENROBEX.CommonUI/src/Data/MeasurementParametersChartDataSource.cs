@@ -330,7 +330,7 @@ namespace FENROBEX.CommonUI.Data
                         }
                     case QuantityType.Avg:
                         {
-                            Tuple<PQZStatus, List<Point>> points4 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QAVG);
+                            Tuple<PQZStatus, List<Point>> points4 = GetPoints(measurementData, parameterDataSourceListItem.Parameter, QuantityEnum.QAVG, powerFactorDisplay);
                             parameterDataSourceListItem.Status = points4.Item1;
                             List<Point> item17 = points4.Item2;
                             serieData.AssignData(item17);

@@ -151,6 +151,7 @@ namespace FENROBEX.CommonUI.ParameterColorManager
                 case PhaseMeasurementEnum.PNt:
                 case PhaseMeasurementEnum.Pt:
                 case PhaseMeasurementEnum.PSt:
+                case PhaseMeasurementEnum.PNush:
                     return BasePhaseTypeEnum.LN;
                 case PhaseMeasurementEnum.Pb1:
                 case PhaseMeasurementEnum.PSb1:
@@ -166,7 +167,6 @@ namespace FENROBEX.CommonUI.ParameterColorManager
                     return BasePhaseTypeEnum.L31;
                 case PhaseMeasurementEnum.P1t:
                 case PhaseMeasurementEnum.PS1t:
-                case PhaseMeasurementEnum.PNush:
                     return BasePhaseTypeEnum.L1N;
                 case PhaseMeasurementEnum.P2t:
                 case PhaseMeasurementEnum.PS2t:

@@ -1,7 +1,13 @@
 using System.Collections.Generic;
+using FENROBEX.Data;
+using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Events.Enums;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.Measurements.Enums;
+using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.PowerQuality.Enums;
 using FENROBEX.PowerQuality.AdditionalInfo;
+using FENROBEX.PowerQuality.CommonHelpers;
 using FENROBEX.PowerQuality.Enums;
 using FENROBEX.PowerQuality.Results;
 using FENROBEX.PowerQuality.Rules;
@@ -98,6 +104,23 @@ namespace FENROBEX.PowerQuality.Tests
 
             Assert.Equal(new[] { "500_EVENTS", "FLICKER" }, new SortedSet<string>(parsed.ComplianceParamSelectionMap.Keys));
             Assert.True(parsed.ComplianceParamSelectionMap["FLICKER"]);
+        }
+
+        [Fact]
+        public void PercentileChartGivesTheVoltageQuantityTheStatisticMaximum()
+        {
+            var voltage = new NetworkFeederMeasurementParameter(0, 1, 1, PhaseMeasurementEnum.UV1N, Group.RMS, new SyncInterval(IntervalSynchronized.IS10MIN),
+                CalculationBase.Rms10_400Hz, QuantityEnum.QAVG, AvgCalculationType.Arithmetic);
+            var highLimit = new RuleLimit(253, 253, ComplianceLimitTypeEnum.ConstLimit, RuleLimitForPresentaionEnum.DefinedLimit, RuleLimitForPresentaionEnum.DefinedLimit);
+            var statistic = new ProbSummary(ComplianceResultEnum.Pass, 100, 100, 220, 249, ComplianceResultEnum.Pass, 221, 248,
+                1008, 1008, 1008, 1008, 100, 230, null, highLimit);
+            var summary = new ComplianceStatisticRuleSummary(ComplianceResultEnum.Pass, 100, 95, null,
+                new Dictionary<MeasurementParameterBase, StatisticSummary> { { voltage, statistic } });
+
+            List<MeasurementParameterAndValues> chart = HarmonicChartHelper.GetPercentileDataForChart(new List<ComplianceStatisticRuleSummary> { summary })[95];
+
+            Assert.Equal(248f, ((BaseDataValue<float>)chart.Find(p => p.MeasurementParameter.Quantity == QuantityEnum.V).MeasurementValues[0]).Value);
+            Assert.Equal(0f, ((BaseDataValue<float>)chart.Find(p => p.MeasurementParameter.Quantity == QuantityEnum.AT).MeasurementValues[0]).Value);
         }
     }
 }

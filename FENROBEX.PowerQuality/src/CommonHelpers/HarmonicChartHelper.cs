@@ -51,9 +51,9 @@ namespace FENROBEX.PowerQuality.CommonHelpers
 	                }
                     // Each entry holds a single value stored as SingleValueRepository.
                     List<BaseValue> baseVals = new List<BaseValue>() { new BaseDataValue<float>(maxAT, FENROBEXType.REAL4) }; 
-                    paramAndValues.Add(new MeasurementParameterAndValues(paramVClone, baseVals));
-                    baseVals = new List<BaseValue>() { new BaseDataValue<float>(vVal, FENROBEXType.REAL4) };
                     paramAndValues.Add(new MeasurementParameterAndValues(paramAtClone, baseVals));
+                    baseVals = new List<BaseValue>() { new BaseDataValue<float>(vVal, FENROBEXType.REAL4) };
+                    paramAndValues.Add(new MeasurementParameterAndValues(paramVClone, baseVals));
                 }
             }
             return dic;

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -10,6 +12,7 @@ using FENROBEX.Data.Common.Units;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.CustomParameter;
 using FENROBEX.Data.Measurements.Enums;
+using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
 using GSF.PhasorProtocols;
 using GSF.TimeSeries;
@@ -29,20 +32,8 @@ namespace FENROBEX.Gateways.Tests
         public void PdcGatewayReadsThePmusConfigurationAndItsMeasurements()
         {
             using (PmuDevice device = new PmuDevice())
-            using (GatewayHost host = new GatewayHost("PMU"))
+            using (GatewayHost host = Connect(device))
             {
-                // The PMU's settings the gateway requires, then where and how it talks to it (TCP both for commands and data).
-                host.Set(StandardConfigurationEnum.DeviceAddresses, FENROBEXType.STRING, "127.0.0.1");
-                host.Set(StandardConfigurationEnum.DevicePMUDataFormat, FENROBEXType.UINT1, (byte)1);
-                host.Set(StandardConfigurationEnum.DevicePMUCoordinateFormat, FENROBEXType.UINT1, (byte)2);
-                host.Set(StandardConfigurationEnum.DevicePMUDataRateForPublishedOutputData, FENROBEXType.UINT2, (ushort)50);
-                host.Set(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING, "127.0.0.1");
-                host.Set(StandardConfigurationEnum.DeviceId, FENROBEXType.UINT2, PmuDevice.IDCode);
-                host.Set(StandardConfigurationEnum.ServerPort, FENROBEXType.UINT2, (ushort)device.Port);
-                host.Set(StandardConfigurationEnum.ConnectionPort, FENROBEXType.UINT2, (ushort)device.Port);
-                host.Set(StandardConfigurationEnum.CommandProtocol, FENROBEXType.UINT1, (byte)CommunicationProtocol.Tcp);
-                host.Set(StandardConfigurationEnum.DataProtocol, FENROBEXType.UINT1, (byte)CommunicationProtocol.Tcp);
-                Assert.Equal(AddOn.HostView.StatusCode.Success, host.OpenConnection().StatusCode);
 
                 StandardConfiguration station = new StandardConfiguration(StandardConfigurationEnum.StationName, FENROBEXType.STRING);
                 InstantConfigurationRecord configuration = Assert.IsType<InstantConfigurationRecord>(host.Request(new GetInstantConfigurationRecord(host.ComponentID, new[] { station })));
@@ -62,6 +53,48 @@ namespace FENROBEX.Gateways.Tests
             }
         }
 
+        [Fact]
+        public void PdcGatewaySendsThePmuTheRealTimeDataCommandItIsAskedFor()
+        {
+            using (PmuDevice device = new PmuDevice())
+            using (GatewayHost host = Connect(device))
+            {
+                // The command and the data parsers each end their start by turning real-time data on.
+                for (Stopwatch watch = Stopwatch.StartNew(); device.Commands.Count(c => c == (byte)DeviceCommand.EnableRealTimeData) < 2 && watch.Elapsed.TotalSeconds < 10; Thread.Sleep(100)) { }
+
+                // The user's command, then the C37.118 command frame (CMD) the PMU must receive for it.
+                foreach ((PMUCommandTypeEnum command, DeviceCommand sent) in new[] { (PMUCommandTypeEnum.DisableRealTimeData, DeviceCommand.DisableRealTimeData), (PMUCommandTypeEnum.EnableRealTimeData, DeviceCommand.EnableRealTimeData) })
+                {
+                    int received = device.Commands.Count;
+                    ConfigurationParameterAndValueContainer operation = new ConfigurationParameterAndValueContainer();
+                    operation.Add(new StandardConfiguration(StandardConfigurationEnum.CommandToSend, FENROBEXType.UINT1), new FENROBEXValue<byte>((byte)command, FENROBEXType.UINT1));
+                    OperationResponseRecord response = Assert.IsType<OperationResponseRecord>(host.Request(new OperationRequestRecord(host.ComponentID, OperationType.SEND_PMU_COMMAND, operation)));
+                    Assert.Equal(PQZStatus.OK, response.Status);
+                    for (Stopwatch watch = Stopwatch.StartNew(); device.Commands.Count == received && watch.Elapsed.TotalSeconds < 10; Thread.Sleep(100)) { }
+                    Assert.Equal((byte)sent, device.Commands.Last());
+                }
+            }
+        }
+
+        /// <summary>The gateway with a connection open to the PMU.</summary>
+        private static GatewayHost Connect(PmuDevice device)
+        {
+            GatewayHost host = new GatewayHost("PMU");
+            // The PMU's settings the gateway requires, then where and how it talks to it (TCP both for commands and data).
+            host.Set(StandardConfigurationEnum.DeviceAddresses, FENROBEXType.STRING, "127.0.0.1");
+            host.Set(StandardConfigurationEnum.DevicePMUDataFormat, FENROBEXType.UINT1, (byte)1);
+            host.Set(StandardConfigurationEnum.DevicePMUCoordinateFormat, FENROBEXType.UINT1, (byte)2);
+            host.Set(StandardConfigurationEnum.DevicePMUDataRateForPublishedOutputData, FENROBEXType.UINT2, (ushort)50);
+            host.Set(StandardConfigurationEnum.STD_DEVICE_IP, FENROBEXType.STRING, "127.0.0.1");
+            host.Set(StandardConfigurationEnum.DeviceId, FENROBEXType.UINT2, PmuDevice.IDCode);
+            host.Set(StandardConfigurationEnum.ServerPort, FENROBEXType.UINT2, (ushort)device.Port);
+            host.Set(StandardConfigurationEnum.ConnectionPort, FENROBEXType.UINT2, (ushort)device.Port);
+            host.Set(StandardConfigurationEnum.CommandProtocol, FENROBEXType.UINT1, (byte)CommunicationProtocol.Tcp);
+            host.Set(StandardConfigurationEnum.DataProtocol, FENROBEXType.UINT1, (byte)CommunicationProtocol.Tcp);
+            Assert.Equal(AddOn.HostView.StatusCode.Success, host.OpenConnection().StatusCode);
+            return host;
+        }
+
         /// <summary>
         /// A PMU (IDCODE 7, station STATION1, one voltage phasor VA in floating point and rectangular form, 50 frames a
         /// second): it answers a command for configuration frame 2 with it, and a command turning real-time data on by
@@ -70,6 +103,9 @@ namespace FENROBEX.Gateways.Tests
         private sealed class PmuDevice : TcpDevice
         {
             public const ushort IDCode = 7;
+
+            /// <summary>The CMD of each command frame received, in order.</summary>
+            public ConcurrentQueue<byte> Commands { get; } = new ConcurrentQueue<byte>();
 
             protected override void Serve(NetworkStream stream)
             {
@@ -80,6 +116,7 @@ namespace FENROBEX.Gateways.Tests
                 while (true)
                 {
                     byte[] command = Read(stream, 18);
+                    Commands.Enqueue(command[15]);
                     byte[] reply = new byte[0];
                     if (command[15] == (byte)DeviceCommand.SendConfigurationFrame2)
                         reply = configuration.BinaryImage();

@@ -483,13 +483,13 @@ namespace FENROBEX.PDC.Gateway.Connection
             switch (command)
             {
                 case PMUCommandTypeEnum.EnableRealTimeData:
-                    // SendRealTimeData sends DisableRealTimeData and StopRealTimeData sends
-                    // EnableRealTimeData. Both require an initialized and connected config parser,
+                    // EnableRealTimeData and DisableRealTimeData send the device command of the
+                    // same name. Both require an initialized and connected config parser,
                     // otherwise they return GatewayErrorHandlingWithChannelsAndPmu without
                     // sending.
                     if (_configFrameParser.IsInitialized && _configFrameParser.IsConnected)
                     {
-                        _configFrameParser.SendDeviceCommand(DeviceCommand.DisableRealTimeData);
+                        _configFrameParser.SendDeviceCommand(DeviceCommand.EnableRealTimeData);
                         status = GlobalCommon.PQZStatus.OK;
                     }
                     else
@@ -501,7 +501,7 @@ namespace FENROBEX.PDC.Gateway.Connection
                 case PMUCommandTypeEnum.DisableRealTimeData:
                     if (_configFrameParser.IsInitialized && _configFrameParser.IsConnected)
                     {
-                        _configFrameParser.SendDeviceCommand(DeviceCommand.EnableRealTimeData);
+                        _configFrameParser.SendDeviceCommand(DeviceCommand.DisableRealTimeData);
                         status = GlobalCommon.PQZStatus.OK;
                     }
                     else

@@ -1,8 +1,11 @@
+using System;
 using System.Linq;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Events;
 using FENROBEX.Data.Events.Enums;
+using FENROBEX.Data.RecordsContainer;
 using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.PQZBinary;
 using TelroLor;
 using Xunit;
 
@@ -40,6 +43,25 @@ namespace FENROBEX.Gateways.Tests
                 // The event of an unknown type is left out.
                 PQEvent sag = Assert.IsType<PQEvent>(events.GetEventsContainer().GetAllEvents().Single());
                 Assert.Equal(new object[] { EventClass.Sag, Sag, 184f, 80f }, new object[] { sag.Class, sag.StartTime, sag.Value, sag.Deviation });
+            }
+        }
+
+        [Fact]
+        public void PQ5000GatewayRefusesARequestOnceItIsClosed()
+        {
+            using (HttpDevice device = new HttpDevice(Device))
+            using (GatewayHost host = new GatewayHost("LINAX.PQ5000"))
+            {
+                host.Set(StandardConfigurationEnum.STD_PASSWORD, FENROBEXType.STRING, device.Address);
+                host.Set(StandardConfigurationEnum.PasswordClear, FENROBEXType.STRING, "admin1");
+                Assert.Equal(AddOn.HostView.StatusCode.Success, host.OpenConnection().StatusCode);
+                Assert.Equal(AddOn.HostView.StatusCode.Success, host.Gateway.Close().StatusCode);
+
+                Assert.Equal("Closed", host.Gateway.Status);
+                FENROBEXRequest request = new FENROBEXRequest(Guid.NewGuid(), Guid.Empty);
+                request.AddRecord(new GetEventsRecord(host.ComponentID, (Sag - PQZTimeSpan.FromHours(1)).TicksTelroLor, (Sag + PQZTimeSpan.FromHours(1)).TicksTelroLor));
+                AddOn.HostView.IOperationStatus status = host.Gateway.RequestDevice(host.ConnectionID, request.ID, PQZBinaryWriter.WriteMessage(request), out byte[] _);
+                Assert.Equal(new object[] { AddOn.HostView.StatusCode.Failure, "Gateway is closed or suspended" }, new object[] { status.StatusCode, status.StatusDescription });
             }
         }
     }

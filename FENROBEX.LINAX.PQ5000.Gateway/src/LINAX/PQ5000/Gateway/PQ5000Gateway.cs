@@ -145,8 +145,7 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
         {
             try
             {
-                // Exceptions are swallowed, so disposing twice, or after Close has nulled the
-                // state lock, never throws to the host.
+                // Exceptions are swallowed, so disposing twice never throws to the host.
                 _ConnectionMap = null;
                 _deviceIPToLastAbortTime = null;
                 _ConnectionGatewayLockMap = null;
@@ -200,9 +199,6 @@ namespace FENROBEX.LINAX.PQ5000.Gateway
                     _ConnectionGatewayLockMap = null;
                     _compToLastReconnectTime = null;
                     _compIDToConnectionStatusMap = null;
-                    // After Close, the state lock field is null, and later state reads or writes
-                    // throw. Open after Close would therefore report Fail through its catch.
-                    _GateStateLock = null;
                     status = new OperationStatus(StatusCode.Success, "The gateway was closed succesfully");
                 }
                 finally

@@ -937,8 +937,8 @@ namespace FENROBEX.PDC.Gateway.Connection
             if (_dataFrameParser.IsInitialized)
             {
                 // The data parser is stopped so the new configuration frame can be applied. It
-                // restarts only if it was connected before.
-                dataProcessingActive = _dataFrameParser.IsConnected;
+                // restarts only if it was started before, connected yet or not.
+                dataProcessingActive = _dataFrameParser.Enabled;
                 _dataFrameParser.Stop();
                 _dataFrameParser.ConfigurationFrame = ConfigurationFrame;
             }

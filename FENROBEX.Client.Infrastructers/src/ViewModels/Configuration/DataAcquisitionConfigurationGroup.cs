@@ -224,7 +224,7 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                 }
                 // _pmuCmdMethodVM stays null if no PMU_COMMAND_TYPE parameter was found. Only then
                 // would this assignment fail.
-                if (_pmuCmdVM != null)
+                if (_pmuCmdMethodVM != null)
                 {
                     _pmuCmdMethodVM.PmuCommandVM = _pmuCmdVM;
                 }

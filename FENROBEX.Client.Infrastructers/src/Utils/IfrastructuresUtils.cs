@@ -417,7 +417,11 @@ namespace FENROBEX.Client.Infrastructers.Utils
             PQZStatus operationStatus = PQZStatus.OK;
             ConfigurationParameterAndValueContainer result = null;
 
-            if (resStatus == PQZStatus.OK)
+            if (resStatus == PQZStatus.OK && res.RecordsCount == 0)
+            {
+                operationStatus = PQZStatus.NoRecordsInResponse;
+            }
+            else if (resStatus == PQZStatus.OK)
             {
                 ParseOperationRecord(res.GetRecords()[0], ref operationStatus, ref result);
             }
@@ -483,7 +487,11 @@ namespace FENROBEX.Client.Infrastructers.Utils
         {
             PQZStatus operationStatus = PQZStatus.OK;
 
-            if (res.ResponseStatus == PQZStatus.OK)
+            if (res.ResponseStatus == PQZStatus.OK && res.Response.RecordsCount == 0)
+            {
+                operationStatus = PQZStatus.NoRecordsInResponse;
+            }
+            else if (res.ResponseStatus == PQZStatus.OK)
             {
                 FENROBEXRecordBase resRecord = res.Response.GetRecords()[0];
 

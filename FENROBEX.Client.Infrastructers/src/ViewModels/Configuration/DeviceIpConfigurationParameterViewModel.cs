@@ -326,8 +326,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         }
 
         /// <summary>
-        /// Async void, so exceptions thrown by the awaited call itself are not caught by the try
-        /// below; only the handling of the response is.
+        /// Async void, so a failed service call or response handling is caught by the try below
+        /// and shown as a failed scan.
         /// </summary>
         private async void StartScanDEvices()
         {
@@ -346,9 +346,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             IsListOfDevicesShown = false;
             RaisePropertyChanged("IsListOfDevicesShown");
 
-            FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> r = await _service.GetListOfDevicesAsync(ServerKey, DeviceType);
             try
             {
+                FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer> r = await _service.GetListOfDevicesAsync(ServerKey, DeviceType);
                 if (r.ResponseStatus != PQZStatus.OK)
                 {
                     VisualState = MessageWindowVisualState.Fail;

@@ -7,10 +7,12 @@ using FENROBEX.Client.Infrastructers.Services;
 using FENROBEX.Client.Infrastructers.ViewModels.Configuration;
 using FENROBEX.ClientSetup.Tests;
 using FENROBEX.CommonUI.Data;
+using FENROBEX.CommonUI.Enums;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Device.G3;
 using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
@@ -50,7 +52,9 @@ namespace FENROBEX.ClientInfrastructure.Tests
         {
             // The connection to the server drops while it looks for devices.
             _services[typeof(IConfigurationService)] = new Answering<IConfigurationService>((name, args) =>
-                name == "GetListOfDevicesAsync" ? Task.FromException<FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>>(new TimeoutException("The server did not answer.")) : null).Object;
+                name == "GetListOfDevicesAsync" ? Task.FromException<FENROBEXResultStatusPair<ConfigurationParameterAndValueContainer>>(new TimeoutException("The server did not answer."))
+                : name == "GetG3Devices" ? (object)Task.FromException<FENROBEXResultStatusPair<IEnumerable<G3DeviceInfo>>>(new TimeoutException("The server did not answer."))
+                : null).Object;
             var deviceIp = StandardConfigurationMapping.Instance.GetParameterBase(StandardConfigurationEnum.STD_DEVICE_IP);
             var scan = new DeviceIPConfigurationParameterViewModel(new ClientConfigurationParameterAndValue(deviceIp, new FENROBEXValue<string>("127.0.0.1", deviceIp.ParameterType), PQZStatus.OK), "G5");
 
@@ -59,6 +63,13 @@ namespace FENROBEX.ClientInfrastructure.Tests
             Assert.Equal(MessageWindowVisualState.Fail, scan.VisualState);
             Assert.True(scan.CanClose);
             Assert.True(scan.ScanDevicesCommand.CanExecute());
+
+            // The gateway's search for the devices on its port.
+            var gateway = new GatewayConfigurationParameterViewModel(new ClientConfigurationParameterAndValue(new CustomConfiguration(CustomConfigurationEnum.Transport, FENROBEXType.STRING), new FENROBEXValue<string>("Telbetec", FENROBEXType.STRING), PQZStatus.OK));
+
+            gateway.IsOpened = true;
+
+            Assert.Equal(WizardVisualState.Failed, gateway.VisualState);
         }
     }
 }

@@ -260,9 +260,9 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
         }
 
         /// <summary>
-        /// This is async void, so an exception thrown by GetG3Devices is not caught here. The list
-        /// is cleared and hidden first so results from an earlier scan never show while this one
-        /// runs.
+        /// This is async void, so an exception thrown by GetG3Devices is caught here and shown as a
+        /// failed scan. The list is cleared and hidden first so results from an earlier scan never
+        /// show while this one runs.
         /// </summary>
         protected async void ScanG3Devices()
         {
@@ -271,7 +271,17 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
             RaisePropertyChanged("IsListOfDevicesShown");
             VisualState = WizardVisualState.Search;
 
-            var devices = await _service.GetG3Devices(_serverKey, _deviceType);
+            FENROBEXResultStatusPair<IEnumerable<G3DeviceInfo>> devices;
+            try
+            {
+                devices = await _service.GetG3Devices(_serverKey, _deviceType);
+            }
+            catch (Exception ex)
+            {
+                VisualState = WizardVisualState.Failed;
+                NotificationMessage = ex.Message;
+                return;
+            }
 
             // On failure the list stays hidden and empty, and the status description is shown as
             // the notification.

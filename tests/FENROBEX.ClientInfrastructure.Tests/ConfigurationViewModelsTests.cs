@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Threading;
 using FENROBEX.Client.Infrastructers.Data.Configurations;
@@ -37,6 +38,27 @@ namespace FENROBEX.ClientInfrastructure.Tests
             {
                 Thread.CurrentThread.CurrentCulture = culture;
                 LocalizationSettings.Instance.NumberFormatSettings = format;
+            }
+        }
+
+        [Fact]
+        public void CalibrationTimeIsShownOnTheDateItHasForAUserWestOfUtc()
+        {
+            // A user in New York; the channel was calibrated at 10:20 UTC, which is 06:20 there on the same day.
+            var offset = LocalizationSettings.Instance.UtcOffset;
+            try
+            {
+                LocalizationSettings.Instance.UtcOffset = new TimeZoneUtcOffsetSettings("America/New_York");
+                var channel = new ChannelConfiguration(StandardConfigurationEnum.G4_PQZIP_Translator_ChannelConfiguration, FENROBEXType.STRING, 1);
+
+                var shown = ConfigurationParameterFactory.CreateParameter(new ClientConfigurationParameterAndValue(channel, new FENROBEXValue<string>("CAL TIME=2020-03-15 10:20:30", FENROBEXType.STRING)), false);
+
+                string format = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.ShortDateStandard, true);
+                Assert.Equal(new DateTime(2020, 3, 15, 6, 20, 30).ToString(format), ((FENROBEXValue<string>)shown.Value).Value);
+            }
+            finally
+            {
+                LocalizationSettings.Instance.UtcOffset = offset;
             }
         }
 

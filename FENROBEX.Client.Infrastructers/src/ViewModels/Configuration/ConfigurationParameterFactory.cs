@@ -171,8 +171,8 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                                 // substring starts at 9. A 19-character timestamp is then
                                 // expected, with year at 0-3, month at 5-6 and day at 8-9. For
                                 // example, "CAL TIME=2020-03-15 10:20:30" gives the date
-                                // 2020-03-15. The time of day is dropped, and the date is
-                                // converted from UTC into the user's short date format.
+                                // 2020-03-15. The time is converted from UTC into the user's
+                                // time zone and written in the user's short date format.
                                 if (channelValue.Value.StartsWith("CLR TIME=")
                                     || channelValue.Value.StartsWith("CAL TIME=")
                                     || channelValue.Value.StartsWith("SET TIME="))
@@ -185,13 +185,17 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.Configuration
                                     int year;
                                     int month;
                                     int day;
-                                    // If any part fails to parse, or the prefix is absent, the raw
+                                    TimeSpan time;
+                                    // If any date part fails to parse, or the prefix is absent, the raw
                                     // string is shown unchanged.
                                     if (int.TryParse(tempString.Substring(0, 4), out year)
                                         && int.TryParse(tempString.Substring(5, 2), out month)
                                         && int.TryParse(tempString.Substring(8, 2), out day))
                                     {
-                                        DateTime date = new DateTime(year, month, day);
+                                        // The time of day can move the local date; an unreadable
+                                        // one counts as midnight.
+                                        TimeSpan.TryParse(tempString.Substring(11), out time);
+                                        DateTime date = new DateTime(year, month, day) + time;
                                         DateTime convertedDate = LocalizationSettings.Instance.UtcOffset.ConvertFromUTC(date);
                                         string format = LocalizationSettings.Instance.TimeFormatProvider.GetDateTimeFormat(DateTimeFormatOptionEnum.ShortDateStandard, true);
                                         channelValue = new FENROBEXValue<string>(convertedDate.ToString(format), FENROBEXType.STRING);

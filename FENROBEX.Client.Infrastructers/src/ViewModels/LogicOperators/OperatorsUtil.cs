@@ -30,12 +30,11 @@ namespace FENROBEX.Client.Infrastructers.ViewModels.LogicOperators
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorGreaterOrEqual.png");
                 case CustomEventOperatorEnum.IsBetween:
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorIsBetween.png");
-                // IsNotBetween shares the IsBetween icon.
                 case CustomEventOperatorEnum.IsNotBetween:
-                    return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorIsBetween.png");
-                // IsBetweenWithRound is given the IsNotBetween icon.
-                case CustomEventOperatorEnum.IsBetweenWithRound:
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorIsNotBetween.png");
+                // IsBetweenWithRound shares the IsBetween icon.
+                case CustomEventOperatorEnum.IsBetweenWithRound:
+                    return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorIsBetween.png");
                 case CustomEventOperatorEnum.IsNotBetweenWithRound:
                     return IfrastructuresUtils.LoadImageFromApplicationBin(@"Resources_FENROBEX.Client.Infrastructers\OperatorIsNotBetween.png");
                 // Operators not listed, including the plain comparisons beyond these, get no

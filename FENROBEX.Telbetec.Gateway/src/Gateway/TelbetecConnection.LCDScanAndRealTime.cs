@@ -590,10 +590,10 @@ namespace FENROBEX.Telbetec.Gateway
 
                     paramToRequestRealTimeCycleAnd1Sec.Add(param);
 
-                    // Parameters calculated by second go in the cycle list and the rest go in the
+                    // Parameters calculated by cycle go in the cycle list and the rest go in the
                     // 1-second list. InsertToBufferResponseRealTime1SecAndCycle relies on these
                     // lists to split the values.
-                    if (param.CalcultionBase == CalculationBase.BySecond)
+                    if (param.CalcultionBase == CalculationBase.Cycle)
                     {
                         paramToRequestRealTimeCycle.Add(param);
                     }

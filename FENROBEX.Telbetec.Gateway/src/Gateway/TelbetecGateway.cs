@@ -914,9 +914,9 @@ namespace FENROBEX.Telbetec.Gateway
                 }
                 // Wait OpMode to set correctly
                 Thread.Sleep(1000);
-                ConfigurationParameterBase g3_p = DeviceConfigurations.Instance.ConfigsDictionary["G3_REAPWR_ISCYC_BCYC_QSAMPLE_UP123_FEEDER_1"];
-                ConfigurationParameterBase g3_cap = DeviceConfigurations.Instance.ConfigsDictionary["G3_REAPWR_ISCYC_BCYC_QSAMPLE_UP123_FEEDER_2"];
-                ConfigurationParameterBase g3_l = DeviceConfigurations.Instance.ConfigsDictionary["G3_REAPWR_ISCYC_BCYC_QSAMPLE_UP123_FEEDER_3"];
+                ConfigurationParameterBase g3_p = new CustomConfiguration("G3_REAPWR_ISCYC_BCYC_QSAMPLE_UP123_FEEDER_1", FENROBEXType.REAL4, new ConfigurationParameterDetails());
+                ConfigurationParameterBase g3_cap = new CustomConfiguration("G3_REAPWR_ISCYC_BCYC_QSAMPLE_UP123_FEEDER_2", FENROBEXType.REAL4, new ConfigurationParameterDetails());
+                ConfigurationParameterBase g3_l = new CustomConfiguration("G3_REAPWR_ISCYC_BCYC_QSAMPLE_UP123_FEEDER_3", FENROBEXType.REAL4, new ConfigurationParameterDetails());
                 List<ConfigurationParameterBase> resultsParam = new List<ConfigurationParameterBase>
                 {
                     g3_p,

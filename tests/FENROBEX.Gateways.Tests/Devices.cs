@@ -171,7 +171,9 @@ namespace FENROBEX.Gateways.Tests
     /// <summary>
     /// A Telbetec G3 controller on a serial line: the master of a pseudo-terminal, whose slave (PortName) the gateway
     /// opens as its port. Each read frame (box code, address count - 1, 0x10, the addresses, CRC) is answered with the
-    /// box code, count - 1, status 0, a word per address from Registers (0 for the others) and the CRC.
+    /// box code, count - 1, status 0, a word per address from Registers (0 for the others) and the CRC. Each write frame
+    /// (box code, a length byte, 0x40, the address, the data words, CRC; it ends where its CRC checks) puts its words in
+    /// Registers from that address on and is answered with the box code, the length byte, status 0 and the CRC.
     /// </summary>
     internal sealed class TelbetecDevice : IDisposable
     {
@@ -226,7 +228,24 @@ namespace FENROBEX.Gateways.Tests
                 }
                 for (int i = 0; i < n; i++)
                     frame.Add(buffer[i]);
-                while (frame.Count > 2 && frame.Count >= 6 + 2 * (frame[2] + 1))
+                while (frame.Count > 3 && frame[3] == 0x40)
+                {
+                    int end = 10;
+                    while (end <= frame.Count && Crc(frame.GetRange(0, end)) != 0)
+                        end += 2;
+                    if (end > frame.Count)
+                        break;
+                    int address = (frame[4] << 8) | frame[5];
+                    for (int i = 6; i < end - 2; i += 2)
+                        Registers[address + (i - 6) / 2] = (ushort)((frame[i] << 8) | frame[i + 1]);
+                    List<byte> reply = new List<byte> { (byte)(_boxCode >> 8), (byte)_boxCode, frame[2], 0 };
+                    ushort crc = Crc(reply);
+                    reply.Add((byte)(crc >> 8));
+                    reply.Add((byte)crc);
+                    write(_master, reply.ToArray(), (IntPtr)reply.Count);
+                    frame.RemoveRange(0, end);
+                }
+                while (frame.Count > 3 && frame[3] != 0x40 && frame.Count >= 6 + 2 * (frame[2] + 1))
                 {
                     int count = frame[2] + 1;
                     List<byte> reply = new List<byte> { (byte)(_boxCode >> 8), (byte)_boxCode, frame[2], 0 };

@@ -950,7 +950,7 @@ namespace FENROBEX.Telbetec.Gateway
                 // restore lcm test mode (if needed)
                 if (lcmTestOldOpMode != LCM_TEST_MANUAL_START)
                 {
-                    SetConfigValue(telbetecBox, compId, connection, lcmTestOpModeConfig, LCM_TEST_DEFAULT_OP_MODE);
+                    SetConfigValue(telbetecBox, compId, connection, lcmTestOpModeConfig, lcmTestOldOpMode);
                 }
 
                 // Every pre-test and post-test value must be present. If any one is missing, the

@@ -42,9 +42,8 @@ namespace FENROBEX.Telbetec.Gateway
                 ushort year = Converters.ConvertByteArrToUShort(new byte[] { eventsInResponse[index++], eventsInResponse[index] });
                 int eVYear = year & 0xFE00; // 1111 1110 0000 0000
                 eVYear = eVYear >> 9; //&1111 1110 0000 0000) >> 9)
-                // The 7-bit year field is an offset, so the constant added here sets the base
-                // year. Any value put in this constant also moves every decoded year.
-                eVYear += DEFAULT_READ_REQUEST_TIMEOUT_MSECS;
+                // The 7-bit year field is an offset from 2000, as in ConvertDateTimeArrayToValue.
+                eVYear += 2000;
 
                 int eVMonth = year & 0x1E0; // 0001 1110 0000  
                 eVMonth = eVMonth >> 5; //&0001 1110 0000) >> 5)

@@ -687,7 +687,7 @@ namespace FENROBEX.Telbetec.Gateway
             time = (ushort)(time << 5);
             time = (ushort)(time + (ushort)timeVal.Second);
 
-            date = (ushort)(timeVal.Year - DEFAULT_READ_REQUEST_TIMEOUT_MSECS);
+            date = (ushort)(timeVal.Year - 2000);
             date = (ushort)(date << 4);
             date = (ushort)(date + (ushort)timeVal.Month);
             date = (ushort)(date << 5);

@@ -57,8 +57,9 @@ namespace FENROBEX.PDC.Concentrators
         private readonly Dictionary<MeasurementParameterBase, MeasurementParameterAndValues> _paramAndValuesMapping;
         private readonly List<PQZDateTime> _timestamps;
         /// <summary>
-        /// Guards the mapping flag between PublishFrame and UpdateParameters; count 1 makes it a
-        /// mutex that any thread may release.
+        /// Guards the mapping flag between PublishFrame and UpdateParameters, and the mappings
+        /// between PublishFrame and ProcessFrames; count 1 makes it a mutex that any thread may
+        /// release.
         /// </summary>
         private readonly Semaphore _publishSem;
 
@@ -222,33 +223,43 @@ namespace FENROBEX.PDC.Concentrators
                 {
                     var frame = await _frameBuffer.ReceiveAsync();
 
-                    // Each mapped key adds at most one value per frame, so a key missing from a
-                    // frame leaves its list shorter than the timestamp list.
-                    for (int i = 0; i < _measurementParameterMapping.Count; i++)
+                    // The mappings are read under the publish semaphore, so PublishFrame can't
+                    // rebuild them while this frame is being taken in.
+                    _publishSem.WaitOne();
+                    try
                     {
-                        var mp = _measurementParameterMapping.ElementAt(i);
-                        if (frame.Measurements.TryGetValue(mp.Key, out var value))
+                        // Each mapped key adds at most one value per frame, so a key missing from a
+                        // frame leaves its list shorter than the timestamp list.
+                        for (int i = 0; i < _measurementParameterMapping.Count; i++)
                         {
-                            var p = mp.Value;
-                            _paramAndValuesMapping[p]
-                                .MeasurementValues.Add(
-                                    new BaseDataValue<Single>((Single)value.Value, FENROBEXType.REAL4, DataValueStatus.Good)
-                                );
+                            var mp = _measurementParameterMapping.ElementAt(i);
+                            if (frame.Measurements.TryGetValue(mp.Key, out var value))
+                            {
+                                var p = mp.Value;
+                                _paramAndValuesMapping[p]
+                                    .MeasurementValues.Add(
+                                        new BaseDataValue<Single>((Single)value.Value, FENROBEXType.REAL4, DataValueStatus.Good)
+                                    );
+                            }
+                        }
+
+                        _timestamps.Add(frame.Timestamp.ToPQZDateTime());
+                        // Exact equality: with 50 frames per second the 50th timestamp triggers a
+                        // flush. If FramesPerSecond is 0 the count never matches and nothing is sent.
+                        if (_timestamps.Count == FramesPerSecond)
+                        {
+                            // The container is built from the live dictionary, which is cleared right
+                            // after FlashData returns, so the record must be written before clearing.
+                            var container = new MeasurementParameterAndValuesContainer(_paramAndValuesMapping);
+                            FlashData(_timestamps, container);
+                            foreach (var p in _paramAndValuesMapping)
+                                p.Value.MeasurementValues.Clear();
+                            _timestamps.Clear();
                         }
                     }
-
-                    _timestamps.Add(frame.Timestamp.ToPQZDateTime());
-                    // Exact equality: with 50 frames per second the 50th timestamp triggers a
-                    // flush. If FramesPerSecond is 0 the count never matches and nothing is sent.
-                    if (_timestamps.Count == FramesPerSecond)
+                    finally
                     {
-                        // The container is built from the live dictionary, which is cleared right
-                        // after FlashData returns, so the record must be written before clearing.
-                        var container = new MeasurementParameterAndValuesContainer(_paramAndValuesMapping);
-                        FlashData(_timestamps, container);
-                        foreach (var p in _paramAndValuesMapping)
-                            p.Value.MeasurementValues.Clear();
-                        _timestamps.Clear();
+                        _publishSem.Release();
                     }
                 }
             }

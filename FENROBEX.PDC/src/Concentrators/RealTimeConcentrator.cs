@@ -75,7 +75,8 @@ namespace FENROBEX.PDC.Concentrators
             _isCreatedMapping = false;
 
             // Binary semaphore guarding _isCreatedMapping so that only one publish builds the
-            // mapping, and a parameter update can't clear it mid-build.
+            // mapping, and a parameter update can't clear it mid-build; ProcessFrames holds it
+            // while it reads the mapping.
             _publishSem = new Semaphore(initialCount: 1, maximumCount: 1);
 
             // The base concentrator waits 0.2 s for late data and accepts timestamps up to 2 s
@@ -313,34 +314,44 @@ namespace FENROBEX.PDC.Concentrators
                 while (!_frameBuffer.Completion.IsCompleted && await _frameBuffer.OutputAvailableAsync())
                 {
                     var frame = await _frameBuffer.ReceiveAsync();
-                    // Only mapped keys are sampled; a key missing from a frame leaves its
-                    // parameter one value short.
-                    for (int i = 0; i < _measurementParameterMapping.Count; i++)
+                    // The mappings are read under the publish semaphore, so PublishFrame can't
+                    // rebuild them while this frame is being taken in.
+                    _publishSem.WaitOne();
+                    try
                     {
-                        var measurementMapping = _measurementParameterMapping.ElementAt(i);
-                        if (frame.Measurements.TryGetValue(measurementMapping.Key, out IMeasurement measurement))
+                        // Only mapped keys are sampled; a key missing from a frame leaves its
+                        // parameter one value short.
+                        for (int i = 0; i < _measurementParameterMapping.Count; i++)
                         {
-                            var param = measurementMapping.Value;
+                            var measurementMapping = _measurementParameterMapping.ElementAt(i);
+                            if (frame.Measurements.TryGetValue(measurementMapping.Key, out IMeasurement measurement))
+                            {
+                                var param = measurementMapping.Value;
 
-                            _paramAndValuesMapping[param].MeasurementValues.Add(new BaseDataValue<float>((float)measurement.Value, FENROBEXType.REAL4, FENROBEX.Data.Common.Values.DataValueStatus.Good));
+                                _paramAndValuesMapping[param].MeasurementValues.Add(new BaseDataValue<float>((float)measurement.Value, FENROBEXType.REAL4, FENROBEX.Data.Common.Values.DataValueStatus.Good));
+                            }
+                        }
+
+                        _timestamps.Add(frame.Timestamp.ToPQZDateTime());
+
+                        // A batch closes after exactly FramesPerSecond frames, i.e. one second at the
+                        // configured rate.
+                        if (_timestamps.Count == FramesPerSecond)
+                        {
+                            var container = new MeasurementParameterAndValuesContainer(_paramAndValuesMapping);
+
+                            FlashData(_timestamps, container);
+
+                            foreach (var measurementParam in _paramAndValuesMapping)
+                            {
+                                measurementParam.Value.MeasurementValues.Clear();
+                            }
+                            _timestamps.Clear();
                         }
                     }
-
-                    _timestamps.Add(frame.Timestamp.ToPQZDateTime());
-
-                    // A batch closes after exactly FramesPerSecond frames, i.e. one second at the
-                    // configured rate.
-                    if (_timestamps.Count == FramesPerSecond)
+                    finally
                     {
-                        var container = new MeasurementParameterAndValuesContainer(_paramAndValuesMapping);
-
-                        FlashData(_timestamps, container);
-
-                        foreach (var measurementParam in _paramAndValuesMapping)
-                        {
-                            measurementParam.Value.MeasurementValues.Clear();
-                        }
-                        _timestamps.Clear();
+                        _publishSem.Release();
                     }
                 }
             }

@@ -415,6 +415,9 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
         /// </summary>
         protected override void FillDataSourceWithConfigurations(ConfigurationParameterAndValueContainer confContainer)
         {
+            // Set first, so that each failed read below leaves it false.
+            this._isConfigurationCorrectInEditMode = true;
+
             if (!this.ReadCommonExportTaskConfigurations(confContainer))
             {
                 this._isConfigurationCorrectInEditMode = false;
@@ -448,10 +451,6 @@ namespace FENROBEX.Tasks.FaultLocationTaskUI.ViewModel
                 eventStartTriggerType = (StartEventTriggerType)startEventTriggerType;
             }
             this._wizardDataSource.StartEventSelectedValue = eventStartTriggerType;
-
-            // This unconditionally overwrites every false set above, so the flag ends up true
-            // whenever this line is reached.
-            this._isConfigurationCorrectInEditMode = true;
 
         }
 

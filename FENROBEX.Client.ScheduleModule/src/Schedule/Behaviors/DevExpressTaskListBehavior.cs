@@ -415,7 +415,7 @@ namespace FENROBEX.Client.Schedule.Behaviors
                 {                   
                     // When the grid is grouped, a negative row handle is a group row; only data
                     // rows open the editor.
-                    if (AssociatedObject.IsGroupRowExpanded(e.HitInfo.RowHandle) && task != null && e.HitInfo.RowHandle >= 0 &&
+                    if (task != null && e.HitInfo.RowHandle >= 0 &&
                          task.TaskStatus != TaskStatus.Fail && task.TaskStatus != TaskStatus.Fail)
                     {
                         ConfigurationParameterAndValueContainer settings = new ConfigurationParameterAndValueContainer();

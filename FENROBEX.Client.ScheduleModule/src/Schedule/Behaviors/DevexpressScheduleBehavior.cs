@@ -114,9 +114,10 @@ namespace FENROBEX.Client.Schedule.Behaviors
             }
             catch (Exception ex)
             {
-                // If anything throws, the error is logged and e.Cancel keeps whatever value it had
-                // when the exception happened.
+                // If anything throws (no task instance found, for one), the error is logged and the
+                // scheduler's own delete is cancelled as well.
                 FENROBEX.CommonUI.Utils.UILoggerUtils.LogException(ex);
+                e.Cancel = true;
             }
             
         }

@@ -386,19 +386,33 @@ namespace FENROBEX.Client.Schedule.Controllers
 
             try
             {
-                // Results are deleted one at a time; the status of each delete is not checked, so
-                // a failed delete still calls method and removes the task from the view.
+                // Results are deleted one at a time; as in the single-result handler, only a delete
+                // the server accepts calls method and removes the task from the view. A refused
+                // delete keeps its task, and the batch reports the last refused status.
+                PQZStatus status = PQZStatus.OK;
                 foreach (ScheduleTaskViewModel task in tasks)
                 {
                     // TaskResult.Value throws if a task has no result; the catch then marks the
                     // whole batch Failed, though earlier items are already deleted and removed.
-                    _taskService.DeleteTaskResult(serverKey, task.TaskResult.Value);
+                    PQZStatus deleteStatus = _taskService.DeleteTaskResult(serverKey, task.TaskResult.Value);
+                    if (deleteStatus != PQZStatus.OK)
+                    {
+                        status = deleteStatus;
+                        continue;
+                    }
                     // method is called without a null check, unlike the single-result handler; a
                     // null callback ends the loop in the catch below.
                     method(task);
                 }
 
-                result = new Tuple<PQZStatus, string>(PQZStatus.OK, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
+                if (status == PQZStatus.OK)
+                {
+                    result = new Tuple<PQZStatus, string>(PQZStatus.OK, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationSucceded", "Operation succeeded"));
+                }
+                else
+                {
+                    result = new Tuple<PQZStatus, string>(status, TranslationManager.Instance.TranslateOrSetDefault("SetupModule_OperationFailed", "Operation failed"));
+                }
             }
             catch (Exception ex)
             {

@@ -136,8 +136,8 @@ namespace FENROBEX.PDC.Concentrators
 
         public void UpdateParameters()
         {
-            // Processing is stopped around the change so the consumer loop isn't reading the
-            // mappings while they are rebuilt.
+            // The consumer loop reads the mappings under _publishSem, so it isn't reading them
+            // while they are rebuilt; processing is stopped around the change only if _isProcessing is set.
             var isP = _isProcessing;
             if (isP)
             {

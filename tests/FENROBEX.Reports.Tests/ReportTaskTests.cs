@@ -6,6 +6,8 @@ using FENROBEX.AddOn.HostView.Tasks;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.Tag;
+using FENROBEX.Data.Events;
+using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
 using FENROBEX.Data.RecordsContainer.Records;
@@ -15,6 +17,7 @@ using FENROBEX.Data.Tasks.ExportDataTask;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
 using FENROBEX.Data.Triggers;
 using FENROBEX.Data.Triggers.Immediate;
+using FENROBEX.PQZxml;
 using Xunit;
 
 namespace FENROBEX.Reports.Tests
@@ -84,16 +87,8 @@ namespace FENROBEX.Reports.Tests
         {
             var server = new ComplianceServer { Measurements = new[] { 230f, 231f, 229f, 232f, 260f }, ComplianceName = "Priredor", TwoPeriods = true };
             var host = new ReportTaskHost { Answer = server.Answer };
-            var configuration = Configuration(server, "Priredor");
-            // The pre-production and the production periods: the same week of the component's feeder 1.
-            foreach (var time in new[] { CustomConfigurationEnum.COMPLIANCE_EVENT_START_TIME, CustomConfigurationEnum.COMPLIANCE_EVALUATION_START_TIME })
-                configuration.AddParamWithValue(new CustomConfiguration(time, FENROBEXType.PQZTIME), ComplianceServer.Start);
-            foreach (var time in new[] { CustomConfigurationEnum.COMPLIANCE_EVENT_END_TIME, CustomConfigurationEnum.COMPLIANCE_EVALUATION_END_TIME })
-                configuration.AddParamWithValue(new CustomConfiguration(time, FENROBEXType.PQZTIME), ComplianceServer.End);
-            foreach (var component in new[] { CustomConfigurationEnum.PRIREDOR_COMPLIANCE_PREPROD_COMPONENT_ID, CustomConfigurationEnum.PRIREDOR_COMPLIANCE_PROD_COMPONENT_ID })
-                configuration.AddParamWithValue(new CustomConfiguration(component, FENROBEXType.STRING), server.Component + "#1");
 
-            string report = host.Run(host.Activate("ReportPriredor"), configuration).Single();
+            string report = host.Run(host.Activate("ReportPriredor"), PriredorConfiguration(server)).Single();
 
             Assert.Equal(TaskStateCode.FinishedSuccessfully, host.FinalState.StateCode);
             // The chapter's result, and the highest value of the production period against its limit.
@@ -102,6 +97,39 @@ namespace FENROBEX.Reports.Tests
             Assert.Equal(new[] { "Prod", "P100", "260", "GPS Limits", "253" }, texts.SkipWhile(t => t != "Prod").Take(5));
             // The voltage of both periods, asked for the report's charts.
             Assert.Equal(2, host.Requests.OfType<GetBaseDataRecord>().Count());
+        }
+
+        [Fact]
+        public void PriredorReportOnEventsFailsAsNotPeriodic()
+        {
+            var server = new ComplianceServer { Measurements = new[] { 230f, 231f, 229f, 232f, 260f }, ComplianceName = "Priredor", TwoPeriods = true };
+            var host = new ReportTaskHost { Answer = server.Answer };
+            var configuration = PriredorConfiguration(server);
+            // The wizard's events-only records type, with its events and margins.
+            configuration.AddParamWithValue(StandardConfigurationEnum.TaskInDataRecordsType, (byte)ExportDataRecordsType.EventsOnly);
+            var events = new ConfigurationParameterAndValueContainer();
+            events.AddParamWithValue(StandardConfigurationEnum.Events, EventXMLUtility.WriteEvents(new[] { EventClass.EVENT_CLASSIFICATION_DIP }, false));
+            events.AddParamWithValue(StandardConfigurationEnum.PreMargin, 0L);
+            events.AddParamWithValue(StandardConfigurationEnum.PostMargin, 0L);
+            configuration.AddParamWithValue(StandardConfigurationEnum.TaskInExportDataConfigurationsXmlRequest, PQZxmlWriter.WriteParameterAndValueContainer(events));
+
+            Assert.Empty(host.Run(host.Activate("ReportPriredor"), configuration));
+
+            Assert.Equal(TaskStateCode.Error, host.FinalState.StateCode);
+            Assert.Equal("Task is not periodic.", host.FinalState.Description);
+        }
+
+        /// <summary>The pre-production and the production periods: the same week of the component's feeder 1.</summary>
+        private static ConfigurationParameterAndValueContainer PriredorConfiguration(ComplianceServer server)
+        {
+            var configuration = Configuration(server, "Priredor");
+            foreach (var time in new[] { CustomConfigurationEnum.COMPLIANCE_EVENT_START_TIME, CustomConfigurationEnum.COMPLIANCE_EVALUATION_START_TIME })
+                configuration.AddParamWithValue(new CustomConfiguration(time, FENROBEXType.PQZTIME), ComplianceServer.Start);
+            foreach (var time in new[] { CustomConfigurationEnum.COMPLIANCE_EVENT_END_TIME, CustomConfigurationEnum.COMPLIANCE_EVALUATION_END_TIME })
+                configuration.AddParamWithValue(new CustomConfiguration(time, FENROBEXType.PQZTIME), ComplianceServer.End);
+            foreach (var component in new[] { CustomConfigurationEnum.PRIREDOR_COMPLIANCE_PREPROD_COMPONENT_ID, CustomConfigurationEnum.PRIREDOR_COMPLIANCE_PROD_COMPONENT_ID })
+                configuration.AddParamWithValue(new CustomConfiguration(component, FENROBEXType.STRING), server.Component + "#1");
+            return configuration;
         }
 
         private static ConfigurationParameterAndValueContainer Configuration(ComplianceServer server, string reportFormat)

@@ -273,6 +273,7 @@ namespace FENROBEX.Tasks.ExportPriredorTask
                 else //other eventsOverPeriod
                 {
                     HandleEngineStateChange(TaskStateCode.Error, "Task is not periodic.");
+                    return;
                 }
             }
             catch (Exception ex)

@@ -9,6 +9,7 @@ using FENROBEX.AddOn.HostView.Tasks;
 using FENROBEX.ComtradeEngine;
 using FENROBEX.ComtradeEngine.Emuns;
 using FENROBEX.Data.Common;
+using FENROBEX.Data.Common.Enums;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
@@ -29,6 +30,7 @@ using FENROBEX.Data.Tasks.Enums;
 using FENROBEX.Data.Tasks.ExportDataTask;
 using FENROBEX.Data.Tasks.ExportDataTask.Enums;
 using FENROBEX.Data.Triggers;
+using FENROBEX.Data.Triggers.Event;
 using FENROBEX.Data.Triggers.Immediate;
 using FENROBEX.PQZBinary;
 using FENROBEX.PQZxml;
@@ -143,10 +145,56 @@ namespace FENROBEX.Export.Tests
         [Fact]
         public void ComtradeTaskWritesTheWaveformChannels()
         {
-            // The device's records as the server holds them after importing its COMTRADE record: three phase voltages
-            // on virtual channels 1-3 (physical 33-35), 10 cycles at 1600 samples per second.
+            var configuration = ComtradeConfiguration(out BaseDataRecord data, out Func<FENROBEXRecordBase, FENROBEXRecordBase> device);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE, 1600);
+            var files = RunTask("ExportComtrade", configuration, device);
+
+            // The pair reads back as the device's three channels.
+            string cfg = files.Single(f => f.EndsWith(".cfg")), dat = files.Single(f => f.EndsWith(".dat"));
+            Assert.Equal(new[] { "3,3A,0D" }, File.ReadAllLines(cfg).Skip(1).Take(1));
+            var back = new FENROBEXComtradeEngine().CreateRecordsFromCOMTRADEConfAndData(File.OpenRead(cfg), File.OpenRead(dat), out List<string> log).GetRecords().OfType<BaseDataRecord>().Single();
+            List<float[]> channels = Waveforms(back), original = Waveforms(data);
+            Assert.Equal(3, channels.Count);
+            for (int channel = 0; channel < 3; channel++)
+            {
+                Assert.Equal(320, channels[channel].Length);
+                Assert.InRange(channels[channel][8] - original[channel][8], -0.1f, 0.1f);
+            }
+            Assert.InRange(channels[0][8], 324.9f, 325.1f);
+        }
+
+        [Fact]
+        public void ComtradeTaskRunOnlyOnStartEventsExportsAStartEvent()
+        {
+            // The wizard's event trigger, set to run only on start events, fired by a start event (no end yet) of the component.
+            var configuration = ComtradeConfiguration(out BaseDataRecord data, out Func<FENROBEXRecordBase, FENROBEXRecordBase> device);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_TRIGGER_TYPE, (byte)TaskTriggerType.EventBase);
+            configuration.AddParamWithValue(StandardConfigurationEnum.TaskTriggerXML, FENROBEXTriggerUtility.GetXMLString(
+                new FENROBEXEventTrigger(new List<EventClass> { EventClass.EVENT_CLASSIFICATION_DIP }, new List<Tuple<EventClass, uint>>(), 0, 0)));
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_EVENT_TRIGGER_TYPE, (byte)StartEventTriggerType.Start);
+            configuration.AddParamWithValue(StandardConfigurationEnum.EVENT_ID, 42L);
+            configuration.AddParamWithValue(StandardConfigurationEnum.EVENT_COMPONENT_ID, Component.ToString());
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_TIME, data.StartTime);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_END_TIME, PQZDateTime.MaxValue);
+            configuration.AddParamWithValue(StandardConfigurationEnum.EventsParamsList, configuration.GetConfigurationValue<string>(StandardConfigurationEnum.STD_PERIOD_BASED_WAVEFORM_RESOLUTION_PARAMETERS));
+            var dip = new PQEvent(data.StartTime, PQZDateTime.MaxValue, PQZTimeSpan.Zero, EventClass.EVENT_CLASSIFICATION_DIP,
+                1, 0, 7, 180f, 20f, new int[0], new uint[0], new uint[0], new EventPhases(), "", 0, 42, Component);
+
+            var files = RunTask("ExportComtrade", configuration, request => request is GetEventsRecord get ? new EventsRecord(get.ObjectID, PQZStatus.OK, data.StartTime.TicksTelroLor,
+                data.StartTime.TicksTelroLor, EventRequestTypeEnum.AllEvents, 1, new EventsContainer(new List<EventBase> { dip })) : device(request));
+
+            Assert.Equal(new[] { ".cfg", ".dat" }, files.Select(Path.GetExtension).OrderBy(e => e));
+        }
+
+        /// <summary>
+        /// The device's records as the server holds them after importing its COMTRADE record (three phase voltages on
+        /// virtual channels 1-3, physical 33-35, 10 cycles at 1600 samples per second), the server's answers with them,
+        /// and a run over the record's time on its three waveforms.
+        /// </summary>
+        private static ConfigurationParameterAndValueContainer ComtradeConfiguration(out BaseDataRecord data, out Func<FENROBEXRecordBase, FENROBEXRecordBase> answer)
+        {
             var device = new FENROBEXComtradeEngine().CreateRecordsFromCOMTRADEConfAndData(Ascii(Cfg), Ascii(Dat()), out List<string> log).GetRecords();
-            var data = device.OfType<BaseDataRecord>().Single();
+            data = device.OfType<BaseDataRecord>().Single();
             foreach (var conf in device.OfType<BaseConfigurationRecord>().Single().TimeToConfigurationContainerDictionary.Values)
             {
                 conf.AddParamWithValue(StandardConfigurationEnum.STD_PQZ_A2D_NORM_FACTOR, 2u);
@@ -164,26 +212,13 @@ namespace FENROBEX.Export.Tests
             var waveforms = new HashSet<MeasurementParameterBase>(new[] { PhaseMeasurementEnum.UV1N, PhaseMeasurementEnum.UV2N, PhaseMeasurementEnum.UV3N }.Select(phase =>
                 new NetworkFeederMeasurementParameter(0, 1, 1, phase, Group.WAVE, new SyncInterval(IntervalSynchronized.ISCYC), CalculationBase.BCYC, QuantityEnum.QSAMPLE, AvgCalculationType.RMS)));
 
-            var configuration = PeriodicConfiguration(data.StartTime, data.EndTime, waveforms, new ComponentMeasurementPoint(Component, 0));
-            configuration.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_SAMPLE_RATE_COMTRADE, 1600);
-            var files = RunTask("ExportComtrade", configuration, request =>
+            BaseDataRecord record = data;
+            answer = request =>
                 request is GetBaseConfigurationRecord get && get.Parameters.OfType<StandardConfiguration>().Any(p => p.ParameterEnum == StandardConfigurationEnum.SystemElectricalMappingMessage) ? MappingRecord(get, mapping)
                 : request is GetBaseConfigurationRecord ? device.OfType<BaseConfigurationRecord>().Single()
                 : request is GetBasePQZRecord ? device.OfType<BasePQZRecord>().Single()
-                : request is GetBaseDataRecord ? data : Answer(request));
-
-            // The pair reads back as the device's three channels.
-            string cfg = files.Single(f => f.EndsWith(".cfg")), dat = files.Single(f => f.EndsWith(".dat"));
-            Assert.Equal(new[] { "3,3A,0D" }, File.ReadAllLines(cfg).Skip(1).Take(1));
-            var back = new FENROBEXComtradeEngine().CreateRecordsFromCOMTRADEConfAndData(File.OpenRead(cfg), File.OpenRead(dat), out log).GetRecords().OfType<BaseDataRecord>().Single();
-            List<float[]> channels = Waveforms(back), original = Waveforms(data);
-            Assert.Equal(3, channels.Count);
-            for (int channel = 0; channel < 3; channel++)
-            {
-                Assert.Equal(320, channels[channel].Length);
-                Assert.InRange(channels[channel][8] - original[channel][8], -0.1f, 0.1f);
-            }
-            Assert.InRange(channels[0][8], 324.9f, 325.1f);
+                : request is GetBaseDataRecord ? record : Answer(request);
+            return PeriodicConfiguration(data.StartTime, data.EndTime, waveforms, new ComponentMeasurementPoint(Component, 0));
         }
 
         [Fact]

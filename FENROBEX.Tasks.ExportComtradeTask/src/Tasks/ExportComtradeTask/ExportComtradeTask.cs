@@ -386,10 +386,10 @@ namespace FENROBEX.Tasks.ExportComtradeTask
                             startEventTriggerType = (StartEventTriggerType)startEventTriggerTypeByte;
                         }
 
-                        // The run ends as Done with no files when the event's phase matches the
-                        // configured StartEventTriggerType.
-                        if ((startEventTriggerType == StartEventTriggerType.End && (!EventsDataUtility.IsStartEvent(eventBase))) ||
-                            (startEventTriggerType == StartEventTriggerType.Start && EventsDataUtility.IsStartEvent(eventBase)))
+                        // The run ends as Skipped with no files when the event's phase does not
+                        // match the configured StartEventTriggerType.
+                        if ((startEventTriggerType == StartEventTriggerType.End && EventsDataUtility.IsStartEvent(eventBase)) ||
+                            (startEventTriggerType == StartEventTriggerType.Start && (!EventsDataUtility.IsStartEvent(eventBase))))
                         {
                             string stateDescription = TranslationManager.Instance.TranslateOrSetDefault("Common_Task_TaskFinishedsuccessfully", "Task finished successfully");
                             _taskState.Progress = 100;
@@ -545,7 +545,7 @@ namespace FENROBEX.Tasks.ExportComtradeTask
             }
 
             // The handler is unsubscribed on every completed path. The early returns for cancel
-            // and for an event phase match skip both this line and the final state event.
+            // and for an event phase mismatch skip both this line and the final state event.
             _comtradeEngine.ProgressChange -= HanldeEngineProgressChange;
             TaskStateChanged(this, _taskStateChangeEventArgs);
         }

@@ -101,6 +101,36 @@ namespace FENROBEX.Export.Tests
         }
 
         [Fact]
+        public void CsvTaskAsksForCycleValuesBySectionsOfTheComponentsFrequency()
+        {
+            // Half an hour of channel 1's cycle values, of a component that the server says runs at 60 Hz.
+            var cycle = new ChannelMeasurementParameter(1, Group.RMS, new SyncInterval(IntervalSynchronized.ISCYC), CalculationBase.BCYC, QuantityEnum.QAVG, AvgCalculationType.RMS);
+            var configuration = PeriodicConfiguration(Start, Start + PQZTimeSpan.FromMinutes(30), new HashSet<MeasurementParameterBase>(), new ComponentMeasurementPoint(Component, 0));
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_LOW_RESOLUTION_PARAMETERS, TaskXMLUtility.WriteTaskResolutionParameters(new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>>(), false));
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_PERIOD_BASED_HIGH_RESOLUTION_PARAMETERS, TaskXMLUtility.WriteTaskResolutionParameters(
+                new Dictionary<ResolutionTypeData, HashSet<MeasurementParameterBase>> { { ResolutionTypeData.Cycle, new HashSet<MeasurementParameterBase> { cycle } } }, false));
+            var requests = new List<GetBaseDataRecord>();
+            RunTask("ExportCSV", configuration, request =>
+            {
+                if (request is GetBaseDataRecord get)
+                {
+                    // One value a second into each section.
+                    requests.Add(get);
+                    var time = new PQZDateTime(get.StartTime) + PQZTimeSpan.FromSeconds(1);
+                    var values = new MeasurementParameterAndValuesContainer();
+                    values.Add(get.Parameters.Single(), new List<BaseValue> { new BaseDataValue<float>(230.5f, FENROBEXType.REAL4) });
+                    return new BaseDataRecord(get.ObjectID, PQZStatus.OK, time, time, time, time, new List<PQZDateTime> { time }, values);
+                }
+                var answer = Answer(request);
+                (answer as InstantConfigurationRecord)?.Configuration.AddParamWithValue(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, 60.0);
+                return answer;
+            });
+
+            // The sections are sized by the component's 60 Hz: 750 s (widened by 50 ms on either side); at 50 Hz, 900 s.
+            Assert.Equal(750.1, Math.Round(PQZTimeSpan.FromPQZTicks(requests[0].EndTime - requests[0].StartTime).TotalSeconds, 1));
+        }
+
+        [Fact]
         public void PqzTaskWritesTheConfigurationAndTheMeasurementsAsRecords()
         {
             var configuration = PeriodicConfiguration();

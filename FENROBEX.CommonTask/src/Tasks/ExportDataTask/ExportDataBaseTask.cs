@@ -564,7 +564,7 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         }
 
         /// <summary>
-        /// Request the frequency configuration from the server, the frequency value is set to 50HZ.
+        /// Request the frequency configuration from the server, the frequency value falls back to 50HZ.
         /// </summary>
         /// <param name="startTime"></param>
         /// <param name="endTime"></param>
@@ -572,8 +572,8 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
         /// <param name="freq"></param>
         protected void TryGetFrequencyValueFromServer(long startTime, long endTime, Guid id, out double freq)
         {
-            // The value stays at 50 even when the server answers, because the response is only
-            // checked and never read. All exceptions are swallowed.
+            // The value stays at 50 when the server gives no nominal frequency. All exceptions
+            // are swallowed.
             freq = DEFAULT_FREQUENCY_VALUE;
 
             try
@@ -597,6 +597,11 @@ namespace FENROBEX.Data.Tasks.ExportDataTask
                 if (r == null)
                 {
                     throw new ArgumentException("Failed to get frequency from server");
+                }
+                double nominalFrequency;
+                if (r.Configuration.TryGetConfigurationValue(StandardConfigurationEnum.STD_NOMINAL_FREQUENCY, out nominalFrequency))
+                {
+                    freq = nominalFrequency;
                 }
             }
             catch (Exception) { }

@@ -53,9 +53,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case Group.Unbalance:
                         return "ID_QC_TOTAL_THD";
                     case Group.THDEVEN:
-                        return "ID_QC_ODD_THD_RMS";
-                    case Group.THDODD:
                         return "ID_QC_EVEN_THD_RMS";
+                    case Group.THDODD:
+                        return "ID_QC_ODD_THD_RMS";
                     case Group.KFactor:
                         return "ID_QC_CREST_FACTOR";
                     case Group.Crest:

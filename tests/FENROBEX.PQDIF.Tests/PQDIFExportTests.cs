@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using FENROBEX.Data.Common;
+using FENROBEX.Data.Common.Values;
+using FENROBEX.Data.Configurations;
+using FENROBEX.Data.Configurations.Enums;
+using FENROBEX.Data.Configurations.SystemElectricalMapping;
+using FENROBEX.Data.Configurations.Utilities;
+using FENROBEX.Data.Measurements;
+using FENROBEX.Data.Measurements.Enums;
+using FENROBEX.Data.Measurements.StandardParameter;
+using FENROBEX.Data.Protocols.PQDIF;
+using FENROBEX.Data.RecordsContainer;
+using FENROBEX.Data.RecordsContainer.Records;
+using FENROBEX.Data.Tasks.ExportDataTask;
+using FENROBEX.PQDif;
+using FENROBEX.PQDif.Common.ID;
+using FENROBEX.PQDif.Common.Public;
+using FENROBEX.PQZxml;
+using TelroLor;
+using Xunit;
+
+namespace FENROBEX.PQDIF.Tests
+{
+    /// <summary>
+    /// The PQDIF export task's step: a component's configuration and measurements converted by the PQDIF engine and
+    /// written to the component's file, then read back by the engine's PQDIF reader.
+    /// </summary>
+    public class PQDIFExportTests
+    {
+        private static readonly PQZDateTime Start = new PQZDateTime(2024, 1, 2, 3, 0, 0);
+
+        [Fact]
+        public void EachGroupIsWrittenWithItsOwnCharacteristic()
+        {
+            PQDIFRecord record = Export(Parameter(1, Group.THDEVEN), Parameter(1, Group.THDODD));
+
+            // Series 0 of each channel is the time; series 1 the parameter's values.
+            var characteristics = record.DataSourceRecords[0].ChannelDefinitions.Select(c => c.SeriesDefinitions[1].QuantityCharacteristicID).ToList();
+            Assert.Equal(new QuantityCharacteristicsTag?[] { QuantityCharacteristicsTag.ID_QC_EVEN_THD_RMS, QuantityCharacteristicsTag.ID_QC_ODD_THD_RMS }, characteristics);
+        }
+
+        private static ChannelMeasurementParameter Parameter(uint channel, Group group, QuantityEnum quantity = QuantityEnum.QAVG) =>
+            new ChannelMeasurementParameter(channel, group, new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.B10MIN, quantity, AvgCalculationType.RMS);
+
+        /// <summary>Exports the parameters as the export task does, and reads the file back.</summary>
+        private static PQDIFRecord Export(params ChannelMeasurementParameter[] parameters)
+        {
+            string file = Path.GetTempFileName();
+            var component = new ComponentMeasurementPoint(Guid.Empty, 0);
+            var engine = new PQSPQDIFEngine(null, null, null, null, Guid.Empty);
+            FileStream output = new FileStream(file, FileMode.Create);
+            engine.SetWritterForComponent(component, ref output);
+            engine.CreatePQDIFFileFromPQZ(component, Names(), Records(parameters), out List<string> log);
+            engine.DisposeComponentWriter(component);
+            Assert.Empty(log);
+
+            using (var input = new StreamReader(new MemoryStream(File.ReadAllBytes(file))))
+            {
+                File.Delete(file);
+                return new PQDIFReader(input, false).GetNextRecord();
+            }
+        }
+
+        /// <summary>The export task's record and task names.</summary>
+        private static string Names()
+        {
+            var names = new ConfigurationParameterAndValueContainer();
+            names.AddParamWithValue(StandardConfigurationEnum.RecordTitle, "record");
+            names.AddParamWithValue(StandardConfigurationEnum.STD_TASK_NAME, "task");
+            return PQZxmlWriter.WriteParameterAndValueContainer(names);
+        }
+
+        /// <summary>The component's configuration and ten minute values of the parameters of channels 1 (V1N) and 2 (V2N).</summary>
+        private static FENROBEXRecordsContainer Records(params ChannelMeasurementParameter[] parameters)
+        {
+            var mapping = new SystemElectricalMappingByTime();
+            mapping.ChannelToPhaseMapping[1] = new PhaseSortedByTimes();
+            mapping.ChannelToPhaseMapping[1].Add(new PhaseAndTimes(PhaseMeasurementEnum.UV1N, PQZDateTime.MinValue.TicksTelroLor, PQZDateTime.MaxValue.TicksTelroLor));
+            mapping.ChannelToPhaseMapping[2] = new PhaseSortedByTimes();
+            mapping.ChannelToPhaseMapping[2].Add(new PhaseAndTimes(PhaseMeasurementEnum.UV2N, PQZDateTime.MinValue.TicksTelroLor, PQZDateTime.MaxValue.TicksTelroLor));
+            var configuration = new ConfigurationParameterAndValueContainer();
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_START_TIME, Start);
+            configuration.AddParamWithValue(StandardConfigurationEnum.STD_TASK_END_TIME, Start + PQZTimeSpan.FromHours(1));
+            configuration.AddParamWithValue(StandardConfigurationEnum.SystemElectricalMappingXML, XMLSystemElectricalMappingUtils.WriteToXMLString(mapping, false));
+            var times = new List<PQZDateTime> { Start, Start + PQZTimeSpan.FromMinutes(10) };
+            var values = new MeasurementParameterAndValuesContainer();
+            foreach (var parameter in parameters)
+                values.Add(parameter, new List<BaseValue> { new BaseDataValue<float>(230.5f, FENROBEXType.REAL4), new BaseDataValue<float>(231.25f, FENROBEXType.REAL4) });
+            var records = new FENROBEXRecordsContainer();
+            records.AddRecord(new InstantConfigurationRecord(Guid.Empty, configuration));
+            records.AddRecord(new BaseDataRecord(Guid.Empty, PQZStatus.OK, times[0], times[1], times[0], times[1], times, values));
+            return records;
+        }
+    }
+}

@@ -35,11 +35,12 @@ namespace FENROBEX.PQDIF.Tests
         [Fact]
         public void EachGroupIsWrittenWithItsOwnCharacteristic()
         {
-            PQDIFRecord record = Export(Parameter(1, Group.THDEVEN), Parameter(1, Group.THDODD));
+            PQDIFRecord record = Export(Parameter(1, Group.THDEVEN), Parameter(1, Group.THDODD), Parameter(1, Group.Crest));
 
             // Series 0 of each channel is the time; series 1 the parameter's values.
             var characteristics = record.DataSourceRecords[0].ChannelDefinitions.Select(c => c.SeriesDefinitions[1].QuantityCharacteristicID).ToList();
-            Assert.Equal(new QuantityCharacteristicsTag?[] { QuantityCharacteristicsTag.ID_QC_EVEN_THD_RMS, QuantityCharacteristicsTag.ID_QC_ODD_THD_RMS }, characteristics);
+            Assert.Equal(new QuantityCharacteristicsTag?[] { QuantityCharacteristicsTag.ID_QC_EVEN_THD_RMS, QuantityCharacteristicsTag.ID_QC_ODD_THD_RMS,
+                QuantityCharacteristicsTag.ID_QC_CREST_FACTOR }, characteristics);
         }
 
         private static ChannelMeasurementParameter Parameter(uint channel, Group group, QuantityEnum quantity = QuantityEnum.QAVG) =>

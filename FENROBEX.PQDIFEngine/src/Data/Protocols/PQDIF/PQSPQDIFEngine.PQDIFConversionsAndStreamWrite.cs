@@ -57,9 +57,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
                     case Group.THDODD:
                         return "ID_QC_ODD_THD_RMS";
                     case Group.KFactor:
-                        return "ID_QC_CREST_FACTOR";
-                    case Group.Crest:
                         return "ID_QC_K_FACTOR";
+                    case Group.Crest:
+                        return "ID_QC_CREST_FACTOR";
                     case Group.TDD:
                         return "ID_QC_TDD";
                     case Group.Spec_H:

@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
 using FENROBEX.Data.Configurations.Enums;
 using FENROBEX.Data.Configurations.SystemElectricalMapping;
 using FENROBEX.Data.Configurations.Utilities;
+using FENROBEX.Data.Events;
+using FENROBEX.Data.Events.Enums;
 using FENROBEX.Data.Measurements;
 using FENROBEX.Data.Measurements.Enums;
 using FENROBEX.Data.Measurements.StandardParameter;
@@ -41,6 +44,23 @@ namespace FENROBEX.PQDIF.Tests
             var characteristics = record.DataSourceRecords[0].ChannelDefinitions.Select(c => c.SeriesDefinitions[1].QuantityCharacteristicID).ToList();
             Assert.Equal(new QuantityCharacteristicsTag?[] { QuantityCharacteristicsTag.ID_QC_EVEN_THD_RMS, QuantityCharacteristicsTag.ID_QC_ODD_THD_RMS,
                 QuantityCharacteristicsTag.ID_QC_CREST_FACTOR }, characteristics);
+        }
+
+        [Fact]
+        public void EventObservationNamesTheTriggeredPhaseChannelOnce()
+        {
+            // A sag on phase A: channel 1 (V1N, average and maximum) is the triggered channel, channel 2 (V2N) is not.
+            var sag = new PQEvent(Start, Start + PQZTimeSpan.FromMinutes(10), PQZTimeSpan.FromMinutes(10), EventClass.Sag, 0, 0, 0, 200f, 0f,
+                new[] { 1 }, new uint[0], new uint[0], new EventPhases(new HashSet<EventsPhasesEnum> { EventsPhasesEnum.PhaseA }), string.Empty);
+            // The record the engine builds for the event (its writer has no PQDIF tag for the instantaneous data source type).
+            var args = new object[] { Guid.Empty, Names(), Records(Parameter(1, Group.RMS), Parameter(1, Group.RMS, QuantityEnum.QMAX), Parameter(2, Group.RMS)), null, sag };
+            var record = (PQDIFRecord)typeof(PQSPQDIFEngine).GetMethod("CreatePQDIFRecordFromPQZRecordsContainer", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(new PQSPQDIFEngine(null, null, null, null, Guid.Empty), args);
+
+            Assert.Empty((List<string>)args[3]);
+            PQDIFObservationRecord observation = record.DataSourceRecords[0].InnerDataSourceDataAndInfo.OfType<PQDIFObservationRecord>().Single();
+            Assert.Equal("RMS 1", record.DataSourceRecords[0].ChannelDefinitions[0].ChannelName);
+            Assert.Equal(new uint[] { 0 }, observation.ChannelTriggerIdx);
         }
 
         private static ChannelMeasurementParameter Parameter(uint channel, Group group, QuantityEnum quantity = QuantityEnum.QAVG) =>

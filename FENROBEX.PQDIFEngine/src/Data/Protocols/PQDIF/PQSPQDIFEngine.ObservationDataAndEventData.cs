@@ -276,14 +276,15 @@ namespace FENROBEX.Data.Protocols.PQDIF
                         }
                     }
 
-                    // The trigger index can be added once per series of a matching channel.
+                    // The trigger index is the channel's own index (ChannelID has already moved on),
+                    // added once for a matching channel however many series it has.
                     if (triggertedPhases != null)
                     {
                         if (trippleID.Item1.Phase != null)
                         {
                             var phase = trippleID.Item1.Phase;
-                            if (triggertedPhases.Contains(phase.Value))
-                                ObservationRecord.ChannelTriggerIdx.Add(ChannelID);
+                            if (triggertedPhases.Contains(phase.Value) && !ObservationRecord.ChannelTriggerIdx.Contains(trippleID.Item2.ChannelDefnIdx))
+                                ObservationRecord.ChannelTriggerIdx.Add(trippleID.Item2.ChannelDefnIdx);
                         }
                     }
 

@@ -430,10 +430,11 @@ namespace FENROBEX.Data.Protocols.PQDIF
 		}
 
 		/// <summary>
-		/// Folds the alternative phase namings onto the standard ones. Position is what counts: the
-		/// first three of each group map to A_N, B_N and C_N, the fourth to N_G, and the last three
-		/// to A_B, B_C and C_A. For example, AntiClockwiseBFlicker becomes A_B. Values that are not
-		/// listed come back unchanged.
+		/// Folds the alternative phase namings onto the standard ones: Ra, Sa and Ta map to A_N, B_N
+		/// and C_N, Neutral to N_G, and the differences RsDiff, StDiff and TrDiff to A_B, B_C and C_A.
+		/// The anticlockwise names map by position: the first three to A_N, B_N and C_N, the fourth
+		/// to N_G, and the last three to A_B, B_C and C_A. For example, AntiClockwiseBFlicker becomes
+		/// A_B. Values that are not listed come back unchanged.
 		/// </summary>
 		private PhaseMeasurementEnum GetPhase(PhaseMeasurementEnum phase)
 		{
@@ -448,16 +449,16 @@ namespace FENROBEX.Data.Protocols.PQDIF
 			case PhaseMeasurementEnum.Ta:
 			case PhaseMeasurementEnum.AntiClockwiseC:
 				return PhaseMeasurementEnum.C_N;
-			case PhaseMeasurementEnum.RsDiff:
+			case PhaseMeasurementEnum.Neutral:
 			case PhaseMeasurementEnum.AntiClockwiseAFlicker:
 				return PhaseMeasurementEnum.N_G;
-			case PhaseMeasurementEnum.StDiff:
+			case PhaseMeasurementEnum.RsDiff:
 			case PhaseMeasurementEnum.AntiClockwiseBFlicker:
 				return PhaseMeasurementEnum.A_B;
-			case PhaseMeasurementEnum.TrDiff:
+			case PhaseMeasurementEnum.StDiff:
 			case PhaseMeasurementEnum.AntiClockwiseCFlicker:
 				return PhaseMeasurementEnum.B_C;
-			case PhaseMeasurementEnum.Neutral:
+			case PhaseMeasurementEnum.TrDiff:
 			case PhaseMeasurementEnum.AntiClockwiseNeutral:
 				return PhaseMeasurementEnum.C_A;
 			// The A sequence component is treated as phase A, while the S0, S1 and S2 components
@@ -475,9 +476,7 @@ namespace FENROBEX.Data.Protocols.PQDIF
 
 		/// <summary>
 		/// The alternative names listed here are exactly those that GetPhase folds onto A_B, B_C or
-		/// C_A. RsDiff and AntiClockwiseAFlicker differ: GetPhase maps them to N_G, yet only RsDiff
-		/// is listed here, so its result depends on whether it is tested before or after that
-		/// mapping. Keep this list and GetPhase in sync.
+		/// C_A. Keep this list and GetPhase in sync.
 		/// </summary>
 		private bool IsDeferentialPhase(PhaseMeasurementEnum phase)
 		{

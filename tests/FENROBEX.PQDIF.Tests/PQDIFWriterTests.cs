@@ -4,6 +4,10 @@ using System.IO;
 using System.Linq;
 using FENROBEX.PQDif;
 using FENROBEX.PQDif.Common.ID;
+using FENROBEX.PQDif.Common.PQDifBinary;
+using FENROBEX.PQDif.Common.PQDifBinary.Scalars;
+using FENROBEX.PQDif.Common.PQDifBinary.Vectors;
+using FENROBEX.PQDif.Common.Tags;
 using FENROBEX.PQDif.Common.Public;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations.Enums;
@@ -76,6 +80,22 @@ namespace FENROBEX.PQDIF.Tests
             }
 
             Assert.Equal(new[] { "observation 0", "observation 1", "observation 2" }, names);
+        }
+
+        [Fact]
+        public void ReadCollectionSizeCountsInlineScalarsOnlyInTheirHeaders()
+        {
+            // As the reader builds it: a 4-byte uint held inside its 28-byte element header, a vector of two ints
+            // (12 bytes with its count) linked after the headers.
+            PQDifElement index = new PQDifElement(PQDIFTag.tagChannelDefnIdx);
+            index.SetData(new PQDifScalar<uint>(3));
+            PQDifElement triggers = new PQDifElement(PQDIFTag.tagChannelTriggerIdx);
+            triggers.SetData(new IntVector(new List<int> { 0, 1 }));
+            PQDifElementCollection collection = new PQDifElementCollection();
+            collection.Add(index);
+            collection.Add(triggers);
+
+            Assert.Equal(4 + 2 * 28 + 12, collection.GetFullDataSize());
         }
     }
 }

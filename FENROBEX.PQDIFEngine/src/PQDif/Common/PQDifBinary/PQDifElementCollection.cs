@@ -84,9 +84,10 @@ namespace FENROBEX.PQDif.Common.PQDifBinary
             int fulSize = 0;
             foreach (var item in ElementsCollection)
             {
-                // Every item's full data size is counted, with no embedded exception, so inline
-                // values are added on top of the header block.
-                fulSize += item.Data.GetFullDataSize();
+                // Scalars of up to 8 bytes sit inside their 28-byte element header, already counted
+                // by DataSize, so only the data of the other items is added.
+                if (item.DataType != RecordType.Scalar || item.DataSize > PQDifUtils.VALUE_EMBEDDED_LENGTH_IN_BYTES)
+                    fulSize += item.Data.GetFullDataSize();
             }
             return fulSize + DataSize;
         }

@@ -63,6 +63,24 @@ namespace FENROBEX.PQDIF.Tests
             Assert.Equal(new uint[] { 0 }, observation.ChannelTriggerIdx);
         }
 
+        [Fact]
+        public void RecordsOfOtherChannelsKeepTheirChannels()
+        {
+            // A PQZ stream of two data records, channel 1's ten minute values and, twenty minutes on, channel 2's.
+            FENROBEXRecordsContainer records = Records(Parameter(1, Group.RMS));
+            var times = new List<PQZDateTime> { Start + PQZTimeSpan.FromMinutes(20), Start + PQZTimeSpan.FromMinutes(30) };
+            var values = new MeasurementParameterAndValuesContainer();
+            values.Add(Parameter(2, Group.RMS), new List<BaseValue> { new BaseDataValue<float>(231f, FENROBEXType.REAL4), new BaseDataValue<float>(232f, FENROBEXType.REAL4) });
+            records.AddRecord(new BaseDataRecord(Guid.Empty, PQZStatus.OK, times[0], times[1], times[0], times[1], times, values));
+            var output = new MemoryStream();
+            new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreatePQDIFFileFromPQZWithoutComponent(Names(), records, output, out List<string> log);
+
+            FENROBEXRecordsContainer back = new PQSPQDIFEngine(null, null, null, null, Guid.Empty).CreateRecordsFromPQDIFDataFile(new MemoryStream(output.ToArray()), out log);
+            Assert.Empty(log);
+            Assert.Equal(new[] { "STD_RMS_IS10MIN_B10MIN_NONE_CH_1", "STD_RMS_IS10MIN_B10MIN_NONE_CH_2" }, back.GetRecords().OfType<BaseDataRecord>()
+                .Select(r => r.MeasurementContainer.GetAllMeasurementsParameterAndValues().Single().MeasurementParameter.ToString()));
+        }
+
         private static ChannelMeasurementParameter Parameter(uint channel, Group group, QuantityEnum quantity = QuantityEnum.QAVG) =>
             new ChannelMeasurementParameter(channel, group, new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.B10MIN, quantity, AvgCalculationType.RMS);
 

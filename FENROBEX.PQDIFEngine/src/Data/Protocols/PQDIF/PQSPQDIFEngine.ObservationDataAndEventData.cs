@@ -53,7 +53,9 @@ namespace FENROBEX.Data.Protocols.PQDIF
             PQDIFChannelInstances ChannelInstance = new PQDIFChannelInstances();
             Dictionary<String, Tuple<PQDIFOneChannelDefinition, PQDIFOneChannelInstance>> ChannelsKeyMap = new Dictionary<string, Tuple<PQDIFOneChannelDefinition, PQDIFOneChannelInstance>>();
 
-            uint ChannelID = 0;
+            // The data source may already hold the definitions of earlier records; this record's
+            // definitions are appended after them.
+            uint ChannelID = (uint)DatasourceRecord.ChannelDefinitions.Count;
             // Start and end are shifted by the UTC offset before the time vector is built, so all
             // time stamps in this observation use the shifted base.
             PQZDateTime TimeStart = dataRecord.StartTime.Add(UTCTimeOffset);

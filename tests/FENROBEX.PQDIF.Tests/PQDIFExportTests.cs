@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using FENROBEX.Data.Common;
 using FENROBEX.Data.Common.Values;
 using FENROBEX.Data.Configurations;
@@ -38,7 +37,7 @@ namespace FENROBEX.PQDIF.Tests
         [Fact]
         public void EachGroupIsWrittenWithItsOwnCharacteristic()
         {
-            PQDIFRecord record = Export(Parameter(1, Group.THDEVEN), Parameter(1, Group.THDODD), Parameter(1, Group.Crest));
+            PQDIFRecord record = Export(null, Parameter(1, Group.THDEVEN), Parameter(1, Group.THDODD), Parameter(1, Group.Crest));
 
             // Series 0 of each channel is the time; series 1 the parameter's values.
             var characteristics = record.DataSourceRecords[0].ChannelDefinitions.Select(c => c.SeriesDefinitions[1].QuantityCharacteristicID).ToList();
@@ -52,12 +51,8 @@ namespace FENROBEX.PQDIF.Tests
             // A sag on phase A: channel 1 (V1N, average and maximum) is the triggered channel, channel 2 (V2N) is not.
             var sag = new PQEvent(Start, Start + PQZTimeSpan.FromMinutes(10), PQZTimeSpan.FromMinutes(10), EventClass.Sag, 0, 0, 0, 200f, 0f,
                 new[] { 1 }, new uint[0], new uint[0], new EventPhases(new HashSet<EventsPhasesEnum> { EventsPhasesEnum.PhaseA }), string.Empty);
-            // The record the engine builds for the event (its writer has no PQDIF tag for the instantaneous data source type).
-            var args = new object[] { Guid.Empty, Names(), Records(Parameter(1, Group.RMS), Parameter(1, Group.RMS, QuantityEnum.QMAX), Parameter(2, Group.RMS)), null, sag };
-            var record = (PQDIFRecord)typeof(PQSPQDIFEngine).GetMethod("CreatePQDIFRecordFromPQZRecordsContainer", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(new PQSPQDIFEngine(null, null, null, null, Guid.Empty), args);
+            PQDIFRecord record = Export(sag, Parameter(1, Group.RMS), Parameter(1, Group.RMS, QuantityEnum.QMAX), Parameter(2, Group.RMS));
 
-            Assert.Empty((List<string>)args[3]);
             PQDIFObservationRecord observation = record.DataSourceRecords[0].InnerDataSourceDataAndInfo.OfType<PQDIFObservationRecord>().Single();
             Assert.Equal("RMS 1", record.DataSourceRecords[0].ChannelDefinitions[0].ChannelName);
             Assert.Equal(new uint[] { 0 }, observation.ChannelTriggerIdx);
@@ -84,15 +79,15 @@ namespace FENROBEX.PQDIF.Tests
         private static ChannelMeasurementParameter Parameter(uint channel, Group group, QuantityEnum quantity = QuantityEnum.QAVG) =>
             new ChannelMeasurementParameter(channel, group, new SyncInterval(IntervalSynchronized.IS10MIN), CalculationBase.B10MIN, quantity, AvgCalculationType.RMS);
 
-        /// <summary>Exports the parameters as the export task does, and reads the file back.</summary>
-        private static PQDIFRecord Export(params ChannelMeasurementParameter[] parameters)
+        /// <summary>Exports the parameters (for the event, if any) as the export task does, and reads the file back.</summary>
+        private static PQDIFRecord Export(EventBase eventBase, params ChannelMeasurementParameter[] parameters)
         {
             string file = Path.GetTempFileName();
             var component = new ComponentMeasurementPoint(Guid.Empty, 0);
             var engine = new PQSPQDIFEngine(null, null, null, null, Guid.Empty);
             FileStream output = new FileStream(file, FileMode.Create);
             engine.SetWritterForComponent(component, ref output);
-            engine.CreatePQDIFFileFromPQZ(component, Names(), Records(parameters), out List<string> log);
+            engine.CreatePQDIFFileFromPQZ(component, Names(), Records(parameters), out List<string> log, eventBase);
             engine.DisposeComponentWriter(component);
             Assert.Empty(log);
 

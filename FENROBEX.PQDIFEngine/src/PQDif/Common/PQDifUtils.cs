@@ -49,6 +49,8 @@ namespace FENROBEX.PQDif.Common
             { DataSourceTypeID.SIMULATE, new Guid("e6b51732-f747-11cf-9d89-0080c72e70a3") },
             { DataSourceTypeID.BENCHMARK, new Guid("e6b51733-f747-11cf-9d89-0080c72e70a3") },
             { DataSourceTypeID.DEBUG, new Guid("e6b51734-f747-11cf-9d89-0080c72e70a3") },
+            // PQDIF has no instantaneous data source type: it is written as measured data, as FENROBEX.PQDif does.
+            { DataSourceTypeID.INSTANTANEOUS, new Guid("e6b51730-f747-11cf-9d89-0080c72e70a3") },
         };
 
         private static PQDIFTags CreateTagsFactory()
